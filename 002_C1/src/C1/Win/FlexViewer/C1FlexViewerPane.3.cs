@@ -1,0 +1,1434 @@
+using System;
+using System.Drawing;
+using System.Windows.Forms;
+using System.ComponentModel;
+using System.Collections.Generic;
+using C1.Win.Document;
+using C1.Win.Document.Util;
+using C1.Win.FlexViewer.Localization;
+using C1.Win.InputPanel;
+using C1.Util.DX;
+
+namespace C1.Win.FlexViewer
+{
+    partial class C1FlexViewerPane
+    {
+        /// <summary>
+        /// Follows a link. Null does nothing and file targets are just opened. A document action
+        /// runs on the source, and page and bookmark targets are resolved to a position. A target
+        /// that resolves to no position is ignored.
+        /// </summary>
+        internal void NavigateLink(C1LinkTargetBase target)
+        {
+            if (target == null)
+                return;
+
+            if (target is C1LinkTargetFile)
+            {
+                ((C1LinkTargetFile)target).Open();
+                return;
+            }
+
+            var extTarget = target as C1LinkTarget;
+            var pageTarget = target as C1LinkTargetPage;
+
+            var action = target.DocumentAction;
+            if (action != null)
+            {
+                // Taken before the action runs, so both the history entry and the fallback below
+                // refer to the earlier view.
+                var oldPos = GetCurrentPosition(false);
+                C1BookmarkPosition newPos = null;
+
+                using (new BusySection(this))
+                {
+                    // A failing action is reported through OnOperationError instead of
+                    // propagating, and newPos stays null.
+                    try { newPos = currentSource.ExecuteAction(action); }
+                    catch (Exception ex) { OnOperationError(new OperationErrorEventArgs(this, ex, FlexViewerErrorOperation.CustomAction)); }
+                }
+                if (newPos != null)
+                {
+                    GoToPosition(newPos, oldPos);
+                    return;
+                }
+                // With no new position, the view captured before the action is re-applied without
+                // a history entry.
+                ApplyViewPosition(oldPos, false, null);
+                return;
+            }
+
+            // Other external targets without a bookmark are ignored.
+            if (pageTarget != null || extTarget != null && extTarget.Bookmark != null)
+            {
+                var newPos = currentSource.GetLinkTargetPosition(target);
+                if (newPos != null)
+                    GoToPosition(newPos, null);
+            }
+        }
+
+        /// <summary>
+        /// Scrolls so that pos.VisibleRect is shown. Anything that is not a rectangle on an
+        /// existing page goes to ApplyViewPosition, which clamps the index.
+        /// </summary>
+        internal void ScrollToPageView(PageView pos)
+        {
+            int pageSetIndex = pos.PageIndex;
+
+            if (!pos.IsRectangle || pageSetIndex >= columnWidth || pageSetIndex < 0)
+            {
+                ApplyViewPosition(pos, false, null);
+                return;
+            }
+
+            // The target set is not laid out, so the view is rebuilt and LayoutPages retries with
+            // previousView.
+            if (pageSetIndex < zoomIndex || pageSetIndex > scrollOffsetX)
+            {
+                previousView = pos;
+                InvalidateView(true);
+                OnPropertyChanged("PageSetIndex");
+                return;
+            }
+
+            // Children hold only the laid-out sets, starting at zoomIndex.
+            PageRenderer page = (PageRenderer)((PanelStateBase)((LayoutContainer)scrollController).Children[pageSetIndex - zoomIndex]).Content;
+            RectF visibleRect = pos.VisibleRect;
+            RectF rect;
+            OutlineItem pageSize = page.Host;
+
+            // The rectangle is in unrotated page units. For example, at 90 degrees clockwise on a
+            // 600 x 800 page, (100, 50, 200, 100) becomes (650, 100, 100, 200): x is measured from
+            // the bottom edge and width and height swap.
+            switch (_rotateView)
+            {
+                case FlexViewerRotateView.Rotation90Clockwise:
+                    rect = new RectF(pageSize.Height - visibleRect.Bottom, visibleRect.Left, visibleRect.Height, visibleRect.Width);
+                    break;
+
+                case FlexViewerRotateView.Rotation90CounterClockwise:
+                    rect = new RectF(visibleRect.Top, pageSize.Width - visibleRect.Right, visibleRect.Height, visibleRect.Width);
+                    break;
+
+                case FlexViewerRotateView.Rotation180:
+                    rect = new RectF(pageSize.Width - visibleRect.Right, pageSize.Height - visibleRect.Bottom, visibleRect.Width, visibleRect.Height);
+                    break;
+
+                default:
+                    rect = visibleRect;
+                    break;
+            }
+
+            pageRenderer.ScrollTo(page, rect, buttonSize.Width, buttonSize.Height, -1f, -1f);
+
+            // PageIndex is raised only on an actual change.
+            if (currentPageIndex != pageSetIndex)
+            {
+                currentPageIndex = pageSetIndex;
+                OnPropertyChanged("PageIndex");
+            }
+        }
+
+        /// <summary>
+        /// Scrolls the view to pos. With addToHistory, the position before the move is pushed,
+        /// taken from oldPos when given. Positions on sets that are not laid out or not yet
+        /// measured are parked in previousView for LayoutPages.
+        /// </summary>
+        internal void ApplyViewPosition(PageView pos, bool addToHistory, PageView oldPos)
+        {
+            // A position in another context switches the source and reloads it. pendingView keeps
+            // a copy to apply afterwards, and history is recorded now because the reload replaces
+            // the current view.
+            if (pos.Context != null)
+            {
+                if (addToHistory)
+                    AddBackwardPosition(GetCurrentPosition(true), null);
+                pendingView = pos.Clone();
+                currentSource.SetContext(pos.Context);
+                SetDocumentSource(currentSource);
+                return;
+            }
+
+            // Taken before any scrolling, so the history entry records where the view was.
+            if (addToHistory && oldPos == null)
+                oldPos = GetCurrentPosition(false);
+
+            int pageSetIndex = pos.PageIndex;
+            // An index past the end goes to the last page and one below 0 to the first. The point
+            // and rectangle are dropped because they do not apply to the substituted page, so the
+            // view lands on the page origin.
+            if (pageSetIndex >= columnWidth)
+            {
+                pos.IsRectangle = false;
+                pos.HasPoint = false;
+                pageSetIndex = columnWidth - 1;
+            }
+            if (pageSetIndex < 0)
+            {
+                pos.IsRectangle = false;
+                pos.HasPoint = false;
+                pageSetIndex = 0;
+            }
+
+            // Sets outside zoomIndex..scrollOffsetX are not laid out, so the history entry is
+            // added now and the scroll happens on the next layout.
+            if (pageSetIndex < zoomIndex || pageSetIndex > scrollOffsetX)
+            {
+                if (addToHistory)
+                    AddBackwardPosition(oldPos, null);
+                previousView = pos;
+                InvalidateView(true);
+                OnPropertyChanged("PageSetIndex");
+                return;
+            }
+
+            FillerItem viewer = pageRenderer;
+            float zoom = viewer.Zoom;
+            float x, y;
+            PageRenderer page = (PageRenderer)((PanelStateBase)((LayoutContainer)scrollController).Children[pageSetIndex - zoomIndex]).Content;
+            RectF bounds;
+            // The page has no bounds yet, so the position is kept for the next layout. This path
+            // adds no history entry.
+            if (!scrollController.TryGetBounds(page, false, out bounds))
+            {
+                previousView = pos;
+                return;
+            }
+
+            // When State is set, the horizontal offset is measured from the right edge.
+            if (!scrollController.State)
+                x = bounds.Left + viewer.OffsetX;
+            else
+                x = scrollController.RectWidth - bounds.Right + viewer.RightOffset;
+            y = bounds.Top + viewer.OffsetY;
+
+            // The point is in unrotated page units and is first mapped into the rotated page. For
+            // example, at 180 degrees on a 600 x 800 page, (100, 50) becomes (500, 750).
+            // buttonSize is then subtracted and the result scaled by zoom.
+            if (pos.HasPoint)
+            {
+                float px, py;
+                OutlineItem pageSize = page.Host;
+                switch (_rotateView)
+                {
+                    case FlexViewerRotateView.Rotation90Clockwise:
+                        px = pageSize.Height - pos.Y;
+                        py = pos.X;
+                        break;
+
+                    case FlexViewerRotateView.Rotation90CounterClockwise:
+                        px = pos.Y;
+                        py = pageSize.Width - pos.X;
+                        break;
+
+                    case FlexViewerRotateView.Rotation180:
+                        px = pageSize.Width - pos.X;
+                        py = pageSize.Height - pos.Y;
+                        break;
+
+                    default:
+                        px = pos.X;
+                        py = pos.Y;
+                        break;
+                }
+                x += (px - buttonSize.Width) * zoom;
+                y += (py - buttonSize.Height) * zoom;
+            }
+            else
+            {
+                // Without a point, the target is the page's top-left offset by itemSize scaled by
+                // zoom.
+                x -= itemSize.Width * zoom;
+                y -= itemSize.Height * zoom;
+            }
+
+            viewer.ScrollToPoint(x, y);
+
+            // Pushed after scrolling, so the entry pairs the old position with the one actually
+            // reached.
+            if (addToHistory)
+                AddBackwardPosition(oldPos, GetCurrentPosition(false));
+
+            if (currentPageIndex != pageSetIndex)
+            {
+                currentPageIndex = pageSetIndex;
+                OnPropertyChanged("PageIndex");
+            }
+        }
+
+        /// <summary>
+        /// A move to another page records thumbView in history. The page becomes previousView for
+        /// the next LayoutPages, and a rebuild is requested only when it lies outside the laid-out
+        /// sets.
+        /// </summary>
+        internal void SetCurrentPage(int index)
+        {
+            if (thumbView != null && thumbView.PageIndex != index)
+                AddBackwardPosition(thumbView, null);
+
+            previousView = new PageView(index);
+            if (index < zoomIndex || index > scrollOffsetX)
+            {
+                InvalidateView(true);
+                OnPropertyChanged("PageSetIndex");
+            }
+        }
+
+        /// <summary>
+        /// Maps a page index to the index of the page set that shows it. In paginated mode, 0 and
+        /// negative input give 0.
+        /// </summary>
+        private int ComputePageSetIndex(int pages)
+        {
+            if (!Paginated)
+                return pages;
+            if (isFitToWidth || pages <= 0)
+                return 0;
+            // With zoomPercent 1, pages 1 and 2 map to set 1 and page 3 to set 2. Page 0 stands
+            // alone and later pages go in pairs.
+            if (isAutoZoom)
+                return (pages + 1) / (zoomPercent * 2);
+            // For example, pageStep 2 and zoomPercent 1 put page 5 in set 2. The outline-based
+            // book mode below runs only when deviceLost and isFitToPage hold and pageStep is at
+            // most 1.
+            if (!deviceLost || !isFitToPage || pageStep > 1)
+                return pages / (pageStep * zoomPercent);
+
+            // calculate page count for the book mode.
+
+            if (pages >= outlineItems.Count)
+                pages = outlineItems.Count - 1;
+
+            // An index past the end is clamped to the last outline item. The loop walks back to
+            // the nearest item that has a page and uses its Y divided by zoomPercent. Index 0 is
+            // never examined, so reaching it, or having no items at all, yields 0.
+            while (pages > 0)
+            {
+                C1Page page = outlineItems[pages].Page;
+                if (page != null)
+                    return page.Y / zoomPercent;
+                --pages;
+            }
+
+            return 0;
+        }
+
+        /// <summary>
+        /// Picks the page that should count as current from what is on screen, and raises PageIndex
+        /// only when it changes. Both binary searches rely on the laid-out children being ordered
+        /// top to bottom.
+        /// </summary>
+        private void UpdateCurrentPageIndex()
+        {  
+            var infos = ((LayoutContainer)scrollController).Children;
+            int infoCount = infos.Count;
+            // With nothing laid out or the page area hidden, the index falls back to 0 without
+            // raising PageIndex.
+            if (infoCount == 0 || scrollController.IsHidden)
+            {
+                currentPageIndex = 0;
+                return;
+            }
+
+            // Children are indexed from zoomIndex, so the old page index is turned into a child
+            // position, clamped to the last child, and kept as the preferred answer.
+            int idx = currentPageIndex - zoomIndex;
+            if (idx >= infoCount)
+                idx = infoCount - 1;
+
+            // A child's rectangle plus views and viewl gives its place in the viewport. viewb and
+            // viewr are the viewport height and width, so a child is on screen when it overlaps
+            // 0..viewb.
+            float views = ((LayoutItem)scrollController).RectTop;
+            float viewl = scrollController.RectLeft;
+            float viewb = pageRenderer.RectHeight;
+            float viewr = pageRenderer.RectWidth;
+
+            int ifirst = 0;
+            int ilast = infoCount - 1;
+            int lo = 0;
+            int hi = infoCount - 1;
+
+            // binary search for the first item reaching below the top of the view.
+
+            while (lo <= hi)
+            {
+                int i = (lo + hi) / 2;
+                if (infos[i].RectBottom + views > 0f)
+                    hi = i - 1;
+                else
+                    lo = i + 1;
+            }
+
+            // hi ends one before the first child whose bottom is below the view top, so ifirst is
+            // that child. The second search starts there and finds the last child whose top is
+            // above the view bottom.
+            lo = hi + 1;
+            ifirst = lo;
+            hi = infoCount - 1;
+
+            while (lo <= hi)
+            {
+                int i = (lo + hi) / 2;
+                if (infos[i].RectTop + views < viewb)
+                    lo = i + 1;
+                else
+                    hi = i - 1;
+            }
+
+            ilast = hi;
+            // No child overlaps the view, so the current index is left unchanged.
+            if (ifirst > ilast)
+                return;
+            // A lone visible child becomes current only if more than half the view width or more
+            // than half its own width shows. For example, a 1000-wide page with 350 visible in a
+            // 600-wide view qualifies, because 350 > 300.
+            if (ifirst == ilast)
+            {
+                LayoutItem info = infos[ifirst];
+                float w = Math.Min(info.RectRight + viewl, viewr) - Math.Max(info.RectLeft + viewl, 0f);
+                if (w > viewr / 2f || w > info.RectWidth / 2f)
+                    idx = ifirst;
+            }
+            else
+            {
+                // l..r is the run of children whose row shows more than half the view height or
+                // more than half its own height. Starting at -1 and -2 keeps that run empty, so
+                // the loops below do nothing when no row qualifies.
+                int l = -1;
+                int r = -2;
+                float lastt = float.MaxValue;
+
+                for (int i = ifirst; i <= ilast; ++i)
+                {
+                    LayoutItem info = infos[i];
+                    // A child with the same top as the one before sits in the same row and takes
+                    // that row's verdict. It extends r only while the run is unbroken, and once a
+                    // qualifying run has ended the scan stops.
+                    if (info.RectTop == lastt)
+                    {
+                        if (r == i - 1)
+                            r = i;
+                        else if (r >= 0)
+                            break;
+                        continue;
+                    }
+                    lastt = info.RectTop;
+                    float h = Math.Min(info.RectBottom + views, viewb) - Math.Max(lastt + views, 0f);
+                    // For example, in an 800-high view, a 1000-high page showing 450 qualifies
+                    // because 450 > 400, even though that is under half of its own height.
+                    if (h > viewb / 2f || h > info.RectHeight / 2f)
+                    {
+                        if (l < 0)
+                            l = i;
+                        r = i;
+                    }
+                }
+                
+                bool found = false;
+                // The current page wins while it is still in the run and visible enough
+                // horizontally, so scrolling within a row of several pages does not jump to the
+                // first one.
+                if (idx >= l && idx <= r)
+                {
+                    LayoutItem info = infos[idx];
+                    float w = Math.Min(info.RectRight + viewl, viewr) - Math.Max(info.RectLeft + viewl, 0f);
+                    if (w > viewr / 2f || w > info.RectWidth / 2f)
+                        found = true;
+                }
+
+                // Otherwise the first child in the run that passes the horizontal test wins. If
+                // none passes, the old index stays.
+                if (!found)
+                {
+                    for (int i = l; i <= r; ++i)
+                    {
+                        LayoutItem info = infos[i];
+                        float w = Math.Min(info.RectRight + viewl, viewr) - Math.Max(info.RectLeft + viewl, 0f);
+                        if (w > viewr / 2f || w > info.RectWidth / 2f)
+                        {
+                            idx = i;
+                            break;
+                        }
+                    }
+                }
+            }
+
+            // Converts the child position back to a page index.
+            idx += zoomIndex;
+
+            if (currentPageIndex != idx)
+            {
+                currentPageIndex = idx;
+                OnPropertyChanged("PageIndex");
+            }
+        }
+
+        #region ** Outline Pad
+
+        internal FillerItem OutlineLayoutPanel
+        {
+            get { return thumbRenderer; }
+        }
+
+        internal OutlineController OutlineContentView
+        {
+            get { return highlightManager; }
+        }
+
+        internal VerticalLayout OutlineTreeView
+        {
+            get { return outlinePanel; }
+        }
+
+        /// <summary>
+        /// Gets or sets a value indicating whether the Outlines panel can be viewed in this viewer control.
+        /// </summary>
+        [C1Description("C1FlexViewerPane.CanShowOutlines", "Indicates if the Outlines panel can be displayed.")]
+        [C1Category("Outlines")]
+        [DefaultValue(true)]
+        public bool CanShowOutlines
+        {
+            get 
+            {
+                return isPanelAutoShow; 
+            }
+            // The panel is visible only while CanShowOutlines, ShowOutlines and HasOutlines all
+            // hold. Each setter updates visibility when the other conditions allow it.
+            set
+            {
+                if (isPanelAutoShow != value)
+                {
+                    isPanelAutoShow = value;
+                    if (HasOutlines && ShowOutlines)
+                        OutlinePanelVisible = value;
+                    OnPropertyChanged("CanShowOutlines");
+                }
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets a value indicating whether the Outlines panel should be displayed initially.
+        /// </summary>
+        [C1Description("C1FlexViewerPane.ShowOutlines", "Indicates if the Outlines panel should be displayed whenever possible.")]
+        [C1Category("Outlines")]
+        [DefaultValue(false)]
+        public bool ShowOutlines
+        {
+            get 
+            { 
+                return isPanningActive; 
+            }
+            set
+            {
+                if (isPanningActive != value)
+                {
+                    isPanningActive = value;
+                    if (HasOutlines && CanShowOutlines)
+                        OutlinePanelVisible = value;
+                    OnPropertyChanged("ShowOutlines");
+                }
+            }
+        }
+
+        /// <summary>
+        /// Gets a value indicating whether the Outlines panel is displayed.
+        /// </summary>
+        [Browsable(false), EditorBrowsable(EditorBrowsableState.Never)]
+        public bool OutlinePanelVisible
+        {
+            get 
+            {
+                return isMouseDown; 
+            }
+            internal set
+            {
+                if (isMouseDown != value)
+                {
+                    isMouseDown = value;
+
+                    var dock = (GridLayoutEngine)base.Super.Layout;
+                    bool isLeft = panelAlignmentMode == FlexViewerPanelAlignment.Near;
+
+                    // Hiding saves the tree's scroll ratio. isPanelVisible tells LayoutPages to
+                    // restore it once the panel is shown again.
+                    if (!value)
+                    {
+                        zoomLevel = thumbRenderer.ScrollRatio;
+                        isPanelVisible = true;
+                        thumbRenderer.IsParticipating = false;
+                        outlinePanel.IsParticipating = false;
+                        thumbPanel.IsParticipating = false;
+
+                        // The three grid sizes are removed so the space returns to the pages.
+                        // Indices 2, 3, 4 are used when the panel is near, and 10, 9, 8 when it is
+                        // far.
+                        dock.RemoveRowSize(isLeft ? 2 : 9);
+                        dock.RemoveRowSize(isLeft ? 3 : 10);
+                        dock.RemoveRowSize(isLeft ? 4 : 8);
+
+                        // Focus moves to whichever page view is active, because the panel is going
+                        // away.
+                        if (!ThumbViewActive)
+                            scrollController.TryActivate();
+                        else
+                            thumbScroller.TryActivate();
+                    }
+                    else
+                    {
+                        if (PackageInitialized)
+                            outlinePanel.IsParticipating = true;
+
+                        thumbRenderer.IsParticipating = true;
+                        thumbPanel.IsParticipating = true;
+
+                        dock.SetRowSize(isLeft ? 2 : 9, OutlinePanelWidth);
+                        // The scrollbar width is divided by ScaleFactor so the grid gets it in
+                        // unscaled units.
+                        dock.SetRowSize(isLeft ? 3 : 10, SystemInformation.VerticalScrollBarWidth / ScreenMetrics.ScaleFactor);
+                        dock.SetRowSize(isLeft ? 4 : 8, SplitterWidth);
+
+                        // The tree is built only on the first show, and zoomLevel is reset to 0.
+                        // Later shows reuse the existing items.
+                        if (canPrint && ((PanelStateBase)thumbRenderer).Content == null)
+                        {
+                            RebuildOutlineItems();
+                            ((PanelStateBase)thumbRenderer).Content = highlightManager;
+                            zoomLevel = 0.0f;
+                        }
+
+                        highlightManager.TryActivate();
+                    }
+
+                    OnPropertyChanged("OutlinePanelVisible");
+                }
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets the alignment mode of the Outlines panel.
+        /// </summary>
+        [C1Description("C1FlexViewerPane.OutlinePanelAlignment", "Specifies the alignment for the Outlines panel.")]
+        [C1Category("Outlines")]
+        [DefaultValue(FlexViewerPanelAlignment.Far)]
+        public FlexViewerPanelAlignment OutlinePanelAlignment
+        {
+            get 
+            {
+                return panelAlignmentMode; 
+            }
+            set
+            {
+                if (panelAlignmentMode != value)
+                {
+                    // The panel is hidden first so its sizes are removed from the old grid
+                    // positions, then shown again so they are set on the new ones.
+                    bool old = OutlinePanelVisible;
+                    if (old)
+                        ShowOutlines = false;
+
+                    panelAlignmentMode = value;
+
+                    var dock = (GridLayoutEngine)base.Super.Layout;
+                    bool isLeft = value == FlexViewerPanelAlignment.Near;
+                    dock.UpdateCell(thumbRenderer, 0, isLeft ? 2 : 9);
+                    dock.UpdateCell(outlinePanel, 0, isLeft ? 3 : 10);
+                    dock.UpdateCell(thumbPanel, 0, isLeft ? 4 : 8);
+
+                    if (old)
+                        ShowOutlines = true;
+
+                    OnPropertyChanged("OutlinePanelAlignment");
+                }
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets the width of the Outline panel.
+        /// </summary>
+        [C1Description("C1FlexViewerPane.OutlinePanelWidth", "Specifies the width of the outline panel.")]
+        [C1Category("Outlines")]
+        [DefaultValue(190)]
+        public int OutlinePanelWidth
+        {
+            get 
+            {
+                return panelWidth;
+            }
+            set
+            {
+                // Values below DefaultRasterDpi are raised to it. A hidden panel picks up the new
+                // width when it is next shown.
+                if (value < DefaultRasterDpi)
+                    value = DefaultRasterDpi;
+                if (panelWidth != value)
+                {
+                    panelWidth = value;
+                    if (OutlinePanelVisible)
+                    {
+                        var dock = (GridLayoutEngine)base.Super.Layout;
+                        bool isLeft = panelAlignmentMode == FlexViewerPanelAlignment.Near;
+                        dock.SetRowSize(isLeft ? 2 : 9, value);
+                    }
+
+                    OnPropertyChanged("OutlinePanelWidth");
+                }
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets the amount of spacing to the right of the outline text, in pixels.
+        /// </summary>
+        [C1Description("C1FlexViewerPane.OutlineRightPadding", "The amount of spacing to the right of the outline text.")]
+        [C1Category("Outlines")]
+        [DefaultValue(6)]
+        public int OutlineRightPadding
+        {
+            get 
+            {
+                return panelGap;
+            }
+            set
+            {
+                if (panelGap != value)
+                {
+                    panelGap = value;
+                    OnPropertyChanged("OutlineRightPadding");
+                    highlightManager.RequestLayout();
+                }
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets the amount of spacing to the above and below of the outline text.
+        /// </summary>
+        [C1Description("C1FlexViewerPane.OutlineVerticalPadding", "The amount of spacing above and below the outline text.")]
+        [C1Category("Outlines")]
+        [DefaultValue(10)]
+        public int OutlineVerticalPadding
+        {
+            get 
+            {
+                return panelMargin;
+            } 
+            set
+            {
+                if (panelMargin != value)
+                {
+                    panelMargin = value;
+                    OnPropertyChanged("OutlineVerticalPadding");
+                    highlightManager.RequestLayout();
+                }
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets the amount of horizontal spacing before the text of the root node 
+        /// in the outline tree, in pixels.
+        /// </summary>
+        [C1Description("C1FlexViewerPane.OutlineIndent_0", "The amount of horizontal spacing before the text of the root node in the outline tree.")]
+        [C1Category("Outlines")]
+        [DefaultValue(10)]
+        public int OutlineIndent_0
+        {
+            get 
+            { 
+                return panelPadding; 
+            } 
+            set
+            {
+                if (panelPadding != value)
+                {
+                    panelPadding = value;
+                    highlightManager.UpdateIndents();
+                    OnPropertyChanged("OutlineIndent_0");
+                }
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets the amount of horizontal spacing before the text of the first nested node 
+        /// in the outline tree, in pixels.
+        /// </summary>
+        [C1Description("C1FlexViewerPane.OutlineIndent_1", "The amount of horizontal spacing before the text of the first nested node in the outline tree.")]
+        [C1Category("Outlines")]
+        [DefaultValue(40)]
+        public int OutlineIndent_1
+        {
+            get 
+            { 
+                return panelButtonSize; 
+            } 
+            set
+            {
+                if (panelButtonSize != value)
+                {
+                    panelButtonSize = value;
+                    highlightManager.UpdateIndents();
+                    OnPropertyChanged("OutlineIndent_1");
+                }
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets the horizontal offset of the node text withinthe outline tree.
+        /// </summary>
+        [C1Description("C1FlexViewerPane.OutlineIndentStep", "The horizontal offset of the nested node text in the outline tree.")]
+        [C1Category("Outlines")]
+        [DefaultValue(20)]
+        public int OutlineIndentStep
+        {
+            get 
+            { 
+                return panelIconSize; 
+            } 
+            set
+            {
+                if (panelIconSize != value)
+                {
+                    panelIconSize = value;
+                    highlightManager.UpdateIndents();
+                    OnPropertyChanged("OutlineIndentStep");
+                }
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets the gap between vertical line and the text in nested nodes
+        /// of outline tree, in pixels.
+        /// </summary>
+        [C1Description("C1FlexViewerPane.OutlineLineGap", "The gap between the vertical line and text in nested nodes of the outline tree.")]
+        [C1Category("Outlines")]
+        [DefaultValue(10)]
+        public int OutlineLineGap
+        {
+            get 
+            { 
+                return panelInset; 
+            } 
+            set
+            {
+                if (panelInset != value)
+                {
+                    panelInset = value;
+                    OnPropertyChanged("OutlineLineGap");
+                    highlightManager.RequestLayout();
+                }
+            }
+        }
+
+        /// <summary>
+        /// All three outline parts start out of layout. OutlinePanelVisible brings them in and
+        /// sizes their grid positions.
+        /// </summary>
+        private void BuildOutlinePanels(GridLayoutEngine parent)
+        {
+            outlinePanel = new VerticalLayout();
+            outlinePanel.IsOpen = false;
+            outlinePanel.IsParticipating = false;
+            outlinePanel.Scrolled += OnOutlineTreeScrolled;
+
+            thumbRenderer = new FillerItem();
+            thumbRenderer.BackColor = new ColorF(OutlineAreaBackColor);
+            thumbRenderer.HasBorder = false;
+            ((PanelStateBase)thumbRenderer).ContentAlignment = global::Alignment.Stretch;
+            thumbRenderer.IsParticipating = false;
+            thumbRenderer.ShowFocusFrame = false;
+            thumbRenderer.Scrolled += OnOutlineLayoutScrolled;
+            thumbRenderer.Resized += OnOutlineLayoutResized;
+
+            bool isLeft = panelAlignmentMode == FlexViewerPanelAlignment.Near;
+            parent.SetCell(thumbRenderer, 0, isLeft ? 2 : 9);
+            parent.SetMergedSpan(thumbRenderer, 3, 1);
+
+            highlightManager = new OutlineController(this);
+            highlightManager.Direction = global::FlowDirection.Vertical;
+            highlightManager.Alignment = global::Alignment.Stretch;
+            outlinePanel.ScrollTarget = highlightManager;
+
+            parent.SetCell(outlinePanel, 0, isLeft ? 3 : 10);
+            parent.SetMergedSpan(outlinePanel, 3, 1);
+
+            thumbPanel = new PanelSplitter(false);
+            thumbPanel.IsParticipating = false;
+            parent.SetCell(thumbPanel, 0, isLeft ? 4 : 8);
+            parent.SetMergedSpan(thumbPanel, 3, 1);
+        }
+
+        /// <summary>
+        /// isTouchActive blocks OnOutlineTreeScrolled while the scrollbar is updated here, so
+        /// setting Value does not write back into thumbRenderer.
+        /// </summary>
+        private void OnOutlineLayoutResized(object sender, EventArgs e)
+        {
+            isTouchActive = true;
+            if (!thumbRenderer.IsScrollable)
+                outlinePanel.IsOpen = false;
+            else
+            {
+                outlinePanel.IsOpen = true;
+                outlinePanel.Maximum = thumbRenderer.ContentHeight;
+                outlinePanel.LargeChange = thumbRenderer.RectHeight;
+                outlinePanel.SmallChange = thumbRenderer.LineHeight;
+                outlinePanel.Value = thumbRenderer.ScrollTop;
+            }
+            isTouchActive = false;
+        }
+
+        /// <summary>
+        /// Skipped while the scrollbar is driving the scroll, which avoids a feedback loop.
+        /// isTouchActive stops the opposite echo.
+        /// </summary>
+        private void OnOutlineLayoutScrolled(object sender, EventArgs e)
+        {
+            if (!isKeyboardFocused)
+            {
+                isTouchActive = true;
+                if (thumbRenderer.IsScrollable)
+                    outlinePanel.Value = thumbRenderer.ScrollTop;
+                isTouchActive = false;
+            }
+        }
+
+        /// <summary>
+        /// Scrollbar moves are copied to the layout unless the layout itself set the value.
+        /// </summary>
+        private void OnOutlineTreeScrolled(object sender, ScrollChangeArgs e)
+        {
+            if (!isTouchActive)
+            {
+                isKeyboardFocused = true;
+                thumbRenderer.ScrollTop = e.NewValue;
+                isKeyboardFocused = false;
+            }
+        }
+
+        /// <summary>
+        /// Builds up outline nodes from document.
+        /// </summary>
+        private void RebuildOutlineItems()
+        {
+            // The items form a flat pre-order list. Each carries its nesting level and its own
+            // index in the list, taken from items.Count before it is added.
+            highlightManager.ReleaseLayouts();
+            OwnedItemCollection items = ((LayoutContainer)highlightManager).Children;
+            items.Clear();
+            foreach (OutlineNode node in currentSource.Document.Outlines)
+            {
+                var child = node.HasChildren;
+                items.Add(new OutlineItem2(0, items.Count, child, node.Caption, node.LinkTarget));
+                if (child)
+                    AddOutlineChildren(node, items, 1);
+            }
+        }
+
+        private void AddOutlineChildren(OutlineNode node, OwnedItemCollection items, int level)
+        {
+            foreach (OutlineNode p in node.Children)
+            {
+                var child = p.HasChildren;
+                items.Add(new OutlineItem2(level, items.Count, child, p.Caption, p.LinkTarget));
+                if (child)
+                    AddOutlineChildren(p, items, level + 1);
+            }
+        }
+
+        #endregion
+
+        #region ** DragMove Pad
+
+        internal C1DXGraphics DxGraphics
+        {
+            get { return dxGraphics; }
+        }
+
+        /// <summary>
+        /// dxGraphics wraps the render target and factories set up by the base, so it is created
+        /// after them.
+        /// </summary>
+        protected override void CreateDeviceResources()
+        {
+            base.CreateDeviceResources();
+            DirectRenderHost host = this;
+            dxGraphics = new C1DXGraphics((C1.Util.DX.Direct2D.DeviceContext)null, host.RenderTarget, host.RenderTargetBounds, host.Factory, (C1.Util.DX.DirectWrite.Factory)host.WriteFactory);
+        }
+
+        /// <summary>
+        /// Disposed before the base discards the render target it wraps.
+        /// </summary>
+        protected override void DiscardDeviceResources()
+        {
+            if (dxGraphics != null)
+            {
+                dxGraphics.Dispose();
+                dxGraphics = null;
+            }
+            base.DiscardDeviceResources();
+        }
+
+        #endregion
+
+        #region Overrides
+
+        protected override Size DefaultSize { get { return new Size(400, 250); } }
+
+        #endregion
+
+        #region Protected
+
+        protected override bool ScaleChildren { get { return false; } }
+
+        /// <summary>
+        /// ScaleChildren is false, so the input panel has to be scaled explicitly here.
+        /// </summary>
+        protected override void ScaleControl(SizeF factor, BoundsSpecified specified)
+        {
+            base.ScaleControl(factor, specified);
+            TextInputPanel.Scale(factor);
+        }
+
+        #endregion
+
+        [Browsable(false), DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
+        public override Cursor Cursor
+        {
+            get
+            {
+                switch (base.MouseFlags)
+                {
+                    case CursorMode.Move2D: return Cursors.NoMove2D;
+                    case CursorMode.MoveHoriz: return Cursors.NoMoveHoriz;
+                    case CursorMode.MoveVert: return Cursors.NoMoveVert;
+                    case CursorMode.PanEast: return Cursors.PanEast;
+                    case CursorMode.PanNE: return Cursors.PanNE;
+                    case CursorMode.PanNorth: return Cursors.PanNorth;
+                    case CursorMode.PanNW: return Cursors.PanNW;
+                    case CursorMode.PanSE: return Cursors.PanSE;
+                    case CursorMode.PanSouth: return Cursors.PanSouth;
+                    case CursorMode.PanSW: return Cursors.PanSW;
+                    case CursorMode.PanWest: return Cursors.PanWest;
+                    default:
+                        // Other modes use the cursor of the item under the mouse, chosen by its
+                        // Level. With no such item, entry 0 is used.
+                        LayoutItem part = base.MouseTrapper;
+                        var cursor = (FlexViewerCursor)(part != null ? part.Level : 0);
+                        return customCursors[cursor];
+                }
+            }
+            // Only the default entry is replaced. Item-specific cursors stay unchanged.
+            set
+            {
+                customCursors[FlexViewerCursor.Default] = value;
+            }
+        }
+
+        protected override void OnGotFocus(EventArgs e)
+        {
+            FocusActivePane(true);
+            base.OnGotFocus(e);
+        }
+
+        protected override void OnLostFocus(EventArgs e)
+        {
+            // Remembered so OnGotFocus can give focus back to the same child.
+            parameterPanel = base.FocusedChild;
+            base.OnLostFocus(e);
+        }
+
+        protected override void OnMouseLeave(EventArgs e)
+        {
+            ClearHoverState();
+            base.OnMouseLeave(e);
+        }
+
+        protected override void OnVisibleChanged(EventArgs e)
+        {
+            // Hiding forgets that child and clears isDxEnabled, so the next LayoutPages focuses
+            // the active pane again.
+            if (!Visible)
+            {
+                parameterPanel = null;
+                isDxEnabled = false;
+            }
+            base.OnVisibleChanged(e);
+        }
+
+        protected override void OnPaint(PaintEventArgs e)
+        {
+            // Without the package, the client area is filled and a centered, wrapped message is
+            // drawn instead of pages. Base painting still runs.
+            if (!PackageInitialized)
+            {
+                e.Graphics.Clear(ForeColor);
+                TextFormatFlags flags = TextFormatFlags.WordBreak | TextFormatFlags.VerticalCenter | TextFormatFlags.HorizontalCenter;
+                TextRenderer.DrawText(e.Graphics, this.MiscStrings.RequiresWindows7PlatformUpdate, Font, ((Control)this).ClientRectangle, BackColor, flags);
+            }
+            base.OnPaint(e);
+        }
+
+        internal override void LayoutPages(int step)
+        {
+            // On the first layout where canPrint holds, focus goes to the active pane once.
+            if (!isDxEnabled && canPrint)
+            {
+                isDxEnabled = true;
+                FocusActivePane(false);
+            }
+
+            RectF rect;
+
+            // Zoom fitting runs only on step 0 and only in page view. scrollSyncPending is set
+            // around each ZoomTo call.
+            if (step == 0 && !ThumbViewActive)
+            {
+                bool zoomUpdated = false;
+                if (ZoomMode == FlexViewerZoomMode.Custom)
+                {
+                    scrollSyncPending = true;
+                    zoomUpdated = pageRenderer.ZoomTo(1f);
+                    scrollSyncPending = false;
+                }
+                else if (ZoomMode == FlexViewerZoomMode.WholePage)
+                {
+                    var infos = ((LayoutContainer)scrollController).Children;
+                    if (infos.Count > 0 && !scrollController.IsHidden)
+                    {
+                        FillerItem viewport = pageRenderer;
+                        // This is the scale that fits the content width including the frame. For
+                        // example, 800 available over 1000 + 0 gives 0.8. WholePage then takes the
+                        // smaller of this and the height scale.
+                        float scale = ((LayoutItem)viewport).ScaledWidth / (((LayoutItem)scrollController).ScaledWidth + ((PanelStateBase)viewport).FrameSize.Width);
+
+                        if (!isFitToWidth)
+                        {
+                            float hScale = ((LayoutItem)viewport).ScaledHeight / (((LayoutItem)scrollController).ScaledHeight + ((PanelStateBase)viewport).FrameSize.Height);
+                            if (scale > hScale)
+                                scale = hScale;
+                        }
+                        else
+                        {
+                            // In fit-to-width mode, each visible page's height is checked instead
+                            // of the total content height, so every single page fits vertically.
+                            for (int i = 0; i < infos.Count; ++i)
+                            {
+                                LayoutItem info = infos[i];
+                                if (info.IsHidden)
+                                    continue;
+                                float wScale = ((LayoutItem)viewport).ScaledHeight / (info.ScaledHeight + ((PanelStateBase)viewport).FrameSize.Height);
+                                if (scale > wScale)
+                                    scale = wScale;
+                            }
+                        }
+
+                        scrollSyncPending = true;
+                        zoomUpdated = viewport.ZoomTo(scale);
+                        scrollSyncPending = false;
+                    }
+                }
+                else if (ZoomMode == FlexViewerZoomMode.PageWidth && canPrint && !scrollController.IsHidden)
+                {
+                    FillerItem viewport = pageRenderer;
+                    scrollSyncPending = true;
+                    zoomUpdated = viewport.ZoomTo(((LayoutItem)viewport).ScaledWidth / (((LayoutItem)scrollController).ScaledWidth + ((PanelStateBase)viewport).FrameSize.Width));
+                    scrollSyncPending = false;
+                }
+
+                // A changed zoom ends this pass before the panel bounds, the pending view and the
+                // base layout are handled.
+                if (zoomUpdated)
+                    return;
+            }
+
+            // Adds 0.5 before truncating, which rounds non-negative values to the nearest pixel.
+            if (secondaryParamPanel.IsParticipating && TryGetItemBounds(secondaryParamPanel, false, out rect))
+                inputPanel.SetBounds((int)(rect.Left + 0.5f), (int)(rect.Top + 0.5f), (int)(rect.Width + 0.5f), (int)(rect.Height + 0.5f));
+
+            if (!ThumbViewActive)
+            {
+                // The pending view is applied only after zoom fitting, because the scroll offsets
+                // depend on the zoom.
+                if (previousView != null && canPrint)
+                {
+                    if (previousView.IsRectangle)
+                        ScrollToPageView(previousView);
+                    else
+                        ApplyViewPosition(previousView, false, null);
+                    previousView = null;
+                }
+                if (zoomDialog != null)
+                    zoomDialog.UpdateState();
+            }
+            else
+            {
+                // In thumbnail view only the page index of a pending view is used. -1 marks that
+                // no page is pending.
+                if (previousView != null)
+                {
+                    pendingPageIndex = previousView.PageIndex;
+                    previousView = null;
+                }
+                if (pendingPageIndex >= 0)
+                {
+                    int i = pendingPageIndex;
+                    pendingPageIndex = -1;
+                    thumbScroller.PageIndex = i;
+                    ScrollThumbToIndex(i);
+                }
+            }
+            
+            // Restores, once, the outline scroll ratio saved when the panel was hidden.
+            if (OutlinePanelVisible && isPanelVisible)
+            {
+                isPanelVisible = false;
+                thumbRenderer.ScrollRatio = zoomLevel;
+            }
+
+            base.LayoutPages(step);
+        }
+
+        /// <summary>
+        /// Restores the focus to the last focused item or to the active pane.
+        /// </summary>
+        internal void FocusActivePane(bool restore)
+        {
+            // restore prefers the child that had focus before it was lost. Otherwise the
+            // thumbnails or the main pad get focus.
+            if (restore && parameterPanel != null)
+            {
+                parameterPanel.TryActivate();
+                return;
+            }
+            if (ThumbViewActive)
+            {
+                ThumbManager.TryActivate();
+                return;
+            }
+            MainPad.TryActivate();
+        }
+
+        internal C1InputPanel TextInputPanel
+        {
+            get { return inputPanel; }
+        }
+
+        internal InputButton InputPanelButton
+        {
+            get { return applyButton; }
+        }
+
+        [C1Description("C1FlexViewerPane.CanShowParameters", "Indicates if the Parameters panel can be displayed.")]
+        [C1Category("Parameters")]
+        [DefaultValue(true)]
+        public bool CanShowParameters
+        {
+            get 
+            { 
+                return isSecondaryVisible; 
+            }
+            // The same three-way rule applies as for outlines. Showing the panel also moves focus
+            // to the input panel.
+            set
+            {
+                if (isSecondaryVisible != value)
+                {
+                    isSecondaryVisible = value;
+                    if (HasParameters && ShowParameters)
+                    {
+                        ParamPanelVisible = value;
+                        if (value)
+                            inputPanel.Focus();
+                    }
+                    OnPropertyChanged("CanShowParameters");
+                }
+            }
+        }
+
+        [C1Description("C1FlexViewerPane.ShowParameters", "Indicates if the Parameters panel should be displayed whenever possible.")]
+        [C1Category("Parameters")]
+        [DefaultValue(false)]
+        public bool ShowParameters
+        {
+            get 
+            { 
+                return isPrintingActive; 
+            }
+            set
+            {
+                if (isPrintingActive != value)
+                {
+                    isPrintingActive = value;
+                    if (HasParameters && CanShowParameters)
+                    {
+                        ParamPanelVisible = value;
+                        if (value)
+                            inputPanel.Focus();
+                    }
+                    OnPropertyChanged("ShowParameters");
+                }
+            }
+        }
+
+        [Browsable(false), DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
+        public bool ParamPanelVisible
+        {
+            get 
+            { 
+                return isLayoutChanged; 
+            }
+            internal set
+            {
+                if (isLayoutChanged != value)
+                {
+                    isLayoutChanged = value;
+
+                    var dock = (GridLayoutEngine)base.Super.Layout;
+                    bool isLeft = panelAlignment == FlexViewerPanelAlignment.Near;
+                    // On the far side, ActionPrint and ActionExport serve as the grid indices.
+                    if (!value)
+                    {
+                        inputPanel.Visible = false;
+                        secondaryParamPanel.IsParticipating = false;
+                        secondaryThumbPanel.IsParticipating = false;
+
+                        dock.RemoveRowSize(isLeft ? 1 : ActionPrint);
+                        dock.RemoveRowSize(isLeft ? 0 : ActionExport);
+
+                        if (!ThumbViewActive)
+                            scrollController.TryActivate();
+                        else
+                            thumbScroller.TryActivate();
+                    }
+                    else
+                    {
+                        if (PackageInitialized)
+                            inputPanel.Visible = true;
+
+                        secondaryParamPanel.IsParticipating = true;
+                        secondaryThumbPanel.IsParticipating = true;
+
+                        dock.SetRowSize(isLeft ? 0 : ActionExport, ParamPanelWidth);
+                        dock.SetRowSize(isLeft ? 1 : ActionPrint, SplitterWidth);
+                    }
+
+                    OnPropertyChanged("ParamPanelVisible");
+                }
+            }
+        }
+
+        [C1Description("C1FlexViewerPane.ParamPanelAlignment", "Specifies the alignment for the Parameters panel.")]
+        [C1Category("Parameters")]
+        [DefaultValue(FlexViewerPanelAlignment.Near)]
+        public FlexViewerPanelAlignment ParamPanelAlignment
+        {
+            get 
+            { 
+                return panelAlignment; 
+            }
+            set
+            {
+                if (panelAlignment != value)
+                {
+                    // Hidden and re-shown around the move, for the same reason as
+                    // OutlinePanelAlignment.
+                    bool old = ParamPanelVisible;
+                    if (old)
+                        ShowParameters = false;
+
+                    panelAlignment = value;
+
+                    var dock = (GridLayoutEngine)base.Super.Layout;
+                    bool isLeft = value == FlexViewerPanelAlignment.Near;
+                    dock.UpdateCell(secondaryThumbPanel, 0, isLeft ? 1 : ActionPrint);
+                    dock.UpdateCell(secondaryParamPanel, 0, isLeft ? 0 : ActionExport);
+
+                    if (old)
+                        ShowParameters = true;
+
+                    OnPropertyChanged("ParamPanelAlignment");
+                }
+            }
+        }
+
+        [C1Description("C1FlexViewerPane.ParamPanelWidth", "Specifies the width of the Parameters panel.")]
+        [C1Category("Parameters")]
+        [DefaultValue(190)]
+        public int ParamPanelWidth
+        {
+            get 
+            { 
+                return secondaryPanelWidth; 
+            }
+            set
+            {
+                // Values below DefaultWidthLimit are raised to it. A hidden panel picks up the new
+                // width when it is next shown.
+                if (value < DefaultWidthLimit)
+                    value = DefaultWidthLimit;
+                if (secondaryPanelWidth != value)
+                {
+                    secondaryPanelWidth = value;
+                    if (ParamPanelVisible)
+                    {
+                        var dock = (GridLayoutEngine)base.Super.Layout;
+                        bool isLeft = panelAlignment == FlexViewerPanelAlignment.Near;
+                        dock.SetRowSize(isLeft ? 0 : ActionExport, value);
+                    }
+
+                    OnPropertyChanged("ParamPanelWidth");
+                }
+            }
+        }
+
+        #region ** AppearancePad
+
+        /// <summary>
+        /// The input panel is a child control that stays hidden until ParamPanelVisible shows it.
+        /// LayoutPages places it over the bounds of secondaryParamPanel.
+        /// </summary>
+        private void BuildParamPanels(GridLayoutEngine parent)
+        {
+            parameterEditors = new List<ParameterEditor>();
+
+            inputPanel = new C1InputPanel();
+            inputPanel.Visible = false;
+            inputPanel.LayoutCompleted += OnParamLayoutCompleted;
+            inputPanel.FontChanged += OnParamFontChanged;
+            base.Controls.Add(inputPanel);
+
+            secondaryThumbPanel = new PanelSplitter(true);
+            secondaryThumbPanel.IsParticipating = false;
+            bool isLeft = panelAlignment == FlexViewerPanelAlignment.Near;
+            parent.SetCell(secondaryThumbPanel, 0, isLeft ? 1 : ActionPrint);
+            parent.SetMergedSpan(secondaryThumbPanel, 3, 1);
+
+            secondaryParamPanel = new LayoutItem();
+            secondaryParamPanel.IsParticipating = false;
+            parent.SetCell(secondaryParamPanel, 0, isLeft ? 0 : ActionExport);
+            parent.SetMergedSpan(secondaryParamPanel, 3, 1);
+        }
+
+        private void OnParamFontChanged(object sender, EventArgs e)
+        {
+            foreach (ParameterEditor item in parameterEditors)
+                item.OnRefreshed();
+        }
+
+        private void OnParamLayoutCompleted(object sender, EventArgs e)
+        {
+            // The width is in unscaled units, minus GroupIndent on both sides. For example, 300 at
+            // ScaleFactor 1.5 gives 200, and minus 2 x 10 that leaves 180. Editors and the apply
+            // button are resized only when this value changes.
+            int pixels = (int)(this.inputPanel.GetScrollPanelWidth() / ScreenMetrics.ScaleFactor + 0.5f);
+            pixels -= this.inputPanel.GroupIndent * 2;
+            if (inputCount != pixels)
+            {
+                inputCount = pixels;
+                foreach (ParameterEditor item in parameterEditors)
+                    item.SetWidth(pixels);
+                applyButton.Width = pixels;
+            }
+        }
+
+        #endregion AppearancePad
+    }
+}

@@ -1,0 +1,39 @@
+/// <summary>
+/// Represents a font, subscript or superscript span of text.
+/// </summary>
+internal class FontElement : HtmlElement
+{
+  #region Initialization
+  public FontElement(ContainerNode parent, StyleSettings style) : base(parent, style) { }
+  #endregion
+
+  #region IHTMLElement members
+  /// <summary>
+  /// Applies the attributes of the current tag to the element style.
+  /// </summary>
+  /// <param name="state">Current parsing state.</param>
+  protected override void ApplyAttributes(ElementState state)
+  {
+    switch (state.m)
+    {
+      case "sub":
+        // Sub and sup shrink the font by one step and move the baseline 4 units down or up.
+        // Because of the restore in the base Render, the offset applies only to this element's
+        // content.
+        state.n.Add("size", "-1");
+        Parent.aa -= 4;
+        this.aj = state.f(this.aj, Parent as Element);
+        break;
+      case "sup":
+        state.n.Add("size", "-1");
+        Parent.aa += 4;
+        this.aj = state.f(this.aj, Parent as Element);
+        break;
+      default:
+        this.aj = state.f(this.aj, Parent as Element);
+        break;
+    }
+    base.ApplyAttributes(state);
+  }
+  #endregion // IHTMLElement
+}

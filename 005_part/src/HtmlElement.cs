@@ -1,0 +1,176 @@
+internal class HtmlElement : ElementNode, IContainer, IAttributed, IBoundsLayout, IElementRenderer, IRenderable
+{
+  private string tag;
+  /// <summary>
+  /// Maps a tag name to its specialised element; any other tag, including b, i and span, falls back
+  /// to the plain span element.
+  /// </summary>
+  public static HtmlElement Create(string tag, ContainerNode parent, StyleSettings style)
+  {
+    switch (tag)
+    {
+      case "font":
+      case "sub":
+      case "sup":
+      {
+        return new FontElement(parent, style);
+      }
+      case "img":
+      {
+        return new ImageElement(parent, style);
+      }
+      case "svg":
+      {
+        return new SvgElement(parent, style);
+      }
+      case "a":
+      {
+        return new AnchorElement(parent, style);
+      }
+      case "em":
+      {
+        return new EmphasisElement(parent, style);
+      }
+      default:
+      {
+        return new HtmlElement(parent, style);
+      }
+    }
+  }
+
+  internal HtmlElement(ContainerNode parent, StyleSettings style) : base(style)
+  {
+    base.a = parent as Element;
+    InitializeTag();
+  }
+
+  #region Operations
+  private void InitializeTag()
+  {
+    this.Tag = "span";
+  }
+
+  public override object GetContent()
+  {
+    return null;
+  }
+  public virtual void Render(ElementState state)
+  {
+    state.o("span");
+    // Sub and sup change the parent's aa while their content renders; it is saved here and
+    // restored after the loop.
+    var otp = Parent.aa;
+    if (state.i)
+    {
+      ApplyAttributes(state);
+      state.h();
+    }
+    ContainerNode at = Parent;
+    while (!state.k())
+    {
+      if (state.m == string.Empty)
+      {
+        // Whitespace is kept at the root, or when the style turns wrapping off.
+        bool preserve = at is IRootNode || (at.aj != null && !at.aj.cm);
+        string text = state.j(preserve);
+        if (text.Length > 0)
+          at.n(text, aj);
+        state.h();
+      }
+      else if (state.m == "br")
+      {
+        at.n("\r\n", aj);
+        state.n();
+        at.u = true;
+        state.h();
+      }
+      else if (state.m == "hr")
+      {
+        if (at.q.Count > 0)
+        {
+          var dr = at as BlockBox;
+          if (dr != null)
+          {
+            var dr2_1 = ((Element)dr).a;
+            // A horizontal rule after existing content starts a new sibling block, so the rule
+            // appears on its own line.
+            var dr2_2 = new BlockBox(dr2_1.aj?.l(dr, false));
+            dr2_2.ay(dr2_1);
+            (dr2_1 as ContainerNode)?.h(dr2_2);
+            at = dr2_2;
+          }
+        }
+        var ox = new TextRun(aj);
+        ox.b(state);
+        at.h(ox);
+        state.n();
+        at.u = true;
+        state.h();
+      }
+      else if (state.i)
+      {
+        Create(state.m, at, aj.l(at, true)).Render(state);
+      }
+      else
+      {
+        // A stray end tag is consumed and closes this span.
+        if (state.k) // handle solitary end element </...>
+        {
+          state.h();
+          break;
+        }
+        if (state.j)
+        {
+          break;
+        }
+        if (state.l)
+        {
+          break;
+        }
+        at.u |= state.n();
+        state.h();
+      }
+    }
+    at.aa = otp;
+    state.p("span");
+  }
+  protected virtual void ApplyAttributes(ElementState state)
+  {
+    // add the owner element to the current style
+    this.aj = state.b(this.aj, base.a);
+  }
+  #endregion
+
+  public ContainerNode Parent
+  {
+    get
+    {
+      return base.a as ContainerNode;
+    }
+  }
+
+  #region IHTMLElement members
+
+  public string Tag
+  {
+    get
+    {
+      return this.tag;
+    }
+    set
+    {
+      this.tag = value;
+    }
+  }
+  #endregion
+
+  #region Initialization
+
+  // tags accepted by this class
+  internal static string[] InlineTags = new string[] {
+    "span", "font", "b", "i", "u", "em", "strong", "sub", "sup", "code", "tt",
+    "small", "big", "s", "strike", "img", "svg", "a",
+    "address", "q", "cite", "del", "ins", "dfn", "kbd", "samp", "var", "abbr", "acronym" };
+
+  #endregion Initialization
+}

@@ -1,0 +1,62 @@
+using C1.Util;
+
+/// <summary>
+/// Represents an &lt;svg&gt; tag.
+/// </summary>
+internal class SvgElement : HtmlElement
+{
+  #region Private members and initialization
+
+  private SvgNode svgNode; // image element
+  private static readonly string[] attributes = new string[] {
+    "border","width","height"
+  };
+
+  /// <summary>
+  /// Initializes a new instance of the <see cref="SvgElement"/> class.
+  /// </summary>
+  /// <param name="parent">Parent element.</param>
+  /// <param name="style">Element properties.</param>
+  public SvgElement(ContainerNode parent, StyleSettings style) : base(parent, style)
+  {
+  }
+
+  #endregion // Private members and initialization
+
+  #region IHTMLElement members
+
+  /// <summary>
+  /// Creates the svg element from the current tag and its inner markup.
+  /// </summary>
+  /// <param name="state">Current parsing state.</param>
+  public override void Render(ElementState state)
+  {
+    state.o("svg");
+    svgNode = new SvgNode(state.f);
+    Parent.h(svgNode);
+
+    var style = StyleFactory.c(this);
+    style = state.a(style, Parent as Element, attributes);
+    style = state.b(style, Parent as Element);
+    // SVG content is always stretched to the node's bounds.
+    style.da = ImageScaling.Stretch;
+    svgNode.aj = style;
+    var r = style.ch;
+
+    if (style.cr > 0)
+      svgNode.x = style.cr + r.m;
+    if (style.cs > 0)
+      svgNode.y = style.cs + r.l;
+    if (style.cj)
+      svgNode.j = style.bf;
+
+    // The inner markup is read up to "</svg>" with the tag and attributes rebuilt, so the node
+    // receives a complete svg document.
+    var svg = state.l(false);
+    state.h();
+    svgNode.a(svg);
+    state.p("svg");
+  }
+
+  #endregion // IHTMLElement members
+}

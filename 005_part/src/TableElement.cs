@@ -1,0 +1,467 @@
+using C1.Util;
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+
+/// <summary>
+/// Represents an &lt;table&gt; tag.
+/// </summary>
+internal class TableElement : BlockContainer, by, IAttributed, IBoundsLayout, ContainerNode, IRenderable
+{
+  /// <summary>
+  /// Still 0 when InitializeStyles runs in the constructor, so the starting cell padding is always
+  /// zero.
+  /// </summary>
+  private float cellPadding;
+
+  private LayoutMode layoutMode;
+
+  private StyleSettings tableStyle;
+  private StyleSettings headerStyle;
+  private StyleSettings cellStyle;
+  #region Initialization
+  internal TableElement(StyleSettings style) : base(style)
+  {
+    Tag = "table";
+    h(new TableRowGroup(this, 0, 0));
+    // Default cell spacing of 2 until the cellspacing attribute overrides it.
+    this.RowGroup.c = 2f;
+    InitializeStyles();
+  }
+
+  private void InitializeStyles()
+  {
+    this.tableStyle = StyleFactory.c(this);
+    this.tableStyle.bt = Color.Gray;
+    this.tableStyle.ce = Thickness.f;
+    this.tableStyle.be = true;
+    this.cellStyle = StyleFactory.c(this);
+    this.cellStyle.cw = VerticalAlignment.Center;
+    this.cellStyle.cv = HorizontalAlignment.Left;
+    this.cellStyle.cc = new Thickness(cellPadding);
+    var dictionary = new Dictionary<StyleFactory.zv, object> { { StyleFactory.zv.d, true } };
+    this.headerStyle = StyleFactory.d(null, this, dictionary);
+    this.headerStyle.cw = VerticalAlignment.Center;
+    this.headerStyle.cv = HorizontalAlignment.Center;
+    this.headerStyle.cc = new Thickness(cellPadding);
+  }
+
+  public TableRowGroup RowGroup
+  {
+    get
+    {
+      return q[0] as TableRowGroup;
+    }
+  }
+
+  public LayoutMode LayoutMode
+  {
+    get
+    {
+      // Mode c means inherit from the enclosing table; with no such table, mode a is used.
+      if (layoutMode == LayoutMode.c)
+      {
+        var element = (TableElement)i(typeof(TableElement));
+        if (element != null)
+          return element.LayoutMode;
+        return LayoutMode.a;
+      }
+      return layoutMode;
+    }
+    set
+    {
+      layoutMode = value;
+    }
+  }
+  #endregion
+
+  #region IHTMLElement members
+
+  /// <summary>
+  /// Builds the table, its rows and cells from the html text.
+  /// </summary>
+  /// <param name="state">Current parsing state.</param>
+  public override void Render(ElementState state)
+  {
+    // initialize
+    state.o("table");
+
+    // process the table start tag
+    this.ApplyAttributes(state);
+    state.h();
+
+    // num is the current row index (-1 before the first tr) and num2 the current column.
+    int num = -1;
+    int num2 = 0;
+    TableRow row = null;
+    StyleSettings rowStyle = this.cellStyle;
+    StyleSettings rowHeaderStyle = this.headerStyle;
+
+    while (!state.k())
+    {
+      // A caption is accepted only before any row or cell. It goes after the container's last
+      // existing child, or at the end when align="bottom".
+      if (state.m == "caption" && num < 0 && num2 == 0 && this.RowGroup.a is TableElement && this.RowGroup.a.a is BlockContainer)
+      {
+        bool flag = false;
+        BlockContainer container = this.RowGroup.a.a as BlockContainer;
+        int num3 = Math.Max(0, container.q.Count - 1);
+
+        foreach (var current in state.n.Keys)
+        {
+          if (current.ToString().ToLower() == "align")
+          {
+            flag = state.n[current].ToString().ToLower().Equals("bottom");
+          }
+        }
+        BlockBox caption = new BlockBox(aj)
+        {
+          aj = new StyleSettings(this, null)
+          {
+            cv = HorizontalAlignment.Center
+          }
+        };
+        caption.Render(state);
+        if (flag)
+        {
+          ((BlockContainer)this.RowGroup.a.a).h(caption);
+        }
+        else
+        {
+          container.q.Insert(num3, caption);
+          ((Element)caption).a = container;
+        }
+        continue;
+      }
+      if (state.m == "tr")
+      {
+        num++;
+        num2 = 0;
+        // Rows are appended until the index exists, so a table can grow by several rows at once.
+        while (this.RowGroup.q.Count <= num)
+        {
+          row = new TableRow(this.RowGroup);
+          this.RowGroup.h(row);
+        }
+        rowStyle = CreateRowStyle(state, cellStyle);
+        rowHeaderStyle = CreateRowStyle(state, headerStyle);
+        state.h();
+        state.n();
+        continue;
+      }
+      if (state.m == "/tr")
+      {
+        state.h();
+        state.n();
+        continue;
+      }
+      if (!(state.m == "td") && !(state.m == "th"))
+      {
+        if (state.l)
+        {
+          // Only the matching end tag is consumed; any other end tag stops the table and is left
+          // for the enclosing element.
+          if (string.Compare(state.m, 1, Tag, 0, Tag.Length, true) != 0)
+            break;
+          state.h();
+          break;
+        }
+        else
+        {
+          state.h();
+        }
+        continue;
+      }
+      // A cell before any tr is placed in row 0.
+      if (num < 0)
+      {
+        num = 0;
+      }
+      // Columns covered by a rowspan or colspan from an earlier cell are skipped.
+      while (this.IsCellOccupied(num, num2))
+      {
+        num2++;
+      }
+      BlockContainer cell;
+      if (state.m == "td")
+      {
+        StyleSettings bx3 = (LayoutMode == LayoutMode.b) ? rowStyle.l(this, false) : rowStyle;
+        cell = new ei(false, row, bx3);
+      }
+      else
+      {
+        // A th can create its own row when no tr has appeared; a td is given whatever row is
+        // current, which may be null.
+        if (row == null)
+        {
+          row = new TableRow(this.RowGroup);
+          this.RowGroup.h(row);
+        }
+        StyleSettings bx4 = (LayoutMode == LayoutMode.b) ? rowHeaderStyle.l(this, false) : rowHeaderStyle;
+        cell = new ei(true, row, bx4);
+      }
+      if (rowStyle != null && rowStyle.cj)
+      {
+        cell.j = rowStyle.bf;
+      }
+      if (cell.aj != null && state.n.Count > 0)
+      {
+        var style = cell.aj.l(this, false);
+        // Any attribute on a cell resets wrapping, turning it off only when nowrap is present.
+        style.cm = !state.n.ContainsKey("nowrap");
+        if (state.n.TryGetValue("valign", out var valign))
+        {
+          switch (valign.ToString().ToLower())
+          {
+            case "top":
+              style.cw = VerticalAlignment.Top;
+              break;
+            case "bottom":
+              style.cw = VerticalAlignment.Bottom;
+              break;
+            case "middle":
+            case "baseline":
+              style.cw = VerticalAlignment.Center;
+              break;
+          }
+        }
+        cell.aj = style;
+      }
+      this.RowGroup[num, num2].c = cell;
+      cell.Render(state);
+      int num4 = this.RowGroup[num, num2].e;
+      if (this.ae)
+      {
+        // Widens the column to the cell's content; a spanned cell contributes its width divided by
+        // the span.
+        float num5 = ComputeColumnWidth(cell, this.RowGroup.b[num2].a, num4);
+        if (this.RowGroup.b[num2].a != num5)
+        {
+          this.RowGroup.b[num2].b = num5;
+        }
+      }
+      // Moves past all columns this cell spans.
+      num2 += num4;
+    }
+
+    // adjust cell spacing and padding
+    if (this.LayoutMode == LayoutMode.b)
+    {
+      // In layout mode b the spacing is replaced by each cell's border. Edge cells keep their
+      // outer border only where the row group has no border on that side; inner cells keep only
+      // their left and top borders, so no border is drawn twice.
+      this.RowGroup.c = 0f;
+      int num6 = this.RowGroup.q.Count - 1;
+      int num7 = this.RowGroup.b.Count - 1;
+      bool flag2 = false;
+      bool flag3 = false;
+      bool flag4 = false;
+      bool flag5 = false;
+      if (this.RowGroup.aj != null)
+      {
+        Thickness thickness = this.RowGroup.aj.ce;
+        flag2 = (thickness.g == 0f);
+        flag3 = (thickness.h == 0f);
+        flag4 = (thickness.i == 0f);
+        flag5 = (thickness.j == 0f);
+      }
+      for (int num8 = 0; num8 < this.RowGroup.q.Count; num8++)
+      {
+        for (int num9 = 0; num9 < this.RowGroup.b.Count; num9++)
+        {
+          StyleSettings style = this.RowGroup[num8, num9].c.aj;
+          Thickness thickness = style.ce;
+          float num10 = (num9 == 0 && !flag2) ? 0f : thickness.g;
+          float num11 = (num8 == 0 && !flag3) ? 0f : thickness.h;
+          float num12 = (num9 == num7 && flag4) ? thickness.i : 0f;
+          float num13 = (num8 == num6 && flag5) ? thickness.j : 0f;
+          style.ce = new Thickness(num10, num11, num12, num13);
+        }
+      }
+    }
+
+    // terminate
+    state.p("table");
+  }
+
+  internal static float ComputeColumnWidth(NodeCollection node, float width, int span)
+  {
+    foreach (Element current in node.q)
+    {
+      if (current is TableCellSet.wp)
+      {
+        TableCellSet.wp wp = current as TableCellSet.wp;
+        if (wp.x > 0f)
+        {
+          width = Math.Max(width, wp.x);
+          continue;
+        }
+        SizeF size = wp.m(((cg)wp).a);
+        // Width is split evenly over the span and truncated; 250 over a span of 2 gives 125.
+        width = Math.Max(width, (float)(int)(size.Width / span));
+        continue;
+      }
+      if (current is NodeCollection)
+      {
+        width = ComputeColumnWidth(current as NodeCollection, width, span);
+      }
+    }
+    return width;
+  }
+
+  /// <override/>
+  public override bool IsSupportedAttribute(string name)
+  {
+    // Always false, so rows and cells never take the table's attributes.
+    return false; // do not change tr, td or th attributes
+  }
+
+  /// <summary>
+  /// Gets a list of the attributes to process.
+  /// </summary>
+  protected override string[] SupportedAttributes
+  {
+    get
+    {
+      return acceptedAttributes;
+    }
+  }
+
+  // sets the table attributes
+  protected override void ApplyAttributes(ElementState state)
+  {
+    // get attributes
+    var style = tableStyle;
+    string oldTag = state.m;
+
+    // inherit alignment
+    for (Element od = ((Element)this).a; od != null; od = od.a)
+    {
+      if (od.aj != null && od.aj.cv != 0)
+      {
+        style = (style != null) ? style.l(this, false) : StyleFactory.c(this);
+        style.cv = od.aj.cv;
+        break;
+      }
+    }
+    style = state.a(style, this, SupportedAttributes);
+    if (style != null)
+    {
+      // Any table border makes every cell and header get a 0.75 border in the table's border
+      // color.
+      if (style.ce.m > 0f)
+      {
+        cellStyle.ce = new Thickness(0.75f);
+        cellStyle.bt = style.bt;
+        headerStyle.ce = new Thickness(0.75f);
+        headerStyle.bt = style.bt;
+      }
+    }
+
+    Dictionary<StyleFactory.zv, object> formatting;
+    style = state.d(style, this, oldTag, out formatting);
+    d(formatting);
+    state.n();
+
+    if (style.cr > 0)
+      this.x = style.cr;
+    if (style.cs > 0)
+      ((Element)this).y = style.cs;
+    if (style.cj)
+      this.j = this.RowGroup.j = aj.bf;
+
+    this.RowGroup.aj = style.l(this.RowGroup, false);
+    HorizontalAlignment alignment = style.cv;
+    this.aj = StyleFactory.c(this);
+    if (alignment != 0)
+    {
+      this.aj.cv = alignment;
+    }
+    // A width or height is moved from the table to its row group unless ag or ah is set.
+    if (!this.ag)
+    {
+      this.RowGroup.x = this.x;
+      this.x = -1;
+    }
+    if (!this.ah)
+    {
+      this.RowGroup.y = ((Element)this).y;
+      ((Element)this).y = -1;
+    }
+
+    object od2;
+    if (state.n.TryGetValue("cellspacing", out od2) && od2 is string)
+    {
+      // Negative values are clamped to zero. Cellpadding is read after the cell styles were made,
+      // so it changes only the stored value.
+      this.RowGroup.c = Math.Max(0, StyleFactory.aj(od2.ToString()));
+    }
+    if (state.n.TryGetValue("cellpadding", out od2) && od2 is string)
+    {
+      this.cellPadding = Math.Max(0, StyleFactory.aj(od2.ToString()));
+    }
+
+    // store the layout mode, used later when the cells are created
+    var od3 = state.g(state.m, StyleFactory.zv.ab);
+    if (od3 != null)
+    {
+      this.LayoutMode = (LayoutMode)od3;
+    }
+  }
+
+  private StyleSettings CreateRowStyle(ElementState state, StyleSettings baseStyle)
+  {
+    var style = baseStyle.l(this, false);
+    style = state.a(style, this, SupportedAttributes);
+    style = state.b(style, this);
+    return style;
+  }
+
+  // returns true if a row/column position is occupied by a cell
+  private bool IsCellOccupied(int row, int column)
+  {
+    for (int i = 0; i < this.RowGroup.q.Count; i++)
+    {
+      if (i > row)
+      {
+        break;
+      }
+      TableRow tableRow = (TableRow)this.RowGroup.q[i];
+      if (tableRow.h)
+      {
+        for (int j = 0; j < this.RowGroup.b.Count; j++)
+        {
+          if (j > column)
+          {
+            break;
+          }
+          // Reads the row span and column span starting at column j; cells spanning one row and
+          // one column cannot cover other positions.
+          int num = tableRow.a(j, true);
+          int num2 = tableRow.a(j, false);
+          if (num > 1 || num2 > 1)
+          {
+            int num3 = i + num - 1;
+            int num4 = j + num2 - 1;
+            if (num3 >= row && num4 >= column)
+            {
+              // The cell's own starting position does not count as occupied.
+              if (i != row || j != column)
+              {
+                return true;
+              }
+            }
+          }
+        }
+      }
+    }
+    return false;
+  }
+
+  // accepted attributes. Note: the `align` attribute also sets the table's layout mode, used in cells
+  private static readonly string[] acceptedAttributes = new string[] {
+    "align", "dir", "bgcolor", "border", "bordercolor", "width", "height"
+  };
+
+  #endregion
+}

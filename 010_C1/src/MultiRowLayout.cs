@@ -1,0 +1,193 @@
+using C1.Win.FlexGrid;
+using System;
+using System.Collections.Generic;
+
+/// <summary>
+/// Places child bands into rows of ColumnSpan columns. mTable records which node occupies each
+/// cell.
+/// </summary>
+internal class MultiRowLayout : ParentBand
+{
+    private int mFixedRowIndex;
+    private IList<IList<IBandNode>> mTable;
+
+    public MultiRowLayout(IBandedGrid host, IRowGroup parent, IBand band, int columnSpan)
+        : base(host, parent, band, columnSpan)
+    {
+    }
+
+    protected override int CountRows()
+    {
+        mTable = new List<IList<IBandNode>>();
+        mTable.Add(new List<IBandNode>());
+        int colSpan = ColumnSpan;
+        int dRow = Row + RowSpan;
+        int dCol = Column;
+        int rowIndex = 0;
+        int colIndex = 0;
+        int rowCount = 0;
+        // Each child fills the free run at the cursor. When a row is full, the cursor moves to the
+        // first empty slot in the rows below.
+        Band.Children.ForEach(band =>
+        {
+            int fillColSpan = FillSpan(rowIndex, colIndex, colSpan);
+            IBandNode reference = BandNode.Create(Host, this, band, fillColSpan);
+            FillSpace(rowIndex, reference);
+            reference.Shift(dRow + rowIndex, dCol + colIndex);
+            Children.Add(reference);
+            // A child's ColumnIndex is its height in rows. Example: a child 2 rows tall placed on
+            // row 1 raises rowCount to 3.
+            rowCount = Math.Max(rowCount, rowIndex + reference.ColumnIndex);
+            colIndex += reference.RowIndex;
+            // Children whose widths run past the available columns make the layout invalid.
+            if (colIndex > colSpan)
+                throw new InvalidOperationException();
+            if (colIndex == colSpan)
+            {
+                mFixedRowIndex = rowIndex;
+                RowIndex = colIndex;
+                Host.AdjustForRowHeight = true;
+                colIndex = 0;
+                rowIndex++;
+                while (rowIndex < mTable.Count)
+                {
+                    int idx = mTable[rowIndex].IndexOf(null);
+                    if (idx >= 0)
+                    {
+                        colIndex = idx;
+                        break;
+                    }
+                    rowIndex++;
+                }
+            }
+        });
+        Level = Math.Max(Level, rowCount);
+        RowIndex = Math.Max(RowIndex, colIndex);
+        return rowCount + RowSpan;
+    }
+
+    protected override IBand FindChildBand(int rowIndex, int colIndex)
+    {
+        // Converts grid coordinates to table coordinates below this band's own header rows.
+        int row = rowIndex - Row - RowSpan;
+        int col = colIndex - Column;
+        if (row >= mTable.Count)
+            return null;
+        if (col >= RowIndex)
+            return null;
+        return mTable[row][col].FindBandAt(rowIndex, colIndex);
+    }
+
+    protected override void SetChildHeights(int rowIndex)
+    {
+        if (rowIndex <= 0)
+        {
+            for (int i = mTable.Count; i < rowIndex; i++)
+                mTable.Add(new List<IBandNode>());
+        }
+        // Rows below the last full row inherit the nodes above them, unless another node already
+        // sits in that span. This stretches cells downwards.
+        for (int row = mFixedRowIndex + 1; row < rowIndex && row < mTable.Count; row++)
+        {
+            IList<IBandNode> table2 = mTable[row];
+            for (int col = 0; col < RowIndex; col++)
+            {
+                if (table2.Count <= col)
+                {
+                    IBandNode refBase = mTable[mFixedRowIndex][col];
+                    table2.Add(CheckRow(row, refBase) ? null : refBase);
+                }
+                else if (table2[col] == null)
+                {
+                    IBandNode refBase = mTable[mFixedRowIndex][col];
+                    table2[col] = CheckRow(row, refBase) ? null : refBase;
+                }
+            }
+
+            mFixedRowIndex = row;
+        }
+
+        rowIndex += RowSpan;
+        IList<IBandNode> table = mTable[mFixedRowIndex];
+        // Stretches each node in the last full row down to the target row. Cells spanned by the
+        // same node are skipped.
+        for (int col = 0; col < table.Count; col++)
+        {
+            IBandNode refBase = table[col];
+            if (refBase != null)
+            {
+                refBase.Activate(rowIndex - refBase.Row);
+                col += refBase.RowIndex - 1;
+            }
+        }
+    }
+
+    /// <summary>
+    /// Returns the length of the run of empty cells at the cursor. When the row is not filled that
+    /// far, it returns the remaining width instead.
+    /// </summary>
+    private int FillSpan(int rowIndex, int colIndex, int colSpan)
+    {
+        if (mTable.Count > rowIndex)
+        {
+            IList<IBandNode> table = mTable[rowIndex];
+            if (table.Count > colIndex)
+            {
+                int result = 0;
+                while (table.Count > colIndex && table[colIndex++] == null)
+                {
+                    result++;
+                }
+                return result;
+            }
+        }
+        return colSpan - colIndex;
+    }
+
+    /// <summary>
+    /// Marks the child in every row it spans, padding with nulls up to its starting column.
+    /// </summary>
+    private void FillSpace(int rowIndex, IBandNode reference)
+    {
+        for (int i = rowIndex + reference.ColumnIndex; rowIndex < i; ++rowIndex)
+        {
+            IList<IBandNode> mTable1;
+            if (mTable.Count <= rowIndex)
+            {
+                mTable1 = new List<IBandNode>();
+                mTable.Add(mTable1);
+            }
+            else
+            {
+                mTable1 = mTable[rowIndex];
+            }
+            while (mTable1.Count < reference.Column)
+            {
+                mTable1.Add(null);
+            }
+            for (int j = 0; j < reference.RowIndex; ++j)
+            {
+                mTable1.Add(reference);
+            }
+        }
+    }
+
+    /// <summary>
+    /// True when a different node already occupies part of the reference's column span in the given
+    /// row.
+    /// </summary>
+    private bool CheckRow(int rowIndex, IBandNode reference)
+    {
+        int stt1 = reference.Column - Column;
+        int stt2 = stt1 + reference.RowIndex;
+        for (int i = stt1; i < stt2; ++i)
+        {
+            if (mTable[rowIndex].Count <= i)
+                return false;
+            IBandNode r = mTable[rowIndex][i];
+            if (r != null && !object.ReferenceEquals(r, reference))
+                return true;
+        }
+        return false;
+    }
+}

@@ -1,0 +1,29 @@
+using System.Windows.Forms;
+using C1.Win.Input;
+using C1.Win.Input.Base.Editors;
+using C1.Win.Input.Base.Views;
+
+class EditorTextBox : TextEditorBase
+{
+}
+
+class DropDownView2 : DropDownEditorViewBase, IComboViewHost, ITextBoxBaseView
+{
+    #region Overrides
+
+    public DropDownView2()
+        : base(new ButtonsSettings(false, true, false, false))
+    { }
+
+    protected override IInputEditorElement GetEditorElement()
+    {
+        return new TextBoxElement(this);
+    }
+
+    #endregion
+
+    public EditorTextBox GetViewSurface()
+    {
+        return (EditorTextBox)GetTextBox();
+    }
+}

@@ -1,0 +1,34 @@
+using C1.Framework;
+using C1.Win.Input.Theme.MultiSelect;
+
+internal class CountHeaderElement : TextElement
+{
+  private MultiSelectThemeProvider2 _msCore;
+
+  public CountHeaderElement(string text, MultiSelectThemeProvider2 core)
+    : base(text)
+  {
+    _msCore = core;
+    Init();
+  }
+
+  private TagEditorStyles TagStyles
+  {
+    get { return _msCore.CurrentStyle as TagEditorStyles; }
+  }
+
+  /// <summary>
+  /// Can be called again on a theme change; it keeps the existing Style object and reapplies the
+  /// tag colours to it.
+  /// </summary>
+  internal void Init()
+  {
+    if (Style == null)
+    {
+      Style = new Style();
+    }
+
+    TagStyles.Tag.ApplyToStyle(Style);
+    this.SetDirty(true);
+  }
+}

@@ -1,0 +1,58 @@
+using System.Drawing;
+using C1.Framework;
+using C1.Win.Input.Theme.MultiSelect;
+
+internal class PlaceholderElement : TextElement
+{
+  private MultiSelectThemeProvider2 _msCore;
+  public PlaceholderElement(MultiSelectThemeProvider2 core)
+  {
+    _msCore = core;
+    ApplyStyle();
+  }
+
+  public PlaceholderElement(string text, MultiSelectThemeProvider2 core) : base(text)
+  {
+    _msCore = core;
+    base.Text = text;
+
+    ApplyStyle();
+  }
+
+  /// <summary>
+  /// Rebuilds the style from the current theme each time; the common editor colours apply with
+  /// borders and padding removed and a 3 px margin in every state.
+  /// </summary>
+  public new void ApplyStyle()
+  {
+    Style = CreateTagStyle();
+    Style.Font = Style.Font;
+    Style.ForeColor = Style.ForeColor;
+    SetDirty(true);
+  }
+
+  private TagEditorStyles ts
+  {
+    get { return _msCore.CurrentStyle as TagEditorStyles; }
+  }
+
+  private Style CreateTagStyle()
+  {
+    var style = new Style();
+    ts.Common.ApplyToStyle(style);
+    style.Border = Thickness.Empty;
+    style.Padding = Thickness.Empty;
+    style.Margins = new Thickness(3);
+
+    //hot
+    style.Hot.Border = Thickness.Empty;
+    style.Hot.Padding = Thickness.Empty;
+    style.Hot.Margins = new Thickness(3);
+
+    //disabled
+    style.Disabled.Border = Thickness.Empty;
+    style.Disabled.Padding = Thickness.Empty;
+    style.Disabled.Margins = new Thickness(3);
+    return style;
+  }
+}

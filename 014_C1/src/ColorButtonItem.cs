@@ -1,0 +1,27 @@
+using System.Drawing;
+using C1.Win.Input.Pickers.ColorPicker.Styles;
+using C1.Win.Input.Pickers.Styles;
+using C1.Win.Themes;
+
+internal class ColorButtonItem : LabeledColorItem<PickerButtonStyle>
+{
+   public ColorButtonItem( Color a )
+      : base( a, 0 )
+   {
+   }
+
+   /// <summary>
+   /// The swatch takes the same button style as the item, so its border follows the item's states.
+   /// </summary>
+   protected override void ApplyStyle( PickerButtonStyle a, int b )
+   {
+      base.ApplyStyle( a, b );
+      Swatch.ApplyStyle( a, b );
+   }
+
+   protected override PickerButtonStyle GetButtonStyle( BaseStyle a )
+   {
+      var s = a as ColorPickerStyles;
+      return s?.DropDown.Button ?? base.GetButtonStyle( a );
+   }
+}

@@ -1,0 +1,211 @@
+using System;
+using System.Drawing;
+using System.Windows.Forms;
+using C1.Framework;
+using C1.Win.Input.Base;
+using C1.Win.Input.Pickers.ColorPicker.Styles;
+using C1.Win.Input.Pickers.Styles;
+using C1.Win.Themes;
+using C1.Win.Util;
+
+internal class ColorNumericHost : ControlHostElement, IStyledControl, IStyleable
+{
+   private ChannelEdit edit;
+   private bool isChanged;
+
+   public ColorNumericHost()
+   {
+      Focusable = true;
+      Control = edit = new ChannelEdit();
+      Style = new Style();
+   }
+
+   public int ChannelValue
+   {
+      get
+      {
+         // The field holds an int, since the edit's data type is int.
+         return (int) Edit.Value;
+      }
+      set
+      {
+         // Writes only on a real change, so no redundant ValueChanged reaches the panel.
+         if( (int) Edit.Value != value )
+         {
+            Edit.Value = value;
+         }
+      }
+   }
+
+   public bool IsChanged
+   {
+      get
+      {
+         return isChanged;
+      }
+      private set
+      {
+         isChanged = value;
+      }
+   }
+
+   public C1.Win.Input.C1NumericEdit Edit
+   {
+      get
+      {
+         return edit;
+      }
+   }
+
+   public void ApplyStyle( BaseStyle a, int b )
+   {
+      var s = a as ColorPickerStyles;
+      if( s != null )
+      {
+         Style.Margins = DpiHelper.ScaleToDPI( s.Margins, b );
+
+         edit.ApplyPickerStyle( s.DropDown.Editor );
+
+         // Measures the natural size with auto-size on, then fixes it, so later text changes do
+         // not resize the field.
+         edit.AutoSize = true;
+         Size editorPreferredSize = edit.GetPreferredSize( Size.Empty );
+         edit.AutoSize = false;
+         edit.Size = editorPreferredSize;
+
+         // The host is the editor size plus its margins.
+         Size = Style.Inflate( editorPreferredSize );
+      }
+   }
+
+   public override void OnGotFocus( EventArgs a )
+   {
+      base.OnGotFocus( a );
+
+      ( (XView) HostControl ).ScrollIntoView( this );
+      Control.Focus();
+   }
+
+   #region IStyledControl
+
+   Style IStyledControl.FrameworkStyle
+   {
+      get
+      {
+         return Style;
+      }
+      set
+      {
+         Style = value;
+      }
+   }
+
+   #endregion
+
+   private class ChannelEdit : C1.Win.Input.C1NumericEdit
+   {
+      private float widthFactor = 0.66f;
+
+      public ChannelEdit()
+      {
+         // Three digits is enough for 0 to 255.
+         MaxLength = 3;
+         DataType = typeof( int );
+         PostValidation.Validation = C1.Win.Input.PostValidationType.Rules;
+      }
+
+      protected override Size DefaultSize
+      {
+         get
+         {
+            Size size = base.DefaultSize;
+
+            // Narrows the default width to two thirds, since only three digits are shown.
+            size.Width = (int) ( size.Width * widthFactor );
+
+            return size;
+         }
+      }
+
+      protected override void OnPostValidated( C1.Win.Input.PostValidationEventArgs a )
+      {
+         int value = (int) a.Value;
+
+         // Out-of-range input is quietly turned into the nearest bound, 0 or 255, with no message.
+         if( value < 0 )
+         {
+            a.Succeeded = false;
+            a.ErrorInfo.ValueOnError = 0;
+            a.ErrorInfo.ShowErrorMessage = false;
+            a.ErrorInfo.ErrorAction = C1.Win.Input.ErrorAction.RestoreText;
+         }
+         else if( value > 255 )
+         {
+            a.Succeeded = false;
+            a.ErrorInfo.ValueOnError = 255;
+            a.ErrorInfo.ShowErrorMessage = false;
+            a.ErrorInfo.ErrorAction = C1.Win.Input.ErrorAction.RestoreText;
+         }
+
+         base.OnPostValidated( a );
+      }
+
+      public void ApplyPickerStyle( PickerEditorStyle a )
+      {
+         base.BeginUpdate();
+
+         //basic
+         C1.Win.Input.Styles.NumericEditStyles s = this.Styles;
+         s.Font = a.Font;
+
+         //border
+         s.Border = a.Border;
+
+         //padding
+         s.Padding = a.Padding;
+
+         //margin
+         s.Margins = a.Margins;
+
+         s.Default = a.Default;
+         s.Hot = a.Hot;
+         s.Focused = a.Focused;
+         s.Disabled = a.Disabled;
+         s.Readonly = a.Readonly;
+
+         //button
+         s.Button = a.Button;
+
+         base.ApplyStyle();
+
+         base.EndUpdate();
+      }
+
+      /// <summary>
+      /// Left empty so theme changes do not override the picker style from ApplyPickerStyle.
+      /// </summary>
+      public override void ThemeChanged( object a )
+      {
+
+      }
+
+      protected override bool IsInputKey( Keys a )
+      {
+         IView view = Parent as IView;
+         // When the view manages element focus, Tab and Shift+Tab go to the view to decide, so
+         // they can move between panel fields.
+         if( view != null && view.HandleElementFocus )
+         {
+            if( a == Keys.Tab || a == ( Keys.Tab | Keys.Shift ) )
+            {
+               if( !AcceptsTab )
+               {
+                  return view.IsInputKey( this, a );
+               }
+            }
+         }
+
+         return base.IsInputKey( a );
+      }
+   }
+}

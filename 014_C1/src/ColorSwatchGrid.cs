@@ -1,0 +1,159 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using C1.Framework;
+using C1.Win.Input.Pickers.ColorPicker.Styles;
+using C1.Win.Input.Pickers.Styles;
+using C1.Win.Themes;
+using C1.Win.Util;
+
+/// <summary>
+/// Swatch grid navigated by row and column; the swatch index is row times columnCount plus column.
+/// </summary>
+internal class ColorSwatchGrid : ColorSwatchPanelBase<ColorSwatch, PickerButtonStyle>
+{
+   private const int ContentPadding = 2;
+
+   private int itemSize;
+   private int row;
+   private int column;
+   /// <summary>
+   /// Ten rows are assumed by MoveDown; a palette with fewer swatches than rows times columns can
+   /// give an index beyond the children.
+   /// </summary>
+   private int rowCount = 10;
+   private int columnCount = Defaults.v;
+   private static Size itemSpacing = new Size( 1, 1 );
+
+   public ColorSwatchGrid()
+      : this( PaletteDefaults.e.d )
+   {
+   }
+
+   protected ColorSwatchGrid( IList<Color> a )
+   {
+      ScrollBars = System.Windows.Forms.ScrollBars.None;
+
+      ContentElement = new FlowPanel
+      {
+         Style = new Style(),
+         Orientation = System.Windows.Forms.Orientation.Horizontal,
+      };
+
+      CollectionHelper.a( a, SelectColor );
+   }
+
+   public override void OnGotFocus( EventArgs a )
+   {
+      base.OnGotFocus( a );
+      // Focus always restarts at the top-left swatch.
+      row = 0;
+      column = 0;
+      FocusCurrent();
+   }
+
+   public override void ApplyStyle( BaseStyle a, int b )
+   {
+      itemSize = DpiHelper.ScaleToDPI( Defaults.w, b );
+
+      ContentElement.Style.ChildSpacing = itemSpacing;
+      ContentElement.Style.Padding = new Thickness( 0, 2, 0, 2 );
+
+      DpiHelper.ScaleToDPI( ContentElement.Style, b );
+
+      base.ApplyStyle( a, b );
+   }
+
+   protected override PickerButtonStyle GetButtonStyle( BaseStyle a )
+   {
+      var s = a as ColorPickerStyles;
+      return s?.DropDown.Button ?? base.GetButtonStyle( a );
+   }
+
+   protected override ColorSwatch CreateItem( Color a )
+   {
+      return new ColorSwatch( a, true );
+   }
+
+   #region Layouting
+
+   public override void Layout( Graphics a )
+   {
+      if( IsDirty )
+      {
+         Style style = ContentElement.Style;
+
+         // Width holds exactly columnCount swatches so the horizontal flow wraps into rows.
+         // Example: size 14, spacing 1, 10 columns gives 149 before border, margins and padding.
+         ContentElement.Width = ( itemSize + style.ChildSpacing.Width ) * columnCount - style.ChildSpacing.Width;
+         ContentElement.Width += style.Border.Width + style.Margins.Width + style.Padding.Width;
+
+         base.Layout( a );
+      }
+   }
+
+   #endregion
+
+   public void MoveUp()
+   {
+      row = Math.Max( row - 1, 0 );
+      FocusCurrent();
+   }
+
+   public void MoveDown()
+   {
+      row = Math.Min( row + 1, rowCount - 1 );
+      FocusCurrent();
+   }
+
+   public void MoveLeft()
+   {
+      column = Math.Max( column - 1, 0 );
+      FocusCurrent();
+   }
+
+   public void MoveRight()
+   {
+      column = Math.Min( column + 1, columnCount - 1 );
+      FocusCurrent();
+   }
+
+   public void FocusCurrent()
+   {
+      int index = row * columnCount + column;
+
+      FocusIndex( index );
+   }
+
+   public void FocusIndex( int a )
+   {
+      RaiseGotFocus( EventArgs.Empty );
+      ContentElement.Children[ a ].Focus();
+   }
+
+   public void OnItemGotFocus( object a, EventArgs b )
+   {
+      int index = ContentElement.Children.IndexOf( a );
+
+      if( index != -1 )
+      {
+         // Turns a flat index back into row and column. Example: index 23 with 10 columns gives
+         // row 2, column 3.
+         row = (int) Math.Floor( index / (double) columnCount );
+         column = index - row * columnCount;
+         FocusIndex( index );
+      }
+   }
+
+   protected override void AttachItemHandler( ColorSwatch a )
+   {
+      base.AttachItemHandler( a );
+      a.Activated += OnItemGotFocus;
+   }
+
+   protected override void DetachItemHandler( ColorSwatch a )
+   {
+      base.DetachItemHandler( a );
+      a.Activated -= OnItemGotFocus;
+   }
+}

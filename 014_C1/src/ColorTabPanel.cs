@@ -1,0 +1,93 @@
+using System.Collections.Generic;
+using System.Drawing;
+using System.Linq;
+using System.Windows.Forms;
+using C1.Framework;
+using C1.Framework.Accessibility;
+using C1.Win.Input.Pickers.ColorPicker.Styles;
+using C1.Win.Input.Pickers.Styles;
+using C1.Win.Themes;
+using C1.Win.Util;
+
+internal class ColorTabPanel : TabStripBase<ColorTab, PickerButtonStyle>, IAccessibleElement
+{
+   public ColorTabPanel()
+   {
+      ContentElement = new RowPanel
+      {
+         Style = new Style()
+      };
+
+      AccessibleObject = new ElementAccessibleObject( this );
+   }
+
+   public override void ApplyStyle( BaseStyle a, int b )
+   {
+      var s = a as ColorPickerStyles;
+
+      if( s != null )
+      {
+         ContentElement.Style.Padding = 2;
+
+         DpiHelper.ScaleToDPI( ContentElement.Style, b );
+      }
+
+      base.ApplyStyle( a, b );
+   }
+
+   protected override PickerButtonStyle GetButtonStyle( BaseStyle a )
+   {
+      var s = a as ColorPickerStyles;
+      return s?.DropDown.Tab ?? base.GetButtonStyle( a );
+   }
+
+   public override void Render( Graphics a, Rectangle b )
+   {
+      base.Render( a, b );
+
+      if( e == null )
+      {
+         return;
+      }
+
+      using( Pen pen = new Pen( e.RenderStyle.BorderColor ) )
+      {
+         // The bottom border is drawn in two pieces on either side of tab e, leaving a gap under
+         // it; with no such tab nothing is drawn.
+         int horBorder = Bounds.Bottom - 1;
+
+         Point p1 = new Point( 0, horBorder );
+         Point p2 = new Point( Left + e.Left, horBorder );
+
+         Point p3 = new Point( Left + e.Bounds.Right, horBorder );
+         Point p4 = new Point( Bounds.Right, horBorder );
+
+         a.DrawLine( pen, p1, p2 );
+         a.DrawLine( pen, p3, p4 );
+      }
+   }
+
+   #region Accessibility
+
+   Element IAccessibleElement.Element => this;
+   public AccessibleObject AccessibleObject { get; }
+   AccessibleRole IAccessibleElement.Role => AccessibleRole.Pane;
+   string IAccessibleElement.Name => "Tabs panel";
+
+   string IAccessibleElement.Value { get; set; }
+
+   AccessibleStates IAccessibleElement.State => AccessibleStates.None;
+   List<IAccessibleElement> IAccessibleElement.Children => b_.Cast<IAccessibleElement>().ToList();
+   string IAccessibleElement.DefaultAction => "";
+   void IAccessibleElement.DoDefaultAction()
+   {
+
+   }
+
+   void IAccessibleElement.Focus()
+   {
+
+   }
+
+   #endregion
+}

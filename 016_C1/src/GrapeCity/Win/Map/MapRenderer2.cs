@@ -1,0 +1,72 @@
+using System.Drawing;
+using System.Windows.Forms;
+using C1.FlexMap;
+
+#if GRAPECITY
+namespace GrapeCity.Win.Map
+#else
+namespace C1.Win.Map
+#endif
+{
+    internal class MapRenderer2 : VisualItemRenderer
+    {
+        #region Fields
+
+        private readonly C1Map map;
+        private readonly C1FlexMap flexMap;
+
+        #endregion Fields
+
+        #region Ctor
+
+        public MapRenderer2(C1Map vMap)
+            : base(vMap.Viewport)
+        {
+            this.map = vMap;
+            var vFlip = this.map.RightToLeft == RightToLeft.Yes;
+            var availableRect = MapDrawingHelpers.InsetByPadding(this.map.ClientRectangle, this.map.Padding, vFlip);
+            var mainRect = this.ApplyMargin(availableRect, vFlip);
+            var viewportRect = this.ApplyBorderAndPadding(mainRect, vFlip);
+
+            this.flexMap = new FlexMapBuilder(this.map).a(viewportRect);
+        }
+
+        #endregion Ctor
+
+        internal C1FlexMap FlexMap
+        {
+            get
+            {
+                return this.flexMap;
+            }
+        }
+
+        #region Methods
+
+        protected override void RenderContent(MapController a, RectangleF b)
+        {
+            if (this.flexMap.ViewportBounds != b)
+            {
+                this.flexMap.ViewportBounds = b;
+                this.flexMap.SetFullRepaint();
+            }
+
+            this.UpdateVirtualLayers();
+            this.flexMap.SetFullRepaint();
+            this.flexMap.Render(a.ab_);
+        }
+
+        private void UpdateVirtualLayers()
+        {
+            foreach (var layer in this.flexMap.Layers)
+            {
+                var v = layer.Tag as VirtualLayer;
+                if (v != null && v.t_.a(this.flexMap, layer as VectorLayer))
+                {
+                    this.flexMap.SetFullRepaint(layer);
+                }
+            }
+        }
+        #endregion Methods
+    }
+}

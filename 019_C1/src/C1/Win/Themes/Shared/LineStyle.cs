@@ -1,0 +1,12 @@
+namespace C1.Win.Themes.Shared {
+    /// <summary>
+    /// Line styles.
+    /// </summary>
+    internal enum LineStyle  {
+        None,
+        Single,
+        Double,
+        Raised,
+        Inset,
+    }
+}

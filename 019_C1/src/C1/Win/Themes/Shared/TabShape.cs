@@ -1,0 +1,11 @@
+namespace C1.Win.Themes.Shared {
+    /// <summary>
+    /// Tab shapes.
+    /// </summary>
+    internal enum TabShape {
+        Rectangle,
+        Rounded,
+        Sloping,
+        Office365,
+    }
+}

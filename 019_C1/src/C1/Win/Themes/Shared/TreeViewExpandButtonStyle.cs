@@ -1,0 +1,14 @@
+namespace C1.Win.Themes.Shared {
+    /// <summary>
+    /// Expand button styles.
+    /// </summary>
+    internal enum TreeViewExpandButtonStyle {
+        System,
+        VS2015,
+        Windows10,
+        Windows11White,
+        Windows11Black,
+        Office365White,
+        Office365Black
+    }
+}

@@ -1,0 +1,9 @@
+/// <summary>
+/// Holds rules for one engine and can reload them from Owner.
+/// </summary>
+internal interface IRuleHolder
+{
+    IRuleEngine Owner { get; }
+    bool IsActive { get; set; }
+    void Reload();
+}

@@ -1,0 +1,21 @@
+using System;
+
+/// <summary>
+/// Typed editor whose Value change is reported through ValueChanged2.
+/// </summary>
+internal interface IValueEditor<T> : IStyledControl {
+    T Value { get; set; }
+    event EventHandler ValueChanged2;
+}
+
+/// <summary>
+/// Container that is itself a value editor and hosts child controls; ItemCount is settable, unlike
+/// a plain count.
+/// </summary>
+internal interface IEditorContainer<T> : IValueEditor<T>, IStyledControl, IDisposable {
+    IValueEditor<T> ValueEditor { get; set; }
+    int ItemCount { get; set; }
+    void Add2(IStyledControl item);
+    void AddRange(System.Collections.Generic.IEnumerable<IStyledControl> items);
+    void Clear2();
+}
