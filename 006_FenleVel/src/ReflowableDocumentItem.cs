@@ -121,7 +121,7 @@ internal class ReflowableDocumentItem : PreviewDocumentBase
         }
         else
         {
-            m_doc = GetDocument(Settings.Range) as C1PrintDocument;
+            m_doc = GetDocument(Settings.PageRange) as C1PrintDocument;
         }
 
         try
@@ -146,9 +146,9 @@ internal class ReflowableDocumentItem : PreviewDocumentBase
     {
         // Splits the range into three: deserializing, generating, then storing; with 0 to 100
         // these are 0 to 20, 20 to 80 and 80 to 100.
-        _storageForResolveTasks = new DoubleRange(Settings.Range.Min + Settings.Range.Length * TopInsetRatio, Settings.Range.Max - Settings.Range.Length * BottomInsetRatio);
+        _storageForResolveTasks = new DoubleRange(Settings.PageRange.Min + Settings.PageRange.Length * TopInsetRatio, Settings.PageRange.Max - Settings.PageRange.Length * BottomInsetRatio);
 
-        m_doc = GetDocument(new DoubleRange(Settings.Range.Min, _storageForResolveTasks.Min)) as C1PrintDocument;
+        m_doc = GetDocument(new DoubleRange(Settings.PageRange.Min, _storageForResolveTasks.Min)) as C1PrintDocument;
         try
         {
             if (m_doc != null)
@@ -178,7 +178,7 @@ internal class ReflowableDocumentItem : PreviewDocumentBase
                         m_doc.PageAdded -= new PageEventHandler(doc_PageAdded);
                         m_doc.ShowTagsInputDialog = showTagsInputDialog;
                     }
-                    Open(m_doc, new DoubleRange(_storageForResolveTasks.Max, Settings.Range.Max));
+                    Open(m_doc, new DoubleRange(_storageForResolveTasks.Max, Settings.PageRange.Max));
                 }
 
                 // A non-reflowable document keeps the page count already stored.

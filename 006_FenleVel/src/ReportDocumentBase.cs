@@ -53,7 +53,7 @@ internal abstract class ReportDocumentBase : PreviewDocumentBase
         }
     }
 
-    private bool ShouldSerializeDocumentData()
+    private bool ShouldSerializeReportData()
     {
         return !DocumentContext.IsEmpty;
     }
@@ -142,7 +142,7 @@ internal abstract class ReportDocumentBase : PreviewDocumentBase
         if (generatedDocument != null)
             generatedDocument = session.Document;
 
-        _storageForResolveTasks = Settings.Range;
+        _storageForResolveTasks = Settings.PageRange;
 
         session.LongOperation += new LongOperationEventHandler(CachedReportInfo_LongOperation);
 
@@ -170,7 +170,7 @@ internal abstract class ReportDocumentBase : PreviewDocumentBase
         session.PageNumberOffset = Item.GetPageNumberOffset(0);
         Document.OnItemLoaded(Item, session);
         // Generation uses the range up to the last 20%; the rest is for storing the document.
-        _storageForResolveTasks = new DoubleRange(Settings.Range.Min, Settings.Range.Max - Settings.Range.Length * BottomInsetRatio);
+        _storageForResolveTasks = new DoubleRange(Settings.PageRange.Min, Settings.PageRange.Max - Settings.PageRange.Length * BottomInsetRatio);
         try
         {
             // A generation failure is swallowed; pages produced so far are still counted and
@@ -185,7 +185,7 @@ internal abstract class ReportDocumentBase : PreviewDocumentBase
             session.LongOperation -= new LongOperationEventHandler(CachedReportInfo_LongOperation);
             session.PagesAdded -= new PagesAddedHandler(CachedReportInfo_PageLoaded);
             Item.PageCount = session.Document.Pages.Count;
-            StoreDocument(session.Document, new DoubleRange(_storageForResolveTasks.Max, Settings.Range.Max));
+            StoreDocument(session.Document, new DoubleRange(_storageForResolveTasks.Max, Settings.PageRange.Max));
             // The session lets go of the document after it is stored.
             session.Document = null;
         }
@@ -193,7 +193,7 @@ internal abstract class ReportDocumentBase : PreviewDocumentBase
 
     protected override void UnloadPages()
     {
-        _storageForResolveTasks = new DoubleRange(Settings.Range.Min, Settings.Range.Max - Settings.Range.Length * BottomInsetRatio);
+        _storageForResolveTasks = new DoubleRange(Settings.PageRange.Min, Settings.PageRange.Max - Settings.PageRange.Length * BottomInsetRatio);
         // Regeneration works on the locked document if there is one, otherwise on a fresh copy
         // from storage.
         if (generatedDocument == null)
@@ -218,7 +218,7 @@ internal abstract class ReportDocumentBase : PreviewDocumentBase
             m_DocPageCount = session.Document.Pages.Count;
             CollectDocumentAnchors(session.Document, m_Anchors);
             LoadOutlines(session.Document);
-            StoreDocument(session.Document, new DoubleRange(_storageForResolveTasks.Max, Settings.Range.Max));
+            StoreDocument(session.Document, new DoubleRange(_storageForResolveTasks.Max, Settings.PageRange.Max));
             session.Close();
             session.Clear();
             session = null;

@@ -107,7 +107,7 @@ namespace C1.FenleVel
 				// nothing and fails on the list access.
 				while(index >= Count)
 				{
-					Style style = Style.ci(Owner);
+					Style style = Style.Construct(Owner);
 					// New level styles inherit from the owning index's style, so a level draws
 					// like the index until it is given its own settings.
 					style.AmbientParent = Owner.Style;

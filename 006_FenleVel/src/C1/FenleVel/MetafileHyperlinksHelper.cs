@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Drawing.Imaging;
-using C1.Util.Win.Win32;
+using static C1.Util.Win.Win32;
 using Point = System.Drawing.Point;
 using System.ComponentModel;
 
@@ -319,7 +319,7 @@ namespace C1.FenleVel
         /// Returns a new list for each call. The outline rectangles are stored as read, without dpi
         /// scaling.
         /// </summary>
-        public List<EmfOutlineHeader> GetOutlines(Metafile metafile, int pageIndex, float dpiX, float dpiY)
+        public EmfOutlineHeader[] GetOutlines(Metafile metafile, int pageIndex, float dpiX, float dpiY)
         {
             List<EmfOutlineHeader> res = new List<EmfOutlineHeader>();
 
@@ -337,7 +337,7 @@ namespace C1.FenleVel
                 _outlines = null;
                 _metafile = null;
             }
-            return res;
+            return res.ToArray();
         }
     }
 }

@@ -199,7 +199,7 @@ namespace C1.FenleVel
 		/// A null style means "not yet created" and is skipped, so reading Style or CellStyle here
 		/// would needlessly allocate.
 		/// </summary>
-		internal void RegisterStyles(TelviLor.StyleCollector refs)
+		internal void RegisterStyles(C1PrintDocument.StyleCollector refs)
 		{
 			if (_style != null)
 				refs.Add(_style);
@@ -730,7 +730,7 @@ namespace C1.FenleVel
 		#endregion
 
 		#region IBindingHost
-		TelviLor IBindingHost.GetRenderingDocument()
+		C1PrintDocument IBindingHost.GetRenderingDocument()
 		{
 			return this.Table.Document;
 		}
@@ -752,7 +752,7 @@ namespace C1.FenleVel
 		#endregion
 
 		#region IScriptContext implementation
-		TelviLor IScriptContext.Document { get { return this.Table.Document; } }
+		C1PrintDocument IScriptContext.Document { get { return this.Table.Document; } }
 		C1Page IScriptContext.Page { get { return null; } }
 		C1DataBinding IScriptContext.GetActiveDataBinding() { return FindDataBinding(); }
 		C1Hyperlink IScriptContext.Hyperlink { get { return null; } }

@@ -1,0 +1,578 @@
+// Stand-in for the print-document engine (C1.FenleVel): printing (the print manager, its options
+// and page range, page placement on paper), drawing helpers, and the preview's text-search
+// arguments and results. Compiled into C1.PrintDocument.8 (see README).
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.Drawing.Printing;
+using System.IO;
+using System.Windows.Forms;
+using C1.Win;
+
+namespace C1.FenleVel
+{
+    public enum PageScalingEnum
+    {
+        /// <summary>Pages print at their size.</summary>
+        None,
+        /// <summary>Pages are scaled to fill the printable area.</summary>
+        FitToPrintableArea,
+    }
+
+    public class C1PrintOptions : INotifyPropertyChanged
+    {
+        bool _autoRotate = true;
+        bool _autoPaperSource;
+        PageScalingEnum _pageScaling;
+
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        void Changed(string name)
+        {
+            if (PropertyChanged != null)
+                PropertyChanged(this, new PropertyChangedEventArgs(name));
+        }
+
+        /// <summary>Turns a page whose orientation differs from the paper's.</summary>
+        public bool AutoRotate
+        {
+            get { return _autoRotate; }
+            set { if (_autoRotate != value) { _autoRotate = value; Changed("AutoRotate"); } }
+        }
+
+        /// <summary>Picks for each page the printer's paper of its size.</summary>
+        public bool AutoPaperSource
+        {
+            get { return _autoPaperSource; }
+            set { if (_autoPaperSource != value) { _autoPaperSource = value; Changed("AutoPaperSource"); } }
+        }
+
+        public PageScalingEnum PageScaling
+        {
+            get { return _pageScaling; }
+            set { if (_pageScaling != value) { _pageScaling = value; Changed("PageScaling"); } }
+        }
+    }
+
+    /// <summary>The pages to print, as 0-based indexes.</summary>
+    public class OutputRange
+    {
+        readonly int[] _pageIndexes;
+
+        /// <summary>All <paramref name="pageCount"/> pages.</summary>
+        public OutputRange(int pageCount)
+        {
+            _pageIndexes = new int[Math.Max(0, pageCount)];
+            for (int i = 0; i < _pageIndexes.Length; i++)
+                _pageIndexes[i] = i;
+        }
+
+        /// <summary>Pages with the numbers <paramref name="fromPage"/> to <paramref name="toPage"/> (1-based).</summary>
+        public OutputRange(int fromPage, int toPage)
+        {
+            _pageIndexes = new int[Math.Max(0, toPage - fromPage + 1)];
+            for (int i = 0; i < _pageIndexes.Length; i++)
+                _pageIndexes[i] = fromPage - 1 + i;
+        }
+
+        /// <summary>The pages with these numbers (1-based).</summary>
+        public OutputRange(int[] pageNumbers)
+        {
+            _pageIndexes = Array.ConvertAll(pageNumbers ?? new int[0], n => n - 1);
+        }
+
+        public int[] PageIndexes { get { return (int[])_pageIndexes.Clone(); } }
+    }
+
+    public class AdjustPrintPageEventArgs : EventArgs
+    {
+        internal AdjustPrintPageEventArgs(int pageIndex, RectangleF bounds)
+        {
+            PageIndex = pageIndex;
+            Bounds = bounds;
+        }
+
+        /// <summary>Index of the page being printed.</summary>
+        public int PageIndex { get; private set; }
+
+        /// <summary>Where on the paper the page is drawn, in hundredths of an inch; handlers may move it.</summary>
+        public RectangleF Bounds { get; set; }
+    }
+
+    public delegate void AdjustPrintPageEventHandler(object sender, AdjustPrintPageEventArgs e);
+
+    public delegate void PrintQueryPageSettingsEventHandler(object sender, QueryPageSettingsEventArgs e);
+
+    /// <summary>
+    /// Prints a document (a print document, a multi-document or a list of page images) through a
+    /// System.Drawing print document, page by page.
+    /// </summary>
+    public class C1PrintManager
+    {
+        public C1PrintManager()
+        {
+            PrintOptions = new C1PrintOptions();
+        }
+
+        public object Document { get; set; }
+
+        /// <summary>Pages to print; all when null.</summary>
+        public OutputRange Range { get; set; }
+
+        public C1PrintOptions PrintOptions { get; set; }
+
+        public event LongOperationEventHandler LongOperation;
+        public event ErrorEventHandler Error;
+        public event AdjustPrintPageEventHandler AdjustPrintPage;
+        public event PrintQueryPageSettingsEventHandler QueryPageSettings;
+
+        /// <summary>Whether the manager prints the object itself rather than its page images.</summary>
+        public static bool IsSupportedDocument(object document)
+        {
+            return document is C1PrintDocument || document is C1MultiDocument;
+        }
+
+        int PageCount
+        {
+            get
+            {
+                if (Document is C1PrintDocument) return ((C1PrintDocument)Document).Pages.Count;
+                if (Document is C1MultiDocument) return ((C1MultiDocument)Document).PageCount;
+                if (Document is ICollection) return ((ICollection)Document).Count;
+                return 0;
+            }
+        }
+
+        /// <summary>The page drawn at the printer's resolution.</summary>
+        Image GetPageImage(int index, float dpi)
+        {
+            if (Document is C1PrintDocument) return ((C1PrintDocument)Document).Pages[index].AsImage(dpi);
+            if (Document is C1MultiDocument) return ((C1MultiDocument)Document).GetPageImage(index, dpi);
+            int i = 0;
+            foreach (object o in (IEnumerable)Document)
+                if (i++ == index)
+                    return (Image)((Image)o).Clone();
+            return null;
+        }
+
+        /// <summary>Prints the range; false when there was nothing to print or a handler cancelled.</summary>
+        public bool Print(PrinterSettings printerSettings, PageSettings pageSettings)
+        {
+            int[] pages = (Range ?? new OutputRange(PageCount)).PageIndexes;
+            pages = Array.FindAll(pages, p => p >= 0 && p < PageCount);
+            if (pages.Length == 0)
+                return false;
+            int next = 0;
+            bool cancelled = false;
+            using (PrintDocument pd = new PrintDocument())
+            {
+                pd.PrintController = new StandardPrintController();
+                if (printerSettings != null)
+                    pd.PrinterSettings = printerSettings;
+                if (pageSettings != null)
+                    pd.DefaultPageSettings = (PageSettings)pageSettings.Clone();
+                pd.QueryPageSettings += (s, e) =>
+                {
+                    if (QueryPageSettings != null)
+                        QueryPageSettings(this, e);
+                };
+                pd.PrintPage += (s, e) =>
+                {
+                    int index = pages[next];
+                    RectangleF area = PrintOptions.PageScaling == PageScalingEnum.None
+                        ? (RectangleF)e.PageBounds : (RectangleF)e.MarginBounds;
+                    using (Image img = GetPageImage(index, e.Graphics.DpiX))
+                    {
+                        SizeF size = new SizeF(img.Width * 100f / img.HorizontalResolution, img.Height * 100f / img.VerticalResolution);
+                        double scale = PrintOptions.PageScaling == PageScalingEnum.None ? 1
+                            : Math.Min(area.Width / size.Width, area.Height / size.Height);
+                        AdjustPrintPageEventArgs a = new AdjustPrintPageEventArgs(index,
+                            new RectangleF(area.Location, DrawingUtil.ZoomSize(size, scale)));
+                        if (AdjustPrintPage != null)
+                            AdjustPrintPage(this, a);
+                        e.Graphics.PageUnit = GraphicsUnit.Display;
+                        e.Graphics.DrawImage(img, a.Bounds);
+                    }
+                    next++;
+                    e.HasMorePages = next < pages.Length;
+                    if (LongOperation != null)
+                    {
+                        LongOperationEventArgs lo = new LongOperationEventArgs((double)next / pages.Length, true);
+                        LongOperation(this, lo);
+                        if (lo.Cancel)
+                        {
+                            cancelled = true;
+                            e.Cancel = true;
+                        }
+                    }
+                };
+                try
+                {
+                    pd.Print();
+                }
+                catch (Exception ex)
+                {
+                    if (Error == null)
+                        throw;
+                    Error(this, new ErrorEventArgs(ex));
+                    return false;
+                }
+            }
+            return !cancelled;
+        }
+    }
+
+    /// <summary>Renders a System.Drawing print document into page images.</summary>
+    public static class C1PrintController
+    {
+        public static ArrayList MakePageImageList(PrintDocument document)
+        {
+            PrintController old = document.PrintController;
+            PreviewPrintController preview = new PreviewPrintController();
+            document.PrintController = preview;
+            try
+            {
+                document.Print();
+            }
+            finally
+            {
+                document.PrintController = old;
+            }
+            ArrayList images = new ArrayList();
+            foreach (PreviewPageInfo info in preview.GetPreviewPageInfo())
+                images.Add(info.Image);
+            return images;
+        }
+    }
+
+    /// <summary>Places document pages on paper.</summary>
+    public static class PrintingUtil
+    {
+        /// <summary>Paper size and body bounds of a laid-out page in <paramref name="unit"/>.</summary>
+        public static void LayoutPage(ResolvedPage page, UnitTypeEnum unit, float dpiX, float dpiY, out SizeF paperSize, out RectangleF bodyBounds)
+        {
+            C1PrintDocument doc = page.Document;
+            paperSize = new SizeF((float)doc.FromRU(page.FullWidth, unit, dpiX), (float)doc.FromRU(page.FullHeight, unit, dpiY));
+            bodyBounds = doc.FromRU(page.Body.Bounds, unit, dpiX, dpiY).ToRectangleF();
+        }
+
+        /// <summary>Paper size and margin bounds of a page image under <paramref name="pageSettings"/> (the image's own size without them).</summary>
+        public static void LayoutPage(Image image, PageSettings pageSettings, UnitTypeEnum unit, float dpiX, float dpiY, out SizeF paperSize, out RectangleF bodyBounds)
+        {
+            if (pageSettings == null)
+            {
+                paperSize = new SizeF(
+                    (float)Utils.ConvertUnits(image.Width, UnitTypeEnum.Pixel, unit, image.HorizontalResolution, dpiX),
+                    (float)Utils.ConvertUnits(image.Height, UnitTypeEnum.Pixel, unit, image.VerticalResolution, dpiY));
+                bodyBounds = new RectangleF(PointF.Empty, paperSize);
+                return;
+            }
+            Rectangle b = pageSettings.Bounds;
+            Margins m = pageSettings.Margins;
+            Func<double, float, float> cx = (v, dpi) => (float)Utils.ConvertUnits(v, UnitTypeEnum.HundredthsOfAnInch, unit, 100, dpi);
+            paperSize = new SizeF(cx(b.Width, dpiX), cx(b.Height, dpiY));
+            bodyBounds = RectangleF.FromLTRB(cx(m.Left, dpiX), cx(m.Top, dpiY), cx(b.Width - m.Right, dpiX), cx(b.Height - m.Bottom, dpiY));
+        }
+
+        /// <summary>Whether page and paper have different orientations.</summary>
+        public static bool ShouldRotate(SizeF pageSize, SizeF paperSize)
+        {
+            return (pageSize.Width > pageSize.Height) != (paperSize.Width > paperSize.Height);
+        }
+
+        /// <summary>The printer's landscape angle (90 when it cannot be asked).</summary>
+        public static int LandscapeAngle(PrinterSettings printerSettings)
+        {
+            try
+            {
+                return printerSettings == null ? 90 : printerSettings.LandscapeAngle;
+            }
+            catch (Exception)
+            {
+                return 90;
+            }
+        }
+
+        /// <summary>The turn that puts a portrait page on landscape paper: 90 or 270 degrees.</summary>
+        public static int PaperRotationAngle(int landscapeAngle)
+        {
+            return landscapeAngle == 270 ? 270 : 90;
+        }
+
+        /// <summary>Turns the paper and a rectangle on it by the angle (clockwise).</summary>
+        public static void RotatePaper(int angle, ref SizeF paperSize, ref RectangleF rect)
+        {
+            if (angle == 270)
+                rect = new RectangleF(rect.Y, paperSize.Width - rect.Right, rect.Height, rect.Width);
+            else
+                rect = new RectangleF(paperSize.Height - rect.Bottom, rect.X, rect.Height, rect.Width);
+            paperSize = new SizeF(paperSize.Height, paperSize.Width);
+        }
+
+        /// <summary>
+        /// Where (upper left), at what scale and whether turned a page goes on the paper's
+        /// printable area.
+        /// </summary>
+        public static void LayoutPrintPage(SizeF pageSize, RectangleF pageRect, int landscapeAngle, SizeF paperSize, RectangleF printableArea,
+            C1PrintOptions options, out PointF ul, out double scale, out bool rotate)
+        {
+            rotate = options.AutoRotate && ShouldRotate(pageSize, paperSize);
+            SizeF size = rotate ? DrawingUtil.RotateSize(pageSize) : pageSize;
+            scale = options.PageScaling == PageScalingEnum.None || size.Width <= 0 || size.Height <= 0 ? 1
+                : Math.Min(printableArea.Width / size.Width, printableArea.Height / size.Height);
+            ul = options.PageScaling == PageScalingEnum.None ? PointF.Empty : printableArea.Location;
+        }
+
+        /// <summary>Gives the page settings the printer's paper of the same size, when it has one.</summary>
+        public static void AdjustPaperSize(PageSettings pageSettings, PrinterSettings printerSettings)
+        {
+            if (pageSettings == null || printerSettings == null)
+                return;
+            PaperSize wanted = pageSettings.PaperSize;
+            try
+            {
+                foreach (PaperSize p in printerSettings.PaperSizes)
+                    if (Math.Abs(p.Width - wanted.Width) <= 1 && Math.Abs(p.Height - wanted.Height) <= 1)
+                    {
+                        pageSettings.PaperSize = p;
+                        return;
+                    }
+            }
+            catch (InvalidPrinterException)
+            {
+            }
+        }
+    }
+
+    /// <summary>Rectangle and size arithmetic.</summary>
+    public static class DrawingUtil
+    {
+        public static RectangleF ZoomRect(RectangleF r, double zoom)
+        {
+            return ZoomRect(r, zoom, zoom);
+        }
+
+        public static RectangleF ZoomRect(RectangleF r, double zoomX, double zoomY)
+        {
+            return new RectangleF((float)(r.X * zoomX), (float)(r.Y * zoomY), (float)(r.Width * zoomX), (float)(r.Height * zoomY));
+        }
+
+        public static Rectangle ZoomRect(Rectangle r, double zoom)
+        {
+            return Rectangle.Round(ZoomRect((RectangleF)r, zoom, zoom));
+        }
+
+        public static SizeF ZoomSize(SizeF s, double zoom)
+        {
+            return ZoomSize(s, zoom, zoom);
+        }
+
+        public static SizeF ZoomSize(SizeF s, double zoomX, double zoomY)
+        {
+            return new SizeF((float)(s.Width * zoomX), (float)(s.Height * zoomY));
+        }
+
+        public static SizeF RotateSize(SizeF s)
+        {
+            return new SizeF(s.Height, s.Width);
+        }
+
+        /// <summary>The rectangle spanned by two corners, in any order.</summary>
+        public static Rectangle RectFromCorners(Point a, Point b)
+        {
+            return Rectangle.FromLTRB(Math.Min(a.X, b.X), Math.Min(a.Y, b.Y), Math.Max(a.X, b.X), Math.Max(a.Y, b.Y));
+        }
+
+        /// <summary>A rectangle of <paramref name="size"/> centred in <paramref name="bounds"/>.</summary>
+        public static RectangleF CenterRect(SizeF size, RectangleF bounds)
+        {
+            return new RectangleF(bounds.X + (bounds.Width - size.Width) / 2, bounds.Y + (bounds.Height - size.Height) / 2, size.Width, size.Height);
+        }
+
+        public static Rectangle CenterRect(Size size, Rectangle bounds)
+        {
+            return new Rectangle(bounds.X + (bounds.Width - size.Width) / 2, bounds.Y + (bounds.Height - size.Height) / 2, size.Width, size.Height);
+        }
+    }
+
+    /// <summary>Information a metafile's header gives.</summary>
+    public struct MetafileInfo
+    {
+        /// <summary>Resolution of the device the metafile was recorded against.</summary>
+        public PointF ReferenceGraphicsDpi;
+    }
+
+    /// <summary>A graphics object and what it draws on, released together.</summary>
+    public sealed class GraphicsHolder : IDisposable
+    {
+        readonly Bitmap _bitmap;
+
+        GraphicsHolder(Bitmap bitmap)
+        {
+            _bitmap = bitmap;
+            Graphics = Graphics.FromImage(bitmap);
+        }
+
+        /// <summary>A graphics on a 1x1 bitmap, for measuring.</summary>
+        public static GraphicsHolder FromBitmap()
+        {
+            return new GraphicsHolder(new Bitmap(1, 1));
+        }
+
+        public Graphics Graphics { get; private set; }
+
+        public void Dispose()
+        {
+            Graphics.Dispose();
+            _bitmap.Dispose();
+        }
+    }
+
+    public static partial class GraphicsUtils
+    {
+        public static MemoryStream SaveImageToStream(Image image, ImageFormat format)
+        {
+            MemoryStream ms = new MemoryStream();
+            if (format == null || format.Guid == ImageFormat.MemoryBmp.Guid)
+                format = ImageFormat.Png;
+            image.Save(ms, format);
+            ms.Position = 0;
+            return ms;
+        }
+
+        public static Metafile ReadMetafileFromMemory(byte[] data)
+        {
+            return new Metafile(new MemoryStream(data));
+        }
+
+        public static void GetMetafileInfo(Metafile metafile, out MetafileInfo info)
+        {
+            MetafileHeader h = metafile.GetMetafileHeader();
+            info.ReferenceGraphicsDpi = new PointF(h.DpiX, h.DpiY);
+        }
+
+        /// <summary>The metafile as an EMF (it is returned itself when it is one).</summary>
+        public static Metafile ConvertToEmf(Image image, Graphics referenceGraphics)
+        {
+            Metafile mf = image as Metafile;
+            if (mf != null && mf.GetMetafileHeader().IsEmfOrEmfPlus())
+                return mf;
+            using (GraphicsHolder h = referenceGraphics == null ? GraphicsHolder.FromBitmap() : null)
+            {
+                Graphics g = referenceGraphics ?? h.Graphics;
+                IntPtr hdc = g.GetHdc();
+                Metafile emf;
+                try
+                {
+                    emf = new Metafile(hdc, new RectangleF(0, 0, image.Width, image.Height), MetafileFrameUnit.Pixel, EmfType.EmfPlusDual);
+                }
+                finally
+                {
+                    g.ReleaseHdc(hdc);
+                }
+                using (Graphics eg = Graphics.FromImage(emf))
+                    eg.DrawImage(image, 0, 0, image.Width, image.Height);
+                return emf;
+            }
+        }
+
+        /// <summary>Whether two images have the same size and pixels (<paramref name="exact"/>: also the same pixel format).</summary>
+        public static bool IsImagesContentEqual(Image a, Image b, bool exact)
+        {
+            if (a == null || b == null)
+                return a == b;
+            if (a.Size != b.Size || (exact && a.PixelFormat != b.PixelFormat))
+                return false;
+            using (Bitmap ba = new Bitmap(a))
+            using (Bitmap bb = new Bitmap(b))
+                for (int y = 0; y < ba.Height; y++)
+                    for (int x = 0; x < ba.Width; x++)
+                        if (ba.GetPixel(x, y) != bb.GetPixel(x, y))
+                            return false;
+            return true;
+        }
+
+        public static bool IsImageEqualToolStripItemImage(Image image, ToolStripItem item)
+        {
+            return IsImagesContentEqual(image, item.Image, false);
+        }
+    }
+
+    /// <summary>What the preview searches for.</summary>
+    public class C1TextSearchArgs
+    {
+        public string Text { get; set; }
+        public bool FromTop { get; set; }
+        public bool Forward { get; set; }
+        public bool IgnoreCase { get; set; }
+        public bool WholeWord { get; set; }
+    }
+
+    /// <summary>Found text: page, position in the page's text and the text around it.</summary>
+    public class C1TextFragment
+    {
+        public C1TextFragment(int pageIdx, int startPos, int length)
+        {
+            PageIdx = pageIdx;
+            StartPos = startPos;
+            Length = length;
+        }
+
+        public int PageIdx { get; private set; }
+        public int StartPos { get; private set; }
+        public int Length { get; private set; }
+        public string Text { get; set; }
+        public string Prefix { get; set; }
+        public string Suffix { get; set; }
+    }
+}
+
+namespace C1.FenleVel.Forms
+{
+    /// <summary>Prints with a small window showing the progress and a Cancel button.</summary>
+    public class ProgressForm : Form
+    {
+        readonly ProgressBar _bar = new ProgressBar { Dock = DockStyle.Top, Maximum = 100 };
+        bool _cancel;
+
+        ProgressForm()
+        {
+            Text = "Printing";
+            FormBorderStyle = FormBorderStyle.FixedDialog;
+            StartPosition = FormStartPosition.CenterScreen;
+            ClientSize = new Size(300, 60);
+            Button cancel = new Button { Text = "Cancel", Dock = DockStyle.Bottom };
+            cancel.Click += (s, e) => _cancel = true;
+            Controls.Add(cancel);
+            Controls.Add(_bar);
+        }
+
+        public static bool DoPrint(C1PrintManager printManager, PrinterSettings printerSettings, PageSettings pageSettings)
+        {
+            using (ProgressForm form = new ProgressForm())
+            {
+                LongOperationEventHandler progress = (s, e) =>
+                {
+                    form._bar.Value = Math.Max(0, Math.Min(100, (int)(e.Complete * 100)));
+                    Application.DoEvents();
+                    if (e.CanCancel && form._cancel)
+                        e.Cancel = true;
+                };
+                form.Show();
+                printManager.LongOperation += progress;
+                try
+                {
+                    return printManager.Print(printerSettings, pageSettings);
+                }
+                finally
+                {
+                    printManager.LongOperation -= progress;
+                    form.Close();
+                }
+            }
+        }
+    }
+}
