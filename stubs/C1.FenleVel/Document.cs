@@ -194,7 +194,7 @@ namespace C1.FenleVel
         /// <summary>The resolution text is measured at.</summary>
         public float CreationDpi { get { return 72f; } }
 
-        /// <summary>A graphics the document measures and records pages on.</summary>
+        /// <summary>A graphics the document measures and records pages on: one pixel per point.</summary>
         public Graphics CreationGraphics
         {
             get
@@ -204,7 +204,7 @@ namespace C1.FenleVel
                     _creationBitmap = new Bitmap(1, 1);
                     _creationBitmap.SetResolution(CreationDpi, CreationDpi);
                     _creationGraphics = Graphics.FromImage(_creationBitmap);
-                    _creationGraphics.PageUnit = GraphicsUnit.Point;
+                    _creationGraphics.PageUnit = GraphicsUnit.Pixel;
                 }
                 return _creationGraphics;
             }
@@ -728,11 +728,14 @@ namespace C1.FenleVel
             return list;
         }
 
-        /// <summary>Draws the page on <paramref name="g"/>, whose unit is points from the page's top left.</summary>
+        /// <summary>Draws the page on <paramref name="g"/>, whose world unit must be the point, from the page's top left.</summary>
         public void Draw(Graphics g)
         {
+            System.Drawing.Drawing2D.GraphicsState state = g.Save();
+            g.TranslateTransform((float)ResolvedPage.Body.Bounds.X, (float)ResolvedPage.Body.Bounds.Y);
             foreach (PageItem item in Items)
                 item.Draw(g);
+            g.Restore(state);
         }
 
         /// <summary>
@@ -771,7 +774,8 @@ namespace C1.FenleVel
             using (Graphics g = Graphics.FromImage(b))
             {
                 g.Clear(Color.White);
-                g.PageUnit = GraphicsUnit.Point;
+                g.PageUnit = GraphicsUnit.Pixel;
+                g.ScaleTransform(dpi / 72f, dpi / 72f);
                 Draw(g);
             }
             return b;
@@ -858,19 +862,20 @@ namespace C1.FenleVel
         }
     }
 
-    /// <summary>A table cell or a button: a framed box with wrapped text.</summary>
+    /// <summary>A table cell or a button: a framed box with lines of text.</summary>
     internal class PageCell : PageItem
     {
-        readonly string _text;
+        readonly IList<string> _lines;
         readonly Font _font;
         readonly Color _color, _back;
         readonly RectangleF _bounds;
-        readonly float _padding;
+        readonly float _padding, _lineHeight;
 
-        public PageCell(string text, Font font, Color color, Color back, RectangleF bounds, float padding)
+        public PageCell(IList<string> lines, Font font, float lineHeight, Color color, Color back, RectangleF bounds, float padding)
         {
-            _text = text;
+            _lines = lines;
             _font = font;
+            _lineHeight = lineHeight;
             _color = color;
             _back = back;
             _bounds = bounds;
@@ -884,9 +889,9 @@ namespace C1.FenleVel
                     g.FillRectangle(b, _bounds);
             using (Pen p = new Pen(Color.Gray, 0.5f))
                 g.DrawRectangle(p, _bounds.X, _bounds.Y, _bounds.Width, _bounds.Height);
-            RectangleF inner = RectangleF.Inflate(_bounds, -_padding, -_padding);
             using (Brush b = new SolidBrush(_color))
-                g.DrawString(_text, _font, b, inner, StringFormat.GenericTypographic);
+                for (int i = 0; i < _lines.Count; i++)
+                    g.DrawString(_lines[i], _font, b, _bounds.X + _padding, _bounds.Y + _padding + i * _lineHeight, StringFormat.GenericTypographic);
         }
     }
 
@@ -967,15 +972,17 @@ namespace C1.FenleVel
             _doc.AddPage(Page);
         }
 
-        /// <summary>The font to draw with: built from the document's embedded font data where there is a match.</summary>
+        /// <summary>
+        /// The font to lay out and draw with, sized in world units (points): built from the
+        /// document's embedded font data where there is a match.
+        /// </summary>
         public Font GetFont(Font font)
         {
             string key = font.Name + "|" + font.SizeInPoints + "|" + (int)font.Style;
             Font f;
             if (!_doc.m_configCache.TryGetValue(key, out f))
             {
-                f = _doc.EmbeddedFonts.Count == 0 ? font
-                    : EmbeddedFontCollection.CreateFont(_doc.EmbeddedFonts, font.Name, font.SizeInPoints, font.Style, GraphicsUnit.Point);
+                f = EmbeddedFontCollection.CreateFont(_doc.EmbeddedFonts, font.Name, font.SizeInPoints, font.Style, GraphicsUnit.World);
                 _doc.m_configCache[key] = f;
             }
             return f;

@@ -22,6 +22,7 @@ namespace C1.FenleVel
     public class RenderObject : IStyleOwner, ICollectionOwner
     {
         [XmlElement("Style"), C1TypeSerialization(C1TypeSerializationEnum.None)] Style _style;
+        bool ShouldSerializeStyle() { return _style != null && _style.ShouldSerialize(); }
         [XmlElement("Anchors")] C1AnchorCollection _anchors;
         [XmlElement("Hyperlink")] C1Hyperlink _hyperlink;
         [XmlElement("Children")] RenderObjectCollection _children;
@@ -598,9 +599,10 @@ namespace C1.FenleVel
             {
                 Style style = GetCellStyle(row, c);
                 TableCell cell = FindCell(row, c);
+                Font font = ctx.GetFont(style.Font);
                 RectangleF rc = new RectangleF((float)(x + c * colWidth), (float)ctx.Y, (float)colWidth, (float)height);
-                ctx.Page.Items.Add(new PageCell(cell == null ? string.Empty : ctx.ExpandTags(cell.Text), ctx.GetFont(style.Font),
-                    style.TextColor, style.BackColor, rc, (float)CellPadding));
+                ctx.Page.Items.Add(new PageCell(ctx.Wrap(cell == null ? string.Empty : ctx.ExpandTags(cell.Text), font, colWidth - 2 * CellPadding),
+                    font, font.GetHeight(ctx.Graphics), style.TextColor, style.BackColor, rc, (float)CellPadding));
             }
             if (own)
             {
@@ -896,7 +898,7 @@ namespace C1.FenleVel
             SizeF size = ctx.Graphics.MeasureString(_text, font);
             double h = font.GetHeight(ctx.Graphics) + 8;
             ctx.Reserve(h);
-            ctx.Page.Items.Add(new PageCell(_text, font, Style.TextColor, SystemColors.Control,
+            ctx.Page.Items.Add(new PageCell(new[] { _text }, font, (float)(h - 8), Style.TextColor, SystemColors.Control,
                 new RectangleF((float)x, (float)ctx.Y, Math.Min((float)width, size.Width + 16), (float)h), 4));
             ctx.Advance(h);
         }

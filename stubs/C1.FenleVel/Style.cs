@@ -2,6 +2,7 @@
 // inherited from an ambient parent) and the interfaces of their owners. Compiled into
 // C1.PrintDocument.8 (see README).
 using System;
+using System.ComponentModel;
 using System.Drawing;
 using System.Xml.Serialization;
 using C1.FenleVel.Scripting;
@@ -30,8 +31,8 @@ namespace C1.FenleVel
         internal static readonly Font DefaultFont = new Font("Arial", 10f);
 
         [XmlAttribute("Font")] Font _font;
-        [XmlAttribute("TextColor")] Color _textColor = Color.Empty;
-        [XmlAttribute("BackColor")] Color _backColor = Color.Empty;
+        [XmlAttribute("TextColor"), DefaultValue(typeof(Color), "")] Color _textColor = Color.Empty;
+        [XmlAttribute("BackColor"), DefaultValue(typeof(Color), "")] Color _backColor = Color.Empty;
         Style _ambientParent;
         object _owner;
 
