@@ -73,8 +73,7 @@ public class FenleVelTests
         C1AnchorInfo anchor = md.FindAnchor("end");
         Assert.Equal(6, anchor.DocumentLocation.PageIndex);
         Assert.Equal(7, anchor.DocumentLocation.PageNo);
-        md.MakeOutlines();
-        var target = (C1LinkTargetDocumentLocation)md.Outlines[0].LinkTarget;
+        var target = (C1LinkTargetDocumentLocation)md.MakeOutlines()[0].LinkTarget;
         Assert.Equal(6, target.DocumentLocation.PageIndex);
 
         md.Items.Clear();

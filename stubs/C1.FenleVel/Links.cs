@@ -70,11 +70,11 @@ namespace C1.FenleVel
         }
 
         /// <summary>
-        /// The location the target points at in <paramref name="document"/>, seen from the page
-        /// with index <paramref name="pageIndex"/> (-1 when there is none); null when it is not a
-        /// place in that document.
+        /// The location the target points at in <paramref name="document"/> (a print document or
+        /// a multi-document), seen from the page with index <paramref name="pageIndex"/> (-1 when
+        /// there is none); null when it is not a place in that document.
         /// </summary>
-        public virtual DocumentLocation GetDocumentLocation(int pageIndex, C1PrintDocument document)
+        public virtual DocumentLocation GetDocumentLocation(int pageIndex, object document)
         {
             return null;
         }
@@ -95,9 +95,10 @@ namespace C1.FenleVel
 
         public string AnchorName { get { return _anchorName; } }
 
-        public override DocumentLocation GetDocumentLocation(int pageIndex, C1PrintDocument document)
+        public override DocumentLocation GetDocumentLocation(int pageIndex, object document)
         {
-            C1AnchorInfo info = document == null ? null : document.FindAnchor(_anchorName);
+            C1AnchorInfo info = document is C1PrintDocument ? ((C1PrintDocument)document).FindAnchor(_anchorName)
+                : document is C1MultiDocument ? ((C1MultiDocument)document).FindAnchor(_anchorName) : null;
             return info == null ? null : info.DocumentLocation;
         }
     }
@@ -179,11 +180,13 @@ namespace C1.FenleVel
         /// <summary>The page number for SpecificPage, the page offset for RelativePage.</summary>
         public int PageNo { get { return _pageNo; } }
 
-        public override DocumentLocation GetDocumentLocation(int pageIndex, C1PrintDocument document)
+        public override DocumentLocation GetDocumentLocation(int pageIndex, object document)
         {
-            if (document == null)
+            C1PrintDocument doc = document as C1PrintDocument;
+            C1MultiDocument md = document as C1MultiDocument;
+            if (doc == null && md == null)
                 return null;
-            int count = document.Pages.Count;
+            int count = doc != null ? doc.Pages.Count : md.PageCount;
             int target;
             switch (_jumpType)
             {
@@ -196,7 +199,13 @@ namespace C1.FenleVel
             }
             if (target < 0 || target >= count)
                 return null;
-            return document.Pages[target].GetLocation();
+            if (doc != null)
+                return doc.Pages[target].GetLocation();
+            int pageNo;
+            ResolvedPage page;
+            md.GetPageInfo(target, out pageNo, out page);
+            return new DocumentLocation(pageNo, target, new RectangleD(0, 0, page.FullWidth, page.FullHeight),
+                page.Document.ResolvedUnit, page.Document.CreationDpi);
         }
     }
 
@@ -219,7 +228,7 @@ namespace C1.FenleVel
             set { _location = value; }
         }
 
-        public override DocumentLocation GetDocumentLocation(int pageIndex, C1PrintDocument document)
+        public override DocumentLocation GetDocumentLocation(int pageIndex, object document)
         {
             return _location == null ? null : (_location as DocumentLocation ?? new DocumentLocation(_location));
         }

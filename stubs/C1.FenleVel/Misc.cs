@@ -69,6 +69,44 @@ namespace C1.FenleVel
             return value / PerInch(from, fromDpi) * PerInch(to, toDpi);
         }
 
+        public static void Swap<T>(ref T a, ref T b)
+        {
+            T t = a;
+            a = b;
+            b = t;
+        }
+
+        /// <summary>Writes an int as 4 bytes, low byte first.</summary>
+        public static void WriteInt(Stream stream, int value)
+        {
+            stream.Write(BitConverter.GetBytes(value), 0, 4);
+        }
+
+        /// <summary>Reads what <see cref="WriteInt"/> wrote.</summary>
+        public static int ReadInt(Stream stream)
+        {
+            byte[] b = new byte[4];
+            if (stream.Read(b, 0, 4) != 4)
+                throw new EndOfStreamException();
+            return BitConverter.ToInt32(b, 0);
+        }
+
+        /// <summary>Whether two paper sizes are the same to within one unit either way.</summary>
+        public static bool SamePaperSizes(SizeF a, SizeF b)
+        {
+            return Math.Abs(a.Width - b.Width) <= 1 && Math.Abs(a.Height - b.Height) <= 1;
+        }
+
+        public static bool IsC1PrintDocument(object document)
+        {
+            return document is C1PrintDocument;
+        }
+
+        public static C1PrintDocument AsC1PrintDocument(object document)
+        {
+            return document as C1PrintDocument;
+        }
+
         /// <summary>A type name read from an XML element name.</summary>
         public static string DecodeTypeName(string name)
         {

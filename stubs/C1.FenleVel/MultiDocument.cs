@@ -83,7 +83,6 @@ namespace C1.FenleVel
         [XmlAttribute("PageCount"), DefaultValue(0)] int _pageCount;
         [XmlElement("Items"), C1TypeSerialization(C1TypeSerializationEnum.Content)] C1MultiDocumentItemCollection _items;
 
-        readonly OutlineNodeCollection _outlines = new OutlineNodeCollection();
         readonly System.Collections.Generic.Dictionary<string, Font> _configCache = new System.Collections.Generic.Dictionary<string, Font>();
         BusyStateEnum _busyState;
         bool _cancel;
@@ -137,8 +136,6 @@ namespace C1.FenleVel
         public EmfType? EmfType { get; set; }
 
         public BusyStateEnum BusyState { get { return _busyState; } }
-
-        public OutlineNodeCollection Outlines { get { return _outlines; } }
 
         internal bool IsDirty { get; set; }
 
@@ -342,16 +339,19 @@ namespace C1.FenleVel
             return null;
         }
 
-        /// <summary>Fills <see cref="Outlines"/> from the items' outline nodes and their documents' outlines.</summary>
-        public void MakeOutlines()
+        /// <summary>
+        /// The outline of the whole document: each item's outline node, with the outline entries
+        /// of its document under it (at the top level for an item without a node).
+        /// </summary>
+        public OutlineNodeCollection MakeOutlines()
         {
-            _outlines.Clear();
+            OutlineNodeCollection outlines = new OutlineNodeCollection();
             foreach (C1MultiDocumentItem item in _items)
             {
-                OutlineNodeCollection target = _outlines;
+                OutlineNodeCollection target = outlines;
                 if (item.OutlineNode != null)
                 {
-                    _outlines.Add(item.OutlineNode);
+                    outlines.Add(item.OutlineNode);
                     target = item.OutlineNode.Children;
                     target.Clear();
                 }
@@ -359,6 +359,7 @@ namespace C1.FenleVel
                     foreach (OutlineNode node in item.Outlines)
                         target.Add(node);
             }
+            return outlines;
         }
 
         #endregion

@@ -1,6 +1,6 @@
 // Stand-in for the print-document engine (C1.FenleVel): printing (the print manager, its options
-// and page range, page placement on paper), drawing helpers, and the preview's text-search
-// arguments and results. Compiled into C1.PrintDocument.8 (see README).
+// and page range, page placement on paper, a progress window) and drawing helpers.
+// Compiled into C1.PrintDocument.8 (see README).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -499,34 +499,6 @@ namespace C1.FenleVel
         {
             return IsImagesContentEqual(image, item.Image, false);
         }
-    }
-
-    /// <summary>What the preview searches for.</summary>
-    public class C1TextSearchArgs
-    {
-        public string Text { get; set; }
-        public bool FromTop { get; set; }
-        public bool Forward { get; set; }
-        public bool IgnoreCase { get; set; }
-        public bool WholeWord { get; set; }
-    }
-
-    /// <summary>Found text: page, position in the page's text and the text around it.</summary>
-    public class C1TextFragment
-    {
-        public C1TextFragment(int pageIdx, int startPos, int length)
-        {
-            PageIdx = pageIdx;
-            StartPos = startPos;
-            Length = length;
-        }
-
-        public int PageIdx { get; private set; }
-        public int StartPos { get; private set; }
-        public int Length { get; private set; }
-        public string Text { get; set; }
-        public string Prefix { get; set; }
-        public string Suffix { get; set; }
     }
 }
 
