@@ -19,9 +19,9 @@ internal class AnchorElement : HtmlElement
     AnchorNode a2 = new AnchorNode(state.f)
     {
       d = true,
-      c = state.i("name"),
-      a = state.i("href"),
-      b = state.i("target")
+      c = state.GetAttribute("name"),
+      a = state.GetAttribute("href"),
+      b = state.GetAttribute("target")
     };
     Parent.h(a2);
 

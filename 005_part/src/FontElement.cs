@@ -22,15 +22,15 @@ internal class FontElement : HtmlElement
         // content.
         state.n.Add("size", "-1");
         Parent.aa -= 4;
-        this.aj = state.f(this.aj, Parent as Element);
+        this.aj = state.ApplyFontAttributes(this.aj, Parent as Element);
         break;
       case "sup":
         state.n.Add("size", "-1");
         Parent.aa += 4;
-        this.aj = state.f(this.aj, Parent as Element);
+        this.aj = state.ApplyFontAttributes(this.aj, Parent as Element);
         break;
       default:
-        this.aj = state.f(this.aj, Parent as Element);
+        this.aj = state.ApplyFontAttributes(this.aj, Parent as Element);
         break;
     }
     base.ApplyAttributes(state);

@@ -66,13 +66,13 @@ internal class HtmlElement : ElementNode, IContainer, IAttributed, IBoundsLayout
       state.h();
     }
     ContainerNode at = Parent;
-    while (!state.k())
+    while (!state.IsAtEnd())
     {
       if (state.m == string.Empty)
       {
         // Whitespace is kept at the root, or when the style turns wrapping off.
         bool preserve = at is IRootNode || (at.aj != null && !at.aj.cm);
-        string text = state.j(preserve);
+        string text = state.GetText(preserve);
         if (text.Length > 0)
           at.n(text, aj);
         state.h();
@@ -80,7 +80,7 @@ internal class HtmlElement : ElementNode, IContainer, IAttributed, IBoundsLayout
       else if (state.m == "br")
       {
         at.n("\r\n", aj);
-        state.n();
+        state.SkipWhitespace();
         at.u = true;
         state.h();
       }
@@ -103,7 +103,7 @@ internal class HtmlElement : ElementNode, IContainer, IAttributed, IBoundsLayout
         var ox = new TextRun(aj);
         ox.b(state);
         at.h(ox);
-        state.n();
+        state.SkipWhitespace();
         at.u = true;
         state.h();
       }
@@ -127,7 +127,7 @@ internal class HtmlElement : ElementNode, IContainer, IAttributed, IBoundsLayout
         {
           break;
         }
-        at.u |= state.n();
+        at.u |= state.SkipWhitespace();
         state.h();
       }
     }

@@ -80,7 +80,7 @@ internal class ImageElement : HtmlElement
       imageNode.j = style.bf;
 
     // load image
-    var src = state.i("src");
+    var src = state.GetAttribute("src");
     if (src != null && src.Length > 0)
       LoadImage(state, src);
 

@@ -52,7 +52,7 @@ internal class SvgElement : HtmlElement
 
     // The inner markup is read up to "</svg>" with the tag and attributes rebuilt, so the node
     // receives a complete svg document.
-    var svg = state.l(false);
+    var svg = state.ReadInnerHtml(false);
     state.h();
     svgNode.a(svg);
     state.p("svg");

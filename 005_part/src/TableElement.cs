@@ -97,7 +97,7 @@ internal class TableElement : BlockContainer, by, IAttributed, IBoundsLayout, Co
     StyleSettings rowStyle = this.cellStyle;
     StyleSettings rowHeaderStyle = this.headerStyle;
 
-    while (!state.k())
+    while (!state.IsAtEnd())
     {
       // A caption is accepted only before any row or cell. It goes after the container's last
       // existing child, or at the end when align="bottom".
@@ -146,13 +146,13 @@ internal class TableElement : BlockContainer, by, IAttributed, IBoundsLayout, Co
         rowStyle = CreateRowStyle(state, cellStyle);
         rowHeaderStyle = CreateRowStyle(state, headerStyle);
         state.h();
-        state.n();
+        state.SkipWhitespace();
         continue;
       }
       if (state.m == "/tr")
       {
         state.h();
-        state.n();
+        state.SkipWhitespace();
         continue;
       }
       if (!(state.m == "td") && !(state.m == "th"))
@@ -361,14 +361,14 @@ internal class TableElement : BlockContainer, by, IAttributed, IBoundsLayout, Co
     Dictionary<StyleFactory.zv, object> formatting;
     style = state.d(style, this, oldTag, out formatting);
     d(formatting);
-    state.n();
+    state.SkipWhitespace();
 
     if (style.cr > 0)
       this.x = style.cr;
     if (style.cs > 0)
       ((Element)this).y = style.cs;
     if (style.cj)
-      this.j = this.RowGroup.j = aj.bf;
+      this.j = this.RowGroup.j = style.bf;
 
     this.RowGroup.aj = style.l(this.RowGroup, false);
     HorizontalAlignment alignment = style.cv;
@@ -392,13 +392,13 @@ internal class TableElement : BlockContainer, by, IAttributed, IBoundsLayout, Co
     object od2;
     if (state.n.TryGetValue("cellspacing", out od2) && od2 is string)
     {
-      // Negative values are clamped to zero. Cellpadding is read after the cell styles were made,
-      // so it changes only the stored value.
+      // Negative values are clamped to zero.
       this.RowGroup.c = Math.Max(0, StyleFactory.aj(od2.ToString()));
     }
     if (state.n.TryGetValue("cellpadding", out od2) && od2 is string)
     {
       this.cellPadding = Math.Max(0, StyleFactory.aj(od2.ToString()));
+      this.cellStyle.cc = this.headerStyle.cc = new Thickness(this.cellPadding);
     }
 
     // store the layout mode, used later when the cells are created

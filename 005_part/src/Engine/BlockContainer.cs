@@ -1,0 +1,188 @@
+using System;
+using System.Collections.Generic;
+using GrapeCity.Documents.Drawing;
+
+/// <summary>
+/// A block node: it holds text, inline nodes and nested tables, read from its tag up to its end
+/// tag. Tables and table cells are blocks.
+/// </summary>
+internal class BlockContainer : Element, ContainerNode
+{
+  // table parts that end a block inside a table: the next cell, row or caption
+  private static readonly string[] tableParts = { "td", "th", "tr", "caption" };
+  private static readonly string[] blockAttributes = { "align", "bgcolor" };
+
+  internal BlockContainer(StyleSettings style) : base(style) { }
+
+  /// <summary>Tag this block reads; null to take the tag current when it renders, "" for none.</summary>
+  public string Tag { get; set; }
+
+  public List<Element> q { get; } = new List<Element>();
+
+  public float aa { get; set; }
+
+  public bool u { get; set; }
+
+  /// <summary>Columns are sized to their cells' content.</summary>
+  internal bool ae = true;
+
+  /// <summary>A width given to a table stays on the table rather than going to its row group.</summary>
+  internal bool ag;
+
+  /// <summary>A height given to a table stays on the table rather than going to its row group.</summary>
+  internal bool ah;
+
+  public void h(Element node)
+  {
+    node.a = this;
+    q.Add(node);
+  }
+
+  /// <summary>Appends a text chunk at the current baseline offset.</summary>
+  public void n(string text, StyleSettings style)
+  {
+    h(new TableCellSet.wp(style, text) { Offset = aa, BreakBefore = u });
+    u = false;
+  }
+
+  /// <summary>
+  /// Reads this block's start tag (when it has one), its content and its end tag. Text and inline
+  /// tags become nodes through <see cref="HtmlElement"/>; a table becomes a nested
+  /// <see cref="TableElement"/>; other block tags are not modelled and their content flows on. The
+  /// block ends at its end tag (consumed), at the end tag of an element open around it, or inside
+  /// a table at the next cell, row or caption.
+  /// </summary>
+  public virtual void Render(ElementState state)
+  {
+    if (Tag == null)
+      Tag = state.m;
+    state.o(Tag);
+    if (Tag.Length > 0)
+    {
+      ApplyAttributes(state);
+      state.h();
+    }
+    while (!state.IsAtEnd())
+    {
+      if (state.l && !state.k)
+      {
+        if (state.m.Substring(1) == Tag)
+        {
+          state.h();
+          break;
+        }
+        if (state.IsOpen(state.m.Substring(1)))
+          break;
+        // an end tag nothing opened
+        state.h();
+      }
+      else if (state.m == "table")
+      {
+        var table = new TableElement(aj?.l(this, true));
+        h(table);
+        table.Render(state);
+      }
+      else if (state.j)
+      {
+        if (Array.IndexOf(tableParts, state.m) >= 0 && state.IsOpen("table"))
+          break;
+        state.h();
+      }
+      else
+      {
+        HtmlElement.Create(state.i ? state.m : "span", this, aj?.l(this, true)).Render(state);
+      }
+    }
+    state.p(Tag);
+  }
+
+  /// <summary>Applies the attributes of this block's start tag to its style and background.</summary>
+  protected virtual void ApplyAttributes(ElementState state)
+  {
+    Dictionary<StyleFactory.zv, object> formatting;
+    aj = state.d(state.a(aj, this, SupportedAttributes), this, state.m, out formatting);
+    if (aj.cj)
+      j = aj.bf;
+  }
+
+  public virtual bool IsSupportedAttribute(string name)
+  {
+    return Array.IndexOf(SupportedAttributes, name) >= 0;
+  }
+
+  /// <summary>Attributes of the start tag this block applies.</summary>
+  protected virtual string[] SupportedAttributes
+  {
+    get
+    {
+      return blockAttributes;
+    }
+  }
+
+  /// <summary>
+  /// Returns the nearest enclosing node (not this block) of the given type, or null: a table looks
+  /// for the table around it.
+  /// </summary>
+  public new object i(Type type)
+  {
+    return a?.i(type);
+  }
+
+  /// <summary>Applies formatting to this block's style.</summary>
+  internal void d(Dictionary<StyleFactory.zv, object> formatting)
+  {
+    aj = StyleFactory.d(aj, this, formatting);
+  }
+}
+
+/// <summary>
+/// A plain block, such as a table caption or the block a horizontal rule starts.
+/// </summary>
+internal class BlockBox : BlockContainer
+{
+  internal BlockBox(StyleSettings style) : base(style) { }
+
+  /// <summary>Places this block under the given parent.</summary>
+  internal void ay(Element parent)
+  {
+    a = parent;
+  }
+}
+
+/// <summary>
+/// The top node of a drawn HTML fragment: it has no tag of its own and holds the resources its
+/// images are looked up in.
+/// </summary>
+internal class ResourceSet : BlockContainer, IRootNode
+{
+  internal ResourceSet(StyleSettings style) : base(style)
+  {
+    Tag = string.Empty;
+  }
+
+  /// <summary>Images by name, looked up for img sources (with or without "res://").</summary>
+  internal readonly ImageTable j_ = new ImageTable();
+
+  /// <summary>Folder or address relative image sources are resolved against.</summary>
+  internal new string a = string.Empty;
+
+  /// <summary>Images that are not local files load on a thread of their own.</summary>
+  internal bool c;
+
+  internal class ImageTable : Dictionary<string, Image>
+  {
+    /// <summary>The image of that name, or null.</summary>
+    internal new Image this[string name]
+    {
+      get
+      {
+        Image image;
+        return TryGetValue(name, out image) ? image : null;
+      }
+      set
+      {
+        base[name] = value;
+      }
+    }
+  }
+}

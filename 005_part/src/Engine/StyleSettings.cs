@@ -1,0 +1,98 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Globalization;
+using System.Text.RegularExpressions;
+
+/// <summary>
+/// The style of one node: box (borders, padding, margins, size, background), alignment and font.
+/// </summary>
+internal class StyleSettings
+{
+  internal bool be;                 // border drawn raised (3-D), as HTML tables draw theirs
+  internal Color bf;                // background colour, when cj is set
+  internal Color bt;                // border colour
+  internal Thickness cc;            // padding
+  internal Thickness ce;            // border widths
+  internal Thickness ch;            // margins
+  internal bool cj;                 // has a background colour
+  internal bool cm = true;          // text wraps
+  internal float cr;                // width, 0 when not set
+  internal float cs;                // height, 0 when not set
+  internal HorizontalAlignment cv;
+  internal VerticalAlignment cw;
+  internal ImageScaling da;
+  internal float FontSize = 12f;    // points
+  internal bool Bold;
+
+  /// <summary>A default style; styles here don't depend on their owner or source object.</summary>
+  internal StyleSettings(object owner, object source) { }
+
+  /// <summary>
+  /// Returns a copy for the given owner. With <paramref name="inherit"/> only what a child inherits
+  /// (font, wrapping, horizontal alignment) is kept; the box settings start anew.
+  /// </summary>
+  internal StyleSettings l(object owner, bool inherit)
+  {
+    var style = (StyleSettings)MemberwiseClone();
+    if (inherit)
+    {
+      var box = new StyleSettings(owner, null);
+      style.be = box.be;
+      style.bf = box.bf;
+      style.bt = box.bt;
+      style.cc = box.cc;
+      style.ce = box.ce;
+      style.ch = box.ch;
+      style.cj = box.cj;
+      style.cr = box.cr;
+      style.cs = box.cs;
+      style.cw = box.cw;
+      style.da = box.da;
+    }
+    return style;
+  }
+}
+
+/// <summary>
+/// Makes styles: defaults, and styles with formatting (keyed by <see cref="zv"/>) applied.
+/// </summary>
+internal static class StyleFactory
+{
+  /// <summary>Formatting keys.</summary>
+  internal enum zv
+  {
+    d,    // bold (bool)
+    ab    // table border model (LayoutMode)
+  }
+
+  private static readonly Regex number = new Regex(@"^\s*[-+]?(\d+\.?\d*|\.\d+)", RegexOptions.Compiled);
+
+  /// <summary>The default style for an element.</summary>
+  internal static StyleSettings c(Element owner)
+  {
+    return new StyleSettings(owner, null);
+  }
+
+  /// <summary>
+  /// A copy of <paramref name="baseStyle"/> (or a default style when it is no style) with the
+  /// formatting applied.
+  /// </summary>
+  internal static StyleSettings d(object baseStyle, Element owner, Dictionary<zv, object> formatting)
+  {
+    var style = baseStyle is StyleSettings settings ? settings.l(owner, false) : c(owner);
+    if (formatting != null && formatting.TryGetValue(zv.d, out var bold))
+      style.Bold = (bool)bold;
+    return style;
+  }
+
+  /// <summary>
+  /// Reads a length such as "2", "1.5" or "10px" (the unit is not converted); 0 when there is no
+  /// number.
+  /// </summary>
+  internal static float aj(string text)
+  {
+    var match = number.Match(text ?? string.Empty);
+    return match.Success ? float.Parse(match.Value, CultureInfo.InvariantCulture) : 0f;
+  }
+}

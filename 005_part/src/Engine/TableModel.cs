@@ -1,0 +1,154 @@
+using System.Collections.Generic;
+
+/// <summary>
+/// The grid of a table: its rows, its columns and the cell placed at each row and column. The grid
+/// grows as cells are placed.
+/// </summary>
+internal class TableRowGroup : Element, NodeCollection
+{
+  internal TableRowGroup(TableElement owner, int rows, int columns) : base(null)
+  {
+    a = owner;
+    for (int row = 0; row < rows; row++)
+      h(new TableRow(this));
+    for (int column = 0; column < columns; column++)
+      b.Add(new TableColumn());
+  }
+
+  /// <summary>Rows (<see cref="TableRow"/>).</summary>
+  public List<Element> q { get; } = new List<Element>();
+
+  /// <summary>Columns.</summary>
+  internal readonly List<TableColumn> b = new List<TableColumn>();
+
+  /// <summary>Space between cells.</summary>
+  internal float c;
+
+  /// <summary>Appends a row.</summary>
+  internal void h(Element row)
+  {
+    row.a = this;
+    q.Add(row);
+  }
+
+  /// <summary>The place at that row and column, adding rows and columns up to it.</summary>
+  internal TableSlot this[int row, int column]
+  {
+    get
+    {
+      while (q.Count <= row)
+        h(new TableRow(this));
+      while (b.Count <= column)
+        b.Add(new TableColumn());
+      return ((TableRow)q[row]).Slot(column);
+    }
+  }
+}
+
+/// <summary>
+/// A row of a table grid.
+/// </summary>
+internal class TableRow : Element
+{
+  private readonly List<TableSlot> slots = new List<TableSlot>();
+
+  internal TableRow(TableRowGroup group) : base(null)
+  {
+    base.a = group;
+  }
+
+  /// <summary>A cell of this row spans more than one row or column.</summary>
+  internal bool h;
+
+  internal TableSlot Slot(int column)
+  {
+    while (slots.Count <= column)
+      slots.Add(new TableSlot());
+    return slots[column];
+  }
+
+  /// <summary>Row span (or column span) of the cell placed at that column; 1 where there is none.</summary>
+  internal int a(int column, bool rowSpan)
+  {
+    var cell = column < slots.Count ? slots[column].c as ei : null;
+    if (cell == null)
+      return 1;
+    return rowSpan ? cell.RowSpan : cell.ColumnSpan;
+  }
+}
+
+/// <summary>
+/// One row and column of a table grid: the cell that starts there, if any.
+/// </summary>
+internal class TableSlot
+{
+  internal BlockContainer c;
+
+  /// <summary>Columns the cell spans (1 when empty).</summary>
+  internal int e
+  {
+    get
+    {
+      var cell = c as ei;
+      return cell != null ? cell.ColumnSpan : 1;
+    }
+  }
+}
+
+/// <summary>
+/// A column of a table grid.
+/// </summary>
+internal class TableColumn
+{
+  /// <summary>Width.</summary>
+  internal float a;
+
+  /// <summary>Width as set from the cells' content.</summary>
+  internal float b
+  {
+    get
+    {
+      return a;
+    }
+    set
+    {
+      a = value;
+    }
+  }
+}
+
+/// <summary>
+/// A table cell (td, or th for a header cell): a block that also reads its rowspan and colspan.
+/// Its parent is its row, when it has one.
+/// </summary>
+internal class ei : BlockContainer
+{
+  internal int ColumnSpan = 1;
+  internal int RowSpan = 1;
+
+  internal ei(bool header, TableRow row, StyleSettings style) : base(style)
+  {
+    Tag = header ? "th" : "td";
+    a = row;
+  }
+
+  /// <summary>
+  /// Applies the block attributes and reads the spans; a spanning cell marks its row, when it has
+  /// one.
+  /// </summary>
+  protected override void ApplyAttributes(ElementState state)
+  {
+    base.ApplyAttributes(state);
+    var row = a as TableRow;
+    ColumnSpan = Span(state.GetAttribute("colspan"));
+    RowSpan = Span(state.GetAttribute("rowspan"));
+    if (row != null && (ColumnSpan > 1 || RowSpan > 1))
+      row.h = true;
+  }
+
+  private static int Span(string value)
+  {
+    int span;
+    return int.TryParse(value, out span) && span > 1 ? span : 1;
+  }
+}
