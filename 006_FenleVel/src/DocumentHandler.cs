@@ -96,7 +96,7 @@ internal abstract class DocumentHandler : IDisposable
         SerializerBase s = sender as SerializerBase;
         // Maps the serializer's completion fraction into this document's part of the overall
         // progress range.
-        Document.OnLongOperation(s.Options.Interpolate(e.Complete), false);
+        Document.OnLongOperation(s.ProgressRange.Interpolate(e.Complete), false);
     }
 
     protected C1PrintDocument DeserializeDocument(System.IO.Stream stream, DoubleRange range)
@@ -105,7 +105,7 @@ internal abstract class DocumentHandler : IDisposable
         // A range containing NaN turns off progress reporting.
         if (!range.HasNaN)
         {
-            s.Options = range;
+            s.ProgressRange = range;
             s.LongOperation += new LongOperationEventHandler(OnLongOperation);
         }
 
@@ -122,7 +122,7 @@ internal abstract class DocumentHandler : IDisposable
     protected void SerializeDocument(C1PrintDocument doc, Stream stream, DoubleRange range)
     {
         SerializerBase s = doc.CreateSerializer(C1DocumentFormatEnum.C1db, range.HasNaN ? null : new LongOperationEventHandler(OnLongOperation));
-        s.Options = range;
+        s.ProgressRange = range;
         s.Serialize(stream, doc, C1DocumentFormatEnum.C1db);
     }
 

@@ -328,7 +328,7 @@ namespace C1.FenleVel
             OnLongOperation((double)progressCount / (double)j);
         }
 
-        internal DoubleRange Options
+        internal DoubleRange ProgressRange
         {
             get { return options; }
             set { options = value; }
