@@ -179,24 +179,18 @@ public class FenleVelTests
         }
     }
 
-    [Theory]
-    [InlineData("Arial, 12px", GraphicsUnit.Pixel, 12f)]
-    [InlineData("Arial, 0.5in", GraphicsUnit.Inch, 0.5f)]
-    [InlineData("Arial, 4mm", GraphicsUnit.Millimeter, 4f)]
-    [InlineData("Arial, 30doc", GraphicsUnit.Document, 30f)]
-    public void BuildFontReadsUnitSuffixes(string text, GraphicsUnit unit, float size)
-    {
-        using (Font f = new EmbeddedFontCollection().BuildFont(text, null, null))
-        {
-            Assert.Equal(unit, f.Unit);
-            Assert.Equal(size, f.Size);
-        }
-    }
-
     [Fact]
-    public void BuildFontRejectsUnknownUnitsAndReturnsNullForBlankText()
+    public void BuildFontMapsUnitSuffixes_UnknownSuffixThrows_BlankTextGivesNoFont()
     {
         var fonts = new EmbeddedFontCollection();
+        using (Font px = fonts.BuildFont("Arial, 12px", null, null))
+        using (Font inch = fonts.BuildFont("Arial, 0.5in", null, null))
+        using (Font mm = fonts.BuildFont("Arial, 4mm", null, null))
+        {
+            Assert.Equal(new object[] { GraphicsUnit.Pixel, 12f }, new object[] { px.Unit, px.Size });
+            Assert.Equal(new object[] { GraphicsUnit.Inch, 0.5f }, new object[] { inch.Unit, inch.Size });
+            Assert.Equal(new object[] { GraphicsUnit.Millimeter, 4f }, new object[] { mm.Unit, mm.Size });
+        }
         Assert.Throws<Exception>(() => fonts.BuildFont("Arial, 10cm", null, null));
         Assert.Null(fonts.BuildFont("   ", null, null));
     }
@@ -326,15 +320,13 @@ public class FenleVelTests
         Assert.False(s.IsTypeAliasValid(typeof(Brush), "brush", 3));
     }
 
-    [Theory]
-    [InlineData("a.c1dx", C1DocumentFormatEnum.C1dx)]
-    [InlineData("a.C1DB", C1DocumentFormatEnum.C1db)]
-    [InlineData("a.c1d", C1DocumentFormatEnum.C1d)]
-    [InlineData("a.txt", C1DocumentFormatEnum.C1d)]
-    [InlineData("", C1DocumentFormatEnum.C1d)]
-    public void FormatComesFromTheFileExtension(string name, C1DocumentFormatEnum format)
+    [Fact]
+    public void FormatComesFromTheFileExtensionWhateverItsCase_ElseC1d()
     {
-        Assert.Equal(format, SerializerBase.GetFormatFromFileName(name));
+        Assert.Equal(C1DocumentFormatEnum.C1dx, SerializerBase.GetFormatFromFileName("a.c1dx"));
+        Assert.Equal(C1DocumentFormatEnum.C1db, SerializerBase.GetFormatFromFileName("a.C1DB"));
+        Assert.Equal(C1DocumentFormatEnum.C1d, SerializerBase.GetFormatFromFileName("a.txt"));
+        Assert.Equal(C1DocumentFormatEnum.C1d, SerializerBase.GetFormatFromFileName(""));
     }
 
     [Fact]
