@@ -1084,18 +1084,27 @@ namespace C1.FenleVel
             get { return (_landscape ? _width : _height).ConvertUnit(UnitTypeEnum.Point, 72); }
         }
 
+        /// <summary>Takes paper, orientation and margins; without a printer to ask them of, the settings stay.</summary>
         public void AssignFrom(PageSettings ps)
         {
             if (ps == null)
                 return;
-            PaperSize paper = ps.PaperSize;
-            _width = new Unit(paper.Width, UnitTypeEnum.HundredthsOfAnInch);
-            _height = new Unit(paper.Height, UnitTypeEnum.HundredthsOfAnInch);
-            _landscape = ps.Landscape;
-            _left = new Unit(ps.Margins.Left, UnitTypeEnum.HundredthsOfAnInch);
-            _top = new Unit(ps.Margins.Top, UnitTypeEnum.HundredthsOfAnInch);
-            _right = new Unit(ps.Margins.Right, UnitTypeEnum.HundredthsOfAnInch);
-            _bottom = new Unit(ps.Margins.Bottom, UnitTypeEnum.HundredthsOfAnInch);
+            try
+            {
+                PaperSize paper = ps.PaperSize;
+                bool landscape = ps.Landscape;
+                Margins m = ps.Margins;
+                _width = new Unit(paper.Width, UnitTypeEnum.HundredthsOfAnInch);
+                _height = new Unit(paper.Height, UnitTypeEnum.HundredthsOfAnInch);
+                _landscape = landscape;
+                _left = new Unit(m.Left, UnitTypeEnum.HundredthsOfAnInch);
+                _top = new Unit(m.Top, UnitTypeEnum.HundredthsOfAnInch);
+                _right = new Unit(m.Right, UnitTypeEnum.HundredthsOfAnInch);
+                _bottom = new Unit(m.Bottom, UnitTypeEnum.HundredthsOfAnInch);
+            }
+            catch (InvalidPrinterException)
+            {
+            }
         }
 
         public void AssignFrom(C1PageSettings source)
