@@ -164,10 +164,10 @@ namespace C1.Win.FlexGrid
                 _layoutDirty = true;
                 Invalidate();
             }
-            ApplyScroll();
+            ApplyScroll(false);
         }
 
-        void ApplyScroll()
+        void ApplyScroll(bool invalidate = true)
         {
             int maxY = Math.Max(0, _rowTop[_rowTop.Length - 1] - _viewH);
             int maxX = Math.Max(0, _colLeft[_colLeft.Length - 1] - _viewW);
@@ -184,7 +184,8 @@ namespace C1.Win.FlexGrid
                 ctl.SetBounds(0, y, _viewW, ctl.Height);
                 ctl.Visible = row.IsShown && y >= _fixedHeight && y < _viewH;
             }
-            Invalidate();
+            if (invalidate)
+                Invalidate();
         }
 
         /// <summary>Hides the rows under collapsed nodes.</summary>
@@ -577,7 +578,7 @@ namespace C1.Win.FlexGrid
 
         protected override void OnMouseDown(MouseEventArgs e)
         {
-            var before = new BeforeMouseDownEventArgs(e.Button, e.Clicks, e.X, e.Y);
+            var before = new BeforeMouseDownEventArgs(e.Button, e.X, e.Y);
             BeforeMouseDown?.Invoke(this, before);
             if (before.Cancel)
                 return;
@@ -628,7 +629,7 @@ namespace C1.Win.FlexGrid
             }
             if (_down != null && (e.Button & MouseButtons.Left) != 0)
             {
-                if (!_dragging && AllowDragging != AllowDraggingEnum.None && Math.Abs(e.X - _down.X) + Math.Abs(e.Y - _down.Y) > 4)
+                if (!_dragging && AllowDragging != AllowDraggingEnum.None && Math.Abs(e.X - _down.Point.X) + Math.Abs(e.Y - _down.Point.Y) > 4)
                     _dragging = true;
                 if (_dragging)
                 {

@@ -45,7 +45,7 @@ namespace C1.Win.FlexGrid
     public struct CellRange
     {
         internal C1FlexGridBase _grid;
-        public int r1, c1, r2, c2;
+        internal int r1, c1, r2, c2;
 
         internal CellRange(C1FlexGridBase grid, int row1, int col1, int row2, int col2)
         {
@@ -75,8 +75,6 @@ namespace C1.Win.FlexGrid
         public int Row { get; }
         public int Column { get; }
         public Point Point { get; }
-        public int X => Point.X;
-        public int Y => Point.Y;
     }
 
     /// <summary>Field lookups by position and by name that grid tools use.</summary>
@@ -102,13 +100,12 @@ namespace C1.Win.FlexGrid
 
     public class BeforeMouseDownEventArgs : CancelEventArgs
     {
-        public BeforeMouseDownEventArgs(MouseButtons button, int clicks, int x, int y)
+        public BeforeMouseDownEventArgs(MouseButtons button, int x, int y)
         {
-            Button = button; Clicks = clicks; X = x; Y = y;
+            Button = button; X = x; Y = y;
         }
 
         public MouseButtons Button { get; }
-        public int Clicks { get; }
         public int X { get; }
         public int Y { get; }
     }
@@ -188,7 +185,7 @@ namespace C1.Win.FlexGrid
         public int Col { get; }
         public Rectangle Bounds { get; }
         public CellStyle Style { get; set; }
-        public string Text { get; set; }
+        internal string Text { get; set; }
         public Image Image { get; set; }
         public bool Handled { get; set; }
 
