@@ -5,6 +5,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Windows.Automation.Provider;
 using System.Windows.Forms;
 
 namespace C1.Win.FlexGrid
@@ -50,6 +51,10 @@ namespace C1.Win.FlexGrid
                     return (int)Math.Round(g.DpiX);
             }
         }
+
+        /// <summary>The grid's UI Automation element (a pane describing the grid control).</summary>
+        public IRawElementProviderFragment UiaElement => _uiaElement ?? (_uiaElement = new C1.Win.Accessibility.Items.UiaPane(null, this));
+        IRawElementProviderFragment _uiaElement;
 
         public bool VerticalScrollBarIsVisible { get { EnsureLayout(); return _vsbShown; } }
         public int VerticalScrollBarWidth => SystemInformation.VerticalScrollBarWidth;
