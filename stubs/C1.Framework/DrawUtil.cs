@@ -252,6 +252,7 @@ namespace C1.Framework
         internal static TextFormatFlags TextFlags(Style s, bool rtl)
         {
             var f = TextFormatFlags.NoPrefix | TextFormatFlags.PreserveGraphicsClipping;
+            if (!s.FontPadding) f |= TextFormatFlags.NoPadding;
             switch (AlignUtil.Kind(s.HorizontalAlignment))
             {
                 case AlignUtil.Center: f |= TextFormatFlags.HorizontalCenter; break;
@@ -266,21 +267,22 @@ namespace C1.Framework
             }
             if (s.WordWrap) f |= TextFormatFlags.WordBreak; else f |= TextFormatFlags.SingleLine;
             if (s.Trimming == StringTrimming.EllipsisCharacter || s.Trimming == StringTrimming.EllipsisWord) f |= TextFormatFlags.EndEllipsis;
-            if (rtl) f |= TextFormatFlags.RightToLeft;
+            if (rtl || s.TextDirection == TextDirection.RightToLeft) f |= TextFormatFlags.RightToLeft;
             return f;
         }
+
+        static bool IsRotated(TextDirection d) =>
+            d == TextDirection.Rotate90 || d == TextDirection.Rotate270 || d == TextDirection.Up || d == TextDirection.Down;
 
         /// <summary>Size of text in a font; maxWidth &gt; 0 wraps at that width.</summary>
         internal static Size MeasureText(Graphics g, string text, Font font, Style s, int maxWidth)
         {
             if (string.IsNullOrEmpty(text)) text = " ";
             var flags = TextFlags(s, false) & ~(TextFormatFlags.HorizontalCenter | TextFormatFlags.Right | TextFormatFlags.VerticalCenter | TextFormatFlags.Bottom);
-            bool rotated = s.TextDirection != TextDirection.Normal;
+            bool rotated = IsRotated(s.TextDirection);
             Size proposed = maxWidth > 0 && s.WordWrap && !rotated ? new Size(maxWidth, int.MaxValue) : new Size(int.MaxValue, int.MaxValue);
             if (proposed.Width == int.MaxValue) flags = (flags & ~TextFormatFlags.WordBreak) | TextFormatFlags.SingleLine;
             Size sz = TextRenderer.MeasureText(g, text, font, proposed, flags);
-            Thickness fp = s.FontPadding;
-            sz = new Size(sz.Width + fp.Width, sz.Height + fp.Height);
             return rotated ? new Size(sz.Height, sz.Width) : sz;
         }
 
@@ -288,15 +290,14 @@ namespace C1.Framework
         internal static void DrawText(Graphics g, string text, Font font, Color color, Style s, Rectangle r, bool rtl)
         {
             if (string.IsNullOrEmpty(text) || r.Width <= 0 || r.Height <= 0) return;
-            r = s.FontPadding.Deflate(r);
             var flags = TextFlags(s, rtl);
-            if (s.TextDirection == TextDirection.Normal)
+            if (!IsRotated(s.TextDirection))
             {
                 TextRenderer.DrawText(g, text, font, r, color, flags);
                 return;
             }
             var state = g.Save();
-            bool cw = s.TextDirection == TextDirection.Rotate90;
+            bool cw = s.TextDirection == TextDirection.Rotate90 || s.TextDirection == TextDirection.Down;
             g.TranslateTransform(r.X + (cw ? r.Width : 0), r.Y + (cw ? 0 : r.Height));
             g.RotateTransform(cw ? 90 : 270);
             using (var br = new SolidBrush(color))

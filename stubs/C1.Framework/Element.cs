@@ -139,6 +139,9 @@ namespace C1.Framework
             _children.Clear();
         }
 
+        /// <summary>Called after children were added or removed.</summary>
+        internal virtual void OnChildrenChanged() { }
+
         /// <summary>Called when the element leaves the UI for good.</summary>
         protected virtual void FinalizeUI() { }
 
@@ -311,6 +314,9 @@ namespace C1.Framework
 
         protected virtual void OnRightToLeftChanged() { }
 
+        /// <summary>A mark the owner sets on an element it has already handled (e.g. during a focus walk).</summary>
+        public bool Validated { get; set; }
+
         public virtual string ToolTipText
         {
             get => _toolTipText;
@@ -464,23 +470,25 @@ namespace C1.Framework
         public int Right => _bounds.Right;
         public int Bottom => _bounds.Bottom;
 
-        /// <summary>Setting the width fixes it (AutoWidth off).</summary>
+        /// <summary>Setting the width fixes it (AutoWidth off); a negative width makes it follow the content again.</summary>
         public int Width
         {
             get => _bounds.Width;
             set
             {
+                if (value < 0) { SetFlags(ElementFlags.AutoWidth, true, false); SetDirty(); return; }
                 SetFlags(ElementFlags.AutoWidth, false, false);
                 SetBoundsCore(new Rectangle(_bounds.X, _bounds.Y, Math.Max(0, value), _bounds.Height), true);
             }
         }
 
-        /// <summary>Setting the height fixes it (AutoHeight off).</summary>
+        /// <summary>Setting the height fixes it (AutoHeight off); a negative height makes it follow the content again.</summary>
         public int Height
         {
             get => _bounds.Height;
             set
             {
+                if (value < 0) { SetFlags(ElementFlags.AutoHeight, true, false); SetDirty(); return; }
                 SetFlags(ElementFlags.AutoHeight, false, false);
                 SetBoundsCore(new Rectangle(_bounds.X, _bounds.Y, _bounds.Width, Math.Max(0, value)), true);
             }
@@ -908,6 +916,22 @@ namespace C1.Framework
         /// <summary>Paints what the element itself shows in its content rectangle.</summary>
         public virtual void RenderContent(Graphics g, Rectangle r) { }
 
+        /// <summary>Paints a content (a string or an image; null: nothing) in r with a style.</summary>
+        protected void RenderContent(Style style, Graphics g, object content, Rectangle r)
+        {
+            style = style ?? RenderStyle;
+            if (content is string text)
+            {
+                Color c = !style.ForeColor.IsEmpty ? style.ForeColor : GetForeColor(this, IsEnabled);
+                Painter.DrawText(g, text, style.Font ?? GetFont(this), c, style, r, RightToLeft);
+            }
+            else if (content is Image img)
+                Painter.DrawImage(g, img, r, style.ImageAlignment, style.ImageScaling);
+        }
+
+        /// <summary>True for elements that show only the part of their children inside their content area.</summary>
+        internal virtual bool ClipsChildren => false;
+
         internal void RenderChildren(Graphics g, Rectangle r)
         {
             if (_children == null) return;
@@ -916,7 +940,7 @@ namespace C1.Framework
             var state = g.Save();
             Rectangle cb = ContentBounds;
             cb.Offset(r.Location);
-            if (so != Point.Empty) g.SetClip(cb, CombineMode.Intersect);
+            if (so != Point.Empty || ClipsChildren) g.SetClip(cb, CombineMode.Intersect);
             foreach (Element c in _children.ToArray())
             {
                 if (c == null || !c.Visible || c.Width <= 0 || c.Height <= 0) continue;
@@ -1045,6 +1069,7 @@ namespace C1.Framework
             if (_owner != null && e?.Parent != null) e.Parent.Children.Remove(e);
             int i = base.Add(e);
             if (_owner != null && e != null) { e.SetParentInternal(_owner); _owner.SetDirty(); }
+            _owner?.OnChildrenChanged();
             return i;
         }
 
@@ -1064,6 +1089,7 @@ namespace C1.Framework
             }
             base.Insert(index, e);
             if (_owner != null && e != null) { e.SetParentInternal(_owner); _owner.SetDirty(); }
+            _owner?.OnChildrenChanged();
         }
 
         public override void InsertRange(int index, ICollection c)
@@ -1082,6 +1108,7 @@ namespace C1.Framework
             var e = (Element)base[index];
             base.RemoveAt(index);
             Detach(e);
+            _owner?.OnChildrenChanged();
         }
 
         public override void RemoveRange(int index, int count)
@@ -1094,6 +1121,7 @@ namespace C1.Framework
             var all = ToArray();
             base.Clear();
             foreach (Element e in all) Detach(e);
+            _owner?.OnChildrenChanged();
         }
 
         void Detach(Element e)

@@ -82,6 +82,7 @@ namespace C1.Framework
 
         public ValueElement() { }
         public ValueElement(Style style) : base(style) { }
+        public ValueElement(object value) { _value = value; }
         public ValueElement(Style style, object value) : base(style) { _value = value; }
 
         public object Value
@@ -224,10 +225,22 @@ namespace C1.Framework
         /// <summary>Clicks the button from code.</summary>
         public void PerformClick() => OnClick();
 
+        /// <summary>Enter clicks the focused button.</summary>
         public override void OnKeyDown(KeyEventArgs e)
         {
             base.OnKeyDown(e);
-            if (!e.Handled && (e.KeyCode == Keys.Space || e.KeyCode == Keys.Enter) && IsEnabled)
+            if (!e.Handled && e.KeyCode == Keys.Enter && IsEnabled)
+            {
+                e.Handled = true;
+                OnClick();
+            }
+        }
+
+        /// <summary>Space clicks the focused button when released.</summary>
+        public override void OnKeyUp(KeyEventArgs e)
+        {
+            base.OnKeyUp(e);
+            if (!e.Handled && e.KeyCode == Keys.Space && IsEnabled)
             {
                 e.Handled = true;
                 OnClick();

@@ -51,6 +51,9 @@ namespace C1.Framework
         public GridRow() { }
         public GridRow(Style style) : base(style) { }
 
+        /// <summary>Fixes the row's height.</summary>
+        public void SetHeight(int height) => Height = height;
+
         /// <summary>Height of the row including the cells that span into the rows below (-1: not set).</summary>
         public int SpanHeight { get; set; } = -1;
 
@@ -148,6 +151,9 @@ namespace C1.Framework
 
         public new GridColumn this[int index] => (GridColumn)base[index];
 
+        /// <summary>The last column (null when there is none).</summary>
+        public GridColumn Last => Count > 0 ? this[Count - 1] : null;
+
         /// <summary>Adds an auto-width column.</summary>
         public GridColumn Add()
         {
@@ -159,7 +165,7 @@ namespace C1.Framework
         public override int Add(object value)
         {
             int i = base.Add((GridColumn)value);
-            _grid.SetDirty();
+            _grid?.SetDirty();
             return i;
         }
     }

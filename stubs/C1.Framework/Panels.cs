@@ -52,6 +52,12 @@ namespace C1.Framework
     {
         public StackPanel() { }
         public StackPanel(Style style) : base(style) { }
+
+        /// <summary>A stack panel laying its children side by side (horizontal) or one below the other.</summary>
+        public StackPanel(Style style, bool horizontal) : base(style)
+        {
+            Orientation = horizontal ? Orientation.Horizontal : Orientation.Vertical;
+        }
     }
 
     /// <summary>Children in rows from left to right; a child that does not fit starts a new row.</summary>

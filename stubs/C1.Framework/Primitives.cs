@@ -55,6 +55,9 @@ namespace C1.Framework
     {
         public static readonly Corners Empty = new Corners(0);
 
+        /// <summary>A small radius on all four corners (rounded glyph boxes).</summary>
+        public static readonly Corners All = new Corners(3);
+
         public Corners(int all) : this(all, all, all, all) { }
         public Corners(int leftTop, int rightTop, int leftBottom, int rightBottom)
         {
@@ -66,15 +69,9 @@ namespace C1.Framework
         public int LeftBottom { get; set; }
         public int RightBottom { get; set; }
         public bool IsEmpty => LeftTop == 0 && RightTop == 0 && LeftBottom == 0 && RightBottom == 0;
-        /// <summary>Same radius on all four corners (0 when they differ).</summary>
-        public int All => LeftTop == RightTop && LeftTop == LeftBottom && LeftTop == RightBottom ? LeftTop : 0;
 
-        /// <summary>Exchanges the top and the bottom radii (a box drawn upside down).</summary>
-        public void SwapTopBottom()
-        {
-            int lt = LeftTop, rt = RightTop;
-            LeftTop = LeftBottom; RightTop = RightBottom; LeftBottom = lt; RightBottom = rt;
-        }
+        /// <summary>The corners with the top and the bottom radii exchanged (a box drawn upside down).</summary>
+        public Corners SwapTopBottom() => new Corners(LeftBottom, RightBottom, LeftTop, RightTop);
 
         internal Corners Mirror() => new Corners(RightTop, LeftTop, RightBottom, LeftBottom);
 
@@ -175,8 +172,18 @@ namespace C1.Framework
     public enum TextDirection
     {
         Normal = 0,
+        /// <summary>Turned a quarter clockwise (reads top to bottom).</summary>
         Rotate90 = 1,
+        /// <summary>Turned a quarter anticlockwise (reads bottom to top).</summary>
         Rotate270 = 2,
+        /// <summary>Reads bottom to top (as Rotate270).</summary>
+        Up = 3,
+        /// <summary>Reads top to bottom (as Rotate90).</summary>
+        Down = 4,
+        /// <summary>Horizontal, left to right.</summary>
+        LeftToRight = 5,
+        /// <summary>Horizontal, right to left.</summary>
+        RightToLeft = 6,
     }
 
     /// <summary>Kind of gradient used to fill a background.</summary>

@@ -68,6 +68,8 @@ namespace C1.Framework
 
         public override Point GetScrollOrigin() => _pos;
 
+        internal override bool ClipsChildren => true;
+
         /// <summary>Scrolls so an element inside the content is visible.</summary>
         public void ScrollIntoView(Element element)
         {
@@ -79,6 +81,20 @@ namespace C1.Framework
             if (er.Top - p.Y < cb.Top) p.Y = er.Top - cb.Top;
             if (er.Right - p.X > cb.Right) p.X = er.Right - cb.Right;
             if (er.Left - p.X < cb.Left) p.X = er.Left - cb.Left;
+            SetOffset(p);
+        }
+
+        /// <summary>Scrolls so a rectangle of the content element (in its coordinates) is visible.</summary>
+        public void ScrollIntoView(Rectangle bounds)
+        {
+            if (_content == null) return;
+            Rectangle cb = ContentBounds;
+            bounds.Offset(_content.Location);
+            Point p = _pos;
+            if (bounds.Bottom - p.Y > cb.Bottom) p.Y = bounds.Bottom - cb.Bottom;
+            if (bounds.Top - p.Y < cb.Top) p.Y = bounds.Top - cb.Top;
+            if (bounds.Right - p.X > cb.Right) p.X = bounds.Right - cb.Right;
+            if (bounds.Left - p.X < cb.Left) p.X = bounds.Left - cb.Left;
             SetOffset(p);
         }
 
@@ -406,8 +422,6 @@ namespace C1.Framework
             }
             finally { _syncing = false; }
             SyncBars();
-            foreach (var b in new[] { ScrollBarVertical, ScrollBarHorizontal })
-                if (b.Visible && b.IsDirty) b.Layout(g);
         }
 
         protected override void AlignChildren(Graphics g) { }

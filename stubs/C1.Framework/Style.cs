@@ -184,9 +184,14 @@ namespace C1.Framework
         public TextDirection TextDirection { get => Get("TextDirection", TextDirection.Normal); set => Set("TextDirection", value); }
         public bool WordWrap { get => Get("WordWrap", true); set => Set("WordWrap", value); }
         public StringTrimming Trimming { get => Get("Trimming", StringTrimming.None); set => Set("Trimming", value); }
-        /// <summary>Extra room around measured text.</summary>
-        public Thickness FontPadding { get => Get("FontPadding", Thickness.Empty); set => Set("FontPadding", value); }
-        public TextFormatFlags TFormatFlags { get => Get("TFormatFlags", TextFormatFlags.Default); set => Set("TFormatFlags", value); }
+        /// <summary>True: text is measured and drawn with the font's own side padding (else without).</summary>
+        public bool FontPadding { get => Get("FontPadding", false); set => Set("FontPadding", value); }
+        /// <summary>The text format flags text is drawn with (set, or following the alignment and wrapping).</summary>
+        public TextFormatFlags TFormatFlags
+        {
+            get => HasValue("TFormatFlags") ? Get("TFormatFlags", TextFormatFlags.Default) : Painter.TextFlags(this, RightToLeft);
+            set => Set("TFormatFlags", value);
+        }
         /// <summary>Format string used by elements that show values (dates ...).</summary>
         public string Format { get => Get<string>("Format", null); set => Set("Format", value); }
         public int Indent { get => Get("Indent", 0); set => Set("Indent", value); }
