@@ -32,7 +32,7 @@ internal class BandGridBehavior : IBandAttachable, IDisposable
     private bool IsCol(C1FlexGrid flexGrid, int col)
     {
         // Band columns are the non-fixed columns left of LeftMostCol.
-        return col >= flexGrid.Cols.Fixed && col < _extender.LeftMostCol;
+        return col >= flexGrid.Cols.Fixed && col < _extender.TotalColCount;
     }
 
     private bool IsCollapsedImage(C1FlexGrid flexGrid, int row, int col, Point mousePos)
@@ -76,8 +76,8 @@ internal class BandGridBehavior : IBandAttachable, IDisposable
         IBandLayout layout = _extender.Layout;
         // Finds the first visible row of the band levels; the arrow applies only when that row is
         // the row asked about.
-        int topMostRow = Math.Max(0, layout.TopMostRow);
-        int bottomMostRow = Math.Min(flexGrid.Rows.Count, layout.TopMostRow + layout.LevelCount);
+        int topMostRow = Math.Max(0, layout.OffsetRow);
+        int bottomMostRow = Math.Min(flexGrid.Rows.Count, layout.OffsetRow + layout.LevelCount);
         int rowIndex = topMostRow;
         for (; rowIndex < bottomMostRow; rowIndex++)
         {
@@ -87,8 +87,8 @@ internal class BandGridBehavior : IBandAttachable, IDisposable
         if (rowIndex != row) return false;
         // Scans from the rightmost band column leftwards and jumps to each band's start column, so
         // only the rightmost merged band counts.
-        int rightMostCol = Math.Min(flexGrid.Cols.Count - 1, layout.RightMostCol + layout.RowCount - 1);
-        for (int colIndex = rightMostCol; colIndex >= layout.RightMostCol && colIndex >= 0; colIndex--)
+        int rightMostCol = Math.Min(flexGrid.Cols.Count - 1, layout.OffsetColumn + layout.RowCount - 1);
+        for (int colIndex = rightMostCol; colIndex >= layout.OffsetColumn && colIndex >= 0; colIndex--)
         {
             if (colIndex < col) return false;
             if (flexGrid.Cols[colIndex].Visible)
@@ -96,7 +96,7 @@ internal class BandGridBehavior : IBandAttachable, IDisposable
                 IBand band = _extender.FindBand(rowIndex, colIndex);
                 if (band != null)
                 {
-                    IBandNode bandInfo = layout.GetBandInfo(band);
+                    IBandNode bandInfo = layout.FindInfo(band);
                     if (bandInfo != null)
                     {
                         if (!bandInfo.IsMerged)
@@ -159,7 +159,7 @@ internal class BandGridBehavior : IBandAttachable, IDisposable
                     // the grid drawing over it.
                     eargs.DrawCell();
 
-                    Image img = eargs.Row == _extender.Layout.TopMostRow ?
+                    Image img = eargs.Row == _extender.Layout.OffsetRow ?
                         _resources.GetImage(BandState.Expanded, eargs.Style) :
                         _resources.GetImage(BandState.Collapsed, eargs.Style);
 
@@ -233,7 +233,7 @@ internal class BandGridBehavior : IBandAttachable, IDisposable
                     // Marks the click so the sort the grid raises for this header click is
                     // cancelled in BeforeSort.
                     _bandClicked = true;
-                    _extender.SetSuspended(!(hit.Row == _extender.Layout.TopMostRow));
+                    _extender.SetSuspended(!(hit.Row == _extender.Layout.OffsetRow));
                 }
             }
         }

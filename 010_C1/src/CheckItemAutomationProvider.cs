@@ -177,7 +177,7 @@ internal class CheckItemAutomationProvider : IRawElementProviderFragment, IRawEl
 		// and get null.
 		if (propertyId == AutomationElementIdentifiers.NameProperty.Id && _owner.Children.Count > 0)
 		{
-			return _grid?.Owner.GetRowName(_owner);
+			return _grid?.Owner.GetItemText(_owner);
 		}
 	   
 		else if (propertyId == AutomationElementIdentifiers.ControlTypeProperty.Id)
@@ -237,7 +237,7 @@ internal class CheckItemAutomationProvider : IRawElementProviderFragment, IRawEl
 
 	public void ScrollIntoView()
 	{
-		_grid.Owner.ScrollRowIntoView(_owner);
+		_grid.Owner.ScrollToRow(_owner);
 	}
 
 	public void SetFocus()

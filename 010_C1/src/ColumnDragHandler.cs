@@ -74,7 +74,7 @@ internal class ColumnDragHandler : IDragBandHandler
         if (_dragDestinationPoint != null)
         {
             Point dragDestinationPoint = _dragDestinationPoint.GetValueOrDefault();
-            IBandNode bandInfo = _extender.Layout.GetBandInfo(band);
+            IBandNode bandInfo = _extender.Layout.FindInfo(band);
             // The band's column extent is read from RowIndex and its row extent from RowSpan, so
             // the destination cell must fall inside that rectangle.
             if (bandInfo != null &&  
@@ -108,7 +108,7 @@ internal class ColumnDragHandler : IDragBandHandler
             IBand band = _extender.FindBand(0, argsForColumn.Col);
 
             _dragCursor = Cursor.Current;
-            _bandRect = band == null ? null : _extender.Layout.GetBandInfo(band);
+            _bandRect = band == null ? null : _extender.Layout.FindInfo(band);
         }
 
         InvalidateBandRect();
@@ -187,7 +187,7 @@ internal class ColumnDragHandler : IDragBandHandler
                 dstBands = _extender.Bands;
                 // Moving bands to the top level puts the band first when the drop lands left of
                 // RightMostCol, otherwise at the last index.
-                toPos = hit.Column < _extender.Layout.RightMostCol ? 0 : _extender.Bands.Count - 1;
+                toPos = hit.Column < _extender.Layout.OffsetColumn ? 0 : _extender.Bands.Count - 1;
             }
             else if (fromBand.Children.Count == 0)
             {
@@ -231,7 +231,7 @@ internal class ColumnDragHandler : IDragBandHandler
                 if (argsColPos == hit.Column)
                 {
                     dstBands = toBand.Children;
-                    IRowGroup bandInfo = (IRowGroup)_extender.Layout.GetBandInfo(toBand);
+                    IRowGroup bandInfo = (IRowGroup)_extender.Layout.FindInfo(toBand);
                     // Picks the index of the last child that starts at or left of the hit column;
                     // with no such child toPos stays -1.
                     for (int i = 0; i < bandInfo.Children.Count; i++)

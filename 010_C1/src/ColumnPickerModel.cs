@@ -44,7 +44,7 @@ internal class ColumnPickerModel
         // rebuilt from scratch.
         if (_bandedView.FlexGrid.ColumnPickerInfo.SearchMode != ColumnPickerSearchMode.None)
         {
-            _listControler.EnsureSearchPanel();
+            _listControler.AddSearchBox();
         }
 
         Items = new List<ColumnRef>();
@@ -52,7 +52,7 @@ internal class ColumnPickerModel
         // Merged indices must be cleared before adding bands, or columns claimed earlier stay
         // excluded.
         MergedColumnIndices.Clear();
-        MultiRowFields = new List<IMultiRowFieldInfo>(((IBandedGrid)_bandedView).Layout.GetFieldInfoList());
+        MultiRowFields = new List<IMultiRowFieldInfo>(((IBandedGrid)_bandedView).Layout.GetDataFields());
 
         // Add band after they are already added as a column item
         if (_bandedView.BandsColumnsRelation == BandsColumnsRelation.ColumnsBeforeBands)
@@ -85,7 +85,7 @@ internal class ColumnPickerModel
                 var columnItemModel = new ColumnRef(column);
                 Items.Add(columnItemModel);
                 ItemMap.Add(columnItemModel, new ColumnPickerItem(columnItemModel.Column));
-                _listControler.AddColumnPickerItem(columnItemModel, null);
+                _listControler.AddItem(columnItemModel, null);
             }
         }
     }
@@ -137,7 +137,7 @@ internal class ColumnPickerModel
             // ItemMap.Add throws if an equal ColumnRef was already added.
             ItemMap.Add(itemModel, new ColumnPickerBandItem(itemModel.Band));
 
-            _listControler.AddColumnPickerItem(itemModel, parent);
+            _listControler.AddItem(itemModel, parent);
             
             // Recursion is depth-first, so each band is followed by its descendants.
             AddBandColumnPickerTree(band.Children, itemModel);
@@ -159,7 +159,7 @@ internal class ColumnPickerModel
             {
                 if (text.Trim().Length == 0)
                 {
-                    _listControler.SetItemAsVisible(item, false);
+                    _listControler.SetItemHighlighted(item, false);
                 }
                 else
                 {
@@ -167,16 +167,16 @@ internal class ColumnPickerModel
                     // is scrolled into view.
                     if (item.Caption.IndexOf(text.Trim(), StringComparison.InvariantCultureIgnoreCase) >= 0)
                     {
-                        _listControler.SetItemAsVisible(item, true);
+                        _listControler.SetItemHighlighted(item, true);
                         if (!result)
                         {
-                            _listControler.ScrollToItem(item);
+                            _listControler.ScrollToColumn(item);
                             result = true;
                         }
                     }
                     else
                     {
-                        _listControler.SetItemAsVisible(item, false);
+                        _listControler.SetItemHighlighted(item, false);
                     }
                 }
             }

@@ -82,7 +82,7 @@ internal class ColumnPickerProvider : IRawElementProviderFragmentRoot, IScrollPr
 
         if (Owner.SearchBox is not null)
         {
-            var searchBox = Owner.SearchBox.Box;
+            var searchBox = Owner.SearchBox.SearchBox;
             // The search box may not have built its provider yet; in that case, wait for its
             // creation event and link it then.
             this.searchBoxProvider = searchBox.automation;
@@ -169,8 +169,8 @@ internal class ColumnPickerProvider : IRawElementProviderFragmentRoot, IScrollPr
         // The search box provider is dropped so the next Attach takes a fresh one.
         if (Owner.SearchBox is not null)
         {
-            Owner.SearchBox.Box.automation?.Detach();
-            Owner.SearchBox.Box.automation = null;
+            Owner.SearchBox.SearchBox.automation?.Detach();
+            Owner.SearchBox.SearchBox.automation = null;
         }
 
         // Item providers are detached but stay in children, so a later Attach adds a second set.
@@ -331,7 +331,7 @@ internal class ColumnPickerProvider : IRawElementProviderFragmentRoot, IScrollPr
             case NavigateDirection.FirstChild:
                 // The search box, when present, comes first among the children; the items follow
                 // it.
-                return searchBoxProvider ?? children?.FirstOrDefault();
+                return (IRawElementProviderFragment)searchBoxProvider ?? children?.FirstOrDefault();
 
             // The last child of the current element.
             case NavigateDirection.LastChild:

@@ -46,7 +46,7 @@ internal class MultiRowLayout : ParentBand
             {
                 mFixedRowIndex = rowIndex;
                 RowIndex = colIndex;
-                Host.AdjustForRowHeight = true;
+                Host.BandsOutsideColumns = true;
                 colIndex = 0;
                 rowIndex++;
                 while (rowIndex < mTable.Count)

@@ -997,7 +997,7 @@ namespace C1.Win.FlexGrid
             this.layout.SwapBands(offsetRow, offsetCol);
         }
 
-        public (System.Collections.Generic.IList<IMultiRowFieldInfo> headers, System.Collections.Generic.IList<IMultiRowFieldInfo> fields) GetHeaderAndFields(int offsetRow = 0, int offsetCol = 0)
+        public (System.Collections.Generic.IList<IMultiRowFieldInfo>, System.Collections.Generic.IList<IMultiRowFieldInfo>) GetHeaderAndFields(int offsetRow = 0, int offsetCol = 0)
         {
             this.RefreshBandsInfo(offsetRow, offsetCol);
 
@@ -1080,6 +1080,12 @@ namespace C1.Win.FlexGrid
                 return this.layout.ColumnCount;
             }
         }
+
+        bool global::IBandedGrid.BandHeadersShown => this.showBandHeaders;
+
+        bool global::IBandedGrid.HasBandHeaders => this.layout.ColumnCount > 0;
+
+        bool global::IBandedGrid.BandsOutsideColumns { get; set; }
 
         int global::IBandedGrid.TotalColCount // TotalColCount
         {

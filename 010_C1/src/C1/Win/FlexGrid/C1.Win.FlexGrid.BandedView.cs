@@ -808,9 +808,11 @@ namespace C1.Win.FlexGrid
         /// <summary>
         /// Both bands and corresponding FlexGrid's columns are defined, columns are displayed before bands.
         /// </summary>
-        ColumnsBeforeBands
+        ColumnsBeforeBands,
+        BandsButBandCorrespondsColumn
     }
 }
+#if false // GrapeCity.Common.ActivationState is built once, in 003_C1
 namespace GrapeCity.Common
 {
     /// <summary>
@@ -832,13 +834,14 @@ namespace GrapeCity.Common
         TrialExpired
     }
 }
+#endif
 
 /// <summary>
 /// TProduct is covariant and must be a cm with a public parameterless constructor, so an
 /// ILicenseInfo of a derived product can be used where one of its base is expected.
 /// </summary>
 interface ILicenseInfo<out TProduct>
-    where TProduct : cm, new()
+    where TProduct : C1.Util.Licensing.LicensedProduct, new()
 {
     GrapeCity.Common.ActivationState State { get; }
     string LicenseKey { get; }
@@ -932,6 +935,10 @@ interface IBandLayout : System.Collections.Generic.IList<IBandNode>, System.Coll
     void SwapBands(int first, int second);
     System.Collections.Generic.IList<C1.Win.FlexGrid.MultiRow.IMultiRowFieldInfo> GetHeaderFields();
     System.Collections.Generic.IList<C1.Win.FlexGrid.MultiRow.IMultiRowFieldInfo> GetDataFields();
+    int OffsetRow { get; }
+    int OffsetColumn { get; }
+    C1.Win.FlexGrid.IBand FindBand(int row, int col);
+    IBandNode FindInfo(C1.Win.FlexGrid.IBand band);
 }
 
 /// <summary>
@@ -945,6 +952,16 @@ interface IBandNode : System.IDisposable
     int ColumnIndex { get; }
     bool IsMerged { get; }
     void Activate(int index);
+    C1.Win.FlexGrid.IBand Band { get; }
+    IRowGroup Parent { get; }
+    int Row { get; }
+    int Column { get; }
+    int RowSpan { get; }
+    void Shift(int rowOffset, int colOffset);
+    C1.Win.FlexGrid.IBand FindBandAt(int row, int col);
+    IBandNode FindInfo(C1.Win.FlexGrid.IBand band);
+    System.Collections.Generic.IList<C1.Win.FlexGrid.MultiRow.IMultiRowFieldInfo> GetHeaders();
+    System.Collections.Generic.IList<C1.Win.FlexGrid.MultiRow.IMultiRowFieldInfo> GetFields();
 }
 
 /// <summary>
@@ -991,6 +1008,17 @@ interface IBandedGrid : IBandContainer
     /// paired call.
     /// </summary>
     void SetSuspended(bool suspended);
+    bool IsDesignTime { get; }
+    bool HideUnbandedColumns { get; set; }
+    int TotalRowCount { get; }
+    int TotalColCount { get; }
+    bool BandHeadersShown { get; }
+    bool HasBandHeaders { get; }
+    bool BandsOutsideColumns { get; set; }
+    void OnCaptionChanged(IBandNode node);
+    void OnVisibleChanged(IBandNode node);
+    void OnImageChanged(IBandNode node);
+    void Reset();
 }
 
 /// <summary>
@@ -1001,6 +1029,7 @@ interface IDragBandHandler
 {
     bool CanMoveBand(C1.Win.FlexGrid.IBand band);
     void ResetDrag();
+    bool IsDragging { get; }
     void OnDragStart(C1.Win.FlexGrid.DragRowColEventArgs e);
     void OnDragEnd(C1.Win.FlexGrid.DragRowColEventArgs e);
 }
