@@ -214,7 +214,7 @@ internal class BandGridBehavior : IBandAttachable, IDisposable
 
             HitTestInfo hit = flexGrid.HitTest(eargs.Location);
             // Only clicks released on the same cell they were pressed on are handled.
-            if (hit.Type != HitTestTypeEnum.Cell || hit.Point != _lastMouseDownPoint) return;
+            if (hit.Type != HitTestTypeEnum.ColumnHeader || hit.Point != _lastMouseDownPoint) return;
             
             if (!IsBandRowCol(flexGrid, hit.Row, hit.Column)) return;
             

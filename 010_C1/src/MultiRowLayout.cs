@@ -80,7 +80,7 @@ internal class MultiRowLayout : ParentBand
 
     protected override void SetChildHeights(int rowIndex)
     {
-        if (rowIndex <= 0)
+        if (rowIndex > 0)
         {
             for (int i = mTable.Count; i < rowIndex; i++)
                 mTable.Add(new List<IBandNode>());

@@ -406,7 +406,7 @@ internal class ThemeReader
 	}
 
 	/// <summary>
-	/// Read a Blend instance from a selected path. It the path doesnt not exists null is returned.
+	/// Read a Blend instance from a selected path. It the path doesnt not exists the default value is returned.
 	/// </summary>
 	/// <param name="path">The path to the selected value</param>
 	/// <param name="defaultValue">The default value to use.</param>
@@ -414,7 +414,7 @@ internal class ThemeReader
 	public Blend GetBlend(string path, Blend defaultValue)
 	{
 		if (HasValue(path)) return (Blend)getBlendMethod.Invoke(themeInstance, new object[] { path });
-		return null;
+		return defaultValue;
 	}
 	#endregion
 
@@ -430,7 +430,7 @@ internal class ThemeReader
 	}
 
 	/// <summary>
-	/// Read a ColorBlend instance from a selected path. It the path doesnt not exists null is returned.
+	/// Read a ColorBlend instance from a selected path. It the path doesnt not exists the default value is returned.
 	/// </summary>
 	/// <param name="path">The path to the selected value</param>
 	/// <param name="defaultValue">The default value to use.</param>
@@ -438,7 +438,7 @@ internal class ThemeReader
 	public ColorBlend GetColorBlend(string path, ColorBlend defaultValue)
 	{
 		if (HasValue(path)) return (ColorBlend)getColorBlendMethod.Invoke(themeInstance, new object[] { path });
-		return null;
+		return defaultValue;
 	}
 	#endregion
 

@@ -96,8 +96,9 @@ namespace C1.Win.FlexGrid.View
 
         /// <summary>
         /// Lays the grid out from Headers and DataFields: removes the captions the last pass wrote,
-        /// makes as many header rows as the header fields reach and writes each field's caption into
-        /// all of its cells (the grid merges equal fixed cells), then moves the data columns into place.
+        /// moves the data columns into place, makes as many header rows as the header and data fields
+        /// reach and writes each field's caption into all of its header cells (a data field's caption
+        /// is its column's header; header fields are written over them; the grid merges equal fixed cells).
         /// </summary>
         protected virtual void UpdateGrid()
         {
@@ -109,11 +110,19 @@ namespace C1.Win.FlexGrid.View
                 row._values.Remove(col);
             _written.Clear();
 
-            IList<IMultiRowFieldInfo> headers = Headers ?? NoFields;
-            if (headers.Count > 0)
+            IList<IMultiRowFieldInfo> fields = DataFields ?? NoFields;
+            foreach (IMultiRowFieldInfo field in fields.OrderBy(f => f.FirstCol))
             {
-                grid.Rows.Fixed = headers.Max(h => h.LastRow) + 1;
-                foreach (IMultiRowFieldInfo field in headers)
+                int index = grid.Cols.IndexOf(field.Name);
+                if (index >= 0 && index != field.FirstCol && field.FirstCol >= 0 && field.FirstCol < grid.Cols.Count)
+                    grid.Cols.Move(index, field.FirstCol);
+            }
+
+            List<IMultiRowFieldInfo> captions = fields.Concat(Headers ?? NoFields).ToList();
+            if (captions.Count > 0)
+            {
+                grid.Rows.Fixed = captions.Max(h => h.LastRow) + 1;
+                foreach (IMultiRowFieldInfo field in captions)
                 {
                     for (int r = Math.Max(0, field.FirstRow); r <= field.LastRow && r < grid.Rows.Fixed; r++)
                     {
@@ -124,13 +133,6 @@ namespace C1.Win.FlexGrid.View
                         }
                     }
                 }
-            }
-
-            foreach (IMultiRowFieldInfo field in (DataFields ?? NoFields).OrderBy(f => f.FirstCol))
-            {
-                int index = grid.Cols.IndexOf(field.Name);
-                if (index >= 0 && index != field.FirstCol && field.FirstCol >= 0 && field.FirstCol < grid.Cols.Count)
-                    grid.Cols.Move(index, field.FirstCol);
             }
             grid.EndUpdate();
             grid.Invalidate();

@@ -218,7 +218,7 @@ namespace C1.Win.FlexGrid
 
 namespace C1.Win.FlexGrid.ColumnPicker
 {
-    public enum ColumnPickerSearchMode { None }
+    public enum ColumnPickerSearchMode { None, Highlight }
 
     /// <summary>A view the grid can show to pick visible columns (set with C1FlexGrid.SetColumnPickerView).</summary>
     public interface IColumnPickerView

@@ -268,6 +268,7 @@ internal class BandLayout : System.Collections.ObjectModel.ObservableCollection<
         this.OffsetColumn = 0;
         this.LevelCount = 1;
         this.RowCount = 0;
+        this.maxLevel = 0;
 
         CollectionExtensions.ForEach<IBand>(bands, band =>
         {
@@ -415,7 +416,7 @@ internal class BandLayout : System.Collections.ObjectModel.ObservableCollection<
         }
     }
 }
-internal abstract class BandNode : IBandNode
+internal abstract class BandNode : IBandNode, IMultiRowFieldInfo
 {
     #region ** fields
     private int maxSpan;
@@ -635,13 +636,22 @@ internal abstract class BandNode : IBandNode
 
     public virtual System.Collections.Generic.IList<IMultiRowFieldInfo> GetHeaders() // GetHeaders
     {
-        return null;
+        return new IMultiRowFieldInfo[] { this };
     }
 
     public virtual System.Collections.Generic.IList<IMultiRowFieldInfo> GetFields() // GetFields
     {
-        return null;
+        return new IMultiRowFieldInfo[] { this };
     }
+    #endregion
+
+    #region ** IMultiRowFieldInfo (the cells this node covers, RowIndex columns wide)
+    string IMultiRowFieldInfo.Name => this.Band.Name;
+    string IMultiRowFieldInfo.Caption => this.Band.Caption;
+    int IMultiRowFieldInfo.FirstRow => this.Row;
+    int IMultiRowFieldInfo.LastRow => this.Row + this.RowSpan - 1;
+    int IMultiRowFieldInfo.FirstCol => this.Column;
+    int IMultiRowFieldInfo.LastCol => this.Column + this.RowIndex - 1;
     #endregion
 
     #region ** IDisposable
