@@ -390,9 +390,11 @@ namespace C1.Win.FlexGrid
             GridError?.Invoke(this, e);
         }
 
+        /// <summary>Sets the view the column-picker button (the top-left header cell) opens.</summary>
         public void SetColumnPickerView(IColumnPickerView view)
         {
             _columnPickerView = view;
+            HookColumnPickerButton();
         }
 
         string IFlexDataGrid.GetFieldNameByPos(int row, int col)

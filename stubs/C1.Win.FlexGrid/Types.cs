@@ -223,6 +223,12 @@ namespace C1.Win.FlexGrid.ColumnPicker
     /// <summary>A view the grid can show to pick visible columns (set with C1FlexGrid.SetColumnPickerView).</summary>
     public interface IColumnPickerView
     {
+        /// <summary>Size the grid gives the view's window.</summary>
+        System.Drawing.Size ViewDefaultSize { get; }
+        /// <summary>Builds the view's content before the grid shows it (theme: the grid's theme, or null).</summary>
+        void Initialize(object theme);
+        /// <summary>Drops what Initialize built, once the grid has closed the view.</summary>
+        void ReleaseResources();
     }
 
     /// <summary>An entry of a column picker list; Visible tells whether the entry is listed.</summary>
