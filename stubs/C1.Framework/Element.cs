@@ -400,16 +400,17 @@ namespace C1.Framework
             return e?.HostView?.Font ?? Control.DefaultFont;
         }
 
-        public static Color GetForeColor(Element e, bool enabled)
+        /// <summary>The text colour of an element: its render style's, else its ancestors', else the host
+        /// control's. With grayDisabled, a disabled element without a colour of its own gets GrayText.</summary>
+        public static Color GetForeColor(Element e, bool grayDisabled)
         {
             for (Element x = e; x != null; x = x._parent)
             {
                 var c = x.RenderStyle.ForeColor;
                 if (!c.IsEmpty) return c;
             }
-            var v = e?.HostView;
-            if (!enabled) return SystemColors.GrayText;
-            return v?.ForeColor ?? SystemColors.ControlText;
+            if (grayDisabled && e != null && !e.IsEnabled) return SystemColors.GrayText;
+            return e?.HostView?.ForeColor ?? SystemColors.ControlText;
         }
 
         public static Color GetBackColor(Element e)
@@ -922,7 +923,7 @@ namespace C1.Framework
             style = style ?? RenderStyle;
             if (content is string text)
             {
-                Color c = !style.ForeColor.IsEmpty ? style.ForeColor : GetForeColor(this, IsEnabled);
+                Color c = !style.ForeColor.IsEmpty ? style.ForeColor : GetForeColor(this, true);
                 Painter.DrawText(g, text, style.Font ?? GetFont(this), c, style, r, RightToLeft);
             }
             else if (content is Image img)

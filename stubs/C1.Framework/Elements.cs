@@ -68,8 +68,7 @@ namespace C1.Framework
         public override void RenderContent(Graphics g, Rectangle r)
         {
             var s = RenderStyle;
-            Color c = IsEnabled ? GetForeColor(this, true) : GetForeColor(this, false);
-            if (!IsEnabled && s == Style && Style.DisabledOrNull == null) c = SystemColors.GrayText;
+            Color c = GetForeColor(this, true);
             if (s.ForeBrush is SolidBrush sb && IsEnabled) c = sb.Color;
             Painter.DrawText(g, DisplayString, GetFont(this), c, s, r, RightToLeft);
         }

@@ -353,7 +353,7 @@ namespace C1.Framework
             if (_icon == null) return;
             Size sz = ScaleToDeviceDPI(_icon.Size);
             var ir = new Rectangle(r.X + (r.Width - sz.Width) / 2, r.Y + (r.Height - sz.Height) / 2, sz.Width, sz.Height);
-            Color c = !_color.IsEmpty ? _color : !_icon.Color.IsEmpty ? _icon.Color : GetForeColor(this, IsEnabled);
+            Color c = !_color.IsEmpty ? _color : !_icon.Color.IsEmpty ? _icon.Color : GetForeColor(this, true);
             if (!IsEnabled) c = SystemColors.GrayText;
             _icon.Draw(g, ir, c);
         }

@@ -225,17 +225,25 @@ namespace C1.Framework
                 ControlPaint.DrawBorder3D(g, r, Border3DStyle.Sunken);
         }
 
-        /// <summary>The monitor DPI (Mono's Control lacks DeviceDpi).</summary>
+        static int _screenDpi;
+
+        /// <summary>The monitor DPI (Mono's Control lacks DeviceDpi): the screen's horizontal DPI.</summary>
         public new int DeviceDpi
         {
             get
             {
-                try
+                if (_screenDpi == 0)
                 {
-                    using (var g = IsHandleCreated ? CreateGraphics() : Graphics.FromHwnd(IntPtr.Zero))
-                        return (int)Math.Round(g.DpiX);
+                    try
+                    {
+                        using (var g = Graphics.FromHwnd(IntPtr.Zero)) _screenDpi = (int)Math.Round(g.DpiX);
+                    }
+                    catch (Exception ex) when (ex is ArgumentException || ex is OutOfMemoryException || ex is NotSupportedException)
+                    {
+                        _screenDpi = 96;
+                    }
                 }
-                catch { return 96; }
+                return _screenDpi;
             }
         }
 
@@ -393,6 +401,7 @@ namespace C1.Framework
                 _layoutPending = false;
             }
             finally { _inLayout = false; }
+            CheckDetached();
         }
 
         /// <summary>Lays out and returns the root element's size plus border when the view sizes to it.</summary>
@@ -449,6 +458,7 @@ namespace C1.Framework
             Graphics g = e.Graphics;
             g.TextRenderingHint = TextRenderingHint;
             EnsureLayout(g);
+            CheckDetached();
             UpdateHosts();
             if (_element != null && _element.Visible)
             {
@@ -544,14 +554,26 @@ namespace C1.Framework
             }
         }
 
+        /// <summary>An element left the tree; the view lets go of it once the tree has settled (a
+        /// panel that rebuilds its children re-adds them during its layout).</summary>
         internal void OnElementRemoved(Element e)
         {
-            if (_focused != null && (_focused == e || _focused.IsChildOf(e))) SetFocusedElement(null);
-            if (_hot != null && (_hot == e || _hot.IsChildOf(e))) { _hot.IsHot = false; _hot = null; }
-            if (_captured != null && (_captured == e || _captured.IsChildOf(e))) _captured = null;
-            _hover.RemoveAll(x => x == e || x.IsChildOf(e));
+            _checkDetached = true;
+        }
+
+        bool _checkDetached;
+
+        /// <summary>Drops the focused, hot, captured and hosting references to elements no longer shown here.</summary>
+        void CheckDetached()
+        {
+            if (!_checkDetached) return;
+            _checkDetached = false;
+            if (_focused != null && _focused.HostView != this) SetFocusedElement(null);
+            if (_hot != null && _hot.HostView != this) { _hot.IsHot = false; _hot = null; }
+            if (_captured != null && _captured.HostView != this) _captured = null;
+            _hover.RemoveAll(x => x.HostView != this);
             foreach (var h in _hosts.ToArray())
-                if (h == e || h.IsChildOf(e)) { h.Detach(); _hosts.Remove(h); }
+                if (h.HostView != this) { h.Detach(); _hosts.Remove(h); }
         }
 
         /// <summary>The next focusable element after (or before) element in tree order; with wrap the

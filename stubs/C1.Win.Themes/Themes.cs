@@ -361,7 +361,17 @@ namespace C1.Win.Themes
             if (_current != null) _current.Changed += OnStylesChanged;
         }
 
-        void OnStylesChanged(object sender, EventArgs e) => OnPropertyChanged("Styles");
+        bool _raising;
+
+        /// <summary>A value of the current styles changed: PropertyChanged("Styles") (not again while its
+        /// handlers run and set styles themselves).</summary>
+        void OnStylesChanged(object sender, EventArgs e)
+        {
+            if (_raising) return;
+            _raising = true;
+            try { OnPropertyChanged("Styles"); }
+            finally { _raising = false; }
+        }
 
         protected void OnPropertyChanged(string name) => PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(name));
 
