@@ -528,8 +528,6 @@ namespace C1.Framework
         // ================================================================ focus
         public Element FocusedElement => _focused;
 
-        internal bool FocusCues => ShowFocusCues;
-
         /// <summary>Moves the focus to an element (null: no element).</summary>
         public void Focus(Element element)
         {
