@@ -92,13 +92,15 @@ namespace C1.Framework
                 if (_control.Parent is XView) { _control.Parent.Controls.Remove(_control); }
                 return;
             }
-            if (_attachedTo != v)
+            bool attach = _attachedTo != v;
+            if (attach)
             {
                 _attachedTo?.UnregisterHost(this);
                 _attachedTo = v;
                 v.RegisterHost(this);
             }
             if (_control.Parent != v) v.Controls.Add(_control);
+            if (attach) ApplyStyle();
             Rectangle r = ContentBounds;
             Rectangle vb = ViewBounds;
             r.Offset(vb.Location);
@@ -148,7 +150,11 @@ namespace C1.Framework
         protected override void OnStateChanged(ElementFlags flags)
         {
             base.OnStateChanged(flags);
-            if (((flags & ElementFlags.Enabled) != 0) != Enabled) UpdateControlBounds();
+            if (((flags & ElementFlags.Enabled) != 0) != Enabled)
+            {
+                ApplyStyle();
+                UpdateControlBounds();
+            }
         }
     }
 
