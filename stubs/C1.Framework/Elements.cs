@@ -377,6 +377,7 @@ namespace C1.Framework
         {
             int size = ScaleToDeviceDPI(13);
             var bmp = new Bitmap(size, size);
+            _ownGlyph = bmp;
             using (var g = Graphics.FromImage(bmp))
             {
                 ButtonState st = _state == CheckState.Checked ? ButtonState.Checked : ButtonState.Normal;
@@ -388,11 +389,16 @@ namespace C1.Framework
             return bmp;
         }
 
+        Image _ownGlyph;
+
         protected override void LayoutChildren(Graphics g)
         {
             var old = _glyph.Image;
+            var own = _ownGlyph;
+            _ownGlyph = null;
             _glyph.Image = GetCheckboxImage();
-            if (old != null && old != _glyph.Image) old.Dispose();
+            // only the glyphs drawn here are disposed; an override may hand out cached images
+            if (old != null && old == own && old != _glyph.Image) old.Dispose();
             base.LayoutChildren(g);
         }
 

@@ -390,8 +390,16 @@ namespace C1.Framework
                         Size want = new Size(AutoW ? _element.Width + b : Width, AutoH ? _element.Height + b : Height);
                         if (want != Size)
                         {
-                            Size = want;
-                            continue;
+                            if (Dock == DockStyle.Fill && Parent is XViewHost host)
+                            {
+                                // a view filling its host: the host follows the element when it auto-sizes
+                                if (host.AutoSize && host.ClientSize != want) { host.ClientSize = want; continue; }
+                            }
+                            else if (Dock == DockStyle.None)
+                            {
+                                Size = want;
+                                continue;
+                            }
                         }
                     }
                     Size old = ScrollableRectangle.Size;
@@ -895,5 +903,9 @@ namespace C1.Framework
             base.OnGotFocus(e);
             _view?.Focus();
         }
+
+        /// <summary>The size the hosted view wants.</summary>
+        public override Size GetPreferredSize(Size proposedSize) =>
+            _view != null ? _view.GetPreferredSize(proposedSize) : base.GetPreferredSize(proposedSize);
     }
 }
