@@ -50,6 +50,29 @@ namespace C1.Framework
             RightToLeftSet = 1 << 22,
         }
 
+        /// <summary>System metrics for elements. Mono lacks the per-DPI metrics of
+        /// System.Windows.Forms.SystemInformation, so this class (found first by element code) gives
+        /// them scaled from the 96-DPI values, and hands the other metrics on.</summary>
+        protected static class SystemInformation
+        {
+            static int Scale(int value, int dpi) => dpi <= 0 ? value : (int)Math.Round(value * dpi / 96.0);
+
+            public static int GetVerticalScrollBarWidthForDpi(int dpi) =>
+                Scale(System.Windows.Forms.SystemInformation.VerticalScrollBarWidth, dpi);
+            public static int GetHorizontalScrollBarHeightForDpi(int dpi) =>
+                Scale(System.Windows.Forms.SystemInformation.HorizontalScrollBarHeight, dpi);
+            public static int VerticalScrollBarWidth => System.Windows.Forms.SystemInformation.VerticalScrollBarWidth;
+            public static int HorizontalScrollBarHeight => System.Windows.Forms.SystemInformation.HorizontalScrollBarHeight;
+            public static Size Border3DSize => System.Windows.Forms.SystemInformation.Border3DSize;
+            public static Size BorderSize => System.Windows.Forms.SystemInformation.BorderSize;
+            public static Size DoubleClickSize => System.Windows.Forms.SystemInformation.DoubleClickSize;
+            public static int DoubleClickTime => System.Windows.Forms.SystemInformation.DoubleClickTime;
+            public static bool HighContrast => System.Windows.Forms.SystemInformation.HighContrast;
+            public static Size MaxWindowTrackSize => System.Windows.Forms.SystemInformation.MaxWindowTrackSize;
+            public static int MouseWheelScrollLines => System.Windows.Forms.SystemInformation.MouseWheelScrollLines;
+            public static int KeyboardDelay => System.Windows.Forms.SystemInformation.KeyboardDelay;
+        }
+
         ElementFlags _flags = ElementFlags.IsDirty | ElementFlags.Visible | ElementFlags.Enabled
             | ElementFlags.AutoWidth | ElementFlags.AutoHeight | ElementFlags.ShowFocusRectangle | ElementFlags.Selectable;
         Element _parent;

@@ -255,7 +255,7 @@ namespace C1.Framework
         public RepeatButtonElement() { }
         public RepeatButtonElement(Style style) : base(style) { }
 
-        public int Delay { get; set; } = SystemInformation.KeyboardDelay * 250 + 250;
+        public int Delay { get; set; } = System.Windows.Forms.SystemInformation.KeyboardDelay * 250 + 250;
         public int Interval { get; set; } = 50;
 
         public override void OnMouseDown(MouseEventArgs e)

@@ -121,7 +121,7 @@ namespace C1.Framework
         public override bool OnMouseWheel(MouseEventArgs e)
         {
             Size max = MaxOffset;
-            int step = SystemInformation.MouseWheelScrollLines * 16 * e.Delta / 120;
+            int step = System.Windows.Forms.SystemInformation.MouseWheelScrollLines * 16 * e.Delta / 120;
             Point old = _pos;
             if (max.Height > 0) SetOffset(new Point(_pos.X, _pos.Y - step));
             else if (max.Width > 0) SetOffset(new Point(_pos.X - step, _pos.Y));
@@ -154,8 +154,8 @@ namespace C1.Framework
             Children.Add(LineDownButton);
             Children.Add(Thumb);
             Style = new Style { BackColor = SystemColors.ScrollBar };
-            if (horizontal) Height = SystemInformation.HorizontalScrollBarHeight;
-            else Width = SystemInformation.VerticalScrollBarWidth;
+            if (horizontal) Height = System.Windows.Forms.SystemInformation.HorizontalScrollBarHeight;
+            else Width = System.Windows.Forms.SystemInformation.VerticalScrollBarWidth;
         }
 
         public bool Horizontal => _horizontal;
@@ -202,7 +202,7 @@ namespace C1.Framework
 
         protected override void LayoutChildren(Graphics g)
         {
-            int thick = _horizontal ? (AutoHeight ? SystemInformation.HorizontalScrollBarHeight : Height) : (AutoWidth ? SystemInformation.VerticalScrollBarWidth : Width);
+            int thick = _horizontal ? (AutoHeight ? System.Windows.Forms.SystemInformation.HorizontalScrollBarHeight : Height) : (AutoWidth ? System.Windows.Forms.SystemInformation.VerticalScrollBarWidth : Width);
             SizeToContent(g, false, _horizontal ? new Size(thick * 3, thick) : new Size(thick, thick * 3));
             Rectangle cb = ContentBounds;
             int len = _horizontal ? cb.Width : cb.Height;
@@ -248,7 +248,7 @@ namespace C1.Framework
         public override bool OnMouseWheel(MouseEventArgs e)
         {
             int old = _value;
-            Value -= Math.Sign(e.Delta) * _small * SystemInformation.MouseWheelScrollLines;
+            Value -= Math.Sign(e.Delta) * _small * System.Windows.Forms.SystemInformation.MouseWheelScrollLines;
             return old != _value;
         }
 
@@ -383,8 +383,8 @@ namespace C1.Framework
             Size need = content?.Size ?? Size.Empty;
             SizeToContent(g, false, need);
             Rectangle cb = ContentBounds;
-            int vw = ScrollBarVertical.AutoWidth ? SystemInformation.VerticalScrollBarWidth : ScrollBarVertical.Width;
-            int hh = ScrollBarHorizontal.AutoHeight ? SystemInformation.HorizontalScrollBarHeight : ScrollBarHorizontal.Height;
+            int vw = ScrollBarVertical.AutoWidth ? System.Windows.Forms.SystemInformation.VerticalScrollBarWidth : ScrollBarVertical.Width;
+            int hh = ScrollBarHorizontal.AutoHeight ? System.Windows.Forms.SystemInformation.HorizontalScrollBarHeight : ScrollBarHorizontal.Height;
             bool v = false, h = false;
             Rectangle view = cb;
             for (int pass = 0; pass < 3; pass++)

@@ -210,7 +210,7 @@ namespace C1.Framework
         {
             base.OnMouseWheel(e);
             if (e is HandledMouseEventArgs h && h.Handled) return;
-            int step = SystemInformation.MouseWheelScrollLines * 16 * e.Delta / 120;
+            int step = System.Windows.Forms.SystemInformation.MouseWheelScrollLines * 16 * e.Delta / 120;
             if (_vbar.Visible) SetScrollOffset(new Point(_scrollPos.X, _scrollPos.Y - step), ScrollBars.Vertical);
             else if (_hbar.Visible) SetScrollOffset(new Point(_scrollPos.X - step, _scrollPos.Y), ScrollBars.Horizontal);
         }
