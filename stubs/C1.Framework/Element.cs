@@ -50,6 +50,29 @@ namespace C1.Framework
             RightToLeftSet = 1 << 22,
         }
 
+        /// <summary>System metrics for elements. Mono lacks the per-DPI metrics of
+        /// System.Windows.Forms.SystemInformation, so this class (found first by element code) gives
+        /// them scaled from the 96-DPI values, and hands the other metrics on.</summary>
+        protected static class SystemInformation
+        {
+            static int Scale(int value, int dpi) => dpi <= 0 ? value : (int)Math.Round(value * dpi / 96.0);
+
+            public static int GetVerticalScrollBarWidthForDpi(int dpi) =>
+                Scale(System.Windows.Forms.SystemInformation.VerticalScrollBarWidth, dpi);
+            public static int GetHorizontalScrollBarHeightForDpi(int dpi) =>
+                Scale(System.Windows.Forms.SystemInformation.HorizontalScrollBarHeight, dpi);
+            public static int VerticalScrollBarWidth => System.Windows.Forms.SystemInformation.VerticalScrollBarWidth;
+            public static int HorizontalScrollBarHeight => System.Windows.Forms.SystemInformation.HorizontalScrollBarHeight;
+            public static Size Border3DSize => System.Windows.Forms.SystemInformation.Border3DSize;
+            public static Size BorderSize => System.Windows.Forms.SystemInformation.BorderSize;
+            public static Size DoubleClickSize => System.Windows.Forms.SystemInformation.DoubleClickSize;
+            public static int DoubleClickTime => System.Windows.Forms.SystemInformation.DoubleClickTime;
+            public static bool HighContrast => System.Windows.Forms.SystemInformation.HighContrast;
+            public static Size MaxWindowTrackSize => System.Windows.Forms.SystemInformation.MaxWindowTrackSize;
+            public static int MouseWheelScrollLines => System.Windows.Forms.SystemInformation.MouseWheelScrollLines;
+            public static int KeyboardDelay => System.Windows.Forms.SystemInformation.KeyboardDelay;
+        }
+
         ElementFlags _flags = ElementFlags.IsDirty | ElementFlags.Visible | ElementFlags.Enabled
             | ElementFlags.AutoWidth | ElementFlags.AutoHeight | ElementFlags.ShowFocusRectangle | ElementFlags.Selectable;
         Element _parent;
@@ -400,16 +423,17 @@ namespace C1.Framework
             return e?.HostView?.Font ?? Control.DefaultFont;
         }
 
-        public static Color GetForeColor(Element e, bool enabled)
+        /// <summary>The text colour of an element: its render style's, else its ancestors', else the host
+        /// control's. With grayDisabled, a disabled element without a colour of its own gets GrayText.</summary>
+        public static Color GetForeColor(Element e, bool grayDisabled)
         {
             for (Element x = e; x != null; x = x._parent)
             {
                 var c = x.RenderStyle.ForeColor;
                 if (!c.IsEmpty) return c;
             }
-            var v = e?.HostView;
-            if (!enabled) return SystemColors.GrayText;
-            return v?.ForeColor ?? SystemColors.ControlText;
+            if (grayDisabled && e != null && !e.IsEnabled) return SystemColors.GrayText;
+            return e?.HostView?.ForeColor ?? SystemColors.ControlText;
         }
 
         public static Color GetBackColor(Element e)
@@ -909,7 +933,7 @@ namespace C1.Framework
             content.Offset(r.Location);
             RenderContent(g, content);
             RenderChildren(g, r);
-            if (Focused && ShowFocusRectangle && HostView != null && HostView.Focused && HostView.FocusCues)
+            if (Focused && ShowFocusRectangle && HostView != null && HostView.ContainsFocus)
                 ControlPaint.DrawFocusRectangle(g, Rectangle.Inflate((rtl ? s.Border.Mirror() : s.Border).Deflate(box), -1, -1));
         }
 
@@ -922,7 +946,7 @@ namespace C1.Framework
             style = style ?? RenderStyle;
             if (content is string text)
             {
-                Color c = !style.ForeColor.IsEmpty ? style.ForeColor : GetForeColor(this, IsEnabled);
+                Color c = !style.ForeColor.IsEmpty ? style.ForeColor : GetForeColor(this, true);
                 Painter.DrawText(g, text, style.Font ?? GetFont(this), c, style, r, RightToLeft);
             }
             else if (content is Image img)
