@@ -23,6 +23,7 @@ namespace Example
             foreach (var part in parts)
                 tabs.TabPages.Add(new TabPage(part.Name.Substring(4)) { Tag = part });
             tabs.Selected += (s, e) => Open(e.TabPage);
+            tabs.MouseClick += (s, e) => Open(tabs.SelectedTab);
             var first = tabs.TabPages.Cast<TabPage>().FirstOrDefault(p => p.Text == start);
             if (first != null)
                 tabs.SelectedTab = first;
