@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.Linq;
+using System.Drawing.Drawing2D;
 using System.Windows.Forms;
 
 namespace C1.Win.Map

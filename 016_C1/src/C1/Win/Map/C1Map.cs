@@ -110,7 +110,7 @@ namespace C1.Win.Map
       ((NotifyObject)tileLayer).a(this);
       // Handlers are attached last, after every part they may touch has been created.
       tileLayer.a += OnTileLayerChanged;
-      panTool.a += OnPanToolPan;
+      panTool.b += OnPanToolPan;
       zoomTool.a += OnZoomToolZoom;
     }
     #endregion

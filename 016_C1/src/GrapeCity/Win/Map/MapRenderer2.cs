@@ -61,7 +61,7 @@ namespace C1.Win.Map
             foreach (var layer in this.flexMap.Layers)
             {
                 var v = layer.Tag as VirtualLayer;
-                if (v != null && v.t_.a(this.flexMap, layer as VectorLayer))
+                if (v != null && v.t_.a(this.flexMap, layer.Tag as VectorLayer))
                 {
                     this.flexMap.SetFullRepaint(layer);
                 }
