@@ -28,10 +28,10 @@ internal class HttpDownloader
                 if (useDefaultCredentials)
                 {
                     httpClientHandler.UseDefaultCredentials = true;
-                    if (proxy != null)
-                    {
-                        httpClientHandler.Proxy = proxy;
-                    }
+                }
+                if (proxy != null)
+                {
+                    httpClientHandler.Proxy = proxy;
                 }
                 using (var client = new HttpClient(httpClientHandler))
                 {
@@ -86,10 +86,10 @@ internal class HttpDownloader
                 if (useDefaultCredentials)
                 {
                     httpClientHandler.Credentials = CredentialCache.DefaultCredentials;
-                    if (proxy != null)
-                    {
-                        httpClientHandler.Proxy = proxy;
-                    }
+                }
+                if (proxy != null)
+                {
+                    httpClientHandler.Proxy = proxy;
                 }
 
                 using (var client = new HttpClient(httpClientHandler))

@@ -78,7 +78,7 @@ namespace C1.Win.Map
             legends = new MapLegendsCollection();
 
             // Runs before the styles and the first paint are set up.
-            ProviderInfo.b(typeof(C1Map), this);
+            ProviderInfo.RequestLicense(typeof(C1Map), this);
 
       // Double buffering and painting everything in WM_PAINT avoid flicker while tiles are redrawn
       // during panning. ResizeRedraw repaints the whole map when the control changes size.
@@ -886,10 +886,10 @@ namespace C1.Win.Map
     {
       // Arrow keys are claimed as input keys so that they reach OnKeyDown instead of moving focus
       // to another control.
-      if(keyData.HasFlag(Keys.Up)
-        || keyData.HasFlag(Keys.Down)
-        || keyData.HasFlag(Keys.Left)
-        || keyData.HasFlag(Keys.Right))
+      if((keyData & Keys.KeyCode) == Keys.Up
+        || (keyData & Keys.KeyCode) == Keys.Down
+        || (keyData & Keys.KeyCode) == Keys.Left
+        || (keyData & Keys.KeyCode) == Keys.Right)
         return true;
 
       return base.IsInputKey(keyData);
