@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text;
 using C1.FlexMap;
 using C1.Win.Map;
@@ -170,6 +171,43 @@ namespace Part016
             scale.UpdateScale();
             Assert.Equal("5000 km", scale.MetricLabel);
             Assert.True(scale.MetricPixels > 25);
+        }
+
+        // A theme as the theme engine hands it to ThemeChanged: values by path.
+        public class Theme
+        {
+            public Dictionary<string, object> Values = new Dictionary<string, object>();
+            public bool HasValue(string path) => Values.ContainsKey(path);
+            public Color GetColor(string path) => (Color)Values[path];
+            public string GetEnumStr(string path) => Values[path].ToString();
+        }
+
+        [Fact]
+        public void ThemeSetsTheValuesTheUserLeft_KeepsTheUsersOwn_AndAThemeWithoutThemRestoresTheDefault()
+        {
+            // what C1Map.ThemeChanged does for the pan tool: its template (a clone of Default) applies the theme
+            const BindingFlags any = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static;
+            var template = typeof(C1Map).GetNestedType("StyleTemplateSettings", any);
+            var defaults = template.GetProperty("Default", any).GetValue(null);
+            var applied = template.GetMethod("Clone").Invoke(defaults, null);
+            var pan = template.GetProperty("PanSettings").GetValue(applied);
+            var apply = pan.GetType().GetMethod("ApplyToPanTool");
+            var tool = new MapPanTool(null);
+            Action<Theme> themeChanged = theme => apply.Invoke(pan, new[] { tool, template.GetProperty("PanSettings").GetValue(defaults), Activator.CreateInstance(apply.GetParameters()[2].ParameterType, theme) });
+            tool.PanStyle.BackColor2 = Color.Gold;
+
+            var green = new Theme();
+            green.Values["C1Map\\Pan\\Style\\BackColor"] = Color.Green;
+            green.Values["C1Map\\Pan\\Style\\BackColor2"] = Color.Yellow;
+            green.Values["C1Map\\Pan\\Style\\GradientStyle"] = GradientStyle.Radial;
+            themeChanged(green);
+            Assert.Equal(Color.Green, tool.PanStyle.BackColor);
+            Assert.Equal(GradientStyle.Radial, tool.PanStyle.GradientStyle);
+            Assert.Equal(Color.Gold, tool.PanStyle.BackColor2);
+
+            themeChanged(new Theme());
+            Assert.Equal(Color.FromArgb(243, 243, 243), tool.PanStyle.BackColor);
+            Assert.Equal(Color.Gold, tool.PanStyle.BackColor2);
         }
 
         static List<GeoGeometryRecord> Read(string xml) => GeoRssReader.Read(new MemoryStream(Encoding.UTF8.GetBytes(xml)));

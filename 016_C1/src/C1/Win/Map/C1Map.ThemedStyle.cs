@@ -117,7 +117,7 @@ namespace C1.Win.Map
         {
           // A theme without this entry gives the default template's value, so removing an entry
           // returns the property to the built-in look.
-          var alignment         = theme.f<ContentAlignment>(ThemeKey + "\\Alignment", defaults.Alignment);
+          var alignment         = theme.GetEnum<ContentAlignment>(ThemeKey + "\\Alignment", defaults.Alignment);
 
           // If the user has set their own alignment, the target differs from the recorded value
           // and keeps it; only the recorded value moves on.
@@ -157,7 +157,7 @@ namespace C1.Win.Map
           if (target.Border.Width == Border.Width) target.Border.Width = (float?)borderWidth;
           Border.Width = (float?)borderWidth;
 
-          var borderStyle        = theme.f<DashStyle?>(ThemeKey + "\\Border\\Style", defaults.Border.Style);
+          var borderStyle        = theme.GetEnum<DashStyle?>(ThemeKey + "\\Border\\Style", defaults.Border.Style);
 
           if (target.Border.Style == Border.Style) target.Border.Style = borderStyle;
           Border.Style      = borderStyle;
@@ -190,7 +190,7 @@ namespace C1.Win.Map
 
         if (ApplyGradientStyle)
         {
-          var gradientStyle     = theme.f<GradientStyle>(ThemeKey + "\\GradientStyle", defaults.GradientStyle);
+          var gradientStyle     = theme.GetEnum<GradientStyle>(ThemeKey + "\\GradientStyle", defaults.GradientStyle);
 
           if (target.GradientStyle == GradientStyle) target.GradientStyle = gradientStyle;
           GradientStyle     = gradientStyle;
@@ -211,7 +211,7 @@ namespace C1.Win.Map
           if (target.Stroke.Width == Stroke.Width) target.Stroke.Width = strokeWidth;
           Stroke.Width      = strokeWidth;
 
-          var strokeStyle         = theme.f<DashStyle>(ThemeKey + StrokeKey + "\\Style", defaults.Stroke.Style);
+          var strokeStyle         = theme.GetEnum<DashStyle>(ThemeKey + StrokeKey + "\\Style", defaults.Stroke.Style);
 
           if (target.Stroke.Style == Stroke.Style) target.Stroke.Style = strokeStyle;
           Stroke.Style      = strokeStyle;
@@ -290,7 +290,7 @@ namespace C1.Win.Map
         if (tool.Margin == this.Margin) tool.Margin = margin;
         this.Margin                                = margin;
 
-        var alignment                              = theme.f<ContentAlignment>(base.Name + "\\Alignment", defaults.Alignment);
+        var alignment                              = theme.GetEnum<ContentAlignment>(base.Name + "\\Alignment", defaults.Alignment);
 
         if (tool.Alignment == this.Alignment) tool.Alignment = alignment;
         this.Alignment                             = alignment;
@@ -358,7 +358,7 @@ namespace C1.Win.Map
         if (tool.Margin == base.Margin) tool.Margin = margin;
         base.Margin                                = margin;
 
-        var alignment                   = theme.f<ContentAlignment>(base.Name + "\\Alignment", defaults.Alignment);
+        var alignment                   = theme.GetEnum<ContentAlignment>(base.Name + "\\Alignment", defaults.Alignment);
 
         if (tool.Alignment == this.Alignment) tool.Alignment                    = alignment;
         this.Alignment                  = alignment;
@@ -404,7 +404,7 @@ namespace C1.Win.Map
         if (scale.Margin == this.Margin) scale.Margin = margin;
         this.Margin                                = margin;
 
-        var alignment                     = theme.f<ContentAlignment>(base.Name + "\\Alignment", defaults.Alignment);
+        var alignment                     = theme.GetEnum<ContentAlignment>(base.Name + "\\Alignment", defaults.Alignment);
 
         if (scale.Alignment == this.Alignment) scale.Alignment                    = alignment;
         this.Alignment                    = alignment;
