@@ -1,12 +1,8 @@
 using System;
 using System.Collections.ObjectModel;
 using System.Drawing;
-using System.Drawing.Drawing2D;
-using System.Linq;
 using System.Reflection;
-using System.Windows.Forms;
 using C1.FlexMap;
-using C1.Win.Map.Localization;
 
 namespace C1.Win.Map
 {
