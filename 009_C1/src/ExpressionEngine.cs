@@ -527,7 +527,7 @@ internal class ExpressionEngine : C1.ExpressionEditor.Engine.IEngine
         // "Unit Price" and position moves past ']'.
         string name = this.source.Substring(this.position + 1, count - 1);
         this.position += count + 1;
-        this.token = new ParsedToken(name, OperatorKind.x, OperatorGroup.f);
+        this.token = new ParsedToken(name, OperatorKind.Operand, OperatorGroup.Field);
     }
     protected virtual bool IsBracketStart(char c)
     {
@@ -569,7 +569,7 @@ internal class ExpressionEngine : C1.ExpressionEditor.Engine.IEngine
         this.position += count + 1;
         // Doubled quotes are collapsed after the bounds are known. For "a""b" the token value is
         // a"b.
-        this.token = new ParsedToken(text.Replace("\"\"", "\""), OperatorKind.x, OperatorGroup.e);
+        this.token = new ParsedToken(text.Replace("\"\"", "\""), OperatorKind.Operand, OperatorGroup.Constant);
     }
     protected virtual bool IsQuoteStart(char c)
     {
@@ -600,7 +600,7 @@ internal class ExpressionEngine : C1.ExpressionEditor.Engine.IEngine
             return;
         }
         this.position += count + 1;
-        this.token = new ParsedToken((object)date, OperatorKind.x, OperatorGroup.e);
+        this.token = new ParsedToken((object)date, OperatorKind.Operand, OperatorGroup.Constant);
     }
     protected virtual bool IsDateDelimiter(char c)
     {
@@ -695,7 +695,7 @@ internal class ExpressionEngine : C1.ExpressionEditor.Engine.IEngine
         }
         if (this.position >= this.length)
         {
-            this.token = new ParsedToken(null, OperatorKind.u, OperatorGroup.d);
+            this.token = new ParsedToken(null, OperatorKind.u, OperatorGroup.Group);
             return;
         }
         int count;
@@ -721,7 +721,7 @@ internal class ExpressionEngine : C1.ExpressionEditor.Engine.IEngine
             {
                 if (current == this.listSeparator)
                 {
-                    this.token = new ParsedToken((object)current, OperatorKind.v, OperatorGroup.d);
+                    this.token = new ParsedToken((object)current, OperatorKind.v, OperatorGroup.Group);
                     this.position++;
                     return;
                 }
@@ -807,7 +807,7 @@ internal class ExpressionEngine : C1.ExpressionEditor.Engine.IEngine
                 // the digits built up above are discarded.
                 number = ExpressionEngine.ParseNumber(this.source.Substring(this.position, count), this.culture);
             }
-            this.token = new ParsedToken((object)number, OperatorKind.x, OperatorGroup.e);
+            this.token = new ParsedToken((object)number, OperatorKind.Operand, OperatorGroup.Constant);
             this.position += count;
             return;
         }
@@ -856,7 +856,7 @@ internal class ExpressionEngine : C1.ExpressionEditor.Engine.IEngine
             this.token = keyword;
             return;
         }
-        this.token = new ParsedToken(name, OperatorKind.x, OperatorGroup.f);
+        this.token = new ParsedToken(name, OperatorKind.Operand, OperatorGroup.Field);
     }
     private static double ParseNumber(string text, System.Globalization.CultureInfo culture)
     {
@@ -876,7 +876,7 @@ internal class ExpressionEngine : C1.ExpressionEditor.Engine.IEngine
         int savedPosition = this.position;
         ParsedToken savedToken = this.token;
         this.ReadNextToken();
-        if (this.token.a != OperatorKind.s)
+        if (this.token.a != OperatorKind.OpenParen)
         {
             this.position = savedPosition;
             this.token = savedToken;
@@ -885,7 +885,7 @@ internal class ExpressionEngine : C1.ExpressionEditor.Engine.IEngine
         // An empty list "()" returns null as well, so it counts the same as no list at all.
         savedPosition = this.position;
         this.ReadNextToken();
-        if (this.token.a == OperatorKind.t || this.errors.Count > 0)
+        if (this.token.a == OperatorKind.CloseParen || this.errors.Count > 0)
         {
             return null;
         }
@@ -900,7 +900,7 @@ internal class ExpressionEngine : C1.ExpressionEditor.Engine.IEngine
         }
         // Arguments must end with the same kind of token that marks an empty list above. Otherwise
         // the error points at the last character read.
-        if (this.token.a != OperatorKind.t)
+        if (this.token.a != OperatorKind.CloseParen)
         {
             this.AddError(this.position - 1, 1, C1.ExpressionEditor.Engine.ErrorType.CanNotFindFinalBracket);
             return null;
@@ -923,7 +923,7 @@ internal class ExpressionEngine : C1.ExpressionEditor.Engine.IEngine
             return null;
         }
         this.ReadNextToken();
-        if (this.token.b != OperatorGroup.f)
+        if (this.token.b != OperatorGroup.Field)
         {
             this.AddError(-1, -1, C1.ExpressionEditor.Engine.ErrorType.IdentifierExpected);
             return null;
@@ -948,7 +948,7 @@ internal class ExpressionEngine : C1.ExpressionEditor.Engine.IEngine
         Node left = this.ParseOperatorLevel2();
         // A call applied to the result of an expression ends this loop. No further level-one
         // operators are combined after it.
-        while (this.token.b == OperatorGroup.g && this.errors.Count == 0)
+        while (this.token.b == OperatorGroup.Logical && this.errors.Count == 0)
         {
             ParsedToken op = this.token;
             if (op.a == OperatorKind.r)
@@ -967,7 +967,7 @@ internal class ExpressionEngine : C1.ExpressionEditor.Engine.IEngine
     private Node ParseOperatorLevel2()
     {
         Node left = this.ParseOperatorLevel3();
-        while (this.token.b == OperatorGroup.a && this.errors.Count == 0)
+        while (this.token.b == OperatorGroup.Comparison && this.errors.Count == 0)
         {
             ParsedToken op = this.token;
             this.ReadNextToken();
@@ -979,7 +979,7 @@ internal class ExpressionEngine : C1.ExpressionEditor.Engine.IEngine
     private Node ParseOperatorLevel3()
     {
         Node left = this.ParseOperatorLevel4();
-        while (this.token.b == OperatorGroup.b && this.errors.Count == 0)
+        while (this.token.b == OperatorGroup.Additive && this.errors.Count == 0)
         {
             ParsedToken op = this.token;
             this.ReadNextToken();
@@ -991,7 +991,7 @@ internal class ExpressionEngine : C1.ExpressionEditor.Engine.IEngine
     private Node ParseOperatorLevel4()
     {
         Node left = this.ParseUnary();
-        while (this.token.b == OperatorGroup.c && this.errors.Count == 0)
+        while (this.token.b == OperatorGroup.Multiplicative && this.errors.Count == 0)
         {
             ParsedToken op = this.token;
             this.ReadNextToken();
@@ -1004,7 +1004,7 @@ internal class ExpressionEngine : C1.ExpressionEditor.Engine.IEngine
     {
         // Unary operators take only a primary as operand, so they bind tighter than every binary
         // level.
-        if (this.token.a == OperatorKind.g || this.token.a == OperatorKind.h || this.token.a == OperatorKind.p)
+        if (this.token.a == OperatorKind.Subtract || this.token.a == OperatorKind.Add || this.token.a == OperatorKind.Not)
         {
             ParsedToken op = this.token;
             this.ReadNextToken();
@@ -1021,13 +1021,13 @@ internal class ExpressionEngine : C1.ExpressionEditor.Engine.IEngine
         DelegateFunction delegateFunction = null;
         switch (this.token.b)
         {
-            case OperatorGroup.e:
+            case OperatorGroup.Constant:
                 {
                     node = new Node(this, this.token);
                     break;
                 }
             
-            case OperatorGroup.f:
+            case OperatorGroup.Field:
                 {
                     name = (string)this.token.c;
                     if (this.definedFunctions.TryGetValue(name, out function))
@@ -1109,10 +1109,10 @@ internal class ExpressionEngine : C1.ExpressionEditor.Engine.IEngine
             
             // A group must open with the token kind checked here. Anything else in this group at
             // the start of an operand is reported as a missing expression.
-            case OperatorGroup.d:
+            case OperatorGroup.Group:
                 {
                     int start = this.position - 1;
-                    if (this.token.a != OperatorKind.s)
+                    if (this.token.a != OperatorKind.OpenParen)
                     {
                         this.AddError(this.position, 1, C1.ExpressionEditor.Engine.ErrorType.ExpressionExpected);
                         return null;
@@ -1122,7 +1122,7 @@ internal class ExpressionEngine : C1.ExpressionEditor.Engine.IEngine
                     {
                         node = this.ParseOperatorLevel1();
                     }
-                    if (this.token.a != OperatorKind.t)
+                    if (this.token.a != OperatorKind.CloseParen)
                     {
                         this.AddError(start, 1, C1.ExpressionEditor.Engine.ErrorType.UnbalancedParenthesis);
                         return null;
