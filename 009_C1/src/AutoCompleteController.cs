@@ -89,13 +89,13 @@ internal class AutoCompleteController : HostedController
         {
             // On backspace the filter is taken from the text before the caret. It only keeps the
             // popup open if the popup is already showing.
-            filter = ExpressionText.d(text.Substring(0, caret), caret);
+            filter = ExpressionText.GetTokenUpToCursor(text.Substring(0, caret), caret);
             if (!this.popup.Visible)
             {
                 filter = string.Empty;
             }
         }
-        else if (!ExpressionText.a(e.KeyChar))
+        else if (!ExpressionText.IsDelimiter(e.KeyChar))
         {
             bool isDigit = char.IsDigit(e.KeyChar);
             string prefix = string.Empty;
@@ -104,7 +104,7 @@ internal class AutoCompleteController : HostedController
                 prefix = text.Substring(0, caret);
             }
 
-            this.filter = ExpressionText.d(prefix + e.KeyChar, caret);
+            this.filter = ExpressionText.GetTokenUpToCursor(prefix + e.KeyChar, caret);
             // A filter longer than one character does not open a closed popup, so only the first
             // character of a word opens it. A lone digit never opens it.
             if ((filter.Length > 1 && !this.popup.Visible) || (filter.Length == 1 && isDigit))
@@ -265,8 +265,8 @@ internal class AutoCompleteController : HostedController
         // it.
         if (base.Host.SelectionLength == 0)
         {
-            start = ExpressionText.b(text, base.Host.j);
-            end = ExpressionText.c(text, base.Host.j);
+            start = ExpressionText.FindTokenStart(text, base.Host.j);
+            end = ExpressionText.FindTokenEnd(text, base.Host.j);
         }
 
         string insertText = item.Syntax;

@@ -192,7 +192,7 @@ internal class CompletionPopup : ScrollBarArrowPanel
             }
 
             // the color of the scroll bar
-            Theme.Popup.ScrollBar.c(this);
+            Theme.Popup.ScrollBar.ApplyPanelStyle(this);
         }
     }
 

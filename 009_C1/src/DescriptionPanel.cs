@@ -70,7 +70,7 @@ internal class DescriptionPanel : ScrollBarArrowPanel, IExpressionPanel
 
         Theme.Description.ApplyToStyle(Style);
 
-        Theme.Description.ScrollBar.Apply(this);
+        Theme.Description.ScrollBar.ApplyPanelStyle(this);
 
         this.setValue(Html);
 

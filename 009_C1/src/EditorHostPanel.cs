@@ -74,8 +74,8 @@ internal class EditorHostPanel : DockPanel, IDisposable
     /// </summary>
     public void ApplyStyleToHosted(Style style)
     {
-        ((EditorControl)HostedControl).PanelElement.ApplyStyle(style);
-        ((EditorControl)HostedControl).TitleElement.ApplyStyle(style);
+        ((EditorControl)HostedControl).ItemPopup.ApplyStyle(style);
+        ((EditorControl)HostedControl).ErrorPopup.ApplyStyle(style);
     }
 
     public void Dispose()

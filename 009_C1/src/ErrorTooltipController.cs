@@ -51,12 +51,12 @@ internal class ErrorTooltipController : HostedController
                     int errorEndPos = errorInfo.Position + errorInfo.Length;
                     if (errorStartPos <= cursorOffset && cursorOffset <= errorEndPos)
                     {
-                        if (this.m_selectedItem != null && base.Host.h.Active && this.m_selectedItem.Equals(errorInfo))
+                        if (this.m_selectedItem != null && base.Host.ErrorPopup.Active && this.m_selectedItem.Equals(errorInfo))
                         {
                             return;
                         }
                         
-                        base.Host.h(errorInfo, cursorOffset);
+                        base.Host.ShowErrorTip(errorInfo, cursorOffset);
                         this.m_selectedItem = errorInfo;
                         return;
                     }
@@ -65,7 +65,7 @@ internal class ErrorTooltipController : HostedController
         }
 
         m_selectedItem = null;
-        base.Host.h.Hide();
+        base.Host.ErrorPopup.Hide();
     }
 
     protected override void OnActivate()
@@ -82,7 +82,7 @@ internal class ErrorTooltipController : HostedController
 
     protected override void ApplyState()
     {
-        base.Host.h.Hide();
+        base.Host.ErrorPopup.Hide();
         m_infoPopup.SetText(string.Empty);
 
         base.ApplyState();

@@ -41,13 +41,13 @@ internal class ExpressionCompletionController : HostedController
         if (expressionItem != null)
         {
             int cursorOffset = base.Host.GetCharIndexFromPosition(e.Word);
-            base.Host.j(expressionItem, cursorOffset);
+            base.Host.ShowItemTip(expressionItem, cursorOffset);
         }
     }
 
     private void OnKeyDown(object sender, KeyEventArgs e)
     {
-        if (base.Host.g.Active && this.m_hintShown)
+        if (base.Host.ItemPopup.Active && this.m_hintShown)
         {
             string expr = base.Host.Text;
             if (e.KeyCode == Keys.Left)
@@ -103,14 +103,14 @@ internal class ExpressionCompletionController : HostedController
         }
 
         // try to find the word that is an expression item
-        var word = ExpressionText.e(text, index);
+        var word = ExpressionText.GetWordAt(text, index);
         var expItem = this.FindItem(word, index);
 
         if (expItem != null)
         {
             this.m_hintShown = true;
             var argsSoFar = text.Substring(index, endParenthesisIndex - index + 1).Count(t => t == ',');
-            base.Host.j(expItem, base.Host.j, argsSoFar);
+            base.Host.ShowItemTipRange(expItem, base.Host.j, argsSoFar);
         }
         else
         {
@@ -121,7 +121,7 @@ internal class ExpressionCompletionController : HostedController
     private void HideHint()
     {
         this.m_hintShown = false;
-        base.Host.g.Hide();
+        base.Host.ItemPopup.Hide();
     }
 
     // word + the char position in the text - used to determine the number of 
@@ -141,7 +141,7 @@ internal class ExpressionCompletionController : HostedController
             if (indexOfEndOfFunction != -1)
                 functionWithParams = expression.Substring(indexOfEndOfFunction);
 
-            var argsCount = ExpressionText.f(functionWithParams);
+            var argsCount = ExpressionText.CountArguments(functionWithParams);
 
             var correctItem = relevantItems.FirstOrDefault(x => x.Arguments.Count == argsCount);
 
@@ -153,23 +153,23 @@ internal class ExpressionCompletionController : HostedController
 
     protected override void OnActivate()
     {
-        base.Host.j += OnWordHover;
-        base.Host.k += OnHostChanged;
+        base.Host.WordEntered += OnWordHover;
+        base.Host.WordLeft += OnHostChanged;
         base.Host.d += OnKeyPress;
         base.Host.c += OnKeyDown;
     }
 
     protected override void OnDeactivate()
     {
-        base.Host.j -= OnWordHover;
-        base.Host.k -= OnHostChanged;
+        base.Host.WordEntered -= OnWordHover;
+        base.Host.WordLeft -= OnHostChanged;
         base.Host.d -= OnKeyPress;
         base.Host.c -= OnKeyDown;
     }
 
     protected override void ApplyState()
     {
-        base.Host.g.Hide();
+        base.Host.ItemPopup.Hide();
         base.ApplyState();
     }
 }

@@ -70,7 +70,7 @@ class ExpressionEditorPanelThemeProvider : BaseThemeProvider
     /// Builds the fallback theme mostly from SystemColors, so the defaults follow the Windows color
     /// scheme. Only the values set to Color.Black and Color.Transparent stay fixed.
     /// </summary>
-    protected override BaseStyle CreateEmptyTheme()
+    protected override C1.Win.Themes.BaseStyle CreateEmptyTheme()
     {
         ExpressionEditorPanelTheme theme = new ExpressionEditorPanelTheme(this);
         ImageButtonStyle imageButton = theme.ImageButton;

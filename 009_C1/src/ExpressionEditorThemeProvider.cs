@@ -59,7 +59,7 @@ class ExpressionEditorThemeProvider : BaseThemeProvider
     /// Builds the fallback theme mostly from SystemColors, so the editor follows the Windows color
     /// scheme. Error text, the underline and the token colors are fixed colors.
     /// </summary>
-    protected override BaseStyle CreateEmptyTheme()
+    protected override C1.Win.Themes.BaseStyle CreateEmptyTheme()
     {
         ExpressionEditorTheme theme = new ExpressionEditorTheme(this);
 

@@ -146,7 +146,7 @@ internal class ExpressionPopupForm : Form
             if (pt.Y > Location.Y + Height - hoverRectangle.Height)
                 pt.Y = Location.Y + Height - hoverRectangle.Height;
 
-            SuperTooltip.Show(SyntaxFormatter.GetTooltipText(item.Item, Theme.SyntaxStyles), this, pt);
+            SuperTooltip.Show(SyntaxFormatter.BuildItemDescription(item.Item, Theme.SyntaxStyles), this, pt);
 
             this.hoverTimer.Stop();
         }
@@ -187,7 +187,7 @@ internal class ExpressionPopupForm : Form
             Theme.Tooltip.ApplyToStyle(style);
             ((StyledTooltip)this.SuperTooltip).ApplyCornerStyle(style);
 
-            Theme.Popup.ScrollBar.ApplyTo(this.popup);
+            Theme.Popup.ScrollBar.ApplyPanelStyle(this.popup);
         }
 
         public void DismissTooltip()
@@ -340,7 +340,7 @@ internal class ExpressionPopupForm : Form
         if (this.content.Style == null)
             this.content.Style = new Style();
         this.Theme.Popup.ApplyToStyle(this.content.Style);
-        this.Theme.Popup.ScrollBar.ApplyTo(this.content);
+        this.Theme.Popup.ScrollBar.ApplyPanelStyle(this.content);
     }
 
     public void InvalidateElement()
@@ -407,6 +407,7 @@ internal class ExpressionPopupForm : Form
 
         if (instance != null)
             instance.RealClose();
+        instance = this;
 
         if (ownerForm.TopMost == true)
         {
@@ -428,7 +429,7 @@ internal class ExpressionPopupForm : Form
         }
 
         // Shows and raises the window without activating it, so focus stays in the editor.
-        SetWindowPos(ownerForm);
+        SetWindowPos(this);
     }
 
     public void UpdatePlacement()

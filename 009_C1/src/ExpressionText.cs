@@ -147,4 +147,14 @@ internal class ExpressionText
 
         return arguments;
     }
+
+    /// <summary>
+    /// The height of a line of the text in the style's font, which the completion popup keeps
+    /// below the caret's line.
+    /// </summary>
+    internal static int GetItemSize(string text, C1.Framework.Style style)
+    {
+        System.Drawing.Font font = style.Font ?? System.Windows.Forms.Control.DefaultFont;
+        return System.Windows.Forms.TextRenderer.MeasureText(string.IsNullOrEmpty(text) ? " " : text, font).Height;
+    }
 }

@@ -3,6 +3,7 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 using C1.ExpressionEditor.Engine;
+using C1.Framework;
 using C1.Util.Win;
 using C1.Win.ExpressionEditor.UI;
 
@@ -184,17 +185,17 @@ internal class ExpressionTextBox : RichTextBox, EditorControl
 
     public void ShowErrorTip(ErrorInfo error, int charIndex)
     {
-        this.ShowTip(this.ErrorPopup, SyntaxFormatter.a(error), charIndex);
+        this.ShowTip(this.ErrorPopup, SyntaxFormatter.GetErrorMessage(error), charIndex);
     }
 
     public void ShowItemTip(ExpressionItem item, int charIndex)
     {
-        this.ShowTip(this.ItemPopup, SyntaxFormatter.b(item, this.Theme.SyntaxStyles), charIndex);
+        this.ShowTip(this.ItemPopup, SyntaxFormatter.BuildItemDescription(item, this.Theme.SyntaxStyles), charIndex);
     }
 
     public void ShowItemTipRange(ExpressionItem item, int charIndex, int index)
     {
-        this.ShowTip(this.ItemPopup, SyntaxFormatter.c(item, this.Theme.SyntaxStyles, index), charIndex);
+        this.ShowTip(this.ItemPopup, SyntaxFormatter.BuildSignatureHtml(item, this.Theme.SyntaxStyles, index), charIndex);
     }
 
     /// <summary>
@@ -258,8 +259,8 @@ internal class ExpressionTextBox : RichTextBox, EditorControl
         if (charIndexFromPosition > 0)
         {
             string text = base.Text;
-            string word = ExpressionText.e(text, charIndexFromPosition);
-            int wordStart = ExpressionText.b(text, charIndexFromPosition);
+            string word = ExpressionText.GetWordAt(text, charIndexFromPosition);
+            int wordStart = ExpressionText.FindTokenStart(text, charIndexFromPosition);
             // When the mouse moves onto a different word, only WordLeft is raised on this move.
             // WordEntered for the new word comes on the next mouse move.
             if (this.hoveredWord != null && (word != this.hoveredWord.Word || wordStart != this.hoveredWord.Index))
@@ -275,7 +276,7 @@ internal class ExpressionTextBox : RichTextBox, EditorControl
             }
 
             // No word is reported when the first character passes ExpressionText.a.
-            if (this.hoveredWord == null && !string.IsNullOrEmpty(word) && !ExpressionText.a(word[0]))
+            if (this.hoveredWord == null && !string.IsNullOrEmpty(word) && !ExpressionText.IsDelimiter(word[0]))
             {
                 this.hoveredWord = new HoveredWord
                 {
@@ -457,12 +458,12 @@ internal class ExpressionTextBox : RichTextBox, EditorControl
         }
     }
 
-    Form EditorControl.am()
+    Form EditorControl.GetForm()
     {
         return FindForm();
     }
 
-    Point EditorControl.an(Point point)
+    Point EditorControl.ConvertToScreen(Point point)
     {
         return PointToScreen(point);
     }
@@ -475,5 +476,50 @@ internal class ExpressionTextBox : RichTextBox, EditorControl
     void EditorControl.ap()
     {
         Invalidate();
+    }
+
+    /// <summary>
+    /// The style the completion popup measures the text with: the text box's font.
+    /// </summary>
+    public Style Style
+    {
+        get
+        {
+            return new Style { Font = this.Font };
+        }
+    }
+
+    public Point PopupPositionOffset
+    {
+        get
+        {
+            return new Point(0, 2);
+        }
+    }
+
+    /// <summary>
+    /// The point one line below the start of the word at the caret (past the last character when
+    /// the word is empty at the end of the text).
+    /// </summary>
+    public Point GetPopupPosition(int lineHeight)
+    {
+        string text = base.Text;
+        int start = ExpressionText.FindTokenStart(text, base.SelectionStart);
+        Point point;
+        if (start < text.Length)
+        {
+            point = base.GetPositionFromCharIndex(start);
+        }
+        else if (text.Length > 0)
+        {
+            point = base.GetPositionFromCharIndex(text.Length - 1);
+            point.X += TextRenderer.MeasureText(text.Substring(text.Length - 1), this.Font, Size.Empty, TextFormatFlags.NoPadding).Width;
+        }
+        else
+        {
+            point = Point.Empty;
+        }
+        point.Offset(0, lineHeight);
+        return point;
     }
 }

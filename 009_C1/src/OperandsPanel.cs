@@ -209,7 +209,7 @@ internal class OperandsPanel : RowPanel, IDisposable, IExpressionPanel
         {
             _smLstBox.Focus();
             if (_smLstBox.SelectedItem == null)
-            { _smLstBox.SelectItem(_smLstBox.ItemPanels[0].Items[0]); }
+            { _smLstBox.SelectItem(_smLstBox.ItemPanels[0].ItemList[0]); }
         }
     }
 
@@ -270,7 +270,7 @@ internal class OperandsPanel : RowPanel, IDisposable, IExpressionPanel
         {
             // Example: width 400, splitter 4 and border 2 give 394, so each pane starts at 197
             // before any drag.
-            int parentSizew = Width - _sw.SplitterSize - DpiScaler.Pixel(Theme.Operands.Border.Width);
+            int parentSizew = Width - _sw.SplitterSize - DpiScaler.ScaleInt(Theme.Operands.Border.Width);
 
             int setSizew = parentSizew / 2;
 
@@ -290,11 +290,11 @@ internal class OperandsPanel : RowPanel, IDisposable, IExpressionPanel
             }
 
             _snypanel.Width = newWidth;
-            _snypanel.Height = Height - DpiScaler.Pixel(Theme.Operands.Border.Height);
+            _snypanel.Height = Height - DpiScaler.ScaleInt(Theme.Operands.Border.Height);
 
             // The item pane gets whatever remains after the category pane, the splitter and the
             // border.
-            newWidth = Width - _snypanel.Width - _sw.SplitterSize - DpiScaler.Pixel(Theme.Operands.Border.Width);
+            newWidth = Width - _snypanel.Width - _sw.SplitterSize - DpiScaler.ScaleInt(Theme.Operands.Border.Width);
             _boxEX = _itempanel.ContentElement as IWidthAdjustable;
             if (_boxEX != null)
             {
@@ -303,7 +303,7 @@ internal class OperandsPanel : RowPanel, IDisposable, IExpressionPanel
             }
 
             _itempanel.Width = newWidth;
-            _itempanel.Height = Height - DpiScaler.Pixel(Theme.Operands.Border.Height);
+            _itempanel.Height = Height - DpiScaler.ScaleInt(Theme.Operands.Border.Height);
             base.LayoutChildren(g);
         }
     }

@@ -37,7 +37,7 @@ internal class OperatorButton : C1.Framework.ButtonElement, IExpressionPanel
         icon.Text = text;
 
         _iconElement = IconElement.CreateElement(icon);
-        _iconElement.Size = DpiScaler.ImgSize(16);
+        _iconElement.Size = DpiScaler.CreateScaledSquareSize(16);
 
         // Name "ImgeCell" is how OperatorPanel.UpdateStyle finds this icon to set its color.
         _iconElement.Style = new Style(this)

@@ -33,7 +33,7 @@ internal class ScrollBarArrowPanel : C1.Framework.ScrollBarPanel
     #region UpdateStyle
     public void ApplyScrollBarStyle(OperandsStyle style)
     {
-        style.ScrollBar.ApplyToControl(this);
+        style.ScrollBar.ApplyPanelStyle(this);
         this.SetDirty(true);
     }
 

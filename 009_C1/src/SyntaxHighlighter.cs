@@ -191,7 +191,7 @@ internal class SyntaxHighlighter : HostedController
     // reset any custom colors
     public void ClearStyles()
     {
-        base.Host.d(SyntaxTextStyle.Empty, 0, base.Host.Text.Length);
+        base.Host.ApplySyntaxStyle(SyntaxTextStyle.Empty, 0, base.Host.Text.Length);
     }
 
     // the methods to build the regex expressions for each literals
@@ -346,7 +346,7 @@ internal class SyntaxHighlighter : HostedController
         var rect = new Rectangle(startPoint, size);
 
         // move the rectangle below the text line of the error
-        var offset = base.Host.f(start);
+        var offset = base.Host.MeasureTextHeight(start);
 
         rect.Offset(0, offset);
         if (rect.IntersectsWith(visibleRect))
@@ -388,10 +388,10 @@ internal class SyntaxHighlighter : HostedController
         if (length == 0)
             return;
 
-        base.Host.f = false;
+        base.Host.PaintEnabled = false;
         var originalCursorPos = base.Host.j;
 
-        base.Host.d(null, start, length);
+        base.Host.ApplySyntaxStyle(null, start, length);
         SyntaxStyles styles = this.Theme.SyntaxStyles;
 
         if (this.m_options.FirstGroup.Enabled)
@@ -426,8 +426,8 @@ internal class SyntaxHighlighter : HostedController
             this.HighlightMatches("\"[^\"\\\\\\r\\n]*(?:\\\\.[^\"\\\\\\r\\n]*)*\"", start, length, styles.String);
         }
 
-        base.Host.d(SyntaxTextStyle.Empty, originalCursorPos, 0);
-        base.Host.f = true;
+        base.Host.ApplySyntaxStyle(SyntaxTextStyle.Empty, originalCursorPos, 0);
+        base.Host.PaintEnabled = true;
     }
 
     private void HighlightMatches(string pattern, int start, int length, SyntaxTextStyle style)
@@ -439,7 +439,7 @@ internal class SyntaxHighlighter : HostedController
         {
             int i = start + match.Index;
             int l = match.Length;
-            base.Host.d(style, i, l);
+            base.Host.ApplySyntaxStyle(style, i, l);
             match = match.NextMatch();
         }
     }

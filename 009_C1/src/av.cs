@@ -533,11 +533,11 @@ internal class ItemPanel : C1.Framework.GridPanel
         {
             // The indent is level times the button image width plus 4 pixels, scaled for DPI. For
             // example, with a 12-pixel image, level 2 gives 2*(12+4)=32 before scaling.
-            Columns[0].Width = level * DpiScaler.ScaleValue(m_ToggleImage.Image.Width + 4);
+            Columns[0].Width = level * DpiScaler.ScaleInt(m_ToggleImage.Image.Width + 4);
         }
         else
         {
-            Columns[0].Width = level * DpiScaler.ScaleValue(C1.Win.ExpressionEditor.Properties.Resources.ExpandButtonOpen.Width + 4);
+            Columns[0].Width = level * DpiScaler.ScaleInt(C1.Win.ExpressionEditor.Properties.Resources.ExpandButtonOpen.Width + 4);
         }
 
         Columns.Add();

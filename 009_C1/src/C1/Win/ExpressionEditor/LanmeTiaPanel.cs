@@ -237,7 +237,7 @@ public class LanmeTiaPanel : Control, ISupportInitialize, IC1ThemeControl
     /// </summary>
     public virtual void BeginInit()
     {
-        Categories.b();
+        Categories.BeginRebuild();
     }
 
     /// <summary>
@@ -245,7 +245,7 @@ public class LanmeTiaPanel : Control, ISupportInitialize, IC1ThemeControl
     /// </summary>
     public virtual void EndInit()
     {
-        Categories.c(this.DesignMode);
+        Categories.EndRebuild(this.DesignMode);
     }
 
     /// <summary>

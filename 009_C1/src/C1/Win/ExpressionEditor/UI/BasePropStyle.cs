@@ -6,6 +6,7 @@ using System.ComponentModel.Design;
 using System.Drawing.Design;
 using System.Security.Permissions;
 using System.Windows.Forms;
+using C1.Win.ExpressionEditor.Localization;
 using SF = C1.Framework;
 using StyleInfo = C1.Win.Themes.StyledPropertyInfo;
 
@@ -46,8 +47,8 @@ namespace C1.Win.ExpressionEditor.UI
         public override bool ApplyToStyle(SF.Style dst)
         {
             base.ApplyToStyle(dst);
-            dst.Padding = DpiScaler.ToPadding(this.Padding);
-            dst.Margins = DpiScaler.ToPadding(this.Margins);
+            dst.Padding = DpiScaler.ScaleThickness(this.Padding);
+            dst.Margins = DpiScaler.ScaleThickness(this.Margins);
             return true;
         }
         #endregion

@@ -7,7 +7,7 @@ namespace C1.Win.ExpressionEditor.UI
     ///<summary>
     ///The <see cref="ExpressionEditorTheme"/> represents style containing display attributes that determine the appearance of element on the screen.
     ///</summary>
-    public class ExpressionEditorTheme : BaseStyle
+    public class ExpressionEditorTheme : C1.Win.Themes.BaseStyle
     {
         /// <summary>
         /// Creates a new <see cref="ExpressionEditorTheme"/> using prototype.

@@ -493,7 +493,7 @@ namespace C1.Win.ExpressionEditor.UI
 
 			// Margins are DPI-scaled once and reused for all three states; padding and border are
 			// copied unscaled.
-			Framework.Thickness margin = DpiScaler.f(this.Margins);
+			Framework.Thickness margin = DpiScaler.ScaleThickness(this.Margins);
 			dst.Padding = this.Padding;
 			dst.Margins = margin;
 			dst.Border = this.Border;
@@ -709,7 +709,7 @@ namespace C1.Win.ExpressionEditor.UI
 
 			// A 10-pixel horizontal gap between child buttons, DPI-scaled; at 150% scaling this
 			// would be 15 pixels.
-			dst.ChildSpacing = DpiScaler.d(new Size(10, 0));
+			dst.ChildSpacing = DpiScaler.ScaleSize(new Size(10, 0));
 			return true;
 		}
 

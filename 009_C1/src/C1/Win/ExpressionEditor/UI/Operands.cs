@@ -46,7 +46,7 @@ namespace C1.Win.ExpressionEditor.UI
 			base.ApplyToStyle(dst);
 
 			// Margins are DPI-scaled; padding and border are not adjusted here.
-			dst.Margins = DpiScaler.f(this.Margins);
+			dst.Margins = DpiScaler.ScaleThickness(this.Margins);
 			// The integer corner value is cast straight to C1.Framework.Corners, so it must be a
 			// value that type accepts.
 			dst.Corners = (C1.Framework.Corners)this.Corners;
