@@ -60,7 +60,7 @@ public class LanmeTia : Control, ISupportInitialize, IC1ThemeControl
         this.InitElements();
         if (checkLicense)
         {
-            C1.Util.Licensing.ProviderInfo.b(typeof(LanmeTia), this);
+            C1.Util.Licensing.ProviderInfo.RequestLicense(typeof(LanmeTia), this);
         }
         this.AttachEventHandler();
         // The controllers are created after AttachEventHandler, so any model event raised before

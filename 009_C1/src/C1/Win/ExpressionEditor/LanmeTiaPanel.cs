@@ -46,7 +46,7 @@ public class LanmeTiaPanel : Control, ISupportInitialize, IC1ThemeControl
         this.InitXView();
         if (checkLicense)
         {
-            C1.Util.Licensing.ProviderInfo.b(typeof(LanmeTiaPanel), this);
+            C1.Util.Licensing.ProviderInfo.RequestLicense(typeof(LanmeTiaPanel), this);
         }
         this.AttachEventHandler();
     }
