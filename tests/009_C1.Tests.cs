@@ -1,0 +1,180 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Linq;
+using C1.ExpressionEditor.Engine;
+using Xunit;
+
+// Part 009: the expression engine as the editor joins it (EditorModel = ExpressionEngine + ExpressionLexer).
+public class ExpressionEngineTests
+{
+    static DataTable Products()
+    {
+        var table = new DataTable();
+        table.Columns.Add("Price", typeof(decimal));
+        table.Columns.Add("Qty", typeof(int));
+        table.Columns.Add("Name", typeof(string));
+        table.Rows.Add(2.5m, 4, "Apple");
+        table.Rows.Add(10m, 1, "Melon");
+        return table;
+    }
+
+    static object Eval(string expression, object dataSource = null, object item = null)
+    {
+        var model = new EditorModel { DataSource = dataSource, ItemContext = item, Expression = expression };
+        return model.Evaluate();
+    }
+
+    [Fact]
+    public void Precedence_MultiplicativeOverAdditiveOverComparisonOverLogic_UnaryBindsTightest()
+    {
+        Assert.Equal(7.0, Eval("1 + 2 * 3"));
+        Assert.Equal(9.0, Eval("(1 + 2) * 3"));
+        Assert.Equal(-5.0, Eval("-2 * 3 + 1"));
+        Assert.Equal(true, Eval("1 + 2 * 3 = 7 And 10 Mod 4 = 2 Or 1 > 2"));
+        Assert.Equal("33", Eval("1 + 2 & 3"));
+        Assert.Equal(10.0, Eval("=2*5"));
+    }
+
+    [Fact]
+    public void Types_IntegersStayIntegers_DecimalWinsOverIntegers_DivisionNeverTruncates()
+    {
+        var table = Products();
+        Assert.Equal(10m, Eval("[Price] * [Qty]", table, table.Rows[0]));
+        Assert.Equal(8, Eval("[Qty] + [Qty]", table, table.Rows[0]));
+        Assert.Equal(0.25, Eval("CInt(1) / CInt(4)"));
+        Assert.Equal(2.5, Eval("5 / 2"));
+        Assert.Equal("x1", Eval("\"x\" + 1"));
+        Assert.Equal(TimeSpan.FromDays(9), Eval("#2024-01-10# - #2024-01-01#"));
+        Assert.Equal(new DateTime(2024, 1, 3), Eval("AddDays(#2024-01-01#, 2)"));
+    }
+
+    [Fact]
+    public void Nothing_PropagatesThroughArithmetic_AndEqualsOnlyNothing()
+    {
+        Assert.Null(Eval("Nothing + 1"));
+        Assert.Equal(true, Eval("Nothing = Nothing"));
+        Assert.Equal(false, Eval("Nothing > 1"));
+        Assert.Equal(true, Eval("IsNull(Nothing)"));
+        Assert.Equal("a", Eval("\"a\" & Nothing"));
+    }
+
+    [Fact]
+    public void Functions_TextCountsFromOne_RoundsHalfAway_AggregatesSkipNothing()
+    {
+        Assert.Equal("ell", Eval("Mid(\"Hello\", 2, 3)"));
+        Assert.Equal(3, Eval("InStr(\"Hello\", \"l\")"));
+        Assert.Equal(0, Eval("InStr(\"Hello\", \"z\")"));
+        Assert.Equal("  ab", Eval("RSet(\"ab\", 4)"));
+        Assert.Equal(3.0, Eval("Round(2.5, 0)"));
+        Assert.Equal(3.0, Eval("Sum(1, Nothing, 2)"));
+        Assert.Equal(2, Eval("Count(1, Nothing, 2)"));
+        Assert.Equal(1.5, Eval("Average(1, 2)"));
+        Assert.Equal("b", Eval("Max(\"a\", \"b\")"));
+        Assert.Equal("y", Eval("Iif(Len(\"abc\") = 3, \"y\", \"n\")"));
+        Assert.Equal(42, Eval("CType(\"42\", \"Integer\")"));
+        Assert.Equal(9L, Eval("DateDiffDay(#2024-01-01 23:00#, #2024-01-10 01:00#)"));
+    }
+
+    [Theory]
+    [InlineData("1 +", ErrorType.ExpressionExpected, 3, 1)]
+    [InlineData("(1 + 2", ErrorType.UnbalancedParenthesis, 0, 1)]
+    [InlineData("Abs()", ErrorType.TooFewParameters, 3, 2)]
+    [InlineData("Abs(1, 2)", ErrorType.TooManyParameters, 3, 6)]
+    [InlineData("1 + Foo", ErrorType.UnexpectedIdentifier, 4, 3)]
+    [InlineData("\"abc", ErrorType.CanNotFindFinalQuote, 0, 1)]
+    [InlineData("[Price", ErrorType.CanNotFindFinalSquareBracket, 0, 1)]
+    [InlineData("#2024-01", ErrorType.CanNotFindFinalDateDelimiter, 0, 8)]
+    [InlineData("#no date#", ErrorType.IncorrectDateFormat, 0, 8)]
+    [InlineData("1 2", ErrorType.SyntaxError, 2, 1)]
+    [InlineData("1 ? 2", ErrorType.IdentifierExpected, 2, 1)]
+    public void ParseErrors_NameTypeAndSpan(string expression, ErrorType type, int position, int length)
+    {
+        var model = new EditorModel { Expression = expression };
+        Assert.False(model.IsValid);
+        var error = (ScriptErrorInfo)model.GetErrors()[0];
+        Assert.Equal(type, error.Type);
+        Assert.Equal((position, length), (error.Position, error.Length));
+        Assert.False(string.IsNullOrEmpty(error.Message));
+        var thrown = Assert.Throws<Exception>(() => model.Evaluate());
+        Assert.Equal(error.Message, thrown.Message);
+        Assert.False(model.TryEvaluate(out object result));
+        Assert.Null(result);
+    }
+
+    [Fact]
+    public void EvaluationErrors_ComparisonOfStrangersAndMissingMember_MakeExpressionInvalid()
+    {
+        var model = new EditorModel { Expression = "1 = \"x\"" };
+        Assert.True(model.IsValid);
+        Assert.Throws<Exception>(() => model.Evaluate());
+        Assert.Equal(ErrorType.ComparisonError, ((ScriptErrorInfo)model.GetErrors()[0]).Type);
+
+        model = new EditorModel { ItemContext = Products().Rows[0], Expression = "[Missing] + 1" };
+        Assert.False(model.TryEvaluate(out _));
+        Assert.Equal(ErrorType.FieldOrVariableDidNotFound, ((ScriptErrorInfo)model.GetErrors()[0]).Type);
+    }
+
+    [Fact]
+    public void Fields_ReadFromItemContext_ElseFromDataSourcesCurrentItem_ElseUnknown()
+    {
+        var table = Products();
+        Assert.Equal("Melon", Eval("[Name]", table, table.Rows[1]));
+        Assert.Equal("Apple", Eval("Name", table));
+        Assert.Equal(6.0, Eval("Length + 1", null, "hello"));
+        var model = new EditorModel { Expression = "[Price]" };
+        Assert.False(model.IsValid);
+        model.DataSource = table;
+        Assert.True(model.IsValid);
+        model.DataSource = new DataTable();
+        Assert.False(model.IsValid);
+    }
+
+    [Fact]
+    public void Aliases_NameAField_DuplicatesAndFieldNamesAreRefused()
+    {
+        var table = Products();
+        var model = new EditorModel { DataSource = table, ItemContext = table.Rows[0] };
+        model.AddAlias("Qty", "Quantity");
+        model.Expression = "[Quantity] * 2";
+        Assert.Equal(8.0, model.Evaluate());
+        Assert.Contains(model.GetExpressionItems(), i => i.Name == "Quantity" && i.ItemType == ItemType.Field);
+        Assert.Throws<Exception>(() => model.AddAlias("Price", "Quantity"));
+        Assert.Throws<Exception>(() => model.AddAlias("Name", "Qty"));
+    }
+
+    [Fact]
+    public void CustomFunction_IsListedAndEvaluated_WithItsArgumentCount()
+    {
+        var model = new EditorModel();
+        model.AddFunction(new ExpressionItem("Twice", "Twice()", "Doubles a number.", ItemType.MathFuncs), args => Convert.ToDouble(args[0]) * 2, 1, 1);
+        Assert.Contains(model.GetExpressionItems(), i => i.Name == "Twice");
+        model.Expression = "twice(21)";
+        Assert.Equal(42.0, model.Evaluate());
+        model.Expression = "Twice(1, 2)";
+        Assert.Equal(ErrorType.TooManyParameters, ((ScriptErrorInfo)model.GetErrors()[0]).Type);
+    }
+
+    [Fact]
+    public void ParseCache_ReturningToAValidExpressionClearsTheErrorsOfTheLastOne()
+    {
+        var model = new EditorModel { Expression = "1 + 1" };
+        model.Expression = "1 +";
+        Assert.False(model.IsValid);
+        model.Expression = "1 + 1";
+        Assert.True(model.IsValid);
+        Assert.Empty(model.GetErrors());
+    }
+
+    [Fact]
+    public void Lexer_OffersEveryBuiltInTheEngineEvaluates()
+    {
+        var model = new EditorModel();
+        foreach (var item in model.GetExpressionItems().Where(i => (i.ItemType & (ItemType)1008) != 0))
+        {
+            model.Expression = item.Name + "(" + string.Join(", ", Enumerable.Repeat("1", item.Arguments.Count)) + ")";
+            Assert.True(model.IsValid, item.Syntax);
+            Assert.False(string.IsNullOrEmpty(item.Description), item.Syntax);
+        }
+    }
+}
