@@ -112,3 +112,13 @@ namespace C1.Win.Themes
         public ColorBlend BackBrush { get; set; } = new ColorBlend();
     }
 }
+
+namespace C1.Win.Themes
+{
+    /// <summary>Corner kinds a theme gives an element, as the radius value of its style (009).</summary>
+    public static class CornersType
+    {
+        /// <summary>Square corners: radius 0.</summary>
+        public const int Square = 0;
+    }
+}
