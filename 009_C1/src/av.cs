@@ -352,7 +352,7 @@ internal class CategoryPanel : C1.Framework.ColumnPanel, IExpressionPanel
         foreach (ItemPanel item in ItemList)
         {
             item.ApplyStyle(stile);
-            tWidth = Math.Max(tWidth, System.Windows.Forms.TextRenderer.MeasureText(item.Text, item.Style.Font).Width);
+            tWidth = Math.Max(tWidth, System.Windows.Forms.TextRenderer.MeasureText(item.Text, item.Style.Font ?? System.Windows.Forms.Control.DefaultFont).Width);
         }
         // Content width is the widest text plus padding, margins and border. For example, text 80
         // wide plus padding 6 and margins 4 gives 90.

@@ -294,10 +294,14 @@ namespace C1.Framework
             set { _autoSize = value; RequestLayout(); }
         }
 
-        bool AutoW => _autoSize == AutoSizeElement.Width || _autoSize == AutoSizeElement.Both
-            || _autoSize == AutoSizeElement.HorizontalAndVertical || _autoSize == AutoSizeElement.Desired;
-        bool AutoH => _autoSize == AutoSizeElement.Height || _autoSize == AutoSizeElement.Vertical || _autoSize == AutoSizeElement.Both
-            || _autoSize == AutoSizeElement.HorizontalAndVertical || _autoSize == AutoSizeElement.Desired;
+        // A dimension the control's Dock fixes cannot follow the element: there the element takes
+        // the control's size.
+        bool AutoW => (_autoSize == AutoSizeElement.Width || _autoSize == AutoSizeElement.Both
+            || _autoSize == AutoSizeElement.HorizontalAndVertical || _autoSize == AutoSizeElement.Desired)
+            && Dock != DockStyle.Fill && Dock != DockStyle.Top && Dock != DockStyle.Bottom;
+        bool AutoH => (_autoSize == AutoSizeElement.Height || _autoSize == AutoSizeElement.Vertical || _autoSize == AutoSizeElement.Both
+            || _autoSize == AutoSizeElement.HorizontalAndVertical || _autoSize == AutoSizeElement.Desired)
+            && Dock != DockStyle.Fill && Dock != DockStyle.Left && Dock != DockStyle.Right;
 
         /// <summary>When true the view moves the focus between focusable elements with Tab.</summary>
         public bool HandleElementFocus { get; set; }
