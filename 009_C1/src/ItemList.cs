@@ -94,7 +94,7 @@ internal class ItemList : ColumnPanel, IWidthAdjustable, IExpressionPanel
         int selfwidth = val;
 
         foreach (ItemButton element in _eleList)
-        { selfwidth = Math.Max(selfwidth, TextRenderer.MeasureText(element.Text, element.Style.Font).Width); }
+        { selfwidth = Math.Max(selfwidth, TextRenderer.MeasureText(element.Text, element.Style.Font ?? Control.DefaultFont).Width); }
 
         if (Width != selfwidth)
         { Width = selfwidth; }
