@@ -301,7 +301,7 @@ internal class ExpressionPopupForm : Form
         this.control.Cursor = Cursors.Default;
         this.control.ScrollBars = System.Windows.Forms.ScrollBars.None;
         this.control.Element = this.content;
-        this.control.Dock = DockStyle.None;
+        this.control.Dock = DockStyle.Fill;
         this.control.Anchor = AnchorStyles.Left | AnchorStyles.Top;
         // Copies text rendering and font from the view that hosts the element, so list text looks
         // like the editor.

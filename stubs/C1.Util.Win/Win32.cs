@@ -353,8 +353,37 @@ namespace C1.Util.Win
             if (control == null)
                 return false;
             bool wasVisible = control.Visible;
-            control.Visible = nCmdShow != 0;
+            // SW_SHOWNOACTIVATE (4) and SW_SHOWNA (8) show a form without activating it.
+            if ((nCmdShow == 4 || nCmdShow == 8) && control is Form && !wasVisible)
+                ShowWithoutActivation(control);
+            else
+                control.Visible = nCmdShow != 0;
             return wasVisible;
+        }
+
+        private static Action<Control, bool> s_controlSetVisibleCore;
+
+        /// <summary>
+        /// Shows a form through Control.SetVisibleCore, past Form's override: Mono's Form focuses the
+        /// form it shows (whatever ShowWithoutActivation says), which would take the focus away from
+        /// the control the window is shown for.
+        /// </summary>
+        private static void ShowWithoutActivation(Control control)
+        {
+            if (s_controlSetVisibleCore == null)
+            {
+                MethodInfo setVisibleCore = typeof(Control).GetMethod("SetVisibleCore",
+                    BindingFlags.Instance | BindingFlags.NonPublic, null, new[] { typeof(bool) }, null);
+                var method = new System.Reflection.Emit.DynamicMethod("ControlSetVisibleCore", null,
+                    new[] { typeof(Control), typeof(bool) }, typeof(Control), true);
+                System.Reflection.Emit.ILGenerator il = method.GetILGenerator();
+                il.Emit(System.Reflection.Emit.OpCodes.Ldarg_0);
+                il.Emit(System.Reflection.Emit.OpCodes.Ldarg_1);
+                il.Emit(System.Reflection.Emit.OpCodes.Call, setVisibleCore);
+                il.Emit(System.Reflection.Emit.OpCodes.Ret);
+                s_controlSetVisibleCore = (Action<Control, bool>)method.CreateDelegate(typeof(Action<Control, bool>));
+            }
+            s_controlSetVisibleCore(control, true);
         }
 
         /// <summary>
