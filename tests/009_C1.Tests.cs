@@ -1,9 +1,153 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.ComponentModel;
 using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
 using C1.ExpressionEditor.Engine;
+using C1.Framework;
+using FwElement = C1.Framework.Element;
+using C1.Win.ExpressionEditor;
 using Xunit;
+
+// Part 009: the controls' jobs, on the classes the controls build behind their licence check
+// (the internal constructors ExpressionEditorCollection and the dialog use).
+public class ExpressionEditorJobTests
+{
+    static DataTable Products()
+    {
+        var table = new DataTable();
+        table.Columns.Add("Price", typeof(decimal));
+        table.Columns.Add("Qty", typeof(int));
+        table.Rows.Add(2.5m, 4);
+        return table;
+    }
+
+    static IEnumerable<FwElement> Tree(FwElement element)
+    {
+        if (element == null)
+            yield break;
+        yield return element;
+        for (int i = 0; i < element.Children.Count; i++)
+            foreach (var child in Tree(element.Children[i]))
+                yield return child;
+    }
+
+    static FwElement Root(Control control) => ((XView)control.Controls[0]).Element;
+
+    static RichTextBox TextBox(LanmeTia editor) => (RichTextBox)((ControlHostElement)Root(editor).Children[0]).Control;
+
+    static void Raise(Control control, string handler, EventArgs e) =>
+        typeof(Control).GetMethod(handler, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(control, new object[] { e });
+
+    static Form Host(params Control[] controls)
+    {
+        var form = new Form { Width = 600, Height = 400 };
+        foreach (var c in controls)
+            form.Controls.Add(c);
+        form.Show();
+        return form;
+    }
+
+    [Fact]
+    public void Editor_ExpressionIsColouredEvaluatedOnItsRow_TypedErrorShowsOnTheErrorBar()
+    {
+        var table = Products();
+        var editor = new LanmeTia(false) { Dock = DockStyle.Top, DataSource = table, ItemContext = table.Rows[0] };
+        using (Host(editor))
+        {
+            var box = TextBox(editor);
+            editor.Expression = "[Price] * [Qty]";
+            Assert.Equal("[Price] * [Qty]", box.Text);
+            Assert.Equal(10m, editor.Evaluate());
+            box.Select(1, 5);
+            Assert.Equal(editor.Theme.SyntaxStyles.Field.ForeColor.ToArgb(), box.SelectionColor.ToArgb());
+
+            box.Text = "[Price] *";
+            Assert.False(editor.IsValid);
+            Assert.Equal(editor.GetErrors()[0].FullMessage, ((TextElement)Root(editor).Children[1]).Text);
+        }
+    }
+
+    [Fact]
+    public void Completion_TypingOpensTheListAndEnterPutsTheChosenFunctionIn()
+    {
+        var editor = new LanmeTia(false) { Dock = DockStyle.Top };
+        using (Host(editor))
+        {
+            var box = TextBox(editor);
+            box.Focus();
+            Raise(box, "OnKeyPress", new KeyPressEventArgs('A'));
+            box.Text = "A";
+            box.SelectionStart = 1;
+            Raise(box, "OnKeyPress", new KeyPressEventArgs('b'));
+            box.Text = "Ab";
+            box.SelectionStart = 2;
+            var enter = new KeyEventArgs(Keys.Return);
+            Raise(box, "OnKeyDown", enter);
+            Assert.True(enter.SuppressKeyPress);
+            Assert.Equal("Abs()", editor.Expression);
+        }
+    }
+
+    [Fact]
+    public void Panel_OperatorButtonAndCategoryItemGoIntoTheLinkedEditor_DescriptionShowsTheItem()
+    {
+        var editor = new LanmeTia(false) { Dock = DockStyle.Top };
+        var panel = new LanmeTiaPanel(false) { Dock = DockStyle.Fill, ExpressionEditor = editor };
+        using (Host(panel, editor))
+        {
+            var plus = Tree(Root(panel)).OfType<OperatorButton>().First(b => b.Key == "Plus");
+            plus.OnClick(EventArgs.Empty);
+            Assert.Equal(" + ", editor.Expression);
+
+            var categories = Tree(Root(panel)).OfType<CategoryListPanel>().Single();
+            var math = categories.ItemPanels.SelectMany(c => c.ItemList).First(i => i.ItemType == ItemType.MathFuncs);
+            categories.SelectItem(math);
+            var items = Tree(Root(panel)).OfType<ItemList>().Single();
+            Assert.All(items.Items, i => Assert.Equal(ItemType.MathFuncs, i.ItemType));
+            var abs = Tree(Root(panel)).OfType<ItemButton>().First(b => b.Item.Name == "Abs");
+            abs.OnMouseDown(new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0));
+            Assert.Contains("Abs", Tree(Root(panel)).OfType<DescriptionPanel>().Single().Html);
+            abs.OnDoubleClick(EventArgs.Empty);
+            Assert.Contains("Abs()", editor.Expression);
+        }
+    }
+
+    [Fact]
+    public void Dialog_OkReturnsTheEditedExpression()
+    {
+        using (var form = new ExpressionEditorForm(false) { DataSource = Products(), Expression = "[Qty]" })
+        {
+            form.Show();
+            TextBox(form.ExpressionEditor).Text = "[Qty] + 1";
+            form.Controls.OfType<Panel>().Single().Controls.OfType<Button>().Single(b => b.Name == "button1").PerformClick();
+            Assert.Equal(DialogResult.OK, form.DialogResult);
+            Assert.Equal("[Qty] + 1", form.Expression);
+        }
+    }
+
+    [Fact]
+    public void Collection_KeepsAnEditorPerColumn_EvaluatesIt_AndExtendsTheGridByTypeName()
+    {
+        var table = Products();
+        var collection = new ExpressionEditorCollection { DataSource = table, ItemContext = table.Rows[0] };
+        string changed = null;
+        collection.ExpressionChanged += (s, e) => changed = e.Column + ": " + e.Expression;
+        collection.Add("Total");
+        collection.Update("Total", "[Price] * [Qty]");
+        Assert.Equal("Total: [Price] * [Qty]", changed);
+        Assert.Equal(10m, collection.Evaluate("Total"));
+
+        var grid = new C1.Win.FlexGrid.C1FlexGrid();
+        Assert.True(((IExtenderProvider)collection).CanExtend(grid));
+        Assert.False(((IExtenderProvider)collection).CanExtend(new Button()));
+        collection.SetExpressionEditorCollection(grid, collection);
+        Assert.Same(collection, collection.GetExpressionEditorCollection(grid));
+        Assert.Same(collection, grid.ExpressionEditorCollection);
+    }
+}
 
 // Part 009: the expression engine as the editor joins it (EditorModel = ExpressionEngine + ExpressionLexer).
 public class ExpressionEngineTests

@@ -18,6 +18,16 @@ namespace C1.Win.FlexGrid
     {
         void ISupportInitialize.BeginInit() => BeginUpdate();
         void ISupportInitialize.EndInit() => EndUpdate();
+
+        /// <summary>The expression editor collection (009) that extends this grid, if any.</summary>
+        public object ExpressionEditorCollection { get; private set; }
+
+        /// <summary>Called by the expression editor collection's extender property when it is set for
+        /// this grid (009 calls it by name); keeps the collection.</summary>
+        protected virtual void OnExpressionEditorCollectionChanged(object collection)
+        {
+            ExpressionEditorCollection = collection;
+        }
     }
 
     public partial class C1FlexGridBase : Control, IFlexDataGrid, INotifyPropertyChanged
