@@ -68,8 +68,7 @@ namespace C1.Framework
         public override void RenderContent(Graphics g, Rectangle r)
         {
             var s = RenderStyle;
-            Color c = IsEnabled ? GetForeColor(this, true) : GetForeColor(this, false);
-            if (!IsEnabled && s == Style && Style.DisabledOrNull == null) c = SystemColors.GrayText;
+            Color c = GetForeColor(this, true);
             if (s.ForeBrush is SolidBrush sb && IsEnabled) c = sb.Color;
             Painter.DrawText(g, DisplayString, GetFont(this), c, s, r, RightToLeft);
         }
@@ -256,7 +255,7 @@ namespace C1.Framework
         public RepeatButtonElement() { }
         public RepeatButtonElement(Style style) : base(style) { }
 
-        public int Delay { get; set; } = SystemInformation.KeyboardDelay * 250 + 250;
+        public int Delay { get; set; } = System.Windows.Forms.SystemInformation.KeyboardDelay * 250 + 250;
         public int Interval { get; set; } = 50;
 
         public override void OnMouseDown(MouseEventArgs e)
@@ -378,6 +377,7 @@ namespace C1.Framework
         {
             int size = ScaleToDeviceDPI(13);
             var bmp = new Bitmap(size, size);
+            _ownGlyph = bmp;
             using (var g = Graphics.FromImage(bmp))
             {
                 ButtonState st = _state == CheckState.Checked ? ButtonState.Checked : ButtonState.Normal;
@@ -389,11 +389,16 @@ namespace C1.Framework
             return bmp;
         }
 
+        Image _ownGlyph;
+
         protected override void LayoutChildren(Graphics g)
         {
             var old = _glyph.Image;
+            var own = _ownGlyph;
+            _ownGlyph = null;
             _glyph.Image = GetCheckboxImage();
-            if (old != null && old != _glyph.Image) old.Dispose();
+            // only the glyphs drawn here are disposed; an override may hand out cached images
+            if (old != null && old == own && old != _glyph.Image) old.Dispose();
             base.LayoutChildren(g);
         }
 
