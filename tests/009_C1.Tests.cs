@@ -228,7 +228,7 @@ public class ExpressionEngineTests
     [InlineData("1 + Foo", ErrorType.UnexpectedIdentifier, 4, 3)]
     [InlineData("\"abc", ErrorType.CanNotFindFinalQuote, 0, 1)]
     [InlineData("[Price", ErrorType.CanNotFindFinalSquareBracket, 0, 1)]
-    [InlineData("#2024-01", ErrorType.CanNotFindFinalDateDelimiter, 0, 8)]
+    [InlineData("1 + #2024-01", ErrorType.CanNotFindFinalDateDelimiter, 4, 8)]
     [InlineData("#no date#", ErrorType.IncorrectDateFormat, 0, 8)]
     [InlineData("1 2", ErrorType.SyntaxError, 2, 1)]
     [InlineData("1 ? 2", ErrorType.IdentifierExpected, 2, 1)]

@@ -590,13 +590,13 @@ internal class ExpressionEngine : C1.ExpressionEditor.Engine.IEngine
         // missing closing '#' is reported as a missing delimiter.
         if (current != '#' || this.length == 1)
         {
-            this.AddError(this.position, this.position + count, C1.ExpressionEditor.Engine.ErrorType.CanNotFindFinalDateDelimiter);
+            this.AddError(this.position, count, C1.ExpressionEditor.Engine.ErrorType.CanNotFindFinalDateDelimiter);
             return;
         }
         System.DateTime date;
         if (!System.DateTime.TryParse(this.source.Substring(this.position + 1, count - 1), (System.IFormatProvider)this.culture, System.Globalization.DateTimeStyles.None, out date))
         {
-            this.AddError(this.position, this.position + count, C1.ExpressionEditor.Engine.ErrorType.IncorrectDateFormat);
+            this.AddError(this.position, count, C1.ExpressionEditor.Engine.ErrorType.IncorrectDateFormat);
             return;
         }
         this.position += count + 1;
