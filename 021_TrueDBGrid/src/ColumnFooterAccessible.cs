@@ -111,7 +111,7 @@ internal class ColumnFooterAccessible : GridRowAccessible
                 // Up moves from the footer to the last visible row, searching backwards from
                 // RowCount - 1.
                 sRow = GridView.GetPreviousVisibleRowPos(GridView.RowCount - 1);
-                return Owner.Cells.GetChild(sRow, sCol);
+                return Owner.ViewAccessible.GetCellAccessible(sRow, sCol);
 
             case AccessibleNavigation.Left:
             case AccessibleNavigation.Previous:
@@ -122,7 +122,7 @@ internal class ColumnFooterAccessible : GridRowAccessible
 
                 sCol = GridView.GetAlternatingPosition(sCol);
                 sCol--;
-                return Owner.Cells.GetChild(sRow, sCol);
+                return Owner.ViewAccessible.GetCellAccessible(sRow, sCol);
 
             case AccessibleNavigation.Right:
             case AccessibleNavigation.Next:
@@ -133,10 +133,10 @@ internal class ColumnFooterAccessible : GridRowAccessible
 
                 if (sCol == -1)
                 {
-                    return Owner.Cells.GetChild(sRow, -1);
+                    return Owner.ViewAccessible.GetCellAccessible(sRow, -1);
                 }
 
-                return Owner.Cells.GetChild(sRow, sCol);
+                return Owner.ViewAccessible.GetCellAccessible(sRow, sCol);
 
             case AccessibleNavigation.LastChild:
             default:

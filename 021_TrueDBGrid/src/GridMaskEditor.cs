@@ -318,10 +318,10 @@ internal class GridMaskEditor : MaskedTextBox
         Visible = false;
         AutoSize = false;
         AcceptsReturn = true;
-        a = (string)CellEditor.m(ea, "EditMask", "");
+        a = (string)CellEditor.Get(ea, "EditMask", "");
         // The helper box gets the same mask, so C1EditorFormat formats like the editor.
         formatBox.a = a;
-        string format = (string)CellEditor.m(ea, "Format", "");
+        string format = (string)CellEditor.Get(ea, "Format", "");
         if (value is DateTime)
         {
             // Dates are first fitted to a pattern the mask accepts, since a plain date string may
@@ -335,16 +335,16 @@ internal class GridMaskEditor : MaskedTextBox
         // Multiline is set after the text; layout may turn it off again if the text overflows.
         Multiline = true;
         // Alpha is forced to 255, as the edit control cannot draw transparent colors.
-        BackColor = System.Drawing.Color.FromArgb(255, (Color)CellEditor.m(ea, "BackColor", BackColor));
-        ForeColor = System.Drawing.Color.FromArgb(255, (Color)CellEditor.m(ea, "ForeColor", ForeColor));
-        Font = (Font)CellEditor.m(ea, "Font", this.Font);
-        this.ReadOnly = (bool)CellEditor.m(ea, "ReadOnly", false);
-        MaxLength = (int)CellEditor.m(ea, "MaxLength", 0);
-        WordWrap = (bool)CellEditor.m(ea, "WordWrap", true);
-        contentAlignment = (ContentAlignment)CellEditor.m(ea, "ContentAlignment", ContentAlignment.TopLeft);
-        endOnArrowsWhenAllSelected = (bool)CellEditor.m(ea, "EndOnArrowsWhenAllSelected", false);
-        acceptTab = (bool)CellEditor.m(ea, "AcceptTab", false);
-        acceptShiftTab = (bool)CellEditor.m(ea, "AcceptShiftTab", false);
+        BackColor = System.Drawing.Color.FromArgb(255, (Color)CellEditor.Get(ea, "BackColor", BackColor));
+        ForeColor = System.Drawing.Color.FromArgb(255, (Color)CellEditor.Get(ea, "ForeColor", ForeColor));
+        Font = (Font)CellEditor.Get(ea, "Font", this.Font);
+        this.ReadOnly = (bool)CellEditor.Get(ea, "ReadOnly", false);
+        MaxLength = (int)CellEditor.Get(ea, "MaxLength", 0);
+        WordWrap = (bool)CellEditor.Get(ea, "WordWrap", true);
+        contentAlignment = (ContentAlignment)CellEditor.Get(ea, "ContentAlignment", ContentAlignment.TopLeft);
+        endOnArrowsWhenAllSelected = (bool)CellEditor.Get(ea, "EndOnArrowsWhenAllSelected", false);
+        acceptTab = (bool)CellEditor.Get(ea, "AcceptTab", false);
+        acceptShiftTab = (bool)CellEditor.Get(ea, "AcceptShiftTab", false);
         // Only the horizontal part of the alignment goes to TextAlign; the vertical part is
         // applied in UpdateLayout.
         if (contentAlignment == System.Drawing.ContentAlignment.TopLeft || contentAlignment == System.Drawing.ContentAlignment.MiddleLeft || contentAlignment == System.Drawing.ContentAlignment.BottomLeft)
@@ -380,7 +380,7 @@ internal class GridMaskEditor : MaskedTextBox
 
     public bool C1EditorValueIsValid()
     {
-        return this.a();
+        return this.MaskCompleted;
     }
 
     public void C1EditorUpdateBounds(Rectangle r)

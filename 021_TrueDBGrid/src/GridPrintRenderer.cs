@@ -292,7 +292,7 @@ internal class GridPrintRenderer : System.IDisposable
         _columns = !NeedsTwoPasses();
         _childOpened = _columns;
 
-        Grid.bam.br(Grid.Splits[0]);
+        Grid.ViewManager.SetActiveView(Grid.Splits[0]);
         if (_outputDocument == null)
         {
             _outputDocument = new C1.FenleVelClient.C1PrintDocument();
@@ -956,16 +956,16 @@ internal class GridPrintRenderer : System.IDisposable
         switch (Grid.DataView)
         {
             case DataViewEnum.Normal:
-                height += ConvertToDocumentPixels(Grid.CaptionHeight + Grid.bam.db_.RowHeight + Grid.bam.db_.CaptionHeight + Grid.bam.db_.FooterHeight);
+                height += ConvertToDocumentPixels(Grid.CaptionHeight + Grid.ViewManager.ActiveView.RowHeight + Grid.ViewManager.ActiveView.CaptionHeight + Grid.ViewManager.ActiveView.FooterHeight);
                 break;
 
             case DataViewEnum.Inverted:
-                GridSplitView ivView = (GridSplitView)Grid.bam.db_;
+                GridSplitView ivView = (GridSplitView)Grid.ViewManager.ActiveView;
                 height += ConvertToDocumentPixels(Grid.CaptionHeight + ivView.GetRowBounds(0).Height);
                 break;
 
             case DataViewEnum.Form:
-                ColumnHeaderLayout fView = (ColumnHeaderLayout)Grid.bam.db_;
+                ColumnHeaderLayout fView = (ColumnHeaderLayout)Grid.ViewManager.ActiveView;
                 height += ConvertToDocumentPixels(Grid.CaptionHeight + fView.GetRowBounds(0).Height);
                 break;
 
@@ -974,8 +974,8 @@ internal class GridPrintRenderer : System.IDisposable
                 break;
 
             case DataViewEnum.GroupBy:
-                GroupByView gbv = (GroupByView)Grid.bam.db_;
-                height += ConvertToDocumentPixels(Grid.CaptionHeight + Grid.bam.db_.RowHeight + Grid.bam.db_.CaptionHeight + gbv.ap_.Height);
+                GroupByView gbv = (GroupByView)Grid.ViewManager.ActiveView;
+                height += ConvertToDocumentPixels(Grid.CaptionHeight + Grid.ViewManager.ActiveView.RowHeight + Grid.ViewManager.ActiveView.CaptionHeight + gbv.ap_.Height);
                 break;
 
             default:
@@ -1224,7 +1224,7 @@ internal class GridPrintRenderer : System.IDisposable
         // EvaluateGridDataViewRows collects.
         if (Grid.PrintInfo.PrintHorizontalSplits)
         {
-            length = Grid.Splits.ColCount;
+            length = Grid.Splits.NumberVerticalSplits;
         }
 
         for (int splitIndex = 0; splitIndex < length; splitIndex++)
@@ -1470,7 +1470,7 @@ internal class GridPrintRenderer : System.IDisposable
 
         if (ReportInfo.WrapText == C1.Win.TrueDBGrid.PrintInfo.WrapTextEnum.LikeColumn)
         {
-            renderText.Style.WordWrap = p_fa_obstyle.Wrap != WrapEnum.NoWrap;
+            renderText.Style.WordWrap = p_fa_obstyle.Wrap != TextWrapping.NoWrap;
         }
 
         // Plain text without an image: when the parent is a table cell, the style goes to that
@@ -1643,9 +1643,9 @@ internal class GridPrintRenderer : System.IDisposable
     /// </summary>
     private void PreparePassSplitHeaderProcessing(RenderTable p_stt_pTable)
     {
-        if (Grid.bam.db_.SplitMarker.Trim() != "" && _columns)
+        if (Grid.ViewManager.ActiveView.SplitMarker.Trim() != "" && _columns)
         {
-            p_stt_pTable.Rows[_row].Height = new Unit(ConvertToDocumentPixels(Grid.bam.db_.RowHeight), UnitTypeEnum.Document);
+            p_stt_pTable.Rows[_row].Height = new Unit(ConvertToDocumentPixels(Grid.ViewManager.ActiveView.RowHeight), UnitTypeEnum.Document);
 
             int posIdx = 0;
 
@@ -1684,7 +1684,7 @@ internal class GridPrintRenderer : System.IDisposable
     {
         if (Grid.ColumnHeaders)
         {
-            int headerHeight = ConvertToDocumentPixels(Grid.bam.db_.CaptionHeight);
+            int headerHeight = ConvertToDocumentPixels(Grid.ViewManager.ActiveView.CaptionHeight);
             // GetMaxHeadingHeight also loads the heading texts and styles that the loop below
             // prints; the counting pass runs it too.
             int curRowHeight = ConvertToDocumentPixels(GetMaxHeadingHeight());
@@ -1728,7 +1728,7 @@ internal class GridPrintRenderer : System.IDisposable
 
         if (Grid.ColumnFooters)
         {
-            p_fa_table.Rows[_row].Height = new Unit(ConvertToDocumentPixels(Grid.bam.db_.FooterHeight), UnitTypeEnum.Document);
+            p_fa_table.Rows[_row].Height = new Unit(ConvertToDocumentPixels(Grid.ViewManager.ActiveView.FooterHeight), UnitTypeEnum.Document);
 
             for (int posIdx = 0; posIdx < _columnsOrder.Count; posIdx++)
             {
@@ -1995,10 +1995,10 @@ internal class GridPrintRenderer : System.IDisposable
     /// <param name="_table">Table to render</param>
     private void PreparePassMultilineProcessing(RenderTable _table)
     {
-        int colCnt = Grid.bam.db_.ColumnCount;
+        int colCnt = Grid.ViewManager.ActiveView.ColumnCount;
         // SplitIndex holds the line number (SubLine) in this view. Columns must come in line
         // order, because a new line is detected only when the line number grows.
-        Split split = (Split)Grid.bam.db_;
+        Split split = (Split)Grid.ViewManager.ActiveView;
         _columnsOrder.Clear();
         int cnt = 0;
         int prevLine = -1;
@@ -2011,7 +2011,7 @@ internal class GridPrintRenderer : System.IDisposable
                 ColumnLayout column = default(ColumnLayout);
                 column.SplitIndex = gridCol.SubLine; // line number
                 column.ColumnIndex = i; // column number
-                column.Width = split.kd(i).Width; // column width
+                column.Width = split.GetHeaderCellRect(i).Width; // column width
 
                 if (prevLine < gridCol.SubLine)
                 {
@@ -2162,7 +2162,7 @@ internal class GridPrintRenderer : System.IDisposable
                     break; // start of the next line
                 }
 
-                curHeight = ConvertToDocumentPixels(p_s_split.kd(curCol.ColumnIndex).Height);
+                curHeight = ConvertToDocumentPixels(p_s_split.GetHeaderCellRect(curCol.ColumnIndex).Height);
 
                 C1.Win.TrueDBGrid.Style headStyle = p_s_split.DisplayColumns[curCol.ColumnIndex].HeadingStyle;
                 string data = p_s_split.DisplayColumns[curCol.ColumnIndex].DataColumn.Caption;
@@ -2215,7 +2215,7 @@ internal class GridPrintRenderer : System.IDisposable
 
                 ApplyValueItemPresentation(displayColumn, ref value, ref cellStyle);
 
-                curHeight = ConvertToDocumentPixels(p_s_split.hp(p_i_row, curCol.ColumnIndex).Height);
+                curHeight = ConvertToDocumentPixels(p_s_split.GetCellBounds2(p_i_row, curCol.ColumnIndex).Height);
 
                 _currentCell = p_c1_table.Cells[_row, posIdx];
 
@@ -2234,7 +2234,7 @@ internal class GridPrintRenderer : System.IDisposable
     /// <param name="p_c1_FormsTable">table to render</param>
     private void PrepareFormsView(RenderTable p_c1_FormsTable)
     {
-        ColumnHeaderLayout view = Grid.bam.db_ as ColumnHeaderLayout;
+        ColumnHeaderLayout view = Grid.ViewManager.ActiveView as ColumnHeaderLayout;
         if (view == null)
             return;
 
@@ -2313,7 +2313,7 @@ internal class GridPrintRenderer : System.IDisposable
     /// <param name="p_c1_pTable">Table to render</param>
     private void PrepareInvertedView(RenderTable p_c1_pTable)
     {
-        GridSplitView view = Grid.bam.db_ as GridSplitView;
+        GridSplitView view = Grid.ViewManager.ActiveView as GridSplitView;
         if (view == null)
             return;
 
@@ -2405,7 +2405,7 @@ internal class GridPrintRenderer : System.IDisposable
         CheckDictionaryImage(GroupClosedImageTag);
         CheckDictionaryImage(GroupOpenedImageTag);
 
-        GroupByView groupView = Grid.bam.db_ as C1.Win.TrueDBGrid.GroupByView;
+        GroupByView groupView = Grid.ViewManager.ActiveView as C1.Win.TrueDBGrid.GroupByView;
         if (groupView == null)
             return;
 
@@ -2421,7 +2421,7 @@ internal class GridPrintRenderer : System.IDisposable
 
             // Group rows keep the view's height; only data rows are measured and clamped as in
             // PrepareDataRows.
-            int rowHeight = ConvertToDocumentPixels(groupView.px(rowIdx));
+            int rowHeight = ConvertToDocumentPixels(groupView.GetRowPixelHeight(rowIdx));
             if (!(viewRow is GroupRow))
             {
                 // Also loads the row's texts and styles for the loop below. Group rows skip this,
@@ -2826,7 +2826,7 @@ internal class GridPrintRenderer : System.IDisposable
     /// <param name="p_fa_Table">Table to render</param>
     private void PrepareDataRows(RenderTable p_fa_Table)
     {
-        C1.Win.TrueDBGrid.BaseGrid.View view = Grid.bam.db_;
+        C1.Win.TrueDBGrid.BaseGrid.View view = Grid.ViewManager.ActiveView;
 
         PreparePassCaptionProcessing(p_fa_Table);
         PreparePassSplitHeaderProcessing(p_fa_Table);
@@ -2841,7 +2841,7 @@ internal class GridPrintRenderer : System.IDisposable
 
             // Example: StretchToMax with _dataRowHeight 300, grid height 200 and measured 350
             // gives 300. StretchToFit (0) gives 350. LikeGrid (-1) keeps 200 and writes no height.
-            int prefRowHeight = ConvertToDocumentPixels(view.px(rowIdx));
+            int prefRowHeight = ConvertToDocumentPixels(view.GetRowPixelHeight(rowIdx));
             int minRowHeight = GetRowHeight(rowIdx);
 
             // determine actual row height
@@ -2960,7 +2960,7 @@ internal class GridPrintRenderer : System.IDisposable
     /// <param name="p_fa_Table">Table to render</param>
     private void PrepareDetailRows(RenderTable p_fa_Table)
     {
-        HierarchyView hierarchicalView = Grid.bam.db_ as HierarchyView;
+        HierarchyView hierarchicalView = Grid.ViewManager.ActiveView as HierarchyView;
         if (hierarchicalView == null)
             return;
 
@@ -2973,7 +2973,7 @@ internal class GridPrintRenderer : System.IDisposable
 
         for (int rowIdx = 0; rowIdx < hierarchicalView.Rows.Count; rowIdx++)
         {
-            int prefRowHeight = ConvertToDocumentPixels(hierarchicalView.px(rowIdx));
+            int prefRowHeight = ConvertToDocumentPixels(hierarchicalView.GetRowPixelHeight(rowIdx));
             int minRowHeight = GetRowHeight(rowIdx);
 
             // determine actual row height
@@ -3154,7 +3154,7 @@ internal class GridPrintRenderer : System.IDisposable
             _hasChildColumn = Grid.Splits[0].dk();
             if (_hasChildColumn)
             {
-                offset = ConvertToDocumentPixels(Grid.bam.db_.bjw.Width);
+                offset = ConvertToDocumentPixels(Grid.ViewManager.ActiveView.bjw.Width);
             }
             else
             {
@@ -3163,7 +3163,7 @@ internal class GridPrintRenderer : System.IDisposable
         }
         else if (Grid.DataView == DataViewEnum.GroupBy)
         {
-            offset = ((GroupByView)Grid.bam.db_).kv();
+            offset = ((GroupByView)Grid.ViewManager.ActiveView).kv();
         }
         else if (Grid.DataView == DataViewEnum.Hierarchical)
         {
@@ -3192,7 +3192,7 @@ internal class GridPrintRenderer : System.IDisposable
         int splitCount = 1;
         if (Grid.PrintInfo.PrintHorizontalSplits)
         {
-            splitCount = Grid.Splits.ColCount;
+            splitCount = Grid.Splits.NumberVerticalSplits;
         }
 
         // Columns are added split by split, so those of one split stay adjacent; the split caption
@@ -3298,7 +3298,7 @@ internal class GridPrintRenderer : System.IDisposable
         HierarchyView hierarchy = null;
         if (Grid.DataView == DataViewEnum.Hierarchical)
         {
-            hierarchy = (HierarchyView)Grid.bam.db_;
+            hierarchy = (HierarchyView)Grid.ViewManager.ActiveView;
         }
 
         for (int i = 0; i < _columnsOrder.Count; i++)
@@ -3400,7 +3400,7 @@ internal class GridPrintRenderer : System.IDisposable
         {
             ColumnLayout column = _columnsOrder[i];
             C1.Win.TrueDBGrid.C1DisplayColumn currentColumn = Grid.Splits[column.SplitIndex].DisplayColumns[column.ColumnIndex];
-            column.Style = Grid.Splits[column.SplitIndex].ln(currentColumn);
+            column.Style = Grid.Splits[column.SplitIndex].GetHeadingStyle(currentColumn);
             column.Style.Font = GetFont(column.Style.Font);
 
             column.Text = Grid.Splits[column.SplitIndex].DisplayColumns[column.ColumnIndex].DataColumn.Caption;
@@ -3470,7 +3470,7 @@ internal class GridPrintRenderer : System.IDisposable
         InitForEachData();
         this._columns = !NeedsTwoPasses();
         this._childOpened = _columns;
-        Grid.bam.br(Grid.Splits[0]);
+        Grid.ViewManager.SetActiveView(Grid.Splits[0]);
         RenderTable _outputTable = InitNewTable();
         _outputTable.bt = C1.FenleVelClient.SplitBehaviorEnum.SplitIfNeeded;
         // Changes the child grid's PrintInfo, which keeps the value afterwards. It must be set

@@ -23,7 +23,7 @@ internal class GridRowAccessible : AccessibleObject
     {
         get
         {
-            return Owner.grid;
+            return Owner.Grid;
         }
     }
 
@@ -31,7 +31,7 @@ internal class GridRowAccessible : AccessibleObject
     {
         get
         {
-            return Owner.view;
+            return Owner.View;
         }
     }
 
@@ -76,7 +76,7 @@ internal class GridRowAccessible : AccessibleObject
             states |= AccessibleStates.Selectable | AccessibleStates.Focusable;
             // Selected is reported only for the current cell of the current split while the grid
             // is active.
-            if (GridView.IsGridActive && (Grid.SplitManager.CurrentView == GridView && RowIndex == GridView.CurrentRow && ColumnIndex == GridView.CurrentColumn))
+            if (GridView.IsGridActive && (Grid.ViewManager.ActiveView == GridView && RowIndex == GridView.CurrentRow && ColumnIndex == GridView.CurrentColumn))
             	states |= AccessibleStates.Selected;
 
             return states;
@@ -168,7 +168,7 @@ internal class GridRowAccessible : AccessibleObject
         // the move; UpdateInternal then starts editing the new cell.
         GridView.UpdateCell();
         GridView.NavigateXY(this.RowIndex, this.ColumnIndex);
-        GridView.UpdateInternal('\0', false, true);
+        GridView.BeginEdit('\0', false, true);
     }
 
     /// <summary>
@@ -225,12 +225,12 @@ internal class GridRowAccessible : AccessibleObject
                 // The row after this one is passed through GetVisibleRowPos so hidden rows are
                 // skipped.
                 row = GridView.GetVisibleRowPos(row);
-                return Owner.Cells.GetChild(row, col);
+                return Owner.ViewAccessible.GetCellAccessible(row, col);
 
             case AccessibleNavigation.Up:
                 // Up steps back by exactly one row without a visibility lookup.
                 row--;
-                return Owner.Cells.GetChild(row, col);
+                return Owner.ViewAccessible.GetCellAccessible(row, col);
 
             case AccessibleNavigation.Left:
             case AccessibleNavigation.Previous:
@@ -242,7 +242,7 @@ internal class GridRowAccessible : AccessibleObject
                 // Left maps the column through GetAlternatingPosition first, then steps one back.
                 col = GridView.GetAlternatingPosition(col);
                 col--;
-                return Owner.Cells.GetChild(row, col);
+                return Owner.ViewAccessible.GetCellAccessible(row, col);
 
             case AccessibleNavigation.Right:
             case AccessibleNavigation.Next:
@@ -251,10 +251,10 @@ internal class GridRowAccessible : AccessibleObject
 
                 if (col == -1)
                 {
-                    return Owner.Cells.GetChild(row, -1);
+                    return Owner.ViewAccessible.GetCellAccessible(row, -1);
                 }
 
-                return Owner.Cells.GetChild(row, col);
+                return Owner.ViewAccessible.GetCellAccessible(row, col);
 
             case AccessibleNavigation.LastChild:
             default:
@@ -294,7 +294,7 @@ internal class GridRowAccessible : AccessibleObject
         if ((flags & AccessibleSelection.TakeFocus) != 0)
         {
             // TakeFocus also makes this view the current split after navigating to the cell.
-            Grid.SplitManager.SetCurrentView(GridView);
+            Grid.ViewManager.TrySetActiveView(GridView);
         }
         else
         {

@@ -23,7 +23,7 @@ internal class GridSplitView : Split
     internal GridSplitView(View view) : base(view)
     {
         ResetHeadingAlignment();
-        bgo.BackgroundPictureDrawMode = BackgroundPictureDrawModeEnum.Center;
+        RecordSelectorStyle.BackgroundPictureDrawMode = BackgroundPictureDrawModeEnum.Center;
         CachedTopRow = CachedBottomRow = CachedRightColumn = -1;
     }
 
@@ -180,11 +180,11 @@ internal class GridSplitView : Split
         {
             return 0;
         }
-        int w = this.DefaultColumnWidth + GridLineStyle.e;
-        if (bhu == RowSizingEnum.IndividualRows && Rows[col].Width > 0 &&
+        int w = this.DefaultColumnWidth + GridLineStyle.Width;
+        if (AllowRowSizing == RowSizingEnum.IndividualRows && Rows[col].Width > 0 &&
             Rows[col].b)
         {
-            w = Rows[col].Width + GridLineStyle.e;
+            w = Rows[col].Width + GridLineStyle.Width;
         }
         return w;
     }
@@ -230,17 +230,17 @@ internal class GridSplitView : Split
     {
         Rectangle bounds = GetCellBounds2(row, col);
         C1DisplayColumn c = DisplayColumns[col];
-        bounds.Height -= c.ColumnDivider.e;
-        bounds.Width -= GridLineStyle.e;
+        bounds.Height -= c.ColumnDivider.Width;
+        bounds.Width -= GridLineStyle.Width;
         return bounds;
     }
 
     internal override bool IsColumnIntersecting(int col, Rectangle rect)
     {
-        int left = y(col);
+        int left = GetRowLeft(col);
         int width = GetColumnWidth(col);
         GetRowTop(col);
-        px(col);
+        GetRowPixelHeight(col);
         if (left > rect.Right || left + width < rect.Left)
         {
             return false;
@@ -273,8 +273,8 @@ internal class GridSplitView : Split
         }
         C1DisplayColumn c = DisplayColumns[col];
         cellBounds.Y += c.PositionY;
-        cellBounds.Height = c.Height + c.ColumnDivider.e;
-        cellBounds.X = y(row);
+        cellBounds.Height = c.Height + c.ColumnDivider.Width;
+        cellBounds.X = GetRowLeft(row);
         cellBounds.Width = GetColumnWidth(row);
         return cellBounds;
     }
@@ -324,7 +324,7 @@ internal class GridSplitView : Split
             cellBounds.Y -= ScrollLeft;
         }
         C1DisplayColumn c = DisplayColumns[col];
-        cellBounds.Height = c.Height + c.ColumnDivider.e;
+        cellBounds.Height = c.Height + c.ColumnDivider.Width;
         cellBounds.Width = this.CaptionWidth;
         cellBounds.Y += c.PositionY;
         return cellBounds;
@@ -342,7 +342,7 @@ internal class GridSplitView : Split
         }
         if (col >= 0)
         {
-            cellBounds.X = y(col);
+            cellBounds.X = GetRowLeft(col);
             cellBounds.Width = GetColumnWidth(col);
         }
         else if (col == -1)
@@ -361,8 +361,8 @@ internal class GridSplitView : Split
     {
         rect.Height--;
         rect.Width--;
-        GridLineStyle.c(pe.Graphics, rect, base.ci_);
-        col.ColumnDivider.d(pe.Graphics, rect);
+        GridLineStyle.DrawRight(pe.Graphics, rect, base.DividerContext);
+        col.ColumnDivider.DrawBottom(pe.Graphics, rect);
     }
 
     internal override bool HasVerticalOverflow()
@@ -404,7 +404,7 @@ internal class GridSplitView : Split
                 C1DisplayColumn col = DisplayColumns[c];
                 if (col.Visible && col.Width > this.CaptionWidth)
                 {
-                    this.CaptionWidth = col.Width + col.ColumnDivider.e;
+                    this.CaptionWidth = col.Width + col.ColumnDivider.Width;
                 }
             }
         }
@@ -462,7 +462,7 @@ internal class GridSplitView : Split
 
     internal override void ClearCachedRect()
     {
-        bfv = Rectangle.Empty;
+        FooterRect = Rectangle.Empty;
     }
 
     internal override void ReduceForScrollBars()
@@ -499,7 +499,7 @@ internal class GridSplitView : Split
         {
             return 0;
         }
-        return ScrollableBounds.Top + c.PositionY + c.Height + c.ColumnDivider.e - ScrollLeft - ScrollableBounds.Bottom;
+        return ScrollableBounds.Top + c.PositionY + c.Height + c.ColumnDivider.Width - ScrollLeft - ScrollableBounds.Bottom;
     }
 
     /// <summary>
@@ -513,7 +513,7 @@ internal class GridSplitView : Split
             C1DisplayColumn col = DisplayColumns[i];
             if (col != null && col.Visible)
             {
-                this.FixedHeight += col.Height + col.ColumnDivider.e;
+                this.FixedHeight += col.Height + col.ColumnDivider.Width;
             }
         }
     }
@@ -537,7 +537,7 @@ internal class GridSplitView : Split
                 col.PositionY = columnYPos;
                 if (col.Visible)
                 {
-                    columnYPos += col.Height + col.ColumnDivider.e;
+                    columnYPos += col.Height + col.ColumnDivider.Width;
                 }
             }
         }
@@ -548,8 +548,8 @@ internal class GridSplitView : Split
             if (col != null && col.Visible && !col.Frozen)
             {
                 col.PositionY = columnYPos;
-                columnYPos += col.Height + col.ColumnDivider.e;
-                bix += col.Height + col.ColumnDivider.e;
+                columnYPos += col.Height + col.ColumnDivider.Width;
+                bix += col.Height + col.ColumnDivider.Width;
             }
         }
     }
@@ -602,35 +602,35 @@ internal class GridSplitView : Split
 
     /// <summary>
     /// A field can be resized only while it and the visible fields after it still fit inside the
-    /// scrollable height. The bw(0) field is excluded.
+    /// scrollable height. The NextVisibleColumn(0) field is excluded.
     /// </summary>
     internal override bool CanSizeColumn(int row)
     {
         C1DisplayColumn c = DisplayColumns[row];
-        int height = c.Height + c.ColumnDivider.e;
+        int height = c.Height + c.ColumnDivider.Width;
         for (int i = row + 1; i < ColumnCount; i++)
         {
             c = DisplayColumns[i];
             if (c.Visible)
             {
-                height += c.Height + c.ColumnDivider.e;
+                height += c.Height + c.ColumnDivider.Width;
             }
             if (height >= ScrollableBounds.Height)
             {
                 return false;
             }
         }
-        return (row != bw(0));
+        return (row != NextVisibleColumn(0));
     }
 
     internal override Cursor GetColumnSizeCursor()
     {
-        return (Cursor)Frame.bch[(object)CursorKeys.e];
+        return (Cursor)Frame.CursorTable[(object)CursorKeys.e];
     }
 
     internal override Cursor GetMoveCursor()
     {
-        return (Cursor)Frame.bch[(object)CursorKeys.b];
+        return (Cursor)Frame.CursorTable[(object)CursorKeys.b];
     }
 
     internal virtual bool IsOverRecordSelectorEdge(Point pt)
@@ -640,9 +640,9 @@ internal class GridSplitView : Split
             (Math.Abs(pt.X - ht.Right) < 3))
         {
             SetCursor(Cursors.SizeWE);
-            // bhk = -1 marks the caption column as the resize target. EndHorizontalResizing reads
+            // PendingRow = -1 marks the caption column as the resize target. EndHorizontalResizing reads
             // -1 that way.
-            bhk = -1;
+            PendingRow = -1;
             return true;
         }
         return false;
@@ -660,9 +660,9 @@ internal class GridSplitView : Split
         {
             Rectangle bounds = GetHeaderBounds(column);
             int col = column;
-            // For the bw(0) field, other than field 0, the neighbour checked is the field above,
+            // For the NextVisibleColumn(0) field, other than field 0, the neighbour checked is the field above,
             // and the bounds shrink to a 1 px height.
-            if (column == bw(0) && column != 0)
+            if (column == NextVisibleColumn(0) && column != 0)
             {
                 col = column - 1;
                 bounds.Height = 1;
@@ -679,7 +679,7 @@ internal class GridSplitView : Split
                 pt.X >= bounds.Left && pt.X <= bounds.Right &&
                 (pt.Y - bounds.Bottom >= 3 && pt.Y - bounds.Bottom <= 6))
             {
-                SetCursor((Cursor)Frame.bch[(object)CursorKeys.d]);
+                SetCursor((Cursor)Frame.CursorTable[(object)CursorKeys.ColumnSplit]);
                 PendingColumn = col;
                 return true;
             }
@@ -696,7 +696,7 @@ internal class GridSplitView : Split
             if (!c.ButtonHeader && bif &&
                 bounds.Contains(pt))
             {
-                SetCursor((Cursor)Frame.bch[(object)CursorKeys.e]);
+                SetCursor((Cursor)Frame.CursorTable[(object)CursorKeys.e]);
                 return true;
             }
         }
@@ -704,7 +704,7 @@ internal class GridSplitView : Split
     }
 
     /// <summary>
-    /// Each check returns as soon as one succeeds. Falling through clears PendingColumn and bhk and
+    /// Each check returns as soon as one succeeds. Falling through clears PendingColumn and PendingRow and
     /// restores the default cursor.
     /// </summary>
     internal override void UpdateResizeCursor(Point pt)
@@ -754,24 +754,24 @@ internal class GridSplitView : Split
                     (Math.Abs(pt.X - bounds.Right) < 3))
                 {
                     SetCursor(Cursors.SizeWE);
-                    bhk = i;
+                    PendingRow = i;
                     return;
                 }
                 if (big && bounds.Contains(pt))
                 {
-                    SetCursor((Cursor)Frame.bch[(object)CursorKeys.b]);
+                    SetCursor((Cursor)Frame.CursorTable[(object)CursorKeys.b]);
                     return;
                 }
             }
         }
         PendingColumn = -1;
-        bhk = -1;
+        PendingRow = -1;
         ResetCursor();
     }
 
     internal override void ClipCursorForVerticalResize()
     {
-        Rectangle bounds = GetResizeBounds(bhk, PendingColumn);
+        Rectangle bounds = GetResizeBounds(PendingRow, PendingColumn);
         // The clip area reaches 2 px past the bottom of the scrollable area, so a drag can end
         // slightly below the last field.
         bounds.Height = ScrollableBounds.Bottom - bounds.Top + 2;
@@ -793,26 +793,26 @@ internal class GridSplitView : Split
         {
             return;
         }
-        this.bhm = pt;
+        this.m_mouseDownPoint = pt;
         this.EditState = global::EditState.d;
         // The cursor is confined before the first drag line is drawn, so the pointer cannot leave
         // the valid range.
         ClipCursorForVerticalResize();
-        this.da(this.bhm);
+        this.da(this.m_mouseDownPoint);
     }
 
     /// <summary>
-    /// The drag line is drawn again at the same point before db() and the cursor reset. The new
+    /// The drag line is drawn again at the same point before HideColSplit() and the cursor reset. The new
     /// height is taken from the last mouse Y relative to the field top.
     /// </summary>
     internal override void EndVerticalResizing()
     {
-        this.da(this.bhm);
-        db();
+        this.da(this.m_mouseDownPoint);
+        HideColSplit();
         ResetCursor();
-        EditState = global::EditState.a;
-        Rectangle bounds = GetResizeBounds(bhk, PendingColumn);
-        int height = bhm.Y - bounds.Top;
+        EditState = global::EditState.None;
+        Rectangle bounds = GetResizeBounds(PendingRow, PendingColumn);
+        int height = m_mouseDownPoint.Y - bounds.Top;
         C1DisplayColumn col = DisplayColumns[PendingColumn];
         bool visible = col.Visible;
         int tmpHeight = col.Height;
@@ -839,7 +839,7 @@ internal class GridSplitView : Split
         }
         else
         {
-            ek(false);
+            RecalcLayout(false);
             InvalidateGrid();
             // The cached right field is cleared because field heights changed.
             bit = CachedRightColumn = -1;
@@ -861,7 +861,7 @@ internal class GridSplitView : Split
 
     internal override void ClipCursorForHorizontalResize()
     {
-        Rectangle bounds = GetRowBounds(bhk);
+        Rectangle bounds = GetRowBounds(PendingRow);
         bounds.Width = (ScrollableBounds.Right - bounds.Left);
         bounds = RectangleToScreenCoords(bounds);
         Cursor.Clip = bounds;
@@ -899,70 +899,70 @@ internal class GridSplitView : Split
                 return;
 
             case RowSizingEnum.IndividualRows:
-                Rows[col].p.Width = width - GridLineStyle.e;
+                Rows[col].p.Width = width - GridLineStyle.Width;
                 return;
         }
     }
 
     /// <summary>
     /// The old width is saved before anything is applied, so a cancel can restore it. For the
-    /// caption column (bhk == -1) the old width is the grid caption width. In IndividualRows mode
+    /// caption column (PendingRow == -1) the old width is the grid caption width. In IndividualRows mode
     /// it is that record's own width.
     /// </summary>
     internal override void EndHorizontalResizing()
     {
         BeginFrameUpdate();
-        this.dc(bhm);
-        Rectangle cellBounds = GetRowBounds(bhk);
-        this.db();
+        this.HideSplitter(m_mouseDownPoint);
+        Rectangle cellBounds = GetRowBounds(PendingRow);
+        HideColSplit();
         this.ResetCursor();
-        this.EditState = global::EditState.a;
+        this.EditState = global::EditState.None;
 
         // The new width is the drag X minus the record's left edge. Example: left 120, drag at 200
         // gives 80.
-        int totalWidth = bhm.X - cellBounds.Left;
+        int totalWidth = m_mouseDownPoint.X - cellBounds.Left;
         int oldWidth = DefaultColumnWidth;
-        if (bhk == -1)
+        if (PendingRow == -1)
         {
             oldWidth = GridCaptionWidth;
         }
-        else if (this.pg() == RowSizingEnum.IndividualRows)
+        else if (GetRowSizingMode() == RowSizingEnum.IndividualRows)
         {
-            oldWidth = Rows[bhk].Width;
+            oldWidth = Rows[PendingRow].Width;
         }
-        if (bhk == -1)
+        if (PendingRow == -1)
         {
             GridCaptionWidth = totalWidth;
         }
         else
         {
-            SetRowSize(bhk, totalWidth);
+            SetRowSize(PendingRow, totalWidth);
         }
 
         CancelEventArgs del = new CancelEventArgs();
         Grid.fv(del);
         if (del.Cancel)
         {
-            if (bhk == -1)
+            if (PendingRow == -1)
             {
                 GridCaptionWidth = oldWidth;
-                Grid.bam.ak();
+                Grid.ViewManager.EndEdits();
             }
             else
             {
                 // Restoring follows the sizing mode. AllRows resets the shared width and clears
                 // the per-record override to -1. IndividualRows puts back the record's own width.
-                switch (pg())
+                switch (GetRowSizingMode())
                 {
                     case RowSizingEnum.AllRows:
                         GridColumnWidth = oldWidth;
                         DefaultColumnWidth = oldWidth;
-                        Rows[bhk].p.Width = -1;
-                        Grid.bam.ak();
+                        Rows[PendingRow].p.Width = -1;
+                        Grid.ViewManager.EndEdits();
                         break;
                     case RowSizingEnum.IndividualRows:
-                        Rows[bhk].p.Width = oldWidth;
-                        ek(false);
+                        Rows[PendingRow].p.Width = oldWidth;
+                        RecalcLayout(false);
                         break;
                 }
             }
@@ -970,13 +970,13 @@ internal class GridSplitView : Split
         }
         else
         {
-            if (pg() == RowSizingEnum.AllRows)
+            if (GetRowSizingMode() == RowSizingEnum.AllRows)
             {
-                Grid.bam.ak();
+                Grid.ViewManager.EndEdits();
             }
             else
             {
-                ek(false);
+                RecalcLayout(false);
             }
             InvalidateGrid();
         }
@@ -1011,7 +1011,7 @@ internal class GridSplitView : Split
                     }
                 }
 
-                kf(row, col);
+                GetCellRect(row, col);
                 int newWidth = s.MeasureText(g, d);
                 if (newWidth > width)
                 {
@@ -1022,8 +1022,8 @@ internal class GridSplitView : Split
         // The Graphics object is released before the resize. An exception while measuring skips
         // this call.
         g.Dispose();
-        this.SetRowSize(row, width + GridLineStyle.e);
-        ek(false);
+        this.SetRowSize(row, width + GridLineStyle.Width);
+        RecalcLayout(false);
         InvalidateGrid();
         ResetTopBottomRow();
     }
@@ -1316,11 +1316,11 @@ internal class GridSplitView : Split
     {
         int top = 0;
         int r = 0;
-        // With starExists the search begins at bw(0). Otherwise it begins past the frozen fields.
+        // With starExists the search begins at NextVisibleColumn(0). Otherwise it begins past the frozen fields.
         if (starExists)
-            r = bw(0);
+            r = NextVisibleColumn(0);
         else
-            r = bw(((View)this).GetColumnWidth + 1);
+            r = NextVisibleColumn(((View)this).GetColumnWidth + 1);
         top = r;
         int i;
         for (i = r; i < ColumnCount; i++)
@@ -1328,7 +1328,7 @@ internal class GridSplitView : Split
             C1DisplayColumn col = DisplayColumns[i];
             if (col != null && col.Visible)
             {
-                int height = col.Height + col.ColumnDivider.e;
+                int height = col.Height + col.ColumnDivider.Width;
                 // c is the scroll offset. A field whose shifted band contains ScrollableBounds.Top
                 // is the first one on screen. Example: PositionY 40, height 20, Top 100, c 50
                 // gives a band of 90..110, which contains 100.
@@ -1353,16 +1353,16 @@ internal class GridSplitView : Split
     {
         if (this.CachedRightColumn >= 0)
             return this.CachedRightColumn;
-        // The fallback is bz(ColumnCount - 1). It is kept when no visible field straddles the
+        // The fallback is PreviousVisibleColumn(ColumnCount - 1). It is kept when no visible field straddles the
         // bottom edge.
-        this.CachedRightColumn = bz(ColumnCount - 1);
+        this.CachedRightColumn = PreviousVisibleColumn(ColumnCount - 1);
         for (int i = FindFirstVisibleColumn(0, starExists); i < ColumnCount; i++)
         {
             C1DisplayColumn col = DisplayColumns[i];
             if (col != null && col.Visible)
             {
                 int top = ScrollableBounds.Top + col.PositionY - ScrollLeft;
-                int height = col.Height + col.ColumnDivider.e;
+                int height = col.Height + col.ColumnDivider.Width;
                 // The chosen field is the first visible one that crosses or touches the bottom
                 // edge of the scrollable area.
                 if (top <= ScrollableBounds.Bottom && top + height >= ScrollableBounds.Bottom)
@@ -1384,7 +1384,7 @@ internal class GridSplitView : Split
     {
         if (left > right)
         {
-            return this.bx(0);
+            return this.GetVisibleRowPos(0);
         }
 
         // For the non-negative indexes used here, the midpoint rounds down, for example (3 + 6) /
@@ -1394,7 +1394,7 @@ internal class GridSplitView : Split
         int ml = GetColumnLeft(middle, orgCol);
         if ((ScrollableBounds.Left >= ml) && (ScrollableBounds.Left < ml + GetColumnWidth(middle)))
         {
-            return this.bx(middle);
+            return this.GetVisibleRowPos(middle);
         }
         if (ml > ScrollableBounds.Left)
         {
@@ -1424,7 +1424,7 @@ internal class GridSplitView : Split
         {
             for (int i = GetTopRowIndex(); i >= 0 && i < right; i++)
             {
-                int col = y(i);
+                int col = GetRowLeft(i);
                 // A record counts only when its span covers ScrollableBounds.Right and Rows[i].b
                 // is set.
                 if (col <= ScrollableBounds.Right && col + GetColumnWidth(i) >= ScrollableBounds.Right && Rows[i].b)
@@ -1461,7 +1461,7 @@ internal class GridSplitView : Split
     {
         get
         {
-            return (this.DefaultColumnWidth + GridLineStyle.e);
+            return (this.DefaultColumnWidth + GridLineStyle.Width);
         }
     }
 
@@ -1522,7 +1522,7 @@ internal class GridSplitView : Split
         int newoffset = this.bt();
         // Only other views that share the same LastEditRow follow this view's vertical offset. The
         // current view is skipped, so it is never set twice.
-        foreach (View view in this.Grid.bap)
+        foreach (View view in this.Grid.Splits)
         {
             if (view != this && this.LastEditRow == view.LastEditRow)
             {
@@ -1535,9 +1535,9 @@ internal class GridSplitView : Split
     {
         int newoffset = bs();
         // Only other views with an equal bjc value follow the horizontal offset.
-        foreach (View view in this.Grid.bap)
+        foreach (View view in this.Grid.Splits)
         {
-            if (view != this && this.bjc == view.bjc)
+            if (view != this && this.VerticalSplitGroup == view.VerticalSplitGroup)
             {
                 view.bu(newoffset);
                 // The base offset is set first, then each scroll bar is synced from that view's
@@ -1553,9 +1553,9 @@ internal class GridSplitView : Split
     /// </summary>
     internal override void PaintMarquee(System.Windows.Forms.PaintEventArgs pe)
     {
-        if (bgg && this.IsGridActive && this.Grid.bam.db_ == this && ColumnCount > 0)
+        if (MarqueeVisible && this.IsGridActive && this.Grid.ViewManager.ActiveView == this && ColumnCount > 0)
         {
-            Rectangle cellBounds = kf(CurrentRow, CurrentColumn);
+            Rectangle cellBounds = GetCellRect(CurrentRow, CurrentColumn);
             C1DisplayColumn column = DisplayColumns[CurrentColumn];
             if (!column.Visible)
             {
@@ -1595,8 +1595,8 @@ internal class GridSplitView : Split
                     using (Pen p1 = new Pen(s.MarqueeBorderColor, 1), p2 = new Pen(s.ForeColor, 1))
                     {
                         using (Graphics g = Grid.CreateGraphics())
-                            ay(Marquee, p1, p2, g, cellBounds);
-                        ay(Marquee, p1, p2, pe.Graphics, cellBounds);
+                            DrawDottedRectangle(Marquee, p1, p2, g, cellBounds);
+                        DrawDottedRectangle(Marquee, p1, p2, pe.Graphics, cellBounds);
                     }
                 }
             }

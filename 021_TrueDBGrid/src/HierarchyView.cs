@@ -84,7 +84,7 @@ internal class HierarchyView : Split
 			for (int i = 0; i < columns.Count; i++)
 			{
 				C1DataColumn dataColumn = columns[i];
-				C1DisplayColumn newColumn = this.ju(dataColumn);
+				C1DisplayColumn newColumn = this.CreateDisplayColumn(dataColumn);
 				newColumn.Visible = true;
 				this.DisplayColumns.a(newColumn);
 			}
@@ -101,9 +101,9 @@ internal class HierarchyView : Split
 		// Only child-level columns are added here; level-0 columns are already present. A saved
 		// display column keyed by field name plus level is reused so its settings survive.
 		this.bkz = true;
-		for (int i = 0; i < this.Grid.bax.Count; i++)
+		for (int i = 0; i < this.Grid.Columns.Count; i++)
 		{
-			C1DataColumn dataColumn = this.Grid.bax[i];
+			C1DataColumn dataColumn = this.Grid.Columns[i];
 			bool flag = dataColumn.Level != 0;
 			if (flag)
 			{
@@ -117,7 +117,7 @@ internal class HierarchyView : Split
 				bool flag3 = displayColumn == null;
 				if (flag3)
 				{
-					displayColumn = this.ju(dataColumn);
+					displayColumn = this.CreateDisplayColumn(dataColumn);
 				}
 				this.DisplayColumns.a(displayColumn);
 				displayColumn.Visible = true;
@@ -169,7 +169,7 @@ internal class HierarchyView : Split
 	{
 		HierarchyRow hierarchyRow = new HierarchyRow(row);
 		this.Rows.InsertRow(row, hierarchyRow);
-		this.ek(false);
+		this.RecalcLayout(false);
 		this.InvalidateGrid();
 	}
 
@@ -198,7 +198,7 @@ internal class HierarchyView : Split
 		bool flag = rowIndex >= 0;
 		if (flag)
 		{
-			this.lh(rowIndex + index);
+			this.RefreshRow(rowIndex + index);
 		}
 	}
 
@@ -259,7 +259,7 @@ internal class HierarchyView : Split
 	/// </summary>
 	internal void RefreshLayout()
 	{
-		this.me();
+		this.ComputeRowSizes();
 		bool flag = this.bis < this.ScrollableBounds.Height;
 		if (flag)
 		{
@@ -421,7 +421,7 @@ internal class HierarchyView : Split
 		{
 			this.SetBandExpanded(num, col, false);
 			this.bj();
-			this.fc();
+			this.UpdateCell();
 			if (select)
 			{
 				bool flag2 = this.arg;
@@ -433,7 +433,7 @@ internal class HierarchyView : Split
 				this.RefreshLayout();
 			}
 			this.isSyncing = true;
-			foreach (HierarchyView view in this.Grid.bap)
+			foreach (HierarchyView view in this.Grid.Splits)
 			{
 				bool flag3 = (object)view != this && view.LastEditRow == this.LastEditRow;
 				if (flag3)
@@ -849,26 +849,26 @@ internal class HierarchyView : Split
 	/// </summary>
 	protected internal override void DeleteRows()
 	{
-		bool flag = this.Grid.bby.Count != 1;
+		bool flag = this.Grid.SelectedRows.Count != 1;
 		if (!flag)
 		{
-			HierarchyRow hierarchyRow = this.Rows[this.Grid.bby[0]] as HierarchyRow;
+			HierarchyRow hierarchyRow = this.Rows[this.Grid.SelectedRows[0]] as HierarchyRow;
 			bool flag2 = hierarchyRow != null;
 			if (flag2)
 			{
 				int depth = hierarchyRow.Depth;
-				int count = this.Grid.bbx.Count;
+				int count = this.Grid.SelectedCols.Count;
 				bool flag3 = count > 0;
 				if (flag3)
 				{
-					depth = this.Grid.bbx[0].Level;
-					bool flag4 = depth != this.Grid.bbx[count - 1].Level;
+					depth = this.Grid.SelectedCols[0].Level;
+					bool flag4 = depth != this.Grid.SelectedCols[count - 1].Level;
 					if (flag4)
 					{
 						return;
 					}
 				}
-				int num = this.Grid.bby[0];
+				int num = this.Grid.SelectedRows[0];
 				HierarchyRow selectedRow = this.Rows[num] as HierarchyRow;
 				bool flag5 = selectedRow != null;
 				if (flag5)
@@ -914,7 +914,7 @@ internal class HierarchyView : Split
 	/// A cell's bounds grow downward across its band span. Rows with height -1 use the default row
 	/// height.
 	/// </summary>
-	internal override Rectangle GetCellBounds(int row, int col)
+	public override Rectangle GetCellBounds(int row, int col)
 	{
 		int span;
 		int rootRow;
@@ -938,7 +938,7 @@ internal class HierarchyView : Split
 			{
 				num2 = this.ScrollOffset;
 			}
-			rect.Height += num2 + this.GridLineStyle.e;
+			rect.Height += num2 + this.GridLineStyle.Width;
 		}
 		return rect;
 	}
@@ -974,7 +974,7 @@ internal class HierarchyView : Split
 				bool flag2 = hierarchyRow != null && hierarchyRow.KeyValues[0] == row;
 				if (flag2)
 				{
-					this.qd(num, false);
+					this.ScrollToRow(num, false);
 					break;
 				}
 				num++;
@@ -1009,16 +1009,16 @@ internal class HierarchyView : Split
 				int num = this.CurrentRow;
 				int num2 = this.CurrentColumn;
 				bool flag4 = false;
-				bool flag5 = this.CurrentColumn != col && this.ob(col);
+				bool flag5 = this.CurrentColumn != col && this.CanSelectColumn(col);
 				if (flag5)
 				{
 					flag4 = true;
 					int num3 = this.CurrentColumn;
 					this.CurrentColumn = col;
-					this.cl(col);
-					this.cl(num3);
+					this.InvalidateColumn(col);
+					this.InvalidateColumn(num3);
 				}
-				bool flag6 = row != this.CurrentRow && this.ob(col);
+				bool flag6 = row != this.CurrentRow && this.CanSelectColumn(col);
 				if (flag6)
 				{
 					flag4 = true;
@@ -1056,7 +1056,7 @@ internal class HierarchyView : Split
 				bool flag9 = flag4;
 				if (flag9)
 				{
-					this.Grid.bbm = null;
+					this.Grid.PendingEditSpec = null;
 					this.cj(num, this.CurrentRow, num2, this.CurrentColumn);
 					RowColChangeEventArgs changeArgs = new RowColChangeEventArgs(this.arh ? 0 : num, num2);
 					this.Grid.fu(changeArgs);
@@ -1225,7 +1225,7 @@ internal class HierarchyView : Split
 				{
 					text = t;
 				}
-				this.Grid.bbm = new ColumnEditSpec(m_dataCol, t, text);
+				this.Grid.PendingEditSpec = new ColumnEditSpec(m_dataCol, t, text);
 				if (commit)
 				{
 					this.lf(this.CurrentRow);
@@ -1240,16 +1240,16 @@ internal class HierarchyView : Split
 
 	internal override void HandleMouseClick(MouseEventArgs e)
 	{
-		int row;
+		int row = -1;
 		int num;
 		Point location = new Point(e.X, e.Y);
 		this.LastMouseClient = location;
-		bool flag = this.lr(location, out num) && base.ls(location, out row) && this.ShowExpandIcons && this.CanExpandRow(row, num);
+		bool flag = this.TryGetColumnAtX(location, out num) && base.TryGetHeadingAtPoint(location, out row) && this.ShowExpandIcons && this.CanExpandRow(row, num);
 		if (flag)
 		{
 			Rectangle iconRect = this.GetCellBounds(row, num);
 			iconRect.Width = this.bjw.Width;
-			iconRect.Height = this.bjw.Height + this.GridLineStyle.e;
+			iconRect.Height = this.bjw.Height + this.GridLineStyle.Width;
 			bool flag3 = iconRect.Contains(location);
 			if (flag3)
 			{
@@ -1261,7 +1261,7 @@ internal class HierarchyView : Split
 				if (flag4)
 				{
 					row = rootRow;
-					this.qg(row);
+					this.SetTopRow(row);
 				}
 				this.ToggleRowExpansion(row, num, true);
 				return;
@@ -1309,7 +1309,7 @@ internal class HierarchyView : Split
 					Rectangle rect = cellRect;
 					bool hasError = this.HasColError(row, displayColumn.DataColumn);
 					string text = this.GetData(row, displayColumn, -1).ToString();
-					Rectangle rect2 = this.kf(row, col);
+					Rectangle rect2 = this.GetCellRect(row, col);
 					Style cellStyle = this.GetCellStyle(row, col, text, false);
 					bool collapsed = true;
 					bool flag5 = !this.bkr;
@@ -1323,7 +1323,7 @@ internal class HierarchyView : Split
 					bool flag6 = this.ShowExpandIcons && this.CanExpandRow(row, col, out collapsed);
 					if (flag6)
 					{
-						rect.Y += this.GridLineStyle.e;
+						rect.Y += this.GridLineStyle.Width;
 						rect.Width = this.bjw.Width;
 						rect.Height = this.bjw.Height;
 						this.e(paintArgs.Graphics, cellStyle, rect, !collapsed);
@@ -1333,7 +1333,7 @@ internal class HierarchyView : Split
 					bool ownerDraw = displayColumn.OwnerDraw;
 					if (ownerDraw)
 					{
-						int splitIndex = this.Grid.bap.IndexOf(this);
+						int splitIndex = this.Grid.Splits.IndexOf(this);
 						OwnerDrawCellEventArgs ownerArgs = new OwnerDrawCellEventArgs(paintArgs.Graphics, rect2, splitIndex, row, col, text, cellStyle, displayColumn);
 						this.Grid.fp(ownerArgs);
 						bool handled = ownerArgs.Handled;
@@ -1352,7 +1352,7 @@ internal class HierarchyView : Split
 					bool flag8 = this.Marquee == MarqueeEnum.DottedRowBorder || col == this.CurrentColumn;
 					if (flag8)
 					{
-						this.bgg = true;
+						this.MarqueeVisible = true;
 					}
 				}
 			}
@@ -1441,8 +1441,8 @@ internal class HierarchyView : Split
 				bool visible = this.Rows[i].b;
 				if (visible)
 				{
-					int num = this.lv(i);
-					bool flag2 = this.ScrollableBounds.Top >= num && this.ScrollableBounds.Top < num + this.px(i);
+					int num = this.GetRowTop(i);
+					bool flag2 = this.ScrollableBounds.Top >= num && this.ScrollableBounds.Top < num + this.GetRowPixelHeight(i);
 					if (flag2)
 					{
 						this.CachedTopRow = i;
@@ -1472,8 +1472,8 @@ internal class HierarchyView : Split
 				if (visible)
 				{
 					this.CachedBottomRow = i;
-					int num = this.lv(i);
-					bool flag2 = num <= this.ScrollableBounds.Bottom && num + this.px(i) >= this.ScrollableBounds.Bottom;
+					int num = this.GetRowTop(i);
+					bool flag2 = num <= this.ScrollableBounds.Bottom && num + this.GetRowPixelHeight(i) >= this.ScrollableBounds.Bottom;
 					if (flag2)
 					{
 						this.CachedBottomRow = i;
@@ -1488,7 +1488,7 @@ internal class HierarchyView : Split
 
 	internal override void MoveUp()
 	{
-		bool flag = this.ng(Keys.Up);
+		bool flag = this.IsKeyAllowed(Keys.Up);
 		if (!flag)
 		{
 			int num = this.CurrentRow;
@@ -1503,8 +1503,8 @@ internal class HierarchyView : Split
 				bool flag4 = num >= 0 && this.Rows[num].b;
 				if (flag4)
 				{
-					this.ea(num, this.CurrentColumn);
-					this.qd(num, false);
+					this.SetCurrentCell(num, this.CurrentColumn);
+					this.ScrollToRow(num, false);
 				}
 			}
 		}
@@ -1512,7 +1512,7 @@ internal class HierarchyView : Split
 
 	internal override void MoveDown()
 	{
-		bool flag = this.ng(Keys.Down);
+		bool flag = this.IsKeyAllowed(Keys.Down);
 		if (!flag)
 		{
 			bool flag2 = this.CurrentRow >= this.RowCount - 1;
@@ -1540,8 +1540,8 @@ internal class HierarchyView : Split
 				bool flag4 = num < this.RowCount && this.Rows[num].b;
 				if (flag4)
 				{
-					this.ea(num, this.CurrentColumn);
-					this.qd(num, false);
+					this.SetCurrentCell(num, this.CurrentColumn);
+					this.ScrollToRow(num, false);
 				}
 			}
 		}

@@ -72,12 +72,12 @@ internal class MultiLineSplit : Split
 
     private int countMaxSubLineWidth(int[] pattern)
     {
-        int maxWidth=0;
+        int MaxRowWidth=0;
         for (int i=0; i<pattern.Length; i++)
         {
-            maxWidth = Math.Max(maxWidth, computeSubLineWidth(pattern, i));
+            MaxRowWidth = Math.Max(MaxRowWidth, computeSubLineWidth(pattern, i));
         }
-        return maxWidth;
+        return MaxRowWidth;
     }
 
     private int countSubLine1Col(int[] pattern, int subLine)
@@ -117,10 +117,10 @@ internal class MultiLineSplit : Split
         if (oneColSubLine)
             return false;
 
-        int maxWidth = computeSubLineWidth(pattern, pattern.Length-1);
+        int MaxRowWidth = computeSubLineWidth(pattern, pattern.Length-1);
         for (int i=0; i<pattern.Length-1; i++)
         {
-            if (maxWidth < computeSubLineWidth(pattern, i))
+            if (MaxRowWidth < computeSubLineWidth(pattern, i))
                 return true;
         }
         return false;
@@ -128,13 +128,13 @@ internal class MultiLineSplit : Split
 
     private void reSize(int[] pattern)
     {
-        int maxWidth = computeSubLineWidth(pattern, 0);
+        int MaxRowWidth = computeSubLineWidth(pattern, 0);
         int maxIndex = 0;
         for (int i=1; i<pattern.Length-1; i++)
         {
-            if (maxWidth < computeSubLineWidth(pattern, i))
+            if (MaxRowWidth < computeSubLineWidth(pattern, i))
             {
-                maxWidth = computeSubLineWidth(pattern, i);
+                MaxRowWidth = computeSubLineWidth(pattern, i);
                 maxIndex = i;
             }
         }
@@ -201,12 +201,12 @@ internal class MultiLineSplit : Split
             if (c.Visible)
                 left += (c.Width + c.ColumnDivider.DividerWidth);
         }
-        int maxWidth=0;
+        int MaxRowWidth=0;
         for(int j=0; j<SplitSize; j++)
         {
             int width = this.GetLineExtent(j, true);
-            if (maxWidth < width)
-                maxWidth = width;
+            if (MaxRowWidth < width)
+                MaxRowWidth = width;
         }
         // Pads the last column on every shorter line so each line ends at the same right edge as
         // the widest. The width is only changed when that column really sits on line j, because
@@ -214,12 +214,12 @@ internal class MultiLineSplit : Split
         for(int j=0;j<SplitSize;j++)
         {
             int width = this.GetLineExtent(j, true);
-            if (maxWidth != width)
+            if (MaxRowWidth != width)
             {
                 int index = this.GetLastColumnOnLine(j);
                 C1DisplayColumn c = DisplayColumns[index];
                 if (c.SubLine == j)
-                    c.Width += (maxWidth - width);
+                    c.Width += (MaxRowWidth - width);
             }
         }
         computeArea(false);
@@ -267,7 +267,7 @@ internal class MultiLineSplit : Split
         int rm=-1;
 
         int left = x;
-        maxWidth = 0;
+        MaxRowWidth = 0;
         int sum=0;
         int last = FindLastVisibleColumn(false);
         for(int j=maxSplitCol+1; j<=last;j++)
@@ -281,8 +281,8 @@ internal class MultiLineSplit : Split
                 // AssignSubLines sets up.
                 if(rm!=column.subLine)
                 {
-                    if (sum > maxWidth)
-                        maxWidth = sum;
+                    if (sum > MaxRowWidth)
+                        MaxRowWidth = sum;
                     sum = 0;
                     left = right;
 
@@ -294,11 +294,11 @@ internal class MultiLineSplit : Split
                 sum += (column.Width + column.ColumnDivider.DividerWidth);
             }
         }
-        if (sum > maxWidth)
-            maxWidth = sum;
-        // maxWidth is the widest single sub-line plus the merged block. It is not the total of all
+        if (sum > MaxRowWidth)
+            MaxRowWidth = sum;
+        // MaxRowWidth is the widest single sub-line plus the merged block. It is not the total of all
         // columns, because the lines are stacked.
-        maxWidth += x;
+        MaxRowWidth += x;
     }
 
     internal override void ArrangeHeaderArea()
@@ -315,27 +315,27 @@ internal class MultiLineSplit : Split
 
         if (filterBarAvailable)
         {
-            filterbar = ScrollableBounds;
+            filterRect = ScrollableBounds;
             // One filter row per sub-line at the data line height plus a divider. The extra 4
             // pixels are added once to the whole bar.
-            filterbar.Height = (ScrollOffset + GridLineStyle.DividerWidth) * SplitSize + 4; 
-            ScrollableBounds.Y += filterbar.Height;
-            ScrollableBounds.Height -= filterbar.Height;
-            base.UpdateFilterBar(filterbar);
+            filterRect.Height = (ScrollOffset + GridLineStyle.DividerWidth) * SplitSize + 4; 
+            ScrollableBounds.Y += filterRect.Height;
+            ScrollableBounds.Height -= filterRect.Height;
+            base.UpdateFilterBar(filterRect);
         }
     }
 
     internal override void ArrangeFooterArea()
     {
         
-        ftr = ScrollableBounds;
+        FooterRect = ScrollableBounds;
 
         if (footerVisible)
         {
-            ftr.Height = FooterHeight * SplitSize;
+            FooterRect.Height = FooterHeight * SplitSize;
             
-            ftr.Y = (ScrollableBounds.Bottom - FooterHeight * SplitSize);
-            ScrollableBounds.Height -= (ftr.Height);
+            FooterRect.Y = (ScrollableBounds.Bottom - FooterHeight * SplitSize);
+            ScrollableBounds.Height -= (FooterRect.Height);
         }
 
     }
@@ -420,7 +420,7 @@ internal class MultiLineSplit : Split
         // When no header contains the point, the drag source's own line is skipped. A point beside
         // the scroll area on another header line maps to the first or last column of that line, so
         // a column can be dropped at either end.
-        int c = DisplayColumns[srcCol].SubLine;
+        int c = DisplayColumns[DragColumn].SubLine;
 
         for (int i=0; i<SplitSize; i++)
         {
@@ -539,7 +539,7 @@ internal class MultiLineSplit : Split
         
         C1DisplayColumn dc = DisplayColumns[column];
         if (dc != null)
-            r.Y = filterbar.Y + ScrollOffset * dc.SubLine + 
+            r.Y = filterRect.Y + ScrollOffset * dc.SubLine + 
                 dc.SubLine * GridLineStyle.DividerWidth;
         
         return r;
@@ -593,7 +593,7 @@ internal class MultiLineSplit : Split
         C1DisplayColumn dc = DisplayColumns[column];
         if (column <= maxSplitCol)
         {
-            rec.Height = ftr.Height;
+            rec.Height = FooterRect.Height;
             return rec;
         }
         rec.Offset(0, FooterHeight * dc.SubLine);
@@ -615,7 +615,7 @@ internal class MultiLineSplit : Split
         }
         else
         {
-            r = ftr;
+            r = FooterRect;
             r.Height = FooterHeight * SplitSize;
             r.X = ClientRect.X;
         }
@@ -830,7 +830,7 @@ internal class MultiLineSplit : Split
                 // getSubLineIndex returns how many visible columns share the source's line. If the
                 // column is alone on its line, dragging it away would empty that line, so the No
                 // cursor is shown.
-                if (getSubLineIndex(srcCol)<2)
+                if (getSubLineIndex(DragColumn)<2)
                     SetCursor(Cursors.No);
             }
         }
@@ -878,7 +878,7 @@ internal class MultiLineSplit : Split
 
     internal override void UpdateDropTarget(Point p)
     {
-        int index = DisplayColumns[srcCol].SubLine;
+        int index = DisplayColumns[DragColumn].SubLine;
         // A drop within the same sub-line is left to the base handling. Dropping onto a different
         // line is handled below, and a point outside the header band is refused.
         targetSubLine = GetRowIndex(p);
@@ -898,7 +898,7 @@ internal class MultiLineSplit : Split
             // visible position.
             if (GetSizeCount(targetSubLine) == 0)
             {
-                assignmentCol = FindLastVisibleColumn(false);
+                DropColumn = FindLastVisibleColumn(false);
                 return;
             }
             int n = GetColAtSplit(p, targetSubLine);
@@ -913,15 +913,15 @@ internal class MultiLineSplit : Split
         // A No cursor set while dragging marks the drop as refused.
         if (Grid.Cursor == Cursors.No)
             return;
-        if (srcCol!=assignmentCol)
+        if (DragColumn!=DropColumn)
         {
-            C1DisplayColumn c = DisplayColumns[srcCol];
-            ColMoveEventArgs ce = new ColMoveEventArgs(srcCol,assignmentCol,c);
+            C1DisplayColumn c = DisplayColumns[DragColumn];
+            ColMoveEventArgs ce = new ColMoveEventArgs(DragColumn,DropColumn,c);
             // The column is moved and its sub-line changed before OnColMove runs, so handlers see
             // the new layout. If the move is cancelled, both the order and the sub-line are put
             // back.
-            DisplayColumns.RemoveAt(srcCol);
-            DisplayColumns.Insert(assignmentCol, c);
+            DisplayColumns.RemoveAt(DragColumn);
+            DisplayColumns.Insert(DropColumn, c);
             int old = c.subLine;
 
             c.subLine = targetSubLine;

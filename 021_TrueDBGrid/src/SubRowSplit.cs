@@ -558,7 +558,7 @@ internal class SubRowSplit : C1.Win.TrueDBGrid.Split
         rectangle.Height = CaptionHeight;
         C1.Win.TrueDBGrid.C1DisplayColumn c1DisplayColumn = DisplayColumns[col];
         rectangle.X = ClientArea.Left + EffectiveHeaderDividerHeight + c1DisplayColumn.PositionX - ScrollLeft;
-        rectangle.Width = GetColumnWidth(col);
+        rectangle.Width = GetDisplayColumnWidth(col);
         rectangle.Y = FooterRect.Top;
         // Each sub-row has its own footer band, FooterHeight apart.
         rectangle.Offset(0, FooterHeight * c1DisplayColumn.SubLine);

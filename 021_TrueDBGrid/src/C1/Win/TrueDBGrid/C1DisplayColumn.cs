@@ -33,7 +33,7 @@ namespace C1.Win.TrueDBGrid
     private int minWidth = 0;
     private Point position = new Point(0, 0);
     private TypeCode dataTypeCode;
-    private ColumnMergeEnum merge = ColumnMergeEnum.None;
+    private MergeEnum merge = MergeEnum.None;
     private float scaleFactor;
     private bool headerDivider = true;
     private bool footerDivider = true;
@@ -157,7 +157,7 @@ namespace C1.Win.TrueDBGrid
       this.size.Height = num <= 0 ? this.gridView.ScrollOffset : num;
       this.HookEvents();
       this.m_dataCol = dataColumn;
-      int defaultWidth = this.gridView.Grid.bbn;
+      int defaultWidth = this.gridView.Grid.DefColWidth;
       // A grid-wide default width of zero means none, so the 100 px field default is kept.
       if (defaultWidth != 0)
         this.size.Width = defaultWidth;
@@ -192,21 +192,21 @@ namespace C1.Win.TrueDBGrid
     internal C1DisplayColumn(C1.Win.TrueDBGrid.BaseGrid.View view, C1DisplayColumn source)
     {
       this.gridView = view;
-      this.headingStyle = Style.CreateChild(null, this.gridView.bgq);
+      this.headingStyle = Style.CreateChild(null, this.gridView.HeadingStyle);
       this.headingStyle.CopyAllFrom(source.headingStyle);
       this.columnSelectorStyle = Style.CreateChild(null, this.gridView.bgl);
       this.columnSelectorStyle.CopyAllFrom(source.columnSelectorStyle);
       this.headingHotStyle = Style.CreateChild(null, this.gridView.bgm);
       this.headingHotStyle.CopyAllFrom(source.headingHotStyle);
-      this.style = Style.CreateChild(null, this.gridView.bgj);
+      this.style = Style.CreateChild(null, this.gridView.RowStyle);
       this.style.CopyAllFrom(source.style);
       this.footerStyle = Style.CreateChild(null, this.gridView.FooterStyle);
       this.footerStyle.CopyAllFrom(source.footerStyle);
-      this.editorStyle = Style.CreateChild(null, this.gridView.bgr);
+      this.editorStyle = Style.CreateChild(null, this.gridView.EditorStyle);
       this.editorStyle.CopyAllFrom(source.editorStyle);
-      this.groupFooterStyle = Style.CreateChild(null, this.gridView.bgj);
+      this.groupFooterStyle = Style.CreateChild(null, this.gridView.RowStyle);
       this.groupFooterStyle.CopyAllFrom(source.groupFooterStyle);
-      this.groupHeaderStyle = Style.CreateChild(null, this.gridView.bgj);
+      this.groupHeaderStyle = Style.CreateChild(null, this.gridView.RowStyle);
       this.groupHeaderStyle.CopyAllFrom(source.groupHeaderStyle);
       this.visibleFlag = source.visibleFlag;
       this.allowFocus = source.allowFocus;
@@ -255,7 +255,7 @@ namespace C1.Win.TrueDBGrid
         target.serializedName = target.Name;
         // Records the parent's name so the parent link can be restored when the layout is loaded
         // again.
-        target.SetParentName(target.Parent.a());
+        target.SetParentName(target.Parent.getName());
       }
       target.Attach(this.gridView.Grid);
     }
@@ -281,7 +281,7 @@ namespace C1.Win.TrueDBGrid
       }
       catch
       {
-        this.groupFooterStyle = Style.CreateChild(null, this.gridView.bgj);
+        this.groupFooterStyle = Style.CreateChild(null, this.gridView.RowStyle);
       }
       try
       {
@@ -289,9 +289,9 @@ namespace C1.Win.TrueDBGrid
       }
       catch
       {
-        this.groupHeaderStyle = Style.CreateChild(null, this.gridView.bgj);
+        this.groupHeaderStyle = Style.CreateChild(null, this.gridView.RowStyle);
       }
-      this.m_dataCol = this.gridView.Grid.bax[this.dataColumnIndex];
+      this.m_dataCol = this.gridView.Grid.Columns[this.dataColumnIndex];
       this.dataTypeCode = Type.GetTypeCode(this.m_dataCol.DataType);
       // From here on DCIdx reads the index from the collection instead of returning -1.
       this.unbound = false;
@@ -346,7 +346,7 @@ namespace C1.Win.TrueDBGrid
           {
             try
             {
-              this.gridView.Grid.azt.g(this.headingStyle.Name);
+              this.gridView.Grid.Styles.Remove(this.headingStyle.Name);
             }
             catch (Exception ex)
             {
@@ -356,7 +356,7 @@ namespace C1.Win.TrueDBGrid
           {
             try
             {
-              this.gridView.Grid.azt.g(this.columnSelectorStyle.Name);
+              this.gridView.Grid.Styles.Remove(this.columnSelectorStyle.Name);
             }
             catch (Exception ex)
             {
@@ -366,7 +366,7 @@ namespace C1.Win.TrueDBGrid
           {
             try
             {
-              this.gridView.Grid.azt.g(this.headingHotStyle.Name);
+              this.gridView.Grid.Styles.Remove(this.headingHotStyle.Name);
             }
             catch (Exception ex)
             {
@@ -376,7 +376,7 @@ namespace C1.Win.TrueDBGrid
           {
             try
             {
-              this.gridView.Grid.azt.g(this.style.Name);
+              this.gridView.Grid.Styles.Remove(this.style.Name);
             }
             catch (Exception ex)
             {
@@ -386,7 +386,7 @@ namespace C1.Win.TrueDBGrid
           {
             try
             {
-              this.gridView.Grid.azt.g(this.footerStyle.Name);
+              this.gridView.Grid.Styles.Remove(this.footerStyle.Name);
             }
             catch (Exception ex)
             {
@@ -396,7 +396,7 @@ namespace C1.Win.TrueDBGrid
           {
             try
             {
-              this.gridView.Grid.azt.g(this.editorStyle.Name);
+              this.gridView.Grid.Styles.Remove(this.editorStyle.Name);
             }
             catch (Exception ex)
             {
@@ -406,7 +406,7 @@ namespace C1.Win.TrueDBGrid
           {
             try
             {
-              this.gridView.Grid.azt.g(this.groupFooterStyle.Name);
+              this.gridView.Grid.Styles.Remove(this.groupFooterStyle.Name);
             }
             catch (Exception ex)
             {
@@ -416,7 +416,7 @@ namespace C1.Win.TrueDBGrid
           {
             try
             {
-              this.gridView.Grid.azt.g(this.groupHeaderStyle.Name);
+              this.gridView.Grid.Styles.Remove(this.groupHeaderStyle.Name);
             }
             catch (Exception ex)
             {
@@ -435,16 +435,16 @@ namespace C1.Win.TrueDBGrid
     /// </summary>
     private void CreateStyles()
     {
-      this.headingStyle = Style.CreateChild(null, this.gridView.bgq);
+      this.headingStyle = Style.CreateChild(null, this.gridView.HeadingStyle);
       this.columnSelectorStyle = Style.CreateChild(null, this.gridView.bgl);
       this.columnSelectorStyle.NotificationsEnabled = this.gridView.bgl.NotificationsEnabled;
       this.headingHotStyle = Style.CreateChild(null, this.gridView.bgm);
       this.headingHotStyle.NotificationsEnabled = this.gridView.bgm.NotificationsEnabled;
-      this.style = Style.CreateChild(null, this.gridView.bgj);
+      this.style = Style.CreateChild(null, this.gridView.RowStyle);
       this.footerStyle = Style.CreateChild(null, this.gridView.FooterStyle);
-      this.editorStyle = Style.CreateChild(null, this.gridView.bgr);
-      this.groupFooterStyle = Style.CreateChild(null, this.gridView.bgj);
-      this.groupHeaderStyle = Style.CreateChild(null, this.gridView.bgj);
+      this.editorStyle = Style.CreateChild(null, this.gridView.EditorStyle);
+      this.groupFooterStyle = Style.CreateChild(null, this.gridView.RowStyle);
+      this.groupHeaderStyle = Style.CreateChild(null, this.gridView.RowStyle);
     }
 
     /// <summary>
@@ -598,7 +598,7 @@ namespace C1.Win.TrueDBGrid
         // Turning this on for a data column that has no expression editors installs the default
         // factory.
         if (this.allowExpressionEditing && this.DataColumn != null && this.DataColumn.ajv != null && this.DataColumn.ajv.ExpressionEditors == null)
-          this.DataColumn.ajv.ib(ExpressionEditorFactory.a);
+          this.DataColumn.ajv.ib(ExpressionEditorFactory.Instance);
         if (this.gridView == null)
           return;
         this.gridView.InvalidateGrid();
@@ -663,7 +663,7 @@ namespace C1.Win.TrueDBGrid
       set => this.groupFooterStyle = value;
     }
 
-    [DefaultValue(false)]
+    [DefaultValue(true)]
     [C1Description("C1DisplayColumn.Visible", "Sets or retrieves the columns visibility.")]
     public bool Visible
     {
@@ -684,12 +684,12 @@ namespace C1.Win.TrueDBGrid
         {
           // The grid's layout store is updated with the current width and the new visibility
           // before the view recalculates and repaints.
-          this.gridView.Grid.bam.p();
-          this.gridView.Grid.bam.ad(this.gridView, this.m_dataCol, this.size.Width, value);
+          this.gridView.Grid.ViewManager.ResetCurrentCell();
+          this.gridView.Grid.ViewManager.ResizeColumnAcrossSplits(this.gridView, this.m_dataCol, this.size.Width, value);
         }
         if (this.gridView != null)
         {
-          this.gridView.ek(false);
+          this.gridView.RecalcLayout(false);
           this.gridView.InvalidateGrid();
         }
       }
@@ -719,10 +719,10 @@ namespace C1.Win.TrueDBGrid
         this.size.Width = value;
         // The layout store always gets the stored visibility flag, not the group-derived one.
         if (this.gridView != null && this.gridView.Grid != null)
-          this.gridView.Grid.bam.ad(this.gridView, this.m_dataCol, value, this.visibleFlag);
+          this.gridView.Grid.ViewManager.ResizeColumnAcrossSplits(this.gridView, this.m_dataCol, value, this.visibleFlag);
         if (this.gridView == null)
           return;
-        this.gridView.ek(false);
+        this.gridView.RecalcLayout(false);
         this.gridView.InvalidateGrid();
       }
     }
@@ -739,10 +739,10 @@ namespace C1.Win.TrueDBGrid
         this.size.Height = value;
         // Height is recorded the same way as width and triggers the same relayout.
         if (this.gridView != null && this.gridView.Grid != null)
-          this.gridView.Grid.bam.ae(this.gridView, this.m_dataCol, value, this.visibleFlag);
+          this.gridView.Grid.ViewManager.ResizeRowAcrossSplits(this.gridView, this.m_dataCol, value, this.visibleFlag);
         if (this.gridView == null)
           return;
-        this.gridView.ek(false);
+        this.gridView.RecalcLayout(false);
         this.gridView.InvalidateGrid();
       }
     }
@@ -781,9 +781,9 @@ namespace C1.Win.TrueDBGrid
       }
     }
 
-    [DefaultValue(ColumnMergeEnum.None)]
+    [DefaultValue(MergeEnum.None)]
     [C1Description("C1DisplayColumn.Merge", "Sets or retrieves whether contiguous like-valued cells of this column are merged into one large cell.")]
-    public ColumnMergeEnum Merge
+    public MergeEnum Merge
     {
       get => this.merge;
       set
@@ -935,7 +935,7 @@ namespace C1.Win.TrueDBGrid
     public bool FilterButton
     {
       // The data column can also show the filter button. Only the column's own flag is serialized.
-      get => this.filterButton || this.m_dataCol != null && this.m_dataCol.bv;
+      get => this.filterButton || this.m_dataCol != null && this.m_dataCol.FilterDropdown;
       set
       {
         if (this.filterButton == value)
@@ -1031,7 +1031,7 @@ namespace C1.Win.TrueDBGrid
     {
       // Unbound columns serialize -1. The setter only stores the value, and Rebind later uses it
       // to find the data column again.
-      get => !this.unbound ? this.gridView.Grid.bax.IndexOf(this.m_dataCol) : -1;
+      get => !this.unbound ? this.gridView.Grid.Columns.IndexOf(this.m_dataCol) : -1;
       set => this.dataColumnIndex = value;
     }
 
@@ -1117,7 +1117,7 @@ namespace C1.Win.TrueDBGrid
       get
       {
         // The view's own flag can hide the filter button even when the data column asks for it.
-        return this.DataColumn != null && this.DataColumn.bv && !this.gridView.z;
+        return this.DataColumn != null && this.DataColumn.FilterDropdown && !this.gridView.FilterBar;
       }
     }
 

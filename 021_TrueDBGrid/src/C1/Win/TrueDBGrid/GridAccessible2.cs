@@ -38,7 +38,7 @@ namespace C1.Win.TrueDBGrid
 
 		public override int GetChildCount()
 		{
-			return this.Grid.bap.Count + (((this.IsGroupBarShown))?1:0);
+			return this.Grid.Splits.Count + (((this.IsGroupBarShown))?1:0);
 		}
 
 		/// <summary>
@@ -58,7 +58,7 @@ namespace C1.Win.TrueDBGrid
 				index--;
 			}
 
-			BaseGrid.View view = this.Grid.bap[index];
+			BaseGrid.View view = this.Grid.Splits[index];
 			return new ViewAccessible(this, view);
 		}
 
@@ -80,7 +80,7 @@ namespace C1.Win.TrueDBGrid
 					return new GroupBarAccessible(this);
 			}
 
-			BaseGrid.View view = this.Grid.bam.b(pt);
+			BaseGrid.View view = this.Grid.ViewManager.GetViewAt(pt);
 			if(view != null)
 				return new ViewAccessible(this, view).HitTest(x,y);
 
@@ -97,7 +97,7 @@ namespace C1.Win.TrueDBGrid
 		{
 			if(this.Grid.Focused)
 			{
-				BaseGrid.View view = this.Grid.bam.db_;
+				BaseGrid.View view = this.Grid.ViewManager.ActiveView;
 				if(view != null)				
 					return new ViewAccessible(this, view);
 			}
@@ -115,14 +115,14 @@ namespace C1.Win.TrueDBGrid
 
 		public override AccessibleObject Navigate(AccessibleNavigation navdir)
 		{
-			if(this.Grid.bap.Count > 0)
+			if(this.Grid.Splits.Count > 0)
 			{
 				switch(navdir)
 				{
 					case AccessibleNavigation.FirstChild:
-						return new ViewAccessible(this, this.Grid.bap[0]);
+						return new ViewAccessible(this, this.Grid.Splits[0]);
 					case AccessibleNavigation.LastChild:
-						return new ViewAccessible(this, this.Grid.bap[this.Grid.bap.Count - 1]);					
+						return new ViewAccessible(this, this.Grid.Splits[this.Grid.Splits.Count - 1]);					
 				}
 			}
 
@@ -253,11 +253,11 @@ namespace C1.Win.TrueDBGrid
 			{
 				AccessibleStates states = AccessibleStates.Default;
 
-				if(this.Target.bjr)
+				if(this.Target.IsFocusable)
 					states|= AccessibleStates.Focusable | AccessibleStates.Selectable;
 
 
-				if(object.ReferenceEquals(this.Target, this.Grid.bam.db_))
+				if(object.ReferenceEquals(this.Target, this.Grid.ViewManager.ActiveView))
 					states|= AccessibleStates.Selected;
 
 				return states;
@@ -281,19 +281,19 @@ namespace C1.Win.TrueDBGrid
 		{
 			get
 			{
-				if(!string.IsNullOrEmpty(this.Target.bfx))
-					return this.Target.bfx;
+				if(!string.IsNullOrEmpty(this.Target.SplitMarker))
+					return this.Target.SplitMarker;
 
-				if(!string.IsNullOrEmpty(this.Target.bfw))
-					return this.Target.bfw;
+				if(!string.IsNullOrEmpty(this.Target.Label))
+					return this.Target.Label;
 
 				// The outer loop runs over aqc and the inner over aqb, while the label keeps bap's
 				// index order. A view at bap[1,0] is named "Split[1,0]".
-				for(int i=0; i < this.Grid.bap.aqc; i++)
+				for(int i=0; i < this.Grid.Splits.NumberVerticalSplits; i++)
 				{
-					for(int j = 0; j < this.Grid.bap.aqb; j++)
+					for(int j = 0; j < this.Grid.Splits.NumberHorizontalSplits; j++)
 					{
-						if(object.ReferenceEquals(this.Target, this.Grid.bap[j, i]))
+						if(object.ReferenceEquals(this.Target, this.Grid.Splits[j, i]))
 							return "Split[" + j + "," + i + "]";
 					}
 				}
@@ -316,10 +316,10 @@ namespace C1.Win.TrueDBGrid
 		/// </summary>
 		private BaseGrid.View GetNextView()
 		{
-			bool b = this.Grid.bdj;
-			this.Grid.bdj = true;
-			BaseGrid.View v = this.Grid.bam.bn(this.Target);
-			this.Grid.bdj = b;
+			bool b = this.Grid.CanTabAcrossSplits;
+			this.Grid.CanTabAcrossSplits = true;
+			BaseGrid.View v = this.Grid.ViewManager.GetNextFocusableView(this.Target);
+			this.Grid.CanTabAcrossSplits = b;
 			
 			// A result equal to the current view means there is no other view to move to, and it
 			// is reported as null.
@@ -335,10 +335,10 @@ namespace C1.Win.TrueDBGrid
 		/// </summary>
 		private BaseGrid.View GetPreviousView()
 		{
-			bool b = this.Grid.bdj;
-			this.Grid.bdj = true;
-			BaseGrid.View v = this.Grid.bam.bo(this.Target);
-			this.Grid.bdj = b;
+			bool b = this.Grid.CanTabAcrossSplits;
+			this.Grid.CanTabAcrossSplits = true;
+			BaseGrid.View v = this.Grid.ViewManager.GetPreviousFocusableView(this.Target);
+			this.Grid.CanTabAcrossSplits = b;
 
 			if(v == null || object.ReferenceEquals(v, this.Target))
 				return null;
@@ -352,17 +352,17 @@ namespace C1.Win.TrueDBGrid
 		/// </summary>
 		private BaseGrid.View GetUpperView()
 		{
-			for(int i = 0; i < this.Grid.bap.aqb; i++)
+			for(int i = 0; i < this.Grid.Splits.NumberHorizontalSplits; i++)
 			{
-				for(int j=0; j < this.Grid.bap.aqc; j++)
+				for(int j=0; j < this.Grid.Splits.NumberVerticalSplits; j++)
 				{
-					if(object.ReferenceEquals(this.Target, this.Grid.bap[i,j]))		
+					if(object.ReferenceEquals(this.Target, this.Grid.Splits[i,j]))		
 					{
 						if(i == 0)
 							return null;
 
-						if(this.Grid.bap[i-1,j].bjr)
-							return this.Grid.bap[i-1,j];
+						if(this.Grid.Splits[i-1,j].IsFocusable)
+							return this.Grid.Splits[i-1,j];
 						else
 							return null;
 					}
@@ -378,17 +378,17 @@ namespace C1.Win.TrueDBGrid
 		/// </summary>
 		private BaseGrid.View GetLowerView()
 		{
-			for(int i = 0; i < this.Grid.bap.aqb; i++)
+			for(int i = 0; i < this.Grid.Splits.NumberHorizontalSplits; i++)
 			{
-				for(int j=0; j < this.Grid.bap.aqc; j++)
+				for(int j=0; j < this.Grid.Splits.NumberVerticalSplits; j++)
 				{
-					if(object.ReferenceEquals(this.Target, this.Grid.bap[i,j]))		
+					if(object.ReferenceEquals(this.Target, this.Grid.Splits[i,j]))		
 					{
-						if(i == this.Grid.bap.aqb - 1)
+						if(i == this.Grid.Splits.NumberHorizontalSplits - 1)
 							return null;
 
-						if(this.Grid.bap[i+1,j].bjr)
-							return this.Grid.bap[i+1,j];
+						if(this.Grid.Splits[i+1,j].IsFocusable)
+							return this.Grid.Splits[i+1,j];
 						else
 							return null;
 					}
@@ -405,11 +405,11 @@ namespace C1.Win.TrueDBGrid
 		/// </summary>
 		internal GridAccessible GetRowAccessible(int v)
 		{
-			if(v == -1 && this.TargetView.bga) // Column header
+			if(v == -1 && this.TargetView.ColumnHeaders) // Column header
 				return new ColumnHeaderRow(this, -1);
-			if(v == -2 && this.TargetView.z) // Filter Bar
+			if(v == -2 && this.TargetView.FilterBar) // Filter Bar
 				return new FilterBarRow(this, -2);
-			if(v == -3 && this.TargetView.bge) // Footer
+			if(v == -3 && this.TargetView.ShowFooters) // Footer
 				return new FooterRow( this, -3);
 			if(v >= 0 && v < this.TargetView.Rows.Count)
 				return new GridAccessible(this, v);
@@ -437,7 +437,7 @@ namespace C1.Win.TrueDBGrid
 				if(this.Grid.DataView == DataViewEnum.Form)
 					return false;
 
-				return this.TargetView.bga && this.TargetView.VisibleColumnCount > 0;
+				return this.TargetView.ColumnHeaders && this.TargetView.VisibleColumnCount > 0;
 			}
 		}
 
@@ -448,7 +448,7 @@ namespace C1.Win.TrueDBGrid
 				if(this.Grid.DataView == DataViewEnum.Form)
 					return false;
 
-				return this.TargetView.bge && this.TargetView.VisibleColumnCount > 0;
+				return this.TargetView.ShowFooters && this.TargetView.VisibleColumnCount > 0;
 			}
 		}
 
@@ -459,7 +459,7 @@ namespace C1.Win.TrueDBGrid
 				if(this.Grid.DataView == DataViewEnum.Form)
 					return false;
 
-				return this.TargetView.z && this.TargetView.VisibleColumnCount > 0;				
+				return this.TargetView.FilterBar && this.TargetView.VisibleColumnCount > 0;				
 			}
 		}
 
@@ -506,7 +506,7 @@ namespace C1.Win.TrueDBGrid
 		{
 			Split split = this.Target as Split;
 			if(split != null)
-				return split.are;
+				return split.ClientArea;
 
 			return Rectangle.Empty;
 		}
@@ -543,7 +543,7 @@ namespace C1.Win.TrueDBGrid
 			{
 				if(accObjSplit == null)
 				{
-					if(this.Target.bfv.Contains(pt))
+					if(this.Target.FooterRect.Contains(pt))
 						accObjSplit = GetChild(j);
 				}
 				j++;
@@ -553,7 +553,7 @@ namespace C1.Win.TrueDBGrid
 			{				
 				int result;
 
-				if(this.Target.ls(pt, out result))
+				if(this.Target.TryGetHeadingAtPoint(pt, out result))
 				{
 					if(result >= 0)					
 						accObjSplit = GetChild(result + j);					
@@ -626,17 +626,17 @@ namespace C1.Win.TrueDBGrid
 		{
 			if(((int)flags & (int)AccessibleSelection.AddSelection) != 0 || ((int)flags & (int)AccessibleSelection.ExtendSelection) != 0)
 			{
-				this.Grid.bam.bs(this.Target);
+				this.Grid.ViewManager.TrySetActiveView(this.Target);
 			}
 
 			if(((int)flags & (int)AccessibleSelection.RemoveSelection) != 0)
 			{
-				this.Grid.bam.bs(null);
+				this.Grid.ViewManager.TrySetActiveView(null);
 			}
 
 			if(((int)flags & (int)AccessibleSelection.TakeSelection) != 0 || ((int)flags & (int)AccessibleSelection.TakeFocus) != 0)
 			{
-				this.Grid.bam.bs(this.Target);				
+				this.Grid.ViewManager.TrySetActiveView(this.Target);				
 			}
 
 
@@ -699,7 +699,7 @@ namespace C1.Win.TrueDBGrid
 			pt = this.Grid.PointToClient(pt);
 
 			// Column hits from qn are shifted by one when the divider cell occupies child 0.
-			int ret = this.View.qn(pt);
+			int ret = this.View.GetHeaderColumnAt(pt);
 			if(ret >= 0)
 				return GetChild(ret + ((((this.View.HeaderDividerVisible))?1:0)));
 
@@ -849,7 +849,7 @@ namespace C1.Win.TrueDBGrid
  
 				if(((int)this.Grid.DataView) == ((int)DataViewEnum.Inverted) || ((int)this.Grid.DataView) == ((int)DataViewEnum.Form))
 				{
-					ret = this.View.bfv;
+					ret = this.View.FooterRect;
 
 					if(this.View.HeaderDividerVisible)
 					{
@@ -860,7 +860,7 @@ namespace C1.Win.TrueDBGrid
 					return this.Grid.RectangleToScreen(ret);
 				}
 	
-				ret = this.View.bfv;
+				ret = this.View.FooterRect;
 
 				if(this.View.HeaderDividerVisible)
 				{
@@ -877,7 +877,7 @@ namespace C1.Win.TrueDBGrid
 			Point pt = new Point(x,y);
 			pt = this.Grid.PointToClient(pt);
 
-			int ret = this.View.qo(pt);
+			int ret = this.View.GetFooterColumnAt(pt);
 			if(ret >= 0)
 				return GetChild(ret + ((((this.View.HeaderDividerVisible))?1:0)));
 
@@ -1042,8 +1042,8 @@ namespace C1.Win.TrueDBGrid
 								
 					if(this.RowIndex >=0 && this.RowIndex < this.View.Rows.Count)
 					{
-						C1.Win.TrueDBGrid.ColumnHeaderLayout tvc = this.View as C1.Win.TrueDBGrid.ColumnHeaderLayout;
-                        C1.Win.TrueDBGrid.GridSplitView tvr = this.View as C1.Win.TrueDBGrid.GridSplitView;
+						global::ColumnHeaderLayout tvc = this.View as global::ColumnHeaderLayout;
+                        global::GridSplitView tvr = this.View as global::GridSplitView;
 
                         // Only GridSplitView and ColumnHeaderLayout provide GetColumnWidth; other
                         // views get an empty rectangle.
@@ -1055,7 +1055,7 @@ namespace C1.Win.TrueDBGrid
 						{
 							ret = this.View.ScrollableBounds;
 						
-							ret.X = this.View.y(this.RowIndex);													
+							ret.X = this.View.GetRowLeft(this.RowIndex);													
 							ret.Width = (tvr != null)?tvr.GetColumnWidth(this.RowIndex):tvc.GetColumnWidth(this.RowIndex);
 
 							ret.Y = this.View.ClientArea.Top;
@@ -1070,8 +1070,8 @@ namespace C1.Win.TrueDBGrid
 					if(this.RowIndex >= 0 && this.RowIndex < this.View.Rows.Count && this.View.Rows[this.RowIndex].Visible)
 					{
 						ret = this.View.ScrollableBounds;
-						ret.Y = this.View.lv(this.RowIndex);
-						ret.Height = this.View.px(this.RowIndex);
+						ret.Y = this.View.GetRowTop(this.RowIndex);
+						ret.Height = this.View.GetRowPixelHeight(this.RowIndex);
 
 						ret.X = this.View.ClientArea.Left;
 						ret.Width = this.View.ScrollableBounds.Right - ret.X;
@@ -1113,10 +1113,10 @@ namespace C1.Win.TrueDBGrid
 
 				// Cell column hits are offset by one when the divider cell is child 0. Failing
 				// that, the row-header rectangle ke maps to child 0.
-				if(this.View.pe(pt,out i,out j))
+				if(this.View.TryGetCellAt(pt,out i,out j))
 					return GetChild(j + ((((this.View.HeaderDividerVisible))?1:0)));
 
-				if(this.View.ke(this.RowIndex).Contains(pt))
+				if(this.View.GetRowBounds(this.RowIndex).Contains(pt))
 					return GetChild(0);
 			}
 
@@ -1175,7 +1175,7 @@ namespace C1.Win.TrueDBGrid
 						return null;
 
 					index++;
-					index = this.View.bx(index);
+					index = this.View.GetVisibleRowPos(index);
 					if(index == -1)
 						return this.ViewAccessible.GetRowAccessible(-2);
 					return this.ViewAccessible.GetRowAccessible(index);
@@ -1188,7 +1188,7 @@ namespace C1.Win.TrueDBGrid
 						return null;
 
 					if(index == -3)					
-						index = this.View.by(this.View.RowCount-1);					
+						index = this.View.GetPreviousVisibleRowPos(this.View.RowCount-1);					
 					else
 						index--;
 
@@ -1206,27 +1206,27 @@ namespace C1.Win.TrueDBGrid
 		public override void Select(AccessibleSelection flags)
 		{
 			if(((int)flags & (int)AccessibleSelection.RemoveSelection) != 0)
-                this.View.bii.d(this.RowIndex); //unselect
+                this.View.SelectedRows.Remove(this.RowIndex); //unselect
 
 			if(((int)flags & (int)AccessibleSelection.AddSelection) != 0 || ((int)flags & (int)AccessibleSelection.ExtendSelection) != 0)
 			{
-				this.View.bii.c(this.RowIndex);
+				this.View.SelectedRows.Add(this.RowIndex);
 			}
 
 			if(((int)flags & (int)AccessibleSelection.TakeSelection) != 0 || ((int)flags & (int)AccessibleSelection.TakeFocus) != 0)
 			{
-				this.View.fc();
-				this.View.bii.c(this.RowIndex);
+				this.View.UpdateCell();
+				this.View.SelectedRows.Add(this.RowIndex);
 			}
 
 			// The current cell moves to this row only when bs accepts the view; if it returns
 			// false nothing more happens.
 			if(((int)flags & (int)AccessibleSelection.TakeFocus) != 0)
 			{
-				if(!this.Grid.bam.bs(this.View))
+				if(!this.Grid.ViewManager.TrySetActiveView(this.View))
 					return;
 
-				this.View.cw(this.RowIndex, this.View.CurrentColumn);
+				this.View.NavigateXY(this.RowIndex, this.View.CurrentColumn);
 			}
 		}
 	}
@@ -1266,9 +1266,9 @@ namespace C1.Win.TrueDBGrid
 				System.Drawing.Rectangle r = System.Drawing.Rectangle.Empty;
 
 				if(this.ColumnIndex < 0)
-					r = this.GridView.ke(this.RowIndex);
+					r = this.GridView.GetRowBounds(this.RowIndex);
 				else
-					r = this.GridView.kd(this.ColumnIndex);
+					r = this.GridView.GetHeaderCellRect(this.ColumnIndex);
 				
 				return this.Grid.RectangleToScreen(r);
 			}
@@ -1358,7 +1358,7 @@ namespace C1.Win.TrueDBGrid
 
 					// bz and bw map column indices to displayable ones. Past the last column,
 					// Right wraps to the top-left cell (-1).
-					i = this.GridView.bz(i);
+					i = this.GridView.PreviousVisibleColumn(i);
 					i--;
 
 					return this.Owner.ViewAccessible.GetCellAccessible(j,i);
@@ -1366,7 +1366,7 @@ namespace C1.Win.TrueDBGrid
 				case AccessibleNavigation.Right:								
 				case AccessibleNavigation.Next:		
 					i++;					
-					i = this.GridView.bw(i);
+					i = this.GridView.NextVisibleColumn(i);
 
 					if(i == -1)
 						return this.Owner.ViewAccessible.GetCellAccessible(j,-1);
@@ -1438,7 +1438,7 @@ namespace C1.Win.TrueDBGrid
 				System.Drawing.Rectangle r = System.Drawing.Rectangle.Empty;
 
 				if(this.ColumnIndex < 0)
-					r = this.GridView.ke(this.RowIndex);
+					r = this.GridView.GetRowBounds(this.RowIndex);
 				else
 					r = this.GetFilterRect(this.ColumnIndex);
 				
@@ -1505,8 +1505,8 @@ namespace C1.Win.TrueDBGrid
 			Split split = this.GridView as Split;			
 			if(split != null)
 			{
-				this.GridView.fc();
-				this.GridView.bih.d();
+				this.GridView.UpdateCell();
+				this.GridView.SelectedCols.Clear();
 				
 
 				if(!this.GridView.DisplayColumns[ColumnIndex].FilterButton)
@@ -1516,7 +1516,7 @@ namespace C1.Win.TrueDBGrid
 					this.GridView.cy(this.ColumnIndex, true);
 					split.FilterActive = true;
 					
-					this.GridView.of('\0', false, true);
+					this.GridView.BeginEdit('\0', false, true);
 				}
 			}
 		}
@@ -1535,7 +1535,7 @@ namespace C1.Win.TrueDBGrid
 			{
 				case AccessibleNavigation.Down:					
 					j++;					
-					j = this.GridView.bx(j);
+					j = this.GridView.GetVisibleRowPos(j);
 					return this.Owner.ViewAccessible.GetCellAccessible(j,i);
 
 				case AccessibleNavigation.Up:					
@@ -1544,7 +1544,7 @@ namespace C1.Win.TrueDBGrid
 
 				case AccessibleNavigation.Left:								
 				case AccessibleNavigation.Previous:				
-					i = this.GridView.bz(i);
+					i = this.GridView.PreviousVisibleColumn(i);
 					i--;
 
 					return this.Owner.ViewAccessible.GetCellAccessible(j,i);
@@ -1552,7 +1552,7 @@ namespace C1.Win.TrueDBGrid
 				case AccessibleNavigation.Right:								
 				case AccessibleNavigation.Next:		
 					i++;					
-					i = this.GridView.bw(i);
+					i = this.GridView.NextVisibleColumn(i);
 
 					return this.Owner.ViewAccessible.GetCellAccessible(j,i);				
 			}

@@ -1,0 +1,239 @@
+// The grid's print settings and print entry points, the progress dialog and the owner-draw page
+// area the print renderer uses (missing from the part; written from what GridPrintRenderer calls).
+using System;
+using System.Drawing;
+using System.Drawing.Printing;
+using System.Windows.Forms;
+using C1.FenleVelClient;
+
+namespace C1.Win.TrueDBGrid
+{
+    /// <summary>How the grid prints: page settings, headers and footers, row heights, wrapping, breaks.</summary>
+    public class PrintInfo
+    {
+        public enum FillEmptyEnum { None, ExtendAll, ExtendLast }
+        public enum GridLinesEnum { None, All }
+        public enum MeasurementDeviceEnum { Screen, Printer }
+        public enum PageBreaksEnum { ClipInArea, FitIntoArea, NoBreaks, OnSplit }
+        public enum RowHeightEnum { LikeGrid, StretchToFit, StretchToMax }
+        public enum WrapTextEnum { NoWrap, LikeColumn, Wrap }
+
+        private readonly C1TrueDBGrid grid;
+        private C1PrintProgress progress;
+
+        internal PrintInfo(C1TrueDBGrid grid)
+        {
+            this.grid = grid;
+            PageHeaderStyle = Style.CreateChild(null, grid.Style);
+            PageFooterStyle = Style.CreateChild(null, grid.Style);
+        }
+
+        public PageSettings PageSettings { get; set; } = new PageSettings();
+        public string PageHeader { get; set; } = string.Empty;
+        public string PageFooter { get; set; } = string.Empty;
+
+        /// <summary>Page header (ao) and footer (ap) texts with their page tokens.</summary>
+        internal string ao => PageHeader;
+        internal string ap => PageFooter;
+
+        public int PageHeaderHeight { get; set; }
+        public int PageFooterHeight { get; set; }
+        public Style PageHeaderStyle { get; }
+        public Style PageFooterStyle { get; }
+        public bool OwnerDrawPageHeader { get; set; }
+        public bool OwnerDrawPageFooter { get; set; }
+        public FillEmptyEnum FillAreaWidth { get; set; }
+        public GridLinesEnum GridLines { get; set; } = GridLinesEnum.All;
+        public int MaxRowHeight { get; set; }
+        public MeasurementDeviceEnum MeasurementDevice { get; set; }
+        public string MeasurementPrinterName { get; set; }
+        public PageBreaksEnum PageBreak { get; set; } = PageBreaksEnum.ClipInArea;
+        public bool PrintCheckbox { get; set; } = true;
+        public bool RepeatColumnFooters { get; set; }
+        public bool RepeatColumnHeaders { get; set; } = true;
+        public bool RepeatGridHeader { get; set; }
+        public bool RepeatSplitHeaders { get; set; }
+        public bool RowCanSplit { get; set; }
+        public bool ShowSelection { get; set; }
+        public bool UseGridColors { get; set; }
+        public RowHeightEnum VarRowHeight { get; set; }
+        public WrapTextEnum WrapText { get; set; }
+        public bool PrintHorizontalSplits { get; set; }
+        public bool OneFormPerPage { get; set; }
+
+        /// <summary>Reports progress text to the open progress dialog.</summary>
+        internal void h(string text)
+        {
+            if (progress != null)
+                progress.Status = text;
+        }
+
+        /// <summary>Builds the print document of the grid.</summary>
+        internal C1PrintDocument CreateDocument(C1PrintProgress dialog)
+        {
+            progress = dialog;
+            try
+            {
+                using (GridPrintRenderer renderer = new GridPrintRenderer(grid))
+                    return renderer.CreatePrintDocument(dialog);
+            }
+            finally
+            {
+                progress = null;
+            }
+        }
+
+        /// <summary>Shows the print preview of the grid.</summary>
+        public void PrintPreview()
+        {
+            C1PrintDocument document;
+            using (C1PrintProgress dialog = new C1PrintProgress())
+            {
+                dialog.Show(grid.FindForm());
+                document = CreateDocument(dialog);
+            }
+            using (PrintPreviewDialog preview = new PrintPreviewDialog { Document = document.CreatePrintDocument(), Width = 800, Height = 600 })
+                preview.ShowDialog(grid.FindForm());
+        }
+
+        /// <summary>Prints the grid on the default printer.</summary>
+        public void PrintData()
+        {
+            C1PrintDocument document = CreateDocument(null);
+            document.CreatePrintDocument().Print();
+        }
+    }
+
+    /// <summary>The dialog that shows the progress of building the print document.</summary>
+    public class C1PrintProgress : Form
+    {
+        private readonly Label status = new Label { Dock = DockStyle.Fill, TextAlign = ContentAlignment.MiddleCenter };
+
+        public C1PrintProgress()
+        {
+            Text = "Printing";
+            FormBorderStyle = FormBorderStyle.FixedDialog;
+            StartPosition = FormStartPosition.CenterParent;
+            ShowInTaskbar = false;
+            ClientSize = new Size(260, 60);
+            Controls.Add(status);
+        }
+
+        internal string Status
+        {
+            get => status.Text;
+            set
+            {
+                status.Text = value;
+                status.Update();
+            }
+        }
+    }
+
+    /// <summary>The page header or footer area an OwnerDrawPageHeader/Footer handler fills.</summary>
+    public class C1OwnerDrawPrint
+    {
+        private readonly C1PrintDocument document;
+        private readonly RenderArea area = new RenderArea();
+
+        internal C1OwnerDrawPrint(C1PrintDocument document)
+        {
+            this.document = document;
+        }
+
+        /// <summary>Sets the area's height in inches.</summary>
+        internal void a(float inches) => area.cb = new Unit(inches * 100, UnitTypeEnum.InHs);
+
+        /// <summary>Opens the area for the handler.</summary>
+        internal void b() => area.br.Clear();
+
+        /// <summary>Closes the area after the handler.</summary>
+        internal void c()
+        {
+        }
+
+        /// <summary>The filled area.</summary>
+        internal RenderObject d() => area;
+
+        /// <summary>Adds a text at a position of the area (inches).</summary>
+        public void RenderDirectText(float x, float y, string text, float width, Font font, Color color)
+        {
+            RenderText t = new RenderText(document) { Text = text, by = new Unit(x * 100, UnitTypeEnum.InHs), bz = new Unit(y * 100, UnitTypeEnum.InHs), ca = new Unit(width * 100, UnitTypeEnum.InHs) };
+            t.Style.Font = font;
+            t.Style.TextColor = color;
+            area.br.c(t);
+        }
+    }
+
+    /// <summary>Creates the expression editor of a column (in the expression editor library, when it is there).</summary>
+    internal class ExpressionEditorFactory
+    {
+        internal static readonly ExpressionEditorFactory Instance = new ExpressionEditorFactory();
+
+        private static Type EditorType => Type.GetType("C1.Win.ExpressionEditor.ExpressionEditorForm, C1.Win.ExpressionEditor.8", false);
+
+        internal bool CanCreate => EditorType != null;
+
+        internal void Show(IWin32Window owner, C1DataColumn col)
+        {
+            Type t = EditorType;
+            if (t == null)
+                return;
+            using (Form form = (Form)Activator.CreateInstance(t))
+            {
+                form.Text = col.Caption;
+                form.ShowDialog(owner);
+            }
+        }
+    }
+}
+
+/// <summary>A small hint shown next to a record while it is resized.</summary>
+internal class ResizeHintWindow
+{
+    private readonly ToolTip tip = new ToolTip();
+    internal C1.Win.TrueDBGrid.BaseGrid.View Owner;
+
+    /// <summary>Shows the hint at the point of the grid.</summary>
+    internal void a(Point location)
+    {
+        if (Owner?.Grid != null)
+            tip.Show("\u2194", Owner.Grid, location, 800);
+    }
+}
+
+/// <summary>Unit conversions and color comparison of the print renderer.</summary>
+internal static class j
+{
+    private static double PerInch(UnitTypeEnum unit, float dpi)
+    {
+        switch (unit)
+        {
+            case UnitTypeEnum.InHs: return 100;
+            case UnitTypeEnum.Point: return 72;
+            case UnitTypeEnum.Pixel: return dpi > 0 ? dpi : 96;
+            case UnitTypeEnum.Mm: return 25.4;
+            case UnitTypeEnum.Inch: return 1;
+            default: return 300;
+        }
+    }
+
+    /// <summary>Converts a length between units (dpi for pixels; 0 means 96).</summary>
+    internal static double bf(double value, UnitTypeEnum from, UnitTypeEnum to, float dpiFrom, float dpiTo)
+    {
+        return value / PerInch(from, dpiFrom) * PerInch(to, dpiTo);
+    }
+
+    /// <summary>Whether two colors are the same.</summary>
+    internal static bool aq(Color a, Color b) => a.ToArgb() == b.ToArgb();
+}
+
+/// <summary>Number test of the print renderer's alignment rule.</summary>
+internal static class fm
+{
+    /// <summary>Whether the text is a number.</summary>
+    internal static bool b(object value)
+    {
+        return value != null && double.TryParse(value.ToString(), System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.CurrentCulture, out _);
+    }
+}

@@ -1,0 +1,491 @@
+// Stand-in for the C1.FenleVelClient print-document object model (the maker's print engine, outside
+// the parts): the members part 021's grid print renderer calls. It holds the document the renderer
+// builds (body tables, cells, texts, images, styles, page settings) and prints it as plain pages of
+// table cells through System.Drawing.Printing; it is no layout engine.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Drawing.Printing;
+using System.Globalization;
+
+namespace C1.FenleVelClient
+{
+    public enum UnitTypeEnum { Document, InHs, Pixel, Point, Inch, Mm }
+    public enum AlignHorzEnum { Left, Center, Right, Justify }
+    public enum AlignVertEnum { Top, Center, Bottom }
+    public enum ImageAlignHorzEnum { Left, Center, Right }
+    public enum ImageAlignVertEnum { Top, Center, Bottom }
+    public enum SplitBehaviorEnum { Never, SplitIfNeeded }
+    public enum VisibilityEnum { Visible, Collapse }
+    public enum MeasurementDeviceEnum { Screen, Printer }
+    public enum CellSplitBehaviorEnum { Split, Copy }
+    public enum DimensionEnum { Width, Height }
+    public enum PageBreakBehaviorEnum { Auto, PreferredBreak, MustBreak }
+    public enum ReferenceEnum { Self, Parent }
+    public enum StackingRulesEnum { BlockTopToBottom, BlockLeftToRight }
+    public enum StretchTableEnum { None, AllVectors, LastVectorOnPage }
+    public enum WrapEnum { Wrap, NoWrap }
+
+    /// <summary>A length: a number with a unit, or an expression such as "100%parent" or "auto".</summary>
+    public struct Unit
+    {
+        public static readonly Unit Auto = new Unit("auto");
+
+        public Unit(string expression) : this()
+        {
+            Expression = expression;
+        }
+
+        public Unit(double value, UnitTypeEnum units) : this()
+        {
+            Value = value;
+            Units = units;
+        }
+
+        public Unit(double percent, ReferenceEnum reference, DimensionEnum dimension) : this()
+        {
+            Value = percent;
+            Expression = percent.ToString(CultureInfo.InvariantCulture) + "%";
+        }
+
+        public double Value { get; }
+        public UnitTypeEnum Units { get; }
+        public string Expression { get; }
+        public bool IsAuto => Expression == "auto";
+
+        public static explicit operator Unit(int value) => new Unit(value, UnitTypeEnum.Document);
+        public static explicit operator Unit(string expression) => new Unit(expression);
+
+        public override string ToString() => Expression ?? Value.ToString(CultureInfo.InvariantCulture);
+    }
+
+    /// <summary>A line width and color (Empty draws nothing).</summary>
+    public class LineDef
+    {
+        public static readonly LineDef Default = new LineDef("1pt", Color.Black);
+        public static readonly LineDef Empty = new LineDef("0pt", Color.Empty);
+
+        public LineDef(string width, Color color)
+        {
+            Width = width;
+            Color = color;
+        }
+
+        public LineDef(Unit width, Color color) : this(width.ToString(), color)
+        {
+        }
+
+        public string Width { get; }
+        public Color Color { get; }
+    }
+
+    public class Sides<T>
+    {
+        public T Left, Top, Right, Bottom;
+        public T All { set { Left = Top = Right = Bottom = value; } }
+    }
+
+    public class ImageAlign
+    {
+        public ImageAlignHorzEnum AlignHorz { get; set; }
+        public ImageAlignVertEnum AlignVert { get; set; }
+        public bool BestFit { get; set; }
+        public bool KeepAspectRatio { get; set; }
+        public bool StretchHorz { get; set; }
+        public bool StretchVert { get; set; }
+        public bool TileHorz { get; set; }
+        public bool TileVert { get; set; }
+    }
+
+    /// <summary>Appearance of a render object; a value not set is read from the parent style.</summary>
+    public class Style
+    {
+        private readonly Hashtable values = new Hashtable();
+        internal Style Parent;
+
+        private object Get(string key) => values.ContainsKey(key) ? values[key] : Parent?.Get(key);
+        private void Set(string key, object value) => values[key] = value;
+
+        public Color BackColor { get => (Color)(Get("BackColor") ?? Color.Empty); set => Set("BackColor", value); }
+        public Color TextColor { get => (Color)(Get("TextColor") ?? Color.Black); set => Set("TextColor", value); }
+        public Font Font { get => (Font)(Get("Font") ?? SystemFonts.DefaultFont); set => Set("Font", value); }
+        public Image BackgroundImage { get => (Image)Get("BackgroundImage"); set => Set("BackgroundImage", value); }
+        public AlignHorzEnum TextAlignHorz { get => (AlignHorzEnum)(Get("TextAlignHorz") ?? AlignHorzEnum.Left); set => Set("TextAlignHorz", value); }
+        public AlignVertEnum TextAlignVert { get => (AlignVertEnum)(Get("TextAlignVert") ?? AlignVertEnum.Top); set => Set("TextAlignVert", value); }
+        public bool WordWrap { get => (bool)(Get("WordWrap") ?? true); set => Set("WordWrap", value); }
+        public ImageAlign ImageAlign { get; set; } = new ImageAlign();
+        public ImageAlign BackgroundImageAlign { get; } = new ImageAlign();
+        public Sides<LineDef> Borders { get; } = new Sides<LineDef>();
+        public Sides<LineDef> GridLines { get; } = new Sides<LineDef>();
+        public Sides<Unit> Padding { get; } = new Sides<Unit>();
+
+        /// <summary>The value of a style property as the owner sees it (own, else inherited).</summary>
+        /// <summary>The value of a style property (27 font, 29 text color, 47 back color) as the owner sees it.</summary>
+        public static object GetPropValue(Style style, IStyleOwner owner, int propId, object defaultValue)
+        {
+            string key = propId == 27 ? "Font" : propId == 29 ? "TextColor" : propId == 47 ? "BackColor" : null;
+            if (key == null)
+                return defaultValue;
+            object v = style.Get(key);
+            if (v == null && owner != null && owner.HasStyle)
+                v = owner.Style.Get(key);
+            if (v != null)
+                return v;
+            return key == "BackColor" ? Color.Empty : key == "TextColor" ? (object)Color.Black : SystemFonts.DefaultFont;
+        }
+    }
+
+    public interface IStyleOwner
+    {
+        bool HasStyle { get; }
+        Style Style { get; }
+    }
+
+    /// <summary>Base of everything placed in the document.</summary>
+    public class RenderObject : IStyleOwner
+    {
+        public Style Style { get; } = new Style();
+        public bool HasStyle => true;
+        /// <summary>Left, top, width and height.</summary>
+        public Unit by, bz, ca, cb;
+        /// <summary>How the object splits across pages.</summary>
+        public SplitBehaviorEnum bu;
+        /// <summary>Visibility.</summary>
+        public VisibilityEnum co;
+        public string Name { get; set; }
+
+        /// <summary>The text the object shows when printed as a plain page.</summary>
+        internal virtual string PlainText => string.Empty;
+    }
+
+    public class RenderObjectCollection : List<RenderObject>
+    {
+        /// <summary>Adds an object.</summary>
+        public void c(RenderObject item) => Add(item);
+    }
+
+    public class RenderArea : RenderObject
+    {
+        public RenderArea()
+        {
+        }
+
+        public RenderArea(C1PrintDocument document)
+        {
+        }
+
+        /// <summary>Child objects.</summary>
+        public RenderObjectCollection br { get; } = new RenderObjectCollection();
+        /// <summary>How the children stack.</summary>
+        public StackingRulesEnum bs;
+
+        internal override string PlainText
+        {
+            get
+            {
+                List<string> parts = new List<string>();
+                foreach (RenderObject o in br)
+                    if (o.PlainText.Length > 0)
+                        parts.Add(o.PlainText);
+                return string.Join(" ", parts.ToArray());
+            }
+        }
+    }
+
+    public class RenderText : RenderObject
+    {
+        public RenderText(C1PrintDocument document)
+        {
+        }
+
+        public string Text { get; set; } = string.Empty;
+        internal override string PlainText => co == VisibilityEnum.Collapse ? string.Empty : Text ?? string.Empty;
+    }
+
+    public class RenderImage : RenderObject
+    {
+        public RenderImage()
+        {
+        }
+
+        public RenderImage(C1PrintDocument document)
+        {
+        }
+
+        /// <summary>The image, and the name of a dictionary image to use instead.</summary>
+        public Image c;
+        public string d;
+    }
+
+    public class TableVector : IStyleOwner
+    {
+        public Style Style { get; } = new Style();
+        public bool HasStyle => true;
+        public Unit Width { get; set; } = Unit.Auto;
+        public Unit Height { get; set; } = Unit.Auto;
+        public PageBreakBehaviorEnum PageBreakBehavior { get; set; }
+        public SplitBehaviorEnum SplitBehavior { get; set; }
+    }
+
+    public class TableVectorCollection
+    {
+        private readonly List<TableVector> items = new List<TableVector>();
+
+        public TableVector this[int index]
+        {
+            get
+            {
+                while (items.Count <= index)
+                    items.Add(new TableVector());
+                return items[index];
+            }
+        }
+
+        public int Count
+        {
+            get => items.Count;
+            set
+            {
+                if (value < items.Count)
+                    items.RemoveRange(value, items.Count - value);
+                while (items.Count < value)
+                    items.Add(new TableVector());
+            }
+        }
+
+        public void Delete(int index, int count) => items.RemoveRange(index, Math.Min(count, items.Count - index));
+    }
+
+    public class TableVectorGroup
+    {
+        public bool PageHeader { get; set; }
+        public bool PageFooter { get; set; }
+    }
+
+    public class TableVectorGroupCollection
+    {
+        private readonly Dictionary<long, TableVectorGroup> groups = new Dictionary<long, TableVectorGroup>();
+
+        public TableVectorGroup this[int start, int count]
+        {
+            get
+            {
+                long key = ((long)start << 32) | (uint)count;
+                if (!groups.TryGetValue(key, out TableVectorGroup g))
+                    groups[key] = g = new TableVectorGroup();
+                return g;
+            }
+        }
+    }
+
+    public class TableCell : IStyleOwner
+    {
+        internal TableCell(int row, int col)
+        {
+            Row = row;
+            Col = col;
+        }
+
+        public Style Style { get; } = new Style();
+        public Style CellStyle { get; } = new Style();
+        public bool HasStyle => true;
+        public int Row { get; }
+        public int Col { get; }
+        public int SpanCols { get; set; } = 1;
+        public CellSplitBehaviorEnum HorzSplitBehavior { get; set; }
+        public CellSplitBehaviorEnum VertSplitBehavior { get; set; }
+        public int SpanRows { get; set; } = 1;
+        public int LastRow => Row + SpanRows - 1;
+        public RenderObject RenderObject { get; set; }
+    }
+
+    public class TableCellCollection
+    {
+        private readonly RenderTable table;
+        private readonly Dictionary<long, TableCell> cells = new Dictionary<long, TableCell>();
+
+        internal TableCellCollection(RenderTable table)
+        {
+            this.table = table;
+        }
+
+        public TableCell this[int row, int col]
+        {
+            get
+            {
+                long key = ((long)row << 32) | (uint)col;
+                if (!cells.TryGetValue(key, out TableCell c))
+                {
+                    cells[key] = c = new TableCell(row, col);
+                    _ = table.Rows[row];
+                    _ = table.Cols[col];
+                }
+                return c;
+            }
+        }
+
+        internal TableCell Find(int row, int col)
+        {
+            cells.TryGetValue(((long)row << 32) | (uint)col, out TableCell c);
+            return c;
+        }
+    }
+
+    public class RenderTable : RenderObject
+    {
+        public RenderTable(C1PrintDocument document)
+        {
+            Cells = new TableCellCollection(this);
+        }
+
+        public TableCellCollection Cells { get; }
+        public TableVectorCollection Rows { get; } = new TableVectorCollection();
+        public TableVectorCollection Cols { get; } = new TableVectorCollection();
+        public TableVectorGroupCollection RowGroups { get; } = new TableVectorGroupCollection();
+        public Style CellStyle { get; } = new Style();
+        public StretchTableEnum StretchColumns { get; set; }
+        /// <summary>Whether the table breaks before it when it does not fit (bm), and how it splits across pages (bt).</summary>
+        public bool bm;
+        public SplitBehaviorEnum bt;
+
+        /// <summary>The table's rows as lines of cell texts.</summary>
+        internal IEnumerable<string[]> Lines()
+        {
+            for (int r = 0; r < Rows.Count; r++)
+            {
+                string[] line = new string[Cols.Count];
+                for (int c = 0; c < Cols.Count; c++)
+                    line[c] = Cells.Find(r, c)?.RenderObject?.PlainText ?? string.Empty;
+                yield return line;
+            }
+        }
+    }
+
+    public class DictionaryImage
+    {
+        public DictionaryImage(string name, Image image)
+        {
+            Name = name;
+            Image = image;
+        }
+
+        public string Name { get; }
+        public Image Image { get; }
+    }
+
+    public class DocumentDictionary
+    {
+        private readonly List<DictionaryImage> items = new List<DictionaryImage>();
+
+        /// <summary>Adds an item.</summary>
+        public void a(DictionaryImage item) => items.Add(item);
+
+        /// <summary>Index of the named item, or -1.</summary>
+        public int c(string name) => items.FindIndex(i => i.Name == name);
+    }
+
+    public class C1PageSettings
+    {
+        public Unit LeftMargin { get; set; } = new Unit(100, UnitTypeEnum.InHs);
+        public Unit TopMargin { get; set; } = new Unit(100, UnitTypeEnum.InHs);
+        public Unit RightMargin { get; set; } = new Unit(100, UnitTypeEnum.InHs);
+        public Unit BottomMargin { get; set; } = new Unit(100, UnitTypeEnum.InHs);
+        public Unit Width { get; set; } = new Unit(850, UnitTypeEnum.InHs);
+        public Unit Height { get; set; } = new Unit(1100, UnitTypeEnum.InHs);
+        public bool Landscape { get; set; }
+        public PaperKind PaperKind { get; set; } = PaperKind.Letter;
+        public bool UsePrinterPaperSize { get; set; }
+
+        public void AssignFrom(PageSettings settings)
+        {
+            Landscape = settings.Landscape;
+            PaperKind = settings.PaperSize.Kind;
+        }
+
+        public static bool IsPaperKindKnown(PaperKind kind) => kind != PaperKind.Custom && Enum.IsDefined(typeof(PaperKind), kind);
+    }
+
+    /// <summary>The page layout: page settings, page header (p) and page footer (q).</summary>
+    public class PageLayout
+    {
+        public C1PageSettings PageSettings { get; set; } = new C1PageSettings();
+        public RenderObject p, q;
+    }
+
+    public class C1PrintDocument : IStyleOwner
+    {
+        public bool HasStyle => true;
+        private RenderArea body = new RenderArea();
+
+        public C1PrintDocument()
+        {
+            Body = new BodyObjects(this);
+        }
+
+        public class BodyObjects
+        {
+            private readonly C1PrintDocument owner;
+
+            internal BodyObjects(C1PrintDocument owner)
+            {
+                this.owner = owner;
+            }
+
+            /// <summary>The objects of the body.</summary>
+            public RenderObjectCollection f => owner.body.br;
+        }
+
+        public BodyObjects Body { get; }
+        public UnitTypeEnum DefaultUnit { get; set; } = UnitTypeEnum.Document;
+        public DocumentDictionary Dictionary { get; } = new DocumentDictionary();
+        public Style Style { get; } = new Style();
+        public string TagOpenParen { get; set; } = "[";
+        public string TagCloseParen { get; set; } = "]";
+        /// <summary>Measurement device (de), its printer name (df), page layout (dw).</summary>
+        public MeasurementDeviceEnum de;
+        public string df;
+        public PageLayout dw { get; } = new PageLayout();
+
+        /// <summary>Clears the document's content.</summary>
+        public void t() => body = new RenderArea();
+
+        /// <summary>The body's tables as lines of cell texts, in order.</summary>
+        public IEnumerable<string[]> Lines()
+        {
+            foreach (RenderObject o in body.br)
+            {
+                if (o is RenderTable table)
+                    foreach (string[] line in table.Lines())
+                        yield return line;
+                else if (o.PlainText.Length > 0)
+                    yield return new[] { o.PlainText };
+            }
+        }
+
+        /// <summary>A print document that prints the lines as plain pages.</summary>
+        public PrintDocument CreatePrintDocument()
+        {
+            List<string[]> lines = new List<string[]>(Lines());
+            int next = 0;
+            PrintDocument doc = new PrintDocument();
+            doc.PrintPage += (s, e) =>
+            {
+                Font font = SystemFonts.DefaultFont;
+                float y = e.MarginBounds.Top, h = font.GetHeight(e.Graphics) + 2;
+                while (next < lines.Count && y + h <= e.MarginBounds.Bottom)
+                {
+                    string[] line = lines[next++];
+                    float w = line.Length == 0 ? 0 : (float)e.MarginBounds.Width / line.Length;
+                    for (int c = 0; c < line.Length; c++)
+                        e.Graphics.DrawString(line[c], font, Brushes.Black, new RectangleF(e.MarginBounds.Left + c * w, y, w, h));
+                    y += h;
+                }
+                e.HasMorePages = next < lines.Count;
+                if (!e.HasMorePages)
+                    next = 0;
+            };
+            return doc;
+        }
+    }
+}
