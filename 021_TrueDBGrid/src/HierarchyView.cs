@@ -84,7 +84,7 @@ internal class HierarchyView : Split
 			for (int i = 0; i < columns.Count; i++)
 			{
 				C1DataColumn dataColumn = columns[i];
-				C1DisplayColumn newColumn = this.CreateDisplayColumn(dataColumn);
+				C1DisplayColumn newColumn = this.ju(dataColumn);
 				newColumn.Visible = true;
 				this.DisplayColumns.a(newColumn);
 			}
@@ -117,7 +117,7 @@ internal class HierarchyView : Split
 				bool flag3 = displayColumn == null;
 				if (flag3)
 				{
-					displayColumn = this.CreateDisplayColumn(dataColumn);
+					displayColumn = this.ju(dataColumn);
 				}
 				this.DisplayColumns.a(displayColumn);
 				displayColumn.Visible = true;

@@ -128,12 +128,17 @@ namespace C1.Win.TrueDBGrid
 
         private void CreateViews()
         {
+            SuspendLayout();
+            List<View> old = new List<View>();
             foreach (View v in Splits)
-                v.Dispose();
+                old.Add(v);
             Splits.Reset();
+            foreach (View v in old)
+                v.Dispose();
             Split view = NewView();
             viewManager = new ViewSplitCoordinator(view, this);
             view.InitializeView();
+            ResumeLayout(false);
             PerformLayout();
             Invalidate();
         }
@@ -226,7 +231,7 @@ namespace C1.Win.TrueDBGrid
         protected override void OnLayout(LayoutEventArgs e)
         {
             base.OnLayout(e);
-            if (viewManager == null || Splits.Count == 0)
+            if (viewManager == null || Splits.Count == 0 || !IsHandleCreated)
                 return;
             Rectangle bounds = ViewBounds;
             if (Splits.Count == 1)
@@ -278,6 +283,23 @@ namespace C1.Win.TrueDBGrid
 
         private void Bind()
         {
+            if (updatingBinding)
+                return;
+            updatingBinding = true;
+            try
+            {
+                BindList();
+            }
+            finally
+            {
+                updatingBinding = false;
+            }
+            PerformLayout();
+            Invalidate();
+        }
+
+        private void BindList()
+        {
             if (cm != null)
             {
                 cm.ListChanged -= OnListChanged;
@@ -295,21 +317,11 @@ namespace C1.Win.TrueDBGrid
                 cm.PositionChanged += OnPositionChanged;
                 BuildColumns();
             }
-            updatingBinding = true;
-            try
+            foreach (View v in Splits)
             {
-                foreach (View v in Splits)
-                {
-                    v.OnColumnsReset(columns);
-                    v.RebuildRows(ViewRowCount(v));
-                }
+                v.OnColumnsReset(columns);
+                v.RebuildRows(v.DataRowCount);
             }
-            finally
-            {
-                updatingBinding = false;
-            }
-            PerformLayout();
-            Invalidate();
         }
 
         /// <summary>The data columns: the top list's fields, then (Hierarchical) one child level's.</summary>
@@ -342,8 +354,6 @@ namespace C1.Win.TrueDBGrid
             }
         }
 
-        internal int ViewRowCount(View v) => v.RowCount;
-
         private void OnListChanged(object sender, ListChangedEventArgs e)
         {
             if (updatingBinding)
@@ -363,7 +373,7 @@ namespace C1.Win.TrueDBGrid
             }
             SelectedRows.Clear();
             foreach (View v in Splits)
-                v.RebuildRows(v.RowCount);
+                v.RebuildRows(v.DataRowCount);
             PerformLayout();
             Invalidate();
         }
@@ -564,7 +574,7 @@ namespace C1.Win.TrueDBGrid
                 updatingBinding = false;
             }
             foreach (View v in Splits)
-                v.RebuildRows(v.RowCount);
+                v.RebuildRows(v.DataRowCount);
             PerformLayout();
             return true;
         }
@@ -599,7 +609,7 @@ namespace C1.Win.TrueDBGrid
             }
             SelectedRows.Clear();
             foreach (View v in Splits)
-                v.RebuildRows(v.RowCount);
+                v.RebuildRows(v.DataRowCount);
             PerformLayout();
             Invalidate();
         }
@@ -796,7 +806,7 @@ namespace C1.Win.TrueDBGrid
             }
             SelectedRows.Clear();
             foreach (View v in Splits)
-                v.RebuildRows(v.RowCount);
+                v.RebuildRows(v.DataRowCount);
             PerformLayout();
             Invalidate();
         }
@@ -839,7 +849,7 @@ namespace C1.Win.TrueDBGrid
                 aom.Remove(col);
             viewManager.SetColumnSort(col, grouped);
             foreach (View v in Splits)
-                v.RebuildRows(v.RowCount);
+                v.RebuildRows(v.DataRowCount);
             PerformLayout();
             Invalidate();
         }
@@ -917,10 +927,43 @@ namespace C1.Win.TrueDBGrid
         /// <summary>Default width of new columns (0: 100 pixels).</summary>
         internal int DefColWidth { get; set; }
 
-        public bool ColumnHeaders { get; set; } = true;
-        public bool ColumnFooters { get; set; }
-        public bool RecordSelectors { get; set; } = true;
-        public bool FilterBar { get; set; }
+        private bool columnHeaders = true, columnFooters, recordSelectors = true, filterBar;
+
+        /// <summary>Applies a grid setting to every split and lays them out again.</summary>
+        private void ForSplits(Action<View> apply)
+        {
+            foreach (View v in Splits)
+            {
+                apply(v);
+                v.LayoutPending = true;
+            }
+            PerformLayout();
+            Invalidate();
+        }
+
+        public bool ColumnHeaders
+        {
+            get => columnHeaders;
+            set { columnHeaders = value; ForSplits(v => v.ColumnHeaders = value); }
+        }
+
+        public bool ColumnFooters
+        {
+            get => columnFooters;
+            set { columnFooters = value; ForSplits(v => v.footerVisible = value); }
+        }
+
+        public bool RecordSelectors
+        {
+            get => recordSelectors;
+            set { recordSelectors = value; ForSplits(v => v.HeaderDividerVisible = value); }
+        }
+
+        public bool FilterBar
+        {
+            get => filterBar;
+            set { filterBar = value; ForSplits(v => v.arf = value); }
+        }
         public bool AllowFilter { get; set; } = true;
         public bool AllowSort { get; set; } = true;
         public bool AllowUpdate { get; set; } = true;
@@ -930,8 +973,20 @@ namespace C1.Win.TrueDBGrid
         public bool AllowColSelect { get; set; } = true;
         public bool AllowRowSelect { get; set; } = true;
         public bool ExtendRightColumn { get; set; }
-        public RowSizingEnum AllowRowSizing { get; set; } = RowSizingEnum.AllRows;
-        public MarqueeEnum MarqueeStyle { get; set; } = MarqueeEnum.DottedCellBorder;
+        private RowSizingEnum allowRowSizing = RowSizingEnum.AllRows;
+        private MarqueeEnum marqueeStyle = MarqueeEnum.DottedCellBorder;
+
+        public RowSizingEnum AllowRowSizing
+        {
+            get => allowRowSizing;
+            set { allowRowSizing = value; ForSplits(v => v.AllowRowSizing = value); }
+        }
+
+        public MarqueeEnum MarqueeStyle
+        {
+            get => marqueeStyle;
+            set { marqueeStyle = value; ForSplits(v => v.Marquee = value); }
+        }
         public DirectionAfterEnterEnum DirectionAfterEnter { get; set; } = DirectionAfterEnterEnum.MoveDown;
         internal DirectionAfterEnterEnum DirectionAfterEnterValue => DirectionAfterEnter;
         internal FlatModeEnum FlatModeValue => FlatMode;
@@ -1166,6 +1221,12 @@ namespace C1.Win.TrueDBGrid
             base.OnKeyUp(e);
             if (viewManager?.ActiveView != null)
                 viewManager.ForwardKeyUp(e);
+        }
+
+        protected override void OnHandleCreated(EventArgs e)
+        {
+            base.OnHandleCreated(e);
+            PerformLayout();
         }
 
         protected override void OnGotFocus(EventArgs e)

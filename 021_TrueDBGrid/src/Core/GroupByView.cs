@@ -206,14 +206,14 @@ namespace C1.Win.TrueDBGrid
 
         internal override void UpdateGroupList(C1DisplayColumnCollection groupList)
         {
-            RebuildRows(RowCount);
+            RebuildRows(DataRowCount);
             RecalcLayout(false);
         }
 
         internal override void ClearGroupList()
         {
             collapsed.Clear();
-            RebuildRows(RowCount);
+            RebuildRows(DataRowCount);
             RecalcLayout(false);
         }
 

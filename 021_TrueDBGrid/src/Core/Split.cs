@@ -283,6 +283,8 @@ namespace C1.Win.TrueDBGrid.BaseGrid
             get => bar.Visible;
             set
             {
+                if (bar.IsDisposed)
+                    return;
                 if (value && bar.Parent == null && view.Grid != null)
                     view.Grid.Controls.Add(bar);
                 bar.Visible = value;
@@ -294,6 +296,7 @@ namespace C1.Win.TrueDBGrid.BaseGrid
 
         public void Dispose()
         {
+            bar.Parent?.Controls.Remove(bar);
             bar.Dispose();
         }
     }

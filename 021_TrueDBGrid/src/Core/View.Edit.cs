@@ -562,7 +562,7 @@ namespace C1.Win.TrueDBGrid.BaseGrid
         /// <summary>Shows the rows again after the grid's filter changed.</summary>
         internal virtual void ReapplyFilters(bool reset = false, bool notify = false)
         {
-            RebuildRows(RowCount);
+            RebuildRows(DataRowCount);
             RecalcLayout(false);
         }
 

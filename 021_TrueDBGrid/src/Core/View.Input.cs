@@ -436,7 +436,7 @@ namespace C1.Win.TrueDBGrid.BaseGrid
                 return false;
             foreach (int col in VisibleColumns())
             {
-                if (GetCellBounds(rowIndex, col).Contains(p))
+                if (GetCellBounds2(rowIndex, col).Contains(p))
                 {
                     colIndex = col;
                     return true;

@@ -16,21 +16,28 @@ namespace C1.Win.TrueDBGrid.BaseGrid
         {
             if (Grid == null)
                 return;
+            if (ClientArea.Width <= 0 || ClientArea.Height <= 0)
+            {
+                LayoutPending = true;
+                return;
+            }
             LayoutPending = false;
             ResetTopBottomRow();
             CachedLeftColumn = CachedRightColumn = bit = -1;
-            LayoutColumns();
-            RedisplayColumnsNoSort();
             ComputeFixedArea();
             VerticalBar.g = HorizontalBar.g = false;
-            for (int pass = 0; pass < 3; pass++)
+            for (int pass = 0; pass < 4; pass++)
             {
+                int subRows = SubRows;
                 UpdateViewBounds();
                 OffsetForCaptionWidth();
                 ComputeRowOffsets();
+                RedisplayColumnsNoSort();
+                if (SubRows > 0)
+                    bix = MaxRowWidth;
                 ComputeRowSizes();
                 bool v = HasVerticalOverflow(), h = HasHorizontalOverflow();
-                if (v == VerticalBar.g && h == HorizontalBar.g)
+                if (v == VerticalBar.g && h == HorizontalBar.g && subRows == SubRows)
                     break;
                 VerticalBar.g = v;
                 HorizontalBar.g = h;
@@ -67,9 +74,26 @@ namespace C1.Win.TrueDBGrid.BaseGrid
             UpdateHorizontalScrollRange();
         }
 
-        /// <summary>Positions the columns of multiple-line layouts (lines of a record).</summary>
+        /// <summary>X positions of the columns: frozen ones and scrolling ones each from 0; MaxRowWidth is the scrolling width.</summary>
         internal virtual void LayoutColumns()
         {
+            int x = 0;
+            int fixedLast = GetColumnWidth;
+            for (int i = 0; i <= fixedLast; i++)
+            {
+                DisplayColumns[i].PositionX = x;
+                if (DisplayColumns[i].Visible)
+                    x += GetDisplayColumnWidth(i);
+            }
+            x = 0;
+            for (int i = fixedLast + 1; i < ColumnCount; i++)
+            {
+                C1DisplayColumn c = DisplayColumns[i];
+                c.PositionX = x;
+                if (c.Visible)
+                    x += GetDisplayColumnWidth(i);
+            }
+            MaxRowWidth = x;
         }
 
         /// <summary>Re-wraps the columns of the sub-row layout to the width.</summary>
@@ -103,9 +127,8 @@ namespace C1.Win.TrueDBGrid.BaseGrid
                 ScrollableBounds.Y += RowHeight;
                 ScrollableBounds.Height -= RowHeight;
             }
-            int selectors = Math.Max(0, RecordSelectorWidth);
-            ScrollableBounds.X += selectors;
-            ScrollableBounds.Width -= selectors;
+            ScrollableBounds.X += EffectiveHeaderDividerHeight;
+            ScrollableBounds.Width -= EffectiveHeaderDividerHeight;
             if (VerticalBar.g)
                 ScrollableBounds.Width -= VerticalBar.Width;
             if (HorizontalBar.g)
@@ -183,27 +206,11 @@ namespace C1.Win.TrueDBGrid.BaseGrid
         {
         }
 
-        /// <summary>X positions of the columns (frozen ones and scrolling ones from 0) and their total (bix).</summary>
+        /// <summary>Positions the columns (LayoutColumns) and takes their total width (bix).</summary>
         internal virtual void ComputeRowOffsets()
         {
-            int x = 0;
-            int fixedLast = GetColumnWidth;
-            for (int i = 0; i <= fixedLast; i++)
-            {
-                DisplayColumns[i].PositionX = x;
-                if (DisplayColumns[i].Visible)
-                    x += GetDisplayColumnWidth(i);
-            }
-            x = 0;
-            for (int i = fixedLast + 1; i < ColumnCount; i++)
-            {
-                C1DisplayColumn c = DisplayColumns[i];
-                c.PositionX = x;
-                if (c.Visible)
-                    x += GetDisplayColumnWidth(i);
-            }
-            bix = x;
-            MaxRowWidth = Math.Max(MaxRowWidth, x);
+            LayoutColumns();
+            bix = MaxRowWidth;
         }
 
         /// <summary>Y offsets of the rows (hidden rows take no space) and their total (bis).</summary>
@@ -260,8 +267,8 @@ namespace C1.Win.TrueDBGrid.BaseGrid
 
         internal virtual int GetSplitHeight(C1TrueDBGrid grid) => ClientArea.Height;
 
-        /// <summary>Width of the record selectors in front of a row.</summary>
-        internal int GetShellRowWidth() => ClientArea.Left + EffectiveHeaderDividerHeight;
+        /// <summary>Width of the fixed part in front of a row's scrolling columns.</summary>
+        internal int GetShellRowWidth() => FrozenOffset;
 
         #endregion
 
@@ -493,7 +500,7 @@ namespace C1.Win.TrueDBGrid.BaseGrid
             return -1;
         }
 
-        internal int GetLeftColumn(int split) => GetFirstVisibleColumn(false);
+        internal int GetLeftColumn(int split) => NextVisibleColumn(0);
         internal int GetLeftCol(int split) => GetFirstVisibleColumn(false);
         protected internal virtual int newLeft(int colIndex) => GetFirstVisibleColumn(false);
         internal int GetFirstVisibleSplitColumn(int split, bool includeFrozen) => FindFirstVisibleColumn(ScrollLeft, includeFrozen);

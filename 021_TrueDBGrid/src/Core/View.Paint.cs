@@ -58,9 +58,12 @@ namespace C1.Win.TrueDBGrid.BaseGrid
 
         private void PaintHeaders(PaintEventArgs pe)
         {
-            if (!ColumnHeaders && RecordsSideBySide == false)
+            if (!ColumnHeaders)
                 return;
-            SetHeaderClip(pe);
+            if (RecordsSideBySide)
+                pe.Graphics.SetClip(bkv.IsEmpty ? SplitBounds : Rectangle.Union(SplitBounds, bkv));
+            else
+                SetHeaderClip(pe);
             int top = GetTopRowIndex();
             int bottom = GetBottomRowIndex();
             foreach (int col in VisibleColumns())
@@ -119,7 +122,7 @@ namespace C1.Win.TrueDBGrid.BaseGrid
             {
                 if (selected)
                     style.BackColor = SystemColors.ControlDark;
-                style.DrawCell(pe.Graphics, r, RecordsSideBySide ? string.Empty : c.DataColumn.Caption, PendingColumn == col && EditState == EditState.Pending, false);
+                style.DrawCell(pe.Graphics, r, this is ColumnHeaderLayout ? string.Empty : c.DataColumn.Caption, PendingColumn == col && EditState == EditState.Pending, false);
             }
             if (!RecordsSideBySide && c.DataColumn.SortDirection != SortDirEnum.None)
                 DrawSortGlyph(pe.Graphics, r, c.DataColumn.SortDirection);
@@ -201,7 +204,7 @@ namespace C1.Win.TrueDBGrid.BaseGrid
         /// <summary>The corner above the record selectors (and below them, beside the footers).</summary>
         internal virtual void PaintEmptyRowHeader(PaintEventArgs e)
         {
-            if (RecordSelectorWidth <= 0 || RecordsSideBySide)
+            if (EffectiveHeaderDividerHeight <= 0 || RecordsSideBySide)
                 return;
             Rectangle r = GetRowBounds(-1);
             if (r.Height > 0)
@@ -216,14 +219,16 @@ namespace C1.Win.TrueDBGrid.BaseGrid
 
         private void PaintRecordSelectors(PaintEventArgs pe)
         {
-            if (!HeaderDividerVisible || RecordSelectorWidth <= 0 && !RecordsSideBySide)
+            if (!HeaderDividerVisible)
                 return;
             int top = GetTopRowIndex();
             int bottom = GetBottomRowIndex();
             if (top < 0)
                 return;
-            Rectangle clip = RecordsSideBySide ? ClientArea : new Rectangle(ClientArea.X, ScrollableBounds.Y, ClientArea.Width, ScrollableBounds.Height);
-            pe.Graphics.SetClip(clip);
+            if (RecordsSideBySide)
+                SetHeaderClip(pe);
+            else
+                pe.Graphics.SetClip(new Rectangle(ClientArea.X, ScrollableBounds.Y, ClientArea.Width, ScrollableBounds.Height));
             for (int row = top; row <= bottom && row < Rows.Count; row++)
             {
                 if (!Rows[row].b)
@@ -271,7 +276,8 @@ namespace C1.Win.TrueDBGrid.BaseGrid
                     continue;
                 if (fixedLast > -1)
                 {
-                    pe.Graphics.SetClip(RecordsSideBySide ? Rectangle.Union(bku, ScrollableBounds) : bku);
+                    pe.Graphics.SetClip(!bku.IsEmpty ? (RecordsSideBySide ? Rectangle.Union(bku, ScrollableBounds) : bku)
+                        : !singleColDataRect.IsEmpty ? Rectangle.Union(singleColDataRect, ScrollableBounds) : ScrollableBounds);
                     for (int col = 0; col <= fixedLast; col++)
                         if (!ShouldSkipCell(row, col))
                             PaintCell(pe, row, col);
@@ -291,12 +297,12 @@ namespace C1.Win.TrueDBGrid.BaseGrid
             C1DisplayColumn dc = DisplayColumns[col];
             if (dc == null || !dc.Visible)
                 return;
-            Rectangle cellRect = GetCellBounds(row, col);
+            Rectangle cellRect = GetCellBounds2(row, col);
             if (!pe.ClipRectangle.IntersectsWith(cellRect))
                 return;
             bool hasError = HasColError(row, dc.DataColumn);
             string text = GetData(row, dc, -1)?.ToString() ?? string.Empty;
-            Rectangle content = GetCellRect(row, col);
+            Rectangle content = GetInnerCellRect(row, col);
             using (Style style = GetCellStyle(row, col, text, false))
             {
                 using (SolidBrush b = new SolidBrush(style.BackColor))
@@ -396,11 +402,9 @@ namespace C1.Win.TrueDBGrid.BaseGrid
             C1DisplayColumn dc = DisplayColumns[CurrentColumn];
             if (!dc.Visible)
                 return;
-            Rectangle r = GetCellRect(CurrentRow, CurrentColumn);
+            Rectangle r = GetInnerCellRect(CurrentRow, CurrentColumn);
             if (Marquee == MarqueeEnum.DottedRowBorder)
-            {
-                r = Rectangle.Union(GetCellRect(CurrentRow, NextVisibleColumn(0)), GetCellRect(CurrentRow, PreviousVisibleColumn(ColumnCount - 1)));
-            }
+                r = Rectangle.Union(GetInnerCellRect(CurrentRow, NextVisibleColumn(0)), GetInnerCellRect(CurrentRow, PreviousVisibleColumn(ColumnCount - 1)));
             r.Width--;
             r.Height--;
             pe.Graphics.SetClip(bku.IsEmpty ? ScrollableBounds : Rectangle.Union(ScrollableBounds, bku));

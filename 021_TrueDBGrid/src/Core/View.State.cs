@@ -75,7 +75,7 @@ namespace C1.Win.TrueDBGrid.BaseGrid
             Marquee = Grid.MarqueeStyle;
             AllowRowSizing = Grid.AllowRowSizing;
             OnColumnsReset(Grid.Columns);
-            RebuildRows(RowCount);
+            RebuildRows(DataRowCount);
             LayoutPending = true;
         }
 
@@ -133,18 +133,22 @@ namespace C1.Win.TrueDBGrid.BaseGrid
 
         #region Columns and rows
 
-        internal C1DisplayColumnCollection DisplayColumns;
+        public C1DisplayColumnCollection DisplayColumns { get; internal set; }
         internal ViewRowList Rows;
         internal int[] ColumnIndexes;
 
-        /// <summary>Makes a display column for a data column and appends it.</summary>
+        /// <summary>Makes a display column for a data column (ju), and appends it (CreateDisplayColumn).</summary>
+        internal C1DisplayColumn ju(C1DataColumn c) => new C1DisplayColumn(this, c) { unbound = false };
+
         internal C1DisplayColumn CreateDisplayColumn(C1DataColumn c)
         {
-            C1DisplayColumn dc = new C1DisplayColumn(this, c);
-            dc.unbound = false;
+            C1DisplayColumn dc = ju(c);
             DisplayColumns.a(dc);
             return dc;
         }
+
+        /// <summary>Number of rows the view is built for: the bound rows and the add-new row.</summary>
+        internal int DataRowCount => (Grid?.GetRowCount() ?? 0) + (HasAddNewRow ? 1 : 0);
 
         /// <summary>Replaces the display columns with one per data column (OnColumnsReset).</summary>
         internal virtual void RebuildColumns(C1DataColumnCollection columns)
@@ -273,7 +277,7 @@ namespace C1.Win.TrueDBGrid.BaseGrid
 
         internal void MoveRow(int index, int count)
         {
-            RebuildRows(RowCount);
+            RebuildRows(DataRowCount);
             InvalidateGrid();
         }
 
@@ -412,7 +416,7 @@ namespace C1.Win.TrueDBGrid.BaseGrid
 
         internal RightToLeft RightToLeftMode => Grid.RightToLeft;
 
-        internal int RecordSelectorWidthBase => EffectiveHeaderDividerHeight;
+        /// <summary>Width of the record selectors a layout asks for (-1: none of its own).</summary>
         internal virtual int RecordSelectorWidth => EffectiveHeaderDividerHeight;
 
         /// <summary>Whether the columns may be selected by their headers (bif) and rows by their selectors (big).</summary>
