@@ -98,6 +98,20 @@ namespace Example
             Style current = new Style();
             current.Font = new Font(grid.Font, FontStyle.Bold);
             customer.AddCellStyle(CellStyleFlag.CurrentCell, current);
+            if (grid.DataView != DataViewEnum.Normal)
+                return;
+            // Two splits side by side: ID and customer on the left, the rest on the right.
+            grid.InsertVerticalSplit(1);
+            grid.Splits[0].SplitSize = 1;
+            grid.Splits[1].SplitSize = 3;
+            for (int i = 0; i < grid.Columns.Count; i++)
+            {
+                bool left = i < 2;
+                if (grid.Splits[0].DisplayColumns[i] != null)
+                    grid.Splits[0].DisplayColumns[i].Visible = left;
+                if (grid.Splits[1].DisplayColumns[i] != null)
+                    grid.Splits[1].DisplayColumns[i].Visible = !left;
+            }
         }
     }
 }

@@ -165,6 +165,119 @@ namespace C1.Win.TrueDBGrid
             view.Grid = this;
         }
 
+        /// <summary>Adds a split column (vertical split) before the index; the splits share the width.</summary>
+        public void InsertVerticalSplit(int index)
+        {
+            viewManager.InsertSplitColumn(Math.Max(0, Math.Min(index, Splits.NumberVerticalSplits)));
+            foreach (View v in Splits)
+                v.SizeWidth = 1;
+            viewManager.FitSplitWidths();
+            RelayoutSplits();
+        }
+
+        /// <summary>Adds a split row (horizontal split) before the index; the splits share the height.</summary>
+        public void InsertHorizontalSplit(int index)
+        {
+            viewManager.InsertSplitRow(Math.Max(0, Math.Min(index, Splits.NumberHorizontalSplits)));
+            Rectangle bounds = ViewBounds;
+            int height = (bounds.Height - SplitDividerSize.Height * (Splits.NumberHorizontalSplits - 1)) / Splits.NumberHorizontalSplits;
+            for (int i = 0; i < Splits.NumberHorizontalSplits; i++)
+                viewManager.SetSplitHeight(i, height);
+            viewManager.FitSplitHeights();
+            RelayoutSplits();
+        }
+
+        public void RemoveVerticalSplit(int index)
+        {
+            if (Splits.NumberVerticalSplits > 1 && index >= 0 && index < Splits.NumberVerticalSplits)
+            {
+                viewManager.RemoveSplitColumn(index);
+                viewManager.FitSplitWidths();
+                RelayoutSplits();
+            }
+        }
+
+        public void RemoveHorizontalSplit(int index)
+        {
+            if (Splits.NumberHorizontalSplits > 1 && index >= 0 && index < Splits.NumberHorizontalSplits)
+            {
+                viewManager.RemoveSplitRow(index);
+                viewManager.FitSplitHeights();
+                RelayoutSplits();
+            }
+        }
+
+        private void RelayoutSplits()
+        {
+            foreach (View v in Splits)
+                v.RecalcLayout(false);
+            lastViewBounds = ViewBounds;
+            Invalidate();
+        }
+
+        #region Split dividers
+
+        private int dividerIndex = -1;
+        private bool dividerVertical;
+        private int dividerPos;
+
+        /// <summary>The divider between splits at the point: the gap after split column (vertical) or row.</summary>
+        private bool TryGetDivider(Point p, out int index, out bool vertical)
+        {
+            index = -1;
+            vertical = false;
+            if (Splits.Count < 2 || !ViewBounds.Contains(p) || viewManager.GetViewAt(p) != null)
+                return false;
+            for (int j = 0; j + 1 < Splits.NumberVerticalSplits; j++)
+            {
+                Rectangle a = Splits[0, j].ClientRect, b = Splits[0, j + 1].ClientRect;
+                if (p.X >= a.Right && p.X < b.Left)
+                {
+                    index = j;
+                    vertical = true;
+                    return true;
+                }
+            }
+            for (int i = 0; i + 1 < Splits.NumberHorizontalSplits; i++)
+            {
+                Rectangle a = Splits[i, 0].ClientRect, b = Splits[i + 1, 0].ClientRect;
+                if (p.Y >= a.Bottom && p.Y < b.Top)
+                {
+                    index = i;
+                    return true;
+                }
+            }
+            return false;
+        }
+
+        /// <summary>Moves a divider: the splits on both sides share their space anew.</summary>
+        private void MoveDivider(int index, bool vertical, int pos)
+        {
+            if (vertical)
+            {
+                Rectangle a = Splits[0, index].ClientRect, b = Splits[0, index + 1].ClientRect;
+                int total = a.Width + b.Width;
+                int left = Math.Max(0, Math.Min(total, pos - a.Left));
+                viewManager.SetSplitWidth(index, left);
+                viewManager.SetSplitWidth(index + 1, total - left);
+                for (int j = 0; j < Splits.NumberVerticalSplits; j++)
+                    viewManager.SetSplitSize(j, Splits[0, j].ClientRect.Width, SizeModeEnum.Scalable);
+                viewManager.LayoutSplits(ViewBounds);
+            }
+            else
+            {
+                Rectangle a = Splits[index, 0].ClientRect, b = Splits[index + 1, 0].ClientRect;
+                int total = a.Height + b.Height;
+                int top = Math.Max(0, Math.Min(total, pos - a.Top));
+                viewManager.SetSplitHeight(index, top);
+                viewManager.SetSplitHeight(index + 1, total - top);
+                viewManager.LayoutSplits(ViewBounds);
+            }
+            RelayoutSplits();
+        }
+
+        #endregion
+
         public DataViewEnum DataView
         {
             get => dataView;
@@ -482,6 +595,8 @@ namespace C1.Win.TrueDBGrid
             if (item == null || col.ajw == null || col.ajw.IsReadOnly)
                 return false;
             object converted;
+            if (col.ValueItems.Translate && value is string display)
+                value = col.ValueItems.getValue(display);
             if (value == null || (value is string s && s.Length == 0 && col.DataType != typeof(string)))
                 converted = DBNull.Value;
             else if (col.DataType.IsInstanceOfType(value))
@@ -530,7 +645,7 @@ namespace C1.Win.TrueDBGrid
             if (spec == null || spec.Column != col)
                 return;
             View v = viewManager.ActiveView;
-            int row = v == null ? Row : v.MapRowIndex(v.CurrentRow);
+            int row = v == null ? Row : v.GetDataRow(v.CurrentRow);
             if (v != null && v.IsAddNewRow(v.CurrentRow))
             {
                 if (!AddNewRec())
@@ -1133,6 +1248,11 @@ namespace C1.Win.TrueDBGrid
             base.OnMouseDown(e);
             if (!Focused)
                 Focus();
+            if (e.Button == MouseButtons.Left && TryGetDivider(e.Location, out dividerIndex, out dividerVertical))
+            {
+                dividerPos = dividerVertical ? e.X : e.Y;
+                return;
+            }
             if (!bt_.IsEmpty && bt_.Contains(e.Location))
             {
                 for (int i = 0; i < aom.Count; i++)
@@ -1149,12 +1269,31 @@ namespace C1.Win.TrueDBGrid
         protected override void OnMouseMove(MouseEventArgs e)
         {
             base.OnMouseMove(e);
+            if (dividerIndex >= 0)
+            {
+                dividerPos = dividerVertical ? e.X : e.Y;
+                return;
+            }
+            if (e.Button == MouseButtons.None && viewManager != null && TryGetDivider(e.Location, out _, out bool vertical))
+            {
+                Cursor = vertical ? Cursors.VSplit : Cursors.HSplit;
+                return;
+            }
+            if (Cursor == Cursors.VSplit || Cursor == Cursors.HSplit)
+                Cursor = Cursors.Default;
             viewManager?.ForwardMouseMove(e);
         }
 
         protected override void OnMouseUp(MouseEventArgs e)
         {
             base.OnMouseUp(e);
+            if (dividerIndex >= 0)
+            {
+                int index = dividerIndex;
+                dividerIndex = -1;
+                MoveDivider(index, dividerVertical, dividerPos);
+                return;
+            }
             View v = viewManager?.ActiveView;
             if (v != null && v.EditState == EditState.MovingColumn && !bt_.IsEmpty && bt_.Contains(e.Location) && v is GroupByView gv)
             {
@@ -1330,7 +1469,7 @@ namespace C1.Win.TrueDBGrid
         {
             if (row < 0 || row >= view.RowCount)
                 return false;
-            grid.SelectedRows.Add(view.MapRowIndex(row));
+            grid.SelectedRows.Add(view.GetDataRow(row));
             view.InvalidateRow(row);
             return true;
         }

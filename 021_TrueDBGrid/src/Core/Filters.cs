@@ -106,6 +106,19 @@ internal abstract class FilterEditor : UserControl
 
     /// <summary>Writes the editor's state back into the filter.</summary>
     internal abstract void ApplyChanges();
+
+    /// <summary>Set when the user closed the editor with Escape (nothing is applied).</summary>
+    internal bool Cancelled;
+
+    /// <summary>Enter closes the drop-down and applies, Escape closes it and cancels.</summary>
+    protected void OnEditorKey(object sender, KeyEventArgs e)
+    {
+        if (e.KeyCode != Keys.Enter && e.KeyCode != Keys.Escape)
+            return;
+        Cancelled = e.KeyCode == Keys.Escape;
+        e.Handled = true;
+        (Parent as ToolStripDropDown)?.Close();
+    }
 }
 
 /// <summary>Builds the row filter expression of a grid's column filters.</summary>
@@ -249,6 +262,8 @@ namespace C1.Win.TrueDBGrid
             Size = new Size(180, 200);
             Controls.Add(list);
             Controls.Add(text);
+            list.KeyDown += OnEditorKey;
+            text.KeyDown += OnEditorKey;
         }
 
         internal CheckListBox List => list;

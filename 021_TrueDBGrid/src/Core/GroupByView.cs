@@ -47,7 +47,7 @@ namespace C1.Win.TrueDBGrid
 
         internal override int RowCount => Rows.Count;
 
-        internal override int MapRowIndex(int row) => row >= 0 && row < Rows.Count && Rows[row] is DataRowRef d ? d.DataIndex : -1;
+        internal override int GetDataRow(int row) => row >= 0 && row < Rows.Count && Rows[row] is DataRowRef d ? d.DataIndex : -1;
 
         internal override int GetRowIndexByValue(int dataRow)
         {
@@ -122,10 +122,9 @@ namespace C1.Win.TrueDBGrid
                     end++;
                 string text = col.FormatValue(value);
                 string key = parentKey + "\u0001" + text;
-                GroupRow gr = new GroupRow(order[start], order[end], text, level, RowTypeEnum.ExpandedGroupRow);
+                GroupRow gr = new GroupRow(start, end, text, level, RowTypeEnum.ExpandedGroupRow);
                 gr.IsExpanded = !collapsed.ContainsKey(key);
                 gr.Lookup["key"] = key;
-                gr.Items["count"] = end - start + 1;
                 Rows.AppendRow(gr);
                 SetShown(gr, shown);
                 bool childShown = shown && gr.IsExpanded;

@@ -23,7 +23,7 @@ namespace C1.Win.TrueDBGrid.BaseGrid
         {
             if (row < 0 || row >= RowCount || IsAddNewRow(row) || col?.DataColumn == null)
                 return string.Empty;
-            int data = MapRowIndex(row);
+            int data = GetDataRow(row);
             if (data < 0)
                 return string.Empty;
             return Format(col.DataColumn, Grid.GetData(data, col.DataColumn, visibleRow));
@@ -49,13 +49,13 @@ namespace C1.Win.TrueDBGrid.BaseGrid
         {
             if (row < 0 || row >= RowCount || IsAddNewRow(row))
                 return null;
-            int data = MapRowIndex(row);
+            int data = GetDataRow(row);
             return data < 0 ? null : Grid.GetData(data, col.DataColumn, -1);
         }
 
         internal virtual bool SetCellValue(int row, C1DisplayColumn col, object value)
         {
-            int data = MapRowIndex(row);
+            int data = GetDataRow(row);
             if (IsAddNewRow(row))
             {
                 if (!Grid.AddNewRec())
@@ -73,7 +73,7 @@ namespace C1.Win.TrueDBGrid.BaseGrid
         {
             if (row < 0 || row >= RowCount || IsAddNewRow(row))
                 return string.Empty;
-            int data = MapRowIndex(row);
+            int data = GetDataRow(row);
             return data < 0 ? GetData(row, col, -1) : Grid.GetDisplayData(data, col.DataColumn, -1);
         }
 
@@ -81,13 +81,13 @@ namespace C1.Win.TrueDBGrid.BaseGrid
 
         protected internal virtual bool HasRowError(int rowId)
         {
-            int data = MapRowIndex(rowId);
+            int data = GetDataRow(rowId);
             return data >= 0 && Grid.hw(new[] { data, 0, 0, 0, 0, 0, 0, 0 }, 0);
         }
 
         protected internal virtual bool HasColError(int rowId, C1DataColumn c)
         {
-            int data = MapRowIndex(rowId);
+            int data = GetDataRow(rowId);
             return data >= 0 && c.Level == 0 && Grid.hx(new[] { data, 0, 0, 0, 0, 0, 0, 0 }, c);
         }
 
@@ -136,7 +136,7 @@ namespace C1.Win.TrueDBGrid.BaseGrid
                 return true;
             if (!Grid.AllowUpdate || ColumnCount == 0 || RowCount == 0 || CurrentColumn < 0 || CurrentColumn >= ColumnCount || CurrentRow < 0 || CurrentRow >= RowCount)
                 return false;
-            if (MapRowIndex(CurrentRow) < 0 && !IsAddNewRow(CurrentRow))
+            if (GetDataRow(CurrentRow) < 0 && !IsAddNewRow(CurrentRow))
                 return false;
             return IsCellEditable(CurrentRow, CurrentColumn);
         }
@@ -198,7 +198,8 @@ namespace C1.Win.TrueDBGrid.BaseGrid
                     return false;
             }
             C1DisplayColumn dc = DisplayColumns[CurrentColumn];
-            object value = FilterActive ? dc.DataColumn.FilterText : GetCellValue(CurrentRow, dc);
+            object value = FilterActive ? dc.DataColumn.FilterText
+                : dc.DataColumn.ValueItems.Translate ? GetCellText(CurrentRow, dc) : GetCellValue(CurrentRow, dc);
             bool isDate = !FilterActive && dc.DataColumn.DataType == typeof(DateTime) && dc.DataColumn.EditMask.Length == 0;
             Style style = FilterActive ? Grid.FilterBarStyle : dc.EditorStyle;
             using (Style cell = FilterActive ? Grid.FilterBarStyle.Clone2() : GetCellStyle(CurrentRow, dc, true, false))
@@ -470,9 +471,12 @@ namespace C1.Win.TrueDBGrid.BaseGrid
             popup.Items.Add(new ToolStripControlHost(fe) { AutoSize = false, Size = fe.Size, Margin = Padding.Empty });
             popup.Closed += (s, e) =>
             {
-                fe.ApplyChanges();
-                dc.DataColumn.ca = filter.HasFilter ? filter : null;
-                Grid.ApplyFilters();
+                if (!fe.Cancelled)
+                {
+                    fe.ApplyChanges();
+                    dc.DataColumn.ca = filter.HasFilter ? filter : null;
+                    Grid.ApplyFilters();
+                }
                 popup.Dispose();
             };
             ActiveFilterEditor = fe;

@@ -156,7 +156,7 @@ namespace C1.Win.TrueDBGrid.BaseGrid
             int oldRow = CurrentRow, oldCol = CurrentColumn;
             if (row != oldRow)
             {
-                int data = MapRowIndex(row);
+                int data = GetDataRow(row);
                 if (data >= 0 && Grid.CurrencyManager != null && data < Grid.CurrencyManager.Count && Grid.CurrencyManager.Position != data)
                 {
                     try
@@ -262,13 +262,13 @@ namespace C1.Win.TrueDBGrid.BaseGrid
 
         internal bool IsRowSelected(int row)
         {
-            int data = MapRowIndex(row);
+            int data = GetDataRow(row);
             return data >= 0 && Grid.SelectedRows.Contains(data);
         }
 
         internal void SelectRow(int row)
         {
-            int data = MapRowIndex(row);
+            int data = GetDataRow(row);
             if (data >= 0)
                 Grid.SelectedRows.Add(data);
             InvalidateRow(row);
@@ -300,7 +300,7 @@ namespace C1.Win.TrueDBGrid.BaseGrid
         {
             if (Grid.SelectedRows.Count == 0 || !AllowRowSelection)
                 return false;
-            int data = MapRowIndex(CurrentRow);
+            int data = GetDataRow(CurrentRow);
             if (Grid.SelectedRows.Contains(data))
                 Grid.SelectedRows.Remove(data);
             else
@@ -625,7 +625,7 @@ namespace C1.Win.TrueDBGrid.BaseGrid
             Grid.SelectedRows.Clear();
             for (int r = 0; r < RowCount; r++)
             {
-                int data = MapRowIndex(r);
+                int data = GetDataRow(r);
                 if (data >= 0 && !IsAddNewRow(r))
                     Grid.SelectedRows.Add(data);
             }
@@ -640,13 +640,13 @@ namespace C1.Win.TrueDBGrid.BaseGrid
             if (AllowRowSelection && !IsAddNewRow(row))
             {
                 Keys mods = Control.ModifierKeys;
-                int data = MapRowIndex(row);
+                int data = GetDataRow(row);
                 if ((mods & Keys.Shift) != 0)
                 {
                     int from = Math.Min(CurrentRow, row), to = Math.Max(CurrentRow, row);
                     for (int r = from; r <= to; r++)
-                        if (MapRowIndex(r) >= 0)
-                            Grid.SelectedRows.Add(MapRowIndex(r));
+                        if (GetDataRow(r) >= 0)
+                            Grid.SelectedRows.Add(GetDataRow(r));
                 }
                 else if ((mods & Keys.Control) != 0)
                 {

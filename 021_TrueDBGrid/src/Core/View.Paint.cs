@@ -533,9 +533,9 @@ namespace C1.Win.TrueDBGrid.BaseGrid
                         s.ApplyFrom(match, false);
             }
             if (row >= 0 && Grid.HasFetchRowStyle)
-                Grid.RaiseFetchRowStyle(new FetchRowStyleEventArgs(Grid.Splits.IndexOf(this), MapRowIndex(row), s));
+                Grid.RaiseFetchRowStyle(new FetchRowStyleEventArgs(Grid.Splits.IndexOf(this), GetDataRow(row), s));
             if (dc != null && dc.FetchStyle && row >= 0)
-                Grid.RaiseFetchCellStyle(new FetchCellStyleEventArgs(current ? CellStyleFlag.CurrentCell : CellStyleFlag.NormalCell, Grid.Splits.IndexOf(this), MapRowIndex(row), col, s, dc));
+                Grid.RaiseFetchCellStyle(new FetchCellStyleEventArgs(current ? CellStyleFlag.CurrentCell : CellStyleFlag.NormalCell, Grid.Splits.IndexOf(this), GetDataRow(row), col, s, dc));
             return s;
         }
 

@@ -296,8 +296,11 @@ namespace C1.Win.TrueDBGrid.BaseGrid
             InvalidateClientRect();
         }
 
-        /// <summary>The data row (index in the bound list) a view row shows.</summary>
-        internal virtual int MapRowIndex(int row) => row;
+        /// <summary>The data row (index in the bound list) a view row shows (-1: none, as for a group row).</summary>
+        internal virtual int GetDataRow(int row) => row;
+
+        /// <summary>The view row found at a position of the row search (rows map one to one).</summary>
+        internal int MapRowIndex(int row) => row;
 
         /// <summary>The view row that shows a data row.</summary>
         internal virtual int GetRowIndexByValue(int dataRow) => dataRow < RowCount ? dataRow : -1;
