@@ -114,7 +114,7 @@ internal abstract class DocumentHandler : IDisposable
         // and is linked back to this handler.
         doc.m_configCache = Document.ConfigCache;
         doc.DoEvents = false;
-        doc.m_DocHandler = this;
+        doc.OwnerHandler = this;
 
         return doc;
     }
