@@ -233,9 +233,9 @@ internal class GridPrintRenderer : System.IDisposable
             // A4 fallback: GetPaperSize returns 827 by 1169 hundredths of an inch.
             System.Drawing.Printing.PaperSize paperSize = GetPaperSize();
             _pageWidth = ConvertFromInchPixels(paperSize.Width
-                - ReportInfo.PageSettings.Margins.Left - ReportInfo.PageSettings.Margins.Right);
+                - ReportInfo.Margins.Left - ReportInfo.Margins.Right);
             _pageHeight = ConvertFromInchPixels(paperSize.Height
-                - ReportInfo.PageSettings.Margins.Top - ReportInfo.PageSettings.Margins.Bottom);
+                - ReportInfo.Margins.Top - ReportInfo.Margins.Bottom);
         }
     }
 

@@ -1,7 +1,7 @@
 // Stand-in for the C1.FenleVelClient print-document object model (the maker's print engine, outside
 // the parts): the members part 021's grid print renderer calls. It holds the document the renderer
-// builds (body tables, cells, texts, images, styles, page settings) and prints it as plain pages of
-// table cells through System.Drawing.Printing; it is no layout engine.
+// builds (body tables, cells, texts, images, styles, page settings) and hands its tables on as cell
+// texts (021 lays them out into pages with part 006's print document); it is no layout engine.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -86,16 +86,17 @@ namespace C1.FenleVelClient
         public T All { set { Left = Top = Right = Bottom = value; } }
     }
 
-    public class ImageAlign
+    /// <summary>How an image is placed in its area.</summary>
+    public struct ImageAlign
     {
-        public ImageAlignHorzEnum AlignHorz { get; set; }
-        public ImageAlignVertEnum AlignVert { get; set; }
-        public bool BestFit { get; set; }
-        public bool KeepAspectRatio { get; set; }
-        public bool StretchHorz { get; set; }
-        public bool StretchVert { get; set; }
-        public bool TileHorz { get; set; }
-        public bool TileVert { get; set; }
+        public ImageAlignHorzEnum AlignHorz;
+        public ImageAlignVertEnum AlignVert;
+        public bool BestFit;
+        public bool KeepAspectRatio;
+        public bool StretchHorz;
+        public bool StretchVert;
+        public bool TileHorz;
+        public bool TileVert;
     }
 
     /// <summary>Appearance of a render object; a value not set is read from the parent style.</summary>
@@ -114,8 +115,8 @@ namespace C1.FenleVelClient
         public AlignHorzEnum TextAlignHorz { get => (AlignHorzEnum)(Get("TextAlignHorz") ?? AlignHorzEnum.Left); set => Set("TextAlignHorz", value); }
         public AlignVertEnum TextAlignVert { get => (AlignVertEnum)(Get("TextAlignVert") ?? AlignVertEnum.Top); set => Set("TextAlignVert", value); }
         public bool WordWrap { get => (bool)(Get("WordWrap") ?? true); set => Set("WordWrap", value); }
-        public ImageAlign ImageAlign { get; set; } = new ImageAlign();
-        public ImageAlign BackgroundImageAlign { get; } = new ImageAlign();
+        public ImageAlign ImageAlign { get; set; }
+        public ImageAlign BackgroundImageAlign;
         public Sides<LineDef> Borders { get; } = new Sides<LineDef>();
         public Sides<LineDef> GridLines { get; } = new Sides<LineDef>();
         public Sides<Unit> Padding { get; } = new Sides<Unit>();
@@ -450,42 +451,24 @@ namespace C1.FenleVelClient
         /// <summary>Clears the document's content.</summary>
         public void t() => body = new RenderArea();
 
-        /// <summary>The body's tables as lines of cell texts, in order.</summary>
-        public IEnumerable<string[]> Lines()
+        /// <summary>The body's objects as tables of cell texts (a text object is a one-cell table).</summary>
+        public IEnumerable<string[][]> Tables()
         {
             foreach (RenderObject o in body.br)
             {
                 if (o is RenderTable table)
-                    foreach (string[] line in table.Lines())
-                        yield return line;
+                    yield return new List<string[]>(table.Lines()).ToArray();
                 else if (o.PlainText.Length > 0)
-                    yield return new[] { o.PlainText };
+                    yield return new[] { new[] { o.PlainText } };
             }
         }
 
-        /// <summary>A print document that prints the lines as plain pages.</summary>
-        public PrintDocument CreatePrintDocument()
+        /// <summary>The body's tables as lines of cell texts, in order.</summary>
+        public IEnumerable<string[]> Lines()
         {
-            List<string[]> lines = new List<string[]>(Lines());
-            int next = 0;
-            PrintDocument doc = new PrintDocument();
-            doc.PrintPage += (s, e) =>
-            {
-                Font font = SystemFonts.DefaultFont;
-                float y = e.MarginBounds.Top, h = font.GetHeight(e.Graphics) + 2;
-                while (next < lines.Count && y + h <= e.MarginBounds.Bottom)
-                {
-                    string[] line = lines[next++];
-                    float w = line.Length == 0 ? 0 : (float)e.MarginBounds.Width / line.Length;
-                    for (int c = 0; c < line.Length; c++)
-                        e.Graphics.DrawString(line[c], font, Brushes.Black, new RectangleF(e.MarginBounds.Left + c * w, y, w, h));
-                    y += h;
-                }
-                e.HasMorePages = next < lines.Count;
-                if (!e.HasMorePages)
-                    next = 0;
-            };
-            return doc;
+            foreach (string[][] table in Tables())
+                foreach (string[] line in table)
+                    yield return line;
         }
     }
 }

@@ -97,12 +97,6 @@ namespace C1.Win.TrueDBGrid
             }
         }
 
-        /// <summary>The column's value in the given row of the grid.</summary>
-        public object CellValue(int row) => grid.GetData(row, this, -1);
-
-        /// <summary>The column's display text in the given row of the grid.</summary>
-        public string CellText(int row) => grid.GetDisplayData(row, this, -1).ToString();
-
         /// <summary>The text of a value as the column shows it: value items, number format, null text.</summary>
         internal string FormatValue(object value)
         {

@@ -760,8 +760,6 @@ namespace C1.Win.TrueDBGrid
         /// <summary>Rows in the grid (data rows of the top list).</summary>
         public int RowCount => GetRowCount();
 
-        public object this[int row, int col] => GetData(row, columns[col], -1);
-
         #endregion
 
         #region Hierarchy

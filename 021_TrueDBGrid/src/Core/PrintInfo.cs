@@ -29,6 +29,22 @@ namespace C1.Win.TrueDBGrid
         }
 
         public PageSettings PageSettings { get; set; } = new PageSettings();
+
+        /// <summary>The page margins, or the default ones when no printer can report them.</summary>
+        internal Margins Margins
+        {
+            get
+            {
+                try
+                {
+                    return PageSettings.Margins;
+                }
+                catch (InvalidPrinterException)
+                {
+                    return new Margins();
+                }
+            }
+        }
         public string PageHeader { get; set; } = string.Empty;
         public string PageFooter { get; set; } = string.Empty;
 
@@ -83,24 +99,45 @@ namespace C1.Win.TrueDBGrid
             }
         }
 
-        /// <summary>Shows the print preview of the grid.</summary>
+        /// <summary>The grid's printout laid out into pages by the print document of part 006.</summary>
+        internal C1.FenleVel.C1PrintDocument CreatePages(C1PrintProgress dialog)
+        {
+            C1.FenleVel.C1PrintDocument pages = new C1.FenleVel.C1PrintDocument();
+            foreach (string[][] table in CreateDocument(dialog).Tables())
+            {
+                C1.FenleVel.RenderTable t = new C1.FenleVel.RenderTable();
+                for (int r = 0; r < table.Length; r++)
+                    for (int c = 0; c < table[r].Length; c++)
+                        t.Cells[r, c].Text = table[r][c];
+                pages.Body.Children.Add(t);
+            }
+            pages.Generate();
+            return pages;
+        }
+
+        /// <summary>Shows the pages of the grid's printout.</summary>
         public void PrintPreview()
         {
-            C1PrintDocument document;
+            C1.FenleVel.C1PrintDocument document;
             using (C1PrintProgress dialog = new C1PrintProgress())
             {
                 dialog.Show(grid.FindForm());
-                document = CreateDocument(dialog);
+                document = CreatePages(dialog);
             }
-            using (PrintPreviewDialog preview = new PrintPreviewDialog { Document = document.CreatePrintDocument(), Width = 800, Height = 600 })
+            using (Form preview = new Form { Text = grid.Caption, Width = 700, Height = 800, StartPosition = FormStartPosition.CenterParent })
+            {
+                FlowLayoutPanel pages = new FlowLayoutPanel { Dock = DockStyle.Fill, AutoScroll = true, BackColor = SystemColors.AppWorkspace };
+                foreach (C1.FenleVel.C1Page page in document.Pages)
+                    pages.Controls.Add(new PictureBox { Image = page.AsImage(72), SizeMode = PictureBoxSizeMode.AutoSize, Margin = new Padding(8) });
+                preview.Controls.Add(pages);
                 preview.ShowDialog(grid.FindForm());
+            }
         }
 
         /// <summary>Prints the grid on the default printer.</summary>
         public void PrintData()
         {
-            C1PrintDocument document = CreateDocument(null);
-            document.CreatePrintDocument().Print();
+            CreatePages(null).Print(new PrinterSettings());
         }
     }
 

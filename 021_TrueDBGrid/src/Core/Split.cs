@@ -66,30 +66,6 @@ namespace C1.Win.TrueDBGrid
         /// <summary>Whether a cell passes the split's row filter (filtered rows are not in the view).</summary>
         internal bool RowFilterTest(int row, int col) => row >= 0 && row < RowCount && col >= 0 && col < ColumnCount && DisplayColumns[col].Visible;
 
-        public MarqueeEnum MarqueeStyle
-        {
-            get => Marquee;
-            set { Marquee = value; InvalidateGrid(); }
-        }
-
-        public bool ColumnCaptionsVisible
-        {
-            get => ColumnHeaders;
-            set { ColumnHeaders = value; RecalcLayout(false); InvalidateGrid(); }
-        }
-
-        public bool ColumnFootersVisible
-        {
-            get => footerVisible;
-            set { footerVisible = value; RecalcLayout(false); InvalidateGrid(); }
-        }
-
-        public bool RecordSelectorsVisible
-        {
-            get => RecordSelectors;
-            set => RecordSelectors = value;
-        }
-
         public int SplitSize
         {
             get => SizeWidth;

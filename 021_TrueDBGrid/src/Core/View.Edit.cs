@@ -479,12 +479,8 @@ namespace C1.Win.TrueDBGrid.BaseGrid
                 }
                 popup.Dispose();
             };
-            ActiveFilterEditor = fe;
             popup.Show(Grid, new Point(cell.Left, cell.Bottom));
         }
-
-        /// <summary>The filter editor last opened (for its drop-down).</summary>
-        internal FilterEditor ActiveFilterEditor;
 
         private sealed class DisplayComparer : IComparer<object>
         {

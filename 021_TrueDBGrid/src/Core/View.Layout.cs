@@ -892,8 +892,6 @@ namespace C1.Win.TrueDBGrid.BaseGrid
             SetVerticalScrollValue(TopOffset);
         }
 
-        internal void SetVerticalScroll(int value) => SetVerticalScrollValue(value);
-
         /// <summary>Scrolls during a column drag when the mouse nears the data area's edges.</summary>
         internal void UpdateAutoscroll()
         {
