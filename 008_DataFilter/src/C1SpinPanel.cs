@@ -141,7 +141,7 @@ class SpinEditorPanel : BasePanel
     {
         get
         {
-            return ((DataFilterPanel)GetParentOfType(typeof(DataFilterPanel))).DataFilterTheme;
+            return ((DataFilterPanel)GetParentOfType(typeof(DataFilterPanel))).Theme;
         }
     }
 

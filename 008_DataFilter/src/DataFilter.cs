@@ -113,7 +113,7 @@ internal class ChecklistFilterHost : Framework.ColumnPanel
         // Child editor styles are refreshed only when updateChildUIs is true.
         IDropDownValueEditor panel = Content as IDropDownValueEditor;
         if (panel != null && updateChildUIs)
-            panel.UpdateChildUIStyle(provider);
+            panel.ApplyTheme(provider);
 
     }
 
@@ -246,7 +246,7 @@ internal class FilterHeader : Framework.DockPanel, Framework.IToolTipElement
                 if (e.Cancel)
                     return string.Empty;
 
-                return parent.Filter.ToolTip;
+                return e.ToolTip;
             }
             return string.Empty;
         }

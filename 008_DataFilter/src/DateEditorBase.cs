@@ -4,6 +4,7 @@ using System.Windows.Forms;
 using C1.DataFilter;
 using C1.Framework;
 using C1.Win.Calendar;
+using C1.Win.DataFilter;
 using C1.Win.Themes;
 
 /// <summary>
@@ -41,7 +42,7 @@ internal abstract class DateEditorBase : DockPanel
 				BackImageScaling = ImageScaling.None
 			}
 		};
-		ButtonWidth = DpiScaler.a(15);
+		ButtonWidth = DpiScaler.Scale(15);
 		AddChild(dropDownButton, DockStyle.Right);
 		AddChild(editor, DockStyle.Fill);
 
@@ -112,9 +113,9 @@ internal abstract class DateEditorBase : DockPanel
 				{
 					// The calendar is built once, but its settings are reapplied on every open so
 					// later changes from GetCalendarSettings take effect.
-					if (calendarPopup.j == null)
+					if (calendarPopup.Calendar == null)
 					{
-						calendarPopup.j = CreateCalendar();
+						calendarPopup.Calendar = CreateCalendar();
 					}
 					ApplyCalendarSettings();
 					ShowCalendar();
@@ -137,7 +138,7 @@ internal abstract class DateEditorBase : DockPanel
 
 	private void ApplyCalendarSettings()
 	{
-		var calendar = calendarPopup.j;
+		var calendar = calendarPopup.Calendar;
 		var settings = GetCalendarSettings();
 
 		calendar.FirstDayOfWeek = settings.FirstDayOfWeek;
@@ -152,16 +153,16 @@ internal abstract class DateEditorBase : DockPanel
 
 	public void SetEditorDate(DateTime date)
 	{
-		Editor.h = date;
+		Editor.Value = date;
 	}
 
 	private void ShowCalendar()
 	{
-		var calendar = calendarPopup.j;
+		var calendar = calendarPopup.Calendar;
 		// Date range and current date are pushed to the calendar each time it is shown.
 		calendar.MaxDate = GetMaxDate();
 		calendar.MinDate = GetMinDate();
-		calendarPopup.k = SelectedDate;
+		calendarPopup.SelectedDate = SelectedDate;
 
 		Rectangle bounds = ((XView)HostControl).GetBounds(this);
 
@@ -201,7 +202,7 @@ internal abstract class DateEditorBase : DockPanel
 	{
 		// Called again after the setter because the setter skips equal dates. This way the editor
 		// text is reset to the date even when the date did not change.
-		SelectedDate = calendarPopup.k;
+		SelectedDate = calendarPopup.SelectedDate;
 		SetEditorDate(SelectedDate);
 		IsDropDownOpen = false;
 		// Close time read by ToggleDropDown.
@@ -214,7 +215,7 @@ internal abstract class DateEditorBase : DockPanel
 		calendar.AutoSize = true;
 		calendar.MaxSelectionCount = 1;
 		calendar.ShowWeekNumbers = false;
-		// Runs before the new calendar is stored in calendarPopup.j, and again in ShowCalendar. On
+		// Runs before the new calendar is stored in calendarPopup.Calendar, and again in ShowCalendar. On
 		// the first open it therefore runs twice, the first time with j still null.
 		OnBeforeShowCalendar();
 		return calendar;
@@ -228,7 +229,7 @@ internal abstract class DateEditorBase : DockPanel
 	{
 		// Theme and editor font reach the calendar only once it exists. A calendar created later
 		// is not themed here.
-		var calendar = calendarPopup?.j;
+		var calendar = calendarPopup?.Calendar;
 		if (calendar != null)
 		{
 			((Control)calendar).Font = Editor.GetFont();

@@ -29,7 +29,7 @@ class DateRangePickerElement : DateEditorBase
         {
             // Requires the element to sit inside a DataFilterPanel; otherwise the cast yields null
             // and reading DataFilterTheme throws.
-            return ((DataFilterPanel)GetParentOfType(typeof(DataFilterPanel))).DataFilterTheme;
+            return ((DataFilterPanel)GetParentOfType(typeof(DataFilterPanel))).Theme;
         }
     }
     
@@ -61,7 +61,7 @@ class DateRangePickerElement : DateEditorBase
             {
                 // The focus border wins over hot and pressed looks, but only while the inner text
                 // box has a handle and actually holds focus.
-                if ((EditElement.TextBox != null) && EditElement.TextBox.IsHandleCreated && EditElement.TextBox.Focused)
+                if ((Editor.TextBox != null) && Editor.TextBox.IsHandleCreated && Editor.TextBox.Focused)
                 {
                     dynamicStyle.BorderBrush = _focusedStyle.BorderBrush;
                     dynamicStyle.Border = _focusedStyle.Border;
@@ -194,9 +194,9 @@ class DateRangePickerElement : DateEditorBase
 
     #endregion
 
-    protected override void ApplyEditorStyle()
+    protected override void OnBeforeShowCalendar()
     {
-        ApplyDropDownTheme(Theme.GetThemeProvider());
+        ApplyTheme(Theme.GetThemeProvider());
     }
 
     protected override C1.DataFilter.CalendarSettings GetCalendarSettings()
@@ -208,7 +208,7 @@ class DateRangePickerElement : DateEditorBase
     /// For the upper end the latest pickable date is the filter maximum; for the lower end it is
     /// the current upper value, so the lower end can never pass the upper one.
     /// </summary>
-    protected override DateTime GetUpperLimit()
+    protected override DateTime GetMaxDate()
     {
         if (isMax)
         {
@@ -221,7 +221,7 @@ class DateRangePickerElement : DateEditorBase
     /// For the upper end the earliest pickable date is the current lower value; for the lower end
     /// it is the filter minimum.
     /// </summary>
-    protected override DateTime GetLowerLimit()
+    protected override DateTime GetMinDate()
     {
         if (isMax)
         {

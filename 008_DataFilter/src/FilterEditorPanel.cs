@@ -35,14 +35,14 @@ class FilterEditorPanel : FilterEditorElement
         InitializeElement();
 
         _propertyList = new PropertyListControl();
-        _propertyList.SelectedItemChanged += PropertyList_SelectedItemChanged;
+        _propertyList.SelectedItemChanged4 += PropertyList_SelectedItemChanged;
         AddChild(_propertyList, DockStyle.Left);
         // Runs before any filter is set; with no host yet LoadProperties leaves the list empty.
         LoadProperties();
 
         _operationList = new OperationListControl();
-        _operationList.AutoSizeItems = true;
-        _operationList.SelectedItemChanged += OperationList_SelectedItemChanged;
+        _operationList.UseLargeGlyphs = true;
+        _operationList.SelectedItemChanged2 += OperationList_SelectedItemChanged;
         LoadOperations();
         AddChild(_operationList, DockStyle.Left);
 
@@ -60,7 +60,7 @@ class FilterEditorPanel : FilterEditorElement
     private void PropertyList_SelectedItemChanged(object sender, EventArgs e)
     {
         _propertyList.AutoWidth = true;
-        string propertyName = _propertyList.SelectedItem?.PropertyName;
+        string propertyName = _propertyList.SelectedProperty?.PropertyName;
 
         // The flag stops SetFilter calls caused by clearing the value from rebuilding the editor
         // mid change; the name change below is meant to go through.
@@ -77,13 +77,13 @@ class FilterEditorPanel : FilterEditorElement
         {
             // Operation keys are the enum names, so Parse only fails if a list item has some other
             // key.
-            _filter.Operation = (FilterOperation)Enum.Parse(typeof(FilterOperation), _operationList.SelectedItem.Key);
+            _filter.Operation = (FilterOperation)Enum.Parse(typeof(FilterOperation), _operationList.SelectedItem.Value);
         }
     }
 
     private void ValueEditor_ValueChanged(object sender, EventArgs e)
     {
-        PropertyItem property = _propertyList.SelectedItem;
+        PropertyItem property = _propertyList.SelectedProperty;
         // Nullable field types are unwrapped so a value can match the underlying type.
         Type propertyType = property == null ? null : TypeHelper.GetUnderlyingType(property.Property.PropertyType);
 
@@ -141,7 +141,7 @@ class FilterEditorPanel : FilterEditorElement
         // full list.
         if (!string.IsNullOrEmpty(_filter?.PropertyName))
         {
-            Type propertyType = _propertyList.SelectedItem?.Property.PropertyType;
+            Type propertyType = _propertyList.SelectedProperty?.Property.PropertyType;
             Type type = propertyType == null ? null : TypeHelper.GetUnderlyingType(propertyType);
             if (type == null)
             {
@@ -166,21 +166,21 @@ class FilterEditorPanel : FilterEditorElement
             }
         }
 
-        IEnumerable<OperationItem> items = operations.Select(x => new OperationItem() { Key = x, Text = GetOperationText(x), Value = x });
+        IEnumerable<OperationItem> items = operations.Select(x => new OperationItem() { GlyphName = x, Text = GetOperationText(x), Value = x });
         _operationList.SetItems(items);
 
         if (_filter != null)
         {
             string operation = _filter.Operation.ToString();
-            if (_operationList.ContainsItem(operation))
+            if (_operationList.ContainsValue(operation))
             {
-                _operationList.SelectItem(operation);
+                _operationList.SetSelectedValue(operation);
             }
         }
 
         // Falls back to the first item when nothing is selected or the selection is not valid for
         // this type.
-        if (_operationList.SelectedItem != null && !operations.Contains(_operationList.SelectedItem.Key) || _operationList.SelectedItem == null)
+        if (_operationList.SelectedItem != null && !operations.Contains(_operationList.SelectedItem.Value) || _operationList.SelectedItem == null)
         {
             _operationList.SelectedItem = items.FirstOrDefault();
         }
@@ -199,7 +199,7 @@ class FilterEditorPanel : FilterEditorElement
 
         if (!string.IsNullOrEmpty(_filter?.PropertyName))
         {
-            Type propertyType = _propertyList.SelectedItem?.Property.PropertyType;
+            Type propertyType = _propertyList.SelectedProperty?.Property.PropertyType;
             Type type = propertyType == null ? null : TypeHelper.GetUnderlyingType(propertyType);
 
             CustomEditorEventArgs args = new CustomEditorEventArgs() { PropertyName = _filter.PropertyName, PropertyType = type };
@@ -260,7 +260,7 @@ class FilterEditorPanel : FilterEditorElement
             IDropDownValueEditor dropDownEditor = _valueEditor as IDropDownValueEditor;
             if (dropDownEditor != null)
             {
-                dropDownEditor.ApplyDropDownTheme(host.Theme.GetThemeProvider());
+                dropDownEditor.ApplyTheme(host.Theme.GetThemeProvider());
             }
             _valueEditor.ApplyStyle(host.Theme);
         }
@@ -282,7 +282,7 @@ class FilterEditorPanel : FilterEditorElement
                 // a filter.
                 _expression = filter.GetExpression() as C1.DataFilter.OperationExpression;
                 LoadProperties();
-                _propertyList.SelectProperty(filter.PropertyName);
+                _propertyList.SelectPropertyByName(filter.PropertyName);
                 CreateValueEditor();
                 _valueEditor.Enabled = !string.IsNullOrEmpty(_filter.PropertyName);
                 LoadOperations();
@@ -298,7 +298,7 @@ class FilterEditorPanel : FilterEditorElement
         IEnumerable<PropertyItem> properties = HostEditor?.GetProperties();
         if (properties != null)
         {
-            _propertyList.SetItems(properties);
+            _propertyList.SetProperties(properties);
         }
     }
 
@@ -343,14 +343,14 @@ class FilterEditorPanel : FilterEditorElement
     public override void ApplyTheme(FilterEditorTheme theme)
     {
         theme.OperationNode.ApplyToStyle(Style);
-        _propertyList.ApplyTheme(theme.OperationNode.PropertyList);
-        _operationList.ApplyTheme(theme.OperationNode.OperationList);
+        _propertyList.ApplyDropDownStyle(theme.OperationNode.PropertyList);
+        _operationList.ApplyDropDownStyle(theme.OperationNode.OperationList);
         _valueEditor.ApplyStyle(theme);
 
         IDropDownValueEditor dropDownEditor = _valueEditor as IDropDownValueEditor;
         if (dropDownEditor != null)
         {
-            dropDownEditor.ApplyDropDownTheme(theme.GetThemeProvider());
+            dropDownEditor.ApplyTheme(theme.GetThemeProvider());
         }
     }
 

@@ -85,7 +85,7 @@ internal class GlyphCheckElement : C1.Framework.CheckButtonElement
     /// </summary>
     protected override bool UpdateStyle(C1.Framework.DynamicStyle baseStyle, C1.Framework.Element element)
     {
-        if (baseStyle.Name == "CheckBox")
+        if (baseStyle.Name == "CheckBox" && this._currentTheme != null)
         {
             var style = this._currentTheme!.CheckBox.GetStyle();
             baseStyle.BackBrushProvider = style.BackBrushProvider;
@@ -114,7 +114,7 @@ internal class GlyphCheckElement : C1.Framework.CheckButtonElement
     protected virtual void GetItemStyles([NotNull] out BaseItemStyle checkedStyle, [NotNull] out BaseItemStyle indeterminateStyle, [NotNull] out BaseItemStyle uncheckedStyle, out GlyphSize glyphSize)
     {
         var se = (DataFilterPanel)this.GetParentOfType(typeof(DataFilterPanel));
-        var theme = se.f!;
+        var theme = se.Theme!;
         checkedStyle = theme.CheckBox.Glyph.Checked;
         indeterminateStyle = theme.CheckBox.Glyph.Indeterminate;
         uncheckedStyle = theme.CheckBox.Glyph.Unchecked;

@@ -280,7 +280,7 @@ internal class ListDropDown : ToolStripDropDown
 		public void SetGlyphSize(int width)
 		{
 			// Only the width varies. Height is fixed at 16 and both are DPI-scaled.
-			image.Size = DpiScaler.b(new Size(width, 16));
+			image.Size = DpiScaler.Scale(new Size(width, 16));
 		}
 		protected override bool UpdateStyle(DynamicStyle style, Element host)
 		{

@@ -25,8 +25,8 @@ internal class PropertyListControl : TextElement
 
 	private void Popup_Closed(object? sender, ToolStripDropDownClosedEventArgs? e)
 	{
-		// The change event is raised on close only when Popup.d differs from currentProperty.
-		if (Popup.d != currentProperty)
+		// The change event is raised on close only when Popup.SelectedItem differs from currentProperty.
+		if (Popup.SelectedItem != currentProperty)
 		{
 			OnSelectedItemChanged();
 		}
@@ -36,12 +36,12 @@ internal class PropertyListControl : TextElement
 	{
 		// Replacing the list forgets the property chosen through SelectPropertyByName.
 		currentProperty = null;
-		Popup.c(properties);
+		Popup.SetItems(properties);
 	}
 
 	public void SelectPropertyByName(string? name)
 	{
-		currentProperty = Popup.b(name);
+		currentProperty = Popup.SelectItemByName(name);
 		// Null or empty shows "[...]". Otherwise the name is bracketed, for example "Amount"
 		// becomes "[Amount]".
 		if (string.IsNullOrEmpty(name))
@@ -58,8 +58,8 @@ internal class PropertyListControl : TextElement
 	{
 		get
 		{
-			var property = Popup.d;
-			// Popup.d takes precedence. currentProperty is the fallback when it is null.
+			var property = Popup.SelectedItem;
+			// Popup.SelectedItem takes precedence. currentProperty is the fallback when it is null.
 			return property != null ? property : currentProperty;
 		}
 	}
@@ -88,7 +88,7 @@ internal class PropertyListControl : TextElement
 		Style.Hot.Corners = Style.Corners;
 		Style.Hot.Margins = Style.Margins;
 
-		Popup.d(style);
+		Popup.ApplyDropDownStyle(style);
 	}
 
 	internal PropertyDropDown Popup

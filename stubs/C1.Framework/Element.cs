@@ -412,6 +412,9 @@ namespace C1.Framework
         /// <summary>Adjusts the dynamic style an element renders with; true when handled.</summary>
         protected virtual bool UpdateStyle(DynamicStyle style, Element element) => false;
 
+        /// <summary>The font this element draws its text with.</summary>
+        public Font GetFont() => GetFont(this);
+
         /// <summary>The font of an element: its style's font, else its ancestors', else the host control's.</summary>
         public static Font GetFont(Element e)
         {

@@ -303,6 +303,21 @@ namespace C1.Win.Themes
             set => SetProperty(value, "BackBrushProvider");
         }
 
+        /// <summary>The style at the same place in the provider's built-in theme (null when there is none).</summary>
+        [Browsable(false), ExcludeFromStyledProperty]
+        public BaseStyle DefaultStyle
+        {
+            get
+            {
+                var path = new Stack<string>();
+                StyledPropertyCollection c = this;
+                for (; c.Owner != null; c = c.Owner) path.Push(c.Name);
+                object d = (c as BaseStyle)?.ThemeProvider?.DefaultTheme;
+                while (path.Count > 0 && d is StyledPropertyCollection s) d = s.GetProperty(path.Pop());
+                return d == this ? null : d as BaseStyle;
+            }
+        }
+
         /// <summary>A new framework style holding this style's values.</summary>
         public Style GetStyle()
         {

@@ -524,7 +524,7 @@ namespace C1.Win.DataFilter
           DataFilterPanel builder = ( DataFilterPanel )GetParentOfType( typeof( DataFilterPanel ) );
           // This assumes the element sits inside both a ChecklistFilterHost and a DataFilterPanel.
           // The tooltip is empty when the handler cancels it or when there is no item.
-          BeforeTooltipShowEventArgs args = new BeforeTooltipShowEventArgs( ( ( ChecklistFilterHost )GetParentOfType( typeof( ChecklistFilterHost ) ) ).Column, Item.Value );
+          BeforeTooltipShowEventArgs args = new BeforeTooltipShowEventArgs( ( ( ChecklistFilterHost )GetParentOfType( typeof( ChecklistFilterHost ) ) ).Filter, Item.Value );
           builder.OnBeforeTooltipShow( args );
           if ( args.Cancel )
             return String.Empty;
@@ -736,18 +736,18 @@ namespace C1.Win.DataFilter
 
     object IValueEditor.Value
     {
-      get { return Value; }
+      get { return SelectedDate; }
       set
       {
         if ( value is DateTime )
         {
-          Value = ( DateTime )value;
+          SelectedDate = ( DateTime )value;
         }
         else
         {
           // Any value that is not a DateTime, including null, resets the editor to the current
           // date and time.
-          Value = DateTime.Now;
+          SelectedDate = DateTime.Now;
         }
       }
     }
@@ -826,9 +826,9 @@ namespace C1.Win.DataFilter
     #endregion
 
     #region Methods
-    protected override void ResetValue()
+    protected override void OnBeforeShowCalendar()
     {
-      this.ApplyThemeProvider( EditorTheme.GetThemeProvider() );
+      this.ApplyTheme( EditorTheme.GetThemeProvider() );
     }
 
     protected override C1.DataFilter.CalendarSettings GetCalendarSettings()
@@ -836,12 +836,12 @@ namespace C1.Win.DataFilter
       return ( ( FilterEditorHost )GetParentOfType( typeof( FilterEditorHost ) ) ).GetCalendarSettings();
     }
 
-    protected override System.DateTime GetMaximumValue()
+    protected override System.DateTime GetMaxDate()
     {
       return DateTime.MaxValue;
     }
 
-    protected override System.DateTime GetMinimumValue()
+    protected override System.DateTime GetMinDate()
     {
       return DateTime.MinValue;
     }
@@ -897,7 +897,7 @@ namespace C1.Win.DataFilter
             _edtSync.SetBoundOnly( true );
             // Enter commits the value only after some input has started.
             if ( _editObject.IsInputAreaInit )
-              editset.Value = Value;
+              editset.SelectedDate = Value;
             e.Handled = true;
             break;
           case Keys.Control | Keys.A:
@@ -907,7 +907,7 @@ namespace C1.Win.DataFilter
             break;
           case Keys.F4:
           case Keys.Alt | Keys.Down:
-            editset.IsPopupOpen = true;
+            editset.IsDropDownOpen = true;
             break;
           case Keys.Up:
             _edtSync.Increment();
@@ -1048,7 +1048,7 @@ namespace C1.Win.DataFilter
     {
       base.OnLostFocus( e );
 
-      editset.Value = Value;
+      editset.SelectedDate = Value;
     }
 
     public override bool OnMouseWheel( MouseEventArgs e )
@@ -1063,11 +1063,11 @@ namespace C1.Win.DataFilter
     public override void OnTextChanged( EventArgs e )
     {
       base.OnTextChanged( e );
-      DateTime value = editset.Value;
+      DateTime value = editset.SelectedDate;
       // When the text does not parse as a date in the current culture, the editor value is pushed
       // back to restore a valid display.
       if ( !DateTime.TryParse( Text, System.Globalization.CultureInfo.CurrentCulture, System.Globalization.DateTimeStyles.None, out value ) )
-        editset.UpdateValue( editset.Value ); // restore....
+        editset.SetEditorDate( editset.SelectedDate ); // restore....
     }
 
     protected override System.Windows.Forms.TextBox CreateTextBoxControl()
@@ -1127,7 +1127,7 @@ namespace C1.Win.DataFilter
     protected override void OnClick()
     {
       base.OnClick();
-      editor.TogglePopup();
+      editor.ToggleDropDown();
     }
   }
   #endregion

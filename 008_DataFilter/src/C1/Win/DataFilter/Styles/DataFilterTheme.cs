@@ -408,7 +408,7 @@ namespace C1.Win.DataFilter.Styles
 		/// <summary>
 		/// Resets <see cref="ScrollBar"/> property.
 		/// </summary>
-		protected void ResetScrollbar()
+		protected void ResetScrollBar()
 		{
 			// This resets the existing ScrollBar instance in place, including its Buttons and
 			// Thumb sub-styles, through Reset.

@@ -46,8 +46,8 @@ namespace C1.Win.DataFilter.Styles
         internal void CopyBackgroundBrushFrom(BackgroundBrushProvider provider)
         {
             // Copies the provider's contents into the existing BackBrushProvider and keeps the
-            // same object. The code never checks it for null first.
-            BackBrushProvider.Copy(provider);
+            // same object; with no BackBrushProvider nothing is copied.
+            BackgroundBrushProviderExtension.Copy(BackBrushProvider, provider);
         }
 
         /// <summary>
