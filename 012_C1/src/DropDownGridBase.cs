@@ -495,9 +495,9 @@ internal abstract class DropDownGridBase : C1FlexGrid, IDropDownView, ISupportSo
         Invalidate();
     }
 
-    public void ScrollToCell(int row, int column)
+    public void ScrollToCell(int column, int row)
     {
-        ShowCell(column, row);
+        ShowCell(ToGridRow(row), ToGridColumn(column));
     }
 
     /// <summary>
@@ -730,7 +730,7 @@ internal abstract class DropDownGridBase : C1FlexGrid, IDropDownView, ISupportSo
     {
         // StringSplitOptions.None keeps empty entries so the cells stay in their columns: with ";"
         // as separator, "a;;c" fills three cells with an empty middle one.
-        string[] s = items.Split(AddItemSeparator, StringSplitOptions.None);
+        string[] s = items.Split(new[] { AddItemSeparator }, StringSplitOptions.None);
         if (s.Length > 0)
         {
             EnsureGridSize(s.Length);
@@ -743,7 +743,7 @@ internal abstract class DropDownGridBase : C1FlexGrid, IDropDownView, ISupportSo
 
     public void InsertItem(string items, int index)
     {
-        string[] s = items.Split(AddItemSeparator, StringSplitOptions.None);
+        string[] s = items.Split(new[] { AddItemSeparator }, StringSplitOptions.None);
         if (s.Length > 0)
         {
             EnsureGridSize(s.Length);
@@ -773,7 +773,7 @@ internal abstract class DropDownGridBase : C1FlexGrid, IDropDownView, ISupportSo
 
     public void AddColumnHeaders(string headers)
     {
-        string[] h = headers.Split(AddItemSeparator, StringSplitOptions.None);
+        string[] h = headers.Split(new[] { AddItemSeparator }, StringSplitOptions.None);
         if (h.Length > 0)
         {
             EnsureGridSize(h.Length);

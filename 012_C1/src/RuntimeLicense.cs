@@ -32,7 +32,7 @@ internal sealed class ExpiredLicenseData<T> : IProductLicense<T> where T : ILice
 		get { return "Product License, Expired"; }
 	}
 
-	public bool IsTrial2
+	public bool IsTrialLicense
 	{
 		get { return false; }
 	}
@@ -116,7 +116,7 @@ internal sealed class NoLicenseData<T> : IProductLicense<T> where T : ILicensedC
 	{
 		get { return "No License"; }
 	}
-	public bool IsTrial3
+	public bool IsTrialLicense
 	{
 		get { return false; }
 	}
@@ -198,7 +198,7 @@ internal sealed class TrialLicenseData<T> : IProductLicense<T> where T : ILicens
 	{
 		get { return "Trial License, Activated (30 days left)"; }
 	}
-	public bool IsTrial4
+	public bool IsTrialLicense
 	{
 		get { return true; }
 	}
@@ -257,7 +257,7 @@ internal static class LicenseManager
 	#region --Fields 
 	
 	// ** fields
-	private static string _productCodes;
+	private static string _productCodes = new WinFormsProduct().ProductCodes;
 
 	//codes for all the products , this will also be updated if multiple products are there in one project
 	internal static string ProductCodes

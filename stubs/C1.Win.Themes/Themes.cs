@@ -323,6 +323,9 @@ namespace C1.Win.Themes
             Owner = owner;
         }
 
+        /// <summary>A provider whose control is not known to it.</summary>
+        public BaseThemeProvider() { }
+
         public event PropertyChangedEventHandler PropertyChanged;
 
         public Control Owner { get; }

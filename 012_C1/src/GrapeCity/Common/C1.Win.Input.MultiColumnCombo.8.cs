@@ -96,6 +96,9 @@ bool IsLicensed { get; }
 bool IsTrial { get; set; }
 bool IsExpired { get; }
 DateTime BaseDate { get; }
+ActivationState State { get; }
+string Message { get; }
+bool IsTrialLicense { get; }
 int GetRemainingDays();
 void GetActivationState(out ActivationState state, out string message);
 }
@@ -126,6 +129,7 @@ public const string ComponentName = "C1.Win.Input.MultiColumnCombo";
 public const string ComponentDescription = "MultiColumnCombo for .NET6";
 }
 
+#if false // GrapeCity.Common.ActivationState is built once, in 003_C1
 namespace GrapeCity.Common
 {
 /// <summary>
@@ -142,4 +146,5 @@ TrialActivated,
 TrialExpired
 }
 }
+#endif
 #pragma warning restore 1591

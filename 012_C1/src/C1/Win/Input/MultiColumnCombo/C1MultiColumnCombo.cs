@@ -72,7 +72,7 @@ namespace C1.Win.Input.MultiColumnCombo
             : base(new MultiColumnComboThemeProvider())
         {
             // The license check runs before any view is built.
-            ProviderInfo.Validate(typeof(C1MultiColumnCombo), this);
+            ProviderInfo.RequestLicense(typeof(C1MultiColumnCombo), this);
 
             // The order matters. The text view must exist before its text box becomes
             // HostedControl and before _editor is taken from it. The drop-down form must be
@@ -337,7 +337,7 @@ namespace C1.Win.Input.MultiColumnCombo
         public bool ReadOnly
         {
             get { return ((ITextBoxBaseView)_textBox).ReadOnly; }
-            set { ((ITextBoxBaseView)_textBox).ReadOnly = value; }
+            set { if (ReadOnly == value) return; ((ITextBoxBaseView)_textBox).ReadOnly = value; OnReadOnlyChanged(EventArgs.Empty); }
         }
 
         /// <summary>
@@ -363,7 +363,9 @@ namespace C1.Win.Input.MultiColumnCombo
             get { return ((ITextBoxBaseView)_textBox).HorizontalAlignment; }
             set
             {
+                if (TextAlign == value) return;
                 ((ITextBoxBaseView)_textBox).HorizontalAlignment = value;
+                OnTextAlignChanged(EventArgs.Empty);
             }
         }
 
@@ -1110,9 +1112,12 @@ namespace C1.Win.Input.MultiColumnCombo
 
             // Copies every stored setting onto the new view; the properties only forward changes
             // to the current view. A new setting kept in a field needs a line here as well, or it
-            // is lost when the view is replaced. HeaderHeight, DefaultColumnWidth,
-            // ExtendLastColumn and ItemHeight are not copied here.
+            // is lost when the view is replaced.
             view.AddItemSeparator = this.AddItemSeparator;
+            view.HeaderHeight = this.HeaderHeight;
+            view.DefaultColumnWidth = this.DefaultColumnWidth;
+            view.ExtendLastColumn = this.ExtendLastColumn;
+            view.ItemHeight = this.ItemHeight;
             view.AllowSorting = this.AllowSorting;
             view.RowTracking = this.RowTracking;
             view.ShowColumnHeaders = this.ShowColumnHeaders;

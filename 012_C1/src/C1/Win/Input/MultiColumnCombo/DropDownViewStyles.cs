@@ -184,7 +184,7 @@ namespace C1.Win.Input.MultiColumnCombo
         /// Determines whether Highlight property value should be serialized or not.
         /// </summary>
         /// <returns>true if Highlight property value should be serialized; otherwise, false.</returns>
-        protected bool ShouldSerializHighlight()
+        protected bool ShouldSerializeHighlight()
         {
             return !Highlight.IsDefault;
         }
