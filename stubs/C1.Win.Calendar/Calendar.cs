@@ -10,17 +10,6 @@ using C1.Win.Input;
 
 namespace C1.Win.Calendar
 {
-    public class DateEditButtonSettings
-    {
-        public int Width { get; set; } = SystemInformation.VerticalScrollBarWidth;
-    }
-
-    public class DateEditButtonsSettings
-    {
-        public DateEditButtonSettings DropDownButton { get; } = new DateEditButtonSettings();
-        public DateEditButtonSettings UpDownButton { get; } = new DateEditButtonSettings { Width = 0 };
-    }
-
     public class CalendarCommonStyle
     {
         public Font Font { get; set; }
@@ -42,12 +31,14 @@ namespace C1.Win.Calendar
         public C1DateEdit()
         {
             Format = DateTimePickerFormat.Short;
+            // the picker has a drop-down button and no up/down buttons
+            ButtonsSettings.UpDownButton.Width = 0;
         }
 
         public ErrorInfo ErrorInfo { get; } = new ErrorInfo();
         public FormatType FormatType { get; set; }
         public DateEditStyles Styles { get; } = new DateEditStyles();
-        public DateEditButtonsSettings ButtonsSettings { get; } = new DateEditButtonsSettings();
+        public ButtonsSettings ButtonsSettings { get; } = new ButtonsSettings(false, true, false, false);
 
         /// <summary>With EmptyAsNull a check box tells whether there is a date.</summary>
         public bool EmptyAsNull
