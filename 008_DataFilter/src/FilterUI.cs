@@ -158,7 +158,7 @@ internal class ChecklistFilterUI : ColumnPanel, IThemedStyleTarget, IElementList
     private readonly ChecklistFilter _filter;
     private readonly SearchTextBox _search = new SearchTextBox();
     private readonly ItemListScrollPanel _list = new ItemListScrollPanel();
-    private readonly ChecklistPanel _panel = new ChecklistPanel();
+    private readonly ChecklistPanel _panel = new ItemsPanel();
     private readonly ButtonElement _showAll = new ButtonElement("Show all") { Focusable = true };
 
     public ChecklistFilterUI(ChecklistFilter filter)
@@ -194,6 +194,18 @@ internal class ChecklistFilterUI : ColumnPanel, IThemedStyleTarget, IElementList
         theme.Button.ApplyToStyle(_showAll.Style);
         theme.Button.Hot.ApplyToStyle(_showAll.Style.Hot);
         theme.Button.Pressed.ApplyToStyle(_showAll.Style.Pressed);
+    }
+
+    /// <summary>
+    /// The check list, sized to the items it places (the scroll panel scrolls it).
+    /// </summary>
+    private sealed class ItemsPanel : ChecklistPanel
+    {
+        protected override void LayoutChildren(System.Drawing.Graphics g)
+        {
+            base.LayoutChildren(g);
+            SizeToContent(g, false);
+        }
     }
 
     public List<Element> GetVisibleElements()

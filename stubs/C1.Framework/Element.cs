@@ -897,7 +897,8 @@ namespace C1.Framework
                 _arranging = true;
                 try { Layout(g); }
                 finally { _arranging = false; }
-                if (_bounds.Size != r.Size) SetBoundsCore(r, false);
+                // a layout that moved or resized the element (SizeToParent, say) does not undo the arrangement
+                if (_bounds != r) SetBoundsCore(r, false);
             }
         }
 

@@ -144,7 +144,7 @@ namespace C1.Win.DataFilter.Styles
     /// <summary>
     /// The look of the buttons.
     /// </summary>
-    public class DataFilterButtonStyle : BaseItemStyle
+    public class DataFilterButtonStyle : BaseSubItemStyle
     {
         internal static readonly DataFilterStyleConstants Constants = new DataFilterStyleConstants
         {
@@ -157,13 +157,15 @@ namespace C1.Win.DataFilter.Styles
 
         internal DataFilterButtonStyle()
         {
-            base.Hot = new DataFilterButtonHotStyle();
-            base.Pressed = new DataFilterButtonPressedStyle();
+            Hot = new DataFilterButtonHotStyle();
+            Pressed = new DataFilterButtonPressedStyle();
         }
 
-        public new DataFilterButtonHotStyle Hot => (DataFilterButtonHotStyle)base.Hot;
+        [DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
+        public DataFilterButtonHotStyle Hot { get => (DataFilterButtonHotStyle)GetProperty("Hot"); internal set => SetProperty(value, "Hot"); }
 
-        public new DataFilterButtonPressedStyle Pressed => (DataFilterButtonPressedStyle)base.Pressed;
+        [DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
+        public DataFilterButtonPressedStyle Pressed { get => (DataFilterButtonPressedStyle)GetProperty("Pressed"); internal set => SetProperty(value, "Pressed"); }
     }
 
     public class DataFilterButtonHotStyle : BaseSubItemStyle { internal DataFilterButtonHotStyle() { } }
@@ -240,48 +242,52 @@ namespace C1.Win.DataFilter.Styles
                 bar.Style.BackColor = BackColor;
                 bar.Style.BorderColor = BorderColor;
                 foreach (var button in new[] { bar.LineUpButton, bar.LineDownButton })
-                    Apply(Buttons, button.Style);
-                Apply(Thumb, bar.Thumb.Style);
+                    Apply(button.Style, Buttons, Buttons.Hot, Buttons.Pressed);
+                Apply(bar.Thumb.Style, Thumb, Thumb.Hot, Thumb.Pressed);
                 bar.SetDirty();
             }
         }
 
-        static void Apply(BaseItemStyle style, Style target)
+        static void Apply(Style target, BaseSubItemStyle style, BaseSubItemStyle hot, BaseSubItemStyle pressed)
         {
             style.ApplyToStyle(target);
-            style.Hot.ApplyToStyle(target.Hot);
-            style.Pressed.ApplyToStyle(target.Pressed);
+            hot.ApplyToStyle(target.Hot);
+            pressed.ApplyToStyle(target.Pressed);
         }
     }
 
-    public class DataFilterScrollButtonsStyle : BaseItemStyle
+    public class DataFilterScrollButtonsStyle : BaseSubItemStyle
     {
         internal DataFilterScrollButtonsStyle()
         {
-            base.Hot = new DataFilterScrollButtonsHotStyle();
-            base.Pressed = new DataFilterScrollButtonsPressedStyle();
+            Hot = new DataFilterScrollButtonsHotStyle();
+            Pressed = new DataFilterScrollButtonsPressedStyle();
         }
 
-        public new DataFilterScrollButtonsHotStyle Hot => (DataFilterScrollButtonsHotStyle)base.Hot;
+        [DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
+        public DataFilterScrollButtonsHotStyle Hot { get => (DataFilterScrollButtonsHotStyle)GetProperty("Hot"); internal set => SetProperty(value, "Hot"); }
 
-        public new DataFilterScrollButtonsPressedStyle Pressed => (DataFilterScrollButtonsPressedStyle)base.Pressed;
+        [DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
+        public DataFilterScrollButtonsPressedStyle Pressed { get => (DataFilterScrollButtonsPressedStyle)GetProperty("Pressed"); internal set => SetProperty(value, "Pressed"); }
     }
 
     public class DataFilterScrollButtonsHotStyle : BaseSubItemStyle { internal DataFilterScrollButtonsHotStyle() { } }
 
     public class DataFilterScrollButtonsPressedStyle : BaseSubItemStyle { internal DataFilterScrollButtonsPressedStyle() { } }
 
-    public class DataFilterScrollThumbStyle : BaseItemStyle
+    public class DataFilterScrollThumbStyle : BaseSubItemStyle
     {
         internal DataFilterScrollThumbStyle()
         {
-            base.Hot = new DataFilterScrollThumbHotStyle();
-            base.Pressed = new DataFilterScrollThumbPressedStyle();
+            Hot = new DataFilterScrollThumbHotStyle();
+            Pressed = new DataFilterScrollThumbPressedStyle();
         }
 
-        public new DataFilterScrollThumbHotStyle Hot => (DataFilterScrollThumbHotStyle)base.Hot;
+        [DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
+        public DataFilterScrollThumbHotStyle Hot { get => (DataFilterScrollThumbHotStyle)GetProperty("Hot"); internal set => SetProperty(value, "Hot"); }
 
-        public new DataFilterScrollThumbPressedStyle Pressed => (DataFilterScrollThumbPressedStyle)base.Pressed;
+        [DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
+        public DataFilterScrollThumbPressedStyle Pressed { get => (DataFilterScrollThumbPressedStyle)GetProperty("Pressed"); internal set => SetProperty(value, "Pressed"); }
     }
 
     public class DataFilterScrollThumbHotStyle : BaseSubItemStyle { internal DataFilterScrollThumbHotStyle() { } }
