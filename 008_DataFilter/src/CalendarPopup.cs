@@ -1,4 +1,6 @@
 using System;
+using System.ComponentModel;
+using System.Drawing;
 using System.Windows.Forms;
 using C1.Win.Calendar;
 
@@ -8,13 +10,12 @@ using C1.Win.Calendar;
 /// </summary>
 internal class CalendarPopup : ToolStripDropDown
 {
-    private readonly DateEditorBase owner;
     private C1CalendarView calendar;
+    private ToolStripControlHost host;
     private DateTime selectedDate;
 
     public CalendarPopup(DateEditorBase owner)
     {
-        this.owner = owner;
         AutoClose = true;
         Margin = Padding.Empty;
         Padding = Padding.Empty;
@@ -35,10 +36,11 @@ internal class CalendarPopup : ToolStripDropDown
             {
                 calendar.DateSelected += (s, e) =>
                 {
-                    selectedDate = e.Start;
+                    selectedDate = calendar.SelectedDate;
                     Close();
                 };
-                Items.Add(new ToolStripControlHost(calendar) { Margin = Padding.Empty, Padding = Padding.Empty });
+                host = new ToolStripControlHost(calendar) { Margin = Padding.Empty, Padding = Padding.Empty, AutoSize = false };
+                Items.Add(host);
             }
         }
     }
@@ -53,7 +55,15 @@ internal class CalendarPopup : ToolStripDropDown
         {
             selectedDate = value;
             if (calendar != null)
-                calendar.SetDate(value < calendar.MinDate ? calendar.MinDate : value > calendar.MaxDate ? calendar.MaxDate : value);
+                calendar.SelectedDate = value;
         }
+    }
+
+    protected override void OnOpening(CancelEventArgs e)
+    {
+        // the calendar's settings are in place now: the drop-down takes its size
+        if (calendar != null)
+            host.Size = calendar.Size = calendar.GetPreferredSize(Size.Empty);
+        base.OnOpening(e);
     }
 }

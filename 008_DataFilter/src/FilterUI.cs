@@ -166,6 +166,8 @@ internal class ChecklistFilterUI : ColumnPanel, IThemedStyleTarget, IElementList
         _filter = filter;
         Style = new Style { HorizontalAlignment = Alignment.Stretch, ChildSpacing = new System.Drawing.Size(0, 4) };
         _panel.Style = new Style();
+        // a check list: any item can be checked and unchecked
+        _panel.IsLocked = true;
         _list.Style = new Style();
         _list.ScrollBars = ScrollBars.Vertical;
         _list.ContentElement = _panel;
@@ -239,7 +241,7 @@ internal class CalendarFilterUI : ControlHostElement
     {
         Style = new Style();
         var calendar = new C1.Win.Calendar.C1CalendarView { MaxSelectionCount = 1, FirstDayOfWeek = filter.CalendarSettings.FirstDayOfWeek };
-        calendar.DateSelected += (s, e) => filter.SelectedDate = e.Start;
+        calendar.DateSelected += (s, e) => filter.SelectedDate = calendar.SelectedDate;
         Control = calendar;
     }
 }

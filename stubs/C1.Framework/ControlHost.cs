@@ -208,6 +208,8 @@ namespace C1.Framework
                 _hooked.KeyUp -= OnBoxKeyUp;
                 _hooked.KeyPress -= OnBoxKeyPress;
                 _hooked.LostFocus -= OnBoxLostFocus;
+                _hooked.MouseDown -= OnBoxMouseDown;
+                _hooked.MouseUp -= OnBoxMouseUp;
             }
             _hooked = tb;
             if (tb != null)
@@ -217,8 +219,14 @@ namespace C1.Framework
                 tb.KeyUp += OnBoxKeyUp;
                 tb.KeyPress += OnBoxKeyPress;
                 tb.LostFocus += OnBoxLostFocus;
+                tb.MouseDown += OnBoxMouseDown;
+                tb.MouseUp += OnBoxMouseUp;
             }
         }
+
+        // clicks on the text box reach the element too (after the box has placed its caret)
+        void OnBoxMouseDown(object sender, MouseEventArgs e) => OnMouseDown(e);
+        void OnBoxMouseUp(object sender, MouseEventArgs e) => OnMouseUp(e);
 
         void OnBoxTextChanged(object sender, EventArgs e)
         {
