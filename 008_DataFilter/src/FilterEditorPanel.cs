@@ -41,7 +41,7 @@ class FilterEditorPanel : FilterEditorElement
         LoadProperties();
 
         _operationList = new OperationListControl();
-        _operationList.UseLargeGlyphs = true;
+        _operationList.ShowValue = true;
         _operationList.SelectedItemChanged2 += OperationList_SelectedItemChanged;
         LoadOperations();
         AddChild(_operationList, DockStyle.Left);
@@ -166,7 +166,7 @@ class FilterEditorPanel : FilterEditorElement
             }
         }
 
-        IEnumerable<OperationItem> items = operations.Select(x => new OperationItem() { GlyphName = x, Text = GetOperationText(x), Value = x });
+        IEnumerable<OperationItem> items = operations.Select(x => new OperationItem() { Text = GetOperationText(x), Value = x });
         _operationList.SetItems(items);
 
         if (_filter != null)

@@ -153,7 +153,9 @@ namespace C1.Framework
             if (((flags & ElementFlags.Enabled) != 0) != Enabled)
             {
                 ApplyStyle();
-                UpdateControlBounds();
+                // an element not laid out yet has no bounds to give its control: its layout places it
+                if (!IsDirty) UpdateControlBounds();
+                else if (_control != null) _control.Enabled = IsEnabled;
             }
         }
     }

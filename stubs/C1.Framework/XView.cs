@@ -352,6 +352,32 @@ namespace C1.Framework
         {
             base.OnResize(e);
             RequestLayout();
+            SizeToolStripHost();
+        }
+
+        protected override void OnParentChanged(EventArgs e)
+        {
+            base.OnParentChanged(e);
+            SizeToolStripHost();
+        }
+
+        protected override void OnLocationChanged(EventArgs e)
+        {
+            base.OnLocationChanged(e);
+            SizeToolStripHost();
+        }
+
+        // .NET's ToolStripControlHost follows its control's size, Mono's does not: a view shown on a
+        // drop-down sizes its host item
+        void SizeToolStripHost()
+        {
+            if (Parent is ToolStrip strip)
+                foreach (ToolStripItem item in strip.Items)
+                    if (item is ToolStripControlHost host && host.Control == this)
+                    {
+                        if (host.Size != Size) host.Size = Size;
+                        if (Location != host.Bounds.Location) Location = host.Bounds.Location;
+                    }
         }
 
         protected override void OnRightToLeftChanged(EventArgs e)
@@ -370,6 +396,16 @@ namespace C1.Framework
         {
             base.OnFontChanged(e);
             _element?.SetDirty();
+            // every element measures its text again with the new font
+            MarkDirty(_element);
+        }
+
+        static void MarkDirty(Element e)
+        {
+            if (e == null) return;
+            e.SetDirty(true, false);
+            if (e.HasChildren)
+                foreach (Element c in e.Children) MarkDirty(c);
         }
 
         /// <summary>Lays the tree out now if it needs it.</summary>
