@@ -926,6 +926,8 @@ namespace C1.Framework
         /// image and border of its render style, its content, its children, and the focus mark.</summary>
         public virtual void Render(Graphics g, Rectangle r)
         {
+            // a dynamic style is resolved again for each paint (its owner's state may have changed)
+            if (_renderStyle is DynamicStyle) _renderStyle = null;
             Style s = RenderStyle;
             bool rtl = RightToLeft;
             Rectangle box = (rtl ? s.Margins.Mirror() : s.Margins).Deflate(r);

@@ -1,2 +1,1 @@
 [assembly: System.Runtime.CompilerServices.InternalsVisibleTo("Tests")]
-[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("dbg")]
