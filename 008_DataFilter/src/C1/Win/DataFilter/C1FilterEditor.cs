@@ -273,7 +273,7 @@ internal class CombinationElement : FilterEditorElement
         _addMenu.Show(view, new Point(bounds.Left, bounds.Bottom));
     }
 
-    private void Add(FilterNode node)
+    internal void Add(FilterNode node)
     {
         _group.Filters.Add(node);
         Show(node);
