@@ -35,6 +35,9 @@ namespace C1.Win.Calendar
             ButtonsSettings.UpDownButton.Width = 0;
         }
 
+        /// <summary>Kept for the editor's owner (the picker's own auto-size would shrink it to its button).</summary>
+        public new bool AutoSize { get; set; }
+
         public ErrorInfo ErrorInfo { get; } = new ErrorInfo();
         public FormatType FormatType { get; set; }
         public DateEditStyles Styles { get; } = new DateEditStyles();
@@ -44,7 +47,12 @@ namespace C1.Win.Calendar
         public bool EmptyAsNull
         {
             get => ShowCheckBox;
-            set => ShowCheckBox = value;
+            set
+            {
+                ShowCheckBox = value;
+                // the check box stands where an editor's up/down buttons would
+                ButtonsSettings.UpDownButton.Width = value ? SystemInformation.MenuCheckSize.Width + 16 : 0;
+            }
         }
 
         /// <summary>The date, DBNull when EmptyAsNull and unchecked.</summary>
@@ -60,6 +68,13 @@ namespace C1.Win.Calendar
                 }
                 else if (ShowCheckBox) Checked = false;
             }
+        }
+
+        /// <summary>The date as shown (Mono's picker has no text before it is drawn).</summary>
+        public override string Text
+        {
+            get => base.Value.ToString("d", CultureInfo.CurrentCulture);
+            set => base.Text = value;
         }
 
         public int GetDeviceDpi()

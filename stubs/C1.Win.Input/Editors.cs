@@ -43,7 +43,9 @@ namespace C1.Win.Input
         public Thickness Border { get; set; } = new Thickness(1);
         public Thickness Padding { get; set; }
         public Thickness Margins { get; set; }
-        public Font Font { get; set; }
+        /// <summary>The text font (the default font when none is given).</summary>
+        public Font Font { get => _font ?? Control.DefaultFont; set => _font = value; }
+        Font _font;
         public StateColors Default { get; } = new StateColors();
         public StateColors Hot { get; } = new StateColors();
         public StateColors Focused { get; } = new StateColors();
