@@ -361,11 +361,6 @@ namespace C1.Framework
             SizeToolStripHost();
         }
 
-        protected override void OnLocationChanged(EventArgs e)
-        {
-            base.OnLocationChanged(e);
-            SizeToolStripHost();
-        }
 
         // .NET's ToolStripControlHost follows its control's size, Mono's does not: a view shown on a
         // drop-down sizes its host item
