@@ -16,6 +16,15 @@ namespace C1.Win.FlexGrid
 {
     public class C1FlexGrid : C1FlexGridBase, ISupportInitialize
     {
+        /// <summary>Mono lacks the per-DPI metrics of System.Windows.Forms.SystemInformation; code of grids
+        /// derived from this one finds this class first: the metric scaled from its 96-DPI value.</summary>
+        protected static class SystemInformation
+        {
+            public static int GetHorizontalScrollBarHeightForDpi(int dpi) =>
+                dpi <= 0 ? System.Windows.Forms.SystemInformation.HorizontalScrollBarHeight
+                : (int)Math.Round(System.Windows.Forms.SystemInformation.HorizontalScrollBarHeight * dpi / 96.0);
+        }
+
         void ISupportInitialize.BeginInit() => BeginUpdate();
         void ISupportInitialize.EndInit() => EndUpdate();
 

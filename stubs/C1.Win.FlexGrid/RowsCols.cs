@@ -241,7 +241,7 @@ namespace C1.Win.FlexGrid
         public int DefaultSize
         {
             get => _defaultSize;
-            set { _defaultSize = value; _grid.OnLayoutChanged(); }
+            set { _defaultSize = value < 0 ? 20 : value; _grid.OnLayoutChanged(); } // negative: the built-in size
         }
 
         public int DefaultSizeDisplay => _defaultSize;
@@ -331,7 +331,7 @@ namespace C1.Win.FlexGrid
         public int DefaultSize
         {
             get => _defaultSize;
-            set { _defaultSize = value; _grid.OnLayoutChanged(); }
+            set { _defaultSize = value < 0 ? 100 : value; _grid.OnLayoutChanged(); } // negative: the built-in size
         }
 
         public int IndexOf(string name) => _list.FindIndex(c => c.Name == name);
