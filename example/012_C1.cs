@@ -11,7 +11,7 @@ namespace Example
     {
         // Part 012: a multi-column combo bound to a table of fruit and vegetables (Id, Name, Kind,
         // Price; shows Name, value Id; grouped by Kind; search highlights matches), and an unbound
-        // one filled with AddItem (one item removed again; typing filters; styled drop-down).
+        // one filled with AddItem (Code, Description; one item removed again; typing filters; styled drop-down).
         static Control Part012()
         {
             var table = new DataTable();
@@ -33,13 +33,15 @@ namespace Example
             bound.ValueMember = "Id";
             bound.GroupDescriptions.Add(new GroupDescription("Kind", ListSortDirection.Ascending, true));
 
-            var unbound = new C1MultiColumnCombo { Location = new Point(320, 40), Width = 260, AutoFiltering = true, Placeholder = "Code" };
+            var unbound = new C1MultiColumnCombo { Location = new Point(320, 40), Width = 260, AutoFiltering = true, Placeholder = "Description" };
             unbound.AddColumnHeaders("Code,Description");
             unbound.AddItem("A,First");
             unbound.AddItem("B,Second");
             unbound.AddItem("X,Removed");
             unbound.AddItem("C,Third");
             unbound.RemoveItem(2);
+            unbound.DisplayMember = "Description";
+            unbound.ValueMember = "Code";
             unbound.Styles.DropDownView.Fixed.BackColor = Color.SteelBlue;
             unbound.Styles.DropDownView.Fixed.ForeColor = Color.White;
             unbound.Styles.DropDownView.Alternate.BackColor = Color.AliceBlue;
@@ -49,7 +51,7 @@ namespace Example
             var panel = new Panel();
             panel.Controls.Add(new Label { Text = "Bound (Name, value Id)", Location = new Point(20, 15), AutoSize = true });
             panel.Controls.Add(bound);
-            panel.Controls.Add(new Label { Text = "Unbound (AddItem)", Location = new Point(320, 15), AutoSize = true });
+            panel.Controls.Add(new Label { Text = "Unbound (Description, value Code)", Location = new Point(320, 15), AutoSize = true });
             panel.Controls.Add(unbound);
             return panel;
         }
