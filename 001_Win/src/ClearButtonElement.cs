@@ -35,7 +35,7 @@ internal class ClearButtonElement : ButtonElement
     {
         // The style is re-applied from the current theme, so this must be called again after a
         // theme change to refresh the icons.
-        Style = this.GroupPanelStyles.ApplyStyle(this.GroupPanelStyles.ClearButton.style);
+        Style = this.GroupPanelStyles.CloneStyle(this.GroupPanelStyles.ClearButton.FrameworkStyle);
 
         // Without a custom image, the built-in icon for the group's icon set is used; with no
         // parent group, the default icon set is chosen.
@@ -65,7 +65,7 @@ internal class ClearButtonElement : ButtonElement
             {
                 // Returns null if the theme is not a GroupPanelStyles, and later code dereferences
                 // it.
-                return this.owner.CurrentTheme as GroupPanelStyles;
+                return this.owner.ActiveTheme as GroupPanelStyles;
             }
     }
 }

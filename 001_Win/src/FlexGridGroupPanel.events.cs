@@ -37,3 +37,7 @@ internal class GroupsChangedEventArgs : EventArgs
         get { return _groupDescriptions; }
     }
 }
+
+internal delegate void GroupMouseEventHandler(object sender, GroupMouseEventArgs e);
+
+internal delegate void GroupsChangedEventHandler(object sender, GroupsChangedEventArgs e);

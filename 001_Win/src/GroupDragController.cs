@@ -152,7 +152,7 @@ internal class GroupDragController : IDisposable
         // Reads the live button state, so only a left-button press starts dragging a group.
         if (Control.MouseButtons == MouseButtons.Left)
         {
-            dragArea = e.HitItem;
+            dragArea = e.GridColumnName;
         }
     }
 

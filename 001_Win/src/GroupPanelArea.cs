@@ -105,7 +105,7 @@ internal class GroupItem : RowPanel
 	}
 
 	public void ApplyStyle() {
-		this.Style = this.GroupPanelStyles.GetStyle(this.GroupPanelStyles.Group.StyleName);
+		this.Style = this.GroupPanelStyles.GetStyle(this.GroupPanelStyles.Group.Name);
 		_btnClear.UpdateStyle();
 	}
 
@@ -118,7 +118,7 @@ internal class GroupItem : RowPanel
 
 
 	GroupPanelStyles GroupPanelStyles {
-		get { return (_clv.CurrentTheme as GroupPanelStyles); }
+		get { return (_clv.ActiveTheme as GroupPanelStyles); }
 	}
 }
 
@@ -146,7 +146,7 @@ internal class GroupPanelContainer : RowPanel, IDisposable
 		_ctrlCore = core;
 		_clv = theme;
 
-		_ctrlCore.FilterChanged += GroupPanelChanged;
+		_ctrlCore.GroupUpdated2 += GroupPanelChanged;
 		_ctrlCore.PropertyChanged += OnPropertyChanged;
 		//---------------------------------------
 		this.HitTestable = true;
@@ -158,13 +158,13 @@ internal class GroupPanelContainer : RowPanel, IDisposable
 	{
 		switch (e.PropertyName)
 		{
-			case nameof(_ctrlCore.ShowClearButton):
-				ShowHideClearButton(_ctrlCore.ShowClearButton);
+			case nameof(_ctrlCore.ShowGroupPanel):
+				ShowHideClearButton(_ctrlCore.ShowGroupPanel);
 				break;
 			case nameof(_ctrlCore.Text):
 				SetTextForDefaultGroupArea(_ctrlCore.Text);
 				break;
-			case nameof(_ctrlCore.IconsStyle):
+			case nameof(_ctrlCore.GridIconsStyle):
 				RefreshStyles();
 				break;
 		}            
@@ -192,8 +192,8 @@ internal class GroupPanelContainer : RowPanel, IDisposable
 				// from the position in the descriptions array.
 				if (gd.Group)
 				{
-					string name = (_ctrlCore.Control as IFlexDataGrid).GetFieldCaption(gd.PropertyName);
-					this.Children.Add(new GroupItem(name, gd.PropertyName, _ctrlCore.ShowClearButton, _clv));
+					string name = (_ctrlCore.Grid as IFlexDataGrid).GetFieldCaption(gd.PropertyName);
+					this.Children.Add(new GroupItem(name, gd.PropertyName, _ctrlCore.ShowGroupPanel, _clv));
 				}
 			}
 		}
@@ -229,7 +229,7 @@ internal class GroupPanelContainer : RowPanel, IDisposable
 		{
 			// The item is removed through the model by property name, not from Children directly;
 			// the model's change event then rebuilds the panel.
-			int index = _ctrlCore.IndexOfGroup(item.PropertyName);
+			int index = _ctrlCore.FindGroupIndex(item.PropertyName);
 			if (index > -1)
 				_ctrlCore.RemoveGroupAt(index);
 		}
@@ -333,7 +333,7 @@ internal class GroupPanelContainer : RowPanel, IDisposable
 	{
 		get
 		{
-			return this._ctrlCore.IconsStyle;
+			return this._ctrlCore.GridIconsStyle;
 		}
 	}
 
@@ -345,7 +345,7 @@ internal class GroupPanelContainer : RowPanel, IDisposable
 	/// </summary>
 	public void Dispose() {
 		if (_ctrlCore != null) {
-			_ctrlCore.FilterChanged -= GroupPanelChanged;
+			_ctrlCore.GroupUpdated2 -= GroupPanelChanged;
 			_ctrlCore.PropertyChanged -= OnPropertyChanged;
 		}
 	}
@@ -522,7 +522,7 @@ internal class GroupPanelContainer : RowPanel, IDisposable
 
 	public void RefreshStyles()
 	{
-		this.Style = GroupPanelStyles.GetStyle(GroupPanelStyles.Common.StyleName);
+		this.Style = GroupPanelStyles.GetStyle(GroupPanelStyles.Common.Name);
 		// Reloading the style from the theme brings its borders back, so a cleared-borders state
 		// is applied again to keep it.
 		if (_bordersCleared)
@@ -708,7 +708,7 @@ internal class GroupPanelContainer : RowPanel, IDisposable
 	#endregion
 
 	GroupPanelStyles GroupPanelStyles {
-		get { return (_clv.CurrentTheme as GroupPanelStyles); }
+		get { return (_clv.ActiveTheme as GroupPanelStyles); }
 	}
 
 	//---------------------------
@@ -736,8 +736,8 @@ internal class EmptyStateElement : TextElement
 		// Starting from the group item style and then taking the font and colour of the common
 		// style makes the empty-state text appear as plain panel text, with no border or
 		// background.
-		this.Style = this.GroupPanelStyles.GetStyle(this.GroupPanelStyles.Group.StyleName);
-		Style s = this.GroupPanelStyles.GetStyle(this.GroupPanelStyles.Common.StyleName);
+		this.Style = this.GroupPanelStyles.GetStyle(this.GroupPanelStyles.Group.Name);
+		Style s = this.GroupPanelStyles.GetStyle(this.GroupPanelStyles.Common.Name);
 		this.Style.Font = s.Font;
 		this.Style.ForeColor = s.ForeColor;
 		this.Style.Border = (Thickness)0;
@@ -748,7 +748,7 @@ internal class EmptyStateElement : TextElement
 
 	private GroupPanelTheme _clv;
 	private GroupPanelStyles GroupPanelStyles {
-		get { return _clv.CurrentTheme as GroupPanelStyles; }
+		get { return _clv.ActiveTheme as GroupPanelStyles; }
 	}
 }
 

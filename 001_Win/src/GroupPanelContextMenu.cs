@@ -146,7 +146,7 @@ internal class GroupPanelContextMenu : ContextMenuStrip
         {
             C1FlexGrid flexGrid = groupPanel.FlexGrid;
             if (flexGrid?.GroupDescriptions != null)
-                groupPanel.CollapseGroup(index);
+                groupPanel.ExpandGroup(index);
         }
         index = -1;
     }
@@ -156,7 +156,7 @@ internal class GroupPanelContextMenu : ContextMenuStrip
         { 
             C1FlexGrid flexGrid = groupPanel.FlexGrid;
             if (flexGrid?.GroupDescriptions != null)
-                groupPanel.ToggleGroup(index);
+                groupPanel.CollapseGroup(index);
         }
         index = -1;
     }
@@ -165,7 +165,7 @@ internal class GroupPanelContextMenu : ContextMenuStrip
     {
         if (index > -1 && groupPanel != null)
         {
-            groupPanel.ExpandGroup(index);
+            groupPanel.ToggleGroup(index);
         }
         index = -1;
     }

@@ -107,7 +107,7 @@ internal class GroupPanelModel : INotifyPropertyChanged, IDisposable
             if (_showGroupPanel != value)
             {
                 _showGroupPanel = value;
-                OnPropertyChanged("m");
+                OnPropertyChanged(nameof(ShowGroupPanel));
             }
         }
     }
@@ -313,12 +313,12 @@ internal class GroupPanelModel : INotifyPropertyChanged, IDisposable
 
     internal void ExpandAll()
     {
-        SetCollapsedAll(true);
+        SetCollapsedAll(false);
     }
 
     internal void CollapseAll()
     {        
-        SetCollapsedAll(false);
+        SetCollapsedAll(true);
     }
 
     /// <summary>
@@ -433,9 +433,9 @@ internal class GroupPanelModel : INotifyPropertyChanged, IDisposable
         // ignored.
         if (sender as C1FlexGrid == _grid)
         {
-            if (args.PropertyName == "n")
+            if (args.PropertyName == "IconsStyle")
             {
-                this.OnPropertyChanged("n");
+                this.OnPropertyChanged(nameof(GridIconsStyle));
             }
         }
     }
@@ -477,14 +477,14 @@ internal class GroupPanelModel : INotifyPropertyChanged, IDisposable
         if (_grid != newGrid)
         {
             this.DisposeGrid(_grid);
-            // The icons style is read before and after the switch, and "n" is raised only if it
+            // The icons style is read before and after the switch, and GridIconsStyle is raised only if it
             // changed. With no grid it counts as IconsStyle.Default.
             IconsStyle iconsStyle = this.GridIconsStyle;
             _grid = newGrid;
             this.SetGrid(_grid);
             if (this.GridIconsStyle != iconsStyle)
             {
-                this.OnPropertyChanged("n");
+                this.OnPropertyChanged(nameof(GridIconsStyle));
             }
         }
     }

@@ -99,11 +99,11 @@ internal class GroupPanelTheme : ThemeContainer
     }
 
     /// <exclude/>
-    public override C1.Win.FlexGrid.BaseTheme CurrentTheme
+    public override C1.Win.FlexGrid.BaseTheme ActiveTheme
     {
         get
         {
-            return base.CurrentTheme;
+            return base.ActiveTheme;
         }
 
         set
@@ -112,28 +112,28 @@ internal class GroupPanelTheme : ThemeContainer
             {
                 // The same theme instance does nothing. Otherwise the handler is moved to a fresh
                 // copy, so the caller's object is never the one that is attached.
-                if (this.CurrentTheme != v)
+                if (this.ActiveTheme != v)
                 {
-                    if (this.CurrentTheme != null)
+                    if (this.ActiveTheme != null)
                     {
-                        this.CurrentTheme.PropertyChanged -= new System.ComponentModel.PropertyChangedEventHandler(this._themePropertyChanged);
+                        this.ActiveTheme.PropertyChanged -= new System.ComponentModel.PropertyChangedEventHandler(this.ForwardPropertyChanged);
                     }
                     // The theme is copied rather than used directly, so later changes to v do not
                     // reach this container.
-                    base.CurrentTheme = new C1.Win.FlexGrid.GroupPanelStyles(v, this);
-                    this.CurrentTheme.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(this._themePropertyChanged);
-                    this.UpdateDesignersStyles("GroupPanelStyles");
+                    base.ActiveTheme = new C1.Win.FlexGrid.GroupPanelStyles(v, this);
+                    this.ActiveTheme.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(this.ForwardPropertyChanged);
+                    this.RaisePropertyChanged("GroupPanelStyles");
                 }
             }
             else
             {
                 // Any value that is not a GroupPanelStyles, including null, rebuilds the native
                 // theme from the defaults.
-                this._nativeTheme = this.DefaultTheme;
+                this.CachedTheme = this.DefaultTheme;
                 // This passes a GroupPanelStyles back into the setter only when the current theme
                 // has been changed. That call then installs a copy of the defaults and does not
                 // recurse again.
-                if (!this.CurrentTheme.IsDefault) this.CurrentTheme = this._nativeTheme;
+                if (!this.ActiveTheme.IsInitialized) this.ActiveTheme = this.CachedTheme;
             }
         }
     }

@@ -119,7 +119,7 @@ internal abstract class ThemeContainer : IDisposable
     /// Attaches custom themer
     /// </summary>
     /// <param name="ts">Custom themer for using in theme</param>
-    public void ApplySettings(StyleReader ts)
+    public void ApplySettings(ThemeReader ts)
     {
         // A null reader clears the active theme instead of loading settings.
         if (ts == null)

@@ -40,21 +40,21 @@ namespace C1.Win.FlexGrid
         /// </summary>
         private void Initialize()
         {
-            this.Style.WordWrap = false;
-            this._themeTreePrefix = this._assemblyName + this.Name;
+            this.FrameworkStyle.WordWrap = false;
+            this.SettingsPath = this._assemblyName + this.Name;
         }
         #endregion
 
         #region Implementation
-        internal override BasePropStyle ParentStyle
+        internal override BasePropStyle DefaultStyle
         {
             get
             {
-                var theme = this.Prototype;
+                var theme = this.ThemeProvider;
 
                 if (theme != null)
                 {
-                    ClearButtonStyle prototype = ((GroupPanelStyles)theme._nativeTheme).ClearButton;
+                    ClearButtonStyle prototype = ((GroupPanelStyles)theme.CachedTheme).ClearButton;
 
                     // The style name picks the matching state in the prototype's clear button.
                     // Names are compared exactly, including the backslash.

@@ -83,7 +83,7 @@ namespace C1.Win.FlexGrid
         /// The base call loads border and background first. ForeColor is read only when a parent
         /// exists, and falls back to the parent's color when the setting is absent.
         /// </summary>
-        internal override void LoadFromSettings(StyleReader tp)
+        internal override void LoadFromSettings(ThemeReader tp)
         {
             base.LoadFromSettings(tp);
             // get ContentStyle specific properties

@@ -25,7 +25,7 @@ namespace C1.Win.FlexGrid
             // The prefix is built from Name before Style is replaced. Style becomes a TintedStyle
             // so that DragMarkerColor can cast it.
             this.Initialize();
-            this.Style = new TintedStyle(name);
+            this.FrameworkStyle = new TintedStyle(name);
         }
 
         internal BaseGroupPanelCommonStyle(C1.Framework.Style prototype) : base(prototype)
@@ -40,20 +40,20 @@ namespace C1.Win.FlexGrid
 
         private void Initialize()
         {
-            this._themeTreePrefix = this._assemblyName + this.Name;
+            this.SettingsPath = this._assemblyName + this.Name;
         }
         #endregion
 
         #region Implementation
-        internal override BasePropStyle ParentStyle
+        internal override BasePropStyle DefaultStyle
         {
             get
             {
-                var theme = this.Prototype;
+                var theme = this.ThemeProvider;
 
                 if (theme != null)
                 {
-                    GroupPanelCommonStyle prototype = ((GroupPanelStyles)theme._nativeTheme).Common;
+                    GroupPanelCommonStyle prototype = ((GroupPanelStyles)theme.CachedTheme).Common;
 
                     // The name must match one of the three Common states exactly. Any other name
                     // throws once a prototype is set.

@@ -40,24 +40,24 @@ namespace C1.Win.FlexGrid
 		void Initialize()
 		{
 			// Group captions are always drawn on a single line.
-			style.WordWrap = false;
-			namespaceName = ns + Name;
+			FrameworkStyle.WordWrap = false;
+			SettingsPath = ns + Name;
 		}
 
 		#endregion
 
 		#region ** overrides
 
-		internal override BasePropStyle PropertyStyle
+		internal override BasePropStyle DefaultStyle
 		{
 			get
 			{
-				if (component == null)
+				if (ThemeProvider == null)
 				{
 					return null;
 				}
 
-				GroupStyle defStyle = ((GroupPanelStyles)component.Styles).Group;
+				GroupStyle defStyle = ((GroupPanelStyles)ThemeProvider.CachedTheme).Group;
 
 				// The name selects which panel default this style is compared with, so it must be
 				// one of the four group names.

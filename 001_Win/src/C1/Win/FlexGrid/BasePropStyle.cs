@@ -95,7 +95,7 @@ namespace C1.Win.FlexGrid
 		/// Border and border color fall back to the default style's values. Without a default
 		/// style, all three properties keep their current values.
 		/// </summary>
-		internal override void LoadFromSettings(StyleReader tp)
+		internal override void LoadFromSettings(ThemeReader tp)
 		{
             var p = DefaultStyle;
 			if (p != null)

@@ -21,7 +21,7 @@ namespace C1.Win.FlexGrid
 		private C1.Framework.Style _C1Style;
         private string _path;
 
-        internal abstract void LoadFromSettings(StyleReader ct);
+        internal abstract void LoadFromSettings(ThemeReader ct);
         internal abstract void CopyFromStyle(C1.Framework.Style pstyle);
 
 		internal BaseStyle(string name)
@@ -78,7 +78,7 @@ namespace C1.Win.FlexGrid
 
         #region Internal methods
 
-        internal static Color GetColor(StyleReader tp, string path, Color defaultValue)
+        internal static Color GetColor(ThemeReader tp, string path, Color defaultValue)
         {
             return tp.GetColor(path, defaultValue);
         }
@@ -89,7 +89,7 @@ namespace C1.Win.FlexGrid
         /// a 9 pt bold default with only Italic set to true gives a 9 pt bold italic font. With no
         /// value at path and a null default, the result is null.
         /// </summary>
-        internal static Font GetFont(StyleReader tp, string path, Font defaultFont)
+        internal static Font GetFont(ThemeReader tp, string path, Font defaultFont)
         {
             Font font;
             if (tp.HasValue(path))
@@ -121,7 +121,7 @@ namespace C1.Win.FlexGrid
         /// The reader works with Padding, so the value is converted through it. Left, Top, Right
         /// and Bottom map in the same order both ways.
         /// </summary>
-        internal static Thickness GetThickness(StyleReader tp, string path, Thickness defaultValue)
+        internal static Thickness GetThickness(ThemeReader tp, string path, Thickness defaultValue)
         {
             Padding padding = tp.GetThickness(path, new Padding(defaultValue.Left, defaultValue.Top, defaultValue.Right, defaultValue.Bottom));
             return new Thickness(padding.Left, padding.Top, padding.Right, padding.Bottom);
@@ -131,7 +131,7 @@ namespace C1.Win.FlexGrid
         /// Every brush field is reset first, so nothing from an earlier background carries over
         /// into the one loaded now.
         /// </summary>
-        internal static void LoadBackground(BackgroundBrushProvider bbp, StyleReader tp, string path)
+        internal static void LoadBackground(BackgroundBrushProvider bbp, ThemeReader tp, string path)
         {
             BackgroundBase value = BackgroundReader.h(tp, path, null);
 

@@ -148,7 +148,7 @@ namespace C1.Win.FlexGrid
         /// </summary>
         /// <param name="name">Style name</param>
         /// <returns>Style instance with provided name or <c>null</c></returns>
-        protected C1.Framework.Style GetStyle(string name)
+        internal C1.Framework.Style GetStyle(string name)
         {
             // The KeyedCollection indexer throws for a missing key, and that becomes null. A null
             // name still throws ArgumentNullException.
@@ -266,7 +266,7 @@ namespace C1.Win.FlexGrid
             get;
         }
 
-        internal abstract void LoadFromSettings(StyleReader tp);
+        internal abstract void LoadFromSettings(ThemeReader tp);
         #endregion overridable
 
         #region IDisposable implementation

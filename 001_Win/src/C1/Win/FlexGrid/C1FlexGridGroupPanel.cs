@@ -80,7 +80,7 @@ namespace C1.Win.FlexGrid
 			{
 				lock (syncObj)
 				{
-					C1.Util.Licensing.ProviderInfo.Validate(typeof(C1FlexGridGroupPanel), this);
+					C1.Util.Licensing.ProviderInfo.RequestLicense(typeof(C1FlexGridGroupPanel), this);
 					_vlicense = true;
 				}
 			}
@@ -128,7 +128,7 @@ namespace C1.Win.FlexGrid
 
             // The theme's change notifications drive BackColorChanged, ForeColorChanged, relayout
             // and StylesChanged; see _repovm_PropertyChanged.
-            _repovm.PropertyChanged += new PropertyChangedEventHandler(_repovm_PropertyChanged);
+            _repovm.PropertyChanged2 += new PropertyChangedEventHandler(_repovm_PropertyChanged);
 
             // The colours and font are read from the styles after these are created; the cached
             // values are the baseline later compared against to decide whether colour-changed
@@ -173,8 +173,8 @@ namespace C1.Win.FlexGrid
 	    [DefaultValue(true)]
         public bool AutoExpandAllGroups
         {
-            get { return _vwmodel.AutoExpandAllGroups; }
-            set { _vwmodel.AutoExpandAllGroups = value;}
+            get { return _vwmodel.ShowGroupTree; }
+            set { _vwmodel.ShowGroupTree = value;}
         }
         
         /// <exclude/>
@@ -211,13 +211,13 @@ namespace C1.Win.FlexGrid
         internal bool ShouldSerializeBackColor()
         {
             // Serialised only when it differs from the default styles, not from the current theme.
-            return !this.BackColor.Equals(((GroupPanelStyles)_repovm.DefaultStyles).Common.BackColor);
+            return !this.BackColor.Equals(((GroupPanelStyles)_repovm.CachedTheme).Common.BackColor);
         }
 
 		/// <exclude/>
         protected new void ResetBackColor()
         {
-            ((GroupPanelStyles)_repovm.CurrentTheme).Common.ResetBackColor();
+            ((GroupPanelStyles)_repovm.ActiveTheme).Common.ResetBackColor();
 		}
 
 		/// <exclude/>
@@ -236,13 +236,13 @@ namespace C1.Win.FlexGrid
 
         internal bool ShouldSerializeForeColor()
         {
-            return !this.ForeColor.Equals(((GroupPanelStyles)_repovm.DefaultStyles).Common.ForeColor);
+            return !this.ForeColor.Equals(((GroupPanelStyles)_repovm.CachedTheme).Common.ForeColor);
         }
 		
         /// <exclude/>
 		protected new void ResetForeColor()
 		{
-            ((GroupPanelStyles)_repovm.CurrentTheme).Common.ResetForeColor();
+            ((GroupPanelStyles)_repovm.ActiveTheme).Common.ResetForeColor();
 		}
 
 		/// <summary>
@@ -267,12 +267,12 @@ namespace C1.Win.FlexGrid
 
         internal bool ShouldSerializeBorderColor()
         {
-            return !this.BorderColor.Equals(((GroupPanelStyles)_repovm.DefaultStyles).Common.BorderColor);
+            return !this.BorderColor.Equals(((GroupPanelStyles)_repovm.CachedTheme).Common.BorderColor);
         }
 
         internal void ResetBorderColor()
         {
-            ((GroupPanelStyles)_repovm.CurrentTheme).Common.ResetBorderColor();
+            ((GroupPanelStyles)_repovm.ActiveTheme).Common.ResetBorderColor();
         }
 
 		/// <summary>
@@ -346,7 +346,7 @@ namespace C1.Win.FlexGrid
 		{
 			get
 			{
-                return _vwmodel.FlexGrid;
+                return _vwmodel.Grid;
 			}
 			set
 			{
@@ -354,7 +354,7 @@ namespace C1.Win.FlexGrid
                 // one is bound to the new grid. Setting null leaves no controller active, but the
                 // disposed one stays referenced and is disposed again by a later set or by
                 // Dispose.
-                _vwmodel.FlexGrid = value;
+                _vwmodel.Grid = value;
                 
 				if (_ghandler_grid != null)
 					_ghandler_grid.Dispose();
@@ -392,11 +392,11 @@ namespace C1.Win.FlexGrid
 		{
 			get
 			{
-                return _vwmodel.MaxGroups;
+                return _vwmodel.MaxGroupLevels;
 			}
 			set
 			{
-                _vwmodel.MaxGroups = value;
+                _vwmodel.MaxGroupLevels = value;
 			}
 		}
 
@@ -410,11 +410,11 @@ namespace C1.Win.FlexGrid
 		{
 			get
 			{
-                return _vwmodel.ShowClearButton;
+                return _vwmodel.ShowGroupPanel;
 			}
 			set
 			{
-                _vwmodel.ShowClearButton = value;
+                _vwmodel.ShowGroupPanel = value;
 			}
 		}
 
@@ -431,22 +431,22 @@ namespace C1.Win.FlexGrid
             {
                 // This is null if the current theme is not a GroupPanelStyles; the colour and
                 // image accessors dereference it without a check.
-                return _repovm.CurrentTheme as GroupPanelStyles;
+                return _repovm.ActiveTheme as GroupPanelStyles;
             }
             set
             {
-                _repovm.CurrentTheme = value;
+                _repovm.ActiveTheme = value;
             }
         }
 
         internal bool ShouldSerializeStyles()
         {
-            return !_repovm.CurrentTheme.IsDefault;
+            return !_repovm.ActiveTheme.IsInitialized;
         }
 
         internal void ResetStyles()
         {
-            _repovm.CurrentTheme.Reset();
+            _repovm.ActiveTheme.Reset();
         }
 
 		/// <summary>
@@ -484,7 +484,7 @@ namespace C1.Win.FlexGrid
                 // Can be read before Initialize has run, so a null model falls back to the default
                 // style.
                 if (_vwmodel != null)
-                    return _vwmodel.IconsStyle;
+                    return _vwmodel.GridIconsStyle;
 				return IconsStyle.Default;
 			}
 		}
@@ -518,7 +518,7 @@ namespace C1.Win.FlexGrid
                 {
                     // Unsubscribing with a new delegate instance works because delegate removal
                     // compares target and method, not the instance.
-                    _repovm.PropertyChanged -= new PropertyChangedEventHandler(_repovm_PropertyChanged);
+                    _repovm.PropertyChanged2 -= new PropertyChangedEventHandler(_repovm_PropertyChanged);
                     _repovm.Dispose();
                 }
 
@@ -652,12 +652,12 @@ namespace C1.Win.FlexGrid
 		#region ** private
         internal void AddGroup(string name, int index, IList<GroupDescription> gds)
 		{
-            _vwmodel.DisplayGroupAdded(name, index, gds);
+            _vwmodel.InsertGroup(name, index, gds);
         }
 
         internal bool CanAddGroups(IList<GroupDescription> cmp)
         {
-            return _vwmodel.DisplayGroupChanged(cmp);
+            return _vwmodel.CanAddGroup(cmp);
         }
 
 		#endregion /* private */
@@ -690,7 +690,7 @@ namespace C1.Win.FlexGrid
 
         internal IList<GroupDescription> GetGroups()
         {
-            return _vwmodel.ColumnsGetGroupingColumns();
+            return _vwmodel.GetGroupDescriptions();
         }
 
 			
@@ -700,7 +700,7 @@ namespace C1.Win.FlexGrid
 
         internal void SetGroupSortOrder(string name, int level)
         {
-            _vwmodel.DisplayExpandGroups(name, level);
+            _vwmodel.MoveGroup(name, level);
         }
 
         internal void RemoveGroup(string name)
@@ -710,17 +710,17 @@ namespace C1.Win.FlexGrid
 
         internal void ExpandGroup(int index)
         {
-            _vwmodel.ExpandGroup(index);
+            _vwmodel.ExpandToLevel(index);
         }
 
         internal void CollapseGroup(int index)
         {
-            _vwmodel.CollapseGroup(index);
+            _vwmodel.CollapseToLevel(index);
         }
 
         internal void ToggleGroup(int index)
         {
-            _vwmodel.ToggleGroup(index);
+            _vwmodel.RemoveGroupAt(index);
         }
 
 		internal void ExpandAllGroups()
@@ -745,7 +745,7 @@ namespace C1.Win.FlexGrid
 
         internal int GetGroupIndex(string gdpName)
         {
-            return _vwmodel.DisplayGetLevel(gdpName);
+            return _vwmodel.FindGroupIndex(gdpName);
         }
 
 		#endregion
@@ -853,16 +853,16 @@ namespace C1.Win.FlexGrid
         [System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
         public void ThemeChanged(object newTheme)
         {
-            StyleReader theme = null;
+            ThemeReader theme = null;
             // A null theme is passed through to ApplyTheme unchanged; only a real theme forces the
             // single-line border first.
             if (newTheme != null)
-			    theme = new StyleReader(newTheme);
+			    theme = new ThemeReader(newTheme);
             if (theme != null)
             {
                 this.BorderStyle = BorderStyle.FixedSingle;
             }            
-            _repovm.ApplyTheme(theme);
+            _repovm.ApplySettings(theme);
         }
         #endregion
 

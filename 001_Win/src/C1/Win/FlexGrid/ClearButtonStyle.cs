@@ -16,8 +16,8 @@ namespace C1.Win.FlexGrid
             // The Hot and Disabled sub-styles are created here with names derived from this
             // style's name, so the ParentStyle lookup in BaseClearButtonStyle can match them as
             // "ClearButton\Hot" and "ClearButton\Disabled".
-            this.Style.Hot = new C1.Framework.Style(this.Name + @"\Hot");
-            this.Style.Disabled = new C1.Framework.Style(this.Name + @"\Disabled");
+            this.FrameworkStyle.Hot = new C1.Framework.Style(this.Name + @"\Hot");
+            this.FrameworkStyle.Disabled = new C1.Framework.Style(this.Name + @"\Disabled");
             // Initialize must run after the sub-styles exist, because it writes alignment and
             // scaling into Style.Hot and Style.Disabled.
             this.Initialize();
@@ -40,8 +40,8 @@ namespace C1.Win.FlexGrid
         {
             // With a prototype the sub-styles already exist, so only their names are reset to
             // follow this style's name.
-            this.Style.Hot.Name = this.Name + @"\Hot";
-            this.Style.Disabled.Name = this.Name + @"\Disabled";
+            this.FrameworkStyle.Hot.Name = this.Name + @"\Hot";
+            this.FrameworkStyle.Disabled.Name = this.Name + @"\Disabled";
             this.Initialize();
         }
 
@@ -51,13 +51,13 @@ namespace C1.Win.FlexGrid
         /// </summary>
         private void Initialize()
         {
-            this.Style.VerticalAlignment = C1.Framework.Alignment.Center;
-            this.Style.BackImageAlignment = C1.Framework.ImageAlignment.Center;
-            this.Style.BackImageScaling = C1.Framework.ImageScaling.No;
-            this.Style.Hot.BackImageAlignment = C1.Framework.ImageAlignment.Center;
-            this.Style.Hot.BackImageScaling = C1.Framework.ImageScaling.No;
-            this.Style.Disabled.BackImageAlignment = C1.Framework.ImageAlignment.Center;
-            this.Style.Disabled.BackImageScaling = C1.Framework.ImageScaling.No;
+            this.FrameworkStyle.VerticalAlignment = C1.Framework.Alignment.Center;
+            this.FrameworkStyle.BackImageAlignment = C1.Framework.ImageAlignment.Center;
+            this.FrameworkStyle.BackImageScaling = C1.Framework.ImageScaling.No;
+            this.FrameworkStyle.Hot.BackImageAlignment = C1.Framework.ImageAlignment.Center;
+            this.FrameworkStyle.Hot.BackImageScaling = C1.Framework.ImageScaling.No;
+            this.FrameworkStyle.Disabled.BackImageAlignment = C1.Framework.ImageAlignment.Center;
+            this.FrameworkStyle.Disabled.BackImageScaling = C1.Framework.ImageScaling.No;
 
             this.InitializeHot();
             this.InitializeDisabled();
@@ -79,11 +79,11 @@ namespace C1.Win.FlexGrid
                 // Only the left-top radius is reported. A value set through this property applies
                 // one radius to all four corners, so for such values the left-top radius stands
                 // for the rest.
-                return this.Style.Corners.LeftTop;
+                return this.FrameworkStyle.Corners.LeftTop;
             }
             set
             {
-                this.Style.Corners = new C1.Framework.Corners(value);
+                this.FrameworkStyle.Corners = new C1.Framework.Corners(value);
             }
         }
 
@@ -110,11 +110,11 @@ namespace C1.Win.FlexGrid
         {
             get
             {
-                return this.Style.BackImage;
+                return this.FrameworkStyle.BackImage;
             }
             set
             {
-                this.Style.BackImage = value;
+                this.FrameworkStyle.BackImage = value;
             }
         }
 
@@ -140,11 +140,11 @@ namespace C1.Win.FlexGrid
         {
             get
             {
-                return this.Style.Padding;
+                return this.FrameworkStyle.Padding;
             }
             set
             {
-                this.Style.Padding = value;
+                this.FrameworkStyle.Padding = value;
             }
         }
 
@@ -152,12 +152,12 @@ namespace C1.Win.FlexGrid
         {
             // Padding is serialized only when it differs from the prototype theme's clear button
             // padding. As with Corners, a Prototype is required.
-            return !this.Padding.Equals(((ClearButtonStyle)this.ParentStyle).Padding);
+            return !this.Padding.Equals(((ClearButtonStyle)this.DefaultStyle).Padding);
         }
 
         internal void ResetPadding()
         {
-            this.Padding = ((ClearButtonStyle)this.ParentStyle).Padding;
+            this.Padding = ((ClearButtonStyle)this.DefaultStyle).Padding;
         }
 
         /// <summary>
@@ -171,22 +171,22 @@ namespace C1.Win.FlexGrid
         {
             get
             {
-                return this.Style.Margins;
+                return this.FrameworkStyle.Margins;
             }
             set
             {
-                this.Style.Margins = value;
+                this.FrameworkStyle.Margins = value;
             }
         }
 
         internal bool ShouldSerializeMargins()
         {
-            return !this.Margins.Equals(((ClearButtonStyle)this.ParentStyle).Margins);
+            return !this.Margins.Equals(((ClearButtonStyle)this.DefaultStyle).Margins);
         }
 
         internal void ResetMargins()
         {
-            this.Margins = ((ClearButtonStyle)this.ParentStyle).Margins;
+            this.Margins = ((ClearButtonStyle)this.DefaultStyle).Margins;
         }
 
         /// <summary>
@@ -202,7 +202,7 @@ namespace C1.Win.FlexGrid
             {
                 // Each get returns a new wrapper over the shared Style.Hot. Changes made through
                 // it reach the underlying style, but the wrapper itself is not kept.
-                return new BaseClearButtonStyle(this.Style.Hot, @"ClearButton\Hot") { Prototype = this.Prototype };
+                return new BaseClearButtonStyle(this.FrameworkStyle.Hot, @"ClearButton\Hot") { ThemeProvider = this.ThemeProvider };
             }
             set
             {
@@ -210,7 +210,7 @@ namespace C1.Win.FlexGrid
                 // must therefore already exist.
                 if (this.Hot != null)
                 {
-                    this.Hot.CopyFrom(((BaseClearButtonStyle)value).Style);
+                    this.Hot.CopyFromStyle(((BaseClearButtonStyle)value).FrameworkStyle);
                 }
                 // After the values are copied in, the shared properties are pushed from the base
                 // style again, so Hot keeps the base image, corners, padding and margins.
@@ -220,12 +220,12 @@ namespace C1.Win.FlexGrid
 
         internal bool ShouldSerializeHot()
         {
-            return !this.Hot.IsDefault;
+            return !this.Hot.IsDefaultStyle;
         }
 
         internal void ResetHot()
         {
-            this.Hot.ResetDefaults();
+            this.Hot.CopyFromBaseStyle();
         }
 
         /// <summary>
@@ -241,13 +241,13 @@ namespace C1.Win.FlexGrid
             {
                 // The name given here must match a case in BaseClearButtonStyle.ParentStyle, or
                 // looking up the parent throws.
-                return new BaseClearButtonStyle(this.Style.Disabled, @"ClearButton\Disabled") { Prototype = this.Prototype };
+                return new BaseClearButtonStyle(this.FrameworkStyle.Disabled, @"ClearButton\Disabled") { ThemeProvider = this.ThemeProvider };
             }
             set
             {
                 if (this.Disabled != null)
                 {
-                    this.Disabled.CopyFrom(((BaseClearButtonStyle)value).Style);
+                    this.Disabled.CopyFromStyle(((BaseClearButtonStyle)value).FrameworkStyle);
                 }
                 this.InitializeDisabled();
             }
@@ -255,12 +255,12 @@ namespace C1.Win.FlexGrid
 
         internal bool ShouldSerializeDisabled()
         {
-            return !this.Disabled.IsDefault;
+            return !this.Disabled.IsDefaultStyle;
         }
 
         internal void ResetDisabled()
         {
-            this.Disabled.ResetDefaults();
+            this.Disabled.CopyFromBaseStyle();
         }
         #endregion
 
@@ -271,47 +271,47 @@ namespace C1.Win.FlexGrid
         /// </summary>
         private void InitializeHot()
         {
-            this.Style.Hot.BackImage = this.Style.BackImage;
-            this.Style.Hot.Corners = this.Style.Corners;
-            this.Style.Hot.Padding = this.Style.Padding;
-            this.Style.Hot.Margins = this.Style.Margins;
-            this.Style.Hot.VerticalAlignment = this.Style.VerticalAlignment;
+            this.FrameworkStyle.Hot.BackImage = this.FrameworkStyle.BackImage;
+            this.FrameworkStyle.Hot.Corners = this.FrameworkStyle.Corners;
+            this.FrameworkStyle.Hot.Padding = this.FrameworkStyle.Padding;
+            this.FrameworkStyle.Hot.Margins = this.FrameworkStyle.Margins;
+            this.FrameworkStyle.Hot.VerticalAlignment = this.FrameworkStyle.VerticalAlignment;
         }
 
         private void InitializeDisabled()
         {
-            this.Style.Disabled.BackImage = this.Style.BackImage;
-            this.Style.Disabled.Corners = this.Style.Corners;
-            this.Style.Disabled.Padding = this.Style.Padding;
-            this.Style.Disabled.Margins = this.Style.Margins;
-            this.Style.Disabled.VerticalAlignment = this.Style.VerticalAlignment;
+            this.FrameworkStyle.Disabled.BackImage = this.FrameworkStyle.BackImage;
+            this.FrameworkStyle.Disabled.Corners = this.FrameworkStyle.Corners;
+            this.FrameworkStyle.Disabled.Padding = this.FrameworkStyle.Padding;
+            this.FrameworkStyle.Disabled.Margins = this.FrameworkStyle.Margins;
+            this.FrameworkStyle.Disabled.VerticalAlignment = this.FrameworkStyle.VerticalAlignment;
         }
 
         private ClearButtonStyle DefStyle
         {
             get
             {
-                return (ClearButtonStyle)this.ParentStyle;
+                return (ClearButtonStyle)this.DefaultStyle;
             }
         }
 
-        internal override void LoadStyle(StyleReader style)
+        internal override void LoadFromSettings(ThemeReader style)
         {
-            base.LoadStyle(style);
+            base.LoadFromSettings(style);
             // The sub-states are loaded first, and the base layout is copied onto them at the end,
             // so layout keys stored under Hot or Disabled are overwritten.
-            this.Hot.LoadStyle(style);
-            this.Disabled.LoadStyle(style);
+            this.Hot.LoadFromSettings(style);
+            this.Disabled.LoadFromSettings(style);
             ClearButtonStyle defStyle = this.DefStyle;
             // With no prototype there is no fallback style, so only the base and sub-state values
             // are loaded.
             if (defStyle != null)
             {
                 // Each key falls back to the prototype's value when the theme does not contain it.
-                this.Corners = style.GetInt(this._themeTreePrefix + @"\Corners", defStyle.Corners);
-                this.Image = style.GetImage(this._themeTreePrefix + @"\Image", defStyle.Image);
-                this.Margins = BaseStyle.GetThickness(style, this._themeTreePrefix + @"\Margins", defStyle.Margins);
-                this.Padding = BaseStyle.GetThickness(style, this._themeTreePrefix + @"\Padding", defStyle.Padding);
+                this.Corners = style.GetInt(this.SettingsPath + @"\Corners", defStyle.Corners);
+                this.Image = style.GetImage(this.SettingsPath + @"\Image", defStyle.Image);
+                this.Margins = BaseStyle.GetThickness(style, this.SettingsPath + @"\Margins", defStyle.Margins);
+                this.Padding = BaseStyle.GetThickness(style, this.SettingsPath + @"\Padding", defStyle.Padding);
             }
 
             // This runs after the base values have loaded, so the sub-states take the final
@@ -320,11 +320,11 @@ namespace C1.Win.FlexGrid
             this.InitializeDisabled();
         }
 
-        internal override void CopyFrom(C1.Framework.Style style)
+        internal override void CopyFromStyle(C1.Framework.Style style)
         {
-            base.CopyFrom(style);
-            this.Hot.CopyFrom(style.Hot);
-            this.Disabled.CopyFrom(style.Disabled);
+            base.CopyFromStyle(style);
+            this.Hot.CopyFromStyle(style.Hot);
+            this.Disabled.CopyFromStyle(style.Disabled);
 
             this.Corners = style.Corners.LeftTop;
             // The image is cloned, so this style does not share an Image instance with the source.
@@ -334,14 +334,14 @@ namespace C1.Win.FlexGrid
             this.Padding = style.Padding;
         }
 
-        internal override bool IsDefault
+        internal override bool IsDefaultStyle
         {
             get
             {
                 // The style counts as default only when every state and layout property matches
                 // the prototype. The designer uses this to decide whether to write the style at
                 // all.
-                return base.IsDefault &&
+                return base.IsDefaultStyle &&
                     !this.ShouldSerializeMargins() &&
                     !this.ShouldSerializePadding() &&
                     !this.ShouldSerializeCorners() &&
@@ -351,15 +351,15 @@ namespace C1.Win.FlexGrid
             }
         }
 
-        internal override BasePropStyle ParentStyle
+        internal override BasePropStyle DefaultStyle
         {
             get
             {
-                if (this.Prototype != null)
+                if (this.ThemeProvider != null)
                 {
                     // The parent is the ClearButton style of the prototype theme's native theme,
                     // looked up again on each access.
-                    return ((GroupPanelStyles)this.Prototype._nativeTheme).ClearButton;
+                    return ((GroupPanelStyles)this.ThemeProvider.CachedTheme).ClearButton;
                 }
                 return null;
             }

@@ -21,8 +21,8 @@ namespace C1.Win.FlexGrid
         {
             // The sub-state names follow this style's name, so the ParentStyle switch in
             // BaseGroupPanelCommonStyle can resolve "Common\Hot" and "Common\Disabled".
-            this.Style.Hot = new C1.Framework.Style(this.Name + @"\Hot");
-            this.Style.Disabled = new C1.Framework.Style(this.Name + @"\Disabled");
+            this.FrameworkStyle.Hot = new C1.Framework.Style(this.Name + @"\Hot");
+            this.FrameworkStyle.Disabled = new C1.Framework.Style(this.Name + @"\Disabled");
             this.Initialize();
         }
         /// <summary>
@@ -42,8 +42,8 @@ namespace C1.Win.FlexGrid
         internal GroupPanelCommonStyle(C1.Framework.Style prototype, string name)
             : base(prototype, name)
         {
-            this.Style.Hot.Name = this.Name + @"\Hot";
-            this.Style.Disabled.Name = this.Name + @"\Disabled";
+            this.FrameworkStyle.Hot.Name = this.Name + @"\Hot";
+            this.FrameworkStyle.Disabled.Name = this.Name + @"\Disabled";
             this.Initialize();
         }
 
@@ -69,22 +69,22 @@ namespace C1.Win.FlexGrid
             {
                 // This works only when Style is a TintedStyle. For any other style the cast gives
                 // null and the access throws.
-                return (this.Style as TintedStyle).TintColor;
+                return (this.FrameworkStyle as TintedStyle).TintColor;
             }
             set
             {
-                (this.Style as TintedStyle).TintColor = value;
+                (this.FrameworkStyle as TintedStyle).TintColor = value;
             }
         }
 
         internal bool ShouldSerializeDragMarkerColor()
         {
-            return !this.DragMarkerColor.Equals(((GroupPanelCommonStyle)this.ParentStyle).DragMarkerColor);
+            return !this.DragMarkerColor.Equals(((GroupPanelCommonStyle)this.DefaultStyle).DragMarkerColor);
         }
 
         internal void ResetDragMarkerColor()
         {
-            this.DragMarkerColor = ((GroupPanelCommonStyle)this.ParentStyle).DragMarkerColor;
+            this.DragMarkerColor = ((GroupPanelCommonStyle)this.DefaultStyle).DragMarkerColor;
         }
 
         /// <summary>
@@ -98,11 +98,11 @@ namespace C1.Win.FlexGrid
         {
             get
             {
-                return this.Style.Font;
+                return this.FrameworkStyle.Font;
             }
             set
             {
-                this.Style.Font = value;
+                this.FrameworkStyle.Font = value;
             }
         }
 
@@ -110,9 +110,9 @@ namespace C1.Win.FlexGrid
         {
             // A null font counts as default only when the prototype's font is null too.
             if (this.Font == null)
-                return ((GroupPanelCommonStyle)this.ParentStyle).Font != null;
+                return ((GroupPanelCommonStyle)this.DefaultStyle).Font != null;
             else
-                return !this.Font.Equals(((GroupPanelCommonStyle)this.ParentStyle).Font);
+                return !this.Font.Equals(((GroupPanelCommonStyle)this.DefaultStyle).Font);
         }
 
         internal void ResetFont()
@@ -133,22 +133,22 @@ namespace C1.Win.FlexGrid
         {
             get
             {
-                return this.Style.Padding;
+                return this.FrameworkStyle.Padding;
             }
             set
             {
-                this.Style.Padding = value;
+                this.FrameworkStyle.Padding = value;
             }
         }
 
         internal bool ShouldSerializePadding()
         {
-            return !this.Padding.Equals(((GroupPanelCommonStyle)this.ParentStyle).Padding);
+            return !this.Padding.Equals(((GroupPanelCommonStyle)this.DefaultStyle).Padding);
         }
 
         internal void ResetPadding()
         {
-            this.Padding = ((GroupPanelCommonStyle)this.ParentStyle).Padding;
+            this.Padding = ((GroupPanelCommonStyle)this.DefaultStyle).Padding;
         }
 
         /// <summary>
@@ -162,22 +162,22 @@ namespace C1.Win.FlexGrid
         {
             get
             {
-                return this.Style.Margins;
+                return this.FrameworkStyle.Margins;
             }
             set
             {
-                this.Style.Margins = value;
+                this.FrameworkStyle.Margins = value;
             }
         }
 
         internal bool ShouldSerializeMargins()
         {
-            return !this.Margins.Equals(((GroupPanelCommonStyle)this.ParentStyle).Margins);
+            return !this.Margins.Equals(((GroupPanelCommonStyle)this.DefaultStyle).Margins);
         }
 
         internal void ResetMargins()
         {
-            this.Margins = ((GroupPanelCommonStyle)this.ParentStyle).Margins;
+            this.Margins = ((GroupPanelCommonStyle)this.DefaultStyle).Margins;
         }
 
         /// <summary>
@@ -193,13 +193,13 @@ namespace C1.Win.FlexGrid
             {
                 // Each get returns a new wrapper over Style.Hot. Edits made through it change the
                 // shared style.
-                return new BaseGroupPanelCommonStyle(this.Style.Hot, @"Common\Hot") { Prototype = this.Prototype };
+                return new BaseGroupPanelCommonStyle(this.FrameworkStyle.Hot, @"Common\Hot") { ThemeProvider = this.ThemeProvider };
             }
             set
             {
                 if (this.Hot != null)
                 {
-                    this.Hot.CopyFrom(((BaseGroupPanelCommonStyle)value).Style);
+                    this.Hot.CopyFromStyle(((BaseGroupPanelCommonStyle)value).FrameworkStyle);
                 }
                 // Font, padding and margins are copied back from the base style after the copy, so
                 // Hot cannot keep its own values for them.
@@ -209,12 +209,12 @@ namespace C1.Win.FlexGrid
 
         internal bool ShouldSerializeHot()
         {
-            return !this.Hot.IsDefault;
+            return !this.Hot.IsDefaultStyle;
         }
 
         internal void ResetHot()
         {
-            this.Hot.ResetDefaults();
+            this.Hot.CopyFromBaseStyle();
         }
 
         /// <summary>
@@ -228,13 +228,13 @@ namespace C1.Win.FlexGrid
         {
             get
             {
-                return new BaseGroupPanelCommonStyle(this.Style.Disabled, @"Common\Disabled"){ Prototype = this.Prototype};
+                return new BaseGroupPanelCommonStyle(this.FrameworkStyle.Disabled, @"Common\Disabled"){ ThemeProvider = this.ThemeProvider};
             }
             set
             {
                 if (this.Disabled != null)
                 {
-                    this.Disabled.CopyFrom(((BaseGroupPanelCommonStyle)value).Style);
+                    this.Disabled.CopyFromStyle(((BaseGroupPanelCommonStyle)value).FrameworkStyle);
                 }
                 this.InitializeDisabled();
             }
@@ -242,12 +242,12 @@ namespace C1.Win.FlexGrid
 
         internal bool ShouldSerializeDisabled()
         {
-            return !this.Disabled.IsDefault;
+            return !this.Disabled.IsDefaultStyle;
         }
 
         internal void ResetDisabled()
         {
-            this.Disabled.ResetDefaults();
+            this.Disabled.CopyFromBaseStyle();
         }
 
         /// <summary>
@@ -259,11 +259,11 @@ namespace C1.Win.FlexGrid
         {
             get
             {
-                return this.Style.BackImage;
+                return this.FrameworkStyle.BackImage;
             }
             set
             {
-                this.Style.BackImage = value;
+                this.FrameworkStyle.BackImage = value;
             }
         }
 
@@ -276,7 +276,7 @@ namespace C1.Win.FlexGrid
         {
             get
             {
-                return this.Style.BackImageScaling;
+                return this.FrameworkStyle.BackImageScaling;
             }
             set
             {
@@ -284,10 +284,10 @@ namespace C1.Win.FlexGrid
                 // GdiPlus returns GrowInSize.
                 if (value == ImageScaling.GdiPlus)
                 {
-                    this.Style.BackImageScaling = ImageScaling.GrowInSize;
+                    this.FrameworkStyle.BackImageScaling = ImageScaling.GrowInSize;
                 }
                 else
-                    this.Style.BackImageScaling = value;
+                    this.FrameworkStyle.BackImageScaling = value;
             }
         }
 
@@ -300,11 +300,11 @@ namespace C1.Win.FlexGrid
         {
             get
             {
-                return this.Style.BackImageAlignment;
+                return this.FrameworkStyle.BackImageAlignment;
             }
             set
             {
-                this.Style.BackImageAlignment = value;
+                this.FrameworkStyle.BackImageAlignment = value;
             }
         }
         #endregion
@@ -316,45 +316,45 @@ namespace C1.Win.FlexGrid
         /// </summary>
         private void InitializeHot()
         {
-            this.Style.Hot.Font = this.Style.Font;
-            this.Style.Hot.Padding = this.Style.Padding;
-            this.Style.Hot.Margins = this.Style.Margins;
+            this.FrameworkStyle.Hot.Font = this.FrameworkStyle.Font;
+            this.FrameworkStyle.Hot.Padding = this.FrameworkStyle.Padding;
+            this.FrameworkStyle.Hot.Margins = this.FrameworkStyle.Margins;
         }
 
         private void InitializeDisabled()
         {
-            this.Style.Disabled.Font = this.Style.Font;
-            this.Style.Disabled.Padding = this.Style.Padding;
-            this.Style.Disabled.Margins = this.Style.Margins;
+            this.FrameworkStyle.Disabled.Font = this.FrameworkStyle.Font;
+            this.FrameworkStyle.Disabled.Padding = this.FrameworkStyle.Padding;
+            this.FrameworkStyle.Disabled.Margins = this.FrameworkStyle.Margins;
         }
 
         private GroupPanelCommonStyle DefStyle
         {
             get
             {
-                return (GroupPanelCommonStyle)this.ParentStyle;
+                return (GroupPanelCommonStyle)this.DefaultStyle;
             }
         }
 
-        internal override BasePropStyle ParentStyle
+        internal override BasePropStyle DefaultStyle
         {
             get
             {
-                if (this.Prototype != null)
+                if (this.ThemeProvider != null)
                 {
-                    return ((GroupPanelStyles)this.Prototype._nativeTheme).Common;
+                    return ((GroupPanelStyles)this.ThemeProvider.CachedTheme).Common;
                 }
                 return null;
             }
         }
 
-        internal override bool IsDefault
+        internal override bool IsDefaultStyle
         {
             get
             {
                 // DragMarkerColor is checked only on the base style. The Hot and Disabled wrappers
                 // are judged by their own IsDefault.
-                return base.IsDefault &&
+                return base.IsDefaultStyle &&
                     !this.ShouldSerializeDragMarkerColor() &&
                     !this.ShouldSerializeMargins() &&
                     !this.ShouldSerializePadding() &&
@@ -364,11 +364,11 @@ namespace C1.Win.FlexGrid
             }
         }
 
-        internal override void CopyFrom(C1.Framework.Style style)
+        internal override void CopyFromStyle(C1.Framework.Style style)
         {
-            base.CopyFrom(style);
-            this.Hot.CopyFrom(style.Hot);
-            this.Disabled.CopyFrom(style.Disabled);
+            base.CopyFromStyle(style);
+            this.Hot.CopyFromStyle(style.Hot);
+            this.Disabled.CopyFromStyle(style.Disabled);
 
             // The font is assigned by reference and is not cloned.
             this.Font = style.Font;
@@ -376,22 +376,22 @@ namespace C1.Win.FlexGrid
             this.Padding = style.Padding;
         }
 
-        internal override void LoadStyle(StyleReader style)
+        internal override void LoadFromSettings(ThemeReader style)
         {
-            base.LoadStyle(style);
+            base.LoadFromSettings(style);
             // The sub-states load first. Font, padding and margins are then overwritten from the
             // base style at the end.
-            this.Hot.LoadStyle(style);
-            this.Disabled.LoadStyle(style);
+            this.Hot.LoadFromSettings(style);
+            this.Disabled.LoadFromSettings(style);
             GroupPanelCommonStyle defStyle = this.DefStyle;
             if (defStyle != null)
             {
                 // Each key falls back to the prototype's value when the theme does not contain it.
                 // Without a prototype these properties are not loaded.
-                this.DragMarkerColor = BaseStyle.GetColor(style, this._themeTreePrefix + @"\DragMarkerColor", defStyle.DragMarkerColor);
-                this.Font = BaseStyle.GetFont(style, this._themeTreePrefix + @"\Font", defStyle.Font);
-                this.Margins = BaseStyle.GetThickness(style, this._themeTreePrefix + @"\Margins", defStyle.Margins);
-                this.Padding = BaseStyle.GetThickness(style, this._themeTreePrefix + @"\Padding", defStyle.Padding);
+                this.DragMarkerColor = BaseStyle.GetColor(style, this.SettingsPath + @"\DragMarkerColor", defStyle.DragMarkerColor);
+                this.Font = BaseStyle.GetFont(style, this.SettingsPath + @"\Font", defStyle.Font);
+                this.Margins = BaseStyle.GetThickness(style, this.SettingsPath + @"\Margins", defStyle.Margins);
+                this.Padding = BaseStyle.GetThickness(style, this.SettingsPath + @"\Padding", defStyle.Padding);
             }
 
             this.InitializeHot();

@@ -47,23 +47,23 @@ namespace C1.Win.FlexGrid
                 // Each access wraps the stored "Common" style in a new object. Edits made through
                 // it change the theme's stored style.
                 var result = new GroupPanelCommonStyle(this.GetStyle("Common"));
-                result.Prototype = this._prototype;
+                result.ThemeProvider = this.Provider;
                 return result;
             }
             set
             {
-                this.SetStyle(((GroupPanelCommonStyle)value).Style, "Common");
+                this.SetStyle(((GroupPanelCommonStyle)value).FrameworkStyle, "Common");
             }
         }
 
         internal bool ShouldSerializeCommon()
         {
-            return !this.Common.IsDefault;
+            return !this.Common.IsDefaultStyle;
         }
 
         internal void ResetCommon()
         {
-            this.Common.ResetDefaults();
+            this.Common.CopyFromBaseStyle();
         }
 
         /// <summary>
@@ -78,12 +78,12 @@ namespace C1.Win.FlexGrid
             get
             {
                 var result = new GroupStyle(this.GetStyle("Group"));
-                result.Prototype = this._prototype;
+                result.ThemeProvider = this.Provider;
                 return result;
             }
             set
             {
-                this.SetStyle(((GroupStyle)value).Style, "Group");
+                this.SetStyle(((GroupStyle)value).FrameworkStyle, "Group");
             }
         }
 
@@ -95,7 +95,7 @@ namespace C1.Win.FlexGrid
 
         internal void ResetGroup()
         {
-            this.Group.ResetDefaults();
+            this.Group.CopyFromBaseStyle();
         }
 
         /// <summary>
@@ -110,23 +110,23 @@ namespace C1.Win.FlexGrid
             get
             {
                 var result = new ClearButtonStyle(this.GetStyle("ClearButton"));
-                result.Prototype = this._prototype;
+                result.ThemeProvider = this.Provider;
                 return result;
             }
             set
             {
-                this.SetStyle(((ClearButtonStyle)value).Style, "ClearButton");
+                this.SetStyle(((ClearButtonStyle)value).FrameworkStyle, "ClearButton");
             }
         }
 
         internal bool ShouldSerializeClearButton()
         {
-            return !this.ClearButton.IsDefault;
+            return !this.ClearButton.IsDefaultStyle;
         }
 
         internal void ResetClearButton()
         {
-            this.ClearButton.ResetDefaults();
+            this.ClearButton.CopyFromBaseStyle();
         }
         #endregion
 
@@ -135,31 +135,31 @@ namespace C1.Win.FlexGrid
         {
             // Property-change notifications are held back while the three styles are copied, and
             // one "GroupPanelStyles" notice is raised at the end.
-            this._raisePropertyChanged = false;
+            this.NotificationsEnabled = false;
             // Copying works on the stored styles and leaves the prototype's styles unchanged.
             // Clear button images are cloned during this copy.
-            this.Common.CopyFrom(prototype.Common.Style);
-            this.Group.CopyFrom(prototype.Group.Style);
-            this.ClearButton.CopyFrom(prototype.ClearButton.Style);
-            this._raisePropertyChanged = true;
+            this.Common.CopyFromStyle(prototype.Common.FrameworkStyle);
+            this.Group.CopyFromStyle(prototype.Group.FrameworkStyle);
+            this.ClearButton.CopyFromStyle(prototype.ClearButton.FrameworkStyle);
+            this.NotificationsEnabled = true;
             this.OnPropertyChanged(this, new PropertyChangedEventArgs("GroupPanelStyles"));
         }
 
-        internal override void ApplyBaseFont(System.Drawing.Font font)
+        internal override void ApplyFont(System.Drawing.Font font)
         {
             // The base font goes only to Common. Its Hot and Disabled states pick it up only when
             // InitializeHot or InitializeDisabled runs next.
             this.Common.Font = font;
         }
 
-        internal override bool IsDefault
+        internal override bool IsInitialized
         {
             get
             {
                 return
-                    this.Common.IsDefault &&
+                    this.Common.IsDefaultStyle &&
                     this.Group.IsDefaultStyle &&
-                    this.ClearButton.IsDefault;
+                    this.ClearButton.IsDefaultStyle;
             }
         }
 
@@ -170,22 +170,22 @@ namespace C1.Win.FlexGrid
         {
             // The same pattern as Initialize: three resets raise one change notice, not one for
             // each style.
-            this._raisePropertyChanged = false;
-            this.Common.ResetDefaults();
-            this.Group.ResetDefaults();
-            this.ClearButton.ResetDefaults();
-            this._raisePropertyChanged = true;
+            this.NotificationsEnabled = false;
+            this.Common.CopyFromBaseStyle();
+            this.Group.CopyFromBaseStyle();
+            this.ClearButton.CopyFromBaseStyle();
+            this.NotificationsEnabled = true;
             this.OnPropertyChanged(this, new PropertyChangedEventArgs("GroupPanelStyles"));
         }
 
-        internal override void LoadStyles(StyleReader style)
+        internal override void LoadFromSettings(ThemeReader style)
         {
-            this._raisePropertyChanged = false;
-            this.Common.LoadStyle(style);
+            this.NotificationsEnabled = false;
+            this.Common.LoadFromSettings(style);
             // Group loads through LoadFrom rather than LoadStyle.
-            this.Group.LoadFrom(style);
-            this.ClearButton.LoadStyle(style);
-            this._raisePropertyChanged = true;
+            this.Group.LoadFromSettings(style);
+            this.ClearButton.LoadFromSettings(style);
+            this.NotificationsEnabled = true;
             this.OnPropertyChanged(this, new PropertyChangedEventArgs("GroupPanelStyles"));
         }
         #endregion

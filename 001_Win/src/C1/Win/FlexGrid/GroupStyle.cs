@@ -18,9 +18,9 @@ namespace C1.Win.FlexGrid
 		internal GroupStyle(string name)
 			: base(name)
 		{
-			style.Hot = new C1.Framework.Style(Name + "\\Hot");
-			style.Pressed = new C1.Framework.Style(Name + "\\Pressed");
-			style.Disabled = new C1.Framework.Style(Name + "\\Disabled");
+			FrameworkStyle.Hot = new C1.Framework.Style(Name + "\\Hot");
+			FrameworkStyle.Pressed = new C1.Framework.Style(Name + "\\Pressed");
+			FrameworkStyle.Disabled = new C1.Framework.Style(Name + "\\Disabled");
 
 			// Initialize runs after the state styles exist because it copies layout into them.
 			Initialize();
@@ -52,9 +52,9 @@ namespace C1.Win.FlexGrid
 		/// </summary>
 		void Initialize()
 		{
-			if (style != null)
+			if (FrameworkStyle != null)
 			{
-				style.VerticalAlignment = Framework.Alignment.Bottom;
+				FrameworkStyle.VerticalAlignment = Framework.Alignment.Bottom;
 			}
 
 			HotCore();
@@ -76,8 +76,8 @@ namespace C1.Win.FlexGrid
 		[DesignerSerializationVisibility(DesignerSerializationVisibility.Visible)]
 		public virtual int Corners
 		{
-			get { return style.Corners.LeftTop; }
-			set { style.Corners = new Corners(value); }
+			get { return FrameworkStyle.Corners.LeftTop; }
+			set { FrameworkStyle.Corners = new Corners(value); }
 		}
 
 		internal bool ShouldSerializeCorners()
@@ -99,8 +99,8 @@ namespace C1.Win.FlexGrid
 		[DesignerSerializationVisibility(DesignerSerializationVisibility.Visible)]
 		public virtual Thickness Padding
 		{
-			get { return style.Padding; }
-			set { style.Padding = value; }
+			get { return FrameworkStyle.Padding; }
+			set { FrameworkStyle.Padding = value; }
 		}
 
 		internal bool ShouldSerializePadding()
@@ -120,8 +120,8 @@ namespace C1.Win.FlexGrid
 		[DesignerSerializationVisibility(DesignerSerializationVisibility.Visible)]
 		public virtual Thickness Margins
 		{
-			get { return style.Margins; }
-			set { style.Margins = value; }
+			get { return FrameworkStyle.Margins; }
+			set { FrameworkStyle.Margins = value; }
 		}
 
 		internal bool ShouldSerializeMargins()
@@ -147,8 +147,8 @@ namespace C1.Win.FlexGrid
 		{
 			get
 			{
-				BaseGroupStyle cs = new BaseGroupStyle(style.Hot, "Group\\Hot");
-				cs.component = this.component;
+				BaseGroupStyle cs = new BaseGroupStyle(FrameworkStyle.Hot, "Group\\Hot");
+				cs.ThemeProvider = this.ThemeProvider;
 				return cs;
 			}
 			set
@@ -157,7 +157,7 @@ namespace C1.Win.FlexGrid
 				// settings are copied in rather than replacing the object.
 				if (Hot != null)
 				{
-					Hot.CopyFrom(value.style);
+					Hot.CopyFromStyle(value.FrameworkStyle);
 				}
 
 				// Reapplies the shared layout, so copied values cannot give the Hot state its own
@@ -172,7 +172,7 @@ namespace C1.Win.FlexGrid
 		}
 		internal void ResetHot()
 		{
-			Hot.ResetProps();
+			Hot.CopyFromBaseStyle();
 		}
 
 		#endregion
@@ -185,15 +185,15 @@ namespace C1.Win.FlexGrid
 		{
 			get
 			{
-				BaseGroupStyle cs = new BaseGroupStyle(style.Pressed, "Group\\Pressed");
-				cs.component = this.component;
+				BaseGroupStyle cs = new BaseGroupStyle(FrameworkStyle.Pressed, "Group\\Pressed");
+				cs.ThemeProvider = this.ThemeProvider;
 				return cs;
 			}
 			set
 			{
 				if (Pressed != null)
 				{
-					Pressed.CopyFrom(value.style);
+					Pressed.CopyFromStyle(value.FrameworkStyle);
 				}
 
 				PressedCore();
@@ -206,7 +206,7 @@ namespace C1.Win.FlexGrid
 		}
 		internal void ResetPressed()
 		{
-			Pressed.ResetProps();
+			Pressed.CopyFromBaseStyle();
 		}
 		#endregion
 
@@ -218,15 +218,15 @@ namespace C1.Win.FlexGrid
 		{
 			get
 			{
-				BaseGroupStyle cs = new BaseGroupStyle(style.Disabled, "Group\\Disabled");
-				cs.component = this.component;
+				BaseGroupStyle cs = new BaseGroupStyle(FrameworkStyle.Disabled, "Group\\Disabled");
+				cs.ThemeProvider = this.ThemeProvider;
 				return cs;
 			}
 			set
 			{
 				if (Disabled != null)
 				{
-					Disabled.CopyFrom(value.style);
+					Disabled.CopyFromStyle(value.FrameworkStyle);
 				}
 
 				DisabledCore();
@@ -239,7 +239,7 @@ namespace C1.Win.FlexGrid
 		}
 		internal void ResetDisabled()
 		{
-			Disabled.ResetProps();
+			Disabled.CopyFromBaseStyle();
 		}
 
 		#endregion
@@ -254,34 +254,34 @@ namespace C1.Win.FlexGrid
 		/// </summary>
 		void HotCore()
 		{
-			style.Hot.Corners = style.Corners;
-			style.Hot.Padding = style.Padding;
-			style.Hot.Margins = style.Margins;
+			FrameworkStyle.Hot.Corners = FrameworkStyle.Corners;
+			FrameworkStyle.Hot.Padding = FrameworkStyle.Padding;
+			FrameworkStyle.Hot.Margins = FrameworkStyle.Margins;
 
-			style.Hot.VerticalAlignment = style.VerticalAlignment;
+			FrameworkStyle.Hot.VerticalAlignment = FrameworkStyle.VerticalAlignment;
 		}
 
 		void PressedCore()
 		{
-			style.Pressed.Corners = style.Corners;
-			style.Pressed.Padding = style.Padding;
-			style.Pressed.Margins = style.Margins;
+			FrameworkStyle.Pressed.Corners = FrameworkStyle.Corners;
+			FrameworkStyle.Pressed.Padding = FrameworkStyle.Padding;
+			FrameworkStyle.Pressed.Margins = FrameworkStyle.Margins;
 
-			style.Pressed.VerticalAlignment = style.VerticalAlignment;
+			FrameworkStyle.Pressed.VerticalAlignment = FrameworkStyle.VerticalAlignment;
 		}
 
 		void DisabledCore()
 		{
-			style.Disabled.Corners = style.Corners;
-			style.Disabled.Padding = style.Padding;
-			style.Disabled.Margins = style.Margins;
+			FrameworkStyle.Disabled.Corners = FrameworkStyle.Corners;
+			FrameworkStyle.Disabled.Padding = FrameworkStyle.Padding;
+			FrameworkStyle.Disabled.Margins = FrameworkStyle.Margins;
 
-			style.Disabled.VerticalAlignment = style.VerticalAlignment;
+			FrameworkStyle.Disabled.VerticalAlignment = FrameworkStyle.VerticalAlignment;
 		}
 
 		#endregion
 
-		private GroupStyle defaultChrome { get { return (GroupStyle)PropertyStyle; } }
+		private GroupStyle defaultChrome { get { return (GroupStyle)DefaultStyle; } }
 
 		#region Internal methods
 
@@ -289,22 +289,22 @@ namespace C1.Win.FlexGrid
 		/// State styles load first; layout values then load with the panel defaults as fallback,
 		/// and the Core calls overwrite any layout a state style loaded.
 		/// </summary>
-		internal override void LoadFrom(StyleReader other)
+		internal override void LoadFromSettings(ThemeReader other)
 		{
-			base.LoadFrom(other);
+			base.LoadFromSettings(other);
 
-			Hot.LoadFrom(other);
-			Pressed.LoadFrom(other);
-			Disabled.LoadFrom(other);
+			Hot.LoadFromSettings(other);
+			Pressed.LoadFromSettings(other);
+			Disabled.LoadFromSettings(other);
 
 			// With no owning component there are no defaults, so layout values are left unchanged.
 			GroupStyle def = defaultChrome;
 
 			if (def != null)
 			{
-				this.Margins = GetThickness(other, this.namespaceName + "\\Margins", def.Margins);
-				this.Padding = GetThickness(other, this.namespaceName + "\\Padding", def.Padding);
-				this.Corners = other.GetInt(this.namespaceName + "\\Corners", def.Corners);
+				this.Margins = GetThickness(other, this.SettingsPath + "\\Margins", def.Margins);
+				this.Padding = GetThickness(other, this.SettingsPath + "\\Padding", def.Padding);
+				this.Corners = other.GetInt(this.SettingsPath + "\\Corners", def.Corners);
 			}
 
 			HotCore();
@@ -316,13 +316,13 @@ namespace C1.Win.FlexGrid
 		/// Unlike LoadFrom, this does not call the Core methods, so state layouts keep the values
 		/// copied from the other style.
 		/// </summary>
-		internal override void CopyFrom(C1.Framework.Style other)
+		internal override void CopyFromStyle(C1.Framework.Style other)
 		{
-			base.CopyFrom(other);
+			base.CopyFromStyle(other);
 
-			Hot.CopyFrom(other.Hot);
-			Pressed.CopyFrom(other.Pressed);
-			Disabled.CopyFrom(other.Disabled);
+			Hot.CopyFromStyle(other.Hot);
+			Pressed.CopyFromStyle(other.Pressed);
+			Disabled.CopyFromStyle(other.Disabled);
 
 			this.Margins = other.Margins;
 			this.Padding = other.Padding;
@@ -337,13 +337,13 @@ namespace C1.Win.FlexGrid
 			get { return base.IsDefaultStyle && !ShouldSerializeMargins() && !ShouldSerializePadding() && !ShouldSerializeCorners() && !ShouldSerializeHot() && !ShouldSerializePressed() && !ShouldSerializeDisabled(); }
 		}
 
-		internal override BasePropStyle PropertyStyle
+		internal override BasePropStyle DefaultStyle
 		{
 			get
 			{
-				if (component != null)
+				if (ThemeProvider != null)
 				{
-					return ((GroupPanelStyles)component.Styles).Group;
+					return ((GroupPanelStyles)ThemeProvider.CachedTheme).Group;
 				}
 
 				return null;
