@@ -7,7 +7,8 @@ namespace Example
     partial class MainForm
     {
         // Part 001: a grid bound to a table with repeated countries, cities and products, and the
-        // group panel above it (drag a column header onto the panel to group by that column).
+        // group panel above it (drag a column header onto the panel to group by that column; at most
+        // two groups, grouped columns hidden).
         static Control Part001()
         {
             var table = new DataTable();
@@ -29,6 +30,8 @@ namespace Example
             host.Controls.Add(grid);
             host.Controls.Add(panel);
             panel.FlexGrid = grid;
+            panel.MaxGroups = 2;
+            panel.HideGroupedColumns = true;
             return host;
         }
     }

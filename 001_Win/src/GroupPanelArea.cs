@@ -736,7 +736,7 @@ internal class EmptyStateElement : TextElement
 		// Starting from the group item style and then taking the font and colour of the common
 		// style makes the empty-state text appear as plain panel text, with no border or
 		// background.
-		this.Style = this.GroupPanelStyles.GetStyle(this.GroupPanelStyles.Group.Name);
+		this.Style = this.GroupPanelStyles.CloneStyle(this.GroupPanelStyles.GetStyle(this.GroupPanelStyles.Group.Name));
 		Style s = this.GroupPanelStyles.GetStyle(this.GroupPanelStyles.Common.Name);
 		this.Style.Font = s.Font;
 		this.Style.ForeColor = s.ForeColor;
