@@ -46,7 +46,7 @@ public class LanmeTiaPanel : Control, ISupportInitialize, IC1ThemeControl
         this.InitXView();
         if (checkLicense)
         {
-            C1.Util.Licensing.ProviderInfo.b(typeof(LanmeTiaPanel), this);
+            C1.Util.Licensing.ProviderInfo.RequestLicense(typeof(LanmeTiaPanel), this);
         }
         this.AttachEventHandler();
     }
@@ -237,7 +237,7 @@ public class LanmeTiaPanel : Control, ISupportInitialize, IC1ThemeControl
     /// </summary>
     public virtual void BeginInit()
     {
-        Categories.b();
+        Categories.BeginRebuild();
     }
 
     /// <summary>
@@ -245,7 +245,7 @@ public class LanmeTiaPanel : Control, ISupportInitialize, IC1ThemeControl
     /// </summary>
     public virtual void EndInit()
     {
-        Categories.c(this.DesignMode);
+        Categories.EndRebuild(this.DesignMode);
     }
 
     /// <summary>
