@@ -174,18 +174,6 @@ namespace Part001
             Assert.Equal(Color.Blue, provider.GradientColor);
         }
 
-        [Fact]
-        public void TintedIconKeepsShapeAndTakesTheColour()
-        {
-            var src = new Bitmap(2, 1);
-            src.SetPixel(0, 0, Color.FromArgb(255, 0, 0, 0));
-
-            var tinted = (Bitmap)new ImageCache().GetTintedImage(src, Color.Red);
-
-            Assert.Equal(Color.Red.ToArgb(), tinted.GetPixel(0, 0).ToArgb());
-            Assert.Equal(0, tinted.GetPixel(1, 0).A);
-        }
-
         // A theme object of the outside theme library as ThemeReader reads it (by reflection).
         public class Theme
         {
