@@ -11,7 +11,8 @@ namespace Example
     {
         // Part 012: a multi-column combo bound to a table of fruit and vegetables (Id, Name, Kind,
         // Price; shows Name, value Id; grouped by Kind; search highlights matches), and an unbound
-        // one filled with AddItem (Code, Description; one item removed again; typing filters; styled drop-down).
+        // one filled with AddItem (Code, Description; one item removed again; typing filters;
+        // styled drop-down).
         static Control Part012()
         {
             var table = new DataTable();
