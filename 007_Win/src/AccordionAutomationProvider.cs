@@ -61,8 +61,8 @@ internal class AccordionAutomationProvider : IRawElementProviderFragmentRoot, IR
         _owner.Pages.CollectionChanged += OnOwnerCollectionChanged;
         for (int i = 0; i < _owner.Pages.Count; i++)
         {
-            _owner.Pages[i].PageElement.AttachProvider();
-            AccordionPageProvider accessibleC1AccordionPage = _owner.Pages[i].PageElement.AccessibleC1AccordionPage;
+            _owner.Pages[i].Element.EnsurePageLayout();
+            AccordionPageProvider accessibleC1AccordionPage = _owner.Pages[i].Element.PageLayout;
             UiAutomationExt.RaiseUiaEvent(this, new StructureChangedEventArgs(StructureChangeType.ChildAdded, accessibleC1AccordionPage.GetRuntimeId()));
         }
         UiAutomationExt.RaiseUiaEvent(this, new AutomationPropertyChangedEventArgs(AutomationElementIdentifiers.IsOffscreenProperty, true, false));
@@ -87,8 +87,8 @@ internal class AccordionAutomationProvider : IRawElementProviderFragmentRoot, IR
         _owner.Pages.CollectionChanged -= OnOwnerCollectionChanged;
         for (int i = 0; i < _owner.Pages.Count; i++)
         {
-            _owner.Pages[i].PageElement.AccessibleC1AccordionPage?.Detach();
-            _owner.Pages[i].PageElement.AccessibleC1AccordionPage = null;
+            _owner.Pages[i].Element.PageLayout?.Detach();
+            _owner.Pages[i].Element.PageLayout = null;
         }
         IsAttached = false;
     }
@@ -102,13 +102,13 @@ internal class AccordionAutomationProvider : IRawElementProviderFragmentRoot, IR
     {
         if (e.OldActivePage != null)
         {
-            UiAutomationExt.RaiseUiaEvent(e.OldActivePage.PageElement.AccessibleC1AccordionPage, SelectionItemPattern.ElementRemovedFromSelectionEvent, null);
+            UiAutomationExt.RaiseUiaEvent(e.OldActivePage.Element.PageLayout, SelectionItemPattern.ElementRemovedFromSelectionEvent, null);
         }
         if (e.NewActivePage != null)
         {
             _isSelectionRequired = true;
-            e.NewActivePage.PageElement.AccessibleC1AccordionPage.SetFocus();
-            UiAutomationExt.RaiseUiaEvent(e.NewActivePage.PageElement.AccessibleC1AccordionPage, SelectionItemPattern.ElementSelectedEvent, null);
+            e.NewActivePage.Element.PageLayout.SetFocus();
+            UiAutomationExt.RaiseUiaEvent(e.NewActivePage.Element.PageLayout, SelectionItemPattern.ElementSelectedEvent, null);
         }
         else
         {
@@ -157,12 +157,12 @@ internal class AccordionAutomationProvider : IRawElementProviderFragmentRoot, IR
         (from p in _owner.Pages
          select p).ToList().ForEach(delegate (C1AccordionPage p)
          {
-             p.PageElement.AccessibleC1AccordionPage.UpdateOffscreenState(true);
+             p.Element.PageLayout.UpdateOffscreenState(true);
          });
         (from p in _owner.Pages
          select p).ToList().ForEach(delegate (C1AccordionPage p)
          {
-             p.PageElement.AccessibleC1AccordionPage.UpdateBoundingRectangle(true);
+             p.Element.PageLayout.UpdateBoundingRectangle(true);
          });
     }
 
@@ -171,12 +171,12 @@ internal class AccordionAutomationProvider : IRawElementProviderFragmentRoot, IR
         (from p in _owner.Pages
          select p).ToList().ForEach(delegate (C1AccordionPage p)
          {
-             p.PageElement.AccessibleC1AccordionPage.UpdateOffscreenState(true);
+             p.Element.PageLayout.UpdateOffscreenState(true);
          });
         (from p in _owner.Pages
          select p).ToList().ForEach(delegate (C1AccordionPage p)
          {
-             p.PageElement.AccessibleC1AccordionPage.UpdateBoundingRectangle(true);
+             p.Element.PageLayout.UpdateBoundingRectangle(true);
          });
     }
 
@@ -190,12 +190,12 @@ internal class AccordionAutomationProvider : IRawElementProviderFragmentRoot, IR
         (from p in _owner.Pages
          select p).ToList().ForEach(delegate (C1AccordionPage p)
          {
-             p.PageElement.AccessibleC1AccordionPage.UpdateOffscreenState(true);
+             p.Element.PageLayout.UpdateOffscreenState(true);
          });
         (from p in _owner.Pages
          select p).ToList().ForEach(delegate (C1AccordionPage p)
          {
-             p.PageElement.AccessibleC1AccordionPage.UpdateBoundingRectangle(true);
+             p.Element.PageLayout.UpdateBoundingRectangle(true);
          });
     }
 
@@ -224,7 +224,7 @@ internal class AccordionAutomationProvider : IRawElementProviderFragmentRoot, IR
                 {
                     foreach (C1AccordionPage newItem in e.NewItems)
                     {
-                        AccordionPageProvider accessibleC1AccordionPage = newItem.PageElement.AccessibleC1AccordionPage;
+                        AccordionPageProvider accessibleC1AccordionPage = newItem.Element.PageLayout;
                         UiAutomationExt.RaiseUiaEvent(this, new StructureChangedEventArgs(StructureChangeType.ChildrenInvalidated, accessibleC1AccordionPage.GetRuntimeId()));
                     }
                 }
@@ -242,10 +242,10 @@ internal class AccordionAutomationProvider : IRawElementProviderFragmentRoot, IR
                 {
                     foreach (C1AccordionPage page in _owner.Pages)
                     {
-                        AccordionPage child = page.PageElement;
-                        UiAutomationExt.RaiseUiaEvent(this, new StructureChangedEventArgs(StructureChangeType.ChildRemoved, child.AccessibleC1AccordionPage.GetRuntimeId()));
-                        child.AccessibleC1AccordionPage.Detach();
-                        page.CloseButtonProvider.Detach();
+                        AccordionPage child = page.Element;
+                        UiAutomationExt.RaiseUiaEvent(this, new StructureChangedEventArgs(StructureChangeType.ChildRemoved, child.PageLayout.GetRuntimeId()));
+                        child.PageLayout.Detach();
+                        page.AutomationProvider.Unsubscribe();
                     }
                     break;
                 }
@@ -256,8 +256,8 @@ internal class AccordionAutomationProvider : IRawElementProviderFragmentRoot, IR
     {
         foreach (C1AccordionPage oldItem in e.OldItems)
         {
-            oldItem.PageElement.AccessibleC1AccordionPage.Detach();
-            oldItem.CloseButtonProvider.Detach();
+            oldItem.Element.PageLayout.Detach();
+            oldItem.AutomationProvider.Unsubscribe();
         }
     }
 
@@ -269,10 +269,10 @@ internal class AccordionAutomationProvider : IRawElementProviderFragmentRoot, IR
     {
         foreach (C1AccordionPage newItem in e.NewItems)
         {
-            AccordionPage child = newItem.PageElement;
-            child.AttachProvider();
-            newItem.AttachCloseButtonProvider();
-            AccordionPageProvider accessibleC1AccordionPage = child.AccessibleC1AccordionPage;
+            AccordionPage child = newItem.Element;
+            child.EnsurePageLayout();
+            newItem.EnsureAutomationProvider();
+            AccordionPageProvider accessibleC1AccordionPage = child.PageLayout;
             UiAutomationExt.RaiseUiaEvent(this, new StructureChangedEventArgs(StructureChangeType.ChildAdded, accessibleC1AccordionPage.GetRuntimeId()));
         }
     }
@@ -393,7 +393,7 @@ internal class AccordionAutomationProvider : IRawElementProviderFragmentRoot, IR
         {
             return null;
         }
-        return _owner.ActivePage.PageElement.AccessibleC1AccordionPage;
+        return _owner.ActivePage.Element.PageLayout;
     }
 
     /// <summary>
@@ -432,7 +432,7 @@ internal class AccordionAutomationProvider : IRawElementProviderFragmentRoot, IR
         IRawElementProviderFragment[] array = new IRawElementProviderFragment[pages.Count];
         for (int i = 0; i < pages.Count; i++)
         {
-            array[i] = _owner.Pages[i].PageElement.AccessibleC1AccordionPage;
+            array[i] = _owner.Pages[i].Element.PageLayout;
         }
         return array;
     }
@@ -455,7 +455,7 @@ internal class AccordionAutomationProvider : IRawElementProviderFragmentRoot, IR
         for (int i = 0; i < pages.Count; i++)
         {
             C1AccordionPage page = pages[i];
-            AccordionPageProvider accessibleC1AccordionPage = page.PageElement.AccessibleC1AccordionPage;
+            AccordionPageProvider accessibleC1AccordionPage = page.Element.PageLayout;
             if (accessibleC1AccordionPage == null)
             {
                 continue;
@@ -499,7 +499,7 @@ internal class AccordionAutomationProvider : IRawElementProviderFragmentRoot, IR
             return null;
         }
         List<IRawElementProviderSimple> list = new List<IRawElementProviderSimple>();
-        list.Add(_owner.ActivePage.PageElement.AccessibleC1AccordionPage);
+        list.Add(_owner.ActivePage.Element.PageLayout);
         return list.ToArray();
     }
 
@@ -684,7 +684,7 @@ internal class AccordionAutomationProvider : IRawElementProviderFragmentRoot, IR
     {
         if (page != null)
         {
-            _owner.ScrollIntoView(page.PageElement);
+            _owner.ScrollIntoView(page.Element);
         }
     }
 
@@ -698,7 +698,7 @@ internal class AccordionAutomationProvider : IRawElementProviderFragmentRoot, IR
             int num = _owner.GetFirstEnabledPageIndex();
             if (num >= 0)
             {
-                return _owner.Pages[num].PageElement.AccessibleC1AccordionPage;
+                return _owner.Pages[num].Element.PageLayout;
             }
         }
         return null;
@@ -711,7 +711,7 @@ internal class AccordionAutomationProvider : IRawElementProviderFragmentRoot, IR
             int num = _owner.GetLastEnabledPageIndex();
             if (num >= 0)
             {
-                return _owner.Pages[num].PageElement.AccessibleC1AccordionPage;
+                return _owner.Pages[num].Element.PageLayout;
             }
         }
         return null;

@@ -56,7 +56,7 @@ internal class AccordionPage : DockPanel, IToolTipElement
 
         _buttonBar = new PageHeader();
         // Header clicks are re-raised with this page as the sender.
-        _buttonBar.HeaderClick += (s, e) =>
+        _buttonBar.HeaderClicked += (s, e) =>
         {
             if (PageHeaderClick != null)
                 PageHeaderClick(this, e);
@@ -123,8 +123,8 @@ internal class AccordionPage : DockPanel, IToolTipElement
 
     internal string HeaderText
     {
-        get { return _buttonBar.Text; }
-        set { _buttonBar.Text = value; }
+        get { return _buttonBar.HeaderText; }
+        set { _buttonBar.HeaderText = value; }
     }
 
     public string ToolTipText
@@ -658,8 +658,8 @@ internal class AccordionPage : DockPanel, IToolTipElement
         if(PageLayout==null)
         {
            
-            PageLayout = new AccordionPageProvider(this.OwnerPage, OwnerPage.Accordion.k_);
-            if (OwnerPage.Accordion != null && !OwnerPage.Accordion.i_)
+            PageLayout = new AccordionPageProvider(this.OwnerPage, OwnerPage.Accordion.AccessibilityProvider);
+            if (OwnerPage.Accordion != null && !OwnerPage.Accordion.IsInitializing)
             {
                 PageLayout.Attach();
             }

@@ -30,18 +30,18 @@ internal class AccordionThemeProvider : BaseThemeProvider
 		AccordionStyle common = styles.Common;
 		// The brush is copied first because assigning BackColor clears BackBrushProvider; both are
 		// set so the colour and the gradient agree.
-		common.Default.CopyBrushFrom(normal.BackBrush);
-		common.Default.BackColor = normal.BackBrush.BackColor;
+		common.Default.CopyBrushFrom(normal.BackgroundBrush);
+		common.Default.BackColor = normal.BackgroundBrush.BackColor;
 		common.ShowBorder = true;
 		common.Default.BorderColor = plain.BorderColor;
 		common.Margins = (Thickness)normal.Margin;
 		common.Padding = (Thickness)normal.Padding;
-		common.Disabled.CopyBrushFrom(active.DisabledState.BackBrush);
-		common.Disabled.BackColor = active.DisabledState.BackBrush.BackColor;
+		common.Disabled.CopyBrushFrom(active.DisabledState.BackgroundBrush);
+		common.Disabled.BackColor = active.DisabledState.BackgroundBrush.BackColor;
 		common.Disabled.BorderColor = active.DisabledState.BorderColor;
 
 		AccordionPageHeaderStyle header = styles.Pages.Header;
-		header.Default.CopyBrushFrom(hovered.BackBrush);
+		header.Default.CopyBrushFrom(hovered.BackgroundBrush);
 		header.Default.BackColor = hovered.BackColor;
 		header.Default.ForeColor = hovered.ForeColor;
 
@@ -52,18 +52,18 @@ internal class AccordionThemeProvider : BaseThemeProvider
 		headerText.TextDirection = default(TextDirection);
 
 		BasePageHeaderStyle hot = header.Hot;
-		hot.CopyBrushFrom(hovered.HotState.BackBrush);
+		hot.CopyBrushFrom(hovered.HotState.BackgroundBrush);
 		hot.BackColor = hovered.HotState.BackColor;
 		hot.ForeColor = hovered.HotState.ForeColor;
 
 		BasePageHeaderStyle disabled = header.Disabled;
-		disabled.CopyBrushFrom(active.DisabledState.BackBrush);
+		disabled.CopyBrushFrom(active.DisabledState.BackgroundBrush);
 		disabled.BackColor = active.DisabledState.BackColor;
 		disabled.ForeColor = active.DisabledState.ForeColor;
 
 		// buttonBrush is the scheme's own hovered brush object, so making it transparent here also
-		// changes it for anything else that reads hovered.BackBrush afterwards.
-		BackgroundBrushProvider buttonBrush = hovered.BackBrush;
+		// changes it for anything else that reads hovered.BackgroundBrush afterwards.
+		BackgroundBrushProvider buttonBrush = hovered.BackgroundBrush;
 		buttonBrush.BackColor = Color.Transparent;
 
 		AccordionPageHeaderButtonStyle button = styles.Pages.Header.HeaderButton;
@@ -95,11 +95,11 @@ internal class AccordionThemeProvider : BaseThemeProvider
 		pages.Corners = 0;
 		pages.Margins = new Thickness(5);
 		pages.Header = header;
-		pages.Default.CopyBrushFrom(active.BackBrush);
+		pages.Default.CopyBrushFrom(active.BackgroundBrush);
 		pages.Default.BackColor = active.BackColor;
 		pages.Default.BorderColor = plain.BorderColor;
 		pages.Default.ForeColor = active.ForeColor;
-		pages.Disabled.CopyBrushFrom(active.DisabledState.BackBrush);
+		pages.Disabled.CopyBrushFrom(active.DisabledState.BackgroundBrush);
 		pages.Disabled.BackColor = active.DisabledState.BackColor;
 		pages.Disabled.BorderColor = active.DisabledState.BorderColor;
 		pages.Disabled.ForeColor = active.DisabledState.ForeColor;

@@ -24,19 +24,19 @@ internal class PageHeader : C1.Framework.DockPanel, C1.Framework.IToolTipElement
         this.AddChild(this.CollapseButton, System.Windows.Forms.DockStyle.Right);
         this.AddChild(this.HeaderContent, System.Windows.Forms.DockStyle.Fill);
         // Clicking the content reports Expand and clicking the collapse button reports Close. Both
-        // read ParentPage.o, so the header must sit inside an AccordionPage when clicked.
+        // read ParentPage.OwnerPage, so the header must sit inside an AccordionPage when clicked.
         this.HeaderContent.Click += delegate (object s, System.EventArgs e)
         {
             if (this.HeaderClick != null)
             {
-                this.HeaderClick(this, new C1.Win.Accordion.PageHeaderClickEventArgs(this.ParentPage.o, C1.Win.Accordion.HeaderClickType.Expand));
+                this.HeaderClick(this, new C1.Win.Accordion.PageHeaderClickEventArgs(this.ParentPage.OwnerPage, C1.Win.Accordion.HeaderClickType.Expand));
             }
         };
         this.CollapseButton.Click += delegate (object s, System.EventArgs e)
        {
            if (this.HeaderClick != null)
            {
-               this.HeaderClick(this, new C1.Win.Accordion.PageHeaderClickEventArgs(this.ParentPage.o, C1.Win.Accordion.HeaderClickType.Close));
+               this.HeaderClick(this, new C1.Win.Accordion.PageHeaderClickEventArgs(this.ParentPage.OwnerPage, C1.Win.Accordion.HeaderClickType.Close));
            }
        };
         this.CollapseButton.Focusable = true;
@@ -227,7 +227,7 @@ internal class PageHeader : C1.Framework.DockPanel, C1.Framework.IToolTipElement
 
         C1.Framework.StackPanel iconHost = this.HeaderContent.IconHost;
         // Does nothing until the header sits in a page that is attached to an accordion.
-        C1.Win.Accordion.C1Accordion accordion = this.ParentPage?.o?.Accordion;
+        C1.Win.Accordion.C1Accordion accordion = this.ParentPage?.OwnerPage?.Accordion;
         if (accordion == null || iconHost == null)
         {
             return;
@@ -326,17 +326,17 @@ internal class PageHeader : C1.Framework.DockPanel, C1.Framework.IToolTipElement
     {
         switch (this.position)
         {
-            case HeaderPosition.a:
+            case HeaderPosition.Top:
                 this.SetDock(this.CollapseButton, System.Windows.Forms.DockStyle.Right);
                 this.SetDock(this.HeaderContent, System.Windows.Forms.DockStyle.Fill);
                 break;
-            case HeaderPosition.b:
+            case HeaderPosition.Left:
                 // For position b the collapse button goes Top, or Bottom in right-to-left layout;
                 // position c is the reverse.
                 this.SetDock(this.CollapseButton, this.RightToLeft ? System.Windows.Forms.DockStyle.Bottom : System.Windows.Forms.DockStyle.Top);
                 this.SetDock(this.HeaderContent, System.Windows.Forms.DockStyle.Fill);
                 break;
-            case HeaderPosition.c:
+            case HeaderPosition.Right:
                 this.SetDock(this.CollapseButton, this.RightToLeft ? System.Windows.Forms.DockStyle.Top : System.Windows.Forms.DockStyle.Bottom);
                 this.SetDock(this.HeaderContent, System.Windows.Forms.DockStyle.Fill);
                 break;
@@ -367,10 +367,10 @@ internal class PageHeader : C1.Framework.DockPanel, C1.Framework.IToolTipElement
         if (this.HeaderController == null)
         {
             AccordionPage parentPage = this.GetParentOfType(typeof(AccordionPage)) as AccordionPage;
-            if (parentPage != null && parentPage.o.Accordion != null
-                                   && parentPage.o.Accordion.IsInitializing == false)
+            if (parentPage != null && parentPage.OwnerPage.Accordion != null
+                                   && parentPage.OwnerPage.Accordion.IsInitializing == false)
             {
-                this.HeaderController = new PageCloseButtonProvider(parentPage.o, parentPage.ac);
+                this.HeaderController = new PageCloseButtonProvider(parentPage.OwnerPage, parentPage.PageLayout);
             }
         }
     }

@@ -27,8 +27,8 @@ internal class PageHeaderContent : PageHeaderButtonElement
         this.contentPanel = new C1.Framework.StackPanel(new C1.Framework.Style() { VerticalAlignment = C1.Framework.Alignment.Stretch, HorizontalAlignment = C1.Framework.Alignment.Stretch });
         // The icon panel and button panel dock to opposite edges chosen by GetDock, so their sides
         // swap with header position and right-to-left layout.
-        this.dockPanel.AddChild(this.iconPanel, this.GetDock(HeaderSection.b));
-        this.dockPanel.AddChild(this.buttonPanel, this.GetDock(HeaderSection.a));
+        this.dockPanel.AddChild(this.iconPanel, this.GetDock(HeaderSection.ExpandButton));
+        this.dockPanel.AddChild(this.buttonPanel, this.GetDock(HeaderSection.Icon));
         this.Children.Add(this.dockPanel);
     }
 
@@ -78,7 +78,7 @@ internal class PageHeaderContent : PageHeaderButtonElement
                 this.icon.Size = iconSize;
                 // Flat headers fix the panel width and let height follow content; sideways headers
                 // fix height and let width follow, because the icons sit along the long axis.
-                if (this.position == HeaderPosition.a)
+                if (this.position == HeaderPosition.Top)
                 {
                     this.iconPanel.Width = iconSize.Width + iconBorder.Width;
                     this.iconPanel.AutoHeight = true;
@@ -104,7 +104,7 @@ internal class PageHeaderContent : PageHeaderButtonElement
             if (base.HeaderIcon != null && base.IconVisible)
             {
                 base.HeaderIcon.Size = iconSize;
-                if (this.position == HeaderPosition.a)
+                if (this.position == HeaderPosition.Top)
                 {
                     this.buttonPanel.Width = iconSize.Width;
                     this.buttonPanel.AutoHeight = true;
@@ -127,7 +127,7 @@ internal class PageHeaderContent : PageHeaderButtonElement
             // Example for a flat header: width 200, icons 16 and 16, padding width 4 gives text
             // 200-32-4=164 and content panel 200-32-8=160. Nothing stops these from going negative
             // when the header is narrow.
-            if (this.position == HeaderPosition.a)
+            if (this.position == HeaderPosition.Top)
             {
                 if (textElement != null)
                 {
@@ -315,18 +315,18 @@ internal class PageHeaderContent : PageHeaderButtonElement
         // textElement is dereferenced below without a null check, so a text element must exist
         // before the position or right-to-left setting changes.
         C1.Framework.TextElement textElement = base.GetTextElement();
-        this.dockPanel.SetDock(this.iconPanel, this.GetDock(HeaderSection.b));
-        this.dockPanel.SetDock(this.buttonPanel, this.GetDock(HeaderSection.a));
+        this.dockPanel.SetDock(this.iconPanel, this.GetDock(HeaderSection.ExpandButton));
+        this.dockPanel.SetDock(this.buttonPanel, this.GetDock(HeaderSection.Icon));
         this.dockPanel.SetDock(textElement, System.Windows.Forms.DockStyle.Fill);
         switch (this.position)
         {
-            case HeaderPosition.a:
+            case HeaderPosition.Top:
                 textElement.Style.TextDirection = C1.Framework.TextDirection.Normal;
                 break;
-            case HeaderPosition.b:
+            case HeaderPosition.Left:
                 textElement.Style.TextDirection = C1.Framework.TextDirection.Rotate90;
                 break;
-            case HeaderPosition.c:
+            case HeaderPosition.Right:
                 textElement.Style.TextDirection = C1.Framework.TextDirection.Rotate270;
                 break;
         }
@@ -340,20 +340,20 @@ internal class PageHeaderContent : PageHeaderButtonElement
     /// </summary>
     private System.Windows.Forms.DockStyle GetDock(HeaderSection section)
     {
-        if (section == HeaderSection.b)
+        if (section == HeaderSection.ExpandButton)
         {
             switch (this.position)
             {
-                case HeaderPosition.a:
+                case HeaderPosition.Top:
                     return System.Windows.Forms.DockStyle.Right;
-                case HeaderPosition.c:
+                case HeaderPosition.Right:
                     if (!base.RightToLeft)
                     {
                         return System.Windows.Forms.DockStyle.Bottom;
                     }
 
                     return System.Windows.Forms.DockStyle.Top;
-                case HeaderPosition.b:
+                case HeaderPosition.Left:
                     if (!base.RightToLeft)
                     {
                         return System.Windows.Forms.DockStyle.Top;
@@ -364,20 +364,20 @@ internal class PageHeaderContent : PageHeaderButtonElement
                     return System.Windows.Forms.DockStyle.Right;
             }
         }
-        else if (section == HeaderSection.a)
+        else if (section == HeaderSection.Icon)
         {
             switch (this.position)
             {
-                case HeaderPosition.a:
+                case HeaderPosition.Top:
                     return System.Windows.Forms.DockStyle.Left;
-                case HeaderPosition.c:
+                case HeaderPosition.Right:
                     if (!base.RightToLeft)
                     {
                         return System.Windows.Forms.DockStyle.Top;
                     }
 
                     return System.Windows.Forms.DockStyle.Bottom;
-                case HeaderPosition.b:
+                case HeaderPosition.Left:
                     if (!base.RightToLeft)
                     {
                         return System.Windows.Forms.DockStyle.Bottom;

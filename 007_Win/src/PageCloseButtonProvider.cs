@@ -125,13 +125,13 @@ internal class PageCloseButtonProvider : IRawElementProviderFragment, IRawElemen
             return _ownerPage is not null &&
                     ownerAccordion is not null &&
                     ownerAccordion.Enabled &&
-                    _ownerPage.c_.Enabled &&
+                    _ownerPage.Element.Enabled &&
                     ownerAccordion.PageSettings.ShowCloseButton;
         }
 
         if (propertyId == AutomationElementIdentifiers.IsKeyboardFocusableProperty.Id)
         {
-            return _ownerPage is not null && _ownerPage.c_.Focusable &&
+            return _ownerPage is not null && _ownerPage.Element.Focusable &&
                     ownerAccordion is not null &&
                     ownerAccordion.PageSettings.ShowCloseButton;
         }
@@ -168,7 +168,7 @@ internal class PageCloseButtonProvider : IRawElementProviderFragment, IRawElemen
 
             // Bounds are in accordion client coordinates and are converted to screen coordinates
             // below, as UI Automation expects.
-            var rect = ownerAccordion.GetBounds(_ownerPage.b_.r_, true, true);
+            var rect = ownerAccordion.GetBounds(_ownerPage.Header.CollapseButton, true, true);
 
             var location = rect.Location;
 
@@ -209,7 +209,7 @@ internal class PageCloseButtonProvider : IRawElementProviderFragment, IRawElemen
             case NavigateDirection.NextSibling:
                 // The page content provider comes next among siblings, matching its
                 // PreviousSibling link back to this button.
-                return _ownerPage.g_;
+                return _ownerPage.AutomationProvider;
 
             default:
                 return null;
@@ -218,7 +218,7 @@ internal class PageCloseButtonProvider : IRawElementProviderFragment, IRawElemen
 
     public void SetFocus()
     {
-        _ownerPage.b_.r_.Focus();
+        _ownerPage.Header.CollapseButton.Focus();
     }
 
     public void Invoke()
@@ -235,7 +235,7 @@ internal class PageCloseButtonProvider : IRawElementProviderFragment, IRawElemen
             // BeginInvoke posts the click to the UI thread, because automation clients call from
             // another thread and must not block.
             _ = _ownerPage.BeginInvoke(
-              new EventHandler<PageHeaderClickEventArgs>(_ownerPage.UiAutomationCloseButtonPartClickHandler),
+              new EventHandler<PageHeaderClickEventArgs>(_ownerPage.HandleHeaderClick),
               this, new PageHeaderClickEventArgs(_ownerPage, HeaderClickType.Close));
         }
     }
@@ -254,7 +254,7 @@ internal class PageCloseButtonProvider : IRawElementProviderFragment, IRawElemen
         else
         {
             var rs = ownerAccordion.ScrollableRectangle;
-            var headerRect = ownerAccordion.GetBounds(_ownerPage.b_.r_, true, true);
+            var headerRect = ownerAccordion.GetBounds(_ownerPage.Header.CollapseButton, true, true);
             isOffScreen = ownerAccordion.IsOutOfView(headerRect);
         }
             

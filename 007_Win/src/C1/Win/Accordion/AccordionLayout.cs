@@ -86,7 +86,7 @@ namespace C1.Win.Accordion
 				Children.Clear();
 				for (int i = 0; i < _owner.Pages.Count; i++)
 				{
-					Children.Add(_owner.Pages[i].HeaderPanel);
+					Children.Add(_owner.Pages[i].Element);
 				}
 			}
 		}
@@ -95,7 +95,7 @@ namespace C1.Win.Accordion
 		{
 			for (int i = 0; i < _owner.Pages.Count; i++)
 			{
-				_owner.Pages[i].UpdateThemes();
+				_owner.Pages[i].UpdateBounds();
 			}
 		}
 

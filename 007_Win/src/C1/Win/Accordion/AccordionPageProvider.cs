@@ -36,18 +36,18 @@ namespace C1.Win.Accordion
             // The child providers are created before their ChildAdded events are raised, since
             // each event takes the runtime id of the new child. The page-level bounding and
             // offscreen notifications follow once both children exist.
-            _accordionPage.b_.g();
-            this.RaiseUiaEvent(new StructureChangedEventArgs(StructureChangeType.ChildAdded, _accordionPage.b_.l.GetRuntimeId()));
+            _accordionPage.Header.EnsureHeaderController();
+            this.RaiseUiaEvent(new StructureChangedEventArgs(StructureChangeType.ChildAdded, _accordionPage.Header.HeaderController.GetRuntimeId()));
 
-            _accordionPage.l();
-            this.RaiseUiaEvent(new StructureChangedEventArgs(StructureChangeType.ChildAdded, _accordionPage.g_.GetRuntimeId()));
+            _accordionPage.EnsureAutomationProvider();
+            this.RaiseUiaEvent(new StructureChangedEventArgs(StructureChangeType.ChildAdded, _accordionPage.AutomationProvider.GetRuntimeId()));
 
             UpdateBoundingRectangle(true);
 
             _accordionPage.EnabledChanged += _page_EnabledChanged;
             _accordionPage.ExpandStateChanged += _page_ExpandStateChanged;
-            _accordionPage.c_.GotFocus += this._page_GotFocus;
-            _accordionPage.c_.LostFocus += this._page_LostFocus;
+            _accordionPage.Element.GotFocus += this._page_GotFocus;
+            _accordionPage.Element.LostFocus += this._page_LostFocus;
 
             this.RaiseUiaEvent(new AutomationPropertyChangedEventArgs(AutomationElementIdentifiers.IsOffscreenProperty, true, false));
 
@@ -57,14 +57,14 @@ namespace C1.Win.Accordion
         internal void Detach()
         {
             _accordionPage.EnabledChanged -= _page_EnabledChanged;
-            _accordionPage.c_.GotFocus -= this._page_GotFocus;
-            _accordionPage.c_.LostFocus -= this._page_LostFocus;
+            _accordionPage.Element.GotFocus -= this._page_GotFocus;
+            _accordionPage.Element.LostFocus -= this._page_LostFocus;
             _accordionPage.ExpandStateChanged -= _page_ExpandStateChanged;
 
             // Clearing this reference makes the close-button child disappear from hit testing,
             // since ElementProviderFromPoint checks it for null. The next Attach is expected to
             // recreate it before raising ChildAdded.
-            _accordionPage.b_.l = null;
+            _accordionPage.Header.HeaderController = null;
             IsHooked = false;
         }
         private C1Accordion Accordion
@@ -169,11 +169,11 @@ namespace C1.Win.Accordion
             {
                 // The page reports enabled only when both the owning accordion and the page's c_
                 // element are enabled.
-                return _accordionPage != null && Accordion != null && Accordion.Enabled && _accordionPage.c_.Enabled;
+                return _accordionPage != null && Accordion != null && Accordion.Enabled && _accordionPage.Element.Enabled;
             }
             else if (propertyId == AutomationElementIdentifiers.IsKeyboardFocusableProperty.Id)
             {
-                return _accordionPage != null && _accordionPage.c_.Focusable;
+                return _accordionPage != null && _accordionPage.Element.Focusable;
             }
             else if (propertyId == AutomationElementIdentifiers.ClassNameProperty.Id)
             {
@@ -223,7 +223,7 @@ namespace C1.Win.Accordion
                 {
                     // When the provider, page or accordion is missing, the result is
                     // Rectangle.Empty converted to a Rect.
-                    Rectangle bounds = Accordion.GetBounds(_accordionPage.c_, true, true);
+                    Rectangle bounds = Accordion.GetBounds(_accordionPage.Element, true, true);
 
                     Point loc = bounds.Location;
                     // convert to screen coordinates
@@ -248,7 +248,7 @@ namespace C1.Win.Accordion
             {
                 return null;
             }
-            return new IRawElementProviderSimple[] { _accordionPage.b_.l, _accordionPage.g_ };
+            return new IRawElementProviderSimple[] { _accordionPage.Header.HeaderController, _accordionPage.AutomationProvider };
         }
 
         public int[] GetRuntimeId()
@@ -296,7 +296,7 @@ namespace C1.Win.Accordion
             }
 
 
-            _accordionPage.c_.Focus();
+            _accordionPage.Element.Focus();
         }
 
         public IRawElementProviderFragment ElementProviderFromPoint(double x, double y)
@@ -309,17 +309,17 @@ namespace C1.Win.Accordion
             // Hit testing goes from the innermost part to the outermost. The close button is
             // checked first, then the page area, which maps to the g_ child, and finally this
             // provider's own bounds. A point that misses all three returns null.
-            if (Accordion.PageSettings.ShowCloseButton && _accordionPage.b_.l != null)
+            if (Accordion.PageSettings.ShowCloseButton && _accordionPage.Header.HeaderController != null)
             {
-                if (_accordionPage.b_.l.BoundingRectangle.Contains((int)x, (int)y))
+                if (_accordionPage.Header.HeaderController.BoundingRectangle.Contains((int)x, (int)y))
                 {
-                    return _accordionPage.b_.l;
+                    return _accordionPage.Header.HeaderController;
                 }
             }
 
             if (_accordionPage.Bounds.Contains((int)x, (int)y))
             {
-                return _accordionPage.g_;
+                return _accordionPage.AutomationProvider;
             }
 
             if (this.BoundingRectangle.Contains((int)x, (int)y))
@@ -336,14 +336,14 @@ namespace C1.Win.Accordion
                 return null;
             }
 
-            if (Accordion.PageSettings.ShowCloseButton && _accordionPage.b_.r_.Focused)
+            if (Accordion.PageSettings.ShowCloseButton && _accordionPage.Header.CollapseButton.Focused)
             {
-                return _accordionPage.b_.l;
+                return _accordionPage.Header.HeaderController;
             }
 
             if (_accordionPage.ContainsFocus)
             {
-                return _accordionPage.g_;
+                return _accordionPage.AutomationProvider;
             }
             return null;
         }
@@ -363,7 +363,7 @@ namespace C1.Win.Accordion
                 int next = Accordion.GetNextEnabledPageIndex(index, false);
                 if (next != -1)
                 {
-                    return Accordion.Pages[next].c_.ac;
+                    return Accordion.Pages[next].Element.PageLayout;
                 }
             }
 
@@ -385,7 +385,7 @@ namespace C1.Win.Accordion
                 int previous = Accordion.GetPreviousEnabledPageIndex(index, false);
                 if (previous != -1)
                 {
-                    return (Accordion.Pages[previous].c_.ac);
+                    return (Accordion.Pages[previous].Element.PageLayout);
                 }
             }
             return null;
@@ -404,12 +404,12 @@ namespace C1.Win.Accordion
             // content and falling back to the close button.
             if (Accordion.PageSettings.ShowCloseButton)
             {
-                return _accordionPage.b_.l;
+                return _accordionPage.Header.HeaderController;
             }
 
             if (_accordionPage.IsExpanded)
             {
-                return _accordionPage.g_;
+                return _accordionPage.AutomationProvider;
             }
 
             return null;
@@ -426,11 +426,11 @@ namespace C1.Win.Accordion
 
             if (_accordionPage.IsExpanded)
             {
-                return _accordionPage.g_;
+                return _accordionPage.AutomationProvider;
             }
             if (Accordion.PageSettings.ShowCloseButton)
             {
-                return _accordionPage.b_.l;
+                return _accordionPage.Header.HeaderController;
             }
             return null;
         }
@@ -568,13 +568,13 @@ namespace C1.Win.Accordion
             else
             {
                 var scrollRect = Accordion.ScrollableRectangle;
-                var accordClient = Accordion.GetBounds(_accordionPage.c_, true, true);
+                var accordClient = Accordion.GetBounds(_accordionPage.Element, true, true);
                 bIsOffscreen = Accordion.IsOutOfView(accordClient);
 
                 // The child providers are told to refresh their own offscreen state whenever the
                 // page is visible, passing the same raiseEvent choice on to them.
-                _accordionPage.b_.l?.ForceIsOffscreen(raiseEvent);
-                _accordionPage.g_?.ForceIsOffscreen(raiseEvent);
+                _accordionPage.Header.HeaderController?.UpdateOffscreenState(raiseEvent);
+                _accordionPage.AutomationProvider?.UpdateOffscreenState(raiseEvent);
             }
 
             // do not forcefully raiseevent

@@ -73,7 +73,7 @@ namespace C1.Win.Accordion
 		public C1Accordion()
 		{
 			PageSettings = new C1AccordionPageSettings();
-			ProviderInfo.Validate(typeof(C1Accordion), this);
+			ProviderInfo.RequestLicense(typeof(C1Accordion), this);
 			InitializeControl();
 			RegisterEvents();
 		}
@@ -122,7 +122,7 @@ namespace C1.Win.Accordion
 				page.ExpandStateChanged -= OnPage_ExpandStateChanged;
 				page.Leave -= OnPage_Leave;
 				page.GotFocus -= OnPage_GotFocus;
-				page._section.GotFocus -= OnPageHeader_GotFocus;
+				page.Element.GotFocus -= OnPageHeader_GotFocus;
 				page.HeaderClick -= OnPage_HeaderClick;
 				page.ControlAdded -= OnPage_ControlAdded;
 				page.ControlRemoved -= OnPage_ControlRemoved;
@@ -167,9 +167,9 @@ namespace C1.Win.Accordion
 					{
 						foreach (C1AccordionPage page in e.NewItems)
 						{
-							_accordionList.Children.Remove(page._section);
+							_accordionList.Children.Remove(page.Element);
 						}
-						_accordionList.Children.InsertRange(e.NewStartingIndex, e.NewItems.Cast<C1AccordionPage>().Select(x => x._section).ToArray());
+						_accordionList.Children.InsertRange(e.NewStartingIndex, e.NewItems.Cast<C1AccordionPage>().Select(x => x.Element).ToArray());
 					}
 					break;
 				case NotifyCollectionChangedAction.Replace:
@@ -184,8 +184,8 @@ namespace C1.Win.Accordion
 					// layout's children before they are cleared.
 					foreach (AccordionPage section in _accordionList.Children)
 					{
-						C1AccordionPage page = section._ownerControl;
-						page._section.GotFocus -= OnPageHeader_GotFocus;
+						C1AccordionPage page = section.OwnerPage;
+						page.Element.GotFocus -= OnPageHeader_GotFocus;
 						page.GotFocus -= OnPage_GotFocus;
 						page.Leave -= OnPage_Leave;
 						page.HeaderClick -= OnPage_HeaderClick;
@@ -207,8 +207,8 @@ namespace C1.Win.Accordion
 			// at the end.
 			if (!_updating && !DesignMode)
 			{
-				_pageCollection.UpdatePages(AllowCollapseAll);
-				_pageCollection.UpdateExpandPages(AllowExpandMany);
+				_pageCollection.EnsureOnePageExpanded(AllowCollapseAll);
+				_pageCollection.KeepOnlyFirstExpanded(AllowExpandMany);
 			}
 		}
 
@@ -219,7 +219,7 @@ namespace C1.Win.Accordion
 			{
 				page.ExpandStateChanging -= OnPage_ExpandStateChanging;
 				page.ExpandStateChanged -= OnPage_ExpandStateChanged;
-				page._section.GotFocus -= OnPageHeader_GotFocus;
+				page.Element.GotFocus -= OnPageHeader_GotFocus;
 				page.GotFocus -= OnPage_GotFocus;
 				page.Leave -= OnPage_Leave;
 				page.HeaderClick -= OnPage_HeaderClick;
@@ -233,7 +233,7 @@ namespace C1.Win.Accordion
 				{
 					ActivePage = null;
 				}
-				_accordionList.Children.Remove(page._section);
+				_accordionList.Children.Remove(page.Element);
 				// remove page from Controls
 				Controls.Remove(page);
 			}
@@ -244,13 +244,13 @@ namespace C1.Win.Accordion
 			foreach (C1AccordionPage newPage in e.NewItems!)
 			{
 				// top level accordion becomes owner of the page
-				newPage.SetOwnerInternally(this);
+				newPage.ApplySettings(this);
 
-				newPage.InitSettings(_themeProvider, true, DeviceDpi);
+				newPage.ApplyTheme(_themeProvider, true, DeviceDpi);
 
 				newPage.ExpandStateChanging += OnPage_ExpandStateChanging;
 				newPage.ExpandStateChanged += OnPage_ExpandStateChanged;
-				newPage._section.GotFocus += OnPageHeader_GotFocus;
+				newPage.Element.GotFocus += OnPageHeader_GotFocus;
 				newPage.GotFocus += OnPage_GotFocus;
 				newPage.Leave += OnPage_Leave;
 				newPage.HeaderClick += OnPage_HeaderClick;
@@ -264,9 +264,9 @@ namespace C1.Win.Accordion
 
 			// the collection of pages can be modified after Constructor was performed
 			if (index == -1)
-				_accordionList.Children.AddRange(e.NewItems!.Cast<C1AccordionPage>().Select(x => x._section).ToArray());
+				_accordionList.Children.AddRange(e.NewItems!.Cast<C1AccordionPage>().Select(x => x.Element).ToArray());
 			else
-				_accordionList.Children.InsertRange(e.NewStartingIndex, e.NewItems!.Cast<C1AccordionPage>().Select(x => x._section).ToArray());
+				_accordionList.Children.InsertRange(e.NewStartingIndex, e.NewItems!.Cast<C1AccordionPage>().Select(x => x.Element).ToArray());
 		}
 
 		private void OnPage_IsClosedChanged(object? sender, PageIsClosedChangedEventArgs e)
@@ -293,7 +293,7 @@ namespace C1.Win.Accordion
 			if (PendingFocus && newIndex != -1 && page!.ContainsFocus)
 			{
 				PendingFocus = false;
-				Pages[newIndex]._section.Focus();
+				Pages[newIndex].Element.Focus();
 			}
 		}
 
@@ -334,7 +334,7 @@ namespace C1.Win.Accordion
 
 		private void OnPageHeader_GotFocus(object? sender, EventArgs e)
 		{
-			ActivePage = (sender as AccordionPage)!._ownerControl;
+			ActivePage = (sender as AccordionPage)!.OwnerPage;
 		}
 
 		private void OnPage_GotFocus(object? sender, EventArgs e)
@@ -367,18 +367,18 @@ namespace C1.Win.Accordion
 					{
 						if (_activePage != null)
 						{
-							_activePage.Active = false;
-							_activePage.InitSettings(_themeProvider, true, DeviceDpi);
+							_activePage.IsHighlighted = false;
+							_activePage.ApplyTheme(_themeProvider, true, DeviceDpi);
 						}
 
 						var e = new ActivePageChangedEventArgs(_activePage!, value);
 						_activePage = value;
 						if (_activePage != null)
 						{
-							_activePage.Active = true;
-							_activePage.InitSettings(_themeProvider, true, DeviceDpi);
+							_activePage.IsHighlighted = true;
+							_activePage.ApplyTheme(_themeProvider, true, DeviceDpi);
 
-							ScrollIntoView(_activePage._section);
+							ScrollIntoView(_activePage.Element);
 						}
 
 						OnActivePageChanged(e);
@@ -473,7 +473,7 @@ namespace C1.Win.Accordion
 				if (_allowCollapseAll != value)
 				{
 					_allowCollapseAll = value;
-					_pageCollection.UpdatePages(value);
+					_pageCollection.EnsureOnePageExpanded(value);
 				}
 			}
 		}
@@ -492,7 +492,7 @@ namespace C1.Win.Accordion
 				if (_allowExpandMany != value)
 				{
 					_allowExpandMany = value;
-					_pageCollection.UpdateExpandPages(value);
+					_pageCollection.KeepOnlyFirstExpanded(value);
 				}
 			}
 		}
@@ -504,31 +504,31 @@ namespace C1.Win.Accordion
 		// Collapse all expanded pages (in accordance with the AllowCollapseAll property).
 		public void CollapseAll(int stayExpanded = 0)
 		{
-			_pageCollection.CollapseAllPages(AllowCollapseAll, stayExpanded);
+			_pageCollection.SetSingleExpanded(AllowCollapseAll, stayExpanded);
 		}
 
 		// stayExpanded - the index of the page that should stay expanded, if any.
 		private void CollapseAllPages(bool ignoreRestriction, int stayExpanded = 0)
 		{
-			_pageCollection.CollapseAllPages(ignoreRestriction, stayExpanded);
+			_pageCollection.SetSingleExpanded(ignoreRestriction, stayExpanded);
 		}
 
 		// Expand all pages (in accordance with the AllowExpandMany property).
 		public void ExpandAll()
 		{
-			_pageCollection.ExpandAllPages(AllowExpandMany);
+			_pageCollection.ApplyExpansionMode(AllowExpandMany);
 		}
 
 		// Collapse the page at the given index (i.e if it is expanded).
 		public void CollapseAt(int index)
 		{
-			_pageCollection.CollapsePageAt(index);
+			_pageCollection.CollapsePage(index);
 		}
 
 		// Expand the page at the given index (i.e if it is currently collapsed).
 		public void ExpandAt(int index)
 		{
-			_pageCollection.ExpandPageAt(index);
+			_pageCollection.ExpandPage(index);
 		}
 		#endregion
 
@@ -673,9 +673,9 @@ namespace C1.Win.Accordion
 					var e_change = new ExpandDirectionChangedEventArgs(_expandDirection, value, Orientation, newOrientation);
 					_expandDirection = value;
 					foreach (C1AccordionPage page in Pages)
-						page.ApplyExpandDirection(_expandDirection, true);
+						page.SetExpandDirection(_expandDirection, true);
 					if (e_change.OrientationChanged)
-						_accordionList.Orientation = newOrientation;
+						_accordionList.LayoutOrientation = newOrientation;
 					// Scrolling and auto-size follow the stacking axis: up and down stack pages
 					// vertically, left and right stack them horizontally.
 					if (newOrientation == Orientation.Vertical)
@@ -690,7 +690,7 @@ namespace C1.Win.Accordion
 					}
 					if (ActivePage != null)
 					{
-						ScrollIntoView(ActivePage._section);
+						ScrollIntoView(ActivePage.Element);
 					}
 
 					OnExpandDirectionChanged(e_change);
@@ -703,7 +703,7 @@ namespace C1.Win.Accordion
 		[Browsable(false)]
 		public Orientation Orientation
 		{
-			get { return _accordionList.Orientation; }
+			get { return _accordionList.LayoutOrientation; }
 		}
 
 		private Orientation GetExpandOrientation(ExpandDirection value)
@@ -768,7 +768,7 @@ namespace C1.Win.Accordion
 		/// </summary>
 		protected bool ShouldSerializePageSettings()
 		{
-			return PageSettings.ShouldSerialize();
+			return PageSettings.HasSerializableChanges();
 		}
 
 		/// <summary>
@@ -788,30 +788,30 @@ namespace C1.Win.Accordion
 			{
 				case "ShowIcon":
 					foreach (C1AccordionPage page in Pages)
-						page.ApplyDisplaySettings(HeaderSection.Icon, PageSettings.ShowIcon);
+						page.SetIconVisibility(HeaderSection.Icon, PageSettings.ShowIcon);
 					break;
 				case "ShowExpandIcon":
 					foreach (C1AccordionPage page in Pages)
-						page.ApplyDisplaySettings(HeaderSection.ExpandableIcon, PageSettings.ShowExpandIcon);
+						page.SetIconVisibility(HeaderSection.ExpandButton, PageSettings.ShowExpandIcon);
 					break;
 				case "ShowCloseButton":
 					foreach (C1AccordionPage page in Pages)
-						page.ApplyDisplaySettings(HeaderSection.CloseButton, PageSettings.ShowCloseButton);
+						page.SetIconVisibility(HeaderSection.CloseButton, PageSettings.ShowCloseButton);
 					break;
 				case "CloseIconImage":
 					foreach (C1AccordionPage page in Pages)
-						page.ApplyCloseButtonImage(PageSettings.CloseIconImage);
+						page.SetCloseIconImage(PageSettings.CloseIconImage);
 					break;
 				case "ExpandDownIconImage":
 				case "CollapseDownIconImage":
 				case "ExpandRightIconImage":
 				case "CollapseRightIconImage":
 					foreach (C1AccordionPage page in Pages)
-						page.ApplyExpandIconImages(PageSettings.CollapseDownIconImage, PageSettings.ExpandDownIconImage, PageSettings.CollapseRightIconImage, PageSettings.ExpandRightIconImage);
+						page.SetIconImages(PageSettings.CollapseDownIconImage, PageSettings.ExpandDownIconImage, PageSettings.CollapseRightIconImage, PageSettings.ExpandRightIconImage);
 					break;
 				case "HighlightWholeHeader":
 					foreach (C1AccordionPage page in Pages)
-						page.ApplyHighlightWholeHeader(PageSettings.HighlightWholeHeader);
+						page.SetElementFlag(PageSettings.HighlightWholeHeader);
 					break;
 				default:
 					break;
@@ -873,7 +873,7 @@ namespace C1.Win.Accordion
 				this.PageSettings.HighlightWholeHeader = ThemeApplier.GetBool("C1Accordion\\Pages\\HighlightWholeHeader", false);
 			}
 
-			_accordionList.ApplyStyle(provider, themeApplied, DeviceDpi);
+			_accordionList.ApplyTheme(provider, themeApplied, DeviceDpi);
 			Invalidate();
 		}
 
@@ -920,7 +920,7 @@ namespace C1.Win.Accordion
 			base.OnScroll(sb);
 			foreach (var page in this.Pages)
 			{
-				page.ScrollExpandableCloseButton();
+				page.UpdateBounds();
 			}
 			ScrollChanged?.Invoke(this, EventArgs.Empty);
 		}
@@ -929,7 +929,7 @@ namespace C1.Win.Accordion
 		{
 			// Leaving the control clears each page's preference for its active state and any
 			// pending Tab focus. This keeps a stale Tab from moving focus on the next entry.
-			Pages.ToList().ForEach(p => p._favorActiveState = false);
+			Pages.ToList().ForEach(p => p.NextFocusOutside = false);
 			PendingFocus = false;
 			base.OnLeave(e);
 		}
@@ -1107,8 +1107,8 @@ namespace C1.Win.Accordion
 			this.IsInitializing = false;
 
 			// do the actual initialization
-			_pageCollection.UpdatePages(AllowCollapseAll);
-			_pageCollection.UpdateExpandPages(AllowExpandMany);
+			_pageCollection.EnsureOnePageExpanded(AllowCollapseAll);
+			_pageCollection.KeepOnlyFirstExpanded(AllowExpandMany);
 			_accordionList.SetDirty();
 
 			if (AccessibilityProvider != null)
@@ -1132,11 +1132,11 @@ namespace C1.Win.Accordion
 			var hit = HitTest(point);
 			// locate page caption as target element
 			if (hit is PageHeader sectionHeader)
-				return ((AccordionPage)sectionHeader.Parent!)._ownerControl;
+				return ((AccordionPage)sectionHeader.Parent!).OwnerPage;
 
 			// locate buttons and caption text
 			if (hit is AccordionPage sectionHeaderText)
-				return sectionHeaderText._ownerControl;
+				return sectionHeaderText.OwnerPage;
 			// Returns null when the point hits neither a header nor its text or buttons.
 			return null!;
 		}
@@ -1148,7 +1148,7 @@ namespace C1.Win.Accordion
 			// neighbouring header.
 			if (m.Msg == WM_KEYUP && (int)m.WParam == (int)Keys.Tab && ActivePage != null)
 			{
-				if (ActivePage._favorActiveState)
+				if (ActivePage.NextFocusOutside)
 					PendingFocus = true;
 				return true;
 			}
@@ -1203,8 +1203,8 @@ namespace C1.Win.Accordion
 						// Enter and Space act on the close button when it has focus, and otherwise
 						// toggle the active page. The key is marked handled even when there is no
 						// active page.
-						if ((PageSettings.ShowCloseButton && ActivePage._closeButton.CollapseButton.Focused))
-							ActivePage._closeButton.CollapseButton.OnKeyDown(e);
+						if ((PageSettings.ShowCloseButton && ActivePage.Header.CollapseButton.Focused))
+							ActivePage.Header.CollapseButton.OnKeyDown(e);
 						else
 							ActivePage.IsExpanded = !ActivePage.IsExpanded;
 					}
@@ -1225,7 +1225,7 @@ namespace C1.Win.Accordion
 			// page active.
 			if (newIndex >= 0)
 			{
-				this.Pages[newIndex]._section.Focus();
+				this.Pages[newIndex].Element.Focus();
 				e.Handled = true;
 			}
 
@@ -1288,8 +1288,8 @@ namespace C1.Win.Accordion
 				if (page != null)
 				{
 					// process tab key for page content, if page is expanded and has sub controls
-					if (page._ownerControl.IsExpanded && page._ownerControl.Controls.Count > 0 && !PendingFocus &&
-						page._ownerControl.SelectNextControl(page._ownerControl.ActiveControl, forward, true, true, false))
+					if (page.OwnerPage.IsExpanded && page.OwnerPage.Controls.Count > 0 && !PendingFocus &&
+						page.OwnerPage.SelectNextControl(page.OwnerPage.ActiveControl, forward, true, true, false))
 					{
 						PendingFocus = true;
 						return true;

@@ -128,7 +128,7 @@ namespace C1.Win.Accordion
             SetIconImages(ps.CollapseDownIconImage, ps.ExpandDownIconImage, ps.CollapseRightIconImage, ps.ExpandRightIconImage);
             SetCloseIconImage(ps.CloseIconImage);
             SetIconVisibility(HeaderSection.Icon, ps.ShowIcon);
-            SetIconVisibility(HeaderSection.ExpandIcon, ps.ShowExpandIcon);
+            SetIconVisibility(HeaderSection.ExpandButton, ps.ShowExpandIcon);
             SetIconVisibility(HeaderSection.CloseButton, ps.ShowCloseButton);
             Orientation = accordion.Orientation;
             Element.SetExpandDirection(this.Accordion.ExpandDirection, false);
@@ -537,7 +537,7 @@ namespace C1.Win.Accordion
                     Element.Visible = !_isClosed;
                     base.Visible = !_isClosed;
                     this.OnVisibleChanged(EventArgs.Empty);
-                    // IsClosedChanged2 fires before the active page is reassigned, so its handlers
+                    // PageIsClosedChanged fires before the active page is reassigned, so its handlers
                     // still see this page as active.
                     OnIsClosedChanged(new PageIsClosedChangedEventArgs(this, value));
 
@@ -563,16 +563,16 @@ namespace C1.Win.Accordion
         /// Occurs after the IsClosed property is changed.
         /// </summary>
         [C1Description("C1AccordionPage.IsClosedChanged", "Occurs after the IsClosed property is changed.")]
-        internal event EventHandler<PageIsClosedChangedEventArgs> IsClosedChanged2;
+        internal event EventHandler<PageIsClosedChangedEventArgs> PageIsClosedChanged;
 
 		/// <summary>
-		/// Raises IsClosedChanged2 event.
+		/// Raises PageIsClosedChanged event.
 		/// </summary>
         /// <param name="e"></param>
 		internal virtual void OnIsClosedChanged(PageIsClosedChangedEventArgs e)
 		{
-			if(IsClosedChanged2 != null)
-				IsClosedChanged2(this, e);
+			if(PageIsClosedChanged != null)
+				PageIsClosedChanged(this, e);
 		}
 		#endregion
 
@@ -627,7 +627,7 @@ namespace C1.Win.Accordion
 
                     if (Element.PageLayout != null)
                     {
-                        Element.PageLayout.ReleaseResources();
+                        Element.PageLayout.Detach();
                         Element.PageLayout = null;
 
                         if (_automationProvider != null)
