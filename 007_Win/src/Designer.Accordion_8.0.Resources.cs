@@ -212,6 +212,7 @@ internal class PageHeaderContent : PageHeaderButtonElement
         C1.Win.Util.DpiHelper.ScaleToDPI(this.iconPanel.Style, dpi);
         C1.Win.Util.DpiHelper.ScaleToDPI(this.buttonPanel.Style, dpi);
         C1.Win.Util.DpiHelper.ScaleToDPI(this.contentPanel.Style, dpi);
+        this.UpdateDocking();
         base.SetDirty(true, true);
     }
 

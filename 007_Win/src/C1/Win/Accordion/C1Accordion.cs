@@ -1022,7 +1022,7 @@ namespace C1.Win.Accordion
 			{
 				// After the provider is disposed the themed colours are no longer read, and the
 				// base colour is returned.
-				if (!_themeProvider.IsDisposed)
+				if (_themeProvider != null && !_themeProvider.IsDisposed)
 				{
 					return Enabled ? Styles.Common.Default.BackColor : Styles.Common.Disabled.BackColor;
 				}
