@@ -584,8 +584,30 @@ namespace C1.Framework
 
         /// <summary>The next focusable element after (or before) element in tree order; with wrap the
         /// search continues from the other end.</summary>
+        /// <remarks>With nested (as 007's accordion asks: a header, its close button, then the next
+        /// header) the search keeps to a focus scope: with visibleOnly, the focusable elements of the
+        /// nearest focusable ancestor of element (else element itself), null past them; without, the
+        /// visible focusable elements outside element's own subtree.</remarks>
         protected virtual Element GetNextElement(Element element, bool forward, bool nested, bool visibleOnly, bool wrap)
         {
+            if (nested && element != null)
+            {
+                var scope = element.Parent;
+                while (scope != null && !scope.Focusable) scope = scope.Parent;
+                scope = scope ?? element;
+                var order = new List<Element>();
+                Collect(visibleOnly ? scope : _element, order, true);
+                if (!visibleOnly)
+                {
+                    var inside = new List<Element>();
+                    CollectAll(element, inside);
+                    order.RemoveAll(x => x != element && inside.Contains(x));
+                }
+                int at = order.IndexOf(element);
+                int next = at < 0 ? (forward ? 0 : order.Count - 1) : at + (forward ? 1 : -1);
+                if (next >= 0 && next < order.Count && order[next] != element) return order[next];
+                return wrap && !visibleOnly && order.Count > 0 ? order[forward ? 0 : order.Count - 1] : null;
+            }
             var list = new List<Element>();
             Collect(_element, list, visibleOnly);
             if (list.Count == 0) return null;
@@ -647,6 +669,14 @@ namespace C1.Framework
         }
 
         protected override bool IsInputKey(Keys keyData) => IsInputKey(this, keyData) || base.IsInputKey(keyData);
+
+        /// <summary>Asks IsInputKey once per key press, in the preview, as .NET does (Mono's message
+        /// pre-processing otherwise asks it twice, which repeats what an overriding control does there).</summary>
+        protected override void OnPreviewKeyDown(PreviewKeyDownEventArgs e)
+        {
+            base.OnPreviewKeyDown(e);
+            if (!e.IsInputKey && IsInputKey(e.KeyData)) e.IsInputKey = true;
+        }
 
         protected override bool ProcessDialogKey(Keys keyData)
         {
