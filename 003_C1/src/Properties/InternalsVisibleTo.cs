@@ -1,2 +1,2 @@
 [assembly: System.Runtime.CompilerServices.InternalsVisibleTo("Tests")]
-[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("C1.Win.Accordion")]
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("C1.Win.FlexGrid.BandedView")]
