@@ -114,6 +114,8 @@ public class AccordionTests
     {
         var a = Build("A", "B", "C");
         a.PageSettings.ShowCloseButton = true;
+        a.FindForm().Activate();
+        a.Focus();
         a.Pages[0].Element.Focus();
         Key(a, Keys.Down);
         Assert.Same(a.Pages[1], a.ActivePage);
@@ -127,7 +129,7 @@ public class AccordionTests
         Assert.Same(a.Pages[0].Header.CollapseButton, a.FocusedElement);
         a.Pages[0].IsExpanded = true;
         Assert.True(a.MoveFocus(true));
-        Assert.True(a.Pages[0].ContainsFocus);
+        Assert.True(a.PendingFocus && a.Pages[0].ActiveControl is TextBox);
         Close(a);
     }
 
