@@ -142,14 +142,14 @@ internal class CheckBoxElement : XInputElement
 
 	#region Element
 
-	internal override int ContentHeight
+	internal override int ElementHeight
 	{
 		// -1 reports an automatic size to the layout instead of a fixed height.
 		get { return (this._oCheckRadio.AutoHeight ? -1 : this._oCheckRadio.Height); }
 		set { this._oCheckRadio.Height = value; }
 	}
 
-	internal override int ContentWidth
+	internal override int ElementWidth
 	{
 		get { return (this._oCheckRadio.AutoWidth ? -1 : this._oCheckRadio.Width); }
 		set { this._oCheckRadio.Width = value; }
@@ -159,12 +159,12 @@ internal class CheckBoxElement : XInputElement
 
 	#region XInputElement
 
-	internal override Element ImageElement
+	internal override Element LayoutElement
 	{
 		get { return this._oCheckImage; }
 	}
 
-	internal override Element CheckElement
+	internal override Element RootElement
 	{
 		get { return this._oCheckRadio; }
 	}
@@ -181,7 +181,7 @@ internal class CheckBoxElement : XInputElement
 	/// </summary>
 	protected override bool UpdateStyle(DynamicStyle ds, Element target)
 	{
-		InputStyle eis = ((StyleContext)ds.Owner).Style;
+		InputStyle eis = ((StyleContext)ds.Owner).InputStyle;
 
 		StyleColorSet colorSet = eis.ColorSet;
 
@@ -280,7 +280,7 @@ internal class CheckBoxElement : XInputElement
 				if (this.IsEnabled == false)
 					ds.ForeColor = eis.ColorSet[StyleColor.DisabledText];
 				else
-					ds.ForeColor = InputComponent.ComponentSet.GetColor(colorSet[StyleColor.Text]);
+					ds.ForeColor = InputComponent.StyleResolver.ConvertForeColor(colorSet[StyleColor.Text]);
 
 				return true;
 		}
@@ -293,15 +293,15 @@ internal class CheckBoxElement : XInputElement
 	/// </summary>
 	internal override void ApplyStyle(StyleContext style)
 	{
-		this.VerifyDesignerLoader();
+		this.EnsureInnerObjectCreated();
 
-		InputStyle tis = style.Style;
+		InputStyle tis = style.InputStyle;
 
-		StyleResolver cs = InputComponent.ComponentSet;
+		StyleResolver cs = InputComponent.StyleResolver;
 
 		// SET MAIN STYLE
 
-		base.Style = cs.CreateDynamicStyle(this, style[XElementStyles.CheckRadio]);
+		base.Style = cs.CreateElementStyle(this, style[XElementStyles.CheckRadio]);
 
 		// SET CHILD ELEMENT STYLES
 
@@ -313,12 +313,12 @@ internal class CheckBoxElement : XInputElement
 		this._oCheckImage.Style = eStyle;
 		// Height also uses GetActualWidth of the same constant, so the glyph stays square and only
 		// the margins differ; for example, a size of 13 with margins of 2 and 2 gives 15 by 15.
-		this._oCheckImage.Width = style.GetActualWidth(tis.ConstSet[StyleConst.CheckBoxSize]) + eStyle.Margins.Width;
-		this._oCheckImage.Height = style.GetActualWidth(tis.ConstSet[StyleConst.CheckBoxSize]) + eStyle.Margins.Height;
+		this._oCheckImage.Width = style.ToUnit(tis.ConstSet[StyleConst.CheckBoxSize]) + eStyle.Margins.Width;
+		this._oCheckImage.Height = style.ToUnit(tis.ConstSet[StyleConst.CheckBoxSize]) + eStyle.Margins.Height;
 
 		C1InputPanel panel = InputComponent.InputPanel;
 
-		Size sizeSpacing = style.GetActualSize(panel.ChildSpacing);
+		Size sizeSpacing = style.ConvertToSize(panel.ChildSpacing);
 
 		// Center is treated as "check on top": the image docks Top and the label gets top padding
 		// instead of side padding.
@@ -351,7 +351,7 @@ internal class CheckBoxElement : XInputElement
 				break;
 		}
 
-		this._oTextElement.Style = cs.CreateDynamicStyle(style[XCoreStyles.NormalText], false);
+		this._oTextElement.Style = cs.CreateStyle(style[XCoreStyles.NormalText], false);
 	}
 
 	#endregion
@@ -361,7 +361,7 @@ internal class CheckBoxElement : XInputElement
 	/// <summary>
 	/// Draws the focus marker of this element onto the C1InputPanel. 
 	/// </summary>
-	internal override void PaintFocusRectangle(Graphics g, C1InputPanel panel)
+	internal override void DrawFocusCue(Graphics g, C1InputPanel panel)
 	{
 		InputStyle is_ = panel.InputStyle;
 
@@ -413,8 +413,8 @@ internal class CheckBoxElement : XInputElement
 		base.OnGotFocus(e);
 
 		// Design-time selection runs unless the panel itself is moving focus between components.
-		if ((base.HostControl as C1InputPanel)?.Do_ComponentFocus != true)
-			InputComponent.DesignTime_SelectComponentGroup();
+		if ((base.HostControl as C1InputPanel)?.SuppressFocusEvents != true)
+			InputComponent.RaiseGotFocus();
 	}
 
 	/// <summary>
@@ -439,7 +439,7 @@ internal class CheckBoxElement : XInputElement
 
 		RaiseLostFocus(e);
 
-		InputComponent.DesignTime_UnselectComponentGroup();
+		InputComponent.RaiseLostFocus();
 	}
 
 	/// <summary>
@@ -461,7 +461,7 @@ internal class CheckBoxElement : XInputElement
 	public override void OnKeyDown(KeyEventArgs e)
 	{
 		// The component sees the key first; if it sets Handled, the space press is not started.
-		InputComponent.OnHostKeyDown(e);
+		InputComponent.RaiseKeyDown(e);
 
 		// CHECK STATUS
 
@@ -488,7 +488,7 @@ internal class CheckBoxElement : XInputElement
 	/// </summary>
 	public override void OnKeyUp(KeyEventArgs e)
 	{
-		InputComponent.OnHostKeyUp(e);
+		InputComponent.RaiseKeyUp(e);
 
 		// CHECK STATUS
 
@@ -528,13 +528,13 @@ internal class CheckBoxElement : XInputElement
 	/// </summary>
 	public override void OnKeyPress(KeyPressEventArgs e)
 	{
-		InputComponent.OnHostKeyPress(e);
+		InputComponent.RaiseKeyPress(e);
 	}
 
 	/// <summary>
 	/// Connects the input panel with Control.ProcessMnemonic. 
 	/// </summary>
-	internal override bool MatchesMnemonic(char charCode)
+	internal override bool IsMnemonicMatch(char charCode)
 	{
 		// Only a visible, enabled element whose label holds the mnemonic character matches.
 		return base.IsVisible && IsEnabled && Control.IsMnemonic(charCode, this.LabelText);
@@ -627,7 +627,7 @@ internal class CheckBoxElement : XInputElement
 
 		// METHODS
 
-		protected override void Toggle()
+		protected override void Activate()
 		{
 			// Read-only panels and elements that cannot interact never change value.
 			if (base.CanInteract() && !_owner.ReadOnly)
@@ -717,7 +717,7 @@ internal class CheckBoxElement : XInputElement
 				if (InputUtil.IsElementHot(this))
 				{
 					_owner.HandleClick(true);
-					this.Toggle();
+					this.Activate();
 				}
 
 				base.IsPressed = false;

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Specialized;
 using System.ComponentModel;
 using System.Globalization;
+using System.Drawing;
 using System.Text;
 using System.Windows.Forms;
 using C1.Framework;
@@ -36,9 +37,9 @@ internal class DatePickerPanel : InputElementBase {
 		_dropDownElem = new RowPanel();
 
 		Children.Add(_dockPanel);
-		_dockPanel.AddChild(base.cy_, DockStyle.Right);
+		_dockPanel.AddChild(inside_elem, DockStyle.Right);
 		_dockPanel.AddChild(_textBoxElem, DockStyle.Fill);
-		base.cy_.Children.Add(_dropDownElem);
+		inside_elem.Children.Add(_dropDownElem);
 
 		TextBox tb = _textBoxElem.TextBox;
 		tb.MaxLength = 250;
@@ -83,7 +84,7 @@ internal class DatePickerPanel : InputElementBase {
 		}
 		set {
 			ClearCurrentPart(false);
-			dn_ = false;
+			_dateAsNull = false;
 
 			// Don't take in consideration the time part of the DateTime parameter:
 			_prevValue = value.Date;
@@ -116,18 +117,18 @@ internal class DatePickerPanel : InputElementBase {
 
 	internal bool HasDate {
 		get {
-			if (ad || de_ || base.g) {
+			if (IsInEditMode || IsEditorFocused || pressed) {
 				return _helper.IsEmpty;
 			}
-			return dn_;
+			return _dateAsNull;
 		}
 		set {
 			ClearCurrentPart(false);
 			// Leaving the empty state starts from today rather than a stale previous value.
-			if (dn_ && value == false) {
+			if (_dateAsNull && value == false) {
 				_prevValue = DateTime.Now.Date;
 			}
-			dn_ = value;
+			_dateAsNull = value;
 			RestoreValue();
 		}
 	}
@@ -140,10 +141,10 @@ internal class DatePickerPanel : InputElementBase {
 			}
 			if (value != _formatStr) {
 				_formatStr = value;
-				if (!InputComponent.o_) {
+				if (!InputComponent.IsInitializing) {
 					SetFormat();
 				}
-				DatePicker.c();
+				DatePicker.FinishDataBinding();
 			}
 		}
 	}
@@ -174,19 +175,19 @@ internal class DatePickerPanel : InputElementBase {
 	internal bool ReadOnly {
 		get { return _textBoxElem.ReadOnly; }
 		set {
-			base.cy_.Enabled = !value;
+			inside_elem.Enabled = !value;
 			_textBoxElem.ReadOnly = value;
 		}
 	}
 
 	internal string Watermark {
-		get { return _textBoxElem.e; }
-		set { _textBoxElem.e = value; }
+		get { return _textBoxElem.TextValue; }
+		set { _textBoxElem.TextValue = value; }
 	}
 
 	internal InitialSelection InitialSelectionMode {
-		get { return _textBoxElem.f; }
-		set { _textBoxElem.f = value; }
+		get { return _textBoxElem.InitialSelection; }
+		set { _textBoxElem.InitialSelection = value; }
 	}
 
 	internal override int ElementHeight {
@@ -216,51 +217,51 @@ internal class DatePickerPanel : InputElementBase {
 	}
 
 	protected override bool UpdateStyle(DynamicStyle style, Element element) {
-		InputStyle inputStyle = ((StyleContext)style.Owner).o;
+		InputStyle inputStyle = ((StyleContext)style.Owner).InputStyle;
 		StyleColorSet colorSet = inputStyle.ColorSet;
-		ElementController ddBox = base.cy_;
+		ElementController ddBox = inside_elem;
 
 		// Proceed with specific styling depending on element's name:
 		switch (style.Name) {
 			case "BoxElement":
 				style.Border = new Thickness(1, 1, 1, 1);
 				if (IsEnabled) {
-					if (_dockPanel.IsHot || de_ || base.g) {
+					if (_dockPanel.IsHot || IsEditorFocused || pressed) {
 						style.BorderBrush = colorSet.GetBrush(StyleColor.BoxHotBorder);
-						style.BackBrushProvider = colorSet.b(StyleColor.BoxBackground);
+						style.BackBrushProvider = colorSet.GetBrushProvider(StyleColor.BoxBackground);
 					} else {
 						style.BorderBrush = colorSet.GetBrush(StyleColor.BoxBorder);
-						style.BackBrushProvider = colorSet.b(StyleColor.BoxBackground);
+						style.BackBrushProvider = colorSet.GetBrushProvider(StyleColor.BoxBackground);
 					}
 				} else {
 					style.BorderBrush = colorSet.GetBrush(StyleColor.BoxDisabledBorder);
-					style.BackBrushProvider = colorSet.b(StyleColor.BoxDisabledBackground);
+					style.BackBrushProvider = colorSet.GetBrushProvider(StyleColor.BoxDisabledBackground);
 				}
 				break;
 
 			case "ComboTextBox":
 				if (IsEnabled) {
-					style.ForeColor = InputComponent.n_.c(colorSet[StyleColor.BoxText]);
-					style.BackBrushProvider = colorSet.b(StyleColor.BoxBackground);
+					style.ForeColor = InputComponent.StyleResolver.ConvertForeColor(colorSet[StyleColor.BoxText]);
+					style.BackBrushProvider = colorSet.GetBrushProvider(StyleColor.BoxBackground);
 				} else {
 					style.ForeColor = colorSet[StyleColor.BoxDisabledText];
-					style.BackBrushProvider = colorSet.b(StyleColor.BoxDisabledBackground);
+					style.BackBrushProvider = colorSet.GetBrushProvider(StyleColor.BoxDisabledBackground);
 				}
 				break;
 
 			case "DatePickerDropDown":
-				if (base.g) {
-					style.BackBrushProvider = inputStyle.BrushSet.b(StyleBrush.ButtonPressed);
+				if (pressed) {
+					style.BackBrushProvider = inputStyle.BrushSet.GetBrushProvider(StyleBrush.ButtonPressed);
 				} else if (ddBox.IsHot) {
 					style.Border = new Thickness(1, 0, 0, 0);
 					style.BorderBrush = colorSet.GetBrush(StyleColor.BoxHotBorder);
-					style.BackBrushProvider = inputStyle.BrushSet.b(StyleBrush.ButtonHot);
+					style.BackBrushProvider = inputStyle.BrushSet.GetBrushProvider(StyleBrush.ButtonHot);
 				}
 				break;
 
 			case "DropDownArrow":
 				style.BackImage = inputStyle.GlyphSet.GetColored(StyleGlyph.CalendarDropDown, colorSet[
-					base.g ? StyleColor.ButtonGlyphPressed :
+					pressed ? StyleColor.ButtonGlyphPressed :
 					(ddBox.IsEnabled ? (ddBox.IsHot ? StyleColor.ButtonGlyphHot : StyleColor.ButtonGlyphNormal) : StyleColor.ButtonGlyphDisabled)
 				], false);
 				break;
@@ -272,15 +273,15 @@ internal class DatePickerPanel : InputElementBase {
 	}
 
 	internal override void ApplyStyle(StyleContext context) {
-		d();
+		EnsureInnerObjectCreated();
 
-		InputStyle inputStyle = context.o;
-		StyleResolver resolver = InputComponent.n_;
+		InputStyle inputStyle = context.InputStyle;
+		StyleResolver resolver = InputComponent.StyleResolver;
 
-		base.Style = resolver.a(this, context[XCoreStyles.TopAlignedContents]);
+		base.Style = resolver.CreateElementStyle(this, context[XCoreStyles.TopAlignedContents]);
 		_dockPanel.Style = context[XCoreStyles.BoxElement];
 
-		Style textBoxStyle = resolver.b(context[XElementStyles.ComboTextBox], true);
+		Style textBoxStyle = resolver.CreateStyle(context[XElementStyles.ComboTextBox], true);
 
 		switch (_textBoxAlign) {
 			case System.Windows.Forms.HorizontalAlignment.Left:
@@ -296,14 +297,14 @@ internal class DatePickerPanel : InputElementBase {
 
 		_textBoxElem.Style = textBoxStyle;
 
-		base.cy_.Style = context[XElementStyles.DatePickerDropDown];
+		inside_elem.Style = context[XElementStyles.DatePickerDropDown];
 		_dropDownElem.Style = context[XCoreStyles.DropDownArrow];
 
 		Size size = inputStyle.GlyphSet.GetSize(StyleGlyph.CalendarDropDown);
-		_dropDownElem.Size = _dropDownElem.Style.Inflate(context.c(size));
+		_dropDownElem.Size = _dropDownElem.Style.Inflate(context.ConvertToSize(size));
 	}
 
-	internal override void InvalidateElement() {
+	internal override void Refresh() {
 		base.Invalidate();
 	}
 
@@ -323,12 +324,12 @@ internal class DatePickerPanel : InputElementBase {
 
 		// Validation runs only when something changed or an earlier validation was cancelled. A
 		// cancel keeps the edit pending so focus can be refused again.
-		if (_helper.IsModified || base.ac) {
-			base.ac = false;
+		if (_helper.IsModified || base.ValidationPending) {
+			base.ValidationPending = false;
 			base.OnValidating(e);
 
 			if (e.Cancel) {
-				base.ac = true;
+				base.ValidationPending = true;
 				Validated = false;
 				return;
 			}
@@ -357,7 +358,7 @@ internal class DatePickerPanel : InputElementBase {
 					return true;
 			}
 		}
-		if (de_ && _helper.IsModified) {
+		if (IsEditorFocused && _helper.IsModified) {
 			if (keyData == Keys.Enter || keyData == Keys.Escape) {
 				return true;
 			}
@@ -374,30 +375,30 @@ internal class DatePickerPanel : InputElementBase {
 	internal override void FocusTextBox() {
 		base.FocusTextBox();
 		Layout.a.Focus();
-		InvalidateElement();
+		Refresh();
 	}
 
 	internal override void ResetEdit() {
 		base.ResetEdit();
-		_textBoxElem.b();
-		InvalidateElement();
+		_textBoxElem.ApplyInitialSelection();
+		Refresh();
 	}
 
 	public override void OnGotFocus(EventArgs e) {
 		base.OnGotFocus(e);
 
-		if (base.da_ == null || !base.da_.ac) {
+		if (_menuBehavior == null || !_menuBehavior.DontExecute) {
 			C1InputPanel P = HostControl as C1InputPanel;
-			if (P == null || !P.br) {
-				InputComponent.q();
+			if (P == null || !P.SuppressFocusEvents) {
+				InputComponent.RaiseGotFocus();
 			}
 		}
 		this._textBoxElem.TextBox.Focus();
 	}
 
 	public override void OnLostFocus(EventArgs e) {
-		if (base.da_ == null || !base.da_.ac) {
-			InputComponent.r();
+		if (_menuBehavior == null || !_menuBehavior.DontExecute) {
+			InputComponent.RaiseLostFocus();
 		}
 		base.RaiseLostFocus(e);
 	}
@@ -407,7 +408,7 @@ internal class DatePickerPanel : InputElementBase {
 	/// </summary>
 	/// <param name="e">A <see cref="System.Windows.Forms.MouseEventArgs"/> instance.</param>
 	/// <returns></returns>
-	internal override bool OnMouseWheel(MouseEventArgs e) {
+	internal override bool HandleMouseWheel(MouseEventArgs e) {
 		if (e.Delta < 0) {
 			return DecreasePart();
 		}
@@ -417,12 +418,12 @@ internal class DatePickerPanel : InputElementBase {
 		return false;
 	}
 
-	internal override void OnDeactivated() {
+	internal override void RefreshFormat() {
 		SetFormat();
 	}
 
 	internal void CommitEdit() {
-		base.g = false;
+		pressed = false;
 		ClearCurrentPart(true);
 
 		bool endE = true;
@@ -430,23 +431,23 @@ internal class DatePickerPanel : InputElementBase {
 			endE = EndEditing(true);
 		}
 		if (endE) {
-			DatePicker.d();
+			DatePicker.CloseDropDown();
 		}
 	}
 
 	internal void RevertEdit() {
-		base.g = false;
+		pressed = false;
 		ClearCurrentPart(false);
 		if (_helper.IsModified) {
 			CancelValue();
-			if (base.ac) {
+			if (base.ValidationPending) {
 				EndEditing(false);
 			}
 		}
 	}
 
 	private PopupLayout Layout {
-		get { return (PopupLayout)base.cz_; }
+		get { return (PopupLayout)_inputBehavior; }
 	}
 
 	private InputDatePicker DatePicker {
@@ -494,7 +495,7 @@ internal class DatePickerPanel : InputElementBase {
 								}
 							}
 							if (found && !c.ValueIsNull) {
-								return c.ad_.ez_;
+								return c.PickerElement.TimeOfDay;
 							}
 						}
 					}
@@ -520,7 +521,7 @@ internal class DatePickerPanel : InputElementBase {
 	}
 
 	private void RestoreValue() {
-		_helper.SetDate(_prevValue, dn_);
+		_helper.SetDate(_prevValue, _dateAsNull);
 		UpdateText(DateTimeTextChangeMode.ValueUpdated);
 	}
 
@@ -693,9 +694,9 @@ internal class DatePickerPanel : InputElementBase {
 	}
 
 	private void SyncDropDown() {
-		if (base.g) {
+		if (pressed) {
 			Layout.a.b(true);
-			base.da_.aw();
+			_menuBehavior.Invalidate();
 		}
 	}
 
@@ -706,7 +707,7 @@ internal class DatePickerPanel : InputElementBase {
 	private bool EndEditing(bool update) {
 		Validated = true;
 		CancelEventArgs e2 = new CancelEventArgs(false);
-		InputComponent.l(e2);
+		InputComponent.RaiseValidating(e2);
 
 		if (e2.Cancel) {
 			Validated = false;
@@ -714,31 +715,31 @@ internal class DatePickerPanel : InputElementBase {
 		}
 		if (update) {
 			UpdateValue();
-			_textBoxElem.b();
+			_textBoxElem.ApplyInitialSelection();
 		}
 
-		InputComponent.m(EventArgs.Empty);
+		InputComponent.RaiseValidated(EventArgs.Empty);
 
 		return true;
 	}
 
 	private void UpdateValue() {
-		dn_ = _helper.IsEmpty;
+		_dateAsNull = _helper.IsEmpty;
 		_prevValue = _helper.GetDateTime();
 		_helper.IsModified = false;
 		UpdateText(DateTimeTextChangeMode.TextUpdated);
-		InputComponent.w();
+		InputComponent.RaiseEditCommitted();
 	}
 
 	private void CancelValue() {
 		RestoreValue();
-		InputComponent.x();
-		_textBoxElem.b();
+		InputComponent.RaiseEditCanceled();
+		_textBoxElem.ApplyInitialSelection();
 	}
 
 	private void SetFormat() {
 		_helper.SetCulture(CultureInfo.CurrentCulture);
-		DatePicker.b();
+		DatePicker.CompleteFormatting();
 
 		string fs = _formatStr;
 		_helper.HasDayField = false;
@@ -868,15 +869,15 @@ internal class DatePickerPanel : InputElementBase {
 	}
 
 	private void OnTextBoxClick(object sender, EventArgs e) {
-		InputComponent.s(true);
+		InputComponent.RaiseClick(true);
 	}
 
 	private void OnTextBoxDoubleClick(object sender, EventArgs e) {
-		InputComponent.t(true);
+		InputComponent.RaiseDoubleClick(true);
 	}
 
 	private void OnTextBoxTextChanged(object sender, EventArgs e) {
-		InputComponent.am();
+		InputComponent.RaiseTextChanged();
 		// Only external text changes, such as a paste or programmatic Text, are parsed. While
 		// focused, the result is kept as a pending edit; otherwise it is committed at once.
 		// Unparsable text is replaced by the formatted value.
@@ -884,26 +885,26 @@ internal class DatePickerPanel : InputElementBase {
 			DateTime parsed;
 			string text = EditTextBox.Text;
 			if (text.Length == 0) {
-				if (!de_) {
+				if (!IsEditorFocused) {
 					HasDate = true;
 					return;
 				}
 				ClearCurrentPart(false);
 				_helper.IsEmpty = true;
 				_helper.IsModified = true;
-				DatePicker.a();
+				DatePicker.RaiseValueChanged();
 				return;
 			}
 			if (DateTime.TryParse(text, FormatInfo, DateTimeStyles.NoCurrentDateDefault, out parsed)) {
-				if (!de_) {
+				if (!IsEditorFocused) {
 					SelectedDateTime = parsed;
 					return;
 				}
 				ClearCurrentPart(false);
 				_helper.SetDate(parsed, false);
 				_helper.IsModified = true;
-				DatePicker.a();
-				_textBoxElem.b();
+				DatePicker.RaiseValueChanged();
+				_textBoxElem.ApplyInitialSelection();
 				return;
 			}
 			UpdateText(DateTimeTextChangeMode.TextUpdated);
@@ -911,12 +912,12 @@ internal class DatePickerPanel : InputElementBase {
 		}
 		if (_updateInProgress == DateTimeTextChangeMode.ValueUpdated) {
 			SyncDropDown();
-			DatePicker.a();
+			DatePicker.RaiseValueChanged();
 		}
 	}
 
 	private void OnTextBoxKeyDown(object sender, KeyEventArgs e) {
-		InputComponent.n(e);
+		InputComponent.RaiseKeyDown(e);
 		if (e.Handled) {
 			return;
 		}
@@ -932,7 +933,7 @@ internal class DatePickerPanel : InputElementBase {
 				ClearCurrentPart(false);
 				if (_helper.IsModified) {
 					CancelValue();
-					if (base.ac) {
+					if (base.ValidationPending) {
 						EndEditing(false);
 					}
 				}
@@ -994,13 +995,13 @@ internal class DatePickerPanel : InputElementBase {
 				break;
 			case Keys.Control | Keys.A:
 				ClearCurrentPart(true);
-				_textBoxElem.b();
+				_textBoxElem.ApplyInitialSelection();
 				e.Handled = true;
 				break;
 			case Keys.F4:
 			case Keys.Alt | Keys.Down:
 				if (!ReadOnly) {
-					base.cy_.h();
+					inside_elem.PerformClick();
 					e.Handled = true;
 				}
 				break;
@@ -1008,7 +1009,7 @@ internal class DatePickerPanel : InputElementBase {
 	}
 
 	private void OnTextBoxKeyPress(object sender, KeyPressEventArgs e) {
-		InputComponent.o(e);
+		InputComponent.RaiseKeyPress(e);
 		if (e.Handled) {
 			return;
 		}
@@ -1030,10 +1031,10 @@ internal class DatePickerPanel : InputElementBase {
 				}
 				if (_currentPart != null) {
 					KeyResult result = _currentPart.HandleKey(e);
-					if (result == KeyResult.b) {
+					if (result == KeyResult.ValueAccepted) {
 						_helper.IsModified = true;
 						e.Handled = true;
-					} else if (result == KeyResult.c) {
+					} else if (result == KeyResult.FinishedEditing) {
 						_helper.IsModified = true;
 						ActivateNextTogglePart(false);
 						e.Handled = true;
@@ -1058,54 +1059,54 @@ internal class DatePickerPanel : InputElementBase {
 	}
 
 	private void OnTextBoxKeyUp(object sender, KeyEventArgs e) {
-		InputComponent.p(e);
+		InputComponent.RaiseKeyUp(e);
 	}
 
 	private void OnTextBoxGotFocus(object sender, EventArgs e) {
-		if (dc_ || (base.da_ != null && base.da_.ac)) {
+		if (SuppressEditorFocus || (_menuBehavior != null && _menuBehavior.DontExecute)) {
 			return;
 		}
 		// Focus arriving while the drop-down is open or a mouse click is in progress does not
 		// select all. The mouse-up handler decides instead.
-		if (!base.f && base.h()) {
+		if (!base.f && base.IsFocusRedirected()) {
 			return;
 		}
-		if (!de_) {
-			base.de_ = true;
-			InvalidateElement();
+		if (!IsEditorFocused) {
+			base.IsEditorFocused = true;
+			Refresh();
 		}
-		if (base.z || base.g) {
-			df_ = false;
+		if (base.IgnoreActiveOnce || pressed) {
+			SelectAllOnMouseUp = false;
 			return;
 		}
 		if (!InputUtil.IsMouseDownInControl(EditTextBox)) {
-			_textBoxElem.b();
+			_textBoxElem.ApplyInitialSelection();
 			return;
 		}
-		df_ = true;
+		SelectAllOnMouseUp = true;
 	}
 
 	private void OnTextBoxLostFocus(object sender, EventArgs e) {
-		if (base.f || (base.da_ != null && base.da_.ac)) {
+		if (base.f || (_menuBehavior != null && _menuBehavior.DontExecute)) {
 			return;
 		}
 		if (!base.e) {
 			ClearCurrentPart(true);
 		}
 		EditTextBox.Select(0, 0);
-		if (de_) {
-			base.de_ = false;
-			InvalidateElement();
+		if (IsEditorFocused) {
+			base.IsEditorFocused = false;
+			Refresh();
 		}
 	}
 
 	private void OnTextBoxMouseDown(object sender, MouseEventArgs e) {
 		RaisePanelMouseDown(e, EditTextBox);
-		base.k = false;
+		base._focusStillRequested = false;
 
 		if (e.Button == MouseButtons.Left) {
-			base.j = true;
-			if (!df_) {
+			base._leftMouseDown = true;
+			if (!SelectAllOnMouseUp) {
 				// A double click ends field editing and selects the whole text, seeding today
 				// first if the box was empty.
 				if (e.Clicks > 1) {
@@ -1113,8 +1114,8 @@ internal class DatePickerPanel : InputElementBase {
 					if (UpdatePartValue()) {
 						UpdateText(DateTimeTextChangeMode.ValueUpdated);
 					}
-					_textBoxElem.b();
-					base.k = true;
+					_textBoxElem.ApplyInitialSelection();
+					base._focusStillRequested = true;
 					return;
 				}
 				if (!_helper.IsEmpty) {
@@ -1130,16 +1131,16 @@ internal class DatePickerPanel : InputElementBase {
 
 	private void OnTextBoxMouseUp(object sender, MouseEventArgs e) {
 		RaisePanelMouseUp(e, EditTextBox);
-		if (base.j && e.Button == MouseButtons.Left) {
-			base.j = false;
-			if (df_ || base.k) {
-				_textBoxElem.b();
-				base.k = false;
+		if (base._leftMouseDown && e.Button == MouseButtons.Left) {
+			base._leftMouseDown = false;
+			if (SelectAllOnMouseUp || base._focusStillRequested) {
+				_textBoxElem.ApplyInitialSelection();
+				base._focusStillRequested = false;
 			} else if (!_helper.IsEmpty) {
 				UpdateText(DateTimeTextChangeMode.TextUpdated);
 			}
 		}
-		df_ = false;
+		SelectAllOnMouseUp = false;
 	}
 
 	private class CalendarState {
@@ -1319,7 +1320,7 @@ internal class DatePickerPanel : InputElementBase {
 		}
 
 		internal virtual KeyResult HandleKey(KeyPressEventArgs e) {
-			return KeyResult.a;
+			return KeyResult.InvalidKey;
 		}
 
 		internal virtual bool Accepts(char ch) {
@@ -1543,9 +1544,9 @@ internal class DatePickerPanel : InputElementBase {
 					} else {
 						if (digit == 0) {
 							IsZeroEntered = true;
-							return KeyResult.b;
+							return KeyResult.ValueAccepted;
 						}
-						return KeyResult.a;
+						return KeyResult.InvalidKey;
 					}
 				}
 				IsTyped = true;
@@ -1554,13 +1555,13 @@ internal class DatePickerPanel : InputElementBase {
 				// waits for a second digit.
 				if (IsZeroEntered || _day * 10 > _maxDay) {
 					IsZeroEntered = false;
-					return KeyResult.c;
+					return KeyResult.FinishedEditing;
 				}
 			} else if (e.KeyChar == 8 && IsTyped) {
 				if (IsZeroEntered) {
 					IsZeroEntered = false;
 					IsTyped = false;
-					return KeyResult.b;
+					return KeyResult.ValueAccepted;
 				}
 				// Backspace drops the last typed digit. From a single digit it reverts to the
 				// stored day and clears the typed state.
@@ -1571,9 +1572,9 @@ internal class DatePickerPanel : InputElementBase {
 					IsTyped = false;
 				}
 			} else {
-				return KeyResult.a;
+				return KeyResult.InvalidKey;
 			}
-			return KeyResult.b;
+			return KeyResult.ValueAccepted;
 		}
 	}
 
@@ -1688,16 +1689,16 @@ internal class DatePickerPanel : InputElementBase {
 				} else {
 					if (digit == 0) {
 						IsZeroEntered = true;
-						return KeyResult.b;
+						return KeyResult.ValueAccepted;
 					}
-					return KeyResult.a;
+					return KeyResult.InvalidKey;
 				}
 				IsTyped = true;
 				// For example, with 12 months, typing 1 waits because 10 <= 12, while typing 2
 				// advances because 20 > 12.
 				if (IsZeroEntered || _month * 10 > months) {
 					IsZeroEntered = false;
-					return KeyResult.c;
+					return KeyResult.FinishedEditing;
 				}
 			} else {
 				if (!IsNumeric && char.IsLetter(e.KeyChar)) {
@@ -1725,12 +1726,12 @@ internal class DatePickerPanel : InputElementBase {
 						_month = match;
 						IsTypingName = false;
 						IsTyped = true;
-						return KeyResult.c;
+						return KeyResult.FinishedEditing;
 					}
 					if (match == 0) {
 						IsTypingName = false;
 					}
-					return KeyResult.b;
+					return KeyResult.ValueAccepted;
 				}
 				if (e.KeyChar == 8) {
 					if (IsTypingName) {
@@ -1739,7 +1740,7 @@ internal class DatePickerPanel : InputElementBase {
 						if (IsZeroEntered) {
 							IsZeroEntered = false;
 							IsTyped = false;
-							return KeyResult.b;
+							return KeyResult.ValueAccepted;
 						}
 						if (_month > 10) {
 							_month /= 10;
@@ -1748,13 +1749,13 @@ internal class DatePickerPanel : InputElementBase {
 							IsTyped = false;
 						}
 					} else {
-						return KeyResult.a;
+						return KeyResult.InvalidKey;
 					}
 				} else {
-					return KeyResult.a;
+					return KeyResult.InvalidKey;
 				}
 			}
-			return KeyResult.b;
+			return KeyResult.ValueAccepted;
 		}
 	}
 
@@ -1892,7 +1893,7 @@ internal class DatePickerPanel : InputElementBase {
 				}
 				IsTyped = true;
 				if (UseFourDigits && _text.Length == 4 || !UseFourDigits && _text.Length == 2) {
-					return KeyResult.c;
+					return KeyResult.FinishedEditing;
 				}
 			} else if (e.KeyChar == 8 && IsTyped) {
 				if (_text.Length > 1) {
@@ -1902,9 +1903,9 @@ internal class DatePickerPanel : InputElementBase {
 					FormatYear();
 				}
 			} else {
-				return KeyResult.a;
+				return KeyResult.InvalidKey;
 			}
-			return KeyResult.b;
+			return KeyResult.ValueAccepted;
 		}
 	}
 }

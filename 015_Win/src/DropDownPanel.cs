@@ -196,7 +196,7 @@ internal class DropDownPanel : ElementLayout
                 if (Element.IsHot)
                 {
                     Style.BorderBrush = colorset.GetBrush(StyleColor.ButtonBoxHotBorder);
-                    Style.BackBrushProvider = inputstyle.BrushSet.Provider(StyleBrush.ButtonHot);
+                    Style.BackBrushProvider = inputstyle.BrushSet.GetBrushProvider(StyleBrush.ButtonHot);
                 }
                 else
                     Style.BorderBrush = colorset.GetBrush(StyleColor.ButtonBoxBorder);
@@ -269,7 +269,7 @@ internal class DropDownPanel : ElementLayout
 
         _scrollablestack.ButtonPrevious.Style = scrollbutton;
         _scrollablestack.ButtonNext.Style = scrollbutton;
-        _scrollablestack.ButtonSize = iss.ConvertY(inputstyle.ConstSet[StyleConst.StackScrollButtonHeight]);
+        _scrollablestack.ButtonSize = iss.ToUnit(inputstyle.ConstSet[StyleConst.StackScrollButtonHeight]);
 
         _arrowV1.Style = iss[XMenuStyles.StackScrollArrowVPrev];
         _arrowV1.Size = _arrowV1.Style.Inflate(iss.ConvertToSize(inputstyle.GlyphSet.GetSize(StyleGlyph.SmallArrowUp)));
@@ -282,7 +282,7 @@ internal class DropDownPanel : ElementLayout
         if (InputElement.AllowResizeDropDown)
         {
             _overlay.Style = _resizetop ? iss[XDropDownStyles.ComboGripTopPanel] : iss[XDropDownStyles.ComboGripPanel];
-            _overlay.Height = iss.ConvertY(inputstyle.ConstSet[StyleConst.GripPanelHeight]);
+            _overlay.Height = iss.ToUnit(inputstyle.ConstSet[StyleConst.GripPanelHeight]);
 
             _handle.Style = iss[XDropDownStyles.ComboGripHandle];
             _handle.Size = iss.ConvertToSize(inputstyle.GlyphSet.GetSize(StyleGlyph.PopupResizeGripper));

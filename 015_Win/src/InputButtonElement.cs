@@ -24,7 +24,7 @@ internal class InputButtonElement : XInputElement, IButtonImageOptions
     {
         base.Initialize();
 
-        _HitTestable = true;
+        HitTestable = true;
 
         _button = new ButtonInnerElement(this);
         _imagepanel = new RowPanel();
@@ -330,7 +330,7 @@ internal class InputButtonElement : XInputElement, IButtonImageOptions
         }
     }
 
-    internal override Element InnerElement
+    internal override Element RootElement
     {
         get
         {
@@ -359,64 +359,64 @@ internal class InputButtonElement : XInputElement, IButtonImageOptions
                 if (inner.IsPressed)
                 {
                     Style.BorderBrush = colorset.GetBrush(StyleColor.ButtonPressedBorder);
-                    Style.BackBrushProvider = inputstyle.BrushSet.Provider(StyleBrush.ButtonPressed);
+                    Style.BackBrushProvider = inputstyle.BrushSet.GetBrushProvider(StyleBrush.ButtonPressed);
                 }
                 else if (inner.Toggled && inner.Selected)
                 {
                     if (inner.IsHot)
                     {
                         Style.BorderBrush = colorset.GetBrush(StyleColor.ButtonPressedBorder);
-                        Style.BackBrushProvider = inputstyle.BrushSet.Provider(StyleBrush.ButtonPressed);
+                        Style.BackBrushProvider = inputstyle.BrushSet.GetBrushProvider(StyleBrush.ButtonPressed);
                     }
                     else
                     {
                         Style.BorderBrush = colorset.GetBrush(this.IsEnabled ? StyleColor.ButtonToggledBorder : StyleColor.ButtonToggledDisabledBorder);
-                        Style.BackBrushProvider = inputstyle.BrushSet.Provider(StyleBrush.ButtonToggled);
+                        Style.BackBrushProvider = inputstyle.BrushSet.GetBrushProvider(StyleBrush.ButtonToggled);
                     }
                 }
                 else if (inner.IsHot)
                 {
                     Style.BorderBrush = colorset.GetBrush(StyleColor.ButtonHotBorder);
-                    Style.BackBrushProvider = inputstyle.BrushSet.Provider(StyleBrush.ButtonHot);
+                    Style.BackBrushProvider = inputstyle.BrushSet.GetBrushProvider(StyleBrush.ButtonHot);
                 }
                 else if (this.IsEnabled)
                 {
                     Style.BorderBrush = colorset.GetBrush(StyleColor.ButtonBorder);
-                    Style.BackBrushProvider = inputstyle.BrushSet.Provider(StyleBrush.Button);
+                    Style.BackBrushProvider = inputstyle.BrushSet.GetBrushProvider(StyleBrush.Button);
                 }
                 else
                 {
                     Style.BorderBrush = colorset.GetBrush(StyleColor.ButtonDisabledBorder);
-                    Style.BackBrushProvider = inputstyle.BrushSet.Provider(StyleBrush.ButtonDisabled);
+                    Style.BackBrushProvider = inputstyle.BrushSet.GetBrushProvider(StyleBrush.ButtonDisabled);
                 }
 
                 break;
             case "MenuItem":
                 if (inner.IsHot)
-                    Style.BackBrushProvider = inputstyle.BrushSet.Provider(StyleBrush.MenuHot);
+                    Style.BackBrushProvider = inputstyle.BrushSet.GetBrushProvider(StyleBrush.MenuHot);
 
                 break;
             case "NormalText":
                 if (inner.IsPressed)
                 {
-                    Style.ForeColor = InputComponent.StyleResolver.ToColor(colorset[StyleColor.ButtonPressedText]);
+                    Style.ForeColor = InputComponent.StyleResolver.ConvertForeColor(colorset[StyleColor.ButtonPressedText]);
                 }
                 else if (inner.Toggled && inner.Selected)
                 {
                     if (inner.IsHot)
-                        Style.ForeColor = InputComponent.StyleResolver.ToColor(colorset[StyleColor.ButtonPressedText]);
+                        Style.ForeColor = InputComponent.StyleResolver.ConvertForeColor(colorset[StyleColor.ButtonPressedText]);
                     else if (this.IsEnabled)
-                        Style.ForeColor = InputComponent.StyleResolver.ToColor(colorset[StyleColor.ButtonToggledText]);
+                        Style.ForeColor = InputComponent.StyleResolver.ConvertForeColor(colorset[StyleColor.ButtonToggledText]);
                     else
                         Style.ForeColor = colorset[StyleColor.ButtonDisabledText];
                 }
                 else if (inner.IsHot)
                 {
-                    Style.ForeColor = InputComponent.StyleResolver.ToColor(colorset[StyleColor.ButtonHotText]);
+                    Style.ForeColor = InputComponent.StyleResolver.ConvertForeColor(colorset[StyleColor.ButtonHotText]);
                 }
                 else if (this.IsEnabled)
                 {
-                    Style.ForeColor = InputComponent.StyleResolver.ToColor(colorset[StyleColor.ButtonText]);
+                    Style.ForeColor = InputComponent.StyleResolver.ConvertForeColor(colorset[StyleColor.ButtonText]);
                 }
                 else
                 {
@@ -428,9 +428,9 @@ internal class InputButtonElement : XInputElement, IButtonImageOptions
                 if (!this.IsEnabled)
                     Style.ForeColor = colorset[StyleColor.MenuDisabledText];
                 else if (inner.IsHot)
-                    Style.ForeColor = InputComponent.StyleResolver.ToColor(colorset[StyleColor.MenuHotText]);
+                    Style.ForeColor = InputComponent.StyleResolver.ConvertForeColor(colorset[StyleColor.MenuHotText]);
                 else
-                    Style.ForeColor = InputComponent.StyleResolver.ToColor(colorset[StyleColor.MenuText]);
+                    Style.ForeColor = InputComponent.StyleResolver.ConvertForeColor(colorset[StyleColor.MenuText]);
 
                 break;
 
@@ -444,7 +444,7 @@ internal class InputButtonElement : XInputElement, IButtonImageOptions
 
                         Style.Border = new Thickness(1);
                         Style.BorderBrush = colorset.GetBrush(StyleColor.MenuCheckBoxBorder);
-                        Style.BackBrushProvider = inputstyle.BrushSet.Provider(StyleBrush.MenuCheckBox);
+                        Style.BackBrushProvider = inputstyle.BrushSet.GetBrushProvider(StyleBrush.MenuCheckBox);
                     }
                 }
 
@@ -477,17 +477,17 @@ internal class InputButtonElement : XInputElement, IButtonImageOptions
 
     internal override void ApplyStyle(StyleContext iss)
     {
-        UpdateImage();
+        EnsureInnerObjectCreated();
         InputStyle inputstyle = iss.InputStyle;
         // The displayed image comes from ThemeImage, ImageIndex and ImageKey; in menu mode it is
         // then scaled down to small size.
-        DisplayImage = ApplyImagePath(ThemeImage, ImageIndex, ImageKey);
+        DisplayImage = GetImageFromCollections(ThemeImage, ImageIndex, ImageKey);
 
         StyleResolver fc = InputComponent.StyleResolver;
 
         // DelayDynamicStyling marks the element as already turned into a menu item, so
         // UpdateDynamicStyling runs only on the first style pass.
-        if (AsMenuItem)
+        if (IsMenuItemType)
         {
             if (!DelayDynamicStyling)
             {
@@ -509,15 +509,15 @@ internal class InputButtonElement : XInputElement, IButtonImageOptions
             _arrowpanel.Style = iss[XMenuStyles.SubmenuArrowCell];
             _arrowpanel.Size = _arrowpanel.Style.Inflate(iss.ConvertToSize(inputstyle.GlyphSet.GetSize(StyleGlyph.SubmenuArrow)));
 
-            _text.Style = fc.ComputeFont(iss[XCoreStyles.MenuText], false);
+            _text.Style = fc.CreateStyle(iss[XCoreStyles.MenuText], false);
         }
         else
         {
-            Style = fc.ComputeFont(this, iss[XCoreStyles.SpreadContents]);
+            Style = fc.CreateElementStyle(this, iss[XCoreStyles.SpreadContents]);
             _button.Style = iss[XElementStyles.ButtonInner];
             _imagepanel.Style = iss[XCoreStyles.ImageCell];
             _textpanel.Style = iss[XCoreStyles.TextCell];
-            _text.Style = fc.ComputeFont(iss[XCoreStyles.NormalText], false);
+            _text.Style = fc.CreateStyle(iss[XCoreStyles.NormalText], false);
         }
 
         _imageelement.ApplyStyle(iss);
@@ -562,12 +562,12 @@ internal class InputButtonElement : XInputElement, IButtonImageOptions
         button.RaiseClick(true);
     }
 
-    internal override bool CanHandleMnemonic(char charCode)
+    internal override bool IsMnemonicMatch(char charCode)
     {
         return IsVisible && this.IsEnabled && Control.IsMnemonic(charCode, Text);
     }
 
-    internal override bool HandleMnemonic(char charCode)
+    internal override bool ProcessMnemonic(char charCode)
     {
         // A mnemonic moves focus to the button before clicking it, so focus handlers run before
         // the click.
@@ -591,7 +591,7 @@ internal class InputButtonElement : XInputElement, IButtonImageOptions
 
         C1InputPanel panel = HostControl as C1InputPanel;
         if (panel == null || !panel.SuppressFocusEvents)
-            InputComponent.OnElementGotFocus();
+            InputComponent.RaiseGotFocus();
     }
 
     public override void OnLostFocus(EventArgs e)
@@ -603,7 +603,7 @@ internal class InputButtonElement : XInputElement, IButtonImageOptions
         }
 
         RaiseLostFocus(e);
-        InputComponent.OnElementLostFocus();
+        InputComponent.RaiseLostFocus();
     }
 
     public override bool IsInputKey(Keys keyData)
@@ -626,7 +626,7 @@ internal class InputButtonElement : XInputElement, IButtonImageOptions
 
     public override void OnKeyDown(KeyEventArgs e)
     {
-        InputComponent.OnElementKeyDown(e);
+        InputComponent.RaiseKeyDown(e);
 
         if (!e.Handled)
         {
@@ -656,7 +656,7 @@ internal class InputButtonElement : XInputElement, IButtonImageOptions
 
     public override void OnKeyUp(KeyEventArgs e)
     {
-        InputComponent.OnElementKeyUp(e);
+        InputComponent.RaiseKeyUp(e);
 
         if (!e.Handled && !DelayDynamicStyling && _button.IsPressed)
         {
@@ -682,7 +682,7 @@ internal class InputButtonElement : XInputElement, IButtonImageOptions
 
     public override void OnKeyPress(KeyPressEventArgs e)
     {
-        InputComponent.OnElementKeyPress(e);
+        InputComponent.RaiseKeyPress(e);
     }
 
     #endregion // Focus and keyboard

@@ -173,7 +173,7 @@ internal class RadioButtonElement : XInputElement
         get { return _borderImageElement; }
     }
 
-    internal override Element InnerElement
+    internal override Element RootElement
     {
         get { return Host; }
     }
@@ -242,7 +242,7 @@ internal class RadioButtonElement : XInputElement
                     }   
                 }
                 style.BorderBrush = colors.GetBrush(borderColor);   
-                style.BackBrushProvider = scheme.BrushSet.Get(backBrush);
+                style.BackBrushProvider = scheme.BrushSet.GetBrushProvider(backBrush);
                 return true;
 
             case "NormalText":
@@ -263,12 +263,12 @@ internal class RadioButtonElement : XInputElement
 
     internal override void ApplyStyle(StyleContext s)
     {
-        UninitializeTextBox();
+        EnsureInnerObjectCreated();
 
         InputStyle scheme = s.InputStyle;
         StyleResolver themeEng = InputComponent.StyleResolver;
         
-        Style = themeEng.ConstructStyle(this, s[XElementStyles.CheckRadio]);
+        Style = themeEng.CreateElementStyle(this, s[XElementStyles.CheckRadio]);
 
         Host.Style = s[XCoreStyles.SpreadContents];
         _dockPanel.Style = s[XCoreStyles.SpreadContents];
@@ -321,17 +321,17 @@ internal class RadioButtonElement : XInputElement
 
         // The text keeps its own style, so UpdateStyle can switch the fore colour to DisabledText
         // when the element is disabled.
-        _textElement.Style = themeEng.ConstructStyle(s[XCoreStyles.NormalText], false);
+        _textElement.Style = themeEng.CreateStyle(s[XCoreStyles.NormalText], false);
     }
     #endregion
 
     #region System.Windows.Forms.Control
 
-    internal override void PaintFocus(Graphics g, C1InputPanel panel)
+    internal override void DrawFocusCue(Graphics g, C1InputPanel panel)
     {
         InputStyle scheme = panel.InputStyle;
         Color foreColor = scheme.ColorSet[StyleColor.Text];
-        Color backColor = scheme.BrushSet.Get(StyleBrush.Panel).GetBrushColor();
+        Color backColor = scheme.BrushSet.GetBrushProvider(StyleBrush.Panel).GetBrushColor();
 
         if (panel.InputStyle.FlagSet[StyleFlag.FocusedBorder])
         {
@@ -386,8 +386,8 @@ internal class RadioButtonElement : XInputElement
 
         // When the panel is not the host, or focus is not in the host, focus came from outside, so
         // the top-level container is entered here. OnLostFocus exits it again.
-        if ((panel = HostControl as C1InputPanel) == null || !panel.IsFocusInHost)
-            InputComponent.EnterTopLevelContainer();           
+        if ((panel = HostControl as C1InputPanel) == null || !panel.SuppressFocusEvents)
+            InputComponent.RaiseGotFocus();           
     }
 
     public override void OnLostFocus(EventArgs e)
@@ -408,7 +408,7 @@ internal class RadioButtonElement : XInputElement
 
         base.RaiseLostFocus(e);
 
-        InputComponent.ExitTopLevelContainer();
+        InputComponent.RaiseLostFocus();
     }
 
     public override bool IsInputKey(Keys keyData)
@@ -429,7 +429,7 @@ internal class RadioButtonElement : XInputElement
     {
         // The component gets the key first; the arrow keys are handled here only if it left the
         // key unhandled.
-        InputComponent.HandleKeyDown(e);
+        InputComponent.RaiseKeyDown(e);
         if (e.Handled) return;
 
         if (e.KeyData == Keys.Up)
@@ -449,11 +449,11 @@ internal class RadioButtonElement : XInputElement
 
     public override void OnKeyPress(KeyPressEventArgs e)
     {
-        InputComponent.HandleKeyPress(e);
+        InputComponent.RaiseKeyPress(e);
         base.OnKeyPress(e);
     }
 
-    internal override bool CanProcessMnemonic(char charCode)
+    internal override bool IsMnemonicMatch(char charCode)
     {
         // Only visible, enabled items answer a mnemonic, and the character is matched against the
         // text shown.
@@ -605,9 +605,9 @@ internal class RadioButtonElement : XInputElement
             }
         }
 
-        protected override void HandleClick()
+        protected override void Activate()
         {
-            if (CanClick())
+            if (CanInteract())
             {
                 if (!Owner.ReadOnly)
                 {
@@ -632,7 +632,7 @@ internal class RadioButtonElement : XInputElement
         {
            if (IsPressed && e.Button == MouseButtons.Left)
            {
-               HandleClick();
+               Activate();
                IsPressed = false;
            }
         }
@@ -661,7 +661,7 @@ internal class RadioButtonElement : XInputElement
                 if (IsHot ^ (oldState & ElementFlags.Hot) == ElementFlags.Hot)
                 {
                     Owner.IsHot = IsHot;
-                    Owner.RenderHitToggled();
+                    Owner.Refresh();
                 }
 
                 ResetAppearance();
@@ -731,7 +731,7 @@ internal class SeparatorElement : XInputElement
 
     internal override void ApplyStyle(StyleContext s)
     {
-        UninitializeTextBox();
+        EnsureInnerObjectCreated();
 
         InputStyle inputStyle = s.InputStyle;
         if (IsMenuItemType)
@@ -746,7 +746,7 @@ internal class SeparatorElement : XInputElement
         else
         { 
             StyleResolver themeEng = InputComponent.StyleResolver;
-            Style = themeEng.ConstructStyle(this, s[XCoreStyles.MiddleAlignedContents]);
+            Style = themeEng.CreateElementStyle(this, s[XCoreStyles.MiddleAlignedContents]);
             Host.Style = s[XElementStyles.InputSeparator];
         }
     }

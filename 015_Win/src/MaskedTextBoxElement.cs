@@ -54,18 +54,18 @@ internal class MaskedTextBoxElement : XInputElement
     get { return host.ReadOnly; }
     set { host.ReadOnly = value; }
   }
-  internal override int ContentHeight {
+  internal override int ElementHeight {
     // -1 means the host sizes itself, so no fixed height is reported.
     get { return host.AutoHeight ? -1 : host.Height; }
     set { host.Height = value; }
   }
 
-  internal override int ContentWidth {
+  internal override int ElementWidth {
     // -1 means the host sizes itself, so no fixed width is reported.
     get { return host.AutoWidth ? -1 : host.Width; }
     set { host.Width = value; }
   }
-  internal override C1.Framework.Element HostedElement {
+  internal override C1.Framework.Element RootElement {
     get { return host; }
   }
   public override void Render(Graphics g, Rectangle r) {
@@ -74,7 +74,7 @@ internal class MaskedTextBoxElement : XInputElement
   }
   private string originalText;
   protected override bool UpdateStyle(DynamicStyle atm, C1.Framework.Element e) {
-    StyleColorSet ss = ((StyleContext)atm.Owner).Styles.ColorSet;
+    StyleColorSet ss = ((StyleContext)atm.Owner).InputStyle.ColorSet;
     if (atm.Name == "TextBoxElement") {
       atm.Border = new Thickness(1, 1, 1, 1);
       if (!IsEnabled) {
@@ -83,18 +83,18 @@ internal class MaskedTextBoxElement : XInputElement
         atm.BorderBrush = ss.GetBrush(StyleColor.BoxDisabledBorder);
       } else {
         atm.BackBrushProvider = ss.GetBrushProvider(StyleColor.BoxBackground);
-        atm.ForeColor = InputComponent.StyleResolver.AdjustForeColor(ss[StyleColor.BoxText]);
+        atm.ForeColor = InputComponent.StyleResolver.ConvertForeColor(ss[StyleColor.BoxText]);
         atm.BorderBrush = ss.GetBrush(
-          IsHot || IsEditorFocused ? StyleColor.BoxBorderHot : StyleColor.BoxBorder);
+          IsHot || IsEditorFocused ? StyleColor.BoxHotBorder : StyleColor.BoxBorder);
       }
       return true;
     } else {
       return false;
     }
   }
-  internal override void ApplyStyles(StyleContext proxy) {
-    CheckConfigured();
-    XCoreStyles csm = proxy.Styles;
+  internal override void ApplyStyle(StyleContext proxy) {
+    EnsureInnerObjectCreated();
+    InputStyle csm = proxy.InputStyle;
     StyleResolver he = InputComponent.StyleResolver;
     base.Style = he.CreateElementStyle(this, proxy[XCoreStyles.TopAlignedContents]);
     C1.Framework.Style tb = he.CreateStyle(proxy[XElementStyles.TextBoxElement], true);
@@ -113,7 +113,7 @@ internal class MaskedTextBoxElement : XInputElement
     host.Style = tb;
   }
 
-  internal override void Redraw() {
+  internal override void Refresh() {
     // note: theoretically, since the box can be displayed in many 
     // situations, including those connected with customizers' features,
     // it will be sufficient to just invalidate the element.
@@ -288,7 +288,7 @@ internal class MaskedTextBoxElement : XInputElement
       if(!IsEditingText) {
         this.originalText = this.Editor.Text;
       }
-      Redraw();
+      Refresh();
     }
     // On a mouse click, selecting now would be undone by the click placing the caret. The
     // select-all is deferred to MouseUp.
@@ -304,7 +304,7 @@ internal class MaskedTextBoxElement : XInputElement
     host.MaskBox.Select(0, 0);
     if (IsEditorFocused) {
       IsEditorFocused = false;
-      Redraw();
+      Refresh();
     }
   }
 

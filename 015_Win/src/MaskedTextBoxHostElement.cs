@@ -153,7 +153,7 @@ internal class MaskedTextBoxHostElement : ControlHostElement
     // The owner is redrawn only when the Hot state really changed, since its border colour depends
     // on it.
     if (IsHot ^ ((flags & ElementFlags.Hot) == ElementFlags.Hot)) {
-      owner.Redraw();
+      owner.Refresh();
     }
   }
 

@@ -31,7 +31,7 @@ internal class MenuItemElement : InputElementBase, IButtonImageOptions
 	protected override void Initialize()
 	{
 		base.Initialize();
-		InternalEnabled = true;
+		Enabled = true;
 		BuildLayout();
 	}
 
@@ -62,31 +62,31 @@ internal class MenuItemElement : InputElementBase, IButtonImageOptions
 
 	protected override void ShowContent()
 	{
-		// The layouted flag doubles as the "shown inside a drop-down menu" marker: once set, Text
+		// The DelayDynamicStyling flag doubles as the "shown inside a drop-down menu" marker: once set, Text
 		// and Icon no longer toggle row visibility, focus is not drawn and hover is not tracked on
 		// inside_elem.
-		if (!layouted)
+		if (!DelayDynamicStyling)
 		{
 			LabelRow.Visible = true;
 			ImageRow.Visible = true;
-			layouted = true;
+			DelayDynamicStyling = true;
 		}
 	}
 
 	Size IButtonImageOptions.LayoutSize
 	{
-		// While the item sits in the panel (not layouted) the image element gets the user's size,
+		// While the item sits in the panel (not DelayDynamicStyling) the image element gets the user's size,
 		// alignment and scaling; once shown in a menu it falls back to not-set size, MiddleCenter
 		// and Scale so the menu's own layout governs the icon.
-		get { return !layouted ? ImageSize : InputUtil.NotSetSize; }
+		get { return !DelayDynamicStyling ? ImageSize : InputUtil.NotSetSize; }
 	}
 	InputImageAlignment IButtonImageOptions.LayoutAlignment
 	{
-		get { return !layouted ? ImageAlignment : InputImageAlignment.MiddleCenter; }
+		get { return !DelayDynamicStyling ? ImageAlignment : InputImageAlignment.MiddleCenter; }
 	}
 	InputImageScaling IButtonImageOptions.LayoutScaling
 	{
-		get { return !layouted ? ImageScaling : InputImageScaling.Scale; }
+		get { return !DelayDynamicStyling ? ImageScaling : InputImageScaling.Scale; }
 	}
 
 	internal int Position
@@ -103,7 +103,7 @@ internal class MenuItemElement : InputElementBase, IButtonImageOptions
 			Label.Text = value;
 			// Before layout the label row is shown only for non-empty text; a null value throws
 			// here on Length.
-			if (!layouted)
+			if (!DelayDynamicStyling)
 				LabelRow.Visible = value.Length > 0;
 			SetDirty();
 		}
@@ -119,7 +119,7 @@ internal class MenuItemElement : InputElementBase, IButtonImageOptions
 			if (ImageElement.Image != value)
 			{
 				ImageElement.Image = value;
-				if (!layouted)
+				if (!DelayDynamicStyling)
 					ImageRow.Visible = value != null;
 				SetDirty();
 			}
@@ -216,19 +216,19 @@ internal class MenuItemElement : InputElementBase, IButtonImageOptions
 
 	#region overrides
 
-	internal override bool IsReady { get { return layouted; } }
+	internal override bool IsContainer { get { return DelayDynamicStyling; } }
 
 	internal override ElementController CreateController()
 	{
 		return new MenuItemElementBehavior(this);
 	}
 
-	internal override ElementLayout CreateInputBehavior()
+	internal override ElementLayout CreateLayout()
 	{
 		return new DropDownPanel(this);
 	}
 
-	internal override DropDownWindow CreateMenuBehavior()
+	internal override DropDownWindow CreateRenderer()
 	{
 		return new MenuItemBehavior(this);
 	}
@@ -240,7 +240,7 @@ internal class MenuItemElement : InputElementBase, IButtonImageOptions
 	/// </summary>
 	protected override bool UpdateStyle(C1.Framework.DynamicStyle ds, C1.Framework.Element elem)
 	{
-		InputStyle style = ((StyleContext)ds.Owner).Style;
+		InputStyle style = ((StyleContext)ds.Owner).InputStyle;
 		StyleColorSet colors = style.ColorSet;
 		string name = ds.Name;
 		StyleColor color;
@@ -278,21 +278,21 @@ internal class MenuItemElement : InputElementBase, IButtonImageOptions
 				break;
 			case "NormalText":
 				if (pressed)
-					ds.ForeColor = InputComponent.Theming.GetRegularDrawColor(colors[StyleColor.ButtonPressedText]);
+					ds.ForeColor = InputComponent.StyleResolver.ConvertForeColor(colors[StyleColor.ButtonPressedText]);
 				else if (IsHot)
-					ds.ForeColor = InputComponent.Theming.GetRegularDrawColor(colors[StyleColor.ButtonHotText]);
+					ds.ForeColor = InputComponent.StyleResolver.ConvertForeColor(colors[StyleColor.ButtonHotText]);
 				else if (IsEnabled)
-					ds.ForeColor = InputComponent.Theming.GetRegularDrawColor(colors[StyleColor.ButtonText]);
+					ds.ForeColor = InputComponent.StyleResolver.ConvertForeColor(colors[StyleColor.ButtonText]);
 				else
 					ds.ForeColor = colors[StyleColor.ButtonDisabledText];
 				break;
 			case "MenuText":
 				if (pressed)
-					ds.ForeColor = InputComponent.Theming.GetRegularDrawColor(colors[StyleColor.MenuPressedText]);
+					ds.ForeColor = InputComponent.StyleResolver.ConvertForeColor(colors[StyleColor.MenuPressedText]);
 				else if (IsHot)
-					ds.ForeColor = InputComponent.Theming.GetRegularDrawColor(colors[StyleColor.MenuHotText]);
+					ds.ForeColor = InputComponent.StyleResolver.ConvertForeColor(colors[StyleColor.MenuHotText]);
 				else if (IsEnabled)
-					ds.ForeColor = InputComponent.Theming.GetRegularDrawColor(colors[StyleColor.MenuText]);
+					ds.ForeColor = InputComponent.StyleResolver.ConvertForeColor(colors[StyleColor.MenuText]);
 				else
 					ds.ForeColor = colors[StyleColor.MenuDisabledText];
 				break;
@@ -326,15 +326,15 @@ internal class MenuItemElement : InputElementBase, IButtonImageOptions
 	{
 		// Icon is recomputed from BackImage, StyleIndex and StyleName on every apply, so a value
 		// assigned straight to Icon is replaced on the next theme change.
-		UpdateDefaults();
-		InputStyle style = styles.Style;
+		EnsureInnerObjectCreated();
+		InputStyle style = styles.InputStyle;
 
 		// initialize images from collections
 		Icon = GetImageFromCollections(
 			BackImage, StyleIndex, StyleName);
 
-		StyleResolver theming = InputComponent.Theming;
-		if (inmenu)
+		StyleResolver theming = InputComponent.StyleResolver;
+		if (IsMenuItemType)
 		{
 			// ShowContent must run before the icon is scaled, so that Icon's setter no longer
 			// touches ImageRow visibility.
@@ -347,16 +347,16 @@ internal class MenuItemElement : InputElementBase, IButtonImageOptions
 			ImageRow.Style = styles[XMenuStyles.MenuImageCell];
 			// The image cell is sized for a 16 by 16 system value plus the padding of its own
 			// style, so the style has to be set first.
-			ImageRow.Size = ImageRow.Style.Inflate(styles.GetSystemValue(16, 16));
+			ImageRow.Size = ImageRow.Style.Inflate(styles.ConvertToSize(16, 16));
 			LabelRow.Style = styles[XMenuStyles.MenuLabelCell];
 			ArrowRow.Style = styles[XMenuStyles.SubmenuArrowCell];
 			ArrowElement.Style = styles[XMenuStyles.SubmenuArrowElement];
-			ArrowElement.Size = styles.ForceMinimalSize(style.GlyphSet.GetSize(StyleGlyph.SubmenuArrow));
-			Label.Style = theming.GetRegularDrawStyle(styles[XCoreStyles.MenuText], false);
+			ArrowElement.Size = styles.ConvertToSize(style.GlyphSet.GetSize(StyleGlyph.SubmenuArrow));
+			Label.Style = theming.CreateStyle(styles[XCoreStyles.MenuText], false);
 		}
 		else // inside the InputPanel
 		{
-			Style = theming.GetTextColorAdapterStyle(this, styles[XCoreStyles.SpreadContents]);
+			Style = theming.CreateElementStyle(this, styles[XCoreStyles.SpreadContents]);
 
 			inside_elem.Style = styles[XCoreStyles.SpreadContents];
 			ContentDock.Style = styles[XElementStyles.MenuDockPanel];
@@ -364,18 +364,18 @@ internal class MenuItemElement : InputElementBase, IButtonImageOptions
 			LabelRow.Style = styles[XElementStyles.MenuTextCell];
 			ArrowRow.Style = styles[XElementStyles.MenuDropDownCell];
 			ArrowElement.Style = styles[XCoreStyles.DropDownArrow];
-			ArrowElement.Size = ArrowElement.Style.Inflate(styles.ForceMinimalSize(style.GlyphSet.GetSize(StyleGlyph.SmallArrowDown)));
-			Label.Style = theming.GetRegularDrawStyle(styles[XCoreStyles.NormalText], false);
+			ArrowElement.Size = ArrowElement.Style.Inflate(styles.ConvertToSize(style.GlyphSet.GetSize(StyleGlyph.SmallArrowDown)));
+			Label.Style = theming.CreateStyle(styles[XCoreStyles.NormalText], false);
 		}
 
 		// update the image element
-		ImageElement.Update(styles);
+		ImageElement.ApplyStyle(styles);
 	}
 
-	internal override void DrawFocus(Graphics g, C1InputPanel panel)
+	internal override void DrawFocusCue(Graphics g, C1InputPanel panel)
 	{
 		// Items shown inside a drop-down menu draw no focus cue here.
-		if (layouted)
+		if (DelayDynamicStyling)
 			return;
 		if (panel.InputStyle.FlagSet[StyleFlag.FocusedBorder])
 		{
@@ -408,8 +408,8 @@ internal class MenuItemElement : InputElementBase, IButtonImageOptions
 		// where it is.
 		if (_menuBehavior == null || !_menuBehavior.DontExecute)
 		{
-			if (ip_host == null || !ip_host.KeepFocused)
-				InputComponent.TakeFocus();
+			if (ip_host == null || !ip_host.SuppressFocusEvents)
+				InputComponent.RaiseGotFocus();
 		}
 	}
 
@@ -419,7 +419,7 @@ internal class MenuItemElement : InputElementBase, IButtonImageOptions
 		if (_menuBehavior == null || !_menuBehavior.DontExecute)
 		{
 			// release the focus
-			InputComponent.ReleaseFocus();
+			InputComponent.RaiseLostFocus();
 		}
 		// Lost focus is raised directly rather than through the base handler, after the hot state
 		// and focus release have been dealt with.
@@ -457,15 +457,15 @@ internal class MenuItemElement : InputElementBase, IButtonImageOptions
 
 	#region mouse events
 
-	internal override void MarkChanged()
+	internal override void BeginEdit()
 	{
-		base.MarkChanged();
+		base.BeginEdit();
 		Invalidate();
 	}
 
-	internal override void MarkReset()
+	internal override void ResetEdit()
 	{
-		base.MarkReset();
+		base.ResetEdit();
 		Invalidate();
 	}
 
@@ -477,7 +477,7 @@ internal class MenuItemElement : InputElementBase, IButtonImageOptions
 
 	protected virtual void SetHot(bool entered)
 	{
-		if (!layouted)
+		if (!DelayDynamicStyling)
 			inside_elem.IsHot = entered;
 	}
 
@@ -492,7 +492,7 @@ internal class MenuItemElement : InputElementBase, IButtonImageOptions
 			// explorer way
 			(e.KeyCode == Keys.Down && e.Modifiers == Keys.Alt))
 		{
-			inside_elem.Execute();
+			inside_elem.PerformClick();
 			e.Handled = true;
 		}
 	}
@@ -512,7 +512,7 @@ internal class MenuItemElement : InputElementBase, IButtonImageOptions
 
 	internal override bool ProcessMnemonic(char ch)
 	{
-		inside_elem.Execute();
+		inside_elem.PerformClick();
 		return true;
 	}
 	#endregion

@@ -138,7 +138,7 @@ internal class NumericBoxEditor : XInputElement
 		{
 			saveValue = value;
 			wasNull = false;
-			IsDirty = false;
+			IsEditingText = false;
 			// A value equal to the current one skips the reformat, but the saved value and the
 			// clean state are still updated.
 			if (IsNull || value != Value)
@@ -270,7 +270,7 @@ internal class NumericBoxEditor : XInputElement
 			if (this.displayFormat != value)
 			{
 				this.displayFormat = value;
-				if (!InputComponent.InOnChange)
+				if (!InputComponent.IsInitializing)
 				{
 					ApplyNumberFormatInfo();
 				}
@@ -294,7 +294,7 @@ internal class NumericBoxEditor : XInputElement
 			if (this.decimalPlaces != value)
 			{
 				this.decimalPlaces = value;
-				if (!InputComponent.InOnChange)
+				if (!InputComponent.IsInitializing)
 				{
 					ApplyNumberFormatInfo();
 				}
@@ -315,7 +315,7 @@ internal class NumericBoxEditor : XInputElement
 			if (this.currencySymbol != value)
 			{
 				this.currencySymbol = value;
-				if (!InputComponent.InOnChange)
+				if (!InputComponent.IsInitializing)
 				{
 					ApplyNumberFormatInfo();
 				}
@@ -335,7 +335,7 @@ internal class NumericBoxEditor : XInputElement
 			{
 				this.positivePattern = value;
 
-				if (!InputComponent.InOnChange)
+				if (!InputComponent.IsInitializing)
 				{
 					ApplyNumberFormatInfo();
 				}
@@ -355,7 +355,7 @@ internal class NumericBoxEditor : XInputElement
 			{
 				this.negativePattern = value;
 
-				if (!InputComponent.InOnChange)
+				if (!InputComponent.IsInitializing)
 				{
 					ApplyNumberFormatInfo();
 				}
@@ -447,8 +447,8 @@ internal class NumericBoxEditor : XInputElement
 
 	internal string EditorValue
 	{
-		get { return textBoxElement.Value; }
-		set { textBoxElement.Value = value; }
+		get { return textBoxElement.TextValue; }
+		set { textBoxElement.TextValue = value; }
 	}
 
 	internal InitialSelection SelectionOnEnter
@@ -469,7 +469,7 @@ internal class NumericBoxEditor : XInputElement
 		set { updnPanel.Width = value; }
 	}
 
-	internal override Element ContentElement
+	internal override Element RootElement
 	{
 		get { return updnPanel; }
 	}
@@ -488,7 +488,7 @@ internal class NumericBoxEditor : XInputElement
 					dynamicStyle.BorderBrush = palette.GetBrush(StyleColor.BoxDisabledBorder);
 					dynamicStyle.BackBrushProvider = palette.GetBrushProvider(StyleColor.BoxDisabledBackground);
 				}
-				else if (updnPanel.IsHot || IsActive)
+				else if (updnPanel.IsHot || IsEditorFocused)
 				{
 					dynamicStyle.BorderBrush = palette.GetBrush(StyleColor.BoxHotBorder);
 					dynamicStyle.BackBrushProvider = palette.GetBrushProvider(StyleColor.BoxBackground);
@@ -507,7 +507,7 @@ internal class NumericBoxEditor : XInputElement
 				}
 				else
 				{
-					dynamicStyle.ForeColor = InputComponent.StyleManager.AdjustContrast(palette[StyleColor.BoxText]);
+					dynamicStyle.ForeColor = InputComponent.StyleResolver.ConvertForeColor(palette[StyleColor.BoxText]);
 					dynamicStyle.BackBrushProvider = palette.GetBrushProvider(StyleColor.BoxBackground);
 				}
 				return true;
@@ -580,11 +580,11 @@ internal class NumericBoxEditor : XInputElement
 
 	internal override void ApplyStyle(StyleContext styles)
 	{
-		base.UpdateDynamicStyle();
+		base.EnsureInnerObjectCreated();
 		InputStyle inputStyle = styles.InputStyle;
-		StyleResolver manager = InputComponent.StyleManager;
+		StyleResolver manager = InputComponent.StyleResolver;
 
-		Style = manager.GetComponentStyle(this, styles[XCoreStyles.TopAlignedContents]);
+		Style = manager.CreateElementStyle(this, styles[XCoreStyles.TopAlignedContents]);
 
 		updnPanel.Style = styles[XCoreStyles.BoxElement];
 		if (spinPanel.Visible)
@@ -598,14 +598,14 @@ internal class NumericBoxEditor : XInputElement
 
 			spinUpArrow.Style = styles[XElementStyles.SpinUpArrow];
 			spinUpArrow.Size = spinUpArrow.Style.Inflate(
-				styles.ResolveSize(inputStyle.GlyphSet.GetSize(StyleGlyph.SmallArrowUp)));
+				styles.ConvertToSize(inputStyle.GlyphSet.GetSize(StyleGlyph.SmallArrowUp)));
 
 			spinDownArrow.Style = styles[XElementStyles.SpinDownArrow];
 			spinDownArrow.Size = spinDownArrow.Style.Inflate(
-				styles.ResolveSize(inputStyle.GlyphSet.GetSize(StyleGlyph.SmallArrowDown)));
+				styles.ConvertToSize(inputStyle.GlyphSet.GetSize(StyleGlyph.SmallArrowDown)));
 		}
 
-		var textStyle = manager.GetElementStyle(styles[XElementStyles.UpDownTextBox], true);
+		var textStyle = manager.CreateStyle(styles[XElementStyles.UpDownTextBox], true);
 
 		switch (TextAlignment)
 		{
@@ -652,7 +652,7 @@ internal class NumericBoxEditor : XInputElement
 		}
 	}
 
-	internal override void InvalidateState()
+	internal override void Refresh()
 	{
 		base.Invalidate();
 	}
@@ -680,25 +680,25 @@ internal class NumericBoxEditor : XInputElement
 	{
 		base.Validated = true;
 		// Checking happens only when something changed. A failed check cancels validation and
-		// keeps ValueChanged set, so the next attempt checks again.
-		if (IsDirty || ValueChanged)
+		// keeps ValidationPending set, so the next attempt checks again.
+		if (IsEditingText || ValidationPending)
 		{
 			if (!this.CheckValue())
 			{
 				e.Cancel = true;
 			}
 
-			ValueChanged = false;
+			ValidationPending = false;
 			base.OnValidating(e);
 
 			if (e.Cancel)
 			{
-				ValueChanged = true;
+				ValidationPending = true;
 				base.Validated = false;
 				return;
 			}
 			// The value is committed only after validation passes.
-			if (IsDirty)
+			if (IsEditingText)
 			{
 				this.CommitEdit();
 			}
@@ -707,7 +707,7 @@ internal class NumericBoxEditor : XInputElement
 
 	public override bool IsInputKey(Keys keyData)
 	{
-		if (IsDirty)
+		if (IsEditingText)
 		{
 			// Enter and Escape are claimed as input only while there are uncommitted edits.
 			// Otherwise the form keeps its default handling of them.
@@ -723,8 +723,8 @@ internal class NumericBoxEditor : XInputElement
 		base.OnGotFocus(e);
 
 		var inputPanel = HostControl as C1InputPanel;
-		if (inputPanel == null || !inputPanel.SuppressActivation)
-			InputComponent.RaiseActivated();
+		if (inputPanel == null || !inputPanel.SuppressFocusEvents)
+			InputComponent.RaiseGotFocus();
 
 		this.textBoxElement.TextBox.Focus();
 	}
@@ -733,10 +733,10 @@ internal class NumericBoxEditor : XInputElement
 	{
 		RaiseLostFocus(e);
 		// Raise the Deactivated event
-		InputComponent.RaiseDeactivated();
+		InputComponent.RaiseLostFocus();
 	}
 
-	internal override void OnThemeChanged()
+	internal override void RefreshFormat()
 	{
 		ApplyNumberFormatInfo();
 	}
@@ -844,9 +844,9 @@ internal class NumericBoxEditor : XInputElement
 				valueModel.FormatTo(currentFormat, editState);
 			}
 		}
-		IsDirty = markDirty;
+		IsEditingText = markDirty;
 		UpdateDisplay();
-		if (IsActive)
+		if (IsEditorFocused)
 		{
 			textBoxElement.ApplyInitialSelection();
 		}
@@ -909,7 +909,7 @@ internal class NumericBoxEditor : XInputElement
 
 	private void CommitEdit()
 	{
-		IsDirty = false;
+		IsEditingText = false;
 		wasNull = IsNull;
 		saveValue = Value;
 		if (!wasNull)
@@ -920,14 +920,14 @@ internal class NumericBoxEditor : XInputElement
 		cursorOffset = 0;
 		cursorSection = CursorSection.None;
 		UpdateDisplay();
-		InputComponent.ClosePanel();
+		InputComponent.RaiseEditCommitted();
 	}
 
 	private void CancelEdit()
 	{
 		ResetErrorMessage();
 		// A value that differs from the saved one is restored through SetEditValue, which raises
-		// ValueChanged. When the values match, only the display is reset.
+		// ValidationPending. When the values match, only the display is reset.
 		if (wasNull != IsNull || !wasNull && saveValue != Value)
 		{
 			if (wasNull)
@@ -941,13 +941,13 @@ internal class NumericBoxEditor : XInputElement
 		}
 		else
 		{
-			IsDirty = false;
+			IsEditingText = false;
 			valueModel.FormatTo(currentFormat, editState);
 			cursorOffset = 0;
 			cursorSection = CursorSection.None;
 			UpdateDisplay();
 		}
-		InputComponent.ClearErrorMessage();
+		InputComponent.RaiseEditCanceled();
 		textBoxElement.ApplyInitialSelection();
 	}
 
@@ -1254,13 +1254,13 @@ internal class NumericBoxEditor : XInputElement
 		{
 			// Setting the text raises TextChanged. The flag stops OnTextBoxTextChanged from
 			// running UpdateDisplay or nulling the value during this write.
-			bool tmpIgnore = IgnoreLocalEvents;
-			IgnoreLocalEvents = true;
+			bool tmpIgnore = IsSettingText;
+			IsSettingText = true;
 			TextBox.Text = text;
-			IgnoreLocalEvents = tmpIgnore;
+			IsSettingText = tmpIgnore;
 			if (!InhibitNotify)
 			{
-				NumericBox.AfterPanelValueChanged();
+				NumericBox.RaiseTextChanged();
 			}
 		}
 	}
@@ -1269,7 +1269,7 @@ internal class NumericBoxEditor : XInputElement
 	{
 		Validated = true;
 		var e = new CancelEventArgs(cancel);
-		InputComponent.RaiseOnValidating(e);
+		InputComponent.RaiseValidating(e);
 		if (e.Cancel)
 		{
 			Validated = false;
@@ -1280,7 +1280,7 @@ internal class NumericBoxEditor : XInputElement
 			CommitEdit();
 			textBoxElement.ApplyInitialSelection();
 		}
-		InputComponent.RaiseOnValidated(System.EventArgs.Empty);
+		InputComponent.RaiseValidated(System.EventArgs.Empty);
 	}
 
 	private void SyncCursorFromSelection()
@@ -1457,7 +1457,7 @@ internal class NumericBoxEditor : XInputElement
 	{
 		if (valuesChanged)
 		{
-			IsDirty = true;
+			IsEditingText = true;
 		}
 		if (InhibitNotify)
 		{
@@ -1476,13 +1476,13 @@ internal class NumericBoxEditor : XInputElement
 				InhibitNotify = false;
 				SelectCursorPosition();
 			}
-			if (reselect && IsActive)
+			if (reselect && IsEditorFocused)
 			{
 				textBoxElement.ApplyInitialSelection();
 			}
 			if (oldText == null || oldText != Text)
 			{
-				NumericBox.AfterPanelValueChanged();
+				NumericBox.RaiseTextChanged();
 			}
 			if (valuesChanged)
 			{
@@ -2166,17 +2166,17 @@ internal class NumericBoxEditor : XInputElement
 
 	private void OnTextBoxClick(object sender, System.EventArgs e)
 	{
-		InputComponent.RaisePanelClick(true);
+		InputComponent.RaiseClick(true);
 	}
 
 	private void OnTextBoxDoubleClick(object sender, System.EventArgs e)
 	{
-		InputComponent.RaisePanelDoubleClick(true);
+		InputComponent.RaiseDoubleClick(true);
 	}
 
 	private void OnTextBoxTextChanged(object sender, System.EventArgs e)
 	{
-		if (!IgnoreLocalEvents)
+		if (!IsSettingText)
 		{
 			// Text cleared outside the editor's own writes turns the value null.
 			if (this.Text.Length == 0)
@@ -2190,7 +2190,7 @@ internal class NumericBoxEditor : XInputElement
 
 	private void OnTextBoxKeyDown(object sender, System.Windows.Forms.KeyEventArgs e)
 	{
-		InputComponent.RaisePanelKeyDown(e);
+		InputComponent.RaiseKeyDown(e);
 
 		if (e.Handled)
 		{
@@ -2200,7 +2200,7 @@ internal class NumericBoxEditor : XInputElement
 		switch (e.KeyData)
 		{
 			case Keys.Enter:
-				if (IsDirty)
+				if (IsEditingText)
 				{
 					// Enter still raises Validating when the range check fails, but with Cancel
 					// already set, so handlers can see the failure or override it.
@@ -2209,11 +2209,11 @@ internal class NumericBoxEditor : XInputElement
 				e.Handled = true;
 				break;
 			case Keys.Escape:
-				if (IsDirty)
+				if (IsEditingText)
 				{
 					// Escape reverts to the value saved on focus or at the last commit.
 					CancelEdit();
-					if (ValueChanged)
+					if (ValidationPending)
 					{
 						ValidateAndCommit(false, false);
 					}
@@ -2276,7 +2276,7 @@ internal class NumericBoxEditor : XInputElement
 
 	private void OnTextBoxKeyPress(object sender, System.Windows.Forms.KeyPressEventArgs e)
 	{
-		InputComponent.RaisePanelKeyPress(e);
+		InputComponent.RaiseKeyPress(e);
 
 		if (e.Handled)
 		{
@@ -2304,29 +2304,29 @@ internal class NumericBoxEditor : XInputElement
 
 	private void OnTextBoxKeyUp(object sender, System.Windows.Forms.KeyEventArgs e)
 	{
-		InputComponent.RaisePanelKeyUp(e);
+		InputComponent.RaiseKeyUp(e);
 	}
 
 	private void OnTextBoxGotFocus(object sender, System.EventArgs e)
 	{
-		if (IgnoreFocusEvents || InternalFocusCheck())
+		if (SuppressEditorFocus || IsFocusRedirected())
 			return;
 
-		if (!IsActive)
+		if (!IsEditorFocused)
 		{
-			IsActive = true;
+			IsEditorFocused = true;
 			// Save the value on entry so Escape can restore it. If edits are still pending, keep
 			// the earlier saved value.
-			if (!IsDirty)
+			if (!IsEditingText)
 			{
 				wasNull = IsNull;
 				saveValue = Value;
 			}
-			InvalidateState();
+			Refresh();
 		}
 		if (IgnoreActiveOnce)
 		{
-			IgnoreSelectFirstOnceInMouseUp = false;
+			SelectAllOnMouseUp = false;
 			return;
 		}
 		if (!InputUtil.IsMouseDownInControl(textBoxElement.TextBox))
@@ -2336,7 +2336,7 @@ internal class NumericBoxEditor : XInputElement
 		}
 		// A focus gained by a mouse press defers the initial selection until mouse up, so the
 		// click does not undo it.
-		IgnoreSelectFirstOnceInMouseUp = true;
+		SelectAllOnMouseUp = true;
 	}
 
 	private void OnTextBoxLostFocus(object sender, System.EventArgs e)
@@ -2344,10 +2344,10 @@ internal class NumericBoxEditor : XInputElement
 		// Collapse the selection on leaving so that no highlighted text remains.
 		textBoxElement.TextBox.Select(0, 0);
 
-		if (IsActive)
+		if (IsEditorFocused)
 		{
-			IsActive = false;
-			InvalidateState();
+			IsEditorFocused = false;
+			Refresh();
 		}
 	}
 
@@ -2364,11 +2364,11 @@ internal class NumericBoxEditor : XInputElement
 	private void OnTextBoxMouseUp(object sender, System.Windows.Forms.MouseEventArgs e)
 	{
 		RaisePanelMouseUp(e, TextBox);
-		if (e.Button == MouseButtons.Left && IgnoreSelectFirstOnceInMouseUp)
+		if (e.Button == MouseButtons.Left && SelectAllOnMouseUp)
 		{
 			textBoxElement.ApplyInitialSelection();
 		}
-		IgnoreSelectFirstOnceInMouseUp = false;
+		SelectAllOnMouseUp = false;
 	}
 	#endregion
 

@@ -27,7 +27,7 @@ internal class ProgressBarItemElement : XInputElement
 
 		public override void OnClick(EventArgs e)
 		{
-			_editor.InputComponent.DoEvent(true);
+			_editor.InputComponent.RaiseClick(true);
 		}
 	}
 
@@ -120,7 +120,7 @@ internal class ProgressBarItemElement : XInputElement
 		set { _progressHeight = value; }
 	}
 
-	internal override int ContentHeight
+	internal override int ElementHeight
 	{
 		get
 		{
@@ -138,7 +138,7 @@ internal class ProgressBarItemElement : XInputElement
 		}
 	}
 
-	internal override int ContentWidth
+	internal override int ElementWidth
 	{
 		get
 		{
@@ -154,7 +154,7 @@ internal class ProgressBarItemElement : XInputElement
 		}
 	}
 
-	internal override Element ImageElement
+	internal override Element LayoutElement
 	{
 		get
 		{
@@ -164,7 +164,7 @@ internal class ProgressBarItemElement : XInputElement
 
 	protected override bool UpdateStyle(C1.Framework.DynamicStyle style, C1.Framework.Element el)
 	{
-		C1.Win.InputPanel.InputStyle currentStyle = ((StyleContext)style.Owner).Theme;
+		C1.Win.InputPanel.InputStyle currentStyle = ((StyleContext)style.Owner).InputStyle;
 		C1.Win.InputPanel.StyleColorSet colorSet = currentStyle.ColorSet;
 
 		switch (style.Name)
@@ -176,12 +176,12 @@ internal class ProgressBarItemElement : XInputElement
 				if (!this.IsEnabled)
 				{
 					style.BorderBrush = colorSet.GetBrush(C1.Win.InputPanel.StyleColor.ProgressBarDisabledBorder);
-					style.BackBrushProvider = colorSet.Get(C1.Win.InputPanel.StyleColor.BoxDisabledBackground);
+					style.BackBrushProvider = colorSet.GetBrushProvider(C1.Win.InputPanel.StyleColor.BoxDisabledBackground);
 				}
 				else
 				{
 					style.BorderBrush = colorSet.GetBrush(C1.Win.InputPanel.StyleColor.ProgressBarBorder);
-					style.BackBrushProvider = colorSet.Get(C1.Win.InputPanel.StyleColor.BoxBackground);
+					style.BackBrushProvider = colorSet.GetBrushProvider(C1.Win.InputPanel.StyleColor.BoxBackground);
 				}
 
 				break;
@@ -191,11 +191,11 @@ internal class ProgressBarItemElement : XInputElement
 			{
 				if (!this.IsEnabled)
 				{
-					style.BackBrushProvider = currentStyle.BrushSet.Get(C1.Win.InputPanel.StyleBrush.ProgressBarDisabled);
+					style.BackBrushProvider = currentStyle.BrushSet.GetBrushProvider(C1.Win.InputPanel.StyleBrush.ProgressBarDisabled);
 				}
 				else
 				{
-					style.BackBrushProvider = currentStyle.BrushSet.Get(C1.Win.InputPanel.StyleBrush.ProgressBar);
+					style.BackBrushProvider = currentStyle.BrushSet.GetBrushProvider(C1.Win.InputPanel.StyleBrush.ProgressBar);
 				}
 
 				break;
@@ -214,7 +214,7 @@ internal class ProgressBarItemElement : XInputElement
 
 		StyleResolver inputEnv = InputComponent.StyleResolver;
 
-		this.Style = inputEnv.ApplyEditorStyle(this, styleSet[C1.Win.InputPanel.XElementStyles.ProgressBarOuter]);
+		this.Style = inputEnv.CreateElementStyle(this, styleSet[C1.Win.InputPanel.XElementStyles.ProgressBarOuter]);
 		_mouseReceiver.Style = styleSet[C1.Win.InputPanel.XElementStyles.ProgressBarInner];
 		_mouseReceiver.ProgressStyle = styleSet[C1.Win.InputPanel.XElementStyles.ProgressBarProgress];
 	}

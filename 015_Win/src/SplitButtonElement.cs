@@ -7,7 +7,7 @@ using System.Drawing;
 /// Split button element: a main part (image cell plus text cell) filling a dock panel, with a
 /// drop-down part docked on its right.
 /// </summary>
-internal class SplitButtonElement : an
+internal class SplitButtonElement : MenuItemElement
 {
     private SplitMainButton mainButton;
     internal SplitButtonElement(InputSplitButton owner) : base(owner)
@@ -17,29 +17,29 @@ internal class SplitButtonElement : an
     /// Builds the element tree; the dock panel is the root returned by RootElement, so it must
     /// exist before any layout or style query.
     /// </summary>
-    protected override void CreateElements()
+    protected override void BuildLayout()
     {
-        this.f = new DockPanel();
+        this.ContentDock = new DockPanel();
         this.mainButton = new SplitMainButton(this);
-        this.sr = new RowPanel();
-        this.ss = new x(this, false);
-        this.e = new RowPanel();
-        this.d = new InputTextElement(this);
-        this.d.Text = string.Empty;
-        this.su = new RowPanel();
-        this.Children.Add(this.f);
+        this.ImageRow = new RowPanel();
+        this.ImageElement = new ButtonImageElement(this, false);
+        this.LabelRow = new RowPanel();
+        this.Label = new InputTextElement(this);
+        this.Label.Text = string.Empty;
+        this.ArrowElement = new RowPanel();
+        this.Children.Add(this.ContentDock);
         // The drop-down part is added before the Fill child so that it claims its right-hand strip
         // first and the main button takes the remaining width.
-        this.f.AddChild(this.cy_, DockStyle.Right);
-        this.f.AddChild(this.mainButton, DockStyle.Fill);
-        this.mainButton.Children.Add(this.sr);
-        this.mainButton.Children.Add(this.e);
-        this.sr.Children.Add(this.ss);
-        this.e.Children.Add(this.d);
-        this.cy_.Children.Add(this.su);
+        this.ContentDock.AddChild(this.inside_elem, DockStyle.Right);
+        this.ContentDock.AddChild(this.mainButton, DockStyle.Fill);
+        this.mainButton.Children.Add(this.ImageRow);
+        this.mainButton.Children.Add(this.LabelRow);
+        this.ImageRow.Children.Add(this.ImageElement);
+        this.LabelRow.Children.Add(this.Label);
+        this.inside_elem.Children.Add(this.ArrowElement);
         // The image and text cells start hidden; the element tree alone never shows them.
-        this.sr.Visible = false;
-        this.e.Visible = false;
+        this.ImageRow.Visible = false;
+        this.LabelRow.Visible = false;
     }
     internal SplitMainButton MainButton
     {
@@ -51,44 +51,44 @@ internal class SplitButtonElement : an
     /// <summary>
     /// -1 means the dock panel sizes its own height; any other value is the fixed height it holds.
     /// </summary>
-    internal override int PreferredHeight
+    internal override int ElementHeight
     {
         get
         {
-            if (!this.f.AutoHeight)
+            if (!this.ContentDock.AutoHeight)
             {
-                return this.f.Height;
+                return this.ContentDock.Height;
             }
             return -1;
         }
         set
         {
-            this.f.Height = value;
+            this.ContentDock.Height = value;
         }
     }
     /// <summary>
     /// -1 means the dock panel sizes its own width; any other value is the fixed width it holds.
     /// </summary>
-    internal override int PreferredWidth
+    internal override int ElementWidth
     {
         get
         {
-            if (!this.f.AutoWidth)
+            if (!this.ContentDock.AutoWidth)
             {
-                return this.f.Width;
+                return this.ContentDock.Width;
             }
             return -1;
         }
         set
         {
-            this.f.Width = value;
+            this.ContentDock.Width = value;
         }
     }
     internal override Element RootElement
     {
         get
         {
-            return this.f;
+            return this.ContentDock;
         }
     }
     /// <summary>
@@ -97,7 +97,7 @@ internal class SplitButtonElement : an
     /// </summary>
     protected override bool UpdateStyle(DynamicStyle style, Element element)
     {
-        InputStyle inputStyle = ((StyleContext)style.Owner).o;
+        InputStyle inputStyle = ((StyleContext)style.Owner).InputStyle;
         StyleColorSet colors = inputStyle.ColorSet;
         string styleName = style.Name;
         switch (styleName)
@@ -106,80 +106,80 @@ internal class SplitButtonElement : an
             // either part, then enabled, then disabled.
             case "SplitOuter":
                 style.Border = new Thickness(1, 1, 1, 1);
-                if (((ab)this).g)
+                if (pressed)
                 {
                     style.BorderBrush = colors.GetBrush(StyleColor.ButtonPressedBorder);
-                    style.BackBrushProvider = inputStyle.BrushSet.b(StyleBrush.ButtonPressed);
+                    style.BackBrushProvider = inputStyle.BrushSet.GetBrushProvider(StyleBrush.ButtonPressed);
                 }
-                else if (this.mainButton.IsHot || this.cy_.IsHot)
+                else if (this.mainButton.IsHot || this.inside_elem.IsHot)
                 {
                     style.BorderBrush = colors.GetBrush(StyleColor.ButtonHotBorder);
-                    style.BackBrushProvider = inputStyle.BrushSet.b(StyleBrush.ButtonHot);
+                    style.BackBrushProvider = inputStyle.BrushSet.GetBrushProvider(StyleBrush.ButtonHot);
                 }
                 else if (this.IsEnabled)
                 {
                     style.BorderBrush = colors.GetBrush(StyleColor.ButtonBorder);
-                    style.BackBrushProvider = inputStyle.BrushSet.b(StyleBrush.Button);
+                    style.BackBrushProvider = inputStyle.BrushSet.GetBrushProvider(StyleBrush.Button);
                 }
                 else
                 {
                     style.BorderBrush = colors.GetBrush(StyleColor.ButtonDisabledBorder);
-                    style.BackBrushProvider = inputStyle.BrushSet.b(StyleBrush.ButtonDisabled);
+                    style.BackBrushProvider = inputStyle.BrushSet.GetBrushProvider(StyleBrush.ButtonDisabled);
                 }
                 return true;
             // With none of the three states true, the main part keeps its base brush. When only
             // the drop-down part is hot, it gets the plain button brush so it stands apart from
             // the hot frame.
             case "SplitButton":
-                if (!((ab)this).g && this.IsEnabled)
+                if (!pressed && this.IsEnabled)
                 {
                     if (this.mainButton.IsPressed)
                     {
-                        style.BackBrushProvider = inputStyle.BrushSet.b(StyleBrush.ButtonPressed);
+                        style.BackBrushProvider = inputStyle.BrushSet.GetBrushProvider(StyleBrush.ButtonPressed);
                     }
                     else if (this.mainButton.IsHot)
                     {
-                        style.BackBrushProvider = inputStyle.BrushSet.b(StyleBrush.ButtonHot);
+                        style.BackBrushProvider = inputStyle.BrushSet.GetBrushProvider(StyleBrush.ButtonHot);
                     }
-                    else if (this.cy_.IsHot)
+                    else if (this.inside_elem.IsHot)
                     {
-                        style.BackBrushProvider = inputStyle.BrushSet.b(StyleBrush.Button);
+                        style.BackBrushProvider = inputStyle.BrushSet.GetBrushProvider(StyleBrush.Button);
                     }
                 }
                 return true;
             // A one-pixel left border is drawn only while either part is hot, which shows the
             // divider between the two parts.
             case "SplitDropDown":
-                if (!((ab)this).g && this.IsEnabled)
+                if (!pressed && this.IsEnabled)
                 {
-                    if (this.cy_.IsHot)
+                    if (this.inside_elem.IsHot)
                     {
                         style.Border = new Thickness(1, 0, 0, 0);
                         style.BorderBrush = colors.GetBrush(StyleColor.ButtonHotBorder);
-                        style.BackBrushProvider = inputStyle.BrushSet.b(StyleBrush.ButtonHot);
+                        style.BackBrushProvider = inputStyle.BrushSet.GetBrushProvider(StyleBrush.ButtonHot);
                     }
                     else if (this.mainButton.IsHot)
                     {
                         style.Border = new Thickness(1, 0, 0, 0);
                         style.BorderBrush = colors.GetBrush(StyleColor.ButtonHotBorder);
-                        style.BackBrushProvider = inputStyle.BrushSet.b(StyleBrush.Button);
+                        style.BackBrushProvider = inputStyle.BrushSet.GetBrushProvider(StyleBrush.Button);
                     }
                 }
                 return true;
             // Every branch except the disabled one passes its colour through the shared resolver;
             // the disabled colour is used as it stands.
             case "NormalText":
-                if (((ab)this).g)
+                if (pressed)
                 {
-                    style.ForeColor = InputComponent.n_.c(colors[StyleColor.ButtonPressedText]);
+                    style.ForeColor = InputComponent.StyleResolver.ConvertForeColor(colors[StyleColor.ButtonPressedText]);
                 }
                 else if (this.mainButton.IsHot)
                 {
-                    style.ForeColor = InputComponent.n_.c(colors[StyleColor.ButtonHotText]);
+                    style.ForeColor = InputComponent.StyleResolver.ConvertForeColor(colors[StyleColor.ButtonHotText]);
                 }
                 else if (this.IsEnabled)
                 {
-                    style.ForeColor = InputComponent.n_.c(colors[StyleColor.ButtonText]);
+                    style.ForeColor = InputComponent.StyleResolver.ConvertForeColor(colors[StyleColor.ButtonText]);
                 }
                 else
                 {
@@ -187,17 +187,17 @@ internal class SplitButtonElement : an
                 }
                 return true;
             case "MenuText":
-                if (((ab)this).g)
+                if (pressed)
                 {
-                    style.ForeColor = InputComponent.n_.c(colors[StyleColor.MenuPressedText]);
+                    style.ForeColor = InputComponent.StyleResolver.ConvertForeColor(colors[StyleColor.MenuPressedText]);
                 }
                 else if (this.IsHot)
                 {
-                    style.ForeColor = InputComponent.n_.c(colors[StyleColor.MenuHotText]);
+                    style.ForeColor = InputComponent.StyleResolver.ConvertForeColor(colors[StyleColor.MenuHotText]);
                 }
                 else if (this.IsEnabled)
                 {
-                    style.ForeColor = InputComponent.n_.c(colors[StyleColor.MenuText]);
+                    style.ForeColor = InputComponent.StyleResolver.ConvertForeColor(colors[StyleColor.MenuText]);
                 }
                 else
                 {
@@ -207,37 +207,37 @@ internal class SplitButtonElement : an
             case "DropDownArrow":
                 // Arrow colour order: pressed first, then disabled, then hot drop-down part, then
                 // normal.
-                style.BackImage = inputStyle.GlyphSet.GetColored(StyleGlyph.SmallArrowDown, colors[(((ab)this).g ? StyleColor.PressedArrow : !this.IsEnabled ? StyleColor.DisabledArrow : this.cy_.IsHot ? StyleColor.HotArrow : StyleColor.Arrow)], false);
+                style.BackImage = inputStyle.GlyphSet.GetColored(StyleGlyph.SmallArrowDown, colors[(pressed ? StyleColor.PressedArrow : !this.IsEnabled ? StyleColor.DisabledArrow : this.inside_elem.IsHot ? StyleColor.HotArrow : StyleColor.Arrow)], false);
                 return true;
             case "MenuSplit":
-                if (((ab)this).g)
+                if (pressed)
                 {
-                    style.BackBrushProvider = inputStyle.BrushSet.b(StyleBrush.MenuPressed);
+                    style.BackBrushProvider = inputStyle.BrushSet.GetBrushProvider(StyleBrush.MenuPressed);
                 }
                 else if (this.IsHot)
                 {
-                    style.BackBrushProvider = inputStyle.BrushSet.b(StyleBrush.MenuHot);
+                    style.BackBrushProvider = inputStyle.BrushSet.GetBrushProvider(StyleBrush.MenuHot);
                 }
                 return true;
             // The border has no left side, so it joins the menu split cell next to it without a
             // double line.
             case "MenuSplitDropDown":
-                if (!((ab)this).g && this.IsEnabled)
+                if (!pressed && this.IsEnabled)
                 {
                     style.Border = new Thickness(0, 1, 1, 1);
-                    if (this.cy_.IsHot)
+                    if (this.inside_elem.IsHot)
                     {
-                        style.BackBrushProvider = inputStyle.BrushSet.b(StyleBrush.MenuHot);
+                        style.BackBrushProvider = inputStyle.BrushSet.GetBrushProvider(StyleBrush.MenuHot);
                     }
                     else
                     {
-                        style.BackBrushProvider = colors.b(StyleColor.DropDownBackground);
+                        style.BackBrushProvider = colors.GetBrushProvider(StyleColor.DropDownBackground);
                     }
                 }
                 return true;
             case "SubmenuArrowElement":
                 StyleColor arrowColor;
-                if (((ab)this).g)
+                if (pressed)
                 {
                     arrowColor = StyleColor.PressedSubmenuArrow;
                 }
@@ -245,7 +245,7 @@ internal class SplitButtonElement : an
                 {
                     arrowColor = StyleColor.DisabledSubmenuArrow;
                 }
-                else if (this.cy_.IsHot)
+                else if (this.inside_elem.IsHot)
                 {
                     arrowColor = StyleColor.HotSubmenuArrow;
                 }
@@ -264,39 +264,39 @@ internal class SplitButtonElement : an
     /// </summary>
     internal override void ApplyStyle(StyleContext context)
     {
-        base.d();
-        InputStyle inputStyle = context.o;
-        this.n = this.e(this.o, this.p, this.q);
-        StyleResolver resolver = InputComponent.n_;
-        if (this.@as)
+        base.EnsureInnerObjectCreated();
+        InputStyle inputStyle = context.InputStyle;
+        this.Icon = this.GetImageFromCollections(this.BackImage, this.StyleIndex, this.StyleName);
+        StyleResolver resolver = InputComponent.StyleResolver;
+        if (this.IsMenuItemType)
         {
-            this.u();
-            this.n = InputUtil.ScaleImageToSmall(this.n);
+            this.ShowContent();
+            this.Icon = InputUtil.ScaleImageToSmall(this.Icon);
             base.Style = context[XCoreStyles.DropDownItem];
-            this.f.Style = context[XMenuStyles.MenuSplit];
+            this.ContentDock.Style = context[XMenuStyles.MenuSplit];
             this.mainButton.Style = context[XMenuStyles.MenuSplitButton];
-            this.cy_.Style = context[XMenuStyles.MenuSplitDropDown];
-            this.sr.Style = context[XMenuStyles.MenuImageCell];
-            this.sr.Size = this.sr.Style.Inflate(context.b(16, 16));
-            this.e.Style = context[XMenuStyles.MenuLabelCell];
-            this.su.Style = context[XMenuStyles.SubmenuArrowElement];
-            this.su.Size = context.c(inputStyle.GlyphSet.GetSize(StyleGlyph.SubmenuArrow));
-            this.d.Style = resolver.b(context[XCoreStyles.MenuText], false);
-            this.ss.a(context);
+            this.inside_elem.Style = context[XMenuStyles.MenuSplitDropDown];
+            this.ImageRow.Style = context[XMenuStyles.MenuImageCell];
+            this.ImageRow.Size = this.ImageRow.Style.Inflate(context.ConvertToSize(16, 16));
+            this.LabelRow.Style = context[XMenuStyles.MenuLabelCell];
+            this.ArrowElement.Style = context[XMenuStyles.SubmenuArrowElement];
+            this.ArrowElement.Size = context.ConvertToSize(inputStyle.GlyphSet.GetSize(StyleGlyph.SubmenuArrow));
+            this.Label.Style = resolver.CreateStyle(context[XCoreStyles.MenuText], false);
+            this.ImageElement.ApplyStyle(context);
             return;
         }
         // Button-style rendering; only the arrow cell is sized, from the small down-arrow glyph
         // plus its style insets.
-        base.Style = resolver.a(this, context[XCoreStyles.SpreadContents]);
-        this.f.Style = context[XElementStyles.SplitOuter];
+        base.Style = resolver.CreateElementStyle(this, context[XCoreStyles.SpreadContents]);
+        this.ContentDock.Style = context[XElementStyles.SplitOuter];
         this.mainButton.Style = context[XElementStyles.SplitButton];
-        this.cy_.Style = context[XElementStyles.SplitDropDown];
-        this.sr.Style = context[XElementStyles.MenuImageCell];
-        this.e.Style = context[XElementStyles.MenuTextCell];
-        this.su.Style = context[XCoreStyles.DropDownArrow];
-        this.su.Size = this.su.Style.Inflate(context.c(inputStyle.GlyphSet.GetSize(StyleGlyph.SmallArrowDown)));
-        this.d.Style = resolver.b(context[XCoreStyles.NormalText], false);
-        this.ss.a(context);
+        this.inside_elem.Style = context[XElementStyles.SplitDropDown];
+        this.ImageRow.Style = context[XElementStyles.MenuImageCell];
+        this.LabelRow.Style = context[XElementStyles.MenuTextCell];
+        this.ArrowElement.Style = context[XCoreStyles.DropDownArrow];
+        this.ArrowElement.Size = this.ArrowElement.Style.Inflate(context.ConvertToSize(inputStyle.GlyphSet.GetSize(StyleGlyph.SmallArrowDown)));
+        this.Label.Style = resolver.CreateStyle(context[XCoreStyles.NormalText], false);
+        this.ImageElement.ApplyStyle(context);
     }
     /// <summary>
     /// With the focused-border flag set, a two-pixel border is drawn around the whole element.
@@ -304,7 +304,7 @@ internal class SplitButtonElement : an
     /// </summary>
     internal override void DrawFocusCue(Graphics graphics, C1InputPanel panel)
     {
-        if (!this.dg_)
+        if (!this.DelayDynamicStyling)
         {
             if (panel.InputStyle.FlagSet[StyleFlag.FocusedBorder])
             {
@@ -319,7 +319,7 @@ internal class SplitButtonElement : an
     internal override void OnClick()
     {
         base.OnClick();
-        this.Owner.s(true);
+        this.Owner.RaiseClick(true);
     }
     /// <summary>
     /// The main part's hot flag is set from the pointer position before the base handler runs, so
@@ -335,9 +335,9 @@ internal class SplitButtonElement : an
     {
         base.HandleMouseLeave();
         // After leaving, the main part is marked hot again and the drop-down part is cleared.
-        if (this.db_)
+        if (this.Focused)
         {
-            this.cy_.IsHot = false;
+            this.inside_elem.IsHot = false;
             this.mainButton.IsHot = true;
             XInputElement.a(null);
         }
@@ -346,16 +346,16 @@ internal class SplitButtonElement : an
     internal override void Refresh()
     {
         base.Refresh();
-        this.SetHotState(((ab)this).g);
+        this.SetHotState(pressed);
     }
     /// <summary>
     /// The element counts as hot if the caller asks for it or if either part is hot.
     /// </summary>
     internal void SetHotState(bool hot)
     {
-        if (this.dg_)
+        if (this.DelayDynamicStyling)
         {
-            base.IsHot = hot || this.mainButton.IsHot || this.cy_.IsHot;
+            base.IsHot = hot || this.mainButton.IsHot || this.inside_elem.IsHot;
         }
     }
     /// <summary>
@@ -366,36 +366,36 @@ internal class SplitButtonElement : an
     {
         if (InputUtil.IsElementHot(this.mainButton))
         {
-            this.cy_.IsHot = false;
+            this.inside_elem.IsHot = false;
             this.mainButton.IsHot = true;
             return;
         }
-        if (InputUtil.IsElementHot(this.cy_))
+        if (InputUtil.IsElementHot(this.inside_elem))
         {
             this.mainButton.IsHot = false;
-            this.cy_.IsHot = true;
+            this.inside_elem.IsHot = true;
             return;
         }
-        this.cy_.IsHot = false;
+        this.inside_elem.IsHot = false;
         this.mainButton.IsHot = hot;
     }
     public override bool IsInputKey(Keys keyData)
     {
         // Shift+Escape is claimed only while a Shift+Space press is in progress, so HandleKeyUp
         // can cancel it.
-        if (keyData == (Keys.Shift | Keys.Escape) && !this.dg_ && this.mainButton.IsPressed)
+        if (keyData == (Keys.Shift | Keys.Escape) && !this.DelayDynamicStyling && this.mainButton.IsPressed)
         {
             return true;
         }
         return base.IsInputKey(keyData);
     }
-    protected override void HandleKeyDown(KeyEventArgs args)
+    protected override void HandleEnterKey(KeyEventArgs args)
     {
         // Plain Space, F4 and Alt+Down all act on the drop-down part. Plain Space must be tested
         // before Shift+Space, since the second check matches on key code with the Shift modifier.
         if (args.KeyData == Keys.Space || args.KeyData == Keys.F4 || args.KeyCode == Keys.Down && args.Modifiers == Keys.Alt)
         {
-            this.cy_.h();
+            this.inside_elem.PerformClick();
             args.Handled = true;
             return;
         }
@@ -403,9 +403,9 @@ internal class SplitButtonElement : an
         // presses the part, and the action follows on key up.
         if (args.KeyCode == Keys.Space && args.Modifiers == Keys.Shift)
         {
-            if (this.dg_)
+            if (this.DelayDynamicStyling)
             {
-                this.MainButton.h();
+                this.MainButton.PerformClick();
             }
             else
             {
@@ -416,7 +416,7 @@ internal class SplitButtonElement : an
         }
         if (args.KeyData == Keys.Enter)
         {
-            this.MainButton.h();
+            this.MainButton.PerformClick();
             args.Handled = true;
         }
     }
@@ -426,11 +426,11 @@ internal class SplitButtonElement : an
     /// </summary>
     protected override void HandleKeyUp(KeyEventArgs args)
     {
-        if (!this.dg_ && this.mainButton.IsPressed && args.Modifiers == Keys.Shift)
+        if (!this.DelayDynamicStyling && this.mainButton.IsPressed && args.Modifiers == Keys.Shift)
         {
             if (args.KeyCode == Keys.Space)
             {
-                this.MainButton.h();
+                this.MainButton.PerformClick();
                 args.Handled = true;
                 return;
             }
@@ -443,14 +443,14 @@ internal class SplitButtonElement : an
     }
     internal override bool IsMnemonicMatch(char charCode)
     {
-        return base.IsVisible && this.IsEnabled && Control.IsMnemonic(charCode, this.g);
+        return base.IsVisible && this.IsEnabled && Control.IsMnemonic(charCode, this.Text);
     }
     /// <summary>
     /// A mnemonic always acts on the drop-down part and reports the key as consumed.
     /// </summary>
     internal override bool ProcessMnemonic(char charCode)
     {
-        this.cy_.h();
+        this.inside_elem.PerformClick();
         return true;
     }
     internal InputSplitButton Owner
@@ -488,12 +488,12 @@ internal class SplitMainButton : InteractiveElement
         if (!this.splitButton.Focused)
         {
             base.IsHot = false;
-            this.splitButton.SetHotState(((ab)this.splitButton).g);
+            this.splitButton.SetHotState(this.splitButton.pressed);
         }
     }
     public override void OnMouseDown(MouseEventArgs e)
     {
-        if (e.Button == MouseButtons.Left && this.a())
+        if (e.Button == MouseButtons.Left && this.CanInteract())
         {
             this.isMouseDown = true;
             base.IsPressed = true;
@@ -521,7 +521,7 @@ internal class SplitMainButton : InteractiveElement
             this.isMouseDown = false;
             if (InputUtil.IsElementHot(this))
             {
-                this.splitButton.g(true);
+                this.splitButton.HandleClick(true);
                 this.Activate();
             }
             base.IsPressed = false;
@@ -529,21 +529,21 @@ internal class SplitMainButton : InteractiveElement
     }
     protected override void Activate()
     {
-        if (this.a())
+        if (this.CanInteract())
         {
             // The pressed and hot flags are cleared before OnClick, because the click handler can
             // dispose the component.
-            if (this.splitButton.dg_ || !this.splitButton.az || this.splitButton.Focused)
+            if (this.splitButton.DelayDynamicStyling || !this.splitButton.RequireFocus || this.splitButton.Focused)
             {
                 base.IsPressed = false;
-                if (!this.splitButton.dg_)
+                if (!this.splitButton.DelayDynamicStyling)
                 {
                     base.IsHot = false;
                 }
                 this.splitButton.OnClick();
                 // After the click the hot flag is restored only if the component survived, keeping
                 // the part hot while it is focused or under the pointer.
-                if (!this.splitButton.dg_ && !this.splitButton.InputComponent.IsDisposed)
+                if (!this.splitButton.DelayDynamicStyling && !this.splitButton.InputComponent.IsDisposed)
                 {
                     base.IsHot = this.splitButton.Focused || InputUtil.IsElementHot(this);
                 }
@@ -560,7 +560,7 @@ internal class SplitMainButton : InteractiveElement
             if (base.IsPressed ^ ((int)flags & 1024) == 1024)
             {
                 this.splitButton.IsPressed = base.IsPressed;
-                this.splitButton.w();
+                this.splitButton.UpdateVisualState();
             }
             if (base.IsHot ^ ((int)flags & 512) == 512)
             {

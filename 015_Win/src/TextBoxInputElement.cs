@@ -86,25 +86,25 @@ internal class TextBoxInputElement : XInputElement
     {
         get
         {
-            return this.editor.e;
+            return this.editor.TextValue;
         }
         set
         {
-            this.editor.e = value;
+            this.editor.TextValue = value;
         }
     }
     internal InitialSelection InitialSelectionMode
     {
         get
         {
-            return this.editor.f;
+            return this.editor.InitialSelection;
         }
         set
         {
-            this.editor.f = value;
+            this.editor.InitialSelection = value;
         }
     }
-    internal override int PreferredHeight
+    internal override int ElementHeight
     {
         get
         {
@@ -119,7 +119,7 @@ internal class TextBoxInputElement : XInputElement
             this.editor.Height = value;
         }
     }
-    internal override int PreferredWidth
+    internal override int ElementWidth
     {
         get
         {
@@ -148,23 +148,23 @@ internal class TextBoxInputElement : XInputElement
     }
     protected override bool UpdateStyle(DynamicStyle style, Element element)
     {
-        StyleColorSet colors = ((StyleContext)style.Owner).o.ColorSet;
+        StyleColorSet colors = ((StyleContext)style.Owner).InputStyle.ColorSet;
         if (style.Name == "TextBoxElement")
         {
             style.Border = new Thickness(1, 1, 1, 1);
             if (!this.IsEnabled)
             {
-                style.BackBrushProvider = colors.b(StyleColor.BoxDisabledBackground);
+                style.BackBrushProvider = colors.GetBrushProvider(StyleColor.BoxDisabledBackground);
                 style.ForeColor = colors[StyleColor.BoxDisabledText];
                 style.BorderBrush = colors.GetBrush(StyleColor.BoxDisabledBorder);
             }
             else
             {
-                style.BackBrushProvider = colors.b(StyleColor.BoxBackground);
-                style.ForeColor = InputComponent.n_.c(colors[StyleColor.BoxText]);
+                style.BackBrushProvider = colors.GetBrushProvider(StyleColor.BoxBackground);
+                style.ForeColor = InputComponent.StyleResolver.ConvertForeColor(colors[StyleColor.BoxText]);
                 // The border uses the hot colour while the editor has focus or the element is
                 // under the pointer.
-                style.BorderBrush = colors.GetBrush(this.de_ || this.IsHot ? StyleColor.BoxHotBorder : StyleColor.BoxBorder);
+                style.BorderBrush = colors.GetBrush(this.IsEditorFocused || this.IsHot ? StyleColor.BoxHotBorder : StyleColor.BoxBorder);
             }
             return true;
         }
@@ -172,10 +172,10 @@ internal class TextBoxInputElement : XInputElement
     }
     internal override void ApplyStyle(StyleContext context)
     {
-        this.d();
-        StyleResolver resolver = InputComponent.n_;
-        base.Style = resolver.a(this, context[XCoreStyles.TopAlignedContents]);
-        Style editorStyle = resolver.b(context[XElementStyles.TextBoxElement], true);
+        this.EnsureInnerObjectCreated();
+        StyleResolver resolver = InputComponent.StyleResolver;
+        base.Style = resolver.CreateElementStyle(this, context[XCoreStyles.TopAlignedContents]);
+        Style editorStyle = resolver.CreateStyle(context[XElementStyles.TextBoxElement], true);
         // Any alignment value not listed here leaves the resolved style's alignment unchanged.
         switch (this.textAlignment)
         {
@@ -211,17 +211,17 @@ internal class TextBoxInputElement : XInputElement
     public override void OnValidating(CancelEventArgs e)
     {
         this.Validated = true;
-        if (this.q || this.ac)
+        if (this.IsEditingText || this.ValidationPending)
         {
-            this.ac = false;
+            this.ValidationPending = false;
             base.OnValidating(e);
             if (e.Cancel)
             {
-                this.ac = true;
+                this.ValidationPending = true;
                 this.Validated = false;
                 return;
             }
-            if (this.q)
+            if (this.IsEditingText)
             {
                 this.CommitText();
             }
@@ -231,7 +231,7 @@ internal class TextBoxInputElement : XInputElement
     {
         // Enter and Escape are claimed as input keys only while an edit is pending; otherwise they
         // go to normal dialog handling.
-        if (this.q)
+        if (this.IsEditingText)
         {
             if (keyData == Keys.Enter || keyData == Keys.Escape)
             {
@@ -244,22 +244,22 @@ internal class TextBoxInputElement : XInputElement
     {
         base.OnGotFocus(e);
         C1InputPanel panel = base.HostControl as C1InputPanel;
-        if (panel == null || !panel.br)
+        if (panel == null || !panel.SuppressFocusEvents)
         {
-            this.InputComponent.q();
+            this.InputComponent.RaiseGotFocus();
         }
         this.editor.TextBox.Focus();
     }
     public override void OnLostFocus(EventArgs e)
     {
         this.RaiseLostFocus(e);
-        this.InputComponent.r();
+        this.InputComponent.RaiseLostFocus();
     }
     private void CommitText()
     {
-        this.q = false;
+        this.IsEditingText = false;
         this.committedText = this.EditorTextBox.Text;
-        this.InputComponent.w();
+        this.InputComponent.RaiseEditCommitted();
     }
     /// <summary>
     /// Restores the committed text only when it differs, which avoids a needless change
@@ -271,9 +271,9 @@ internal class TextBoxInputElement : XInputElement
         {
             this.InputComponent.Text = this.committedText;
         }
-        this.q = false;
-        this.InputComponent.x();
-        this.editor.b();
+        this.IsEditingText = false;
+        this.InputComponent.RaiseEditCanceled();
+        this.editor.ApplyInitialSelection();
     }
     /// <summary>
     /// Raises validating. If it is cancelled, nothing is committed and validated is not raised.
@@ -282,7 +282,7 @@ internal class TextBoxInputElement : XInputElement
     {
         this.Validated = true;
         CancelEventArgs cancelArgs = new CancelEventArgs(false);
-        this.InputComponent.l(cancelArgs);
+        this.InputComponent.RaiseValidating(cancelArgs);
         if (cancelArgs.Cancel)
         {
             this.Validated = false;
@@ -291,9 +291,9 @@ internal class TextBoxInputElement : XInputElement
         if (commit)
         {
             this.CommitText();
-            this.editor.b();
+            this.editor.ApplyInitialSelection();
         }
-        this.InputComponent.m(EventArgs.Empty);
+        this.InputComponent.RaiseValidated(EventArgs.Empty);
     }
     /// <summary>
     /// Text set in code becomes the committed text. The suppress flag around the assignment stops
@@ -302,33 +302,33 @@ internal class TextBoxInputElement : XInputElement
     internal void SetText(string text)
     {
         this.committedText = text;
-        this.q = false;
-        this.r = true;
+        this.IsEditingText = false;
+        this.IsSettingText = true;
         this.EditorTextBox.Text = text;
-        this.r = false;
+        this.IsSettingText = false;
     }
     private void OnTextBoxClick(object sender, EventArgs args)
     {
-        this.InputComponent.s(true);
+        this.InputComponent.RaiseClick(true);
     }
     private void OnTextBoxDoubleClick(object sender, EventArgs args)
     {
-        this.InputComponent.t(true);
+        this.InputComponent.RaiseDoubleClick(true);
     }
     /// <summary>
     /// Only edits made while the suppress flag is clear mark the text as dirty.
     /// </summary>
     private void OnTextBoxTextChanged(object sender, EventArgs args)
     {
-        if (!this.r)
+        if (!this.IsSettingText)
         {
-            this.q = true;
+            this.IsEditingText = true;
         }
-        this.InputComponent.am();
+        this.InputComponent.RaiseTextChanged();
     }
     private void OnTextBoxKeyDown(object sender, KeyEventArgs args)
     {
-        this.InputComponent.n(args);
+        this.InputComponent.RaiseKeyDown(args);
         if (!args.Handled)
         {
             // Delete with no selection first selects the next character and returns, so the key
@@ -346,7 +346,7 @@ internal class TextBoxInputElement : XInputElement
             {
                 // Enter is always consumed; it commits only when an edit is pending.
                 args.Handled = true;
-                if (this.q)
+                if (this.IsEditingText)
                 {
                     this.ValidateEdit(true);
                     return;
@@ -355,12 +355,12 @@ internal class TextBoxInputElement : XInputElement
             else if (args.KeyData == Keys.Escape)
             {
                 args.Handled = true;
-                if (this.q)
+                if (this.IsEditingText)
                 {
                     this.RevertText();
                     // When an earlier validation was cancelled, reverting validates again without
                     // committing, so the cancelled state can be cleared.
-                    if (this.ac)
+                    if (this.ValidationPending)
                     {
                         this.ValidateEdit(false);
                     }
@@ -370,7 +370,7 @@ internal class TextBoxInputElement : XInputElement
     }
     private void OnTextBoxKeyPress(object sender, KeyPressEventArgs args)
     {
-        this.InputComponent.o(args);
+        this.InputComponent.RaiseKeyPress(args);
         if (!args.Handled)
         {
             // Escape (27) and Return are swallowed so the single-line box does not act on them
@@ -383,20 +383,20 @@ internal class TextBoxInputElement : XInputElement
     }
     private void OnTextBoxKeyUp(object sender, KeyEventArgs args)
     {
-        this.InputComponent.p(args);
+        this.InputComponent.RaiseKeyUp(args);
     }
     private void OnTextBoxGotFocus(object sender, EventArgs args)
     {
-        if (this.dc_ || this.h())
+        if (this.SuppressEditorFocus || this.IsFocusRedirected())
         {
             return;
         }
-        if (!this.de_)
+        if (!this.IsEditorFocused)
         {
-            this.de_ = true;
+            this.IsEditorFocused = true;
             // The committed text is captured on focus only when no edit is pending, so an
             // uncommitted edit is not lost.
-            if (!this.q)
+            if (!this.IsEditingText)
             {
                 this.committedText = this.EditorTextBox.Text;
             }
@@ -406,10 +406,10 @@ internal class TextBoxInputElement : XInputElement
         // it is put off until mouse up, so the click does not override it.
         if (!InputUtil.IsMouseDownInControl(this.editor.TextBox))
         {
-            this.editor.b();
+            this.editor.ApplyInitialSelection();
             return;
         }
-        this.df_ = true;
+        this.SelectAllOnMouseUp = true;
     }
     private void OnTextBoxLostFocus(object sender, EventArgs args)
     {
@@ -418,9 +418,9 @@ internal class TextBoxInputElement : XInputElement
         // is gone.
         textBox.Select(0, 0);
         textBox.ScrollToCaret();
-        if (this.de_)
+        if (this.IsEditorFocused)
         {
-            this.de_ = false;
+            this.IsEditorFocused = false;
             this.Refresh();
         }
     }
@@ -435,10 +435,10 @@ internal class TextBoxInputElement : XInputElement
     private void OnTextBoxMouseUp(object sender, MouseEventArgs args)
     {
         base.RaisePanelMouseUp(args, this.EditorTextBox);
-        if (args.Button == MouseButtons.Left && this.df_)
+        if (args.Button == MouseButtons.Left && this.SelectAllOnMouseUp)
         {
-            this.editor.b();
+            this.editor.ApplyInitialSelection();
         }
-        this.df_ = false;
+        this.SelectAllOnMouseUp = false;
     }
 }

@@ -139,7 +139,7 @@ internal class TimePickerElement : XInputElement
 		{
 			// Outside of editing, this gives the saved null state; while editing, it gives the
 			// pending edit state.
-			if (!IsInEditMode && !_editParsed)
+			if (!IsInEditMode && !IsEditorFocused)
 				return _dateAsNull;
 			return _time.isNull;
 		}
@@ -169,7 +169,7 @@ internal class TimePickerElement : XInputElement
 				// them later.
 				if (!InputComponent.IsInitializing)
 					BuildFields();
-				InputTimePicker.OnFormatChanged();
+				InputTimePicker.FinishDataBinding();
 			}
 		}
 	}
@@ -252,7 +252,7 @@ internal class TimePickerElement : XInputElement
 		set { _textBoxElement.InitialSelection = value; }
 	}
 
-	internal override int RecommendedHeight
+	internal override int ElementHeight
 	{
 		get
 		{
@@ -263,7 +263,7 @@ internal class TimePickerElement : XInputElement
 		set { _spinPanel.Height = value; }
 	}
 
-	internal override int RecommendedWidth
+	internal override int ElementWidth
 	{
 		get
 		{
@@ -274,7 +274,7 @@ internal class TimePickerElement : XInputElement
 		set { _spinPanel.Width = value; }
 	}
 
-	internal override Element ElementRoot
+	internal override Element RootElement
 	{
 		get { return _spinPanel; }
 	}
@@ -295,29 +295,29 @@ internal class TimePickerElement : XInputElement
 				if (!IsEnabled)
 				{
 					ds.BorderBrush = colorSet.GetBrush(StyleColor.BoxDisabledBorder);
-					ds.BackBrushProvider = colorSet.GetBackBrushProvider(StyleColor.BoxDisabledBackground);
+					ds.BackBrushProvider = colorSet.GetBrushProvider(StyleColor.BoxDisabledBackground);
 				}
-				else if (_spinPanel.IsHot || _editParsed)
+				else if (_spinPanel.IsHot || IsEditorFocused)
 				{
 					ds.BorderBrush = colorSet.GetBrush(StyleColor.BoxHotBorder);
-					ds.BackBrushProvider = colorSet.GetBackBrushProvider(StyleColor.BoxBackground);
+					ds.BackBrushProvider = colorSet.GetBrushProvider(StyleColor.BoxBackground);
 				}
 				else
 				{
 					ds.BorderBrush = colorSet.GetBrush(StyleColor.BoxBorder);
-					ds.BackBrushProvider = colorSet.GetBackBrushProvider(StyleColor.BoxBackground);
+					ds.BackBrushProvider = colorSet.GetBrushProvider(StyleColor.BoxBackground);
 				}
 				return true;
 			case "UpDownTextBox":
 				if (!IsEnabled)
 				{
 					ds.ForeColor = colorSet[StyleColor.BoxDisabledText];
-					ds.BackBrushProvider = colorSet.GetBackBrushProvider(StyleColor.BoxDisabledBackground);
+					ds.BackBrushProvider = colorSet.GetBrushProvider(StyleColor.BoxDisabledBackground);
 				}
 				else
 				{
-					ds.ForeColor = InputComponent.ThemeManager.ControlMap(colorSet[StyleColor.BoxText]);
-					ds.BackBrushProvider = colorSet.GetBackBrushProvider(StyleColor.BoxBackground);
+					ds.ForeColor = InputComponent.StyleResolver.ConvertForeColor(colorSet[StyleColor.BoxText]);
+					ds.BackBrushProvider = colorSet.GetBrushProvider(StyleColor.BoxBackground);
 				}
 				return true;
 			case "SpinPanel":
@@ -325,29 +325,29 @@ internal class TimePickerElement : XInputElement
 				{
 					if (_panel.IsHot)
 					{
-						ds.BackBrushProvider = colorSet.GetBackBrushProvider(StyleColor.BoxHotBorder);
+						ds.BackBrushProvider = colorSet.GetBrushProvider(StyleColor.BoxHotBorder);
 					}
 				}
 				return true;
 			case "SpinUpButton":
 				if (!_spinUpButton.IsEnabled)
-					ds.BackBrushProvider = colorSet.GetBackBrushProvider(StyleColor.BoxDisabledBackground);
+					ds.BackBrushProvider = colorSet.GetBrushProvider(StyleColor.BoxDisabledBackground);
 				else if (_spinUpButton.IsPressed)
-					ds.BackBrushProvider = inputStyle.BrushSet.GetBackBrushProvider(StyleBrush.ButtonPressed);
+					ds.BackBrushProvider = inputStyle.BrushSet.GetBrushProvider(StyleBrush.ButtonPressed);
 				else if (_spinUpButton.IsHot)
-					ds.BackBrushProvider = inputStyle.BrushSet.GetBackBrushProvider(StyleBrush.ButtonHot);
+					ds.BackBrushProvider = inputStyle.BrushSet.GetBrushProvider(StyleBrush.ButtonHot);
 				else
-					ds.BackBrushProvider = colorSet.GetBackBrushProvider(StyleColor.BoxBackground);
+					ds.BackBrushProvider = colorSet.GetBrushProvider(StyleColor.BoxBackground);
 				return true;
 			case "SpinDownButton":
 				if (!_spinDownButton.IsEnabled)
-					ds.BackBrushProvider = colorSet.GetBackBrushProvider(StyleColor.BoxDisabledBackground);
+					ds.BackBrushProvider = colorSet.GetBrushProvider(StyleColor.BoxDisabledBackground);
 				else if (_spinDownButton.IsPressed)
-					ds.BackBrushProvider = inputStyle.BrushSet.GetBackBrushProvider(StyleBrush.ButtonPressed);
+					ds.BackBrushProvider = inputStyle.BrushSet.GetBrushProvider(StyleBrush.ButtonPressed);
 				else if (_spinDownButton.IsHot)
-					ds.BackBrushProvider = inputStyle.BrushSet.GetBackBrushProvider(StyleBrush.ButtonHot);
+					ds.BackBrushProvider = inputStyle.BrushSet.GetBrushProvider(StyleBrush.ButtonHot);
 				else
-					ds.BackBrushProvider = colorSet.GetBackBrushProvider(StyleColor.BoxBackground);
+					ds.BackBrushProvider = colorSet.GetBrushProvider(StyleColor.BoxBackground);
 				return true;
 			case "SpinUpArrow":
 				ds.BackImage = inputStyle.GlyphSet.GetColored(StyleGlyph.SmallArrowUp,
@@ -364,13 +364,13 @@ internal class TimePickerElement : XInputElement
 		}
 	}
 
-	internal override void ApplyStyleSet(StyleContext ds)
+	internal override void ApplyStyle(StyleContext ds)
 	{
-		InitializeDefaultStyles();
+		EnsureInnerObjectCreated();
 		InputStyle inputStyle = ds.InputStyle;
 
-		StyleResolver themeManager = InputComponent.ThemeManager;
-		Style = themeManager.CreateStyle(this, ds[XCoreStyles.TopAlignedContents]);
+		StyleResolver themeManager = InputComponent.StyleResolver;
+		Style = themeManager.CreateElementStyle(this, ds[XCoreStyles.TopAlignedContents]);
 		_spinPanel.Style = ds[XCoreStyles.BoxElement];
 
 		if (_panel.Visible)
@@ -381,12 +381,12 @@ internal class TimePickerElement : XInputElement
 			_spinDownButton.Width = -1;
 			_spinDownButton.Style = ds[XElementStyles.SpinDownButton];
 			_spinUpGlyph.Style = ds[XElementStyles.SpinUpArrow];
-			_spinUpGlyph.Size = _spinUpGlyph.Style.Inflate(ds.GetScaledSize(inputStyle.GlyphSet.GetSize(StyleGlyph.SmallArrowUp)));
+			_spinUpGlyph.Size = _spinUpGlyph.Style.Inflate(ds.ConvertToSize(inputStyle.GlyphSet.GetSize(StyleGlyph.SmallArrowUp)));
 			_spinDownGlyph.Style = ds[XElementStyles.SpinDownArrow];
-			_spinDownGlyph.Size = _spinDownGlyph.Style.Inflate(ds.GetScaledSize(inputStyle.GlyphSet.GetSize(StyleGlyph.SmallArrowDown)));
+			_spinDownGlyph.Size = _spinDownGlyph.Style.Inflate(ds.ConvertToSize(inputStyle.GlyphSet.GetSize(StyleGlyph.SmallArrowDown)));
 		}
 
-		Style textBoxStyle = themeManager.ControlMap(ds[XElementStyles.UpDownTextBox], true);
+		Style textBoxStyle = themeManager.CreateStyle(ds[XElementStyles.UpDownTextBox], true);
 
 		switch (TextAlignment)
 		{
@@ -429,7 +429,7 @@ internal class TimePickerElement : XInputElement
 		}
 	}
 
-	internal override void RedrawElement()
+	internal override void Refresh()
 	{
 		Invalidate();
 	}
@@ -452,13 +452,13 @@ internal class TimePickerElement : XInputElement
 	{
 		FinishBoxAccess(true);
 		Validated = true;
-		if (_time.isModified || DoValidatorCheck)
+		if (_time.isModified || ValidationPending)
 		{
-			DoValidatorCheck = false;
+			ValidationPending = false;
 			base.OnValidating(e);
 			if (e.Cancel)
 			{
-				DoValidatorCheck = true;
+				ValidationPending = true;
 				Validated = false;
 				return;
 			}
@@ -487,7 +487,7 @@ internal class TimePickerElement : XInputElement
 		}
 		// Enter and Escape are taken as input only while there is a pending edit to commit or
 		// cancel; otherwise the form keeps them (e.g. for a default button).
-		if (_editParsed && _time.isModified)
+		if (IsEditorFocused && _time.isModified)
 		{
 			if (keyData == Keys.Enter || keyData == Keys.Escape)
 				return true;
@@ -499,18 +499,18 @@ internal class TimePickerElement : XInputElement
 	{
 		base.OnGotFocus(e);
 		C1InputPanel panel = HostControl as C1InputPanel;
-		if (panel == null || !panel._enteringInPanel)
-			InputComponent.ProcessGotFocus();
+		if (panel == null || !panel.SuppressFocusEvents)
+			InputComponent.RaiseGotFocus();
 		_textBoxElement.TextBox.Focus();
 	}
 
 	public override void OnLostFocus(EventArgs e)
 	{
 		RaiseLostFocus(e);
-		InputComponent.ProcessLostFocus();
+		InputComponent.RaiseLostFocus();
 	}
 
-	internal override bool OnMouseWheelSpin(MouseEventArgs e)
+	internal override bool HandleMouseWheel(MouseEventArgs e)
 	{
 		if (e.Delta < 0)
 			return DecrementField();
@@ -539,7 +539,7 @@ internal class TimePickerElement : XInputElement
 		InputTimePicker.OnSpinButtonClick(e);
 		if (!e.Handled)
 		{
-			if (BeginValueChanged(false))
+			if (EnterValueChangedMode(false))
 				IncrementField();
 		}
 	}
@@ -550,7 +550,7 @@ internal class TimePickerElement : XInputElement
 		InputTimePicker.OnSpinButtonClick(e);
 		if (!e.Handled)
 		{
-			if (BeginValueChanged(false))
+			if (EnterValueChangedMode(false))
 				DecrementField();
 		}
 	}
@@ -645,7 +645,7 @@ internal class TimePickerElement : XInputElement
 							{
 								if (item.ValueIsNull)
 									return DateTime.Now.Date;
-								return item.PickerElement.Date;
+								return item.PickerElement.SelectedDate;
 							}
 						}
 					}
@@ -685,14 +685,14 @@ internal class TimePickerElement : XInputElement
 		_dateTimeValue = _time.GetTime();
 		_time.isModified = false;
 		UpdateText(DateTimeTextChangeMode.TextUpdated);
-		InputComponent.ProcessValueModified();
+		InputComponent.RaiseEditCommitted();
 	}
 
 	private void CancelEditedDateTime()
 	{
 		UpdateTimeState();
-		InputComponent.ProcessCancelEdit();
-		_textBoxElement.SelectText();
+		InputComponent.RaiseEditCanceled();
+		_textBoxElement.ApplyInitialSelection();
 	}
 
 	private void UpdateTimeState()
@@ -745,7 +745,7 @@ internal class TimePickerElement : XInputElement
 	private void BuildFields()
 	{
 		_time.SetCulture(CultureInfo.CurrentCulture);
-		InputTimePicker.OnFieldsRebuilding();
+		InputTimePicker.CompleteFormatting();
 		string shortTimeExpression = _editPattern;
 		if (shortTimeExpression.Length == 0 || shortTimeExpression == "t")
 			shortTimeExpression = _time.DateTimeFormat.ShortTimePattern;
@@ -1030,7 +1030,7 @@ internal class TimePickerElement : XInputElement
 	{
 		Validated = true;
 		CancelEventArgs e = new CancelEventArgs(false);
-		InputComponent.OnValueValidating(e);
+		InputComponent.RaiseValidating(e);
 		if (e.Cancel)
 		{
 			Validated = false;
@@ -1039,9 +1039,9 @@ internal class TimePickerElement : XInputElement
 		if (commit)
 		{
 			SaveEditedDateTime();
-			_textBoxElement.SelectText();
+			_textBoxElement.ApplyInitialSelection();
 		}
-		InputComponent.OnValueValidated(EventArgs.Empty);
+		InputComponent.RaiseValidated(EventArgs.Empty);
 	}
 
 	#endregion
@@ -1060,17 +1060,17 @@ internal class TimePickerElement : XInputElement
 
 	private void OnTextBoxClick(object sender, EventArgs e)
 	{
-		InputComponent.ProcessTextBoxClick(true);
+		InputComponent.RaiseClick(true);
 	}
 
 	private void OnTextBoxDoubleClick(object sender, EventArgs e)
 	{
-		InputComponent.ProcessDoubleClick(true);
+		InputComponent.RaiseDoubleClick(true);
 	}
 
 	private void OnTextBoxTextChanged(object sender, EventArgs e)
 	{
-		InputComponent.ProcessTextChanged();
+		InputComponent.RaiseTextChanged();
 
 		// Unknown means the text was changed from outside (for example by paste or by setting
 		// TextValue), so the text is parsed. Setting it here works as a guard against parsing our
@@ -1083,14 +1083,14 @@ internal class TimePickerElement : XInputElement
 			// until validation.
 			if (dateText.Length == 0)
 			{
-				if (!_editParsed)
+				if (!IsEditorFocused)
 					IsNullValue = true;
 				else
 				{
 					FinishBoxAccess(false);
 					_time.isNull = true;
 					_time.isModified = true;
-					InputTimePicker.ProcessDirtyChanged();
+					InputTimePicker.RaiseValueChanged();
 				}
 				return;
 			}
@@ -1098,15 +1098,15 @@ internal class TimePickerElement : XInputElement
 			if (DateTime.TryParse(dateText, DateTimeFormat, DateTimeStyles.NoCurrentDateDefault,
 				out date))
 			{
-				if (!_editParsed)
+				if (!IsEditorFocused)
 					Time = date;
 				else
 				{
 					FinishBoxAccess(false);
 					_time.SetValue(date, false);
 					_time.isModified = true;
-					InputTimePicker.ProcessDirtyChanged();
-					_textBoxElement.SelectText();
+					InputTimePicker.RaiseValueChanged();
+					_textBoxElement.ApplyInitialSelection();
 				}
 			}
 			else
@@ -1114,14 +1114,14 @@ internal class TimePickerElement : XInputElement
 		}
 		else if (_deferredTextChangeMode == DateTimeTextChangeMode.ValueUpdated)
 		{
-			InputTimePicker.ProcessDirtyChanged();
+			InputTimePicker.RaiseValueChanged();
 		}
 	}
 
 	private void OnTextBoxKeyDown(object sender, KeyEventArgs e)
 	{
 		// The component gets the key first; if it handles it, normal handling stops.
-		InputComponent.OnPreviewKeyDown(e);
+		InputComponent.RaiseKeyDown(e);
 		if (e.Handled)
 			return;
 
@@ -1139,14 +1139,14 @@ internal class TimePickerElement : XInputElement
 				if (_time.isModified)
 				{
 					CancelEditedDateTime();
-					if (DoValidatorCheck)
+					if (ValidationPending)
 						ValidateValue(false);
 				}
 				e.Handled = true;
 				break;
 			case Keys.Control | Keys.A:
 				FinishBoxAccess(true);
-				_textBoxElement.SelectText();
+				_textBoxElement.ApplyInitialSelection();
 				e.Handled = true;
 				break;
 			case Keys.Up:
@@ -1212,7 +1212,7 @@ internal class TimePickerElement : XInputElement
 
 	private void OnTextBoxKeyPress(object sender, KeyPressEventArgs e)
 	{
-		InputComponent.OnKeyPress(e);
+		InputComponent.RaiseKeyPress(e);
 		if (e.Handled)
 			return;
 
@@ -1281,33 +1281,33 @@ internal class TimePickerElement : XInputElement
 
 	private void OnTextBoxKeyUp(object sender, KeyEventArgs e)
 	{
-		InputComponent.OnKeyUp(e);
+		InputComponent.RaiseKeyUp(e);
 	}
 
 	private void OnTextBoxGotFocus(object sender, EventArgs e)
 	{
-		if (SuppressFocusEvents || IsFocusLocked())
+		if (SuppressEditorFocus || IsFocusRedirected())
 			return;
 
-		if (!_editParsed)
+		if (!IsEditorFocused)
 		{
-			_editParsed = true;
-			RedrawElement();
+			IsEditorFocused = true;
+			Refresh();
 		}
 
 		// A click that gave focus is left to MouseUp, which selects the text, so the mouse-down
 		// caret isn't lost.
-		if (FocusedByPanel)
+		if (IgnoreActiveOnce)
 		{
-			_activeTextBoxFocused = true;
+			SelectAllOnMouseUp = true;
 			return;
 		}
 		if (!InputUtil.IsMouseDownInControl(TextBox))
 		{
-			_textBoxElement.SelectText();
+			_textBoxElement.ApplyInitialSelection();
 			return;
 		}
-		_activeTextBoxFocused = true;
+		SelectAllOnMouseUp = true;
 	}
 
 	private void OnTextBoxLostFocus(object sender, EventArgs e)
@@ -1315,10 +1315,10 @@ internal class TimePickerElement : XInputElement
 		// Leaving the box commits any typed digits of the active field.
 		FinishBoxAccess(true);
 		TextBox.Select(0, 0);
-		if (_editParsed)
+		if (IsEditorFocused)
 		{
-			_editParsed = false;
-			RedrawElement();
+			IsEditorFocused = false;
+			Refresh();
 		}
 	}
 
@@ -1330,7 +1330,7 @@ internal class TimePickerElement : XInputElement
 		if (e.Button == MouseButtons.Left)
 		{
 			_leftMouseDown = true;
-			if (!_activeTextBoxFocused)
+			if (!SelectAllOnMouseUp)
 			{
 				// A double click outside an active focus selects all the text, and not one field.
 				if (e.Clicks > 1)
@@ -1338,7 +1338,7 @@ internal class TimePickerElement : XInputElement
 					FinishBoxAccess(true);
 					if (BeginTimeChange())
 						UpdateText(DateTimeTextChangeMode.ValueUpdated);
-					_textBoxElement.SelectText();
+					_textBoxElement.ApplyInitialSelection();
 					_focusStillRequested = true;
 					return;
 				}
@@ -1365,9 +1365,9 @@ internal class TimePickerElement : XInputElement
 		if (_leftMouseDown && e.Button == MouseButtons.Left)
 		{
 			_leftMouseDown = false;
-			if (_activeTextBoxFocused || _focusStillRequested)
+			if (SelectAllOnMouseUp || _focusStillRequested)
 			{
-				_textBoxElement.SelectText();
+				_textBoxElement.ApplyInitialSelection();
 				_focusStillRequested = false;
 			}
 			else if (!_time.isNull)
@@ -1375,7 +1375,7 @@ internal class TimePickerElement : XInputElement
 				UpdateText(DateTimeTextChangeMode.TextUpdated);
 			}
 		}
-		_activeTextBoxFocused = false;
+		SelectAllOnMouseUp = false;
 	}
 
 	#endregion

@@ -55,7 +55,7 @@ internal class ComboOptionElement : XInputElement
 	protected override bool UpdateStyle(C1.Framework.DynamicStyle style,
 		C1.Framework.Element el)
 	{
-		C1.Win.InputPanel.InputStyle currentStyle = ((StyleContext)style.Owner).Theme;
+		C1.Win.InputPanel.InputStyle currentStyle = ((StyleContext)style.Owner).InputStyle;
 		C1.Win.InputPanel.StyleColorSet colorSet = currentStyle.ColorSet;
 
 		switch (style.Name)
@@ -65,7 +65,7 @@ internal class ComboOptionElement : XInputElement
 				// Only the hot state changes the background; otherwise the base style is kept.
 				if (_optionElement.IsHot)
 				{
-					style.BackBrushProvider = currentStyle.BrushSet.Get(C1.Win.InputPanel.StyleBrush.MenuHot);
+					style.BackBrushProvider = currentStyle.BrushSet.GetBrushProvider(C1.Win.InputPanel.StyleBrush.MenuHot);
 				}
 
 				break;
@@ -77,11 +77,11 @@ internal class ComboOptionElement : XInputElement
 				{
 					if (this.IsHot)
 					{
-						style.ForeColor = InputComponent.StyleResolver.GetWinColor(colorSet[C1.Win.InputPanel.StyleColor.MenuHotText]);
+						style.ForeColor = InputComponent.StyleResolver.ConvertForeColor(colorSet[C1.Win.InputPanel.StyleColor.MenuHotText]);
 					}
 					else
 					{
-						style.ForeColor = InputComponent.StyleResolver.GetWinColor(colorSet[C1.Win.InputPanel.StyleColor.MenuText]);
+						style.ForeColor = InputComponent.StyleResolver.ConvertForeColor(colorSet[C1.Win.InputPanel.StyleColor.MenuText]);
 					}
 				}
 				else
@@ -110,7 +110,7 @@ internal class ComboOptionElement : XInputElement
 		this.Style = styleSet[C1.Win.InputPanel.XCoreStyles.DropDownItem];
 		_optionElement.Style = styleSet[C1.Win.InputPanel.XElementStyles.OptionElement];
 		_rowPanel.Style = styleSet[C1.Win.InputPanel.XCoreStyles.TextCell];
-		_txtElem.Style = inputEnv.ApplyTextPaddingToStyle(styleSet[C1.Win.InputPanel.XElementStyles.OptionText], false);
+		_txtElem.Style = inputEnv.CreateStyle(styleSet[C1.Win.InputPanel.XElementStyles.OptionText], false);
 	}
 
 	internal override void OnClick()
@@ -122,7 +122,7 @@ internal class ComboOptionElement : XInputElement
 			base.OnClick();
 		}
 
-		this.OptionInternal.DoEvent(true);
+		this.OptionInternal.RaiseClick(true);
 	}
 
 	private C1.Win.InputPanel.InputOption OptionInternal
@@ -179,9 +179,9 @@ internal class OptionButton : InteractiveElement
 		}
 	}
 
-	protected override void PerformAutomation()
+	protected override void Activate()
 	{
-		if (IsAutomationTarget())
+		if (CanInteract())
 		{
 			_owner.OnClick();
 		}
@@ -191,7 +191,7 @@ internal class OptionButton : InteractiveElement
 	{
 		if (e.Button == MouseButtons.Left)
 		{
-			PerformAutomation();
+			Activate();
 			this.IsPressed = false;
 		}
 	}
@@ -223,13 +223,13 @@ internal class OptionButton : InteractiveElement
 			if ((this.IsPressed ^ ((oldState & ElementFlags.IsPressed) == ElementFlags.IsPressed)) == true)
 			{
 				this.Owner.IsPressed = this.IsPressed;
-				this.Owner.UpdateOption();
+				this.Owner.UpdateVisualState();
 			}
 
 			if ((this.IsHot ^ ((oldState & ElementFlags.IsHot) == ElementFlags.IsHot)) == true)
 			{
 				this.Owner.IsHot = this.IsHot;
-				this.Owner.UpdateItemHover();
+				this.Owner.Refresh();
 			}
 		}
 	}

@@ -148,7 +148,7 @@ namespace C1.Win.InputPanel
 					}
 
 					_owner._styleInvalidated();
-					_owner.OnBackColorChanged();
+					_owner.OnBackColorChanged(System.EventArgs.Empty);
 				}
 			}
 		}
@@ -303,7 +303,7 @@ namespace C1.Win.InputPanel
 			// The dynamic style's owner must be a StyleContext; any other owner makes this cast
 			// throw.
 			StyleContext context = (StyleContext)ds.Owner;
-			C1.Win.InputPanel.InputStyle curStyle = context.Theme;
+			C1.Win.InputPanel.InputStyle curStyle = context.InputStyle;
 
 			switch (ds.Name)
 			{
@@ -316,7 +316,7 @@ namespace C1.Win.InputPanel
 						}
 						else
 						{
-							ds.BackBrushProvider = curStyle.BrushSet.Get(C1.Win.InputPanel.StyleBrush.Panel);
+							ds.BackBrushProvider = curStyle.BrushSet.GetBrushProvider(C1.Win.InputPanel.StyleBrush.Panel);
 						}
 
 						// A custom border is drawn only when the width is positive and a border
@@ -392,22 +392,22 @@ namespace C1.Win.InputPanel
 						if (!el.IsEnabled)
 						{
 							colorKind = C1.Win.InputPanel.StyleColor.ScrollBarButtonDisabledBorder;
-							ds.BackBrushProvider = curStyle.BrushSet.Get(C1.Win.InputPanel.StyleBrush.ScrollBarButtonDisabled);
+							ds.BackBrushProvider = curStyle.BrushSet.GetBrushProvider(C1.Win.InputPanel.StyleBrush.ScrollBarButtonDisabled);
 						}
 						else if (el.IsPressed)
 						{
 							colorKind = C1.Win.InputPanel.StyleColor.ScrollBarButtonPressedBorder;
-							ds.BackBrushProvider = curStyle.BrushSet.Get(C1.Win.InputPanel.StyleBrush.ScrollBarButtonPressed);
+							ds.BackBrushProvider = curStyle.BrushSet.GetBrushProvider(C1.Win.InputPanel.StyleBrush.ScrollBarButtonPressed);
 						}
 						else if (el.IsHot)
 						{
 							colorKind = C1.Win.InputPanel.StyleColor.ScrollBarButtonHotBorder;
-							ds.BackBrushProvider = curStyle.BrushSet.Get(C1.Win.InputPanel.StyleBrush.ScrollBarButtonHot);
+							ds.BackBrushProvider = curStyle.BrushSet.GetBrushProvider(C1.Win.InputPanel.StyleBrush.ScrollBarButtonHot);
 						}
 						else
 						{
 							colorKind = C1.Win.InputPanel.StyleColor.ScrollBarButtonBorder;
-							ds.BackBrushProvider = curStyle.BrushSet.Get(C1.Win.InputPanel.StyleBrush.ScrollBarButton);
+							ds.BackBrushProvider = curStyle.BrushSet.GetBrushProvider(C1.Win.InputPanel.StyleBrush.ScrollBarButton);
 						}
 
 						ds.BorderBrush = curStyle.ColorSet.GetBrush(colorKind);
@@ -428,17 +428,17 @@ namespace C1.Win.InputPanel
 							if (el.IsPressed)
 							{
 								colorKind = C1.Win.InputPanel.StyleColor.ScrollBarThumbPressedBorder;
-								ds.BackBrushProvider = curStyle.BrushSet.Get(C1.Win.InputPanel.StyleBrush.ScrollBarThumbPressed);
+								ds.BackBrushProvider = curStyle.BrushSet.GetBrushProvider(C1.Win.InputPanel.StyleBrush.ScrollBarThumbPressed);
 							}
 							else if (el.IsHot)
 							{
 								colorKind = C1.Win.InputPanel.StyleColor.ScrollBarThumbHotBorder;
-								ds.BackBrushProvider = curStyle.BrushSet.Get(C1.Win.InputPanel.StyleBrush.ScrollBarThumbHot);
+								ds.BackBrushProvider = curStyle.BrushSet.GetBrushProvider(C1.Win.InputPanel.StyleBrush.ScrollBarThumbHot);
 							}
 							else
 							{
 								colorKind = C1.Win.InputPanel.StyleColor.ScrollBarThumbBorder;
-								ds.BackBrushProvider = curStyle.BrushSet.Get(C1.Win.InputPanel.StyleBrush.ScrollBarThumb);
+								ds.BackBrushProvider = curStyle.BrushSet.GetBrushProvider(C1.Win.InputPanel.StyleBrush.ScrollBarThumb);
 							}
 
 							ds.BorderBrush = curStyle.ColorSet.GetBrush(colorKind);
@@ -448,11 +448,11 @@ namespace C1.Win.InputPanel
 					}
 
 				case "VScrollBarPage":
-					ds.BackBrushProvider = curStyle.BrushSet.Get(C1.Win.InputPanel.StyleBrush.ScrollBarTrack);
+					ds.BackBrushProvider = curStyle.BrushSet.GetBrushProvider(C1.Win.InputPanel.StyleBrush.ScrollBarTrack);
 					return true;
 
 				case "HScrollBarPage":
-					ds.BackBrushProvider = curStyle.BrushSet.Get(C1.Win.InputPanel.StyleBrush.ScrollBarTrack);
+					ds.BackBrushProvider = curStyle.BrushSet.GetBrushProvider(C1.Win.InputPanel.StyleBrush.ScrollBarTrack);
 					return true;
 
 				default:
@@ -466,12 +466,12 @@ namespace C1.Win.InputPanel
 		/// </summary>
 		internal void ApplyStyle(StyleContext context)
 		{
-			C1.Win.InputPanel.InputStyle theme = context.Theme;
+			C1.Win.InputPanel.InputStyle theme = context.InputStyle;
 
 			// The styles are cloned because the padding, spacing and font are changed per panel,
 			// which would otherwise alter the shared context entries.
 			_contentElement.Style = context[C1.Win.InputPanel.XElementStyles.InnerPanel].Clone();
-			_contentElement.Style.ChildSpacing = context.Scale(_owner.ChildSpacing);
+			_contentElement.Style.ChildSpacing = context.ConvertToSize(_owner.ChildSpacing);
 
 			C1.Framework.Style panelStyle = context[C1.Win.InputPanel.XElementStyles.InputPanel].Clone();
 			panelStyle.Padding = context.ScalePadding(_owner.Padding);
@@ -520,9 +520,9 @@ namespace C1.Win.InputPanel
 			scrollBarV.ZoomFactor = context.ZoomFactor;
 			scrollBarV.Style = context[C1.Win.InputPanel.XDropDownStyles.VScrollBar];
 			_vertUpImg.Style = context[C1.Win.InputPanel.XDropDownStyles.VScrollArrow];
-			_vertUpImg.Size = context.Scale(theme.GlyphSet.GetSize(C1.Win.InputPanel.StyleGlyph.ArrowUp));
+			_vertUpImg.Size = context.ConvertToSize(theme.GlyphSet.GetSize(C1.Win.InputPanel.StyleGlyph.ArrowUp));
 			_vertDownImg.Style = context[C1.Win.InputPanel.XDropDownStyles.VScrollArrow];
-			_vertDownImg.Size = context.Scale(theme.GlyphSet.GetSize(C1.Win.InputPanel.StyleGlyph.ArrowDown));
+			_vertDownImg.Size = context.ConvertToSize(theme.GlyphSet.GetSize(C1.Win.InputPanel.StyleGlyph.ArrowDown));
 			scrollBarV.LineUpButton.Style = context[C1.Win.InputPanel.XDropDownStyles.VScrollBarButton];
 			scrollBarV.LineDownButton.Style = context[C1.Win.InputPanel.XDropDownStyles.VScrollBarButton];
 			scrollBarV.PageUpButton.Style = context[C1.Win.InputPanel.XDropDownStyles.VScrollBarPage];
@@ -535,9 +535,9 @@ namespace C1.Win.InputPanel
 			scrollBarH.ZoomFactor = context.ZoomFactor;
 			scrollBarH.Style = context[C1.Win.InputPanel.XDropDownStyles.HScrollBar];
 			_horizUpImg.Style = context[C1.Win.InputPanel.XDropDownStyles.HScrollArrow];
-			_horizUpImg.Size = context.Scale(theme.GlyphSet.GetSize(C1.Win.InputPanel.StyleGlyph.ArrowLeft));
+			_horizUpImg.Size = context.ConvertToSize(theme.GlyphSet.GetSize(C1.Win.InputPanel.StyleGlyph.ArrowLeft));
 			_horizDownImg.Style = context[C1.Win.InputPanel.XDropDownStyles.HScrollArrow];
-			_horizDownImg.Size = context.Scale(theme.GlyphSet.GetSize(C1.Win.InputPanel.StyleGlyph.ArrowRight));
+			_horizDownImg.Size = context.ConvertToSize(theme.GlyphSet.GetSize(C1.Win.InputPanel.StyleGlyph.ArrowRight));
 			scrollBarH.LineUpButton.Style = context[C1.Win.InputPanel.XDropDownStyles.HScrollBarButton];
 			scrollBarH.LineDownButton.Style = context[C1.Win.InputPanel.XDropDownStyles.HScrollBarButton];
 			scrollBarH.PageUpButton.Style = context[C1.Win.InputPanel.XDropDownStyles.HScrollBarPage];

@@ -1,0 +1,345 @@
+using System;
+using System.Drawing;
+using System.Windows.Forms;
+using C1.Framework;
+using C1.Win.InputPanel;
+
+/// <summary>
+/// Base of the elements that open a drop-down (date picker, menu, split button, combo box): a
+/// drop-down button (the controller), the content shown in the drop-down (the layout) and the popup
+/// window that shows it.
+/// </summary>
+internal class InputElementBase : XInputElement, IMessageFilter
+{
+    /// <summary>The drop-down button.</summary>
+    internal ElementController inside_elem;
+    /// <summary>The content of the drop-down (made on first opening).</summary>
+    internal ElementLayout _inputBehavior;
+    /// <summary>The popup window while the drop-down is open.</summary>
+    internal DropDownWindow _menuBehavior;
+    /// <summary>The drop-down is open.</summary>
+    internal bool pressed;
+    /// <summary>The focus is moving between the element and its drop-down.</summary>
+    internal bool f;
+    /// <summary>The editor keeps its field while the focus is in the drop-down.</summary>
+    internal bool e;
+    internal bool AllowResizeDropDown;
+    long _closedTicks;
+
+    internal InputElementBase(InputComponent component) : base(component)
+    {
+    }
+
+    protected override void Initialize()
+    {
+        base.Initialize();
+        inside_elem = CreateController();
+    }
+
+    internal bool right_to_left { get { return RightToLeft; } }
+
+    internal bool inmenu { get { return IsMenuItemType; } }
+
+    internal DropDownWindow DropDown { get { return _menuBehavior; } }
+
+    internal virtual ElementController CreateController()
+    {
+        return new ElementController(this);
+    }
+
+    internal virtual ElementLayout CreateLayout()
+    {
+        return new ElementLayout(this);
+    }
+
+    internal virtual DropDownWindow CreateRenderer()
+    {
+        return new DropDownWindow();
+    }
+
+    /// <summary>True when the element sits in a menu: its drop-down opens at its side.</summary>
+    internal virtual bool IsContainer { get { return false; } }
+
+    /// <summary>Shows the element's content cells (once it is known where the element is shown).</summary>
+    protected virtual void ShowContent()
+    {
+    }
+
+    /// <summary>Called when the drop-down has opened.</summary>
+    internal virtual void BeginEdit()
+    {
+        IsInEditMode = true;
+    }
+
+    /// <summary>Called when the drop-down has closed.</summary>
+    internal virtual void ResetEdit()
+    {
+        IsInEditMode = false;
+    }
+
+    /// <summary>Moves the keyboard into the open drop-down (nothing to move by default).</summary>
+    internal virtual void FocusTextBox()
+    {
+    }
+
+    protected virtual void SyncHotElements(bool hot)
+    {
+        if (inside_elem != null) inside_elem.IsHot = hot;
+    }
+
+    internal virtual void HandleMouseEnter()
+    {
+        SyncHotElements(true);
+    }
+
+    internal virtual void HandleMouseLeave()
+    {
+        SyncHotElements(Focused);
+    }
+
+    public override void OnMouseEnterHover(EventArgs e)
+    {
+        HandleMouseEnter();
+    }
+
+    public override void OnMouseLeaveHover(EventArgs e)
+    {
+        HandleMouseLeave();
+    }
+
+    /// <summary>Opens the drop-down under the element (at its side inside a menu).</summary>
+    internal void OpenDropDown()
+    {
+        XView host = HostView;
+        if (pressed || host == null || !IsEnabled || DateTime.UtcNow.Ticks - _closedTicks < 2000000) return;
+        if (_inputBehavior == null) _inputBehavior = CreateLayout();
+        ElementList content = _inputBehavior.GetContent();
+        var items = InputComponent.DropDownItems;
+        if (items != null)
+        {
+            content.Clear();
+            foreach (InputComponent item in items)
+            {
+                if (item.Visibility != Visibility.Visible) continue;
+                XInputElement el = item.XInputElement;
+                el.IsMenuItemType = true;
+                if (el is XInputElement opt && InputComponent is InputComboBox combo) opt.pkContainer = combo.ComboElement;
+                content.Add(el);
+            }
+        }
+        f = true;
+        DropDownWindow window = CreateRenderer();
+        var view = new XView { Dock = DockStyle.Fill, HandleElementFocus = true, Font = host.Font, RightToLeft = host.RightToLeft };
+        view.Element = _inputBehavior;
+        window.Controls.Add(view);
+        window.HostControl = view;
+        window.Font = host.Font;
+        _menuBehavior = window;
+        C1InputPanel panel = InputComponent.InputPanel;
+        if (panel != null) _inputBehavior.ApplyStyle(panel.Styles);
+        Size size = view.GetPreferredSize(Size.Empty);
+        Rectangle r = host.RectangleToScreen(host.GetBounds(this));
+        size.Width = Math.Max(size.Width, IsContainer ? 0 : r.Width);
+        Rectangle screen = Screen.FromRectangle(r).WorkingArea;
+        Point at = IsContainer ? new Point(r.Right, r.Top) : new Point(r.Left, r.Bottom);
+        if (at.Y + size.Height > screen.Bottom && r.Top - size.Height >= screen.Top) at.Y = r.Top - size.Height;
+        at.X = Math.Max(screen.Left, Math.Min(at.X, screen.Right - size.Width));
+        window.Bounds = new Rectangle(at, size);
+        window.KeyDown += OnDropDownKeyDown;
+        window.Deactivate += (s, a) => { if (pressed && !window.DontExecute) CloseDropDown(false); };
+        pressed = true;
+        window.DontExecute = true;
+        BeginEdit();
+        window.Show(host.FindForm());
+        Application.AddMessageFilter(this);
+        FocusTextBox();
+        window.DontExecute = false;
+        f = false;
+        Invalidate();
+    }
+
+    /// <summary>Closes the drop-down; with focusBack the element takes the focus again.</summary>
+    internal void CloseDropDown(bool focusBack)
+    {
+        if (!pressed) return;
+        pressed = false;
+        _closedTicks = focusBack ? 0 : DateTime.UtcNow.Ticks;
+        Application.RemoveMessageFilter(this);
+        DropDownWindow window = _menuBehavior;
+        _menuBehavior = null;
+        f = true;
+        window.DontExecute = true;
+        window.Hide();
+        if (window.HostControl != null) window.HostControl.Element = null;
+        window.BeginInvoke((MethodInvoker)window.Dispose);
+        ResetEdit();
+        if (focusBack && HostView != null) SetFocus(false);
+        f = false;
+        Invalidate();
+    }
+
+    void OnDropDownKeyDown(object sender, KeyEventArgs e)
+    {
+        if (e.KeyCode == Keys.Escape)
+        {
+            CloseDropDown(true);
+            e.Handled = true;
+        }
+    }
+
+    /// <summary>A mouse press outside the element and its drop-down closes the drop-down.</summary>
+    bool IMessageFilter.PreFilterMessage(ref Message m)
+    {
+        const int WM_LBUTTONDOWN = 0x201, WM_RBUTTONDOWN = 0x204, WM_MBUTTONDOWN = 0x207, WM_NCLBUTTONDOWN = 0xA1;
+        if (pressed && (m.Msg == WM_LBUTTONDOWN || m.Msg == WM_RBUTTONDOWN || m.Msg == WM_MBUTTONDOWN || m.Msg == WM_NCLBUTTONDOWN))
+        {
+            Point p = Control.MousePosition;
+            DropDownWindow window = _menuBehavior;
+            XView host = HostView;
+            bool inside = window != null && window.Bounds.Contains(p)
+                || host != null && host.RectangleToScreen(host.GetBounds(this)).Contains(p);
+            if (!inside) CloseDropDown(false);
+        }
+        return false;
+    }
+}
+
+/// <summary>The drop-down button of an element: a click opens the drop-down, or ends it.</summary>
+internal class ElementController : InteractiveElement
+{
+    internal InputElementBase owner_elem;
+
+    internal ElementController(InputElementBase owner) : base(owner.InputComponent)
+    {
+        owner_elem = owner;
+    }
+
+    protected override void Activate()
+    {
+        if (!CanInteract()) return;
+        if (!owner_elem.pressed) owner_elem.OpenDropDown();
+        else ProcessSelection();
+    }
+
+    /// <summary>A click on the button of an open drop-down closes it.</summary>
+    internal virtual void ProcessSelection()
+    {
+        owner_elem.CloseDropDown(true);
+    }
+}
+
+/// <summary>The content shown in a drop-down.</summary>
+internal class ElementLayout : Element
+{
+    readonly InputElementBase _owner;
+
+    internal ElementLayout(InputElementBase owner)
+    {
+        _owner = owner;
+    }
+
+    internal InputElementBase InputElement { get { return _owner; } }
+
+    /// <summary>The list the items of the drop-down go into.</summary>
+    internal virtual ElementList GetContent()
+    {
+        return Children;
+    }
+
+    internal virtual void ApplyStyle(StyleContext context)
+    {
+        Style = context[XDropDownStyles.MainPanel];
+        foreach (object o in GetContent())
+            (o as XInputElement)?.ApplyStyle(context);
+    }
+
+    /// <summary>Restyles the drop-down with its panel's styles.</summary>
+    internal void PerformStyleUpdate()
+    {
+        C1InputPanel panel = _owner.InputComponent.InputPanel;
+        if (panel != null) ApplyStyle(panel.Styles);
+    }
+}
+
+/// <summary>The popup window of a menu's drop-down.</summary>
+internal class MenuItemBehavior : DropDownWindow
+{
+    readonly MenuItemElement _owner;
+
+    internal MenuItemBehavior(MenuItemElement owner)
+    {
+        _owner = owner;
+    }
+
+    internal void CloseMenu()
+    {
+        _owner.CloseDropDown(true);
+    }
+}
+
+/// <summary>The popup window of the date picker's calendar.</summary>
+internal class PopupController : DropDownWindow
+{
+    internal PopupController(DatePickerPanel owner)
+    {
+    }
+}
+
+/// <summary>The calendar drop-down of a date picker.</summary>
+internal class PopupLayout : ElementLayout
+{
+    /// <summary>The calendar.</summary>
+    internal readonly CalendarElement a;
+
+    internal PopupLayout(DatePickerPanel owner) : base(owner)
+    {
+        a = new CalendarElement(owner);
+        Children.Add(a);
+    }
+}
+
+/// <summary>A month calendar in the date picker's drop-down: picking a day sets the picker's date,
+/// commits it and closes the drop-down.</summary>
+internal class CalendarElement : ControlHostElement
+{
+    readonly DatePickerPanel _picker;
+    bool _syncing;
+
+    internal CalendarElement(DatePickerPanel picker) : base(null, new MonthCalendar { MaxSelectionCount = 1 })
+    {
+        _picker = picker;
+        Focusable = true;
+        Calendar.DateSelected += (s, e) =>
+        {
+            if (_syncing) return;
+            _picker.SelectedDate = e.Start;
+            _picker.CommitEdit();
+            _picker.CloseDropDown(true);
+        };
+        Calendar.KeyDown += (s, e) =>
+        {
+            if (e.KeyCode == Keys.Enter)
+            {
+                _picker.SelectedDate = Calendar.SelectionStart;
+                _picker.CommitEdit();
+                _picker.CloseDropDown(true);
+                e.Handled = true;
+            }
+        };
+    }
+
+    internal MonthCalendar Calendar { get { return (MonthCalendar)Control; } }
+
+    /// <summary>Shows the picker's date in the calendar.</summary>
+    internal void b(bool select)
+    {
+        _syncing = true;
+        try
+        {
+            DateTime d = _picker.SelectedDate;
+            Calendar.SetDate(d);
+            if (select) Calendar.SelectionStart = d;
+        }
+        finally { _syncing = false; }
+    }
+}
