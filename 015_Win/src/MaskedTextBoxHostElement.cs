@@ -59,12 +59,12 @@ internal class MaskedTextBoxHostElement : ControlHostElement
   private static readonly string MeasureText = "00000000";
   public override void Layout(Graphics g) {
     if (IsDirty) {
-      if (AutoSize) {
+      if (AutoHeight) {
         C1.Framework.Style rs = this.RenderStyle;
         Rectangle sr = Rectangle.Empty;
         sr.Size = this.Measure(rs, g, MeasureText, -1);
         sr = rs.Inflate(sr);
-        SetSize(sr.Size);
+        SetSize(AutoWidth ? sr.Width : Width, sr.Height);
       }
       SetDirty(false);
     }

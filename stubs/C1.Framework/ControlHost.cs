@@ -100,6 +100,7 @@ namespace C1.Framework
                 v.RegisterHost(this);
             }
             if (_control.Parent != v) v.Controls.Add(_control);
+            if (attach && !_control.Visible) _hiddenByHost = true;     // a control kept hidden until placed shows once placed
             if (attach) ApplyStyle();
             Rectangle r = ContentBounds;
             Rectangle vb = ViewBounds;

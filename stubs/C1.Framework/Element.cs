@@ -409,6 +409,19 @@ namespace C1.Framework
             }
         }
 
+        /// <summary>A style of a part the element draws itself (not of a child element): a dynamic style is
+        /// adjusted for this element as its render style would be.</summary>
+        internal Style ResolveStyle(Style s)
+        {
+            if (s == null || !s.IsDynamic) return s;
+            var ds = new DynamicStyle(s, RightToLeft);
+            if (s.Owner is Element owner) owner.UpdateStyle(ds, this);
+            else
+                for (Element e = this; e != null; e = e._parent)
+                    if (e.UpdateStyle(ds, this)) break;
+            return ds;
+        }
+
         /// <summary>Adjusts the dynamic style an element renders with; true when handled.</summary>
         protected virtual bool UpdateStyle(DynamicStyle style, Element element) => false;
 
@@ -682,9 +695,17 @@ namespace C1.Framework
         /// <summary>Repaints the element's area.</summary>
         public void Invalidate()
         {
-            _renderStyle = null;
+            ClearRenderStyles();
             var v = HostView;
             if (v != null && v.IsHandleCreated) v.Invalidate(ViewBounds);
+        }
+
+        // the dynamic styles of the parts depend on the state of the element: they are made again
+        void ClearRenderStyles()
+        {
+            _renderStyle = null;
+            if (_children != null)
+                foreach (Element c in _children) c?.ClearRenderStyles();
         }
 
         public void Invalidate(bool layout)
@@ -996,7 +1017,8 @@ namespace C1.Framework
         }
 
         public void RaiseGotFocus(EventArgs e) => OnGotFocus(e);
-        public void RaiseLostFocus(EventArgs e) => OnLostFocus(e);
+        /// <summary>Raises LostFocus (callers use it from their OnLostFocus override, so it does not call it again).</summary>
+        public void RaiseLostFocus(EventArgs e) => LostFocus?.Invoke(this, e);
 
         /// <summary>True for keys the element handles itself (the view does not use them for focus moves).</summary>
         public virtual bool IsInputKey(Keys keyData) => false;

@@ -443,7 +443,7 @@ namespace C1.Framework
             int w = (int)(r.Width * f);
             if (w <= 0) return;
             var fill = RightToLeft ? new Rectangle(r.Right - w, r.Y, w, r.Height) : new Rectangle(r.X, r.Y, w, r.Height);
-            var ps = ProgressStyle;
+            var ps = ResolveStyle(ProgressStyle);
             Painter.FillBackground(g, ps, ps.Margins.Deflate(fill), RightToLeft);
             Painter.DrawBorder(g, ps, ps.Margins.Deflate(fill), RightToLeft);
         }

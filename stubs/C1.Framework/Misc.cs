@@ -46,6 +46,12 @@ namespace C1.Framework
             set { _corners = value; UpdateRegion(); }
         }
 
+        /// <summary>The view the drop-down shows its elements in (null: none).</summary>
+        public XView HostControl { get; set; }
+
+        /// <summary>True while the drop-down's owner moves the focus (its focus events are not acted on).</summary>
+        public bool DontExecute { get; set; }
+
         /// <summary>True while the user resizes the drop-down.</summary>
         public bool SizingDrop { get; set; }
 

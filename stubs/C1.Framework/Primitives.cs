@@ -35,6 +35,8 @@ namespace C1.Framework
         public Size Deflate(Size s) => new Size(Math.Max(0, s.Width - Width), Math.Max(0, s.Height - Height));
         public Rectangle Inflate(Rectangle r) => new Rectangle(r.X - Left, r.Y - Top, r.Width + Width, r.Height + Height);
         public Size Inflate(Size s) => new Size(s.Width + Width, s.Height + Height);
+        /// <summary>This thickness grown by another on each side.</summary>
+        public Thickness Inflate(Thickness t) => new Thickness(Left + t.Left, Top + t.Top, Right + t.Right, Bottom + t.Bottom);
         /// <summary>The same edges with left and right exchanged (right-to-left layout).</summary>
         internal Thickness Mirror() => new Thickness(Right, Top, Left, Bottom);
 

@@ -214,6 +214,8 @@ namespace C1.Framework
         public Size Deflate(Size s) => Box.Deflate(s);
         /// <summary>The outer size for a content size.</summary>
         public Size Inflate(Size s) => Box.Inflate(s);
+        /// <summary>The outer rectangle for a content rectangle.</summary>
+        public Rectangle Inflate(Rectangle r) => (RightToLeft ? Box.Mirror() : Box).Inflate(r);
         public int DeflateWidth(int width) => Math.Max(0, width - Box.Width);
         public int DeflateHeight(int height) => Math.Max(0, height - Box.Height);
 

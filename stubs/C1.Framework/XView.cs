@@ -543,6 +543,14 @@ namespace C1.Framework
             element.Focus();
         }
 
+        /// <summary>Makes an element the focused one; with focusControl the view takes the keyboard focus too
+        /// (without it, a control the element hosts keeps it).</summary>
+        public void FocusElement(Element element, bool focusControl)
+        {
+            if (focusControl && !Focused && CanFocus) Focus();
+            SetFocusedElement(element);
+        }
+
         internal void SetFocusedElement(Element e)
         {
             if (_focused == e) return;
@@ -774,8 +782,8 @@ namespace C1.Framework
             Element hit = Enabled(HitTest(e.Location));
             bool over = hit != null && (hit == target || hit.IsChildOf(target));
             bool wasPressed = target.IsPressed;
+            target.OnMouseUp(e);    // the element still sees itself pressed (a click counts only while pressed)
             target.IsPressed = false;
-            target.OnMouseUp(e);
             if (over && wasPressed && e.Button == MouseButtons.Left && target.HostView == this && target.IsEnabled)
                 target.PerformClickInternal();
             else if (!over)

@@ -129,7 +129,7 @@ internal class InputElementBase : XInputElement, IMessageFilter
         }
         f = true;
         DropDownWindow window = CreateRenderer();
-        var view = new XView { Dock = DockStyle.Fill, HandleElementFocus = true, Font = host.Font, RightToLeft = host.RightToLeft };
+        var view = new XView { Dock = DockStyle.Fill, HandleElementFocus = true, Font = host.Font, RightToLeft = host.RightToLeft, AutoSizeElement = AutoSizeElement.Both };
         view.Element = _inputBehavior;
         window.Controls.Add(view);
         window.HostControl = view;
@@ -239,6 +239,26 @@ internal class ElementLayout : Element
     }
 
     internal InputElementBase InputElement { get { return _owner; } }
+
+    /// <summary>The parts of a drop-down stand one above the other, as wide as the widest.</summary>
+    protected override void LayoutChildren(Graphics g)
+    {
+        Rectangle cb = ContentBounds;
+        int width = 0, y = 0;
+        foreach (Element c in Children)
+        {
+            if (c == null || !c.Visible) continue;
+            if (c.IsDirty) c.Layout(g);
+            width = Math.Max(width, c.Width);
+        }
+        foreach (Element c in Children)
+        {
+            if (c == null || !c.Visible) continue;
+            c.SetBounds(g, new Rectangle(cb.X, cb.Y + y, width, c.Height));
+            y += c.Height;
+        }
+        SizeToContent(g, false, new Size(width, y));
+    }
 
     /// <summary>The list the items of the drop-down go into.</summary>
     internal virtual ElementList GetContent()

@@ -21,6 +21,7 @@ internal class XInputElement : Element
         _component = component;
         Focusable = true;
         HitTestable = true;
+        ShowFocusRectangle = false;
         EnsureInnerObjectCreated();
     }
 
@@ -167,6 +168,34 @@ internal class XInputElement : Element
     internal virtual bool HandleMouseWheel(MouseEventArgs e)
     {
         return false;
+    }
+
+    /// <summary>Lays out again when the first pass changed the size of a part (spin buttons sized to the box).</summary>
+    public override void Layout(Graphics g)
+    {
+        base.Layout(g);
+        if (RootElement != this && RootElement.IsDirty) RootElement.Layout(g);
+    }
+
+    /// <summary>A stretching style (an item in a drop-down) stretches the element's parts over it.</summary>
+    protected override void AlignChildren(Graphics g)
+    {
+        Style s = RenderStyle;
+        bool h = s.HorizontalAlignment == Alignment.Stretch, v = s.VerticalAlignment == Alignment.Stretch;
+        if (!h && !v)
+        {
+            base.AlignChildren(g);
+            return;
+        }
+        Rectangle cb = ContentBounds;
+        foreach (Element c in Children)
+        {
+            if (c == null || !c.Visible) continue;
+            Rectangle r = c.Bounds;
+            if (h) { r.X = cb.X; r.Width = cb.Width; }
+            if (v) { r.Y = cb.Y; r.Height = cb.Height; }
+            if (r != c.Bounds) c.SetBounds(g, r);
+        }
     }
 
     public override bool OnMouseWheel(MouseEventArgs e)
@@ -360,6 +389,15 @@ internal class InputTextElement : TextElement
     }
 
     internal XInputElement Owner { get { return _owner; } }
+
+    /// <summary>Draws the text with its mnemonic ('&amp;x') as the mnemonic, not as an ampersand.</summary>
+    public override void RenderContent(Graphics g, Rectangle r)
+    {
+        Style s = RenderStyle;
+        Color c = !s.ForeColor.IsEmpty ? s.ForeColor : GetForeColor(this, IsEnabled);
+        TextFormatFlags flags = (s.TFormatFlags & ~TextFormatFlags.NoPrefix) | TextFormatFlags.HidePrefix;
+        TextRenderer.DrawText(g, Text, s.Font ?? GetFont(this), r, c, flags);
+    }
 }
 
 /// <summary>The framed box of an editor: hot while the mouse is over it or any part of it.</summary>

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.ComponentModel;
+using System.Data;
 using System.Drawing;
 using System.Windows.Forms;
 using C1.Framework;
@@ -304,6 +305,13 @@ namespace C1.Win.InputPanel
             _styleInvalidated();
         }
 
+        protected override void OnBindingContextChanged(EventArgs e)
+        {
+            base.OnBindingContextChanged(e);
+            foreach (InputComponent c in _items) c.OnPanelDataSourceChanged();
+            Invalidate();
+        }
+
         protected override void OnValidating(CancelEventArgs e)
         {
             base.OnValidating(e);
@@ -317,7 +325,7 @@ namespace C1.Win.InputPanel
         /// <summary>The manager of the current record of the data source (null: no source).</summary>
         internal BindingManagerBase CurrencyManager
         {
-            get { return _dataSource == null ? null : BindingContext[_dataSource, _dataMember]; }
+            get { return _dataSource == null ? null : BindingContext?[_dataSource, _dataMember]; }
         }
 
         void OnDataSourceChanged()
@@ -331,8 +339,9 @@ namespace C1.Win.InputPanel
         /// else a text box).</summary>
         void GenerateItems()
         {
-            PropertyDescriptorCollection props = ListBindingHelper.GetListItemProperties(_dataSource, _dataMember, null);
-            string name = ListBindingHelper.GetListName(_dataSource, null);
+            PropertyDescriptorCollection props = new BindingContext()[_dataSource, _dataMember].GetItemProperties();
+            object list = _dataSource is BindingSource bs ? bs.DataSource : _dataSource;
+            string name = list is DataTable dt ? dt.TableName : (list as ITypedList)?.GetListName(null);
             BeginUpdate();
             try
             {
@@ -356,6 +365,7 @@ namespace C1.Win.InputPanel
                         };
                     else editor = new InputTextBox();
                     editor.Break = BreakType.Row;
+                    editor.Width = 150;
                     editor.DataField = p.Name;
                     _items.Add(editor);
                 }

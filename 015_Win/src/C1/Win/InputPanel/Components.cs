@@ -326,6 +326,11 @@ namespace C1.Win.InputPanel
     /// <summary>A progress bar.</summary>
     public class InputProgressBar : InputComponent
     {
+        public InputProgressBar()
+        {
+            Element.ElementHeight = 18;
+        }
+
         internal override XInputElement CreateElement() { return new ProgressBarItemElement(this); }
 
         ProgressBarItemElement Element { get { return (ProgressBarItemElement)XInputElement; } }

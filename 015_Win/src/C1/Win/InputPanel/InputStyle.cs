@@ -427,7 +427,7 @@ namespace C1.Win.InputPanel
             s.Padding = ScalePadding(pad);
             switch (name)
             {
-                case "SpreadContents": case "InnerPanel": case "MenuItem":
+                case "SpreadContents": case "InnerPanel": case "MenuItem": case "Panel":
                     s.HorizontalAlignment = Alignment.Stretch; s.VerticalAlignment = Alignment.Stretch; break;
                 case "TopAlignedContents":
                     s.VerticalAlignment = Alignment.Near; break;
@@ -441,7 +441,8 @@ namespace C1.Win.InputPanel
                     s.BackImageAlignment = ImageAlignment.MiddleCenter; break;
                 case "ComboGripPanel": case "ComboGripTopPanel":
                     s.HorizontalAlignment = Alignment.Far; s.VerticalAlignment = Alignment.Center; break;
-                case "ButtonInner": case "SplitButton":
+                case "ButtonInner": case "SplitButton": case "SplitDropDown": case "DatePickerDropDown": case "MenuSplitDropDown":
+                case "SpinUpButton": case "SpinDownButton":
                     s.HorizontalAlignment = Alignment.Center; s.VerticalAlignment = Alignment.Center; break;
             }
             switch (name)
@@ -453,7 +454,7 @@ namespace C1.Win.InputPanel
                 case "InputSeparator":
                     s.Margins = new Thickness(0, ToUnit(4), 0, ToUnit(4)); s.Padding = new Thickness(0, 1, 0, 0); break;
                 case "ItemSeparator":
-                    s.Margins = new Thickness(ToUnit(2), ToUnit(1), ToUnit(2), ToUnit(1)); break;
+                    s.Margins = new Thickness(ToUnit(2), ToUnit(1), ToUnit(2), ToUnit(1)); s.Padding = new Thickness(0, 1, 0, 0); break;
                 case "DropDownItem":
                     s.HorizontalAlignment = Alignment.Stretch; break;
             }
@@ -464,6 +465,11 @@ namespace C1.Win.InputPanel
                 s.BackColor = _inputStyle.ColorSet[StyleColor.HeaderBackground];
                 s.Font = new Font(_panel.Font, FontStyle.Bold);
                 s.HorizontalAlignment = Alignment.Near; s.VerticalAlignment = Alignment.Center;
+            }
+            if (name == "RadioButtonImage" || name == "RadioInnerImage")
+            {
+                s.Corners = ToUnit(name == "RadioButtonImage" ? 7 : 3);
+                s.HorizontalAlignment = Alignment.Center; s.VerticalAlignment = Alignment.Center;
             }
             if (name == "Panel" || name == "MainPanel")
                 s.BackColor = _inputStyle.ColorSet[StyleColor.DropDownBackground];
