@@ -161,7 +161,7 @@ internal class InputElementBase : XInputElement, IMessageFilter
     /// <summary>Closes the drop-down; with focusBack the element takes the focus again.</summary>
     internal void CloseDropDown(bool focusBack)
     {
-        if (!pressed) return;
+        if (_menuBehavior == null) return;
         pressed = false;
         _closedTicks = focusBack ? 0 : DateTime.UtcNow.Ticks;
         Application.RemoveMessageFilter(this);
@@ -175,6 +175,8 @@ internal class InputElementBase : XInputElement, IMessageFilter
         ResetEdit();
         if (focusBack && HostView != null) SetFocus(false);
         f = false;
+        inside_elem.IsHot = false;
+        HostView?.CheckHover();
         Invalidate();
     }
 
@@ -318,48 +320,139 @@ internal class PopupLayout : ElementLayout
     }
 }
 
-/// <summary>A month calendar in the date picker's drop-down: picking a day sets the picker's date,
-/// commits it and closes the drop-down.</summary>
-internal class CalendarElement : ControlHostElement
+/// <summary>A month calendar in the date picker's drop-down: arrows in the header change the month;
+/// clicking a day, or Enter on the day moved to with the arrow keys, sets the picker's date and commits it.</summary>
+internal class CalendarElement : Element
 {
     readonly DatePickerPanel _picker;
-    bool _syncing;
+    DateTime _month, _selected;
+    Size _cell;
 
-    internal CalendarElement(DatePickerPanel picker) : base(null, new MonthCalendar { MaxSelectionCount = 1 })
+    internal CalendarElement(DatePickerPanel picker)
     {
         _picker = picker;
         Focusable = true;
-        Calendar.DateSelected += (s, e) =>
-        {
-            if (_syncing) return;
-            _picker.SelectedDate = e.Start;
-            _picker.CommitEdit();
-            _picker.CloseDropDown(true);
-        };
-        Calendar.KeyDown += (s, e) =>
-        {
-            if (e.KeyCode == Keys.Enter)
-            {
-                _picker.SelectedDate = Calendar.SelectionStart;
-                _picker.CommitEdit();
-                _picker.CloseDropDown(true);
-                e.Handled = true;
-            }
-        };
+        HitTestable = true;
+        ShowFocusRectangle = false;
     }
 
-    internal MonthCalendar Calendar { get { return (MonthCalendar)Control; } }
+    internal DateTime SelectedDate { get { return _selected; } }
+    internal DateTime DisplayMonth { get { return _month; } }
 
     /// <summary>Shows the picker's date in the calendar.</summary>
     internal void b(bool select)
     {
-        _syncing = true;
-        try
+        DateTime d = _picker.SelectedDate;
+        _month = new DateTime(d.Year, d.Month, 1);
+        if (select) _selected = d.Date;
+        Invalidate();
+    }
+
+    DateTime FirstCell
+    {
+        get
         {
-            DateTime d = _picker.SelectedDate;
-            Calendar.SetDate(d);
-            if (select) Calendar.SelectionStart = d;
+            int offset = ((int)_month.DayOfWeek - (int)_picker.FormatInfo.FirstDayOfWeek + 7) % 7;
+            return _month.AddDays(-offset);
         }
-        finally { _syncing = false; }
+    }
+
+    protected override void LayoutChildren(Graphics g)
+    {
+        Font f = GetFont(this);
+        Size digits = TextRenderer.MeasureText(g, "00", f);
+        _cell = new Size(digits.Width + 10, digits.Height + 4);
+        SizeToContent(g, false, new Size(_cell.Width * 7, _cell.Height * 8));
+    }
+
+    public override void RenderContent(Graphics g, Rectangle r)
+    {
+        Font f = GetFont(this);
+        Color text = GetForeColor(this, true), gray = SystemColors.GrayText;
+        var flags = TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter | TextFormatFlags.SingleLine;
+        var head = new Rectangle(r.X, r.Y, r.Width, _cell.Height);
+        using (var bold = new Font(f, FontStyle.Bold))
+            TextRenderer.DrawText(g, _month.ToString("MMMM yyyy", _picker.FormatInfo), bold, head, text, flags);
+        TextRenderer.DrawText(g, "<", f, new Rectangle(r.X, r.Y, _cell.Width, _cell.Height), text, flags);
+        TextRenderer.DrawText(g, ">", f, new Rectangle(r.Right - _cell.Width, r.Y, _cell.Width, _cell.Height), text, flags);
+        for (int i = 0; i < 7; i++)
+        {
+            var day = (DayOfWeek)(((int)_picker.FormatInfo.FirstDayOfWeek + i) % 7);
+            TextRenderer.DrawText(g, _picker.FormatInfo.GetShortestDayName(day), f,
+                new Rectangle(r.X + i * _cell.Width, r.Y + _cell.Height, _cell.Width, _cell.Height), gray, flags);
+        }
+        DateTime d = FirstCell;
+        for (int i = 0; i < 42; i++, d = d.AddDays(1))
+        {
+            var cell = new Rectangle(r.X + i % 7 * _cell.Width, r.Y + (2 + i / 7) * _cell.Height, _cell.Width, _cell.Height);
+            Color c = d.Month == _month.Month ? text : gray;
+            if (d == _selected)
+            {
+                g.FillRectangle(SystemBrushes.Highlight, cell);
+                c = SystemColors.HighlightText;
+            }
+            if (d == DateTime.Today) g.DrawRectangle(SystemPens.Highlight, cell.X, cell.Y, cell.Width - 1, cell.Height - 1);
+            TextRenderer.DrawText(g, d.Day.ToString(_picker.FormatInfo), f, cell, c, flags);
+        }
+    }
+
+    /// <summary>The day under a point of the view (null: none); the month moves for the header arrows.</summary>
+    internal DateTime? HitDay(Point p)
+    {
+        Rectangle r = ContentBounds;
+        r.Offset(HostView.GetBounds(this).Location);
+        if (!r.Contains(p) || _cell.Width == 0) return null;
+        int col = (p.X - r.X) / _cell.Width, row = (p.Y - r.Y) / _cell.Height;
+        if (row == 0)
+        {
+            if (col == 0) ShowMonth(-1);
+            else if (col == 6) ShowMonth(1);
+            return null;
+        }
+        if (row < 2) return null;
+        return FirstCell.AddDays((row - 2) * 7 + Math.Min(col, 6));
+    }
+
+    void ShowMonth(int months)
+    {
+        _month = _month.AddMonths(months);
+        Invalidate();
+    }
+
+    void Pick(DateTime d)
+    {
+        _selected = d;
+        _picker.SelectedDate = d;
+        _picker.CommitEdit();
+    }
+
+    public override void OnMouseUp(MouseEventArgs e)
+    {
+        if (e.Button == MouseButtons.Left && HitDay(e.Location) is DateTime d) Pick(d);
+    }
+
+    public override bool IsInputKey(Keys keyData)
+    {
+        return true;
+    }
+
+    public override void OnKeyDown(KeyEventArgs e)
+    {
+        int days = 0;
+        switch (e.KeyCode)
+        {
+            case Keys.Left: days = -1; break;
+            case Keys.Right: days = 1; break;
+            case Keys.Up: days = -7; break;
+            case Keys.Down: days = 7; break;
+            case Keys.PageUp: _selected = _selected.AddMonths(-1); break;
+            case Keys.PageDown: _selected = _selected.AddMonths(1); break;
+            case Keys.Enter: Pick(_selected); e.Handled = true; return;
+            default: return;
+        }
+        _selected = _selected.AddDays(days);
+        _month = new DateTime(_selected.Year, _selected.Month, 1);
+        Invalidate();
+        e.Handled = true;
     }
 }

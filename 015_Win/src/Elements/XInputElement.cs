@@ -240,7 +240,9 @@ internal class XInputElement : Element
     internal void SetFocus(bool select)
     {
         if (!Focused) Focus();
-        if (select && HostedControl is TextBoxBase tb) tb.SelectAll();
+        Control c = HostedControl;
+        if (c != null && !c.Focused && c.CanFocus) c.Focus();
+        if (select && c is TextBoxBase tb) tb.SelectAll();
     }
 
     /// <summary>A mouse click takes the focus first.</summary>
