@@ -595,6 +595,11 @@ namespace C1.Framework
                 else r.Location = root._bounds.Location;
                 var v = root._view;
                 if (v != null) r.Offset(v.ScrollOrigin);
+                for (Element e = _parent; e != null; e = e._parent)
+                {
+                    Point so = e.GetScrollOrigin();     // content scrolled by an ancestor moves with it
+                    r.Offset(-so.X, -so.Y);
+                }
                 return r;
             }
         }

@@ -138,6 +138,14 @@ internal class InputElementBase : XInputElement, IMessageFilter
         C1InputPanel panel = InputComponent.InputPanel;
         if (panel != null) _inputBehavior.ApplyStyle(panel.Styles);
         Size size = view.GetPreferredSize(Size.Empty);
+        if (InputComponent is InputMenu menu && _inputBehavior is DropDownPanel list && menu.MaxDropDownItems > 0 && content.Count > menu.MaxDropDownItems)
+        {
+            // at most MaxDropDownItems show; the scroll buttons of the list move through the rest
+            int h = 2 * list.ScrollStack.ButtonSize;
+            for (int i = 0; i < menu.MaxDropDownItems; i++) h += content[i].Height;
+            list.ScrollStack.Height = h;
+            size = view.GetPreferredSize(Size.Empty);
+        }
         Rectangle r = host.RectangleToScreen(host.GetBounds(this));
         size.Width = Math.Max(size.Width, IsContainer ? 0 : r.Width);
         Rectangle screen = Screen.FromRectangle(r).WorkingArea;

@@ -15,15 +15,31 @@ internal class InnerPanel : Element
     internal InnerPanel(XInputPanel owner)
     {
         _owner = owner;
+        // the rows wrap at the panel's width: a new size of the panel lays them out again
+        owner.BoundsChanged += (s, e) => { if (e.OldValue.Size != e.NewValue.Size) SetDirty(); };
     }
 
     protected override void LayoutChildren(Graphics g)
     {
+        // the rows wrap at the width of the view; when they are taller than the view, the vertical
+        // scroll bar takes its part of that width and the rows are laid out again
+        int box = RenderStyle.Inflate(Size.Empty).Width;
+        int avail = Math.Max(0, _owner.ContentBounds.Width - box);
+        Size size = Flow(g, avail);
+        int viewHeight = _owner.AutoHeight ? int.MaxValue : _owner.ContentBounds.Height - RenderStyle.Inflate(Size.Empty).Height;
+        if (size.Height > viewHeight && (_owner.ScrollBars & ScrollBars.Vertical) != 0)
+        {
+            int bar = _owner.ScrollBarVertical.AutoWidth ? SystemInformation.VerticalScrollBarWidth : _owner.ScrollBarVertical.Width;
+            size = Flow(g, Math.Max(0, avail - bar));
+        }
+        SizeToContent(g, false, size);
+    }
+
+    Size Flow(Graphics g, int avail)
+    {
         C1InputPanel panel = _owner.OwnerPanel;
         Size spacing = RenderStyle.ChildSpacing;
         Rectangle cb = ContentBounds;
-        int vbar = _owner.ScrollBarVertical.Visible ? _owner.ScrollBarVertical.Width : 0;
-        int avail = Math.Max(0, _owner.ContentBounds.Width - vbar - RenderStyle.Inflate(Size.Empty).Width);
         int indent = 0, x = 0, y = 0, rowH = 0, right = 0;
         var row = new List<Element>();
         Action newLine = () =>
@@ -60,7 +76,7 @@ internal class InnerPanel : Element
         }
         newLine();
         if (y > 0) y -= spacing.Height;
-        SizeToContent(g, false, new Size(right, y));
+        return new Size(right, y);
     }
 
     protected override void AlignChildren(Graphics g)
@@ -310,8 +326,9 @@ internal class DataNavigatorElement : XInputElement
         StyleResolver resolver = InputComponent.StyleResolver;
         Style = resolver.CreateElementStyle(this, context[XCoreStyles.MiddleAlignedContents]);
         Children[0].Style = context[XCoreStyles.MiddleAlignedContents];
-        Style cell = context[XCoreStyles.TextCell].Clone();
+        Style cell = resolver.CreateStyle(context[XCoreStyles.NormalText], false);
         cell.HorizontalAlignment = Alignment.Center;
+        cell.Padding = new Thickness(context.ToUnit(4), 0, context.ToUnit(4), 0);
         _position.Style = cell;
         foreach (ButtonElement b in _buttons)
         {
@@ -323,8 +340,13 @@ internal class DataNavigatorElement : XInputElement
 
     protected override bool UpdateStyle(DynamicStyle style, Element element)
     {
-        if (style.Name != "ButtonInner") return false;
         InputStyle theme = ((StyleContext)style.Owner).InputStyle;
+        if (style.Name == "NormalText")
+        {
+            style.ForeColor = InputComponent.StyleResolver.ConvertForeColor(theme.ColorSet[StyleColor.Text]);
+            return true;
+        }
+        if (style.Name != "ButtonInner") return false;
         style.Border = new Thickness(1);
         bool enabled = element.IsEnabled, pressed = element.IsPressed, hot = element.IsHot;
         style.BorderBrush = theme.ColorSet.GetBrush(!enabled ? StyleColor.ButtonDisabledBorder : pressed ? StyleColor.ButtonPressedBorder

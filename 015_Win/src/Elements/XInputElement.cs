@@ -270,6 +270,7 @@ internal class XInputElement : Element
     {
         C1InputPanel panel = _component.InputPanel;
         if (panel != null) ApplyStyle(panel.Styles);
+        C1InputPanel.ApplyHostStyles(this);
         SetDirty();
     }
 

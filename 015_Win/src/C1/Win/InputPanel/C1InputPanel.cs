@@ -211,8 +211,17 @@ namespace C1.Win.InputPanel
         {
             if (_xpanel == null) return;
             _xpanel.RefreshStyle();
+            ApplyHostStyles(_xpanel);
             _xpanel.SetDirty();
             Invalidate();
+        }
+
+        /// <summary>Hosted controls take the colours and font of the new styles.</summary>
+        internal static void ApplyHostStyles(Element e)
+        {
+            if (e is ControlHostElement h) h.ApplyStyle();
+            if (e.HasChildren)
+                foreach (Element c in e.Children) if (c != null) ApplyHostStyles(c);
         }
 
         internal new void OnBackColorChanged(EventArgs e)
