@@ -46,6 +46,7 @@ namespace C1.Framework
                 _control = value;
                 if (_control != null)
                 {
+                    if (_control.Tag == null) _control.Tag = this;     // the control finds its element
                     _control.GotFocus += OnControlGotFocus;
                     _control.SizeChanged += OnControlSizeChanged;
                     ApplyStyle();
