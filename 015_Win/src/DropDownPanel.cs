@@ -90,10 +90,9 @@ internal class DropDownPanel : ElementLayout
     }
 
     /// <summary>
-    /// This property reads and writes the same field as a minimum drop-down width, whatever the
-    /// property name says.
+    /// The minimum width of the drop-down.
     /// </summary>
-    internal int ScrollOffset
+    internal int MinWidth
     {
         get
         {

@@ -138,6 +138,7 @@ internal class InputElementBase : XInputElement, IMessageFilter
         C1InputPanel panel = InputComponent.InputPanel;
         if (panel != null) _inputBehavior.ApplyStyle(panel.Styles);
         Size size = view.GetPreferredSize(Size.Empty);
+        if (_inputBehavior is DropDownPanel dropDown) size.Width = Math.Max(size.Width, dropDown.MinWidth);
         if (InputComponent is InputMenu menu && _inputBehavior is DropDownPanel list && menu.MaxDropDownItems > 0 && content.Count > menu.MaxDropDownItems)
         {
             // at most MaxDropDownItems show; the scroll buttons of the list move through the rest
@@ -160,6 +161,7 @@ internal class InputElementBase : XInputElement, IMessageFilter
         BeginEdit();
         window.Show(host.FindForm());
         Application.AddMessageFilter(this);
+        e = true;
         FocusTextBox();
         window.DontExecute = false;
         f = false;
@@ -177,6 +179,7 @@ internal class InputElementBase : XInputElement, IMessageFilter
         _menuBehavior = null;
         f = true;
         window.DontExecute = true;
+        e = false;
         window.Hide();
         if (window.HostControl != null) window.HostControl.Element = null;
         window.BeginInvoke((MethodInvoker)window.Dispose);
