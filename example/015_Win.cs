@@ -17,13 +17,18 @@ namespace Example
             var panel = new C1InputPanel { Dock = DockStyle.Left, Width = 560 };
             var items = panel.Items;
             items.Add(new InputGroupHeader { Text = "Components" });
-            var progress = new InputProgressBar { Width = 150, Break = BreakType.Row };
+            var progress = new InputProgressBar { Width = 150, Break = BreakType.Row };     // advanced by Button and Split
             var button = new InputButton { Text = "&Button" };
             button.Click += (s, e) => progress.Value = (progress.Value + 10) % 110;
             items.Add(button);
             var split = new InputSplitButton { Text = "Split" };
-            split.Items.Add(new InputButton { Text = "First" });
-            split.Items.Add(new InputButton { Text = "Second" });
+            split.Click += (s, e) => progress.Value = (progress.Value + 10) % 110;
+            foreach (string text in new[] { "First", "Second" })
+            {
+                var item = new InputButton { Text = text };
+                item.Click += (s, e) => split.Text = item.Text;
+                split.Items.Add(item);
+            }
             items.Add(split);
             var menu = new InputMenu { Text = "Menu" };
             menu.Items.Add(new InputButton { Text = "New" });

@@ -469,10 +469,10 @@ internal static class InputUtil
     /// <summary>The "not set" size of an image.</summary>
     internal static readonly Size NotSetSize = new Size(-1, -1);
 
-    /// <summary>The date of a time picker's values: the time of day on 0001-01-01.</summary>
+    /// <summary>The default value of a time picker: midnight on 0001-01-01 (the date its values carry).</summary>
     internal static DateTime TimeAsDateTime
     {
-        get { return new DateTime(1, 1, 1).Add(DateTime.Now.TimeOfDay); }
+        get { return new DateTime(1, 1, 1); }
     }
 
     internal static void ConstraintGE(int value, int minimum, string name)
