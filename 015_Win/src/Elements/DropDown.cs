@@ -2,7 +2,8 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 using C1.Framework;
-using C1.Win.InputPanel;
+
+namespace C1.Win.InputPanel;
 
 /// <summary>
 /// Base of the elements that open a drop-down (date picker, menu, split button, combo box): a

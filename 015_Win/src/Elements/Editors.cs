@@ -4,7 +4,8 @@ using System.Globalization;
 using System.Text;
 using System.Windows.Forms;
 using C1.Framework;
-using C1.Win.InputPanel;
+
+namespace C1.Win.InputPanel;
 
 /// <summary>The text box of an editor element: it takes its font and colours from the element's
 /// style and selects its text as the element asks when it gets the focus.</summary>

@@ -3,7 +3,8 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
 using C1.Framework;
-using C1.Win.InputPanel;
+
+namespace C1.Win.InputPanel;
 
 /// <summary>The content of the panel: the components' elements in rows. A component goes on the row
 /// while it fits; Break = Row, a group header and a separator end the row, headers and separators take

@@ -3,7 +3,8 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 using C1.Framework;
-using C1.Win.InputPanel;
+
+namespace C1.Win.InputPanel;
 
 /// <summary>
 /// Base of the element of every input component: it is the component's focusable unit on the panel,
