@@ -90,10 +90,9 @@ internal class DropDownPanel : ElementLayout
     }
 
     /// <summary>
-    /// This property reads and writes the same field as a minimum drop-down width, whatever the
-    /// property name says.
+    /// The minimum width of the drop-down.
     /// </summary>
-    internal int ScrollOffset
+    internal int MinWidth
     {
         get
         {
@@ -196,7 +195,7 @@ internal class DropDownPanel : ElementLayout
                 if (Element.IsHot)
                 {
                     Style.BorderBrush = colorset.GetBrush(StyleColor.ButtonBoxHotBorder);
-                    Style.BackBrushProvider = inputstyle.BrushSet.Provider(StyleBrush.ButtonHot);
+                    Style.BackBrushProvider = inputstyle.BrushSet.GetBrushProvider(StyleBrush.ButtonHot);
                 }
                 else
                     Style.BorderBrush = colorset.GetBrush(StyleColor.ButtonBoxBorder);
@@ -269,7 +268,7 @@ internal class DropDownPanel : ElementLayout
 
         _scrollablestack.ButtonPrevious.Style = scrollbutton;
         _scrollablestack.ButtonNext.Style = scrollbutton;
-        _scrollablestack.ButtonSize = iss.ConvertY(inputstyle.ConstSet[StyleConst.StackScrollButtonHeight]);
+        _scrollablestack.ButtonSize = iss.ToUnit(inputstyle.ConstSet[StyleConst.StackScrollButtonHeight]);
 
         _arrowV1.Style = iss[XMenuStyles.StackScrollArrowVPrev];
         _arrowV1.Size = _arrowV1.Style.Inflate(iss.ConvertToSize(inputstyle.GlyphSet.GetSize(StyleGlyph.SmallArrowUp)));
@@ -282,7 +281,7 @@ internal class DropDownPanel : ElementLayout
         if (InputElement.AllowResizeDropDown)
         {
             _overlay.Style = _resizetop ? iss[XDropDownStyles.ComboGripTopPanel] : iss[XDropDownStyles.ComboGripPanel];
-            _overlay.Height = iss.ConvertY(inputstyle.ConstSet[StyleConst.GripPanelHeight]);
+            _overlay.Height = iss.ToUnit(inputstyle.ConstSet[StyleConst.GripPanelHeight]);
 
             _handle.Style = iss[XDropDownStyles.ComboGripHandle];
             _handle.Size = iss.ConvertToSize(inputstyle.GlyphSet.GetSize(StyleGlyph.PopupResizeGripper));

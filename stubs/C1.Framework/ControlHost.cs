@@ -46,6 +46,7 @@ namespace C1.Framework
                 _control = value;
                 if (_control != null)
                 {
+                    if (_control.Tag == null) _control.Tag = this;     // the control finds its element
                     _control.GotFocus += OnControlGotFocus;
                     _control.SizeChanged += OnControlSizeChanged;
                     ApplyStyle();
@@ -100,6 +101,7 @@ namespace C1.Framework
                 v.RegisterHost(this);
             }
             if (_control.Parent != v) v.Controls.Add(_control);
+            if (attach && !_control.Visible) _hiddenByHost = true;     // a control kept hidden until placed shows once placed
             if (attach) ApplyStyle();
             Rectangle r = ContentBounds;
             Rectangle vb = ViewBounds;
