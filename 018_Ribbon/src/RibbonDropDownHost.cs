@@ -24,7 +24,7 @@ internal class RibbonDropDownHost : DropDownBase
     public RibbonDropDownHost(DropDownParent owner) : base(owner) 
     {
         _ribbonView = (DropDownOwner)owner.es_;
-        ((DropDownView)lr_).Owner = _ribbonView;
+        ((DropDownView)HostControl).Owner = _ribbonView;
         lv_ = true;
         lt_ = true;
         mf_ = true;
@@ -39,9 +39,9 @@ internal class RibbonDropDownHost : DropDownBase
     /// Always reports success and fills the parent form's whole client rectangle, so the source
     /// rectangle is never used for placement.
     /// </summary>
-    override protected bool TryGetClientArea(ref int left, ref int top, ref int width, ref int height, Rectangle source)
+    override protected bool CalculatePopupBounds(ref int left, ref int top, ref int width, ref int height, Rectangle source)
     {
-        lr_.AutoSizeElement = AutoSizeElement.Both;
+        HostControl.AutoSizeElement = AutoSizeElement.Both;
         left = ParentForm.ClientRectangle.X;
         top = ParentForm.ClientRectangle.Y;
         width = ParentForm.ClientRectangle.Width;
@@ -122,7 +122,7 @@ internal class RibbonDropDownHost : DropDownBase
     /// </summary>
     protected override void HandleBackstageClosing(System.ComponentModel.CancelEventArgs e)
     {
-        C1BackstageView bs = lq_.RibbonItem as C1BackstageView;
+        C1BackstageView bs = Owner.RibbonItem as C1BackstageView;
         if(bs!=null)
         {
             bs.c(e);
@@ -156,11 +156,11 @@ internal class RibbonDropDownHost : DropDownBase
         // The flag is read before the base handler runs, because that call may change it. Left and
         // Right use it in opposite ways: when it is set Left acts, and when it is clear Right
         // acts. So only one of the two opens an entry.
-        bool flag = lq_.fq_;
+        bool flag = Owner.IsRightToLeft;
         base.OnKeyDown(e);
-        // Keys that the base class has handled, or that arrive while ln_ is set, are left alone.
+        // Keys that the base class has handled, or that arrive while IsOverlapped is set, are left alone.
         // An unhandled key falls through the switch so other handlers can still see it.
-        if (e.Handled || ln_)
+        if (e.Handled || IsOverlapped)
             return;
 
         switch (e.KeyCode)
@@ -181,10 +181,10 @@ internal class RibbonDropDownHost : DropDownBase
                 e.Handled = true;
                 return;
             case Keys.Escape:
-                // Clearing lu_ before j(false) gives this close a different state from the other
+                // Clearing lu_ before ClosePopup(false) gives this close a different state from the other
                 // close paths.
                 lu_ = false;
-                j(false);
+                ClosePopup(false);
                 e.Handled = true;
                 return;
             case Keys.Right:
@@ -221,7 +221,7 @@ internal class RibbonDropDownHost : DropDownBase
 
         // Control characters and space, all at or below ' ', never trigger access keys. Space has
         // already been handled as a key press in OnKeyDown.
-        if (e.Handled || ln_ || e.KeyChar <= ' ')
+        if (e.Handled || IsOverlapped || e.KeyChar <= ' ')
             return;
 
         IMnemonicElement mnemonicElement = C1.Framework.Element.FindMnemonic(_ribbonView, e.KeyChar);
@@ -279,7 +279,7 @@ internal class RibbonDropDownHost : DropDownBase
 
     private bool _EnterKeyDown()
     {
-        (_selectedElement as XRibbonButton)?.bd();
+        (_selectedElement as XRibbonButton)?.PerformClick();
         return _ExecuteExpandedSelectedItem();
     }
 
@@ -469,14 +469,14 @@ internal class RibbonDropDownHost : DropDownBase
             }
         }
 
-        protected override void CreateAccessibilityGroup()
+        protected override void BuildChildItems()
         {
             // The group is created only once, and only when a backstage view and its automation
             // container both exist.
             if (AccessibleItem != null || (RibbonItem)_BackstageView == null || RibbonAutomationContainer.FindContainer(_BackstageView) == null)
                 return;
 
-            UiaGroup groupGroup = new UiaGroup(RibbonAutomationContainer.FindContainer(_BackstageView), (Control)base.a, (ISupportUia)base.a, this, null, this, this);
+            UiaGroup groupGroup = new UiaGroup(RibbonAutomationContainer.FindContainer(_BackstageView), (Control)base.Popup, (ISupportUia)base.Popup, this, null, this, this);
             groupGroup.Initialize();
         }
 

@@ -170,7 +170,7 @@ class GalleryDropDownPane : XRibbonDropDownPane, ISupportUiaContainer
     {
         var itemsList = new ArrayList();
         itemsList.AddRange(Gallery.gx_);
-        RibbonUtil.j(itemsList, GetItemList(ItemListType.ExtraItems));
+        RibbonUtil.ConcatChildren(itemsList, GetItemList(ItemListType.ExtraItems));
 
         return itemsList;
     }
@@ -192,7 +192,7 @@ class GalleryDropDownPane : XRibbonDropDownPane, ISupportUiaContainer
 
     protected override bool UpdateStyle(DynamicStyle a, Element b)
     {
-        RibbonStyle style = ((XStyleSet)a.Owner).am;
+        RibbonStyle style = ((XStyleSet)a.Owner).LegacyStyle;
 
         string key = a.Name;
 
@@ -215,19 +215,19 @@ class GalleryDropDownPane : XRibbonDropDownPane, ISupportUiaContainer
                     if (b.IsPressed)
                     {
                         a.BorderBrush = style.ColorSet.GetBrush(StyleColor.ScrollBarButtonPressedBorder);
-                        a.BackBrushProvider = style.BrushSet.b(StyleBrush.ScrollBarButtonPressed);
+                        a.BackBrushProvider = style.BrushSet.GetBrushProvider(StyleBrush.ScrollBarButtonPressed);
                     }
                     else
                     {
                         if (b.IsHot)
                         {
                             a.BorderBrush = style.ColorSet.GetBrush(StyleColor.ScrollBarButtonHotBorder);
-                            a.BackBrushProvider = style.BrushSet.b(StyleBrush.ScrollBarButtonHot);
+                            a.BackBrushProvider = style.BrushSet.GetBrushProvider(StyleBrush.ScrollBarButtonHot);
                         }
                         else
                         {
                             a.BorderBrush = style.ColorSet.GetBrush(StyleColor.ScrollBarButtonBorder);
-                            a.BackBrushProvider = style.BrushSet.b(StyleBrush.ScrollBarButton);
+                            a.BackBrushProvider = style.BrushSet.GetBrushProvider(StyleBrush.ScrollBarButton);
                         }
                     }
                 }
@@ -241,19 +241,19 @@ class GalleryDropDownPane : XRibbonDropDownPane, ISupportUiaContainer
                     if (b.IsPressed)
                     {
                         a.BorderBrush = style.ColorSet.GetBrush(StyleColor.ScrollBarThumbPressedBorder);
-                        a.BackBrushProvider = style.BrushSet.b(StyleBrush.ScrollBarThumbPressed);
+                        a.BackBrushProvider = style.BrushSet.GetBrushProvider(StyleBrush.ScrollBarThumbPressed);
                     }
                     else
                     {
                         if (b.IsHot)
                         {
                             a.BorderBrush = style.ColorSet.GetBrush(StyleColor.ScrollBarThumbHotBorder);
-                            a.BackBrushProvider = style.BrushSet.b(StyleBrush.ScrollBarThumbHot);
+                            a.BackBrushProvider = style.BrushSet.GetBrushProvider(StyleBrush.ScrollBarThumbHot);
                         }
                         else
                         {
                             a.BorderBrush = style.ColorSet.GetBrush(StyleColor.ScrollBarThumbBorder);
-                            a.BackBrushProvider = style.BrushSet.b(StyleBrush.ScrollBarThumb);
+                            a.BackBrushProvider = style.BrushSet.GetBrushProvider(StyleBrush.ScrollBarThumb);
                         }
                     }
                 }
@@ -264,7 +264,7 @@ class GalleryDropDownPane : XRibbonDropDownPane, ISupportUiaContainer
                 if (ScrollPanel.ScrollBarVertical.Thumb.IsEnabled)
                 {
                     //draw background
-                    a.BackBrushProvider = style.BrushSet.b(StyleBrush.ScrollBarTrack);
+                    a.BackBrushProvider = style.BrushSet.GetBrushProvider(StyleBrush.ScrollBarTrack);
                 }
                 break;
             // The grip glyph follows gripOnTop, so ApplyStyles must run again after GripOnTop
@@ -282,7 +282,7 @@ class GalleryDropDownPane : XRibbonDropDownPane, ISupportUiaContainer
 
     internal override void ApplyStyles(XStyleSet a)
     {
-        RibbonStyle ab = a.am;
+        RibbonStyle ab = a.LegacyStyle;
 
         Style = a[XDropDownStyles.Panel];
 
@@ -308,7 +308,7 @@ class GalleryDropDownPane : XRibbonDropDownPane, ISupportUiaContainer
             var re = el as XRibbonElement;
             if (re != null)
             {
-                re.ay(a);
+                re.ApplyStyle(a);
             }
         }
 
@@ -323,7 +323,7 @@ class GalleryDropDownPane : XRibbonDropDownPane, ISupportUiaContainer
             FilterPanel.Visible = true;
             FilterPanel.Style = a[XDropDownStyles.Panel];
 
-            FilterBox.ay(a);
+            FilterBox.ApplyStyle(a);
 
             ItemSeparator.Style = a[XDropDownStyles.PanelSeparator];
             ItemSeparator.Height = ((ISupportDpi)cb_).LogicalToDeviceUnits(3);
@@ -352,7 +352,7 @@ class GalleryDropDownPane : XRibbonDropDownPane, ISupportUiaContainer
                 var re = el as XRibbonElement;
                 if (re != null)
                 {
-                    re.ay(a);
+                    re.ApplyStyle(a);
                 }
             }
         }
@@ -438,7 +438,7 @@ class GalleryDropDownPane : XRibbonDropDownPane, ISupportUiaContainer
 
     /// <summary>
     /// Lists the gallery, filter box, resize grip and scroll bar first, then appends the automation
-    /// items for gh_'s menu items.
+    /// items for the gallery's menu items.
     /// </summary>
     IEnumerable<UiaItem> ISupportUiaContainer.GetInnerItems(UiaItemContainer owner)
     {
@@ -450,7 +450,7 @@ class GalleryDropDownPane : XRibbonDropDownPane, ISupportUiaContainer
                 new C1.Win.Accessibility.Items.UiaScrollBar(owner, ScrollPanel.ScrollBarVertical, ScrollPanel.ScrollBarVertical, "Scroll"),
             };
 
-        RibbonAutomationContainer.CreateItemsFromCollection(owner, Gallery.gh_.MenuItems, result);
+        RibbonAutomationContainer.CreateItemsFromCollection(owner, Gallery.RibbonItem.MenuItems, result);
 
         return result;
     }
@@ -492,9 +492,9 @@ internal class ResizeGrip : RowPanel, UIAAutomation.Provider.ITransformProvider
 
         if (a.Button == MouseButtons.Left)
         {
-            // The drop-down window reached through et_ is the one being resized; if it or the
+            // The drop-down window reached through DropDownControl is the one being resized; if it or the
             // hosting view is missing, no drag starts.
-            DropDownBase ventana = pane.OwnerDropDown.et_;
+            DropDownBase ventana = pane.OwnerDropDown.DropDownControl;
 
             var oView = pane.HostControl as XView;
 
@@ -534,7 +534,7 @@ internal class ResizeGrip : RowPanel, UIAAutomation.Provider.ITransformProvider
 
         if (a.Button == MouseButtons.Left)
         {
-            DropDownBase ventana = pane.OwnerDropDown.et_;
+            DropDownBase ventana = pane.OwnerDropDown.DropDownControl;
 
             if (ventana != null)
             {
@@ -563,7 +563,7 @@ internal class ResizeGrip : RowPanel, UIAAutomation.Provider.ITransformProvider
         //update drop-down size if resizing took place
         if (dragging)
         {
-            DropDownBase ventana = pane.OwnerDropDown.et_;
+            DropDownBase ventana = pane.OwnerDropDown.DropDownControl;
             var oView = pane.HostControl as XView;
 
             if (ventana != null && oView != null)
@@ -587,9 +587,9 @@ internal class ResizeGrip : RowPanel, UIAAutomation.Provider.ITransformProvider
     /// </summary>
     private void ResizeBy(int a, int b)
     {
-        DropDownBase ventana = pane.OwnerDropDown.et_;
+        DropDownBase ventana = pane.OwnerDropDown.DropDownControl;
         var oView = pane.HostControl as XView;
-        bool rightToLeft = pane.OwnerDropDown.fq_;
+        bool rightToLeft = pane.OwnerDropDown.IsRightToLeft;
         // In right-to-left layout the grip sits on the left edge, so dragging left (negative X)
         // has to widen the pane. For example, a drag of -20 becomes +20.
         if (rightToLeft)
@@ -683,7 +683,7 @@ internal class ResizeGrip : RowPanel, UIAAutomation.Provider.ITransformProvider
     /// </summary>
     void UIAAutomation.Provider.ITransformProvider.Resize(double width, double height)
     {
-        DropDownBase ventana = pane.OwnerDropDown.et_;
+        DropDownBase ventana = pane.OwnerDropDown.DropDownControl;
         int addedWidth = Math.Abs(ventana.Width - (int)width);
         int addedHeight = Math.Abs(ventana.Height - (int)height);
 

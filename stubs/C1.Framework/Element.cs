@@ -12,7 +12,7 @@ using System.Windows.Forms;
 
 namespace C1.Framework
 {
-    public class Element
+    public class Element : C1.Win.Accessibility.ISupportUia
     {
         /// <summary>State and option bits of an element. Names used by different callers for the same
         /// bit share its value (IsHot = Hot ...); Disabled is kept as the complement of Enabled.</summary>
@@ -348,6 +348,17 @@ namespace C1.Framework
 
         /// <summary>The name given to UI automation.</summary>
         public virtual string UiaName => ToolTipText;
+
+        /// <summary>The element's bounds on the screen, for UI automation (empty while it isn't shown).</summary>
+        public virtual Rectangle UiaBounds
+        {
+            get
+            {
+                var v = HostView;
+                if (v == null || !v.IsHandleCreated || !IsVisible) return Rectangle.Empty;
+                return v.RectangleToScreen(v.GetBounds(this));
+            }
+        }
 
         /// <summary>Image shown by the element (drawn as the background image of its style).</summary>
         public virtual Image Image

@@ -18,10 +18,10 @@ namespace C1.Framework
     /// <summary>An element that runs commands (no members are called).</summary>
     public interface ICommandHost { }
 
-    /// <summary>An element reached through a keyboard mnemonic.</summary>
+    /// <summary>An element reached through a keyboard mnemonic; HandleMnemonic is true when it took the key.</summary>
     public interface IMnemonicElement
     {
-        void HandleMnemonic();
+        bool HandleMnemonic();
     }
 
     /// <summary>Something that converts logical (96 DPI) sizes to device units.</summary>

@@ -9,8 +9,8 @@ using C1.Framework;
 
 namespace C1.Win.Ribbon
 {
-    public enum XRibbonStyles { Ribbon, TabArea, Tab, TabPagesArea, Group, GroupLabel, GroupPopup, Button, ChildButtonArea, KeyTip, ListItem, GalleryItem, GalleryItemSelected, Gallery }
-    public enum XDropDownStyles { Panel, PanelSeparator, Header, ScrollArrow, ScrollBar, ScrollBarButtonUp, ScrollBarButtonDown, ScrollBarPage, ScrollBarThumb }
+    public enum XRibbonStyles { Ribbon, TabArea, Tab, TabSelected, TabPagesArea, Group, GroupBody, GroupLabel, GroupPopup, Button, ButtonInner, ButtonChecked, Label, ChildButtonArea, KeyTip, ListItem, GalleryItem, GalleryItemSelected, Gallery, GalleryRow, ApplicationButton }
+    public enum XDropDownStyles { Panel, PanelSeparator, Header, Items, ScrollArrow, ScrollBar, ScrollBarButtonUp, ScrollBarButtonDown, ScrollBarPage, ScrollBarThumb }
     public enum XGalleryStyles { GripHandle, GripPanel, TopGripPanel }
     public enum XFormAreaStyles { WindowButton }
 
@@ -44,9 +44,7 @@ namespace C1.Win.Ribbon
             Add(XRibbonStyles.TabArea, new Style { BackColor = back, Padding = new Thickness(2, 2, 2, 0) });
             var tab = Add(XRibbonStyles.Tab, new Style { Padding = new Thickness(12, 4, 12, 4), Margins = new Thickness(1, 0, 1, 0), VerticalAlignment = Alignment.Center });
             tab.Hot.ForeColor = Color.FromArgb(30, 90, 160);
-            tab.Pressed.BackColor = Color.White;
-            tab.Pressed.Border = new Thickness(1, 1, 1, 0);
-            tab.Pressed.BorderColor = line;
+            var tabSelected = Add(XRibbonStyles.TabSelected, new Style { Padding = new Thickness(12, 4, 12, 4), Margins = new Thickness(1, 0, 1, 0), VerticalAlignment = Alignment.Center, BackColor = Color.White, Border = new Thickness(1, 1, 1, 0), BorderColor = line, ForeColor = Color.FromArgb(30, 90, 160) });
             Add(XRibbonStyles.TabPagesArea, new Style { BackColor = Color.White, Border = new Thickness(0, 1, 0, 1), BorderColor = line, Padding = new Thickness(2), Margins = new Thickness(0, 0, 0, 0) });
             Add(XRibbonStyles.Group, new Style { Border = new Thickness(0, 0, 1, 0), BorderColor = line, Padding = new Thickness(3, 2, 4, 0) });
             Add(XRibbonStyles.GroupLabel, new Style { ForeColor = Color.FromArgb(96, 96, 96), HorizontalAlignment = Alignment.Center, Padding = new Thickness(2, 1, 2, 2), WordWrap = false });
@@ -57,6 +55,13 @@ namespace C1.Win.Ribbon
             button.Pressed.BackColor = pressed;
             button.Pressed.BorderColor = hotBorder;
             button.Disabled.ForeColor = SystemColors.GrayText;
+            var inner = Add(XRibbonStyles.ButtonInner, new Style { ChildSpacing = new Size(3, 2), HorizontalAlignment = Alignment.Center, VerticalAlignment = Alignment.Center, WordWrap = false });
+            inner.Hot.BackColor = hot;
+            var check = Add(XRibbonStyles.ButtonChecked, button.Clone());
+            check.BackColor = pressed;
+            check.BorderColor = hotBorder;
+            Add(XRibbonStyles.Label, new Style { Padding = new Thickness(3, 2, 3, 2), ChildSpacing = new Size(3, 0), VerticalAlignment = Alignment.Center, WordWrap = false });
+            Add(XRibbonStyles.GroupBody, new Style { HorizontalAlignment = Alignment.Stretch });
             Add(XRibbonStyles.ChildButtonArea, new Style { Padding = new Thickness(0) });
             Add(XRibbonStyles.KeyTip, new Style { BackColor = Color.FromArgb(64, 64, 64), ForeColor = Color.White });
             var listItem = Add(XRibbonStyles.ListItem, new Style { Padding = new Thickness(4, 3, 4, 3), Border = new Thickness(1), BorderColor = Color.Transparent, ChildSpacing = new Size(6, 0), VerticalAlignment = Alignment.Center, WordWrap = false });
@@ -72,9 +77,14 @@ namespace C1.Win.Ribbon
             selected.Hot.BackColor = pressed;
             selected.Hot.BorderColor = Color.FromArgb(60, 127, 177);
             Add(XRibbonStyles.Gallery, new Style { Border = new Thickness(1), BorderColor = line, BackColor = Color.White });
+            Add(XRibbonStyles.GalleryRow, new Style { Padding = new Thickness(1), VerticalAlignment = Alignment.Center });
+            var app = Add(XRibbonStyles.ApplicationButton, new Style { BackColor = Color.FromArgb(43, 87, 154), ForeColor = Color.White, Padding = new Thickness(12, 4, 12, 4), Margins = new Thickness(0, 0, 4, 0), VerticalAlignment = Alignment.Center, WordWrap = false });
+            app.Hot.BackColor = Color.FromArgb(62, 109, 181);
+            app.Pressed.BackColor = Color.FromArgb(25, 71, 138);
 
             Add(XDropDownStyles.Panel, new Style { BackColor = Color.White });
             Add(XDropDownStyles.PanelSeparator, new Style { BackColor = line });
+            Add(XDropDownStyles.Items, new Style { Padding = new Thickness(2), HorizontalAlignment = Alignment.Stretch });
             Add(XDropDownStyles.Header, new Style { BackColor = back, ForeColor = Color.FromArgb(64, 64, 64), Padding = new Thickness(6, 3, 6, 3), Border = new Thickness(0, 0, 0, 1), BorderColor = line, WordWrap = false });
             Add(XDropDownStyles.ScrollArrow, new Style(this) { Name = "ScrollArrow" });
             Add(XDropDownStyles.ScrollBar, new Style { BackColor = back });

@@ -13,7 +13,7 @@ namespace C1.Win.Ribbon
     {
         Button, CheckBox, ColorPicker, ComboBox, ControlHost, DatePicker, FontComboBox, Gallery, GalleryItem,
         Label, ListItem, Menu, NumericBox, ProgressBar, RadioButton, Separator, SplitButton, TextBox,
-        TimePicker, ToggleButton, ToggleGroup, TrackBar, ApplicationMenu, BackstageView, BackstageTab,
+        TimePicker, ToggleButton, ToggleGroup, TrackBar, ApplicationMenu, BackstageView, BackstageTab, Group, Tab, Ribbon,
     }
 
     /// <summary>The lists an item keeps (its items, and the extra items of a drop-down).</summary>
