@@ -12,7 +12,7 @@ using System.Windows.Forms;
 
 namespace C1.Framework
 {
-    public class Element
+    public class Element : C1.Win.Accessibility.ISupportUia
     {
         /// <summary>State and option bits of an element. Names used by different callers for the same
         /// bit share its value (IsHot = Hot ...); Disabled is kept as the complement of Enabled.</summary>
@@ -349,6 +349,17 @@ namespace C1.Framework
         /// <summary>The name given to UI automation.</summary>
         public virtual string UiaName => ToolTipText;
 
+        /// <summary>The element's bounds on the screen, for UI automation (empty while it isn't shown).</summary>
+        public virtual Rectangle UiaBounds
+        {
+            get
+            {
+                var v = HostView;
+                if (v == null || !v.IsHandleCreated || !IsVisible) return Rectangle.Empty;
+                return v.RectangleToScreen(v.GetBounds(this));
+            }
+        }
+
         /// <summary>Image shown by the element (drawn as the background image of its style).</summary>
         public virtual Image Image
         {
@@ -407,6 +418,19 @@ namespace C1.Framework
                 else _renderStyle = s;
                 return _renderStyle;
             }
+        }
+
+        /// <summary>A style of a part the element draws itself (not of a child element): a dynamic style is
+        /// adjusted for this element as its render style would be.</summary>
+        internal Style ResolveStyle(Style s)
+        {
+            if (s == null || !s.IsDynamic) return s;
+            var ds = new DynamicStyle(s, RightToLeft);
+            if (s.Owner is Element owner) owner.UpdateStyle(ds, this);
+            else
+                for (Element e = this; e != null; e = e._parent)
+                    if (e.UpdateStyle(ds, this)) break;
+            return ds;
         }
 
         /// <summary>Adjusts the dynamic style an element renders with; true when handled.</summary>
@@ -585,6 +609,11 @@ namespace C1.Framework
                 else r.Location = root._bounds.Location;
                 var v = root._view;
                 if (v != null) r.Offset(v.ScrollOrigin);
+                for (Element e = _parent; e != null; e = e._parent)
+                {
+                    Point so = e.GetScrollOrigin();     // content scrolled by an ancestor moves with it
+                    r.Offset(-so.X, -so.Y);
+                }
                 return r;
             }
         }
@@ -685,9 +714,17 @@ namespace C1.Framework
         /// <summary>Repaints the element's area.</summary>
         public void Invalidate()
         {
-            _renderStyle = null;
+            ClearRenderStyles();
             var v = HostView;
             if (v != null && v.IsHandleCreated) v.Invalidate(ViewBounds);
+        }
+
+        // the dynamic styles of the parts depend on the state of the element: they are made again
+        void ClearRenderStyles()
+        {
+            _renderStyle = null;
+            if (_children != null)
+                foreach (Element c in _children) c?.ClearRenderStyles();
         }
 
         public void Invalidate(bool layout)
@@ -1002,7 +1039,8 @@ namespace C1.Framework
         }
 
         public void RaiseGotFocus(EventArgs e) => OnGotFocus(e);
-        public void RaiseLostFocus(EventArgs e) => OnLostFocus(e);
+        /// <summary>Raises LostFocus (callers use it from their OnLostFocus override, so it does not call it again).</summary>
+        public void RaiseLostFocus(EventArgs e) => LostFocus?.Invoke(this, e);
 
         /// <summary>True for keys the element handles itself (the view does not use them for focus moves).</summary>
         public virtual bool IsInputKey(Keys keyData) => false;
