@@ -144,7 +144,7 @@ internal sealed class AssemblyLicenseAttribute : Attribute
 
         // These are the segments separated by ';'.
         string[] segments = key.Split(';');
-        if (segments == null && segments.Length == 0) { return false; }
+        if (segments == null || segments.Length == 0) { return false; }
 
         // Each segment is searched for after the end of the previous match, so segment order
         // matters; a missing segment leaves the index at -1.

@@ -412,7 +412,7 @@ internal class LayoutItem : IDisposable
       parent.Invalidate();
     if (host == null)
       return;
-    host.ak();
+    host.InvalidateContent();
   }
 
   public void InvalidateFromItems()
@@ -432,7 +432,7 @@ internal class LayoutItem : IDisposable
     }
     if (host == null)
       return;
-    host.ak();
+    host.InvalidateContent();
   }
 
   public bool TryActivate()
@@ -635,7 +635,7 @@ internal class LayoutItem : IDisposable
     Invalidate();
     if (host == null)
       return;
-    host.aj(false);
+    host.UpdateContentLayout(false);
   }
 
   internal bool TryReuseSize(ref float width, ref float height, float scale)
@@ -759,21 +759,21 @@ internal class LayoutItem : IDisposable
   internal virtual void RouteMouseDown(CommandArgs e)
   {
     // Events bubble to the parent until the args are flagged handled.
-    if (e.q || parent == null)
+    if (e.Handled || parent == null)
       return;
     parent.RouteMouseDown(e);
   }
 
   internal virtual void RouteMouseUp(CommandArgs e)
   {
-    if (e.q || parent == null)
+    if (e.Handled || parent == null)
       return;
     parent.RouteMouseUp(e);
   }
 
   internal virtual void RouteMouseMove(CommandArgs e)
   {
-    if (e.q || parent == null)
+    if (e.Handled || parent == null)
       return;
     parent.RouteMouseMove(e);
   }
@@ -806,7 +806,7 @@ internal class LayoutItem : IDisposable
 
   internal virtual void AccumulateOffset(MouseArgs e)
   {
-    if (e.aj || parent == null)
+    if (e.Handled || parent == null)
       return;
     // Adds this item's origin at each level to turn local into host coordinates.
     e.ab += bounds.Left;

@@ -49,7 +49,7 @@ internal class OutlineExpandButton : LayoutItem
         {
             case MouseActions.MouseDown:
                 _outlineItem.TryActivate();
-                if (context.ButtonPressed || context.RightButtonPressed)
+                if (context.IsLeftButton || context.IsRightButton)
                 {
                     if (context.HitTest)
                     {
@@ -59,7 +59,7 @@ internal class OutlineExpandButton : LayoutItem
                 }
                 break;
             case MouseActions.MouseUp:
-                if (context.ButtonPressed || context.RightButtonPressed)
+                if (context.IsLeftButton || context.IsRightButton)
                 {
                     if (context.HitTest)
                     {
@@ -74,7 +74,7 @@ internal class OutlineExpandButton : LayoutItem
                 break;
             case MouseActions.Click:
             case MouseActions.DoubleClick:
-                if (context.ButtonPressed)
+                if (context.IsLeftButton)
                 {
                     // Assumes the entry's parent is the OutlineController, because its Items list
                     // is the flat list that Expand and Collapse walk.
@@ -85,7 +85,7 @@ internal class OutlineExpandButton : LayoutItem
                         _outlineItem.Expand(controller.Items);
                     context.Handled = true;
                 }
-                else if (context.RightButtonPressed)
+                else if (context.IsRightButton)
                 {
                     OutlineController controller = (OutlineController)_outlineItem.Parent;
                     if (_outlineItem.IsExpanded)
@@ -111,7 +111,7 @@ internal class OutlineExpandButton : LayoutItem
 
         // The Normal expand image sets the size for every state, so all button images are expected
         // to share its dimensions.
-        EffectImage image = ((C1FlexViewerPane)Host).GetPaneExtension()[C1FlexViewerPane.StyleEffect.OutlineButtonExpandNormal];
+        EffectImage image = ((C1FlexViewerPane)Host).paneExtension[C1FlexViewerPane.StyleEffect.OutlineButtonExpandNormal];
 
         if (width == 0)
             width = (image.Width + 8) * zoomFactor;
@@ -128,10 +128,10 @@ internal class OutlineExpandButton : LayoutItem
         if (validClipRect.HasSpace)
         {
             DirectRenderHost host = Host;
-            DeviceContext context = host.DevContext;
-            SolidColorBrush brush = host.d2_brush;
+            DeviceContext context = host.DeviceContext;
+            SolidColorBrush brush = host.SolidBrush;
 
-            C1FlexViewerPane.PaneExtension itemStyles = ((C1FlexViewerPane)host).GetPaneExtension();
+            C1FlexViewerPane.PaneExtension itemStyles = ((C1FlexViewerPane)host).paneExtension;
 
             // Brings the rectangle back to unscaled units, because the caller has already set a
             // zoom transform on the context.
@@ -414,7 +414,7 @@ internal class OutlineItem2 : PresenterItem
         switch (context.EventType)
         {
             case MouseActions.Click:
-                if (context.ButtonPressed)
+                if (context.IsLeftButton)
                 {
                     IsSelected = true;
                     RaiseClick();
@@ -423,7 +423,7 @@ internal class OutlineItem2 : PresenterItem
                 break;
             case MouseActions.MouseDown:
                 TryActivate();
-                if ((context.ButtonPressed || context.RightButtonPressed) && context.HitTest)
+                if ((context.IsLeftButton || context.IsRightButton) && context.HitTest)
                 {
                     IsSelected = true;
                     context.Handled = true;
@@ -444,7 +444,7 @@ internal class OutlineItem2 : PresenterItem
         pane.OnOutlineClicked(e);
         if (!e.Cancel)
         {
-            pane.ExecuteOutlineCommand(e.LinkTarget);
+            pane.NavigateLink(e.LinkTarget);
         }
     }
 
@@ -532,8 +532,8 @@ internal class OutlineItem2 : PresenterItem
                 backColor = pane.OutlineBackColorNormal;
             }
 
-            DeviceContext context = host.DevContext;
-            SolidColorBrush brushText = host.d2_brush;
+            DeviceContext context = host.DeviceContext;
+            SolidColorBrush brushText = host.SolidBrush;
             // The clip limits both the background Clear and the text to this row's visible part.
             context.PushAxisAlignedClip(validClipRect, AntialiasMode.Aliased);
 
@@ -669,12 +669,12 @@ internal class OutlineController : StackLayoutEngine
                 if (value >= 0)
                 {
                     // Scrolls the newly selected entry into view with a 15-unit top margin.
-                    _pane.outlineViewArrangement.ScrollIntoViewPosition(Items[value], 0f, 15f, -1f, -1f);
+                    _pane.OutlineLayoutPanel.ScrollIntoView(Items[value], 0f, 15f, -1f, -1f);
                 }
 
-                if (_pane.outlinesContainer != null)
+                if (_pane.cm != null)
                 {
-                    _pane.outlinesContainer.IsActive = false;
+                    _pane.cm.IsActive = false;
                 }
 
                 base.InvalidateLayout();
@@ -754,7 +754,7 @@ internal class OutlineController : StackLayoutEngine
     /// </summary>
     internal override void RouteMouseDown(CommandArgs context)
     {
-        switch (context.EventType)
+        switch (context.CommandId)
         {
             case CommandIds.ButtonEscape:
             case CommandIds.ButtonActivate:
@@ -784,10 +784,10 @@ internal class OutlineController : StackLayoutEngine
     internal override void RouteMouseUp(CommandArgs context)
     {
         int index;
-        switch (context.EventType)
+        switch (context.CommandId)
         {
             case CommandIds.ButtonEscape:
-                _pane.FocusOutlines(false);
+                _pane.FocusActivePane(false);
                 context.Handled = true;
                 break;
             case CommandIds.ButtonClose:
@@ -893,7 +893,7 @@ internal class OutlineController : StackLayoutEngine
                 {
                     index = SelectedIndex;
                     float bottom = Items[index].RectBottom;
-                    float delta = _pane.outlineViewArrangement.RectHeight;
+                    float delta = _pane.OutlineLayoutPanel.RectHeight;
                     // Moves up to the first visible entry that is more than one viewport height
                     // above the current entry's bottom.
                     for (--index; index >= 0; --index)
@@ -915,7 +915,7 @@ internal class OutlineController : StackLayoutEngine
                 {
                     index = SelectedIndex;
                     float top = Items[index].RectTop;
-                    float delta = _pane.outlineViewArrangement.RectHeight;
+                    float delta = _pane.OutlineLayoutPanel.RectHeight;
                     // Moves down to the first visible entry whose bottom is more than one viewport
                     // height below the current top. If none is found, it falls back to the last
                     // visible entry.
@@ -985,12 +985,12 @@ internal class OutlineController : StackLayoutEngine
         OwnedItemCollection outlines = Items;
         if (!_textLayoutCreated && outlines.Count > 0)
         {
-            System.Drawing.Font font = _pane.GetFont();
+            System.Drawing.Font font = _pane.EffectiveOutlineFont();
             string fontFamilyName = font.FontFamily.Name;
             // Converts points to DirectWrite units (1/96 inch). For example, 9 pt gives 12.
             float fontSize = (font.SizeInPoints * 96) / 72; //Points => Pixels
 
-            C1.Util.DX.DirectWrite.Factory1 factory = ((DirectRenderHost)_pane).DevContextWrite;
+            C1.Util.DX.DirectWrite.Factory1 factory = ((DirectRenderHost)_pane).DWriteFactory;
             var culture = System.Globalization.CultureInfo.CurrentUICulture.Name;
 
             // Weight shows depth: level 0 is bold, level 1 is semibold, and deeper levels are

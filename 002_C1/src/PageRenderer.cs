@@ -65,7 +65,7 @@ internal class PageRenderer : LayoutItem
         float eq = @do.Height;
         // From here c is relative to the page's top-left corner, in unrotated pane units.
         c.Offset(-@do.Left, -@do.Top);
-        switch (ek.EffectiveRotateView)
+        switch (ek.ViewRotation)
         {
             case FlexViewerRotateView.NoRotation:
                 // Each rotation moves the origin to the page corner that becomes the content's
@@ -118,7 +118,7 @@ internal class PageRenderer : LayoutItem
         // The item renders in unscaled page units, so the clip is divided by the zoom to match.
         c.Scale(1 / em);
         
-        this.ef.Render(ek.ScrollView.RenderCache, ei, ee, ref c, @do.Left / em, @do.Top / em);
+        this.ef.Render(ek.MenuExtPageView.RenderCache, ei, ee, ref c, @do.Left / em, @do.Top / em);
 
 
         // Resets the transform and pops the clip so later overlays draw in plain pane coordinates.

@@ -15,7 +15,7 @@ internal class PanelState : PanelStateBase
       SetHost(parent);
     }
 
-    public override bool Pending
+    public override bool IsOpen
     {
       get
       {
@@ -34,7 +34,7 @@ internal class PanelState : PanelStateBase
       }
     }
 
-    public override bool Active
+    public override bool IsParticipating
     {
       get
       {

@@ -61,7 +61,7 @@ internal class StackPanel : LayoutContainer
     float wy;
     // Fills in the insets around the content for this scale; num1 and num2 are their totals per
     // axis.
-    f.d(out x3, out y3, out wx, out wy, scale, aw);
+    Insets.GetExtents(out x3, out y3, out wx, out wy, scale, aw);
     float num1 = x3 + wx;
     float num2 = y3 + wy;
     float val2_1 = 0.0f;
@@ -86,7 +86,7 @@ internal class StackPanel : LayoutContainer
       val2_2 = height - num2;
       num3 = val2_2 < 0.5f ? 1 : num3;
     }
-    IList<LayoutItem> collection = e.ItemList;
+    IList<LayoutItem> collection = Items.ItemList;
     int num4 = collection.Count - 1;
     if (num3 != 0)
     {
@@ -98,8 +98,8 @@ internal class StackPanel : LayoutContainer
       float num5 = 0.0f;
       float num6 = 0.0f;
       // num7 is the vertical gap and num8 the horizontal gap, both scaled.
-      float num7 = h * scale;
-      float num8 = g * scale;
+      float num7 = VerticalSpacing * scale;
+      float num8 = HorizontalSpacing * scale;
       float num9 = 0.0f;
       float num10 = 0.0f;
       for (int index = 0; index <= num4; ++index)

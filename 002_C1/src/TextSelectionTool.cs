@@ -126,7 +126,7 @@ internal class TextSelectionTool : GridLayoutEngine
             {
                 return 4;
             }
-            if (this.ec.IsOverHyperlink)
+            if (this.ec.IsHyperlinkHovered)
             {
                 return 1;
             }
@@ -163,7 +163,7 @@ internal class TextSelectionTool : GridLayoutEngine
         {
             case CommandIds.ShowHideOutlines:
             case CommandIds.CloseOutlines:
-                a.Result = this.ec.OutlinePanelVisible;
+                a.Handled = this.ec.OutlinePanelVisible;
                 break;
 
             case CommandIds.SelectAll | CommandIds.NeedsPagesState:
@@ -172,7 +172,7 @@ internal class TextSelectionTool : GridLayoutEngine
                     var doc = this.ec.DocumentSource;
                     if (!doc.Paginated || doc.Features.SupportsTextSelectionInPaginatedMode)
                     {
-                        a.Result = true;
+                        a.Handled = true;
                     }
                 }
                 break;
@@ -180,14 +180,14 @@ internal class TextSelectionTool : GridLayoutEngine
             case CommandIds.ToggleOutlines | CommandIds.NeedsPagesState:
                 if (this.ec.CanShowOutlines)
                 {
-                    a.Result = true;
+                    a.Handled = true;
                 }
                 break;
 
             case CommandIds.ToggleThumbnails | CommandIds.NeedsPagesState:
                 if (this.ec.CanShowThumbnails)
                 {
-                    a.Result = true;
+                    a.Handled = true;
                 }
                 break;
 
@@ -198,7 +198,7 @@ internal class TextSelectionTool : GridLayoutEngine
             // direction is reversed on mouse-up.
             case CommandIds.ArrowKey | CommandIds.KeyboardEvent | CommandIds.AltModifier | CommandIds.ModifierMask:
             case CommandIds.ArrowKey | CommandIds.RightKey | CommandIds.KeyboardEvent | CommandIds.AltModifier | CommandIds.ModifierMask:
-                a.Result = true;
+                a.Handled = true;
                 break;
 
             default:
@@ -214,8 +214,8 @@ internal class TextSelectionTool : GridLayoutEngine
             case CommandIds.ShowHideOutlines:
                 if (this.ec.OutlinePanelVisible)
                 {
-                    this.ec.OutlinePanel.Toggle();
-                    a.Result = true;
+                    this.ec.OutlineContentView.TryActivate();
+                    a.Handled = true;
                 }
                 break;
 
@@ -223,7 +223,7 @@ internal class TextSelectionTool : GridLayoutEngine
                 if (this.ec.OutlinePanelVisible)
                 {
                     this.ec.ShowOutlines = false;
-                    a.Result = true;
+                    a.Handled = true;
                 }
                 break;
 
@@ -231,7 +231,7 @@ internal class TextSelectionTool : GridLayoutEngine
                 if (this.ec.SelectMouseMode)
                 {
                     this.ec.SelectAll();
-                    a.Result = true;
+                    a.Handled = true;
                 }
                 break;
 
@@ -244,7 +244,7 @@ internal class TextSelectionTool : GridLayoutEngine
                         // there are none to toggle.
                         this.ec.ShowOutlines = !this.ec.ShowOutlines;
                     }
-                    a.Result = true;
+                    a.Handled = true;
                 }
                 break;
 
@@ -255,14 +255,14 @@ internal class TextSelectionTool : GridLayoutEngine
                     {
                         this.ec.ShowThumbnails = !this.ec.ShowThumbnails;
                     }
-                    a.Result = true;
+                    a.Handled = true;
                 }
                 break;
 
             case CommandIds.ContextMenu:
             case CommandIds.ApplicationKey | CommandIds.KeyDownEvent:
                 this.ec.OnContextMenuPopup(true, 0, 0);
-                a.Result = true;
+                a.Handled = true;
                 break;
 
             case CommandIds.NavigateBack:
@@ -309,7 +309,7 @@ internal class TextSelectionTool : GridLayoutEngine
         }
         // Back and forward always count as handled, even with empty history, so the key is not
         // passed on.
-        a.Result = true;
+        a.Handled = true;
     }
 
     private void GoForward(CommandArgs a)
@@ -318,7 +318,7 @@ internal class TextSelectionTool : GridLayoutEngine
         {
             this.ec.NavigateForward();
         }
-        a.Result = true;
+        a.Handled = true;
     }
 
     internal override void SetHost(DirectRenderHost a)
@@ -374,7 +374,7 @@ internal class TextSelectionTool : GridLayoutEngine
         for (int j = c.Count - 1; j >= 0; j--)
         {
             var pb = (OutlineHost)c[j];
-            var p = (PageRenderer)pb.Child;
+            var p = (PageRenderer)pb.Content;
             if (p.IsConnected && !p.IsHidden)
             {
                 float num = x - pb.RectLeft;
@@ -392,7 +392,7 @@ internal class TextSelectionTool : GridLayoutEngine
     {
         var ec = this.ec;
         PageRenderer x = this.HitTestPage(a.LayoutX, a.LayoutY);
-        switch (a.Action)
+        switch (a.EventType)
         {
             case MouseActions.Move:
                 if (!a.IsButtonDown)
@@ -405,7 +405,7 @@ internal class TextSelectionTool : GridLayoutEngine
                     {
                         // GC #96706
                         RectF bounds;
-                        if (ec.TryGetVisibleBounds(this, true, out bounds))
+                        if (ec.TryGetItemBounds(this, true, out bounds))
                         {
                             // When a drag selection leaves the visible area, the view scrolls 10
                             // units per move event toward the pointer, with the horizontal
@@ -441,7 +441,7 @@ internal class TextSelectionTool : GridLayoutEngine
                                     ch = -ch;
                                 }
 
-                                var s = ec.ScrollView;
+                                var s = ec.MenuExtPageView;
                                 s.ScrollTo(s.OffsetX + ch, s.OffsetY + cv);
                             }
                         }
@@ -449,20 +449,20 @@ internal class TextSelectionTool : GridLayoutEngine
                         var pos = HitTestResult.Create(this, x, a);
                         if (pos != null)
                         {
-                            ec.ExtendSelectionTo(pos);
+                            ec.UpdateDragSelection(pos);
                         }
                         a.Handled = true;
                     }
-                    else if (ec.IsOverHyperlink)
+                    else if (ec.IsHyperlinkHovered)
                     {
-                        var pos = ec.AnchorHit;
+                        var pos = ec.DragStartPosition;
                         // If the mouse moves outside the double-click box while a button is held
                         // over a link, the hover is cleared, so the click is no longer taken as
                         // that link.
                         if (Math.Abs(a.X - pos.offsetX) > DoubleClickMetrics.DoubleClickHalfWidth ||
                             Math.Abs(a.Y - pos.offsetY) > DoubleClickMetrics.DoubleClickHalfHeight)
                         {
-                            ec.ClearHoverInfo();
+                            ec.ClearHoverState();
                         }
                     }
                     else if (eo != null)
@@ -496,12 +496,12 @@ internal class TextSelectionTool : GridLayoutEngine
                         }
                         else if (a.ModifierKeys == 2) // shift
                         {
-                            ec.SelectTo(pos);
+                            ec.SelectWordAt(pos);
                         }
                         else
                         {
                             ec.ClearSelection();
-                            ec.AnchorHit = pos;
+                            ec.DragStartPosition = pos;
                         }
 
                         a.Handled = true;
@@ -513,18 +513,18 @@ internal class TextSelectionTool : GridLayoutEngine
                             this.UpdateHover(ec, x, a);
                         }
 
-                        if (ec.IsOverHyperlink)
+                        if (ec.IsHyperlinkHovered)
                         {
                             var pos = HitTestResult.Create(this, x, a);
                             if (pos != null)
                             {
-                                ec.AnchorHit = pos;
+                                ec.DragStartPosition = pos;
                             }
                             a.Handled = true;
                         }
                         else if (!a.IsTouch && a.AllowsPanning)
                         {
-                            eo = ec.ScrollView;
+                            eo = ec.MenuExtPageView;
                             ei = a.X;
                             ej = a.Y;
                             em = eo.OffsetX;
@@ -540,7 +540,7 @@ internal class TextSelectionTool : GridLayoutEngine
                 {
                     if (ec.SelectMouseMode && !a.IsTouch)
                     {
-                        ec.EndSelection();
+                        ec.ClearDragStart();
                         a.Handled = true;
                     }
                     else if (eo != null)
@@ -556,7 +556,7 @@ internal class TextSelectionTool : GridLayoutEngine
                 {
                     this.UpdateHover(ec, x, a);
                 }
-                if (!ec.IsOverHyperlink)
+                if (!ec.IsHyperlinkHovered)
                 {
                     if (a.IsMouse || a.IsTouch && ec.HasSelection)
                     {
@@ -589,14 +589,14 @@ internal class TextSelectionTool : GridLayoutEngine
                 }
                 else if (a.IsLeftButton)
                 {
-                    if (ec.IsOverHyperlink)
+                    if (ec.IsHyperlinkHovered)
                     {
                         var p = HitTestResult.Create(this, x, a);
                         if (p != null)
                         {
                             // A link is followed only when the press and release fall in the same
                             // hit area, and the HyperlinkClicked handler can cancel it.
-                            if (ec.AnchorHit != null && p.hitInfo.IsSameArea(ec.AnchorHit.hitInfo))
+                            if (ec.DragStartPosition != null && p.hitInfo.IsSameArea(ec.DragStartPosition.hitInfo))
                             {
                                 var link = p.hitInfo.Hyperlink;
                                 if (!ReferenceEquals(link, null))
@@ -606,7 +606,7 @@ internal class TextSelectionTool : GridLayoutEngine
 
                                     if (!hdea.Cancel)
                                     {
-                                        ec.NavigateToLinkTarget(link.LinkTarget);
+                                        ec.NavigateLink(link.LinkTarget);
                                     }
                                 }
                             }
@@ -617,11 +617,11 @@ internal class TextSelectionTool : GridLayoutEngine
                             p = HitTestResult.Create(this, x, a);
                             if (p != null)
                             {
-                                ec.SetHoverInfo(p.hitInfo);
+                                ec.UpdateHoverState(p.hitInfo);
                             }
                             else
                             {
-                                ec.ClearHoverInfo();
+                                ec.ClearHoverState();
                             }
 
                             a.Handled = true;
@@ -638,7 +638,7 @@ internal class TextSelectionTool : GridLayoutEngine
                             var pos = HitTestResult.Create(this, x, a);
                             if (pos != null)
                             {
-                                ec.SelectTo(pos);
+                                ec.SelectWordAt(pos);
 
                                 if (ec.SelectionRange != null)
                                 {
@@ -705,11 +705,11 @@ internal class TextSelectionTool : GridLayoutEngine
             // the glyph, not below it.
             b = (b - @do.Left) / Scale - (float)er;
             c = (c - @do.Top) / Scale - (float)es;
-            var pos = el.HitTestPoint(b, c).TextPosition;
+            var pos = el.HitTest(b, c).TextPosition;
             if (pos != null)
             {
                 var ec = (C1FlexViewerPane)base.Host;
-                var range = ec.DocumentSource.GetDocumentRange(a ? ev : pos, a ? pos : ew, ec.MeasurementContext);
+                var range = ec.DocumentSource.GetDocumentRange(a ? ev : pos, a ? pos : ew, ec.DxGraphics);
                 if (range != null)
                 {
                     if (!a)
@@ -824,7 +824,7 @@ internal class TextSelectionTool : GridLayoutEngine
             this.TryGetBounds(this.ex.Renderer, false, out rect))
         {
             rect.Offset(this.RectLeft, this.RectTop);
-            switch (ec.EffectiveRotateView)
+            switch (ec.ViewRotation)
             {
                 case FlexViewerRotateView.Rotation90Clockwise:
                     // Rotates the glyph's bottom-right corner to match PageRenderer. For 90°
@@ -864,7 +864,7 @@ internal class TextSelectionTool : GridLayoutEngine
             this.TryGetBounds(this.ey.Renderer, false, out rect))
         {
             rect.Offset(this.RectLeft, this.RectTop);
-            switch (ec.EffectiveRotateView)
+            switch (ec.ViewRotation)
             {
                 case FlexViewerRotateView.Rotation90Clockwise:
                     var t2 = this.ey.PageHeight - maxY2;
@@ -905,12 +905,12 @@ internal class TextSelectionTool : GridLayoutEngine
             // was found.
             if (pos == null || a.IsOperationPending || !a.HasPages)
             {
-                a.ClearHoverInfo();
+                a.ClearHoverState();
             }
             else
             {
                 this.SetToolTip(pos.hitInfo.ToolTip);
-                a.SetHoverInfo(pos.hitInfo);
+                a.UpdateHoverState(pos.hitInfo);
             }
         }
     }

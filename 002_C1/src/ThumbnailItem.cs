@@ -19,7 +19,7 @@ internal class ThumbnailItem : StackLayoutEngine
 	{
 		_document = document;
 		var padding = pane.ThumbPadding;
-		this.ContentOverpan.SetRect(padding.Left, padding.Top, padding.Right, padding.Bottom);
+		this.Insets.SetAll(padding.Left, padding.Top, padding.Right, padding.Bottom);
 		this.ItemSpacing = pane.ThumbPageNumSpacing;
 
 		var pageNum = new PageNumberElement(this);
@@ -110,7 +110,7 @@ internal class ThumbnailItem : StackLayoutEngine
 						// shown in the normal view.
 						var pane = (C1FlexViewerPane)this.Host;
 						pane.ShowThumbnails = false;
-						pane.GotoPage(_document.TargetPageIndex);
+						pane.SetCurrentPage(_document.TargetPageIndex);
 						e.Handled = true;
 					}
 					break;
@@ -143,7 +143,7 @@ internal class ThumbnailItem : StackLayoutEngine
 			this.Defaults = false;
 			var pane = (C1FlexViewerPane)this.Host;
 			pane.ShowThumbnails = false;
-			pane.GotoPage(_document.TargetPageIndex);
+			pane.SetCurrentPage(_document.TargetPageIndex);
 			e.Handled = true;
 		}
 		// Base handling runs for every event, including ones already marked handled above.
@@ -209,7 +209,7 @@ internal class ThumbnailItem : StackLayoutEngine
 
 		var pane = (C1FlexViewerPane)this.Host;
 		var dc = pane.DeviceContext;
-		var brush = pane.Brush;
+		var brush = pane.SolidBrush;
 
 		if (pressed)
 		{
@@ -299,8 +299,8 @@ internal class ThumbnailItem : StackLayoutEngine
 
 			if (_textLayout == null)
 			{
-				var dw = pane.Factory1;
-				var font = pane.GetFont();
+				var dw = pane.DWriteFactory;
+				var font = pane.EffectiveThumbPageNumFont();
 				// Converts points to DIPs at 96 per inch: a 9 pt font becomes 12 DIPs.
 				float fontSize = font.SizeInPoints * 96f / 72f;
 				var cui = System.Globalization.CultureInfo.CurrentUICulture;
@@ -322,7 +322,7 @@ internal class ThumbnailItem : StackLayoutEngine
 				}
 			}
 
-			var brush = pane.Brush;
+			var brush = pane.SolidBrush;
 
 			dc.PushAxisAlignedClip(r, AntialiasMode.Aliased);
 
@@ -432,7 +432,7 @@ internal class ThumbnailItem : StackLayoutEngine
 			{
 				// Copies the GPU bitmap into a WIC bitmap so the preview can outlive the device
 				// context; the GPU copy is released straight after.
-				var wic = new C1Bitmap(pane.WicFactory);
+				var wic = new C1Bitmap(pane.ImagingFactory);
 				wic.Import(bitmap, dc, new RectL(targetW, targetH));
 				bitmap.Dispose();
 				_owner.Document.SetBitmap(wic);
@@ -453,7 +453,7 @@ internal class ThumbnailItem : StackLayoutEngine
 
 			var pane = (C1FlexViewerPane)this.Host;
 			var dc = pane.DeviceContext;
-			var brush = pane.Brush;
+			var brush = pane.SolidBrush;
 
 			dc.PushAxisAlignedClip(r, AntialiasMode.Aliased);
 
@@ -475,7 +475,7 @@ internal class ThumbnailItem : StackLayoutEngine
 
 				if (thumbState.ResourceStream != null)
 				{
-					pane.LoadThumbnailsPage(_owner);
+					pane.EnqueueThumbWork(_owner);
 				}
 
 				return;

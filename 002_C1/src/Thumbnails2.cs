@@ -34,10 +34,10 @@ internal class ThumbnailList : StackPanel
 
 				if (value >= 0)
 				{
-					_pane.ThumbnailsScrollView.ScrollToItem(Items[value], _pane.LinkOverpan.Width, _pane.LinkOverpan.Height, -1f, -1f);
+					_pane.ThumbPanel.ScrollIntoView(Items[value], _pane.LinkOverpan.Width, _pane.LinkOverpan.Height, -1f, -1f);
 				}
 
-				if (_pane.OutlinesState != null) _pane.OutlinesState.LockExpandCollapse = false;
+				if (_pane.cm != null) _pane.cm.IsActive = false;
 				this.InvalidateFromItems();
 			}
 		}
@@ -74,7 +74,7 @@ internal class ThumbnailList : StackPanel
 	/// </summary>
 	internal override void RouteMouseDown(CommandArgs e)
 	{
-		switch (e.Command)
+		switch (e.CommandId)
 		{
 			case CommandIds.FocusOutlines:
 				e.Handled = _pane.OutlinePanelVisible;
@@ -113,12 +113,12 @@ internal class ThumbnailList : StackPanel
 		// right cross rows, while up and down step by index.
 		bool vertical = _pane.ThumbScrollDirection == FlexViewerThumbScrollDirection.Vertical;
 
-		switch (e.Command)
+		switch (e.CommandId)
 		{
 			case CommandIds.FocusOutlines:
 				if (_pane.OutlinePanelVisible)
 				{
-					_pane.OutlinesView.TryActivate();
+					_pane.OutlineContentView.TryActivate();
 					e.Handled = true;
 				}
 				break;
@@ -127,7 +127,7 @@ internal class ThumbnailList : StackPanel
 				if (tp >= 0)
 				{
 					_pane.ShowThumbnails = false;
-					_pane.GotoPage(tp);
+					_pane.SetCurrentPage(tp);
 				}
 				e.Handled = true;
 				break;
@@ -393,7 +393,7 @@ internal class ThumbnailList : StackPanel
 	private void findPageUp(int i)
 	{
 		var items = Items;
-		float linkOverpan = _pane.ThumbnailsScrollView.RectWidth - _pane.ThumbnailsScrollView.Scale * _pane.LinkOverpan.Width;
+		float linkOverpan = _pane.ThumbPanel.RectWidth - _pane.ThumbPanel.Scale * _pane.LinkOverpan.Width;
 
 		if (!this.State)
 		{
@@ -439,7 +439,7 @@ internal class ThumbnailList : StackPanel
 	private void findPageDown(int i)
 	{
 		var items = Items;
-		float linkOverpan = _pane.ThumbnailsScrollView.RectWidth - _pane.ThumbnailsScrollView.Scale * _pane.LinkOverpan.Width;
+		float linkOverpan = _pane.ThumbPanel.RectWidth - _pane.ThumbPanel.Scale * _pane.LinkOverpan.Width;
 
 		if (!this.State)
 		{
@@ -473,7 +473,7 @@ internal class ThumbnailList : StackPanel
 	private void findVertPageUp(int i)
 	{
 		var items = Items;
-		float linkOverpan = _pane.ThumbnailsScrollView.RectHeight - _pane.ThumbnailsScrollView.Scale * _pane.LinkOverpan.Height;
+		float linkOverpan = _pane.ThumbPanel.RectHeight - _pane.ThumbPanel.Scale * _pane.LinkOverpan.Height;
 
 		float col = items[i].RectBottom;
 		for (i--; i >= 0; i--)
@@ -501,7 +501,7 @@ internal class ThumbnailList : StackPanel
 	private void findVertPageDown(int i)
 	{
 		var items = Items;
-		float linkOverpan = _pane.ThumbnailsScrollView.RectHeight - _pane.ThumbnailsScrollView.Scale * _pane.LinkOverpan.Height;
+		float linkOverpan = _pane.ThumbPanel.RectHeight - _pane.ThumbPanel.Scale * _pane.LinkOverpan.Height;
 
 		float col = items[i].RectTop;
 		for (i++; i < items.Count; i++)
@@ -634,7 +634,7 @@ internal class PanelSplitter : LayoutItem, ITouchDestination
 
 		if (argb.A != 0)
 		{
-			var brush = pane.Brush;
+			var brush = pane.SolidBrush;
 			brush.SetColor(new ColorF(argb));
 			pane.DeviceContext.FillRectangle(r, brush);
 		}
@@ -645,7 +645,7 @@ internal class PanelSplitter : LayoutItem, ITouchDestination
 		_mouseX = x;
 		var pane = (C1FlexViewerPane)this.Host;
 		_origSize = _params ? pane.ParamPanelWidth : pane.OutlinePanelWidth;
-		_target = pane.ThumbViewActive ? pane.ThumbnailsScrollView : pane.OutlinesScrollView;
+		_target = pane.ThumbViewActive ? pane.ThumbPanel : pane.OutlineLayoutPanel;
 		// Item-change notifications on the scrolled list are turned off during the drag and turned
 		// back on in StopDragging; they must be paired or the list stays muted.
 		_target.ItemsChangedEnabled = false;

@@ -95,7 +95,7 @@ internal class TouchGrip : LayoutItem, ITouchDestination
                 // text line, not from the finger position lower on the handle.
                 br.ExtendSelection(ek, (RectLeft + RectRight) / 2f, RectTop);
             }
-            yeh.RequestRedraw();
+            yeh.InvalidateContent();
         }
     }
 

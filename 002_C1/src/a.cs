@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using C1.Win.Document;
 using System.Text;
 using C1.Win.InputPanel;
+using C1.Win.FlexViewer;
 
 /// <summary>
 /// Multi-value editor: one parameter value per line, typed by the parameter's DataType and stored

@@ -36,6 +36,8 @@ namespace C1.Win.Interop
         public double Height { get; set; }
 
         public static implicit operator Size(SizeF size) => new Size(size.Width, size.Height);
+
+        public static explicit operator Size(System.Drawing.Size size) => new Size(size.Width, size.Height);
     }
 
     /// <summary>

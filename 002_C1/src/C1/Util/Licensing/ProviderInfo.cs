@@ -5,6 +5,7 @@ using System.ComponentModel.Design;
 using System.Reflection;
 using C1.Util.Licensing;
 using GrapeCity.Common;
+using LicenseManager = GrapeCity.Common.LicenseManager;
 
 namespace C1.Util.Licensing
 {

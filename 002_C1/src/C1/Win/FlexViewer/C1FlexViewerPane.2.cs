@@ -262,7 +262,7 @@ namespace C1.Win.FlexViewer
 					// the panel's alignment.
 					if (OutlinePanelVisible)
 					{
-						if (OutlinePanelAlignment == C1SplitPanelAlignment.Left)
+						if (OutlinePanelAlignment == FlexViewerPanelAlignment.Near)
 							layout.SetRowSize(4, value);
 						else
 							layout.SetRowSize(8, value);
@@ -270,7 +270,7 @@ namespace C1.Win.FlexViewer
 
 					if (ParamPanelVisible)
 					{
-						if (ParamPanelAlignment == C1SplitPanelAlignment.Left)
+						if (ParamPanelAlignment == FlexViewerPanelAlignment.Near)
 							layout.SetRowSize(1, value);
 						else
 							layout.SetRowSize(ActionPrint, value);
@@ -817,12 +817,12 @@ namespace C1.Win.FlexViewer
 			// page fill color and NonPaginatedContentAlignment.
 			if (Paginated)
 			{
-				pageRenderer.FillColor = new ColorF(PageAreaBackColor);
+				pageRenderer.BackgroundColor = new ColorF(PageAreaBackColor);
 				pageRenderer.ContentAlignment = Alignment.TopCenter;
 			}
 			else
 			{
-				pageRenderer.FillColor = new ColorF(PageFillColor);
+				pageRenderer.BackgroundColor = new ColorF(PageFillColor);
 				SetPageViewAlignment();
 			}
 			pageRenderer.UseClearType = true;
@@ -841,8 +841,8 @@ namespace C1.Win.FlexViewer
 			scrollController.HorizontalSpacing = iconSize.Width;
 			pageRenderer.Content = scrollController;
 
-			panelLayout.Link = scrollController;
-			previewLayout.Link = scrollController;
+			panelLayout.ScrollTarget = scrollController;
+			previewLayout.ScrollTarget = scrollController;
 		}
 
 		private void SetPageViewAlignment()
@@ -1451,7 +1451,7 @@ namespace C1.Win.FlexViewer
 					if (acquireContext && SsrsMode)
 					{
 						//SSRS specific:
-						position.DrillthroughContext = currentSource.GetContext();
+						position.Context = currentSource.GetContext();
 					}
 				}
 			}

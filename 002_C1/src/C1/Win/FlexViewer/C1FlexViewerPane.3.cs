@@ -37,7 +37,7 @@ namespace C1.Win.FlexViewer
             {
                 // Taken before the action runs, so both the history entry and the fallback below
                 // refer to the earlier view.
-                var oldPos = GetCurrentPosition(false);
+                var oldPos = GetPageNavTarget(false);
                 C1BookmarkPosition newPos = null;
 
                 using (new BusySection(this))
@@ -49,7 +49,7 @@ namespace C1.Win.FlexViewer
                 }
                 if (newPos != null)
                 {
-                    GoToPosition(newPos, oldPos);
+                    UpdateHistory(newPos, oldPos);
                     return;
                 }
                 // With no new position, the view captured before the action is re-applied without
@@ -63,7 +63,7 @@ namespace C1.Win.FlexViewer
             {
                 var newPos = currentSource.GetLinkTargetPosition(target);
                 if (newPos != null)
-                    GoToPosition(newPos, null);
+                    UpdateHistory(newPos, null);
             }
         }
 
@@ -86,7 +86,7 @@ namespace C1.Win.FlexViewer
             if (pageSetIndex < zoomIndex || pageSetIndex > scrollOffsetX)
             {
                 previousView = pos;
-                InvalidateView(true);
+                UpdatePageRange(true);
                 OnPropertyChanged("PageSetIndex");
                 return;
             }
@@ -100,7 +100,7 @@ namespace C1.Win.FlexViewer
             // The rectangle is in unrotated page units. For example, at 90 degrees clockwise on a
             // 600 x 800 page, (100, 50, 200, 100) becomes (650, 100, 100, 200): x is measured from
             // the bottom edge and width and height swap.
-            switch (_rotateView)
+            switch (rotateView)
             {
                 case FlexViewerRotateView.Rotation90Clockwise:
                     rect = new RectF(pageSize.Height - visibleRect.Bottom, visibleRect.Left, visibleRect.Height, visibleRect.Width);
@@ -142,7 +142,7 @@ namespace C1.Win.FlexViewer
             if (pos.Context != null)
             {
                 if (addToHistory)
-                    AddBackwardPosition(GetCurrentPosition(true), null);
+                    PushPageNavTarget(GetPageNavTarget(true), null);
                 pendingView = pos.Clone();
                 currentSource.SetContext(pos.Context);
                 SetDocumentSource(currentSource);
@@ -151,7 +151,7 @@ namespace C1.Win.FlexViewer
 
             // Taken before any scrolling, so the history entry records where the view was.
             if (addToHistory && oldPos == null)
-                oldPos = GetCurrentPosition(false);
+                oldPos = GetPageNavTarget(false);
 
             int pageSetIndex = pos.PageIndex;
             // An index past the end goes to the last page and one below 0 to the first. The point
@@ -175,9 +175,9 @@ namespace C1.Win.FlexViewer
             if (pageSetIndex < zoomIndex || pageSetIndex > scrollOffsetX)
             {
                 if (addToHistory)
-                    AddBackwardPosition(oldPos, null);
+                    PushPageNavTarget(oldPos, null);
                 previousView = pos;
-                InvalidateView(true);
+                UpdatePageRange(true);
                 OnPropertyChanged("PageSetIndex");
                 return;
             }
@@ -209,7 +209,7 @@ namespace C1.Win.FlexViewer
             {
                 float px, py;
                 OutlineItem pageSize = page.Host;
-                switch (_rotateView)
+                switch (rotateView)
                 {
                     case FlexViewerRotateView.Rotation90Clockwise:
                         px = pageSize.Height - pos.Y;
@@ -247,7 +247,7 @@ namespace C1.Win.FlexViewer
             // Pushed after scrolling, so the entry pairs the old position with the one actually
             // reached.
             if (addToHistory)
-                AddBackwardPosition(oldPos, GetCurrentPosition(false));
+                PushPageNavTarget(oldPos, GetPageNavTarget(false));
 
             if (currentPageIndex != pageSetIndex)
             {
@@ -264,12 +264,12 @@ namespace C1.Win.FlexViewer
         internal void SetCurrentPage(int index)
         {
             if (thumbView != null && thumbView.PageIndex != index)
-                AddBackwardPosition(thumbView, null);
+                PushPageNavTarget(thumbView, null);
 
             previousView = new PageView(index);
             if (index < zoomIndex || index > scrollOffsetX)
             {
-                InvalidateView(true);
+                UpdatePageRange(true);
                 OnPropertyChanged("PageSetIndex");
             }
         }
@@ -547,7 +547,7 @@ namespace C1.Win.FlexViewer
                 {
                     isMouseDown = value;
 
-                    var dock = (GridLayoutEngine)base.Super.Layout;
+                    var dock = (GridLayoutEngine)base.RootPanel.Content;
                     bool isLeft = panelAlignmentMode == FlexViewerPanelAlignment.Near;
 
                     // Hiding saves the tree's scroll ratio. isPanelVisible tells LayoutPages to
@@ -629,7 +629,7 @@ namespace C1.Win.FlexViewer
 
                     panelAlignmentMode = value;
 
-                    var dock = (GridLayoutEngine)base.Super.Layout;
+                    var dock = (GridLayoutEngine)base.RootPanel.Content;
                     bool isLeft = value == FlexViewerPanelAlignment.Near;
                     dock.UpdateCell(thumbRenderer, 0, isLeft ? 2 : 9);
                     dock.UpdateCell(outlinePanel, 0, isLeft ? 3 : 10);
@@ -666,7 +666,7 @@ namespace C1.Win.FlexViewer
                     panelWidth = value;
                     if (OutlinePanelVisible)
                     {
-                        var dock = (GridLayoutEngine)base.Super.Layout;
+                        var dock = (GridLayoutEngine)base.RootPanel.Content;
                         bool isLeft = panelAlignmentMode == FlexViewerPanelAlignment.Near;
                         dock.SetRowSize(isLeft ? 2 : 9, value);
                     }
@@ -826,16 +826,16 @@ namespace C1.Win.FlexViewer
             outlinePanel = new VerticalLayout();
             outlinePanel.IsOpen = false;
             outlinePanel.IsParticipating = false;
-            outlinePanel.Scrolled += OnOutlineTreeScrolled;
+            outlinePanel.ScrollChanged += OnOutlineTreeScrolled;
 
             thumbRenderer = new FillerItem();
-            thumbRenderer.BackColor = new ColorF(OutlineAreaBackColor);
+            thumbRenderer.BackgroundColor = new ColorF(OutlineAreaBackColor);
             thumbRenderer.HasBorder = false;
             ((PanelStateBase)thumbRenderer).ContentAlignment = global::Alignment.Stretch;
             thumbRenderer.IsParticipating = false;
             thumbRenderer.ShowFocusFrame = false;
-            thumbRenderer.Scrolled += OnOutlineLayoutScrolled;
-            thumbRenderer.Resized += OnOutlineLayoutResized;
+            thumbRenderer.ViewportChanged += OnOutlineLayoutScrolled;
+            thumbRenderer.ScrollSettingsChanged += OnOutlineLayoutResized;
 
             bool isLeft = panelAlignmentMode == FlexViewerPanelAlignment.Near;
             parent.SetCell(thumbRenderer, 0, isLeft ? 2 : 9);
@@ -950,7 +950,7 @@ namespace C1.Win.FlexViewer
         {
             base.CreateDeviceResources();
             DirectRenderHost host = this;
-            dxGraphics = new C1DXGraphics((C1.Util.DX.Direct2D.DeviceContext)null, host.RenderTarget, host.RenderTargetBounds, host.Factory, (C1.Util.DX.DirectWrite.Factory)host.WriteFactory);
+            dxGraphics = new C1DXGraphics((C1.Util.DX.Direct2D.DeviceContext)null, host.RenderTarget, host.RenderTargetBounds, host.D2DFactory, (C1.Util.DX.DirectWrite.Factory)host.DWriteFactory);
         }
 
         /// <summary>
@@ -1082,7 +1082,7 @@ namespace C1.Win.FlexViewer
             if (step == 0 && !ThumbViewActive)
             {
                 bool zoomUpdated = false;
-                if (ZoomMode == FlexViewerZoomMode.Custom)
+                if (ZoomMode == FlexViewerZoomMode.ActualSize)
                 {
                     scrollSyncPending = true;
                     zoomUpdated = pageRenderer.ZoomTo(1f);
@@ -1171,7 +1171,7 @@ namespace C1.Win.FlexViewer
                 {
                     int i = pendingPageIndex;
                     pendingPageIndex = -1;
-                    thumbScroller.PageIndex = i;
+                    thumbScroller.SelectedIndex = i;
                     ScrollThumbToIndex(i);
                 }
             }
@@ -1203,7 +1203,7 @@ namespace C1.Win.FlexViewer
                 ThumbManager.TryActivate();
                 return;
             }
-            MainPad.TryActivate();
+            MenuExtPageViewPanel.TryActivate();
         }
 
         internal C1InputPanel TextInputPanel
@@ -1281,7 +1281,7 @@ namespace C1.Win.FlexViewer
                 {
                     isLayoutChanged = value;
 
-                    var dock = (GridLayoutEngine)base.Super.Layout;
+                    var dock = (GridLayoutEngine)base.RootPanel.Content;
                     bool isLeft = panelAlignment == FlexViewerPanelAlignment.Near;
                     // On the far side, ActionPrint and ActionExport serve as the grid indices.
                     if (!value)
@@ -1336,7 +1336,7 @@ namespace C1.Win.FlexViewer
 
                     panelAlignment = value;
 
-                    var dock = (GridLayoutEngine)base.Super.Layout;
+                    var dock = (GridLayoutEngine)base.RootPanel.Content;
                     bool isLeft = value == FlexViewerPanelAlignment.Near;
                     dock.UpdateCell(secondaryThumbPanel, 0, isLeft ? 1 : ActionPrint);
                     dock.UpdateCell(secondaryParamPanel, 0, isLeft ? 0 : ActionExport);
@@ -1369,7 +1369,7 @@ namespace C1.Win.FlexViewer
                     secondaryPanelWidth = value;
                     if (ParamPanelVisible)
                     {
-                        var dock = (GridLayoutEngine)base.Super.Layout;
+                        var dock = (GridLayoutEngine)base.RootPanel.Content;
                         bool isLeft = panelAlignment == FlexViewerPanelAlignment.Near;
                         dock.SetRowSize(isLeft ? 0 : ActionExport, value);
                     }

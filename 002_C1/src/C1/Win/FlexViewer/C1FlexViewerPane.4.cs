@@ -144,7 +144,7 @@ namespace C1.Win.FlexViewer
                     // stored.
                     if (Paginated)
                     {
-                        pageRenderer.ClearColor = new ColorF(value);
+                        pageRenderer.BackgroundColor = new ColorF(value);
                     }
                     // Raised after the renderer is updated, so handlers observe a consistent
                     // state.
@@ -191,12 +191,12 @@ namespace C1.Win.FlexViewer
                     // for the same reason.
                     ClearWorkQueue();
                     paneForeColor = value;
-                    ResetThumbLayouts(thumbScroller.Layouts);
+                    ResetThumbLayouts(thumbScroller.Items);
                     if (!Paginated)
                     {
                         // Outside paginated mode the page fill is the renderer's clear color, the
                         // mirror image of the PageAreaBackColor setter.
-                        pageRenderer.ClearColor = new ColorF(value); // update background color
+                        pageRenderer.BackgroundColor = new ColorF(value); // update background color
                     }
                     OnPropertyChanged("PageFillColor");
                     // Only the view that is currently shown is invalidated. The other view relies
@@ -526,7 +526,7 @@ namespace C1.Win.FlexViewer
                     paneButtonBackColor = value;
                     // The outline panel background becomes thumbRenderer's clear color. Unlike the
                     // page colors, it is not forced opaque.
-                    thumbRenderer.ClearColor = new ColorF(value);
+                    thumbRenderer.BackgroundColor = new ColorF(value);
                     OnPropertyChanged("OutlineAreaBackColor");
                 }
             }

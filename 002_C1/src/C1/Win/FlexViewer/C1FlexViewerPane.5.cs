@@ -436,7 +436,7 @@ namespace C1.Win.FlexViewer
 				if (this.labelFont != value)
 				{
 					this.labelFont = value;
-					var pageLayouts = this.thumbScroller.PageLayouts;
+					var pageLayouts = this.thumbScroller.Items;
 					for (var i = 0; i < pageLayouts.Count; i++)
 					{
 						((ThumbnailItem)pageLayouts[i]).ReleaseLayout();
@@ -575,8 +575,8 @@ namespace C1.Win.FlexViewer
 						this.thumbScroller.SelectedIndex = -1;
 						this.outlineRenderer.IsParticipating = false;
 						this.pageRenderer.IsParticipating = true;
-						this.panelLayout.Layout = this.scrollController;
-						this.previewLayout.Layout = this.scrollController;
+						this.panelLayout.ScrollTarget = this.scrollController;
+						this.previewLayout.ScrollTarget = this.scrollController;
 						this.previousView = this.thumbView;
 						this.scrollController.TryActivate();
 					}
@@ -584,18 +584,18 @@ namespace C1.Win.FlexViewer
 					{
 						// The current view is captured before the layouts are switched, so it
 						// still describes the page view.
-						this.thumbView = this.GetCurrentView(false);
+						this.thumbView = this.GetPageNavTarget(false);
 						this.pageRenderer.IsParticipating = false;
 						this.outlineRenderer.IsParticipating = true;
-						this.panelLayout.Layout = this.thumbScroller;
-						this.previewLayout.Layout = this.thumbScroller;
+						this.panelLayout.ScrollTarget = this.thumbScroller;
+						this.previewLayout.ScrollTarget = this.thumbScroller;
 						// Thumbnail items are built only the first time the panel gets its pager.
 						// Later activations reuse them, and the scale is reset so it is
 						// recomputed.
-						if (this.outlineRenderer.Pager == null)
+						if (this.outlineRenderer.Content == null)
 						{
 							this.BuildThumbItems();
-							this.outlineRenderer.Pager = this.thumbScroller;
+							this.outlineRenderer.Content = this.thumbScroller;
 							this.thumbScale = 0f;
 						}
 
@@ -662,7 +662,7 @@ namespace C1.Win.FlexViewer
 				{
 					this.ClearWorkQueue();
 					this.thumbSize = value;
-					var pageLayouts = this.thumbScroller.PageLayouts;
+					var pageLayouts = this.thumbScroller.Items;
 					ResetThumbLayouts(pageLayouts);
 					var width = value.Width;
 					var height = value.Height;
@@ -700,7 +700,7 @@ namespace C1.Win.FlexViewer
 				{
 					this.thumbPadding = value;
 					// Padding maps onto the client margin in Left, Top, Right, Bottom order.
-					this.outlineRenderer.ClientMargin.Setup(value.Left, value.Top, value.Right, value.Bottom);
+					this.outlineRenderer.Margins.SetAll(value.Left, value.Top, value.Right, value.Bottom);
 					this.OnPropertyChanged("ThumbAreaPadding");
 				}
 			}
@@ -730,10 +730,10 @@ namespace C1.Win.FlexViewer
 				if (this.outlinePadding != value)
 				{
 					this.outlinePadding = value;
-					var pageLayouts = this.thumbScroller.PageLayouts;
+					var pageLayouts = this.thumbScroller.Items;
 					for (var i = 0; i < pageLayouts.Count; i++)
 					{
-						((ThumbnailItem)pageLayouts[i]).ContentMargin.Setup(value.Left, value.Top, value.Right, value.Bottom);
+						((ThumbnailItem)pageLayouts[i]).Insets.SetAll(value.Left, value.Top, value.Right, value.Bottom);
 					}
 
 					this.OnPropertyChanged("ThumbPadding");
@@ -766,7 +766,7 @@ namespace C1.Win.FlexViewer
 					this.outlineSize = value;
 					var width = value.Width;
 					var height = value.Height;
-					var pageLayouts = this.thumbScroller.PageLayouts;
+					var pageLayouts = this.thumbScroller.Items;
 					for (var i = 0; i < pageLayouts.Count; i++)
 					{
 						((ThumbnailItem)pageLayouts[i]).SetPageNumberSize(width, height);
@@ -801,10 +801,10 @@ namespace C1.Win.FlexViewer
 				if (this.thumbSpacing != value)
 				{
 					this.thumbSpacing = value;
-					var pageLayouts = this.thumbScroller.PageLayouts;
+					var pageLayouts = this.thumbScroller.Items;
 					for (var i = 0; i < pageLayouts.Count; i++)
 					{
-						((ThumbnailItem)pageLayouts[i]).PageNumSpacing = value;
+						((ThumbnailItem)pageLayouts[i]).ItemSpacing = value;
 					}
 
 					this.OnPropertyChanged("ThumbPageNumSpacing");
@@ -823,9 +823,9 @@ namespace C1.Win.FlexViewer
 			this.outlineRenderer.DrawBackground = true;
 			this.outlineRenderer.IsParticipating = false;
 			this.outlineRenderer.PagesChanged = false;
-			this.outlineRenderer.PageLayoutSetup += new EventHandler(this.OnViewportChanged);
-			this.outlineRenderer.PageLayoutSetupCompleted += new EventHandler(this.SyncScrollSettings);
-			this.outlineRenderer.ClientMargin.Setup(this.thumbPadding.Left, this.thumbPadding.Top, this.thumbPadding.Right, this.thumbPadding.Bottom);
+			this.outlineRenderer.ViewportChanged += new EventHandler(this.OnViewportChanged);
+			this.outlineRenderer.ScrollSettingsChanged += new EventHandler(this.SyncScrollSettings);
+			this.outlineRenderer.Margins.SetAll(this.thumbPadding.Left, this.thumbPadding.Top, this.thumbPadding.Right, this.thumbPadding.Bottom);
 			layout.SetCell(this.outlineRenderer, 1, 6);
 			this.thumbScroller = new ThumbnailList(this);
 			if (this.thumbScrollDirection == FlexViewerThumbScrollDirection.Vertical)
@@ -850,7 +850,7 @@ namespace C1.Win.FlexViewer
 		private void BuildThumbItems()
 		{
 			ClearWorkQueue();
-			var pageLayouts = this.thumbScroller.PageLayouts;
+			var pageLayouts = this.thumbScroller.Items;
 			pageLayouts.ClearAndMaybeDispose(true);
 			for (int count = this.outlineItems.Count, i = 0; i < count; i++)
 			{
@@ -864,7 +864,7 @@ namespace C1.Win.FlexViewer
 		/// </summary>
 		private void ScrollThumbToIndex(int index)
 		{
-			int count = this.thumbScroller.PageLayouts.Count;
+			int count = this.thumbScroller.Items.Count;
 			if (count > 0)
 			{
 				if (index >= count)
@@ -877,7 +877,7 @@ namespace C1.Win.FlexViewer
 					index = 0;
 				}
 
-				LayoutItem item = this.thumbScroller.PageLayouts[index];
+				LayoutItem item = this.thumbScroller.Items[index];
 				this.outlineRenderer.ScrollIntoView(item, this.buttonSize.Width, this.buttonSize.Height, this.thumbScale, -1f);
 			}
 		}
@@ -1025,7 +1025,7 @@ namespace C1.Win.FlexViewer
 
 			// Rendering runs outside the lock so the UI thread can keep enqueuing and clearing
 			// meanwhile.
-			thumbnailPageLayout.Preview.Render();
+			thumbnailPageLayout.Preview.RenderPreview();
 
 			Monitor.Enter(syncLock);
 			try

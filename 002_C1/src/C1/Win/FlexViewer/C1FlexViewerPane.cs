@@ -205,7 +205,7 @@ namespace C1.Win.FlexViewer
       pageCursor = outlineItems.Count;
 
       for (; pageIndex < pageCursor; ++pageIndex)
-        outlineItems[pageIndex].d();
+        outlineItems[pageIndex].ResetLayout();
     }
 
     private void OnBusyStateChanged(object sender, EventArgs e)
@@ -285,9 +285,9 @@ namespace C1.Win.FlexViewer
         inputPanel.Enabled = true;
         UpdateOutlines(true);
         if (this.ThumbViewActive)
-          thumbScroller.b();
+          thumbScroller.Invalidate();
         else
-          scrollController.b();
+          scrollController.Invalidate();
       }
     }
 
@@ -370,12 +370,12 @@ namespace C1.Win.FlexViewer
         ResetOutlines();
       }
 
-      pageRenderer.l(0f, 0f);
+      pageRenderer.ScrollTo(0f, 0f);
       previousView = null;
 
-      ((LayoutContainer)scrollController).e.ClearAndMaybeDispose(true);
-      scrollController.l();
-      scrollController.p();
+      ((LayoutContainer)scrollController).Items.ClearAndMaybeDispose(true);
+      scrollController.ClearCells();
+      scrollController.ClearRowLimits();
 
       // outlineItems holds one item per page, created in ShowPages; each is disposed before the
       // list is emptied.
@@ -411,7 +411,7 @@ namespace C1.Win.FlexViewer
       if (previousView?.yw != null)
       {
         pos = currentSource.GetLinkTargetPosition(previousView.yw);
-        RectF rect = GetPageAreaRect(currentSource.Document, pos.PageBounds);
+        RectF rect = BoundsToRectF(currentSource.Document, pos.PageBounds);
         previousView = new PageView(pos.PageIndex, rect);
       }
 
@@ -459,13 +459,13 @@ namespace C1.Win.FlexViewer
     {
       if (Paginated)
       {
-        pageRenderer.h = new ColorF(PageAreaBackColor);
-        ((PanelStateBase)pageRenderer).d = Alignment.c;
+        pageRenderer.BackgroundColor = new ColorF(PageAreaBackColor);
+        ((PanelStateBase)pageRenderer).ContentAlignment = Alignment.TopCenter;
       }
       else
       {
-        pageRenderer.h = new ColorF(PageFillColor);
-        EnableMargin();
+        pageRenderer.BackgroundColor = new ColorF(PageFillColor);
+        SetPageViewAlignment();
         // Leaving paginated mode removes thumbnails, which ShowPages builds only in paginated
         // mode.
         ResetThumbnails(true);
@@ -482,15 +482,15 @@ namespace C1.Win.FlexViewer
     {
       if (ThumbViewActive)
       {
-        outlineRenderer.l(0f, 0f);
+        outlineRenderer.ScrollTo(0f, 0f);
 
         ThumbViewActive = false;
       }
 
-      if (((PanelStateBase)outlineRenderer).a != null)
+      if (((PanelStateBase)outlineRenderer).Content != null)
       {
-        ((PanelStateBase)outlineRenderer).a = null;
-        var thumbItems = thumbScroller.e;
+        ((PanelStateBase)outlineRenderer).Content = null;
+        var thumbItems = thumbScroller.Items;
         if (updateLayout)
         {
           ResetThumbLayouts(thumbItems);
@@ -505,16 +505,16 @@ namespace C1.Win.FlexViewer
     {
       if (OutlinePanelVisible)
       {
-        thumbRenderer.l(0f, 0f);
+        thumbRenderer.ScrollTo(0f, 0f);
         OutlinePanelVisible = false;
       }
-      if (((PanelStateBase)thumbRenderer).a != null)
+      if (((PanelStateBase)thumbRenderer).Content != null)
       {
-        highlightManager.w_ = -1;
+        highlightManager.SelectedIndex = -1;
         isPanelVisible = false;
-        ((PanelStateBase)thumbRenderer).a = null;
-        highlightManager.a();
-        ((LayoutContainer)highlightManager).e.Clear();
+        ((PanelStateBase)thumbRenderer).Content = null;
+        highlightManager.ReleaseLayouts();
+        ((LayoutContainer)highlightManager).Items.Clear();
       }
     }
 
@@ -748,7 +748,7 @@ namespace C1.Win.FlexViewer
       if (!scrollSyncPending)
       {
         // Zooms within 0.005 of 1 count as actual size: 0.996 gives ActualSize, 0.99 gives Custom.
-        if (Math.Abs(this.pageRenderer.j - 1f) < 0.005f)
+        if (Math.Abs(this.pageRenderer.ZoomFactor - 1f) < 0.005f)
           ZoomMode = FlexViewerZoomMode.ActualSize;
         else
           ZoomMode = FlexViewerZoomMode.Custom;
@@ -770,30 +770,30 @@ namespace C1.Win.FlexViewer
       zoomChanged = true;
       FillerItem currentView = (ThumbViewActive) ? (outlineRenderer) : (pageRenderer);
 
-      if (currentView.n)
+      if (currentView.IsScrollable)
       {
-        panelLayout.bu = true;
-        panelLayout.g = currentView.i_;
-        panelLayout.i = currentView.bq;
-        panelLayout.h = currentView.e_;
-        panelLayout.e = currentView.g_;
+        panelLayout.IsOpen = true;
+        panelLayout.Maximum = currentView.ContentHeight;
+        panelLayout.LargeChange = currentView.RectHeight;
+        panelLayout.SmallChange = currentView.LineHeight;
+        panelLayout.Value = currentView.ScrollTop;
       }
       else
       {
-        panelLayout.bu = false;
+        panelLayout.IsOpen = false;
       }
 
       if (currentView.o)
       {
-        previewLayout.bu = true;
-        previewLayout.g = currentView.j_;
-        previewLayout.i = currentView.bp;
-        previewLayout.h = currentView.f_;
-        previewLayout.e = currentView.h_;
+        previewLayout.IsOpen = true;
+        previewLayout.Maximum = currentView.j_;
+        previewLayout.LargeChange = currentView.RectWidth;
+        previewLayout.SmallChange = currentView.f_;
+        previewLayout.Value = currentView.h_;
       }
       else
       {
-        previewLayout.bu = false;
+        previewLayout.IsOpen = false;
       }
 
       zoomChanged = false;
@@ -811,10 +811,10 @@ namespace C1.Win.FlexViewer
       {
         zoomChanged = true;
         FillerItem currentView = (ThumbViewActive) ? (outlineRenderer) : (pageRenderer);
-        if (currentView.n)
-          panelLayout.e = currentView.g_;
+        if (currentView.IsScrollable)
+          panelLayout.Value = currentView.ScrollTop;
         if (currentView.o)
-          previewLayout.e = currentView.h_;
+          previewLayout.Value = currentView.h_;
         zoomChanged = false;
       }
 
@@ -822,7 +822,7 @@ namespace C1.Win.FlexViewer
       {
         // In thumbnail view only thumbScale is tracked; the current page index follows the page
         // view alone.
-        thumbScale = outlineRenderer.s;
+        thumbScale = outlineRenderer.Scale;
         return;
       }
 
@@ -838,7 +838,7 @@ namespace C1.Win.FlexViewer
         // thumbsVisible is set while the view offset is written, so OnViewportChanged does not
         // copy the offset back to the scrollbar that just produced it.
         thumbsVisible = true;
-        currentView.g_ = e.c;
+        currentView.ScrollTop = e.NewValue;
         thumbsVisible = false;
       }
     }
@@ -849,7 +849,7 @@ namespace C1.Win.FlexViewer
       {
         FillerItem currentView = (ThumbViewActive) ? (outlineRenderer) : (pageRenderer);
         thumbsVisible = true;
-        currentView.h_ = e.c;
+        currentView.h_ = e.NewValue;
         thumbsVisible = false;
       }
     }
@@ -874,7 +874,7 @@ namespace C1.Win.FlexViewer
 
       var highlights = new List<C1FragmentHighlight>();
 
-      searchManager.GetFragmentHighligh(highlights, fragment, highlightNormal, highlightCurrent);
+      searchManager?.GetFragmentHighligh(highlights, fragment, highlightNormal, highlightCurrent);
 
       if (selectionRange != null)
       {
@@ -951,7 +951,7 @@ namespace C1.Win.FlexViewer
           isThumbnailScrolling = value;
           OnPropertyChanged("SelectMouseMode");
 
-          base.af();
+          base.InvalidateContent();
         }
       }
     }
@@ -985,13 +985,13 @@ namespace C1.Win.FlexViewer
         else if (currentPageIndex < outlineItems.Count)
         {
           var pkg = outlineItems[currentPageIndex];
-          if (pkg.n_ != null)
-            selection = currentSource.GetPageDocumentRange(pkg.n_, dxGraphics);
+          if (pkg.Page != null)
+            selection = currentSource.GetPageDocumentRange(pkg.Page, dxGraphics);
         }
 
         if (selection != null)
         {
-          scrollController.a();
+          scrollController.ResetSelectionState();
           SelectionRange = selection;
         }
       }
@@ -1025,8 +1025,8 @@ namespace C1.Win.FlexViewer
       if (canPrint && selectionRange != null)
       {
         selectionRange = null;
-        scrollController.a();
-        scrollController.b();
+        scrollController.ResetSelectionState();
+        scrollController.Invalidate();
         OnPropertyChanged("HasSelection");
       }
     }
@@ -1060,9 +1060,9 @@ namespace C1.Win.FlexViewer
         searchManager.Reset();
         bool hasSelection = selectionRange != null;
         selectionRange = null;
-        scrollController.a();
+        scrollController.ResetSelectionState();
         isOutlineExpanded = false;
-        scrollController.b();
+        scrollController.Invalidate();
         if (hasSelection)
           OnPropertyChanged("HasSelection");
         return true;
@@ -1196,7 +1196,7 @@ namespace C1.Win.FlexViewer
         if (this.isZoomAnimating != value)
         {
           this.isZoomAnimating = value;
-          base.af();
+          base.InvalidateContent();
         }
       }
     }
@@ -1264,7 +1264,7 @@ namespace C1.Win.FlexViewer
         var hasSelectionOld = selectionRange != null;
         selectionRange = value;
         var hasSelectionNew = selectionRange != null;
-        scrollController.b();
+        scrollController.Invalidate();
         // HasSelection is raised only when a selection appears or disappears, not when one range
         // replaces another.
         if (hasSelectionOld != hasSelectionNew)
@@ -1412,8 +1412,8 @@ namespace C1.Win.FlexViewer
       var bottom = Math.Max(rect.Bottom, rect1.Bottom);
       var area = new C1.Win.Interop.Rect(left, top, right - left, bottom - top);
 
-      ScrollToPageView(new PageView(page.PageIndex, GetPageAreaRect(page.Document, area)));
-      scrollController.b();
+      ScrollToPageView(new PageView(page.PageIndex, BoundsToRectF(page.Document, area)));
+      scrollController.Invalidate();
     }
 
     #endregion ** Text selection

@@ -26,7 +26,7 @@ namespace C1.Win.FlexViewer
 
         internal Document.Parameter ParameterModel { get => Definition; set => Definition = value; }
         internal C1FlexViewerPane OwnerPane { get => Pane; set => Pane = value; }
-        internal C1InputPanel Panel { get { return Pane.av_; } }
+        internal C1InputPanel Panel { get { return Pane.TextInputPanel; } }
         internal bool HasError { get { return _hasError; } }
         internal int Spacing { get => _spacing; set => _spacing = value; }
 
@@ -199,10 +199,10 @@ namespace C1.Win.FlexViewer
 
         internal void OnValueChanged()
         {
-            InputComponent capturedComponent = Pane.av_.GetCapturedComponent();
-            // Commits are skipped while the component held by Pane.aw_ owns the mouse capture, so
+            InputComponent capturedComponent = Pane.TextInputPanel.GetCapturedComponent();
+            // Commits are skipped while the component held by Pane.InputPanelButton owns the mouse capture, so
             // pressing it does not trigger a commit.
-            if (capturedComponent == null || capturedComponent != Pane.aw_)
+            if (capturedComponent == null || capturedComponent != Pane.InputPanelButton)
             {
                 if (TryCommit())
                     Pane.ValidateEditors(this);
@@ -268,7 +268,7 @@ namespace C1.Win.FlexViewer
                 }
 
                 // Convert throws for values that cannot be converted to the parameter type.
-                if (Definition.DataType == Document.ParameterType.Double)
+                if (Definition.DataType == Document.ParameterType.Float)
                     return Convert.ToDouble(value);
 
                 if (Definition.DataType == Document.ParameterType.Integer)

@@ -216,7 +216,7 @@ public partial class C1FlexViewerPane
 		// then goes back to the pane.
 		if (!currentSource.IsBusy && ValidateEditors(null))
 		{
-			g();
+			GenerateDocument();
 			base.Focus();
 		}
 	}
@@ -291,7 +291,7 @@ public partial class C1FlexViewerPane
 				pagination.AssignFrom(value);
 				currentSource.PageSettings = pagination;
 				OnPropertyChanged("PageSettings");
-				g();
+				GenerateDocument();
 			}
 		}
 	}
@@ -499,7 +499,7 @@ public partial class C1FlexViewerPane
 		{
 			if (!IsDisposed)
 			{
-				MessageBox.Show(Strings.Misc.XpsExportRequiresDirect2D11, MiscStrings.ErrorMessageTitle,
+				MessageBox.Show(Localization.Strings.Misc.XpsExportRequiresDirect2D11, MiscStrings.ErrorMessageTitle,
 					MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
 			}
 			return FlexViewerXpsType.Unknown;
@@ -525,7 +525,7 @@ public partial class C1FlexViewerPane
 			if (CreatePrintTarget(host, true))
 			{
 				// create device context
-				using (DeviceContext context = DeviceContext.Create(host.cd, DeviceContextOptions.None))
+				using (DeviceContext context = DeviceContext.Create(host.GraphicsDevice, DeviceContextOptions.None))
 				{
 					// render each page into separated command list
 					for (int i = 0; i < columnWidth; i++)
@@ -548,7 +548,7 @@ public partial class C1FlexViewerPane
 								list.Close();
 
 								// use the command list as XPS page
-								printControl.AddPage(list, new Util.DX.Size2F(pageWidth, pageHeight));
+								printControl.AddPage(list, new C1.Util.DX.Size2F(pageWidth, pageHeight));
 								success = true;
 							}
 						}
@@ -804,7 +804,7 @@ public partial class C1FlexViewerPane
 			RasterDPI = raw,
 			ColorSpace = ColorSpace.Srgb
 		};
-		printControl = PrintControl.Create(host.cd, (C1.Util.DX.WIC.ImagingFactory)host.ca, packageTarget.NativePointer, props);
+		printControl = PrintControl.Create(host.GraphicsDevice, (C1.Util.DX.WIC.ImagingFactory)host.ImagingFactory, packageTarget.NativePointer, props);
 		// On failure both earlier resources are released, leaving every print field null for the
 		// next attempt.
 		if (printControl == null)
@@ -943,7 +943,7 @@ public partial class C1FlexViewerPane
 		}
 
 		var t = new ThemeValueReader(theme);
-		cd(t);
+		ApplySettings(t);
 
 		scroll.ApplyStyleSource(t);
 	}
@@ -955,7 +955,7 @@ public partial class C1FlexViewerPane
 	private void ResetThemeDefaults()
 	{
 		// Calls a() and b() around the resets, and b() still runs if a reset throws.
-		paneExtension.a();
+		paneExtension.BeginUpdate();
 		try
 		{
 			LoadingPageFont = null;
@@ -1003,7 +1003,7 @@ public partial class C1FlexViewerPane
 		}
 		finally
 		{
-			paneExtension.b();
+			paneExtension.EndUpdate();
 		}
 	}
 
