@@ -220,7 +220,6 @@ namespace C1.Util.DX.Direct2D
         {
             var state = graphics.Save();
             graphics.ResetTransform();
-            graphics.CompositingMode = CompositingMode.SourceCopy;
             using (var b = new System.Drawing.SolidBrush(color.ToColor()))
                 graphics.FillRectangle(b, graphics.ClipBounds);
             graphics.Restore(state);

@@ -209,7 +209,8 @@ namespace C1.Win.Document
         {
             foreach (var p in Parameters)
             {
-                string value = p.Value is object[] arr ? string.Join(", ", arr) : Convert.ToString(p.Value, CultureInfo.CurrentCulture);
+                string value = p.Value is object[] arr ? string.Join(", ", arr)
+                    : p.DataType == ParameterType.Date && p.Value is DateTime d ? d.ToShortDateString() : Convert.ToString(p.Value, CultureInfo.CurrentCulture);
                 text = text.Replace("{" + p.Name + "}", value);
             }
             return text;

@@ -567,19 +567,29 @@ internal class FillerItem : PanelStateBase
         Margins.GetExtents(out float l, out float t, out float r, out float b, zs, State);
         var c = Content;
         contentW = contentH = 0f;
+        contentPlaced = false;
         if (c != null && c.IsParticipating)
         {
+            // A stretched axis gets the viewport's size, and the content scrolls along the other
+            // one; stretched both ways, the content grows downwards from the viewport's height.
+            bool both = HorizontalAlignment == Alignment.Stretch && VerticalAlignment == Alignment.Stretch;
             if (HorizontalAlignment == Alignment.Stretch)
                 contentW = Math.Max(0f, width - l - r);
             else if (!c.AutoWidth)
                 contentW = c.Width * zs;
-            if (VerticalAlignment == Alignment.Stretch)
+            if (VerticalAlignment == Alignment.Stretch && !both)
                 contentH = Math.Max(0f, height - t - b);
             else if (!c.AutoHeight)
                 contentH = c.Height * zs;
             c.HasZeroSize = contentW == 0f || contentH == 0f;
             c.ScaleSize(ref contentW, ref contentH, zs);
-            if (contentW < 0.5f || contentH < 0.5f)
+            if (both && contentH < height - t - b)
+            {
+                contentH = height - t - b;
+                c.ScaleSize(ref contentW, ref contentH, zs);
+            }
+            contentPlaced = contentW >= 0.5f && contentH >= 0.5f;
+            if (!contentPlaced)
                 c.Collapse();
         }
         extentW = contentW + l + r;
@@ -606,10 +616,12 @@ internal class FillerItem : PanelStateBase
     internal new float RectWidth => viewW;
     internal new float RectHeight => viewH;
 
+    private bool contentPlaced;
+
     private void Place()
     {
         var c = Content;
-        if (c != null && !c.IsHidden)
+        if (c != null && contentPlaced)
             c.Bounds = new RectF(marginL - scrollX, marginT - scrollY, contentW, contentH);
     }
 
