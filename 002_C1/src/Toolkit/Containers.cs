@@ -373,6 +373,12 @@ internal class FillerItem : PanelStateBase
     private float anchorX = float.NaN, anchorY, outerScale;
     private ColorF background = new ColorF(System.Drawing.Color.White);
 
+    internal FillerItem()
+    {
+        HorizontalAlignment = Alignment.Stretch;
+        VerticalAlignment = Alignment.Stretch;
+    }
+
     internal event EventHandler ViewportChanged;
     internal event EventHandler ScrollSettingsChanged;
     internal event EventHandler ZoomFactorChanged;

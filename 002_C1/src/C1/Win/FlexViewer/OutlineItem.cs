@@ -89,10 +89,14 @@ namespace C1.Win.FlexViewer
             var g = Pane.DxGraphics;
             if (Page == null || g == null)
                 return;
-            dc.Graphics.TextRenderingHint = cache != null && cache.UseClearType ? System.Drawing.Text.TextRenderingHint.ClearTypeGridFit : System.Drawing.Text.TextRenderingHint.AntiAlias;
+            var hint = dc.Graphics.TextRenderingHint;
+            // Smooth text that scales with the zoom (grid-fitted text would not keep the laid-out widths).
+            if (cache != null && cache.UseClearType)
+                dc.Graphics.TextRenderingHint = System.Drawing.Text.TextRenderingHint.AntiAlias;
             g.InitContext(dc);
             Page.Draw(g, new Interop.Point(x, y), new Interop.Rect(clip.Left, clip.Top, clip.Width, clip.Height), Pane, DrawAttrs.Default);
             g.CleanUpContext();
+            dc.Graphics.TextRenderingHint = hint;
         }
 
         /// <summary>Draws the whole page (for its thumbnail).</summary>
