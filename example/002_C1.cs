@@ -9,10 +9,11 @@ namespace Example
 {
     partial class MainForm
     {
-        // Part 002: a flex viewer on a document made here (chapters and sections of text: the outline,
-        // a link from chapter 1 to chapter 3, and two parameters, the author and the date, shown in
-        // the text); the buttons above call the pane's zoom, layout, search, panel, print, export and
-        // theme members, the label below shows its status.
+        // Part 002: a flex viewer (ribbon of text and zoom actions over the pane) on a document made
+        // here (chapters and sections of text: the outline, a link from chapter 1 to chapter 3, and two
+        // parameters, the author and the date, shown in the text); the buttons above call the pane's
+        // zoom mode, layout, search, panel, print, export and theme members and open the ribbon
+        // elements in a property grid; the label below shows the pane's status.
         static Control Part002()
         {
             var doc = new C1DocumentSource { DocumentName = "Field guide" };
@@ -65,25 +66,27 @@ namespace Example
             zoom.Items.AddRange(new object[] { FlexViewerZoomMode.ActualSize, FlexViewerZoomMode.PageWidth, FlexViewerZoomMode.WholePage });
             zoom.SelectedIndexChanged += (s, e) => pane.ZoomMode = (FlexViewerZoomMode)zoom.SelectedItem;
             bar.Controls.Add(zoom);
-            button("Zoom +", () => pane.DoZoomIn());
-            button("Zoom -", () => pane.DoZoomOut());
             button("Rotate", () => pane.RotateView = (FlexViewerRotateView)(((int)pane.RotateView + 1) % 4));
             check("Single pages", on => pane.Continuous = !on);
             check("Two columns", on => pane.PageColumns = on ? 2 : 1);
             check("Facing", on => pane.FacingPages = on);
-            check("Select text", on => pane.SelectMouseMode = on);
             var find = new TextBox { Text = "glacier", Width = 80 };
             bar.Controls.Add(find);
             button("Find", () => pane.SearchText(find.Text, false, false, false));
-            button("Next", () => pane.SearchNext());
             button("Previous", () => pane.SearchPrevious());
-            button("Copy", () => pane.CopySelectionToClipboard());
             check("Thumbnails", on => pane.ShowThumbnails = on);
             check("Parameters", on => pane.ShowParameters = on);
             button("Print", () => pane.Print());
             button("Page setup", () => pane.PageSetup());
             button("Export XPS", () => pane.ExportToXps(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "guide.xps")));
             check("Dark theme", on => pane.ThemeChanged(on ? new FlexViewerTheme() : null));
+            button("Ribbon elements", () =>
+            {
+                var grid = new PropertyGrid { Dock = DockStyle.Fill, SelectedObject = viewer.ContextMenuElements };
+                var form = new Form { Text = "Ribbon elements", Width = 360, Height = 500 };
+                form.Controls.Add(grid);
+                form.Show(viewer.FindForm());
+            });
 
             var host = new Panel();
             host.Controls.Add(viewer);

@@ -50,6 +50,9 @@ namespace C1.Win.Ribbon
 
         public RibbonApplicationMenu ApplicationMenu { get; }
 
+        /// <summary>The quick access toolbar's items.</summary>
+        public RibbonQat Qat { get; } = new RibbonQat();
+
         [Browsable(false)]
         public RibbonTab SelectedTab
         {

@@ -58,7 +58,7 @@ namespace C1.Win.FlexViewer
             }
             else
             {
-                RibbonSplitButton sb = (RibbonSplitButton)ribbonItem;
+                RibbonSplitButton sb = (RibbonSplitButton)(RibbonItem)ribbonItem;
                 _strTextDef = sb.Text;
                 _strKeyTipDef = sb.KeyTip;
             }
