@@ -16,9 +16,15 @@ namespace C1.Win.FlexViewer
         private readonly HashSet<FlexViewerAction> _disabledActions = new HashSet<FlexViewerAction>();
         internal bool _bInitialized;
 
-        public C1FlexViewer()
+        public C1FlexViewer() : this(new C1FlexViewerPane())
         {
-            _pane = new C1FlexViewerPane { Dock = DockStyle.Fill };
+        }
+
+        /// <summary>A viewer around the pane.</summary>
+        internal C1FlexViewer(C1FlexViewerPane pane)
+        {
+            _pane = pane;
+            _pane.Dock = DockStyle.Fill;
             _pane.zoomDialog = this;
             _pane.PropertyChanged += (s, e) => UpdateState();
             Controls.Add(_pane);
