@@ -68,7 +68,11 @@ namespace Example
             bar.Controls.Add(zoom);
             button("Rotate", () => pane.RotateView = (FlexViewerRotateView)(((int)pane.RotateView + 1) % 4));
             check("Single pages", on => pane.Continuous = !on);
-            check("Two columns", on => pane.PageColumns = on ? 2 : 1);
+            check("2 x 2 pages", on =>
+            {
+                pane.PageColumns = on ? 2 : 1;
+                pane.PageRows = on ? 2 : 1;
+            });
             check("Facing", on => pane.FacingPages = on);
             var find = new TextBox { Text = "glacier", Width = 80 };
             bar.Controls.Add(find);
