@@ -21,15 +21,15 @@ internal class AlignmentGrid : GridPanel, IValueEditor<ContentAlignment>, IStyle
     {
         this.Style = new Style();
 
-        this.topLeft = new IconButtonElement(IconExtensions.ToSquarePathIcon(IconCatalog.Instance.PriorityCaption, 24), EditorMode.Radio);
-        this.topCenter = new IconButtonElement(IconExtensions.ToSquarePathIcon(IconCatalog.Instance.HistogramCaption, 24), EditorMode.Radio);
-        this.topRight = new IconButtonElement(IconExtensions.ToSquarePathIcon(IconCatalog.Instance.ValueCaption, 24), EditorMode.Radio);
-        this.middleLeft = new IconButtonElement(IconExtensions.ToSquarePathIcon(IconCatalog.Instance.BackColorCaption, 24), EditorMode.Radio);
-        this.middleCenter = new IconButtonElement(IconExtensions.ToSquarePathIcon(IconCatalog.Instance.OrCaption, 24), EditorMode.Radio);
-        this.middleRight = new IconButtonElement(IconExtensions.ToSquarePathIcon(IconCatalog.Instance.BorderColorCaption, 24), EditorMode.Radio);
-        this.bottomLeft = new IconButtonElement(IconExtensions.ToSquarePathIcon(IconCatalog.Instance.OperatorCaption, 24), EditorMode.Radio);
-        this.bottomCenter = new IconButtonElement(IconExtensions.ToSquarePathIcon(IconCatalog.Instance.IconsCaption, 24), EditorMode.Radio);
-        this.bottomRight = new IconButtonElement(IconExtensions.ToSquarePathIcon(IconCatalog.Instance.AndCaption, 24), EditorMode.Radio);
+        this.topLeft = new IconButtonElement(IconExtensions.ToSquarePathIcon(IconCatalog.Instance.PriorityCaption, 24), EditorMode.Locked);
+        this.topCenter = new IconButtonElement(IconExtensions.ToSquarePathIcon(IconCatalog.Instance.HistogramCaption, 24), EditorMode.Locked);
+        this.topRight = new IconButtonElement(IconExtensions.ToSquarePathIcon(IconCatalog.Instance.ValueCaption, 24), EditorMode.Locked);
+        this.middleLeft = new IconButtonElement(IconExtensions.ToSquarePathIcon(IconCatalog.Instance.BackColorCaption, 24), EditorMode.Locked);
+        this.middleCenter = new IconButtonElement(IconExtensions.ToSquarePathIcon(IconCatalog.Instance.OrCaption, 24), EditorMode.Locked);
+        this.middleRight = new IconButtonElement(IconExtensions.ToSquarePathIcon(IconCatalog.Instance.BorderColorCaption, 24), EditorMode.Locked);
+        this.bottomLeft = new IconButtonElement(IconExtensions.ToSquarePathIcon(IconCatalog.Instance.OperatorCaption, 24), EditorMode.Locked);
+        this.bottomCenter = new IconButtonElement(IconExtensions.ToSquarePathIcon(IconCatalog.Instance.IconsCaption, 24), EditorMode.Locked);
+        this.bottomRight = new IconButtonElement(IconExtensions.ToSquarePathIcon(IconCatalog.Instance.AndCaption, 24), EditorMode.Locked);
 
         this.topLeft.Click += OnElementClick;
         this.topCenter.Click += OnElementClick;

@@ -8,7 +8,7 @@ using C1.Win.RulesManager.Styles;
 internal class CheckBoxToggle : 
     IconButtonElement
 {
-    public CheckBoxToggle():base(IconExtensions.ToSquarePathIcon(IconCatalog.Instance.HelpCaption, 14), EditorMode.Toggle)
+    public CheckBoxToggle():base(IconExtensions.ToSquarePathIcon(IconCatalog.Instance.HelpCaption, 14), EditorMode.Editable)
     {
         SetSize();
         SetChecked(false);

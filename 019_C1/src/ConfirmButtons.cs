@@ -15,7 +15,7 @@ internal class ConfirmButtons : StyledRowPanel, IStyledControl, IDisposable
     private const int ChildSpacing = 4;
 
     public event EventHandler OkClicked;
-    public event EventHandler EqualizeHeights;
+    public event EventHandler CancelButtonClick;
 
     public ConfirmButtons()
     {
@@ -83,8 +83,8 @@ internal class ConfirmButtons : StyledRowPanel, IStyledControl, IDisposable
 
     private void ButtonCancel_Click(object sender, EventArgs e)
     {
-        // Clicking Cancel raises EqualizeHeights, with the Cancel button as sender.
-        EqualizeHeights?.Invoke(sender, e);
+        // Clicking Cancel raises CancelButtonClick, with the Cancel button as sender.
+        CancelButtonClick?.Invoke(sender, e);
     }
 
     #region IDisposable
@@ -146,7 +146,7 @@ internal class ConfirmButtons : StyledRowPanel, IStyledControl, IDisposable
     private class AcceptButton : StyledButton
     {
         public AcceptButton()
-            : base(EditorMode.Push, Strings.Apply)
+            : base(EditorMode.ReadOnly, Strings.Apply)
         {
             this.Name = "Accept";
         }
@@ -161,7 +161,7 @@ internal class ConfirmButtons : StyledRowPanel, IStyledControl, IDisposable
     private class CancelButton : StyledButton
     {
         public CancelButton()
-            : base(EditorMode.Push, Strings.Cancel)
+            : base(EditorMode.ReadOnly, Strings.Cancel)
         {
             this.Name = "Cancel";
         }

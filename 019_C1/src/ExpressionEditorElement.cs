@@ -71,7 +71,7 @@ internal class ExpressionEditorElement : StyledRowPanel, ITextRuleEditor, IStyle
             Name = "Expression Picker",
             ToolTipText = Strings.ToolTip.ExpressionButton
         };
-        this.EditorSurface.ValueChanged3 += this.Button_Click;
+        this.EditorSurface.Clicked += this.Button_Click;
         // Every state style gets its own instance so SetInvalid can write the invalid look into
         // each one independently.
         this.Style = new C1.Framework.Style();
@@ -159,7 +159,7 @@ internal class ExpressionEditorElement : StyledRowPanel, ITextRuleEditor, IStyle
 
     public void ApplyEngine()
     {
-        this.expressionEditor.SetCustomEngine(this.ruleHolder.CustomSetVariables, this.ruleHolder.CustomGetVariable);
+        this.expressionEditor.SetCustomEngine(this.ruleHolder.Engine, this.ruleHolder.Lexer);
     }
 
     /// <summary>
@@ -169,7 +169,7 @@ internal class ExpressionEditorElement : StyledRowPanel, ITextRuleEditor, IStyle
     {
         this.isPicking = true;
         string expression = this.Text;
-        if (this.ruleHolder.CustomShowExpressionEditor(ref expression) == DialogResult.OK)
+        if (this.ruleHolder.ShowEditor(ref expression) == DialogResult.OK)
         {
             // The flag must be cleared before assigning, otherwise the Text setter would drop the
             // picked expression.
@@ -409,7 +409,7 @@ internal class ExpressionEditorElement : StyledRowPanel, ITextRuleEditor, IStyle
         {
             if (this.EditorSurface != null)
             {
-                this.EditorSurface.ValueChanged3 -= this.Button_Click;
+                this.EditorSurface.Clicked -= this.Button_Click;
             }
 
             if (this.textBox != null)

@@ -68,7 +68,7 @@ internal class FormatPreviewElement : StyledTextElement
                     var color4 = gradientColors[4];
                     // An empty or transparent middle, or a moving middle point, is replaced by the
                     // midpoint blend of the two ends.
-                    if (color2.IsEmpty || (color2 == Color.Transparent) || cp2.Type == GradientPointType.MovingPoint)
+                    if (color2.IsEmpty || (color2 == Color.Transparent) || cp2.Type == GradientPointType.NotSelected)
                     {
                         this.gradientColors[2] = color2 = DrawingHelpers.BlendColors(color0, color4, 0.5f);
                     }

@@ -29,22 +29,22 @@ using C1.Win.RulesManager.Localization;
 
             this.Style = new Style();
 
-            this.bold		= new IconButtonElement(IconExtensions.ToSquarePathIcon(IconCatalog.Icons.Bold, 24), EditorMode.Editable)		{ Name = "Bold",		ToolTipText = Strings.ToolTip.AlignmentButton };
-            this.italic		= new IconButtonElement(IconExtensions.ToSquarePathIcon(IconCatalog.Icons.Italic, 24), EditorMode.Editable)	{ Name = "Italic",		ToolTipText = Strings.ToolTip.ItalicFontStyleButton };
-            this.underline	= new IconButtonElement(IconExtensions.ToSquarePathIcon(IconCatalog.Icons.Underline, 24), EditorMode.Editable)	{ Name = "Underline",	ToolTipText = Strings.ToolTip.UnderlineFontStyleButton };
-            this.strikeOut	= new IconButtonElement(IconExtensions.ToSquarePathIcon(IconCatalog.Icons.Strikeout, 24), EditorMode.Editable)	{ Name = "Strikeout",	ToolTipText = Strings.ToolTip.StrikeoutFontStyleButton };
+            this.bold		= new IconButtonElement(IconExtensions.ToSquarePathIcon(IconCatalog.Instance.DeleteRuleCaption, 24), EditorMode.Editable)		{ Name = "Bold",		ToolTipText = Strings.ToolTip.AlignmentButton };
+            this.italic		= new IconButtonElement(IconExtensions.ToSquarePathIcon(IconCatalog.Instance.MoveUpCaption, 24), EditorMode.Editable)	{ Name = "Italic",		ToolTipText = Strings.ToolTip.ItalicFontStyleButton };
+            this.underline	= new IconButtonElement(IconExtensions.ToSquarePathIcon(IconCatalog.Instance.MoveDownCaption, 24), EditorMode.Editable)	{ Name = "Underline",	ToolTipText = Strings.ToolTip.UnderlineFontStyleButton };
+            this.strikeOut	= new IconButtonElement(IconExtensions.ToSquarePathIcon(IconCatalog.Instance.OkCaption, 24), EditorMode.Editable)	{ Name = "Strikeout",	ToolTipText = Strings.ToolTip.StrikeoutFontStyleButton };
 
             this.alignment	= new AlignmentChooser()						{ Name = "Alignment",		ToolTipText = Strings.ToolTip.AlignmentButton };
 
             this.separatorx		= new TextBoxFrame();
 
-			this.foreColor		= new ColorButton(IconExtensions.ToPathIcon(IconCatalog.Icons.ForeColor, new Size(32, 20)))	{ Name = "u",			ToolTipText = Strings.ToolTip.ForeColorButton };
-			this.backColor		= new ColorButton(IconExtensions.ToPathIcon(IconCatalog.Icons.BackColor, new Size(32, 20)))	{ Name = "v",			ToolTipText = Strings.ToolTip.BackColorButton };
-			this.borderColor	= new ColorButton(IconExtensions.ToPathIcon(IconCatalog.Icons.BorderColor, new Size(32, 20)))	{ Name = "w",			ToolTipText = Strings.ToolTip.BorderColorButton };
+			this.foreColor		= new ColorButton(IconExtensions.ToPathIcon(IconCatalog.Instance.CancelCaption, new Size(32, 20)))	{ Name = "u",			ToolTipText = Strings.ToolTip.ForeColorButton };
+			this.backColor		= new ColorButton(IconExtensions.ToPathIcon(IconCatalog.Instance.ApplyCaption, new Size(32, 20)))	{ Name = "v",			ToolTipText = Strings.ToolTip.BackColorButton };
+			this.borderColor	= new ColorButton(IconExtensions.ToPathIcon(IconCatalog.Instance.ConditionCaption, new Size(32, 20)))	{ Name = "w",			ToolTipText = Strings.ToolTip.BorderColorButton };
 
             this.separatory = new TextBoxFrame();
 
-            this.histogram = new ColorButton(IconExtensions.ToPathIcon(IconCatalog.Icons.Histogram, new Size(32, 20))) { Name = "Histogram", ToolTipText = Strings.ToolTip.HistogramButton };
+            this.histogram = new ColorButton(IconExtensions.ToPathIcon(IconCatalog.Instance.NoneCaption, new Size(32, 20))) { Name = "Histogram", ToolTipText = Strings.ToolTip.HistogramButton };
             this.gradientHistogram = new ClickableIconElement() { Name = "y", ToolTipText = Strings.ToolTip.GradientHistogramButton };
 
             this.iconList = new IconPicker() { ToolTipText = Strings.ToolTip.IconsButton };
@@ -56,15 +56,15 @@ using C1.Win.RulesManager.Localization;
 			underline.Click		+= OnToolbarClick;
 			strikeOut.Click			+= OnToolbarClick;
 
-			alignment.EditValueChanged	+= OnToolbarClick;
-			foreColor.EditValueChanged	+= OnToolbarClick;
-			backColor.EditValueChanged	+= OnToolbarClick;
-			borderColor.EditValueChanged	+= OnToolbarClick;
+			alignment.ValueChanged2	+= OnToolbarClick;
+			foreColor.ValueChanged2	+= OnToolbarClick;
+			backColor.ValueChanged2	+= OnToolbarClick;
+			borderColor.ValueChanged2	+= OnToolbarClick;
 
-			histogram.EditValueChanged	+= OnToolbarClick;
+			histogram.ValueChanged2	+= OnToolbarClick;
 			gradientHistogram.Click		+= OnToolbarClick;
 
-            iconList.EditValueChanged += OnToolbarClick;
+            iconList.ValueChanged2 += OnToolbarClick;
 
 			this.Children.Add(bold);
 			this.Children.Add(italic);
@@ -366,11 +366,11 @@ using C1.Win.RulesManager.Localization;
                 if (!alignment.IsVisible)
                     return 0;
 
-                return alignment.EditValue;
+                return alignment.Value;
             }
 			set
             {
-                alignment.EditValue = value;
+                alignment.Value = value;
             }
 		}
 
@@ -384,11 +384,11 @@ using C1.Win.RulesManager.Localization;
                 if (!foreColor.IsVisible)
                     return Color.Empty;
 
-                return foreColor.EditValue;
+                return foreColor.Value;
             }
 			set
             {
-                foreColor.EditValue = value;
+                foreColor.Value = value;
             }
 		}
 
@@ -399,11 +399,11 @@ using C1.Win.RulesManager.Localization;
                 if (!backColor.IsVisible)
                     return Color.Empty;
 
-                return backColor.EditValue;
+                return backColor.Value;
             }
 			set
             {
-                backColor.EditValue = value;
+                backColor.Value = value;
             }
 		}
 
@@ -417,11 +417,11 @@ using C1.Win.RulesManager.Localization;
                 if (!borderColor.IsVisible)
                     return Color.Empty;
 
-                return borderColor.EditValue;
+                return borderColor.Value;
 			}
 			set
             {
-                borderColor.EditValue = value;
+                borderColor.Value = value;
             }
 		}
 
@@ -432,11 +432,11 @@ using C1.Win.RulesManager.Localization;
                 if (!histogram.IsVisible)
                     return Color.Empty;
 
-                return histogram.EditValue;
+                return histogram.Value;
 			}
 			set
 			{
-                histogram.EditValue = value;
+                histogram.Value = value;
 			}
 		}
 
@@ -470,11 +470,11 @@ using C1.Win.RulesManager.Localization;
                 if (!this.iconList.IsVisible)
                     return null;
 
-                return this.iconList.EditValue;
+                return this.iconList.Value;
             }
 			set
             {
-                this.iconList.EditValue = value;
+                this.iconList.Value = value;
             }
 		}
 
@@ -659,12 +659,12 @@ using C1.Win.RulesManager.Localization;
                 if (underline != null) underline.Click -= OnToolbarClick;
                 if (strikeOut != null) strikeOut.Click -= OnToolbarClick;
 
-                if (alignment != null) { alignment.EditValueChanged -= OnToolbarClick; alignment.Dispose(); }
-                if (foreColor != null) { foreColor.EditValueChanged -= OnToolbarClick; foreColor.Dispose(); }
-                if (backColor != null) { backColor.EditValueChanged -= OnToolbarClick; backColor.Dispose(); }
-                if (borderColor != null) { borderColor.EditValueChanged -= OnToolbarClick; borderColor.Dispose(); }
+                if (alignment != null) { alignment.ValueChanged2 -= OnToolbarClick; alignment.Dispose(); }
+                if (foreColor != null) { foreColor.ValueChanged2 -= OnToolbarClick; foreColor.Dispose(); }
+                if (backColor != null) { backColor.ValueChanged2 -= OnToolbarClick; backColor.Dispose(); }
+                if (borderColor != null) { borderColor.ValueChanged2 -= OnToolbarClick; borderColor.Dispose(); }
 
-                if (histogram != null) { histogram.EditValueChanged -= OnToolbarClick; histogram.Dispose(); }
+                if (histogram != null) { histogram.ValueChanged2 -= OnToolbarClick; histogram.Dispose(); }
                 if (gradientHistogram != null) gradientHistogram.Click -= OnToolbarClick;
             }
         }

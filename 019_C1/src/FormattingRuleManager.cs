@@ -39,7 +39,7 @@ internal class FormattingRuleManager : BaseNotifyPropertyChanged, IRuleEngine, I
     {
         _names = new List<string>() { CURRENT };
         _sources = new List<FormattableViewSource>();
-        Store = new CustomTooltip(this);
+        Store = new ExpressionEditorDialog(this);
         Rules.ListChanged += new ListChangedEventHandler(OnRuleChanged);
     }
     #endregion       
@@ -398,7 +398,7 @@ internal class FormattingRuleManager : BaseNotifyPropertyChanged, IRuleEngine, I
     /// </summary>
     /// <param name="source">The source.</param>
     /// <returns><c>true</c> if <paramref name="source"/> is in the view; otherwise <c>false</c>.</returns>
-    public bool CanAttach(object source)
+    public bool IsAttached(object source)
     {
         if(source is IFormattableView)
         {
@@ -495,7 +495,7 @@ internal class FormattingRuleManager : BaseNotifyPropertyChanged, IRuleEngine, I
     /// Whether the source is an <see cref="IFormattableView"/> instance.
     /// </summary>
     /// <param name="source">The object to determine.</param>
-    public bool IsAttached(object source)
+    public bool CanAttach(object source)
     {
         // Returns true for any IFormattableView, whether attached to this manager or not.
         return source as IFormattableView != null;
@@ -643,11 +643,10 @@ internal class FormattingRuleManager : BaseNotifyPropertyChanged, IRuleEngine, I
         if (from.Gradient != null)
         {
             ValueRange range = source.GetRuleAt(index);
-            // A fresh GradientSettings is created here; its point arrays are rescaled only if the
-            // constructor fills them, and no points or colours are copied from 'from'.
+            // The gradient of 'from' is copied here, and its points are rescaled to this rule's range.
             if (destination.Gradient == null)
             {
-                destination.Gradient = new GradientSettings();
+                destination.Gradient = (GradientSettings)from.Gradient.Clone();
                 if (destination.Gradient.BackgroundPoints != null)
                 {
                     for (int j = 0; j < destination.Gradient.BackgroundPoints.Length; j++)
@@ -700,7 +699,7 @@ internal class FormattingRuleManager : BaseNotifyPropertyChanged, IRuleEngine, I
                     }
                 }
 
-                if (destination.Gradient.IconList == GradientIconList.None)
+                if (destination.Gradient.IconList == IconListKey.None)
                 {
                     destination.Gradient.IconList = from.Gradient.IconList;
                     if (from.Gradient.IconPoints != null && from.Gradient.IconPoints.Length > 0)
@@ -717,7 +716,7 @@ internal class FormattingRuleManager : BaseNotifyPropertyChanged, IRuleEngine, I
         }
 
         // A plain icon is used only when no gradient icon set is active.
-        if (destination.Gradient == null || destination.Gradient.IconList == GradientIconList.None)
+        if (destination.Gradient == null || destination.Gradient.IconList == IconListKey.None)
         {
             if (destination.Icon == null)
             {

@@ -161,13 +161,13 @@ internal class GradientPointEditor : StyledRowPanel, INotifyPropertyChanged, IAc
 		{
 			Name = "Value"
 		};
-		this.colorButton = new ColorButton(IconExtensions.ToPathIcon(IconCatalog.Icons.ColorPalette, new Size(32, 20)))
+		this.colorButton = new ColorButton(IconExtensions.ToPathIcon(IconCatalog.Instance.FormatCaption, new Size(32, 20)))
 		{
 			Name = "Color"
 		};
-		this.typeSelector.ValueChanged += OnPartChanged;
+		this.typeSelector.ValueChanged2 += OnPartChanged;
 		this.valueBox.EqualizeWidths += OnPartChanged;
-		this.colorButton.ValueChanged += OnPartChanged;
+		this.colorButton.ValueChanged2 += OnPartChanged;
 		((ArrayList)base.Children).Add(this.typeSelector);
 		((ArrayList)base.Children).Add(this.valueBox);
 		((ArrayList)base.Children).Add(this.colorButton);
@@ -192,7 +192,7 @@ internal class GradientPointEditor : StyledRowPanel, INotifyPropertyChanged, IAc
 	private void UpdateEnabledState()
 	{
 		this.valueBox.Enabled = (this.typeSelector.Value == GradientPointType.Numeric || this.typeSelector.Value == GradientPointType.Percent);
-		this.colorButton.Enabled = (this.typeSelector.Value != GradientPointType.None);
+		this.colorButton.Enabled = (this.typeSelector.Value != GradientPointType.NotSelected);
 	}
 
 	/// <summary>
@@ -367,7 +367,7 @@ internal class GradientPointEditor : StyledRowPanel, INotifyPropertyChanged, IAc
 			// Handlers are detached before each child is disposed.
 			if (this.typeSelector != null)
 			{
-				this.typeSelector.ValueChanged -= OnPartChanged;
+				this.typeSelector.ValueChanged2 -= OnPartChanged;
 				this.typeSelector.Dispose();
 			}
 			if (this.valueBox != null)
@@ -377,7 +377,7 @@ internal class GradientPointEditor : StyledRowPanel, INotifyPropertyChanged, IAc
 			}
 			if (this.colorButton != null)
 			{
-				this.colorButton.ValueChanged -= OnPartChanged;
+				this.colorButton.ValueChanged2 -= OnPartChanged;
 				this.colorButton.Dispose();
 			}
 		}

@@ -220,7 +220,7 @@ using System.Linq;
             }
         }
 
-		public string GetTitle()
+		public string GetDisplayText()
 		{
 			return Strings.Gradient;
 		}

@@ -7,5 +7,5 @@ using System;
 internal interface IRuleEditorSurface : IStyledControl {
     EditorMode CurrentMode { get; }
     bool IsEditing { get; set; }
-    event EventHandler ValueChanged3;
+    event EventHandler Clicked;
 }

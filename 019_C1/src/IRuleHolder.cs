@@ -6,4 +6,7 @@ internal interface IRuleHolder
     IRuleEngine Owner { get; }
     bool IsActive { get; set; }
     void Reload();
+    C1.ExpressionEditor.Engine.IEngine Engine { get; }
+    C1.ExpressionEditor.Engine.IExpressionLexer Lexer { get; }
+    System.Windows.Forms.DialogResult ShowEditor(ref string expr);
 }

@@ -48,7 +48,7 @@ internal class IconCatalog : IRulesLocalizer
         this.ConditionCaption = C1.Framework.C1IconTemplate.BorderColor;
         this.FormatCaption = C1.Framework.C1IconTemplate.Grid;
         this.NameCaption = C1.Framework.C1IconTemplate.DownArrow;
-        this.UpArrow = C1.Framework.C1IconTemplate.UpArrow;
+        this.ExpressionCaption = C1.Framework.C1IconTemplate.UpArrow;
         this.StopIfTrueCaption = C1.Framework.C1IconTemplate.Transparent;
         this.RangeCaption = C1.Framework.C1IconTemplate.Edit1;
         this.TextColorCaption = C1.Framework.C1IconTemplate.Plus1;
@@ -136,7 +136,7 @@ internal class IconCatalog : IRulesLocalizer
     public string ConditionCaption { get; private set; }
     public string FormatCaption { get; private set; }
     public string NameCaption { get; private set; }
-    public string UpArrow { get; private set; }
+    public string ExpressionCaption { get; private set; }
     public string StopIfTrueCaption { get; private set; }
     public string FontCaption { get; private set; }
     public string BackColorCaption { get; private set; }

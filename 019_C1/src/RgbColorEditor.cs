@@ -48,7 +48,7 @@ internal class RgbColorEditor : StyledColumnPanel, IValueEditor<Color>, IStyledC
         this._hexButton = new TitleElement("Hex:", 1);
 
         this._ok = new ConfirmButtons();
-        this._ok.OKButtonClick += new EventHandler(_ok_OKButtonClick);
+        this._ok.OkClicked += new EventHandler(_ok_OKButtonClick);
         this._ok.CancelButtonClick += new EventHandler(_ok_CancelButtonClick);
         this._r.EqualizeWidths += new EventHandler(OnValueChanged);
         this._r.TextBox.KeyPress += new KeyPressEventHandler(Digits_KeyPress);
@@ -218,7 +218,7 @@ internal class RgbColorEditor : StyledColumnPanel, IValueEditor<Color>, IStyledC
         {
             if (this._ok != null)
             {
-                this._ok.OKButtonClick -= new EventHandler(_ok_OKButtonClick);
+                this._ok.OkClicked -= new EventHandler(_ok_OKButtonClick);
                 this._ok.CancelButtonClick -= new EventHandler(_ok_CancelButtonClick);
                 this._ok.Dispose();
             }

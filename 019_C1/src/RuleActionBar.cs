@@ -24,17 +24,17 @@ internal class RuleActionBar : RowPanel, IStyledControl
 
 	public RuleActionBar()
 	{
-		DeleteButton = new GlyphButton(IconExtensions.ToSquarePathIcon(IconCatalog.Icons.Delete, 24))
+		DeleteButton = new GlyphButton(IconExtensions.ToSquarePathIcon(IconCatalog.Instance.Delete, 24))
 		{
 			Name = "Delete",
 			ToolTipText = Strings.ToolTip.DeleteButton
 		};
-		UpButton = new GlyphButton(IconExtensions.ToSquarePathIcon(IconCatalog.Icons.UpArrow, 16))
+		MoveUpButton = new GlyphButton(IconExtensions.ToSquarePathIcon(IconCatalog.Instance.ExpressionCaption, 16))
 		{
 			Name = "Up",
 			ToolTipText = Strings.ToolTip.UpButton
 		};
-		DownButton = new GlyphButton(IconExtensions.ToSquarePathIcon(IconCatalog.Icons.DownArrow, 16))
+		MoveDownButton = new GlyphButton(IconExtensions.ToSquarePathIcon(IconCatalog.Instance.NameCaption, 16))
 		{
 			Name = "Down",
 			ToolTipText = Strings.ToolTip.DownButton
@@ -44,8 +44,8 @@ internal class RuleActionBar : RowPanel, IStyledControl
 			VerticalAlignment = Alignment.Center
 		};
 		ColumnPanel arrows = new ColumnPanel();
-		((ArrayList)arrows.Children).Add(UpButton);
-		((ArrayList)arrows.Children).Add(DownButton);
+		((ArrayList)arrows.Children).Add(MoveUpButton);
+		((ArrayList)arrows.Children).Add(MoveDownButton);
 		((ArrayList)base.Children).Add(DeleteButton);
 		((ArrayList)base.Children).Add(arrows);
 	}
@@ -56,13 +56,13 @@ internal class RuleActionBar : RowPanel, IStyledControl
 		private set;
 	}
 
-	public IRuleEditorSurface UpButton
+	public IRuleEditorSurface MoveUpButton
 	{
 		get;
 		private set;
 	}
 
-	public IRuleEditorSurface DownButton
+	public IRuleEditorSurface MoveDownButton
 	{
 		get;
 		private set;
@@ -82,27 +82,27 @@ internal class RuleActionBar : RowPanel, IStyledControl
 		}
 		else
 		{
-			(DeleteButton as IconButtonElement).SetIcon(IconExtensions.ToSquarePathIcon(IconCatalog.Icons.Delete, 24));
+			(DeleteButton as IconButtonElement).SetIcon(IconExtensions.ToSquarePathIcon(IconCatalog.Instance.Delete, 24));
 		}
 		if (styles?.Common.Icons.UpArrow != null)
 		{
-			(UpButton as IconButtonElement).SetBitmap(styles.Common.Icons.UpArrow, 16);
+			(MoveUpButton as IconButtonElement).SetBitmap(styles.Common.Icons.UpArrow, 16);
 		}
 		else
 		{
-			(UpButton as IconButtonElement).SetIcon(IconExtensions.ToSquarePathIcon(IconCatalog.Icons.UpArrow, 16));
+			(MoveUpButton as IconButtonElement).SetIcon(IconExtensions.ToSquarePathIcon(IconCatalog.Instance.ExpressionCaption, 16));
 		}
 		if (styles?.Common.Icons.DownArrow != null)
 		{
-			(DownButton as IconButtonElement).SetBitmap(styles.Common.Icons.DownArrow, 16);
+			(MoveDownButton as IconButtonElement).SetBitmap(styles.Common.Icons.DownArrow, 16);
 		}
 		else
 		{
-			(DownButton as IconButtonElement).SetIcon(IconExtensions.ToSquarePathIcon(IconCatalog.Icons.DownArrow, 16));
+			(MoveDownButton as IconButtonElement).SetIcon(IconExtensions.ToSquarePathIcon(IconCatalog.Instance.NameCaption, 16));
 		}
 		DeleteButton.ApplyStyles(styles);
-		UpButton.ApplyStyles(styles);
-		DownButton.ApplyStyles(styles);
+		MoveUpButton.ApplyStyles(styles);
+		MoveDownButton.ApplyStyles(styles);
 	}
 
 	Style IStyledControl.Style => base.Style;

@@ -60,7 +60,7 @@ internal class RuleEditorElement : StyledColumnPanel, IRuleTypePanel, IUpdatable
 			Enabled = false,
 			Name = "RuleName"
 		};
-		nameBox.EditorSurface = editNameButton = new ExpressionPickerButton(IconExtensions.ToSquarePathIcon(IconCatalog.Icons.Edit, 16))
+		nameBox.EditorSurface = editNameButton = new ExpressionPickerButton(IconExtensions.ToSquarePathIcon(IconCatalog.Instance.RangeCaption, 16))
 		{
 			Name = "EditNameButton",
 			ToolTipText = Strings.ToolTip.EnabledDisabledButton
@@ -85,7 +85,7 @@ internal class RuleEditorElement : StyledColumnPanel, IRuleTypePanel, IUpdatable
 		formatLabel = new LabelElement(Strings.Format);
 		preview = new FormatPreviewElement();
 		formatToolbar = new FormatToolbar();
-		CurrentStyles = new ConfirmButtons();
+		RuleControl = new ConfirmButtons();
 		RuleTypeSelector.TypeChanged2 += OnRuleTypeChanged;
 		nameBox.EqualizeWidths += OnNameChanged;
 		editNameButton.Click += OnEditNameClick;
@@ -108,7 +108,7 @@ internal class RuleEditorElement : StyledColumnPanel, IRuleTypePanel, IUpdatable
 		((ArrayList)base.Children).Add(GradientEditor);
 		((ArrayList)base.Children).Add(formatLabel);
 		((ArrayList)base.Children).Add(formatColumn);
-		((ArrayList)base.Children).Add(CurrentStyles);
+		((ArrayList)base.Children).Add(RuleControl);
 	}
 
 	public bool IsNameEditable
@@ -132,7 +132,7 @@ internal class RuleEditorElement : StyledColumnPanel, IRuleTypePanel, IUpdatable
 		}
 	}
 
-	public ConfirmButtons CurrentStyles
+	public ConfirmButtons RuleControl
 	{
 		get;
 		private set;
@@ -177,7 +177,7 @@ internal class RuleEditorElement : StyledColumnPanel, IRuleTypePanel, IUpdatable
 	{
 		base.Visible = true;
 		IsNameEditable = false;
-		ApplyOptions(viewOptions);
+		ApplyViewOptions(viewOptions);
 		UpdateView(rule, forceUpdate: true);
 	}
 
@@ -208,9 +208,9 @@ internal class RuleEditorElement : StyledColumnPanel, IRuleTypePanel, IUpdatable
 		{
 			list.AddRange(formatToolbar.ResetHeights());
 		}
-		if (((Element)CurrentStyles).IsVisible && ((Element)CurrentStyles).IsEnabled)
+		if (((Element)RuleControl).IsVisible && ((Element)RuleControl).IsEnabled)
 		{
-			list.AddRange(CurrentStyles.ResetHeights());
+			list.AddRange(RuleControl.ResetHeights());
 		}
 		return list;
 	}
@@ -240,14 +240,14 @@ internal class RuleEditorElement : StyledColumnPanel, IRuleTypePanel, IUpdatable
 			RangeBox.Text = rule?.AppliesTo != null ? rule.AppliesTo.ToString() : "";
 			RangeBox.IsValid = true;
 		}
-		stopIfTrueRow.EqualizeHeights.SetPressed(this.rule.StopIfTrue);
+		stopIfTrueRow.EqualizeHeights.SetChecked(this.rule.StopIfTrue);
 		SolidEditor.ApplyViewOptions(viewOptions);
-		((Element)SolidEditor).Visible &= RuleTypeSelector.EqualizeHeights == RuleTypes.Solid;
-		SolidEditor.LoadRule(this.rule);
+		((Element)SolidEditor).Visible &= RuleTypeSelector.Type == RuleTypes.Solid;
+		SolidEditor.LoadFromRule(this.rule);
 		GradientEditor.ApplyViewOptions(viewOptions);
-		((Element)GradientEditor).Visible &= RuleTypeSelector.EqualizeHeights == RuleTypes.Gradient;
+		((Element)GradientEditor).Visible &= RuleTypeSelector.Type == RuleTypes.Gradient;
 		GradientEditor.LoadFromRule(this.rule);
-		formatToolbar.RuleType = RuleTypeSelector.EqualizeHeights;
+		formatToolbar.RuleType = RuleTypeSelector.Type;
 		formatToolbar.LoadFromRule(this.rule);
 		preview.ApplyRule(this.rule);
 		if (((Element)nameBox).Visible)
@@ -265,12 +265,12 @@ internal class RuleEditorElement : StyledColumnPanel, IRuleTypePanel, IUpdatable
 	/// </summary>
 	private string GetDefaultName()
 	{
-		switch (RuleTypeSelector.EqualizeHeights)
+		switch (RuleTypeSelector.Type)
 		{
 		case RuleTypes.Solid:
 			return SolidEditor.GetDisplayText();
 		case RuleTypes.Gradient:
-			return GradientEditor.GetTitle();
+			return GradientEditor.GetDisplayText();
 		default:
 			return string.Empty;
 		}
@@ -284,19 +284,19 @@ internal class RuleEditorElement : StyledColumnPanel, IRuleTypePanel, IUpdatable
 		}
 		BeginUpdate();
 		// Any type other than Solid is handled by the gradient editor.
-		IVisibilityHost previous = RuleTypeSelector.EqualizeHeights != RuleTypes.Solid ? SolidEditor : GradientEditor;
-		IVisibilityHost current = RuleTypeSelector.EqualizeHeights != RuleTypes.Solid ? GradientEditor : SolidEditor;
+		IVisibilityHost previous = RuleTypeSelector.Type != RuleTypes.Solid ? SolidEditor : GradientEditor;
+		IVisibilityHost current = RuleTypeSelector.Type != RuleTypes.Solid ? GradientEditor : SolidEditor;
 		previous.Visible = false;
 		current.Visible = true;
 		// Loading and then saving writes the newly shown editor's conditions into the rule.
 		// EndUpdate then refreshes the whole view.
-		current.LoadRule(rule);
-		current.SaveRule(rule);
+		current.LoadFromRule(rule);
+		current.SaveToRule(rule);
 		if (!IsNameEditable && ((Element)nameBox).Visible)
 		{
 			rule.Name = current.GetDisplayText();
 		}
-		formatToolbar.RuleType = RuleTypeSelector.EqualizeHeights;
+		formatToolbar.RuleType = RuleTypeSelector.Type;
 		formatToolbar.LoadFromRule(rule);
 		formatToolbar.SaveToRule(rule);
 		EndUpdate();
@@ -364,7 +364,7 @@ internal class RuleEditorElement : StyledColumnPanel, IRuleTypePanel, IUpdatable
 				// The box is written while updating, so OnNameChanged does not handle this change.
 				rule.Name = (nameBox.Text = SolidEditor.GetDisplayText());
 			}
-			SolidEditor.SaveRule(rule);
+			SolidEditor.SaveToRule(rule);
 			EndUpdate();
 		}
 	}
@@ -376,7 +376,7 @@ internal class RuleEditorElement : StyledColumnPanel, IRuleTypePanel, IUpdatable
 			BeginUpdate();
 			if (!IsNameEditable && ((Element)nameBox).Visible)
 			{
-				rule.Name = (nameBox.Text = GradientEditor.GetTitle());
+				rule.Name = (nameBox.Text = GradientEditor.GetDisplayText());
 			}
 			GradientEditor.SaveToRule(rule);
 			EndUpdate();
@@ -396,7 +396,7 @@ internal class RuleEditorElement : StyledColumnPanel, IRuleTypePanel, IUpdatable
 			RuleTypeSelector.ApplyToRule(this.rule);
 			// Saves use the rule held by the editor, and the name box text is written last.
 			RangeBox.IsValid = this.rule.AppliesTo.SetRange(RangeBox.Text);
-			SolidEditor.SaveRule(this.rule);
+			SolidEditor.SaveToRule(this.rule);
 			GradientEditor.SaveToRule(this.rule);
 			formatToolbar.SaveToRule(this.rule);
 			this.rule.Name = nameBox.Text;
@@ -404,7 +404,7 @@ internal class RuleEditorElement : StyledColumnPanel, IRuleTypePanel, IUpdatable
 		}
 	}
 
-	public void ApplyOptions(IViewOptions viewOptions)
+	public void ApplyViewOptions(IViewOptions viewOptions)
 	{
 		this.viewOptions = viewOptions;
 		if (this.viewOptions == null)
@@ -419,9 +419,9 @@ internal class RuleEditorElement : StyledColumnPanel, IRuleTypePanel, IUpdatable
 		((Element)stopIfTrueRow).Visible = viewOptions.IsStopIfTrueVisible;
 		((Element)conditionsLabel).Visible = viewOptions.IsConditionVisible && viewOptions.AllowedRules != 0;
 		SolidEditor.ApplyViewOptions(viewOptions);
-		((Element)SolidEditor).Visible &= RuleTypeSelector.EqualizeHeights == RuleTypes.Solid;
+		((Element)SolidEditor).Visible &= RuleTypeSelector.Type == RuleTypes.Solid;
 		GradientEditor.ApplyViewOptions(viewOptions);
-		((Element)GradientEditor).Visible &= RuleTypeSelector.EqualizeHeights == RuleTypes.Gradient;
+		((Element)GradientEditor).Visible &= RuleTypeSelector.Type == RuleTypes.Gradient;
 		formatToolbar.ApplyViewOptions(viewOptions);
 		((Element)RuleNameLabel).Visible = viewOptions.IsRuleNameVisible;
 		((Element)nameBox).Visible = viewOptions.IsRuleNameVisible;
@@ -502,7 +502,7 @@ internal class RuleEditorElement : StyledColumnPanel, IRuleTypePanel, IUpdatable
 			arrayList.Add(SolidEditor);
 			arrayList.Add(GradientEditor);
 			arrayList.Add(formatToolbar);
-			foreach (object child2 in (ArrayList)((Element)CurrentStyles).Children)
+			foreach (object child2 in (ArrayList)((Element)RuleControl).Children)
 			{
 				if (child2 is IAccessibleItem)
 				{

@@ -46,8 +46,8 @@ internal class RulesPanel2 : StyledColumnPanel, ITooltipRulesHost, IStyledContro
 
         // hook up events when one performs edit/remove a rule
         this._repeater.ItemClicked += repeater_EditFullRule;
-        _fullRuleEditor.RuleControl.Cancel += fullRuleEditor_Cancel;
-        _fullRuleEditor.RuleControl.EndEdit += fullRuleEditor_EndEdit;
+        _fullRuleEditor.RuleControl.CancelButtonClick += fullRuleEditor_Cancel;
+        _fullRuleEditor.RuleControl.OkClicked += fullRuleEditor_EndEdit;
         _ruleEditorProxy.Click += ruleEditorProxy_Click;
 
         Children.Add(this._header);
@@ -65,7 +65,7 @@ internal class RulesPanel2 : StyledColumnPanel, ITooltipRulesHost, IStyledContro
     {
         _fullRuleEditor.ApplyViewOptions(Options);
         _header.Visible = Options.IsHeaderVisible;
-        _repeater.CurrentStyles = Options.IsRuleCheckBoxVisible;
+        _repeater.EnabledButtonVisible = Options.IsRuleCheckBoxVisible;
 
         CalculateMoveButtonsState();
         _ruleEditorProxy.Visible = Options.IsConditionVisible && Options.IsAddButtonVisible;
@@ -115,7 +115,7 @@ internal class RulesPanel2 : StyledColumnPanel, ITooltipRulesHost, IStyledContro
     private void EditFullRule(IRule rule)
     {
         // Editing is refused entirely when no rules are allowed.
-        if (Options.AllowedRules != AllowedRules.None)
+        if (Options.AllowedRules != RuleTypes.None)
         {
             // NULL indicates a new rule
             if (rule == null)
@@ -133,12 +133,12 @@ internal class RulesPanel2 : StyledColumnPanel, ITooltipRulesHost, IStyledContro
             }
 
             this._repeater.Visible = false;
-            _fullRuleEditor.InitializeFromRule(rule, Options);
+            _fullRuleEditor.Show(rule, Options);
 
             // If the editor chose a different rule type than the rule has, that type is written to
             // the rule at once.
-            if (RuleTypeExtensions.GetRuleType(rule) != _fullRuleEditor.TypePanel.SelectedType)
-                _fullRuleEditor.ApplyToRule(rule);
+            if (RuleTypeExtensions.GetRuleType(rule) != _fullRuleEditor.RuleTypeSelector.Type)
+                _fullRuleEditor.Save(rule);
         }
     }
 
@@ -291,7 +291,7 @@ internal class RulesPanel2 : StyledColumnPanel, ITooltipRulesHost, IStyledContro
         this._repeater.Rebuild();
 
         this._fullRuleEditor.Visible = this._targetRule != null;
-        _fullRuleEditor.UpdateFromRule(this._targetRule);
+        _fullRuleEditor.RefreshRule(this._targetRule);
 
         this._beginUpdateCount--;
     }
@@ -300,14 +300,14 @@ internal class RulesPanel2 : StyledColumnPanel, ITooltipRulesHost, IStyledContro
     {
         List<Element> items = new List<Element>();
         items.AddRange(this._repeater.GetRuleElements());
-        items.AddRange(this._fullRuleEditor.GetChildViews());
+        items.AddRange(this._fullRuleEditor.GetVisibleElements());
         items.Add(_ruleEditorProxy);
         return items;
     }
 
     public void Hide()
     {
-        this._fullRuleEditor.Reload();
+        this._fullRuleEditor.RefreshSolid();
     }
 
     public ArrayList GetItems()
@@ -378,8 +378,8 @@ internal class RulesPanel2 : StyledColumnPanel, ITooltipRulesHost, IStyledContro
             {
                 if (_fullRuleEditor.RuleControl != null)
                 {
-                    _fullRuleEditor.RuleControl.EndEdit -= fullRuleEditor_EndEdit;
-                    _fullRuleEditor.RuleControl.Cancel -= fullRuleEditor_Cancel;
+                    _fullRuleEditor.RuleControl.OkClicked -= fullRuleEditor_EndEdit;
+                    _fullRuleEditor.RuleControl.CancelButtonClick -= fullRuleEditor_Cancel;
                 }
                 _fullRuleEditor.Dispose();
             }

@@ -82,7 +82,7 @@ internal class SolidRuleConditionEditor : StyledColumnPanel, IVisibilityHost, IR
         // Both range editors report edits through the same handler as the text editor.
         _ctlSelectorValue.EqualizeHeights.EqualizeWidths += OnValueChanged;
         _ctlSelectorValue.EqualizeWidths.EqualizeWidths += OnValueChanged;
-        _cmbCondition.ItemChanged += cmbCondition_ItemChanged;
+        _cmbCondition.ValueChanged2 += cmbCondition_ItemChanged;
 
         // initialize styles
         Style = new Style
@@ -124,12 +124,12 @@ internal class SolidRuleConditionEditor : StyledColumnPanel, IVisibilityHost, IR
 
     private bool IsRangeSelector
     {
-        get { return (this._cmbCondition.SelectedValue == ConditionType.Between || this._cmbCondition.SelectedValue == ConditionType.NotBetween); }
+        get { return (this._cmbCondition.Value == ConditionType.Between || this._cmbCondition.Value == ConditionType.NotBetween); }
     }
 
     private void cmbCondition_ItemChanged(object sender, EventArgs e)
     {
-        switch (_cmbCondition.SelectedValue)
+        switch (_cmbCondition.Value)
         {
             // Delimiter entries are list separators. Selecting one hides both editors, the same as
             // the data checks.
@@ -154,7 +154,7 @@ internal class SolidRuleConditionEditor : StyledColumnPanel, IVisibilityHost, IR
         RaisePropertyChanged();
     }
 
-    public void LoadRule(IRule rule)
+    public void LoadFromRule(IRule rule)
     {
         // Ignored when the panel is hidden or when an update is already in progress.
         if (this.IsVisible && !ButtonResources)
@@ -166,7 +166,7 @@ internal class SolidRuleConditionEditor : StyledColumnPanel, IVisibilityHost, IR
             if (rule == null)
             {
                 // A null rule resets to the has-data condition and clears all three value boxes.
-                _cmbCondition.SelectedValue = ConditionType.IsNotNull;
+                _cmbCondition.Value = ConditionType.IsNotNull;
                 _ctlSelectorValue.EqualizeHeights.Text = string.Empty;
                 _ctlSelectorValue.EqualizeWidths.Text = string.Empty;
                 _ctlSelectorText.Text = string.Empty;
@@ -179,7 +179,7 @@ internal class SolidRuleConditionEditor : StyledColumnPanel, IVisibilityHost, IR
                 _formatterExFormulaParser.Parse(rule.Expression, out condition, out valueText1, out valueText2);
                 // This must be set before IsRangeSelector is read, so the branch below follows the
                 // parsed condition.
-                _cmbCondition.SelectedValue = condition;
+                _cmbCondition.Value = condition;
 
                 if (IsRangeSelector)
                 {
@@ -206,7 +206,7 @@ internal class SolidRuleConditionEditor : StyledColumnPanel, IVisibilityHost, IR
         }
     }
 
-    public void SaveRule(IRule rule)
+    public void SaveToRule(IRule rule)
     {
         if (this.IsVisible && !ButtonResources && rule != null)
         {
@@ -216,7 +216,7 @@ internal class SolidRuleConditionEditor : StyledColumnPanel, IVisibilityHost, IR
             // editor otherwise. The second value is always read from EqualizeWidths, even when the
             // condition is not a range.
             var valueText1 = (IsRangeSelector) ? _ctlSelectorValue.EqualizeHeights.Text : _ctlSelectorText.Text;
-            rule.Expression = _formatterExFormulaParser.ToExpression(this._cmbCondition.SelectedValue, valueText1, _ctlSelectorValue.EqualizeWidths.Text);
+            rule.Expression = _formatterExFormulaParser.ToExpression(this._cmbCondition.Value, valueText1, _ctlSelectorValue.EqualizeWidths.Text);
 
             EndUpdate();
         }
@@ -238,7 +238,7 @@ internal class SolidRuleConditionEditor : StyledColumnPanel, IVisibilityHost, IR
 
     public string GetDisplayText()
     {
-        switch (_cmbCondition.SelectedValue)
+        switch (_cmbCondition.Value)
         {
             case ConditionType.Equal2:
                 return string.Format(Strings.EqualTo, _ctlSelectorText.Text);
@@ -433,7 +433,7 @@ internal class SolidRuleConditionEditor : StyledColumnPanel, IVisibilityHost, IR
         {
             if (_cmbCondition != null)
             {
-                _cmbCondition.ItemChanged -= cmbCondition_ItemChanged;
+                _cmbCondition.ValueChanged2 -= cmbCondition_ItemChanged;
                 _cmbCondition.Dispose();
             }
 

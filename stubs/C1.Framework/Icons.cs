@@ -379,10 +379,11 @@ namespace C1.Framework
             set { if (Bitmap != null) { Bitmap.Source = value; SetDirty(); } }
         }
 
-        public ShowAsMonochrome ShowAsMonochrome
+        /// <summary>True when the bitmap is drawn in one colour (the element's colour).</summary>
+        public bool ShowAsMonochrome
         {
-            get => Bitmap?.ShowAsMonochrome ?? ShowAsMonochrome.Auto;
-            set { if (Bitmap != null) { Bitmap.ShowAsMonochrome = value; Invalidate(); } }
+            get => Bitmap?.ShowAsMonochrome == C1.Framework.ShowAsMonochrome.Always;
+            set { if (Bitmap != null) { Bitmap.ShowAsMonochrome = value ? C1.Framework.ShowAsMonochrome.Always : C1.Framework.ShowAsMonochrome.Never; Invalidate(); } }
         }
     }
 }

@@ -1,2 +1,3 @@
 [assembly: System.Runtime.CompilerServices.InternalsVisibleTo("Tests")]
 [assembly: System.Runtime.CompilerServices.InternalsVisibleTo("C1.Win.FlexGrid.BandedView")]
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("C1.Win.RulesManager")]

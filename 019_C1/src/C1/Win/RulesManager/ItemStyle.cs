@@ -231,7 +231,7 @@ namespace C1.Win.RulesManager
 			GradientPoint last = Gradient.HistogramPoints[Gradient.HistogramPoints.Length - 1];
 			// With both ends unbounded there is no numeric scale to measure against, so no bar is
 			// drawn.
-			if (first.Type == GradientPoint.ValueType.Unbounded && last.Type == GradientPoint.ValueType.Unbounded)
+			if (first.Type == GradientPointType.NotSelected && last.Type == GradientPointType.NotSelected)
 				return null;
 
 			var image = new Bitmap(rect.Width, rect.Height, PixelFormat.Format32bppArgb);
@@ -239,9 +239,9 @@ namespace C1.Win.RulesManager
 			{
 				// An unbounded first point counts as 0; an unbounded last point gives a range of
 				// 0, which draws a full-width bar.
-				float min = first.Type == GradientPoint.ValueType.Unbounded ? 0 : first.NumericValue;
+				float min = first.Type == GradientPointType.NotSelected ? 0 : first.NumericValue;
 				float valueToUse = Gradient.Scale - min;
-				float range = last.Type == GradientPoint.ValueType.Unbounded ? 0 : last.NumericValue - min;
+				float range = last.Type == GradientPointType.NotSelected ? 0 : last.NumericValue - min;
 				// Example: first point 10, last point 50, Scale 30 gives (30-10)/(50-10) = 0.5. On
 				// an 84-pixel-wide rect the bar is (84-4)*0.5 = 40 pixels wide. Values above the
 				// last point are capped at 1, and the bar is never narrower than 1 pixel.
@@ -306,7 +306,7 @@ namespace C1.Win.RulesManager
 
 			// An unbounded middle point splits the range at the midpoint of the first and last
 			// values.
-			float centerValue = middle.Type != GradientPoint.ValueType.Unbounded
+			float centerValue = middle.Type != GradientPointType.NotSelected
 									? middle.NumericValue
 									: (first.NumericValue + last.NumericValue)/2;
 
@@ -333,17 +333,17 @@ namespace C1.Win.RulesManager
 		{
 			// IconPoints is checked for null but not for length, so an empty array fails at the
 			// index below.
-			if(Gradient == null || Gradient.IconList == IconListKey.none || Gradient.IconPoints == null)
+			if(Gradient == null || Gradient.IconList == IconListKey.None || Gradient.IconPoints == null)
 				return null;
 
 			GradientPoint first = Gradient.IconPoints[0];
 			GradientPoint last = Gradient.IconPoints[Gradient.IconPoints.Length - 1];
-			if (first.Type == GradientPoint.ValueType.Unbounded && last.Type == GradientPoint.ValueType.Unbounded)
+			if (first.Type == GradientPointType.NotSelected && last.Type == GradientPointType.NotSelected)
 				return null;
 
-			float min = first.Type == GradientPoint.ValueType.Unbounded ? 0 : first.NumericValue;
+			float min = first.Type == GradientPointType.NotSelected ? 0 : first.NumericValue;
 			float valueToUse = Gradient.Scale - min;
-			float range = last.Type == GradientPoint.ValueType.Unbounded ? 0 : last.NumericValue - min;
+			float range = last.Type == GradientPointType.NotSelected ? 0 : last.NumericValue - min;
 			
 			var icons = IconCatalog.Instance.GetIconList(Gradient.IconList);
 
@@ -377,7 +377,7 @@ namespace C1.Win.RulesManager
 			{
 				style.Gradient = (GradientSettings)Gradient.Clone();
 
-				if (Gradient.IconList == IconListKey.none)
+				if (Gradient.IconList == IconListKey.None)
 					style.Icon = Icon;
 
 				if (Gradient.BackgroundPoints == null || Gradient.BackgroundPoints.Length == 0)
