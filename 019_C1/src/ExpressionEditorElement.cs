@@ -273,7 +273,7 @@ internal class ExpressionEditorElement : StyledRowPanel, ITextRuleEditor, IStyle
         }
         // Height of one line in the current font plus 2 pixels, then DPI-scaled; the element adds
         // margins, padding and border on top.
-        var height = DrawingHelpers.DpiScaling.ScaleInt(TextRenderer.MeasureText("TestText", this.Style.Font).Height + 2);
+        var height = DrawingHelpers.DpiScaling.ScaleInt(TextRenderer.MeasureText("TestText", this.Style.Font ?? Control.DefaultFont).Height + 2);
         this.expressionEditor.Height = height;
         this.Height = height + Style.Margins.Height + Style.Padding.Height + Style.Border.Height;
     }

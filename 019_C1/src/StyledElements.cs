@@ -461,6 +461,9 @@ internal abstract class BoundButton<T> : StyledButton, IValueEditor<T>, IDisposa
         {
             _editor = CreateEditor();
             _editor.VisibleChanged += OnEditorVisibleChanged;
+            // The drop-down shows its values in the font of the control it drops from.
+            if (_editor is ToolStripDropDown dropDown && dropDown.Items[0] is ToolStripControlHost host && HostControl != null)
+                host.Control.Font = HostControl.Font;
             if (CurrentStyles != null)
                 (_editor as ElementDropDown)?.ApplyStyles(CurrentStyles);
         }

@@ -319,7 +319,12 @@ namespace C1.Framework
         Color _color = Color.Empty;
 
         public IconElement() { }
-        public IconElement(C1Icon icon) { _icon = icon; }
+        /// <summary>An element of the icon's size (until laid out at the host DPI).</summary>
+        public IconElement(C1Icon icon)
+        {
+            _icon = icon;
+            if (icon != null) SetBoundsCore(new Rectangle(Point.Empty, icon.Size), false);
+        }
         public IconElement(C1Icon icon, Style style) : base(style) { _icon = icon; }
 
         /// <summary>An element showing the icon (a path icon element for path icons).</summary>

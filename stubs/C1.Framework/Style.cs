@@ -79,7 +79,9 @@ namespace C1.Framework
 
         internal void Set<T>(string key, T value)
         {
-            if (_values.TryGetValue(key, out object old) && Equals(old, value)) return;
+            // A disposable value (font, brush, image) is kept only when it is the same object: an equal
+            // one may replace one that its owner disposes.
+            if (_values.TryGetValue(key, out object old) && (old is IDisposable ? ReferenceEquals(old, value) : Equals(old, value))) return;
             _values[key] = value;
             OnStyleChanged(EventArgs.Empty);
         }
