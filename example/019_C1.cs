@@ -88,18 +88,19 @@ namespace Example
                     e.CellStyle.Alignment = (DataGridViewContentAlignment)Enum.Parse(typeof(DataGridViewContentAlignment), style.TextAlignment.ToString());
             }
 
-            // Border, histogram bar and icon are drawn over the painted cell.
+            // The histogram bar is drawn under the text, the icon and border over the cell.
             protected override void OnCellPainting(DataGridViewCellPaintingEventArgs e)
             {
                 base.OnCellPainting(e);
                 if (e.RowIndex < 0 || e.ColumnIndex < 0 || !_styles.TryGetValue(new Point(e.ColumnIndex, e.RowIndex), out IItemStyle style) || style == null)
                     return;
-                e.Paint(e.ClipBounds, DataGridViewPaintParts.All);
+                e.Paint(e.ClipBounds, DataGridViewPaintParts.All & ~DataGridViewPaintParts.ContentForeground);
                 Rectangle r = e.CellBounds;
                 Image bar = (style as ItemStyle)?.GetHistogramImage(new Rectangle(0, 0, r.Width, r.Height));
                 if (bar != null)
                     using (bar)
                         e.Graphics.DrawImage(bar, r.Location);
+                e.PaintContent(e.ClipBounds);
                 if (style.Icon != null)
                     e.Graphics.DrawImage(style.Icon, r.X + 2, r.Y + (r.Height - 16) / 2, 16, 16);
                 if (!style.BorderColor.IsEmpty)

@@ -236,6 +236,7 @@ internal class StyledButton : StyledRowPanel, IRuleEditorSurface, IAccessibleIte
 {
     private readonly TextElement _text;
     private AccessibleObject _accessibleObject;
+    private bool _pressedState;
     private bool _pressedBeforeMouse;
 
     public StyledButton(EditorMode mode, string text)
@@ -319,9 +320,13 @@ internal class StyledButton : StyledRowPanel, IRuleEditorSurface, IAccessibleIte
     protected override void OnStateChanged(ElementFlags flags)
     {
         base.OnStateChanged(flags);
-        bool wasPressed = (flags & ElementFlags.Pressed) != 0;
-        if (wasPressed != IsPressed && HostView?.CapturedElement == this)
-            _pressedBeforeMouse = wasPressed;
+        if (HostView?.CapturedElement != this)
+            _pressedState = IsPressed;
+    }
+
+    public override void OnMouseDown(MouseEventArgs e)
+    {
+        _pressedBeforeMouse = _pressedState;
     }
 
     public override void OnMouseUp(MouseEventArgs e)

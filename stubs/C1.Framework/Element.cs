@@ -399,10 +399,10 @@ namespace C1.Framework
                 {
                     var ds = new DynamicStyle(s, RightToLeft);
                     _renderStyle = ds;
-                    if (s.Owner is Element owner) owner.UpdateStyle(ds, this);
-                    else
-                        for (Element e = this; e != null; e = e._parent)
-                            if (e.UpdateStyle(ds, this)) break;
+                    // The owner of the style adjusts it, else the nearest of the owner's (or this element's)
+                    // ancestors that handles it.
+                    for (Element e = s.Owner as Element ?? this; e != null; e = e._parent)
+                        if (e.UpdateStyle(ds, this)) break;
                 }
                 else _renderStyle = s;
                 return _renderStyle;
