@@ -229,9 +229,12 @@ namespace C1.Win.RulesManager
 						// Ranges that were loaded replace the existing ones; an empty AppliesTo
 						// element keeps them.
 						AppliesTo.Clear();
+						XmlSerializer rangeXmlSerializer;
+						// A range read leaves the reader on the node after it, which is read only when no
+						// range was.
 						do
 						{
-							XmlSerializer rangeXmlSerializer = null;
+							rangeXmlSerializer = null;
 							// The element name picks the concrete range type, and unknown names
 							// are skipped.
 							switch (reader.Name)
@@ -248,7 +251,7 @@ namespace C1.Win.RulesManager
 							}
 							if (rangeXmlSerializer != null)
 								AppliesTo.Add((IItemRange)rangeXmlSerializer.Deserialize(range));
-						} while (range.Read());
+						} while (rangeXmlSerializer != null && !range.EOF || range.Read());
 					}
 				}
 				else

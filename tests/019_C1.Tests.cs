@@ -1,0 +1,399 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Data;
+using System.Drawing;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Resources;
+using System.Windows.Forms;
+using System.Xml.Serialization;
+using C1.Win.CoditionalFormatting;
+using C1.Win.RulesManager;
+using C1.Win.RulesManager.Localization;
+using C1.Win.RulesManager.Styles;
+using Xunit;
+using Rule = C1.Win.RulesManager.Rule;
+
+// Part 019: the rules manager's jobs on the classes C1RulesManager builds behind the licence check of
+// the expression editor it hosts: the rule engine (FormattingRuleManager) attached to a view, the rule
+// list, the toolbar and gradient editor, the styles and strings, and the XML of the model.
+public class RulesManagerTests
+{
+    // A view of a table's rows, as the start's grid is: each cell asks the rules for its style.
+    sealed class TableView : IFormattableView
+    {
+        public readonly DataTable Table = new DataTable();
+        public event EventHandler<ItemFormattingEventArgs> ItemFormatting;
+        public event ListChangedEventHandler DataChanged;
+
+        public TableView(params int[] quantities)
+        {
+            Table.Columns.Add("Product", typeof(string));
+            Table.Columns.Add("Qty", typeof(int));
+            foreach (int q in quantities)
+                Table.Rows.Add("P" + q, q);
+            Table.DefaultView.ListChanged += (s, e) => DataChanged?.Invoke(this, e);
+        }
+
+        public IEnumerable<string> GetFieldNames() => Table.Columns.Cast<DataColumn>().Select(c => c.ColumnName);
+        public int GetItemCount() => Table.DefaultView.Count;
+        public object GetValue(int item, string field) => Table.DefaultView[item][field];
+        public void UpdateView() { }
+
+        public IItemStyle Format(int item, string field)
+        {
+            var e = new ItemFormattingEventArgs(item, field);
+            ItemFormatting?.Invoke(this, e);
+            return e.Style;
+        }
+    }
+
+    static Rule NewRule(string expression, string range, ItemStyle style, bool stopIfTrue = false)
+    {
+        var rule = new Rule { Expression = expression, Style = style, StopIfTrue = stopIfTrue };
+        Assert.True(rule.AppliesTo.SetRange(range));
+        return rule;
+    }
+
+    static FormattingRuleManager Engine(TableView view, params IRule[] rules)
+    {
+        var engine = new FormattingRuleManager();
+        engine.Rules.AddRange(rules);
+        engine.Attach(view);
+        return engine;
+    }
+
+    static GradientPoint Point(GradientPointType type, Color color, float value = 0) => new GradientPoint(type) { Value = value, Color = color };
+
+    // ---------------------------------------------------------------- job 1: rules apply
+
+    [Fact]
+    public void RulesApply_OnlyCellsOfTheRangeWhoseValueMatchesTakeTheStyle()
+    {
+        var view = new TableView(5, 25);
+        Engine(view, NewRule("[CurrentValue] > 20", "[Qty]", new ItemStyle { BackColor = Color.Red, FontStyle = FontStyle.Bold }));
+
+        IItemStyle matched = view.Format(1, "Qty");
+        Assert.Equal(Color.Red.ToArgb(), matched.BackColor.ToArgb());
+        Assert.Equal(FontStyle.Bold, matched.FontStyle);
+        Assert.Null(view.Format(0, "Qty"));
+        Assert.Null(view.Format(1, "Product"));
+    }
+
+    [Fact]
+    public void Merge_AnEarlierRuleWinsEachColourAndFontStylesAddUp_StopIfTrueEndsThePass()
+    {
+        var view = new TableView(30);
+        var first = NewRule("[Qty] > 10", "", new ItemStyle { BackColor = Color.Red, FontStyle = FontStyle.Bold });
+        var second = NewRule("[Qty] > 20", "", new ItemStyle { BackColor = Color.Blue, ForeColor = Color.Green, FontStyle = FontStyle.Italic });
+        var engine = Engine(view, first, second);
+
+        IItemStyle merged = view.Format(0, "Qty");
+        Assert.Equal(Color.Red.ToArgb(), merged.BackColor.ToArgb());
+        Assert.Equal(Color.Green.ToArgb(), merged.ForeColor.ToArgb());
+        Assert.Equal(FontStyle.Bold | FontStyle.Italic, merged.FontStyle);
+
+        first.StopIfTrue = true;
+        Assert.True(view.Format(0, "Qty").ForeColor.IsEmpty);
+
+        engine.Rules.IncreasePriority(second);
+        Assert.Equal(Color.Blue.ToArgb(), view.Format(0, "Qty").BackColor.ToArgb());
+    }
+
+    [Fact]
+    public void Merge_AGradientOfALaterRuleIsCopiedAndPlacedOnItsRange()
+    {
+        var view = new TableView(10, 20, 30);
+        var solid = NewRule("=true", "[Qty]", new ItemStyle { ForeColor = Color.Navy });
+        var gradient = NewRule("=true", "[Qty]", new ItemStyle
+        {
+            Gradient = new GradientSettings
+            {
+                BackgroundPoints = new[] { Point(GradientPointType.MinValue, Color.White), Point(GradientPointType.NotSelected, Color.Empty), Point(GradientPointType.MaxValue, Color.Red) }
+            }
+        });
+        Engine(view, solid, gradient);
+
+        IItemStyle top = view.Format(2, "Qty");
+        Assert.Equal(Color.Navy.ToArgb(), top.ForeColor.ToArgb());
+        Assert.Equal(Color.Red.ToArgb(), top.BackColor.ToArgb());
+        Assert.NotEqual(Color.Red.ToArgb(), view.Format(1, "Qty").BackColor.ToArgb());
+    }
+
+    [Fact]
+    public void Rules_DisabledAndIncompleteRulesAreSkipped_DataChangesRemeasureTheRange()
+    {
+        var view = new TableView(10, 20);
+        var disabled = NewRule("=true", "", new ItemStyle { BackColor = Color.Red });
+        disabled.Enabled = false;
+        var noStyle = NewRule("=true", "", null);
+        var gradient = NewRule("=true", "[Qty]", new ItemStyle
+        {
+            Gradient = new GradientSettings { BackgroundPoints = new[] { Point(GradientPointType.MinValue, Color.White), Point(GradientPointType.MaxValue, Color.Blue) } }
+        });
+        Engine(view, disabled, noStyle, gradient);
+        Assert.Equal(Color.Blue.ToArgb(), view.Format(1, "Qty").BackColor.ToArgb());
+
+        view.Table.Rows.Add("P40", 40);
+        Assert.NotEqual(Color.Blue.ToArgb(), view.Format(1, "Qty").BackColor.ToArgb());
+        Assert.Equal(Color.Blue.ToArgb(), view.Format(2, "Qty").BackColor.ToArgb());
+    }
+
+    [Fact]
+    public void Attach_AnyViewCanAttachButOnlyAnAttachedOneIsAttached()
+    {
+        var view = new TableView(1);
+        var engine = new FormattingRuleManager();
+        Assert.True(engine.CanAttach(view));
+        Assert.False(engine.IsAttached(view));
+        engine.Attach(view);
+        Assert.True(engine.IsAttached(view));
+        Assert.Contains("Qty", engine.FieldNames);
+        engine.Detach(view);
+        Assert.False(engine.IsAttached(view));
+    }
+
+    [Theory]
+    [InlineData("[Qty]", 3, "Qty", true)]
+    [InlineData("[Qty]", 3, "Product", false)]
+    [InlineData("1:2", 2, "Product", true)]
+    [InlineData("1:2", 3, "Qty", false)]
+    [InlineData("0:1:[Qty]", 1, "Qty", true)]
+    [InlineData("0:1:[Qty]", 1, "Product", false)]
+    public void Ranges_TheTextOfARangeSaysWhichCellsItCovers(string text, int item, string field, bool inRange)
+    {
+        var ranges = new C1.Win.RulesManager.Model.ItemRangeCollection();
+        Assert.True(ranges.SetRange(text));
+        Assert.Equal(inRange, ranges.Any(r => r.IsInRange(item, field)));
+        Assert.Equal(text, ranges.ToString());
+    }
+
+    [Fact]
+    public void Ranges_TextThatNamesNoFieldIsRefusedAndKeepsTheRanges()
+    {
+        var ranges = new C1.Win.RulesManager.Model.ItemRangeCollection();
+        ranges.SetRange("[Qty]");
+        Assert.False(ranges.SetRange("Qty"));
+        Assert.Equal("[Qty]", ranges.ToString());
+    }
+
+    [Theory]
+    [InlineData("GreaterThan2", "5", "", "[CurrentValue]>5")]
+    [InlineData("Between", "1", "9", "Iif([CurrentValue]>=1,[CurrentValue]<=9,false)")]
+    [InlineData("IsNull", "", "", "IsNull([CurrentValue])")]
+    public void Conditions_AConditionIsWrittenAsAnExpressionAndReadBack(string condition, string value, string value2, string expression)
+    {
+        var type = (ConditionType)Enum.Parse(typeof(ConditionType), condition);
+        var formatter = new FilterFormatter { ColumnName = "CurrentValue" };
+        Assert.Equal(expression, formatter.ToExpression(type, value, value2));
+        formatter.Parse(expression, out ConditionType parsed, out string v1, out string _);
+        Assert.Equal(type, parsed);
+        if (type != ConditionType.Between)
+            Assert.Equal(value, v1);
+    }
+
+    [Fact]
+    public void Conditions_WrittenConditionsMatchTheirCells()
+    {
+        var view = new TableView(0, 4, 12);
+        var formatter = new FilterFormatter { ColumnName = "CurrentValue" };
+        Engine(view, NewRule(formatter.ToExpression(ConditionType.Between, "1", "9"), "[Qty]", new ItemStyle { BackColor = Color.Red }),
+            NewRule(formatter.ToExpression(ConditionType.StartsWith, "\"P1\"", null), "[Product]", new ItemStyle { BackColor = Color.Blue }));
+        Assert.Null(view.Format(0, "Qty"));
+        Assert.NotNull(view.Format(1, "Qty"));
+        Assert.Null(view.Format(2, "Qty"));
+        Assert.NotNull(view.Format(2, "Product"));
+        Assert.Null(view.Format(1, "Product"));
+    }
+
+    // ---------------------------------------------------------------- job 2: the rules UI
+
+    static List<RuleItem> Rows(RulesPanel panel) => panel.GetRuleElements().Cast<RuleItem>().ToList();
+
+    static RuleActionBar Actions(RuleItem row) => (RuleActionBar)row.Children.ToArray().Single(c => c is RuleActionBar);
+
+    static void Click(IRuleEditorSurface button) => ((StyledButton)button).OnClick(EventArgs.Empty);
+
+    [Fact]
+    public void RuleList_ShowsTheRules_ItsButtonsReorderEnableAndRemoveThem()
+    {
+        var engine = new FormattingRuleManager();
+        var a = new Rule { Name = "A", Expression = "=true", Style = new ItemStyle() };
+        var b = new Rule { Name = "B", Expression = "=true", Style = new ItemStyle() };
+        engine.Rules.AddRange(new[] { a, b });
+        var panel = new RulesPanel(engine);
+
+        Click(Actions(Rows(panel)[1]).MoveUpButton);
+        panel.Rebuild();
+        Assert.Equal(new IRule[] { b, a }, engine.Rules.ToArray());
+        Assert.Equal(b, Rows(panel)[0].Rule);
+
+        var toggle = (CheckBoxToggle)Rows(panel)[1].Children[0];
+        toggle.OnClick(EventArgs.Empty);
+        Assert.False(a.Enabled);
+
+        Click(Actions(Rows(panel)[0]).DeleteButton);
+        panel.Rebuild();
+        Assert.Equal(new IRule[] { a }, engine.Rules.ToArray());
+        Assert.Single(Rows(panel));
+    }
+
+    [Fact]
+    public void Editor_GradientPointsAndToolbarWriteTheRule()
+    {
+        var rule = new Rule { Style = new ItemStyle() };
+        var gradient = new GradientRuleCondition();
+        gradient.SaveToRule(rule);
+        Assert.Equal("=true", rule.Expression);
+        Assert.Equal(new[] { GradientPointType.MinValue, GradientPointType.NotSelected, GradientPointType.MaxValue }, rule.Style.Gradient.BackgroundPoints.Select(p => p.Type).ToArray());
+
+        var toolbar = new FormatToolbar { RuleType = RuleTypes.Gradient };
+        toolbar.ApplyViewOptions(new ViewOptions());
+        toolbar.HistogramColor = Color.Blue;
+        toolbar.IconListMode = IconListKey.Star;
+        toolbar.SaveToRule(rule);
+        Assert.Equal(Color.Blue.ToArgb(), rule.Style.Gradient.HistogramColor.ToArgb());
+        Assert.Equal(IconListKey.Star, rule.Style.Gradient.IconList);
+        Assert.Same(rule.Style.Gradient.BackgroundPoints, rule.Style.Gradient.IconPoints);
+        Assert.Equal(3, IconCatalog.Instance.GetIconList(IconListKey.Star).Count(i => i != null));
+    }
+
+    [Fact]
+    public void Buttons_AToggleFlipsOnEachClick_ARadioStaysPressed_APushDoesNot()
+    {
+        var toggle = new CheckBoxToggle();
+        var types = new RuleTypePanel();
+        var solid = (StyledButton)types.Children[0];
+        var gradient = (StyledButton)types.Children[1];
+        var push = new ExpressionPickerButton(IconExtensions.ToSquarePathIcon(IconCatalog.Instance.TooltipCaption, 18));
+        int clicks = 0;
+        push.Click += (s, e) => clicks++;
+        foreach (var button in new StyledButton[] { toggle, gradient, push })
+            button.OnClick(EventArgs.Empty);
+        Assert.True(toggle.IsPressed);
+        Assert.Equal((RuleTypes.Gradient, true, false), (types.Type, gradient.IsPressed, solid.IsPressed));
+        Assert.False(push.IsPressed);
+        Assert.Equal(1, clicks);
+        toggle.OnClick(EventArgs.Empty);
+        gradient.OnClick(EventArgs.Empty);
+        Assert.False(toggle.IsPressed);
+        Assert.True(gradient.IsPressed);
+    }
+
+    [Fact]
+    public void ColorButton_APickedSwatchBecomesItsValue()
+    {
+        var button = new ColorButton(IconExtensions.ToSquarePathIcon(IconCatalog.Instance.ApplyCaption, 16));
+        int changes = 0;
+        button.ValueChanged2 += (s, e) => changes++;
+        var selector = (ColorSelector)button.ValueElement;
+        var palette = (ColorPalettePicker)selector.Children[1];
+        var swatch = (ColorSwatch)palette.Children[11];
+        swatch.OnClick(EventArgs.Empty);
+        Assert.Equal(swatch.Value.ToArgb(), button.Value.ToArgb());
+        Assert.Equal(1, changes);
+        button.Value = Color.FromArgb(1, 2, 3);
+        Assert.True(selector.Contains(Color.FromArgb(1, 2, 3)));
+    }
+
+    // ---------------------------------------------------------------- job 3: XML
+
+    static T RoundTrip<T>(T value)
+    {
+        var serializer = new XmlSerializer(typeof(T));
+        var writer = new StringWriter();
+        serializer.Serialize(writer, value);
+        return (T)serializer.Deserialize(new StringReader(writer.ToString()));
+    }
+
+    [Fact]
+    public void Xml_RulesWithRangesStylesAndGradientsAndTheViewOptionsRoundTrip()
+    {
+        var rule = new Rule { Name = "Large", Expression = "[Qty] > 20", StopIfTrue = true, Enabled = false };
+        Assert.True(rule.AppliesTo.SetRange("[Qty];1:3;0:2:[Product]"));
+        rule.Style = new ItemStyle
+        {
+            FontStyle = FontStyle.Bold | FontStyle.Underline,
+            TextAlignment = ContentAlignment.MiddleRight,
+            ForeColor = Color.Red,
+            BorderColor = Color.Blue,
+            Gradient = new GradientSettings
+            {
+                HistogramColor = Color.Green,
+                IsGradientHistogram = true,
+                IconList = IconListKey.Flag,
+                BackgroundPoints = new[] { Point(GradientPointType.Numeric, Color.White, 5), Point(GradientPointType.Percent, Color.Black, 50) }
+            }
+        };
+
+        Rule copy = RoundTrip(rule);
+        Assert.Equal(("Large", "[Qty] > 20", true, false), (copy.Name, copy.Expression, copy.StopIfTrue, copy.Enabled));
+        Assert.Equal("[Qty];1:3;0:2:[Product]", copy.AppliesTo.ToString());
+        Assert.Equal(FontStyle.Bold | FontStyle.Underline, copy.Style.FontStyle);
+        Assert.Equal(ContentAlignment.MiddleRight, copy.Style.TextAlignment);
+        Assert.Equal(Color.Red.ToArgb(), copy.Style.ForeColor.ToArgb());
+        Assert.Equal(Color.Blue.ToArgb(), copy.Style.BorderColor.ToArgb());
+        var gradient = copy.Style.Gradient;
+        Assert.Equal((Color.Green.ToArgb(), true, IconListKey.Flag), (gradient.HistogramColor.ToArgb(), gradient.IsGradientHistogram, gradient.IconList));
+        Assert.Equal(new[] { (GradientPointType.Numeric, 5f), (GradientPointType.Percent, 50f) }, gradient.BackgroundPoints.Select(p => (p.Type, p.Value)));
+
+        var options = RoundTrip(new ViewOptions { AllowedRules = RuleTypes.Gradient, IsHeaderVisible = false, PopupPlacement = PopupPlacement.Picker });
+        Assert.Equal((RuleTypes.Gradient, false, PopupPlacement.Picker), (options.AllowedRules, options.IsHeaderVisible, options.PopupPlacement));
+    }
+
+    [Fact]
+    public void Xml_AnIconOfAStyleIsKeptAsItsImage()
+    {
+        var icon = new Bitmap(4, 4);
+        icon.SetPixel(1, 2, Color.Red);
+        var copy = RoundTrip(new ItemStyle { Icon = icon });
+        Assert.Equal(Color.Red.ToArgb(), ((Bitmap)copy.Icon).GetPixel(1, 2).ToArgb());
+    }
+
+    // ---------------------------------------------------------------- job 4: styles, strings
+
+    sealed class Texts : ResourceManager
+    {
+        readonly Dictionary<string, string> _texts;
+        public Texts(Dictionary<string, string> texts) { _texts = texts; }
+        public override string GetString(string name, CultureInfo culture) => _texts.TryGetValue(name, out string s) ? s : null;
+    }
+
+    [Fact]
+    public void Styles_TheThemeStylesTheRuleRowsAndAChangeIsAnnounced()
+    {
+        var source = new IThemeSource(new Control());
+        var styles = (RulesManagerStyles)source.CurrentTheme;
+        var engine = new FormattingRuleManager();
+        engine.Rules.Add(new Rule { Name = "A", Expression = "=true", Style = new ItemStyle() });
+        var panel = new RulesPanel(engine);
+        panel.ApplyStyles(styles);
+        RuleItem row = Rows(panel)[0];
+        Assert.Equal(SystemColors.ControlLight.ToArgb(), row.Style.Hot.BackColor.ToArgb());
+
+        var changes = new List<string>();
+        source.PropertyChanged += (s, e) => changes.Add(e.PropertyName);
+        styles.Rules.Hot.BackColor = Color.Orange;
+        Assert.NotEmpty(changes);
+        panel.ApplyStyles(styles);
+        Assert.Equal(Color.Orange.ToArgb(), row.Style.Hot.BackColor.ToArgb());
+    }
+
+    [Fact]
+    public void Strings_TextsComeFromTheResourcesAHostSets()
+    {
+        try
+        {
+            Strings.ResourceManager = new Texts(new Dictionary<string, string> { ["Rules"] = "Regeln", ["ExpressionType.HasData"] = "Hat Daten" });
+            Assert.Equal("Regeln", new RulesHeaderElement().Text);
+            Assert.Equal("Hat Daten", Strings.ExpressionType.HasData);
+            Assert.Equal("Gradient", Strings.Gradient);
+        }
+        finally
+        {
+            Strings.ResourceManager = null;
+        }
+    }
+}
