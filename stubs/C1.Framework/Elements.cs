@@ -18,10 +18,10 @@ namespace C1.Framework
     /// <summary>An element that runs commands (no members are called).</summary>
     public interface ICommandHost { }
 
-    /// <summary>An element reached through a keyboard mnemonic.</summary>
+    /// <summary>An element reached through a keyboard mnemonic; HandleMnemonic is true when it took the key.</summary>
     public interface IMnemonicElement
     {
-        void HandleMnemonic();
+        bool HandleMnemonic();
     }
 
     /// <summary>Something that converts logical (96 DPI) sizes to device units.</summary>
@@ -443,7 +443,7 @@ namespace C1.Framework
             int w = (int)(r.Width * f);
             if (w <= 0) return;
             var fill = RightToLeft ? new Rectangle(r.Right - w, r.Y, w, r.Height) : new Rectangle(r.X, r.Y, w, r.Height);
-            var ps = ProgressStyle;
+            var ps = ResolveStyle(ProgressStyle);
             Painter.FillBackground(g, ps, ps.Margins.Deflate(fill), RightToLeft);
             Painter.DrawBorder(g, ps, ps.Margins.Deflate(fill), RightToLeft);
         }
