@@ -71,7 +71,7 @@ internal class ExpressionEditorElement : StyledRowPanel, ITextRuleEditor, IStyle
             Name = "Expression Picker",
             ToolTipText = Strings.ToolTip.ExpressionButton
         };
-        this.EditorSurface.ValueChanged3 += this.Button_Click;
+        this.EditorSurface.Clicked += this.Button_Click;
         // Every state style gets its own instance so SetInvalid can write the invalid look into
         // each one independently.
         this.Style = new C1.Framework.Style();
@@ -159,7 +159,7 @@ internal class ExpressionEditorElement : StyledRowPanel, ITextRuleEditor, IStyle
 
     public void ApplyEngine()
     {
-        this.expressionEditor.SetCustomEngine(this.ruleHolder.CustomSetVariables, this.ruleHolder.CustomGetVariable);
+        this.expressionEditor.SetCustomEngine(this.ruleHolder.Engine, this.ruleHolder.Lexer);
     }
 
     /// <summary>
@@ -169,7 +169,7 @@ internal class ExpressionEditorElement : StyledRowPanel, ITextRuleEditor, IStyle
     {
         this.isPicking = true;
         string expression = this.Text;
-        if (this.ruleHolder.CustomShowExpressionEditor(ref expression) == DialogResult.OK)
+        if (this.ruleHolder.ShowEditor(ref expression) == DialogResult.OK)
         {
             // The flag must be cleared before assigning, otherwise the Text setter would drop the
             // picked expression.
@@ -273,7 +273,7 @@ internal class ExpressionEditorElement : StyledRowPanel, ITextRuleEditor, IStyle
         }
         // Height of one line in the current font plus 2 pixels, then DPI-scaled; the element adds
         // margins, padding and border on top.
-        var height = DrawingHelpers.DpiScaling.ScaleInt(TextRenderer.MeasureText("TestText", this.Style.Font).Height + 2);
+        var height = DrawingHelpers.DpiScaling.ScaleInt(TextRenderer.MeasureText("TestText", this.Style.Font ?? Control.DefaultFont).Height + 2);
         this.expressionEditor.Height = height;
         this.Height = height + Style.Margins.Height + Style.Padding.Height + Style.Border.Height;
     }
@@ -409,7 +409,7 @@ internal class ExpressionEditorElement : StyledRowPanel, ITextRuleEditor, IStyle
         {
             if (this.EditorSurface != null)
             {
-                this.EditorSurface.ValueChanged3 -= this.Button_Click;
+                this.EditorSurface.Clicked -= this.Button_Click;
             }
 
             if (this.textBox != null)
