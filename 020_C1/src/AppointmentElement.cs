@@ -436,7 +436,7 @@ internal class AppointmentElement : DragPanel, IToolTipElement
 
             BeforeAppointmentTooltipShowEventArgs e = new BeforeAppointmentTooltipShowEventArgs(_appointment, tipText);
 
-            _schedule.Schedule.c(e);
+            _schedule.Schedule.RaiseBeforeAppointmentTooltipShow(e);
             if (e.Cancel)
             {
                 return string.Empty;

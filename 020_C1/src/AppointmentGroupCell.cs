@@ -22,7 +22,7 @@ internal class AppointmentGroupCell : TimeRangePanel
 		// The event may supply a day-specific background; the style is cloned before changing it
 		// so the shared style passed in stays unchanged.
 		BeforeTimeFormatEventArgs e = new BeforeTimeFormatEventArgs(item,start,TimeSpan.FromDays(1),view.Schedule.CalendarInfo.IsWorkingDay(start));
-		view.Schedule.e(e);
+		view.Schedule.RaiseBeforeTimeFormat(e);
 		if (e.Background != System.Drawing.Color.Empty)
 		{
 			stlNormal = stlNormal.Clone();

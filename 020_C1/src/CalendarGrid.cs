@@ -335,7 +335,7 @@ internal class CalendarGrid : GridPanel
 
 		// Handlers may replace the style, so the returned style is the one from the event args.
 		BeforeDayFormatEventArgs e = new BeforeDayFormatEventArgs(dt, ds);
-		owner.Calendar.OnBeforeDayFormat(e);
+		owner.Calendar.RaiseBeforeDayFormat(e);
 		return e.Style;
 	}
 

@@ -220,7 +220,7 @@ internal class CalendarHeaderView : XView
                 else _prev.Image = CurrentTheme.ImagePrevious;
                 if (CurrentTheme.ImageNext == null) _next.Text = CurrentTheme.SymbolNext.ToString();
                 else _next.Image = CurrentTheme.ImageNext;
-                _prev.Incremented = _next.Incremented = CurrentTheme.RoundBrowseButtons;
+                _prev.Circle = _next.Circle = CurrentTheme.RoundBrowseButtons;
             }
 
             if (_navPanel.Visible)

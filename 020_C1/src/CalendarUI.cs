@@ -152,7 +152,7 @@ internal class DayElement : ValueElement, IToolTipElement
 		get
 		{
 			BeforeDayTooltipShowEventArgs e = new BeforeDayTooltipShowEventArgs(Date);
-			_UI.Calendar.OnBeforeDayTooltipShow(e);
+			_UI.Calendar.RaiseBeforeDayTooltipShow(e);
 			// A cancelled event shows no tooltip text.
 			if (e.Cancel)
 			{

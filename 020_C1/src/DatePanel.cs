@@ -956,7 +956,7 @@ internal abstract class DateRangeView : AppointmentPanelBase
 		// that one is already queued, so only one BeginInvoke is pending at a time.
 		if (_movedFrom.HasValue && _invoke == null)
 		{
-			_invoke = this.View.BeginInvoke(new Action(() => {
+			_invoke = this.View.BeginInvoke(new System.Action(() => {
 				// If the start date drifted away from the one remembered at resize, the remembered
 				// date is re-applied so the same weeks stay in view; otherwise only the scroll
 				// position is brought back in line. Both paths clear _movedFrom and _invoke so the

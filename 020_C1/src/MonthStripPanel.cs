@@ -95,7 +95,7 @@ internal class MonthStripPanel : BasePanel
     {
         // Nothing is built until the calendar reports it is ready; the grids then stay empty and
         // code that indexes grids.Values[0] must not run.
-        if (!calendar.ha)
+        if (!calendar.isInitialized)
         {
             return;
         }
@@ -168,7 +168,7 @@ internal class MonthStripPanel : BasePanel
         // every rebuild.
         if (newRange != null && (oldRange == null || oldRange.Start != newRange.Start || oldRange.End != newRange.End))
         {
-            calendar.c(new DateRangeEventArgs(newRange.Start, newRange.End));
+            calendar.RaiseDisplayRangeChanged(new DateRangeEventArgs(newRange.Start, newRange.End));
         }
         SetDirty(true);
     }
@@ -467,7 +467,7 @@ internal class MonthStripPanel : BasePanel
             SelectionRange selectionRange = GetSelectionRange(includeAdjacent: false);
             if (selectionRange != null)
             {
-                calendar.c(new DateRangeEventArgs(selectionRange.Start, selectionRange.End));
+                calendar.RaiseDisplayRangeChanged(new DateRangeEventArgs(selectionRange.Start, selectionRange.End));
             }
             return result;
         }

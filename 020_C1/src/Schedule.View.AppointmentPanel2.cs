@@ -3,6 +3,7 @@ using System.Drawing;
 using System.Windows.Forms;
 using C1.Framework;
 using C1.Framework.Html;
+using HtmlElement = C1.Framework.Html.HtmlElement;
 using C1.Schedule;
 using C1.Win.Schedule;
 

@@ -106,9 +106,9 @@ internal abstract class TimeRulerPanel : GridPanel
 
         if (model is DayView3)
         {
-            return new DayRulerPanel((DayView3)model, days, isClone);
+            return new C1.Win.Schedule.DayRulerPanel((DayView3)model, days, isClone);
         }
-        return new TimelineRulerPanel((TimeLineView2)model, days, isClone);
+        return new C1.Win.Schedule.TimelineRulerPanel((TimeLineView2)model, days, isClone);
     }
 
     private static bool IsWorkTime(DateTime start, DateTime slotEnd, TimeSpan startSpan, TimeSpan endSpan)

@@ -3,7 +3,7 @@ using System.Reflection;
 using System.Windows.Forms;
 using System.ComponentModel;
 using C1.Win.Schedule.Localization;
-using C1.Win.Schedule.Localization.Strings;
+using static C1.Win.Schedule.Localization.Strings;
 
 namespace C1.Schedule.Printing
 {
@@ -94,7 +94,7 @@ namespace C1.Schedule.Printing
 			{
                 // Without a control, or in design mode, only an assigned form is returned and no
                 // assembly is loaded.
-                if (_info.control == null || _info.control.IsDesignMode)
+                if (_info.Scheduler == null || _info.Scheduler.IsDesignMode)
 					return _form;
                 if (InitPreviewAssembly() && _form == null) 
 					_form = Activator.CreateInstance(_previewFormType) as Form;

@@ -5,7 +5,7 @@ using System.Reflection;
 using System.Drawing.Printing;
 using System.Windows.Forms;
 using C1.Win.Schedule.Localization;
-using C1.Win.Schedule.Localization.Strings;
+using static C1.Win.Schedule.Localization.Strings;
 using C1.Win.Schedule.Printing;
 
 namespace C1.Schedule.Printing
@@ -154,7 +154,7 @@ namespace C1.Schedule.Printing
         {
             get
             {
-                if (_info.control == null || _info.control.IsDesignMode)
+                if (_info.Scheduler == null || _info.Scheduler.IsDesignMode)
                     return _c1pdoc;
                 if (InitPdocAssembly() && _c1pdoc == null)
                 {
@@ -189,7 +189,7 @@ namespace C1.Schedule.Printing
 
         private void AddC1PrintDocumentHandler()
         {
-            if (this.C1PrintDocument == null || _info.control == null || _info.control.IsDesignMode)
+            if (this.C1PrintDocument == null || _info.Scheduler == null || _info.Scheduler.IsDesignMode)
                 return;
 
             EventInfo eventInfo = _c1pdocType.GetEvent("DocumentStarting");
@@ -206,7 +206,7 @@ namespace C1.Schedule.Printing
 
         private void RemoveC1PrintDocumentHandler()
         {
-            if (this.C1PrintDocument == null || _info.control == null || _info.control.IsDesignMode)
+            if (this.C1PrintDocument == null || _info.Scheduler == null || _info.Scheduler.IsDesignMode)
                 return;
 
             EventInfo eventInfo = _c1pdocType.GetEvent("DocumentStarting");
@@ -260,7 +260,7 @@ namespace C1.Schedule.Printing
             Application.DoEvents();
 
             if (_parentForm == null)
-                _parentForm = _info.control.FindForm();
+                _parentForm = _info.Scheduler.FindForm();
             if (_parentForm != null)
                 _parentForm.Activated += frm_Activated;
             return created;

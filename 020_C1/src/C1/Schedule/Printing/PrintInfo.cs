@@ -406,17 +406,17 @@ namespace C1.Schedule.Printing
 		#region private
 		private void OnScheduleLoadPrintDataBeforeOptionsForm(System.ComponentModel.CancelEventArgs e)
 		{
-			schedule.OnBeforePrintOptionsForm(this, e);
+			schedule.RaiseBeforeOptionsFormShow(this, e);
 		}
 
 		private void OnScheduleBeforePrint(System.ComponentModel.CancelEventArgs e)
 		{
-			schedule.OnBeforePrint(this, e);
+			schedule.RaiseBeforePrint(this, e);
 		}
 
 		private void OnSchedulePreviewBeforePrint(System.ComponentModel.CancelEventArgs e)
 		{
-			schedule.OnBeforePreview(this, e);
+			schedule.RaiseBeforePrintPreview(this, e);
 		}
 
 		private void doPrint()
@@ -500,7 +500,7 @@ namespace C1.Schedule.Printing
 			_currentStyle.Load(((C1ScheduleStorage)schedule.DataStorage).AppointmentStorage.Appointments, _appointments, start, end, HidePrivateAppointments, info, _selectedCalendar,
 				schedule.SelectedGroupItem == null ? null : schedule.SelectedGroupItem.Owner, schedule.GroupBy,
 				schedule.AppointmentComparison);
-			schedule.OnSchedulePrintStarting(sender, e);
+			schedule.RaisePrintDocumentStarting(sender, e);
 		}
 
 		internal void ApplyStyleRange(PrintStyle style, DateTime start, DateTime end)

@@ -1218,7 +1218,7 @@ namespace C1.Win.Schedule
                 if (!base.DesignMode)
                 {
                     this._schedule.SelectionChanged += new EventHandler<SelectionChangedEventArgs>(_schedule_SelectionChanged);
-                    this._schedule._BoldedDateChanged += new EventHandler(_schedule__BoldedDateChanged);
+                    this._schedule.BoldedDatesChanged += new EventHandler(_schedule__BoldedDateChanged);
                 }
                 else
                 {
@@ -1299,7 +1299,7 @@ namespace C1.Win.Schedule
                     this._schedule.Disposed -= new EventHandler(_schedule_Disposed);
                 }
                 this._schedule.SelectionChanged -= new EventHandler<SelectionChangedEventArgs>(_schedule_SelectionChanged);
-                this._schedule._BoldedDateChanged -= new EventHandler(_schedule__BoldedDateChanged);
+                this._schedule.BoldedDatesChanged -= new EventHandler(_schedule__BoldedDateChanged);
             }
         }
 

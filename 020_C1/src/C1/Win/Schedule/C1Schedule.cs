@@ -2297,7 +2297,7 @@ namespace C1.Win.Schedule
                 else
                 {
                     args.Cancel = true;
-                    if (element is global::ScheduleGroupTabPanel)
+                    if (element is ScheduleGroupTabPanel)
                         args.SelectionType = SelectionType.GroupHeader;
                 }
             }
@@ -2332,7 +2332,7 @@ namespace C1.Win.Schedule
 
             if (element is global::TimeRulerPanel)
             {
-                if (element is global::TimelineRulerPanel)
+                if (element is TimelineRulerPanel)
                     this.AddMenuItem(string.Format(Strings.TimeSpanStrings.Item("OneDay", culture), 1440), "1440", null);
                 this.AddMenuItem(string.Format(Strings.TimeSpanStrings.Item("NHours", culture), 2), "120", null);
                 this.AddMenuItem(string.Format(Strings.ContextMenu.Item("TimeScale", culture), 60), "60", null);

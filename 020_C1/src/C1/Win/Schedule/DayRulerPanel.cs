@@ -25,7 +25,7 @@ namespace C1.Win.Schedule
 
 		internal DayRulerPanel( DayView3 scheduler, List<DateTime> times, bool firstDayColumn ) : base( scheduler, times, 2, 1, firstDayColumn )
 		{
-			this[0,0].Element = new Element( viewContext.g_.TimeRuler );
+			this[0,0].Element = new Element( viewContext.Theme.TimeRuler );
 
 			contentPanel = new GridPanel( 1, 2 );
 			_paneLeft = new UniformGridPanel( times.Count - 1, 1 );
@@ -61,8 +61,8 @@ namespace C1.Win.Schedule
 		internal override void Refresh()
 		{
 			Rectangle pr = viewContext.ScrollableRectangle;
-			String format1 = Utils.ParseTimeFormatIntoTimePattern(viewContext.g_.TimeRuler.Format, calendarInfo.CultureInfo);
-			String format2 = String.IsNullOrEmpty(viewContext.g_.TimeRulerFormat2) ? "" : Utils.ParseTimeFormatIntoTimePattern(viewContext.g_.TimeRulerFormat2, calendarInfo.CultureInfo);
+			String format1 = Utils.ParseTimeFormatIntoTimePattern(viewContext.Theme.TimeRuler.Format, calendarInfo.CultureInfo);
+			String format2 = String.IsNullOrEmpty(viewContext.Theme.TimeRulerFormat2) ? "" : Utils.ParseTimeFormatIntoTimePattern(viewContext.Theme.TimeRulerFormat2, calendarInfo.CultureInfo);
 			bool startPeriod = false;
 			TimeSpan prevTime = TimeSpan.Zero;
 			for ( int j = 0; j < _paneRight.Rows.Count; j ++ )
@@ -185,7 +185,7 @@ namespace C1.Win.Schedule
 
 		internal override void Layout2()
 		{
-			Style s = viewContext.g_.CurrentTime.Clone();
+			Style s = viewContext.Theme.CurrentTime.Clone();
 			s.Border = new Thickness( s.Border.Left, 0, s.Border.Right, s.Border.Bottom );
 			timeText = new TextElement( s );
 			timeText.Left = 3;
@@ -202,10 +202,10 @@ namespace C1.Win.Schedule
 
 		protected override void ApplyFormats()
 		{
-			Style = viewContext.g_.TimeRuler.Clone();
+			Style = viewContext.Theme.TimeRuler.Clone();
 			Thickness th = Style.Padding;
 			Style.Padding = new Thickness( th.Left, 0, th.Right, 0 );
-			primaryStyle = viewContext.g_.TimeRuler.Clone();
+			primaryStyle = viewContext.Theme.TimeRuler.Clone();
 			Thickness bt = primaryStyle.Border;
 			primaryStyle.Padding = new Thickness( 4, th.Top, 4, Math.Max( 0,th.Bottom - 2 ) );
 
@@ -216,7 +216,7 @@ namespace C1.Win.Schedule
 			secondaryStyle.Padding = new Thickness( 2, Math.Max( 0,th.Top - 2 ), 2, th.Bottom );
 			secondaryStyle.VerticalAlignment = Alignment.Center;
 			secondaryStyle.HorizontalAlignment = Alignment.Near;
-			secondaryStyle.Font = viewContext.g_.TimeRulerMinutesFont;
+			secondaryStyle.Font = viewContext.Theme.TimeRulerMinutesFont;
 
 			_bottomStyle = secondaryStyle.Clone();
 			_bottomStyle.Border = new Thickness( 0, bt.Top, bt.Right, bt.Bottom );
@@ -226,7 +226,7 @@ namespace C1.Win.Schedule
 			if ( calendarInfo.TimeScale.Minutes <= 30 )
 				primaryStyle.Border = new Thickness( 0, bt.Top, 0, 0 );
 
-			secondaryStyle.Border = new Thickness( 0, bt.Top, bt.Right, viewContext.g_.ShowMinuteLine || calendarInfo.TimeScale.Minutes > 30 ? 1 : 0 );
+			secondaryStyle.Border = new Thickness( 0, bt.Top, bt.Right, viewContext.Theme.ShowMinuteLine || calendarInfo.TimeScale.Minutes > 30 ? 1 : 0 );
 
 			using ( Graphics g = Graphics.FromHwnd(viewContext.Handle ))
 			{

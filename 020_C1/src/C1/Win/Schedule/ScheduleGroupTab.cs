@@ -4,6 +4,7 @@ using System.Drawing;
 using System.Drawing.Design;
 using C1.Framework;
 using C1.Framework.Html;
+using HtmlElement = C1.Framework.Html.HtmlElement;
 using System.Linq;
 
 // ignore variables inheritance warnings

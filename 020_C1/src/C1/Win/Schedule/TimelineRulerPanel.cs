@@ -32,7 +32,7 @@ namespace C1.Win.Schedule
 			// first column means width of time ruler
 			Columns[0].Width = 10;
 			// add border of the second column
-			Style s = viewContext.g_.TimeLine.Clone();
+			Style s = viewContext.Theme.TimeLine.Clone();
 			s.Border = new Thickness( 0, 0, 2, 1 );
 			s.BackColor = Color.Transparent;
 			s.GradientMode = GradientMode.None;
@@ -56,7 +56,7 @@ namespace C1.Win.Schedule
 			contentPanel[1, 0].Element = _minPane;
 			contentPanel[2, 0].Element = _calendarPane;
 
-			Style timeMinutesStyle = viewContext.g_.TimeLineRuler.Clone();	// style of ruler with minutes
+			Style timeMinutesStyle = viewContext.Theme.TimeLineRuler.Clone();	// style of ruler with minutes
 			timeMinutesStyle.Border = new Thickness( 0 );
 			timeMinutesStyle.Padding = new Thickness( 0 );
 
@@ -88,16 +88,16 @@ namespace C1.Win.Schedule
 			}
 
 			// create calendar
-			string format = viewContext.g_.TimeLine.Format;
+			string format = viewContext.Theme.TimeLine.Format;
 			Style _noneCalendarStyle = _tzStylePrev.Clone();
-			_noneCalendarStyle.ForeColor = viewContext.g_.Today.ForeColor;
-			_noneCalendarStyle.Font = viewContext.g_.Today.Font;
+			_noneCalendarStyle.ForeColor = viewContext.Theme.Today.ForeColor;
+			_noneCalendarStyle.Font = viewContext.Theme.Today.Font;
 
 			Style _calendarCellStyle = _tzStyleCurrent.Clone();
 			_calendarCellStyle.Border = new Thickness( 2, _calendarCellStyle.Border.Top, _calendarCellStyle.Border.Right, _calendarCellStyle.Border.Bottom );
 
 			Style _calendarCellStyle2 = _calendarCellStyle.Clone();
-			_calendarCellStyle2.BackColor = viewContext.g_.Today.BackColor;
+			_calendarCellStyle2.BackColor = viewContext.Theme.Today.BackColor;
 
 			DateTime cal1 = owner.visibleDates[0];
 
@@ -105,7 +105,7 @@ namespace C1.Win.Schedule
 			// Only today's date cell takes the Today colours. The first cell keeps the plain
 			// current style so that it has no 2-pixel left border.
 			if ( cal1 == DateTime.Today )
-				_calendarCellStyle1.BackColor = viewContext.g_.Today.BackColor;
+				_calendarCellStyle1.BackColor = viewContext.Theme.Today.BackColor;
 
 			BasePanel panel = new BasePanel( _calendarCellStyle1 );
 			panel.Children.Add( new TextElement( cal1 == DateTime.Today ? _noneCalendarStyle : _tzStylePrev, cal1.ToString( format, calendarInfo.CultureInfo ) ) );
@@ -125,7 +125,7 @@ namespace C1.Win.Schedule
 		protected override void ApplyFormats()
 		{
 			// create styles
-			primaryStyle = viewContext.g_.TimeLineRuler.Clone();
+			primaryStyle = viewContext.Theme.TimeLineRuler.Clone();
 			primaryStyle.BackColor = Color.Transparent;
 			primaryStyle.GradientMode = GradientMode.None;
 			primaryStyle.BackImage = null;
@@ -147,14 +147,14 @@ namespace C1.Win.Schedule
 			secondaryStyle.HorizontalAlignment = Alignment.Spread;
 
 			// date cell styles
-			_tzStyleCurrent = viewContext.g_.TimeLine.Clone();
+			_tzStyleCurrent = viewContext.Theme.TimeLine.Clone();
 			_tzStyleCurrent.BackColor = Color.Transparent;
 			_tzStyleCurrent.GradientMode = GradientMode.None;
 			_tzStyleCurrent.BackImage = null;
 			_tzStyleCurrent.HorizontalAlignment = Alignment.Near;
 			
-			_tzStyleCurrent.ForeColor = viewContext.g_.TimeLineRuler.ForeColor;
-			_tzStyleCurrent.BorderEdges.Right = _tzStyleCurrent.BorderEdges.Left = viewContext.g_.TimeLineRuler.BorderColor;
+			_tzStyleCurrent.ForeColor = viewContext.Theme.TimeLineRuler.ForeColor;
+			_tzStyleCurrent.BorderEdges.Right = _tzStyleCurrent.BorderEdges.Left = viewContext.Theme.TimeLineRuler.BorderColor;
 			_tzStyleCurrent.Border = new Thickness( bt.Left, 0, bt.Right, 1 );
 			_tzStyleCurrent.Padding = new Thickness( 5, 3, 0, 3 );
 
@@ -164,7 +164,7 @@ namespace C1.Win.Schedule
 			_tzStyleNext = primaryStyle.Clone();
 			_tzStyleNext.Border = new Thickness( 0 );
 			_tzStyleNext.Padding = new Thickness( 0 );
-			_tzStyleNext.Font = viewContext.g_.TimeRulerMinutesFont;
+			_tzStyleNext.Font = viewContext.Theme.TimeRulerMinutesFont;
 			_tzStyleNext.VerticalAlignment = Alignment.Near;
 
 			using ( Graphics g = Graphics.FromHwnd( viewContext.Handle ) )
@@ -201,7 +201,7 @@ namespace C1.Win.Schedule
 			Rectangle pr = viewContext.GetBounds( scrollPanel );
 			if ( pr.Width == 0 ) return;
 
-			String format  = Utils.ParseTimeFormatIntoTimePattern(viewContext.g_.TimeLineRuler.Format, calendarInfo.CultureInfo);
+			String format  = Utils.ParseTimeFormatIntoTimePattern(viewContext.Theme.TimeLineRuler.Format, calendarInfo.CultureInfo);
 			bool startPeriod = false;
 			DateTime lastDay = dates[0].Date;
 			TimeSpan prevTime = TimeSpan.Zero;
@@ -386,7 +386,7 @@ namespace C1.Win.Schedule
 
 		internal override void Layout2()
 		{
-			Style s = viewContext.g_.CurrentTimeVertical;
+			Style s = viewContext.Theme.CurrentTimeVertical;
 			timeText = new TextElement( s );
 			timeText.Top = Rows[0].Top + 3;
 			timeText.Width = 12;

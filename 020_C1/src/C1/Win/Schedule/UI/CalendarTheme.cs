@@ -200,7 +200,7 @@ namespace C1.Win.Schedule.UI
 			{
 				// Registered themes are handed out as unregistered copies, so callers cannot
 				// change the shared instance.
-				if (_themes.Contains(name))
+				if (_themes.ContainsTheme(name))
 					return ((CalendarTheme)_themes[name]).CreateClone();
 			}
 
@@ -340,7 +340,7 @@ namespace C1.Win.Schedule.UI
 				{
 					// Taken out under the old name and added back under the new one, so the
 					// registry stays keyed by current names.
-					_themes.Remove(this);
+					_themes.RemoveTheme(this);
 				}
 				Name = newName;
 				AddTheme(this);
@@ -461,7 +461,7 @@ namespace C1.Win.Schedule.UI
 				ReadXml(xmlReader);
                 // Drops any other registry entry with the same name, so the OnThemeChanged call at
                 // the end registers this instance.
-                Themes.Remove(Name);
+                Themes.RemoveThemeByName(Name);
 				_themeStyle = VisualStyle.Custom;
 				Locked = false;
 				
@@ -508,7 +508,7 @@ namespace C1.Win.Schedule.UI
 			string name = Name;
 			lock (_themes.SyncRoot)
 			{
-				_themes.Remove(name);
+				_themes.RemoveThemeByName(name);
 			}
 			base.Dispose (disposing);
 		}
@@ -521,7 +521,7 @@ namespace C1.Win.Schedule.UI
 			string name = item.Name;
 			lock (_themes.SyncRoot)
 			{
-				if (_themes.Contains(name))
+				if (_themes.ContainsTheme(name))
 				{
 					// An equal entry, or a built-in style, makes this a no-op. A different custom
 					// theme gets a suffix instead, for example "Blue" becomes "Blue_1", then
@@ -529,7 +529,7 @@ namespace C1.Win.Schedule.UI
 					if (_themes[name].Equals(item) || item._themeStyle != VisualStyle.Custom)
 						return;
 					int i = 1;
-					while (_themes.Contains(item.Name))
+					while (_themes.ContainsTheme(item.Name))
 					{
 						item.Name = name + "_" + i.ToString();
 						i++;
@@ -542,7 +542,7 @@ namespace C1.Win.Schedule.UI
 		private static void RemoveTheme(CalendarTheme item)
 		{
 			lock (_themes.SyncRoot)
-				_themes.Remove(item);
+				_themes.RemoveTheme(item);
 			item.DisposeStyles ();
 		}
 		#endregion
