@@ -67,20 +67,20 @@ internal abstract class AppointmentPanelBase : BasePanel
 		{
 			foreach (ColumnPanel2 column in _headers)
 			{
-				if (column.Header.IsSelected)
+				if (column.GroupItem.IsSelected)
 				{
-					date = column.GetInterval();
+					date = column.GetLastSelectedDate();
 					break;
 				}
 			}
 		}
 		if (date.HasValue)
-			_headers[0].SetDate(date.Value);
+			_headers[0].ScrollToDate(date.Value);
 	}
 
 	internal void SetTimeOffset(System.TimeSpan interval)
 	{
-		_headers[0].SetTime(interval);
+		_headers[0].SetTimeOffset(interval);
 	}
 	#endregion
 
@@ -205,8 +205,8 @@ internal abstract class AppointmentPanelBase : BasePanel
 		elements.Clear();
 		foreach (ColumnPanel2 column in _headers)
 		{
-			column.RemoveAppointments(true);
-			column.MarkDirty();
+			column.ClearCells(true);
+			column.ClearItems();
 		}
 	}
 
@@ -216,7 +216,7 @@ internal abstract class AppointmentPanelBase : BasePanel
 	internal void RefreshColumns()
 	{
 		foreach (ColumnPanel2 column in _headers)
-			column.UpdateRows();
+			column.RefreshContent();
 	}
 
 	/// <summary>
@@ -258,7 +258,7 @@ internal abstract class AppointmentPanelBase : BasePanel
 	internal void UpdateColumns()
 	{
 		foreach (ColumnPanel2 column in _headers)
-			column.RefreshAppointments();
+			column.RefreshSelection();
 	}
 
 	internal void RefreshSelectedAppointments()
@@ -277,7 +277,7 @@ internal abstract class AppointmentPanelBase : BasePanel
 	{
 		foreach (ColumnPanel2 column in _headers)
 		{
-			if (!column.Header.IsSelected)
+			if (!column.GroupItem.IsSelected)
 				continue;
 			List<AppointmentElement> list = column[app];
 			// Only the first column whose header is selected is tried; if it holds no element for
@@ -317,7 +317,7 @@ internal abstract class AppointmentPanelBase : BasePanel
 		// a context menu can act on all of it.
 		if (Control.MouseButtons == System.Windows.Forms.MouseButtons.Right && select && selectedAppointments.Contains(element.BoundAppointment))
 			return;
-		_schedule.SelectAppointment(element.BoundAppointment, select, extend);
+		_schedule.UpdateSelection(element.BoundAppointment, select, extend);
 	}
 
 	/// <summary>
@@ -379,7 +379,7 @@ internal abstract class AppointmentPanelBase : BasePanel
 			// Records the owner of the column at the drop point and passes it on to CommitEdit.
 			ColumnPanel2 canvas = ColumnAt(screenLocation);
 			if (canvas != null)
-				prevObj = canvas.Owner;
+				prevObj = canvas.OwnerObject;
 			TryReassign(element, screenLocation, newTime);
 			CommitEdit(element.BoundAppointment, prevObj);
 		}
@@ -445,7 +445,7 @@ internal abstract class AppointmentPanelBase : BasePanel
 			list = column[app];
 			if (list.Count > 0)
 			{
-				if (app.IsGroupMember(column.Owner, _schedule.GroupBy))
+				if (app.IsGroupMember(column.OwnerObject, _schedule.GroupBy))
 				{
 					for (int i = 0; i < list.Count; i++)
 					{
@@ -458,9 +458,9 @@ internal abstract class AppointmentPanelBase : BasePanel
 						// appointment itself starts there, which keeps zero-length appointments
 						// visible.
 						if (element.ViewStart > appEnd || element.ViewStart == appEnd && app.Start != appEnd)
-							column.RemoveAppointment(element);
+							column.RemoveAppointmentItem(element);
 						else
-							column.UpdateAppointment(element);
+							column.UpdateAppointmentItem(element);
 
 						currStart = newStart;
 					}
@@ -474,13 +474,13 @@ internal abstract class AppointmentPanelBase : BasePanel
 				{
 					for (int i = 0; i < list.Count; i++)
 					{
-						column.RemoveAppointment(list[i]);
+						column.RemoveAppointmentItem(list[i]);
 					}
 				}
 			}
 			else
 			{
-				if (app.IsGroupMember(column.Owner, _schedule.GroupBy))
+				if (app.IsGroupMember(column.OwnerObject, _schedule.GroupBy))
 					AddOccurrences(app, currStart, column);
 			}
 		}
@@ -607,7 +607,7 @@ internal abstract class AppointmentPanelBase : BasePanel
 
 	internal int GetIndexAt(int scrollablePosition)
 	{
-		return _headers[0].GetIndex(scrollablePosition);
+		return _headers[0].GetRowTop(scrollablePosition);
 	}
 
 	internal Point ToContentPoint(Point pos)
@@ -656,7 +656,7 @@ internal abstract class AppointmentPanelBase : BasePanel
 			{
 				// Once the pointer leaves the control, the in-view drag is cancelled and the
 				// appointment is handed to an OLE drag-and-drop as a move.
-				IDataObject iCalData = Schedule.GetDataObject(element.BoundAppointment, "");
+				IDataObject iCalData = Schedule.CreateDataObject(element.BoundAppointment, "");
 				element.CancelDrag();
 				View.DoDragDrop(iCalData, DragDropEffects.Move);
 				return false;
@@ -675,7 +675,7 @@ internal abstract class AppointmentPanelBase : BasePanel
 	internal bool IsInSameGroup(Point pos, AppointmentElement element)
 	{
 		ColumnPanel2 col = ColumnAt(pos);
-		if (col != null && element.BoundAppointment.IsGroupMember(col.Owner, Schedule.GroupBy))
+		if (col != null && element.BoundAppointment.IsGroupMember(col.OwnerObject, Schedule.GroupBy))
 			return true;
 		return false;
 	}
@@ -692,11 +692,11 @@ internal abstract class AppointmentPanelBase : BasePanel
 		var args = new CancelAppointmentEventArgs(appointment);
 		// Handlers can veto the change. When they do, the edit is rolled back and a selection
 		// change is raised so that listeners refresh.
-		Schedule.OnAppointmentSelecting(this, args, ownerObj, false, false);
+		Schedule.HandleAppointmentDrop(this, args, ownerObj, false, false);
 		if (args.Cancel)
 		{
 			appointment.CancelEdit();
-			Schedule.OnSelectionChanged(this, new AppointmentEventArgs(appointment));
+			Schedule.UpdateAppointment(this, new AppointmentEventArgs(appointment));
 			return;
 		}
 
@@ -766,7 +766,7 @@ internal abstract class AppointmentPanelBase : BasePanel
 				Schedule.EditAppointment(app);
 				return;
 			case Keys.Delete:
-				Schedule.DeleteSelectedAppointments();
+				Schedule.RemoveSelectedAppointments();
 				return;
 		}
 		// Repeats of the same key within 50 ms are ignored, which limits how fast auto-repeat can
@@ -795,7 +795,7 @@ internal abstract class AppointmentPanelBase : BasePanel
 				return;
 			}
 			if (col != null)
-				owner = col.Owner;
+				owner = col.OwnerObject;
 			app.BeginEdit();
 			switch (e.KeyCode)
 			{
@@ -851,16 +851,16 @@ internal abstract class AppointmentPanelBase : BasePanel
 		if (col != null)
 		{
 			// The appointment is deselected and focus passes to the time slot it covers.
-			_schedule.SelectAppointment(element.BoundAppointment, false, false);
+			_schedule.UpdateSelection(element.BoundAppointment, false, false);
 			_dataView.Focus((Element)null);
 			Point location = element.GetBounds(this).Location;
 			// The point is moved 5 pixels into the element so that the hit test lands on the slot
 			// under it rather than on its edge.
 			location = new Point(location.X + 5, location.Y + 5);
-			TimeRangePanel slot = col.GetElementAtPoint(location) as TimeRangePanel;
+			TimeRangePanel slot = col.GetElementAt(location) as TimeRangePanel;
 			if (slot != null)
 			{
-				_schedule.SelectTimeRange(slot.Start, slot.End);
+				_schedule.SetSelectedRange(slot.Start, slot.End);
 				slot.Focus();
 			}
 		}
@@ -1026,17 +1026,17 @@ internal abstract class AppointmentPanelBase : BasePanel
 			}
 		}
 		if (col != null)
-			prevObj = col.Owner;
+			prevObj = col.OwnerObject;
 
 		ColumnPanel2 newCol = ColumnAt(clientPoint);
 		if (newCol != col && newCol != null)
-			appointment.SetOwner(newCol.Owner, prevObj, Schedule.GroupBy);
+			appointment.SetOwner(newCol.OwnerObject, prevObj, Schedule.GroupBy);
 
 		// Perform moving appointment between columns
 		if (col != newCol && newCol != null)
 		{
 			foreach (AppointmentElement el in (newCol)[appointment])
-				newCol.RemoveAppointment(el);
+				newCol.RemoveAppointmentItem(el);
 		}
 		return col != newCol;
 	}
@@ -1068,7 +1068,7 @@ internal abstract class AppointmentPanelBase : BasePanel
 		if (end < start)
 		{
 			foreach (ColumnPanel2 element in _headers)
-				element.ShiftLayout();
+				element.UpdateNavigationButtons();
 			return;
 		}
 
@@ -1096,9 +1096,9 @@ internal abstract class AppointmentPanelBase : BasePanel
 
 	private void AddOccurrence(ColumnPanel2 col, Appointment app, DateTime newStart, DateTime newEnd)
 	{
-		if (app.IsGroupMember(col.Owner, _schedule.GroupBy))
+		if (app.IsGroupMember(col.OwnerObject, _schedule.GroupBy))
 		{
-			AppointmentElement el = col.CreateElement(app, newStart, newEnd);
+			AppointmentElement el = col.CreateAppointmentItem(app, newStart, newEnd);
 			if (el != null) elements.Add(el);
 		}
 	}
@@ -1132,7 +1132,7 @@ internal abstract class AppointmentPanelBase : BasePanel
 
 		foreach (ColumnPanel2 headers in this._headers)
 		{
-			hit = headers.GetElementAtPoint(clientPoint);
+			hit = headers.GetElementAt(clientPoint);
 			if ((hit is TimeRangePanel || hit is DateCellElement))
 				return hit;
 		}
@@ -1154,7 +1154,7 @@ internal abstract class AppointmentPanelBase : BasePanel
 			// rows line up. Without grouping the owner row height is 0.
 			foreach (var column in Columns)
 			{
-				int h = column.MeasureOwnerRow(g).Height;
+				int h = column.MeasureGroupHeader(g).Height;
 				if (h > height)
 					height = h;
 			}
@@ -1204,7 +1204,7 @@ internal abstract class AppointmentPanelBase : BasePanel
 	private void UpdateColumnLayout()
 	{
 		foreach (ColumnPanel2 column in _headers)
-			column.UpdateLayout();
+			column.RefreshLayout();
 	}
 	#endregion
 
@@ -1228,7 +1228,7 @@ internal abstract class AppointmentPanelBase : BasePanel
 	{
 		element.EndDrag();
 		foreach (ColumnPanel2 column in _headers)
-			column.RemoveAppointment(element);
+			column.RemoveAppointmentItem(element);
 		UpdateColumnLayout();
 	}
 

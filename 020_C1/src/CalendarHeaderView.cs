@@ -158,7 +158,7 @@ internal class CalendarHeaderView : XView
                 break;
         }
         _owner.NavigateToScheduleGroup(g);
-        _owner.DayView.Focus();
+        _owner.View.Focus();
     }
 
     void Navigate_Click(object sender, IncrementEventArgs e)
@@ -166,9 +166,9 @@ internal class CalendarHeaderView : XView
         // Increment 0 means go to today; any other value scrolls the day view by that amount.
         if (e.Increment == 0)
             _owner.GoToDate(DateTime.Today);
-        else _owner.DayView.ScrollBy(e.Increment);
+        else _owner.View.ScrollBy(e.Increment);
         Refresh();
-        _owner.DayView.Focus();
+        _owner.View.Focus();
     }
 
     protected override void OnSizeChanged(EventArgs a)
@@ -193,7 +193,7 @@ internal class CalendarHeaderView : XView
         // after CurrentTheme, which already reads _owner.
         if (CurrentTheme != null && _owner != null && Visible)
         {
-            _owner.ApplyThemeStyles(this);
+            _owner.ApplyCursor(this);
             _dockPanel.Style = CurrentTheme.Header;
 
             _title.Text = CurrentTheme.TitleText;

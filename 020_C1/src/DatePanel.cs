@@ -264,21 +264,21 @@ internal class DayCellPanel : DockPanel
 		if (firstDate.Date == DateTime.Today)
 		{
 			return AppointmentGroupCell.Create(
-				_datePanel.Owner,
-				_datePanel.Group,
+				_datePanel.ScheduleView,
+				_datePanel.GroupItem,
 				_datePanel.TodayBorderStyle,
 				_datePanel.HighlightStyle,
 				firstDate,
-				_datePanel.AllowSelectDate,
+				_datePanel.HighlightDays,
 				true);
 		}
 		return AppointmentGroupCell.Create(
-			_datePanel.Owner,
-			_datePanel.Group,
+			_datePanel.ScheduleView,
+			_datePanel.GroupItem,
 			normalStyle,
 			todayStyle,
 			firstDate,
-			_datePanel.AllowSelectDate,
+			_datePanel.HighlightDays,
 			true);
 	}
 
@@ -296,7 +296,7 @@ internal class DayCellPanel : DockPanel
 		Rectangle bounds = this.ContentBounds;
 		Rectangle childBounds = bounds;
 		// header height
-		childBounds.Height = _datePanel.Owner.groupHeight;
+		childBounds.Height = _datePanel.ScheduleView.groupHeight;
 		// The header child always comes first. In the mini view the children are header, content,
 		// header, content, and the last child always gets the remaining height.
 		Children[0].SetBounds(g, childBounds);
@@ -308,13 +308,13 @@ internal class DayCellPanel : DockPanel
 			childBounds = bounds;
 			// The first content part takes half the owner's content height minus the second
 			// header, so both days together fit the height of one normal cell.
-			childBounds.Height = _datePanel.Owner.contentHeight / 2 - _datePanel.Owner.groupHeight;
+			childBounds.Height = _datePanel.ScheduleView.contentHeight / 2 - _datePanel.ScheduleView.groupHeight;
 			Children[1].SetBounds(g, childBounds);
 			bounds.Y += childBounds.Height;
 			bounds.Height -= childBounds.Height;
 
 			childBounds = bounds;
-			childBounds.Height = _datePanel.Owner.groupHeight;
+			childBounds.Height = _datePanel.ScheduleView.groupHeight;
 			Children[2].SetBounds(g, childBounds);
 			bounds.Y += childBounds.Height;
 			bounds.Height -= childBounds.Height;
@@ -342,7 +342,7 @@ internal class WeekTabPanel : DockPanel
 
 	internal WeekTabPanel(Style style, MonthView3 monthView, DateTime date, Style textStyle)
 	{
-		_owner = monthView.Owner;
+		_owner = monthView.ScheduleView;
 		_office2016 = _owner.Schedule.Theme.WeekTabStyle == WeekTabStyle.Office2016;
 		this.RightToLeft = _owner.RightToLeft;
 		WeekTabFormat format = ((MonthView2)_owner).WeekTabStyle;
@@ -796,16 +796,16 @@ internal abstract class DateRangeView : AppointmentPanelBase
 		if (select)
 		{
 			DateTime idate = newDate.Date;
-			this.Schedule.SetScheduleDateBounds(idate, idate.AddDays(1));
+			this.Schedule.SetSelectedRange(idate, idate.AddDays(1));
 		}
 		else
 			this.NavigateDays(DateCount - 1);
 
 		foreach (WeekSectionBase dp in Columns)
 		{
-			if (dp.Group.IsSelected)
+			if (dp.GroupItem.IsSelected)
 			{
-				dp.SelectRange(Schedule.CurrentDate, Schedule.end_date);
+				dp.SelectRange(Schedule.CurrentDate, Schedule.FocusEnd);
 				break;
 			}
 		}
@@ -850,7 +850,7 @@ internal abstract class DateRangeView : AppointmentPanelBase
 	protected void NavigateDays(int shift)
 	{
 		DateTime id = Schedule.CurrentDate;
-		DateTime next9 = Schedule.end_date;
+		DateTime next9 = Schedule.FocusEnd;
 
 		// The current date is moved only when it falls outside StartDate..StartDate+shift. It
 		// keeps its offset from the first day of its week. For example, a Wednesday two days after
@@ -865,7 +865,7 @@ internal abstract class DateRangeView : AppointmentPanelBase
 			// range stays one day long.
 			next9 = (next9.TimeOfDay.Ticks!=0)?(StartDate.AddDays(addDays).Add(next9.TimeOfDay)):(StartDate.AddDays(addDays+1));
 		}
-		Schedule.SetScheduleDateBounds(id, next9);
+		Schedule.SetSelectedRange(id, next9);
 	}
 
 	protected internal override void OnStartDateChanged()
@@ -938,7 +938,7 @@ internal abstract class DateRangeView : AppointmentPanelBase
 		// uses the arranged positions.
 		foreach (ColumnPanel2 dp in Columns)
 		{
-			dp.ArrangeAppointments();
+			dp.RefreshLayout();
 		}
 		foreach (ColumnPanel2 dp in Columns)
 		{
@@ -986,7 +986,7 @@ internal abstract class DateRangeView : AppointmentPanelBase
 			View.ScrollPosition = new Point(0, sh);
 		foreach (ColumnPanel2 dp in Columns)
 		{
-			dp.UpdateScroll();
+			dp.LayoutNavigationButtons();
 		}
 	}
 
@@ -1009,7 +1009,7 @@ internal abstract class DateRangeView : AppointmentPanelBase
 	// remembers the start date when the view height changes
 	internal override void OnViewResized(Size a, Size b)
 	{
-		if (Schedule.IsLoaded && !Schedule.Disposing && !_movedFrom.HasValue && a.Height != b.Height)
+		if (Schedule.IsReady && !Schedule.Disposing && !_movedFrom.HasValue && a.Height != b.Height)
 			_movedFrom = StartDate;
 		base.OnViewResized(a, b);
 	}

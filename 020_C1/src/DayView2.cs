@@ -29,17 +29,17 @@ internal class DayView2 : DayColumnBase
   /// </summary>
   private void EnsureCellStyles()
   {
-    this.WorkLightStyle = this._boxView.CellStyle.Clone();
-    if (this._boxView.WorkHourLightBorder != Color.Empty && !this._boxView.WorkHourLightBorder.IsEmpty)
-      this.WorkLightStyle.BorderEdges.Bottom = this._boxView.WorkHourLightBorder;
-    this.FreeLightStyle = this._boxView.NonWorkCellStyle.Clone();
-    if (this._boxView.FreeHourLightBorder != Color.Empty && !this._boxView.FreeHourLightBorder.IsEmpty)
-      this.FreeLightStyle.BorderEdges.Bottom = this._boxView.FreeHourLightBorder;
-    this.WorkSlotStyle = this._boxView.CellStyle.Clone();
-    this.FreeSlotStyle = this._boxView.NonWorkCellStyle.Clone();
+    this.WorkLightStyle = this.ColorPalette.WorkSlotStyle.Clone();
+    if (this.ColorPalette.WorkHourLightBorder != Color.Empty && !this.ColorPalette.WorkHourLightBorder.IsEmpty)
+      this.WorkLightStyle.BorderEdges.Bottom = this.ColorPalette.WorkHourLightBorder;
+    this.FreeLightStyle = this.ColorPalette.FreeSlotStyle.Clone();
+    if (this.ColorPalette.FreeHourLightBorder != Color.Empty && !this.ColorPalette.FreeHourLightBorder.IsEmpty)
+      this.FreeLightStyle.BorderEdges.Bottom = this.ColorPalette.FreeHourLightBorder;
+    this.WorkSlotStyle = this.ColorPalette.WorkSlotStyle.Clone();
+    this.FreeSlotStyle = this.ColorPalette.FreeSlotStyle.Clone();
     this.FreeSelectedStyle = this.FreeLightStyle.Clone();
     this.WorkSelectedStyle = this.WorkLightStyle.Clone();
-    Color color = this._boxView.SelectedSlot == Color.Empty ? this._boxView.DaySelectionStyle.BackColor : this._boxView.SelectedSlot;
+    Color color = this.ColorPalette.SelectedSlot == Color.Empty ? this.ColorPalette.MonthDayHeaderSelectedStyle.BackColor : this.ColorPalette.SelectedSlot;
     this.FreeSlotStyle.BackColor = this.FreeSelectedStyle.BackColor = color;
     this.WorkSelectedStyle.BackColor = color;
     this.WorkSlotStyle.BackColor = color;
@@ -51,12 +51,12 @@ internal class DayView2 : DayColumnBase
     {
       if (this._todayDayStyle == null)
       {
-        this._todayDayStyle = this._boxView.AllDayCellStyle.Clone();
-        if (this._theme.ShowTodayBorder)
+        this._todayDayStyle = this.ColorPalette.DayViewHeaderStyle.Clone();
+        if (this.Theme.ShowTodayBorder)
         {
-          Thickness border = this._theme.Today.Border;
+          Thickness border = this.Theme.Today.Border;
           this._todayDayStyle.Border = new Thickness(border.Left, this._todayDayStyle.Border.Top, border.Right, this._todayDayStyle.Border.Bottom);
-          this._todayDayStyle.BorderColor = this._boxView.GetTodayBorderColor();
+          this._todayDayStyle.BorderColor = this.ColorPalette.GetTodayBorderColor();
         }
       }
       return this._todayDayStyle;
@@ -69,11 +69,11 @@ internal class DayView2 : DayColumnBase
     {
       if (this._todayMarkerStyle == null)
       {
-        this._todayMarkerStyle = this._boxView.AllDayCaptionStyle.Clone();
-        if (this._theme.ShowTodayBorder)
+        this._todayMarkerStyle = this.ColorPalette.DayViewHeaderSelectedStyle.Clone();
+        if (this.Theme.ShowTodayBorder)
         {
           this._todayMarkerStyle.Border = this.TodayDayStyle.Border;
-          this._todayMarkerStyle.BorderColor = this._boxView.GetTodayBorderColor();
+          this._todayMarkerStyle.BorderColor = this.ColorPalette.GetTodayBorderColor();
         }
       }
       return this._todayMarkerStyle;
@@ -86,24 +86,24 @@ internal class DayView2 : DayColumnBase
     {
       if (this._dayNameStyle == null)
       {
-        this._dayNameStyle = this._boxView.TodayDayNameCaptionCellStyle.Clone();
-        this._dayNameStyle.Format = this._boxView.DayViewDayNameCaptionCellStyle.Format;
-        Thickness thickness1 = this._theme.DayViewDayName.Padding;
-        Thickness thickness2 = this._theme.DayViewDayName.Border;
-        BorderEdges today = this._theme.Today.BorderEdges;
+        this._dayNameStyle = this.ColorPalette.TodayHeaderStyle.Clone();
+        this._dayNameStyle.Format = this.ColorPalette.DayViewDayNameStyle.Format;
+        Thickness thickness1 = this.Theme.DayViewDayName.Padding;
+        Thickness thickness2 = this.Theme.DayViewDayName.Border;
+        BorderEdges today = this.Theme.Today.BorderEdges;
         if (today != null && !today.IsEmpty)
         {
-          thickness2 = new Thickness(ColorHelper.IsEmptyOrTransparent(today.Left) ? thickness2.Left : this._theme.Today.Border.Left, ColorHelper.IsEmptyOrTransparent(today.Top) ? thickness2.Top : this._theme.Today.Border.Top, ColorHelper.IsEmptyOrTransparent(today.Right) ? thickness2.Right : this._theme.Today.Border.Right, ColorHelper.IsEmptyOrTransparent(today.Bottom) ? thickness2.Bottom : this._theme.Today.Border.Bottom);
-          thickness1 = new Thickness(ColorHelper.IsEmptyOrTransparent(today.Left) ? thickness1.Left : this._theme.Today.Padding.Left, ColorHelper.IsEmptyOrTransparent(today.Top) ? thickness1.Top : this._theme.Today.Padding.Top, ColorHelper.IsEmptyOrTransparent(today.Right) ? thickness1.Right : this._theme.Today.Padding.Right, ColorHelper.IsEmptyOrTransparent(today.Bottom) ? thickness1.Bottom : this._theme.Today.Padding.Bottom);
+          thickness2 = new Thickness(ColorHelper.IsEmptyOrTransparent(today.Left) ? thickness2.Left : this.Theme.Today.Border.Left, ColorHelper.IsEmptyOrTransparent(today.Top) ? thickness2.Top : this.Theme.Today.Border.Top, ColorHelper.IsEmptyOrTransparent(today.Right) ? thickness2.Right : this.Theme.Today.Border.Right, ColorHelper.IsEmptyOrTransparent(today.Bottom) ? thickness2.Bottom : this.Theme.Today.Border.Bottom);
+          thickness1 = new Thickness(ColorHelper.IsEmptyOrTransparent(today.Left) ? thickness1.Left : this.Theme.Today.Padding.Left, ColorHelper.IsEmptyOrTransparent(today.Top) ? thickness1.Top : this.Theme.Today.Padding.Top, ColorHelper.IsEmptyOrTransparent(today.Right) ? thickness1.Right : this.Theme.Today.Padding.Right, ColorHelper.IsEmptyOrTransparent(today.Bottom) ? thickness1.Bottom : this.Theme.Today.Padding.Bottom);
         }
-        else if (this._theme.ShowTodayBorder)
+        else if (this.Theme.ShowTodayBorder)
         {
-          thickness2 = new Thickness(this._theme.Today.Border.Left, this._theme.Today.Border.Top, this._theme.Today.Border.Right, thickness2.Bottom);
-          thickness1 = new Thickness(this._theme.Today.Padding.Left, this._theme.Today.Padding.Top, this._theme.Today.Padding.Right, thickness1.Bottom);
+          thickness2 = new Thickness(this.Theme.Today.Border.Left, this.Theme.Today.Border.Top, this.Theme.Today.Border.Right, thickness2.Bottom);
+          thickness1 = new Thickness(this.Theme.Today.Padding.Left, this.Theme.Today.Padding.Top, this.Theme.Today.Padding.Right, thickness1.Bottom);
         }
         this._dayNameStyle.Border = thickness2;
         this._dayNameStyle.Padding = new Thickness(this._dayNameStyle.Padding.Left, thickness1.Top, this._dayNameStyle.Padding.Right, thickness1.Bottom);
-        this._dayNameStyle.HorizontalAlignment = this._boxView.DayViewDayNameCaptionCellStyle.HorizontalAlignment;
+        this._dayNameStyle.HorizontalAlignment = this.ColorPalette.DayViewDayNameStyle.HorizontalAlignment;
         if (this._dayNameStyle.Hot != null)
         {
           this._dayNameStyle.Hot.Border = this._dayNameStyle.Border;
@@ -122,30 +122,30 @@ internal class DayView2 : DayColumnBase
   /// </summary>
   private Style GetBorderedStyle(Style style)
   {
-    Thickness border = this._theme.Today.Border;
+    Thickness border = this.Theme.Today.Border;
     Style style1 = style.Clone();
     style1.Border = new Thickness(border.Left, style1.Border.Top, border.Right, style1.Border.Bottom);
     Color color = style1.BorderEdges != null && style1.BorderEdges.Bottom != Color.Transparent ? style1.BorderEdges.Bottom : style1.BorderColor;
-    style1.BorderColor = this._boxView.GetTodayBorderColor();
+    style1.BorderColor = this.ColorPalette.GetTodayBorderColor();
     style1.BorderEdges.Bottom = color;
     return style1;
   }
 
-  internal Style TodayWorkStyle => !this._theme.ShowTodayBorder ? this._boxView.CellStyle : this.GetBorderedStyle(this._boxView.CellStyle);
+  internal Style TodayWorkStyle => !this.Theme.ShowTodayBorder ? this.ColorPalette.WorkSlotStyle : this.GetBorderedStyle(this.ColorPalette.WorkSlotStyle);
 
-  internal Style TodayFreeStyle => !this._theme.ShowTodayBorder ? this._boxView.NonWorkCellStyle : this.GetBorderedStyle(this._boxView.NonWorkCellStyle);
+  internal Style TodayFreeStyle => !this.Theme.ShowTodayBorder ? this.ColorPalette.FreeSlotStyle : this.GetBorderedStyle(this.ColorPalette.FreeSlotStyle);
 
-  internal Style TodayWorkLightStyle => !this._theme.ShowTodayBorder ? this.WorkLightStyle : this.GetBorderedStyle(this.WorkLightStyle);
+  internal Style TodayWorkLightStyle => !this.Theme.ShowTodayBorder ? this.WorkLightStyle : this.GetBorderedStyle(this.WorkLightStyle);
 
-  internal Style TodayFreeLightStyle => !this._theme.ShowTodayBorder ? this.FreeLightStyle : this.GetBorderedStyle(this.FreeLightStyle);
+  internal Style TodayFreeLightStyle => !this.Theme.ShowTodayBorder ? this.FreeLightStyle : this.GetBorderedStyle(this.FreeLightStyle);
 
-  internal Style TodayWorkSlotStyle => !this._theme.ShowTodayBorder ? this.WorkSlotStyle : this.GetBorderedStyle(this.WorkSlotStyle);
+  internal Style TodayWorkSlotStyle => !this.Theme.ShowTodayBorder ? this.WorkSlotStyle : this.GetBorderedStyle(this.WorkSlotStyle);
 
-  internal Style TodayFreeSlotStyle => !this._theme.ShowTodayBorder ? this.FreeSlotStyle : this.GetBorderedStyle(this.FreeSlotStyle);
+  internal Style TodayFreeSlotStyle => !this.Theme.ShowTodayBorder ? this.FreeSlotStyle : this.GetBorderedStyle(this.FreeSlotStyle);
 
-  internal Style TodayWorkSelectedStyle => !this._theme.ShowTodayBorder ? this.WorkSelectedStyle : this.GetBorderedStyle(this.WorkSelectedStyle);
+  internal Style TodayWorkSelectedStyle => !this.Theme.ShowTodayBorder ? this.WorkSelectedStyle : this.GetBorderedStyle(this.WorkSelectedStyle);
 
-  internal Style TodayFreeSelectedStyle => !this._theme.ShowTodayBorder ? this.FreeSelectedStyle : this.GetBorderedStyle(this.FreeSelectedStyle);
+  internal Style TodayFreeSelectedStyle => !this.Theme.ShowTodayBorder ? this.FreeSelectedStyle : this.GetBorderedStyle(this.FreeSelectedStyle);
 
   internal Style WorkLightStyle { get; set; }
 
@@ -172,7 +172,7 @@ internal class DayView2 : DayColumnBase
     this._dayCellSameDaysEdgeStyle.Border = new Thickness(1, 0, 1, 0);
     this._dayCellSameDaysEdgeStyle.BorderColor = Color.Black;
     this._dayCellSameDaysEdgeStyle.HorizontalAlignment = (Alignment) 4;
-    Status freeStatus = ((C1ScheduleStorage) this._schView.DataStorage).StatusStorage.Statuses[StatusTypeEnum.Free];
+    Status freeStatus = ((C1ScheduleStorage) this.ScheduleControl.DataStorage).StatusStorage.Statuses[StatusTypeEnum.Free];
     this._dayCellSameDaysEdgeStyle.BackColor = freeStatus == null ? Color.White : freeStatus.Brush.BackColor;
     this._dayCaptionPanels = new List<BasePanel>();
     this._dayCount = selectedDates.Count;
@@ -183,16 +183,16 @@ internal class DayView2 : DayColumnBase
     this[2, 1].Element = this._topScrollablePanel;
     this._topCellsPanel = new UniformGridPanel(1, this._dayCount);
     if (this._drawAsJournal)
-      this._appointments = new SortedList<DateTime, TimeRangePanel>();
-    this.allDayContainer = new AppointmentPanel(this._appointments, this._allAppts);
+      this.DateCells = new SortedList<DateTime, TimeRangePanel>();
+    this.allDayContainer = new AppointmentPanel(this.DateCells, this.AppointmentItems);
     ((ArrayList) ((Element) this.allDayContainer).Children).Add(this._topCellsPanel);
     this._topScrollablePanel.ContentElement = this.allDayContainer;
     this.ScrollPanel.ScrollPositionChanged += new EventHandler(this.OnBottomScrollPanelPositionChanged);
     this[3, 1].Element = this.ScrollPanel;
-    this._bottomCellsPanel = new UniformGridPanel(timeRuler.Dates.Count - 1, this._dayCount);
-    this._bottomAllDayApptsPanel = new AppointmentPanel(this.SlotsByTime, this._allAppts);
-    ((ArrayList) ((Element) this._bottomAllDayApptsPanel).Children).Add(this._bottomCellsPanel);
-    this.ScrollPanel.ContentElement = this._bottomAllDayApptsPanel;
+    this.ContentArea = new UniformGridPanel(timeRuler.Dates.Count - 1, this._dayCount);
+    this.LayerManager = new AppointmentPanel(this.SlotsByTime, this.AppointmentItems);
+    ((ArrayList) ((Element) this.LayerManager).Children).Add(this.ContentArea);
+    this.ScrollPanel.ContentElement = this.LayerManager;
     for (int index1 = 0; index1 < this._dayCount; ++index1)
     {
       DateTime date = selectedDates[index1].Date;
@@ -223,28 +223,28 @@ internal class DayView2 : DayColumnBase
       }
       else
       {
-        workStyle = this._boxView.CellStyle;
-        freeStyle = this._boxView.NonWorkCellStyle;
+        workStyle = this.ColorPalette.WorkSlotStyle;
+        freeStyle = this.ColorPalette.FreeSlotStyle;
         workLightStyle = this.WorkLightStyle;
         freeLightStyle = this.FreeLightStyle;
         workSlotStyle = this.WorkSlotStyle;
         freeSlotStyle = this.FreeSlotStyle;
         workSelectedStyle = this.WorkSelectedStyle;
         freeSelectedStyle = this.FreeSelectedStyle;
-        dayNameStyle = this._boxView.DayViewDayNameCaptionCellStyle;
-        dayStyle = this._boxView.AllDayCellStyle;
-        markerStyle = this._boxView.AllDayCaptionStyle;
+        dayNameStyle = this.ColorPalette.DayViewDayNameStyle;
+        dayStyle = this.ColorPalette.DayViewHeaderStyle;
+        markerStyle = this.ColorPalette.DayViewHeaderSelectedStyle;
       }
-      this._dayNamePanel[0, index1].Element = new DateCellElement(dayNameStyle, dayNameStyle, date, this._calendarInfo.CultureInfo, "%d");
-      AppointmentGroupCell allDayPanel = AppointmentGroupCell.Create(this._owner, this.GroupItem, dayStyle, markerStyle, date, this._showBusyStatus, false);
-      for (int index2 = 0; index2 < ((ArrayList) this._bottomCellsPanel.Rows).Count; ++index2)
+      this._dayNamePanel[0, index1].Element = new DateCellElement(dayNameStyle, dayNameStyle, date, this.CalendarSettings.CultureInfo, "%d");
+      AppointmentGroupCell allDayPanel = AppointmentGroupCell.Create(this.ScheduleView, this.GroupItem, dayStyle, markerStyle, date, this.HighlightDays, false);
+      for (int index2 = 0; index2 < ((ArrayList) this.ContentArea.Rows).Count; ++index2)
       {
         AppointmentBlock block;
         TimeSpan timeSpan = this.ScheduleGrid.Dates[index2].TimeOfDay;
         DateTime start = date.Add(timeSpan);
         DateTime end = start.Add(this.ViewTimeScale);
-        BeforeTimeFormatEventArgs e = new BeforeTimeFormatEventArgs(this.GroupItem, start, this.ViewTimeScale, this._calendarInfo.IsWorkingDay(start) && this._calendarInfo.IsWorkingInterval(start, end));
-        this._schView.OnBeforeTimeFormat(e);
+        BeforeTimeFormatEventArgs e = new BeforeTimeFormatEventArgs(this.GroupItem, start, this.ViewTimeScale, this.CalendarSettings.IsWorkingDay(start) && this.CalendarSettings.IsWorkingInterval(start, end));
+        this.ScheduleControl.RaiseBeforeTimeFormat(e);
         if (e.WorkTime)
         {
           // When the slot ends on a whole hour, it gets the plain style, so the hour line is
@@ -260,24 +260,24 @@ internal class DayView2 : DayColumnBase
           block = AppointmentBlock.Create(e.Background, freeStyle, freeSlotStyle, start, this.ViewTimeScale);
         else
           block = AppointmentBlock.Create(e.Background, freeLightStyle, freeSelectedStyle, start, this.ViewTimeScale);
-        this._bottomCellsPanel[index2, index1].Element = block;
+        this.ContentArea[index2, index1].Element = block;
         this.SlotsByTime.Add(start, block);
       }
       if (this._drawAsJournal)
       {
         this._topCellsPanel[0, index1].Element = allDayPanel;
-        this._appointments.Add(date, allDayPanel);
+        this.DateCells.Add(date, allDayPanel);
       }
     }
-    DateTime now1 = this._schView.CurrentDate;
-    DateTime end1 = this._schView.CurrentDateEnd;
+    DateTime now1 = this.ScheduleControl.CurrentDate;
+    DateTime end1 = this.ScheduleControl.FocusEnd;
     // When the current date falls outside the shown dates, it moves to the same weekday offset
     // inside them. For example, Wednesday is offset 2 from the first week day, so it maps to the
     // shown week's Wednesday. If that day is not shown either, the first shown date is used.
     if (now1.Date < this.DisplayedDates[0] || now1.Date > this.DisplayedDates[this.DisplayedDates.Count - 1])
     {
-      int num1 = (int) now1.Subtract(this._owner.days.GetFirstWeekDay(now1)).TotalDays;
-      DateTime date = this._owner.days.GetFirstWeekDay(this.DisplayedDates[0]).AddDays((double) num1);
+      int num1 = (int) now1.Subtract(this.ScheduleView.days.GetFirstWeekDay(now1)).TotalDays;
+      DateTime date = this.ScheduleView.days.GetFirstWeekDay(this.DisplayedDates[0]).AddDays((double) num1);
       if (date < this.DisplayedDates[0] || date > this.DisplayedDates[this.DisplayedDates.Count - 1])
         date = this.DisplayedDates[0];
       now1 = date.Add(now1.TimeOfDay);
@@ -285,8 +285,8 @@ internal class DayView2 : DayColumnBase
       // mapped date itself, so the range never has zero length.
       end1 = end1.TimeOfDay.Ticks == 0L ? date.AddDays(1.0) : date.Add(end1.TimeOfDay);
     }
-    this._schView.SetCurrentIntervalRange(now1, end1);
-    if (this._schView.SelectedGroupItem == null)
+    this.ScheduleControl.SetSelectedRange(now1, end1);
+    if (this.ScheduleControl.SelectedGroupItem == null)
       this.GroupItem.IsSelected = true;
     if (this.GroupItem.IsSelected)
     {
@@ -297,13 +297,13 @@ internal class DayView2 : DayColumnBase
       else
         this.SelectCellOnBottomPanel();
     }
-    ((ArrayList) ((Element) this._owner).Children).Add(this);
-    this.UpdateLayout();
+    ((ArrayList) ((Element) this.ScheduleView).Children).Add(this);
+    this.RefreshLayout();
   }
 
   private void SelectCellOnBottomPanel(int day)
   {
-    if (!this._showBusyStatus)
+    if (!this.HighlightDays)
       return;
     // Busy marks from the previous pass are cleared first. A day whose all-day cell is now free
     // then shows no stale status.
@@ -342,7 +342,7 @@ internal class DayView2 : DayColumnBase
             ++index1;
           while (intervalsPerDay[index1] - date < timeSpan1)
           {
-            ((AppointmentBlock) this._bottomCellsPanel[index1, day].Element).ApplyStatus(busyStatus);
+            ((AppointmentBlock) this.ContentArea[index1, day].Element).ApplyStatus(busyStatus);
             ++index1;
           }
         }
@@ -357,11 +357,11 @@ internal class DayView2 : DayColumnBase
 
   private void Deselect(int day)
   {
-    if (!this._showBusyStatus)
+    if (!this.HighlightDays)
       return;
-    for (int index = 0; index < ((ArrayList) this._bottomCellsPanel.Rows).Count; ++index)
+    for (int index = 0; index < ((ArrayList) this.ContentArea.Rows).Count; ++index)
     {
-      AppointmentBlock element = (AppointmentBlock) this._bottomCellsPanel[index, day].Element;
+      AppointmentBlock element = (AppointmentBlock) this.ContentArea[index, day].Element;
       if (element != null)
         element.ApplyStatus((Status) null);
     }
@@ -372,9 +372,9 @@ internal class DayView2 : DayColumnBase
     if (this.Bounds.Height == 0)
       return;
     bool rightToLeft = this.RightToLeft;
-    for (int index = 0; index < this._allAppts.Count; ++index)
+    for (int index = 0; index < this.AppointmentItems.Count; ++index)
     {
-      AppointmentElement baseAppt = this._allAppts[index];
+      AppointmentElement baseAppt = this.AppointmentItems[index];
       Appointment appointment = baseAppt.BoundAppointment;
       if (groupsDictionary.ContainsKey(appointment))
       {
@@ -406,7 +406,7 @@ internal class DayView2 : DayColumnBase
           int num3 = ((Element) agendaCellPanel2).Left + ((Element) agendaCellPanel2).Width;
           ((Element) baseAppt).Left = left1;
           ((Element) baseAppt).Width = num3 - left1;
-          int height = this._owner.appointmentHeight;
+          int height = this.ScheduleView.appointmentHeight;
           ((Element) baseAppt).Top = height * baseAppt.SortIndex;
           ((Element) baseAppt).Height = height;
           ((Element) baseAppt).SetDirty(true);
@@ -443,7 +443,7 @@ internal class DayView2 : DayColumnBase
     int num3 = num1 - num2;
     double num4 = this.ViewTimeScale.TotalMinutes;
     bool rightToLeft = this.RightToLeft;
-    foreach (AppointmentElement allAppt in this._allAppts)
+    foreach (AppointmentElement allAppt in this.AppointmentItems)
     {
       Appointment appointment = allAppt.BoundAppointment;
       if (groupsDictionary.ContainsKey(appointment))
@@ -479,8 +479,8 @@ internal class DayView2 : DayColumnBase
           if (num6 < this.ScheduleGrid.SlotHeight)
           {
             num6 = this.ScheduleGrid.SlotHeight;
-            if (((Element) allAppt).Top + num6 > ((Element) this._bottomAllDayApptsPanel).Bounds.Height)
-              ((Element) allAppt).Top = ((Element) this._bottomAllDayApptsPanel).Bounds.Height - num6;
+            if (((Element) allAppt).Top + num6 > ((Element) this.LayerManager).Bounds.Height)
+              ((Element) allAppt).Top = ((Element) this.LayerManager).Bounds.Height - num6;
           }
           ((Element) allAppt).Height = num6;
           // Overlapping appointments share the usable width equally. SortIndex picks the column.
@@ -503,7 +503,7 @@ internal class DayView2 : DayColumnBase
       this.Deselect(day);
   }
 
-  internal override void ClearSelection2()
+  internal override void RefreshContent()
   {
     this.SelectDayOnAllDayPanel(false);
     base.ClearSelection();
@@ -529,7 +529,7 @@ internal class DayView2 : DayColumnBase
   {
     if (!this.DisplayedDates.Contains(start.Date))
     {
-      this.DeselectCell();
+      this.SelectCellOnBottomPanel();
       return (AppointmentElement) null;
     }
     if (!this.IsAppointmentVisibleOnDay(appt, start.Date))
@@ -537,22 +537,22 @@ internal class DayView2 : DayColumnBase
     // An appointment of 24 hours or more is treated as all-day. It is dropped when IsDayAppt
     // claims it for the all-day handling.
     bool flag = appt.Duration >= TimeSpan.FromHours(24.0);
-    if (flag && this.IsDayAppt(appt))
+    if (flag && this.ContainsAppointment(appt))
       return (AppointmentElement) null;
-    AppointmentElement apptView = new AppointmentElement(this._owner, appt, flag, flag, flag, start, end);
-    this._allAppts.Add(apptView);
+    AppointmentElement apptView = new AppointmentElement(this.ScheduleView, appt, flag, flag, flag, start, end);
+    this.AppointmentItems.Add(apptView);
     this.RefreshLayout();
     return apptView;
   }
 
   internal override void RefreshLayout()
   {
-    if (this._owner.IsLayoutSuspended)
+    if (this.ScheduleView.IsLayoutSuspended)
       return;
     // Busy marks are cleared before the new layout. SelectCellOnBottomPanel(day) paints them again
     // at the end.
     this.OnActiveChanged(false);
-    foreach (AppointmentElement appointmentView in this._allAppts)
+    foreach (AppointmentElement appointmentView in this.AppointmentItems)
     {
       DateTime date = appointmentView.ViewStart.Date;
       if (this.DisplayedDates.IndexOf(date) < 0)
@@ -568,7 +568,7 @@ internal class DayView2 : DayColumnBase
           {
             // Remove before Add, so that repeated layouts never hold the same element twice or
             // leave it in both panels.
-            this._bottomAllDayApptsPanel.Remove2(appointmentView);
+            this.LayerManager.Remove2(appointmentView);
             this.allDayContainer.Remove2(appointmentView);
             this.allDayContainer.Add(appointmentView);
           }
@@ -577,16 +577,16 @@ internal class DayView2 : DayColumnBase
         {
           if (this._drawAsJournal)
             this.allDayContainer.Remove2(appointmentView);
-          this._bottomAllDayApptsPanel.Add(appointmentView);
+          this.LayerManager.Add(appointmentView);
         }
       }
     }
     if (this._drawAsJournal)
     {
-      if (this._appointments == null)
+      if (this.DateCells == null)
         return;
       Dictionary<Appointment, SlotLayout> groupsDictionary = new Dictionary<Appointment, SlotLayout>();
-      SlotLayout.LayoutAppointments(this, LayoutMode.AllDay, ref this._appointments, ref groupsDictionary);
+      SlotLayout.LayoutAppointments(this, LayoutMode.AllDay, ref this.DateCells, ref groupsDictionary);
       this.LayoutTopAppointments(groupsDictionary);
     }
     Dictionary<Appointment, SlotLayout> groupsDictionary1 = new Dictionary<Appointment, SlotLayout>();
@@ -594,7 +594,7 @@ internal class DayView2 : DayColumnBase
     this.LayoutBottomAppointments(groupsDictionary1);
     for (int day = 0; day < this._dayCount; ++day)
       this.SelectCellOnBottomPanel(day);
-    this.DeselectCell();
+    this.SelectCellOnBottomPanel();
     ((Element) this).SetDirty(true);
   }
 
@@ -614,8 +614,8 @@ internal class DayView2 : DayColumnBase
 
   private void SelectCellOnBottomPanel()
   {
-    DateTime start = this._schView.SelectedInterval.Start;
-    DateTime end = this._schView.SelectedInterval.End;
+    DateTime start = this.ScheduleControl.SelectedInterval.Start;
+    DateTime end = this.ScheduleControl.SelectedInterval.End;
     // The last grid date only marks the end of the final slot and has no cell, so it is excluded.
     int num1 = this.ScheduleGrid.Dates.Count - 1;
     while (start < end)
@@ -629,7 +629,7 @@ internal class DayView2 : DayColumnBase
         int num2;
         if ((num2 = bottomIntervalsPerDay.IndexOf(now.Add(start.TimeOfDay))) >= 0 && num2 < num1)
         {
-          AppointmentBlock element = (AppointmentBlock) this._bottomCellsPanel[num2, index1].Element;
+          AppointmentBlock element = (AppointmentBlock) this.ContentArea[num2, index1].Element;
           if (element != null)
           {
             element.IsHighlighted = true;
@@ -645,8 +645,8 @@ internal class DayView2 : DayColumnBase
   {
     if (this._drawAsJournal)
     {
-      DateTime start = this._schView.SelectedInterval.Start;
-      DateTime end = this._schView.SelectedInterval.End;
+      DateTime start = this.ScheduleControl.SelectedInterval.Start;
+      DateTime end = this.ScheduleControl.SelectedInterval.End;
       for (int index = 0; index < this._dayCount; ++index)
       {
         AppointmentGroupCell agendaCellPanel = (AppointmentGroupCell) this._topCellsPanel[0, index].Element;
@@ -688,33 +688,33 @@ internal class DayView2 : DayColumnBase
     // Returns true only when the time is inside the shown dates. Otherwise it either refuses
     // (outside the calendar, or the target page would cross its limits) or goes to the previous or
     // next page and returns false, so the caller stops.
-    if (time >= this._calendarInfo.LastTime || time < this._calendarInfo.FirstDate)
+    if (time >= this.CalendarSettings.LastTime || time < this.CalendarSettings.FirstDate)
       return false;
     DateTime date1 = time.Date;
     if (date1 < this.DisplayedDates[0])
     {
       DateTime now = this.DisplayedDates[0];
       // In day view the page moves by the number of shown days; otherwise it moves by a week.
-      date1 = now.AddDays((double) (this._owner.View.CurrentView == CurrentDateView.Day ? -this.DisplayedDates.Count : -7));
+      date1 = now.AddDays((double) (this.ScheduleView.View.ViewType == ScheduleViewEnum.DayView ? -this.DisplayedDates.Count : -7));
       now = date1.AddDays((double) this.DisplayedDates.Count);
-      if (now.Subtract(this.ViewTimeScale) < this._calendarInfo.FirstDate)
+      if (now.Subtract(this.ViewTimeScale) < this.CalendarSettings.FirstDate)
         return false;
     }
     else if (date1 > this.DisplayedDates[this.DisplayedDates.Count - 1])
     {
       DateTime now = this.DisplayedDates[0];
-      date1 = now.AddDays((double) (this._owner.View.CurrentView == CurrentDateView.Day ? this.DisplayedDates.Count : 7));
-      if (date1 > this._calendarInfo.LastDate)
+      date1 = now.AddDays((double) (this.ScheduleView.View.ViewType == ScheduleViewEnum.DayView ? this.DisplayedDates.Count : 7));
+      if (date1 > this.CalendarSettings.LastDate)
         return false;
     }
     else
       return true;
     // With no slot selected, the selection stays a whole day. Otherwise it is one time slot.
     if (this.SelectedItems.Count == 0)
-      this._schView.SetCurrentIntervalRange(time, time.AddDays(1.0));
+      this.ScheduleControl.SetSelectedRange(time, time.AddDays(1.0));
     else
-      this._schView.SetCurrentIntervalRange(time, time.Add(this.ViewTimeScale));
-    this._owner.NavigateTo(date1, false);
+      this.ScheduleControl.SetSelectedRange(time, time.Add(this.ViewTimeScale));
+    this.ScheduleView.NavigateTo(date1, false);
     return false;
   }
 
@@ -725,13 +725,13 @@ internal class DayView2 : DayColumnBase
     time = this.CheckNewTime(time, next);
     if (this.SelectedItems.Count == 0 && time == time.Date)
     {
-      this._schView.SetCurrentIntervalRange(time, time.AddDays(1.0));
+      this.ScheduleControl.SetSelectedRange(time, time.AddDays(1.0));
       this.SelectDayOnAllDayPanel(true);
     }
     else
     {
       this.SelectDayOnAllDayPanel(false);
-      this._schView.SetCurrentIntervalRange(time, time.Add(this.ViewTimeScale));
+      this.ScheduleControl.SetSelectedRange(time, time.Add(this.ViewTimeScale));
       base.ClearSelection();
       this.SelectCellOnBottomPanel();
     }
@@ -745,28 +745,28 @@ internal class DayView2 : DayColumnBase
     bool selected = this.SelectedItems.Count > 0;
     DateTime date1 = cell.Start;
     DateTime date2 = cell.End;
-    if (!(date2 > this._calendarInfo.FirstDate) || !(date1 < this._calendarInfo.LastTime))
+    if (!(date2 > this.CalendarSettings.FirstDate) || !(date1 < this.CalendarSettings.LastTime))
       return;
     base.ClearSelection();
     // Ctrl extends the range only when the click stays in the same kind of area as the current
     // selection: the all-day row versus time slots.
     if (Control.ModifierKeys == Keys.Control && (!selected && flag || selected && !flag))
     {
-      if (date1 >= this._schView.CurrentDate)
-        this._schView.CurrentDateEnd = date2;
+      if (date1 >= this.ScheduleControl.CurrentDate)
+        this.ScheduleControl.FocusEnd = date2;
       else
-        this._schView.CurrentDateEnd = date1;
+        this.ScheduleControl.FocusEnd = date1;
     }
     else if (mb == MouseButtons.Left)
     {
-      this._schView.SetCurrentIntervalRange(date1, cell.End);
+      this.ScheduleControl.SetSelectedRange(date1, cell.End);
     }
     else if (mb == MouseButtons.Right)
     {
       // A right click keeps an existing selection that contains the cell, so a context menu acts
       // on the whole range.
-      if (!this._schView.SelectedInterval.Contains(date1) || !selected && !flag)
-        this._schView.SetCurrentIntervalRange(date1, cell.End);
+      if (!this.ScheduleControl.SelectedInterval.Contains(date1) || !selected && !flag)
+        this.ScheduleControl.SetSelectedRange(date1, cell.End);
     }
     this.SelectDayOnAllDayPanel(flag);
     if (!flag)
@@ -780,13 +780,13 @@ internal class DayView2 : DayColumnBase
     bool flag = cell is AppointmentGroupCell;
     DateTime date1 = cell.Start;
     DateTime date2 = cell.End;
-    if (!(date2 > this._calendarInfo.FirstDate) || !(date1 < this._calendarInfo.LastTime))
+    if (!(date2 > this.CalendarSettings.FirstDate) || !(date1 < this.CalendarSettings.LastTime))
       return;
     base.ClearSelection();
-    if (date1 >= this._schView.CurrentDate)
-      this._schView.CurrentDateEnd = date2;
+    if (date1 >= this.ScheduleControl.CurrentDate)
+      this.ScheduleControl.FocusEnd = date2;
     else
-      this._schView.CurrentDateEnd = date1;
+      this.ScheduleControl.FocusEnd = date1;
     this.SelectDayOnAllDayPanel(flag);
     if (flag)
       return;
@@ -796,7 +796,7 @@ internal class DayView2 : DayColumnBase
   public override void OnKeyDown(KeyEventArgs e)
   {
     TimeSpan delta = TimeSpan.FromTicks(0L);
-    DateTime currentDate = this._schView.CurrentDate;
+    DateTime currentDate = this.ScheduleControl.CurrentDate;
     TimeSpan timeOfDay = currentDate.TimeOfDay;
     switch (e.KeyCode)
     {
@@ -814,7 +814,7 @@ internal class DayView2 : DayColumnBase
           {
             base.ClearSelection();
             DateTime date = currentDate.Date;
-            this._schView.SetCurrentIntervalRange(date, date.AddDays(1.0));
+            this.ScheduleControl.SetSelectedRange(date, date.AddDays(1.0));
             this.SelectDayOnAllDayPanel(true);
             break;
           }
@@ -827,7 +827,7 @@ internal class DayView2 : DayColumnBase
           this.SelectDayOnAllDayPanel(false);
           DateTime date = currentDate.Date;
           DateTime start = date.Add(this.ScheduleGrid.FirstDate.TimeOfDay);
-          this._schView.SetCurrentIntervalRange(start, start.Add(this.ViewTimeScale));
+          this.ScheduleControl.SetSelectedRange(start, start.Add(this.ViewTimeScale));
           this.SelectCellOnBottomPanel();
           break;
         }
@@ -836,7 +836,7 @@ internal class DayView2 : DayColumnBase
       case Keys.Next:
         if (timeOfDay < this.ScheduleGrid.LastDate.TimeOfDay)
         {
-          int rows = ((Element) this.ScrollPanel).Bounds.Height / this._owner.contentHeight;
+          int rows = ((Element) this.ScrollPanel).Bounds.Height / this.ScheduleView.contentHeight;
           List<DateTime> dates = this.ScheduleGrid.Dates;
           // Page Down moves by the rows that fit on screen. It is capped so the result does not go
           // past the start of the last slot. dates[Count-2] is the start of that last slot.
@@ -846,7 +846,7 @@ internal class DayView2 : DayColumnBase
       case Keys.Prior:
         if (this.SelectedItems.Count > 0 && timeOfDay >= this.ScheduleGrid.FirstDate.TimeOfDay)
         {
-          int rows = ((Element) this.ScrollPanel).Bounds.Height / this._owner.contentHeight;
+          int rows = ((Element) this.ScrollPanel).Bounds.Height / this.ScheduleView.contentHeight;
           delta = TimeSpan.FromMinutes(Math.Min(this.ViewTimeScale.TotalMinutes * (double) rows, timeOfDay.TotalMinutes - this.ScheduleGrid.FirstDate.TimeOfDay.TotalMinutes)).Negate();
         }
         break;
@@ -858,7 +858,7 @@ internal class DayView2 : DayColumnBase
       bool nex = delta.Ticks > 0L;
       if ((Control.ModifierKeys & Keys.Control) != Keys.None)
       {
-        DateTime dateTime = this._schView.CurrentDateEnd.Add(delta);
+        DateTime dateTime = this.ScheduleControl.FocusEnd.Add(delta);
         // A whole-day Ctrl step that lands on midnight is checked against the day before. The
         // exclusive end then still counts as inside the shown dates.
         DateTime time = delta.TotalDays >= 1.0 && dateTime.TimeOfDay.Ticks == 0L ? dateTime.AddDays(-1.0) : dateTime;
@@ -871,11 +871,11 @@ internal class DayView2 : DayColumnBase
           // When the end would equal the start, it is pushed one unit further, so the range never
           // becomes empty.
           if (dateTime != currentDate)
-            this._schView.CurrentDateEnd = dateTime;
+            this.ScheduleControl.FocusEnd = dateTime;
           else if (nex)
-            this._schView.CurrentDateEnd = dateTime.Add(timeSpan);
+            this.ScheduleControl.FocusEnd = dateTime.Add(timeSpan);
           else
-            this._schView.CurrentDateEnd = dateTime.Add(timeSpan.Negate());
+            this.ScheduleControl.FocusEnd = dateTime.Add(timeSpan.Negate());
           if (flag)
             this.SelectCellOnBottomPanel();
           else
@@ -886,7 +886,7 @@ internal class DayView2 : DayColumnBase
         this.SelectAppointmentAt(currentDate.Add(delta), nex);
     }
     e.Handled = true;
-    this._owner.SelectDate(null);
+    this.ScheduleView.SelectDate(null);
   }
 
   internal override TimeRangePanel FindSlotByDate(DateTime time)
@@ -894,22 +894,22 @@ internal class DayView2 : DayColumnBase
     TimeSpan timeOfDay = time.TimeOfDay;
     if (timeOfDay.TotalMinutes < 0.0)
       return (TimeRangePanel) null;
-    C1Schedule view = this._owner.Schedule;
+    C1Schedule view = this.ScheduleView.Schedule;
     DateTime dateTime = view.CurrentDate.Date;
     // Falls back to the first shown date, and then to the selected date list, so a time of day can
     // still be mapped to a slot.
     if (!this.DisplayedDates.Contains(dateTime))
       dateTime = this.DisplayedDates[0];
-    if (dateTime == DateTime.MinValue && view.SelectedDateList.Count > 0)
-      dateTime = view.SelectedDateList[0];
+    if (dateTime == DateTime.MinValue && view.selectedDates.Count > 0)
+      dateTime = view.selectedDates[0];
     if (dateTime != DateTime.MinValue)
       dateTime = dateTime.Add(timeOfDay);
     return base.FindSlotByDate(dateTime);
   }
 
-  private void OnBottomScrollPanelPositionChanged(object sender, EventArgs e) => ((ScrollableDayView) this._owner).ScrollOffset = this.ScrollPanel.ScrollPosition.Y;
+  private void OnBottomScrollPanelPositionChanged(object sender, EventArgs e) => ((ScrollableDayView) this.ScheduleView).ScrollOffset = this.ScrollPanel.ScrollPosition.Y;
 
-  private void OnTopScrollPanelPositionChanged(object sender, EventArgs e) => ((DayView3) this._owner).ContentSize = this._topScrollablePanel.ScrollPosition.Y;
+  private void OnTopScrollPanelPositionChanged(object sender, EventArgs e) => ((DayView3) this.ScheduleView).ContentSize = this._topScrollablePanel.ScrollPosition.Y;
 
   internal override void ScrollToDate(DateTime interval) => base.ScrollToDate(this.DisplayedDates[0].Add(interval.TimeOfDay));
 
@@ -925,17 +925,17 @@ internal class DayView2 : DayColumnBase
     // panel keeps at least minPanelHeight, so it scrolls instead of shrinking.
     int num = ((Element) this).Parent.Height - ((Element) this.Rows[0]).Height - ((Element) this.Rows[1]).Height - ((Element) this.Rows[2]).Height;
     ((Element) this.Rows[3]).Height = num;
-    ((Element) this._bottomCellsPanel).Height = Math.Max(minPanelHeight, num);
+    ((Element) this.ContentArea).Height = Math.Max(minPanelHeight, num);
   }
 
   internal void SetContentWidth(int width)
   {
-    ((Element) this.allDayContainer).Width = ((Element) this._bottomAllDayApptsPanel).Width = width - this.Columns[0].Width - this.Columns[2].Width;
+    ((Element) this.allDayContainer).Width = ((Element) this.LayerManager).Width = width - this.Columns[0].Width - this.Columns[2].Width;
   }
 
   internal int MeasureAllDayHeight(int cellHeight)
   {
-    foreach (AppointmentGroupCell allDayCellPanel in this._appointments.Values)
+    foreach (AppointmentGroupCell allDayCellPanel in this.DateCells.Values)
     {
       allDayCellPanel.ResetSlots();
       if (((Element) allDayCellPanel).Height > cellHeight)
@@ -950,7 +950,7 @@ internal class DayView2 : DayColumnBase
     ((Element) this.allDayContainer).Height = ((Element) this._topCellsPanel).Height = height2;
   }
 
-  internal override Element HitTest2(Point point)
+  internal override Element GetElementAt(Point point)
   {
     // The point is moved into top panel coordinates, with its scroll offset included. The all-day
     // row is checked before the time grid.
@@ -962,6 +962,6 @@ internal class DayView2 : DayColumnBase
         return element;
     }
     Point point1 = new Point(point.X - this.Left - ((Element) this.ScrollPanel).Left, point.Y - ((Element) this.ScrollPanel).Parent.Top - this.ScrollPanel.ScrollPosition.Y);
-    return this.HitTestCells(point1);
+    return this.FindCellAt(point1);
   }
 }

@@ -142,7 +142,7 @@ internal class DayView3 : ScrollableDayView
 
 		foreach (ColumnPanel2 p in Columns)
 		{
-			p.SetUp();
+			p.CreateNavigationButtons();
 		}
 	}
 
@@ -268,7 +268,7 @@ internal class DayView3 : ScrollableDayView
 		this.RefreshColumns();
 		// Focus is read before the columns are rebuilt, because the new columns do not hold it;
 		// afterwards it moves to the column of the selected group.
-		bool restoreFocus = !Schedule.IsUpdating && ContainsFocus;
+		bool restoreFocus = !Schedule.updating && ContainsFocus;
 		if (_vsb == null)
 		{
 			_vsb = new ScrollBarElement(false);
@@ -405,7 +405,7 @@ internal class DayView3 : ScrollableDayView
 				}
 				if (panel.Width != width)
 				{
-					panel.SetWidth(width, -1, 0);
+					panel.DistributeColumnWidths(width, -1, 0);
 					panel.SetContentWidth(width);
 				}
 				clientWidth -= width + spaceBetween;
@@ -599,7 +599,7 @@ internal class DayView3 : ScrollableDayView
 				ColumnPanel2 day = ColumnAt(location);
 				if (day != null)
 				{
-					result = day.Resource;
+					result = day.OwnerObject;
 				}
 
 				CommitEdit(apt.BoundAppointment, result);
@@ -678,12 +678,12 @@ internal class DayView3 : ScrollableDayView
 		((DayRulerPanel)ColumnHeader).SetMarkerLeft(ColumnHeader.Left);
 		foreach (ColumnPanel2 day in Columns)
 		{
-			((DayView2)day).SetUp();
+			((DayView2)day).LayoutNavigationButtons();
 		}
 		ColumnHeader.Refresh();
 		foreach (ColumnPanel2 day in Columns)
 		{
-			day.ArrangeAppointments();
+			day.RefreshLayout();
 		}
 		if (ColumnHeader.IsDirty)
 		{

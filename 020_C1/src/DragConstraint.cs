@@ -204,7 +204,7 @@ internal abstract class TimeRangePanel : C1.Framework.BasePanel
     {
         if (e.KeyCode == Keys.Return)
         {
-            ((ScheduleView)this.HostControl).Schedule.CreateItem(this.duration.TotalDays == 1.0 && this.start.TimeOfDay == new TimeSpan(0L));
+            ((ScheduleView)this.HostControl).Schedule.CreateInplaceAppointment(this.duration.TotalDays == 1.0 && this.start.TimeOfDay == new TimeSpan(0L));
             e.Handled = true;
         }
         else

@@ -77,35 +77,35 @@ internal abstract class WeekSectionBase : ColumnPanel2
 			// reach it until the field is reset.
 			if (_todayCellStyle == null)
 			{
-				_todayCellStyle = ScheduleStyles.TodayDateStyle.Clone();
+				_todayCellStyle = ColorPalette.TodayHeaderStyle.Clone();
 				_todayCellStyle.Format = DayStyle.Format;
 				var border = DayStyle.Border;
 				var padding = DayStyle.Padding;
-				var edges = VisualStyle.Today.BorderEdges;
+				var edges = Theme.Today.BorderEdges;
 				// With explicit today border edges, only the sides whose edge color is set take
 				// today's border and padding. The other sides keep the day style's values.
 				if (edges != null && !edges.IsEmpty)
 				{
-					border = new Thickness(ColorHelper.IsEmptyOrTransparent(edges.Left) ? border.Left : VisualStyle.Today.Border.Left
-						, ColorHelper.IsEmptyOrTransparent(edges.Top) ? border.Top : VisualStyle.Today.Border.Top
-						, ColorHelper.IsEmptyOrTransparent(edges.Right) ? border.Right : VisualStyle.Today.Border.Right
-						, ColorHelper.IsEmptyOrTransparent(edges.Bottom) ? border.Bottom : VisualStyle.Today.Border.Bottom);
-					padding = new Thickness(ColorHelper.IsEmptyOrTransparent(edges.Left) ? padding.Left : VisualStyle.Today.Padding.Left
-						, ColorHelper.IsEmptyOrTransparent(edges.Top) ? padding.Top : VisualStyle.Today.Padding.Top
-						, ColorHelper.IsEmptyOrTransparent(edges.Right) ? padding.Right : VisualStyle.Today.Padding.Right
-						, ColorHelper.IsEmptyOrTransparent(edges.Bottom) ? padding.Bottom : VisualStyle.Today.Padding.Bottom);
+					border = new Thickness(ColorHelper.IsEmptyOrTransparent(edges.Left) ? border.Left : Theme.Today.Border.Left
+						, ColorHelper.IsEmptyOrTransparent(edges.Top) ? border.Top : Theme.Today.Border.Top
+						, ColorHelper.IsEmptyOrTransparent(edges.Right) ? border.Right : Theme.Today.Border.Right
+						, ColorHelper.IsEmptyOrTransparent(edges.Bottom) ? border.Bottom : Theme.Today.Border.Bottom);
+					padding = new Thickness(ColorHelper.IsEmptyOrTransparent(edges.Left) ? padding.Left : Theme.Today.Padding.Left
+						, ColorHelper.IsEmptyOrTransparent(edges.Top) ? padding.Top : Theme.Today.Padding.Top
+						, ColorHelper.IsEmptyOrTransparent(edges.Right) ? padding.Right : Theme.Today.Padding.Right
+						, ColorHelper.IsEmptyOrTransparent(edges.Bottom) ? padding.Bottom : Theme.Today.Padding.Bottom);
 				}
-				else if (VisualStyle.ShowTodayBorder)
+				else if (Theme.ShowTodayBorder)
 				{
 					border = new Thickness(
-						VisualStyle.Today.Border.Left,
-						VisualStyle.Today.Border.Top,
-						VisualStyle.Today.Border.Right,
+						Theme.Today.Border.Left,
+						Theme.Today.Border.Top,
+						Theme.Today.Border.Right,
 						border.Bottom);
 					padding = new Thickness(
-						VisualStyle.Today.Padding.Left,
-						VisualStyle.Today.Padding.Top,
-						VisualStyle.Today.Padding.Right,
+						Theme.Today.Padding.Left,
+						Theme.Today.Padding.Top,
+						Theme.Today.Padding.Right,
 						padding.Bottom);
 				}
 
@@ -149,30 +149,30 @@ internal abstract class WeekSectionBase : ColumnPanel2
 
 		SelectedDates = new List<DateTime>();
 
-		BaseStyle = ScheduleStyles.CreateDayHeaderStyle();
+		BaseStyle = ColorPalette.CreateCommonStyle();
 		SelectedStyle = BaseStyle.Clone();
 		TodayBorderStyle = BaseStyle.Clone();
 
-		if (VisualStyle.ShowTodayBorder)
+		if (Theme.ShowTodayBorder)
 		{
-			Thickness todayBorderThickness = VisualStyle.Today.Border;
+			Thickness todayBorderThickness = Theme.Today.Border;
 			// Each side is at least 1 pixel and never thinner than the header's own border, so the
 			// today outline stays visible.
 			int todayBorderleft = Math.Max(Math.Max(1, todayBorderThickness.Left), TodayBorderStyle.Border.Left);
 			int todayBorderRight = Math.Max(Math.Max(1, todayBorderThickness.Right), TodayBorderStyle.Border.Right);
 			int todayBorderBottom = Math.Max(Math.Max(1, todayBorderThickness.Bottom), TodayBorderStyle.Border.Bottom);
 			TodayBorderStyle.Border = new Thickness(todayBorderleft, TodayBorderStyle.Border.Top, todayBorderRight, todayBorderBottom);
-			TodayBorderStyle.BorderColor = ScheduleStyles.GetTodayBorderColor();
+			TodayBorderStyle.BorderColor = ColorPalette.GetTodayBorderColor();
 		}
 
 		HighlightStyle = TodayBorderStyle.Clone();
 
-		if (ScheduleStyles.SelectedDay != Color.Empty)
+		if (ColorPalette.SelectedDay != Color.Empty)
 		{
-			SelectedStyle.BackColor = HighlightStyle.BackColor = ScheduleStyles.SelectedDay;
+			SelectedStyle.BackColor = HighlightStyle.BackColor = ColorPalette.SelectedDay;
 		}
-		_weekView = new SortedList<DateTime, TimeRangePanel>();
-		_apptLayout = new AppointmentPanel(_weekView, _appointmentItems);
+		DateCells = new SortedList<DateTime, TimeRangePanel>();
+		LayerManager = new AppointmentPanel(DateCells, AppointmentItems);
 	}
 
 	internal int HeaderRowIndex
@@ -183,7 +183,7 @@ internal abstract class WeekSectionBase : ColumnPanel2
 
 	internal int RowCount
 	{
-		get { return ((ArrayList)CalendarTable.Rows).Count; }
+		get { return ((ArrayList)ContentArea.Rows).Count; }
 	}
 
 	/// <summary>
@@ -197,14 +197,14 @@ internal abstract class WeekSectionBase : ColumnPanel2
 	{
 		// An empty table or a zero row height (before layout) yields row 0 and avoids dividing by
 		// zero.
-		if (((ArrayList)CalendarTable.Rows).Count < 1 || Owner.contentHeight == 0)
+		if (((ArrayList)ContentArea.Rows).Count < 1 || ScheduleView.contentHeight == 0)
 			return 0;
 		// Each grid row is contentHeight tall, so dividing the scroll offset by that height gives
 		// the row under it.
-		int ret = y / Owner.contentHeight;
+		int ret = y / ScheduleView.contentHeight;
 		if (this is WeekGroup)
 			while (ret % 3 != 0) ret++;
-		return Math.Max(0, Math.Min(ret, ((ArrayList)CalendarTable.Rows).Count - 1));
+		return Math.Max(0, Math.Min(ret, ((ArrayList)ContentArea.Rows).Count - 1));
 	}
 	#endregion properties
 
@@ -217,14 +217,14 @@ internal abstract class WeekSectionBase : ColumnPanel2
 
 	internal override int GetRowTop(int y)
 	{
-		if (((ArrayList)Rows).Count <= HeaderRowIndex || Owner.contentHeight == 0)
+		if (((ArrayList)Rows).Count <= HeaderRowIndex || ScheduleView.contentHeight == 0)
 			return 0;
-		return ((Element)CalendarTable.Rows[GetRowIndex(y)]).Top;
+		return ((Element)ContentArea.Rows[GetRowIndex(y)]).Top;
 	}
 
 	internal int GetDateTop(DateTime date)
 	{
-		date = Owner.days.GetFirstWeekDay(date);
+		date = ScheduleView.days.GetFirstWeekDay(date);
 		DateCellElement header = GetHeader(date);
 		if (header == null)
 			return -((Element)Rows[HeaderRowIndex]).Top;
@@ -236,8 +236,8 @@ internal abstract class WeekSectionBase : ColumnPanel2
 		if (Height == 0)
 			return DateTime.MinValue;
 		SetDirty();
-		int rowIndex = GetRowIndex(-((C1.Framework.ScrollableControl)Owner.View).ScrollPosition.Y);
-		Element rowElement = CalendarTable[rowIndex, 0].Element;
+		int rowIndex = GetRowIndex(-((C1.Framework.ScrollableControl)ScheduleView.View).ScrollPosition.Y);
+		Element rowElement = ContentArea[rowIndex, 0].Element;
 		if (rowElement != null && ((ArrayList)rowElement.Children).Count > 0)
 		{
 			DateCellElement cell = (DateCellElement)rowElement.Children[0];
@@ -252,14 +252,14 @@ internal abstract class WeekSectionBase : ColumnPanel2
 
 	internal void RebuildCells()
 	{
-		_weekView.Clear();
-		foreach (DateTime date in Owner.visibleDates)
+		DateCells.Clear();
+		foreach (DateTime date in ScheduleView.visibleDates)
 		{
 			AppointmentGroupCell cell = GetCell(date);
 			if (cell != null)
 			{
 				cell.ClearBlocks();
-				_weekView.Add(date, cell);
+				DateCells.Add(date, cell);
 			}
 		}
 	}
@@ -267,22 +267,22 @@ internal abstract class WeekSectionBase : ColumnPanel2
 	#region Event handlers
 	public override void OnMouseDown(MouseEventArgs e)
 	{
-		Point pt = Owner.ToContentPoint(e.Location);
-		DateTime dt = Owner.GetDateAt(pt);
+		Point pt = ScheduleView.ToContentPoint(e.Location);
+		DateTime dt = ScheduleView.GetDateAt(pt);
 		// Shift + click extends the selection from the current date
 		if (Control.ModifierKeys == Keys.Shift)
 		{
 			// A click before the anchor selects from the clicked day up to LastDate, so the
 			// existing end of the range is kept.
-			if (dt >= Scheduler.CurrentDate)
-				SelectRange(Scheduler.CurrentDate, dt.AddDays(1));
+			if (dt >= ScheduleControl.CurrentDate)
+				SelectRange(ScheduleControl.CurrentDate, dt.AddDays(1));
 			else
-				SelectRange(dt, Scheduler.LastDate);
+				SelectRange(dt, ScheduleControl.FocusEnd);
 		}
 		// Right clicking inside the selected interval keeps the selection.
 		else if ((e.Button == MouseButtons.Left) ||
 				((e.Button == MouseButtons.Right)
-				 && (!Scheduler.SelectedInterval.Contains(dt))))
+				 && (!ScheduleControl.SelectedInterval.Contains(dt))))
 		{
 			SelectRange(dt, dt.AddDays(1));
 		}
@@ -296,18 +296,18 @@ internal abstract class WeekSectionBase : ColumnPanel2
 		// was hit.
 		if ((e.Button == MouseButtons.Left) && (Control.ModifierKeys != Keys.Shift) && GroupItem.IsSelected)
 		{
-			Point pt = Owner.ToContentPoint(e.Location);
-			ColumnPanel2 view = Owner.ColumnAt(pt);
+			Point pt = ScheduleView.ToContentPoint(e.Location);
+			ColumnPanel2 view = ScheduleView.ColumnAt(pt);
 			if (view != null && view == this)
 			{
-				DateTime dt = Owner.GetDateAt(pt);
+				DateTime dt = ScheduleView.GetDateAt(pt);
 
 				if (dt != DateTime.MinValue)
 				{
-					if (dt >= Scheduler.CurrentDate)
-						SelectRange(Scheduler.CurrentDate, dt.AddDays(1));
+					if (dt >= ScheduleControl.CurrentDate)
+						SelectRange(ScheduleControl.CurrentDate, dt.AddDays(1));
 					else
-						SelectRange(Scheduler.CurrentDate, dt);
+						SelectRange(ScheduleControl.CurrentDate, dt);
 				}
 			}
 		}
@@ -322,7 +322,7 @@ internal abstract class WeekSectionBase : ColumnPanel2
 	/// <param name="to">To time.</param>
 	internal void SelectRange(DateTime from, DateTime to)
 	{
-		ClearSelection();
+		RefreshContent();
 		DateTime smaller;
 		DateTime larger;
 		// A reversed or empty range is normalized to whole days, so it still includes the from
@@ -338,9 +338,9 @@ internal abstract class WeekSectionBase : ColumnPanel2
 			larger = to;
 		}
 		// Limit selection to those dates that are supported by the calendar
-		if (smaller < Scheduler.CalendarInfo.FirstDate)
+		if (smaller < ScheduleControl.CalendarInfo.FirstDate)
 		{
-			smaller = Scheduler.CalendarInfo.FirstDate;
+			smaller = ScheduleControl.CalendarInfo.FirstDate;
 			if (larger < smaller)
 			{
 				larger = smaller.AddDays(1);
@@ -348,9 +348,9 @@ internal abstract class WeekSectionBase : ColumnPanel2
 			from = smaller;
 			to = larger;
 		}
-		if (larger > Scheduler.CalendarInfo.LastTime)
+		if (larger > ScheduleControl.CalendarInfo.LastTime)
 		{
-			larger = Scheduler.CalendarInfo.LastTime;
+			larger = ScheduleControl.CalendarInfo.LastTime;
 			if (smaller >= larger)
 			{
 				smaller = larger.AddDays(-1);
@@ -373,7 +373,7 @@ internal abstract class WeekSectionBase : ColumnPanel2
 			}
 		}
 		if (SelectedDates.Count > 0)
-			Scheduler.SetSelectedInterval(from, to);
+			ScheduleControl.SetSelectedRange(from, to);
 	}
 
 	protected void MoveSelection(TimeSpan amount)
@@ -381,24 +381,24 @@ internal abstract class WeekSectionBase : ColumnPanel2
 		// Shift moves the open end (LastDate) while CurrentDate stays as the anchor.
 		if ((Control.ModifierKeys & Keys.Shift) != 0)
 		{
-			DateTime end = Scheduler.CurrentDate;
-			DateTime start = Scheduler.LastDate.Add(amount);
+			DateTime end = ScheduleControl.CurrentDate;
+			DateTime start = ScheduleControl.FocusEnd.Add(amount);
 			// When the moved end lands on the anchor, it is pushed one more day in the direction
 			// of travel, so the range never collapses to zero days.
 			if (start == end)
 				start = start.AddDays(amount.Ticks <= 0 ? -1 : 1);
-			else if (start < end && end <= Scheduler.LastDate)
+			else if (start < end && end <= ScheduleControl.FocusEnd)
 				start = start.AddDays(-1);
 			SelectRange(end, start);
 		}
 		else
 		{
-			DateTime start = Scheduler.CurrentDate.Add(amount);
+			DateTime start = ScheduleControl.CurrentDate.Add(amount);
 			SelectRange(start, start.AddDays(1));
 		}
 	}
 
-	internal override void ClearSelection()
+	internal override void RefreshContent()
 	{
 		// Entries are removed from the front one at a time. This un-highlights each day's cell and
 		// header before the day leaves the list.
@@ -417,25 +417,25 @@ internal abstract class WeekSectionBase : ColumnPanel2
 		}
 	}
 
-	internal override void ArrangeAppointments()
+	internal override void RefreshLayout()
 	{
-		if (Owner.IsLayoutSuspended || _weekView.Count == 0)
+		if (ScheduleView.IsLayoutSuspended || DateCells.Count == 0)
 		{
 			return;
 		}
 
-		InvalidateAppointments(false);
+		ClearCells(false);
 
-		foreach (AppointmentElement item in _appointmentItems)
+		foreach (AppointmentElement item in AppointmentItems)
 		{
-			_apptLayout.Add(item);
+			LayerManager.Add(item);
 		}
 
 		Dictionary<Appointment, SlotLayout> apptLayouts = new Dictionary<Appointment, SlotLayout>();
-		SlotLayout.LayoutAppointments(this, LayoutMode.Horizontal, ref _weekView, ref apptLayouts);
+		SlotLayout.LayoutAppointments(this, LayoutMode.Horizontal, ref DateCells, ref apptLayouts);
 
 		PositionAppointments(apptLayouts);
-		DoLayout();
+		UpdateNavigationButtons();
 		SetDirty(true);
 	}
 
@@ -451,9 +451,9 @@ internal abstract class WeekSectionBase : ColumnPanel2
 		bool is_rtl = RightToLeft;
 
 		// Go through each appointment, and pick out the first and last layout records.
-		for (int i = 0; i < _appointmentItems.Count; i++)
+		for (int i = 0; i < AppointmentItems.Count; i++)
 		{
-			AppointmentElement appt = _appointmentItems[i];
+			AppointmentElement appt = AppointmentItems[i];
 			Appointment key = appt.BoundAppointment;
 			if (!apptLayouts.ContainsKey(key))
 				continue;
@@ -492,7 +492,7 @@ internal abstract class WeekSectionBase : ColumnPanel2
 			appt.Left = left;
 			appt.Width = right - left;
 
-			int unit_height = Owner.appointmentHeight;
+			int unit_height = ScheduleView.appointmentHeight;
 
 			// Compute vertical position of appointment
 			appt.Top = (unit_height * appt.SortIndex);
@@ -657,7 +657,7 @@ internal class WeekView2 : DateRangeView
 					colWidth = width;
 
 				if (dayView.Width != colWidth)
-					dayView.SetSize(colWidth, -1, 0);
+					dayView.DistributeColumnWidths(colWidth, -1, 0);
 
 				width -= (colWidth + colSpacing);
 				((Element)dayView.Rows[1]).Height = rowInitialHeight;
@@ -684,15 +684,15 @@ internal class WeekGroup : WeekSectionBase
 
 		HeaderRowIndex = 1;
 
-		DayStyle = ScheduleStyles.DayStyle.Clone();
-		AlternateStyle = ScheduleStyles.AlternateDayStyle.Clone();
+		DayStyle = ColorPalette.MonthDayHeaderStyle.Clone();
+		AlternateStyle = ColorPalette.MonthDayHeaderSelectedStyle.Clone();
 
 		// Each week takes three grid rows of two cells, so 14 days (two weeks) give 6 rows. The
 		// integer division drops any trailing days short of a whole week.
 		int agendaRows = (((lastDate - firstDate).Days + 1) / 7) * 3; // 3 rows per week
-		CalendarTable = new UniformGridPanel(agendaRows, 2);
-		_apptLayout.Children.Add(CalendarTable);
-		this[1, 1].Element = _apptLayout;
+		ContentArea = new UniformGridPanel(agendaRows, 2);
+		LayerManager.Children.Add(ContentArea);
+		this[1, 1].Element = LayerManager;
 
 		int i = 0;
 		DockPanel ce;
@@ -700,43 +700,43 @@ internal class WeekGroup : WeekSectionBase
 		// share the last cell, so the date advances by two after that cell.
 		while (firstDate <= lastDate)
 		{
-			ce = DayCellPanel.CreateHeader(this, firstDate, false, CalendarInfo.CultureInfo);
-			CalendarTable[i, 0].Element = ce;
+			ce = DayCellPanel.CreateHeader(this, firstDate, false, CalendarSettings.CultureInfo);
+			ContentArea[i, 0].Element = ce;
 			firstDate = firstDate.AddDays(1);
-			ce = DayCellPanel.CreateHeader(this, firstDate, false, CalendarInfo.CultureInfo);
-			CalendarTable[i, 1].Element = ce;
-			firstDate = firstDate.AddDays(1);
-
-			i++;
-			ce = DayCellPanel.CreateHeader(this, firstDate, false, CalendarInfo.CultureInfo);
-			CalendarTable[i, 0].Element = ce;
-			firstDate = firstDate.AddDays(1);
-			ce = DayCellPanel.CreateHeader(this, firstDate, false, CalendarInfo.CultureInfo);
-			CalendarTable[i, 1].Element = ce;
+			ce = DayCellPanel.CreateHeader(this, firstDate, false, CalendarSettings.CultureInfo);
+			ContentArea[i, 1].Element = ce;
 			firstDate = firstDate.AddDays(1);
 
 			i++;
-			ce = DayCellPanel.CreateHeader(this, firstDate, false, CalendarInfo.CultureInfo);
-			CalendarTable[i, 0].Element = ce;
+			ce = DayCellPanel.CreateHeader(this, firstDate, false, CalendarSettings.CultureInfo);
+			ContentArea[i, 0].Element = ce;
+			firstDate = firstDate.AddDays(1);
+			ce = DayCellPanel.CreateHeader(this, firstDate, false, CalendarSettings.CultureInfo);
+			ContentArea[i, 1].Element = ce;
+			firstDate = firstDate.AddDays(1);
+
+			i++;
+			ce = DayCellPanel.CreateHeader(this, firstDate, false, CalendarSettings.CultureInfo);
+			ContentArea[i, 0].Element = ce;
 			firstDate = firstDate.AddDays(1);
 			// The true flag builds the shared cell for the last two weekdays. GetCell and
 			// GetHeader reach that cell's second day through child indexes 2 and 3.
-			ce = DayCellPanel.CreateHeader(this, firstDate, true, CalendarInfo.CultureInfo);
-			CalendarTable[i, 1].Element = ce;
+			ce = DayCellPanel.CreateHeader(this, firstDate, true, CalendarSettings.CultureInfo);
+			ContentArea[i, 1].Element = ce;
 			firstDate = firstDate.AddDays(2);
 			i++;
 		}
 
 		RebuildCells();
 
-		Owner.Children.Add(this);
-		InitializeControl();
+		ScheduleView.Children.Add(this);
+		CreateNavigationButtons();
 
-		if (Scheduler.SelectedGroupItem == null)
+		if (ScheduleControl.SelectedGroupItem == null)
 			GroupItem.IsSelected = true;
 		if (GroupItem.IsSelected)
 		{
-			SelectRange(Scheduler.CurrentDate, Scheduler.LastDate);
+			SelectRange(ScheduleControl.CurrentDate, ScheduleControl.FocusEnd);
 		}
 	}
 
@@ -753,19 +753,19 @@ internal class WeekGroup : WeekSectionBase
 		int weeksBeforeStart = (date - FirstDate).Days / 7;
 		// Rows are checked up to the week's third row (index +2), so a date past the last whole
 		// week returns null instead of indexing outside the table.
-		if (weeksBeforeStart < 0 || (weeksBeforeStart * 3) + 2 >= ((ArrayList)CalendarTable.Rows).Count)
+		if (weeksBeforeStart < 0 || (weeksBeforeStart * 3) + 2 >= ((ArrayList)ContentArea.Rows).Count)
 		{
 			return null;
 		}
 		// This is the weekday's offset from the calendar's week start, from 0 to 6. Adding 7 keeps
 		// it non-negative, e.g. Sunday (0) with a Monday start (1) gives (0-1+7)%7 = 6.
-		int weekday = ((int)date.DayOfWeek - (int)CalendarInfo.WeekStart + 7) % 7;
+		int weekday = ((int)date.DayOfWeek - (int)CalendarSettings.WeekStart + 7) % 7;
 		// Offsets 0 to 5 map to row offset/2 and column offset%2, e.g. offset 3 maps to row 1,
 		// column 1. Offset 6 falls through to the second half of the shared cell in row 2, column
 		// 1.
 		if (weekday < 6)
-			return (AppointmentGroupCell)CalendarTable[(weeksBeforeStart * 3) + weekday / 2 % 3, weekday % 2].Element.Children[1];
-		return (AppointmentGroupCell)CalendarTable[(weeksBeforeStart * 3) + 2, 1].Element.Children[3];
+			return (AppointmentGroupCell)ContentArea[(weeksBeforeStart * 3) + weekday / 2 % 3, weekday % 2].Element.Children[1];
+		return (AppointmentGroupCell)ContentArea[(weeksBeforeStart * 3) + 2, 1].Element.Children[3];
 	}
 
 	/// <summary>
@@ -779,24 +779,24 @@ internal class WeekGroup : WeekSectionBase
 		if (date < FirstDate)
 			return null;
 		int weeksBeforeStart = (date - FirstDate).Days / 7;
-		if (weeksBeforeStart < 0 || (weeksBeforeStart * 3) + 2 >= ((ArrayList)CalendarTable.Rows).Count)
+		if (weeksBeforeStart < 0 || (weeksBeforeStart * 3) + 2 >= ((ArrayList)ContentArea.Rows).Count)
 		{
 			return null;
 		}
-		int weekday = ((int)date.DayOfWeek - (int)CalendarInfo.WeekStart + 7) % 7;
+		int weekday = ((int)date.DayOfWeek - (int)CalendarSettings.WeekStart + 7) % 7;
 		if (weekday < 6)
-			return (DateCellElement)CalendarTable[(weeksBeforeStart * 3) + weekday / 2 % 3, weekday % 2].Element.Children[0];
-		return (DateCellElement)CalendarTable[(weeksBeforeStart * 3) + 2, 1].Element.Children[2];
+			return (DateCellElement)ContentArea[(weeksBeforeStart * 3) + weekday / 2 % 3, weekday % 2].Element.Children[0];
+		return (DateCellElement)ContentArea[(weeksBeforeStart * 3) + 2, 1].Element.Children[2];
 	}
 
-	internal override Element HitTest(Point pt)
+	internal override Element GetElementAt(Point pt)
 	{
 		// The point is moved into the table's coordinates by taking off the column, the header row
 		// and the table offsets.
-		pt = new Point(pt.X - Left - CalendarTable.Left,
-			pt.Y - Parent.Top - ((Element)Rows[HeaderRowIndex]).Top - CalendarTable.Top);
+		pt = new Point(pt.X - Left - ContentArea.Left,
+			pt.Y - Parent.Top - ((Element)Rows[HeaderRowIndex]).Top - ContentArea.Top);
 
-		return FindElementAt(pt);
+		return FindCellAt(pt);
 	}
 
 	public override void OnKeyDown(KeyEventArgs e)
@@ -830,7 +830,7 @@ internal class WeekGroup : WeekSectionBase
 		{
 			MoveSelection(t);
 			e.Handled = true;
-			Owner.SelectDate(null);
+			ScheduleView.SelectDate(null);
 		}
 	}
 
@@ -838,25 +838,25 @@ internal class WeekGroup : WeekSectionBase
 	{
 		int yPos = GetDateTop(date);
 
-		((C1.Framework.ScrollableControl)Owner.View).ScrollPosition = new Point(0, -yPos);
-		Owner.BuildItems();
+		((C1.Framework.ScrollableControl)ScheduleView.View).ScrollPosition = new Point(0, -yPos);
+		ScheduleView.BuildItems();
 	}
 
 	/// <summary>
 	/// Adds an element for the appointment to the current view.
 	/// </summary>
 	/// <returns>AppointmentElement object that is added to view.</returns>
-	internal override AppointmentElement AddAppointment(Appointment appt, DateTime displayAsStart, DateTime displayAsEnd)
+	internal override AppointmentElement CreateAppointmentItem(Appointment appt, DateTime displayAsStart, DateTime displayAsEnd)
 	{
 		AppointmentElement ra = new AppointmentElement(
-			Owner,
+			ScheduleView,
 			appt,
 			true,
 			true,
-			VisualStyle.ShowEndTimeWeekView,
+			Theme.ShowEndTimeWeekView,
 			displayAsStart, displayAsEnd);
 
-		_appointmentItems.Add(ra);
+		AppointmentItems.Add(ra);
 		SetDirty(true);
 
 		return ra;

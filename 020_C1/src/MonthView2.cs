@@ -102,7 +102,7 @@ internal class MonthView2 : DateRangeView
 		{
 			if (panel.GroupItem.IsSelected)
 			{
-				panel.SelectRange(this.Schedule.CurrentDate, this.Schedule.SelectionEnd);
+				panel.SelectRange(this.Schedule.CurrentDate, this.Schedule.FocusEnd);
 				break;
 			}
 		}
@@ -162,13 +162,13 @@ internal class MonthView2 : DateRangeView
 			this.ApplyDate(newStart, false);
 		}
 
-		Schedule.SetSelection(newDate, newDate.AddDays(1));
+		Schedule.SetSelectedRange(newDate, newDate.AddDays(1));
 
 		foreach (WeekSectionBase panel in this.Columns)
 		{
 			if (panel.GroupItem.IsSelected)
 			{
-				panel.SelectRange(this.Schedule.CurrentDate, this.Schedule.SelectionEnd);
+				panel.SelectRange(this.Schedule.CurrentDate, this.Schedule.FocusEnd);
 				break;
 			}
 		}
@@ -348,7 +348,7 @@ internal class MonthView2 : DateRangeView
 				}
 				if (panel.Width != w)
 				{
-					panel.SetWidth(w, 1, y0);
+					panel.DistributeColumnWidths(w, 1, y0);
 				}
 				cl -= w + spaceNum;
 

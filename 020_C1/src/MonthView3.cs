@@ -18,7 +18,7 @@ internal class MonthView3 : WeekSectionBase
     {
         get
         {
-            return CurrentPalette.WeekTabStyle;
+            return ColorPalette.WeekTabStyle;
         }
     }
 
@@ -41,48 +41,48 @@ internal class MonthView3 : WeekSectionBase
         Style headerStyle;
         // Office 2007 group tabs get a header coloured from the palette, with an explicit month
         // grid text colour kept before the contrast check.
-        if (Owner.IsGrouped && Settings.GroupTabStyle == GroupTabStyle.Office2007)
+        if (ScheduleControl.IsGrouped && Theme.GroupTabStyle == GroupTabStyle.Office2007)
         {
-            headerStyle = Palette.ApplyColors(CurrentPalette.MonthViewGridHeaderStyle, CurrentPalette.DayHeaderBorder, Color.Empty, CurrentPalette.MonthGridBorder);
-            if (CurrentPalette.MonthGridText != Color.Empty)
+            headerStyle = Palette.ApplyColors(ColorPalette.MonthViewGridHeaderStyle, ColorPalette.DayHeaderBorder, Color.Empty, ColorPalette.MonthGridBorder);
+            if (ColorPalette.MonthGridText != Color.Empty)
             {
-                headerStyle.ForeColor = CurrentPalette.MonthGridText;
+                headerStyle.ForeColor = ColorPalette.MonthGridText;
             }
             Palette.AdjustForeColor(headerStyle);
         }
         else
         {
-            headerStyle = CurrentPalette.MonthViewGridHeaderStyle;
+            headerStyle = ColorPalette.MonthViewGridHeaderStyle;
         }
 
         Style cornerStyle = headerStyle.Clone();
         cornerStyle.Border = new Thickness(0);
         this[1, 1].Element = new ValueElement(cornerStyle, "");
-        string dayNameFormat = Settings.MonthViewGridHeader.Format;
+        string dayNameFormat = Theme.MonthViewGridHeader.Format;
         this[1, 2].Element = WeekdayHeaderGrid;
 
         // Weekday names come from the first seven dates, so they follow whatever weekday FirstDate
         // falls on.
         for (int i = 0; i < 7; i++)
         {
-            WeekdayHeaderGrid[0, i].Element = new ValueElement(headerStyle, FirstDate.AddDays(i).ToString(dayNameFormat, CalendarInfo.CultureInfo));
+            WeekdayHeaderGrid[0, i].Element = new ValueElement(headerStyle, FirstDate.AddDays(i).ToString(dayNameFormat, CalendarSettings.CultureInfo));
         }
 
         // Assumes start to end spans whole weeks; example: 35 days gives 5 rows.
-        DayGrid = new UniformGridPanel(((end - start).Days + 1) / 7, 7);
-        DayGridHost.Children.Add(DayGrid);
-        this[2, 2].Element = DayGridHost;
-        WeekNumberGrid = new UniformGridPanel(DayGrid.Rows.Count, 1);
+        ContentArea = new UniformGridPanel(((end - start).Days + 1) / 7, 7);
+        LayerManager.Children.Add(ContentArea);
+        this[2, 2].Element = LayerManager;
+        WeekNumberGrid = new UniformGridPanel(ContentArea.Rows.Count, 1);
         this[2, 1].Element = WeekNumberGrid;
 
         MonthBodyStyle = BaseStyle.Clone();
-        if (CurrentPalette.AlternateMonth != Color.Empty)
+        if (ColorPalette.AlternateMonth != Color.Empty)
         {
-            MonthBodyStyle.BackColor = CurrentPalette.AlternateMonth;
+            MonthBodyStyle.BackColor = ColorPalette.AlternateMonth;
         }
 
-        DayStyle = CurrentPalette.MonthDayHeaderStyle.Clone();
-        AlternateStyle = CurrentPalette.MonthDayHeaderSelectedStyle.Clone();
+        DayStyle = ColorPalette.MonthDayHeaderStyle.Clone();
+        AlternateStyle = ColorPalette.MonthDayHeaderSelectedStyle.Clone();
 
         // A transparent, flat day header would show the body colour, so days get the base colour
         // and past days the alternate month colour. Otherwise past and current days share one
@@ -106,10 +106,10 @@ internal class MonthView3 : WeekSectionBase
         int row = 0;
         Style weekTabBackStyle = new Style();
         weekTabBackStyle.BackColor = headerStyle.BackColor;
-        weekTabBackStyle.BorderColor = CurrentPalette.MonthDayHeaderStyle.BorderColor;
+        weekTabBackStyle.BorderColor = ColorPalette.MonthDayHeaderStyle.BorderColor;
         weekTabBackStyle.Border = new Thickness(0, 0, 1, 0);
         Style tabStyle = WeekTabStyle.Clone();
-        string dayFormat = Settings.ShortMonthDayFormat;
+        string dayFormat = Theme.ShortMonthDayFormat;
         DateTime today = DateTime.Today;
 
         while (start <= end)
@@ -121,11 +121,11 @@ internal class MonthView3 : WeekSectionBase
                 // the cell's default styling.
                 if (start >= today)
                 {
-                    DayGrid[row, col].Element = DayCellPanel.CreateStyled(this, start, false, null, null, CalendarInfo.CultureInfo, dayFormat);
+                    ContentArea[row, col].Element = DayCellPanel.CreateStyled(this, start, false, null, null, CalendarSettings.CultureInfo, dayFormat);
                 }
                 else
                 {
-                    DayGrid[row, col].Element = DayCellPanel.CreateStyled(this, start, true, PastDayStyle, MonthBodyStyle, CalendarInfo.CultureInfo, dayFormat);
+                    ContentArea[row, col].Element = DayCellPanel.CreateStyled(this, start, true, PastDayStyle, MonthBodyStyle, CalendarSettings.CultureInfo, dayFormat);
                 }
                 start = start.AddDays(1d);
             }
@@ -134,13 +134,13 @@ internal class MonthView3 : WeekSectionBase
 
         // Hiding columns is skipped when no working days are set, since otherwise every column
         // would be hidden.
-        if (!showNonWorkingDays && !CalendarInfo.NoWorkingDays)
+        if (!showNonWorkingDays && !CalendarSettings.NoWorkingDays)
         {
             for (int i = 0; i < 7; i++)
             {
-                if (!CalendarInfo.WorkDays.Contains(FirstDate.AddDays(i).DayOfWeek))
+                if (!CalendarSettings.WorkDays.Contains(FirstDate.AddDays(i).DayOfWeek))
                 {
-                    DayGrid.Columns[i].Visible = WeekdayHeaderGrid.Columns[i].Visible = false;
+                    ContentArea.Columns[i].Visible = WeekdayHeaderGrid.Columns[i].Visible = false;
                 }
             }
         }
@@ -148,19 +148,19 @@ internal class MonthView3 : WeekSectionBase
         // Cells are rebuilt before the view is attached and the columns laid out, so the layout
         // sees the final visible columns.
         RebuildCells();
-        View.Children.Add(this);
-        UpdateColumnLayout();
+        ScheduleView.Children.Add(this);
+        RefreshLayout();
 
         // With no group selected, this group becomes selected and takes the current selection
         // range.
-        if (Owner.SelectedGroupItem == null)
+        if (ScheduleControl.SelectedGroupItem == null)
         {
             GroupItem.IsSelected = true;
         }
 
         if (GroupItem.IsSelected)
         {
-            SelectRange(Owner.CurrentDate, Owner.SelectionEnd);
+            SelectRange(ScheduleControl.CurrentDate, ScheduleControl.FocusEnd);
         }
     }
 
@@ -186,9 +186,9 @@ internal class MonthView3 : WeekSectionBase
 
         // With weekends hidden, each month's first visible day across the shown weeks also gets
         // the trimmed pattern.
-        if (!Owner.ShowWeekends)
+        if (!ScheduleControl.ShowWeekends)
         {
-            DateTime last = date.AddDays(7 * ((MonthView2)View).WeekCount);
+            DateTime last = date.AddDays(7 * ((MonthView2)ScheduleView).WeekCount);
             int month = date.Month;
 
             while (date < last)
@@ -214,12 +214,12 @@ internal class MonthView3 : WeekSectionBase
         int row = (date.Date - FirstDate).Days / 7;
         int col = (date.Date - FirstDate).Days % 7;
 
-        if (row < 0 || row > DayGrid.Rows.Count - 1 || col < 0)
+        if (row < 0 || row > ContentArea.Rows.Count - 1 || col < 0)
         {
             return null;
         }
 
-        return (AppointmentGroupCell)DayGrid[row, col].Element.Children[1];
+        return (AppointmentGroupCell)ContentArea[row, col].Element.Children[1];
     }
 
     protected override DateCellElement GetHeader(DateTime date)
@@ -227,20 +227,20 @@ internal class MonthView3 : WeekSectionBase
         int row = (date.Date - FirstDate).Days / 7;
         int col = (date.Date - FirstDate).Days % 7;
 
-        if (row < 0 || row > DayGrid.Rows.Count - 1 || col < 0)
+        if (row < 0 || row > ContentArea.Rows.Count - 1 || col < 0)
         {
             return null;
         }
 
         // A hidden column moves on to the next visible day, wrapping to the next row. On the last
         // row it stops, and the check below returns null.
-        while (!DayGrid.Columns[col].Visible)
+        while (!ContentArea.Columns[col].Visible)
         {
             col++;
             if (col > 6)
             {
                 col = 0;
-                if (row == DayGrid.Rows.Count - 1)
+                if (row == ContentArea.Rows.Count - 1)
                 {
                     break;
                 }
@@ -248,31 +248,31 @@ internal class MonthView3 : WeekSectionBase
             }
         }
 
-        if (!DayGrid.Columns[col].Visible || DayGrid[row, col].Element == null)
+        if (!ContentArea.Columns[col].Visible || ContentArea[row, col].Element == null)
         {
             return null;
         }
 
-        return (DateCellElement)DayGrid[row, col].Element.Children[0];
+        return (DateCellElement)ContentArea[row, col].Element.Children[0];
     }
 
-    internal override Element HitTest(Point point)
+    internal override Element GetElementAt(Point point)
     {
         // Makes the point relative to the day grid, past the week tab column and the header row.
-        point = new Point(point.X - Left - Columns[2].Left, point.Y - Parent.Top - Rows[HeaderRowIndex].Top - DayGrid.Top);
-        return HitTestCells(point);
+        point = new Point(point.X - Left - Columns[2].Left, point.Y - Parent.Top - Rows[HeaderRowIndex].Top - ContentArea.Top);
+        return FindCellAt(point);
     }
 
-    internal override bool UpdateHeaderPositions()
+    internal override bool LayoutNavigationButtons()
     {
-        if (base.UpdateHeaderPositions())
+        if (base.LayoutNavigationButtons())
         {
             // The arrows are placed only in left-to-right layout; right-to-left positions are left
             // as base set them.
             if (!RightToLeft)
             {
-                LeftArrow.Left = Left + Columns[2].Left;
-                RightArrow.Left = Left + Width - Columns[Columns.Count - 1].Width - RightArrow.Width;
+                PreviousButton.Left = Left + Columns[2].Left;
+                NextButton.Left = Left + Width - Columns[Columns.Count - 1].Width - NextButton.Width;
             }
             return true;
         }
@@ -300,10 +300,10 @@ internal class MonthView3 : WeekSectionBase
                 offset = TimeSpan.FromDays(7d);
                 break;
             case Keys.PageDown:
-                offset = TimeSpan.FromDays(View.DateCount);
+                offset = TimeSpan.FromDays(ScheduleView.DateCount);
                 break;
             case Keys.PageUp:
-                offset = TimeSpan.FromDays(-View.DateCount);
+                offset = TimeSpan.FromDays(-ScheduleView.DateCount);
                 break;
         }
 
@@ -312,20 +312,20 @@ internal class MonthView3 : WeekSectionBase
         {
             MoveSelection(offset);
             e.Handled = true;
-            View.SelectDate(null);
+            ScheduleView.SelectDate(null);
         }
     }
 
-    internal override void SelectDate(DateTime date)
+    internal override void ScrollToDate(DateTime date)
     {
         AppointmentGroupCell cell = GetCell(date);
-        ((MonthView2)View).ScrollIntoView(cell.Parent);
+        ((MonthView2)ScheduleView).ScrollIntoView(cell.Parent);
     }
 
-    internal override AppointmentElement CreateAppointmentElement(Appointment appointment, DateTime start, DateTime end)
+    internal override AppointmentElement CreateAppointmentItem(Appointment appointment, DateTime start, DateTime end)
     {
-        AppointmentElement element = new AppointmentElement(View, appointment, true, Settings.ShowTimeMonthView, Settings.ShowEndTimeMonthView, start, end);
-        AppointmentElements.Add(element);
+        AppointmentElement element = new AppointmentElement(ScheduleView, appointment, true, Theme.ShowTimeMonthView, Theme.ShowEndTimeMonthView, start, end);
+        AppointmentItems.Add(element);
         SetDirty(true);
         return element;
     }

@@ -231,7 +231,7 @@ internal class AppointmentHandleBase : TextElement, IDisposable
         // Cleared first so no further mouse moves apply changes while OnEditStopped handlers run.
         ResetDrag();
         var args = new CancelAppointmentEventArgs(owner.BoundAppointment);
-        owner.OwnerView.Schedule.OnEditStopped(this, args);
+        owner.OwnerView.Schedule.RaiseBeforeAppointmentResize(this, args);
         isDragging = false;
         // A handler may veto the edit; the appointment is then rolled back and redrawn.
         if (args.Cancel)

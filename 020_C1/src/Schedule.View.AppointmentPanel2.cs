@@ -161,7 +161,7 @@ internal class AppointmentPanel2 : BasePanel, IDisposable {
         // Ignored while the mouse is moving over the item, so a drag never starts editing.
         if (_MouseEnter_occur)
             return;
-        if (!_control.OwnerView.Schedule.IsAppointmentEditorEnabled(_app))
+        if (!_control.OwnerView.Schedule.ConfirmInplaceEdit(_app))
             return;
 
         if (cancelTimer && _timer.Enabled)
@@ -209,7 +209,7 @@ internal class AppointmentPanel2 : BasePanel, IDisposable {
         var args = new BeforeAppointmentFormatEventArgs(_app, text, _showIcons, _control.ViewStart);
         // The host may replace the text, icons and colours. All later steps use args, not the
         // locally computed values.
-        _control.OwnerView.Schedule.OnBeforeAppointmentFormat(args);
+        _control.OwnerView.Schedule.RaiseBeforeAppointmentFormat(args);
 
         _showIcons = args.Icons;
 

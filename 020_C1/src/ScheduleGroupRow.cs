@@ -30,23 +30,23 @@ internal class ScheduleGroupRow : DayColumnBase
     /// </summary>
     private void PrepareStyles()
     {
-        WorkHourStyle = palette.WorkSlotStyle.Clone();
-        FreeHourStyle = palette.FreeSlotStyle.Clone();
+        WorkHourStyle = ColorPalette.WorkSlotStyle.Clone();
+        FreeHourStyle = ColorPalette.FreeSlotStyle.Clone();
         // Bottom edges are made transparent and right borders zeroed so that adjacent slots share
         // one vertical line, drawn only on their left side.
         WorkHourStyle.BorderEdges.Bottom = FreeHourStyle.BorderEdges.Bottom = System.Drawing.Color.Transparent;
         WorkHourStyle.Border = new Thickness(1, 1, 0, 1);
         FreeHourStyle.Border = new Thickness(1, 1, 0, 1);
         WorkHourBorderStyle = WorkHourStyle.Clone();
-        if (palette.WorkHourBorder != System.Drawing.Color.Empty)
-            WorkHourBorderStyle.BorderEdges.Left = palette.WorkHourBorder;
-        if (palette.WorkHourLightBorder != System.Drawing.Color.Empty)
-            WorkHourStyle.BorderEdges.Left = palette.WorkHourLightBorder;
+        if (ColorPalette.WorkHourBorder != System.Drawing.Color.Empty)
+            WorkHourBorderStyle.BorderEdges.Left = ColorPalette.WorkHourBorder;
+        if (ColorPalette.WorkHourLightBorder != System.Drawing.Color.Empty)
+            WorkHourStyle.BorderEdges.Left = ColorPalette.WorkHourLightBorder;
         FreeHourBorderStyle = FreeHourStyle.Clone();
-        if (palette.FreeHourBorder != System.Drawing.Color.Empty)
-            FreeHourBorderStyle.BorderEdges.Left = palette.FreeHourBorder;
-        if (palette.FreeHourLightBorder != System.Drawing.Color.Empty)
-            FreeHourStyle.BorderEdges.Left = palette.FreeHourLightBorder;
+        if (ColorPalette.FreeHourBorder != System.Drawing.Color.Empty)
+            FreeHourBorderStyle.BorderEdges.Left = ColorPalette.FreeHourBorder;
+        if (ColorPalette.FreeHourLightBorder != System.Drawing.Color.Empty)
+            FreeHourStyle.BorderEdges.Left = ColorPalette.FreeHourLightBorder;
         WorkHourLightStyle = WorkHourStyle.Clone();
         FreeHourLightStyle = FreeHourStyle.Clone();
         FreeHourLightBorderStyle = FreeHourBorderStyle.Clone();
@@ -54,7 +54,7 @@ internal class ScheduleGroupRow : DayColumnBase
         // When the palette has no selected-slot colour, the selected month day header back colour
         // is used instead.
         WorkHourLightStyle.BackColor = WorkHourLightBorderStyle.BackColor = FreeHourLightStyle.BackColor = FreeHourLightBorderStyle.BackColor =
-            palette.SelectedSlot == System.Drawing.Color.Empty ? palette.MonthDayHeaderSelectedStyle.BackColor : palette.SelectedSlot;
+            ColorPalette.SelectedSlot == System.Drawing.Color.Empty ? ColorPalette.MonthDayHeaderSelectedStyle.BackColor : ColorPalette.SelectedSlot;
     }
 
     internal Style WorkHourStyle
@@ -112,7 +112,7 @@ internal class ScheduleGroupRow : DayColumnBase
         : base(gantt, days, ruler, item, 1, 4)
     {
         // set timerule style
-        this.Style.BackColor = theme.TimeLine.BackColor;
+        this.Style.BackColor = Theme.TimeLine.BackColor;
         // Column 0 is a fixed 10 pixel gap, column 1 (width -1) holds the group tab, column 2 is a
         // 2 pixel separator line and column 3 holds the scrolling slot area, whose width is set by
         // UpdateWidths.
@@ -124,65 +124,65 @@ internal class ScheduleGroupRow : DayColumnBase
         Style borderStyle = new Style();
         borderStyle.Padding = new Thickness(0, 0, 0, 0);
         borderStyle.Border = new Thickness(0, 0, 2, 0);
-        borderStyle.BorderColor = theme.TimeLine.BorderColor;
+        borderStyle.BorderColor = Theme.TimeLine.BorderColor;
         this[0, 2].Element = new Element(borderStyle);
 
         // create header
-        if (this.groupObject != null && !ColorHelper.IsEmptyOrTransparent(groupObject.Color))
+        if (this.OwnerObject != null && !ColorHelper.IsEmptyOrTransparent(OwnerObject.Color))
         {
-            headerStyle = Palette.ApplyColors(
-                        palette.CalendarTitleStyle, groupObject.Color, Color.Empty, palette.GetBorderColor()
+            HeaderStyle = Palette.ApplyColors(
+                        ColorPalette.CalendarTitleStyle, OwnerObject.Color, Color.Empty, ColorPalette.GetBorderColor()
                         );
         }
-        else if (theme.GroupTabStyle == GroupTabStyle.Office2016)
+        else if (Theme.GroupTabStyle == GroupTabStyle.Office2016)
         {
-            headerStyle = Palette.ApplyColors(
-                       palette.CalendarTitleStyle, palette.GetDayHeaderBorderColor(), Color.Empty, palette.GetDayHeaderBorderColor()
+            HeaderStyle = Palette.ApplyColors(
+                       ColorPalette.CalendarTitleStyle, ColorPalette.GetDayHeaderBorderColor(), Color.Empty, ColorPalette.GetDayHeaderBorderColor()
                        );
         }
         else
         {
-            headerStyle = Palette.ApplyColors(
-                        palette.CalendarTitleStyle, palette.GetDayHeaderBorderColor(), Color.Empty, palette.GetBorderColor()
+            HeaderStyle = Palette.ApplyColors(
+                        ColorPalette.CalendarTitleStyle, ColorPalette.GetDayHeaderBorderColor(), Color.Empty, ColorPalette.GetBorderColor()
                         );
         }
         // Flat tabs take their back colour from the border, so a border equal to the back colour
         // would be invisible and is replaced with the palette border.
-        if (theme.GroupTabStyle == GroupTabStyle.Flat)
+        if (Theme.GroupTabStyle == GroupTabStyle.Flat)
         {
             // in flat use border for back color
-            if (headerStyle.BorderColor == headerStyle.BackColor)
+            if (HeaderStyle.BorderColor == HeaderStyle.BackColor)
             {
-                headerStyle.BorderColor = palette.Border;
+                HeaderStyle.BorderColor = ColorPalette.Border;
             }
         }
-        else if (theme.GroupTabStyle == GroupTabStyle.Office2016)
+        else if (Theme.GroupTabStyle == GroupTabStyle.Office2016)
         {
-            headerStyle.Font = theme.NavigationPane.Font;
+            HeaderStyle.Font = Theme.NavigationPane.Font;
         }
-        headerStyle.Border = new Thickness(1);
-        headerStyle.GradientMode = GradientMode.NoGradient;
-        headerStyle.Padding = new Thickness(1, 2);
-        headerStyle.WordWrap = true;
-        headerStyle.HorizontalAlignment = headerStyle.VerticalAlignment = Alignment.Near;
-        Palette.AdjustForeColor(headerStyle);
-        headerStyle.RightToLeft = ((Control)schedule).RightToLeft == System.Windows.Forms.RightToLeft.Yes;
+        HeaderStyle.Border = new Thickness(1);
+        HeaderStyle.GradientMode = GradientMode.NoGradient;
+        HeaderStyle.Padding = new Thickness(1, 2);
+        HeaderStyle.WordWrap = true;
+        HeaderStyle.HorizontalAlignment = HeaderStyle.VerticalAlignment = Alignment.Near;
+        Palette.AdjustForeColor(HeaderStyle);
+        HeaderStyle.RightToLeft = ((Control)ScheduleControl).RightToLeft == System.Windows.Forms.RightToLeft.Yes;
 
         //set hot header style
-        headerStyle.Hot = headerStyle.Clone();
-        if (headerStyle.Font != null)
+        HeaderStyle.Hot = HeaderStyle.Clone();
+        if (HeaderStyle.Font != null)
         {
-            headerStyle.Hot.Font = new System.Drawing.Font(headerStyle.Font, System.Drawing.FontStyle.Bold);
+            HeaderStyle.Hot.Font = new System.Drawing.Font(HeaderStyle.Font, System.Drawing.FontStyle.Bold);
         }
         BeforeGroupHeaderFormatEventArgs e =
             new BeforeGroupHeaderFormatEventArgs(
-        GroupItem, headerStyle, GroupTabStyle.FullWidth);
+        GroupItem, HeaderStyle, GroupTabStyle.FullWidth);
         // Handlers may replace the style and supply HTML, so the tab is built from the event
         // arguments rather than from the local style.
-        schedule.OnBeforeResourceHeaderFormat(e);
-        headerStyle = e.Style;
-        groupTab = new ScheduleGroupTabPanel(e.Html, GroupItem, headerStyle, theme.TimeLine);
-        this[0, 1].Element = groupTab;
+        ScheduleControl.RaiseBeforeGroupHeaderFormat(e);
+        HeaderStyle = e.Style;
+        HeaderElement = new ScheduleGroupTabPanel(e.Html, GroupItem, HeaderStyle, Theme.TimeLine);
+        this[0, 1].Element = HeaderElement;
 
         //set slot style
         PrepareStyles();
@@ -194,10 +194,10 @@ internal class ScheduleGroupRow : DayColumnBase
         this[0, 3].Element = ScrollPanel;
 
         //set Appointment space
-        slotGrid = new UniformGridPanel(1, slotCount);
-        appointmentPanel = new AppointmentPanel(SlotsByTime, appointmentElements);
-        appointmentPanel.Children.Add(slotGrid);
-        ScrollPanel.ContentElement = appointmentPanel;
+        ContentArea = new UniformGridPanel(1, slotCount);
+        LayerManager = new AppointmentPanel(SlotsByTime, AppointmentItems);
+        LayerManager.Children.Add(ContentArea);
+        ScrollPanel.ContentElement = LayerManager;
 
         //set slot state
         for (int i = 0; i < this.slotCount; i++)
@@ -211,8 +211,8 @@ internal class ScheduleGroupRow : DayColumnBase
             BeforeTimeFormatEventArgs timeFormatArgs =
                 new BeforeTimeFormatEventArgs(
             GroupItem, current, ViewTimeScale,
-            calendarInfo.IsWorkingDay(current) && calendarInfo.IsWorkingInterval(current, next));
-            schedule.OnBeforeTimeRulerFormat(timeFormatArgs);
+            CalendarSettings.IsWorkingDay(current) && CalendarSettings.IsWorkingInterval(current, next));
+            ScheduleControl.RaiseBeforeTimeFormat(timeFormatArgs);
 
             Style style;
             Style styleBitmap;
@@ -238,15 +238,15 @@ internal class ScheduleGroupRow : DayColumnBase
                     style = style.Clone(); styleBitmap = styleBitmap.Clone();
                     style.Border = new Thickness(2, style.Border.Top, style.Border.Right, style.Border.Bottom);
                     styleBitmap.Border = new Thickness(2, styleBitmap.Border.Top, styleBitmap.Border.Right, styleBitmap.Border.Bottom);
-                    style.BorderEdges.Left = styleBitmap.BorderEdges.Left = theme.TimeLineRuler.BorderColor;
+                    style.BorderEdges.Left = styleBitmap.BorderEdges.Left = Theme.TimeLineRuler.BorderColor;
                 }
             }
             AppointmentBlock slot = AppointmentBlock.Create(timeFormatArgs.Background, style, styleBitmap, current, ViewTimeScale);
-            slotGrid[0, i].Element = slot;
+            ContentArea[0, i].Element = slot;
             SlotsByTime.Add(current, slot);
         }
-        DateTime startDateTimeValue = schedule.CurrentDate;
-        DateTime endDateTimeValue = schedule.SelectedDate;
+        DateTime startDateTimeValue = ScheduleControl.CurrentDate;
+        DateTime endDateTimeValue = ScheduleControl.FocusEnd;
         TimeSpan changedValue = endDateTimeValue.Subtract(startDateTimeValue);
         // When the current selection spans a day or more, it is reduced to a single slot: on
         // sub-day scales the first visible time (or the start of the working day) plus one time
@@ -255,12 +255,12 @@ internal class ScheduleGroupRow : DayColumnBase
         {
             if (ViewTimeScale.TotalDays < 1) // less than one day
             {
-                startDateTimeValue = schedule.CurrentDate.Add(schedule.Settings.FirstVisibleTime.Ticks > 0 ? schedule.Settings.FirstVisibleTime : calendarInfo.StartDayTime);
-                endDateTimeValue = startDateTimeValue.Add(calendarInfo.TimeScale);
+                startDateTimeValue = ScheduleControl.CurrentDate.Add(ScheduleControl.Settings.FirstVisibleTime.Ticks > 0 ? ScheduleControl.Settings.FirstVisibleTime : CalendarSettings.StartDayTime);
+                endDateTimeValue = startDateTimeValue.Add(CalendarSettings.TimeScale);
             }
             else
             {
-                startDateTimeValue = schedule.CurrentDate.Date;
+                startDateTimeValue = ScheduleControl.CurrentDate.Date;
                 endDateTimeValue = startDateTimeValue.AddDays(1);
             }
         }
@@ -271,9 +271,9 @@ internal class ScheduleGroupRow : DayColumnBase
         if (startDateTimeValue.Date < DisplayedDates[0] ||
             startDateTimeValue.Date > DisplayedDates[DisplayedDates.Count - 1]) // out of range, need move to valid date
         {
-            TimeSpan changedDays = startDateTimeValue.Subtract(ownerPanel.days.GetFirstWeekDay(startDateTimeValue));
+            TimeSpan changedDays = startDateTimeValue.Subtract(ScheduleView.days.GetFirstWeekDay(startDateTimeValue));
             int count = (int)changedDays.TotalDays;
-            DateTime relativeDateTimeValue = ownerPanel.days.GetFirstWeekDay(DisplayedDates[0]);
+            DateTime relativeDateTimeValue = ScheduleView.days.GetFirstWeekDay(DisplayedDates[0]);
             DateTime tempValue = relativeDateTimeValue.AddDays(count);
             if (tempValue < DisplayedDates[0] || tempValue > DisplayedDates[DisplayedDates.Count - 1])
             {
@@ -286,9 +286,9 @@ internal class ScheduleGroupRow : DayColumnBase
             endDateTimeValue = tempTs.Ticks == 0 ? tempValue.AddDays(1) : tempValue.Add(endDateTimeValue.TimeOfDay);
         }
 
-        schedule.SetSelectedInterval(startDateTimeValue, endDateTimeValue);
+        ScheduleControl.SetSelectedRange(startDateTimeValue, endDateTimeValue);
         // When no group is selected yet, the row being built becomes the selected one.
-        if (schedule.SelectedGroupItem == null)
+        if (ScheduleControl.SelectedGroupItem == null)
         {
             this.GroupItem.IsSelected = true;
         }
@@ -304,7 +304,7 @@ internal class ScheduleGroupRow : DayColumnBase
     /// </summary>
     internal void GetContentWidth()
     {
-        for (DateTime time = schedule.SelectedInterval.Start; time < schedule.SelectedInterval.End; time = time.Add(ViewTimeScale))
+        for (DateTime time = ScheduleControl.SelectedInterval.Start; time < ScheduleControl.SelectedInterval.End; time = time.Add(ViewTimeScale))
         {
             if (DisplayedDates.IndexOf(time.Date) < 0)
             {
@@ -313,7 +313,7 @@ internal class ScheduleGroupRow : DayColumnBase
             int index = ScheduleGrid.Dates.IndexOf(time);
             if (index >= 0 && index < this.slotCount)
             {
-                AppointmentBlock slot = this.slotGrid[0, index].Element as AppointmentBlock;
+                AppointmentBlock slot = this.ContentArea[0, index].Element as AppointmentBlock;
                 if (slot != null)
                 {
                     slot.IsHighlighted = true;
@@ -323,7 +323,7 @@ internal class ScheduleGroupRow : DayColumnBase
         }
     }
 
-    internal override void RefreshLayout()
+    internal override void RefreshContent()
     {
         base.ClearSelection();
     }
@@ -375,28 +375,28 @@ internal class ScheduleGroupRow : DayColumnBase
                     }
                 }
             }
-            schedule.SetSelectedInterval(time, time.Add(ViewTimeScale));
-            RefreshLayout();
+            ScheduleControl.SetSelectedRange(time, time.Add(ViewTimeScale));
+            RefreshContent();
             GetContentWidth();
             return;
         }
-        schedule.SetSelectedInterval(time, time.Add(ViewTimeScale));
-        ownerPanel.NavigateTo(DisplayedDates[0].AddDays(moveDateCount * DisplayedDates.Count), false);
+        ScheduleControl.SetSelectedRange(time, time.Add(ViewTimeScale));
+        ScheduleView.NavigateTo(DisplayedDates[0].AddDays(moveDateCount * DisplayedDates.Count), false);
     }
 
-    internal override void RebuildAppointments()
+    internal override void RefreshLayout()
     {
-        if (ownerPanel.IsLayoutSuspended)
+        if (ScheduleView.IsLayoutSuspended)
         {
             return;
         }
-        ClearAppointmentElements(false);
+        ClearCells(false);
 
         // After clearing, elements already in appointmentElements are added to the panel again,
         // and layout then rebuilds the slot map before positioning.
-        foreach (AppointmentElement item in appointmentElements)
+        foreach (AppointmentElement item in AppointmentItems)
         {
-            appointmentPanel.Add(item);
+            LayerManager.Add(item);
         }
         Dictionary<Appointment, SlotLayout> appCollections =
             new Dictionary<Appointment, SlotLayout>();
@@ -405,9 +405,9 @@ internal class ScheduleGroupRow : DayColumnBase
         base.SetDirty(true);
     }
 
-    internal override AppointmentElement AddAppointment(Appointment dayAppointment, DateTime start, DateTime end)
+    internal override AppointmentElement CreateAppointmentItem(Appointment dayAppointment, DateTime start, DateTime end)
     {
-        if (IsMatchAppointment(dayAppointment))
+        if (ContainsAppointment(dayAppointment))
         {
             return null;
         }
@@ -415,9 +415,9 @@ internal class ScheduleGroupRow : DayColumnBase
         {
             return null;
         }
-        AppointmentElement map = new AppointmentElement(ownerPanel, dayAppointment, true, false, false, start, end);
-        appointmentElements.Add(map);
-        this.RebuildAppointments();
+        AppointmentElement map = new AppointmentElement(ScheduleView, dayAppointment, true, false, false, start, end);
+        AppointmentItems.Add(map);
+        this.RefreshLayout();
         return map;
     }
 
@@ -446,13 +446,13 @@ internal class ScheduleGroupRow : DayColumnBase
         int slotHeight = height - 10;
         double totalMinutes = ViewTimeScale.TotalMinutes;
         bool rtl = this.RightToLeft;
-        for (int i = 0; i < this.appointmentElements.Count; i++)
+        for (int i = 0; i < this.AppointmentItems.Count; i++)
         {
-            AppointmentElement item = this.appointmentElements[i];
+            AppointmentElement item = this.AppointmentItems[i];
             Appointment app = item.BoundAppointment;
             if (!slots.ContainsKey(app))
             {
-                DeleteApp(item);
+                RemoveItem(item);
                 continue;
             }
 
@@ -478,7 +478,7 @@ internal class ScheduleGroupRow : DayColumnBase
             }
             if (start == null)
             {
-                DeleteApp(item);
+                RemoveItem(item);
                 continue;
             }
 
@@ -549,17 +549,17 @@ internal class ScheduleGroupRow : DayColumnBase
             }
             // Very short bars are widened to the minimum width and pulled back left if that would
             // run past the panel's right edge.
-            if (item.Width < ((TimeLineView2)ownerPanel).MinAppointmentPixels)
+            if (item.Width < ((TimeLineView2)ScheduleView).MinAppointmentPixels)
             {
-                item.Width = ((TimeLineView2)ownerPanel).MinAppointmentPixels;
-                if (item.Left + item.Width > appointmentPanel.Bounds.Width)
+                item.Width = ((TimeLineView2)ScheduleView).MinAppointmentPixels;
+                if (item.Left + item.Width > LayerManager.Bounds.Width)
                 {
-                    item.Left = appointmentPanel.Bounds.Width - item.Width;
+                    item.Left = LayerManager.Bounds.Width - item.Width;
                 }
             }
             // Rows that stack bars, and all-day or multi-day items, use the shared appointment
             // height; a lone bar fills the slot height.
-            int singleHeight = view.MaxSlotCount > 1 || app.IsAllDayOrMultiDay ? ownerPanel.appointmentHeight : slotHeight;
+            int singleHeight = view.MaxSlotCount > 1 || app.IsAllDayOrMultiDay ? ScheduleView.appointmentHeight : slotHeight;
             item.Top = singleHeight * item.SortIndex;
             item.Height = singleHeight;
             item.SetDirty(true);
@@ -584,25 +584,25 @@ internal class ScheduleGroupRow : DayColumnBase
         }
         DateTime dateTimeValue = selectElement.Start;
         bool needMultiSelected = (SelectedItems.Count > 0);
-        RefreshLayout();
+        RefreshContent();
         // Shift-click extends from CurrentDate: a click at or after it ends the selection after
         // the clicked slot, and a click before it moves the selection start back to the clicked
         // slot.
         if ((Control.ModifierKeys == Keys.Shift) && needMultiSelected)
         {
-            if (dateTimeValue >= schedule.CurrentDate)
+            if (dateTimeValue >= ScheduleControl.CurrentDate)
             {
-                schedule.SelectedDate = selectElement.End;// to selected next slot
+                ScheduleControl.FocusEnd = selectElement.End;// to selected next slot
             }
             else
             {
-                schedule.SelectedDate = dateTimeValue;
+                ScheduleControl.FocusEnd = dateTimeValue;
             }
         }
         else if (mouseButton == MouseButtons.Left ||
-            (mouseButton == MouseButtons.Right && !schedule.SelectedInterval.Contains(dateTimeValue)))
+            (mouseButton == MouseButtons.Right && !ScheduleControl.SelectedInterval.Contains(dateTimeValue)))
         {
-            schedule.SetSelectedInterval(dateTimeValue, selectElement.End);
+            ScheduleControl.SetSelectedRange(dateTimeValue, selectElement.End);
         }
         GetContentWidth();
     }
@@ -619,14 +619,14 @@ internal class ScheduleGroupRow : DayColumnBase
             return;
         }
         DateTime dateTimeValue = selectElement.Start;
-        RefreshLayout();
-        if (dateTimeValue >= schedule.CurrentDate)
+        RefreshContent();
+        if (dateTimeValue >= ScheduleControl.CurrentDate)
         {
-            schedule.SelectedDate = selectElement.End;// to selected next slot
+            ScheduleControl.FocusEnd = selectElement.End;// to selected next slot
         }
         else
         {
-            schedule.SelectedDate = dateTimeValue;
+            ScheduleControl.FocusEnd = dateTimeValue;
         }
 
         GetContentWidth();
@@ -638,7 +638,7 @@ internal class ScheduleGroupRow : DayColumnBase
     /// <param name="e"></param>
     public override void OnKeyDown(KeyEventArgs e)
     {
-        AppointmentBlock slot = ownerPanel.View.FocusedElement as AppointmentBlock;
+        AppointmentBlock slot = ScheduleView.View.FocusedElement as AppointmentBlock;
         if (slot == null)
         {
             return;
@@ -646,7 +646,7 @@ internal class ScheduleGroupRow : DayColumnBase
         DateTime currentTimeSlot = slot.Start;
         int index = -1;
         bool right = true;
-        DateTime initDate = schedule.CurrentDate;
+        DateTime initDate = ScheduleControl.CurrentDate;
         switch (e.KeyCode)
         {
             case Keys.Left:
@@ -664,12 +664,12 @@ internal class ScheduleGroupRow : DayColumnBase
                 }
             case Keys.Up:
                 {
-                    IList<ScheduleGroupItem> items = schedule.VisibleGroupItems;
+                    IList<ScheduleGroupItem> items = ScheduleControl.VisibleGroupItems;
                     int groupIndex = items.IndexOf(this.GroupItem);
                     if (groupIndex > 0)
                     {
                         items[groupIndex - 1].IsSelected = true;
-                        ScheduleGroupRow view = ownerPanel.Columns[groupIndex - 1
+                        ScheduleGroupRow view = ScheduleView.Columns[groupIndex - 1
                             ] as ScheduleGroupRow;
                         view.GetContentWidth();
                         // The index is looked up in this row's ruler but applied to the
@@ -677,7 +677,7 @@ internal class ScheduleGroupRow : DayColumnBase
                         index = ScheduleGrid.Dates.IndexOf(currentTimeSlot);
                         if (index >= 0 && index < this.slotCount)
                         {
-                            AppointmentBlock target = (AppointmentBlock)view.slotGrid[0, ScheduleGrid.Dates.IndexOf(currentTimeSlot)].Element;
+                            AppointmentBlock target = (AppointmentBlock)view.ContentArea[0, ScheduleGrid.Dates.IndexOf(currentTimeSlot)].Element;
                             if (target != null)
                             {
                                 target.Focus();
@@ -689,18 +689,18 @@ internal class ScheduleGroupRow : DayColumnBase
 
             case Keys.Down:
                 {
-                    IList<ScheduleGroupItem> items = schedule.VisibleGroupItems;
+                    IList<ScheduleGroupItem> items = ScheduleControl.VisibleGroupItems;
                     int groupIndex = items.IndexOf(this.GroupItem);
                     if (groupIndex < items.Count - 1)
                     {
                         items[groupIndex + 1].IsSelected = true;
-                        ScheduleGroupRow view = ownerPanel.Columns[groupIndex + 1
+                        ScheduleGroupRow view = ScheduleView.Columns[groupIndex + 1
                             ] as ScheduleGroupRow;
                         view.GetContentWidth();
                         index = ScheduleGrid.Dates.IndexOf(currentTimeSlot);
                         if (index >= 0 && index < this.slotCount)
                         {
-                            AppointmentBlock target = (AppointmentBlock)view.slotGrid[0, ScheduleGrid.Dates.IndexOf(currentTimeSlot)].Element;
+                            AppointmentBlock target = (AppointmentBlock)view.ContentArea[0, ScheduleGrid.Dates.IndexOf(currentTimeSlot)].Element;
                             if (target != null)
                             {
                                 target.Focus();
@@ -716,7 +716,7 @@ internal class ScheduleGroupRow : DayColumnBase
         index = ScheduleGrid.Dates.IndexOf(currentTimeSlot);
         if (index >= 0 && index < this.slotCount)
         {
-            AppointmentBlock target = (AppointmentBlock)this.slotGrid[0, index].Element;
+            AppointmentBlock target = (AppointmentBlock)this.ContentArea[0, index].Element;
             if (target != null)
             {
                 target.Focus();
@@ -727,19 +727,19 @@ internal class ScheduleGroupRow : DayColumnBase
             // Shift with an arrow key moves SelectedDate by the same step as the focus. If that
             // lands back on CurrentDate, it moves one more scale so the selection never collapses
             // to zero length.
-            DateTime newDate = schedule.SelectedDate.Add(currentTimeSlot - slot.Start);
-            RefreshLayout();
+            DateTime newDate = ScheduleControl.FocusEnd.Add(currentTimeSlot - slot.Start);
+            RefreshContent();
             if (newDate != initDate)
             {
-                schedule.SelectedDate = newDate;
+                ScheduleControl.FocusEnd = newDate;
             }
             else if (right == true)
             {
-                schedule.SelectedDate = newDate.Add(ViewTimeScale);
+                ScheduleControl.FocusEnd = newDate.Add(ViewTimeScale);
             }
             else
             {
-                schedule.SelectedDate = newDate.Add(ViewTimeScale.Negate());
+                ScheduleControl.FocusEnd = newDate.Add(ViewTimeScale.Negate());
             }
             GetContentWidth();
         }
@@ -749,13 +749,13 @@ internal class ScheduleGroupRow : DayColumnBase
         }
 
         e.Handled = true;
-        ownerPanel.SelectDate(null);
+        ScheduleView.SelectDate(null);
     }
 
     internal override TimeRangePanel FindSlotByTime(TimeSpan time)
     {
-        TimeSpan interval = calendarInfo.TimeScale;
-        DateTime startdate = ownerPanel.StartDate;
+        TimeSpan interval = CalendarSettings.TimeScale;
+        DateTime startdate = ScheduleView.StartDate;
         foreach (DateTime key in SlotsByTime.Keys)
         {
             TimeSpan st;
@@ -774,12 +774,12 @@ internal class ScheduleGroupRow : DayColumnBase
 
     void _timeRuler_ScrollPositionChanged(object sender, EventArgs e)
     {
-        ((ScrollableDayView)ownerPanel).ScrollOffset = ScrollPanel.ScrollPosition.X;
+        ((ScrollableDayView)ScheduleView).ScrollOffset = ScrollPanel.ScrollPosition.X;
     }
 
     internal int GetColumnWidth()
     {
-        return this.slotGrid.Columns[0].Width;
+        return this.ContentArea.Columns[0].Width;
     }
 
     internal DateTime GetLastDate()
@@ -789,7 +789,7 @@ internal class ScheduleGroupRow : DayColumnBase
 
     internal void SetHeight(int height)
     {
-        AppointmentPanel panel = appointmentPanel;
+        AppointmentPanel panel = LayerManager;
         this.Parent.Height = this.Height = height;
         panel.Height = height;
     }
@@ -800,12 +800,12 @@ internal class ScheduleGroupRow : DayColumnBase
         // than the viewport.
         int lastWidth = this.Parent.Width - this.Columns[0].Width - this.Columns[1].Width - this.Columns[2].Width;
         this.Columns[3].Width = lastWidth;
-        appointmentPanel.Width = slotGrid.Width = Math.Max(width, lastWidth);
+        LayerManager.Width = ContentArea.Width = Math.Max(width, lastWidth);
     }
 
     internal void RestoreScrollPosition()
     {
-        ScrollPanel.ScrollPosition = new System.Drawing.Point(((ScrollableDayView)ownerPanel).ScrollOffset, 0);
+        ScrollPanel.ScrollPosition = new System.Drawing.Point(((ScrollableDayView)ScheduleView).ScrollOffset, 0);
     }
 
     internal override Element GetElementAt(System.Drawing.Point mouseLocation)
@@ -817,7 +817,7 @@ internal class ScheduleGroupRow : DayColumnBase
             + ScrollPanel.ScrollPosition.X) :
             mouseLocation.X - ScrollPanel.Left - ScrollPanel.ScrollPosition.X;
 
-        return HitTestContent(new Point(x, mouseLocation.Y - this.Parent.Top
+        return FindCellAt(new Point(x, mouseLocation.Y - this.Parent.Top
             - ScheduleGrid.Height));
     }
 }

@@ -46,11 +46,11 @@ internal class ScheduleView : XView
 
 		if (m_ViewPanel.visibleDates == null)
 		{
-			m_Owner.OnSelectionChanged(new SelectionChangedEventArgs(m_ViewPanel.StartDate, m_ViewPanel.LastVisibleDate));
+			m_Owner.RaiseSelectionChanged(new SelectionChangedEventArgs(m_ViewPanel.StartDate, m_ViewPanel.LastVisibleDate));
 		}
 		else
 		{
-			m_Owner.OnSelectionChanged(new SelectionChangedEventArgs(m_ViewPanel.visibleDates));
+			m_Owner.RaiseSelectionChanged(new SelectionChangedEventArgs(m_ViewPanel.visibleDates));
 		}
 	}
 
@@ -361,7 +361,7 @@ internal class ScheduleView : XView
 			ColumnPanel2 column = m_ViewPanel.ColumnAt(m_ViewPanel.ToContentPoint(this.PointToClient(p)));
 			if (column != null)
 			{
-				return column.Owner;
+				return column.OwnerObject;
 			}
 		}
 		return null;
@@ -584,7 +584,7 @@ internal class ScheduleView : XView
 		if (withCheck)
 		{
 			//call OnBeforeViewChange.
-			m_Owner.OnBeforeViewChange(args);
+			m_Owner.RaiseBeforeViewChange(args);
 			if (args.Cancel) return;
 		}
 		// A handler may clear Dates; the view then falls back to the current date.
@@ -679,7 +679,7 @@ internal class ScheduleView : XView
 				{
 					// If the first date is already in the shown work week, appointments are only
 					// reloaded and the dates are not reset.
-					if (!m_Owner.WorkWeekShown.Contains(ds[0]))
+					if (!m_Owner.selectedDates.Contains(ds[0]))
 					{
 						this.m_ViewPanel.SetDates(ds);
 					}
@@ -746,7 +746,7 @@ internal class ScheduleView : XView
 		if ((m_Owner.Disposing) || (m_Owner.IsDisposed)) return;
 		SetToolTipStyle();
 
-		m_Owner.UpdateCalendarInfo(this);
+		m_Owner.ApplyCursor(this);
 	
 		if (m_ViewPanel != null)
 		{
@@ -776,7 +776,7 @@ internal class ScheduleView : XView
 		if (el == null)
 			return;
 		ColumnPanel2 column = m_ViewPanel.ColumnAt(e.Location);
-		if (column != null) column.Item.IsSelected = true;
+		if (column != null) column.GroupItem.IsSelected = true;
 
 		// A click inside an appointment may land on a child element, so the parent appointment
 		// element is also checked. A click outside any appointment clears the selection, and the
@@ -788,7 +788,7 @@ internal class ScheduleView : XView
 			{
 				m_ViewPanel.DeselectAll();
 				m_Owner.SelectedAppointments.Clear();
-				m_Owner.OnSelectedAppointmentsChanged(new SelectedAppointmentsChangedEventArgs(null));
+				m_Owner.RaiseSelectedAppointmentsChanged(new SelectedAppointmentsChangedEventArgs(null));
 			}
 			return;
 		}
@@ -806,7 +806,7 @@ internal class ScheduleView : XView
 				if (parentItem == null)
 					break;
 				AppointmentLinkClickedEventArgs args = new AppointmentLinkClickedEventArgs(parentItem.Appointment, e.Button, linkElem.HRef, linkElem.Target);
-				m_Owner.OnAppointmentLinkClicked(args);
+				m_Owner.RaiseAppointmentLinkClicked(args);
 				return;
 			}
 		}
@@ -917,11 +917,11 @@ internal class ScheduleView : XView
 				}
 				return true;
 			case Keys.Tab:
-				m_Owner.NavigationTab(true);
+				m_Owner.SelectAdjacentAppointment(true);
 				return true;
 			// Tab and Shift+Tab move between items in the schedule instead of leaving the control.
 			case Keys.Tab | Keys.Shift:
-				m_Owner.NavigationTab(false);
+				m_Owner.SelectAdjacentAppointment(false);
 				return true;
 			default:
 				return base.IsInputKey(keyData);
@@ -932,7 +932,7 @@ internal class ScheduleView : XView
 		if (CheckDragEvent(drgevent))
 			base.OnDragOver(drgevent);
 		// DragAppointmentOver is called even when CheckDragEvent rejects the drag.
-		m_Owner.DragAppointmentOver(this, drgevent);
+		m_Owner.OnDragOverInternal(this, drgevent);
 	}
 	protected override void OnDragEnter(DragEventArgs drgevent)
 	{
@@ -942,13 +942,13 @@ internal class ScheduleView : XView
 	bool CheckDragEvent(DragEventArgs drgevent)
 	{
 		drgevent.Effect = DragDropEffects.None;
-		if (!m_Owner.HasAppointmentDragData(drgevent.Data)) return false;
+		if (!m_Owner.CanAcceptData(drgevent.Data)) return false;
 
 		// Dropped files are not checked against a time slot; other data must be over a valid slot.
 		if (!drgevent.Data.GetDataPresent(DataFormats.FileDrop))
 		{
 			Point p = new Point(drgevent.X, drgevent.Y);
-			if (m_Owner.GetSlotAt(p) == DateTime.MinValue)
+			if (m_Owner.GetDateAtClient(p) == DateTime.MinValue)
 			{
 				drgevent.Effect = DragDropEffects.None;
 				return false;
@@ -965,7 +965,7 @@ internal class ScheduleView : XView
 	}
 	protected override void OnDragDrop(DragEventArgs drgevent)
 	{
-		m_Owner.DragAppointmentDrop(drgevent);
+		m_Owner.OnDragDropInternal(drgevent);
 		base.OnDragDrop(drgevent);
 	}
 	#endregion

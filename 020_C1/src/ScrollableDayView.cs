@@ -338,7 +338,7 @@ internal abstract class DayColumnBase : ColumnPanel2
 	public override void OnMouseDown(MouseEventArgs e)
 	{
 		Point p = e.Location;
-		TimeRangePanel presenter = ((Element)OwnerPanel).HitTest(p) as TimeRangePanel;
+		TimeRangePanel presenter = ((Element)ScheduleView).HitTest(p) as TimeRangePanel;
 		HandleSlotClick(presenter, e.Button);
 		base.OnMouseDown(e);
 	}
@@ -348,10 +348,10 @@ internal abstract class DayColumnBase : ColumnPanel2
 		if (e.Button == MouseButtons.Left && this.GroupItem.IsSelected)
 		{
 			Point p = e.Location;
-			ColumnPanel2 presenter = OwnerPanel.ColumnAt(p);
+			ColumnPanel2 presenter = ScheduleView.ColumnAt(p);
 			if (presenter != null && presenter == this)
 			{
-				TimeRangePanel easp = ((Element)OwnerPanel).HitTest(p) as TimeRangePanel;
+				TimeRangePanel easp = ((Element)ScheduleView).HitTest(p) as TimeRangePanel;
 				HandleSlotMouseUp(easp, e.Button);
 			}
 		}
@@ -369,21 +369,21 @@ internal abstract class DayColumnBase : ColumnPanel2
 		// past midnight, where start is later than end.
 		if (ScheduleGrid.IsDayMode)
 		{
-			if (CalendarInfo.StartDayTime < CalendarInfo.EndDayTime)
+			if (CalendarSettings.StartDayTime < CalendarSettings.EndDayTime)
 			{
-				if ((appointment.End.Date == dt && appointment.End.TimeOfDay <= CalendarInfo.StartDayTime) ||
-					(appointment.Start.Date == dt && appointment.Start.TimeOfDay >= CalendarInfo.EndDayTime))
+				if ((appointment.End.Date == dt && appointment.End.TimeOfDay <= CalendarSettings.StartDayTime) ||
+					(appointment.Start.Date == dt && appointment.Start.TimeOfDay >= CalendarSettings.EndDayTime))
 					return false;
 			}
 			else
 			{
 				if (appointment.End.Date == dt)
 				{
-					if (appointment.End.TimeOfDay < CalendarInfo.StartDayTime)
+					if (appointment.End.TimeOfDay < CalendarSettings.StartDayTime)
 					{
 						if (appointment.Start.Date == dt)
 						{
-							if (appointment.Start.TimeOfDay >= CalendarInfo.EndDayTime)
+							if (appointment.Start.TimeOfDay >= CalendarSettings.EndDayTime)
 								return false;
 						}
 					}
@@ -438,7 +438,7 @@ internal abstract class DayColumnBase : ColumnPanel2
 	#region virtual internal TimeRangePanel FindSlotByTime (TimeSpan valueTimeSpan)
 	internal virtual TimeRangePanel FindSlotByTime(TimeSpan valueTimeSpan)
 	{
-		TimeSpan timeScale = CalendarInfo.TimeScale;
+		TimeSpan timeScale = CalendarSettings.TimeScale;
 		foreach (DateTime day in SlotsByTime.Keys)
 		{
 			TimeSpan time = day.TimeOfDay;
@@ -453,7 +453,7 @@ internal abstract class DayColumnBase : ColumnPanel2
 	#region virtual internal TimeRangePanel FindSlotByDate(DateTime datetime)
 	internal virtual TimeRangePanel FindSlotByDate(DateTime datetime)
 	{
-		TimeSpan timeScale = CalendarInfo.TimeScale;
+		TimeSpan timeScale = CalendarSettings.TimeScale;
 		foreach (DateTime day in SlotsByTime.Keys)
 		{
 			if (datetime >= day && datetime < day.Add(timeScale))
@@ -469,7 +469,7 @@ internal abstract class DayColumnBase : ColumnPanel2
 		// slot contains the date, nothing scrolls.
 		if (IsDirty && HostControl != null)
 			Layout();
-		TimeSpan timeScale = CalendarInfo.TimeScale;
+		TimeSpan timeScale = CalendarSettings.TimeScale;
 		foreach (DateTime time in SlotsByTime.Keys)
 		{
 			if (dateTime >= time && dateTime < time.Add(timeScale))
@@ -481,7 +481,7 @@ internal abstract class DayColumnBase : ColumnPanel2
 	}
 	#endregion
 	#region internal override void ScrollToTime (TimeSpan valueTimeSpan)
-	internal override void ScrollToTime(TimeSpan valueTimeSpan)
+	internal override void SetTimeOffset(TimeSpan valueTimeSpan)
 	{
 		Rectangle bounds = this.GetSlotBounds(valueTimeSpan);
 		this.ScrollPanel.ScrollIntoView(bounds);
@@ -899,7 +899,7 @@ internal class TimeLineView2 : ScrollableDayView
 		foreach (ColumnPanel2 view in Columns)
 		{
 			view.Layout(graphics);
-			view.RebuildAppointments();
+			view.RefreshLayout();
 		}
 		foreach (Element child in (ArrayList)this.Children)
 		{
@@ -988,7 +988,7 @@ internal class TimeLineView2 : ScrollableDayView
 		int columnWidth = 80;
 		foreach (ColumnPanel2 view in Columns)
 		{
-			size = view.MeasureHeader(graphics);
+			size = view.MeasureGroupHeader(graphics);
 			int w = size.Width;
 			// All rows share one header width: the widest measured header, but never less than 80
 			// px.

@@ -41,9 +41,9 @@ internal abstract class ColumnPanel2 : GridPanel
 
 	//---------------------------------------------------------------
 	abstract internal void RefreshLayout();
-	abstract internal void NavigateToDate(DateTime day);
+	abstract internal void ScrollToDate(DateTime day);
 	abstract internal void RefreshContent();
-	abstract internal Nullable<DateTime> GetAnchorDate();
+	abstract internal Nullable<DateTime> GetLastSelectedDate();
 	abstract internal Element GetElementAt(Point location);
 	abstract internal AppointmentElement CreateAppointmentItem(Appointment appt, DateTime start, DateTime finish);
 
@@ -189,7 +189,7 @@ internal abstract class ColumnPanel2 : GridPanel
 		AppointmentItems.Remove(renderer);
 	}
 	//---------------------------------------------------------------
-	virtual internal void DeleteItem(AppointmentElement renderer)
+	virtual internal void UpdateAppointmentItem(AppointmentElement renderer)
 	{
 		renderer.UpdateAfterChange();
 		RefreshLayout();
@@ -266,7 +266,7 @@ internal abstract class ColumnPanel2 : GridPanel
 		AppointmentItems.Clear();
 	} // ClearItems
 	//---------------------------------------------------------------
-	protected void CreateNavigationButtons()
+	internal void CreateNavigationButtons()
 	{
 		if (!Theme.ShowNavigationPanels)
 			return;
@@ -462,6 +462,21 @@ internal abstract class ColumnPanel2 : GridPanel
 	virtual internal void SetTimeOffset(TimeSpan time)
 	{
 	} // SetTimeOffset
+	//---------------------------------------------------------------
+	/// <summary>Top of the row at the scroll position; rows exist only in the week sections.</summary>
+	virtual internal int GetRowTop(int y)
+	{
+		return y;
+	}
+	//---------------------------------------------------------------
+	/// <summary>Called when the column becomes (in)active; the day columns clear their marks.</summary>
+	virtual internal void OnActiveChanged(bool active)
+	{
+	}
+	//---------------------------------------------------------------
+	protected virtual void OnAppointmentAttached(AppointmentElement element)
+	{
+	}
 	//---------------------------------------------------------------
 	internal void RefreshSelection()
 	{

@@ -9,11 +9,9 @@ using C1.Util;
 
 using C1.Framework;
 using C1.Schedule;
-using C1.Schedule.Fluent;
 using C1.Win.Schedule.Design;
 using C1.Win.Schedule.Localization;
 using C1.Win.Schedule.UI;
-using C1.Win.Schedule.RenderEngine;
 using C1.Win.SuperTooltip;
 using C1.Win.Themes.Shared;
 using C1.Util.Win;
@@ -128,7 +126,7 @@ namespace C1.Win.Schedule
             //Licensing
             if (_key == null)
                 lock (typeof(C1Calendar))
-                    _key = ProviderInfo.Validate(typeof(C1Calendar), this);
+                    _key = ProviderInfo.RequestLicense(typeof(C1Calendar), this);
 
             // Initialize relies on the static license key already being set. The key is validated
             // only while it is still null; later instances skip validation.

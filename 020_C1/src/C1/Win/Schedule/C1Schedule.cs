@@ -885,12 +885,11 @@ namespace C1.Win.Schedule
             {
                 lock (typeof(C1Schedule))
                 {
-                    _key = ProviderInfo.Validate(typeof(C1Schedule), this);
+                    _key = ProviderInfo.RequestLicense(typeof(C1Schedule), this);
                 }
             }
             base.Size = new Size(300, 300);
             base.BorderStyle = BorderStyle.FixedSingle;
-            this._settingsSelectedAppointments = new AppointmentList(this._settingsAppointments);
             _printInfo = new C1.Schedule.Printing.PrintInfo(this);
             _settingsShowContextMenu = true;
             _settingsShowReminderForm = true;
@@ -900,6 +899,7 @@ namespace C1.Win.Schedule
             this._settingsShowWorkTimeOnly = false;
             this._ss.Days.BoldedDatesChanged += new EventHandler(this.CalendarInfoBoldedDatesChanged);
             this._settingsAppointments = this._ss.AppointmentStorage.Appointments;
+            this._settingsSelectedAppointments = new AppointmentList(this._settingsAppointments);
             this._settingsReminders = this._ss.Reminders;
             this.selectedDates = new List<DateTime>();
 

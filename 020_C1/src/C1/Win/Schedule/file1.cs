@@ -150,12 +150,12 @@ namespace C1.Win.Schedule
                         // When we unselect not all the current page group items or unselect group from other pages and select current page group,
                         // current group is placed at the beggining or at the end of the current page.     
                         if (items.Count < _scheduler.GroupPageSize || idx >= allItems.IndexOf(items[0]) || idx < allItems.IndexOf(items[items.Count - 1]))
-                            _scheduler.ResetGroupPageIndex();
+                            _scheduler.NavigateGroupPage(0, true);
                     }
-                    else if (items.Contains(this)) _scheduler.ResetGroupPageIndex();
+                    else if (items.Contains(this)) _scheduler.NavigateGroupPage(0, true);
                     // Visible groups are rebuilt after every change, whether or not the page index
                     // was reset.
-                    _scheduler.UpdateVisibleGroupsInternal();
+                    _scheduler.NavigateGroupPage(0, null);
                 }
             }
         }
