@@ -10,14 +10,21 @@ using System.IO;
 
 namespace C1.Schedule
 {
+    /// <summary>How a recurring appointment repeats; a change makes its occurrences anew.</summary>
     public class RecurrencePattern
     {
-        int _interval = 1;
-        public RecurrenceTypeEnum RecurrenceType { get; set; }
-        public int Interval { get => _interval; set => _interval = Math.Max(1, value); }
+        RecurrenceTypeEnum _type = RecurrenceTypeEnum.Weekly;
+        int _interval = 1, _count;
+        DateTime _end = DateTime.MaxValue;
+
+        internal RecurrencePattern(Appointment owner) { Owner = owner; }
+        internal Appointment Owner { get; }
+
+        public RecurrenceTypeEnum RecurrenceType { get => _type; set { _type = value; Owner.RecurrencePatternChanged(); } }
+        public int Interval { get => _interval; set { _interval = Math.Max(1, value); Owner.RecurrencePatternChanged(); } }
         /// <summary>Number of occurrences; 0 when the pattern ends by date or never.</summary>
-        public int Occurrences { get; set; }
-        public DateTime PatternEndDate { get; set; } = DateTime.MaxValue;
+        public int Occurrences { get => _count; set { _count = Math.Max(0, value); Owner.RecurrencePatternChanged(); } }
+        public DateTime PatternEndDate { get => _end; set { _end = value; Owner.RecurrencePatternChanged(); } }
 
         internal DateTime Advance(DateTime start, int index)
         {
@@ -215,7 +222,7 @@ namespace C1.Schedule
         {
             if (_pattern == null && _state == RecurrenceStateEnum.NotRecurring)
             {
-                _pattern = new RecurrencePattern { RecurrenceType = RecurrenceTypeEnum.Weekly };
+                _pattern = new RecurrencePattern(this);
                 _state = RecurrenceStateEnum.Master;
                 Stored?.OnRecurrenceStateChanged(this);
             }
@@ -232,7 +239,11 @@ namespace C1.Schedule
         }
 
         /// <summary>Tells that the pattern was changed: occurrences are made again.</summary>
-        public void RecurrencePatternChanged() => Changed();
+        public void RecurrencePatternChanged()
+        {
+            _occurrences = null;
+            Changed();
+        }
 
         void ClearOccurrences()
         {

@@ -233,7 +233,9 @@ namespace C1.Win.Schedule.UI
 
             t.Button.BackColor = Color.Transparent;
             t.Button.ForeColor = text;
-            t.Button.Font = new Font("Webdings", 11f);
+            t.Button.Font = new Font(t.Common.Font.FontFamily, t.Common.Font.Size + 2);
+            t._prevChar = '\u276E';
+            t._nextChar = '\u276F';
             t.Button.Padding = new Thickness(2);
             t.Button.Hot = t.Button.Clone();
             t.Button.Hot.BackColor = system ? SystemColors.GradientInactiveCaption : Color.FromArgb(222, 236, 249);
