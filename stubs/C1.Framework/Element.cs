@@ -109,6 +109,14 @@ namespace C1.Framework
 
         public ElementList Children => _children ?? (_children = new ElementList(this));
 
+        /// <summary>Moves the element under another parent (null: detaches it from its parent).</summary>
+        public void SetParent(Element parent)
+        {
+            if (_parent == parent) return;
+            _parent?.Children.Remove(this);
+            if (parent != null) parent.Children.Add(this);
+        }
+
         public bool HasChildren => _children != null && _children.Count > 0;
 
         /// <summary>The first ancestor (or this element) of the given type.</summary>

@@ -87,9 +87,14 @@ namespace C1.Framework
         // ---------------------------------------------------------------- state sub-styles
         Style Sub(ref Style field)
         {
+            // a state style (the Hot, Pressed ... of another) has no states of its own: callers walk
+            // Hot until null (020's Palette.AdjustForeColor)
+            if (field == null && IsStateStyle) return null;
             if (field == null) AttachSub(ref field, new Style());
             return field;
         }
+
+        bool IsStateStyle => _parent != null && (_parent._hot == this || _parent._pressed == this || _parent._hotPressed == this || _parent._disabled == this);
 
         void AttachSub(ref Style field, Style value)
         {
@@ -197,7 +202,7 @@ namespace C1.Framework
         public int Indent { get => Get("Indent", 0); set => Set("Indent", value); }
         public bool Shadow { get => Get("Shadow", false); set => Set("Shadow", value); }
         public Cursor Cursor { get => Get<Cursor>("Cursor", null); set => Set("Cursor", value); }
-        internal bool RightToLeft { get => Get("RightToLeft", false); set => Set("RightToLeft", value); }
+        public bool RightToLeft { get => Get("RightToLeft", false); set => Set("RightToLeft", value); }
 
         public GradientMode GradientMode { get => Get("GradientMode", GradientMode.None); set => Set("GradientMode", value); }
         public Blend GradientBlend { get => Get<Blend>("GradientBlend", null); set => Set("GradientBlend", value); }
