@@ -567,7 +567,8 @@ namespace C1.Framework
             if (_parent == null) return;
             var r = _parent.ContentBounds;
             SetBoundsCore(r, r.Size != _bounds.Size);
-            SetFlags(ElementFlags.AutoWidth | ElementFlags.AutoHeight, false, false);
+            // an auto-sized element keeps following its parent (020's UniformGridPanel fills its cell on every layout)
+            if (!AutoSize) SetFlags(ElementFlags.AutoWidth | ElementFlags.AutoHeight, false, false);
         }
 
         /// <summary>Bounds of this element relative to an ancestor (null: the root).</summary>
@@ -597,6 +598,11 @@ namespace C1.Framework
         /// <summary>Origin used when the element scrolls its content (0,0 when it does not).</summary>
         public virtual Point GetScrollOrigin() => Point.Empty;
 
+        /// <summary>Offset by which the children are drawn and hit-tested (the scroll position of a
+        /// scrolling content). A part's own GetScrollOrigin marks where its scrolled area begins
+        /// (020's views) and moves no children.</summary>
+        internal virtual Point ChildOffset => Point.Empty;
+
         /// <summary>Screen point to the host control's client coordinates.</summary>
         public Point PointToClient(Point screen)
         {
@@ -623,7 +629,7 @@ namespace C1.Framework
             if (_children != null)
             {
                 Point o = r.Location;
-                Point so = GetScrollOrigin();
+                Point so = ChildOffset;
                 o.Offset(-so.X, -so.Y);
                 for (int i = _children.Count - 1; i >= 0; i--)
                 {
@@ -775,6 +781,15 @@ namespace C1.Framework
             if (!HasChildren) return;
             var s = RenderStyle;
             Rectangle cb = ContentBounds;
+            // Stretch: each auto-sized child fills the content area in that direction; children given
+            // a fixed size keep their place (020's appointment layers)
+            bool sh = AlignUtil.Kind(s.HorizontalAlignment) == AlignUtil.Stretch, sv = AlignUtil.Kind(s.VerticalAlignment) == AlignUtil.Stretch;
+            if (sh || sv)
+                foreach (Element c in VisibleChildren())
+                {
+                    bool h = sh && c.AutoWidth, v = sv && c.AutoHeight;
+                    if (h || v) c.Arrange(g, new Rectangle(h ? cb.X : c.Left, v ? cb.Y : c.Top, h ? cb.Width : c.Width, v ? cb.Height : c.Height));
+                }
             AlignHorizontally(cb, s.HorizontalAlignment, 0, _children.Count);
             AlignVertically(cb, s.VerticalAlignment, 0, _children.Count);
         }
@@ -967,7 +982,7 @@ namespace C1.Framework
         internal void RenderChildren(Graphics g, Rectangle r)
         {
             if (_children == null) return;
-            Point so = GetScrollOrigin();
+            Point so = ChildOffset;
             RectangleF clip = g.ClipBounds;
             var state = g.Save();
             Rectangle cb = ContentBounds;

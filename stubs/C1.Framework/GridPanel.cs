@@ -310,7 +310,9 @@ namespace C1.Framework
         /// stretches, else aligned.</summary>
         void PlaceCell(Graphics g, Element e, Rectangle cell, Style s)
         {
-            int hk = AlignUtil.Kind(s.HorizontalAlignment), vk = AlignUtil.Kind(s.VerticalAlignment);
+            // a grid whose style sets no alignment fills its cells (020's day and timeline grids)
+            int hk = s.HasValue("HorizontalAlignment") ? AlignUtil.Kind(s.HorizontalAlignment) : AlignUtil.Stretch;
+            int vk = s.HasValue("VerticalAlignment") ? AlignUtil.Kind(s.VerticalAlignment) : AlignUtil.Stretch;
             int w = hk == AlignUtil.Stretch || e.Width > cell.Width ? cell.Width : e.Width;
             int h = vk == AlignUtil.Stretch || e.Height > cell.Height ? cell.Height : e.Height;
             int x = cell.X + (hk == AlignUtil.Center ? (cell.Width - w) / 2 : hk == AlignUtil.Far ? cell.Width - w : 0);

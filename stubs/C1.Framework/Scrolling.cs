@@ -68,6 +68,8 @@ namespace C1.Framework
 
         public override Point GetScrollOrigin() => _pos;
 
+        internal override Point ChildOffset => _pos;
+
         internal override bool ClipsChildren => true;
 
         /// <summary>Scrolls so an element inside the content is visible.</summary>

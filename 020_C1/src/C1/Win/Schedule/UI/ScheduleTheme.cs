@@ -220,7 +220,7 @@ namespace C1.Win.Schedule.UI
             Color face = system ? SystemColors.Control : Color.FromArgb(241, 245, 251);
             Color line = system ? SystemColors.ControlDark : Color.FromArgb(171, 186, 208);
             t._paletteType = system ? PaletteType.Office2007 : PaletteType.Office2010;
-            t.Common.Font = system ? SystemFonts.DefaultFont : new Font("Segoe UI", 9f);
+            t.BaseFont = system ? SystemFonts.DefaultFont : new Font("Segoe UI", 9f);
             t.Common.BackColor = back;
             t.Common.ForeColor = text;
             t.Common.BorderColor = line;
