@@ -352,7 +352,7 @@ internal class CategoryPanel : C1.Framework.ColumnPanel, IExpressionPanel
         foreach (ItemPanel item in ItemList)
         {
             item.ApplyStyle(stile);
-            tWidth = Math.Max(tWidth, System.Windows.Forms.TextRenderer.MeasureText(item.Text, item.Style.Font).Width);
+            tWidth = Math.Max(tWidth, System.Windows.Forms.TextRenderer.MeasureText(item.Text, item.Style.Font ?? System.Windows.Forms.Control.DefaultFont).Width);
         }
         // Content width is the widest text plus padding, margins and border. For example, text 80
         // wide plus padding 6 and margins 4 gives 90.
@@ -533,11 +533,11 @@ internal class ItemPanel : C1.Framework.GridPanel
         {
             // The indent is level times the button image width plus 4 pixels, scaled for DPI. For
             // example, with a 12-pixel image, level 2 gives 2*(12+4)=32 before scaling.
-            Columns[0].Width = level * DpiScaler.ScaleValue(m_ToggleImage.Image.Width + 4);
+            Columns[0].Width = level * DpiScaler.ScaleInt(m_ToggleImage.Image.Width + 4);
         }
         else
         {
-            Columns[0].Width = level * DpiScaler.ScaleValue(C1.Win.ExpressionEditor.Properties.Resources.ExpandButtonOpen.Width + 4);
+            Columns[0].Width = level * DpiScaler.ScaleInt(C1.Win.ExpressionEditor.Properties.Resources.ExpandButtonOpen.Width + 4);
         }
 
         Columns.Add();

@@ -46,7 +46,7 @@ internal class MultiRowLayout : ParentBand
             {
                 mFixedRowIndex = rowIndex;
                 RowIndex = colIndex;
-                Host.AdjustForRowHeight = true;
+                Host.BandsOutsideColumns = true;
                 colIndex = 0;
                 rowIndex++;
                 while (rowIndex < mTable.Count)
@@ -80,7 +80,7 @@ internal class MultiRowLayout : ParentBand
 
     protected override void SetChildHeights(int rowIndex)
     {
-        if (rowIndex <= 0)
+        if (rowIndex > 0)
         {
             for (int i = mTable.Count; i < rowIndex; i++)
                 mTable.Add(new List<IBandNode>());

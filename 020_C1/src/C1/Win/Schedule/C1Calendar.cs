@@ -13,6 +13,7 @@ using C1.Win.Schedule.Design;
 using C1.Win.Schedule.Localization;
 using C1.Win.Schedule.UI;
 using C1.Win.SuperTooltip;
+using BackgroundGradient = C1.Win.SuperTooltip.BackgroundGradient;
 using C1.Win.Themes.Shared;
 using C1.Util.Win;
 using C1.Util.Licensing;
