@@ -121,6 +121,10 @@ namespace C1.Framework
             Brush brush = null;
             bool dispose = false;
             IBrushProvider bp = s.BrushProvider ?? BackgroundBrushProvider.FromStyle(s);
+            // libgdiplus (Mono) breaks the graphics on gradient fills of strips a few pixels wide:
+            // those are filled plain (020's group-tab strips)
+            if (bp != null && (r.Width < 4 || r.Height < 4) && bp is BackgroundBrushProvider && !s.BackColor.IsEmpty)
+                bp = null;
             if (bp != null)
             {
                 brush = bp.GetBrush(r);
@@ -137,7 +141,10 @@ namespace C1.Framework
             try
             {
                 Corners c = s.Corners;
-                if (c.IsEmpty) g.FillRectangle(brush, r);
+                if (c.IsEmpty)
+                {
+                    g.FillRectangle(brush, r);
+                }
                 else
                 {
                     var mode = g.SmoothingMode;

@@ -559,7 +559,16 @@ namespace C1.Framework
         }
 
         /// <summary>The content area, in the element's own coordinates (inside margins, border and padding).</summary>
-        public Rectangle ContentBounds => RenderStyle.Deflate(new Rectangle(Point.Empty, _bounds.Size));
+        public Rectangle ContentBounds
+        {
+            get
+            {
+                // never negative: a thin element with wide padding (020's 3-pixel group strips) has an
+                // empty content area, which GDI+ on Mono can't clip or draw into
+                Rectangle r = RenderStyle.Deflate(new Rectangle(Point.Empty, _bounds.Size));
+                return new Rectangle(r.X, r.Y, Math.Max(0, r.Width), Math.Max(0, r.Height));
+            }
+        }
 
         /// <summary>Fills the parent's content area.</summary>
         public void SizeToParent()

@@ -137,7 +137,19 @@ namespace C1.Framework
         public Font Font { get => Get<Font>("Font", null); set => Set("Font", value); }
         public Brush BackBrush { get => Get<Brush>("BackBrush", null); set => Set("BackBrush", value); }
         public Brush ForeBrush { get => Get<Brush>("ForeBrush", null); set => Set("ForeBrush", value); }
-        public Brush BorderBrush { get => Get<Brush>("BorderBrush", null); set => Set("BorderBrush", value); }
+        /// <summary>The border brush; without one set, a solid brush of BorderColor (null when that is empty).</summary>
+        public Brush BorderBrush { get => Get<Brush>("BorderBrush", null) ?? SolidOf(BorderColor); set => Set("BorderBrush", value); }
+
+        static readonly Dictionary<int, Brush> _solids = new Dictionary<int, Brush>();
+        static Brush SolidOf(Color c)
+        {
+            if (c.IsEmpty || c.A == 0) return null;
+            lock (_solids)
+            {
+                if (!_solids.TryGetValue(c.ToArgb(), out Brush b)) _solids[c.ToArgb()] = b = new SolidBrush(c);
+                return b;
+            }
+        }
 
         /// <summary>The background brush provider; an empty one is created on first read so callers can
         /// fill it in place.</summary>
