@@ -496,9 +496,9 @@ internal class DayView2 : DayColumnBase
     }
   }
 
-  internal override void OnActiveChanged(bool active)
+  internal override void ClearCells(bool active)
   {
-    base.OnActiveChanged(active);
+    base.ClearCells(active);
     for (int day = 0; day < this._dayCount; ++day)
       this.Deselect(day);
   }
@@ -551,7 +551,7 @@ internal class DayView2 : DayColumnBase
       return;
     // Busy marks are cleared before the new layout. SelectCellOnBottomPanel(day) paints them again
     // at the end.
-    this.OnActiveChanged(false);
+    this.ClearCells(false);
     foreach (AppointmentElement appointmentView in this.AppointmentItems)
     {
       DateTime date = appointmentView.ViewStart.Date;

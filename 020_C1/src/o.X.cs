@@ -469,11 +469,6 @@ internal abstract class ColumnPanel2 : GridPanel
 		return y;
 	}
 	//---------------------------------------------------------------
-	/// <summary>Called when the column becomes (in)active; the day columns clear their marks.</summary>
-	virtual internal void OnActiveChanged(bool active)
-	{
-	}
-	//---------------------------------------------------------------
 	protected virtual void OnAppointmentAttached(AppointmentElement element)
 	{
 	}

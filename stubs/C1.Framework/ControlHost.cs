@@ -99,7 +99,8 @@ namespace C1.Framework
                 _attachedTo = v;
                 v.RegisterHost(this);
             }
-            if (_control.Parent != v) v.Controls.Add(_control);
+            bool added = _control.Parent != v;
+            if (added) v.Controls.Add(_control);
             if (attach) ApplyStyle();
             Rectangle r = ContentBounds;
             Rectangle vb = ViewBounds;
@@ -114,6 +115,9 @@ namespace C1.Framework
             if (!show && _control.Visible) { _control.Visible = false; _hiddenByHost = true; }
             else if (show && _hiddenByHost) { _control.Visible = true; _hiddenByHost = false; }
             if (_control.Enabled != IsEnabled) _control.Enabled = IsEnabled;
+            // an element focused before its control was placed (020's in-place subject editor) hands
+            // the focus on now
+            if (added && show && Focused) _control.Focus();
         }
 
         internal void Detach()

@@ -1027,8 +1027,10 @@ namespace C1.Framework
             LostFocus?.Invoke(this, e);
         }
 
-        public void RaiseGotFocus(EventArgs e) => OnGotFocus(e);
-        public void RaiseLostFocus(EventArgs e) => OnLostFocus(e);
+        // raise the events only: the parts call these from their OnGotFocus/OnLostFocus overrides
+        // in place of the base method (020's AppointmentElement, 015's input elements)
+        public void RaiseGotFocus(EventArgs e) => GotFocus?.Invoke(this, e);
+        public void RaiseLostFocus(EventArgs e) => LostFocus?.Invoke(this, e);
 
         /// <summary>True for keys the element handles itself (the view does not use them for focus moves).</summary>
         public virtual bool IsInputKey(Keys keyData) => false;
