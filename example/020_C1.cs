@@ -12,7 +12,7 @@ namespace Example
         static Control Part020()
         {
             var schedule = new C1Schedule { Dock = DockStyle.Fill };
-            var calendar = new C1Calendar { Dock = DockStyle.Left, Width = 230 };
+            var calendar = new C1Calendar { Dock = DockStyle.Fill };
             C1ScheduleStorage data = schedule.DataStorage;
             var rooms = new[] { new Resource("Room A"), new Resource("Room B"), new Resource("Projector") };
             var kinds = new[] { new Category("Work"), new Category("Travel"), new Category("Family") };
@@ -47,7 +47,9 @@ namespace Example
             var panel = new Panel();
             panel.Controls.Add(schedule);
             panel.Controls.Add(new Splitter { Dock = DockStyle.Left });
-            panel.Controls.Add(calendar);
+            var left = new Panel { Dock = DockStyle.Left, Width = 230 };
+            left.Controls.Add(calendar);
+            panel.Controls.Add(left);
             return panel;
         }
     }

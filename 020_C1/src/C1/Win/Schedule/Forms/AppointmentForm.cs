@@ -113,7 +113,7 @@ namespace C1.Win.Schedule.Forms
     {
         internal readonly List<Reminder> _reminders = new List<Reminder>();
         readonly C1Schedule _schedule;
-        readonly ListBox _list = new ListBox { Height = 120, Width = 320 };
+        readonly ListBox _list = new ListBox { Height = 120, Width = 320, FormattingEnabled = true };
         readonly ComboBox _snooze = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList };
 
         internal ReminderForm(C1Schedule schedule) : base("Reminders", false)

@@ -167,7 +167,9 @@ namespace C1.Win.Schedule.UI
                 Palette p = Palettes[value];
                 if (p != null && p != _palette)
                 {
+                    // the current palette leads the list, so the first group takes it
                     _palette = p;
+                    _palettes.Clear();
                     OnThemeChanged();
                 }
             }

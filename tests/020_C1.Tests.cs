@@ -1,0 +1,349 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.Serialization;
+using System.Windows.Forms;
+using C1.Schedule;
+using C1.Schedule.Printing;
+using C1.Win.Schedule;
+using C1.Win.Schedule.UI;
+using Xunit;
+
+namespace Part020
+{
+    // The controls' constructors ask for a licence first, which tests never get. The tests start each
+    // control's constructor (field initializers, base control); where the licence code refuses and the
+    // constructor stops at the check, they do the rest of the constructor the way it runs once the
+    // check passes (after a first refusal the licence code itself may let later constructions run).
+    static class Build
+    {
+        const BindingFlags All = BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public;
+
+        internal static void Set(object o, string field, object value) => o.GetType().GetField(field, All).SetValue(o, value);
+        internal static object Get(object o, string field) => o.GetType().GetField(field, All).GetValue(o);
+        internal static object Call(object o, string method, params object[] args) => o.GetType().GetMethod(method, All).Invoke(o, args);
+        static T On<T>(object o, string method) where T : class => (T)(object)Delegate.CreateDelegate(typeof(T), o, method);
+
+        static T Begin<T>(out bool stopped)
+        {
+            var c = (T)FormatterServices.GetUninitializedObject(typeof(T));
+            try
+            {
+                typeof(T).GetConstructor(Type.EmptyTypes).Invoke(c, null);
+                stopped = false;
+            }
+            catch (TargetInvocationException e) when (e.InnerException is LicenseException)
+            {
+                stopped = true;
+            }
+            return c;
+        }
+
+        internal static C1Schedule Schedule()
+        {
+            C1Schedule s = Begin<C1Schedule>(out bool stopped);
+            if (!stopped)
+                return s;
+            s.Size = new Size(640, 480);
+            Set(s, "_printInfo", new PrintInfo(s));
+            Set(s, "_settingsShowContextMenu", true);
+            Set(s, "_settingsShowReminderForm", true);
+            Call(s, "SetVisualStyle", VisualStyle.System);
+            Call(s, "InitializeComponent");
+            C1ScheduleStorage ss = s.DataStorage;
+            ss.Days.BoldedDatesChanged += On<EventHandler>(s, "CalendarInfoBoldedDatesChanged");
+            Set(s, "_settingsAppointments", ss.AppointmentStorage.Appointments);
+            Set(s, "_settingsSelectedAppointments", new AppointmentList(ss.AppointmentStorage.Appointments));
+            Set(s, "_settingsReminders", ss.Reminders);
+            s.selectedDates = new List<DateTime>();
+            foreach (string menu in new[] { "_timeAsDropDown", "_labelDropDown" })
+                Set(s, menu, new ToolStripDropDownMenu());
+            s.ContextMenuStrip = new ContextMenuStrip();
+            Set(s, "_defaultContextMenu", s.ContextMenuStrip);
+            DateTime today = DateTime.Today;
+            Set(s, "_settingsCurrentDate", today);
+            Set(s, "_settingsLastTime", today.AddDays(1));
+            Set(s, "_settingsSelectedInterval", new TimeInterval(today, today.AddDays(1)));
+            s.CalendarInfo.SelectedDaysChanged += On<EventHandler>(s, "OnCalendarInfoSelectedDaysChanged");
+            s.CalendarInfo.PropertyChanged += On<PropertyChangedEventHandler>(s, "CalendarInfoPropertyChanged");
+            var all = new ScheduleGroupItemCollection();
+            var visible = new ScheduleGroupItemCollection();
+            Set(s, "_groupItemsCollection", all);
+            var empty = (ScheduleGroupItem)Activator.CreateInstance(typeof(ScheduleGroupItem), All, null, new object[] { s, null }, null);
+            all.Add(empty);
+            visible.Add(empty);
+            Set(s, "_visibleGroupItemsCollection", visible);
+            Set(s, "_suspendedBaseFont", s.Font);
+            visible.CollectionChanged += On<System.Collections.Specialized.NotifyCollectionChangedEventHandler>(s, "VisibleGroupItemsCollectionChanged");
+            ss.ResourceStorage.Resources.CollectionChanged += On<System.Collections.Specialized.NotifyCollectionChangedEventHandler>(s, "ResourceCollectionChanged");
+            ss.CategoryStorage.Categories.CollectionChanged += On<System.Collections.Specialized.NotifyCollectionChangedEventHandler>(s, "CategoryCollectionChanged");
+            return s;
+        }
+
+        internal static C1Calendar Calendar()
+        {
+            C1Calendar c = Begin<C1Calendar>(out bool stopped);
+            if (stopped)
+                Call(c, "Initialize");
+            return c;
+        }
+
+        // A schedule on a form, its handle made (which ends its initialization and builds the view).
+        internal static C1Schedule Shown(out Form form)
+        {
+            C1Schedule s = Schedule();
+            form = new Form { Size = new Size(800, 600) };
+            s.Dock = DockStyle.Fill;
+            form.Controls.Add(s);
+            form.Show();
+            Application.DoEvents();
+            return s;
+        }
+    }
+
+    public class ScheduleJobTests : IDisposable
+    {
+        readonly Form form;
+        readonly C1Schedule schedule;
+        readonly AppointmentCollection apps;
+        readonly DateTime monday = new DateTime(2026, 12, 14);
+
+        public ScheduleJobTests()
+        {
+            schedule = Build.Shown(out form);
+            apps = schedule.DataStorage.AppointmentStorage.Appointments;
+            schedule.GoToDate(monday);
+        }
+
+        public void Dispose() => form.Dispose();
+
+        Appointment Add(DateTime start, double hours, string subject)
+        {
+            var a = new Appointment(start, TimeSpan.FromHours(hours)) { Subject = subject };
+            apps.Add(a);
+            return a;
+        }
+
+        static IEnumerable<C1.Framework.Element> Flatten(C1.Framework.Element e)
+        {
+            yield return e;
+            foreach (C1.Framework.Element c in e.Children)
+                if (c != null)
+                    foreach (var d in Flatten(c)) yield return d;
+        }
+
+        [Fact]
+        public void ViewsShowTheAppointmentsAndBrowseMovesTheDates()
+        {
+            Add(monday.AddHours(10), 1, "Meeting");
+            foreach (ScheduleViewEnum view in Enum.GetValues(typeof(ScheduleViewEnum)))
+            {
+                schedule.ViewType = view;
+                Application.DoEvents();
+                Assert.Equal(view, schedule.ViewType);
+                Assert.Contains(Flatten(schedule.View.Element).OfType<AppointmentElement>(), e => e.BoundAppointment.Subject == "Meeting");
+            }
+            schedule.ViewType = ScheduleViewEnum.DayView;
+            schedule.GoToDate(monday.AddDays(2));
+            Assert.Equal(new[] { monday.AddDays(2) }, schedule.SelectedDates);
+            schedule.View.ScrollBy(1);
+            Assert.Equal(new[] { monday.AddDays(3) }, schedule.SelectedDates);
+        }
+    
+        AppointmentPanelBase Panel => (AppointmentPanelBase)schedule.View.Element;
+        AppointmentElement ElementOf(Appointment a) => Flatten(schedule.View.Element).OfType<AppointmentElement>().First(e => e.BoundAppointment == a);
+
+        [Fact]
+        public void AppointmentIsSelectedMovedByKeysAndDeleted()
+        {
+            Appointment a = Add(monday.AddHours(10), 1, "Meeting");
+            var changed = new List<Appointment>();
+            var deleted = new List<Appointment>();
+            int selections = 0;
+            schedule.AppointmentChanged += (s, e) => changed.Add(e.Appointment);
+            schedule.AppointmentDeleted += (s, e) => deleted.Add(e.Appointment);
+            schedule.SelectedAppointmentsChanged += (s, e) => selections++;
+            Panel.SelectItem(ElementOf(a), true);
+            Assert.Same(a, schedule.SelectedAppointments.Single());
+            Assert.Equal(1, selections);
+            Panel.HandleKeyDown(ElementOf(a), new KeyEventArgs(Keys.Down));
+            Assert.Equal(monday.AddHours(10.5), a.Start);
+            Assert.Equal(new[] { a }, changed);
+            Panel.HandleKeyDown(ElementOf(a), new KeyEventArgs(Keys.Delete));
+            Assert.Equal(new[] { a }, deleted);
+            Assert.DoesNotContain(a, apps);
+        }
+
+        [Fact]
+        public void InPlaceEditingFollowsEditOptionsAndBeforeAppointmentEdit()
+        {
+            Appointment a = Add(monday.AddHours(10), 1, "Meeting");
+            Assert.True(schedule.ConfirmInplaceEdit(a));
+            schedule.BeforeAppointmentEdit += (s, e) => e.Cancel = e.Appointment.Subject == "Locked";
+            a.Subject = "Locked";
+            Assert.False(schedule.ConfirmInplaceEdit(a));
+            a.Subject = "Open";
+            schedule.EditOptions = EditOptions.All & ~EditOptions.AllowInplaceEdit;
+            Assert.False(schedule.ConfirmInplaceEdit(a));
+        }
+
+        void ClickMenu(string name)
+        {
+            var item = new ToolStripMenuItem(name) { Name = name };
+            schedule.ContextMenuStrip.Items.Add(item);
+            Build.Call(schedule, "OnMenuItemClick", schedule.ContextMenuStrip, new ToolStripItemClickedEventArgs(item));
+        }
+
+        [Fact]
+        public void ContextMenuCommandsAndAppointmentMenu()
+        {
+            ClickMenu("Next7Days");
+            Assert.Equal(Enumerable.Range(0, 7).Select(i => DateTime.Today.AddDays(i)), schedule.SelectedDates);
+            ClickMenu("15");
+            Assert.Equal(TimeSpan.FromMinutes(15), schedule.CalendarInfo.TimeScale);
+
+            Appointment a = Add(monday.AddHours(10), 1, "Meeting");
+            schedule.SelectAppointment(a, false);
+            schedule.PrintInfo.IsPrintingEnabled = false;
+            Build.Call(schedule, "BuildAppointmentMenu", a);
+            string[] names = schedule.ContextMenuStrip.Items.Cast<ToolStripItem>().Select(i => i.Name).ToArray();
+            foreach (string name in new[] { "Open", "SaveAs", "ShowTimeAs", "Label", "Categories", "Contacts", "Resources", "Remove" })
+                Assert.Contains(name, names);
+            ToolStripItem remove = schedule.ContextMenuStrip.Items["Remove"];
+            Build.Call(schedule, "OnAppointmentMenuItemClick", a, remove);
+            Assert.DoesNotContain(a, apps);
+        }
+
+        [Fact]
+        public void DroppedCalendarFileIsImportedAndDraggedAppointmentIsReadBack()
+        {
+            Appointment a = Add(monday.AddHours(9), 2, "Review");
+            IDataObject data = schedule.CreateDataObject(a);
+            Appointment copy = schedule.ReadAppointmentFromData(new DataObject("UnicodeText", data.GetData("UnicodeText")));
+            Assert.Equal(("Review", a.Start, a.End, a.Id), (copy.Subject, copy.Start, copy.End, copy.Id));
+
+            string file = Path.Combine(Path.GetTempPath(), "020drop.ics");
+            var other = new C1ScheduleStorage();
+            other.AppointmentStorage.Appointments.Add(new Appointment(monday.AddHours(14), TimeSpan.FromHours(1)) { Subject = "Dropped" });
+            other.Export(file, FileFormatEnum.iCal);
+            var drop = new DragEventArgs(new DataObject(DataFormats.FileDrop, new[] { file }), 0, 0, 0, DragDropEffects.Copy, DragDropEffects.Copy);
+            schedule.OnDragDropInternal(drop);
+            Assert.Contains(apps, x => x.Subject == "Dropped" && x.Start == monday.AddHours(14));
+            File.Delete(file);
+        }
+
+        [Fact]
+        public void ExportedAppointmentsImportIntoAnotherScheduleUnchanged()
+        {
+            var work = new Category("Work");
+            schedule.DataStorage.CategoryStorage.Categories.Add(work);
+            Appointment a = Add(monday.AddHours(9), 1.5, "Plan; review, sum\\up");
+            a.Categories.Add(work);
+            a.Body = "line 1\nline 2";
+            a.ReminderSet = true;
+            Appointment daily = Add(monday.AddHours(8), 0.25, "Stand-up");
+            RecurrencePattern p = daily.GetRecurrencePattern();
+            p.RecurrenceType = RecurrenceTypeEnum.Daily;
+            p.Occurrences = 5;
+            apps.GetOccurrences(daily, monday, monday.AddDays(7))[2].Delete();
+            foreach (FileFormatEnum format in new[] { FileFormatEnum.Xml, FileFormatEnum.iCal })
+            {
+                string file = Path.Combine(Path.GetTempPath(), "020roundtrip." + format);
+                schedule.DataStorage.Export(file, format);
+                C1Schedule target = Build.Schedule();
+                target.DataStorage.Import(file, format);
+                AppointmentCollection read = target.DataStorage.AppointmentStorage.Appointments;
+                Appointment b = read[a.Id];
+                Assert.Equal((a.Subject, a.Start, a.End, a.Body, a.ReminderSet), (b.Subject, b.Start, b.End, b.Body, b.ReminderSet));
+                Assert.Equal("Work", b.Categories.Single().Text);
+                Assert.Same(target.DataStorage.CategoryStorage.Categories.Single(), b.Categories.Single());
+                Assert.Equal(4, read.GetOccurrences(read[daily.Id], monday, monday.AddDays(7)).Count);
+                File.Delete(file);
+            }
+        }
+
+        [Fact]
+        public void GroupingByResourceShowsOnePageOfGroupsAndNavigates()
+        {
+            foreach (string name in new[] { "Room A", "Room B", "Projector" })
+                schedule.DataStorage.ResourceStorage.Resources.Add(new Resource(name));
+            Appointment a = Add(monday.AddHours(10), 1, "In B");
+            a.Resources.Add(schedule.DataStorage.ResourceStorage.Resources[1]);
+            schedule.GroupBy = "Resource";
+            Assert.True(schedule.IsGrouped);
+            Assert.Equal(new[] { "Room A", "Room B" }, schedule.VisibleGroupItems.Select(g => g.Name));
+            var columns = Panel.Columns;
+            Assert.Equal(2, columns.Count);
+            Assert.Empty(columns[0][a]);
+            Assert.NotEmpty(columns[1][a]);
+            schedule.NavigateToScheduleGroup(1);
+            Assert.Equal(new[] { "Room B", "Projector" }, schedule.VisibleGroupItems.Select(g => g.Name));
+            Assert.Throws<NotSupportedException>(() => schedule.GroupBy = "Location");
+        }
+
+        [Fact]
+        public void DueReminderShowsTheReminderForm()
+        {
+            Appointment a = Add(DateTime.Now.AddMinutes(15).AddMilliseconds(300), 1, "Call");
+            var fired = new List<Reminder>();
+            schedule.ReminderFire += (s, e) => fired.Add(e.Reminder);
+            a.ReminderSet = true;
+            for (int i = 0; i < 40 && fired.Count == 0; i++)
+            {
+                System.Threading.Thread.Sleep(100);
+                Application.DoEvents();
+            }
+            Assert.Same(a, fired.Single().Appointment);
+            var form = (Form)Build.Get(schedule, "_reminderForm");
+            Assert.Contains(fired[0], (List<Reminder>)Build.Get(form, "_reminders"));
+            Assert.True(form.Visible);
+            fired[0].Dismiss();
+            Assert.False(a.ReminderSet);
+        }
+
+        [Fact]
+        public void LinkedCalendarFollowsTheScheduleAndDrivesIt()
+        {
+            Appointment a = Add(monday.AddDays(1).AddHours(10), 1, "Tuesday");
+            C1Calendar calendar = Build.Calendar();
+            form.Controls.Add(calendar);
+            calendar.Schedule = schedule;
+            Assert.Contains(monday.AddDays(1), calendar.BoldedDates);
+            schedule.GoToDate(monday.AddDays(3));
+            Assert.Equal(new[] { monday.AddDays(3) }, calendar.SelectedDates);
+            calendar.SelectedDates = new[] { monday, monday.AddDays(1) };
+            Build.Call(calendar, "CheckDatesRange");
+            Assert.Equal(new[] { monday, monday.AddDays(1) }, schedule.SelectedDates);
+        }
+
+        [Fact]
+        public void ThemeChangeReachesTheViewAndGroupPalettes()
+        {
+            ScheduleTheme theme = ScheduleTheme.GetTheme(VisualStyle.Default).Clone();
+            schedule.Theme = theme;
+            Assert.Same(theme, schedule.View.Theme);
+            Assert.Equal(VisualStyle.Custom, schedule.GetVisualStyle());
+            Color second = theme.Palettes[1].KeyColor;
+            theme.CurrentPalette = second;
+            Assert.Equal(second, schedule.GroupItems[0].PaletteColor);
+        }
+
+        [Fact]
+        public void PrintStyleTakesTheDaysAppointmentsLeavingOutPrivateOnes()
+        {
+            Add(monday.AddHours(9), 1, "Public");
+            Add(monday.AddHours(11), 1, "Secret").Private = true;
+            Add(monday.AddDays(2).AddHours(9), 1, "Later");
+            PrintStyleCollection styles = schedule.PrintInfo.PrintStyles;
+            Assert.Equal(new[] { "Daily", "Week", "Month", "Details", "Memo" }, styles.Select(x => x.StyleName));
+            PrintStyle daily = styles["Daily"];
+            daily.Load(apps, null, monday, monday.AddDays(1), true, schedule.CalendarInfo, false, null, "", schedule.AppointmentComparison);
+            Assert.Equal(new[] { "Public" }, daily.Appointments[monday].Appointments.Select(x => x.Subject));
+            Assert.False(daily.Appointments[monday.AddDays(1)].HasAppointments);
+        }
+    }
+}
