@@ -234,6 +234,20 @@ namespace Part020
             schedule.OnDragDropInternal(drop);
             Assert.Contains(apps, x => x.Subject == "Dropped" && x.Start == monday.AddHours(14));
             File.Delete(file);
+
+            C1Calendar calendar = Build.Calendar();
+            var left = new Panel { Dock = DockStyle.Left, Width = 230 };
+            calendar.Dock = DockStyle.Fill;
+            left.Controls.Add(calendar);
+            form.Controls.Add(left);
+            calendar.Schedule = schedule;
+            Application.DoEvents();
+            DayElement friday = ((MonthStripPanel)Build.Get(calendar, "_calendarElement")).GetHitInfo(monday.AddDays(4));
+            Rectangle day = calendar.GetBounds(friday);
+            Point at = calendar.PointToScreen(new Point(day.X + day.Width / 2, day.Y + day.Height / 2));
+            var onDay = new DragEventArgs(schedule.CreateDataObject(a), 0, at.X, at.Y, DragDropEffects.Move, DragDropEffects.Move);
+            Build.Call(calendar, "OnDragDrop", onDay);
+            Assert.Equal(monday.AddDays(4).AddHours(9), a.Start);
         }
 
         [Fact]
