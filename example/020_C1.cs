@@ -11,7 +11,7 @@ namespace Example
         // contacts, and a calendar linked to it
         static Control Part020()
         {
-            var schedule = new C1Schedule { Dock = DockStyle.Fill };
+            var schedule = new C1Schedule { Dock = DockStyle.Fill };     // shown in the week view
             var calendar = new C1Calendar { Dock = DockStyle.Fill };
             C1ScheduleStorage data = schedule.DataStorage;
             var rooms = new[] { new Resource("Room A"), new Resource("Room B"), new Resource("Projector") };
@@ -43,6 +43,7 @@ namespace Example
             call.Start = DateTime.Now.AddMinutes(15).AddSeconds(20);
             call.ReminderSet = true;
 
+            schedule.ViewType = ScheduleViewEnum.WeekView;
             calendar.Schedule = schedule;
             var panel = new Panel();
             panel.Controls.Add(schedule);
