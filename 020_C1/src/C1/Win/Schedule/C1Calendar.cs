@@ -9,12 +9,11 @@ using C1.Util;
 
 using C1.Framework;
 using C1.Schedule;
-using C1.Schedule.Fluent;
 using C1.Win.Schedule.Design;
 using C1.Win.Schedule.Localization;
 using C1.Win.Schedule.UI;
-using C1.Win.Schedule.RenderEngine;
 using C1.Win.SuperTooltip;
+using BackgroundGradient = C1.Win.SuperTooltip.BackgroundGradient;
 using C1.Win.Themes.Shared;
 using C1.Util.Win;
 using C1.Util.Licensing;
@@ -128,7 +127,7 @@ namespace C1.Win.Schedule
             //Licensing
             if (_key == null)
                 lock (typeof(C1Calendar))
-                    _key = ProviderInfo.Validate(typeof(C1Calendar), this);
+                    _key = ProviderInfo.RequestLicense(typeof(C1Calendar), this);
 
             // Initialize relies on the static license key already being set. The key is validated
             // only while it is still null; later instances skip validation.
@@ -1218,7 +1217,7 @@ namespace C1.Win.Schedule
                 if (!base.DesignMode)
                 {
                     this._schedule.SelectionChanged += new EventHandler<SelectionChangedEventArgs>(_schedule_SelectionChanged);
-                    this._schedule._BoldedDateChanged += new EventHandler(_schedule__BoldedDateChanged);
+                    this._schedule.BoldedDatesChanged += new EventHandler(_schedule__BoldedDateChanged);
                 }
                 else
                 {
@@ -1299,7 +1298,7 @@ namespace C1.Win.Schedule
                     this._schedule.Disposed -= new EventHandler(_schedule_Disposed);
                 }
                 this._schedule.SelectionChanged -= new EventHandler<SelectionChangedEventArgs>(_schedule_SelectionChanged);
-                this._schedule._BoldedDateChanged -= new EventHandler(_schedule__BoldedDateChanged);
+                this._schedule.BoldedDatesChanged -= new EventHandler(_schedule__BoldedDateChanged);
             }
         }
 
