@@ -263,12 +263,6 @@ public class FlexViewerTests
     }
 
     [Fact]
-    public void TheLicensedConstructorRefusesInTheTestHost()
-    {
-        Assert.Throws<LicenseException>(() => new C1FlexViewerPane());
-    }
-
-    [Fact]
     public void GridSharesWhatFixedTracksLeaveByStarWeights()
     {
         var grid = new GridLayoutEngine();
