@@ -146,8 +146,9 @@ public class DataFilterJobTests
 
                 dates[1].ToggleDropDown();
                 Assert.True(dates[1].IsDropDownOpen);
-                var popup = (CalendarPopup)typeof(DateEditorBase).GetField("calendarPopup", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(dates[1]);
-                popup.SelectedDate = new DateTime(1995, 1, 1);
+                // the editor's calendar drop-down (020 has a global CalendarPopup too: reached by reflection)
+                var popup = (ToolStripDropDown)typeof(DateEditorBase).GetField("calendarPopup", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(dates[1]);
+                popup.GetType().GetProperty("SelectedDate").SetValue(popup, new DateTime(1995, 1, 1));
                 popup.Close();
                 Assert.False(dates[1].IsDropDownOpen);
                 Assert.Equal(new[] { "Anna", "Kari" }, people.Select(p => p.Name));
