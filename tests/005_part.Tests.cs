@@ -81,6 +81,30 @@ public class HtmlTokenizerTests
         Assert.Equal("<b", t.Text);
         Assert.False(t.ReadNextToken());
     }
+
+    [Fact]
+    public void QuoteOfTheOtherKindInsideAValueDoesNotHideTheTagEnd()
+    {
+        var t = new HtmlTokenizer("<a title=\"it's\" alt='6\"'>x");
+        t.ReadNextToken();
+        Assert.Equal("it's", t.Attributes["title"]);
+        Assert.Equal("6\"", t.Attributes["alt"]);
+        t.ReadNextToken();
+        Assert.Equal("x", t.Text);
+    }
+}
+
+public class FontElementTests
+{
+    [Fact]
+    public void SubWithASizeShrinksOneStepAndLowersTheBaseline()
+    {
+        var root = new ResourceSet(StyleFactory.c(null));
+        root.Render(new ElementState("<sub size=5>2</sub>"));
+        var run = (TableCellSet.wp)root.q[0];
+        Assert.Equal(10f, run.aj.FontSize);
+        Assert.Equal(-4f, run.Offset);
+    }
 }
 
 public class TableElementTests
@@ -170,6 +194,16 @@ public class TableElementTests
         Assert.Equal(new[] { 0.75f, 0f, 0f, 0f }, Sides(0, 1));
         Assert.Equal(new[] { 0f, 0.75f, 0f, 0f }, Sides(1, 0));
         Assert.Equal(new[] { 0.75f, 0.75f, 0f, 0f }, Sides(1, 1));
+    }
+
+    [Fact]
+    public void CollapsedBordersSkipCoveredAndMissingSlots()
+    {
+        var grid = ((TableElement)Render("<table border=1 style='border-collapse:collapse'>" +
+            "<tr><td rowspan=2>a</td><td>b</td><td>c</td></tr><tr><td>d</td></tr></table>").q[0]).RowGroup;
+        Assert.Null(grid[1, 0].c);
+        Assert.Null(grid[1, 2].c);
+        Assert.Equal(0.75f, grid[1, 1].c.aj.ce.h);
     }
 
     [Fact]

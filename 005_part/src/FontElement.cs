@@ -20,12 +20,12 @@ internal class FontElement : HtmlElement
         // Sub and sup shrink the font by one step and move the baseline 4 units down or up.
         // Because of the restore in the base Render, the offset applies only to this element's
         // content.
-        state.n.Add("size", "-1");
+        state.n["size"] = "-1";
         Parent.aa -= 4;
         this.aj = state.ApplyFontAttributes(this.aj, Parent as Element);
         break;
       case "sup":
-        state.n.Add("size", "-1");
+        state.n["size"] = "-1";
         Parent.aa += 4;
         this.aj = state.ApplyFontAttributes(this.aj, Parent as Element);
         break;

@@ -411,13 +411,12 @@ internal class HtmlTokenizer
           return i;
         }
       }
-      else if (s[i] == '\'')
+      else if (s[i] == '\'' && !inDoubleQuotes)
       {
-        // Quote states toggle separately, so an apostrophe inside double quotes still flips the
-        // single-quote state.
+        // A quote of the other kind inside a quoted value is part of the value.
         inSingleQuotes = !inSingleQuotes;
       }
-      else if (s[i] == '"')
+      else if (s[i] == '"' && !inSingleQuotes)
       {
         inDoubleQuotes = !inDoubleQuotes;
       }

@@ -269,7 +269,8 @@ internal class TableElement : BlockContainer, by, IAttributed, IBoundsLayout, Co
       {
         for (int num9 = 0; num9 < this.RowGroup.b.Count; num9++)
         {
-          StyleSettings style = this.RowGroup[num8, num9].c.aj;
+          StyleSettings style = this.RowGroup[num8, num9].c?.aj;
+          if (style == null) continue;
           Thickness thickness = style.ce;
           float num10 = (num9 == 0 && !flag2) ? 0f : thickness.g;
           float num11 = (num8 == 0 && !flag3) ? 0f : thickness.h;
