@@ -19,6 +19,17 @@ internal class ColorButtonItem : LabeledColorItem<PickerButtonStyle>
       Swatch.ApplyStyle( a, b );
    }
 
+   public event System.EventHandler RequestApplyColor;
+
+   /// <summary>
+   /// A click asks for the button's colour to be applied.
+   /// </summary>
+   protected override void OnClick()
+   {
+      base.OnClick();
+      RequestApplyColor?.Invoke( this, System.EventArgs.Empty );
+   }
+
    protected override PickerButtonStyle GetButtonStyle( BaseStyle a )
    {
       var s = a as ColorPickerStyles;

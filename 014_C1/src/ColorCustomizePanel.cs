@@ -320,7 +320,7 @@ internal class ColorCustomizePanel : GridPanel, IColorNotifier, IColorHolder, IS
 
          DetachButton( applyPanel.ApplyButton );
 
-         ListHelper.a( this );
+         DisposeElements();
       }
    }
 
@@ -345,7 +345,7 @@ internal class ColorCustomizePanel : GridPanel, IColorNotifier, IColorHolder, IS
          List<IAccessibleElement> output = new List<IAccessibleElement>();
          // Only the apply panel's children are reported; the previews and number fields are not
          // exposed as accessible children.
-         output.AddRange( AccessibleChildren.a( applyPanel.Children ) );
+         output.AddRange( applyPanel.Children.GetAccessibleElements() );
          return output;
       }
    }

@@ -24,13 +24,13 @@ internal class ColorNumericHost : ControlHostElement, IStyledControl, IStyleable
    {
       get
       {
-         // The field holds an int, since the edit's data type is int.
-         return (int) Edit.Value;
+         // The field holds an int, since the edit's data type is int; an empty field reads as 0.
+         return Edit.Value as int? ?? 0;
       }
       set
       {
          // Writes only on a real change, so no redundant ValueChanged reaches the panel.
-         if( (int) Edit.Value != value )
+         if( Edit.Value as int? != value )
          {
             Edit.Value = value;
          }

@@ -43,9 +43,9 @@ internal class ColorPickerDropDownPanel : ColumnPanel, IStyledControl, IStyleabl
         this.HookColorNotifier(_customPalette = new CustomColorsPanel());
 
         this.HookTabControl(_colorTypeTabControl = new ColorTabPanel());
-        _colorTypeTabControl.Add(_systemTab = new ColorTab("System"));
-        _colorTypeTabControl.Add(_webTab = new ColorTab("Web"));
-        _colorTypeTabControl.Add(_customTab = new ColorTab("Custom"));
+        _colorTypeTabControl.AddElement(_systemTab = new ColorTab("System"));
+        _colorTypeTabControl.AddElement(_webTab = new ColorTab("Web"));
+        _colorTypeTabControl.AddElement(_customTab = new ColorTab("Custom"));
         // The tab handler is hooked before the tabs are added, so selecting the system tab here
         // can already run the code that shows its palette.
         _colorTypeTabControl.SelectedTab = _systemTab;
@@ -361,7 +361,7 @@ internal class ColorPickerDropDownPanel : ColumnPanel, IStyledControl, IStyleabl
             return;
         }
 
-        int i = palette.Index;
+        int i = palette.SelectedIndex;
         // At the first item, selection wraps to the last only when wrapping is enabled; otherwise
         // it stays put.
         if (i == 0 && _scrollCircular)
@@ -395,7 +395,7 @@ internal class ColorPickerDropDownPanel : ColumnPanel, IStyledControl, IStyleabl
             return;
         }
 
-        int i = palette.Index;
+        int i = palette.SelectedIndex;
         // At the last item, selection wraps to the first only when wrapping is enabled; otherwise
         // it stays put.
         if (i < colors.Count - 1)

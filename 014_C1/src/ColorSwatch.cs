@@ -36,7 +36,7 @@ internal class ColorSwatch : ItemElementBase<PickerButtonStyle>, IColorHolder, I
 
       // For colors flagged by ColorHelper, a red diagonal is drawn, clipped to the content area,
       // in place of the fill.
-      if( ColorHelper.a( this.SelectedColor ) )
+      if( ColorHelper.IsTransparent( this.SelectedColor ) )
       {
          b = Style.Deflate( b );
 
@@ -125,7 +125,7 @@ internal class ColorSwatch : ItemElementBase<PickerButtonStyle>, IColorHolder, I
          Style.HotPressed.BorderColor = a.HotPressed.BorderColor;
 
          Style.Disabled.Border = 1;
-         Style.Disabled.BorderColor = a.HotPressed.BorderColor;
+         Style.Disabled.BorderColor = a.Disabled.BorderColor;
 
          // Only interactive swatches get a fixed DPI-scaled size; others are sized by their owner,
          // as in LabeledColorItem.LayoutSwatch.

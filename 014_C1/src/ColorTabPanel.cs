@@ -45,21 +45,21 @@ internal class ColorTabPanel : TabStripBase<ColorTab, PickerButtonStyle>, IAcces
    {
       base.Render( a, b );
 
-      if( e == null )
+      if( SelectedElement == null )
       {
          return;
       }
 
-      using( Pen pen = new Pen( e.RenderStyle.BorderColor ) )
+      using( Pen pen = new Pen( SelectedElement.RenderStyle.BorderColor ) )
       {
          // The bottom border is drawn in two pieces on either side of tab e, leaving a gap under
          // it; with no such tab nothing is drawn.
          int horBorder = Bounds.Bottom - 1;
 
          Point p1 = new Point( 0, horBorder );
-         Point p2 = new Point( Left + e.Left, horBorder );
+         Point p2 = new Point( Left + SelectedElement.Left, horBorder );
 
-         Point p3 = new Point( Left + e.Bounds.Right, horBorder );
+         Point p3 = new Point( Left + SelectedElement.Bounds.Right, horBorder );
          Point p4 = new Point( Bounds.Right, horBorder );
 
          a.DrawLine( pen, p1, p2 );
@@ -77,7 +77,7 @@ internal class ColorTabPanel : TabStripBase<ColorTab, PickerButtonStyle>, IAcces
    string IAccessibleElement.Value { get; set; }
 
    AccessibleStates IAccessibleElement.State => AccessibleStates.None;
-   List<IAccessibleElement> IAccessibleElement.Children => b_.Cast<IAccessibleElement>().ToList();
+   List<IAccessibleElement> IAccessibleElement.Children => Elements.Cast<IAccessibleElement>().ToList();
    string IAccessibleElement.DefaultAction => "";
    void IAccessibleElement.DoDefaultAction()
    {

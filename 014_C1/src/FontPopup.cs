@@ -409,7 +409,7 @@ internal class FontPickerItemPanel : ColumnPanel, IStyledControl, IStyleable, IS
 				UnsubscribeItem(child);
 			}
 
-			ListHelper.FinalizeItems(this);
+			this.DisposeElements();
 		}
 	}
 
@@ -417,7 +417,7 @@ internal class FontPickerItemPanel : ColumnPanel, IStyledControl, IStyleable, IS
 
 	List<IAccessibleElement> IAccessibleElementsHolder.GetAccessibleElements()
 	{
-		return AccessibleChildren.Create(Children);
+		return Children.GetAccessibleElements();
 	}
 
 	#endregion
@@ -452,7 +452,7 @@ internal class FontPickerDropDown : DropDownForm, INamedItem, IStyleable
   protected override Size GetContentSize()
   {
 		//dropdown height:
-		_popup.Height = Defaults.VisibleItemCount * (_popup.Element.HasChildren
+		XFpPopup.Height = Defaults.VisibleItemCount * (_popup.Element.HasChildren
 			? (_popup.Element.Children[0] as FontPickerItem).IconSize + _popup.Element.Children[0].Style.Padding.Height
 			: 0);
 		return base.GetContentSize();
@@ -486,7 +486,7 @@ internal class FontPickerDropDown : DropDownForm, INamedItem, IStyleable
 
 	protected override void OnOwnerDropDownOpened()
 	{
-		_popup.RightToLeft = DropDownOwner.IsRightToLeft ? System.Windows.Forms.RightToLeft.Yes : System.Windows.Forms.RightToLeft.No;
+		XFpPopup.RightToLeft = DropDownOwner.IsRightToLeft ? System.Windows.Forms.RightToLeft.Yes : System.Windows.Forms.RightToLeft.No;
 		_popup.Element.RightToLeft = DropDownOwner.IsRightToLeft;
 		// The element width is set to the client width before Layout, so the rows stretch to the
 		// visible width; ScrollSize then takes the laid-out height.
@@ -681,6 +681,17 @@ internal class FontPickerItem : ItemElementBase<ComboBoxItemStyle>, INamedItem
 
 	#endregion
 
+	/// <summary>
+	/// Raised when the row is clicked, so its panel selects it.
+	/// </summary>
+	public event EventHandler ItemSelected;
+
+	protected override void OnClick()
+	{
+		base.OnClick();
+		ItemSelected?.Invoke(this, EventArgs.Empty);
+	}
+
 	#region Accessibility
 
 	protected override AccessibleRole AccessibleRole => AccessibleRole.MenuItem;
@@ -710,7 +721,7 @@ internal class FontNameTextElement : TextElement
 	public override void RenderContent(Graphics graph, Rectangle r)
 	{
 		// GetFont returns a font that is disposed after drawing.
-		using (Font font = Element.GetFont(this))
+		using (Font font = (Font)Element.GetFont(this).Clone())
 		{
 			Thickness margins = Style.MarginsRtl;
 			r = margins.Deflate(r);

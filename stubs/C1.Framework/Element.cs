@@ -1021,7 +1021,8 @@ namespace C1.Framework
             LostFocus?.Invoke(this, e);
         }
 
-        public void RaiseGotFocus(EventArgs e) => OnGotFocus(e);
+        /// <summary>Raises GotFocus (014's swatch grid calls it from its OnGotFocus path, so it does not call it again).</summary>
+        public void RaiseGotFocus(EventArgs e) => GotFocus?.Invoke(this, e);
         /// <summary>Raises LostFocus (callers use it from their OnLostFocus override, so it does not call it again).</summary>
         public void RaiseLostFocus(EventArgs e) => LostFocus?.Invoke(this, e);
 

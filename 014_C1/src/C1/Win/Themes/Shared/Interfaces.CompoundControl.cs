@@ -29,6 +29,8 @@ internal interface IStyleApplier
 	void ApplyStyle( C1.Win.Themes.BaseStyle style, int flags );
 }
 
+// IC1ThemeControl is built in 010 (010_C1/src/C1/Win/FlexGrid/C1.Win.FlexGrid.BandedView.cs); this copy stays out of the build.
+#if IC1THEMECONTROL_COPY
 namespace C1.Win.Themes.Shared
 {
 	internal interface IC1ThemeControl
@@ -36,3 +38,4 @@ namespace C1.Win.Themes.Shared
 		void ThemeChanged( object theme );
 	}
 }
+#endif
