@@ -529,9 +529,9 @@ internal class ColorPickerDropDownPanel : ColumnPanel, IStyledControl, IStyleabl
     /// </summary>
     public bool CanMoveLeft()
     {
-        // On the custom tab this also moves right in the swatch grid as a side effect, and it
+        // On the custom tab this also moves left in the swatch grid as a side effect, and it
         // always returns true.
-        return _colorTypeTabControl.SelectedTab != _customTab || _customPalette.IncreaseFocused();
+        return _colorTypeTabControl.SelectedTab != _customTab || _customPalette.ResetFocused();
     }
 
     /// <summary>
@@ -539,9 +539,9 @@ internal class ColorPickerDropDownPanel : ColumnPanel, IStyledControl, IStyleabl
     /// </summary>
     public bool CanMoveRight()
     {
-        // On the custom tab this also moves left in the swatch grid as a side effect, and it
+        // On the custom tab this also moves right in the swatch grid as a side effect, and it
         // always returns true.
-        return _colorTypeTabControl.SelectedTab != _customTab || _customPalette.ResetFocused();
+        return _colorTypeTabControl.SelectedTab != _customTab || _customPalette.IncreaseFocused();
     }
 
     /// <summary>

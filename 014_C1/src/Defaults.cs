@@ -16,7 +16,7 @@ internal static class Defaults
    /// <summary>
    /// Side of a grid swatch, in logical pixels.
    /// </summary>
-   internal const int w = 14;
+   internal const int w = 21;
 
    /// <summary>
    /// Size of the fonts the font list draws the names in, in points.

@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Drawing;
+using System.Linq;
 using System.Windows.Forms;
 using C1.Framework;
 using C1.Framework.Accessibility;
@@ -28,6 +30,32 @@ internal class ItemElementBase<T> : ButtonElement, IStyleApplier, IAccessibleEle
    }
 
    public event EventHandler StyleChanged;
+
+   /// <summary>
+   /// Lays the item out once more when the pass gave a child another size after the children were
+   /// placed (LabeledColorItem sizes its swatch to the item's height).
+   /// </summary>
+   public override void Layout( Graphics g )
+   {
+      if( !IsDirty )
+      {
+         return;
+      }
+
+      Size[] before = ChildSizes();
+      base.Layout( g );
+
+      if( !ChildSizes().SequenceEqual( before ) )
+      {
+         SetDirty( true, false );
+         base.Layout( g );
+      }
+   }
+
+   private Size[] ChildSizes()
+   {
+      return HasChildren ? Children.ToArray().Select( c => c.Size ).ToArray() : new Size[ 0 ];
+   }
 
    /// <summary>
    /// Applies the item's style found in a theme (GetItemStyle, else GetButtonStyle).

@@ -16,6 +16,14 @@ internal abstract class TabStripBase<T, S> : ScrollBarPanel, IValueHolder
    private readonly List<T> elements = new List<T>();
    private T selectedElement;
 
+   /// <summary>
+   /// The content shows in full unless a strip asks for scroll bars.
+   /// </summary>
+   protected TabStripBase()
+   {
+      ScrollBars = System.Windows.Forms.ScrollBars.None;
+   }
+
    public event EventHandler ValueChanged;
 
    public List<T> Elements => elements;

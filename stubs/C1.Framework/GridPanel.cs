@@ -165,6 +165,10 @@ namespace C1.Framework
         public override int Add(object value)
         {
             int i = base.Add((GridColumn)value);
+            // a column given another width (a dirty column: not placed by the grid's layout) has its
+            // cells measured and the grid laid out again (014's customize panel)
+            var col = (GridColumn)value;
+            col.BoundsChanged += (s, e) => { if (col.IsDirty) _grid?.OnColumnWidthSet(col); };
             _grid?.SetDirty();
             return i;
         }
@@ -207,6 +211,14 @@ namespace C1.Framework
         }
 
         internal GridRow Row(int r) => (GridRow)Rows[r];
+
+        internal void OnColumnWidthSet(GridColumn column)
+        {
+            column.SetDirty(false);
+            int c = Columns.IndexOf(column);
+            foreach (GridRow row in Rows) row.Slot(c)?.SetDirty(true, false);
+            SetDirty();
+        }
 
         protected override void LayoutChildren(Graphics g)
         {

@@ -307,7 +307,9 @@ namespace C1.Framework
         bool AutoW => (_autoSize == AutoSizeElement.Width || _autoSize == AutoSizeElement.Both
             || _autoSize == AutoSizeElement.HorizontalAndVertical || _autoSize == AutoSizeElement.Desired)
             && Dock != DockStyle.Fill && Dock != DockStyle.Top && Dock != DockStyle.Bottom;
-        bool AutoH => (_autoSize == AutoSizeElement.Height || _autoSize == AutoSizeElement.Vertical || _autoSize == AutoSizeElement.Both
+        // Vertical leaves the control's size alone: the element grows to its content vertically and
+        // the view scrolls it (014's font list).
+        bool AutoH => (_autoSize == AutoSizeElement.Height || _autoSize == AutoSizeElement.Both
             || _autoSize == AutoSizeElement.HorizontalAndVertical || _autoSize == AutoSizeElement.Desired)
             && Dock != DockStyle.Fill && Dock != DockStyle.Left && Dock != DockStyle.Right;
 

@@ -142,6 +142,7 @@ namespace C1.Win.Input
     {
         global::C1.Win.Input.Styles.NumericEditStyles _numericStyles;
         int _updating;
+        bool _committing;
 
         /// <summary>The style settings as the numeric editor's styles (the same settings as C1TextBox.Styles).</summary>
         public new global::C1.Win.Input.Styles.NumericEditStyles Styles => _numericStyles ?? (_numericStyles = new global::C1.Win.Input.Styles.NumericEditStyles(base.Styles));
@@ -162,18 +163,46 @@ namespace C1.Win.Input
             if (_updating == 0) base.Styles.Apply(this, false);
         }
 
-        /// <summary>With PostValidationType.Rules, the value is checked when the text is left: a value
-        /// OnPostValidated rejects with RestoreText is replaced by ErrorInfo.ValueOnError.</summary>
+        /// <summary>The value. With PostValidationType.Rules a value is checked by OnPostValidated
+        /// first: one it rejects with RestoreText is replaced by ErrorInfo.ValueOnError.</summary>
+        public new object Value
+        {
+            get => base.Value;
+            set
+            {
+                if (PostValidation.Validation == PostValidationType.Rules && value != null && !(value is DBNull))
+                {
+                    var a = new PostValidationEventArgs(Convert.ChangeType(value, DataType ?? typeof(string), CultureInfo.CurrentCulture));
+                    OnPostValidated(a);
+                    value = !a.Succeeded && a.ErrorInfo.ErrorAction == ErrorAction.RestoreText ? a.ErrorInfo.ValueOnError : a.Value;
+                }
+                _committing = true;
+                try { base.Value = value; }
+                finally { _committing = false; }
+            }
+        }
+
+        /// <summary>With PostValidationType.Rules the typed text becomes the value when it is left, not
+        /// while it is typed.</summary>
+        protected override void OnTextChanged(EventArgs e)
+        {
+            if (PostValidation.Validation != PostValidationType.Rules || _committing) base.OnTextChanged(e);
+        }
+
         protected override void OnValidating(CancelEventArgs e)
         {
             base.OnValidating(e);
-            if (PostValidation.Validation != PostValidationType.Rules || Value is DBNull) return;
-            var a = new PostValidationEventArgs(Value);
-            OnPostValidated(a);
-            if (!a.Succeeded && a.ErrorInfo.ErrorAction == ErrorAction.RestoreText) Value = a.ErrorInfo.ValueOnError;
+            if (PostValidation.Validation != PostValidationType.Rules) return;
+            object typed;
+            try { typed = Text.Length == 0 ? DBNull.Value : Convert.ChangeType(Text, DataType ?? typeof(string), CultureInfo.CurrentCulture); }
+            catch (Exception ex) when (ex is FormatException || ex is InvalidCastException || ex is OverflowException) { typed = base.Value; }
+            Value = typed;
         }
 
         protected virtual void OnPostValidated(PostValidationEventArgs e) { }
+
+        /// <summary>AutoSize sizes the height only: the preferred size keeps the width.</summary>
+        public override Size GetPreferredSize(Size proposedSize) => new Size(Width, base.GetPreferredSize(proposedSize).Height);
 
         public C1NumericEdit()
         {

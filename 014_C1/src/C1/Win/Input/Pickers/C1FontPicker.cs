@@ -18,6 +18,7 @@ namespace C1.Win.Input.Pickers
    public class C1FontPicker : C1PickerBase
    {
       private const int IconSize = 20;
+      private static readonly Keys[] ListKeys = { Keys.Up, Keys.Down, Keys.PageUp, Keys.PageDown, Keys.Enter };
 
       private readonly FontPickerOptions options;
       private string selectedFontFamily = string.Empty;
@@ -61,17 +62,17 @@ namespace C1.Win.Input.Pickers
       }
 
       /// <summary>
-      /// The list's items: one per family that has a regular, bold or italic face, its name drawn in
-      /// that face.
+      /// The list's items, by name: one per family name that has a regular, bold or italic face, the
+      /// name drawn in that face.
       /// </summary>
       internal static FontPickerOptions CreateOptions( IEnumerable<FontFamily> families )
       {
          var result = new FontPickerOptions { IconSize = IconSize };
-         foreach( FontFamily family in families )
+         foreach( FontFamily family in families.OrderBy( f => f.Name, StringComparer.CurrentCultureIgnoreCase ) )
          {
             FontStyle[] faces = { FontStyle.Regular, FontStyle.Bold, FontStyle.Italic };
             FontStyle face = faces.FirstOrDefault( family.IsStyleAvailable );
-            if( family.IsStyleAvailable( face ) )
+            if( family.IsStyleAvailable( face ) && FindFontFamily( result, family.Name ) == null )
             {
                result.Items.Add( new FontPickerOptions.FontPickerItemData { Name = family.Name, Font = new Font( family, Defaults.FontSize, face ) } );
             }
@@ -99,6 +100,8 @@ namespace C1.Win.Input.Pickers
             }
          };
          list.MouseDown += ( s, e ) => list.KeyboardNavigating = false;
+         // the list takes the keys it handles in OnKeyDown
+         list.PreviewKeyDown += ( s, e ) => e.IsInputKey |= Array.IndexOf( ListKeys, e.KeyCode ) >= 0;
          list.KeyDown += ( s, e ) =>
          {
             if( e.KeyCode == Keys.Enter )

@@ -39,7 +39,7 @@ namespace C1.Win.Input.Pickers.ColorPicker.Styles
          s.DropDown.Button.Pressed.BorderColor = s.DropDown.Button.HotPressed.BorderColor = SystemColors.WindowText;
 
          var tab = s.DropDown.Tab;
-         PickerThemeProvider.SetButtonLook( tab, new Thickness( 1, 1, 1, 0 ), new Thickness( 8, 3, 8, 3 ) );
+         PickerThemeProvider.SetButtonLook( tab, new Thickness( 1, 1, 1, 0 ), new Thickness( 4, 3, 4, 3 ) );
          tab.Default.BorderColor = SystemColors.Window;
          tab.Pressed.BackColor = tab.HotPressed.BackColor = SystemColors.Window;
          tab.Pressed.BorderColor = tab.HotPressed.BorderColor = SystemColors.ControlDark;
