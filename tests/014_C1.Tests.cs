@@ -28,6 +28,12 @@ namespace Part014
     // An editor hosting the font edit box.
     class Editor : ParentEditor { }
 
+    // WinForms controls are made here: run apart from the other parts' window tests (Mono's X11 driver
+    // hangs when two test threads drive windows at once).
+    [CollectionDefinition("Part014", DisableParallelization = true)]
+    public class Part014Collection { }
+
+    [Collection("Part014")]
     public class PickerTests
     {
         // The colour drop-down hosted as the colour picker hosts it, styled by the built-in look.
@@ -192,7 +198,7 @@ namespace Part014
 
         [Theory]
         [InlineData(ColorFormatType.Default, "SteelBlue", "10, 20, 30", "128, 10, 20, 30")]
-        [InlineData(ColorFormatType.Name, "SteelBlue", "ff0a141e", "800a141e")]
+        [InlineData(ColorFormatType.Name, "SteelBlue", "#FF0A141E", "#800A141E")]
         [InlineData(ColorFormatType.RGB, "70, 130, 180", "10, 20, 30", "10, 20, 30")]
         [InlineData(ColorFormatType.ARGB, "255, 70, 130, 180", "255, 10, 20, 30", "128, 10, 20, 30")]
         [InlineData(ColorFormatType.Hex, "#FF4682B4", "#FF0A141E", "#800A141E")]

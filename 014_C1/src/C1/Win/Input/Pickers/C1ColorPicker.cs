@@ -72,7 +72,7 @@ namespace C1.Win.Input.Pickers
       }
 
       /// <summary>
-      /// A colour's text: Name gives the colour's name (the hex digits of an unnamed one), RGB
+      /// A colour's text: Name gives the colour's name (an unnamed one in Hex), RGB
       /// "R, G, B", ARGB "A, R, G, B", Hex "#AARRGGBB", Default the name of a named colour, else
       /// "R, G, B" when opaque and "A, R, G, B" when not; Color.Empty shows the empty-colour caption.
       /// </summary>
@@ -86,7 +86,7 @@ namespace C1.Win.Input.Pickers
          switch( format )
          {
             case ColorFormatType.Name:
-               return c.Name;
+               return c.IsNamedColor ? c.Name : FormatColor( c, ColorFormatType.Hex );
             case ColorFormatType.RGB:
                return $"{c.R}, {c.G}, {c.B}";
             case ColorFormatType.ARGB:

@@ -10,7 +10,7 @@ using C1.Win.Themes;
 namespace C1.Win.Input.Pickers
 {
    /// <summary>
-   /// Base of the pickers: a text box with a drop-down button. The typed text is taken when Enter is
+   /// Base of the pickers: a text box with a drop-down button. An edited text is taken when Enter is
    /// pressed or the picker is left; a text the picker can't read is replaced by the current value's
    /// text, after an error message when ValidationBehavior is ErrorMessage.
    /// </summary>
@@ -55,6 +55,11 @@ namespace C1.Win.Input.Pickers
 
       private void CommitText()
       {
+         if( HostedControl.Text == ValueText )
+         {
+            return;
+         }
+
          string message = GetValidationMessage( ValidationBehavior, TakeText( HostedControl.Text.Trim() ) );
          if( message != null )
          {
