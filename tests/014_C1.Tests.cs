@@ -1,15 +1,29 @@
+extern alias pickers;
 using System;
 using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using C1.Framework;
 using C1.Win.Input.Base;
-using C1.Win.Input.Pickers;
-using C1.Win.Input.Pickers.ColorPicker;
-using C1.Win.Input.Pickers.ColorPicker.Styles;
-using C1.Win.Input.Pickers.Localization;
 using C1.Win.Themes;
+using pickers::C1.Win.Input.Pickers;
+using pickers::C1.Win.Input.Pickers.ColorPicker;
+using pickers::C1.Win.Input.Pickers.ColorPicker.Styles;
+using pickers::C1.Win.Input.Pickers.Localization;
 using Xunit;
+using ColorButtonItem = pickers::ColorButtonItem;
+using ColorCustomizePanel = pickers::ColorCustomizePanel;
+using ColorNumericHost = pickers::ColorNumericHost;
+using ColorPickerApplyPanel = pickers::ColorPickerApplyPanel;
+using ColorPickerDropDownPanel = pickers::ColorPickerDropDownPanel;
+using ColorSwatchPanel = pickers::ColorSwatchPanel;
+using CustomColorsPanel = pickers::CustomColorsPanel;
+using Defaults = pickers::Defaults;
+using FontPickerEditBox = pickers::FontPickerEditBox;
+using FontPickerItem = pickers::FontPickerItem;
+using FontPickerListView = pickers::FontPickerListView;
+using FontPickerOptions = pickers::FontPickerOptions;
+using PaletteDefaults = pickers::PaletteDefaults;
 
 // Part 014: the pickers' jobs on the classes C1ColorPicker and C1FontPicker build behind their licence
 // check: the colour drop-down (ColorPickerDropDownPanel and its palettes, swatch grid and customize
@@ -85,7 +99,7 @@ namespace Part014
             panel.CanMoveLeft();
             panel.NavigateDown();
 
-            var swatch = (ColorSwatch)view.FocusedElement;
+            var swatch = (pickers::ColorSwatch)view.FocusedElement;
             swatch.OnKeyDown(new KeyEventArgs(Keys.Enter));
 
             Assert.Equal(PaletteDefaults.Default.d[Defaults.v + 2], swatch.SelectedColor);
@@ -146,7 +160,7 @@ namespace Part014
             Assert.Equal(Color.Red, web.SelectedElement.SelectedColor);
             Assert.Equal(Color.DarkOrange, web.SelectedElement.RenderStyle.BackColor);
 
-            var swatch = new ColorSwatch(Color.Red, true);
+            var swatch = new pickers::ColorSwatch(Color.Red, true);
             swatch.ApplyStyle(styles, 96);
             swatch.Enabled = false;
             Assert.Equal(Color.Olive, swatch.RenderStyle.BorderColor);

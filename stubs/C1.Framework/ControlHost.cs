@@ -100,7 +100,8 @@ namespace C1.Framework
                 _attachedTo = v;
                 v.RegisterHost(this);
             }
-            if (_control.Parent != v) v.Controls.Add(_control);
+            bool added = _control.Parent != v;
+            if (added) v.Controls.Add(_control);
             if (attach && !_control.Visible) _hiddenByHost = true;     // a control kept hidden until placed shows once placed
             if (attach) ApplyStyle();
             Rectangle r = ContentBounds;
@@ -116,6 +117,9 @@ namespace C1.Framework
             if (!show && _control.Visible) { _control.Visible = false; _hiddenByHost = true; }
             else if (show && _hiddenByHost) { _control.Visible = true; _hiddenByHost = false; }
             if (_control.Enabled != IsEnabled) _control.Enabled = IsEnabled;
+            // an element focused before its control was placed (020's in-place subject editor) hands
+            // the focus on now
+            if (added && show && Focused) _control.Focus();
         }
 
         internal void Detach()
@@ -155,7 +159,9 @@ namespace C1.Framework
             if (((flags & ElementFlags.Enabled) != 0) != Enabled)
             {
                 ApplyStyle();
-                UpdateControlBounds();
+                // an element not laid out yet has no bounds to give its control: its layout places it
+                if (!IsDirty) UpdateControlBounds();
+                else if (_control != null) _control.Enabled = IsEnabled;
             }
         }
     }
@@ -210,6 +216,8 @@ namespace C1.Framework
                 _hooked.KeyUp -= OnBoxKeyUp;
                 _hooked.KeyPress -= OnBoxKeyPress;
                 _hooked.LostFocus -= OnBoxLostFocus;
+                _hooked.MouseDown -= OnBoxMouseDown;
+                _hooked.MouseUp -= OnBoxMouseUp;
             }
             _hooked = tb;
             if (tb != null)
@@ -219,8 +227,14 @@ namespace C1.Framework
                 tb.KeyUp += OnBoxKeyUp;
                 tb.KeyPress += OnBoxKeyPress;
                 tb.LostFocus += OnBoxLostFocus;
+                tb.MouseDown += OnBoxMouseDown;
+                tb.MouseUp += OnBoxMouseUp;
             }
         }
+
+        // clicks on the text box reach the element too (after the box has placed its caret)
+        void OnBoxMouseDown(object sender, MouseEventArgs e) => OnMouseDown(e);
+        void OnBoxMouseUp(object sender, MouseEventArgs e) => OnMouseUp(e);
 
         void OnBoxTextChanged(object sender, EventArgs e)
         {

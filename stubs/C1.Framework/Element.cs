@@ -109,6 +109,14 @@ namespace C1.Framework
 
         public ElementList Children => _children ?? (_children = new ElementList(this));
 
+        /// <summary>Moves the element under another parent (null: detaches it from its parent).</summary>
+        public void SetParent(Element parent)
+        {
+            if (_parent == parent) return;
+            _parent?.Children.Remove(this);
+            if (parent != null) parent.Children.Add(this);
+        }
+
         public bool HasChildren => _children != null && _children.Count > 0;
 
         /// <summary>The first ancestor (or this element) of the given type.</summary>
@@ -410,10 +418,10 @@ namespace C1.Framework
                 {
                     var ds = new DynamicStyle(s, RightToLeft);
                     _renderStyle = ds;
-                    if (s.Owner is Element owner) owner.UpdateStyle(ds, this);
-                    else
-                        for (Element e = this; e != null; e = e._parent)
-                            if (e.UpdateStyle(ds, this)) break;
+                    // The owner of the style adjusts it, else the nearest of the owner's (or this element's)
+                    // ancestors that handles it.
+                    for (Element e = s.Owner as Element ?? this; e != null; e = e._parent)
+                        if (e.UpdateStyle(ds, this)) break;
                 }
                 else _renderStyle = s;
                 return _renderStyle;
@@ -435,6 +443,9 @@ namespace C1.Framework
 
         /// <summary>Adjusts the dynamic style an element renders with; true when handled.</summary>
         protected virtual bool UpdateStyle(DynamicStyle style, Element element) => false;
+
+        /// <summary>The font this element draws its text with.</summary>
+        public Font GetFont() => GetFont(this);
 
         /// <summary>The font of an element: its style's font, else its ancestors', else the host control's.</summary>
         public static Font GetFont(Element e)
@@ -575,7 +586,16 @@ namespace C1.Framework
         }
 
         /// <summary>The content area, in the element's own coordinates (inside margins, border and padding).</summary>
-        public Rectangle ContentBounds => RenderStyle.Deflate(new Rectangle(Point.Empty, _bounds.Size));
+        public Rectangle ContentBounds
+        {
+            get
+            {
+                // never negative: a thin element with wide padding (020's 3-pixel group strips) has an
+                // empty content area, which GDI+ on Mono can't clip or draw into
+                Rectangle r = RenderStyle.Deflate(new Rectangle(Point.Empty, _bounds.Size));
+                return new Rectangle(r.X, r.Y, Math.Max(0, r.Width), Math.Max(0, r.Height));
+            }
+        }
 
         /// <summary>Fills the parent's content area.</summary>
         public void SizeToParent()
@@ -583,7 +603,8 @@ namespace C1.Framework
             if (_parent == null) return;
             var r = _parent.ContentBounds;
             SetBoundsCore(r, r.Size != _bounds.Size);
-            SetFlags(ElementFlags.AutoWidth | ElementFlags.AutoHeight, false, false);
+            // an auto-sized element keeps following its parent (020's UniformGridPanel fills its cell on every layout)
+            if (!AutoSize) SetFlags(ElementFlags.AutoWidth | ElementFlags.AutoHeight, false, false);
         }
 
         /// <summary>Bounds of this element relative to an ancestor (null: the root).</summary>
@@ -618,6 +639,11 @@ namespace C1.Framework
         /// <summary>Origin used when the element scrolls its content (0,0 when it does not).</summary>
         public virtual Point GetScrollOrigin() => Point.Empty;
 
+        /// <summary>Offset by which the children are drawn and hit-tested (the scroll position of a
+        /// scrolling content). A part's own GetScrollOrigin marks where its scrolled area begins
+        /// (020's views) and moves no children.</summary>
+        internal virtual Point ChildOffset => Point.Empty;
+
         /// <summary>Screen point to the host control's client coordinates.</summary>
         public Point PointToClient(Point screen)
         {
@@ -644,7 +670,7 @@ namespace C1.Framework
             if (_children != null)
             {
                 Point o = r.Location;
-                Point so = GetScrollOrigin();
+                Point so = ChildOffset;
                 o.Offset(-so.X, -so.Y);
                 for (int i = _children.Count - 1; i >= 0; i--)
                 {
@@ -804,6 +830,15 @@ namespace C1.Framework
             if (!HasChildren) return;
             var s = RenderStyle;
             Rectangle cb = ContentBounds;
+            // Stretch: each auto-sized child fills the content area in that direction; children given
+            // a fixed size keep their place (020's appointment layers)
+            bool sh = AlignUtil.Kind(s.HorizontalAlignment) == AlignUtil.Stretch, sv = AlignUtil.Kind(s.VerticalAlignment) == AlignUtil.Stretch;
+            if (sh || sv)
+                foreach (Element c in VisibleChildren())
+                {
+                    bool h = sh && c.AutoWidth, v = sv && c.AutoHeight;
+                    if (h || v) c.Arrange(g, new Rectangle(h ? cb.X : c.Left, v ? cb.Y : c.Top, h ? cb.Width : c.Width, v ? cb.Height : c.Height));
+                }
             AlignHorizontally(cb, s.HorizontalAlignment, 0, _children.Count);
             AlignVertically(cb, s.VerticalAlignment, 0, _children.Count);
         }
@@ -931,7 +966,8 @@ namespace C1.Framework
                 _arranging = true;
                 try { Layout(g); }
                 finally { _arranging = false; }
-                if (_bounds.Size != r.Size) SetBoundsCore(r, false);
+                // a layout that moved or resized the element (SizeToParent, say) does not undo the arrangement
+                if (_bounds != r) SetBoundsCore(r, false);
             }
         }
 
@@ -959,6 +995,8 @@ namespace C1.Framework
         /// image and border of its render style, its content, its children, and the focus mark.</summary>
         public virtual void Render(Graphics g, Rectangle r)
         {
+            // a dynamic style is resolved again for each paint (its owner's state may have changed)
+            if (_renderStyle is DynamicStyle) _renderStyle = null;
             Style s = RenderStyle;
             bool rtl = RightToLeft;
             Rectangle box = (rtl ? s.Margins.Mirror() : s.Margins).Deflate(r);
@@ -996,7 +1034,7 @@ namespace C1.Framework
         internal void RenderChildren(Graphics g, Rectangle r)
         {
             if (_children == null) return;
-            Point so = GetScrollOrigin();
+            Point so = ChildOffset;
             RectangleF clip = g.ClipBounds;
             var state = g.Save();
             Rectangle cb = ContentBounds;
@@ -1032,9 +1070,9 @@ namespace C1.Framework
             LostFocus?.Invoke(this, e);
         }
 
-        /// <summary>Raises GotFocus (014's swatch grid calls it from its OnGotFocus path, so it does not call it again).</summary>
+        // raise the events only: the parts call these from their OnGotFocus/OnLostFocus overrides
+        // in place of the base method (020's AppointmentElement, 015's input elements)
         public void RaiseGotFocus(EventArgs e) => GotFocus?.Invoke(this, e);
-        /// <summary>Raises LostFocus (callers use it from their OnLostFocus override, so it does not call it again).</summary>
         public void RaiseLostFocus(EventArgs e) => LostFocus?.Invoke(this, e);
 
         /// <summary>True for keys the element handles itself (the view does not use them for focus moves).</summary>

@@ -319,7 +319,12 @@ namespace C1.Framework
         Color _color = Color.Empty;
 
         public IconElement() { }
-        public IconElement(C1Icon icon) { _icon = icon; }
+        /// <summary>An element of the icon's size (until laid out at the host DPI).</summary>
+        public IconElement(C1Icon icon)
+        {
+            _icon = icon;
+            if (icon != null) SetBoundsCore(new Rectangle(Point.Empty, icon.Size), false);
+        }
         public IconElement(C1Icon icon, Style style) : base(style) { _icon = icon; }
 
         /// <summary>An element showing the icon (a path icon element for path icons).</summary>
@@ -379,10 +384,11 @@ namespace C1.Framework
             set { if (Bitmap != null) { Bitmap.Source = value; SetDirty(); } }
         }
 
-        public ShowAsMonochrome ShowAsMonochrome
+        /// <summary>True when the bitmap is drawn in one colour (the element's colour).</summary>
+        public bool ShowAsMonochrome
         {
-            get => Bitmap?.ShowAsMonochrome ?? ShowAsMonochrome.Auto;
-            set { if (Bitmap != null) { Bitmap.ShowAsMonochrome = value; Invalidate(); } }
+            get => Bitmap?.ShowAsMonochrome == C1.Framework.ShowAsMonochrome.Always;
+            set { if (Bitmap != null) { Bitmap.ShowAsMonochrome = value ? C1.Framework.ShowAsMonochrome.Always : C1.Framework.ShowAsMonochrome.Never; Invalidate(); } }
         }
     }
 }

@@ -79,7 +79,9 @@ namespace C1.Framework
 
         internal void Set<T>(string key, T value)
         {
-            if (_values.TryGetValue(key, out object old) && Equals(old, value)) return;
+            // A disposable value (font, brush, image) is kept only when it is the same object: an equal
+            // one may replace one that its owner disposes.
+            if (_values.TryGetValue(key, out object old) && (old is IDisposable ? ReferenceEquals(old, value) : Equals(old, value))) return;
             _values[key] = value;
             OnStyleChanged(EventArgs.Empty);
         }
@@ -87,9 +89,14 @@ namespace C1.Framework
         // ---------------------------------------------------------------- state sub-styles
         Style Sub(ref Style field)
         {
+            // a state style (the Hot, Pressed ... of another) has no states of its own: callers walk
+            // Hot until null (020's Palette.AdjustForeColor)
+            if (field == null && IsStateStyle) return null;
             if (field == null) AttachSub(ref field, new Style());
             return field;
         }
+
+        bool IsStateStyle => _parent != null && (_parent._hot == this || _parent._pressed == this || _parent._hotPressed == this || _parent._disabled == this);
 
         void AttachSub(ref Style field, Style value)
         {
@@ -132,7 +139,19 @@ namespace C1.Framework
         public Font Font { get => Get<Font>("Font", null); set => Set("Font", value); }
         public Brush BackBrush { get => Get<Brush>("BackBrush", null); set => Set("BackBrush", value); }
         public Brush ForeBrush { get => Get<Brush>("ForeBrush", null); set => Set("ForeBrush", value); }
-        public Brush BorderBrush { get => Get<Brush>("BorderBrush", null); set => Set("BorderBrush", value); }
+        /// <summary>The border brush; without one set, a solid brush of BorderColor (null when that is empty).</summary>
+        public Brush BorderBrush { get => Get<Brush>("BorderBrush", null) ?? SolidOf(BorderColor); set => Set("BorderBrush", value); }
+
+        static readonly Dictionary<int, Brush> _solids = new Dictionary<int, Brush>();
+        static Brush SolidOf(Color c)
+        {
+            if (c.IsEmpty || c.A == 0) return null;
+            lock (_solids)
+            {
+                if (!_solids.TryGetValue(c.ToArgb(), out Brush b)) _solids[c.ToArgb()] = b = new SolidBrush(c);
+                return b;
+            }
+        }
 
         /// <summary>The background brush provider; an empty one is created on first read so callers can
         /// fill it in place.</summary>
@@ -197,7 +216,7 @@ namespace C1.Framework
         public int Indent { get => Get("Indent", 0); set => Set("Indent", value); }
         public bool Shadow { get => Get("Shadow", false); set => Set("Shadow", value); }
         public Cursor Cursor { get => Get<Cursor>("Cursor", null); set => Set("Cursor", value); }
-        internal bool RightToLeft { get => Get("RightToLeft", false); set => Set("RightToLeft", value); }
+        public bool RightToLeft { get => Get("RightToLeft", false); set => Set("RightToLeft", value); }
 
         public GradientMode GradientMode { get => Get("GradientMode", GradientMode.None); set => Set("GradientMode", value); }
         public Blend GradientBlend { get => Get<Blend>("GradientBlend", null); set => Set("GradientBlend", value); }
