@@ -4,8 +4,8 @@ using C1.Framework;
 using C1.Win.Themes;
 
 /// <summary>
-/// A captioned colour preview of the customize panel: the swatch fills the height the caption leaves;
-/// captionFirst 1 puts the caption above the swatch, 0 below it.
+/// A captioned colour preview of the customize panel: the swatch fills the width and the height the
+/// caption leaves; captionFirst 1 puts the caption above the swatch, 0 below it.
 /// </summary>
 internal class ColorPreviewElement : ColumnPanel
 {
@@ -49,7 +49,7 @@ internal class ColorPreviewElement : ColumnPanel
          caption.Layout( g );
       }
 
-      swatch.Width = Math.Max( caption.Width, ScaleToDeviceDPI( MinSwatchWidth ) );
+      swatch.Width = Math.Max( Math.Max( caption.Width, ScaleToDeviceDPI( MinSwatchWidth ) ), ContentBounds.Width );
       swatch.Height = Math.Max( 0, ContentBounds.Height - caption.Height );
 
       base.LayoutChildren( g );
