@@ -678,16 +678,19 @@ internal class ResizeGrip : RowPanel, UIAAutomation.Provider.ITransformProvider
     }
 
     /// <summary>
-    /// The deltas are absolute values, so a request from an automation client can only grow the
-    /// pane, never shrink it.
+    /// The request is applied as a drag of the grip from the current size, so an automation client
+    /// can grow or shrink the pane.
     /// </summary>
     void UIAAutomation.Provider.ITransformProvider.Resize(double width, double height)
     {
         DropDownBase ventana = pane.OwnerDropDown.DropDownControl;
-        int addedWidth = Math.Abs(ventana.Width - (int)width);
-        int addedHeight = Math.Abs(ventana.Height - (int)height);
+        int addedWidth = (int)width - ventana.Width;
+        int addedHeight = (int)height - ventana.Height;
 
-        this.ResizeBy(addedWidth, addedHeight);
+        var press = new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0);
+        OnMouseDown(press);
+        this.ResizeBy(pane.OwnerDropDown.IsRightToLeft ? -addedWidth : addedWidth, pane.GripOnTop ? -addedHeight : addedHeight);
+        OnMouseUp(press);
     }
 
     void UIAAutomation.Provider.ITransformProvider.Rotate(double degrees)

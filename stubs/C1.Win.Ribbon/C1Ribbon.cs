@@ -8,6 +8,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Drawing;
+using System.Linq;
 using System.Windows.Automation.Provider;
 using System.Windows.Forms;
 using C1.Framework;
@@ -58,6 +59,7 @@ namespace C1.Win.Ribbon
             {
                 if (_selected == value || value != null && value.Ribbon != this) return;
                 _selected = value;
+                foreach (var t in Tabs) t.Header.ApplyStyle(XStyleSet);
                 RebuildPages();
             }
         }
@@ -211,7 +213,7 @@ namespace C1.Win.Ribbon
             if (!(target is XRibbonDropDownBase d && d.DroppedDown)) HideKeyTips();
         }
 
-        static XRibbonElement FindKeyTip(Element root, string key)
+        internal static XRibbonElement FindKeyTip(Element root, string key)
         {
             foreach (Element c in root.Children)
             {
@@ -230,29 +232,31 @@ namespace C1.Win.Ribbon
             base.OnParentChanged(e);
             var form = FindForm();
             if (form == _form) return;
-            if (_form != null) _form.MdiChildActivate -= OnMdiChanged;
             _form = form;
-            _drum = form != null && form.IsMdiContainer ? new WindowCommandHandler(form) : null;
-            if (_form != null) _form.MdiChildActivate += OnMdiChanged;
-            UpdateWindowButtons();
-        }
-
-        void OnMdiChanged(object sender, EventArgs e)
-        {
-            var child = _form?.ActiveMdiChild;
-            if (child != null)
+            _drum = null;
+            var client = form?.Controls.OfType<MdiClient>().FirstOrDefault();
+            if (client != null)
             {
-                child.SizeChanged -= OnMdiChanged;
-                child.SizeChanged += OnMdiChanged;
+                client.ControlAdded += (s, a) =>
+                {
+                    a.Control.SizeChanged += (s2, a2) => UpdateWindowButtons();
+                    a.Control.VisibleChanged += (s2, a2) => UpdateWindowButtons();
+                    UpdateWindowButtons();
+                };
+                client.ControlRemoved += (s, a) => UpdateWindowButtons();
             }
             UpdateWindowButtons();
         }
+
+        /// <summary>The MDI child the window buttons act on: the active one, else a maximized one.</summary>
+        internal static Form ActiveChild(Form form) =>
+            form?.ActiveMdiChild ?? form?.MdiChildren.FirstOrDefault(c => c.Visible && c.WindowState == FormWindowState.Maximized);
 
         /// <summary>Shows the buttons of the form's active MDI child while it is maximized.</summary>
         internal void UpdateWindowButtons()
         {
             if (_form != null && _form.IsMdiContainer && _drum == null) _drum = new WindowCommandHandler(_form);
-            var child = _form?.ActiveMdiChild;
+            var child = ActiveChild(_form);
             bool show = child != null && child.WindowState == FormWindowState.Maximized;
             if (show) _windowButtons.AddWindowButtons(child);
             else _windowButtons.ClearChildren();
@@ -366,7 +370,7 @@ namespace C1.Win.Ribbon
             internal TabElement(RibbonTab tab) : base(tab)
             {
                 HitTestable = true;
-                TextPart = new TextElement();
+                TextPart = new MnemonicText(this);
                 Children.Add(TextPart);
             }
 
@@ -379,7 +383,6 @@ namespace C1.Win.Ribbon
                 var tab = (RibbonTab)RibbonItem;
                 if (tab.Ribbon == null) return;
                 tab.Ribbon.SelectedTab = tab;
-                foreach (var t in tab.Ribbon.Tabs) t.Header.ApplyStyle(tab.Ribbon.XStyleSet);
             }
         }
     }
@@ -471,11 +474,11 @@ namespace C1.Win.Ribbon
 
         internal void FormMinimize() => Set(FormWindowState.Minimized);
         internal void FormRestore() => Set(FormWindowState.Normal);
-        internal void FormClose() => _form.ActiveMdiChild?.Close();
+        internal void FormClose() => C1Ribbon.ActiveChild(_form)?.Close();
 
         void Set(FormWindowState state)
         {
-            var child = _form.ActiveMdiChild;
+            var child = C1Ribbon.ActiveChild(_form);
             if (child != null) child.WindowState = state;
         }
     }
@@ -534,7 +537,7 @@ namespace C1.Win.Ribbon
         internal BackstageTabElement(IRibbonItem item) : base(item)
         {
             HitTestable = true;
-            TextPart = new TextElement();
+            TextPart = new MnemonicText(this);
             Children.Add(TextPart);
         }
 

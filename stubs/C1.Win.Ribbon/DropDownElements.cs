@@ -48,8 +48,8 @@ namespace C1.Win.Ribbon
         internal override void ApplyStyle(XStyleSet styleSet)
         {
             UpdateContent();
-            Style = styleSet[XRibbonStyles.Button];
-            _header.Style = styleSet[XRibbonStyles.ButtonInner];
+            Style = OpensToSide ? styleSet[XRibbonStyles.MenuItem] : styleSet[XRibbonStyles.Button];
+            _header.Style = OpensToSide ? styleSet[XRibbonStyles.MenuItemInner] : styleSet[XRibbonStyles.ButtonInner];
         }
 
         /// <summary>The pane shown in the drop-down (made on first use).</summary>
@@ -536,11 +536,16 @@ namespace C1.Win.Ribbon
             Selector = new MenuSelector();
             InnerSelector = new ColumnPanel();
             Selector.ContentElement = InnerSelector;
+            Grip = new MenuGrip(this);
             Children.Add(Header);
             Children.Add(Selector);
+            Children.Add(Grip);
         }
 
         internal TextElement Header { get; }
+
+        /// <summary>The bottom row that resizes the drop-down (shown when the menu's GripHandleVisible is set).</summary>
+        internal MenuGrip Grip { get; }
         internal MenuSelector Selector { get; }
 
         /// <summary>The column of the item elements.</summary>
@@ -561,21 +566,104 @@ namespace C1.Win.Ribbon
         internal override void ApplyStyles(XStyleSet a)
         {
             base.ApplyStyles(a);
+            Style = a[XDropDownStyles.MenuPane];
             Header.Style = a[XDropDownStyles.Header];
             Header.Visible = !string.IsNullOrEmpty(Header.Text);
             InnerSelector.Style = a[XDropDownStyles.Items];
             Selector.ButtonSize = Selector.ScaleToDeviceDPI(12);
+            Grip.Visible = OwnerDropDown is XRibbonMenu m && m.RibbonItem.GripHandleVisible;
+            Grip.Style = a[XGalleryStyles.GripPanel];
+            Grip.Height = Grip.ScaleToDeviceDPI(12);
+            Grip.Image = a.LegacyStyle.GlyphSet.GetColored(StyleGlyph.GalleryGripHandle, a.LegacyStyle.ColorSet[StyleColor.GalleryResizeGripper], RightToLeft);
         }
     }
 
-    /// <summary>The scrolling part of a menu pane.</summary>
+    /// <summary>The grip of a menu's drop-down: dragging it makes the list of items (and the popup) taller or shorter.</summary>
+    internal class MenuGrip : Element
+    {
+        readonly DropDownPane _pane;
+        int _startY, _startHeight, _startSelector;
+        bool _dragging;
+
+        internal MenuGrip(DropDownPane pane)
+        {
+            _pane = pane;
+            HitTestable = true;
+            Visible = false;
+        }
+
+        public override void RenderContent(Graphics g, Rectangle r)
+        {
+            var image = Image;
+            if (image != null) g.DrawImage(image, RightToLeft ? r.Left : r.Right - image.Width, r.Top + (r.Height - image.Height) / 2);
+        }
+
+        public override Image Image { get; set; }
+
+        public override void OnMouseDown(MouseEventArgs e)
+        {
+            base.OnMouseDown(e);
+            var popup = _pane.OwnerDropDown.DropDownControl;
+            if (e.Button != MouseButtons.Left || popup == null) return;
+            _startY = Control.MousePosition.Y;
+            _startHeight = popup.Height;
+            _startSelector = _pane.Selector.Height;
+            popup.mb_ = _dragging = true;
+        }
+
+        public override void OnMouseMove(MouseEventArgs e)
+        {
+            base.OnMouseMove(e);
+            var popup = _pane.OwnerDropDown.DropDownControl;
+            if (!_dragging || popup == null) return;
+            int selector = Math.Max(_pane.Selector.ButtonSize * 2 + ScaleToDeviceDPI(20), _startSelector + Control.MousePosition.Y - _startY);
+            _pane.Selector.Height = selector;
+            popup.Height = _startHeight + selector - _startSelector;
+            popup.f();
+        }
+
+        public override void OnMouseUp(MouseEventArgs e)
+        {
+            base.OnMouseUp(e);
+            var popup = _pane.OwnerDropDown.DropDownControl;
+            if (!_dragging || popup == null) return;
+            _dragging = popup.mb_ = false;
+            popup.t();
+        }
+
+        public override void OnMouseLostCapture(MouseEventArgs e) => OnMouseUp(new MouseEventArgs(MouseButtons.Left, 0, 0, 0, 0));
+    }
+
+    /// <summary>The scrolling part of a menu pane: a scroll button shows at an end only while the items
+    /// can scroll that way.</summary>
     internal class MenuSelector : ScrollableStackPanel
     {
+        protected override void LayoutChildren(Graphics g)
+        {
+            Element content = ContentElement;
+            if (content != null && content.IsDirty) content.Layout(g);
+            Size need = content?.Size ?? Size.Empty;
+            SizeToContent(g, false, need);
+            Rectangle cb = ContentBounds;
+            int b = ButtonSize, offset = ScrollablePanel.GetScrollOrigin().Y;
+            bool prev = need.Height > cb.Height && offset > 0;
+            bool next = need.Height > cb.Height && offset + cb.Height - (prev ? b : 0) - b < need.Height;
+            ButtonPrevious.Visible = prev;
+            ButtonNext.Visible = next;
+            if (prev) ButtonPrevious.SetBounds(g, new Rectangle(cb.X, cb.Y, cb.Width, b));
+            if (next) ButtonNext.SetBounds(g, new Rectangle(cb.X, cb.Bottom - b, cb.Width, b));
+            ScrollablePanel.SetBounds(g, new Rectangle(cb.X, cb.Y + (prev ? b : 0), cb.Width, Math.Max(0, cb.Height - (prev ? b : 0) - (next ? b : 0))));
+        }
+
         /// <summary>Brings the selected element into view and updates the scroll buttons.</summary>
         internal void UpdateSelection(XRibbonElement element)
         {
-            ScrollablePanel.ScrollIntoView(element);
-            SetDirty();
+            for (int pass = 0; pass < 2; pass++)
+            {
+                ScrollablePanel.ScrollIntoView(element);
+                SetDirty();
+                Layout();
+            }
             Invalidate();
         }
     }
@@ -599,6 +687,7 @@ namespace C1.Win.Ribbon
         internal override void ApplyStyles(XStyleSet a)
         {
             base.ApplyStyles(a);
+            Style = a[XDropDownStyles.MenuPane];
             Header.Style = a[XDropDownStyles.Header];
             Header.Visible = !string.IsNullOrEmpty(Header.Text);
             List.Style = a[XDropDownStyles.Items];

@@ -39,7 +39,7 @@ namespace C1.Win.Ribbon
             get => TextPart?.Text;
             set
             {
-                if (TextPart == null) { TextPart = new TextElement(); UpdateContent(); }
+                if (TextPart == null) { TextPart = new MnemonicText(this); UpdateContent(); }
                 TextPart.Text = value;
                 TextPart.Visible = !string.IsNullOrEmpty(value);
             }
@@ -64,7 +64,7 @@ namespace C1.Win.Ribbon
         internal void PlaceParts(Element panel, Image image)
         {
             if (ImagePart == null) ImagePart = new ImageElement();
-            if (TextPart == null) TextPart = new TextElement();
+            if (TextPart == null) TextPart = new MnemonicText(this);
             ImagePart.Image = image;
             ImagePart.Visible = image != null;
             TextPart.Visible = !string.IsNullOrEmpty(TextPart.Text);
@@ -84,9 +84,21 @@ namespace C1.Win.Ribbon
                 IsHotChanged?.Invoke(this, EventArgs.Empty);
         }
 
+        static readonly System.Runtime.CompilerServices.ConditionalWeakTable<XView, Element[]> s_keyboardHot =
+            new System.Runtime.CompilerServices.ConditionalWeakTable<XView, Element[]>();
+
+        /// <summary>Makes an element hot (or not) from the keyboard: one element of a view is hot this way at a time.</summary>
         public static void SetHot(Element element, bool hot)
         {
-            if (element != null) element.IsHot = hot;
+            if (element == null) return;
+            var view = element.HostView;
+            if (view != null)
+            {
+                var last = s_keyboardHot.GetValue(view, v => new Element[1]);
+                if (hot && last[0] != null && last[0] != element) last[0].IsHot = false;
+                last[0] = hot ? element : last[0] == element ? null : last[0];
+            }
+            element.IsHot = hot;
         }
 
         internal void InvalidateParent(bool layout) => (Parent ?? this).Invalidate(layout);
@@ -193,6 +205,28 @@ namespace C1.Win.Ribbon
         void IAccessibleElement.ClearHelper() => _accessible = null;
     }
 
+    /// <summary>The text of an item: "&amp;x" marks its mnemonic (drawn underlined); the mnemonic clicks the item.</summary>
+    internal class MnemonicText : TextElement, IMnemonicElement
+    {
+        readonly XRibbonElement _owner;
+
+        internal MnemonicText(XRibbonElement owner) { _owner = owner; }
+
+        public bool HandleMnemonic()
+        {
+            _owner.PerformClick();
+            return true;
+        }
+
+        public override void RenderContent(Graphics g, Rectangle r)
+        {
+            var s = RenderStyle;
+            var flags = TextFormatFlags.SingleLine | TextFormatFlags.VerticalCenter | TextFormatFlags.NoPadding
+                | (s.HorizontalAlignment == Alignment.Center ? TextFormatFlags.HorizontalCenter : TextFormatFlags.Left);
+            TextRenderer.DrawText(g, Text, GetFont(this), r, GetForeColor(this, true), flags);
+        }
+    }
+
     /// <summary>The element of a button: its image and text in a panel (image above text when large).</summary>
     public class XRibbonButton : XRibbonElement
     {
@@ -235,8 +269,8 @@ namespace C1.Win.Ribbon
         internal override void ApplyStyle(XStyleSet styleSet)
         {
             UpdateContent();
-            Style = styleSet[XRibbonStyles.Button];
-            _inner.Style = styleSet[XRibbonStyles.ButtonInner];
+            Style = IsStretched ? styleSet[XRibbonStyles.MenuItem] : styleSet[XRibbonStyles.Button];
+            _inner.Style = IsStretched ? styleSet[XRibbonStyles.MenuItemInner] : styleSet[XRibbonStyles.ButtonInner];
             if (_large) Height = -1;
         }
 

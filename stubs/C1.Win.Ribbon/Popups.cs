@@ -107,8 +107,9 @@ namespace C1.Win.Ribbon
             var pane = _owner.PaneElement;
             pane.Width = pane.Height = -1;
             using (Graphics g = _view.CreateGraphics()) pane.Layout(g);
-            width = pane.Width + 2;
-            height = pane.Height + 2;
+            int shadow = ShowDropShadow ? LogicalToDeviceUnits(4) : 0;
+            width = pane.Width + shadow;
+            height = pane.Height + shadow;
             Rectangle screen = Screen.FromRectangle(exclude).WorkingArea;
             left = _owner.IsRightToLeft ? exclude.Right - width : exclude.X;
             top = exclude.Bottom;
@@ -124,8 +125,16 @@ namespace C1.Win.Ribbon
             _owner.PaneElement.ApplyStyles(_owner.XStyleSet);
             int left = 0, top = 0, width = 0, height = 0;
             if (!CalculatePopupBounds(ref left, ref top, ref width, ref height, exclude)) return;
+            if (_owner.PaneElement is DropDownPane pane && pane.Grip.Visible)
+            {
+                height += pane.Grip.Height;
+                Rectangle screen = Screen.FromRectangle(exclude).WorkingArea;
+                if (top + height > screen.Bottom) top = Math.Max(screen.Top, screen.Bottom - height);
+            }
             int shadow = ShowDropShadow ? LogicalToDeviceUnits(4) : 0;
             Padding = new Padding(1, 1, 1 + shadow, 1 + shadow);
+            width += 2;
+            height += 2;
             _showing = true;
             SetBounds(left, top, width, height);
             s_open.Add(this);
@@ -190,6 +199,36 @@ namespace C1.Win.Ribbon
         {
             Activate();
             OnKeyDown(new KeyEventArgs(Keys.Home));
+        }
+
+        /// <summary>A typed key tip clicks its item (a drop-down opens).</summary>
+        protected override void OnKeyPress(KeyPressEventArgs e)
+        {
+            base.OnKeyPress(e);
+            if (e.Handled || e.KeyChar <= ' ' || IsOverlapped) return;
+            var target = C1Ribbon.FindKeyTip(_owner.PaneElement, e.KeyChar.ToString());
+            if (target == null) return;
+            e.Handled = true;
+            if (this is GalleryPopup menu) menu.PressedListItem = target;
+            target.PerformClick();
+        }
+
+        /// <summary>Alt or F10 shows or hides the key tips.</summary>
+        protected override void OnKeyUp(KeyEventArgs e)
+        {
+            base.OnKeyUp(e);
+            var ribbon = _owner.Ribbon;
+            if (ribbon == null || e.KeyCode != Keys.Menu && e.KeyCode != Keys.F10) return;
+            if (ribbon.KeyTipsShown) ribbon.HideKeyTips(); else ribbon.ShowKeyTips();
+            _view.Invalidate();
+        }
+
+        /// <summary>Keys go to the popup's key handling before the form uses them to move the focus.</summary>
+        protected override bool ProcessDialogKey(Keys keyData)
+        {
+            var e = new KeyEventArgs(keyData);
+            OnKeyDown(e);
+            return e.Handled || base.ProcessDialogKey(keyData);
         }
 
         protected override void OnDeactivate(EventArgs e)
@@ -334,22 +373,6 @@ namespace C1.Win.Ribbon
                     break;
             }
         }
-
-        /// <summary>A key tip typed while the menu is open clicks its entry.</summary>
-        protected override void OnKeyPress(KeyPressEventArgs e)
-        {
-            base.OnKeyPress(e);
-            if (e.Handled || e.KeyChar <= ' ') return;
-            string key = char.ToUpperInvariant(e.KeyChar).ToString();
-            foreach (Element x in Entries)
-                if (x is XRibbonElement re && re.Visible && re.Enabled && string.Equals(re.KeyTip, key, StringComparison.OrdinalIgnoreCase))
-                {
-                    e.Handled = true;
-                    PressedListItem = re;
-                    re.PerformClick();
-                    return;
-                }
-        }
     }
 
     /// <summary>The popup of a gallery: its drop-down pane. The arrow keys move the keyboard among the
@@ -402,8 +425,8 @@ namespace C1.Win.Ribbon
             pane.MinWidth = LogicalToDeviceUnits(120);
             pane.MinHeight = LogicalToDeviceUnits(80);
             int shadow = LogicalToDeviceUnits(4);
-            width = pane.Width + 2 + shadow;
-            height = pane.Height + 2 + shadow;
+            width = pane.Width + shadow;
+            height = pane.Height + shadow;
             left = Owner.IsRightToLeft ? exclude.Right - width : exclude.X;
             top = pane.GripOnTop ? exclude.Bottom - height : exclude.Top;
             left = Math.Max(screen.Left, Math.Min(left, screen.Right - width));

@@ -9,8 +9,8 @@ using C1.Framework;
 
 namespace C1.Win.Ribbon
 {
-    public enum XRibbonStyles { Ribbon, TabArea, Tab, TabSelected, TabPagesArea, Group, GroupBody, GroupLabel, GroupPopup, Button, ButtonInner, ButtonChecked, Label, ChildButtonArea, KeyTip, ListItem, GalleryItem, GalleryItemSelected, Gallery, GalleryRow, ApplicationButton }
-    public enum XDropDownStyles { Panel, PanelSeparator, Header, Items, ScrollArrow, ScrollBar, ScrollBarButtonUp, ScrollBarButtonDown, ScrollBarPage, ScrollBarThumb }
+    public enum XRibbonStyles { Ribbon, TabArea, Tab, TabSelected, TabPagesArea, Group, GroupBody, GroupLabel, GroupPopup, Button, ButtonInner, ButtonChecked, MenuItem, MenuItemInner, Label, ChildButtonArea, KeyTip, ListItem, GalleryItem, GalleryItemSelected, Gallery, GalleryRow, ApplicationButton }
+    public enum XDropDownStyles { Panel, MenuPane, PanelSeparator, Header, Items, ScrollArrow, ScrollBar, ScrollBarButtonUp, ScrollBarButtonDown, ScrollBarPage, ScrollBarThumb }
     public enum XGalleryStyles { GripHandle, GripPanel, TopGripPanel }
     public enum XFormAreaStyles { WindowButton }
 
@@ -40,7 +40,7 @@ namespace C1.Win.Ribbon
             LegacyStyle = style;
             Color hot = Color.FromArgb(205, 230, 247), hotBorder = Color.FromArgb(146, 192, 224), pressed = Color.FromArgb(146, 192, 224);
             Color back = Color.FromArgb(243, 243, 243), line = Color.FromArgb(210, 210, 210);
-            Add(XRibbonStyles.Ribbon, new Style { BackColor = back });
+            Add(XRibbonStyles.Ribbon, new Style { BackColor = back, HorizontalAlignment = Alignment.Stretch });
             Add(XRibbonStyles.TabArea, new Style { BackColor = back, Padding = new Thickness(2, 2, 2, 0) });
             var tab = Add(XRibbonStyles.Tab, new Style { Padding = new Thickness(12, 4, 12, 4), Margins = new Thickness(1, 0, 1, 0), VerticalAlignment = Alignment.Center });
             tab.Hot.ForeColor = Color.FromArgb(30, 90, 160);
@@ -55,6 +55,11 @@ namespace C1.Win.Ribbon
             button.Pressed.BackColor = pressed;
             button.Pressed.BorderColor = hotBorder;
             button.Disabled.ForeColor = SystemColors.GrayText;
+            var menuItem = Add(XRibbonStyles.MenuItem, new Style { HorizontalAlignment = Alignment.Stretch, VerticalAlignment = Alignment.Stretch, WordWrap = false });
+            menuItem.Hot.BackColor = hot;
+            menuItem.Pressed.BackColor = pressed;
+            var menuInner = Add(XRibbonStyles.MenuItemInner, new Style { Padding = new Thickness(6, 3, 12, 3), ChildSpacing = new Size(6, 0), HorizontalAlignment = Alignment.Near, VerticalAlignment = Alignment.Center, WordWrap = false });
+            menuInner.Hot.BackColor = hot;
             var inner = Add(XRibbonStyles.ButtonInner, new Style { ChildSpacing = new Size(3, 2), HorizontalAlignment = Alignment.Center, VerticalAlignment = Alignment.Center, WordWrap = false });
             inner.Hot.BackColor = hot;
             var check = Add(XRibbonStyles.ButtonChecked, button.Clone());
@@ -83,6 +88,7 @@ namespace C1.Win.Ribbon
             app.Pressed.BackColor = Color.FromArgb(25, 71, 138);
 
             Add(XDropDownStyles.Panel, new Style { BackColor = Color.White });
+            Add(XDropDownStyles.MenuPane, new Style { BackColor = Color.White, HorizontalAlignment = Alignment.Stretch });
             Add(XDropDownStyles.PanelSeparator, new Style { BackColor = line });
             Add(XDropDownStyles.Items, new Style { Padding = new Thickness(2), HorizontalAlignment = Alignment.Stretch });
             Add(XDropDownStyles.Header, new Style { BackColor = back, ForeColor = Color.FromArgb(64, 64, 64), Padding = new Thickness(6, 3, 6, 3), Border = new Thickness(0, 0, 0, 1), BorderColor = line, WordWrap = false });

@@ -359,9 +359,9 @@ namespace C1.Win.Ribbon
                 // A closed drop-down is reported as Collapsed.
                 if (DroppedDown)
                 {
-                    // While open, the state is Expanded only when the row list item count equals
-                    // MaxDropDownItems. Any other count reports PartiallyExpanded.
-                    if (((ArrayList)base.XDropDown.RowList.GetItemList(ItemListType.Items)).Count != MaxDropDownItems)
+                    // While open, the state is PartiallyExpanded only when MaxDropDownItems shows
+                    // fewer rows than the row list has items.
+                    if (MaxDropDownItems > 0 && ((ArrayList)base.XDropDown.RowList.GetItemList(ItemListType.Items)).Count > MaxDropDownItems)
                         return ExpandCollapseState.PartiallyExpanded;
                     return ExpandCollapseState.Expanded;
                 }
