@@ -396,15 +396,30 @@ namespace C1.Win.Ribbon
             RefreshRow();
         }
 
+        /// <summary>Styles the items and gives them all the size of the largest, so rows keep their width.</summary>
         internal void ApplyItemStyles()
         {
             var set = XStyleSet;
-            foreach (Element e in _items) ((XRibbonElement)e).ApplyStyle(set);
+            var size = Size.Empty;
+            foreach (Element e in _items)
+            {
+                ((XRibbonElement)e).ApplyStyle(set);
+                e.Width = e.Height = -1;
+                e.Layout();
+                size = new Size(Math.Max(size.Width, e.Width), Math.Max(size.Height, e.Height));
+            }
+            foreach (Element e in _items) e.Size = size;
+            if (size.Width > 0) _row.Width = _row.RenderStyle.Inflate(new Size(ItemsPerRow * size.Width, size.Height)).Width;
         }
 
         internal override void PrepareDropDown()
         {
             var pane = (GalleryDropDownPane)PaneElement;
+            if (pane.ScrollPanel.ContentElement != _content)
+            {
+                pane.ScrollPanel.ScrollBars = ScrollBars.Vertical;
+                pane.ScrollPanel.ContentElement = _content;
+            }
             _row.Children.Clear();
             _content.Children.Clear();
             foreach (Element e in _items) _content.Children.Add(e);
@@ -412,7 +427,7 @@ namespace C1.Win.Ribbon
             pane.ScrollToSelection = true;
         }
 
-        internal override void OnDropDownClosed() => RefreshRow();
+        internal override void OnDropDownClosed() => ShowSelected();
 
         internal override void UpdateContent()
         {

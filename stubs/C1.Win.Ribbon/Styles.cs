@@ -87,7 +87,7 @@ namespace C1.Win.Ribbon
             app.Hot.BackColor = Color.FromArgb(62, 109, 181);
             app.Pressed.BackColor = Color.FromArgb(25, 71, 138);
 
-            Add(XDropDownStyles.Panel, new Style { BackColor = Color.White });
+            Add(XDropDownStyles.Panel, new Style { BackColor = Color.White, HorizontalAlignment = Alignment.Stretch });
             Add(XDropDownStyles.MenuPane, new Style { BackColor = Color.White, HorizontalAlignment = Alignment.Stretch });
             Add(XDropDownStyles.PanelSeparator, new Style { BackColor = line });
             Add(XDropDownStyles.Items, new Style { Padding = new Thickness(2), HorizontalAlignment = Alignment.Stretch });
