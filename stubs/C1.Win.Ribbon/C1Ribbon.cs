@@ -161,6 +161,41 @@ namespace C1.Win.Ribbon
         {
             base.OnHandleCreated(e);
             RebuildPages();
+            if (_keyFilter == null) Application.AddMessageFilter(_keyFilter = new KeyTipFilter(this));
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && _keyFilter != null) Application.RemoveMessageFilter(_keyFilter);
+            base.Dispose(disposing);
+        }
+
+        KeyTipFilter _keyFilter;
+
+        /// <summary>Alt or F10 released anywhere in the ribbon's window shows (or hides) the key tips and gives the ribbon the keyboard.</summary>
+        sealed class KeyTipFilter : IMessageFilter
+        {
+            readonly C1Ribbon _ribbon;
+
+            internal KeyTipFilter(C1Ribbon ribbon) { _ribbon = ribbon; }
+
+            public bool PreFilterMessage(ref Message m)
+            {
+                const int WM_KEYUP = 0x101, WM_SYSKEYUP = 0x105, VK_MENU = 0x12, VK_F10 = 0x79;
+                if (m.Msg != WM_KEYUP && m.Msg != WM_SYSKEYUP) return false;
+                int key = (int)m.WParam.ToInt64() & 0xFFFF;
+                if (key != VK_MENU && key != VK_F10) return false;
+                var target = Control.FromHandle(m.HWnd);
+                if (target == null || target is DropDownBase || target.FindForm() is DropDownBase || !_ribbon.Visible
+                    || target.TopLevelControl != _ribbon.TopLevelControl) return false;
+                if (_ribbon.KeyTipsShown) _ribbon.HideKeyTips();
+                else
+                {
+                    _ribbon.ShowKeyTips();
+                    _ribbon.Focus();
+                }
+                return true;
+            }
         }
 
         // ------------------------------------------------------------ key tips
@@ -179,16 +214,6 @@ namespace C1.Win.Ribbon
             if (!_keyTips) return;
             _keyTips = false;
             Invalidate();
-        }
-
-        protected override void OnKeyUp(KeyEventArgs e)
-        {
-            base.OnKeyUp(e);
-            if (e.KeyCode == Keys.Menu || e.KeyCode == Keys.F10)
-            {
-                if (_keyTips) HideKeyTips(); else ShowKeyTips();
-                e.Handled = true;
-            }
         }
 
         protected override void OnKeyDown(KeyEventArgs e)

@@ -165,7 +165,10 @@ namespace C1.Win.Ribbon
             var style = XStyleSet[XRibbonStyles.KeyTip];
             Font font = GetFont(this);
             Size sz = TextRenderer.MeasureText(g, _keyTip, font);
-            var box = new Rectangle(r.X + (r.Width - sz.Width - 4) / 2, r.Bottom - sz.Height - 2, sz.Width + 4, sz.Height);
+            // below the middle of a ribbon item; at the right end of an entry in a drop-down
+            var box = GetParent<XRibbonDropDownPane>() == null
+                ? new Rectangle(r.X + (r.Width - sz.Width - 4) / 2, r.Bottom - sz.Height - 2, sz.Width + 4, sz.Height)
+                : new Rectangle(r.Right - sz.Width - 8, r.Y + (r.Height - sz.Height) / 2, sz.Width + 4, sz.Height);
             using (var back = new SolidBrush(style.BackColor)) g.FillRectangle(back, box);
             TextRenderer.DrawText(g, _keyTip, font, box, style.ForeColor, TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter);
         }

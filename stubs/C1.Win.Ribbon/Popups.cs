@@ -106,7 +106,15 @@ namespace C1.Win.Ribbon
         {
             var pane = _owner.PaneElement;
             pane.Width = pane.Height = -1;
-            using (Graphics g = _view.CreateGraphics()) pane.Layout(g);
+            using (Graphics g = _view.CreateGraphics())
+            {
+                pane.Layout(g);
+                if (pane.Width < LogicalToDeviceUnits(MinimumWidth))
+                {
+                    pane.Width = LogicalToDeviceUnits(MinimumWidth);
+                    pane.Layout(g);
+                }
+            }
             int shadow = ShowDropShadow ? LogicalToDeviceUnits(4) : 0;
             width = pane.Width + shadow;
             height = pane.Height + shadow;
@@ -117,6 +125,9 @@ namespace C1.Win.Ribbon
             left = Math.Max(screen.Left, Math.Min(left, screen.Right - width));
             return true;
         }
+
+        /// <summary>The narrowest the popup opens (logical pixels).</summary>
+        internal virtual int MinimumWidth => 0;
 
         /// <summary>Opens the popup for the owner's bounds on the screen.</summary>
         internal void ShowPopup(Rectangle exclude)
@@ -318,6 +329,8 @@ namespace C1.Win.Ribbon
         }
 
         ElementList Entries => GetItemList(ItemListType.Items);
+
+        internal override int MinimumWidth => 220;
 
         /// <summary>The entry pressed (by the mouse or the keyboard); it shows hot.</summary>
         internal object PressedListItem
