@@ -271,6 +271,23 @@ namespace Part018
         }
 
         [Fact]
+        public void GroupThatDoesNotFitCollapsesToAButtonOpeningItInAPopup()
+        {
+            Menu("A");
+            Gallery("", "", "");
+            _form.ClientSize = new System.Drawing.Size(40, 300);
+            var button = _group.CollapsedElement;
+            Assert.Same(_ribbon, button.HostView);
+            Assert.Null(_group.XRibbonGroup.HostView);
+            button.PerformClick();
+            Assert.True(button.DroppedDown);
+            Assert.Same(button.DropDownControl.HostControl, _group.XRibbonGroup.HostView);
+            button.CloseDropDown();
+            _form.ClientSize = new System.Drawing.Size(700, 300);
+            Assert.Same(_ribbon, _group.XRibbonGroup.HostView);
+        }
+
+        [Fact]
         public void GalleryItemLegacyVerticalLayoutFalseReadsAsImageBeforeText()
         {
             var item = (RibbonGalleryItem)Read("<galleryItem text='Red' groupName='Warm' verticalLayout='false'/>");
