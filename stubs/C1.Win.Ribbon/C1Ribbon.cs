@@ -8,6 +8,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Drawing;
+using System.Linq;
 using System.Windows.Automation.Provider;
 using System.Windows.Forms;
 using C1.Framework;
@@ -61,6 +62,7 @@ namespace C1.Win.Ribbon
             {
                 if (_selected == value || value != null && value.Ribbon != this) return;
                 _selected = value;
+                foreach (var t in Tabs) t.Header.ApplyStyle(XStyleSet);
                 RebuildPages();
             }
         }
@@ -162,6 +164,41 @@ namespace C1.Win.Ribbon
         {
             base.OnHandleCreated(e);
             RebuildPages();
+            if (_keyFilter == null) Application.AddMessageFilter(_keyFilter = new KeyTipFilter(this));
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && _keyFilter != null) Application.RemoveMessageFilter(_keyFilter);
+            base.Dispose(disposing);
+        }
+
+        KeyTipFilter _keyFilter;
+
+        /// <summary>Alt or F10 released anywhere in the ribbon's window shows (or hides) the key tips and gives the ribbon the keyboard.</summary>
+        sealed class KeyTipFilter : IMessageFilter
+        {
+            readonly C1Ribbon _ribbon;
+
+            internal KeyTipFilter(C1Ribbon ribbon) { _ribbon = ribbon; }
+
+            public bool PreFilterMessage(ref Message m)
+            {
+                const int WM_KEYUP = 0x101, WM_SYSKEYUP = 0x105, VK_MENU = 0x12, VK_F10 = 0x79;
+                if (m.Msg != WM_KEYUP && m.Msg != WM_SYSKEYUP) return false;
+                int key = (int)m.WParam.ToInt64() & 0xFFFF;
+                if (key != VK_MENU && key != VK_F10) return false;
+                var target = Control.FromHandle(m.HWnd);
+                if (target == null || target is DropDownBase || target.FindForm() is DropDownBase || !_ribbon.Visible
+                    || target.TopLevelControl != _ribbon.TopLevelControl) return false;
+                if (_ribbon.KeyTipsShown) _ribbon.HideKeyTips();
+                else
+                {
+                    _ribbon.ShowKeyTips();
+                    _ribbon.Focus();
+                }
+                return true;
+            }
         }
 
         // ------------------------------------------------------------ key tips
@@ -180,16 +217,6 @@ namespace C1.Win.Ribbon
             if (!_keyTips) return;
             _keyTips = false;
             Invalidate();
-        }
-
-        protected override void OnKeyUp(KeyEventArgs e)
-        {
-            base.OnKeyUp(e);
-            if (e.KeyCode == Keys.Menu || e.KeyCode == Keys.F10)
-            {
-                if (_keyTips) HideKeyTips(); else ShowKeyTips();
-                e.Handled = true;
-            }
         }
 
         protected override void OnKeyDown(KeyEventArgs e)
@@ -214,7 +241,7 @@ namespace C1.Win.Ribbon
             if (!(target is XRibbonDropDownBase d && d.DroppedDown)) HideKeyTips();
         }
 
-        static XRibbonElement FindKeyTip(Element root, string key)
+        internal static XRibbonElement FindKeyTip(Element root, string key)
         {
             foreach (Element c in root.Children)
             {
@@ -233,29 +260,31 @@ namespace C1.Win.Ribbon
             base.OnParentChanged(e);
             var form = FindForm();
             if (form == _form) return;
-            if (_form != null) _form.MdiChildActivate -= OnMdiChanged;
             _form = form;
-            _drum = form != null && form.IsMdiContainer ? new WindowCommandHandler(form) : null;
-            if (_form != null) _form.MdiChildActivate += OnMdiChanged;
-            UpdateWindowButtons();
-        }
-
-        void OnMdiChanged(object sender, EventArgs e)
-        {
-            var child = _form?.ActiveMdiChild;
-            if (child != null)
+            _drum = null;
+            var client = form?.Controls.OfType<MdiClient>().FirstOrDefault();
+            if (client != null)
             {
-                child.SizeChanged -= OnMdiChanged;
-                child.SizeChanged += OnMdiChanged;
+                client.ControlAdded += (s, a) =>
+                {
+                    a.Control.SizeChanged += (s2, a2) => UpdateWindowButtons();
+                    a.Control.VisibleChanged += (s2, a2) => UpdateWindowButtons();
+                    UpdateWindowButtons();
+                };
+                client.ControlRemoved += (s, a) => UpdateWindowButtons();
             }
             UpdateWindowButtons();
         }
+
+        /// <summary>The MDI child the window buttons act on: the active one, else a maximized one.</summary>
+        internal static Form ActiveChild(Form form) =>
+            form?.ActiveMdiChild ?? form?.MdiChildren.FirstOrDefault(c => c.Visible && c.WindowState == FormWindowState.Maximized);
 
         /// <summary>Shows the buttons of the form's active MDI child while it is maximized.</summary>
         internal void UpdateWindowButtons()
         {
             if (_form != null && _form.IsMdiContainer && _drum == null) _drum = new WindowCommandHandler(_form);
-            var child = _form?.ActiveMdiChild;
+            var child = ActiveChild(_form);
             bool show = child != null && child.WindowState == FormWindowState.Maximized;
             if (show) _windowButtons.AddWindowButtons(child);
             else _windowButtons.ClearChildren();
@@ -369,7 +398,7 @@ namespace C1.Win.Ribbon
             internal TabElement(RibbonTab tab) : base(tab)
             {
                 HitTestable = true;
-                TextPart = new TextElement();
+                TextPart = new MnemonicText(this);
                 Children.Add(TextPart);
             }
 
@@ -382,7 +411,6 @@ namespace C1.Win.Ribbon
                 var tab = (RibbonTab)RibbonItem;
                 if (tab.Ribbon == null) return;
                 tab.Ribbon.SelectedTab = tab;
-                foreach (var t in tab.Ribbon.Tabs) t.Header.ApplyStyle(tab.Ribbon.XStyleSet);
             }
         }
     }
@@ -474,11 +502,11 @@ namespace C1.Win.Ribbon
 
         internal void FormMinimize() => Set(FormWindowState.Minimized);
         internal void FormRestore() => Set(FormWindowState.Normal);
-        internal void FormClose() => _form.ActiveMdiChild?.Close();
+        internal void FormClose() => C1Ribbon.ActiveChild(_form)?.Close();
 
         void Set(FormWindowState state)
         {
-            var child = _form.ActiveMdiChild;
+            var child = C1Ribbon.ActiveChild(_form);
             if (child != null) child.WindowState = state;
         }
     }
@@ -537,7 +565,7 @@ namespace C1.Win.Ribbon
         internal BackstageTabElement(IRibbonItem item) : base(item)
         {
             HitTestable = true;
-            TextPart = new TextElement();
+            TextPart = new MnemonicText(this);
             Children.Add(TextPart);
         }
 
