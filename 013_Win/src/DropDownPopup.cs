@@ -366,7 +366,7 @@ internal class DropDownPopup :
       case 516:
         Point mousePosition = Control.MousePosition;
         bool flag = false;
-        PopupElement dropDownButton = this._owner?.HeaderElement?.DropDownButton;
+        PopupElement dropDownButton = this._owner?.HeaderElement?.DropDownButtonHostElement;
         Form form = this._parentForm;
         if (dropDownButton != null && form != null)
         {

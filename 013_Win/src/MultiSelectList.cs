@@ -131,7 +131,7 @@ internal class MultiSelectList : C1CheckList {
         {
           // StartsWith returns the match position, or -1 when there is no match. Position 0 means
           // a true prefix match.
-          int position = allItems[index].StartsWith(text);
+          int position = allItems[index].IndexOfText(text);
           Element child = children[index + 1];
           bool matches = position > -1 && (!matchStart || position == 0);
           // Selected and disabled items stay hidden, so the filter offers only items that can
@@ -179,7 +179,7 @@ internal class MultiSelectList : C1CheckList {
       string text,
       bool ignoreCase = false)
     {
-      return ((IEnumerable<C1CheckListItem>) this.SelectedItems).FirstOrDefault<C1CheckListItem>(x => !ignoreCase ? x.DisplayText == text : x.EqualsCaseInsensitive(text));
+      return ((IEnumerable<C1CheckListItem>) this.SelectedItems).FirstOrDefault<C1CheckListItem>(x => !ignoreCase ? x.DisplayText == text : x.EqualsText(text));
     }
 
     internal C1CheckListItem FindUnusedItem(
@@ -206,7 +206,7 @@ internal class MultiSelectList : C1CheckList {
       {
         if (ignoreCase)
         {
-          if (items[index].EqualsCaseInsensitive(text))
+          if (items[index].EqualsText(text))
             return items[index];
         }
         else if (items[index].DisplayText == text)
@@ -225,7 +225,7 @@ internal class MultiSelectList : C1CheckList {
       {
         for (int index = startIndex; index < items.Count; ++index)
         {
-          int num = items[index].StartsWith(text);
+          int num = items[index].IndexOfText(text);
           if (num > -1 && (!matchStart || num == 0))
             return items[index];
         }

@@ -25,11 +25,11 @@ class PopupElement : ButtonElement
 	}
 	#endregion Constructor
 
-	private TagEditorElement myParent
+	private TagsElement myParent
 	{
 		get
 		{
-			return this.Parent as TagEditorElement;
+			return this.Parent as TagsElement;
 		}
 	}
 
@@ -42,10 +42,10 @@ class PopupElement : ButtonElement
 	public override void OnMouseDown(MouseEventArgs e)
 	{
 		base.OnMouseDown(e);
-		TagEditorElement parent = this.myParent;
+		TagsElement parent = this.myParent;
 		if (parent != null)
 		{
-			parent.d();
+			parent.ToggleDropDown();
 		}
 	}
 	#endregion

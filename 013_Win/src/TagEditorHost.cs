@@ -114,7 +114,7 @@ class TagEditorHost : ControlHostElement, IDisposable
 				C1TagEditor tagEditor = this.TagEditor;
 				if (tagEditor != null)
 				{
-					string[] tags = tagEditor.Tags.b();
+					string[] tags = tagEditor.Tags.ToArray();
 					this.OnFastInputTag_Reset(tags);
 				}
 				break;
@@ -130,82 +130,82 @@ class TagEditorHost : ControlHostElement, IDisposable
 	/// </summary>
 	private void OnFastInputClick(object sender, MouseEventArgs e)
 	{
-		TagEditorElement parent = this.myParent;
+		TagsElement parent = this.myParent;
 		if (parent != null)
 		{
-			parent.e();
+			parent.HideTagsDropDown();
 		}
 	}
 
 	private void OnFastInputClick(object sender, EventArgs e)
 	{
-		TagEditorElement parent = this.myParent;
+		TagsElement parent = this.myParent;
 		if (parent != null)
 		{
-			parent.f(e);
+			parent.InputTextComposition(e);
 		}
 	}
 
 	private void OnFastInputMouseClick(object sender, MouseEventArgs e)
 	{
-		TagEditorElement parent = this.myParent;
+		TagsElement parent = this.myParent;
 		if (parent != null)
 		{
-			parent.g(e);
+			parent.InputMouseUp(e);
 		}
 	}
 
 	private void OnFastInputMouseDoubleClick(object sender, MouseEventArgs e)
 	{
-		TagEditorElement parent = this.myParent;
+		TagsElement parent = this.myParent;
 		if (parent != null)
 		{
-			parent.i(e);
+			parent.InputMouseDown(e);
 		}
 	}
 
 	private void OnFastInputDoubleClick(object sender, EventArgs e)
 	{
-		TagEditorElement parent = this.myParent;
+		TagsElement parent = this.myParent;
 		if (parent != null)
 		{
-			parent.h(e);
+			parent.InputTextChanged(e);
 		}
 	}
 
 	private void OnFastInputMouseEnter(object sender, EventArgs e)
 	{
-		TagEditorElement parent = this.myParent;
+		TagsElement parent = this.myParent;
 		if (parent != null)
 		{
-			parent.j(e);
+			parent.InputMouseEnter(e);
 		}
 	}
 
 	private void OnFastInputMouseHover(object sender, EventArgs e)
 	{
-		TagEditorElement parent = this.myParent;
+		TagsElement parent = this.myParent;
 		if (parent != null)
 		{
-			parent.k(e);
+			parent.InputMouseMove(e);
 		}
 	}
 
 	private void OnFastInputMouseLeave(object sender, EventArgs e)
 	{
-		TagEditorElement parent = this.myParent;
+		TagsElement parent = this.myParent;
 		if (parent != null)
 		{
-			parent.l(e);
+			parent.InputMouseLeave(e);
 		}
 	}
 
 	private void OnKeyDown(object sender, KeyEventArgs e)
 	{
-		TagEditorElement parent = this.myParent;
+		TagsElement parent = this.myParent;
 		if (parent != null)
 		{
-			parent.m(e);
+			parent.InputKeyDown(e);
 		}
 	}
 
@@ -302,7 +302,7 @@ class TagEditorHost : ControlHostElement, IDisposable
 			{
 				v.Add(item.DisplayText);
 			}
-			fastInput.Tags.a(v);
+			fastInput.Tags.ReplaceAll(v);
 		}
 	}
 
@@ -427,9 +427,9 @@ class TagEditorHost : ControlHostElement, IDisposable
 
 	#region Private Properties
 
-	private TagEditorElement myParent
+	private TagsElement myParent
 	{
-		get { return this.Parent as TagEditorElement; }
+		get { return this.Parent as TagsElement; }
 	}
 	#endregion
 
@@ -465,37 +465,37 @@ class TagEditorHost : ControlHostElement, IDisposable
 
 	private void OnFastInputTag_Add(string tagValue)
 	{
-		TagEditorElement parent = this.myParent;
+		TagsElement parent = this.myParent;
 		if (parent != null)
 		{
-			parent.c(tagValue);
+			parent.SelectAutocompleteItem(tagValue);
 		}
 	}
 
 	private void OnFastInputTag_Remove(string tagValue)
 	{
-		TagEditorElement parent = this.myParent;
+		TagsElement parent = this.myParent;
 		if (parent != null)
 		{
-			parent.n(tagValue);
+			parent.FilterDataSource(tagValue);
 		}
 	}
 
 	private void OnFastInputTag_Replace(string oldValue, string newValue)
 	{
-		TagEditorElement parent = this.myParent;
+		TagsElement parent = this.myParent;
 		if (parent != null)
 		{
-			parent.o(oldValue, newValue);
+			parent.UpdateSearchText(oldValue, newValue);
 		}
 	}
 
 	private void OnFastInputTag_Reset(string[] tags)
 	{
-		TagEditorElement parent = this.myParent;
+		TagsElement parent = this.myParent;
 		if (parent != null)
 		{
-			parent.p(tags);
+			parent.SelectItems(tags);
 		}
 	}
 

@@ -72,7 +72,7 @@ internal class TagHost : FlowPanel, IDisposable
 	/// </summary>
 	public DisplayMode Mode
 	{
-		get { return _listCore.DisplayMode; }
+		get { return _listCore.DisplayStyle; }
 	}
 
 	/// <summary>
@@ -121,7 +121,7 @@ internal class TagHost : FlowPanel, IDisposable
 				if (_textBox == null)
 					return string.Empty;
 				else
-					return _textBox.Text;
+					return _textBox.EditText;
 			}
 		}
 		set
@@ -135,7 +135,7 @@ internal class TagHost : FlowPanel, IDisposable
 				if (_textBox == null)
 					_listCore.AddingTagIndex = 0; // set this property will trigger the code to init TextBox
 
-				_textBox.Text = value;
+				_textBox.EditText = value;
 			}
 		}
 	}
@@ -154,7 +154,7 @@ internal class TagHost : FlowPanel, IDisposable
 		{
 			C1TagEditor tagEditor = this.HostControl.Parent as C1TagEditor;
 			if (tagEditor != null)
-				return tagEditor.ValidateTag(tag);
+				return tagEditor.IsTagAvailable(tag);
 		}
 		return true;
 	}
@@ -166,8 +166,8 @@ internal class TagHost : FlowPanel, IDisposable
 	{
 		if (_textBox != null)
 		{
-			_textBox.OnTextChanged -= new TagActionHandler(textBox_TextChanged);
-			_textBox.PreviewDeleteKeyDown -= new EventHandler(textBox_DeleteKeyDown);
+			_textBox.AutoCompleting -= new TagActionHandler(textBox_TextChanged);
+			_textBox.TagTextChanged -= new EventHandler(textBox_DeleteKeyDown);
 			C1TextBox textBox = _textBox.Control as C1TextBox;
 			textBox.Leave -= new EventHandler(textBox_Leave);
 			textBox.LostFocus -= new EventHandler(textBox_LostFocus);
@@ -191,7 +191,7 @@ internal class TagHost : FlowPanel, IDisposable
 		C1TagEditor tagEditor = this.HostControl.Parent as C1TagEditor;
 		if (tagEditor != null)
 		{
-			tagEditor.CommitTag(tag);
+			tagEditor.AddTagText(tag);
 		}
 	}
 
@@ -202,7 +202,7 @@ internal class TagHost : FlowPanel, IDisposable
 	{
 		if (_textBox != null)
 		{
-			if (!TryAddTag(_textBox.Text))
+			if (!TryAddTag(_textBox.EditText))
 				TryAddTag(string.Empty);
 		}
 	}
@@ -216,7 +216,7 @@ internal class TagHost : FlowPanel, IDisposable
 		C1TagEditor tagEditor = this.HostControl.Parent as C1TagEditor;
 		if (tagEditor != null)
 		{
-			tagEditor.SetFocus(e);
+			tagEditor.ProcessKeyDown(e);
 		}
 	}
 
@@ -229,7 +229,7 @@ internal class TagHost : FlowPanel, IDisposable
 		C1TagEditor tagEditor = this.HostControl.Parent as C1TagEditor;
 		if (tagEditor != null)
 		{
-			tagEditor.OnTagEditorMouseDown(e);
+			tagEditor.RaiseMouseDown(e);
 		}
 	}
 
@@ -254,7 +254,7 @@ internal class TagHost : FlowPanel, IDisposable
 		if (ValidateTag(tag))
 		{
 			tag = ApplyWildCardOnTag(tag);
-			_listCore.AddTag(tag);
+			_listCore.CommitTagText(tag);
 			return true;
 		}
 		return false;
@@ -287,13 +287,13 @@ internal class TagHost : FlowPanel, IDisposable
 			if (addedTags.Count == 1 && removedTags.Count == 1)
 			{
 				if (addedTags[0].Key == removedTags[0].Key)
-					_listCore.ReplaceTag(addedTags[0].Key, addedTags[0].Value);
+					_listCore.SetTagAt(addedTags[0].Key, addedTags[0].Value);
 				else
-					_listCore.AddTag(inputTags); // reset
+					_listCore.SetTags(inputTags); // reset
 			}
 			else
 			{
-				_listCore.AddTag(inputTags); // reset
+				_listCore.SetTags(inputTags); // reset
 			}
 		}
 		else if (tags.Length - 1 == inputTags.Length)
@@ -309,7 +309,7 @@ internal class TagHost : FlowPanel, IDisposable
 			}
 			else
 			{
-				_listCore.AddTag(inputTags); // reset
+				_listCore.SetTags(inputTags); // reset
 			}
 		}
 		else if (tags.Length == inputTags.Length - 1)
@@ -318,16 +318,16 @@ internal class TagHost : FlowPanel, IDisposable
 			List<KeyValuePair<int, string>> removedTags = getUpdateItems(tags, inputTags);
 			if (addedTags.Count == 0 && removedTags.Count == 1)
 			{
-				_listCore.RemoveTag(removedTags[0].Key);
+				_listCore.RemoveTagAt(removedTags[0].Key);
 			}
 			else
 			{
-				_listCore.AddTag(inputTags); // reset
+				_listCore.SetTags(inputTags); // reset
 			}
 		}
 		else
 		{
-			_listCore.AddTag(inputTags); // reset
+			_listCore.SetTags(inputTags); // reset
 		}
 		// The input is remembered as the baseline for the next comparison. The text tag resets it
 		// whenever it is recreated.
@@ -348,7 +348,7 @@ internal class TagHost : FlowPanel, IDisposable
 			assumedIndex++;
 		assumedIndex--;
 		if (assumedIndex >= 0)
-			_listCore.RemoveTag(assumedIndex);
+			_listCore.RemoveTagAt(assumedIndex);
 	}
 
 	public void RemoveTagItem(TagItemPanel element)
@@ -358,13 +358,13 @@ internal class TagHost : FlowPanel, IDisposable
 		this.CommitEditingText();
 		int index = this.Children.IndexOf(element);
 		int removeIndex = getDataIndex(index);
-		_listCore.RemoveTag(removeIndex);
+		_listCore.RemoveTagAt(removeIndex);
 	}
 
 	public void EditTagItem(TagItemPanel te)
 	{
 		this.CommitEditingText();
-		if (!_listCore.ReadOnly)
+		if (!_listCore.IsReadOnly)
 		{
 			setEditingIndex(this.Children.IndexOf(te));
 		}
@@ -380,10 +380,10 @@ internal class TagHost : FlowPanel, IDisposable
 		// with the caret at 3 becomes "a,b,", while empty or null text is returned unchanged.
 		if (!string.IsNullOrEmpty(text) && position <= text.Length)
 		{
-			string currentTag = TagTextHelper.GetCurrentTag(text, this.Separator, position, 0);
+			string currentTag = StringSlicer.SubstringBetween(text, this.Separator, position, 0);
 			string tag = this.ApplyWildCardOnTag(currentTag.Trim());
-			string before = TagTextHelper.GetTextBefore(text, this.Separator, position);
-			string after = TagTextHelper.GetTextAfter(text, this.Separator, position, 0);
+			string before = StringSlicer.SubstringBefore(text, this.Separator, position);
+			string after = StringSlicer.SubstringAfter(text, this.Separator, position, 0);
 			if (after.Length > 0)
 			{
 				text = string.Concat(before, tag, after);
@@ -418,7 +418,7 @@ internal class TagHost : FlowPanel, IDisposable
 		if (!tagEditor.AutoSize)
 		{
 			resetLayout();
-			if (this.Mode == DisplayMode.Text && _listCore.TagWrap && _textBox != null)
+			if (this.Mode == DisplayMode.Text && _listCore.TagWrapping && _textBox != null)
 			{
 				_textBox.Height = this.ContentBounds.Height;
 			}
@@ -444,7 +444,7 @@ internal class TagHost : FlowPanel, IDisposable
 				width += paddingX * 2;
 				// An empty text tag alone, or a placeholder with no text, would otherwise shrink
 				// the control to almost nothing, so the default width is used instead.
-				if (children.Count == 1 && _textBox != null && string.IsNullOrEmpty(_textBox.Text))
+				if (children.Count == 1 && _textBox != null && string.IsNullOrEmpty(_textBox.EditText))
 				{
 					width = _defaultSize.Width;
 				}
@@ -486,7 +486,7 @@ internal class TagHost : FlowPanel, IDisposable
 
 	internal void SelectAddingOnEmpty()
 	{
-		if (_listCore.Tags.Length == 0 && _placeHolderTag != null)
+		if (_listCore.TagNames.Length == 0 && _placeHolderTag != null)
 		{
 			_listCore.AddingTagIndex = 0;
 		}
@@ -504,7 +504,7 @@ internal class TagHost : FlowPanel, IDisposable
 
 		// With no tags and no typed text, the adding position is cleared, so the text tag is
 		// replaced by the placeholder through the AddingTagIndex handler.
-		if (_listCore.Tags.Length == 0 && _textBox != null && String.IsNullOrEmpty(_textBox.Text))
+		if (_listCore.TagNames.Length == 0 && _textBox != null && String.IsNullOrEmpty(_textBox.EditText))
 		{
 			_listCore.AddingTagIndex = -1;
 		}
@@ -514,7 +514,7 @@ internal class TagHost : FlowPanel, IDisposable
 	{
 		if (_textBox != null)
 		{
-			_textBox.FocusEditor();
+			_textBox.FocusPending = true;
 		}
 	}
 
@@ -524,7 +524,7 @@ internal class TagHost : FlowPanel, IDisposable
 		{
 			if (IsDirty)
 			{
-				_textBox.RefreshTextBox = true;
+				_textBox.MarkTextChanged();
 			}
 
 			C1TextBox textBox = _textBox.Control as C1TextBox;
@@ -565,7 +565,7 @@ internal class TagHost : FlowPanel, IDisposable
 
 		// When the editor belongs to a multi-select control, focus is checked on that outer
 		// control, so focus in its other parts still counts as inside.
-		C1MultiSelect listSelect = tagEditor.GetCore();
+		C1MultiSelect listSelect = tagEditor.GetOwnerMultiSelect();
 		if (listSelect != null)
 		{
 			return listSelect.ContainsFocus;
@@ -584,7 +584,7 @@ internal class TagHost : FlowPanel, IDisposable
 			C1TagEditor tagEditor = this.HostControl.Parent as C1TagEditor;
 			if (tagEditor != null)
 			{
-				return tagEditor.GetWildCardOnTag(tag);
+				return tagEditor.FormatTagText(tag);
 			}
 		}
 		return tag;
@@ -618,14 +618,14 @@ internal class TagHost : FlowPanel, IDisposable
 					// This runs first because it may switch to the count header. When a header
 					// exists the tags are hidden, so no tag element is added and the adding index
 					// stays as it is.
-					showTagsPartly(_listCore.Tags.Length);
+					showTagsPartly(_listCore.TagNames.Length);
 					if (_headerTag == null)
 					{
 						int itemIndex = e.NewStartingIndex;
-						addTag(itemIndex, _listCore.Tags[itemIndex]);
+						addTag(itemIndex, _listCore.TagNames[itemIndex]);
 						// After an add, the text tag moves to the end of the tags so typing
 						// continues after them.
-						_listCore.AddingTagIndex = _listCore.Tags.Length;
+						_listCore.AddingTagIndex = _listCore.TagNames.Length;
 					}
 				}
 				else
@@ -633,7 +633,7 @@ internal class TagHost : FlowPanel, IDisposable
 					// In text mode a missing text tag is created first, through the AddingTagIndex
 					// handler, so there is a box to show the joined text.
 					if (_textBox == null)
-						_listCore.AddingTagIndex = _listCore.Tags.Length;
+						_listCore.AddingTagIndex = _listCore.TagNames.Length;
 					updateTextBoxValue(false);
 					// The update above is not echoed back as a user text change.
 					notifyTextCanceled();
@@ -650,11 +650,11 @@ internal class TagHost : FlowPanel, IDisposable
 						// at or before the tag being edited turns the edit into adding at that
 						// position.
 						if (itemIndex < _listCore.AddingTagIndex)
-							_listCore.RestoreAddingTag();
+							_listCore.MoveTagIndexUp();
 						else if (itemIndex <= _listCore.EditingTagIndex)
 							_listCore.AddingTagIndex = _listCore.EditingTagIndex;
 					}
-					showTagsPartly(_listCore.Tags.Length);
+					showTagsPartly(_listCore.TagNames.Length);
 				}
 				else
 				{
@@ -668,11 +668,11 @@ internal class TagHost : FlowPanel, IDisposable
 					if (_headerTag == null)
 					{
 						int itemIndex = e.OldStartingIndex;
-						replaceTag(itemIndex, _listCore.Tags[itemIndex]);
+						replaceTag(itemIndex, _listCore.TagNames[itemIndex]);
 						// A replace ends any edit in progress, since the edited tag has just been
 						// written.
 						if (_listCore.EditingTagIndex > -1)
-							_listCore.CancelEditing();
+							_listCore.MoveTagIndexDown();
 					}
 				}
 				else
@@ -684,7 +684,7 @@ internal class TagHost : FlowPanel, IDisposable
 				if (this.Mode == DisplayMode.Tag)
 				{
 					rebuildTags();
-					showTagsPartly(_listCore.Tags.Length);
+					showTagsPartly(_listCore.TagNames.Length);
 				}
 				else
 				{
@@ -704,7 +704,7 @@ internal class TagHost : FlowPanel, IDisposable
 	{
 		if (_textBox != null)
 		{
-			_textBox.ReadOnly = _listCore.ReadOnly;
+			_textBox.ReadOnly = _listCore.IsReadOnly;
 		}
 	}
 
@@ -716,7 +716,7 @@ internal class TagHost : FlowPanel, IDisposable
 				this.updateTextBoxReadOnly();
 				break;
 			case "DisplayMode":
-				updateDisplayMode(_listCore.DisplayMode);
+				updateDisplayMode(_listCore.DisplayStyle);
 				this.UpdateTextBoxState();
 				break;
 			case "HeaderFormat":
@@ -741,7 +741,7 @@ internal class TagHost : FlowPanel, IDisposable
 				{
 					if (_listCore.EditingTagIndex == -1)
 					{
-						if (_listCore.Tags.Length == 0)
+						if (_listCore.TagNames.Length == 0)
 						{
 							removeTextBox();
 							addPlaceHolder(_listCore.Placeholder);
@@ -761,7 +761,7 @@ internal class TagHost : FlowPanel, IDisposable
 				}
 				else
 				{
-					if (_listCore.Tags.Length == 0)
+					if (_listCore.TagNames.Length == 0)
 					{
 						removeTextBox();
 						addPlaceHolder(_listCore.Placeholder);
@@ -770,16 +770,16 @@ internal class TagHost : FlowPanel, IDisposable
 				this.updateTextBoxReadOnly();
 				break;
 			case "ShowRemoveButton":
-				resetCloseButtonVisibility(_listCore.ShowRemoveButton);
+				resetCloseButtonVisibility(_listCore.RemoveButtonVisible);
 				break;
 			case "DataSource":
 			case "DisplayMemberPath":
 				// A new data source or member path means the tag list has to be built again from
 				// the model.
-				_listCore.RefreshCore();
+				_listCore.Refresh();
 				break;
 			case "TagWrap":
-				updateTagWrap(_listCore.TagWrap);
+				updateTagWrap(_listCore.TagWrapping);
 				break;
 			case "Separator":
 				if (this.Mode == DisplayMode.Text)
@@ -848,7 +848,7 @@ internal class TagHost : FlowPanel, IDisposable
 			// In tag mode with a read-only model it is hidden unless the adding index is 0 or
 			// below.
 			_textBox.Visible = (!_tagEditorCollapsed || _listCore.AddingTagIndex <= 0 || this.Mode == DisplayMode.Text) &&
-								(this.Mode != DisplayMode.Tag || _listCore.AddingTagIndex <= 0 || !_listCore.ReadOnly);
+								(this.Mode != DisplayMode.Tag || _listCore.AddingTagIndex <= 0 || !_listCore.IsReadOnly);
 		}
 	}
 
@@ -876,17 +876,17 @@ internal class TagHost : FlowPanel, IDisposable
 
 		if (_headerTag != null)
 		{
-			_headerTag.Initialize();
+			_headerTag.Init();
 		}
 
 		if (_placeHolderTag != null)
 		{
-			_placeHolderTag.Initialize();
+			_placeHolderTag.ApplyStyle();
 		}
 
 		if (_textBox != null)
 		{
-			_textBox.RefreshStyle();
+			_textBox.ApplyTagStyle();
 		}
 
 		foreach (object c in this.Children)
@@ -976,7 +976,7 @@ internal class TagHost : FlowPanel, IDisposable
 					if (_headerTag != null)
 						_listCore.AddingTagIndex = 1;
 					else
-						_listCore.AddingTagIndex = _listCore.Tags.Length;
+						_listCore.AddingTagIndex = _listCore.TagNames.Length;
 					return;
 				}
 				for (int i = 0; i < children.Count - 1; i++)
@@ -1082,7 +1082,7 @@ internal class TagHost : FlowPanel, IDisposable
 	{
 		TagCancelArgs args = new TagCancelArgs();
 		args.Cancel = true;
-		_listCore.OnCoreTextChanged(args);
+		_listCore.HandleAutoComplete(args);
 	}
 
 	private void removePlaceHolder()
@@ -1105,8 +1105,8 @@ internal class TagHost : FlowPanel, IDisposable
 	{
 		if (_textBox != null)
 		{
-			_textBox.OnTextChanged -= new TagActionHandler(textBox_TextChanged);
-			_textBox.PreviewDeleteKeyDown -= new EventHandler(textBox_DeleteKeyDown);
+			_textBox.AutoCompleting -= new TagActionHandler(textBox_TextChanged);
+			_textBox.TagTextChanged -= new EventHandler(textBox_DeleteKeyDown);
 			C1TextBox textBox = _textBox.Control as C1TextBox;
 			textBox.Leave -= new EventHandler(textBox_Leave);
 			textBox.LostFocus -= new EventHandler(textBox_LostFocus);
@@ -1203,10 +1203,10 @@ internal class TagHost : FlowPanel, IDisposable
 		{
 			if (_textBox != null)
 			{
-				_textBox.BeginUpdate();
+				_textBox.DetachTextChanged();
 				notifyTextCanceled();
-				_textBox.Text = string.Empty;
-				_textBox.EndUpdate();
+				_textBox.EditText = string.Empty;
+				_textBox.AttachTextChanged();
 			}
 		}
 
@@ -1233,15 +1233,15 @@ internal class TagHost : FlowPanel, IDisposable
 	private void addTag(int index, string tagStr)
 	{
 		ElementList children = this.Children;
-		children.Insert(getChildIndex(index), createTagObject(tagStr, _listCore.ShowRemoveButton));
+		children.Insert(getChildIndex(index), createTagObject(tagStr, _listCore.RemoveButtonVisible));
 	}
 
 	private void updateTextBoxValue(bool checkSame = true)
 	{
 		if (_textBox != null)
 		{
-			string currText = _textBox.Text;
-			string[] tagValues = _listCore.Tags;
+			string currText = _textBox.EditText;
+			string[] tagValues = _listCore.TagNames;
 			string[] tags = parseValue(currText);
 			// The box is rewritten only when its completed tags differ from the model. This keeps
 			// the trailing text still being typed whenever the two already agree.
@@ -1250,15 +1250,15 @@ internal class TagHost : FlowPanel, IDisposable
 				string msg = joinTags();
 				if (checkSame)
 				{
-					_textBox.Text = msg;
+					_textBox.EditText = msg;
 				}
 				else
 				{
 					// Updates batched by BeginUpdate/EndUpdate are how the model's own changes are
 					// written to the box. checkSame decides which path is taken.
-					_textBox.BeginUpdate();
-					_textBox.Text = msg;
-					_textBox.EndUpdate();
+					_textBox.DetachTextChanged();
+					_textBox.EditText = msg;
+					_textBox.AttachTextChanged();
 				}
 			}
 		}
@@ -1274,7 +1274,7 @@ internal class TagHost : FlowPanel, IDisposable
 		if (el == null)
 		{
 			removeTextBox();
-			children.Insert(innerIndex, createTagObject(tagStr, _listCore.ShowRemoveButton));
+			children.Insert(innerIndex, createTagObject(tagStr, _listCore.RemoveButtonVisible));
 			return;
 		}
 		el.TagText = tagStr;
@@ -1286,7 +1286,7 @@ internal class TagHost : FlowPanel, IDisposable
 		ElementList children = this.Children;
 		for (int i = 0; i < tagValues.Length; i++)
 		{
-			children.Insert(i, createTagObject(tagValues[i], _listCore.ShowRemoveButton));
+			children.Insert(i, createTagObject(tagValues[i], _listCore.RemoveButtonVisible));
 		}
 	}
 
@@ -1320,9 +1320,9 @@ internal class TagHost : FlowPanel, IDisposable
 		// in the text tag as input still being typed.
 		if (text.EndsWith(this.Separator))
 		{
-			_listCore.AddTag(tagValues);
+			_listCore.SetTags(tagValues);
 			if (_textBox != null)
-				_textBox.Text = string.Empty;
+				_textBox.EditText = string.Empty;
 		}
 		else
 		{
@@ -1336,13 +1336,13 @@ internal class TagHost : FlowPanel, IDisposable
 			// The flag is set only during this assignment, so the model can treat removals that
 			// the assignment causes differently.
 			_listCore.removingWhileAssign = true;
-			_listCore.AddTag(tagValues);
+			_listCore.SetTags(tagValues);
 			_listCore.removingWhileAssign = false;
 			// Setting AddingTagIndex creates the text tag through the property handler, so
 			// _textBox is set before it is used.
 			if (_textBox == null)
 				_listCore.AddingTagIndex = 0;
-			_textBox.Text = fillText;
+			_textBox.EditText = fillText;
 		}
 	}
 
@@ -1352,13 +1352,13 @@ internal class TagHost : FlowPanel, IDisposable
 		{
 			if (_textBox != null)
 			{
-				string textBoxValue = _textBox.Text;
+				string textBoxValue = _textBox.EditText;
 				string[] tagValues = textBoxValue.Split(new string[] { _listCore.Separator }, StringSplitOptions.RemoveEmptyEntries);
 				if (textBoxValue.EndsWith(_listCore.Separator))
 				{
 					rebuildTags();
 					if (_textBox != null)
-						_textBox.Text = string.Empty;
+						_textBox.EditText = string.Empty;
 				}
 				else
 				{
@@ -1371,10 +1371,10 @@ internal class TagHost : FlowPanel, IDisposable
 
 					rebuildTags();
 					if (_textBox != null)
-						_textBox.Text = fillText;
+						_textBox.EditText = fillText;
 				}
-				showTagsPartly(_listCore.Tags.Length);
-				if (_listCore.Tags.Length == 0)
+				showTagsPartly(_listCore.TagNames.Length);
+				if (_listCore.TagNames.Length == 0)
 				{
 					resetPlaceHolderValue(_listCore.Placeholder);
 				}
@@ -1385,18 +1385,18 @@ internal class TagHost : FlowPanel, IDisposable
 			string text = convertTagsToText();
 			// Tag elements and the header are swapped for one text tag that holds the joined text.
 			// With no tags, the placeholder is shown instead.
-			if (_listCore.Tags.Length != 0)
+			if (_listCore.TagNames.Length != 0)
 			{
 				removeAllTag();
 				removeCloseButton();
 				_listCore.AddingTagIndex = 0;
 				if (_textBox != null)
 				{
-					_textBox.BeginUpdate();
-					_textBox.Text = text;
-					_textBox.EndUpdate();
+					_textBox.DetachTextChanged();
+					_textBox.EditText = text;
+					_textBox.AttachTextChanged();
 				}
-				updateTagWrap(_listCore.TagWrap);
+				updateTagWrap(_listCore.TagWrapping);
 				SetDirty(true);
 				Layout();
 			}
@@ -1411,12 +1411,12 @@ internal class TagHost : FlowPanel, IDisposable
 	private void rebuildTags()
 	{
 		removeCloseButton();
-		addTag(_listCore.Tags);
-		if (_listCore.Tags.Length != 0)
+		addTag(_listCore.TagNames);
+		if (_listCore.TagNames.Length != 0)
 		{
 			// The text tag is placed after all the rebuilt tags. With no tags, focus decides
 			// between a text tag and the placeholder.
-			_listCore.AddingTagIndex = _listCore.Tags.Length;
+			_listCore.AddingTagIndex = _listCore.TagNames.Length;
 		}
 		else
 		{
@@ -1426,7 +1426,7 @@ internal class TagHost : FlowPanel, IDisposable
 
 	private void updateTagEditorValue()
 	{
-		if (_listCore.Tags.Length == 0)
+		if (_listCore.TagNames.Length == 0)
 		{
 			if (this.IsFocusWithin())
 			{
@@ -1444,7 +1444,7 @@ internal class TagHost : FlowPanel, IDisposable
 	{
 		if (_textBox != null)
 		{
-			_textBox.Text = joinTags();
+			_textBox.EditText = joinTags();
 		}
 		SetDirty(true);
 		Layout();
@@ -1455,13 +1455,13 @@ internal class TagHost : FlowPanel, IDisposable
 	{
 		if (_headerTag != null)
 		{
-			_headerTag.Text = value.Replace("{count}", _listCore.Tags.Length.ToString());
+			_headerTag.Text = value.Replace("{count}", _listCore.TagNames.Length.ToString());
 		}
 	}
 
 	private void resetHeaderItemMaximum(int value)
 	{
-		createHeaderTag(value, _listCore.Tags.Length);
+		createHeaderTag(value, _listCore.TagNames.Length);
 	}
 
 	private void createHeaderTag(int value, int tagCount)
@@ -1485,7 +1485,8 @@ internal class TagHost : FlowPanel, IDisposable
 					// The text tag goes after the header, at child index 1.
 					_listCore.AddingTagIndex = 1;
 				}
-				_textBox.Text = string.Empty;
+				if (_textBox != null)
+					_textBox.EditText = string.Empty;
 
 			}
 			else
@@ -1524,7 +1525,7 @@ internal class TagHost : FlowPanel, IDisposable
 		Wrapping = value;
 		if (_textBox != null)
 		{
-			_textBox.WrapContents(value);
+			_textBox.SetMultiline(value);
 		}
 	}
 	#endregion ** reset elements
@@ -1540,8 +1541,8 @@ internal class TagHost : FlowPanel, IDisposable
 		UpdateTextBoxState();
 		_lastupdate = string.Empty;
 
-		_textBox.OnTextChanged += new TagActionHandler(textBox_TextChanged);
-		_textBox.PreviewDeleteKeyDown += new EventHandler(textBox_DeleteKeyDown);
+		_textBox.AutoCompleting += new TagActionHandler(textBox_TextChanged);
+		_textBox.TagTextChanged += new EventHandler(textBox_DeleteKeyDown);
 		C1TextBox textBox = _textBox.Control as C1TextBox;
 		textBox.Leave += new EventHandler(textBox_Leave);
 		textBox.LostFocus += new EventHandler(textBox_LostFocus);
@@ -1567,8 +1568,8 @@ internal class TagHost : FlowPanel, IDisposable
 		UpdateTextBoxState();
 		_lastupdate = textBoxValue;
 
-		_textBox.OnTextChanged += new TagActionHandler(textBox_TextChanged);
-		_textBox.PreviewDeleteKeyDown += new EventHandler(textBox_DeleteKeyDown);
+		_textBox.AutoCompleting += new TagActionHandler(textBox_TextChanged);
+		_textBox.TagTextChanged += new EventHandler(textBox_DeleteKeyDown);
 		C1TextBox textBox = _textBox.Control as C1TextBox;
 		textBox.Leave += new EventHandler(textBox_Leave);
 		textBox.LostFocus += new EventHandler(textBox_LostFocus);
@@ -1651,7 +1652,7 @@ internal class TagHost : FlowPanel, IDisposable
 
 	private string convertTagsToText()
 	{
-		string[] txtValue = _listCore.Tags;
+		string[] txtValue = _listCore.TagNames;
 		StringBuilder strBuilder = new StringBuilder();
 		for (int i = 0; i < txtValue.Length; i++)
 		{
@@ -1663,14 +1664,14 @@ internal class TagHost : FlowPanel, IDisposable
 			{
 				if (_textBox != null)
 				{
-					sb.Append(_textBox.Text);
+					sb.Append(_textBox.EditText);
 				}
 			}
 			else if (i == _listCore.AddingTagIndex)
 			{
 				if (_textBox != null)
 				{
-					sb.Append(_textBox.Text);
+					sb.Append(_textBox.EditText);
 				}
 
 				if (sb.Length > 0)
@@ -1693,7 +1694,7 @@ internal class TagHost : FlowPanel, IDisposable
 		{
 			if (_textBox != null)
 			{
-				strBuilder.Append(_textBox.Text);
+				strBuilder.Append(_textBox.EditText);
 			}
 		}
 		return strBuilder.ToString();
@@ -1701,7 +1702,7 @@ internal class TagHost : FlowPanel, IDisposable
 
 	private string joinTags()
 	{
-		string[] tagValues = _listCore.Tags;
+		string[] tagValues = _listCore.TagNames;
 		string text = string.Empty;
 		for (int i = 0; i < tagValues.Length; i++)
 		{
@@ -1714,14 +1715,14 @@ internal class TagHost : FlowPanel, IDisposable
 
 	void textBox_TextChanged(object sender, TagCancelArgs e)
 	{
-		_listCore.OnCoreTextChanged(e);
+		_listCore.HandleAutoComplete(e);
 	}
 
 	void textBox_DeleteKeyDown(object sender, EventArgs e)
 	{
 		C1TagEditor tagEditor = (this.HostControl.Parent as C1TagEditor);
 		if (tagEditor != null)
-			tagEditor.OnTagEditorTextChanged();
+			tagEditor.NotifyTextChanged();
 	}
 	#endregion
 

@@ -16,6 +16,8 @@ class TagModel : INotifyPropertyChanged, INotifyCollectionChanged, IDisposable
 	private int myAddingTagIndex;
 	private int myEditingTagIndex;
 	private bool showAutoCompleteMenu;
+	// Set by TagHost while an assigned text replaces the tags.
+	internal bool removingWhileAssign;
 
 	#endregion Fields
 
@@ -194,7 +196,7 @@ class TagModel : INotifyPropertyChanged, INotifyCollectionChanged, IDisposable
 
 	public void SetTags(string[] tag)
 	{
-		this.myModel.Tags.a(tag);
+		this.myModel.Tags.ReplaceAll(tag);
 	}
 
 	#endregion Public Methods
@@ -361,7 +363,7 @@ class TagModel : INotifyPropertyChanged, INotifyCollectionChanged, IDisposable
 	{
 		get
 		{
-			return this.myModel.Tags.b();
+			return this.myModel.Tags.ToArray();
 		}
 	}
 	#endregion

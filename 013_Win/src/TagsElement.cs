@@ -11,11 +11,11 @@ using C1.Win.TreeView;
 internal partial class TagsElement : RowPanel, IDisposable
 {
   private MultiSelectThemeProvider _msCore;
-  private MultiSelect _ms;
-  private TagsDisplayElement _tds;
+  private CheckListBridge _ms;
+  private TagEditorHost _tds;
   private PopupElement _ddBtnHost;
 
-  internal TagsDisplayElement TagsDisplayElement
+  internal TagEditorHost TagsDisplayElement
   {
     get { return _tds; }
   }
@@ -24,25 +24,25 @@ internal partial class TagsElement : RowPanel, IDisposable
   /// Subscribes to the owner's collection, property and node-selection events; Dispose removes the
   /// same handlers, so the two lists must stay matched or the owner keeps this element alive.
   /// </summary>
-  public TagsElement(MultiSelect viewOwner, MultiSelectThemeProvider core)
+  public TagsElement(CheckListBridge viewOwner, MultiSelectThemeProvider core)
   {
     _msCore = core;
     _ms = viewOwner;
     _ms.CollectionChanged += OnCollectionChanged;
     _ms.PropertyChanged += OnPropertyChanged;
-    _ms.NodeSelected += OnNodeSelected;
+    _ms.ItemValueChanged += OnNodeSelected;
 
     var children = this.Children;
 
-    _tds = new TagsDisplayElement();
+    _tds = new TagEditorHost();
 
     // The theme provider is pointed at the tag editor's styles before StylesChanged is hooked, so
     // OnThemeChanged below reads styles from this editor.
-    _msCore.Host = _tds.TagComponent.Styles;
-    _tds.TagComponent.SizeChanged += TagEditorInner_SizeChanged;
-    _tds.TagComponent.StylesChanged += OnStylesChanged;
-    _tds.TagComponent.TextChanged += TextBoxInner_TextChanged;
-    _tds.SearchFilterChanged += TagsDisplayElement_SearchFilterChanged;
+    _msCore.Host = _tds.TagEditor.ThemeHolder;
+    _tds.TagEditor.SizeChanged += TagEditorInner_SizeChanged;
+    _tds.TagEditor.StylesChanged += OnStylesChanged;
+    _tds.TagEditor.TextChanged += TextBoxInner_TextChanged;
+    _tds.AutoCompleteRequested += TagsDisplayElement_SearchFilterChanged;
     // Child order matters: the tags area is added first and the drop-down button last, and the
     // AutoSize sizing in LayoutChildren measures the last child.
     children.Add(_tds);
@@ -62,7 +62,7 @@ internal partial class TagsElement : RowPanel, IDisposable
   {
     get
     {
-      return _tds.TagComponent;
+      return _tds.TagEditor;
     }
   }
 
@@ -74,18 +74,18 @@ internal partial class TagsElement : RowPanel, IDisposable
   {
     get
     {
-      if (_tds != null && _tds.TagComponent != null)
+      if (_tds != null && _tds.TagEditor != null)
       {
-        return _tds.TagComponent.BackgroundFill;
+        return _tds.TagEditor.ElementFlag;
       }
 
       return false;
     }
     set
     {
-      if (_tds != null && _tds.TagComponent != null)
+      if (_tds != null && _tds.TagEditor != null)
       {
-        _tds.TagComponent.BackgroundFill = value;
+        _tds.TagEditor.ElementFlag = value;
       }
     }
   }
@@ -94,18 +94,18 @@ internal partial class TagsElement : RowPanel, IDisposable
   {
     get
     {
-      if (_tds != null && _tds.TagComponent != null)
+      if (_tds != null && _tds.TagEditor != null)
       {
-        return _tds.TagComponent.AutoSize;
+        return _tds.TagEditor.AutoSize;
       }
 
       return false;
     }
     set
     {
-      if (_tds != null && _tds.TagComponent != null)
+      if (_tds != null && _tds.TagEditor != null)
       {
-        _tds.TagComponent.AutoSize = value;
+        _tds.TagEditor.AutoSize = value;
       }
     }
   }
@@ -114,11 +114,11 @@ internal partial class TagsElement : RowPanel, IDisposable
   {
     get
     {
-      return _tds.AutocompleteText;
+      return _tds.TagText;
     }
     set
     {
-      _tds.AutocompleteText = value;
+      _tds.TagText = value;
     }
   }
 
@@ -126,7 +126,7 @@ internal partial class TagsElement : RowPanel, IDisposable
   {
     get
     {
-      return _tds.IsEditing;
+      return _tds.IsTagEditing;
     }
   }
 
@@ -140,17 +140,17 @@ internal partial class TagsElement : RowPanel, IDisposable
 
   public void DestroyAutocompleteTimer()
   {
-    _tds?.DestroyAutocompleteTimer();
+    _tds?.Reflow();
   }
 
   public bool Focus()
   {
-    return _tds.TagComponent.Focus();
+    return _tds.TagEditor.Focus();
   }
 
   public void SelectAutocompleteItem(string text)
   {
-    _ms.InputAutocomplete(text);
+    _ms.SelectItem(text);
   }
 
   /// <summary>
@@ -161,10 +161,10 @@ internal partial class TagsElement : RowPanel, IDisposable
   {
     if (_tds != null)
     {
-      _tds.SearchFilterChanged -= TagsDisplayElement_SearchFilterChanged;
-      _tds.TagComponent.SizeChanged -= TagEditorInner_SizeChanged;
-      _tds.TagComponent.StylesChanged -= OnStylesChanged;
-      _tds.TagComponent.TextChanged -= TextBoxInner_TextChanged;
+      _tds.AutoCompleteRequested -= TagsDisplayElement_SearchFilterChanged;
+      _tds.TagEditor.SizeChanged -= TagEditorInner_SizeChanged;
+      _tds.TagEditor.StylesChanged -= OnStylesChanged;
+      _tds.TagEditor.TextChanged -= TextBoxInner_TextChanged;
       _tds.Dispose();
       _tds = null;
     }
@@ -173,7 +173,7 @@ internal partial class TagsElement : RowPanel, IDisposable
     {
       _ms.CollectionChanged -= OnCollectionChanged;
       _ms.PropertyChanged -= OnPropertyChanged;
-      _ms.NodeSelected -= OnNodeSelected;
+      _ms.ItemValueChanged -= OnNodeSelected;
     }
   }
 
@@ -181,7 +181,7 @@ internal partial class TagsElement : RowPanel, IDisposable
   {
     if (_tds != null)
     {
-      _tds.DestroyAutocompleteTimer();
+      _tds.Reflow();
     }
 
     // Input forwarding only works while the host control sits directly inside a C1MultiSelect;
@@ -276,17 +276,17 @@ internal partial class TagsElement : RowPanel, IDisposable
 
   public void FilterDataSource(string searchFilterText)
   {
-    _ms.FilterTags(searchFilterText);
+    _ms.DeselectItem(searchFilterText);
   }
 
   public void UpdateSearchText(string oldText, string newText)
   {
-    _ms.HighlightSearchText(oldText, newText);
+    _ms.ReplaceItem(oldText, newText);
   }
 
   public void SelectItems(string[] items)
   {
-    _ms.SelectItems(items);
+    _ms.SetSelectedItems(items);
   }
 
   /// <summary>
@@ -295,7 +295,7 @@ internal partial class TagsElement : RowPanel, IDisposable
   public void RightToLeftCHanged(RightToLeft rtl)
   {
     this.RightToLeft = rtl == System.Windows.Forms.RightToLeft.Yes;
-    _tds.TagComponent.Select();
+    _tds.TagEditor.Select();
   }
 
   protected override void LayoutChildren(Graphics g)
@@ -326,8 +326,8 @@ internal partial class TagsElement : RowPanel, IDisposable
     }
     else
     {
-      _tds.Width = _tds.TagComponent.Width;
-      _tds.Height = _tds.TagComponent.Height;
+      _tds.Width = _tds.TagEditor.Width;
+      _tds.Height = _tds.TagEditor.Height;
       _ddBtnHost.Height = _tds.Height;
     }
 
@@ -385,7 +385,7 @@ internal partial class TagsElement : RowPanel, IDisposable
     if (!(element is TagsElement))
       return base.UpdateStyle(style, element);
 
-    var displayElement = _tds.GetEditableDisplayElement();
+    var displayElement = _tds.GetElement();
     var theStyle = displayElement.Style;
     style.Border = MultiSelectStyles.TagEditor.Common.Border;
     style.BorderBrush = theStyle.BorderBrush;
@@ -423,14 +423,14 @@ internal partial class TagsElement : RowPanel, IDisposable
     this.Style.Corners = MultiSelectStyles.TagEditor.Common.Corners;
     this.Style.Padding = MultiSelectStyles.TagEditor.Common.Padding;
 
-    _ddBtnHost?.ReLayoutDDButtonHostElement();
+    _ddBtnHost?.ApplyDropDownStyle();
     
     if (_borderless)
     {
       SetBorderless();
     }
     // Marks dirty last so the repaint picks up every style set above.
-    _tds.ThemeChanged();
+    _tds.ClearStyleCorners();
     this.SetDirty(true);
   }
 
@@ -445,7 +445,7 @@ internal partial class TagsElement : RowPanel, IDisposable
     this.Style.Hot.Border = Thickness.Empty;
     this.Style.Disabled.Border = Thickness.Empty;
 
-    _ddBtnHost.SetBorderless();
+    _ddBtnHost.ClearBorders();
   }
 
   internal void UnsetBorderless()
@@ -455,7 +455,7 @@ internal partial class TagsElement : RowPanel, IDisposable
     this.Style.Hot.Border = MultiSelectStyles.TagEditor.Common.Hot.Border;
     this.Style.Disabled.Border = MultiSelectStyles.TagEditor.Common.Disabled.Border;
 
-    _ddBtnHost.UnsetBorderless();
+    _ddBtnHost.CopyBorders();
   }
 
   private void OnNodeSelected(object sender, C1CheckListEventArgs e)
@@ -463,35 +463,35 @@ internal partial class TagsElement : RowPanel, IDisposable
     // Only selections are forwarded; deselections are ignored here.
     if (e.Item.Selected)
     {
-      var idx = _ms.GetIndexByItem(e.Item);
+      var idx = _ms.IndexOfItem(e.Item);
       OnDataSelected(e.Item, idx);
     }
   }
 
   private void BindSelectedDisplayString(object binding, string displayMemberPath)
   {
-    _tds.TagComponent.BindingInfo.DisplayMemberPath = displayMemberPath;
-    _tds.TagComponent.BindingInfo.DataSource = binding;
+    _tds.TagEditor.BindingInfo.DisplayMemberPath = displayMemberPath;
+    _tds.TagEditor.BindingInfo.DataSource = binding;
   }
 
   private void OnDataAdded(C1CheckListItem item)
   {
-    _tds.AddItem(item);
+    _tds.AddTag(item);
   }
 
   private void OnDataRemoved(C1CheckListItem item)
   {
-    _tds.RemoveItem(item);
+    _tds.RemoveTag(item);
   }
 
   private void OnDataReset(C1CheckListItem[] items)
   {
-    _tds.ResetItems(items);
+    _tds.AddTags(items);
   }
 
   private void OnDataSelected(C1CheckListItem item, int index)
   {
-    _tds.SelectionChanged(item, index);      
+    _tds.SetTagValue(item, index);      
   }
 
   private void TagEditorInner_SizeChanged(object sender, EventArgs e)
@@ -517,7 +517,7 @@ internal partial class TagsElement : RowPanel, IDisposable
   #region Redirect properties change 
   private void SetDisplayMode(DisplayMode displayMode)
   {
-    _tds.SwitchDisplayMode(displayMode);
+    _tds.SetDisplayMode(displayMode);
   }
 
   private void SetHeaderFormat(string headerFormat)
@@ -575,7 +575,7 @@ internal partial class TagsElement : RowPanel, IDisposable
       case NotifyCollectionChangedAction.Reset:
         // Reset carries no item lists, so the whole tag set is rebuilt from the owner's current
         // checked items.
-        OnDataReset(_ms.CheckedItems);
+        OnDataReset(_ms.SelectedItemsArray);
         break;
     }
   }
@@ -626,6 +626,6 @@ internal partial class TagsElement : RowPanel, IDisposable
 
   private void TagsDisplayElement_SearchFilterChanged(object sender, TagCancelArgs e)
   {
-    _ms.OnSearchFilterChanged(e);
+    _ms.HandleAutoComplete(e);
   }
 }

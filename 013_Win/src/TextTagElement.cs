@@ -339,7 +339,7 @@ internal class TextTagElement : ControlHostElement, IDisposable
       }
       if (textBox != null)
       {
-        searchText = TagTextHelper.GetEditedTag(text, Separator, textBox.SelectionStart, textBox.SelectionLength);
+        searchText = StringSlicer.SubstringBetween(text, Separator, textBox.SelectionStart, textBox.SelectionLength);
       }
     }
 
@@ -354,7 +354,7 @@ internal class TextTagElement : ControlHostElement, IDisposable
     _isUpdatingText = true;
     var args = new TagCancelArgs(searchText);
     OnAutoCompleting(args);
-    var completedText = args.CompletedText;
+    var completedText = args.Text;
     if (textBox != null && !_isDeleting && !args.Cancel && !string.IsNullOrEmpty(completedText))
     {
       var start = textBox.SelectionStart;

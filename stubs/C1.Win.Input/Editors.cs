@@ -70,6 +70,15 @@ namespace C1.Win.Input
         }
     }
 
+    public enum InitialSelection { None, SelectAll }
+
+    public class DisplayFormatInfo
+    {
+        readonly C1TextBox _owner;
+        internal DisplayFormatInfo(C1TextBox owner) { _owner = owner; }
+        public bool EmptyAsNull { get => _owner.EmptyAsNull; set => _owner.EmptyAsNull = value; }
+    }
+
     public class C1TextBox : TextBox
     {
         object _value = DBNull.Value;
@@ -85,7 +94,17 @@ namespace C1.Win.Input
         public Type DataType { get; set; } = typeof(string);
         public bool EmptyAsNull { get; set; }
         public ErrorInfo ErrorInfo { get; } = new ErrorInfo();
-        public EditorStyles Styles { get; } = new EditorStyles();
+        public C1.Win.Input.Styles.TextBoxStyles Styles { get; } = new C1.Win.Input.Styles.TextBoxStyles();
+
+        /// <summary>Display format settings; EmptyAsNull is the box's own.</summary>
+        public DisplayFormatInfo DisplayFormat => _displayFormat ?? (_displayFormat = new DisplayFormatInfo(this));
+        DisplayFormatInfo _displayFormat;
+
+        /// <summary>What is selected when the box takes the focus (kept; the text box itself decides).</summary>
+        public InitialSelection InitialSelection { get; set; }
+
+        /// <summary>Whether Escape is a key for the box (kept; the text box itself decides).</summary>
+        public bool AcceptsEscape { get; set; } = true;
 
         /// <summary>The text as a DataType value (DBNull when empty and EmptyAsNull).</summary>
         public object Value
@@ -298,5 +317,14 @@ namespace C1.Win.Input
             var p = (Padding)Styles.Padding;
             if (Padding != p) Padding = p;
         }
+    }
+}
+
+namespace C1.Win.Input.Styles
+{
+    /// <summary>The text box styles, with the colours of the read-only state as well.</summary>
+    public class TextBoxStyles : EditorStyles
+    {
+        public StateColors Readonly { get; } = new StateColors();
     }
 }

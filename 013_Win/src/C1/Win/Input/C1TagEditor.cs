@@ -117,7 +117,7 @@ namespace C1.Win.Input
 		}
 		internal bool CanAddCurrentTag()
 		{
-			return this.IsTagAvailable(this.tagHost?.ActiveTextTag.g);
+			return this.IsTagAvailable(this.tagHost?.ActiveTextTag.EditText);
 		}
 		internal void NotifyTextChanged()
 		{
@@ -244,7 +244,7 @@ namespace C1.Win.Input
 			{
 				lock (C1TagEditor.licenseLock)
 				{
-					ProviderInfo.b(typeof(C1TagEditor), (object)this);
+					ProviderInfo.RequestLicense(typeof(C1TagEditor), (object)this);
 					C1TagEditor.licenseChecked = new bool?(true);
 				}
 			}
@@ -333,23 +333,23 @@ namespace C1.Win.Input
 			{
 				// Returns null while ThemeHolder is unset, and also when its style is not a
 				// TagEditorStyles.
-				return this.ThemeHolder?.a as TagEditorStyles;
+				return this.ThemeHolder?.CurrentStyle as TagEditorStyles;
 			}
 			set
 			{
-				this.ThemeHolder.a = value;
+				this.ThemeHolder.CurrentStyle = value;
 			}
 		}
 
 		internal bool ShouldSerializeStyles()
 		{
 			// Styles are serialized only when they differ from their defaults.
-			return !((BaseStyle)this.ThemeHolder.a).IsDefault;
+			return !((BaseStyle)this.ThemeHolder.CurrentStyle).IsDefault;
 		}
 
 		internal void ResetStyles()
 		{
-			((BaseStyle)this.ThemeHolder.a).Reset();
+			((BaseStyle)this.ThemeHolder.CurrentStyle).Reset();
 		}
 
 		[DesignerSerializationVisibility(DesignerSerializationVisibility.Visible)]
@@ -396,7 +396,7 @@ namespace C1.Win.Input
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public override void ResetBackColor()
 		{
-			((TagEditorStyles)this.ThemeHolder.a).Common.ResetBackColor();
+			((TagEditorStyles)this.ThemeHolder.CurrentStyle).Common.ResetBackColor();
 		}
 
 		/// <summary>
@@ -428,7 +428,7 @@ namespace C1.Win.Input
 
 		internal void ResetBorderColor()
 		{
-			((TagEditorStyles)this.ThemeHolder.a).Common.ResetBorderColor();
+			((TagEditorStyles)this.ThemeHolder.CurrentStyle).Common.ResetBorderColor();
 		}
 
 		/// <summary>

@@ -1,0 +1,13 @@
+using C1.Win.TreeView.Styles;
+
+/// <summary>
+/// Copies the colours of one check list item state onto another.
+/// </summary>
+internal static class Copiare
+{
+	public static void CopyTo(ItemStyle destination, ItemStyle source)
+	{
+		destination.BackColor = source.BackColor;
+		destination.ForeColor = source.ForeColor;
+	}
+}

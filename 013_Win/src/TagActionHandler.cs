@@ -1,0 +1,4 @@
+/// <summary>
+/// Handles a tag request (autocomplete) that the handler can complete, cancel or mark handled.
+/// </summary>
+internal delegate void TagActionHandler(object sender, TagCancelArgs e);
