@@ -114,6 +114,8 @@ internal class DropDownPopup :
       // With no parent the popup is a top-level window, so it can extend past the bounds of the
       // form.
       createParams.Parent = IntPtr.Zero;
+      // A popup window of its own (Mono keeps a parentless child window hidden).
+      createParams.Style = createParams.Style & ~0x40000000 | unchecked((int) 0x80000000);
       return createParams;
     }
   }
@@ -205,6 +207,15 @@ internal class DropDownPopup :
           e.Graphics.FillPath((Brush) solidBrush, outerGraphicsPath);
       }
     }
+  }
+
+  /// <summary>
+  /// Mono lacks Control.LogicalToDeviceUnits: the popup scales by the screen's DPI itself.
+  /// </summary>
+  private new int LogicalToDeviceUnits(int value)
+  {
+    using (Graphics graphics = this.CreateGraphics())
+      return (int) Math.Round(value * graphics.DpiX / 96f);
   }
 
   private static bool HasDropShadowSupport

@@ -358,6 +358,9 @@ namespace C1.Util.Win
                 ShowWithoutActivation(control);
             else
                 control.Visible = nCmdShow != 0;
+            // a window whose handle was made alone gets its child windows too, as a Win32 window has them
+            if (nCmdShow != 0)
+                control.CreateControl();
             return wasVisible;
         }
 

@@ -148,6 +148,9 @@ namespace C1.Win.Input
 		{
 			_themeProvider.ApplyTheme(theme);
 			_themeProvider.ApplyThemeToCheckLists(theme);
+			// The header's tag editor holds the tag styles; it stays without a border of its own.
+			_header.TagEditor.ThemeChanged(theme);
+			_header.TagEditor.BorderStyle = BorderStyle.None;
 			_header.OnThemeChanged();
 		}
 
@@ -213,6 +216,18 @@ namespace C1.Win.Input
 		internal void OnTagEditorTextChanged(EventArgs e) => OnTextChanged(e);
 
 		#endregion
+
+		/// <summary>The header's tag editor and drop-down button fill the header's height inside its border and padding.</summary>
+		protected override void OnLayout(LayoutEventArgs e)
+		{
+			base.OnLayout(e);
+			if (_header == null || _header.AutoSize)
+				return;
+			int height = Math.Max(1, ClientSize.Height - _header.Style.Border.Height - _header.Style.Padding.Height);
+			if (_header.TagEditor.Height != height)
+				_header.TagEditor.Height = height;
+			_header.DropDownButtonHostElement.Height = height;
+		}
 
 		private void OnBindingInfoPropertyChanged(object sender, PropertyChangedEventArgs e)
 		{
