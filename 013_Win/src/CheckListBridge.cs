@@ -299,6 +299,9 @@ internal class CheckListBridge : INotifyPropertyChanged, INotifyCollectionChange
         if (_helper != null)
         {
             _helper.SelectedItems.CollectionChanged -= OnCollectionChanged;
+            _helper.Items.CollectionChanged -= _list_CollectionChanged;
+            _helper.ItemValueChanged -= _list_ItemValueChanged;
+            _helperBK.SelectedItems.CollectionChanged -= Bk_SelectedItems_CollectionChanged;
         }
     }
 

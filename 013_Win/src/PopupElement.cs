@@ -4,7 +4,7 @@ using System.Drawing;
 using System.Windows.Forms;
 
 /// <summary>
-/// Drop-down button of a TagEditorElement whose look comes from the theme's DropDownButton style.
+/// Drop-down button of a TagsElement whose look comes from the theme's DropDownButton style.
 /// </summary>
 class PopupElement : ButtonElement
 {

@@ -77,7 +77,7 @@ internal class StringSlicer
         // caret at 2 gives "ab".
         if (startIndex == selectionStart)
         {
-            startIndex = source.LastIndexOf(separator, selectionStart > separator.Length 
+            startIndex = source.LastIndexOf(separator, selectionStart >= separator.Length 
                 ? selectionStart - separator.Length : selectionStart);
         }
 

@@ -11,7 +11,7 @@ using System.Windows.Forms;
 using System.Drawing.Drawing2D;
 
 /// <summary>
-/// Hosts a C1TagEditor and forwards its input and tag events to the parent TagEditorElement. Every
+/// Hosts a C1TagEditor and forwards its input and tag events to the parent TagsElement. Every
 /// forward is a no-op while unparented.
 /// </summary>
 class TagEditorHost : ControlHostElement, IDisposable
