@@ -29,7 +29,7 @@ namespace Example
             var grid = new DataGridView { Location = new Point(20, 150), Size = new Size(360, 150), DataSource = table };
 
             var names = new List<string> { "Ann", "Bob", "Cid", "Dora", "Eve", "Finn", "Gus" };
-            var multi = new C1MultiSelect { Location = new Point(420, 40), Width = 300, ShowSelectAll = true, MaxHeaderItems = 3, Placeholder = "Pick names" };
+            var multi = new C1MultiSelect { Location = new Point(420, 40), Width = 300, ShowSelectAll = true, MaxHeaderItems = 3, Placeholder = "Pick names", AutoCompleteMode = AutoCompleteMode.SuggestAppend };
             multi.BindingInfo.DataSource = names;
 
             var properties = new PropertyGrid { Location = new Point(420, 110), Size = new Size(300, 420), SelectedObject = tags };

@@ -36,6 +36,7 @@ namespace C1.Win.Input
 			_popup = new DropDownPopup(this);
 			_suggestPopup = new DropDownPopup(this);
 			_bridge = new CheckListBridge(_popup.List, _suggestPopup.List);
+			_bridge.AutoComplete += OnAutoComplete;
 			_themeProvider = new MultiSelectThemeProvider(this);
 			_themeProvider.SetCheckLists(_popup.List, _suggestPopup.List);
 			// The tags element builds the tag editor, whose constructor asks for the licence.
@@ -51,6 +52,7 @@ namespace C1.Win.Input
 			if (disposing)
 			{
 				BindingInfo.PropertyChanged -= OnBindingInfoPropertyChanged;
+				_bridge.AutoComplete -= OnAutoComplete;
 				_popup.HidePopup();
 				_header.Dispose();
 				_bridge.Dispose();
@@ -227,6 +229,19 @@ namespace C1.Win.Input
 			if (_header.TagEditor.Height != height)
 				_header.TagEditor.Height = height;
 			_header.DropDownButtonHostElement.Height = height;
+		}
+
+		/// <summary>
+		/// In the Suggest modes the unchecked items matching the typed text show in a list of their
+		/// own (checking one there checks it in the drop-down); no match or no text hides it.
+		/// </summary>
+		private void OnAutoComplete(object sender, TagCancelArgs e)
+		{
+			bool suggest = AutoCompleteMode == AutoCompleteMode.Suggest || AutoCompleteMode == AutoCompleteMode.SuggestAppend;
+			if (suggest && !e.Cancel && !string.IsNullOrEmpty(e.SearchText) && !DroppedDown)
+				_suggestPopup.ShowPopup();
+			else
+				_suggestPopup.HidePopup();
 		}
 
 		private void OnBindingInfoPropertyChanged(object sender, PropertyChangedEventArgs e)
