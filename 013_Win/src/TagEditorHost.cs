@@ -151,7 +151,7 @@ class TagEditorHost : ControlHostElement, IDisposable
 		TagsElement parent = this.myParent;
 		if (parent != null)
 		{
-			parent.InputMouseUp(e);
+			parent.InputMouseDown(e);
 		}
 	}
 
@@ -160,7 +160,7 @@ class TagEditorHost : ControlHostElement, IDisposable
 		TagsElement parent = this.myParent;
 		if (parent != null)
 		{
-			parent.InputMouseDown(e);
+			parent.InputMouseUp(e);
 		}
 	}
 
@@ -178,7 +178,7 @@ class TagEditorHost : ControlHostElement, IDisposable
 		TagsElement parent = this.myParent;
 		if (parent != null)
 		{
-			parent.InputMouseEnter(e);
+			parent.InputMouseMove(e);
 		}
 	}
 
@@ -187,7 +187,7 @@ class TagEditorHost : ControlHostElement, IDisposable
 		TagsElement parent = this.myParent;
 		if (parent != null)
 		{
-			parent.InputMouseMove(e);
+			parent.InputMouseEnter(e);
 		}
 	}
 

@@ -205,15 +205,17 @@ namespace C1.Win.Input
 			}
 		}
 
-		// The header's tag editor hands its input on here, raised as this control's own.
+		// The header's tag editor hands its input on here through the tags element; each is raised as
+		// the event of this control that the tag editor raised (Click, MouseClick, DoubleClick,
+		// MouseDoubleClick, MouseEnter, MouseHover, MouseLeave, KeyDown in this order).
 		internal void HeaderEditCompostitionStart(EventArgs e) => OnClick(e);
+		internal void HeaderEditOnMouseDown(MouseEventArgs e) => OnMouseClick(e);
 		internal void HeaderEditOnTextChanged(EventArgs e) => OnDoubleClick(e);
-		internal void HeaderEditOnKeyDown(KeyEventArgs e) => OnKeyDown(e);
-		internal void HeaderEditOnMouseDown(MouseEventArgs e) => OnMouseDown(e);
-		internal void HeaderEditOnMouseUp(MouseEventArgs e) => OnMouseUp(e);
-		internal void HeaderEditOnMouseMove(EventArgs e) => OnMouseHover(e);
-		internal void HeaderEditOnMouseEnter(EventArgs e) => OnMouseEnter(e);
+		internal void HeaderEditOnMouseUp(MouseEventArgs e) => OnMouseDoubleClick(e);
+		internal void HeaderEditOnMouseMove(EventArgs e) => OnMouseEnter(e);
+		internal void HeaderEditOnMouseEnter(EventArgs e) => OnMouseHover(e);
 		internal void HeaderEditOnMouseLeave(EventArgs e) => OnMouseLeave(e);
+		internal void HeaderEditOnKeyDown(KeyEventArgs e) => OnKeyDown(e);
 
 		internal void OnTagEditorTextChanged(EventArgs e) => OnTextChanged(e);
 
