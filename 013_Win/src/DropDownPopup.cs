@@ -382,10 +382,10 @@ internal class DropDownPopup :
         if (dropDownButton != null && form != null)
         {
           Rectangle bounds = ((Element) dropDownButton).Bounds;
-          // Button bounds are relative to the owner, so they are shifted into the form's client
+          // Button bounds are relative to the owner, so they are shifted into its parent's client
           // coordinates before the hit test.
           bounds.Offset(((Control) this._owner).Location);
-          flag = bounds.Contains(((Control) form).PointToClient(mousePosition));
+          flag = bounds.Contains(((Control) this._owner).Parent.PointToClient(mousePosition));
         }
         if (!this.Bounds.Contains(mousePosition) && !flag)
           this.HidePopup();
