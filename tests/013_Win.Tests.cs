@@ -34,7 +34,7 @@ namespace Part013
         {
             TagModel = new TagModel(Model);
             Host = new TagHost(TagModel, Theme);
-            View = new XView { Element = Host, Size = new Size(400, 40) };
+            View = new XView { Element = Host, Size = new Size(400, 40), Dock = DockStyle.Fill };
             foreach (var t in tags)
                 Model.Tags.Add(t);
             Host.Layout();
