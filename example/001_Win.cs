@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using System.Data;
+using System.Drawing;
 using System.Windows.Forms;
 using C1.Win.FlexGrid;
 
@@ -8,7 +10,7 @@ namespace Example
     {
         // Part 001: a grid bound to a table with repeated countries, cities and products, and the
         // group panel above it (drag a column header onto the panel to group by that column; at most
-        // two groups, grouped columns hidden).
+        // two groups, grouped columns hidden). "Dark theme" applies a theme to the panel.
         static Control Part001()
         {
             var table = new DataTable();
@@ -27,12 +29,33 @@ namespace Example
             var host = new Panel();
             var grid = new C1FlexGrid { DataSource = table, Dock = DockStyle.Fill };
             var panel = new C1FlexGridGroupPanel { Dock = DockStyle.Top, Height = 60 };
+            var dark = new CheckBox { Text = "Dark theme", Appearance = Appearance.Button, Dock = DockStyle.Top };
+            dark.CheckedChanged += (s, e) => panel.ThemeChanged(dark.Checked ? new GroupPanelSampleTheme() : null);
             host.Controls.Add(grid);
             host.Controls.Add(panel);
+            host.Controls.Add(dark);
             panel.FlexGrid = grid;
             panel.MaxGroups = 2;
             panel.HideGroupedColumns = true;
             return host;
+        }
+
+        // A theme object as a theme library gives it: colours and backgrounds read by name.
+        class GroupPanelSampleTheme
+        {
+            const string Path = @"C1FlexGrid\C1FlexGridGroupPanel\";
+            readonly Dictionary<string, object> _values = new Dictionary<string, object>
+            {
+                { Path + @"Common\Background", "ThemeSolidBrush #FF2D2D30" },
+                { Path + @"Common\ForeColor", Color.Gainsboro },
+                { Path + @"Group\Background", "ThemeTwoColorLinearBrush True 90 #FF3E3E42 #FF1E1E1E \"\"" },
+                { Path + @"Group\ForeColor", Color.White },
+                { Path + @"Group\BorderColor", Color.Orange },
+            };
+
+            public bool HasValue(string path) => _values.ContainsKey(path);
+            public Color GetColor(string path) => (Color)_values[path];
+            public string GetBackgroundBrushStr(string path) => _values.TryGetValue(path, out object v) ? (string)v : null;
         }
     }
 }

@@ -105,6 +105,7 @@ namespace Part001
             {
                 [@"C1FlexGrid\C1FlexGridGroupPanel\Common\ForeColor"] = Color.Green,
                 [@"C1FlexGrid\C1FlexGridGroupPanel\ClearButton\Corners"] = 3,
+                [@"C1FlexGrid\C1FlexGridGroupPanel\Group\Background"] = "ThemeSolidBrush Navy",
             };
             var changed = new List<string>();
             theme.PropertyChanged2 += (s, e) => changed.Add(e.PropertyName);
@@ -114,6 +115,7 @@ namespace Part001
             var styles = (GroupPanelStyles)theme.ActiveTheme;
             Assert.Equal(Color.Green, styles.Common.ForeColor);
             Assert.Equal(3, styles.ClearButton.Corners);
+            Assert.Equal(Color.Navy, styles.Group.BackColor);
             Assert.Contains("GroupPanelStyles", changed);
         }
 

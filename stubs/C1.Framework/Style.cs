@@ -125,7 +125,16 @@ namespace C1.Framework
 
         public Color BackColor
         {
-            get => Get("BackColor", Color.Empty);
+            // A background brush provider, once there, holds the colour (its first colour for a gradient).
+            get
+            {
+                for (Style s = this; s != null; s = s._parent)
+                {
+                    if (s._values.TryGetValue("BackBrushProvider", out object p) && p is BackgroundBrushProvider b) return b.BackColor;
+                    if (s._values.TryGetValue("BackColor", out object c)) return (Color)c;
+                }
+                return Color.Empty;
+            }
             set
             {
                 // A plain colour replaces a brush provider set before.
@@ -159,11 +168,12 @@ namespace C1.Framework
         {
             get
             {
-                var p = Get<IBrushProvider>("BackBrushProvider", null) as BackgroundBrushProvider;
-                if (p == null && !HasValue("BackBrushProvider"))
+                // The style's own provider: a state style filling it in place leaves its parent's alone.
+                _values.TryGetValue("BackBrushProvider", out object own);
+                var p = own as BackgroundBrushProvider;
+                if (own == null)
                 {
-                    p = new BackgroundBrushProvider();
-                    if (_values.TryGetValue("BackColor", out object c)) p.BackColor = (Color)c;
+                    p = new BackgroundBrushProvider { BackColor = BackColor };
                     _values["BackBrushProvider"] = p;
                 }
                 return p;
