@@ -48,7 +48,7 @@ namespace Example
             {
                 { Path + @"Common\Background", "ThemeSolidBrush #FF2D2D30" },
                 { Path + @"Common\ForeColor", Color.Gainsboro },
-                { Path + @"Group\Background", "ThemeTwoColorLinearBrush True 90 #FF3E3E42 #FF1E1E1E \"\"" },
+                { Path + @"Group\Background", "ThemeSolidBrush #FF3E3E42" },
                 { Path + @"Group\ForeColor", Color.White },
                 { Path + @"Group\BorderColor", Color.Orange },
             };
