@@ -32,7 +32,7 @@ namespace C1.Win.FlexGrid
             {
                 lock (_BrandingLock)
                 {
-                    ProviderInfo.RequireLicense(typeof(C1FlexGridRowDetail), this);
+                    ProviderInfo.RequestLicense(typeof(C1FlexGridRowDetail), this);
                     _C1Brand = true;
                 }
             }

@@ -42,7 +42,7 @@ namespace C1.Win.FlexGrid
             {
                 lock (_BrandingLock)
                 {
-                    ProviderInfo.RequireLicense(typeof(C1InputPanelRowDetail), this);
+                    ProviderInfo.RequestLicense(typeof(C1InputPanelRowDetail), this);
                     _C1Brand = true;
                 }
             }
