@@ -2,13 +2,14 @@ using System;
 using System.Windows.Forms;
 using C1.Schedule;
 using C1.Win.Schedule;
+using C1.Win.Schedule.UI;
 
 namespace Example
 {
     partial class MainForm
     {
         // Part 020: a schedule with appointments over this week, a few resources, categories and
-        // contacts, and a calendar linked to it
+        // contacts, and a calendar linked to it; "Default theme" switches both from the System theme
         static Control Part020()
         {
             var schedule = new C1Schedule { Dock = DockStyle.Fill };     // shown in the week view
@@ -49,7 +50,14 @@ namespace Example
             panel.Controls.Add(schedule);
             panel.Controls.Add(new Splitter { Dock = DockStyle.Left });
             var left = new Panel { Dock = DockStyle.Left, Width = 230 };
+            var theme = new CheckBox { Text = "Default theme", Appearance = Appearance.Button, Dock = DockStyle.Bottom };
+            theme.CheckedChanged += (s, e) =>
+            {
+                schedule.Theme = ScheduleTheme.GetTheme(theme.Checked ? VisualStyle.Default : VisualStyle.System);
+                calendar.Theme = theme.Checked ? CalendarTheme.Default : CalendarTheme.System;
+            };
             left.Controls.Add(calendar);
+            left.Controls.Add(theme);
             panel.Controls.Add(left);
             return panel;
         }
