@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
 using C1.Framework;
@@ -9,7 +10,7 @@ namespace Example
     {
         // Part 007: four accordions, one per expand direction (Down, Up, Left, Right), each with
         // pages holding ordinary controls; the first shows close buttons, the second allows many
-        // pages open and all closed.
+        // pages open and all closed. "Dark theme" applies a theme to all four.
         static Control Part007()
         {
             var grid = new TableLayoutPanel { ColumnCount = 2, RowCount = 2 };
@@ -33,7 +34,36 @@ namespace Example
                 }
                 grid.Controls.Add(accordion);
             }
-            return grid;
+            var dark = new CheckBox { Text = "Dark theme", Appearance = Appearance.Button, Dock = DockStyle.Top };
+            dark.CheckedChanged += (s, e) =>
+            {
+                foreach (C1Accordion accordion in grid.Controls)
+                    accordion.ThemeChanged(dark.Checked ? new AccordionSampleTheme() : null);
+            };
+            var host = new Panel();
+            grid.Dock = DockStyle.Fill;
+            host.Controls.Add(grid);
+            host.Controls.Add(dark);
+            return host;
+        }
+
+        // A theme object as a theme library gives it: colours read by name.
+        class AccordionSampleTheme
+        {
+            readonly Dictionary<string, Color> _colors = new Dictionary<string, Color>
+            {
+                { @"C1Accordion\Common\Default\BackColor", Color.FromArgb(45, 45, 48) },
+                { @"C1Accordion\Pages\Default\BackColor", Color.FromArgb(45, 45, 48) },
+                { @"C1Accordion\Pages\Header\Default\BackColor", Color.FromArgb(62, 62, 66) },
+                { @"C1Accordion\Pages\Header\Default\ForeColor", Color.Gainsboro },
+                { @"C1Accordion\Pages\Header\Hot\BackColor", Color.FromArgb(80, 80, 86) },
+                { @"C1Accordion\Pages\Header\Hot\ForeColor", Color.White },
+                { @"C1Accordion\ActivePage\Header\Default\BackColor", Color.FromArgb(0, 122, 204) },
+                { @"C1Accordion\ActivePage\Header\Default\ForeColor", Color.White },
+            };
+
+            public bool HasValue(string path) => _colors.ContainsKey(path);
+            public Color GetColor(string path) => _colors[path];
         }
 
         static C1Icon Swatch(int seed)
