@@ -14,10 +14,8 @@ internal static partial class PrintHelpers
     internal static PrintDocument CreatePrintDocument(PageSettings pageSettings, PrinterSettings printerSettings)
     {
         PrintDocument doc = new PrintDocument();
-        // DEVNAMES is set before DEVMODE, so the printer is chosen first and its mode is then
-        // applied to it.
-        doc.PrinterSettings.SetHdevnames(printerSettings.GetHdevnames());
-        doc.PrinterSettings.SetHdevmode(printerSettings.GetHdevmode());
+        // The printer and its mode are copied (Mono has no DEVNAMES/DEVMODE handles).
+        doc.PrinterSettings = (PrinterSettings)printerSettings.Clone();
 
         doc.DefaultPageSettings.Color = pageSettings.Color;
         doc.DefaultPageSettings.Landscape = pageSettings.Landscape;

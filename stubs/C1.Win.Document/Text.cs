@@ -466,8 +466,9 @@ namespace C1.Win.Document
                 doc.DocumentName = o.PrintJobName ?? DocumentSource.DocumentName ?? string.Empty;
                 doc.PrintPage += (s, e) =>
                 {
-                    // Page units (1/96 in) to the printer's hundredths of an inch.
-                    using (var dc = new DeviceContext(e.Graphics) { Transform = Matrix3x2.Scale(100f / 96f) })
+                    // Page units (1/96 in) to points, which the printer's graphics scale on any platform.
+                    e.Graphics.PageUnit = GraphicsUnit.Point;
+                    using (var dc = new DeviceContext(e.Graphics) { Transform = Matrix3x2.Scale(72f / 96f) })
                         DocumentSource.GetPage(page).Draw(new C1DXGraphics(dc, null, null, null, null) { Printing = true }, new Interop.Point(), null, null, DrawAttrs.Default);
                     e.HasMorePages = ++page <= last;
                 };
