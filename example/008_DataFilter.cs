@@ -1,7 +1,9 @@
 using System;
+using System.Drawing;
 using System.Windows.Forms;
 using C1.DataCollection;
 using C1.Win.DataFilter;
+using C1.Win.DataFilter.Styles;
 
 namespace Example
 {
@@ -9,7 +11,8 @@ namespace Example
     {
         // Part 008: a grid of people (name, age, city, birth date, active) over a data collection;
         // a data filter on the left (a section per property, filtering as it changes) and a filter
-        // editor above the grid (its Apply button filters by the editor's conditions).
+        // editor above the grid (its Apply button filters by the editor's conditions; its Blue theme
+        // button sets theme values of both controls, and unpressed takes their built-in theme back).
         static Control Part008()
         {
             var people = new C1FilterDataCollection<Person>(new[]
@@ -33,9 +36,27 @@ namespace Example
             var filterEditor = new C1FilterEditor { Dock = DockStyle.Fill, DataSource = people };
             var apply = new Button { Text = "Apply", Dock = DockStyle.Right, Width = 80 };
             apply.Click += async (s, e) => await filterEditor.ApplyFilterAsync();
+            var blue = new CheckBox { Text = "Blue theme", Appearance = Appearance.Button, Dock = DockStyle.Right, Width = 90 };
+            blue.CheckedChanged += (s, e) =>
+            {
+                DataFilterTheme f = dataFilter.Styles;
+                FilterEditorTheme t = filterEditor.Styles;
+                f.Copy(f.ThemeProvider.DefaultTheme);
+                t.Copy(t.ThemeProvider.DefaultTheme);
+                if (!blue.Checked)
+                    return;
+                f.Common.BackColor = f.Filter.BackColor = f.CheckBox.BackColor = f.Header.BackColor = Color.AliceBlue;
+                f.FilterCaption.BackColor = Color.SteelBlue;
+                f.FilterCaption.ForeColor = Color.White;
+                f.Filter.ForeColor = f.CheckBox.ForeColor = f.Editor.ForeColor = Color.Navy;
+                t.Common.BackColor = Color.AliceBlue;
+                t.CombinationNode.BackColor = Color.LightSteelBlue;
+                t.Editor.ForeColor = Color.Navy;
+            };
             var top = new Panel { Dock = DockStyle.Top, Height = 170 };
             top.Controls.Add(filterEditor);
             top.Controls.Add(apply);
+            top.Controls.Add(blue);
 
             var page = new Panel();
             page.Controls.Add(grid);

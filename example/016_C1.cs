@@ -12,6 +12,7 @@ namespace Example
     {
         // Part 016: a map of a few cities (points), routes (lines) and regions (polygons), some read
         // from a GeoRSS feed, with a legend, the distance scale and the pan and zoom tools; no tiles.
+        // The buttons above save the map as a bitmap (GetBitmap) and apply a dark theme (ThemeChanged).
         static Control Part016()
         {
             var map = new C1Map { Size = new Size(1000, 650), BackColor = Color.FromArgb(220, 235, 245) };
@@ -47,7 +48,25 @@ namespace Example
             map.CalculateAutoZoomCenter(out double zoom, out C1.Win.Interop.Point center);
             map.Viewport.Zoom = zoom;
             map.Viewport.Center = center;
-            return map;
+
+            var bar = new FlowLayoutPanel { Dock = DockStyle.Top, Height = 30 };
+            var save = new Button { Text = "Save bitmap...", AutoSize = true };
+            save.Click += (s, e) =>
+            {
+                using (var dialog = new SaveFileDialog { Filter = "PNG images|*.png", FileName = "map.png" })
+                    if (dialog.ShowDialog(map) == DialogResult.OK)
+                        using (Image image = map.GetBitmap(false))
+                            image.Save(dialog.FileName, System.Drawing.Imaging.ImageFormat.Png);
+            };
+            var dark = new CheckBox { Text = "Dark theme", AutoSize = true, Appearance = Appearance.Button };
+            dark.CheckedChanged += (s, e) => map.ThemeChanged(dark.Checked ? new Map016.Theme() : null);
+            bar.Controls.Add(save);
+            bar.Controls.Add(dark);
+            map.Dock = DockStyle.Fill;
+            var page = new Panel();
+            page.Controls.Add(map);
+            page.Controls.Add(bar);
+            return page;
         }
 
         // Sample items of the part 016 tab.
@@ -90,6 +109,33 @@ namespace Example
                 var item = new MapLegendItem { Label = label };
                 item.Style.BackColor = color;
                 return item;
+            }
+
+            // A theme: any object answering HasValue/GetColor/GetFont by key, as the theme library's are.
+            internal class Theme
+            {
+                readonly Dictionary<string, Color> colors = new Dictionary<string, Color>
+                {
+                    { @"C1Map\Pan\Style\BackColor", Color.FromArgb(62, 62, 66) },
+                    { @"C1Map\Pan\Style\BackColor2", Color.FromArgb(30, 30, 30) },
+                    { @"C1Map\Pan\Marker\BackColor", Color.FromArgb(0, 122, 204) },
+                    { @"C1Map\Pan\Marker\BackColor2", Color.FromArgb(0, 90, 158) },
+                    { @"C1Map\Zoom\Button\BackColor", Color.FromArgb(62, 62, 66) },
+                    { @"C1Map\Zoom\Button\BackColor2", Color.FromArgb(30, 30, 30) },
+                    { @"C1Map\Zoom\Button\ForeColor", Color.White },
+                    { @"C1Map\Zoom\Track\BackColor", Color.FromArgb(30, 30, 30) },
+                    { @"C1Map\Zoom\Track\BackColor2", Color.FromArgb(62, 62, 66) },
+                    { @"C1Map\Zoom\Thumb\BackColor", Color.FromArgb(0, 122, 204) },
+                    { @"C1Map\Zoom\Thumb\BackColor2", Color.FromArgb(0, 90, 158) },
+                    { @"C1Map\Scale\Bar\LineColor", Color.FromArgb(0, 90, 158) },
+                    { @"C1Map\Scale\Bar\TextColor", Color.FromArgb(0, 90, 158) },
+                };
+
+                public bool HasValue(string path) => colors.ContainsKey(path);
+
+                public Color GetColor(string path) => colors[path];
+
+                public Font GetFont(string path, Font defaultValue) => defaultValue;
             }
         }
     }

@@ -1,5 +1,6 @@
 using System.Drawing;
 using System.Windows.Forms;
+using System.Xml;
 using C1.Win.Ribbon;
 
 namespace Example
@@ -10,7 +11,8 @@ namespace Example
         // and a row limit, a gallery of colour swatches with row up/down repeat buttons and a drop-down
         // with filter box and resize grip, a label) and an application menu of recent files with key
         // tips; the maximized document's minimize/restore/close buttons sit right of the tab. Alt
-        // shows the key tips. The line at the bottom names the last item clicked.
+        // shows the key tips. The line at the bottom names the last item clicked; the buttons above it
+        // save the group's items as XML and load them back (the swatch images are not in the XML).
         static Control Part018()
         {
             var window = new Form { TopLevel = false, IsMdiContainer = true, FormBorderStyle = FormBorderStyle.None };
@@ -65,6 +67,44 @@ namespace Example
                 ribbon.ApplicationMenu.Items.Add(entry);
             }
 
+            var xml = new FlowLayoutPanel { Dock = DockStyle.Bottom, Height = 30 };
+            var save = new Button { Text = "Save XML...", AutoSize = true };
+            save.Click += (s, e) =>
+            {
+                using (var dialog = new SaveFileDialog { Filter = "XML files|*.xml", FileName = "ribbon.xml" })
+                    if (dialog.ShowDialog() == DialogResult.OK)
+                        using (var writer = XmlWriter.Create(dialog.FileName, new XmlWriterSettings { Indent = true }))
+                        {
+                            writer.WriteStartElement("items");
+                            foreach (RibbonItem item in group.Items)
+                                item.Save(writer);
+                            writer.WriteEndElement();
+                        }
+            };
+            var load = new Button { Text = "Load XML...", AutoSize = true };
+            load.Click += (s, e) =>
+            {
+                using (var dialog = new OpenFileDialog { Filter = "XML files|*.xml" })
+                    if (dialog.ShowDialog() == DialogResult.OK)
+                    {
+                        var doc = new XmlDocument();
+                        doc.Load(dialog.FileName);
+                        var reader = new ItemReader018(show);
+                        group.Items.ClearAndDisposeItems();
+                        foreach (XmlNode node in doc.DocumentElement.ChildNodes)
+                            if (node.NodeType == XmlNodeType.Element)
+                            {
+                                RibbonItem item = RibbonItem.Create(node, reader);
+                                group.Items.Add(item);
+                                item.Load(node, reader);
+                            }
+                        show("Loaded " + group.Items.Count + " items");
+                    }
+            };
+            xml.Controls.Add(save);
+            xml.Controls.Add(load);
+
+            window.Controls.Add(xml);
             window.Controls.Add(status);
             window.Controls.Add(ribbon);
             window.Visible = true;
@@ -74,6 +114,22 @@ namespace Example
             document.Show();
             document.WindowState = FormWindowState.Maximized;
             return window;
+        }
+
+        // Hooks the items read from XML to the status line, as the tab's own items are.
+        class ItemReader018 : ISupportDeserialization
+        {
+            readonly System.Action<string> _show;
+
+            public ItemReader018(System.Action<string> show) => _show = show;
+
+            public void RaiseItemDeserialized(ItemDeserializedEventArgs e)
+            {
+                if (e.Item is RibbonButton button)
+                    button.Click += (s, a) => _show("Clicked " + button.Text.Replace("&", ""));
+                else if (e.Item is RibbonGalleryItem item)
+                    item.Click += (s, a) => _show("Picked " + item.Text);
+            }
         }
     }
 }

@@ -3,10 +3,17 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Data;
 using System.Drawing;
+using System.Globalization;
+using System.IO;
 using System.Linq;
+using System.Resources;
 using System.Windows.Forms;
+using System.Xml;
+using System.Xml.Serialization;
 using C1.Win.CoditionalFormatting;
 using C1.Win.RulesManager;
+using C1.Win.RulesManager.Model;
+using C1.Win.RulesManager.Styles;
 using Rule = C1.Win.RulesManager.Rule;
 
 namespace Example
@@ -15,7 +22,8 @@ namespace Example
     {
         // Part 019: a grid of products (numbers and text) that formats its cells through the rules of
         // a rules manager beside it; the rules manager lists the rules, adds, edits, reorders,
-        // enables and removes them.
+        // enables and removes them. The buttons above save the rules as XML and load them back, restyle
+        // the rules manager through its Styles, and show it anew with German texts (Strings.ResourceManager).
         static Control Part019()
         {
             var table = new DataTable("Products");
@@ -36,9 +44,84 @@ namespace Example
             rules.Attach(grid);
 
             var page = new Panel();
+            var bar = new FlowLayoutPanel { Dock = DockStyle.Top, Height = 30 };
+            var serializer = new XmlSerializer(typeof(Rule[]));
+            var save = new Button { Text = "Save rules...", AutoSize = true };
+            save.Click += (s, e) =>
+            {
+                using (var dialog = new SaveFileDialog { Filter = "XML files|*.xml", FileName = "rules.xml" })
+                    if (dialog.ShowDialog(page) == DialogResult.OK)
+                        using (var stream = File.Create(dialog.FileName))
+                            serializer.Serialize(stream, rules.Rules.Cast<Rule>().ToArray());
+            };
+            var load = new Button { Text = "Load rules...", AutoSize = true };
+            load.Click += (s, e) =>
+            {
+                // one rule at a time: a rule's ReadXml leaves its end element to the caller
+                using (var dialog = new OpenFileDialog { Filter = "XML files|*.xml" })
+                    if (dialog.ShowDialog(page) == DialogResult.OK)
+                    {
+                        var doc = new XmlDocument();
+                        doc.Load(dialog.FileName);
+                        var one = new XmlSerializer(typeof(Rule));
+                        var loaded = doc.DocumentElement.ChildNodes.OfType<XmlElement>().Select(n => (IRule)one.Deserialize(new StringReader(n.OuterXml))).ToList();
+                        rules.Rules.Clear();
+                        rules.Rules.AddRange(loaded);
+                    }
+            };
+            var restyle = new CheckBox { Text = "Restyle", AutoSize = true, Appearance = Appearance.Button };
+            restyle.CheckedChanged += (s, e) =>
+            {
+                RulesManagerStyles styles = rules.Styles;
+                styles.Copy(styles.ThemeProvider.DefaultTheme);
+                if (restyle.Checked)
+                {
+                    styles.Rules.Default.BackColor = Color.LightYellow;
+                    styles.Rules.Hot.BackColor = Color.Orange;
+                    styles.Common.LineColor = styles.Rules.Default.BorderColor = Color.DarkOrange;
+                }
+            };
+            var german = new CheckBox { Text = "German texts", AutoSize = true, Appearance = Appearance.Button };
+            german.CheckedChanged += (s, e) =>
+            {
+                C1.Win.RulesManager.Localization.Strings.ResourceManager = german.Checked ? new GermanTexts019() : null;
+                var fresh = new C1RulesManager { Dock = DockStyle.Right, Width = 420 };
+                fresh.Rules.AddRange(rules.Rules.Select(r => (IRule)r.Clone()).ToList());
+                rules.Detach(grid);
+                rules.Dispose();
+                rules = fresh;
+                page.Controls.Add(rules);
+                page.Controls.SetChildIndex(rules, 1);
+                rules.Attach(grid);
+                restyle.Checked = false;
+            };
+            bar.Controls.AddRange(new Control[] { save, load, restyle, german });
             page.Controls.Add(grid);
             page.Controls.Add(rules);
+            page.Controls.Add(bar);
             return page;
+        }
+
+        // A few German texts of the rules manager, by the keys of its Strings.
+        class GermanTexts019 : ResourceManager
+        {
+            readonly Dictionary<string, string> _texts = new Dictionary<string, string>
+            {
+                ["Rules"] = "Regeln der bedingten Formatierung",
+                ["AddRule"] = "+ Regel hinzufügen",
+                ["AppliesTo"] = "Gilt für Bereich",
+                ["FormattingRules"] = "Formatierungsregeln",
+                ["FormattingCondition"] = "Formatierungsbedingung",
+                ["Cancel"] = "Abbrechen",
+                ["Apply"] = "Übernehmen",
+                ["Format"] = "Format",
+                ["RuleName"] = "Regelname",
+                ["SolidColor"] = "Einfarbig",
+                ["Gradient"] = "Farbverlauf",
+                ["StopIfTrue"] = "Anhalten, wenn wahr",
+            };
+
+            public override string GetString(string name, CultureInfo culture) => _texts.TryGetValue(name, out string text) ? text : null;
         }
 
         // A grid over a table whose cells take the style the rules give them.

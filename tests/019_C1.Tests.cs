@@ -382,6 +382,16 @@ public class RulesManagerTests
     }
 
     [Fact]
+    public void Styles_AppliedAgainATitleKeepsItsSizeOverTheInheritedFont()
+    {
+        var styles = (RulesManagerStyles)new IThemeSource(new Control()).CurrentTheme;
+        var title = new TitleElement("Rules", 2);
+        title.ApplyStyles(styles);
+        title.ApplyStyles(styles);
+        Assert.Equal(Control.DefaultFont.Size + 2, title.Style.Font.Size);
+    }
+
+    [Fact]
     public void Strings_TextsComeFromTheResourcesAHostSets()
     {
         try

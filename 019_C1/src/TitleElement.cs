@@ -62,6 +62,8 @@ internal class TitleElement : StyledTextElement
                 _ownBorderFont.Dispose();
             }
 
+            // the inherited font, not the one derived last time
+            Style.Font = null;
             Font font = Element.GetFont(this);
 
             Style.Font = _ownBorderFont = new Font(font.FontFamily, font.Size + FontSizeOffset);
