@@ -12,7 +12,6 @@ using System.Xml;
 using System.Xml.Serialization;
 using C1.Win.CoditionalFormatting;
 using C1.Win.RulesManager;
-using C1.Win.RulesManager.Model;
 using C1.Win.RulesManager.Styles;
 using Rule = C1.Win.RulesManager.Rule;
 
