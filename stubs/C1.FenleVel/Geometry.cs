@@ -40,6 +40,11 @@ namespace C1.FenleVel
         {
             return new PointD(p.X, p.Y);
         }
+
+        public static explicit operator PointD(PointF p)
+        {
+            return new PointD(p.X, p.Y);
+        }
     }
 
     public struct SizeD

@@ -394,6 +394,9 @@ namespace C1.FenleVel
         public AreaCollection Areas { get { return _areas; } }
 
         public C1HyperlinkStateEnum State { get; set; }
+
+        /// <summary>The status-bar text of the hyperlink.</summary>
+        public string StatusText { get { return _hyperlink == null ? null : _hyperlink.StatusText; } }
     }
 
     public class C1HyperlinkInfoCollection : Collection<C1HyperlinkInfo>

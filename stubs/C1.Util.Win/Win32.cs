@@ -185,6 +185,21 @@ namespace C1.Util.Win
         public struct EMREXTTEXTOUTW
         {
             public RECT rclBounds;
+            public uint iGraphicsMode;
+            public float exScale;
+            public float eyScale;
+            public EMRTEXT emrtext;
+        }
+
+        [StructLayout(LayoutKind.Sequential)]
+        public struct EMRTEXT
+        {
+            public POINT ptlReference;
+            public uint nChars;
+            public uint offString;
+            public uint fOptions;
+            public RECT rcl;
+            public uint offDx;
         }
 
         [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]

@@ -912,9 +912,9 @@ namespace C1.Win.FenleVel
         /// </summary>
         private void SetDocumentNow(object a)
         {
-            this.SuspendHistory();
+            this.LockHistory();
             this.ApplyDocument(a);
-            this.ResumeHistory(HistorySavedActionsEnum.DocumentOpen);
+            this.initCount--; this.RecordDocumentOpen(HistorySavedActionsEnum.DocumentOpen);
         }
 
         [

@@ -555,7 +555,7 @@ namespace C1.Win.FenleVel
 
                 if (this.pane.layoutDepth == 0 && (historyAction & HistorySavedActionsEnum.DocumentAction) != 0)
                 {
-                    this.pane.BeginDocumentAction();
+                    this.pane.LockHistory();
                 }
 
                 // Zoom factor and zoom mode changes do not set Busy here, and Dispose does not
@@ -585,12 +585,12 @@ namespace C1.Win.FenleVel
                         pane.RefreshLayoutDefault();
                     }
 
-                    // Document actions close through EndDocumentAction. Every other action is
+                    // Document actions unlock the history and record the new document. Every other action is
                     // recorded as a view-history item whose text reflects the pane state after the
                     // refresh.
                     if ((historyAction & HistorySavedActionsEnum.DocumentAction) != 0)
                     {
-                        pane.EndDocumentAction(historyAction);
+                        pane.initCount--; pane.RecordDocumentOpen(historyAction);
                     }
                     else
                     {

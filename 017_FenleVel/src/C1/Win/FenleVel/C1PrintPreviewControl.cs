@@ -12,7 +12,6 @@ using System.Reflection;
 
 using C1.Win.Themes.Shared;
 using C1.FenleVel;
-using C1.Win.C1Themes;
 using C1.Win.Localization;
 using C1.Util.Licensing;
 
@@ -1409,7 +1408,7 @@ namespace C1.Win.FenleVel
 				this.RightToolStripPanel.BackColor = c1;
 			}
 			Font = tm.GetFont("FenleVel\\C1PrintPreviewControl\\Font", DefaultFont);
-			ImageSet = tm.f<ImageSetEnum>("FenleVel\\C1PrintPreviewControl\\ToolBar\\ImageSet", ImageSetEnum.Flat);
+			ImageSet = tm.GetEnum<ImageSetEnum>("FenleVel\\C1PrintPreviewControl\\ToolBar\\ImageSet", ImageSetEnum.Flat);
 			
 			PreviewPane.ThemeChanged(theme);
 			PreviewOutlineView.ThemeChanged(theme);

@@ -177,7 +177,7 @@ namespace C1.Win.FenleVel
             try
             {
                 error = null;
-                C1MultiDocument h = FenleVelPane.NewMultiDocument();
+                C1MultiDocument h = FenleVelPane.CreateMultiDocument();
                 h.Load(fileName);
                 return h;
             }
@@ -195,7 +195,7 @@ namespace C1.Win.FenleVel
         /// </summary>
         private static C1PrintDocument TryFileOpen(string fileName, out Exception error)
         {
-            C1PrintDocument pd = FenleVelPane.NewPrintDocument();
+            C1PrintDocument pd = FenleVelPane.CreateDefaultPrintDocument();
             try
             {
                 error = null;

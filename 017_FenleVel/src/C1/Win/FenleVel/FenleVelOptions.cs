@@ -1064,7 +1064,7 @@ namespace C1.Win.FenleVel
 				// has handled the change.
 				HistorySavedActionsEnum oldValue = _historySavedActionsEnum;
 				_historySavedActionsEnum = value;
-				PreviewPane.OnSavedActionsChanged(oldValue, _historySavedActionsEnum);
+				PreviewPane.ApplyPendingHistory(oldValue, _historySavedActionsEnum);
 				OnPropertyChanged("SavedActions");
 			}
 		}

@@ -26,7 +26,7 @@ namespace C1.Win.FenleVel
 	[Designer("C1.Win.Design.C1ControlDesigner")]
 	[ToolboxBitmap(typeof(FenleVelOutlineView), "FenleVelOutlineView.png")]
 	[DesignTimeVisible(true)]
-	public class FenleVelOutlineView : TreeView, INotifyPropertyChanged, Themes.Shared.IC1ThemeControl
+	public class FenleVelOutlineView : System.Windows.Forms.TreeView, INotifyPropertyChanged, Themes.Shared.IC1ThemeControl
 	{
 		/// <summary>
 		/// Value-type key holding the page index a tree node leads to; PageIndex -1 (None) means
@@ -775,9 +775,9 @@ namespace C1.Win.FenleVel
 
             ThemeReader info = new ThemeReader(theme);
             this.Font = info.GetFont(@"FenleVel\FenleVelOutlineView\Font", Control.DefaultFont);
-            // The themed back colour goes through ApplyAlphaColor; the fore and line colours are
+            // The themed back colour goes through ToOpaqueColor; the fore and line colours are
             // used as read.
-            BackColor = FenleVelPane.ApplyAlphaColor(info.GetColor(@"FenleVel\FenleVelOutlineView\BackColor", SystemColors.Window));
+            BackColor = FenleVelPane.ToOpaqueColor(info.GetColor(@"FenleVel\FenleVelOutlineView\BackColor", SystemColors.Window));
             ForeColor = info.GetColor(@"FenleVel\FenleVelOutlineView\ForeColor", SystemColors.WindowText);
             LineColor = info.GetColor(@"FenleVel\FenleVelOutlineView\LineColor", Color.Black);
         }

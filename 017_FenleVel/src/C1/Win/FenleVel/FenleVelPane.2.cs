@@ -5,7 +5,6 @@ using System.ComponentModel;
 
 using C1.Util;
 using C1.FenleVel;
-using C1.Win.FenleVel.Localization;
 using C1.Win.Themes.Shared;
 
 
@@ -23,14 +22,14 @@ namespace C1.Win.FenleVel
 		{
 			bool hasAutoName = true;
 			string docname;
-			if (iw == null || (action & HistorySavedActionsEnum.DocumentOpen) != 0)
+			if (currentVisitedDocument == null || (action & HistorySavedActionsEnum.DocumentOpen) != 0)
 			{
-				docname = string.Format(Strings.History.UnnamedDocumentCaption, iv++);
-				im.PrepareSave(ref docname, ref hasAutoName);
+				docname = string.Format(Strings.History.UnnamedDocumentCaption, defaultPageCount++);
+				currentDocument.PrepareSave(ref docname, ref hasAutoName);
 			}
 			else
 			{
-				docname = iw.DocumentCaption;
+				docname = currentVisitedDocument.DocumentCaption;
 			}
 
 			VisitedDocument newdoc = new VisitedDocument();
@@ -40,11 +39,11 @@ namespace C1.Win.FenleVel
 
 			if (OnVisitedDocumentAdding(newdoc))
 			{
-				while (iz.Count >= HistoryOptions.MaxVisitedDocuments)
+				while (visitedDocuments.Count >= HistoryOptions.MaxVisitedDocuments)
 				{
-					iz.RemoveAt(0);
+					visitedDocuments.RemoveAt(0);
 				}
-				iz.D_Add(newdoc);
+				visitedDocuments.D_Add(newdoc);
 			}
 			else
 				newdoc = null;
@@ -62,10 +61,10 @@ namespace C1.Win.FenleVel
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		protected virtual bool OnVisitedDocumentAdding(VisitedDocument visitedDocument)
 		{
-			if (jb == null)
+			if (visitedDocumentAdding == null)
 				return true;
 			VisitedDocumentAddingEventArgs e = new VisitedDocumentAddingEventArgs(visitedDocument);
-			jb(this, e);
+			visitedDocumentAdding(this, e);
 			return !e.Cancel;
 		}
 
@@ -75,10 +74,10 @@ namespace C1.Win.FenleVel
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		protected internal virtual void OnSaveVisitedDocument(ref object userData)
 		{
-			if (jc == null)
+			if (saveVisitedDocument == null)
 				throw new WinPreviewException(Strings.PreviewPane.SaveVisitedDocEventNotDefined);
 			SaveVisitedDocumentEventArgs e = new SaveVisitedDocumentEventArgs(userData);
-			jc(this, e);
+			saveVisitedDocument(this, e);
 			userData = e.UserData;
 		}
 
@@ -88,10 +87,10 @@ namespace C1.Win.FenleVel
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		protected internal virtual void OnLoadVisitedDocument(object userData, ref object document)
 		{
-			if (jd == null)
+			if (loadVisitedDocument == null)
 				throw new WinPreviewException(Strings.PreviewPane.LoadVisitedDocEventNotDefined);
 			LoadVisitedDocumentEventArgs e = new LoadVisitedDocumentEventArgs(userData);
-			jd(this, e);
+			loadVisitedDocument(this, e);
 			document = e.Document;
 		}
 
@@ -103,10 +102,10 @@ namespace C1.Win.FenleVel
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		protected virtual bool OnHistoryItemAdding(ViewHistoryItem historyItem)
 		{
-			if (je == null)
+			if (historyItemAdding == null)
 				return true;
 			HistoryItemAddingEventArgs e = new HistoryItemAddingEventArgs(historyItem);
-			je(this, e);
+			historyItemAdding(this, e);
 			return !e.Cancel;
 		}
 		#endregion
@@ -115,7 +114,7 @@ namespace C1.Win.FenleVel
 
 		internal void SetCurrentVisitedDocument(VisitedDocument newDoc, bool changeViewState)
 		{
-			if (iw == newDoc)
+			if (currentVisitedDocument == newDoc)
 				return;
 			if (newDoc != null && newDoc.Pane != this)
 				throw new System.ArgumentException();
@@ -126,17 +125,17 @@ namespace C1.Win.FenleVel
 				if (newDoc == null)
 				{
 					this.ApplyDocument(null);
-					iw = null;
-					ja = null;
+					currentVisitedDocument = null;
+					currentViewHistoryItem = null;
 				}
 				else
 				{
 					this.SetDocumentObject(newDoc.Storage.CreateDocument());
-					iw = newDoc;
+					currentVisitedDocument = newDoc;
 					ViewHistoryItem relatedHistoryItem = null;
-					foreach (ViewHistoryItem hist in iy)
+					foreach (ViewHistoryItem hist in viewHistoryItems)
 					{
-						if (hist.VisitedDocument == iw)
+						if (hist.VisitedDocument == currentVisitedDocument)
 						{
 							relatedHistoryItem = hist;
 							break;
@@ -145,7 +144,7 @@ namespace C1.Win.FenleVel
 					if (relatedHistoryItem == null || (changeViewState && (Math.Abs(relatedHistoryItem.ViewState.PreviewScrollPosition.X) >= 1.0f || Math.Abs(relatedHistoryItem.ViewState.PreviewScrollPosition.Y) >= 1.0f)))
 						AddCurrentViewStateToHistory(HistorySavedActionsEnum.DocumentOpen, string.Format(Strings.History.DocumentOpen, newDoc.GetFullDocumentCaption()), true);
 					else
-						ja = relatedHistoryItem;
+						currentViewHistoryItem = relatedHistoryItem;
 				}
 			}
 			OnPropertyChanged("CurrentVisitedDocument");
@@ -153,65 +152,65 @@ namespace C1.Win.FenleVel
 
 		internal void EnsureDocumentStorage()
 		{
-			if (iw == null
-				|| iw.Storage != null
-				|| im == null
-				|| im is NullDocumentHandler)
+			if (currentVisitedDocument == null
+				|| currentVisitedDocument.Storage != null
+				|| currentDocument == null
+				|| currentDocument is NullDocumentHandler)
 				return;
 
-			iw.Storage = im.CreateVisitedStorage();
+			currentVisitedDocument.Storage = currentDocument.CreateVisitedStorage();
 		}
 
 		internal void RecordDocumentOpen(HistorySavedActionsEnum historyUserAction)
 		{
             if (IsInDesignMode)
                 return;
-			if (iu > 0)
+			if (initCount > 0)
 				return;
 
-			if (im == null
-				|| im is NullDocumentHandler
+			if (currentDocument == null
+				|| currentDocument is NullDocumentHandler
 				|| (HistoryOptions.SavedActions&historyUserAction) == 0)
-				iw = null;
+				currentVisitedDocument = null;
 			else
-				iw = CreateVisitedDocument(historyUserAction);
+				currentVisitedDocument = CreateVisitedDocument(historyUserAction);
 
-			if (iw == null)
+			if (currentVisitedDocument == null)
 			{
-				jg = historyUserAction;
-				for (int i = iy.Count - 1; i >= 0; i--)
-					if (iy[i].VisitedDocument == null)
-						iy.RemoveAt(i);
+				historyLoadedAction = historyUserAction;
+				for (int i = viewHistoryItems.Count - 1; i >= 0; i--)
+					if (viewHistoryItems[i].VisitedDocument == null)
+						viewHistoryItems.RemoveAt(i);
 				AddViewStateToHistory(historyUserAction, Strings.History.DocumentOpenNoCaption, ViewState.CreateFromPreviewPane(this));
 			}
 			else
 			{
-				jg = HistorySavedActionsEnum.None;
-				AddCurrentViewStateToHistory(historyUserAction, string.Format(Strings.History.DocumentOpen, iw.GetFullDocumentCaption()), true);
+				historyLoadedAction = HistorySavedActionsEnum.None;
+				AddCurrentViewStateToHistory(historyUserAction, string.Format(Strings.History.DocumentOpen, currentVisitedDocument.GetFullDocumentCaption()), true);
 			}
 			OnPropertyChanged("CurrentVisitedDocument");
 		}
 
 		internal void ApplyPendingHistory(HistorySavedActionsEnum userAction, HistorySavedActionsEnum historyUserAction)
 		{
-			if (iw == null && (historyUserAction & jg) != 0)
+			if (currentVisitedDocument == null && (historyUserAction & historyLoadedAction) != 0)
 			{
-				iw = CreateVisitedDocument(HistorySavedActionsEnum.DocumentOpen);
-				if (iw != null)
+				currentVisitedDocument = CreateVisitedDocument(HistorySavedActionsEnum.DocumentOpen);
+				if (currentVisitedDocument != null)
 				{
-					foreach (ViewHistoryItem hist in iy)
-						hist.VisitedDocument = iw;
+					foreach (ViewHistoryItem hist in viewHistoryItems)
+						hist.VisitedDocument = currentVisitedDocument;
 				}
 				OnPropertyChanged("CurrentVisitedDocument");
 			}
-			if ((historyUserAction & jf) != 0)
-				AddCurrentViewStateToHistory(jf, jh, false);
+			if ((historyUserAction & historySavedAction) != 0)
+				AddCurrentViewStateToHistory(historySavedAction, historyFileName, false);
 		}
 
 		internal int UnnamedDocumentCount
 		{
-			get { return iv; }
-			set { iv = value; }
+			get { return defaultPageCount; }
+			set { defaultPageCount = value; }
 		}
 
 		#endregion
@@ -233,23 +232,23 @@ namespace C1.Win.FenleVel
 
 			if (!OnHistoryItemAdding(newHistoryItem))
 			{
-				jf = userAction;
-				jh = historyItemCaption;
+				historySavedAction = userAction;
+				historyFileName = historyItemCaption;
 				return null;
 			}
 			//Truncate history
 			int lastEntry = this.CurrentHistoryEntryIndex;
-			for (int i = iy.Count - 1; i > lastEntry; --i)
-				iy.RemoveAt(i);
+			for (int i = viewHistoryItems.Count - 1; i > lastEntry; --i)
+				viewHistoryItems.RemoveAt(i);
 
-			while (iy.Count >= HistoryOptions.MaxHistoryLength)
+			while (viewHistoryItems.Count >= HistoryOptions.MaxHistoryLength)
 				ViewHistory.RemoveAt(0);
-			ja = newHistoryItem;
-			iy.D_Add(newHistoryItem);
+			currentViewHistoryItem = newHistoryItem;
+			viewHistoryItems.D_Add(newHistoryItem);
 
 			OnPropertyChanged("CurrentHistoryEntry");
-			jf = HistorySavedActionsEnum.None;
-			jh = null;
+			historySavedAction = HistorySavedActionsEnum.None;
+			historyFileName = null;
 			return newHistoryItem;
 		}
 
@@ -261,13 +260,13 @@ namespace C1.Win.FenleVel
 		{
             if (IsInDesignMode)
                 return null;
-			if (iu > 0 || im == null || im is NullDocumentHandler)
+			if (initCount > 0 || currentDocument == null || currentDocument is NullDocumentHandler)
 				return null;
 
 			if ((HistoryOptions.SavedActions & userAction) == 0)
 			{
-				jf = userAction;
-				jh = historyItemCaption;
+				historySavedAction = userAction;
+				historyFileName = historyItemCaption;
 				return null;
 			}
 
@@ -282,7 +281,7 @@ namespace C1.Win.FenleVel
 		/// </summary>
 		public void LockHistory()
 		{
-			this.iu++;
+			this.initCount++;
 		}
 
 		/// <summary>
@@ -292,8 +291,8 @@ namespace C1.Win.FenleVel
 		/// <param name="userAction">Determines whether to take advantage of HistoryOptions.SavedActions in event handlers</param>
 		public void UnlockHistory(HistorySavedActionsEnum userAction, string historyItemCaption)
 		{
-			if (this.iu > 0)
-				this.iu--;
+			if (this.initCount > 0)
+				this.initCount--;
 			AddCurrentViewStateToHistory(userAction, historyItemCaption, false);
 		}
 
@@ -321,7 +320,7 @@ namespace C1.Win.FenleVel
 		[Browsable(false), DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
 		public bool IsHistoryLocked
 		{
-			get { return iu > 0; }
+			get { return initCount > 0; }
 		}
 		#endregion
 
@@ -342,7 +341,7 @@ namespace C1.Win.FenleVel
 		{
 			get
 			{
-				return ix;
+				return historyOptions;
 			}
 		}
 
@@ -354,7 +353,7 @@ namespace C1.Win.FenleVel
 		{
 			get
 			{
-				return iz;
+				return visitedDocuments;
 			}
 		}
 
@@ -367,7 +366,7 @@ namespace C1.Win.FenleVel
 		{
 			get
 			{
-				return iy;
+				return viewHistoryItems;
 			}
 		}
 
@@ -379,18 +378,18 @@ namespace C1.Win.FenleVel
 		{
 			get
 			{
-				if (iw != null)
-					return iw.Index;
+				if (currentVisitedDocument != null)
+					return currentVisitedDocument.Index;
 				return -1;
 			}
 			set
 			{
-				if (value >= iz.Count || value < -1)
+				if (value >= visitedDocuments.Count || value < -1)
 					throw new ArgumentException();
 				if(value==-1)
 					CurrentVisitedDocument=null;
 				else
-					CurrentVisitedDocument = iz[value];
+					CurrentVisitedDocument = visitedDocuments[value];
 			}
 		}
 
@@ -402,7 +401,7 @@ namespace C1.Win.FenleVel
 		{
 			get
 			{
-				return iw;
+				return currentVisitedDocument;
 			}
 			set
 			{
@@ -418,11 +417,11 @@ namespace C1.Win.FenleVel
 		{
 			get
 			{
-				return ja;
+				return currentViewHistoryItem;
 			}
 			set
 			{
-				if (ja == value)
+				if (currentViewHistoryItem == value)
 					return;
 				if (value == null || value.Pane != this)
 					throw new ArgumentException();
@@ -432,16 +431,16 @@ namespace C1.Win.FenleVel
 						this.SetCurrentVisitedDocument(value.VisitedDocument, false);
 					value.ViewState.CopyToPreviewPane(this);
 				}
-				kg++;
+				initCount++;
 				try
 				{
 					this.PreviewScrollPosition = value.ViewState.PreviewScrollPosition;
 				}
 				finally
 				{
-					kg--;
+					initCount--;
 				}
-				ja = value;
+				currentViewHistoryItem = value;
 				OnPropertyChanged("CurrentHistoryEntry");
 			}
 		}
@@ -454,16 +453,16 @@ namespace C1.Win.FenleVel
 		{
 			get
 			{
-				if (ja != null)
-					return ja.Index;
+				if (currentViewHistoryItem != null)
+					return currentViewHistoryItem.Index;
 				else
 					return -1;
 			}
 			set
 			{
-				if (value >= iy.Count || value < 0)
+				if (value >= viewHistoryItems.Count || value < 0)
 					throw new ArgumentException();
-				this.CurrentHistoryEntry = iy[value];
+				this.CurrentHistoryEntry = viewHistoryItems[value];
 				OnPropertyChanged("CurrentHistoryEntryIndex");
 			}
 		}
@@ -482,11 +481,11 @@ namespace C1.Win.FenleVel
 		{
 			add
 			{
-				jb += value;
+				visitedDocumentAdding += value;
 			}
 			remove
 			{
-				jb -= value;
+				visitedDocumentAdding -= value;
 			}
 		}
 
@@ -497,11 +496,11 @@ namespace C1.Win.FenleVel
 		{
 			add
 			{
-				jc += value;
+				saveVisitedDocument += value;
 			}
 			remove
 			{
-				jc -= value;
+				saveVisitedDocument -= value;
 			}
 		}
 
@@ -512,11 +511,11 @@ namespace C1.Win.FenleVel
 		{
 			add
 			{
-				jd += value;
+				loadVisitedDocument += value;
 			}
 			remove
 			{
-				jd -= value;
+				loadVisitedDocument -= value;
 			}
 		}
 
@@ -527,11 +526,11 @@ namespace C1.Win.FenleVel
 		{
 			add
 			{
-				je += value;
+				historyItemAdding += value;
 			}
 			remove
 			{
-				je -= value;
+				historyItemAdding -= value;
 			}
 		}
 		#endregion
@@ -589,27 +588,27 @@ namespace C1.Win.FenleVel
 
 		private void D_MouseMove(MouseEventArgs e, bool allowHyperlinkTo)
 		{
-			if (jt)
+			if (isHyperlinkActive)
 				return;
 
 			C1HyperlinkInfo newHyperlink = this.FindHyperlink(new Point(e.X, e.Y));
-			if (jj == null && newHyperlink == null)
+			if (hoveredHyperlink == null && newHyperlink == null)
 				return;
-			if (jj != null && newHyperlink != null && jj == newHyperlink)
+			if (hoveredHyperlink != null && newHyperlink != null && hoveredHyperlink == newHyperlink)
 			{
 				if (allowHyperlinkTo)
-					OnHyperlinkMouseMove(e, jj);
+					OnHyperlinkMouseMove(e, hoveredHyperlink);
 				return;
 			}
-			if (jj != null)
-				OnHyperlinkMouseLeave(jj);
-			jj = newHyperlink;
+			if (hoveredHyperlink != null)
+				OnHyperlinkMouseLeave(hoveredHyperlink);
+			hoveredHyperlink = newHyperlink;
 
-			if (jj != null)
+			if (hoveredHyperlink != null)
 			{
-				OnHyperlinkMouseEnter(jj);
-				if (jj != null)
-					this.StatusText = jj.StatusText;
+				OnHyperlinkMouseEnter(hoveredHyperlink);
+				if (hoveredHyperlink != null)
+					this.StatusText = hoveredHyperlink.StatusText;
 				else
 					this.StatusText = string.Empty;
 			}
@@ -619,59 +618,59 @@ namespace C1.Win.FenleVel
 
 		private void D_MouseDown(MouseEventArgs e)
 		{
-			if (jt)
+			if (isHyperlinkActive)
 				return;
 			this.D_MouseMove(e, false);
-			jl = new System.Drawing.Point(e.X, e.Y);
-			jk = jj;
-			if (jk != null)
-				OnHyperlinkMouseDown(e, jk);
+			lastMouseLocation = new System.Drawing.Point(e.X, e.Y);
+			pressedHyperlink = hoveredHyperlink;
+			if (pressedHyperlink != null)
+				OnHyperlinkMouseDown(e, pressedHyperlink);
 		}
 
 		private bool D_MouseUp(MouseEventArgs e)
 		{
-			if (jt)
+			if (isHyperlinkActive)
 				return false;
 
 			try
 			{
-				jt = true;
+				isHyperlinkActive = true;
 
 				this.D_MouseMove(e, false);
-				if (jj == null)
+				if (hoveredHyperlink == null)
 					return false;
 
 				this.EndMouseOperation(true);
-				if (jj != null)
-					this.SetHyperlinkState(jj, jj.State & ~C1HyperlinkStateEnum.MouseDown);
+				if (hoveredHyperlink != null)
+					this.SetHyperlinkState(hoveredHyperlink, hoveredHyperlink.State & ~C1HyperlinkStateEnum.MouseDown);
 
 				bool fired = false;
-				OnHyperlinkMouseUp(e, jj);
-				if (jk != null && jj != null
-					&& jk == jj
-					&& Math.Abs(jl.X - e.X) <= 1 && Math.Abs(jl.Y - e.Y) <= 1)
+				OnHyperlinkMouseUp(e, hoveredHyperlink);
+				if (pressedHyperlink != null && hoveredHyperlink != null
+					&& pressedHyperlink == hoveredHyperlink
+					&& Math.Abs(lastMouseLocation.X - e.X) <= 1 && Math.Abs(lastMouseLocation.Y - e.Y) <= 1)
 				{
-					C1HyperlinkInfo newHyperlink = jj;
-					jj = null;
-					jk = null;
+					C1HyperlinkInfo newHyperlink = hoveredHyperlink;
+					hoveredHyperlink = null;
+					pressedHyperlink = null;
 					OnHyperlinkJump(newHyperlink);
-					jj = this.FindHyperlink(new Point(e.X, e.Y));
-					if (jj != null)
+					hoveredHyperlink = this.FindHyperlink(new Point(e.X, e.Y));
+					if (hoveredHyperlink != null)
 					{
-						this.SetHyperlinkState(jj, jj.State | C1HyperlinkStateEnum.MouseHover);
-						this.StatusText = jj.StatusText;
+						this.SetHyperlinkState(hoveredHyperlink, hoveredHyperlink.State | C1HyperlinkStateEnum.MouseHover);
+						this.StatusText = hoveredHyperlink.StatusText;
 					}
 					else
 						this.StatusText = string.Empty;
-					jk = null;
+					pressedHyperlink = null;
 					fired = true;
 				}
-				jl = System.Drawing.Point.Empty;
+				lastMouseLocation = System.Drawing.Point.Empty;
 				return fired;
 			}
 			finally
 			{
-				jt = false;
+				isHyperlinkActive = false;
 			}
 		}
 
@@ -690,10 +689,10 @@ namespace C1.Win.FenleVel
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		protected override void OnMouseLeave(EventArgs e)
 		{
-			if (jj != null)
+			if (hoveredHyperlink != null)
 			{
-				OnHyperlinkMouseLeave(jj);
-				jj = null;
+				OnHyperlinkMouseLeave(hoveredHyperlink);
+				hoveredHyperlink = null;
 				this.StatusText = string.Empty;
 			}
 			base.OnMouseLeave(e);
@@ -705,8 +704,8 @@ namespace C1.Win.FenleVel
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		protected virtual void OnUserHyperlinkJump(C1Hyperlink hyperlink)
 		{
-			if (js != null)
-				js(this, new HyperlinkEventArgs(hyperlink));
+			if (hyperlinkClick != null)
+				hyperlinkClick(this, new HyperlinkEventArgs(hyperlink));
 		}
 
 		/// <summary>
@@ -715,11 +714,11 @@ namespace C1.Win.FenleVel
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		protected virtual void OnHyperlinkMouseEnter(C1HyperlinkInfo hyperlinkInfo)
 		{
-			if (this.ko == MouseOpEnum.None || this.ko == MouseOpEnum.Select)
+			if (this.mouseOperation == MouseOpEnum.None || this.mouseOperation == MouseOpEnum.Select)
 				this.SetHyperlinkState(hyperlinkInfo, hyperlinkInfo.State | C1HyperlinkStateEnum.MouseHover);
 
-			if (jn != null)
-				jn(this, new HyperlinkEventArgs(hyperlinkInfo.Hyperlink));
+			if (hyperlinkEnter != null)
+				hyperlinkEnter(this, new HyperlinkEventArgs(hyperlinkInfo.Hyperlink));
 		}
 
 		/// <summary>
@@ -729,8 +728,8 @@ namespace C1.Win.FenleVel
 		protected virtual void OnHyperlinkMouseLeave(C1HyperlinkInfo hyperlinkInfo)
 		{
 			this.SetHyperlinkState(hyperlinkInfo, hyperlinkInfo.State & ~(C1HyperlinkStateEnum.MouseHover | C1HyperlinkStateEnum.MouseDown));
-			if (jm != null)
-				jm(this, new HyperlinkEventArgs(hyperlinkInfo.Hyperlink));
+			if (hyperlinkLeave != null)
+				hyperlinkLeave(this, new HyperlinkEventArgs(hyperlinkInfo.Hyperlink));
 		}
 
 		/// <summary>
@@ -739,10 +738,10 @@ namespace C1.Win.FenleVel
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		protected virtual void OnHyperlinkJump(C1HyperlinkInfo hyperlinkInfo)
 		{
-			if (jo != null)
+			if (hyperlinkJump != null)
 			{
 				HyperlinkJumpEventArgs e = new HyperlinkJumpEventArgs(hyperlinkInfo.Hyperlink);
-				jo(this, e);
+				hyperlinkJump(this, e);
 				if (e.Cancel)
 					return;
 			}
@@ -755,10 +754,10 @@ namespace C1.Win.FenleVel
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		protected virtual void OnHyperlinkMouseDown(MouseEventArgs e, C1HyperlinkInfo hyperlinkInfo)
 		{
-			if (this.ko == MouseOpEnum.None || this.ko == MouseOpEnum.Select)
+			if (this.mouseOperation == MouseOpEnum.None || this.mouseOperation == MouseOpEnum.Select)
 				this.SetHyperlinkState(hyperlinkInfo, hyperlinkInfo.State | C1HyperlinkStateEnum.MouseDown);
-			if (jp != null)
-				jp(this, new HyperlinkMouseEventArgs(e, hyperlinkInfo.Hyperlink));
+			if (hyperlinkMouseDown != null)
+				hyperlinkMouseDown(this, new HyperlinkMouseEventArgs(e, hyperlinkInfo.Hyperlink));
 		}
 
 		/// <summary>
@@ -767,8 +766,8 @@ namespace C1.Win.FenleVel
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		protected virtual void OnHyperlinkMouseUp(MouseEventArgs e, C1HyperlinkInfo hyperlinkInfo)
 		{
-			if (jq != null)
-				jq(this, new HyperlinkMouseEventArgs(e, hyperlinkInfo.Hyperlink));
+			if (hyperlinkMouseUp != null)
+				hyperlinkMouseUp(this, new HyperlinkMouseEventArgs(e, hyperlinkInfo.Hyperlink));
 		}
 
 		/// <summary>
@@ -777,8 +776,8 @@ namespace C1.Win.FenleVel
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		protected virtual void OnHyperlinkMouseMove(MouseEventArgs e, C1HyperlinkInfo hyperlinkInfo)
 		{
-			if (jr != null)
-				jr(this, new HyperlinkMouseEventArgs(e, hyperlinkInfo.Hyperlink));
+			if (hyperlinkMouseMove != null)
+				hyperlinkMouseMove(this, new HyperlinkMouseEventArgs(e, hyperlinkInfo.Hyperlink));
 		}
 
 		#endregion
@@ -787,7 +786,7 @@ namespace C1.Win.FenleVel
 
 		internal bool ScrollToAnchor(string anchorName, bool addCurrentViewToHistoryIfExists)
 		{
-			C1AnchorInfo anchorInfo = this.im.FindAnchor(anchorName);
+			C1AnchorInfo anchorInfo = this.currentDocument.FindAnchor(anchorName);
 			if (anchorInfo == null)
 				return false;
 
@@ -895,7 +894,7 @@ namespace C1.Win.FenleVel
 
 			PreviewPageBase pageBase = Pages[pageIndex];
 			if (pageBase.m_hyperlinkInfo == null)
-				pageBase.m_hyperlinkInfo = im.GetHyperlinks2(pageIndex);
+				pageBase.m_hyperlinkInfo = currentDocument.GetHyperlinks2(pageIndex);
 
 			if (pageBase.m_hyperlinkInfo != null)
 				return pageBase.m_hyperlinkInfo.FindHyperlink(pageIndex, (PointD)ptDocument);
@@ -921,7 +920,7 @@ namespace C1.Win.FenleVel
 			int pageIndex;
 			RectangleF docrect;
 			Rectangle newrect;
-			if (im.TryFindLocation(documentLocation, out pageIndex, out docrect)
+			if (currentDocument.TryFindLocation(documentLocation, out pageIndex, out docrect)
 				&& this.DocumentToClient(pageIndex, docrect, out newrect))
 			{
 				if (string.IsNullOrEmpty(historyItemCaption))
@@ -953,11 +952,11 @@ namespace C1.Win.FenleVel
 		{
 			add
 			{
-				this.jm += value;
+				this.hyperlinkLeave += value;
 			}
 			remove
 			{
-				this.jm -= value;
+				this.hyperlinkLeave -= value;
 			}
 		}
 
@@ -968,11 +967,11 @@ namespace C1.Win.FenleVel
 		{
 			add
 			{
-				this.jn += value;
+				this.hyperlinkEnter += value;
 			}
 			remove
 			{
-				this.jn -= value;
+				this.hyperlinkEnter -= value;
 			}
 		}
 
@@ -983,11 +982,11 @@ namespace C1.Win.FenleVel
 		{
 			add
 			{
-				this.jo += value;
+				this.hyperlinkJump += value;
 			}
 			remove
 			{
-				this.jo -= value;
+				this.hyperlinkJump -= value;
 			}
 		}
 
@@ -998,11 +997,11 @@ namespace C1.Win.FenleVel
 		{
 			add
 			{
-				this.jp += value;
+				this.hyperlinkMouseDown += value;
 			}
 			remove
 			{
-				this.jp -= value;
+				this.hyperlinkMouseDown -= value;
 			}
 		}
 
@@ -1013,11 +1012,11 @@ namespace C1.Win.FenleVel
 		{
 			add
 			{
-				this.jq += value;
+				this.hyperlinkMouseUp += value;
 			}
 			remove
 			{
-				this.jq -= value;
+				this.hyperlinkMouseUp -= value;
 			}
 		}
 
@@ -1028,11 +1027,11 @@ namespace C1.Win.FenleVel
 		{
 			add
 			{
-				this.jr += value;
+				this.hyperlinkMouseMove += value;
 			}
 			remove
 			{
-				this.jr -= value;
+				this.hyperlinkMouseMove -= value;
 			}
 		}
 
@@ -1043,11 +1042,11 @@ namespace C1.Win.FenleVel
 		{
 			add
 			{
-				js += value;
+				hyperlinkClick += value;
 			}
 			remove
 			{
-				js -= value;
+				hyperlinkClick -= value;
 			}
 		}
 		#endregion
@@ -1062,7 +1061,7 @@ namespace C1.Win.FenleVel
 		{
 			get
 			{
-				return ju;
+				return keyMapStack;
 			}
 		}
 
@@ -1070,15 +1069,15 @@ namespace C1.Win.FenleVel
         {
             if (HandleKeyboard)
             {
-                if (ju == null)
-                    ju = new KeyMapStack();
+                if (keyMapStack == null)
+                    keyMapStack = new KeyMapStack();
                 else
-                    ju.Clear();
-                ju.Push(D_CreateDefaultKeyMap());
+                    keyMapStack.Clear();
+                keyMapStack.Push(D_CreateDefaultKeyMap());
             }
             else
-                if (ju != null)
-                    ju = null;
+                if (keyMapStack != null)
+                    keyMapStack = null;
         }
 
 		private KeyMap D_CreateDefaultKeyMap()
@@ -1166,7 +1165,7 @@ namespace C1.Win.FenleVel
 		/// </summary>
 		public bool DoScrollUp()
 		{
-			ScrollToPosition(PreviewScrollPosition.X, PreviewScrollPosition.Y + kc.SmallChange);
+			ScrollToPosition(PreviewScrollPosition.X, PreviewScrollPosition.Y + verticalScrollBar.SmallChange);
 			return true;
 		}
 
@@ -1175,7 +1174,7 @@ namespace C1.Win.FenleVel
 		/// </summary>
 		public bool DoScrollDown()
 		{
-			ScrollToPosition(PreviewScrollPosition.X, PreviewScrollPosition.Y - kc.SmallChange);
+			ScrollToPosition(PreviewScrollPosition.X, PreviewScrollPosition.Y - verticalScrollBar.SmallChange);
 			return true;
 		}
 
@@ -1184,7 +1183,7 @@ namespace C1.Win.FenleVel
 		/// </summary>
 		public bool DoScrollLeft()
 		{
-			ScrollToPosition(PreviewScrollPosition.X + kb.SmallChange, PreviewScrollPosition.Y);
+			ScrollToPosition(PreviewScrollPosition.X + horizontalScrollBar.SmallChange, PreviewScrollPosition.Y);
 			return true;
 		}
 		#endregion

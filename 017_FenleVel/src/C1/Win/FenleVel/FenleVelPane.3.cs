@@ -9,7 +9,6 @@ using System.Windows.Forms;
 using C1.FenleVel;
 using C1.Win.Localization;
 using C1.Win.Themes.Shared;
-using global::C1.Win.PrintDocument;
 
 namespace C1.Win.FenleVel
 {
@@ -296,7 +295,7 @@ namespace C1.Win.FenleVel
 			}
 			else
 			{
-				return currentDocument.GetPaperRect(pageIdx, UseSmallVerticalPadding, UseSmallHorizontalPadding).Size;
+				return currentDocument.GetPageBounds(pageIdx, UseSmallVerticalPadding, UseSmallHorizontalPadding).Size;
 			}
 		}
 
@@ -386,7 +385,7 @@ namespace C1.Win.FenleVel
 					else
 					{
 						newCursor = ResolveCursor();
-						toolTip.Call(cursorOperation);
+						toolTip.ShowForTag(cursorOperation);
 					}
 					// The change notification is raised only when the resolved cursor actually
 					// differs.
@@ -808,7 +807,7 @@ namespace C1.Win.FenleVel
 					r = this.PreviewRectangle;
 					if( r.Contains(real) )
 					{
-						PreparePageUnderCursor( e );
+						D_MouseDown( e );
 						switch( MouseMode)
 						{
 							case MouseModeEnum.Hand:
@@ -904,7 +903,7 @@ namespace C1.Win.FenleVel
 			{
 				bool hasMouseCapture = false;
 				if( e.Button == MouseButtons.Left )
-					hasMouseCapture = this.FinishMouseOperation(e);
+					hasMouseCapture = this.D_MouseUp(e);
 				this.EndMouseOperation( hasMouseCapture || e.Button != MouseButtons.Left);
 			}
 			base.OnMouseUp (e);
@@ -944,7 +943,7 @@ namespace C1.Win.FenleVel
 					{
 						if (mouseOperation != MouseOpEnum.Select)
 						{
-							document.AbortSelection();
+							document.Reset();
 							this.Capture = false;
 						}
 						else
@@ -968,7 +967,7 @@ namespace C1.Win.FenleVel
 					isAnimating = false;
 					break;
 			}
-			HoldMouse( e, true );
+			D_MouseMove( e, true );
 			base.OnMouseMove (e);
 		}
 

@@ -6,9 +6,7 @@ using System.Drawing.Printing;
 using System.IO;
 using System.Windows.Forms;
 using C1.FenleVel;
-using C1.Util.Conversion;
 using C1.Util.Win;
-using C1.Win.FenleVel.ComponentModel;
 using C1.Win.Design;
 
 namespace C1.Win.FenleVel
@@ -686,8 +684,8 @@ namespace C1.Win.FenleVel
 		[C1Category("Preview")]
 		public event PrintQueryPageSettingsEventHandler QueryPageSettings
 		{
-			add { _queryPageSettings += value; }
-			remove { _queryPageSettings -= value; }
+			add { QueryPageSettingsSubscribers += value; }
+			remove { QueryPageSettingsSubscribers -= value; }
 		}
 
 		/// <summary>
@@ -697,8 +695,8 @@ namespace C1.Win.FenleVel
 		[C1Category("Preview")]
 		public event AdjustPrintPageEventHandler AdjustPrintPage
 		{
-			add { _adjustPrintPage += value; }
-			remove { _adjustPrintPage -= value; }
+			add { AdjustPrintPageSubscribers += value; }
+			remove { AdjustPrintPageSubscribers -= value; }
 		}
 
 		/// <summary>
@@ -708,15 +706,15 @@ namespace C1.Win.FenleVel
 		[C1Category("Preview")]
 		public event UserActionEventHandler UserAction
 		{
-			add { _userActionEvent += value; }
-			remove { _userActionEvent -= value; }
+			add { UserActionSubscribers += value; }
+			remove { UserActionSubscribers -= value; }
 		}
 
 		internal void RaiseUserAction(UserActionEventArgs e)
 		{
-			if (_userActionEvent != null)
+			if (UserActionSubscribers != null)
 			{
-				_userActionEvent(this, e);
+				UserActionSubscribers(this, e);
 			}
 		}
 
@@ -727,8 +725,8 @@ namespace C1.Win.FenleVel
 		[C1Category("Preview")]
 		public event PreviewPrintEventHandler PreviewPrint
 		{
-			add { _previewPrintEvent += value; }
-			remove { _previewPrintEvent -= value; }
+			add { PreviewPrintSubscribers += value; }
+			remove { PreviewPrintSubscribers -= value; }
 		}
 
 		/// <summary>
@@ -737,9 +735,9 @@ namespace C1.Win.FenleVel
 		/// <param name="e">Instance of PreviewPrintEventArgs that contains the event data.</param>
 		protected virtual void OnPreviewPrint(PreviewPrintEventArgs e)
 		{
-			if (_previewPrintEvent != null)
+			if (PreviewPrintSubscribers != null)
 			{
-				_previewPrintEvent(this, e);
+				PreviewPrintSubscribers(this, e);
 			}
 		}
 		#endregion
@@ -754,8 +752,8 @@ namespace C1.Win.FenleVel
 		[C1Category("PropertyChanged")]
 		public event PropertyChangedEventHandler PropertyChanged
 		{
-			add { _propertyChanged += value; }
-			remove { _propertyChanged -= value; }
+			add { PropertyChangedSubscribers += value; }
+			remove { PropertyChangedSubscribers -= value; }
 		}
 		#endregion
 
@@ -767,8 +765,8 @@ namespace C1.Win.FenleVel
 		[C1Category("Preview")]
 		public event LongOperationEventHandler LongOperation
 		{
-			add { _longOperation += value; }
-			remove { _longOperation -= value; }
+			add { LongOperationSubscribers += value; }
+			remove { LongOperationSubscribers -= value; }
 		}
 
 		/// <summary>
@@ -778,8 +776,8 @@ namespace C1.Win.FenleVel
 		[C1Category("Preview")]
 		public event ErrorEventHandler Error
 		{
-			add { _error += value; }
-			remove { _error -= value; }
+			add { ErrorSubscribers += value; }
+			remove { ErrorSubscribers -= value; }
 		}
 
 		/// <summary>
@@ -792,7 +790,7 @@ namespace C1.Win.FenleVel
 			{
 				// The handler is copied to a local so an unsubscribe between the null check and
 				// the call cannot leave it null. Nothing is raised once the control is disposed.
-				PropertyChangedEventHandler eh = _propertyChanged;
+				PropertyChangedEventHandler eh = PropertyChangedSubscribers;
 				if (eh != null)
 				{
 					eh(this, new PropertyChangedEventArgs(propertyName));
@@ -806,9 +804,9 @@ namespace C1.Win.FenleVel
 		/// <param name="e">Instance of LongOperationEventArgs that contains the event data.</param>
 		protected virtual void OnLongOperation(LongOperationEventArgs e)
 		{
-			if (!IsDisposed && _longOperation != null)
+			if (!IsDisposed && LongOperationSubscribers != null)
 			{
-				_longOperation(this, e);
+				LongOperationSubscribers(this, e);
 			}
 		}
 
@@ -823,9 +821,9 @@ namespace C1.Win.FenleVel
 		/// </summary>
 		private void HandleError(object sender, ErrorEventArgs e)
 		{
-			if (_error != null)
+			if (ErrorSubscribers != null)
 			{
-				_error(this, e);
+				ErrorSubscribers(this, e);
 			}
 			else
 			{
@@ -839,17 +837,17 @@ namespace C1.Win.FenleVel
 		/// </summary>
 		private void HandleQueryPageSettings(object sender, QueryPageSettingsEventArgs e)
 		{
-			if (_queryPageSettings != null)
+			if (QueryPageSettingsSubscribers != null)
 			{
-				_queryPageSettings(sender, e);
+				QueryPageSettingsSubscribers(sender, e);
 			}
 		}
 
 		private void HandleAdjustPrintPage(object sender, AdjustPrintPageEventArgs e)
 		{
-			if (_adjustPrintPage != null)
+			if (AdjustPrintPageSubscribers != null)
 			{
-				_adjustPrintPage(sender, e);
+				AdjustPrintPageSubscribers(sender, e);
 			}
 		}
 
@@ -870,9 +868,9 @@ namespace C1.Win.FenleVel
 
 		internal void ReportException(Exception ex)
 		{
-			if (_error != null)
+			if (ErrorSubscribers != null)
 			{
-				_error(this, new ErrorEventArgs(ex));
+				ErrorSubscribers(this, new ErrorEventArgs(ex));
 			}
 			else
 			{

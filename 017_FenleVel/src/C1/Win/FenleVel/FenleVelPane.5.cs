@@ -497,9 +497,9 @@ namespace C1.Win.FenleVel
 			// and recorded as DocumentReflow.
 			using (new LayoutSection(this, HistorySavedActionsEnum.None))
 			{
-				BeginHistoryAction();
+				LockHistory();
 				currentDocument.Rebuild();
-				EndHistoryAction(HistorySavedActionsEnum.DocumentReflow);
+				initCount--; RecordDocumentOpen(HistorySavedActionsEnum.DocumentReflow);
 			}
 		}
 

@@ -319,7 +319,7 @@ namespace C1.Win.FenleVel
 			fileActions.LongOperation += new LongOperationEventHandler(HandleLongOperation);
 
 			UpdateCursor();
-			InitializeActions();
+			D_KeyMapChange();
 			InitializeContextMenu();
 		}
 		#endregion
@@ -362,7 +362,7 @@ namespace C1.Win.FenleVel
 			{
 				// A history entry is written only when a document was already assigned by the end
 				// of initialization.
-				SaveHistory(HistorySavedActionsEnum.DocumentOpen);
+				RecordDocumentOpen(HistorySavedActionsEnum.DocumentOpen);
 			}
 
 			FenleVelToolsIntegrator tools = ToolsIntegrator;

@@ -493,7 +493,7 @@ namespace C1.Win.FenleVel
         {
             // The label is the pane's page number for this index, not the index itself.
             if (PreviewPane != null && PreviewPane.Document != null)
-                return string.Format(PageNoFmt, _previewPane.IndexToNumber.GetNumber(index));
+                return string.Format(PageNoFmt, _previewPane.documentState.GetPageNumber(index));
             else
                 return UnknownPageText;
         }

@@ -271,7 +271,7 @@ namespace C1.Win.FenleVel
 					}
 					catch ( Exception ex )
 					{
-						pane.OnException( ex );
+						pane.ReportException( ex );
 					}
 				}
 			}
@@ -355,14 +355,14 @@ namespace C1.Win.FenleVel
 		}
 
 		//override some of the methods for special treatment
-		//when PageLayout==PreviewPageLayoutEnum.Grid.
+		//when PageLayout==PageLayoutEnum.Grid.
 		//for other settings the document page arrangement is used.
 		public override Size GetGridSize()
 		{
 			if (_document == null)
 				return Size.Empty;
 
-			if (pane.PageLayout != PreviewPageLayoutEnum.Grid)
+			if (pane.PageLayout != PageLayoutEnum.Grid)
 				return base.GetGridSize (); 
 
 			Size retVal = new Size(0, 0);
@@ -403,7 +403,7 @@ namespace C1.Win.FenleVel
 			if (_document == null)
 				return false;
 
-			if (viewer.PageLayout != PreviewPageLayoutEnum.Grid)
+			if (viewer.PageLayout != PageLayoutEnum.Grid)
 				return base.IsCellValid(viewer, position, size);
 
 			// In the flat case a page at cell (X, Y) can only be found at list index Y or later,

@@ -3,7 +3,7 @@ using System.Windows.Forms;
 using System.Drawing;
 using System.Collections;
 using System.ComponentModel;
-using Strings = C1.Win.FenleVel.Localization.Strings;
+using Strings = C1.Win.FenleVel.Strings;
 
 namespace C1.Win.FenleVel
 {

@@ -1,6 +1,6 @@
 using System;
 using System.Windows.Forms;
-using Strings = C1.Win.FenleVel.Localization.Strings;
+using Strings = C1.Win.FenleVel.Strings;
 
 namespace C1.Win.FenleVel
 {

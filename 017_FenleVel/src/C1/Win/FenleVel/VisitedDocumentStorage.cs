@@ -23,7 +23,7 @@ namespace C1.Win.FenleVel
 		/// <param name="stream">Stream to create document from.</param>
 		protected override object CreateDocument(Stream stream)
 		{
-			C1PrintDocument document = FenleVelPane.CreateNewC1PrintDocument(stream);
+			C1PrintDocument document = FenleVelPane.ReadPrintDocument(stream);
 			document.Load(stream);
 			return document;
 		}
