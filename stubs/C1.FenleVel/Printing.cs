@@ -230,6 +230,8 @@ namespace C1.FenleVel
     {
         public static ArrayList MakePageImageList(PrintDocument document)
         {
+            if (!document.PrinterSettings.IsValid)
+                return MakePageImageListWithoutPrinter(document);
             PrintController old = document.PrintController;
             PreviewPrintController preview = new PreviewPrintController();
             document.PrintController = preview;
@@ -246,6 +248,45 @@ namespace C1.FenleVel
                 images.Add(info.Image);
             return images;
         }
+
+        // Without a printer the runtime's page settings can't be read (Mono throws
+        // InvalidPrinterException), so the document's print events are raised here on letter-size
+        // bitmaps (8.5 x 11 in, 1 in margins, 100 dpi).
+        static ArrayList MakePageImageListWithoutPrinter(PrintDocument document)
+        {
+            const System.Reflection.BindingFlags flags = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
+            Action<string, object> raise = (name, args) => typeof(PrintDocument).GetMethod(name, flags).Invoke(document, new object[] { args });
+            Rectangle page = new Rectangle(0, 0, 850, 1100);
+            Rectangle margins = Rectangle.FromLTRB(100, 100, 750, 1000);
+            ArrayList images = new ArrayList();
+            raise("OnBeginPrint", new PrintEventArgs());
+            try
+            {
+                PrintPageEventArgs e;
+                do
+                {
+                    Bitmap b = new Bitmap(page.Width, page.Height);
+                    b.SetResolution(100, 100);
+                    using (Graphics g = Graphics.FromImage(b))
+                    {
+                        g.Clear(Color.White);
+                        g.PageUnit = GraphicsUnit.Display;
+                        e = new PrintPageEventArgs(g, margins, page, document.DefaultPageSettings);
+                        raise("OnPrintPage", e);
+                    }
+                    if (e.Cancel)
+                        b.Dispose();
+                    else
+                        images.Add(b);
+                }
+                while (e.HasMorePages && !e.Cancel);
+            }
+            finally
+            {
+                raise("OnEndPrint", new PrintEventArgs());
+            }
+            return images;
+        }
     }
 
     /// <summary>Places document pages on paper.</summary>
@@ -259,10 +300,10 @@ namespace C1.FenleVel
             bodyBounds = doc.FromRU(page.Body.Bounds, unit, dpiX, dpiY).ToRectangleF();
         }
 
-        /// <summary>Paper size and margin bounds of a page image under <paramref name="pageSettings"/> (the image's own size without them).</summary>
+        /// <summary>Paper size and margin bounds of a page image under <paramref name="pageSettings"/> (the image's own size without them, or without a printer to read them from).</summary>
         public static void LayoutPage(Image image, PageSettings pageSettings, UnitTypeEnum unit, float dpiX, float dpiY, out SizeF paperSize, out RectangleF bodyBounds)
         {
-            if (pageSettings == null)
+            if (pageSettings == null || !pageSettings.PrinterSettings.IsValid)
             {
                 paperSize = new SizeF(
                     (float)Utils.ConvertUnits(image.Width, UnitTypeEnum.Pixel, unit, image.HorizontalResolution, dpiX),
