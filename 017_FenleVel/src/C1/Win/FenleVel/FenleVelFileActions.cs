@@ -310,11 +310,11 @@ namespace C1.Win.FenleVel
             });
     
             // Picks the first provider in sorted order whose DefaultExtension matches,
-            // case-insensitively; for example "Report.PDF" gives ".pdf", which matches a provider
-            // whose DefaultExtension is ".pdf", since Path.GetExtension keeps the dot.
+            // case-insensitively; for example "Report.PDF" gives "pdf", which matches a provider
+            // whose DefaultExtension is "pdf" (the dialog filter below writes it after "*.").
             if (exportProvider == null && !string.IsNullOrEmpty(fileName))
             {
-                string ext = Path.GetExtension(fileName).ToLower();
+                string ext = Path.GetExtension(fileName).TrimStart('.').ToLower();
                 foreach (ExportProvider p in exportProviders)
                 {
                     if (p.DefaultExtension.ToLower() == ext)

@@ -1,0 +1,282 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using System.Reflection;
+using System.Runtime.InteropServices;
+using System.Windows.Forms;
+using C1.FenleVel;
+using C1.Win.FenleVel;
+using Xunit;
+
+// Part 017: the preview's jobs on the classes the pane and the preview control build behind their
+// licence check (the pane asks for a licence in its constructors, which tests never get): the page
+// list, the key map, the history storage, the tool strip wiring, the file actions, the text layout
+// of page metafiles and the dialog that part 020 loads by name.
+namespace Part017
+{
+    public class PreviewTests
+    {
+        static List<PagesChangeEventArgs> Watch(PreviewPages pages, List<string> log)
+        {
+            var changed = new List<PagesChangeEventArgs>();
+            pages.PagesChanging += (s, e) => log.Add("changing " + e.PagesChangeType);
+            pages.PagesChanged += (s, e) => { log.Add("changed " + e.PagesChangeType); changed.Add(e); };
+            return changed;
+        }
+
+        // Job 1: the pane lays out its page list anew once per batch of changes (an append batch
+        // extends the grid), and once per single change outside a batch.
+        [Fact]
+        public void Pages_AnnounceABatchOnceAndSingleChangesWithTheirIndex()
+        {
+            var pages = new PreviewPages();
+            var log = new List<string>();
+            var changed = Watch(pages, log);
+            pages.BeginUpdate(true);
+            for (int i = 0; i < 3; i++)
+                pages.Add(new PreviewPageSimple(new Bitmap(10, 10)));
+            pages.EndUpdate();
+            Assert.Equal(new[] { "changing PageAppended", "changed PageAppended" }, log);
+            Assert.Equal(3, pages.Count);
+
+            pages.RemoveAt(1);
+            Assert.Equal(PagesChangeTypeEnum.PageDeleted, changed[1].PagesChangeType);
+            Assert.Equal(1, changed[1].OldIndex);
+            pages.Clear();
+            Assert.True(pages.IsEmpty);
+            Assert.Equal(PagesChangeTypeEnum.Reset, changed[2].PagesChangeType);
+        }
+
+        // Nested batches announce only at the outermost end; a plain batch is a reset.
+        [Fact]
+        public void Pages_NestedBatchesAnnounceOnlyAtTheOuterEnd()
+        {
+            var pages = new PreviewPages();
+            var log = new List<string>();
+            Watch(pages, log);
+            pages.BeginUpdate();
+            pages.SuspendRefresh(true);
+            pages.Add(new PreviewPageSimple(new Bitmap(10, 10)));
+            pages.ResumeRefresh();
+            Assert.Equal(new[] { "changing Reset" }, log);
+            pages.EndUpdate();
+            Assert.Equal(new[] { "changing Reset", "changed Reset" }, log);
+        }
+
+        // A page of an image list follows the index it is given (the binding list handler renumbers
+        // pages after an insert), and copies of the page images are what gets printed.
+        [Fact]
+        public void Pages_ExternalPageShowsTheListItemAtItsIndex()
+        {
+            var images = new ArrayList { new Bitmap(10, 20), new Bitmap(30, 40) };
+            var page = new PreviewPageExternal(images, 0);
+            Assert.Same(images[0], page.GetImage(false));
+            page.Index = 1;
+            Assert.Same(images[1], page.GetImage(false));
+            page.Index = 2;
+            Assert.Null(page.GetImage(false));
+
+            var pages = new PreviewPages();
+            pages.Add(new PreviewPageExternal(images, 1));
+            var copies = pages.ClonePageImages();
+            Assert.NotSame(images[1], copies[0]);
+            Assert.Equal(new Size(30, 40), ((Image)copies[0]).Size);
+        }
+
+        // Job 1 (keyboard): a key runs the action bound to it in the topmost map that handles it.
+        [Fact]
+        public void Keys_TheTopMapIsAskedFirstAndUnhandledKeysFallThrough()
+        {
+            var log = new List<string>();
+            var bottom = new KeyMap();
+            bottom.AddHandler(Keys.PageDown, () => { log.Add("bottom PageDown"); return true; });
+            bottom.AddHandler(Keys.Right, () => { log.Add("bottom Right"); return true; });
+            var top = new KeyMap();
+            top.AddHandler(Keys.Right, () => { log.Add("top Right"); return false; });
+            top.AddHandler(Keys.PageDown, () => { log.Add("top PageDown"); return true; });
+            var stack = new KeyMapStack();
+            stack.Push(bottom);
+            stack.Push(top);
+
+            Assert.True(stack.HandleKey(Keys.PageDown));
+            Assert.True(stack.HandleKey(Keys.Right));
+            Assert.False(stack.HandleKey(Keys.Right | Keys.Shift));
+            Assert.Equal(new[] { "top PageDown", "top Right", "bottom Right" }, log);
+        }
+
+        // Job 2 (history): a visited image document is stored in the records the image handlers
+        // write (metafile flag, length, bytes) and comes back as its list of pages.
+        [Fact]
+        public void History_VisitedImageDocumentComesBackFromMemory()
+        {
+            var stream = new MemoryStream();
+            foreach (var size in new[] { new Size(12, 7), new Size(5, 9) })
+            {
+                var ms = new MemoryStream();
+                new Bitmap(size.Width, size.Height).Save(ms, System.Drawing.Imaging.ImageFormat.Png);
+                Utils.WriteInt(stream, (int)VisitedDocumentStorage.ImageSerializationType.Bitmap);
+                Utils.WriteInt(stream, (int)ms.Length);
+                stream.Write(ms.ToArray(), 0, (int)ms.Length);
+            }
+            var storage = new VisitedDocumentStorageImages { MemoryData = stream.ToArray() };
+            var pages = (ArrayList)storage.CreateDocument();
+            Assert.Equal(2, pages.Count);
+            Assert.Equal(new Size(5, 9), ((Image)pages[1]).Size);
+        }
+
+        // Dropping a visited document (past the limit) deletes its temporary file.
+        [Fact]
+        public void History_RemovedVisitedDocumentDropsItsTemporaryFile()
+        {
+            string file = Path.GetTempFileName();
+            var docs = (VisitedDocumentCollection)Activator.CreateInstance(typeof(VisitedDocumentCollection),
+                BindingFlags.Instance | BindingFlags.NonPublic, null, new object[] { null }, null);
+            var doc = new VisitedDocument { DocumentCaption = "Report", UserAction = HistorySavedActionsEnum.DocumentReflow };
+            doc.Storage = new VisitedDocumentStorageImages { TempFile = file };
+            docs.D_Add(doc);
+            Assert.Equal(0, doc.Index);
+            Assert.Equal("Report (DocumentReflow)", doc.GetFullDocumentCaption());
+            docs.RemoveAt(0);
+            Assert.False(File.Exists(file));
+            Assert.Equal(-1, doc.Index);
+        }
+
+        // Job 3: the tools integrator binds tool strip items by the action their tag names, and
+        // hides the items of actions that are not available.
+        [Fact]
+        public void Toolbars_ItemsAreFoundByTheirTagAndHiddenWhenTheirActionIsOff()
+        {
+            var strip = new ToolStrip();
+            var next = new ToolStripButton { Tag = "FenleVelActionEnum.GoNext" };
+            var print = new ToolStripButton { Tag = "FenleVelActionEnum.Print" };
+            strip.Items.AddRange(new ToolStripItem[] { next, print, new ToolStripButton { Tag = "other" } });
+            var tools = new FenleVelToolsIntegrator();
+            tools.AttachToolStrip(strip);
+
+            Assert.Same(next, tools.ToolStripItemByAction(FenleVelActionEnum.GoNext));
+            Assert.Same(print, tools.ToolStripItemByAction(FenleVelActionEnum.Print));
+            Assert.Null(tools.ToolStripItemByAction(FenleVelActionEnum.ZoomIn));
+
+            tools.AvailablePreviewActions = FenleVelActionFlags.All & ~FenleVelActionFlags.Navigation;
+            Assert.False(next.Available);
+            Assert.True(print.Available);
+        }
+
+        // The page count label keeps its own words: "of 12" is read back as the format "of {0}".
+        [Fact]
+        public void Toolbars_PageCountTextBecomesAFormat()
+        {
+            Assert.Equal("of {0}", Util.StringWithNumberToFmt("of 12"));
+            Assert.Equal("{0} pages {{total}}", Util.StringWithNumberToFmt("3 pages {total}"));
+            Assert.Equal("of {0}", Util.StringWithNumberToFmt("of {0}"));
+            Assert.Equal(FenleVelActionEnum.None, FenleVelAction.ActionFromTag("FenleVelActionEnum.Nonsense"));
+            Assert.Equal(FenleVelActionFlags.ZoomInTool, FenleVelAction.ActionFlags(FenleVelAction.ActionFromTag("FenleVelActionEnum.ZoomOutTool")));
+        }
+
+        // Job 4: a print-engine document saved through the file actions opens again.
+        [Fact]
+        public void Files_SavedDocumentOpensAgain()
+        {
+            var doc = new C1PrintDocument();
+            for (int i = 0; i < 60; i++)
+                doc.Body.Children.Add(new RenderText("Line " + i));
+            doc.Generate();
+            var actions = new FenleVelFileActions(doc, new ExportOptions());
+            Assert.True(actions.CanSaveFile);
+            Assert.False(new FenleVelFileActions(new System.Drawing.Printing.PrintDocument(), null).CanSaveFile);
+
+            string file = Path.Combine(Path.GetTempPath(), "p017_" + Guid.NewGuid().ToString("N") + ".c1d");
+            try
+            {
+                Assert.True(actions.FileSave(file, null, false));
+                var opened = new FenleVelFileActions().FileOpen(file, false) as C1PrintDocument;
+                Assert.NotNull(opened);
+                Assert.Equal(doc.Pages.Count, opened.Pages.Count);
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+        }
+
+        // A file that is no document is reported, not opened.
+        [Fact]
+        public void Files_OpeningAFileThatIsNoDocumentThrows()
+        {
+            string file = Path.GetTempFileName();
+            try
+            {
+                File.WriteAllText(file, "not a document");
+                Assert.ThrowsAny<Exception>(() => new FenleVelFileActions().FileOpen(file, false));
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+        }
+
+        // Job 5: a text record of a page metafile becomes a text region with its character cells,
+        // which selection and search read.
+        [Fact]
+        public void Text_TextRecordBecomesARegionWithItsCells()
+        {
+            const string text = "Hello";
+            int[] dx = { 7, 6, 3, 3, 8 };
+            byte[] data = new byte[72 + 12 + 20];
+            Action<int, int> put = (offset, value) => BitConverter.GetBytes(value).CopyTo(data, offset);
+            put(0, 100); put(4, 200); put(8, 127); put(12, 215);         // bounds
+            put(36, 5);                                                   // character count
+            put(40, 72 + 8);                                              // string offset (record start)
+            put(64, 84 + 8);                                              // cell widths offset
+            System.Text.Encoding.Unicode.GetBytes(text).CopyTo(data, 72);
+            for (int i = 0; i < dx.Length; i++)
+                put(84 + 4 * i, dx[i]);
+
+            var layout = new MetafileLayout(null, 96, 96);
+            GCHandle h = GCHandle.Alloc(data, GCHandleType.Pinned);
+            try
+            {
+                typeof(MetafileLayout).GetMethod("Process_EXTTEXTOUTW", BindingFlags.Instance | BindingFlags.NonPublic)
+                    .Invoke(layout, new object[] { h.AddrOfPinnedObject(), data.Length });
+            }
+            finally
+            {
+                h.Free();
+            }
+            MetafileRegion region = layout.GetRegionFiltered(layout.RegionCount - 1, MetafileLayout.RegionKind.All);
+            Assert.Equal(text, region.LinkName);
+            Assert.Equal(Rectangle.FromLTRB(100, 200, 127, 215), region.Bounds);
+            Assert.Equal(new Rectangle(113, 200, 3, 15), region.GetColumn(2));
+            Assert.Equal(1, region.FindColumn(new Point(109, 205)));
+        }
+
+        // Copy puts the selection on the clipboard as HTML too: the header's offsets frame the
+        // document and the fragment.
+        [Fact]
+        public void Text_ClipboardHtmlOffsetsFrameTheFragment()
+        {
+            string data = ClipboardFormatter.HtmlToClipboard("<html><body><p>Grüße</p></body></html>");
+            byte[] bytes = System.Text.Encoding.UTF8.GetBytes(data);
+            Func<string, int> offset = name => int.Parse(data.Substring(data.IndexOf(name + ":") + name.Length + 1, 10));
+            string fragment = System.Text.Encoding.UTF8.GetString(bytes, offset("StartFragment"), offset("EndFragment") - offset("StartFragment"));
+            Assert.Equal("<p>Grüße</p>", fragment);
+            Assert.StartsWith("<html>", System.Text.Encoding.UTF8.GetString(bytes, offset("StartHTML"), 6));
+            Assert.Equal(bytes.Length, offset("EndHTML"));
+        }
+
+        // Job 6: part 020 finds the preview dialog by name in this assembly and sets its Document;
+        // making it asks for the licence, which stays in force here.
+        [Fact]
+        public void Dialog_IsFoundByNameAndAsksForTheLicence()
+        {
+            Type type = Assembly.Load("C1.Win.PrintPreview.8").GetType("C1.Win.FenleVel.C1PrintPreviewDialog");
+            Assert.NotNull(type);
+            Assert.True(typeof(Form).IsAssignableFrom(type));
+            Assert.True(type.GetProperty("Document").CanWrite);
+            var ex = Assert.Throws<TargetInvocationException>(() => Activator.CreateInstance(type));
+            Assert.IsType<System.ComponentModel.LicenseException>(ex.InnerException);
+        }
+    }
+}
