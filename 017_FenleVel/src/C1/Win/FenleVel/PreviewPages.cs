@@ -40,12 +40,22 @@ namespace C1.Win.FenleVel
 		}
 
 		/// <summary>
-		/// Gets the text layout of the page (made once).
+		/// Gets the text layout of the page (made once); a page whose metafile the platform can't
+		/// read (Mono has no Graphics.EnumerateMetafile) has no text.
 		/// </summary>
 		internal MetafileLayout a(float dpiX, float dpiY)
 		{
 			if (_layout == null)
-				_layout = new MetafileLayout(GetTextMetafile(), dpiX, dpiY);
+			{
+				try
+				{
+					_layout = new MetafileLayout(GetTextMetafile(), dpiX, dpiY);
+				}
+				catch (NotImplementedException)
+				{
+					_layout = new MetafileLayout(null, dpiX, dpiY);
+				}
+			}
 			return _layout;
 		}
 	}
