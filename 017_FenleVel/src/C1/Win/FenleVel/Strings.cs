@@ -182,8 +182,8 @@ namespace C1.Win.FenleVel
 			public static string ZoomItemPageWidth { get { return S("ToolsIntegrator.ZoomItemPageWidth", "Page width"); } }
 			public static string ZoomItemTextWidth { get { return S("ToolsIntegrator.ZoomItemTextWidth", "Text width"); } }
 			public static string ZoomItemWholePage { get { return S("ToolsIntegrator.ZoomItemWholePage", "Whole page"); } }
-			public static string ZoomPercentItemFmt { get { return S("ToolsIntegrator.ZoomPercentItemFmt", "{0}%"); } }
-			public static string ZoomPercentTextFmt { get { return S("ToolsIntegrator.ZoomPercentTextFmt", "{0}%"); } }
+			public static string ZoomPercentItemFmt { get { return S("ToolsIntegrator.ZoomPercentItemFmt", "{0:0%}"); } }
+			public static string ZoomPercentTextFmt { get { return S("ToolsIntegrator.ZoomPercentTextFmt", "{0:0%}"); } }
 		}
 	}
 

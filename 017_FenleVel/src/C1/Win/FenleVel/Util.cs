@@ -158,12 +158,24 @@ namespace C1.Win.FenleVel
 }
 
 /// <summary>
-/// Sets up a tool strip of the preview control: its images are scaled to the screen resolution.
+/// Sets up a tool strip of the preview control: its images are scaled to the screen resolution and
+/// it is placed in its tool strip panel's first row after the strips set up before it.
 /// </summary>
 internal static class g
 {
+	private static readonly System.Runtime.CompilerServices.ConditionalWeakTable<System.Windows.Forms.Control, System.Collections.Generic.List<System.Windows.Forms.ToolStrip>> s_placed =
+		new System.Runtime.CompilerServices.ConditionalWeakTable<System.Windows.Forms.Control, System.Collections.Generic.List<System.Windows.Forms.ToolStrip>>();
+
 	internal static void a(System.Windows.Forms.ToolStrip toolStrip)
 	{
 		toolStrip.ImageScalingSize = C1.Win.FenleVel.Util.ScaleToDpi(new System.Drawing.Size(16, 16));
+		if (toolStrip.Parent == null)
+			return;
+		System.Collections.Generic.List<System.Windows.Forms.ToolStrip> placed = s_placed.GetOrCreateValue(toolStrip.Parent);
+		int x = 0;
+		foreach (System.Windows.Forms.ToolStrip ts in placed)
+			x = System.Math.Max(x, ts.Left + System.Math.Max(ts.Width, ts.PreferredSize.Width));
+		toolStrip.Location = new System.Drawing.Point(x, 0);
+		placed.Add(toolStrip);
 	}
 }
