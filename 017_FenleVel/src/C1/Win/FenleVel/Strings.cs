@@ -122,21 +122,21 @@ namespace C1.Win.FenleVel
 		public static class PreviewPaneToolTips
 		{
 			public static string DoubleClickToHideMarginsAll { get { return S("PreviewPaneToolTips.DoubleClickToHideMarginsAll", "Double-click to hide margins"); } }
-			public static string DoubleClickToHideMarginsHorz { get { return S("PreviewPaneToolTips.DoubleClickToHideMarginsHorz", "Double-click to hide the left and right margins"); } }
-			public static string DoubleClickToHideMarginsVert { get { return S("PreviewPaneToolTips.DoubleClickToHideMarginsVert", "Double-click to hide the top and bottom margins"); } }
+			public static string DoubleClickToHideMarginsHorz { get { return S("PreviewPaneToolTips.DoubleClickToHideMarginsHorz", "Double-click to hide the top and bottom margins"); } }
+			public static string DoubleClickToHideMarginsVert { get { return S("PreviewPaneToolTips.DoubleClickToHideMarginsVert", "Double-click to hide the left and right margins"); } }
 			public static string DoubleClickToShowMarginsAll { get { return S("PreviewPaneToolTips.DoubleClickToShowMarginsAll", "Double-click to show margins"); } }
-			public static string DoubleClickToShowMarginsHorz { get { return S("PreviewPaneToolTips.DoubleClickToShowMarginsHorz", "Double-click to show the left and right margins"); } }
-			public static string DoubleClickToShowMarginsVert { get { return S("PreviewPaneToolTips.DoubleClickToShowMarginsVert", "Double-click to show the top and bottom margins"); } }
+			public static string DoubleClickToShowMarginsHorz { get { return S("PreviewPaneToolTips.DoubleClickToShowMarginsHorz", "Double-click to show the top and bottom margins"); } }
+			public static string DoubleClickToShowMarginsVert { get { return S("PreviewPaneToolTips.DoubleClickToShowMarginsVert", "Double-click to show the left and right margins"); } }
 			public static string HideMarginsAll { get { return S("PreviewPaneToolTips.HideMarginsAll", "Click to hide margins"); } }
-			public static string HideMarginsHorz { get { return S("PreviewPaneToolTips.HideMarginsHorz", "Click to hide the left and right margins"); } }
-			public static string HideMarginsVert { get { return S("PreviewPaneToolTips.HideMarginsVert", "Click to hide the top and bottom margins"); } }
+			public static string HideMarginsHorz { get { return S("PreviewPaneToolTips.HideMarginsHorz", "Click to hide the top and bottom margins"); } }
+			public static string HideMarginsVert { get { return S("PreviewPaneToolTips.HideMarginsVert", "Click to hide the left and right margins"); } }
 			public static string ResizeMarginBottom { get { return S("PreviewPaneToolTips.ResizeMarginBottom", "Drag to change the bottom margin"); } }
 			public static string ResizeMarginLeft { get { return S("PreviewPaneToolTips.ResizeMarginLeft", "Drag to change the left margin"); } }
 			public static string ResizeMarginRight { get { return S("PreviewPaneToolTips.ResizeMarginRight", "Drag to change the right margin"); } }
 			public static string ResizeMarginTop { get { return S("PreviewPaneToolTips.ResizeMarginTop", "Drag to change the top margin"); } }
 			public static string ShowMarginsAll { get { return S("PreviewPaneToolTips.ShowMarginsAll", "Click to show margins"); } }
-			public static string ShowMarginsHorz { get { return S("PreviewPaneToolTips.ShowMarginsHorz", "Click to show the left and right margins"); } }
-			public static string ShowMarginsVert { get { return S("PreviewPaneToolTips.ShowMarginsVert", "Click to show the top and bottom margins"); } }
+			public static string ShowMarginsHorz { get { return S("PreviewPaneToolTips.ShowMarginsHorz", "Click to show the top and bottom margins"); } }
+			public static string ShowMarginsVert { get { return S("PreviewPaneToolTips.ShowMarginsVert", "Click to show the left and right margins"); } }
 		}
 
 		public static class PrintPreviewControl
