@@ -186,7 +186,9 @@ namespace C1.FenleVel
                         ? (RectangleF)e.PageBounds : (RectangleF)e.MarginBounds;
                     using (Image img = GetPageImage(index, e.Graphics.DpiX))
                     {
-                        SizeF size = new SizeF(img.Width * 100f / img.HorizontalResolution, img.Height * 100f / img.VerticalResolution);
+                        // An image without a resolution (Mono's preview pages) has a pixel per hundredth of an inch.
+                        float dpiX = img.HorizontalResolution > 0 ? img.HorizontalResolution : 100, dpiY = img.VerticalResolution > 0 ? img.VerticalResolution : 100;
+                        SizeF size = new SizeF(img.Width * 100f / dpiX, img.Height * 100f / dpiY);
                         double scale = PrintOptions.PageScaling == PageScalingEnum.None ? 1
                             : Math.Min(area.Width / size.Width, area.Height / size.Height);
                         AdjustPrintPageEventArgs a = new AdjustPrintPageEventArgs(index,

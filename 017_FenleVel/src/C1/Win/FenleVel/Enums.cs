@@ -162,6 +162,7 @@ namespace C1.Win.FenleVel
 }
 
 /// <summary>
-/// How the pane is left when its context changes.
+/// How the pane comes by its printer settings: never, anew each time, or once when first needed
+/// (the default, None); NoPrinting turns printing off.
 /// </summary>
-internal enum PaneContext { None, DoNotActivate, SaveAndReset, KeepActive, NoPrinting }
+internal enum PaneContext { DoNotActivate, SaveAndReset, KeepActive, NoPrinting, None = KeepActive }

@@ -449,15 +449,14 @@ namespace C1.Win.FenleVel
 
 		/// <summary>
 		/// Builds a document for the printer in source, then overlays colour, orientation, margins,
-		/// paper source, resolution and paper size from PageSettings. The DEVNAMES are set before
-		/// the DEVMODE so the mode applies to the named printer.
+		/// paper source, resolution and paper size from PageSettings. The printer and its mode are
+		/// copied (Mono has no DEVNAMES/DEVMODE handles).
 		/// </summary>
 		PrintDocument CreatePrintDocument(PrinterSettings source)
 		{
 			// defaults
 			PrintDocument pdoc = new PrintDocument();
-			pdoc.PrinterSettings.SetHdevnames(source.GetHdevnames());
-			pdoc.PrinterSettings.SetHdevmode(source.GetHdevmode());
+			pdoc.PrinterSettings = (PrinterSettings)source.Clone();
 			PageSettings settings = PageSettings;
 			pdoc.DefaultPageSettings.Color = settings.Color;
 			pdoc.DefaultPageSettings.Landscape = settings.Landscape;
