@@ -359,5 +359,21 @@ namespace Part020
             Assert.Equal(new[] { "Public" }, daily.Appointments[monday].Appointments.Select(x => x.Subject));
             Assert.False(daily.Appointments[monday.AddDays(1)].HasAppointments);
         }
+
+        [Fact]
+        public void PrintDocumentOfAStyleHoldsTheDaysAppointmentsOnceEachGeneration()
+        {
+            Add(monday.AddHours(9), 1, "Standup").Location = "Room 1";
+            PrintInfo info = schedule.PrintInfo;
+            info.LoadStyle(info.PrintStyles["Daily"]);
+            var body = ((C1.FenleVel.C1PrintDocument)info.PrintDocumentHelper.C1PrintDocument).Body;
+            for (int i = 0; i < 2; i++)
+            {
+                Assert.True(info.PrintDocumentHelper.Generate());
+                string[] texts = body.Children.Cast<C1.FenleVel.RenderText>().Select(t => t.Text).ToArray();
+                Assert.StartsWith("Daily Style", texts[0]);
+                Assert.Single(texts, t => t.Contains("Standup (Room 1)"));
+            }
+        }
     }
 }

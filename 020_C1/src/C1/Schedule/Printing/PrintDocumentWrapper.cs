@@ -604,6 +604,24 @@ namespace C1.Schedule.Printing
 		}
 
         /// <summary>
+        /// Replaces the content of the C1 document's body with one text block per given text.
+        /// </summary>
+        /// <param name="texts">The texts of the blocks.</param>
+        public void SetBodyTexts(System.Collections.Generic.IEnumerable<string> texts)
+        {
+            if (C1PrintDocument == null)
+                return;
+
+            object body = _c1pdocType.GetProperty("Body").GetValue(_c1pdoc, null);
+            object children = body.GetType().GetProperty("Children").GetValue(body, null);
+            children.GetType().GetMethod("Clear").Invoke(children, null);
+            Type textType = _pdAssembly.GetType("C1.FenleVel.RenderText");
+            MethodInfo mi = children.GetType().GetMethod("Add");
+            foreach (string text in texts)
+                mi.Invoke(children, new object[] {Activator.CreateInstance(textType, new object[] {text})});
+        }
+
+        /// <summary>
         /// Clears the document.
         /// </summary>
         public void Clear()

@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Drawing.Printing;
+using System.Globalization;
+using System.Text;
 
 namespace C1.Schedule.Printing
 {
@@ -65,7 +67,48 @@ namespace C1.Schedule.Printing
                 _document.AddDocumentTag("StartDate", start);
                 _document.AddDocumentTag("EndDate", end);
                 _document.AddDocumentTag("Appointments", Appointments);
+                _document.SetBodyTexts(GetTexts(list, start, end, info));
             }
+        }
+
+        /// <summary>
+        /// The text blocks of the document: a heading, then per day its date and a line per
+        /// appointment, or for the memo style one block per appointment with its details. The
+        /// styles' document templates are not in this project, so the content is plain text.
+        /// </summary>
+        List<string> GetTexts(List<Appointment> list, DateTime start, DateTime end, CalendarInfo info)
+        {
+            CultureInfo culture = info != null ? info.CultureInfo : CultureInfo.CurrentCulture;
+            var texts = new List<string> { Description + "\n" + start.ToString("D", culture) + " - " + end.ToString("D", culture) + "\n" };
+            if (StyleName == "Memo")
+            {
+                foreach (Appointment app in list)
+                {
+                    var sb = new StringBuilder(app.Subject).Append("\n")
+                        .Append(app.Start.ToString("g", culture)).Append(" - ").Append(app.End.ToString("g", culture));
+                    if (app.Location.Length > 0)
+                        sb.Append("\n").Append(app.Location);
+                    if (app.Body.Length > 0)
+                        sb.Append("\n\n").Append(app.Body);
+                    texts.Add(sb.Append("\n").ToString());
+                }
+                return texts;
+            }
+            foreach (DateAppointments day in Appointments)
+            {
+                var sb = new StringBuilder(day.Date.ToString("D", culture));
+                foreach (Appointment app in day.Appointments)
+                {
+                    // Times only for an appointment within the day, else dates and times.
+                    string format = app.Start.Date == app.End.Date ? "t" : "g";
+                    sb.Append("\n    ").Append(app.Start.ToString(format, culture)).Append(" - ")
+                        .Append(app.End.ToString(format, culture)).Append("  ").Append(app.Subject);
+                    if (app.Location.Length > 0)
+                        sb.Append(" (").Append(app.Location).Append(")");
+                }
+                texts.Add(sb.Append("\n").ToString());
+            }
+            return texts;
         }
     }
 
