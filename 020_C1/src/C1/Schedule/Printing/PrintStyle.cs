@@ -101,7 +101,7 @@ namespace C1.Schedule.Printing
                 {
                     // Times only for an appointment within the day, else dates and times.
                     string format = app.Start.Date == app.End.Date ? "t" : "g";
-                    sb.Append("\n    ").Append(app.Start.ToString(format, culture)).Append(" - ")
+                    sb.Append("\n").Append(app.Start.ToString(format, culture)).Append(" - ")
                         .Append(app.End.ToString(format, culture)).Append("  ").Append(app.Subject);
                     if (app.Location.Length > 0)
                         sb.Append(" (").Append(app.Location).Append(")");
