@@ -873,7 +873,16 @@ namespace C1.Framework
         protected override void OnMouseDoubleClick(MouseEventArgs e)
         {
             base.OnMouseDoubleClick(e);
-            Enabled(HitTest(e.Location))?.OnDoubleClick(EventArgs.Empty);
+            Element hit = Enabled(HitTest(e.Location));
+            Element parent = hit?.Parent;
+            hit?.OnDoubleClick(EventArgs.Empty);
+            // an element the double-click replaced (013's chip turned into its edit box) hands the
+            // coming mouse up to its former parent, laid out anew
+            if (hit != null && _captured == hit && hit.HostView != this && parent?.HostView == this)
+            {
+                _captured = parent;
+                using (var g = CreateGraphics()) EnsureLayout(g);
+            }
         }
 
         protected override void OnMouseWheel(MouseEventArgs e)
