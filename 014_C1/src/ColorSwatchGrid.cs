@@ -26,7 +26,7 @@ internal class ColorSwatchGrid : ColorSwatchPanelBase<ColorSwatch, PickerButtonS
    private static Size itemSpacing = new Size( 1, 1 );
 
    public ColorSwatchGrid()
-      : this( PaletteDefaults.e.d )
+      : this( PaletteDefaults.Default.d )
    {
    }
 

@@ -42,11 +42,6 @@ internal class PaletteDefaults
 {
    public static readonly PaletteDefaults Default = new PaletteDefaults();
 
-   /// <summary>
-   /// The tables the swatch grid reads.
-   /// </summary>
-   public static PaletteDefaults e => Default;
-
    private PaletteDefaults()
    {
       List<Color> known = Enum.GetValues( typeof( KnownColor ) ).Cast<KnownColor>().Select( Color.FromKnownColor ).ToList();

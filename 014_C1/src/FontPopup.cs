@@ -720,7 +720,7 @@ internal class FontNameTextElement : TextElement
 	/// </summary>
 	public override void RenderContent(Graphics graph, Rectangle r)
 	{
-		// GetFont returns a font that is disposed after drawing.
+		// A copy of the font GetFont returns is drawn with and disposed after drawing.
 		using (Font font = (Font)Element.GetFont(this).Clone())
 		{
 			Thickness margins = Style.MarginsRtl;
