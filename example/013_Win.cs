@@ -36,7 +36,19 @@ namespace Example
             foreach (Control c in new Control[] { tags, bound, multi })
                 c.Enter += (s, e) => properties.SelectedObject = s;
 
-            var theme = new SampleTagTheme();
+            var theme = new SampleTheme(new Dictionary<string, Color>
+            {
+                { @"C1Input\C1MultiSelect\C1TagEditor\Common\BackColor", Color.FromArgb(45, 45, 48) },
+                { @"C1Input\C1MultiSelect\C1TagEditor\Common\ForeColor", Color.Gainsboro },
+                { @"C1Input\C1MultiSelect\C1TagEditor\Common\Hot\BackColor", Color.FromArgb(62, 62, 66) },
+                { @"C1Input\C1MultiSelect\C1TagEditor\Common\Hot\ForeColor", Color.White },
+                { @"C1Input\C1MultiSelect\C1TagEditor\Tag\BackColor", Color.FromArgb(0, 90, 158) },
+                { @"C1Input\C1MultiSelect\C1TagEditor\Tag\ForeColor", Color.White },
+                { @"C1Input\C1MultiSelect\C1TagEditor\Tag\Hot\BackColor", Color.FromArgb(0, 122, 204) },
+                { @"C1Input\C1MultiSelect\C1TagEditor\Tag\Hot\ForeColor", Color.White },
+                { @"C1Input\C1MultiSelect\DropDownButton\BackColor", Color.FromArgb(62, 62, 66) },
+                { @"C1Input\C1MultiSelect\DropDownButton\ForeColor", Color.White },
+            });
             var dark = new CheckBox { Text = "Dark theme", Location = new Point(20, 320), AutoSize = true };
             dark.CheckedChanged += (s, e) =>
             {
@@ -56,28 +68,6 @@ namespace Example
             panel.Controls.Add(multi);
             panel.Controls.Add(properties);
             return panel;
-        }
-
-        // A theme object as a theme library gives it: named colours read by HasValue/GetColor.
-        class SampleTagTheme
-        {
-            readonly Dictionary<string, Color> _colors = new Dictionary<string, Color>
-            {
-                { @"C1Input\C1MultiSelect\C1TagEditor\Common\BackColor", Color.FromArgb(45, 45, 48) },
-                { @"C1Input\C1MultiSelect\C1TagEditor\Common\ForeColor", Color.Gainsboro },
-                { @"C1Input\C1MultiSelect\C1TagEditor\Common\Hot\BackColor", Color.FromArgb(62, 62, 66) },
-                { @"C1Input\C1MultiSelect\C1TagEditor\Common\Hot\ForeColor", Color.White },
-                { @"C1Input\C1MultiSelect\C1TagEditor\Tag\BackColor", Color.FromArgb(0, 90, 158) },
-                { @"C1Input\C1MultiSelect\C1TagEditor\Tag\ForeColor", Color.White },
-                { @"C1Input\C1MultiSelect\C1TagEditor\Tag\Hot\BackColor", Color.FromArgb(0, 122, 204) },
-                { @"C1Input\C1MultiSelect\C1TagEditor\Tag\Hot\ForeColor", Color.White },
-                { @"C1Input\C1MultiSelect\DropDownButton\BackColor", Color.FromArgb(62, 62, 66) },
-                { @"C1Input\C1MultiSelect\DropDownButton\ForeColor", Color.White },
-            };
-
-            public bool HasValue(string path) => _colors.ContainsKey(path);
-
-            public Color GetColor(string path) => _colors[path];
         }
     }
 }

@@ -69,21 +69,7 @@ namespace Example
             table.Rows.Add("Cid", new DateTime(2001, 7, 9), true, 9);
             var bound = new C1InputPanel { Dock = DockStyle.Fill, DataSource = new BindingSource(table, null) };
 
-            var theme = new SampleTheme();
-            dark.PressedChanged += (s, e) =>
-            {
-                panel.ThemeChanged(dark.Pressed ? theme : null);
-                bound.ThemeChanged(dark.Pressed ? theme : null);
-            };
-            host.Controls.Add(bound);
-            host.Controls.Add(panel);
-            return host;
-        }
-
-        // A theme object as a theme library gives it: named colours read by HasValue/GetColor.
-        class SampleTheme
-        {
-            readonly Dictionary<string, Color> _colors = new Dictionary<string, Color>
+            var theme = new SampleTheme(new Dictionary<string, Color>
             {
                 { @"C1InputPanel\Panel", Color.FromArgb(45, 45, 48) },
                 { @"C1InputPanel\Text", Color.Gainsboro },
@@ -98,11 +84,30 @@ namespace Example
                 { @"C1InputPanel\CheckBoxChecked", Color.FromArgb(30, 30, 30) },
                 { @"C1InputPanel\CheckMark", Color.White },
                 { @"C1InputPanel\ProgressBar", Color.Orange },
+            });
+            dark.PressedChanged += (s, e) =>
+            {
+                panel.ThemeChanged(dark.Pressed ? theme : null);
+                bound.ThemeChanged(dark.Pressed ? theme : null);
             };
+            host.Controls.Add(bound);
+            host.Controls.Add(panel);
+            return host;
+        }
+
+        // A theme object as a theme library gives it: named colours read by HasValue/GetColor; fonts
+        // asked for with a default (GetFont) keep the default.
+        class SampleTheme
+        {
+            readonly Dictionary<string, Color> _colors;
+
+            public SampleTheme(Dictionary<string, Color> colors) => _colors = colors;
 
             public bool HasValue(string path) => _colors.ContainsKey(path);
 
             public Color GetColor(string path) => _colors[path];
+
+            public Font GetFont(string path, Font defaultValue) => defaultValue;
         }
     }
 }

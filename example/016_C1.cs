@@ -59,7 +59,23 @@ namespace Example
                             image.Save(dialog.FileName, System.Drawing.Imaging.ImageFormat.Png);
             };
             var dark = new CheckBox { Text = "Dark theme", AutoSize = true, Appearance = Appearance.Button };
-            dark.CheckedChanged += (s, e) => map.ThemeChanged(dark.Checked ? new Map016.Theme() : null);
+            var theme = new SampleTheme(new Dictionary<string, Color>
+            {
+                { @"C1Map\Pan\Style\BackColor", Color.FromArgb(62, 62, 66) },
+                { @"C1Map\Pan\Style\BackColor2", Color.FromArgb(30, 30, 30) },
+                { @"C1Map\Pan\Marker\BackColor", Color.FromArgb(0, 122, 204) },
+                { @"C1Map\Pan\Marker\BackColor2", Color.FromArgb(0, 90, 158) },
+                { @"C1Map\Zoom\Button\BackColor", Color.FromArgb(62, 62, 66) },
+                { @"C1Map\Zoom\Button\BackColor2", Color.FromArgb(30, 30, 30) },
+                { @"C1Map\Zoom\Button\ForeColor", Color.White },
+                { @"C1Map\Zoom\Track\BackColor", Color.FromArgb(30, 30, 30) },
+                { @"C1Map\Zoom\Track\BackColor2", Color.FromArgb(62, 62, 66) },
+                { @"C1Map\Zoom\Thumb\BackColor", Color.FromArgb(0, 122, 204) },
+                { @"C1Map\Zoom\Thumb\BackColor2", Color.FromArgb(0, 90, 158) },
+                { @"C1Map\Scale\Bar\LineColor", Color.FromArgb(0, 90, 158) },
+                { @"C1Map\Scale\Bar\TextColor", Color.FromArgb(0, 90, 158) },
+            });
+            dark.CheckedChanged += (s, e) => map.ThemeChanged(dark.Checked ? theme : null);
             bar.Controls.Add(save);
             bar.Controls.Add(dark);
             map.Dock = DockStyle.Fill;
@@ -109,33 +125,6 @@ namespace Example
                 var item = new MapLegendItem { Label = label };
                 item.Style.BackColor = color;
                 return item;
-            }
-
-            // A theme: any object answering HasValue/GetColor/GetFont by key, as the theme library's are.
-            internal class Theme
-            {
-                readonly Dictionary<string, Color> colors = new Dictionary<string, Color>
-                {
-                    { @"C1Map\Pan\Style\BackColor", Color.FromArgb(62, 62, 66) },
-                    { @"C1Map\Pan\Style\BackColor2", Color.FromArgb(30, 30, 30) },
-                    { @"C1Map\Pan\Marker\BackColor", Color.FromArgb(0, 122, 204) },
-                    { @"C1Map\Pan\Marker\BackColor2", Color.FromArgb(0, 90, 158) },
-                    { @"C1Map\Zoom\Button\BackColor", Color.FromArgb(62, 62, 66) },
-                    { @"C1Map\Zoom\Button\BackColor2", Color.FromArgb(30, 30, 30) },
-                    { @"C1Map\Zoom\Button\ForeColor", Color.White },
-                    { @"C1Map\Zoom\Track\BackColor", Color.FromArgb(30, 30, 30) },
-                    { @"C1Map\Zoom\Track\BackColor2", Color.FromArgb(62, 62, 66) },
-                    { @"C1Map\Zoom\Thumb\BackColor", Color.FromArgb(0, 122, 204) },
-                    { @"C1Map\Zoom\Thumb\BackColor2", Color.FromArgb(0, 90, 158) },
-                    { @"C1Map\Scale\Bar\LineColor", Color.FromArgb(0, 90, 158) },
-                    { @"C1Map\Scale\Bar\TextColor", Color.FromArgb(0, 90, 158) },
-                };
-
-                public bool HasValue(string path) => colors.ContainsKey(path);
-
-                public Color GetColor(string path) => colors[path];
-
-                public Font GetFont(string path, Font defaultValue) => defaultValue;
             }
         }
     }
