@@ -109,14 +109,12 @@ namespace C1.Win.FenleVel
 
 		private object _document;
 		private int _pageIndex;
-		private SmoothingMode _smoothingMode;
 		private Image _image;
 
 		protected PreviewPageDocBase(object document, int pageIndex, SmoothingMode smoothingMode)
 		{
 			_document = document;
 			_pageIndex = pageIndex;
-			_smoothingMode = smoothingMode;
 		}
 
 		/// <summary>
