@@ -65,9 +65,6 @@ namespace C1.Win.FenleVel
 				pane.ZoomFactor = _zoomFactor;
 		}
 
-		/// <summary>Gets the zoom mode.</summary>
-		public ZoomModeEnum ZoomMode { get { return _zoomMode; } }
-
 		/// <summary>Gets the zoom factor.</summary>
 		public double ZoomFactor { get { return _zoomFactor; } internal set { _zoomFactor = value; } }
 
