@@ -22,13 +22,6 @@ namespace C1.Win.FenleVel
 			StartPosition = FormStartPosition.CenterParent;
 		}
 
-		/// <summary>Gets the preview control of the dialog.</summary>
-		[Browsable(false)]
-		public C1PrintPreviewControl PrintPreviewControl
-		{
-			get { return _previewControl; }
-		}
-
 		/// <summary>Gets or sets the document shown.</summary>
 		[DefaultValue(null)]
 		public object Document
