@@ -216,7 +216,7 @@ internal abstract class DateEditorBase : DockPanel
 		calendar.MaxSelectionCount = 1;
 		calendar.ShowWeekNumbers = false;
 		// Runs before the new calendar is stored in calendarPopup.Calendar, and again in ShowCalendar. On
-		// the first open it therefore runs twice, the first time with j still null.
+		// the first open it therefore runs twice, the first time with calendarPopup.Calendar still null.
 		OnBeforeShowCalendar();
 		return calendar;
 	}

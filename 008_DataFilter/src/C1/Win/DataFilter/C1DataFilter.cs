@@ -76,16 +76,6 @@ namespace C1.Win.DataFilter
         public ObservableCollection<Filter> Filters => _filters;
 
         /// <summary>
-        /// When true, the filters are made from the properties of the data items whenever their type changes.
-        /// </summary>
-        public bool AutoGenerateFilters { get; set; } = true;
-
-        /// <summary>
-        /// When true, a change of a filter filters the data at once.
-        /// </summary>
-        public bool AutoApply { get; set; } = true;
-
-        /// <summary>
         /// Whether the control widens to fit its filters.
         /// </summary>
         public AutoWidthMode AutoWidthMode
@@ -128,7 +118,7 @@ namespace C1.Win.DataFilter
 
         private void OnDataChanged()
         {
-            if (_itemTypeChanged && AutoGenerateFilters)
+            if (_itemTypeChanged)
             {
                 _filters.Clear();
                 foreach (PropertyItem property in _manager.GetListingProperties())
@@ -211,7 +201,7 @@ namespace C1.Win.DataFilter
 
         private async void OnFilterChanged(object sender, PropertyChangedEventArgs e)
         {
-            if (e.PropertyName == "Expression" && AutoApply)
+            if (e.PropertyName == "Expression")
                 await ApplyFilterAsync();
         }
 

@@ -98,8 +98,6 @@ internal class FilterEditorControl : XView
         HandleElementFocus = true;
     }
 
-    public C1.Win.DataFilter.C1FilterEditor Owner => _owner;
-
     public IEnumerable<PropertyItem> GetProperties() => _owner.GetProperties();
 
     public void OnCustomEditor(CustomEditorEventArgs e) => _owner.OnCustomEditor(e);
