@@ -45,7 +45,7 @@ public class DataFilterJobTests
         new Person("Kari", 38, "Malmo", new DateTime(1986, 2, 8), true),
     });
 
-    static IEnumerable<FwElement> Tree(FwElement element)
+    internal static IEnumerable<FwElement> Tree(FwElement element)
     {
         yield return element;
         if (element.HasChildren)
@@ -217,15 +217,6 @@ public class DataFilterJobTests
 // Part 008: the rules the jobs rest on.
 public class DataFilterRuleTests
 {
-    static IEnumerable<FwElement> Tree(FwElement element)
-    {
-        yield return element;
-        if (element.HasChildren)
-            foreach (FwElement child in element.Children)
-                foreach (var e in Tree(child))
-                    yield return e;
-    }
-
     [Fact]
     public void GlyphCache_KeepsOneImagePerKey_CheckBoxNamesDrawTheCheckBox_OperatorGlyphsLoadFromResources()
     {
@@ -301,7 +292,7 @@ public class DataFilterRuleTests
         var filter = new C1DataFilter { DataSource = new C1FilterDataCollection<DataFilterJobTests.Person>(new DataFilterJobTests.Person[0]) };
         filter.Filters[1].ShowHeader = false;
         var panel = (DataFilterPanel)((XView)filter.Controls[0]).Element;
-        var headers = Tree(panel).OfType<FilterHeader>().ToArray();
+        var headers = DataFilterJobTests.Tree(panel).OfType<FilterHeader>().ToArray();
         Assert.Same(headers[2], panel.GetNextVisibleElement(headers[0]));
         Assert.Same(headers[0], panel.GetPreviousVisibleElement(headers[2]));
         Assert.Same(headers[0], panel.GetVisibleElements()[0]);

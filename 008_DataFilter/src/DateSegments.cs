@@ -100,7 +100,7 @@ internal class DateSegment
             switch (Field)
             {
                 case 'y':
-                    return Width <= 2 ? (date.Year % 100).ToString("00") : date.Year.ToString(Width == 1 ? "0" : new string('0', Width));
+                    return Width <= 2 ? (date.Year % 100).ToString("00") : date.Year.ToString(new string('0', Width));
                 case 'M':
                     return Width >= 4 ? format.GetMonthName(date.Month) : Width == 3 ? format.GetAbbreviatedMonthName(date.Month) : date.Month.ToString(Width == 2 ? "00" : "0");
                 default:
