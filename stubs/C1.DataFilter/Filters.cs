@@ -34,9 +34,6 @@ namespace C1.DataFilter
         public bool Expanded { get => _expanded; set => Set(ref _expanded, value, nameof(Expanded)); }
         public string ToolTip { get => _toolTip; set => Set(ref _toolTip, value, nameof(ToolTip)); }
 
-        /// <summary>True when the filter removes some items.</summary>
-        public bool IsActive => GetExpression() != null;
-
         /// <summary>The condition items must meet (null: the filter keeps every item).</summary>
         public abstract Expression GetExpression();
 

@@ -144,7 +144,6 @@ namespace C1.Schedule
 
         public bool ReminderSet { get => _reminderSet; set => Set(ref _reminderSet, value); }
         public TimeSpan ReminderTimeBeforeStart { get => _reminderTime; set => Set(ref _reminderTime, value); }
-        public Reminder Reminder => ParentCollection?.Storage.Reminders.Find(this);
 
         public DateTime DragStartValue { get; set; } = DateTime.MinValue;
 
@@ -227,15 +226,6 @@ namespace C1.Schedule
                 Stored?.OnRecurrenceStateChanged(this);
             }
             return _pattern;
-        }
-
-        public void ClearRecurrencePattern()
-        {
-            if (_pattern == null) return;
-            _pattern = null;
-            _occurrences = null;
-            _state = RecurrenceStateEnum.NotRecurring;
-            Stored?.OnRecurrenceStateChanged(this);
         }
 
         /// <summary>Tells that the pattern was changed: occurrences are made again.</summary>
@@ -437,7 +427,6 @@ namespace C1.Schedule
         public event CancelAppointmentEventHandler AppointmentCustomAction;
 
         public CalendarInfo CalendarInfo => Storage.Info;
-        public int Count => _list.Count;
         public Appointment this[int index] => _list[index];
 
         public Appointment this[Guid id]
@@ -469,12 +458,6 @@ namespace C1.Schedule
             return true;
         }
 
-        public void Clear()
-        {
-            for (int i = _list.Count - 1; i >= 0; i--)
-                Remove(_list[i]);
-        }
-
         internal void OnChanged(Appointment a)
         {
             Storage.OnAppointmentsChanged(a);
@@ -485,14 +468,6 @@ namespace C1.Schedule
         {
             Storage.OnAppointmentsChanged(a);
             AppointmentRecurrenceStateChanged?.Invoke(this, new AppointmentEventArgs(a));
-        }
-
-        /// <summary>Raises AppointmentCustomAction and tells whether a handler cancelled it.</summary>
-        public bool OnCustomAction(Appointment a)
-        {
-            var e = new CancelAppointmentEventArgs(a);
-            AppointmentCustomAction?.Invoke(this, e);
-            return !e.Cancel;
         }
 
         /// <summary>Appointments and occurrences that overlap [start, end).</summary>

@@ -34,7 +34,6 @@ namespace C1.Schedule
         C1Brush _brush;
         public BaseObject() { }
         public BaseObject(string text, Color color) { _text = text ?? ""; _color = color; }
-        public Guid Id { get; set; } = Guid.NewGuid();
         public string Text { get => _text; set => _text = value ?? ""; }
         public string MenuCaption { get; set; }
         public Color Color { get => _color; set { _color = value; _brush = null; } }
@@ -71,7 +70,6 @@ namespace C1.Schedule
     public class C1ObservableCollection<T> : ObservableCollection<T>
     {
         public event EventHandler<BaseCollectionEventArgs<T>> ItemChanged;
-        public void OnItemChanged(T item) => ItemChanged?.Invoke(this, new BaseCollectionEventArgs<T>(item));
         /// <summary>Puts back the default items (those a collection starts with).</summary>
         public virtual void RefreshDefaults() { }
         internal T Find(string text)
@@ -118,12 +116,11 @@ namespace C1.Schedule
         }
     }
 
-    /// <summary>Base of the storages: a collection that can be loaded between BeginInit and EndInit.</summary>
+    /// <summary>Base of the storages; BeginInit and EndInit bracket a load and change nothing here.</summary>
     public class BaseStorage : ISupportInitialize
     {
-        public bool IsInitializing { get; private set; }
-        public void BeginInit() => IsInitializing = true;
-        public void EndInit() => IsInitializing = false;
+        public void BeginInit() { }
+        public void EndInit() { }
     }
 
     public class CategoryStorage : BaseStorage { public C1ObservableCollection<Category> Categories { get; } = new C1ObservableCollection<Category>(); }

@@ -117,8 +117,6 @@ namespace C1.Schedule
     public class DateList
     {
         public List<DateTime> Items { get; } = new List<DateTime>();
-        public int Count => Items.Count;
-        public bool Contains(DateTime date) => Items.BinarySearch(date.Date) >= 0;
 
         /// <summary>The first date after <paramref name="date"/>, or DateTime.MaxValue.</summary>
         public DateTime GetNextDate(DateTime date)

@@ -153,7 +153,6 @@ namespace C1.Win.TreeView
 
         public event NotifyCollectionChangedEventHandler CollectionChanged;
 
-        public int Count => List.Count;
         public int IndexOf(C1CheckListItem item) => List.IndexOf(item);
         public C1CheckListItem[] ToArray() => List.ToArray();
 
