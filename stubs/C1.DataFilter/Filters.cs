@@ -154,30 +154,28 @@ namespace C1.DataFilter
         }
     }
 
-    /// <summary>Keeps the items whose number lies between LowerValue and UpperValue.</summary>
-    public abstract class RangeFilterBase : Filter
+    /// <summary>Keeps the items whose value lies between LowerValue and UpperValue (the whole range: no filter).</summary>
+    public abstract class RangeFilterBase<T> : Filter where T : IComparable<T>
     {
-        double _lower, _upper;
+        T _lower, _upper;
 
         protected RangeFilterBase(string propertyName) : base(propertyName) { }
 
-        public double Minimum { get; set; }
-        public double Maximum { get; set; }
-        /// <summary>The step of the spin editors.</summary>
-        public double Increment { get; set; } = 1;
+        public T Minimum { get; set; }
+        public T Maximum { get; set; }
 
-        public double LowerValue { get => _lower; set { if (_lower != value) { _lower = value; OnExpressionChanged(); } } }
-        public double UpperValue { get => _upper; set { if (_upper != value) { _upper = value; OnExpressionChanged(); } } }
+        public T LowerValue { get => _lower; set { if (!EqualityComparer<T>.Default.Equals(_lower, value)) { _lower = value; OnExpressionChanged(); } } }
+        public T UpperValue { get => _upper; set { if (!EqualityComparer<T>.Default.Equals(_upper, value)) { _upper = value; OnExpressionChanged(); } } }
 
-        public override void Load(IEnumerable items)
+        /// <summary>Takes the range of the values (<paramref name="none"/> when there are none) and clears the condition.</summary>
+        protected void SetRange(List<T> values, T none)
         {
-            var values = Values(items).Select(v => Convert.ToDouble(v, CultureInfo.InvariantCulture)).ToList();
-            Minimum = values.Count > 0 ? values.Min() : 0;
-            Maximum = values.Count > 0 ? values.Max() : 0;
+            Minimum = values.Count > 0 ? values.Min() : none;
+            Maximum = values.Count > 0 ? values.Max() : none;
             OnReset();
         }
 
-        public override Expression GetExpression() => LowerValue <= Minimum && UpperValue >= Maximum ? null
+        public override Expression GetExpression() => LowerValue.CompareTo(Minimum) <= 0 && UpperValue.CompareTo(Maximum) >= 0 ? null
             : Between(FilterOperation.GreaterThanOrEqual, LowerValue, FilterOperation.LessThanOrEqual, UpperValue);
 
         protected override void OnReset()
@@ -187,36 +185,25 @@ namespace C1.DataFilter
         }
     }
 
-    /// <summary>Keeps the items whose date lies between LowerValue and UpperValue.</summary>
-    public abstract class DateRangeFilterBase : Filter
+    /// <summary>Keeps the items whose number lies between LowerValue and UpperValue.</summary>
+    public abstract class RangeFilterBase : RangeFilterBase<double>
     {
-        DateTime _lower, _upper;
+        protected RangeFilterBase(string propertyName) : base(propertyName) { }
 
+        /// <summary>The step of the spin editors.</summary>
+        public double Increment { get; set; } = 1;
+
+        public override void Load(IEnumerable items) => SetRange(Values(items).Select(v => Convert.ToDouble(v, CultureInfo.InvariantCulture)).ToList(), 0);
+    }
+
+    /// <summary>Keeps the items whose date lies between LowerValue and UpperValue.</summary>
+    public abstract class DateRangeFilterBase : RangeFilterBase<DateTime>
+    {
         protected DateRangeFilterBase(string propertyName) : base(propertyName) { }
 
-        public DateTime Minimum { get; set; }
-        public DateTime Maximum { get; set; }
         public CalendarSettings CalendarSettings { get; set; } = new CalendarSettings();
 
-        public DateTime LowerValue { get => _lower; set { if (_lower != value) { _lower = value; OnExpressionChanged(); } } }
-        public DateTime UpperValue { get => _upper; set { if (_upper != value) { _upper = value; OnExpressionChanged(); } } }
-
-        public override void Load(IEnumerable items)
-        {
-            var values = Values(items).OfType<DateTime>().ToList();
-            Minimum = values.Count > 0 ? values.Min() : DateTime.Today;
-            Maximum = values.Count > 0 ? values.Max() : DateTime.Today;
-            OnReset();
-        }
-
-        public override Expression GetExpression() => LowerValue <= Minimum && UpperValue >= Maximum ? null
-            : Between(FilterOperation.GreaterThanOrEqual, LowerValue, FilterOperation.LessThanOrEqual, UpperValue);
-
-        protected override void OnReset()
-        {
-            _lower = Minimum;
-            _upper = Maximum;
-        }
+        public override void Load(IEnumerable items) => SetRange(Values(items).OfType<DateTime>().ToList(), DateTime.Today);
     }
 
     /// <summary>Keeps the items whose flag equals Checked (null: no filter).</summary>
