@@ -427,7 +427,6 @@ namespace C1.Schedule
         public event CancelAppointmentEventHandler AppointmentCustomAction;
 
         public CalendarInfo CalendarInfo => Storage.Info;
-        public Appointment this[int index] => _list[index];
 
         public Appointment this[Guid id]
         {
