@@ -3,6 +3,8 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
+using System.Drawing.Printing;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -259,6 +261,39 @@ public class FlexViewerTests
         Assert.True(viewer._btnCopyText.Enabled);
         viewer.ContextMenuElements.CopyText.Enabled = false;
         Assert.False(viewer._btnCopyText.Enabled);
+        Close(pane);
+    }
+
+    [Fact]
+    public void CtrlCCopiesTheSelection()
+    {
+        var pane = Build(Document());
+        F<TextSelectionTool>(pane, "scrollController").TryActivate();
+        var ctrlC = (CommandIds)(int)(Keys.Control | Keys.C);
+        Assert.False(pane.ExecuteCommand(ctrlC));
+        pane.SelectAll();
+        Assert.True(pane.ExecuteCommand(ctrlC));
+        Assert.Equal(pane.GetSelectionAsText(), Clipboard.GetText());
+        Close(pane);
+    }
+
+    [Fact]
+    public void PageSetupGivesTheMarginsBackWhenNothingIsChanged()
+    {
+        // Mono's page settings need an installed printer (README: a PDF printer with CUPS).
+        if (PrinterSettings.InstalledPrinters.Count == 0)
+            return;
+        var culture = Thread.CurrentThread.CurrentCulture;
+        Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+        var pane = Build(Document());
+        int left = pane.PageSettings.Margins.Left;
+        var ok = new System.Windows.Forms.Timer { Interval = 300 };
+        ok.Tick += (s, e) => { ok.Stop(); Application.OpenForms[Application.OpenForms.Count - 1].AcceptButton.PerformClick(); };
+        ok.Start();
+        Assert.True(pane.PageSetup());
+        Thread.CurrentThread.CurrentCulture = culture;
+        // Mono's dialog shows whole millimetres: 0.75 in is 19 mm, read back as 0.74 in.
+        Assert.InRange(pane.PageSettings.Margins.Left, left - 1, left);
         Close(pane);
     }
 

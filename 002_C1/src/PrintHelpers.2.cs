@@ -115,7 +115,9 @@ internal static partial class PrintHelpers
             }
         }
 
-        if (UsesMetricMeasurement())
+        // Windows' dialog reads the margins in tenths of a millimetre in a metric region; Mono's
+        // reads hundredths of an inch and converts them itself.
+        if (UsesMetricMeasurement() && Type.GetType("Mono.Runtime") == null)
         {
             Margins margins = dlg.PageSettings.Margins;
 

@@ -177,6 +177,10 @@ internal class TextSelectionTool : GridLayoutEngine
                 }
                 break;
 
+            case CommandIds.Copy:
+                a.Handled = this.ec.HasSelection;
+                break;
+
             case CommandIds.ToggleOutlines | CommandIds.NeedsPagesState:
                 if (this.ec.CanShowOutlines)
                 {
@@ -233,6 +237,11 @@ internal class TextSelectionTool : GridLayoutEngine
                     this.ec.SelectAll();
                     a.Handled = true;
                 }
+                break;
+
+            case CommandIds.Copy:
+                this.ec.CopySelectionToClipboard();
+                a.Handled = true;
                 break;
 
             case CommandIds.ToggleOutlines | CommandIds.NeedsPagesState:

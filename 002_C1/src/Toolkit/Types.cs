@@ -46,6 +46,7 @@ internal enum CommandIds
     GotoRightPage = 39,
     ListNextItem = 40, GotoBelowRightPage = 40,
     SelectAll = 65 | 0x20000,          // Ctrl+A
+    Copy = 67 | 0x20000,               // Ctrl+C
     Outlines = 79, Thumbnails = 84,    // O, T
     ToggleOutlines = Outlines | Toggle, ToggleThumbnails = Thumbnails | Toggle,
     ApplicationKey = 93,
