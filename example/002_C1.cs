@@ -12,7 +12,7 @@ namespace Example
         // Part 002: a flex viewer (ribbon of text and zoom actions over the pane) on a document made
         // here (chapters and sections of text: the outline, a link from chapter 1 to chapter 3, and two
         // parameters, the author and the date, shown in the text); the buttons above call the pane's
-        // zoom mode, layout, search, panel, print, export and theme members and open the ribbon
+        // zoom mode, page, layout, search, panel, print, export and theme members and open the ribbon
         // elements in a property grid; the label below shows the pane's status.
         static Control Part002()
         {
@@ -56,16 +56,22 @@ namespace Example
                 b.Click += (s, e) => act();
                 bar.Controls.Add(b);
             };
-            Action<string, Action<bool>> check = (text, act) =>
+            Func<string, Action<bool>, CheckBox> check = (text, act) =>
             {
                 var b = new CheckBox { Text = text, AutoSize = true, Appearance = Appearance.Button };
                 b.CheckedChanged += (s, e) => act(b.Checked);
                 bar.Controls.Add(b);
+                return b;
             };
             var zoom = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Width = 100 };
             zoom.Items.AddRange(new object[] { FlexViewerZoomMode.ActualSize, FlexViewerZoomMode.PageWidth, FlexViewerZoomMode.WholePage });
             zoom.SelectedIndexChanged += (s, e) => pane.ZoomMode = (FlexViewerZoomMode)zoom.SelectedItem;
             bar.Controls.Add(zoom);
+            // The page number: sets the pane's page and follows it.
+            var page = new NumericUpDown { Minimum = 1, Width = 50 };
+            bool following = false;
+            page.ValueChanged += (s, e) => { if (!following) pane.PageIndex = (int)page.Value - 1; };
+            bar.Controls.Add(page);
             button("Rotate", () => pane.RotateView = (FlexViewerRotateView)(((int)pane.RotateView + 1) % 4));
             check("Single pages", on => pane.Continuous = !on);
             check("2 x 2 pages", on =>
@@ -78,7 +84,7 @@ namespace Example
             bar.Controls.Add(find);
             button("Find", () => pane.SearchText(find.Text, false, false, false));
             button("Previous", () => pane.SearchPrevious());
-            check("Thumbnails", on => pane.ShowThumbnails = on);
+            var thumbnails = check("Thumbnails", on => pane.ShowThumbnails = on);
             check("Parameters", on => pane.ShowParameters = on);
             button("Print", () => pane.Print());
             button("Page setup", () => pane.PageSetup());
@@ -91,6 +97,15 @@ namespace Example
                 form.Controls.Add(grid);
                 form.Show(viewer.FindForm());
             });
+
+            pane.PropertyChanged += (s, e) =>
+            {
+                following = true;
+                page.Maximum = Math.Max(1, pane.PageCount);
+                page.Value = Math.Min(Math.Max(1, pane.PageIndex + 1), page.Maximum);
+                following = false;
+                thumbnails.Checked = pane.ShowThumbnails;
+            };
 
             var host = new Panel();
             host.Controls.Add(viewer);
