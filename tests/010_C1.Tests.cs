@@ -26,7 +26,7 @@ namespace Part010
 
     // Joins the part's classes to a grid as C1FlexGridBandedView does (the view's constructor asks for a
     // licence, which tests never get): the band layout shifted past the fixed columns, its levels as the
-    // grid's header rows, band changes passed to BandGridExtensions.
+    // grid's header rows (captions merged), band changes passed to BandGridExtensions.
     sealed class Host : IBandedGrid
     {
         int updates;
@@ -71,11 +71,15 @@ namespace Part010
         {
             if (updates > 0)
                 return;
+            FlexGridState.Default.Initialize(FlexGrid);
             Layout.SetBands(Bands);
             Layout.SwapBands(0, FlexGrid.Cols.Fixed);
             FlexGrid.Rows.Fixed = Layout.LevelCount;
             foreach (IBandNode node in Layout)
+            {
+                OnCaptionChanged(node);
                 OnVisibleChanged(node);
+            }
         }
     }
 
@@ -132,10 +136,15 @@ namespace Part010
             host.Bands["Name"].CollapseTo = "FirstName";
             new BandGridBehavior(host).Attach(grid);
 
+            // the left edge of LastName under the merged Name header, away from the glyph
+            grid.Click(new Point(Inside(grid, 1, 2).X, Inside(grid, 0, 1).Y));
+            Assert.False(host.Bands["Name"].IsCollapsed);
+
             grid.Click(Inside(grid, 0, 1));
             Assert.True(host.Bands["Name"].IsCollapsed);
             Assert.False(grid.Cols["LastName"].Visible);
             Assert.True(grid.Cols["FirstName"].Visible);
+            Assert.Equal(SortFlags.None, grid.Cols["FirstName"].Sort);
 
             grid.Click(Inside(grid, 0, 1));
             Assert.True(grid.Cols["LastName"].Visible);
@@ -158,7 +167,7 @@ namespace Part010
         }
 
         [Fact]
-        public void DraggingABandHeaderPastAnotherReordersTheBands()
+        public void DraggingABandHeaderPastAnotherOrRightOfAllReordersTheBands()
         {
             var (grid, host) = Banded();
             var args = new DragRowColEventArgs(0, 1, 4);
@@ -168,6 +177,10 @@ namespace Part010
             Assert.Equal(new[] { "Address", "Name" }, host.Bands.Select(b => b.Name));
             Assert.Equal("Name", host.FindBand(0, 3).Name);
             Assert.Equal("LastName", host.FindBand(1, 4).Name);
+
+            // dropped right of the last band: last
+            new DropAt(host) { Drop = new Point(grid.GetCellRect(0, 4).Right + 20, 5) }.OnDragEnd(new DragRowColEventArgs(0, 1, 4));
+            Assert.Equal(new[] { "Name", "Address" }, host.Bands.Select(b => b.Name));
         }
 
         [Fact]

@@ -221,6 +221,7 @@ internal class BandGridBehavior : IBandAttachable, IDisposable
             IBand band = _extender.FindBand(hit.Row, hit.Column);
             if (band != null && band.CollapseTo != null && IsCollapsedImage(flexGrid, hit.Row, hit.Column, hit.Point))
             {
+                _bandClicked = true;
                 band.IsCollapsed = !band.IsCollapsed;
                 return;
             }

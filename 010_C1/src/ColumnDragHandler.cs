@@ -186,8 +186,8 @@ internal class ColumnDragHandler : IDragBandHandler
             {
                 dstBands = _extender.Bands;
                 // Moving bands to the top level puts the band first when the drop lands left of
-                // RightMostCol, otherwise at the last index.
-                toPos = hit.Column < _extender.Layout.OffsetColumn ? 0 : _extender.Bands.Count - 1;
+                // the bands, otherwise last.
+                toPos = hit.Column >= 0 && hit.Column < _extender.Layout.OffsetColumn ? 0 : _extender.Bands.Count;
             }
             else if (fromBand.Children.Count == 0)
             {

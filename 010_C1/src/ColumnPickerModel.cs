@@ -75,12 +75,13 @@ internal class ColumnPickerModel
     private void AddColumnsItems()
     {
         // Column 0 is skipped. Columns whose caption equals a band caption are skipped, and so are
-        // columns claimed by bands in multi-row layout, but only if the bands were added first.
+        // columns already held by a band item or claimed by bands in multi-row layout, but only if
+        // the bands were added first.
         foreach (Column column in _bandedView.FlexGrid.Cols)
         {
             if (column.Index != 0
                 && !(((IBandedGrid)_bandedView).BandsOutsideColumns && MergedColumnIndices.Contains(column.Index))
-                && !_bandedView.Bands.Any(x => x.Caption == column.Caption)) // Exclude the column that was already added by the band
+                && !_bandedView.Bands.Any(x => x.Caption == column.Caption) && !Items.Any(x => x.Column == column)) // Exclude the column that was already added by the band
             {
                 var columnItemModel = new ColumnRef(column);
                 Items.Add(columnItemModel);

@@ -274,12 +274,15 @@ namespace C1.Win.FlexGrid
             return new HitTestInfo(HitTestTypeEnum.Cell, row, col, pt);
         }
 
-        /// <summary>Client rectangle of a cell (its detail area excluded).</summary>
+        /// <summary>Client rectangle of a cell (its detail area excluded); of the whole block when the cell is merged.</summary>
         public Rectangle GetCellRect(int row, int col)
         {
             EnsureLayout();
             if (row < 0 || row >= _rows.Count || col < 0 || col >= _cols.Count)
                 return Rectangle.Empty;
+            CellRange mr = MergedRange(row, col);
+            if (mr.r1 != mr.r2 || mr.c1 != mr.c2)
+                return Rectangle.FromLTRB(ColX(mr.c1), RowY(mr.r1), ColX(mr.c2) + _colLeft[mr.c2 + 1] - _colLeft[mr.c2], RowY(mr.r2) + _rows[mr.r2].HeightDisplay);
             return new Rectangle(ColX(col), RowY(row), _colLeft[col + 1] - _colLeft[col], _rows[row].IsShown ? _rows[row].HeightDisplay : 0);
         }
 
@@ -434,7 +437,7 @@ namespace C1.Win.FlexGrid
                     if (mr.r1 == mr.r2 && mr.c1 == mr.c2)
                         PaintCellAt(g, i, j, new Rectangle(x, y, w, row.HeightDisplay));
                     else if (drawn.Add(((long)mr.r1 << 32) | (uint)mr.c1))
-                        PaintCellAt(g, mr.r1, mr.c1, Rectangle.FromLTRB(ColX(mr.c1), RowY(mr.r1), ColX(mr.c2) + _colLeft[mr.c2 + 1] - _colLeft[mr.c2], RowY(mr.r2) + _rows[mr.r2].HeightDisplay));
+                        PaintCellAt(g, mr.r1, mr.c1, GetCellRect(i, j));
                 }
             }
         }

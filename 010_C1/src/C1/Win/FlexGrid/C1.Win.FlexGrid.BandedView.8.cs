@@ -915,6 +915,7 @@ namespace C1.Win.FlexGrid
                     // Applied at once to the header rows. While updating, SetSuspended does
                     // nothing, and UpdateGrid applies the value later.
                     this.host.SetSuspended(this.showBandHeaders);
+                    this.FlexGrid?.Invalidate();
                 }
             }
         }
