@@ -165,14 +165,26 @@ namespace Part012
         }
 
         [Fact]
-        public void Grouping_PutsAGroupRowBeforeEachKind()
+        public void Grouping_PutsAGroupRowBeforeEachKind_SelectionStepsOverIt_ClickOnItKeepsTheListOpen()
         {
-            IDropDownView view = Bound();
+            var owner = new Owner();
+            IDropDownView view = Bound(owner);
             view.GroupDescriptions = new List<GroupDescription> { new GroupDescription("Kind", ListSortDirection.Ascending, true) };
 
             Assert.Equal(5, view.ItemsCount);
             Assert.Equal("Vegetable", view.GetValue(3, view.GetColumnIndex("Kind")));
             Assert.Equal("Carrot", view.GetValue(4, view.GetColumnIndex("Name")));
+
+            view.SelectedIndex = 0;
+            Assert.Equal(1, view.SelectedIndex);
+            view.SelectedIndex = 3;
+            Assert.Equal(4, view.SelectedIndex);
+            view.SelectedIndex = 3;
+            Assert.Equal(2, view.SelectedIndex);
+
+            ((View)view).Click(1, 1);
+            Assert.True(owner.DroppedDown);
+            Assert.Equal(2, view.SelectedIndex);
         }
 
         [Fact]

@@ -124,9 +124,9 @@ internal abstract class DropDownGridBase : C1FlexGrid, IDropDownView, ISupportSo
         base.OnMouseClick(e);
 
         HitTestInfo hi = HitTest(e.Location);
-        // Only clicks on cells select and close the list; clicks on headers or scroll bars leave
-        // it open.
-        if (hi.Type == HitTestTypeEnum.Cell || hi.Type == HitTestTypeEnum.Data)
+        // Only clicks on item cells select and close the list; clicks on group rows (the grid
+        // collapses or expands them), headers or scroll bars leave it open.
+        if ((hi.Type == HitTestTypeEnum.Cell || hi.Type == HitTestTypeEnum.Data) && !Rows[hi.Row].IsNode)
         {
             Select(hi.Row, hi.Column);
 
@@ -346,9 +346,16 @@ internal abstract class DropDownGridBase : C1FlexGrid, IDropDownView, ISupportSo
             if (value >= 0)
             {
                 int underlyingRowIndex = ToGridRow(value);
+                // Group rows are stepped over in the direction of the change; past the first item
+                // the selection is cleared.
+                int step = value < SelectedIndex ? -1 : 1;
+                while (underlyingRowIndex >= Rows.Fixed && underlyingRowIndex < Rows.Count && Rows[underlyingRowIndex].IsNode)
+                {
+                    underlyingRowIndex += step;
+                }
                 if (Rows.Count > underlyingRowIndex)
                 {
-                    Select(ToGridRow(value), 0);
+                    Select(underlyingRowIndex < Rows.Fixed ? -1 : underlyingRowIndex, 0);
                 }
             }
             else

@@ -367,8 +367,6 @@ namespace C1.Win.FlexGrid
                 return row == _row ? Styles.Highlight : Styles.Fixed;
             if (sel.Contains(row, col))
                 return row == _row && col == _col ? Styles.Focus : Styles.Highlight;
-            if (SearchHighlight && CellMatches(row, col))
-                return Styles.Search;
             if (HoverMode == HoverMode.Row && row == _hoverRow)
                 return Styles.Hover;
             return (row - _rows.Fixed) % 2 == 1 ? Styles.Alternate : Styles.Normal;
@@ -499,7 +497,7 @@ namespace C1.Win.FlexGrid
             }
             bool dataCell = row >= _rows.Fixed && col >= _cols.Fixed;
             PaintCell(g, rect, style, text, image, dataCell ? _cols[col]._textAlign : null,
-                style == Styles.Search ? style.SearchBackColor : (Color?)null);
+                dataCell && SearchHighlight ? SearchText : null);
 
             SortFlags sort = _cols[col].Sort;
             if (row == _rows.Fixed - 1 && col >= _cols.Fixed && sort != SortFlags.None && rect.Width > 16)
@@ -536,10 +534,13 @@ namespace C1.Win.FlexGrid
             return new Rectangle(_fixedWidth + 4 + node.Level * NodeIndent, y + (height - 9) / 2, 8, 8);
         }
 
-        /// <summary>Paints one cell: background, optional image, text aligned as the style says, right and bottom border.</summary>
-        internal void PaintCell(Graphics g, Rectangle rect, CellStyle style, string text, Image image, TextAlignEnum? align = null, Color? back = null)
+        /// <summary>
+        /// Paints one cell: background, optional image, text aligned as the style says (the part matching
+        /// the search text on the style's search back colour), right and bottom border.
+        /// </summary>
+        internal void PaintCell(Graphics g, Rectangle rect, CellStyle style, string text, Image image, TextAlignEnum? align = null, string search = null)
         {
-            using (var brush = new SolidBrush(back ?? style.BackColor))
+            using (var brush = new SolidBrush(style.BackColor))
                 g.FillRectangle(brush, rect);
             var margins = style.Margins;
             Rectangle inner = Rectangle.FromLTRB(rect.Left + margins.Left, rect.Top + margins.Top, rect.Right - margins.Right, rect.Bottom - margins.Bottom);
@@ -566,6 +567,14 @@ namespace C1.Win.FlexGrid
                     format.Trimming = style.Trimming;
                     if (!style.WordWrap)
                         format.FormatFlags |= StringFormatFlags.NoWrap;
+                    int at = search == null ? -1 : text.IndexOf(search, StringComparison.CurrentCultureIgnoreCase);
+                    if (at >= 0)
+                    {
+                        format.SetMeasurableCharacterRanges(new[] { new CharacterRange(at, search.Length) });
+                        using (var searchBrush = new SolidBrush(style.SearchBackColor))
+                            foreach (Region region in g.MeasureCharacterRanges(text, style.Font, inner, format))
+                                g.FillRegion(searchBrush, region);
+                    }
                     g.DrawString(text, style.Font, brush, inner, format);
                 }
             }
@@ -620,9 +629,11 @@ namespace C1.Win.FlexGrid
                     break;
                 case HitTestTypeEnum.Cell:
                     Row row = _rows[hit.Row];
+                    // The node glyph collapses or expands its group and leaves the selection as it is.
                     if (row.IsNode && e.X >= _fixedWidth && e.X <= NodeGlyphRect(row.Node, 0, 0).Right + 2)
                         row.Node.Collapsed = !row.Node.Collapsed;
-                    Select(hit.Row, hit.Column);
+                    else
+                        Select(hit.Row, hit.Column);
                     break;
             }
         }

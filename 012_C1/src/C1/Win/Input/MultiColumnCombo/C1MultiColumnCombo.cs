@@ -1452,9 +1452,9 @@ namespace C1.Win.Input.MultiColumnCombo
                 }
             }
 
-            // Re-filters only while the list is open and searching or filtering is on; otherwise
-            // the view is left untouched.
-            if (DroppedDown)
+            // Re-filters only on text typed while the list is open and searching or filtering is
+            // on (not on text set from the selection); otherwise the view is left untouched.
+            if (DroppedDown && !_syncTextWithSelectedItemLock)
             {
                 if (AllowSearching || AutoFiltering)
                 {
