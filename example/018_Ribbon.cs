@@ -87,17 +87,34 @@ namespace Example
                 using (var dialog = new OpenFileDialog { Filter = "XML files|*.xml" })
                     if (dialog.ShowDialog() == DialogResult.OK)
                     {
-                        var doc = new XmlDocument();
-                        doc.Load(dialog.FileName);
-                        var reader = new ItemReader018(show);
+                        // the whole file is read into a group of its own first: a file that can't be read leaves the items as they are
+                        var read = new RibbonGroup();
+                        try
+                        {
+                            var doc = new XmlDocument();
+                            doc.Load(dialog.FileName);
+                            var reader = new ItemReader018(show);
+                            foreach (XmlNode node in doc.DocumentElement.ChildNodes)
+                                if (node.NodeType == XmlNodeType.Element)
+                                {
+                                    RibbonItem item = RibbonItem.Create(node, reader);
+                                    read.Items.Add(item);
+                                    item.Load(node, reader);
+                                }
+                        }
+                        catch (System.Exception ex)
+                        {
+                            read.Items.ClearAndDisposeItems();
+                            show("Not loaded: " + ex.Message);
+                            return;
+                        }
                         group.Items.ClearAndDisposeItems();
-                        foreach (XmlNode node in doc.DocumentElement.ChildNodes)
-                            if (node.NodeType == XmlNodeType.Element)
-                            {
-                                RibbonItem item = RibbonItem.Create(node, reader);
-                                group.Items.Add(item);
-                                item.Load(node, reader);
-                            }
+                        while (read.Items.Count > 0)
+                        {
+                            RibbonItem item = read.Items[0];
+                            read.Items.RemoveAt(0);
+                            group.Items.Add(item);
+                        }
                         show("Loaded " + group.Items.Count + " items");
                     }
             };

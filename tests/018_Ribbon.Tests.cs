@@ -225,10 +225,15 @@ namespace Part018
             Key(popup, Keys.End);
             Key(popup, Keys.Right);
             Assert.True(sub.DroppedDown);
+            Assert.True(sub.XDropDown.DropDownControl.ContainsFocus);
             Key(sub.XDropDown.DropDownControl, Keys.Escape);
             Assert.False(sub.DroppedDown);
             Assert.True(menu.DroppedDown);
             Assert.True(sub.XRibbonMenu.HeaderElement.IsHot);
+            Assert.True(popup.ContainsFocus);
+            Key(popup, Keys.Escape);
+            Assert.False(menu.DroppedDown);
+            Assert.True(_ribbon.ContainsFocus);
         }
 
         [Fact]
@@ -253,7 +258,11 @@ namespace Part018
             ((XRibbonElement)((DropDownPane)filter.PaneElement).ItemElements[2]).PerformClick();
             Assert.Equal("Cool", filter.Filter);
             Assert.Equal(new[] { false, true, false }, gallery.Items.Cast<RibbonItem>().Select(i => i.XRibbonElement.Visible));
+            Assert.All(gallery.Items.Cast<RibbonItem>(), i => Assert.True(i.Visible));
             Assert.True(gallery.XRibbonGallery.DroppedDown);
+            filter.OpenDropDown();
+            ((XRibbonElement)((DropDownPane)filter.PaneElement).ItemElements[0]).PerformClick();
+            Assert.All(gallery.Items.Cast<RibbonItem>(), i => Assert.True(i.XRibbonElement.Visible));
         }
 
         [Fact]
@@ -271,7 +280,7 @@ namespace Part018
         }
 
         [Fact]
-        public void GroupThatDoesNotFitCollapsesToAButtonOpeningItInAPopup()
+        public void GroupThatDoesNotFitCollapsesToAButtonOpeningItInAPopupThatEscapeAndAPickClose()
         {
             Menu("A");
             Gallery("", "", "");
@@ -282,7 +291,13 @@ namespace Part018
             button.PerformClick();
             Assert.True(button.DroppedDown);
             Assert.Same(button.DropDownControl.HostControl, _group.XRibbonGroup.HostView);
-            button.CloseDropDown();
+            Assert.True((bool)typeof(DropDownBase).GetMethod("ProcessDialogKey", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(button.DropDownControl, new object[] { Keys.Escape }));
+            Assert.False(button.DroppedDown);
+            button.PerformClick();
+            var gallery = (RibbonGallery)_group.Items[1];
+            gallery.Items[1].XRibbonElement.PerformClick();
+            Assert.Equal(1, gallery.SelectedIndex);
+            Assert.False(button.DroppedDown);
             _form.ClientSize = new System.Drawing.Size(700, 300);
             Assert.Same(_ribbon, _group.XRibbonGroup.HostView);
         }

@@ -391,9 +391,8 @@ namespace C1.Win.Ribbon
         public override void OnClick(EventArgs e)
         {
             base.OnClick(e);
-            var gallery = ((RibbonGalleryItem)RibbonItem).OwnerGallery;
             ((RibbonGalleryItem)RibbonItem).PerformClick();
-            gallery?.XRibbonGallery.CloseDropDown();
+            DropDownBase.CloseAll();
         }
 
         public override void OnMouseUp(MouseEventArgs e)

@@ -154,6 +154,7 @@ namespace C1.Win.Ribbon
             Form owner = ParentPopup ?? _owner.HostView?.FindForm();
             if (owner != null && owner.TopLevel && base.Owner != owner) base.Owner = owner;
             Show();
+            BringToFront();
             if (HandleKeyboard) Activate();
             _showing = false;
             (_view as AccessibleViewBase)?.OnPopupShown();
@@ -178,7 +179,8 @@ namespace C1.Win.Ribbon
 
         internal void RecycleChildrenBitmaps() => _view.Invalidate();
 
-        /// <summary>Closes the popup and the ones opened from it; with all, the popups it was opened from too.</summary>
+        /// <summary>Closes the popup and the ones opened from it; with all, the popups it was opened from too.
+        /// The keyboard, when in the popup, goes back to the popup (or the ribbon) the closed ones were opened from.</summary>
         internal void ClosePopup(bool all)
         {
             if (!IsOpen) return;
@@ -187,6 +189,10 @@ namespace C1.Win.Ribbon
             if (args.Cancel) return;
             foreach (var child in s_open.Where(p => p.ParentPopup == this).ToArray())
                 child.ClosePopup(false);
+            bool keyboard = ContainsFocus;
+            var last = this;
+            while (all && last.ParentPopup != null && last.ParentPopup.IsOpen) last = last.ParentPopup;
+            var focus = last.FocusControl();
             s_open.Remove(this);
             DetachElementHandlers();
             ReleaseItems();
@@ -196,6 +202,11 @@ namespace C1.Win.Ribbon
             _owner.OnDropDownClosed();
             if (all) parent?.ClosePopup(true);
             else if (parent != null && parent.IsOpen) parent.Activate();
+            if (keyboard && focus != null && focus.CanFocus)
+            {
+                (focus.TopLevelControl as Form)?.Activate();
+                focus.Focus();
+            }
             if (s_open.Count == 0) _owner.Ribbon?.HideKeyTips();
         }
 
@@ -234,11 +245,17 @@ namespace C1.Win.Ribbon
             _view.Invalidate();
         }
 
-        /// <summary>Keys go to the popup's key handling before the form uses them to move the focus.</summary>
+        /// <summary>Keys go to the popup's key handling before the form uses them to move the focus; Escape
+        /// that the popup leaves alone closes it.</summary>
         protected override bool ProcessDialogKey(Keys keyData)
         {
             var e = new KeyEventArgs(keyData);
             OnKeyDown(e);
+            if (!e.Handled && keyData == Keys.Escape)
+            {
+                ClosePopup(false);
+                return true;
+            }
             return e.Handled || base.ProcessDialogKey(keyData);
         }
 

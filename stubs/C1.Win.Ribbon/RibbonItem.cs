@@ -22,7 +22,7 @@ namespace C1.Win.Ribbon
     {
         string _toolTip = string.Empty, _description = string.Empty;
         SupportedGroupSizing _sizing = SupportedGroupSizing.Any;
-        bool _simplified = true, _qat = true;
+        bool _simplified = true, _qat = true, _visible = true;
 
         /// <summary>Creates the element, then the shared state over it, then the item lists.</summary>
         protected RibbonItem()
@@ -74,11 +74,12 @@ namespace C1.Win.Ribbon
             set => XRibbonElement.Enabled = value;
         }
 
+        /// <summary>The item's own visibility (a gallery's filter hides the element only).</summary>
         [DefaultValue(true)]
         public bool Visible
         {
-            get => XRibbonElement.Visible;
-            set => XRibbonElement.Visible = value;
+            get => _visible;
+            set => XRibbonElement.Visible = _visible = value;
         }
 
         public virtual string Description { get => _description; set => _description = value ?? string.Empty; }
