@@ -103,7 +103,7 @@ namespace C1.Win.FenleVel
 		private void ArrangePages(bool append)
 		{
 			layoutDepth++;
-			if (this.PageLayout == PageLayoutEnum.SinglePage)
+			if (this.PageLayout == PageLayoutEnum.SinglePage || this.PageLayout == PageLayoutEnum.Normal)
 				Cols = 1;
 			else if (this.PageLayout == PageLayoutEnum.Facing)
 				Cols = 2;
