@@ -503,10 +503,12 @@ namespace C1.Win.FenleVel
         /// </summary>
         protected override void OnSelectedIndexChanged(EventArgs e)
         {
-            // Any drag on the frame is ended before the pane moves to another page.
-            MouseUpThumbnailNavigator(0, 0, true);
-
+            // Any drag on the frame is ended before the pane moves to another page; pressing the
+            // selected page again (Mono deselects and selects it) keeps the drag.
             int newStart = SelStartPageIdx;
+            if (newStart >= 0 && newStart != PreviewPane.StartPageIdx)
+                MouseUpThumbnailNavigator(0, 0, true);
+
             // No single selection yields -1, and the pane's page is then left as it is.
             if (newStart >= 0)        PreviewPane.StartPageIdx = newStart;
 
@@ -1036,7 +1038,10 @@ namespace C1.Win.FenleVel
                 // Scroll history is locked for a pan, so the whole drag is recorded as one scroll
                 // step when the mouse is released.
                 if (ThumbnailNavigation && navigator.OpInProgress == ThumbnailNavigator.NavigatorOperation.Pan)
+                {
                     _previewPane.LockHistory();
+                    _historyLocked = true;
+                }
             }
             base.OnMouseDown(e);
         }
@@ -1051,6 +1056,7 @@ namespace C1.Win.FenleVel
         }
 
         bool _inMouseUp;
+        bool _historyLocked;
 
         /// <summary>
         /// Overrides base.OnMouseUp to finish navigator's operation.
@@ -1066,15 +1072,16 @@ namespace C1.Win.FenleVel
                 base.OnMouseUp(e);
                 if (ThumbnailNavigation)
                 {
-                    // The operation is read before it is ended, because ending it resets it to
-                    // None. History is unlocked only when a pan was running.
-                    ThumbnailNavigator.NavigatorOperation done = navigator.OpInProgress;
                     // Only a left-button release commits the operation quietly. Other buttons end
                     // it with events raised.
                     MouseUpThumbnailNavigator(e.X, e.Y, e.Button != MouseButtons.Left);
-                    if (done == ThumbnailNavigator.NavigatorOperation.Pan)
-                        _previewPane.UnlockHistory(
-                            HistorySavedActionsEnum.Scroll, Strings.History.Scroll);
+                }
+                // What mouse-down locked is unlocked, even when the pan was ended before.
+                if (_historyLocked)
+                {
+                    _historyLocked = false;
+                    _previewPane.UnlockHistory(
+                        HistorySavedActionsEnum.Scroll, Strings.History.Scroll);
                 }
                 this.Cursor = base.Cursor;
             }

@@ -12,7 +12,7 @@ namespace C1.Win.FenleVel
     {
         /// <summary>
         /// lastBox is the visible-area box now drawn on the host; lastBoxTM is the exact XOR-drawn
-        /// region, kept so the same region can be XORed again to erase it.
+        /// region.
         /// </summary>
         private Rectangle lastBox    = Rectangle.Empty;
         private Region    lastBoxTM  = new Region(Rectangle.Empty);
@@ -164,14 +164,7 @@ namespace C1.Win.FenleVel
         [System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
         public void Refresh(Point location)
         {
-            // The old frame is erased before the area is read again, since XOR drawing restores
-            // the background only when the identical region is repainted.
-            using (Graphics g = host.CreateGraphics())
-            {
-                Removal(g);
-                UpdateView(GetVisibleArea(), location);
-                Display(g);
-            }
+            Update(GetVisibleArea(), location);
         }
         ///<summary>Updates a client locations in case of when the host is repainted.</summary>
         ///<param name = "newLocation">The current scroll offset of the client as
@@ -179,8 +172,7 @@ namespace C1.Win.FenleVel
         [System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
         public void UpdateClientLocation(Point newLocation)
         {
-            // Shifts the stored box by the scroll change so it stays over the same content, and
-            // erasing still hits the pixels that were drawn.
+            // Shifts the stored box by the scroll change so it stays over the same content.
             int dx = newLocation.X - lastClientLocation.X;
             int dy = newLocation.Y - lastClientLocation.Y;
             if (dx != 0 || dy != 0)
@@ -211,8 +203,7 @@ namespace C1.Win.FenleVel
         [System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
         public void ClientInvalidated(InvalidateEventArgs e)
         {
-            // Invalidated pixels are repainted by the host, so they leave the erase region; XORing
-            // them again would draw rather than erase.
+            // Invalidated pixels are repainted by the host, so they leave the drawn region.
             lastBoxTM.Exclude(e.InvalidRect);
         }
 
@@ -305,10 +296,7 @@ namespace C1.Win.FenleVel
                         mmBottom = y;
                 }
             }
-            using (Graphics g = host.CreateGraphics())
-            {
-                Update(g, newVisibleArea, lastClientLocation);
-            }
+            Update(newVisibleArea, lastClientLocation);
         }
         ///<summary>Finalizes mouse operation</summary>
         ///<param name="x">The x-coordinate of the mouse's current position.</param>
@@ -334,8 +322,7 @@ namespace C1.Win.FenleVel
             UpdateLims();
             opInProgress = NavigatorOperation.None;
 
-            using (Graphics g = host.CreateGraphics())
-                Update(g, GetVisibleArea(), lastClientLocation);
+            Update(GetVisibleArea(), lastClientLocation);
         }
 
         #endregion Operations
@@ -364,20 +351,14 @@ namespace C1.Win.FenleVel
 
         #region Drawing
 
-        private void Removal(Graphics g)
+        /// <summary>
+        /// The frame is drawn by the host's item paint (ClientPaint), so the box is stored and the
+        /// host (with the child window that holds the items) repainted.
+        /// </summary>
+        private void Update(Rectangle updatedBox, Point clientLocation)
         {
-            if (!lastBoxTM.IsEmpty(g))
-            {
-                XorRegion(g, lastBoxTM, boxColor);
-                lastBoxTM.MakeEmpty();
-            }
-        }
-
-        private void Update(Graphics g, Rectangle updatedBox, Point clientLocation)
-        {
-            Removal(g);
             UpdateView(updatedBox, clientLocation);
-            Display(g);
+            host.Invalidate(true);
         }
 
         private void UpdateView(Rectangle box, Point location)
