@@ -175,6 +175,48 @@ namespace Part017
             Assert.Equal(FenleVelActionFlags.ZoomInTool, FenleVelAction.ActionFlags(FenleVelAction.ActionFromTag("FenleVelActionEnum.ZoomOutTool")));
         }
 
+        // The pane tells margin operations apart by flags: hide/show (a click on the page gap),
+        // resize (a drag on a ruler), and among the resizes the left and right ones (a vertical
+        // line).
+        [Fact]
+        public void Margins_CursorOperationsAreToldApartByTheirFlags()
+        {
+            var hideShow = new[] { CursorOpEnum.HideMarginsAll, CursorOpEnum.HideMarginsHorz, CursorOpEnum.HideMarginsVert,
+                CursorOpEnum.ShowMarginsAll, CursorOpEnum.ShowMarginsHorz, CursorOpEnum.ShowMarginsVert };
+            var resize = new[] { CursorOpEnum.ResizeMarginLeft, CursorOpEnum.ResizeMarginRight, CursorOpEnum.ResizeMarginTop, CursorOpEnum.ResizeMarginBottom };
+            foreach (var op in hideShow)
+                Assert.Equal(CursorOpEnum.HideShowMargins, op & (CursorOpEnum.HideShowMargins | CursorOpEnum.ResizeMargins));
+            foreach (var op in resize)
+                Assert.Equal(CursorOpEnum.ResizeMargins, op & (CursorOpEnum.HideShowMargins | CursorOpEnum.ResizeMargins));
+            Assert.Equal(new[] { true, true, false, false }, Array.ConvertAll(resize, op => (op & CursorOpEnum.ResizeMarginVert) != 0));
+        }
+
+        // The thumbnails' visible-area frame is drawn by the host's item paint: a new area or a
+        // drag repaints the host, and the box follows the drag.
+        [Fact]
+        public void Thumbnails_FrameChangesRepaintTheHost()
+        {
+            var host = new Control();
+            host.CreateControl();
+            int repaints = 0;
+            host.Invalidated += (s, e) => repaints++;
+            var area = new Rectangle(10, 10, 20, 30);
+            var navigator = new ThumbnailNavigator(host);
+            navigator.UpdateVisibleArea += (s, e) => e.VisibleArea = area;
+            navigator.Pan += (s, e) => area.Offset(e.Offset);
+
+            navigator.Refresh(Point.Empty);
+            Assert.NotEqual(0, repaints);
+            int afterRefresh = repaints;
+            navigator.BeginMouseOp(15, 15);
+            Assert.Equal(ThumbnailNavigator.NavigatorOperation.Pan, navigator.OpInProgress);
+            navigator.UpdateMouseOp(15, 25, new Rectangle(0, 0, 100, 100), host);
+            Assert.True(repaints > afterRefresh);
+            Assert.Equal(ThumbnailNavigator.NavigatorOperation.Pan, navigator.HitTest(new Point(15, 45)));
+            navigator.EndMouseOp(15, 25, false, host);
+            Assert.Equal(ThumbnailNavigator.NavigatorOperation.None, navigator.OpInProgress);
+        }
+
         // Job 4: a print-engine document saved through the file actions opens again.
         [Fact]
         public void Files_SavedDocumentOpensAgain()

@@ -134,10 +134,16 @@ namespace C1.Win.FenleVel
 
 	internal enum MouseOpEnum { None, Drag, Pan, Select, ZoomIn, ZoomOut, MarginResize }
 
+	/// <summary>
+	/// The pane tests HideShowMargins, ResizeMargins and ResizeMarginVert (left and right) as flags
+	/// of the operations under them.
+	/// </summary>
 	internal enum CursorOpEnum
 	{
-		None, HideShowMargins, HideMarginsAll, HideMarginsHorz, HideMarginsVert, ShowMarginsAll, ShowMarginsHorz, ShowMarginsVert,
-		ResizeMargins, ResizeMarginLeft, ResizeMarginRight, ResizeMarginTop, ResizeMarginBottom, ResizeMarginVert,
+		None = 0,
+		HideShowMargins = 0x10, HideMarginsAll, HideMarginsHorz, HideMarginsVert, ShowMarginsAll, ShowMarginsHorz, ShowMarginsVert,
+		ResizeMargins = 0x20, ResizeMarginTop, ResizeMarginBottom,
+		ResizeMarginVert = 0x40, ResizeMarginLeft = ResizeMargins | ResizeMarginVert | 1, ResizeMarginRight,
 	}
 
 	[Flags]

@@ -215,6 +215,7 @@ namespace C1.Win.FenleVel
                     {
                         Point pthotspot = host.PointToClient(pt);  // get relative position
                         Size sz = host.Cursor.Size;
+                        if (sz.IsEmpty) sz = SystemInformation.CursorSize; // Mono gives 0x0
                         // Offsets by half the cursor size so the tooltip is not covered by the
                         // cursor; for a 32x32 cursor the tip moves 16 pixels right and down.
                         pthotspot.Offset(sz.Width / 2, sz.Height / 2); // add cursor size for better view of tooltip
