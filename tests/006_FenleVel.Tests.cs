@@ -136,9 +136,43 @@ public class FenleVelTests
         loaded.Load(ms);
         Assert.Equal(2, loaded.Items.Count);
         Assert.Equal(2, loaded.Items[1].FirstPageIndex);
+        // Pages added while their item loads carry its own numbers; a watcher (the preview) is
+        // told of them again with the run's numbers once generation ends.
+        var numbers = new List<int>();
+        loaded.PagesChanged += (s, e) =>
+        {
+            for (int i = e.FirstPageIndex; i < e.FirstPageIndex + e.PageCount; i++)
+            {
+                int n;
+                ResolvedPage page;
+                loaded.GetPageInfo(i, out n, out page);
+                numbers.Add(n);
+            }
+        };
         loaded.Generate();
         Assert.Equal(5, loaded.PageCount);
+        Assert.Equal(new[] { 1, 2, 3, 4, 5 }, numbers);
         Assert.Equal(4, loaded.FindAnchor("a").DocumentLocation.PageIndex);
+    }
+
+    // The links of an item's page move to the multi-document's page indexes and keep their
+    // hyperlink, whose status text the preview shows.
+    [Fact]
+    public void MultiDocumentPageLinksKeepTheirHyperlink()
+    {
+        var doc = new C1PrintDocument();
+        var link = new RenderText("link");
+        link.Hyperlink = new C1Hyperlink(new C1LinkTargetAnchor("end")) { StatusText = "Go to the end" };
+        doc.Body.Children.Add(link);
+        doc.Generate();
+        var md = new C1MultiDocument();
+        md.Items.Add(MakeDocument(2));
+        md.Items.Add(doc);
+        md.Generate();
+
+        C1HyperlinkInfo info = md.GetPageHyperlinks(2, 96, 96)[0];
+        Assert.Equal(2, info.Areas[0].PageIndex);
+        Assert.Equal("Go to the end", info.StatusText);
     }
 
     [Fact]

@@ -186,7 +186,6 @@ internal abstract class PreviewDocumentBase : DocumentHandler, ICollectionOwner
         // prepare hyperlinks collection
         foreach (C1HyperlinkInfo hyp in hyps)
         {
-            hyp.Hyperlink = null;
             // Replaces a location of a derived type with a plain DocumentLocation copy.
             if (hyp.LinkTarget is C1LinkTargetDocumentLocation &&
                 ((C1LinkTargetDocumentLocation)hyp.LinkTarget).DocumentLocation != null &&

@@ -153,9 +153,7 @@ namespace C1.FenleVel
         public event EventHandler DocumentEnded;
         public event EventHandler PagesClear;
         public event PagesEventHandler PagesAdded;
-#pragma warning disable 67 // Items are laid out after the pages are cleared: pages are only added.
         public event PagesEventHandler PagesChanged;
-#pragma warning restore 67
         public event LongOperationEventHandler LongOperation;
         public event EventHandler<MultiDocumentItemEventArgs> Added;
         public event EventHandler<MultiDocumentItemEventArgs> Removing;
@@ -236,6 +234,10 @@ namespace C1.FenleVel
                     if (!_items[i].IsEmpty)
                         _items[i].Unload();
                 }
+                // Pages added while their item loaded carry the item's own numbers (the run's
+                // numbering is known once the items are idle), so they are reported changed now.
+                if (PagesChanged != null && _pageCount > 0)
+                    PagesChanged(this, new PagesEventArgs(0, _pageCount));
                 foreach (C1MultiDocumentItem item in _items)
                     item.ClearLayout();
                 _laidOut = true;
