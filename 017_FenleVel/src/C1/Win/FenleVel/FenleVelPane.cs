@@ -139,7 +139,7 @@ namespace C1.Win.FenleVel
 		ExportOptions exportOptions = new ExportOptions();
 		int[] pageOrder;
 		bool allMarginsHideable;
-		FenleVelFileActions fileActions;
+		internal FenleVelFileActions fileActions;
 		CursorRegion toolbarLayout;
 		FenleVelTextSearchPanel textSearchPanel;
 		List<Image> menuImages = new List<Image>();

@@ -956,7 +956,7 @@ namespace C1.Win.FenleVel
                         tsi.Enabled = !p.Busy;
                         break;
                     case FenleVelActionEnum.FileSave:
-                        tsi.Enabled = !p.Busy && p.Document != null;
+                        tsi.Enabled = !p.Busy && p.fileActions.CanSaveFile;
                         break;
                     case FenleVelActionEnum.Print:
                         if (FenleVelPane.SettingsMode == PaneContext.NoPrinting || p.Busy)
