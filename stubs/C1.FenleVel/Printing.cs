@@ -186,7 +186,7 @@ namespace C1.FenleVel
                         ? (RectangleF)e.PageBounds : (RectangleF)e.MarginBounds;
                     using (Image img = GetPageImage(index, e.Graphics.DpiX))
                     {
-                        // An image without a resolution (Mono's preview pages) has a pixel per hundredth of an inch.
+                        // An image without a resolution has a pixel per hundredth of an inch.
                         float dpiX = img.HorizontalResolution > 0 ? img.HorizontalResolution : 100, dpiY = img.VerticalResolution > 0 ? img.VerticalResolution : 100;
                         SizeF size = new SizeF(img.Width * 100f / dpiX, img.Height * 100f / dpiY);
                         double scale = PrintOptions.PageScaling == PageScalingEnum.None ? 1
@@ -235,7 +235,7 @@ namespace C1.FenleVel
             if (!document.PrinterSettings.IsValid)
                 return MakePageImageListWithoutPrinter(document);
             PrintController old = document.PrintController;
-            PreviewPrintController preview = new PreviewPrintController();
+            PageImageController preview = new PageImageController();
             document.PrintController = preview;
             try
             {
@@ -245,10 +245,33 @@ namespace C1.FenleVel
             {
                 document.PrintController = old;
             }
-            ArrayList images = new ArrayList();
-            foreach (PreviewPageInfo info in preview.GetPreviewPageInfo())
-                images.Add(info.Image);
-            return images;
+            return preview.Images;
+        }
+
+        // Draws each page on a white bitmap of its paper, turned for Landscape (Mono's preview
+        // controller gives landscape pages portrait bitmaps).
+        sealed class PageImageController : PrintController
+        {
+            internal readonly ArrayList Images = new ArrayList();
+            Graphics _graphics;
+
+            public override Graphics OnStartPage(PrintDocument document, PrintPageEventArgs e)
+            {
+                PaperSize paper = e.PageSettings.PaperSize;
+                bool turn = e.PageSettings.Landscape;
+                Bitmap b = new Bitmap(turn ? paper.Height : paper.Width, turn ? paper.Width : paper.Height);
+                b.SetResolution(100, 100);
+                Images.Add(b);
+                _graphics = Graphics.FromImage(b);
+                _graphics.Clear(Color.White);
+                _graphics.PageUnit = GraphicsUnit.Display;
+                return _graphics;
+            }
+
+            public override void OnEndPage(PrintDocument document, PrintPageEventArgs e)
+            {
+                _graphics.Dispose();
+            }
         }
 
         // Without a printer the runtime's page settings can't be read (Mono throws
@@ -313,7 +336,15 @@ namespace C1.FenleVel
                 bodyBounds = new RectangleF(PointF.Empty, paperSize);
                 return;
             }
-            Rectangle b = pageSettings.Bounds;
+            // The paper (Bounds are the margin bounds under Mono), turned for Landscape; the side
+            // too long for the page image's aspect is shortened, so the image is not distorted.
+            PaperSize ps = pageSettings.PaperSize;
+            SizeF b = pageSettings.Landscape ? new SizeF(ps.Height, ps.Width) : new SizeF(ps.Width, ps.Height);
+            float aspect = (float)image.Width / image.Height;
+            if (b.Width > b.Height * aspect)
+                b.Width = b.Height * aspect;
+            else
+                b.Height = b.Width / aspect;
             Margins m = pageSettings.Margins;
             Func<double, float, float> cx = (v, dpi) => (float)Utils.ConvertUnits(v, UnitTypeEnum.HundredthsOfAnInch, unit, 100, dpi);
             paperSize = new SizeF(cx(b.Width, dpiX), cx(b.Height, dpiY));
