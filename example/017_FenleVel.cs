@@ -10,8 +10,9 @@ namespace Example
     {
         // Part 017: a print preview control showing a standard PrintDocument that prints five pages
         // of text; "Multi-document" shows part 006's multi-document (two documents, an outline, a
-        // link to an anchor) instead, "Print document" goes back, and "Preview dialog" opens the
-        // preview dialog on the print document.
+        // link to an anchor) instead, "Print document" goes back, "2 x 2 pages" switches the rows x
+        // columns layout on and off (2 x 2 or 1 x 1 pages), and "Preview dialog" opens the preview
+        // dialog on the print document.
         static Control Part017()
         {
             var preview = new C1PrintPreviewControl();
@@ -23,6 +24,14 @@ namespace Example
             toPrint.Click += (s, e) => preview.Document = printDocument;
             var toMulti = new Button { Text = "Multi-document", AutoSize = true };
             toMulti.Click += (s, e) => preview.Document = MakeMultiDocument();
+            var grid = new CheckBox { Text = "2 x 2 pages", AutoSize = true, Appearance = Appearance.Button };
+            grid.CheckedChanged += (s, e) =>
+            {
+                int n = grid.Checked ? 2 : 1;
+                preview.PreviewPane.Continuous = false;
+                preview.PreviewPane.Rows = n;
+                preview.PreviewPane.Cols = n;
+            };
             var dialog = new Button { Text = "Preview dialog", AutoSize = true };
             dialog.Click += (s, e) =>
             {
@@ -32,7 +41,7 @@ namespace Example
                     d.ShowDialog();
                 }
             };
-            buttons.Controls.AddRange(new Control[] { toPrint, toMulti, dialog });
+            buttons.Controls.AddRange(new Control[] { toPrint, toMulti, grid, dialog });
 
             var panel = new Panel();
             preview.Dock = DockStyle.Fill;
@@ -64,16 +73,18 @@ namespace Example
             return doc;
         }
 
-        // Two generated documents in one multi-document; the first has an outline entry and a
-        // link to an anchor in the second.
+        // Two generated documents in one multi-document; the first has an outline entry (to its
+        // first line) and a link to an anchor in the second.
         static C1MultiDocument MakeMultiDocument()
         {
             var first = new C1PrintDocument();
             var link = new RenderText("Go to the anchor in part two");
             link.Hyperlink = new C1Hyperlink(new C1LinkTargetAnchor("two")) { StatusText = "Jump to part two" };
-            first.Body.Children.Add(new RenderText("Part one"));
+            var start = new RenderText("Part one");
+            start.Anchors.Add(new C1Anchor("one"));
+            first.Body.Children.Add(start);
             first.Body.Children.Add(link);
-            first.Outlines.Add(new OutlineNode { Caption = "Part one" });
+            first.Outlines.Add(new OutlineNode { Caption = "Part one", LinkTarget = new C1LinkTargetAnchor("one") });
             var second = new C1PrintDocument();
             var target = new RenderText("Part two (anchor)");
             target.Anchors.Add(new C1Anchor("two"));
