@@ -30,8 +30,9 @@ internal class DataBindingSync : IDisposable
     private TagEditorModel _itemsManager;
     private CurrencyManager _currencyManager;
     /// <summary>
-    /// Raised while tag changes are written into the bound list. While it is above zero, list
-    /// notifications are ignored so those writes do not echo back into the tags.
+    /// Raised while tag changes are written into the bound list, and while list changes are copied
+    /// into the tags. While it is above zero, neither side's notifications are passed on, so no
+    /// write echoes back.
     /// </summary>
     private int lockUpdating;
 
@@ -79,9 +80,9 @@ internal class DataBindingSync : IDisposable
 
     private void OnItemsCollectionChanged(object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e)
     {
-        // Ignored while unbound, and while the model clears tags inside RefreshTags, so that clear
-        // does not empty the bound list.
-        if (_listSource == null || _itemsManager.IsRefreshing)
+        // Ignored while unbound, while the model clears tags inside RefreshTags, so that clear
+        // does not empty the bound list, and while a list change is being copied into the tags.
+        if (_listSource == null || _itemsManager.IsRefreshing || lockUpdating > 0)
             return;
 
         IList list = (IList)_listSourceBound;
@@ -152,6 +153,8 @@ internal class DataBindingSync : IDisposable
         if (sendar == null)
             return;
 
+        lockUpdating++;
+
         switch (e.ListChangedType)
         {
             default:	// changing of columns is not supported
@@ -189,6 +192,8 @@ internal class DataBindingSync : IDisposable
                 _itemsManager.RefreshTags();
                 break;
         }
+
+        lockUpdating--;
     }
 
     /// <summary>
@@ -261,9 +266,11 @@ internal class DataBindingSync : IDisposable
             {
                 var newItem = bindingList.AddNew();
                 SetItemValue(newItem, _itemsManager.Tags[index]);
-                // Commits the new item on a BindingSource.
+                // Commits the new item on a BindingSource, or the new row of a DataView.
                 if ((bindingList is BindingSource bindingsource))
                     bindingsource.EndEdit();
+                else if (newItem is IEditableObject editable)
+                    editable.EndEdit();
             }
         }
         else
