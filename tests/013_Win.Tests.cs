@@ -137,6 +137,8 @@ namespace Part013
             Assert.True(ed.Box.ReadOnly);
             ed.Chips[0].OnDoubleClick(EventArgs.Empty);
             Assert.Equal(-1, ed.TagModel.EditingTagIndex);
+            ed.Chips[0].Children.OfType<RemoveButtonElement>().Single().OnMouseDown(new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0));
+            Assert.Equal(new[] { "a" }, ed.Tags);
         }
 
         [Fact]

@@ -358,7 +358,8 @@ internal class TagHost : FlowPanel, IDisposable
 		this.CommitEditingText();
 		int index = this.Children.IndexOf(element);
 		int removeIndex = getDataIndex(index);
-		_listCore.RemoveTagAt(removeIndex);
+		if (!_listCore.IsReadOnly)
+			_listCore.RemoveTagAt(removeIndex);
 	}
 
 	public void EditTagItem(TagItemPanel te)
