@@ -513,11 +513,12 @@ internal class TextTagElement : ControlHostElement, IDisposable
     }
 
     /// <summary>
-    /// Text changed while hidden is followed by focusing the box again when it becomes visible.
+    /// Text changed while hidden is followed by focusing the box again when it becomes visible. A
+    /// box taken out of the editor (Mono raises the change then) stays unfocused.
     /// </summary>
     protected override void OnVisibleChanged(EventArgs e)
     {
-      if (this.Visible && IsTextChanged)
+      if (this.Visible && IsTextChanged && Parent != null)
       {
         IsTextChanged = false;
         this.Focus();

@@ -44,6 +44,11 @@ namespace C1.Win.Input
 			base.XView.Element = _header;
 			BindingInfo = new MultiSelectBindingInfo();
 			BindingInfo.PropertyChanged += OnBindingInfoPropertyChanged;
+			// The drop-down keys also work where the header's text box does not see them: F4, which the
+			// drop-downs hand to their lists, and keys to the view that a click on the header's button focuses.
+			_popup.List.TreeViewControl.KeyDown += (s, e) => HandleDropDownKey(e);
+			_suggestPopup.List.TreeViewControl.KeyDown += (s, e) => HandleDropDownKey(e);
+			base.XView.GotFocus += (s, e) => _header.Focus();
 			Height = 24;
 		}
 
