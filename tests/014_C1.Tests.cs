@@ -107,6 +107,22 @@ namespace Part014
         }
 
         [Fact]
+        public void Tab_goes_on_from_the_part_that_got_the_focus_however_it_got_it()
+        {
+            ColorPickerDropDownPanel panel = DropDown(out XView view);
+            panel.MoveToPreviousTab();  // System -> Custom
+            var customize = (ColorCustomizePanel)((CustomColorsPanel)panel.Children[3]).Children[2];
+
+            customize[0, 2].Element.Focus();    // the Red field, as a click gives it the focus
+            panel.NavigateForward();
+            Assert.Same(customize[1, 2].Element, view.FocusedElement);
+
+            ((pickers::ColorTabPanel)panel.Children[0]).SelectedTab.Focus();
+            panel.NavigateForward();
+            Assert.IsType<ColorButtonItem>(view.FocusedElement);
+        }
+
+        [Fact]
         public void Customize_panel_Apply_reports_the_fields_colour_with_channels_kept_to_0_to_255()
         {
             var panel = new ColorCustomizePanel();

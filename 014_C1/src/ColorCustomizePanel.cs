@@ -103,6 +103,17 @@ internal class ColorCustomizePanel : GridPanel, IColorNotifier, IColorHolder, IS
       // Slot 0 is null and stands for focus on the panel itself; FocusNext and FocusPrevious
       // return false there, so focus can leave the panel.
       focusableElements = new Element[] { null, redEdit, greenEdit, blueEdit, alphaEdit, applyPanel.ApplyButton };
+      // The focus index follows a part however it got the focus (a click as well), so Tab goes on
+      // from there; the panel tells its owner that focus is inside it.
+      for( int i = 1; i < focusableElements.Length; i++ )
+      {
+         int index = i;
+         focusableElements[ i ].GotFocus += ( a, b ) =>
+         {
+            focusIndex = index;
+            RaiseGotFocus( b );
+         };
+      }
 
       Columns[ 3 ].AutoWidth = false;
 

@@ -53,6 +53,10 @@ internal class ColorPickerDropDownPanel : ColumnPanel, IStyledControl, IStyleabl
         _systemTab.Focusable = true;
         _webTab.Focusable = true;
         _customTab.Focusable = true;
+        // A tab that gets the focus (a click as well) puts the Custom tab's focus ring before its
+        // first part.
+        foreach (ColorTab tab in new[] { _systemTab, _webTab, _customTab })
+            tab.GotFocus += (sender, eventArgs) => _customPalette.ResetFocusIndex();
 
         this._systemTab.ShowFocusRectangle = false;
         this._webTab.ShowFocusRectangle = false;

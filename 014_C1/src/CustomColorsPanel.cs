@@ -58,6 +58,26 @@ internal class CustomColorsPanel : ColumnPanel, IStyledControl, IStyleable, ICol
         _customizePanel.ResetFocusIndex();
     }
 
+    /// <summary>
+    /// The ring index follows the no-color button and the customize panel too, however they got the
+    /// focus (a click as well), so Tab goes on from there.
+    /// </summary>
+    private void Part_GotFocus(object sender, EventArgs e)
+    {
+        _focusIndex = _panels.IndexOf((Element)sender);
+        if (sender != _customizePanel)
+            _customizePanel.ResetFocusIndex();
+    }
+
+    /// <summary>
+    /// Focus is on the tabs: Tab goes on to the first part.
+    /// </summary>
+    public void ResetFocusIndex()
+    {
+        _focusIndex = 0;
+        _customizePanel.ResetFocusIndex();
+    }
+
     private void HookEvents()
     {
         _noColorPaletteElement.RequestApplyColor += OnRequestApplyColor;
@@ -65,6 +85,8 @@ internal class CustomColorsPanel : ColumnPanel, IStyledControl, IStyleable, ICol
         _swatchGrid.ValueChanged += OnRequestApplyColor;
 
         _swatchGrid.GotFocus += SwatchGrid_GotFocus;
+        _noColorPaletteElement.GotFocus += Part_GotFocus;
+        _customizePanel.GotFocus += Part_GotFocus;
         _customizePanel.ColorChanged2 += OnRequestApplyColor;
         _customizePanel.SelectedColorChanged += ColorChanged_Internal;
     }
@@ -76,6 +98,8 @@ internal class CustomColorsPanel : ColumnPanel, IStyledControl, IStyleable, ICol
         _swatchGrid.ValueChanged -= OnRequestApplyColor;
 
         _swatchGrid.GotFocus -= SwatchGrid_GotFocus;
+        _noColorPaletteElement.GotFocus -= Part_GotFocus;
+        _customizePanel.GotFocus -= Part_GotFocus;
         _customizePanel.ColorChanged2 -= OnRequestApplyColor;
         _customizePanel.SelectedColorChanged -= ColorChanged_Internal;
     }
