@@ -188,6 +188,29 @@ public class InputPanelTests
     }
 
     [Fact]
+    public void LeavingAnElementForAnotherCommitsItsEditAndACancelKeepsTheFocus()
+    {
+        var text = new InputTextBox { Text = "one" };
+        var check = new InputCheckBox();
+        var panel = Show(400, 200, text, check);
+        int commits = 0;
+        text.ChangeCommitted += (s, e) => commits++;
+        text.XInputElement.Focus();
+        text.TextBox.Text = "two";
+        check.XInputElement.Focus();
+        Assert.Equal(1, commits);
+        Assert.Same(check.XInputElement, panel.FocusedElement);
+
+        text.Validating += (s, e) => e.Cancel = true;
+        text.XInputElement.Focus();
+        text.TextBox.Text = "three";
+        check.XInputElement.Focus();
+        Assert.Equal(1, commits);
+        Assert.Same(text.XInputElement, panel.FocusedElement);
+        Close(panel);
+    }
+
+    [Fact]
     public void NumericBoxTakesTypedDigitsSpinsWheelsAndCopies()
     {
         Invariant(() =>
@@ -327,8 +350,8 @@ public class InputPanelTests
         Assert.Equal("Ann", name.Text);
         Assert.True(active.Checked);
 
-        name.TextBox.Text = "Anna";
-        name.XInputElement.OnValidating(new CancelEventArgs());
+        name.XInputElement.Focus();
+        name.TextBox.Text = "Anna";                 // the navigator commits the focused edit
         ((DataNavigatorElement)navigator.XInputElement).Move(2);
         Assert.Equal("Bob", name.Text);
         Assert.False(active.Checked);

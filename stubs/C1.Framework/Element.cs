@@ -1070,6 +1070,10 @@ namespace C1.Framework
             LostFocus?.Invoke(this, e);
         }
 
+        /// <summary>The focus leaves the element for another of its view: the element checks and commits its
+        /// edit here; a cancel keeps the focus on it.</summary>
+        public virtual void OnValidating(System.ComponentModel.CancelEventArgs e) { }
+
         // raise the events only: the parts call these from their OnGotFocus/OnLostFocus overrides
         // in place of the base method (020's AppointmentElement, 015's input elements)
         public void RaiseGotFocus(EventArgs e) => GotFocus?.Invoke(this, e);

@@ -494,7 +494,9 @@ namespace C1.Framework
         {
             if (!HandleElementFocus) return false;
             var next = GetNextElement(_focused, forward, false, true, false);
-            return next != null && next.Focus();
+            if (next == null) return false;
+            next.Focus();   // a cancelled validation keeps the focus where it is
+            return true;
         }
 
         // ================================================================ paint
@@ -572,6 +574,7 @@ namespace C1.Framework
 
         // ================================================================ focus
         public Element FocusedElement => _focused;
+        bool _validating;
 
         /// <summary>Moves the focus to an element (null: no element).</summary>
         public void Focus(Element element)
@@ -590,8 +593,23 @@ namespace C1.Framework
 
         internal void SetFocusedElement(Element e)
         {
-            if (_focused == e) return;
+            if (_focused == e || _validating) return;
             Element old = _focused;
+            if (old != null && e != null)
+            {
+                // leaving an element for another validates (and so commits) it; a cancel keeps the focus
+                // on it, and gives the keyboard back to the control it hosts
+                var ce = new CancelEventArgs();
+                _validating = true;
+                try { old.OnValidating(ce); }
+                finally { _validating = false; }
+                if (ce.Cancel)
+                {
+                    var h = _hosts.Find(x => (x == old || x.IsChildOf(old)) && x.Control != null && x.Control.CanFocus);
+                    if (h != null && !h.Control.Focused) h.Control.Focus();
+                    return;
+                }
+            }
             _focused = e;
             if (old != null)
             {

@@ -279,6 +279,10 @@ internal class DataNavigatorElement : XInputElement
     {
         BindingManagerBase m = Manager;
         if (m == null || m.Count == 0) return;
+        // the focused editor's edit is validated (so committed) first; a cancel keeps the record
+        var ce = new System.ComponentModel.CancelEventArgs();
+        (InputComponent.InputPanel.FocusedElement as XInputElement)?.OnValidating(ce);
+        if (ce.Cancel) return;
         m.EndCurrentEdit();
         switch (step)
         {

@@ -217,7 +217,7 @@ internal class XInputElement : Element
     }
 
     /// <summary>Raises the component's Validating.</summary>
-    public virtual void OnValidating(CancelEventArgs e)
+    public override void OnValidating(CancelEventArgs e)
     {
         _component.RaiseValidating(e);
     }
