@@ -139,7 +139,7 @@ namespace Part011
                 Assert.Equal(last.Bounds.Bottom + 2 * (int)detail.BorderStyle + 4, detail.Height);
                 Assert.Equal("Eva", Customer(detail).Text);
 
-                // Mono's binding leaves the first record in edit: the commit ends it.
+                // The commit puts the record in edit and ends it.
                 grid.Rows[1].DetailsVisible = true;
                 var first = grid.Controls.OfType<PanelDetail>().Single(d => d != detail);
                 var customer = Customer(first);
@@ -147,6 +147,27 @@ namespace Part011
                 customer.RaiseEditCommitted();
                 Assert.Equal("Ann", table.Rows[0]["Customer", DataRowVersion.Current]);
                 Assert.False(table.Rows[0].HasVersion(DataRowVersion.Proposed));
+            }
+            finally { grid.FindForm().Dispose(); }
+        }
+
+        [Fact]
+        public void InputPanelDetail_ValueTheRowRefuses_IsReportedThroughTheGridAndPutBack()
+        {
+            var table = Orders();
+            var grid = Grid(table, (g, r) => Begin<PanelDetail>(typeof(C1InputPanelRowDetail)));
+            try
+            {
+                GridErrorEventArgs error = null;
+                grid.GridError += (s, e) => error = e;
+                grid.Rows[3].DetailsVisible = true;
+                var detail = grid.Controls.OfType<PanelDetail>().Single();
+                var id = detail.Panel.Items.OfType<InputNumericBox>().Single(c => c.DataField == "Id");
+                id.Value = 2;                           // Id is unique (the relation's parent key)
+                id.RaiseEditCommitted();
+                Assert.IsType<ConstraintException>(error.Exception);
+                Assert.Equal(3m, id.Value);
+                Assert.Equal(3, table.Rows[2]["Id"]);
             }
             finally { grid.FindForm().Dispose(); }
         }

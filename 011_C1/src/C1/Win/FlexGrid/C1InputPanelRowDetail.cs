@@ -26,6 +26,7 @@ namespace C1.Win.FlexGrid
         static object _BrandingLock = new object();
         static bool? _C1Brand = null;
         BindingSource _bindingSource;
+        C1FlexGrid _parentGrid;
         bool _commitEditsOnGridFocus;
         private IContainer components;
 
@@ -81,6 +82,7 @@ namespace C1.Win.FlexGrid
             // A BindingSource of its own over the same source and member. Its Position follows
             // this row without moving the parent grid's current row.
             _bindingSource = new BindingSource(dataSource, dataMember);
+            _parentGrid = parentGrid;
             var dataIndex = parentGrid.Rows[rowIndex].DataIndex;
             try
             {
@@ -168,7 +170,17 @@ namespace C1.Win.FlexGrid
         void Component_ChangeCommitted(object sender, EventArgs e)
         {
             // Pushes the pending edit to the underlying record after each committed field change.
-            _bindingSource.EndEdit();
+            // A value the record refuses is reported through the grid's error event, as in Setup,
+            // and the fields get the record's values back.
+            try
+            {
+                _bindingSource.EndEdit();
+            }
+            catch (Exception exc)
+            {
+                _bindingSource.CancelEdit();
+                _parentGrid.RaiseGridError(new C1.Win.FlexGrid.GridErrorEventArgs(-1, -1, exc, false));
+            }
         }
 
         /// <summary>

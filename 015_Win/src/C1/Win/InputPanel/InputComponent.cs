@@ -378,6 +378,10 @@ namespace C1.Win.InputPanel
         /// <summary>The user committed a change: the bound field is written and ChangeCommitted raised.</summary>
         internal void RaiseEditCommitted()
         {
+            // the bound record goes into edit before the value is written, as .NET's binding does (Mono's
+            // writes straight into it), so a value the record refuses comes at its EndEdit
+            foreach (Binding b in DataBindings)
+                if (b.IsBinding && b.BindingManagerBase.Current is IEditableObject o) o.BeginEdit();
             BoundValueChanged?.Invoke(this, EventArgs.Empty);
             ChangeCommitted?.Invoke(this, EventArgs.Empty);
         }
