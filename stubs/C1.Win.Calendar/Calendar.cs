@@ -1,7 +1,8 @@
 // Stand-in for the calendar library (C1.Win.Calendar): C1DateEdit, a date editor with a drop-down
-// month calendar (a DateTimePicker; EmptyAsNull gives it a check box, unchecked meaning no date), and
-// C1CalendarView, a month calendar drawn here with the culture settings it is given. Their
-// style settings keep the colours given; the font is shown. Written from the parts' callers.
+// month calendar (a DateTimePicker dropping down the C1CalendarView below; EmptyAsNull gives it a check
+// box, unchecked meaning no date), and C1CalendarView, a month calendar drawn here with the culture
+// settings it is given. Their style settings keep the colours given; the font is shown. Written from
+// the parts' callers.
 using System;
 using System.Drawing;
 using System.Globalization;
@@ -89,6 +90,42 @@ namespace C1.Win.Calendar
             if (f != null && !Equals(Font, f)) Font = f;
             f = Styles.Calendar.Common.Font;
             if (f != null && !Equals(CalendarFont, f)) CalendarFont = f;
+        }
+
+        ToolStripDropDown _dropDown;
+        C1CalendarView _calendar;
+
+        /// <summary>The drop-down button drops down this library's month calendar: Mono's
+        /// picker draws its own without days. A click on a day sets the date and closes it.</summary>
+        protected override void OnMouseDown(MouseEventArgs e)
+        {
+            if (e.Button == MouseButtons.Left && e.X >= Width - ButtonsSettings.DropDownButton.Width - 2) DropDownCalendar();
+            else base.OnMouseDown(e);
+        }
+
+        void DropDownCalendar()
+        {
+            if (_dropDown == null)
+            {
+                _calendar = new C1CalendarView();
+                _calendar.DateSelected += (s, e) => { Value = _calendar.SelectedDate; _dropDown.Close(); };
+                _dropDown = new ToolStripDropDown { Padding = Padding.Empty };
+                // the editor takes the focus back (Mono leaves it in the closed drop-down)
+                _dropDown.Closed += (s, e) => Focus();
+                _dropDown.Items.Add(new ToolStripControlHost(_calendar) { Margin = Padding.Empty, Padding = Padding.Empty, AutoSize = false, Size = _calendar.Size });
+            }
+            _calendar.Font = CalendarFont;
+            _calendar.MinDate = MinDate;
+            _calendar.MaxDate = MaxDate;
+            _calendar.SelectedDate = base.Value;
+            _dropDown.Show(this, 0, Height);
+            _calendar.Focus();
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing) _dropDown?.Dispose();
+            base.Dispose(disposing);
         }
     }
 
