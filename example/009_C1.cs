@@ -7,7 +7,7 @@ namespace Example
 {
     partial class MainForm
     {
-        // Part 009: an expression editor over a small order table (its first row is the item the
+        // Part 009: an expression editor (of an editor collection) over a small order table (its first row is the item the
         // expression is evaluated on), the panel of operators, categories and items linked to it, a
         // button that evaluates, and a button that opens the expression editor dialog.
         static Control Part009()
@@ -20,9 +20,16 @@ namespace Example
             table.Rows.Add("Apples", 1.25m, 12, new DateTime(2024, 3, 1));
             table.Rows.Add("Melons", 3.10m, 2, new DateTime(2024, 3, 4));
 
-            var editor = new LanmeTia { Dock = DockStyle.Top, Height = 60, DataSource = table, ItemContext = table.Rows[0], Expression = "[Price] * [Qty]" };
+            // The editor comes from an editor collection bound to the table: it takes the collection's
+            // settings, and the collection's change event names its column.
+            var editors = new ExpressionEditorCollection { DataSource = table, ItemContext = table.Rows[0] };
+            var editor = editors.Add("Total");
+            editor.Dock = DockStyle.Top;
+            editor.Height = 60;
+            editor.Expression = "[Price] * [Qty]";
             var panel = new LanmeTiaPanel { Dock = DockStyle.Fill, ExpressionEditor = editor };
             var result = new Label { Dock = DockStyle.Fill, TextAlign = System.Drawing.ContentAlignment.MiddleLeft };
+            editors.ExpressionChanged += (s, e) => result.Text = e.Column + ": " + e.Expression;
             var evaluate = new Button { Text = "Evaluate", Dock = DockStyle.Left, Width = 100 };
             evaluate.Click += (s, e) => result.Text = editor.TryEvaluate(out object value) ? "= " + value : editor.GetErrors().Count > 0 ? editor.GetErrors()[0].FullMessage : "?";
             var dialog = new Button { Text = "Editor dialog...", Dock = DockStyle.Left, Width = 120 };
@@ -30,6 +37,7 @@ namespace Example
             {
                 using (var form = new ExpressionEditorForm { DataSource = table, Expression = editor.Expression })
                 {
+                    form.Apply += (a, b) => editor.Expression = form.Expression;
                     if (form.ShowDialog() == DialogResult.OK)
                         editor.Expression = form.Expression;
                 }

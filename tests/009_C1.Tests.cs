@@ -71,6 +71,42 @@ public class ExpressionEditorJobTests
     }
 
     [Fact]
+    public void Editor_DeletingAcrossColoursKeepsTheTextDrawable_AndAnExpressionSetBeforeShowingIsColoured()
+    {
+        var table = Products();
+        var editor = new LanmeTia(false) { Dock = DockStyle.Top, DataSource = table, Expression = "[Price] * [Qty]" };
+        using (Host(editor))
+        {
+            var box = TextBox(editor);
+            var field = editor.Theme.SyntaxStyles.Field.ForeColor.ToArgb();
+            int Colour() { box.Select(1, 5); return box.SelectionColor.ToArgb(); }
+            for (int i = 0; i < 50 && Colour() != field; i++)
+            {
+                Application.DoEvents();
+                System.Threading.Thread.Sleep(20);
+            }
+            Assert.Equal(field, Colour());
+
+            // a key's message, as the keyboard sends it: Delete on " [Qty", then a letter typed over all
+            var wndProc = typeof(RichTextBox).GetMethod("WndProc", BindingFlags.Instance | BindingFlags.NonPublic);
+            void Send(int msg, int key) => wndProc.Invoke(box, new object[] { Message.Create(box.Handle, msg, (IntPtr)key, IntPtr.Zero) });
+            using (var bitmap = new System.Drawing.Bitmap(300, 40))
+            {
+                box.Select(9, 5);
+                Send(0x100, (int)Keys.Delete);
+                Assert.Equal("[Price] *]", box.Text);
+                box.DrawToBitmap(bitmap, new System.Drawing.Rectangle(0, 0, 300, 40));
+                Assert.Equal(field, Colour());
+
+                box.SelectAll();
+                Send(0x102, 'x');
+                Assert.Equal("x", box.Text);
+                box.DrawToBitmap(bitmap, new System.Drawing.Rectangle(0, 0, 300, 40));
+            }
+        }
+    }
+
+    [Fact]
     public void Completion_TypingOpensTheListAndEnterPutsTheChosenFunctionIn()
     {
         var editor = new LanmeTia(false) { Dock = DockStyle.Top };

@@ -228,6 +228,14 @@ internal class ExpressionTextBox : RichTextBox, EditorControl
         }
     }
 
+    protected override void OnHandleCreated(EventArgs e)
+    {
+        base.OnHandleCreated(e);
+        // Mono gives all the text the box's font and colour when the handle comes after they were
+        // set, which clears the syntax colours: the text is reported changed so it is coloured anew.
+        base.OnTextChanged(e);
+    }
+
     protected override bool ProcessDialogKey(Keys keyData)
     {
         // Returning false for Tab keeps the key from moving focus, so the key handlers (for

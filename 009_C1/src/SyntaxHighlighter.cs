@@ -14,6 +14,7 @@ internal class SyntaxHighlighter : HostedController
 {
     private System.Windows.Forms.Timer m_timer = new System.Windows.Forms.Timer();
     private bool m_needsHighlighting;
+    private bool m_highlightOnChange;
     private ExpressionItemsModel m_model;
     private ExpressionEditorThemeProvider m_themeProvider;
 
@@ -71,6 +72,8 @@ internal class SyntaxHighlighter : HostedController
     protected override void OnActivate()
     {
         base.Host.n += this.OnTextStyleChanged;
+        base.Host.c += this.OnHostKeyDown;
+        base.Host.d += this.OnHostKeyPress;
         this.m_timer.Tick += this.OnTimerTick;
         this.m_timer.Enabled = base.Enabled;
     }
@@ -78,6 +81,8 @@ internal class SyntaxHighlighter : HostedController
     protected override void OnDeactivate()
     {
         base.Host.n -= this.OnTextStyleChanged;
+        base.Host.c -= this.OnHostKeyDown;
+        base.Host.d -= this.OnHostKeyPress;
         if (this.m_timer != null)
         {
             this.m_timer.Tick -= this.OnTimerTick;
@@ -307,6 +312,44 @@ internal class SyntaxHighlighter : HostedController
     private void OnTextStyleChanged(object sender, EventArgs e)
     {
         this.m_needsHighlighting = true;
+        if (this.m_highlightOnChange)
+        {
+            this.m_highlightOnChange = false;
+            this.HighlightAll();
+        }
+    }
+
+    // Mono's RichTextBox keeps the colours as runs of text; deleting across the end of a run moves
+    // the runs after it, except the one that starts where the deletion ends. When that run is the
+    // last one, the run before it reaches past the text and drawing throws. Mono joins neighbouring
+    // runs of one colour after such a deletion, so the colours are cleared before a key deletes or
+    // replaces text, and the text is coloured again as soon as it has changed.
+    private void OnHostKeyDown(object sender, KeyEventArgs e)
+    {
+        if (e.KeyCode == Keys.Delete || base.Host.SelectionLength > 0 && (e.Control && (e.KeyCode == Keys.X || e.KeyCode == Keys.V) || e.Shift && e.KeyCode == Keys.Insert))
+        {
+            this.ClearStylesBeforeEdit();
+        }
+    }
+
+    private void OnHostKeyPress(object sender, KeyPressEventArgs e)
+    {
+        if (e.KeyChar == '\b' || e.KeyChar == (char)127 || base.Host.SelectionLength > 0 && !char.IsControl(e.KeyChar))
+        {
+            this.ClearStylesBeforeEdit();
+        }
+    }
+
+    private void ClearStylesBeforeEdit()
+    {
+        if (base.Enabled && this.m_syntaxHighlighting)
+        {
+            int start = base.Host.j, length = base.Host.SelectionLength;
+            this.ClearStyles();
+            base.Host.j = start;
+            base.Host.SelectionLength = length;
+            this.m_needsHighlighting = this.m_highlightOnChange = true;
+        }
     }
 
     // draws an underline below the word that is not in the function list
