@@ -123,6 +123,20 @@ public class RulesManagerTests
     }
 
     [Fact]
+    public void Gradient_APointWithoutAColourIsLeftOutOfTheBlend_AndIsLoadedWithoutOne()
+    {
+        var view = new TableView(10, 20, 30);
+        var tan = Color.FromArgb(200, 100, 50);
+        var points = new[] { Point(GradientPointType.MinValue, tan), Point(GradientPointType.NotSelected, Color.Empty), Point(GradientPointType.MaxValue, Color.Empty) };
+        var rule = NewRule("=true", "[Qty]", new ItemStyle { Gradient = new GradientSettings { BackgroundPoints = points } });
+        Engine(view, rule);
+        Assert.Equal(tan.ToArgb(), view.Format(1, "Qty").BackColor.ToArgb());
+        Assert.Equal(tan.ToArgb(), view.Format(2, "Qty").BackColor.ToArgb());
+
+        Assert.True(RoundTrip(rule).Style.Gradient.BackgroundPoints[1].Color.IsEmpty);
+    }
+
+    [Fact]
     public void Rules_DisabledAndIncompleteRulesAreSkipped_DataChangesRemeasureTheRange()
     {
         var view = new TableView(10, 20);

@@ -139,8 +139,9 @@ namespace C1.Win.RulesManager
 			if (reader.MoveToAttribute("Color"))
 			{
 				// Colours are stored as a signed ARGB integer; a Color.Empty point is written as 0
-				// and comes back as transparent black, not Empty.
-				Color = Color.FromArgb(int.Parse(reader.GetAttribute("Color")));
+				// and comes back Empty.
+				int argb = int.Parse(reader.GetAttribute("Color"));
+				Color = argb == 0 ? Color.Empty : Color.FromArgb(argb);
 			}
 			// Consumes the element only after its attributes are read, because moving past it
 			// would lose them.

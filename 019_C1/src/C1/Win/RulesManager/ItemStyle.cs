@@ -278,31 +278,29 @@ namespace C1.Win.RulesManager
 			GradientPoint first = Gradient.BackgroundPoints[0];
 			GradientPoint middle = Gradient.BackgroundPoints[Gradient.BackgroundPoints.Length/2];
 			GradientPoint last = Gradient.BackgroundPoints[Gradient.BackgroundPoints.Length - 1];
+			// A point without a colour (empty or transparent) is left out of the blend: an end
+			// without one takes the middle's colour, else the other end's. Color.Empty is returned
+			// only when no point has a colour.
+			bool firstSet = first.Color.A != 0, middleSet = middle.Color.A != 0, lastSet = last.Color.A != 0;
+			if (!firstSet && !middleSet && !lastSet)
+				return Color.Empty;
+			Color firstColor = firstSet ? first.Color : middleSet ? middle.Color : last.Color;
+			Color lastColor = lastSet ? last.Color : middleSet ? middle.Color : first.Color;
 			// The upper bound is checked first, so when first and last have equal values, the last
 			// color wins.
 			if (Gradient.Scale >= last.NumericValue)
-				return last.Color;
+				return lastColor;
 			if (Gradient.Scale <= first.NumericValue)
 			{
 				// At or below the first point, a middle point with the same value as the first
 				// supplies the color instead of the first point.
-				if (middle.NumericValue == first.NumericValue)
+				if (middle.NumericValue == first.NumericValue && middleSet)
 					return middle.Color;
-				return first.Color;
+				return firstColor;
 			}
 
-			var transitionColor = middle.Color;
-			// An empty or transparent middle color is replaced by a 50% blend of the first and
-			// last colors. Color.Empty is returned only when both ends are empty.
-			if(middle.Color.IsEmpty || middle.Color == Color.Transparent)
-			{
-				if (first.Color.IsEmpty)
-				{
-					if (last.Color.IsEmpty)
-						return Color.Empty;
-				}
-				transitionColor = DrawingHelpers.BlendColors(first.Color, last.Color, 0.5f);
-			}
+			// A middle without a colour is replaced by a 50% blend of the first and last colors.
+			var transitionColor = middleSet ? middle.Color : DrawingHelpers.BlendColors(firstColor, lastColor, 0.5f);
 
 			// An unbounded middle point splits the range at the midpoint of the first and last
 			// values.
@@ -320,12 +318,12 @@ namespace C1.Win.RulesManager
 			{
 				pctVal = Gradient.Scale - first.NumericValue;
 				range = centerValue - first.NumericValue;
-				return DrawingHelpers.BlendColors(first.Color, transitionColor, pctVal/range);
+				return DrawingHelpers.BlendColors(firstColor, transitionColor, pctVal/range);
 			}
 
 			pctVal = Gradient.Scale - centerValue;
 			range = last.NumericValue - centerValue;
-			return DrawingHelpers.BlendColors(transitionColor, last.Color, pctVal/range);
+			return DrawingHelpers.BlendColors(transitionColor, lastColor, pctVal/range);
 			
 		}
 
