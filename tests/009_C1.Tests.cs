@@ -98,8 +98,13 @@ public class ExpressionEditorJobTests
         var panel = new LanmeTiaPanel(false) { Dock = DockStyle.Fill, ExpressionEditor = editor };
         using (Host(panel, editor))
         {
+            // a mouse click through the view inserts the operator once
             var plus = Tree(Root(panel)).OfType<OperatorButton>().First(b => b.Key == "Plus");
-            plus.OnClick(EventArgs.Empty);
+            var view = (XView)panel.Controls[0];
+            var r = view.GetBounds(plus);
+            var at = new MouseEventArgs(MouseButtons.Left, 1, r.X + r.Width / 2, r.Y + r.Height / 2, 0);
+            Raise(view, "OnMouseDown", at);
+            Raise(view, "OnMouseUp", at);
             Assert.Equal(" + ", editor.Expression);
 
             var categories = Tree(Root(panel)).OfType<CategoryListPanel>().Single();

@@ -280,6 +280,16 @@ public class RulesManagerTests
         gradient.OnClick(EventArgs.Empty);
         Assert.False(toggle.IsPressed);
         Assert.True(gradient.IsPressed);
+
+        // by mouse, through the view that presses it while the button is held
+        var view = new C1.Framework.XView { Element = toggle, Size = new Size(60, 30) };
+        var at = new MouseEventArgs(MouseButtons.Left, 1, 30, 15, 0);
+        foreach (bool pressed in new[] { true, false })
+        {
+            foreach (string handler in new[] { "OnMouseDown", "OnMouseUp" })
+                typeof(Control).GetMethod(handler, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(view, new object[] { at });
+            Assert.Equal(pressed, toggle.IsPressed);
+        }
     }
 
     [Fact]

@@ -269,6 +269,7 @@ namespace C1.Framework
         ToolTip _toolTip;
         string _toolTipShown;
         Point _downPoint;
+        bool _pressedBefore;    // the captured element's pressed state before the view pressed it
 
         public XView()
         {
@@ -835,6 +836,7 @@ namespace C1.Framework
             _captured = hit;
             _downPoint = e.Location;
             Capture = true;
+            _pressedBefore = hit.IsPressed;
             if (e.Button == MouseButtons.Left) hit.IsPressed = true;
             hit.OnMouseDown(e);
         }
@@ -848,10 +850,15 @@ namespace C1.Framework
             if (target == null) return;
             Element hit = Enabled(HitTest(e.Location));
             bool over = hit != null && (hit == target || hit.IsChildOf(target));
-            bool wasPressed = target.IsPressed;
+            bool wasPressed = target.IsPressed, clicked = false;
+            EventHandler onClick = (s, a) => clicked = true;
+            target.Click += onClick;
             target.OnMouseUp(e);    // the element still sees itself pressed (a click counts only while pressed)
-            target.IsPressed = false;
-            if (over && wasPressed && e.Button == MouseButtons.Left && target.HostView == this && target.IsEnabled)
+            target.Click -= onClick;
+            // the press is undone (a toggle keeps its state), and an element that raised its click
+            // on mouse up itself (009's operator buttons) is not clicked again
+            target.IsPressed = _pressedBefore;
+            if (over && wasPressed && !clicked && e.Button == MouseButtons.Left && target.HostView == this && target.IsEnabled)
                 target.PerformClickInternal();
             else if (!over)
                 target.OnMouseLostCapture(e);
@@ -865,7 +872,7 @@ namespace C1.Framework
             {
                 var c = _captured;
                 _captured = null;
-                c.IsPressed = false;
+                c.IsPressed = _pressedBefore;
                 c.OnMouseLostCapture(new MouseEventArgs(MouseButtons.None, 0, 0, 0, 0));
             }
         }
@@ -881,6 +888,7 @@ namespace C1.Framework
             if (hit != null && _captured == hit && hit.HostView != this && parent?.HostView == this)
             {
                 _captured = parent;
+                _pressedBefore = parent.IsPressed;
                 using (var g = CreateGraphics()) EnsureLayout(g);
             }
         }
