@@ -154,6 +154,10 @@ public class AccordionTests
         Assert.Equal(Color.Red, page.Header.Style.BackColor);
         a.ThemeChanged(null);
         Assert.NotEqual(Color.Red, page.Header.Style.BackColor);
+        // a header takes its hover look while the mouse is over its content
+        var r = a.GetBounds(a.Pages[2].Header.HeaderContent);
+        Call(a, "OnMouseMove", new MouseEventArgs(MouseButtons.None, 0, r.X + 5, r.Y + r.Height / 2, 0));
+        Assert.True(a.Pages[2].Header.IsHot);
         a.AllowExpandMany = true;
         a.ExpandAll();
         a.ActivePage = a.Pages[3];

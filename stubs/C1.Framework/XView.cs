@@ -623,7 +623,8 @@ namespace C1.Framework
             if (_focused != null && _focused.HostView != this) SetFocusedElement(null);
             if (_hot != null && _hot.HostView != this) { _hot.IsHot = false; _hot = null; }
             if (_captured != null && _captured.HostView != this) _captured = null;
-            _hover.RemoveAll(x => x.HostView != this);
+            foreach (var x in _hover.ToArray())
+                if (x.HostView != this) { x.IsHot = false; _hover.Remove(x); }
             foreach (var h in _hosts.ToArray())
                 if (h.HostView != this) { h.Detach(); _hosts.Remove(h); }
         }
@@ -775,7 +776,7 @@ namespace C1.Framework
                 _hot = hot;
                 if (old != null && old.HostView == this)
                 {
-                    if (_captured != old) old.IsHot = false;
+                    if (_captured != old && !(hot != null && hot.IsChildOf(old))) old.IsHot = false;
                     old.OnMouseLeave(EventArgs.Empty);
                 }
                 if (hot != null)
@@ -785,13 +786,24 @@ namespace C1.Framework
                 }
                 UpdateToolTip();
             }
-            // hover chain: the hot element and its ancestors
+            // hover chain: the hot element and its ancestors, which count as hot while the mouse is
+            // over any of their descendants (007's page header)
             var chain = new List<Element>();
             for (Element e = hot; e != null; e = e.Parent) chain.Add(e);
             foreach (var e in _hover.ToArray())
-                if (!chain.Contains(e)) { _hover.Remove(e); e.OnMouseLeaveHover(EventArgs.Empty); }
+                if (!chain.Contains(e))
+                {
+                    _hover.Remove(e);
+                    if (_captured != e && e.HostView == this) e.IsHot = false;
+                    e.OnMouseLeaveHover(EventArgs.Empty);
+                }
             for (int i = chain.Count - 1; i >= 0; i--)
-                if (!_hover.Contains(chain[i])) { _hover.Add(chain[i]); chain[i].OnMouseEnterHover(EventArgs.Empty); }
+                if (!_hover.Contains(chain[i]))
+                {
+                    _hover.Add(chain[i]);
+                    if (_captured == null && chain[i] != hot) chain[i].IsHot = true;
+                    chain[i].OnMouseEnterHover(EventArgs.Empty);
+                }
         }
 
         /// <summary>Re-evaluates the hot element at the current mouse position.</summary>
