@@ -110,13 +110,22 @@ namespace Part014
         public void Customize_panel_Apply_reports_the_fields_colour_with_channels_kept_to_0_to_255()
         {
             var panel = new ColorCustomizePanel();
+            var view = new XView { Element = panel, AutoSizeElement = AutoSizeElement.Both };
+            view.GetPreferredSize(Size.Empty);
+            panel.SetPanelWidth(panel.Width + 60);
             panel.SelectedColor = Color.FromArgb(255, 10, 20, 30);
             Color applied = Color.Empty;
             panel.ColorChanged2 += (s, e) => applied = panel.SelectedColor;
 
             ((ColorNumericHost)panel[0, 2].Element).Edit.Value = 300;
             ((ColorNumericHost)panel[2, 2].Element).Edit.Value = 40;
-            ((ColorPickerApplyPanel)panel[0, 3].Element).ApplyButton.PerformClick();
+            // a mouse click on Apply, whose cell spans the four rows: the button stands below the first
+            var apply = ((ColorPickerApplyPanel)panel[0, 3].Element).ApplyButton;
+            Rectangle r = view.GetBounds(apply);
+            Assert.True(r.Top >= view.GetBounds(panel.Rows[0]).Bottom);
+            var at = new MouseEventArgs(MouseButtons.Left, 1, r.X + r.Width / 2, r.Y + r.Height / 2, 0);
+            foreach (string handler in new[] { "OnMouseDown", "OnMouseUp" })
+                typeof(Control).GetMethod(handler, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(view, new object[] { at });
 
             Assert.Equal(Color.FromArgb(255, 255, 20, 40), applied);
         }

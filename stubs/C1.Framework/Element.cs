@@ -675,8 +675,8 @@ namespace C1.Framework
                 for (int i = _children.Count - 1; i >= 0; i--)
                 {
                     Element c = _children[i];
-                    if (c == null || !c.Visible || c.Width <= 0 || c.Height <= 0) continue;
-                    Rectangle cr = new Rectangle(o.X + c.Left, o.Y + c.Top, c.Width, c.Height);
+                    if (c == null || !c.Visible || c.Width <= 0 || c.ExtentHeight <= 0) continue;
+                    Rectangle cr = new Rectangle(o.X + c.Left, o.Y + c.Top, c.Width, c.ExtentHeight);
                     if (!cr.Contains(pt)) continue;
                     Element hit = c.HitTestCore(pt, cr);
                     if (hit != null) return hit;
@@ -684,6 +684,10 @@ namespace C1.Framework
             }
             return HitTestable ? this : null;
         }
+
+        /// <summary>The height the element and its children cover (a grid row: with its cells that span
+        /// the rows below), where they are drawn and hit.</summary>
+        internal virtual int ExtentHeight => Height;
 
         /// <summary>Includes a child in the hit test, focus walk and accessibility lists.</summary>
         protected virtual bool IsChildIncluded(Element child) => child.Visible;
@@ -1042,9 +1046,9 @@ namespace C1.Framework
             if (so != Point.Empty || ClipsChildren) g.SetClip(cb, CombineMode.Intersect);
             foreach (Element c in _children.ToArray())
             {
-                if (c == null || !c.Visible || c.Width <= 0 || c.Height <= 0) continue;
+                if (c == null || !c.Visible || c.Width <= 0 || c.ExtentHeight <= 0) continue;
                 Rectangle cr = new Rectangle(r.X + c.Left - so.X, r.Y + c.Top - so.Y, c.Width, c.Height);
-                if (!clip.IntersectsWith(cr)) continue;
+                if (!clip.IntersectsWith(new Rectangle(cr.X, cr.Y, cr.Width, c.ExtentHeight))) continue;
                 c.Render(g, cr);
             }
             g.Restore(state);

@@ -57,6 +57,8 @@ namespace C1.Framework
         /// <summary>Height of the row including the cells that span into the rows below (-1: not set).</summary>
         public int SpanHeight { get; set; } = -1;
 
+        internal override int ExtentHeight => Math.Max(Height, SpanHeight);
+
         internal Element Slot(int col) => col < Children.Count ? Children[col] : null;
 
         internal void SetSlot(int col, Element e)
