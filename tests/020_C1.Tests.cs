@@ -179,6 +179,25 @@ namespace Part020
         }
 
         [Fact]
+        public void InPlaceEditBoxOpensOverItsAppointment()
+        {
+            Appointment a = Add(monday.AddHours(10), 1, "Meeting");
+            // F2 in the week view opens the edit box over the appointment
+            schedule.ViewType = ScheduleViewEnum.WeekView;
+            Application.DoEvents();
+            Panel.SelectItem(ElementOf(a), true);
+            ElementOf(a).OnKeyDown(new KeyEventArgs(Keys.F2));
+            for (int i = 0; i < 40 && !schedule.View.Controls.OfType<TextBox>().Any(t => t.Visible); i++)
+            {
+                System.Threading.Thread.Sleep(50);      // the editor starts after a double-click time
+                Application.DoEvents();
+            }
+            var box = schedule.View.Controls.OfType<TextBox>().Single(t => t.Visible);
+            var hit = schedule.View.HitTest(new Point(box.Left + box.Width / 2, box.Top + box.Height / 2));
+            Assert.True(hit == ElementOf(a) || hit?.IsChildOf(ElementOf(a)) == true);
+        }
+
+        [Fact]
         public void InPlaceEditingFollowsEditOptionsAndBeforeAppointmentEdit()
         {
             Appointment a = Add(monday.AddHours(10), 1, "Meeting");

@@ -629,7 +629,7 @@ namespace C1.Framework
                 if (v != null) r.Offset(v.ScrollOrigin);
                 for (Element e = _parent; e != null; e = e._parent)
                 {
-                    Point so = e.GetScrollOrigin();     // content scrolled by an ancestor moves with it
+                    Point so = e.ChildOffset;     // content scrolled by an ancestor moves with it
                     r.Offset(-so.X, -so.Y);
                 }
                 return r;
