@@ -1012,7 +1012,7 @@ namespace C1.Framework
             content.Offset(r.Location);
             RenderContent(g, content);
             RenderChildren(g, r);
-            if (Focused && ShowFocusRectangle && HostView != null && HostView.ContainsFocus)
+            if (Focused && ShowFocusRectangle && HostView != null && HostView.Focused)
                 ControlPaint.DrawFocusRectangle(g, Rectangle.Inflate((rtl ? s.Border.Mirror() : s.Border).Deflate(box), -1, -1));
         }
 
