@@ -287,6 +287,8 @@ public class InputPanelTests
         int commits = 0;
         combo.ChangeCommitted += (s, e) => commits++;
         combo.ComboElement.OpenDropDown();
+        // the drop-down opens at its items' size (three rows), not at a window's default size
+        Assert.InRange(combo.ComboElement.DropDown.Height, 1, 3 * 40);
         ((ComboOptionElement)combo.Items[2].XInputElement).OnClick();
         Assert.Equal(2, combo.SelectedIndex);
         Assert.Equal("Blue", combo.Text);

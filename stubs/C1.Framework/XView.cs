@@ -305,14 +305,15 @@ namespace C1.Framework
 
         // A dimension the control's Dock fixes cannot follow the element: there the element takes
         // the control's size.
-        bool AutoW => (_autoSize == AutoSizeElement.Width || _autoSize == AutoSizeElement.Both
-            || _autoSize == AutoSizeElement.HorizontalAndVertical || _autoSize == AutoSizeElement.Desired)
-            && Dock != DockStyle.Fill && Dock != DockStyle.Top && Dock != DockStyle.Bottom;
+        bool AutoW => SizesW && Dock != DockStyle.Fill && Dock != DockStyle.Top && Dock != DockStyle.Bottom;
         // Vertical leaves the control's size alone: the element grows to its content vertically and
         // the view scrolls it (014's font list).
-        bool AutoH => (_autoSize == AutoSizeElement.Height || _autoSize == AutoSizeElement.Both
-            || _autoSize == AutoSizeElement.HorizontalAndVertical || _autoSize == AutoSizeElement.Desired)
-            && Dock != DockStyle.Fill && Dock != DockStyle.Left && Dock != DockStyle.Right;
+        bool AutoH => SizesH && Dock != DockStyle.Fill && Dock != DockStyle.Left && Dock != DockStyle.Right;
+
+        bool SizesW => _autoSize == AutoSizeElement.Width || _autoSize == AutoSizeElement.Both
+            || _autoSize == AutoSizeElement.HorizontalAndVertical || _autoSize == AutoSizeElement.Desired;
+        bool SizesH => _autoSize == AutoSizeElement.Height || _autoSize == AutoSizeElement.Both
+            || _autoSize == AutoSizeElement.HorizontalAndVertical || _autoSize == AutoSizeElement.Desired;
 
         /// <summary>When true the view moves the focus between focusable elements with Tab.</summary>
         public bool HandleElementFocus { get; set; }
@@ -442,7 +443,8 @@ namespace C1.Framework
                     }
                     Size old = ScrollableRectangle.Size;
                     ScrollSize = _element.Size;
-                    if (ScrollableRectangle.Size == old) break;
+                    // a host resized during the pass (013's auto-size editor) asks for a pass at its new size
+                    if (ScrollableRectangle.Size == old && old == avail.Size) break;
                 }
                 _layoutPending = false;
             }
@@ -450,12 +452,34 @@ namespace C1.Framework
             CheckDetached();
         }
 
-        /// <summary>Lays out and returns the root element's size plus border when the view sizes to it.</summary>
+        /// <summary>Lays out and returns the root element's size plus border; a dimension the view sizes
+        /// to but its Dock fixes is the size of the element's content (015's drop-downs, 013's auto-size editor).</summary>
         public override Size GetPreferredSize(Size proposedSize)
         {
             if (_element == null) return base.GetPreferredSize(proposedSize);
-            using (var g = CreateGraphics()) EnsureLayout(g);
             int b = 2 * BorderWidth;
+            using (var g = CreateGraphics())
+            {
+                EnsureLayout(g);
+                bool w = SizesW && !AutoW, h = SizesH && !AutoH;
+                // asked during a pass, by a host the pass resized (013's editor sets its own width)
+                if ((w || h) && (_inLayout || _updateCount > 0))
+                    return new Size(w ? Width : _element.Width + b, h ? Height : _element.Height + b);
+                if (w || h)
+                {
+                    bool aw = _element.AutoWidth, ah = _element.AutoHeight;
+                    _element.AutoWidth |= w;
+                    _element.AutoHeight |= h;
+                    _element.SetDirty();
+                    _element.Layout(g);
+                    Size content = _element.Size;
+                    _element.AutoWidth = aw;
+                    _element.AutoHeight = ah;
+                    RequestLayout();
+                    EnsureLayout(g);
+                    return new Size(content.Width + b, content.Height + b);
+                }
+            }
             return new Size(_element.Width + b, _element.Height + b);
         }
 
