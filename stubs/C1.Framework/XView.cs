@@ -269,6 +269,7 @@ namespace C1.Framework
         ToolTip _toolTip;
         string _toolTipShown;
         Point _downPoint;
+        bool _pressedBefore;    // the captured element's pressed state before the view pressed it
 
         public XView()
         {
@@ -304,14 +305,15 @@ namespace C1.Framework
 
         // A dimension the control's Dock fixes cannot follow the element: there the element takes
         // the control's size.
-        bool AutoW => (_autoSize == AutoSizeElement.Width || _autoSize == AutoSizeElement.Both
-            || _autoSize == AutoSizeElement.HorizontalAndVertical || _autoSize == AutoSizeElement.Desired)
-            && Dock != DockStyle.Fill && Dock != DockStyle.Top && Dock != DockStyle.Bottom;
+        bool AutoW => SizesW && Dock != DockStyle.Fill && Dock != DockStyle.Top && Dock != DockStyle.Bottom;
         // Vertical leaves the control's size alone: the element grows to its content vertically and
         // the view scrolls it (014's font list).
-        bool AutoH => (_autoSize == AutoSizeElement.Height || _autoSize == AutoSizeElement.Both
-            || _autoSize == AutoSizeElement.HorizontalAndVertical || _autoSize == AutoSizeElement.Desired)
-            && Dock != DockStyle.Fill && Dock != DockStyle.Left && Dock != DockStyle.Right;
+        bool AutoH => SizesH && Dock != DockStyle.Fill && Dock != DockStyle.Left && Dock != DockStyle.Right;
+
+        bool SizesW => _autoSize == AutoSizeElement.Width || _autoSize == AutoSizeElement.Both
+            || _autoSize == AutoSizeElement.HorizontalAndVertical || _autoSize == AutoSizeElement.Desired;
+        bool SizesH => _autoSize == AutoSizeElement.Height || _autoSize == AutoSizeElement.Both
+            || _autoSize == AutoSizeElement.HorizontalAndVertical || _autoSize == AutoSizeElement.Desired;
 
         /// <summary>When true the view moves the focus between focusable elements with Tab.</summary>
         public bool HandleElementFocus { get; set; }
@@ -441,7 +443,8 @@ namespace C1.Framework
                     }
                     Size old = ScrollableRectangle.Size;
                     ScrollSize = _element.Size;
-                    if (ScrollableRectangle.Size == old) break;
+                    // a host resized during the pass (013's auto-size editor) asks for a pass at its new size
+                    if (ScrollableRectangle.Size == old && old == avail.Size) break;
                 }
                 _layoutPending = false;
             }
@@ -449,12 +452,34 @@ namespace C1.Framework
             CheckDetached();
         }
 
-        /// <summary>Lays out and returns the root element's size plus border when the view sizes to it.</summary>
+        /// <summary>Lays out and returns the root element's size plus border; a dimension the view sizes
+        /// to but its Dock fixes is the size of the element's content (015's drop-downs, 013's auto-size editor).</summary>
         public override Size GetPreferredSize(Size proposedSize)
         {
             if (_element == null) return base.GetPreferredSize(proposedSize);
-            using (var g = CreateGraphics()) EnsureLayout(g);
             int b = 2 * BorderWidth;
+            using (var g = CreateGraphics())
+            {
+                EnsureLayout(g);
+                bool w = SizesW && !AutoW, h = SizesH && !AutoH;
+                // asked during a pass, by a host the pass resized (013's editor sets its own width)
+                if ((w || h) && (_inLayout || _updateCount > 0))
+                    return new Size(w ? Width : _element.Width + b, h ? Height : _element.Height + b);
+                if (w || h)
+                {
+                    bool aw = _element.AutoWidth, ah = _element.AutoHeight;
+                    _element.AutoWidth |= w;
+                    _element.AutoHeight |= h;
+                    _element.SetDirty();
+                    _element.Layout(g);
+                    Size content = _element.Size;
+                    _element.AutoWidth = aw;
+                    _element.AutoHeight = ah;
+                    RequestLayout();
+                    EnsureLayout(g);
+                    return new Size(content.Width + b, content.Height + b);
+                }
+            }
             return new Size(_element.Width + b, _element.Height + b);
         }
 
@@ -640,7 +665,8 @@ namespace C1.Framework
             if (_focused != null && _focused.HostView != this) SetFocusedElement(null);
             if (_hot != null && _hot.HostView != this) { _hot.IsHot = false; _hot = null; }
             if (_captured != null && _captured.HostView != this) _captured = null;
-            _hover.RemoveAll(x => x.HostView != this);
+            foreach (var x in _hover.ToArray())
+                if (x.HostView != this) { x.IsHot = false; _hover.Remove(x); }
             foreach (var h in _hosts.ToArray())
                 if (h.HostView != this) { h.Detach(); _hosts.Remove(h); }
         }
@@ -792,7 +818,7 @@ namespace C1.Framework
                 _hot = hot;
                 if (old != null && old.HostView == this)
                 {
-                    if (_captured != old) old.IsHot = false;
+                    if (_captured != old && !(hot != null && hot.IsChildOf(old))) old.IsHot = false;
                     old.OnMouseLeave(EventArgs.Empty);
                 }
                 if (hot != null)
@@ -802,13 +828,24 @@ namespace C1.Framework
                 }
                 UpdateToolTip();
             }
-            // hover chain: the hot element and its ancestors
+            // hover chain: the hot element and its ancestors, which count as hot while the mouse is
+            // over any of their descendants (007's page header)
             var chain = new List<Element>();
             for (Element e = hot; e != null; e = e.Parent) chain.Add(e);
             foreach (var e in _hover.ToArray())
-                if (!chain.Contains(e)) { _hover.Remove(e); e.OnMouseLeaveHover(EventArgs.Empty); }
+                if (!chain.Contains(e))
+                {
+                    _hover.Remove(e);
+                    if (_captured != e && e.HostView == this) e.IsHot = false;
+                    e.OnMouseLeaveHover(EventArgs.Empty);
+                }
             for (int i = chain.Count - 1; i >= 0; i--)
-                if (!_hover.Contains(chain[i])) { _hover.Add(chain[i]); chain[i].OnMouseEnterHover(EventArgs.Empty); }
+                if (!_hover.Contains(chain[i]))
+                {
+                    _hover.Add(chain[i]);
+                    if (_captured == null && chain[i] != hot) chain[i].IsHot = true;
+                    chain[i].OnMouseEnterHover(EventArgs.Empty);
+                }
         }
 
         /// <summary>Re-evaluates the hot element at the current mouse position.</summary>
@@ -853,6 +890,7 @@ namespace C1.Framework
             _captured = hit;
             _downPoint = e.Location;
             Capture = true;
+            _pressedBefore = hit.IsPressed;
             if (e.Button == MouseButtons.Left) hit.IsPressed = true;
             hit.OnMouseDown(e);
         }
@@ -866,10 +904,15 @@ namespace C1.Framework
             if (target == null) return;
             Element hit = Enabled(HitTest(e.Location));
             bool over = hit != null && (hit == target || hit.IsChildOf(target));
-            bool wasPressed = target.IsPressed;
+            bool wasPressed = target.IsPressed, clicked = false;
+            EventHandler onClick = (s, a) => clicked = true;
+            target.Click += onClick;
             target.OnMouseUp(e);    // the element still sees itself pressed (a click counts only while pressed)
-            target.IsPressed = false;
-            if (over && wasPressed && e.Button == MouseButtons.Left && target.HostView == this && target.IsEnabled)
+            target.Click -= onClick;
+            // the press is undone (a toggle keeps its state), and an element that raised its click
+            // on mouse up itself (009's operator buttons) is not clicked again
+            target.IsPressed = _pressedBefore;
+            if (over && wasPressed && !clicked && e.Button == MouseButtons.Left && target.HostView == this && target.IsEnabled)
                 target.PerformClickInternal();
             else if (!over)
                 target.OnMouseLostCapture(e);
@@ -883,7 +926,7 @@ namespace C1.Framework
             {
                 var c = _captured;
                 _captured = null;
-                c.IsPressed = false;
+                c.IsPressed = _pressedBefore;
                 c.OnMouseLostCapture(new MouseEventArgs(MouseButtons.None, 0, 0, 0, 0));
             }
         }
@@ -899,6 +942,7 @@ namespace C1.Framework
             if (hit != null && _captured == hit && hit.HostView != this && parent?.HostView == this)
             {
                 _captured = parent;
+                _pressedBefore = parent.IsPressed;
                 using (var g = CreateGraphics()) EnsureLayout(g);
             }
         }
