@@ -2554,22 +2554,22 @@ namespace C1.Win.Schedule
 
         private void OnLabelDropDownMenuSelect(object sender, MouseEventArgs e)
         {
-            if (e.Button == MouseButtons.Left)
+            ToolStripItem item = this._labelDropDown.GetItemAt(e.Location);
+            if (e.Button == MouseButtons.Left && item != null)
             {
                 this._labelDropDown.Close();
                 this.ContextMenuStrip.Close();
-                ToolStripItem item = this._labelDropDown.GetItemAt(e.Location);
                 ((Appointment)item.Owner.Tag).Label = (C1.Schedule.Label)item.Tag;
             }
         }
 
         private void OnTimeAsDropDownMenuSelect(object sender, MouseEventArgs e)
         {
-            if (e.Button == MouseButtons.Left)
+            ToolStripItem item = this._timeAsDropDown.GetItemAt(e.Location);
+            if (e.Button == MouseButtons.Left && item != null)
             {
                 this._timeAsDropDown.Close();
                 this.ContextMenuStrip.Close();
-                ToolStripItem item = this._timeAsDropDown.GetItemAt(e.Location);
                 ((Appointment)item.Owner.Tag).BusyStatus = (C1.Schedule.Status)item.Tag;
             }
         }
