@@ -115,7 +115,9 @@ namespace C1.Framework
             if (v && !h && _content.AutoWidth) w = cb.Width;
             var r = new Rectangle(cb.Location, new Size(w, ht));
             if (r.Size != _content.Size) _content.Arrange(g, r); else _content.Location = r.Location;
-            SetOffset(_pos);
+            // measured at its content's size, an auto-sized panel has no viewport yet: the offset is
+            // fitted once its parent arranges it (020's time rulers keep their place through a layout)
+            if (_arranging || !AutoWidth && !AutoHeight) SetOffset(_pos);
         }
 
         protected override void AlignChildren(Graphics g) { }
