@@ -344,11 +344,11 @@ internal abstract class AppointmentPanelBase : BasePanel
 	/// <param name="appointment"></param>
 	internal void RemoveAppointment(Appointment appointment)
 	{
-		// A single occurrence or exception shares its id with the rest of its series, so only the
-		// elements bound to this exact instance are removed. For any other appointment every
-		// element with the id is removed.
+		// A single occurrence, exception or removed occurrence shares its id with the rest of its
+		// series, so only the elements bound to this exact instance are removed. For any other
+		// appointment every element with the id is removed.
 		List<AppointmentElement> elements = this[appointment.Id];
-		if (appointment.RecurrenceState == RecurrenceStateEnum.Exception || appointment.RecurrenceState == RecurrenceStateEnum.Occurrence)
+		if (appointment.RecurrenceState == RecurrenceStateEnum.Exception || appointment.RecurrenceState == RecurrenceStateEnum.Occurrence || appointment.RecurrenceState == RecurrenceStateEnum.Removed)
 		{
 			foreach (AppointmentElement element in elements)
 			{
