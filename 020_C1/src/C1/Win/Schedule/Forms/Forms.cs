@@ -10,7 +10,7 @@ namespace C1.Win.Schedule.Forms
     internal class DialogBase : Form
     {
         protected readonly TableLayoutPanel Table = new TableLayoutPanel { Dock = DockStyle.Fill, ColumnCount = 2, AutoSize = true, Padding = new Padding(6) };
-        protected readonly FlowLayoutPanel Buttons = new FlowLayoutPanel { Dock = DockStyle.Bottom, FlowDirection = FlowDirection.RightToLeft, AutoSize = true, AutoSizeMode = AutoSizeMode.GrowAndShrink, Padding = new Padding(4) };
+        protected readonly FlowLayoutPanel Buttons = new FlowLayoutPanel { Dock = DockStyle.Bottom, FlowDirection = FlowDirection.RightToLeft, AutoSize = true, AutoSizeMode = AutoSizeMode.GrowAndShrink, Padding = new Padding(4), WrapContents = false };
 
         internal DialogBase(string title, bool okCancel = true)
         {
@@ -29,6 +29,23 @@ namespace C1.Win.Schedule.Forms
                 AcceptButton = AddButton("OK", DialogResult.OK);
                 CancelButton = AddButton("Cancel", DialogResult.Cancel);
             }
+        }
+
+        protected override void OnLoad(EventArgs e)
+        {
+            // sized to the laid-out rows and the row of buttons: Mono's auto-sized form leaves out a
+            // row pushed down by a wrapped label and the buttons beyond the rows' width
+            AutoSize = false;
+            Size buttons = Buttons.GetPreferredSize(Size.Empty);
+            Table.PerformLayout();
+            int w = 0, h = 0;
+            foreach (Control c in Table.Controls)
+            {
+                w = Math.Max(w, c.Right + c.Margin.Right);
+                h = Math.Max(h, c.Bottom + c.Margin.Bottom);
+            }
+            ClientSize = new Size(Math.Max(w + Table.Padding.Right, buttons.Width), h + Table.Padding.Bottom + buttons.Height);
+            base.OnLoad(e);
         }
 
         protected Button AddButton(string text, DialogResult result)
