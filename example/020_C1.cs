@@ -9,7 +9,8 @@ namespace Example
     partial class MainForm
     {
         // Part 020: a schedule with appointments over this week, a few resources, categories and
-        // contacts, and a calendar linked to it; "Default theme" switches both from the System theme
+        // contacts, and a calendar linked to it (appointments may be dropped on its days); a combo
+        // groups the schedule by a GroupBy value; "Default theme" switches both from the System theme
         static Control Part020()
         {
             var schedule = new C1Schedule { Dock = DockStyle.Fill };     // shown in the week view
@@ -56,7 +57,14 @@ namespace Example
                 schedule.Theme = ScheduleTheme.GetTheme(theme.Checked ? VisualStyle.Default : VisualStyle.System);
                 calendar.Theme = theme.Checked ? CalendarTheme.Default : CalendarTheme.System;
             };
+            // appointments may be dropped on the calendar's days; the combo groups the schedule
+            schedule.AllowDrop = calendar.AllowDrop = true;
+            var groupBy = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Dock = DockStyle.Bottom };
+            groupBy.Items.AddRange(new object[] { "No grouping", "Category", "Contact", "Owner", "Resource" });
+            groupBy.SelectedIndex = 0;
+            groupBy.SelectedIndexChanged += (s, e) => schedule.GroupBy = groupBy.SelectedIndex == 0 ? "" : (string)groupBy.SelectedItem;
             left.Controls.Add(calendar);
+            left.Controls.Add(groupBy);
             left.Controls.Add(theme);
             panel.Controls.Add(left);
             return panel;
