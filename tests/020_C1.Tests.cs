@@ -213,9 +213,69 @@ namespace Part020
             string[] names = schedule.ContextMenuStrip.Items.Cast<ToolStripItem>().Select(i => i.Name).ToArray();
             foreach (string name in new[] { "Open", "SaveAs", "ShowTimeAs", "Label", "Categories", "Contacts", "Resources", "Remove" })
                 Assert.Contains(name, names);
+            // a press on no item of the Label or Show Time As drop-down does nothing; one on an item sets it
+            var labels = (ToolStripDropDownMenu)Build.Get(schedule, "_labelDropDown");
+            (C1.Schedule.Label label, Status status) = (a.Label, a.BusyStatus);
+            Build.Call(schedule, "OnLabelDropDownMenuSelect", labels, new MouseEventArgs(MouseButtons.Left, 1, -5, -5, 0));
+            Build.Call(schedule, "OnTimeAsDropDownMenuSelect", Build.Get(schedule, "_timeAsDropDown"), new MouseEventArgs(MouseButtons.Left, 1, -5, -5, 0));
+            Assert.Equal((label, status), (a.Label, a.BusyStatus));
+            labels.Show(schedule, Point.Empty);
+            Rectangle business = labels.Items[2].Bounds;
+            Build.Call(schedule, "OnLabelDropDownMenuSelect", labels, new MouseEventArgs(MouseButtons.Left, 1, business.X + 5, business.Y + 5, 0));
+            Assert.Same(labels.Items[2].Tag, a.Label);
             ToolStripItem remove = schedule.ContextMenuStrip.Items["Remove"];
             Build.Call(schedule, "OnAppointmentMenuItemClick", a, remove);
             Assert.DoesNotContain(a, apps);
+        }
+
+        [Fact]
+        public void DeletingOneOccurrenceRemovesOnlyItsElement()
+        {
+            schedule.ViewType = ScheduleViewEnum.WeekView;
+            var daily = new Appointment(monday.AddHours(8), TimeSpan.FromHours(0.25)) { Subject = "Stand-up" };
+            RecurrencePattern p = daily.GetRecurrencePattern();
+            p.RecurrenceType = RecurrenceTypeEnum.Daily;
+            p.Occurrences = 5;
+            apps.Add(daily);
+            Appointment tuesday = apps.GetOccurrences(daily, monday, monday.AddDays(7))[1];
+            tuesday.Delete();
+            var shown = Flatten(schedule.View.Element).OfType<AppointmentElement>().Select(e => e.BoundAppointment).ToList();
+            Assert.Equal(4, shown.Count(x => x.Subject == "Stand-up"));
+            Assert.DoesNotContain(tuesday, shown);
+        }
+
+        [Fact]
+        public void ScrolledDayViewsAndTimeLineKeepTheirPositionThroughLayout()
+        {
+            foreach (ScheduleViewEnum view in new[] { ScheduleViewEnum.WeekView, ScheduleViewEnum.TimeLineView })
+            {
+                schedule.ViewType = view;
+                Application.DoEvents();
+                var days = (ScrollableDayView)schedule.View.Element;
+                days.ScrollOffset = -100;
+                days.SetDirty();
+                schedule.View.Invalidate();
+                schedule.View.Update();
+                Assert.Equal(-100, days.ScrollOffset);
+            }
+        }
+
+        [Fact]
+        public void DialogsHoldEveryRowAndButton()
+        {
+            Appointment a = Add(monday.AddHours(9), 1, "Meeting");
+            var question = new C1.Win.Schedule.Forms.QRemoveForm(schedule, "\"Stand-up\" is a recurring appointment. Do you want to delete the whole series?");
+            foreach (Form dialog in new Form[] { question, new C1.Win.Schedule.Forms.AppointmentForm(schedule, a) })
+                using (dialog)
+                {
+                    dialog.Show();
+                    Application.DoEvents();
+                    var buttons = (Control)Build.Get(dialog, "Buttons");
+                    foreach (Control c in ((Control)Build.Get(dialog, "Table")).Controls)
+                        Assert.True(c.Bottom <= buttons.Top, c.Text);
+                    foreach (Control b in buttons.Controls)
+                        Assert.True(b.Left >= 0 && b.Right <= buttons.Width && b.Bottom <= buttons.Height, b.Text);
+                }
         }
 
         [Fact]
