@@ -38,13 +38,17 @@ namespace C1.Win.Schedule.Forms
             AutoSize = false;
             Size buttons = Buttons.GetPreferredSize(Size.Empty);
             Table.PerformLayout();
-            int w = 0, h = 0;
+            int w = 0, h = Table.Padding.Vertical;
+            var rows = new Dictionary<int, int>();    // the tallest control of each row
             foreach (Control c in Table.Controls)
             {
                 w = Math.Max(w, c.Right + c.Margin.Right);
-                h = Math.Max(h, c.Bottom + c.Margin.Bottom);
+                int row = Table.GetPositionFromControl(c).Row;
+                rows[row] = Math.Max(rows.TryGetValue(row, out int tallest) ? tallest : 0, c.Height + c.Margin.Vertical);
             }
-            ClientSize = new Size(Math.Max(w + Table.Padding.Right, buttons.Width), h + Table.Padding.Bottom + buttons.Height);
+            foreach (int height in rows.Values)
+                h += height;
+            ClientSize = new Size(Math.Max(w + Table.Padding.Right, buttons.Width), h + buttons.Height);
             base.OnLoad(e);
         }
 
