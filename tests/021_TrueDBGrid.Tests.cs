@@ -404,6 +404,32 @@ public class TrueDBGridTests : IDisposable
         Assert.Equal("120-000", editor.C1EditorFormat("120000", "000-000"));
     }
 
+    // Inverted and form views: a click selects the cell drawn under it and leaves it where it is.
+    [Theory]
+    [InlineData(DataViewEnum.Inverted)]
+    [InlineData(DataViewEnum.Form)]
+    public void ClickInInvertedAndFormViewsSelectsTheCellUnderIt(DataViewEnum view)
+    {
+        Show(view);
+        int row = view == DataViewEnum.Form ? 0 : 2;
+        Point p = new Point(V.GetCellBounds2(row, 3).Right - 10, Center(V.GetCellBounds2(row, 3)).Y);
+        Mouse(p, e => V.ViewMouseDown(e));
+        Assert.Equal(new[] { row, 3 }, new[] { V.CurrentRow, V.CurrentColumn });
+        Assert.True(V.GetCellBounds2(row, 3).Contains(p));
+    }
+
+    [Fact]
+    public void ValueTypedInTheAddNewRowUnderAFilterGoesIntoTheNewRow()
+    {
+        Show();
+        grid.AllowAddNew = true;
+        grid.Columns["Customer"].FilterText = "bo";
+        V.SetCurrentCell(V.RowCount - 1, 0);
+        Type(V, "99");
+        Assert.True(V.ExitEdit());
+        Assert.Equal(new object[] { 1, 2, 3, 4, 5, 6, 99 }, orders.Rows.Cast<DataRow>().Select(r => r["ID"]));
+    }
+
     [Fact]
     public void DesignerResetKeepsAColumnVisible()
     {

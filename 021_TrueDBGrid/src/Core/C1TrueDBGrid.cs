@@ -668,7 +668,8 @@ namespace C1.Win.TrueDBGrid
             editKeys = (int[])keys.Clone();
         }
 
-        /// <summary>Adds a row for the add-new row; false when the list refuses.</summary>
+        /// <summary>Adds a row for the add-new row, left pending (a filter would hide it) until the first
+        /// value written into it ends its edit; false when the list refuses.</summary>
         internal bool AddNewRec()
         {
             if (cm == null || !AllowAddNew)
@@ -677,7 +678,6 @@ namespace C1.Win.TrueDBGrid
             {
                 updatingBinding = true;
                 cm.AddNew();
-                cm.EndCurrentEdit();
             }
             catch (Exception ex)
             {

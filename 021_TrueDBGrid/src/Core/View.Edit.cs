@@ -378,6 +378,9 @@ namespace C1.Win.TrueDBGrid.BaseGrid
 
         internal void OnEditorLeave()
         {
+            // A click in the grid ends the edit itself, once (ViewMouseDown), not at each focus change on the way.
+            if (Control.MouseButtons != MouseButtons.None && Grid.ClientRectangle.Contains(Grid.PointToClient(Control.MousePosition)))
+                return;
             if (IsEditing && !DropDownOpen && !Grid.DropDownControl.ContainsFocus)
                 ExitEdit();
         }

@@ -171,9 +171,11 @@ namespace C1.Win.TrueDBGrid.BaseGrid
                 }
             }
             CurrentRow = row;
-            CurrentColumn = CanSelectColumn(col) ? col : CurrentColumn;
+            // The column's own focus rule: the form view's CanSelectColumn refuses whenever one record fills it.
+            CurrentColumn = DisplayColumns[col].Visible && DisplayColumns[col].AllowFocus ? col : CurrentColumn;
             EnsureRowVisible(row);
-            ScrollColumnIntoView(CurrentColumn);
+            if (!RecordsSideBySide)
+                ScrollColumnIntoView(CurrentColumn);
             foreach (View v in Grid.Splits)
             {
                 if (v != this && v.CurrentRow != row)
@@ -432,7 +434,8 @@ namespace C1.Win.TrueDBGrid.BaseGrid
         internal virtual bool GetVisibleColFromPoint(Point p, out int rowIndex, out int colIndex)
         {
             colIndex = -1;
-            if (!TryGetHeadingAtPoint(p, out rowIndex))
+            // Records side by side: the record lies across X (TryGetHeadingAtPoint gives the field there).
+            if (!(RecordsSideBySide ? TryGetColumnAtX(p, out rowIndex) : TryGetHeadingAtPoint(p, out rowIndex)))
                 return false;
             foreach (int col in VisibleColumns())
             {
@@ -463,7 +466,7 @@ namespace C1.Win.TrueDBGrid.BaseGrid
                 return false;
             foreach (int c in VisibleColumns())
             {
-                if (RecordsSideBySide)
+                if (this is ColumnHeaderLayout)
                 {
                     for (int r = GetTopRowIndex(); r >= 0 && r <= GetBottomRowIndex() && r < Rows.Count; r++)
                     {
@@ -552,6 +555,8 @@ namespace C1.Win.TrueDBGrid.BaseGrid
             if (e.Button != MouseButtons.Left || IsInputBlocked())
                 return true;
             BeginFrameUpdate();
+            if (!IsPointInCells(pt) && !ExitEdit())
+                return true;
             Cursor cursor = Grid.Cursor;
             if (cursor == Cursors.SizeWE && (PendingColumn >= 0 || PendingRow >= -1 && RecordsSideBySide))
             {

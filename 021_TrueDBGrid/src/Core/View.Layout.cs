@@ -859,7 +859,9 @@ namespace C1.Win.TrueDBGrid.BaseGrid
         {
             if (RecordsSideBySide)
             {
-                ScrollColumnIntoView(row);
+                // ScrollColumnIntoView puts the record's right edge at the view's right edge.
+                if (IsColumnOffscreen(row))
+                    ScrollColumnIntoView(row);
                 return;
             }
             if (row < 0 || row >= Rows.Count)
