@@ -306,6 +306,20 @@ public class TrueDBGridTests : IDisposable
         Assert.NotEmpty(grid.PrintInfo.CreatePages(null).Pages);
     }
 
+    // The hierarchical view prints its child rows, the group-by view its group rows.
+    [Fact]
+    public void PrintDocumentHoldsChildRowsAndGroupRows()
+    {
+        Show(DataViewEnum.Hierarchical);
+        ((HierarchyView)V).ToggleRowExpansion(2, 0);
+        Assert.Contains(grid.PrintInfo.CreateDocument(null).Lines(), l => l.Contains("P2"));
+        form.Controls.Clear();
+
+        Show(DataViewEnum.GroupBy);
+        grid.SetGrouped(grid.Columns["Status"], true);
+        Assert.Contains(grid.PrintInfo.CreateDocument(null).Lines(), l => l.Contains("Centro"));
+    }
+
     [Fact]
     public void StyleInheritsFromItsParentUntilItSetsItsOwn_BuiltInStylesKeepTheirNames()
     {

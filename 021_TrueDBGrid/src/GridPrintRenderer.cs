@@ -730,8 +730,8 @@ internal class GridPrintRenderer : System.IDisposable
             _format.FormatFlags |= StringFormatFlags.NoWrap;
         }
 
-        // count of printed rows
-        _dataRowsCount = Grid.ei();
+        // count of printed rows (the hierarchical and group-by views print their view rows: child and group rows too)
+        _dataRowsCount = Grid.DataView == DataViewEnum.Hierarchical || Grid.DataView == DataViewEnum.GroupBy ? Grid.Splits[0].Rows.Count : Grid.ei();
         // Must come before the switch below, which reads MaxRowHeight.
         AdjustRowHeightStyle();
         InitForEachPage();
