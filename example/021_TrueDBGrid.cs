@@ -43,6 +43,7 @@ namespace Example
                 grid.AllowAddNew = grid.AllowDelete = true;
                 grid.FilterBar = view == DataViewEnum.Normal;
                 grid.ColumnFooters = view == DataViewEnum.Normal;
+                grid.PrintInfo.PrintHorizontalSplits = true; // off by default: only split 0 would print
                 grid.BindingContext = new BindingContext();
                 grid.SetDataBinding(data, "Orders", false);
                 Configure(grid);
