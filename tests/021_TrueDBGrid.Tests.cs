@@ -444,6 +444,22 @@ public class TrueDBGridTests : IDisposable
         Assert.Equal(new object[] { 1, 2, 3, 4, 5, 6, 99 }, orders.Rows.Cast<DataRow>().Select(r => r["ID"]));
     }
 
+    // The date editor takes typed digits and Up in its selected field; its calendar's days fit their cells.
+    [Fact]
+    public void DateEditorTakesTypedDigitsAndUp_CalendarDaysFitTheirCells()
+    {
+        Show();
+        V.SetCurrentCell(0, 2);
+        Type(V, "02");
+        C1InputDate date = grid.Controls.OfType<C1InputDate>().Single();
+        typeof(Control).GetMethod("OnKeyDown", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+            .Invoke(date, new object[] { new KeyEventArgs(Keys.Up) });
+        Assert.True(V.ExitEdit());
+        Assert.Equal(new DateTime(2024, 3, 1), orders.Rows[0]["Date"]);
+        using (Graphics g = date.CreateGraphics())
+            Assert.True(g.MeasureString("30", date.CalendarFont).Height <= date.CalendarFont.Height);
+    }
+
     [Fact]
     public void DesignerResetKeepsAColumnVisible()
     {

@@ -53,7 +53,7 @@ internal class C1InputDate : DateTimePicker {
 		this.Font = (Font)CellEditor.Get(atts,"Font",Parent.Font);
 		this.CalendarMonthBackground = (Color)CellEditor.Get(atts,"BackColor",Parent.BackColor);
 		this.CalendarForeColor = (Color)CellEditor.Get(atts,"ForeColor",Parent.ForeColor);
-		this.CalendarFont = this.Font;
+		this.CalendarFont = FitCalendarFont(this.Font);
 		this.CalendarTrailingForeColor = this.CalendarForeColor;
 
 		// A null database value is treated like the add-new row, so closing the dropdown without a
@@ -94,6 +94,27 @@ internal class C1InputDate : DateTimePicker {
 		}			
 		else
 			this.Value=DateTime.Today;
+		// Mono's picker starts with no field selected, and typed digits and Up/Down change only a
+		// selected field: Left then Right selects one (the native picker selects its first itself).
+		OnKeyDown(new KeyEventArgs(Keys.Left));
+		OnKeyDown(new KeyEventArgs(Keys.Right));
+	}
+
+	/// <summary>Types a character into the selected field.</summary>
+	internal void TypeChar(char c) { OnKeyPress(new KeyPressEventArgs(c)); }
+
+	/// <summary>
+	/// Mono's calendar draws each day in a cell as tall as its font's Height and drops a line that
+	/// does not fit, and libgdiplus measures some fonts (DejaVu Sans) a pixel taller than that: the
+	/// calendar takes the nearest smaller size whose line fits (the font itself where it fits).
+	/// </summary>
+	private Font FitCalendarFont(Font font)
+	{
+		using (Graphics g = CreateGraphics())
+			for (Font f = font; f.Size > font.Size / 2; f = new Font(font.FontFamily, f.Size - 0.25f, font.Style, font.Unit))
+				if (g.MeasureString("30", f).Height <= f.Height)
+					return f;
+		return font;
 	}
 
 	#region C1 Property Editor

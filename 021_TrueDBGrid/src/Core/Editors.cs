@@ -240,8 +240,11 @@ namespace C1.Win.TrueDBGrid.BaseGrid
             {
                 if (mask != null)
                     mask.d(value);
+                else if (DateTime.TryParse(value, out DateTime d))
+                    date.Value = d;
                 else
-                    date.Text = value;
+                    foreach (char c in value)
+                        date.TypeChar(c);
             }
         }
 
@@ -273,7 +276,10 @@ namespace C1.Win.TrueDBGrid.BaseGrid
         internal void SendChar(char ch)
         {
             if (mask == null)
+            {
+                date.TypeChar(ch);
                 return;
+            }
             if (ch == '\b')
             {
                 if (mask.SelectionLength == 0 && mask.SelectionStart > 0)
