@@ -306,6 +306,20 @@ public class TrueDBGridTests : IDisposable
         Assert.NotEmpty(grid.PrintInfo.CreatePages(null).Pages);
     }
 
+    // The hierarchical view prints its child rows, the group-by view its group rows.
+    [Fact]
+    public void PrintDocumentHoldsChildRowsAndGroupRows()
+    {
+        Show(DataViewEnum.Hierarchical);
+        ((HierarchyView)V).ToggleRowExpansion(2, 0);
+        Assert.Contains(grid.PrintInfo.CreateDocument(null).Lines(), l => l.Contains("P2"));
+        form.Controls.Clear();
+
+        Show(DataViewEnum.GroupBy);
+        grid.SetGrouped(grid.Columns["Status"], true);
+        Assert.Contains(grid.PrintInfo.CreateDocument(null).Lines(), l => l.Contains("Centro"));
+    }
+
     [Fact]
     public void StyleInheritsFromItsParentUntilItSetsItsOwn_BuiltInStylesKeepTheirNames()
     {
@@ -402,6 +416,48 @@ public class TrueDBGridTests : IDisposable
         Assert.True(editor.C1EditorKeyDownFinishEdit(new KeyEventArgs(Keys.Left)));
         Assert.True(editor.C1EditorKeyDownFinishEdit(new KeyEventArgs(Keys.Down)));
         Assert.Equal("120-000", editor.C1EditorFormat("120000", "000-000"));
+    }
+
+    // Inverted and form views: a click selects the cell drawn under it and leaves it where it is.
+    [Theory]
+    [InlineData(DataViewEnum.Inverted)]
+    [InlineData(DataViewEnum.Form)]
+    public void ClickInInvertedAndFormViewsSelectsTheCellUnderIt(DataViewEnum view)
+    {
+        Show(view);
+        int row = view == DataViewEnum.Form ? 0 : 2;
+        Point p = new Point(V.GetCellBounds2(row, 3).Right - 10, Center(V.GetCellBounds2(row, 3)).Y);
+        Mouse(p, e => V.ViewMouseDown(e));
+        Assert.Equal(new[] { row, 3 }, new[] { V.CurrentRow, V.CurrentColumn });
+        Assert.True(V.GetCellBounds2(row, 3).Contains(p));
+    }
+
+    [Fact]
+    public void ValueTypedInTheAddNewRowUnderAFilterGoesIntoTheNewRow()
+    {
+        Show();
+        grid.AllowAddNew = true;
+        grid.Columns["Customer"].FilterText = "bo";
+        V.SetCurrentCell(V.RowCount - 1, 0);
+        Type(V, "99");
+        Assert.True(V.ExitEdit());
+        Assert.Equal(new object[] { 1, 2, 3, 4, 5, 6, 99 }, orders.Rows.Cast<DataRow>().Select(r => r["ID"]));
+    }
+
+    // The date editor takes typed digits and Up in its selected field; its calendar's days fit their cells.
+    [Fact]
+    public void DateEditorTakesTypedDigitsAndUp_CalendarDaysFitTheirCells()
+    {
+        Show();
+        V.SetCurrentCell(0, 2);
+        Type(V, "02");
+        C1InputDate date = grid.Controls.OfType<C1InputDate>().Single();
+        typeof(Control).GetMethod("OnKeyDown", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+            .Invoke(date, new object[] { new KeyEventArgs(Keys.Up) });
+        Assert.True(V.ExitEdit());
+        Assert.Equal(new DateTime(2024, 3, 1), orders.Rows[0]["Date"]);
+        using (Graphics g = date.CreateGraphics())
+            Assert.True(g.MeasureString("30", date.CalendarFont).Height <= date.CalendarFont.Height);
     }
 
     [Fact]
