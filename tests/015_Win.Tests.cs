@@ -162,7 +162,7 @@ public class InputPanelTests
         Assert.Equal(1, splitClicks);
         Assert.Null(splitElement.DropDown);
         splitElement.inside_elem.PerformClick();
-        Assert.NotNull(splitElement.DropDown);
+        Assert.InRange(splitElement.DropDown.Width, 1, 150);     // its item's width, not a window's default
         splitElement.CloseDropDown(false);
         Close(panel);
     }
@@ -304,14 +304,19 @@ public class InputPanelTests
     [Fact]
     public void ComboBoxOptionClickChoosesIt()
     {
-        var combo = new InputComboBox { DropDownStyle = InputComboBoxStyle.DropDownList };
+        var combo = new InputComboBox { DropDownStyle = InputComboBoxStyle.DropDownList, Width = 180 };
         foreach (string s in new[] { "Red", "Green", "Blue" }) combo.Items.Add(new InputOption(s));
         var panel = Show(400, 200, combo);
         int commits = 0;
         combo.ChangeCommitted += (s, e) => commits++;
         combo.ComboElement.OpenDropDown();
-        // the drop-down opens at its items' size (three rows), not at a window's default size
+        // the drop-down opens at its items' size (three rows), not at a window's default size, and as
+        // wide as the combo, its options filling it
         Assert.InRange(combo.ComboElement.DropDown.Height, 1, 3 * 40);
+        C1.Framework.XView view = combo.ComboElement.DropDown.HostControl;
+        var option = combo.Items[2].XInputElement;
+        var hit = view.HitTest(new Point(view.ClientSize.Width - 5, view.GetBounds(option).Top + 5));
+        Assert.True(hit == option || hit?.IsChildOf(option) == true);
         ((ComboOptionElement)combo.Items[2].XInputElement).OnClick();
         Assert.Equal(2, combo.SelectedIndex);
         Assert.Equal("Blue", combo.Text);

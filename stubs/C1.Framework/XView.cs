@@ -470,7 +470,7 @@ namespace C1.Framework
                     bool aw = _element.AutoWidth, ah = _element.AutoHeight;
                     _element.AutoWidth |= w;
                     _element.AutoHeight |= h;
-                    _element.SetDirty();
+                    MarkDirty(_element);    // children stretched to the view measure their content again
                     _element.Layout(g);
                     Size content = _element.Size;
                     _element.AutoWidth = aw;

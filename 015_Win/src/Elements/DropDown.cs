@@ -254,7 +254,8 @@ internal class ElementLayout : Element
 
     internal InputElementBase InputElement { get { return _owner; } }
 
-    /// <summary>The parts of a drop-down stand one above the other, as wide as the widest.</summary>
+    /// <summary>The parts of a drop-down stand one above the other, as wide as the widest
+    /// (as the drop-down, where its window sizes it).</summary>
     protected override void LayoutChildren(Graphics g)
     {
         Rectangle cb = ContentBounds;
@@ -265,6 +266,8 @@ internal class ElementLayout : Element
             if (c.IsDirty) c.Layout(g);
             width = Math.Max(width, c.Width);
         }
+        // sized by its window (a combo's list under a wider combo, a resized drop-down), the parts fill it
+        if (!AutoWidth) width = cb.Width;
         foreach (Element c in Children)
         {
             if (c == null || !c.Visible) continue;
