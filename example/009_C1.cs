@@ -28,7 +28,7 @@ namespace Example
             editor.Height = 60;
             editor.Expression = "[Price] * [Qty]";
             var panel = new LanmeTiaPanel { Dock = DockStyle.Fill, ExpressionEditor = editor };
-            var result = new Label { Dock = DockStyle.Fill, TextAlign = System.Drawing.ContentAlignment.MiddleLeft };
+            var result = new Label { Dock = DockStyle.Fill, TextAlign = System.Drawing.ContentAlignment.MiddleLeft, UseMnemonic = false };
             editors.ExpressionChanged += (s, e) => result.Text = e.Column + ": " + e.Expression;
             var evaluate = new Button { Text = "Evaluate", Dock = DockStyle.Left, Width = 100 };
             evaluate.Click += (s, e) => result.Text = editor.TryEvaluate(out object value) ? "= " + value : editor.GetErrors().Count > 0 ? editor.GetErrors()[0].FullMessage : "?";
