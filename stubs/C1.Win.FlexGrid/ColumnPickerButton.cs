@@ -31,7 +31,8 @@ namespace C1.Win.FlexGrid
             };
             MouseClick += (s, e) =>
             {
-                if (e.Button == MouseButtons.Left && ColumnPickerButtonRect().Contains(e.Location))
+                // the release of a header drag or resize over the button is no click
+                if (e.Button == MouseButtons.Left && !_dragging && _resizeCol < 0 && ColumnPickerButtonRect().Contains(e.Location))
                     ShowColumnPicker();
             };
         }
