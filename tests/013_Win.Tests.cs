@@ -138,6 +138,7 @@ namespace Part013
             ed.Chips[0].OnDoubleClick(EventArgs.Empty);
             Assert.Equal(-1, ed.TagModel.EditingTagIndex);
             ed.Chips[0].Children.OfType<RemoveButtonElement>().Single().OnMouseDown(new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0));
+            ed.Key(Keys.Back);
             Assert.Equal(new[] { "a" }, ed.Tags);
         }
 

@@ -347,7 +347,7 @@ internal class TagHost : FlowPanel, IDisposable
 		while (assumedIndex < children.Count && !(children[assumedIndex] is TextTagElement))
 			assumedIndex++;
 		assumedIndex--;
-		if (assumedIndex >= 0)
+		if (assumedIndex >= 0 && !_listCore.IsReadOnly)
 			_listCore.RemoveTagAt(assumedIndex);
 	}
 
