@@ -198,6 +198,21 @@ namespace Part020
         }
 
         [Fact]
+        public void AClickOnTheSubjectSelectsTheAppointment()
+        {
+            Appointment a = Add(monday.AddHours(10), 1, "Meeting");
+            schedule.ViewType = ScheduleViewEnum.WeekView;
+            Application.DoEvents();
+            var view = schedule.View;
+            Point p = Enumerable.Range(0, view.Height / 4).SelectMany(y => Enumerable.Range(0, view.Width / 4).Select(x => new Point(x * 4, y * 4)))
+                .First(q => view.HitTest(q)?.Parent is C1.Framework.Html.HtmlElement h && h.IsChildOf(ElementOf(a)));
+            var e = new MouseEventArgs(MouseButtons.Left, 1, p.X, p.Y, 0);
+            Build.Call(view, "OnMouseDown", e);
+            Build.Call(view, "OnMouseUp", e);
+            Assert.Same(a, schedule.SelectedAppointments.Single());
+        }
+
+        [Fact]
         public void InPlaceEditingFollowsEditOptionsAndBeforeAppointmentEdit()
         {
             Appointment a = Add(monday.AddHours(10), 1, "Meeting");

@@ -68,6 +68,24 @@ namespace C1.Framework.Html
             public bool LineBreak;
             public bool SpaceAfter;
             public Run(Style s, string text) : base(s, text) { }
+
+            // a connected run is under the mouse for its view's link handling; the presses, moves
+            // and clicks go on to the element holding the text (020's appointments by their subject)
+            Element Holder
+            {
+                get
+                {
+                    Element p = Parent?.Parent;
+                    while (p != null && !p.HitTestable) p = p.Parent;
+                    return p;
+                }
+            }
+
+            public override void OnMouseDown(System.Windows.Forms.MouseEventArgs e) => Holder?.OnMouseDown(e);
+            public override void OnMouseMove(System.Windows.Forms.MouseEventArgs e) => Holder?.OnMouseMove(e);
+            public override void OnMouseUp(System.Windows.Forms.MouseEventArgs e) => Holder?.OnMouseUp(e);
+            public override void OnClick(EventArgs e) { base.OnClick(e); Holder?.OnClick(e); }
+            public override void OnDoubleClick(EventArgs e) { base.OnDoubleClick(e); Holder?.OnDoubleClick(e); }
         }
 
         void Build()
