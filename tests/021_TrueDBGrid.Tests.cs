@@ -432,8 +432,9 @@ public class TrueDBGridTests : IDisposable
         Assert.True(V.GetCellBounds2(row, 3).Contains(p));
     }
 
+    // The row stays in its edit, which the filter would hide, until the current row leaves it.
     [Fact]
-    public void ValueTypedInTheAddNewRowUnderAFilterGoesIntoTheNewRow()
+    public void ValuesTypedInTheAddNewRowUnderAFilterGoIntoOneNewRow()
     {
         Show();
         grid.AllowAddNew = true;
@@ -441,7 +442,12 @@ public class TrueDBGridTests : IDisposable
         V.SetCurrentCell(V.RowCount - 1, 0);
         Type(V, "99");
         Assert.True(V.ExitEdit());
+        V.SetCurrentCell(V.CurrentRow, 1);
+        Type(V, "Bozo");
+        Assert.True(V.ExitEdit());
+        V.SetCurrentCell(0, 0);
         Assert.Equal(new object[] { 1, 2, 3, 4, 5, 6, 99 }, orders.Rows.Cast<DataRow>().Select(r => r["ID"]));
+        Assert.Equal("Bozo", orders.Rows[6]["Customer"]);
     }
 
     // The date editor takes typed digits and Up in its selected field; its calendar's days fit their cells.

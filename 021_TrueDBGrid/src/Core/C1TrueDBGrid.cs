@@ -619,7 +619,9 @@ namespace C1.Win.TrueDBGrid
             IEditableObject edit = item as IEditableObject;
             edit?.BeginEdit();
             col.ajw.SetValue(item, converted);
-            edit?.EndEdit();
+            // a row added through the add-new row stays in its edit (a filter would hide it) until it is left
+            if (!(item is DataRowView added && added.IsNew))
+                edit?.EndEdit();
             Invalidate();
             return true;
         }
@@ -668,8 +670,8 @@ namespace C1.Win.TrueDBGrid
             editKeys = (int[])keys.Clone();
         }
 
-        /// <summary>Adds a row for the add-new row, left pending (a filter would hide it) until the first
-        /// value written into it ends its edit; false when the list refuses.</summary>
+        /// <summary>Adds a row for the add-new row, left pending (a filter would hide it) until the current
+        /// row leaves it; false when the list refuses.</summary>
         internal bool AddNewRec()
         {
             if (cm == null || !AllowAddNew)

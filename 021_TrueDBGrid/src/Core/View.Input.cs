@@ -154,20 +154,20 @@ namespace C1.Win.TrueDBGrid.BaseGrid
             if (!ExitEdit())
                 return;
             int oldRow = CurrentRow, oldCol = CurrentColumn;
-            if (row != oldRow)
+            if (row != oldRow && Grid.CurrencyManager != null)
             {
-                int data = GetDataRow(row);
-                if (data >= 0 && Grid.CurrencyManager != null && data < Grid.CurrencyManager.Count && Grid.CurrencyManager.Position != data)
+                try
                 {
-                    try
-                    {
+                    Grid.CurrencyManager.EndCurrentEdit();      // a row added through the add-new row is left
+                    row = Math.Min(row, RowCount - 1);           // the filter may have hidden it
+                    int data = GetDataRow(row);
+                    if (data >= 0 && data < Grid.CurrencyManager.Count && Grid.CurrencyManager.Position != data)
                         Grid.CurrencyManager.Position = data;
-                    }
-                    catch (Exception ex)
-                    {
-                        Grid.RaiseError(new ErrorEventArgs(ex));
-                        return;
-                    }
+                }
+                catch (Exception ex)
+                {
+                    Grid.RaiseError(new ErrorEventArgs(ex));
+                    return;
                 }
             }
             CurrentRow = row;
