@@ -326,6 +326,26 @@ public class InputPanelTests
     }
 
     [Fact]
+    public void ComboBoxKeysChooseHighlightAndPick()
+    {
+        var combo = new InputComboBox { DropDownStyle = InputComboBoxStyle.DropDownList };
+        foreach (string s in new[] { "Red", "Green", "Blue" }) combo.Items.Add(new InputOption(s));
+        combo.SelectedIndex = 0;
+        var panel = Show(400, 200, combo);
+        combo.ComboElement.Focus();
+        Key(panel, Keys.Down);                              // the closed combo takes the next option
+        Assert.Equal("Green", combo.Text);
+        Key(panel, Keys.F4);                                // the open list highlights the chosen option
+        Key(combo.ComboElement.DropDown, Keys.Up);          // the keys the drop-down gets move the highlight
+        Assert.True(combo.Items[0].XInputElement.IsHot);
+        Assert.False(combo.Items[1].XInputElement.IsHot);
+        Key(combo.ComboElement.DropDown, Keys.Enter);       // and pick it
+        Assert.Equal(0, combo.SelectedIndex);
+        Assert.Null(combo.ComboElement.DropDown);
+        Close(panel);
+    }
+
+    [Fact]
     public void ProgressBarKeepsItsValueInRange()
     {
         var bar = new InputProgressBar { Minimum = 10, Maximum = 20, Value = 15 };

@@ -386,9 +386,44 @@ internal class XInputComboBox : MenuItemElement
         get { C1InputPanel panel = InputComponent.InputPanel; return panel != null && panel.ReadOnly; }
     }
 
+    internal InputComboBox Combo { get { return (InputComboBox)InputComponent; } }
+
     internal override void BeginEdit()
     {
         LastDropDownTicks = DateTime.UtcNow.Ticks;
+        // the open list shows the chosen option; the keys that reach the drop-down (which may take the focus),
+        // arrows too, are the combo's
+        Highlight(Combo.SelectedIndex);
+        DropDown.HostControl.PreviewKeyDown += (s, e) => { if (!_ignorePreviewKeyDown) e.IsInputKey = true; };
+        DropDown.KeyDown += (s, e) => { if (!e.Handled) OnKeyDown(e); };
         base.BeginEdit();
+    }
+
+    void Highlight(int index)
+    {
+        for (int i = 0; i < Combo.Items.Count; i++) ((ComboOptionElement)Combo.Items[i].XInputElement).SetHighlight(i == index);
+    }
+
+    /// <summary>Up and Down choose the option above or below, in the open list they move the highlight,
+    /// which Enter picks.</summary>
+    protected override void HandleEnterKey(KeyEventArgs e)
+    {
+        InputComboBoxItemCollection items = Combo.Items;
+        int hot = -1, step = e.KeyData == Keys.Down ? 1 : e.KeyData == Keys.Up ? -1 : 0;
+        for (int i = 0; i < items.Count && hot < 0; i++) if (items[i].XInputElement.IsHot) hot = i;
+        if (pressed && e.KeyData == Keys.Enter && hot >= 0)
+            items[hot].XInputElement.OnClick();
+        else if (step == 0 || items.Count == 0)
+        {
+            base.HandleEnterKey(e);
+            return;
+        }
+        else
+        {
+            int i = Math.Max(0, Math.Min(items.Count - 1, (pressed && hot >= 0 ? hot : Combo.SelectedIndex) + step));
+            if (pressed) Highlight(i);
+            else if (!ReadOnly) Combo.OnItemClick(items[i]);
+        }
+        e.Handled = true;
     }
 }

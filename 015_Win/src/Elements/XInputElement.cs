@@ -237,10 +237,10 @@ internal class XInputElement : Element
         Invalidate();
     }
 
-    /// <summary>Gives the focus to the element.</summary>
+    /// <summary>Gives the focus to the element, and the keyboard to its view (which a drop-down may have taken).</summary>
     internal void SetFocus(bool select)
     {
-        if (!Focused) Focus();
+        Focus();
         Control c = HostedControl;
         if (c != null && !c.Focused && c.CanFocus) c.Focus();
         if (select && c is TextBoxBase tb) tb.SelectAll();
