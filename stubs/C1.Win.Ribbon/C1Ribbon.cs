@@ -229,7 +229,8 @@ namespace C1.Win.Ribbon
             }
         }
 
-        /// <summary>While key tips show, a typed key tip clicks its item (a drop-down opens and shows its items' key tips).</summary>
+        /// <summary>While key tips show, a typed key tip clicks its item (a drop-down opens and shows its items' key tips;
+        /// a tab is selected and the key tips of its items stay shown).</summary>
         protected override void OnKeyPress(KeyPressEventArgs e)
         {
             base.OnKeyPress(e);
@@ -238,7 +239,7 @@ namespace C1.Win.Ribbon
             if (target == null) return;
             e.Handled = true;
             target.PerformClick();
-            if (!(target is XRibbonDropDownBase d && d.DroppedDown)) HideKeyTips();
+            if (!(target is XRibbonDropDownBase d && d.DroppedDown) && !(target is RibbonTab.TabElement)) HideKeyTips();
         }
 
         internal static XRibbonElement FindKeyTip(Element root, string key)

@@ -208,7 +208,8 @@ namespace C1.Win.Ribbon
         void IAccessibleElement.ClearHelper() => _accessible = null;
     }
 
-    /// <summary>The text of an item: "&amp;x" marks its mnemonic (drawn underlined); the mnemonic clicks the item.</summary>
+    /// <summary>The text of an item: "&amp;x" marks its mnemonic (drawn underlined); the mnemonic clicks the item
+    /// (in a menu it first becomes the menu's selection, scrolled into view, so a sub-menu opens beside it).</summary>
     internal class MnemonicText : TextElement, IMnemonicElement
     {
         readonly XRibbonElement _owner;
@@ -217,6 +218,7 @@ namespace C1.Win.Ribbon
 
         public bool HandleMnemonic()
         {
+            (_owner.HostView?.FindForm() as DropDownPopupHost)?.SelectElement(_owner);
             _owner.PerformClick();
             return true;
         }
