@@ -304,6 +304,10 @@ public class TrueDBGridTests : IDisposable
         Assert.Contains(lines, l => l.Contains("Customer"));
         Assert.Contains(lines, l => l.Contains("Alfreds"));
         Assert.NotEmpty(grid.PrintInfo.CreatePages(null).Pages);
+        // Check box cells print their check box images (column 4 is Status).
+        grid.Columns["Status"].ValueItems.Presentation = PresentationEnum.CheckBox;
+        Assert.Contains(grid.PrintInfo.CreatePages(null).Body.Children.OfType<C1.FenleVel.RenderTable>(),
+            t => Enumerable.Range(0, t.Rows.Count).Any(r => t.Cells[r, 4].Image != null));
     }
 
     // The hierarchical view prints its child rows, the group-by view its group rows.

@@ -882,6 +882,13 @@ namespace C1.FenleVel
             _padding = padding;
         }
 
+        /// <summary>An image drawn at the top of the cell, above the text lines.</summary>
+        public Image Image;
+
+        /// <summary>The size of an image in page units (points), at 96 dpi where it has no resolution (Mono's new bitmaps).</summary>
+        public static SizeF ImageSize(Image image) => new SizeF(image.Width * 72f / (image.HorizontalResolution > 0 ? image.HorizontalResolution : 96),
+            image.Height * 72f / (image.VerticalResolution > 0 ? image.VerticalResolution : 96));
+
         public override void Draw(Graphics g)
         {
             if (!_back.IsEmpty)
@@ -889,9 +896,12 @@ namespace C1.FenleVel
                     g.FillRectangle(b, _bounds);
             using (Pen p = new Pen(Color.Gray, 0.5f))
                 g.DrawRectangle(p, _bounds.X, _bounds.Y, _bounds.Width, _bounds.Height);
+            SizeF image = Image == null ? SizeF.Empty : ImageSize(Image);
+            if (Image != null)
+                g.DrawImage(Image, _bounds.X + _padding, _bounds.Y + _padding, image.Width, image.Height);
             using (Brush b = new SolidBrush(_color))
                 for (int i = 0; i < _lines.Count; i++)
-                    g.DrawString(_lines[i], _font, b, _bounds.X + _padding, _bounds.Y + _padding + i * _lineHeight, StringFormat.GenericTypographic);
+                    g.DrawString(_lines[i], _font, b, _bounds.X + _padding, _bounds.Y + _padding + image.Height + i * _lineHeight, StringFormat.GenericTypographic);
         }
     }
 

@@ -465,6 +465,9 @@ namespace C1.FenleVel
             get { return _text; }
             set { _text = value ?? string.Empty; }
         }
+
+        /// <summary>An image drawn at the top of the cell, above its text (not serialized).</summary>
+        public Image Image { get; set; }
     }
 
     /// <summary>Cells by row and column; asking for a cell past the end grows the table.</summary>
@@ -495,9 +498,10 @@ namespace C1.FenleVel
     }
 
     /// <summary>
-    /// A grid of text cells in equal-width columns. Rows are kept whole and flow across pages; the
-    /// rows of the page-header group are repeated at the top of every page the table continues
-    /// on, and a group that must not split starts a new page when it does not fit.
+    /// A grid of text cells (each may hold an image above its text) in equal-width columns. Rows
+    /// are kept whole and flow across pages; the rows of the page-header group are repeated at the
+    /// top of every page the table continues on, and a group that must not split starts a new page
+    /// when it does not fit.
     /// </summary>
     public class RenderTable : RenderObject, IBindingHost
     {
@@ -555,8 +559,8 @@ namespace C1.FenleVel
                 {
                     TableCell cell = FindCell(r, c);
                     Font font = ctx.GetFont(GetCellStyle(r, c).Font);
-                    int lines = cell == null ? 1 : ctx.Wrap(ctx.ExpandTags(cell.Text), font, colWidth - 2 * CellPadding).Count;
-                    h = Math.Max(h, lines * font.GetHeight(ctx.Graphics));
+                    int lines = cell == null ? 1 : cell.Image != null && cell.Text.Length == 0 ? 0 : ctx.Wrap(ctx.ExpandTags(cell.Text), font, colWidth - 2 * CellPadding).Count;
+                    h = Math.Max(h, lines * font.GetHeight(ctx.Graphics) + (cell?.Image == null ? 0 : PageCell.ImageSize(cell.Image).Height));
                 }
                 heights[r] = h + 2 * CellPadding;
             }
@@ -602,7 +606,7 @@ namespace C1.FenleVel
                 Font font = ctx.GetFont(style.Font);
                 RectangleF rc = new RectangleF((float)(x + c * colWidth), (float)ctx.Y, (float)colWidth, (float)height);
                 ctx.Page.Items.Add(new PageCell(ctx.Wrap(cell == null ? string.Empty : ctx.ExpandTags(cell.Text), font, colWidth - 2 * CellPadding),
-                    font, font.GetHeight(ctx.Graphics), style.TextColor, style.BackColor, rc, (float)CellPadding));
+                    font, font.GetHeight(ctx.Graphics), style.TextColor, style.BackColor, rc, (float)CellPadding) { Image = cell?.Image });
             }
             if (own)
             {

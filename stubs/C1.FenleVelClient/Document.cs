@@ -1,7 +1,7 @@
 // Stand-in for the C1.FenleVelClient print-document object model (the maker's print engine, outside
 // the parts): the members part 021's grid print renderer calls. It holds the document the renderer
 // builds (body tables, cells, texts, images, styles, page settings) and hands its tables on as cell
-// texts (021 lays them out into pages with part 006's print document); it is no layout engine.
+// texts and images (021 lays them out into pages with part 006's print document); it is no layout engine.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -158,6 +158,8 @@ namespace C1.FenleVelClient
 
         /// <summary>The text the object shows when printed as a plain page.</summary>
         internal virtual string PlainText => string.Empty;
+        /// <summary>The image the object shows when printed as a plain page, or null.</summary>
+        internal virtual Image PlainImage => null;
     }
 
     public class RenderObjectCollection : List<RenderObject>
@@ -192,6 +194,8 @@ namespace C1.FenleVelClient
                 return string.Join(" ", parts.ToArray());
             }
         }
+
+        internal override Image PlainImage => br.Find(o => o.PlainImage != null)?.PlainImage;
     }
 
     public class RenderText : RenderObject
@@ -206,17 +210,21 @@ namespace C1.FenleVelClient
 
     public class RenderImage : RenderObject
     {
+        private readonly C1PrintDocument document;
+
         public RenderImage()
         {
         }
 
         public RenderImage(C1PrintDocument document)
         {
+            this.document = document;
         }
 
         /// <summary>The image, and the name of a dictionary image to use instead.</summary>
         public Image c;
         public string d;
+        internal override Image PlainImage => co == VisibilityEnum.Collapse ? null : d == null ? c : document?.Dictionary.b(d);
     }
 
     public class TableVector : IStyleOwner
@@ -350,14 +358,17 @@ namespace C1.FenleVelClient
         public bool bm;
         public SplitBehaviorEnum bt;
 
-        /// <summary>The table's rows as lines of cell texts.</summary>
-        internal IEnumerable<string[]> Lines()
+        /// <summary>The table's rows as lines of what <paramref name="content"/> takes from the cells' objects (texts, images).</summary>
+        internal IEnumerable<T[]> Lines<T>(Func<RenderObject, T> content, T empty)
         {
             for (int r = 0; r < Rows.Count; r++)
             {
-                string[] line = new string[Cols.Count];
+                T[] line = new T[Cols.Count];
                 for (int c = 0; c < Cols.Count; c++)
-                    line[c] = Cells.Find(r, c)?.RenderObject?.PlainText ?? string.Empty;
+                {
+                    RenderObject o = Cells.Find(r, c)?.RenderObject;
+                    line[c] = o == null ? empty : content(o);
+                }
                 yield return line;
             }
         }
@@ -384,6 +395,9 @@ namespace C1.FenleVelClient
 
         /// <summary>Index of the named item, or -1.</summary>
         public int c(string name) => items.FindIndex(i => i.Name == name);
+
+        /// <summary>The named item's image, or null.</summary>
+        internal Image b(string name) => items.Find(i => i.Name == name)?.Image;
     }
 
     public class C1PageSettings
@@ -452,14 +466,19 @@ namespace C1.FenleVelClient
         public void t() => body = new RenderArea();
 
         /// <summary>The body's objects as tables of cell texts (a text object is a one-cell table).</summary>
-        public IEnumerable<string[][]> Tables()
+        public IEnumerable<string[][]> Tables() => Tables(o => o.PlainText, string.Empty);
+
+        /// <summary>The images of the cells of Tables(), null where a cell shows none.</summary>
+        public IEnumerable<Image[][]> Images() => Tables(o => o.PlainImage, null);
+
+        private IEnumerable<T[][]> Tables<T>(Func<RenderObject, T> content, T empty)
         {
             foreach (RenderObject o in body.br)
             {
                 if (o is RenderTable table)
-                    yield return new List<string[]>(table.Lines()).ToArray();
-                else if (o.PlainText.Length > 0)
-                    yield return new[] { new[] { o.PlainText } };
+                    yield return new List<T[]>(table.Lines(content, empty)).ToArray();
+                else if (o.PlainText.Length > 0 || o.PlainImage != null)
+                    yield return new[] { new[] { content(o) } };
             }
         }
 

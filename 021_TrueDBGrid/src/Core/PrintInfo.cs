@@ -1,6 +1,7 @@
 // The grid's print settings and print entry points, the progress dialog and the owner-draw page
 // area the print renderer uses (missing from the part; written from what GridPrintRenderer calls).
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Printing;
 using System.Windows.Forms;
@@ -103,12 +104,18 @@ namespace C1.Win.TrueDBGrid
         internal C1.FenleVel.C1PrintDocument CreatePages(C1PrintProgress dialog)
         {
             C1.FenleVel.C1PrintDocument pages = new C1.FenleVel.C1PrintDocument();
-            foreach (string[][] table in CreateDocument(dialog).Tables())
+            C1PrintDocument document = CreateDocument(dialog);
+            IEnumerator<Image[][]> images = document.Images().GetEnumerator();
+            foreach (string[][] table in document.Tables())
             {
+                images.MoveNext();
                 C1.FenleVel.RenderTable t = new C1.FenleVel.RenderTable();
                 for (int r = 0; r < table.Length; r++)
                     for (int c = 0; c < table[r].Length; c++)
+                    {
                         t.Cells[r, c].Text = table[r][c];
+                        t.Cells[r, c].Image = images.Current[r][c];
+                    }
                 pages.Body.Children.Add(t);
             }
             pages.Generate();
