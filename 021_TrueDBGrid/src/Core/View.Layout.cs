@@ -64,12 +64,14 @@ namespace C1.Win.TrueDBGrid.BaseGrid
             InvalidateGrid();
         }
 
-        /// <summary>Places the scroll bars and sets their ranges.</summary>
+        /// <summary>Places the scroll bars (the vertical one in UpdateScrollBarLayout, which layouts override) and sets their ranges.</summary>
         internal void bo()
         {
             VerticalBar.Visible = VerticalBar.g;
             HorizontalBar.Visible = HorizontalBar.g;
             UpdateScrollBarLayout();
+            HorizontalBar.h = new Point(ClientArea.Left, ClientArea.Bottom - HorizontalBar.Height);
+            HorizontalBar.a = ClientArea.Width - (VerticalBar.g ? VerticalBar.Width : 0);
             UpdateVerticalScrollRange();
             UpdateHorizontalScrollRange();
         }
@@ -648,8 +650,6 @@ namespace C1.Win.TrueDBGrid.BaseGrid
             int split = AllowVerticalSplit ? SplitDividerWidth * 2 + 2 : 0;
             VerticalBar.h = new Point(ClientArea.Right - VerticalBar.Width, ClientArea.Top + split);
             VerticalBar.a = ClientArea.Height - split - (HorizontalBar.g ? HorizontalBar.Height : 0);
-            HorizontalBar.h = new Point(ClientArea.Left, ClientArea.Bottom - HorizontalBar.Height);
-            HorizontalBar.a = ClientArea.Width - (VerticalBar.g ? VerticalBar.Width : 0);
         }
 
         internal virtual void UpdateVerticalScrollRange()
