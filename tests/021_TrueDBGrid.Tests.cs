@@ -436,6 +436,21 @@ public class TrueDBGridTests : IDisposable
         Assert.True(V.GetCellBounds2(row, 3).Contains(p));
     }
 
+    // Inverted and form views: the horizontal scroll bar lies along the bottom, and a relayout leaves the records where they are.
+    [Theory]
+    [InlineData(DataViewEnum.Inverted)]
+    [InlineData(DataViewEnum.Form)]
+    public void InvertedAndFormViewsPutTheirScrollBarAtTheBottom_RelayoutKeepsTheRecords(DataViewEnum view)
+    {
+        form.Width = 400;
+        Show(view);
+        Rectangle cell = V.GetCellBounds2(0, 0);
+        V.RecalcLayout(false);
+        Assert.Equal(cell, V.GetCellBounds2(0, 0));
+        Assert.True(V.HorizontalBar.c.Visible);
+        Assert.Equal(V.ClientRect.Bottom, V.HorizontalBar.c.Bottom);
+    }
+
     // The row stays in its edit, which the filter would hide, until the current row leaves it.
     [Fact]
     public void ValuesTypedInTheAddNewRowUnderAFilterGoIntoOneNewRow()

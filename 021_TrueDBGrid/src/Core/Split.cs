@@ -254,9 +254,10 @@ namespace C1.Win.TrueDBGrid.BaseGrid
             set => bar.Value = Math.Max(bar.Minimum, Math.Min(value, bar.Maximum));
         }
 
+        /// <summary>Whether the bar is shown: during a layout pass, what the pass has decided so far (g).</summary>
         internal bool Visible
         {
-            get => bar.Visible;
+            get => g;
             set
             {
                 if (bar.IsDisposed)
