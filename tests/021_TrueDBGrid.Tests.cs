@@ -304,6 +304,10 @@ public class TrueDBGridTests : IDisposable
         Assert.Contains(lines, l => l.Contains("Customer"));
         Assert.Contains(lines, l => l.Contains("Alfreds"));
         Assert.NotEmpty(grid.PrintInfo.CreatePages(null).Pages);
+        // Check box cells print their check box images (column 4 is Status).
+        grid.Columns["Status"].ValueItems.Presentation = PresentationEnum.CheckBox;
+        Assert.Contains(grid.PrintInfo.CreatePages(null).Body.Children.OfType<C1.FenleVel.RenderTable>(),
+            t => Enumerable.Range(0, t.Rows.Count).Any(r => t.Cells[r, 4].Image != null));
     }
 
     // The hierarchical view prints its child rows, the group-by view its group rows.
@@ -430,6 +434,21 @@ public class TrueDBGridTests : IDisposable
         Mouse(p, e => V.ViewMouseDown(e));
         Assert.Equal(new[] { row, 3 }, new[] { V.CurrentRow, V.CurrentColumn });
         Assert.True(V.GetCellBounds2(row, 3).Contains(p));
+    }
+
+    // Inverted and form views: the horizontal scroll bar lies along the bottom, and a relayout leaves the records where they are.
+    [Theory]
+    [InlineData(DataViewEnum.Inverted)]
+    [InlineData(DataViewEnum.Form)]
+    public void InvertedAndFormViewsPutTheirScrollBarAtTheBottom_RelayoutKeepsTheRecords(DataViewEnum view)
+    {
+        form.Width = 400;
+        Show(view);
+        Rectangle cell = V.GetCellBounds2(0, 0);
+        V.RecalcLayout(false);
+        Assert.Equal(cell, V.GetCellBounds2(0, 0));
+        Assert.True(V.HorizontalBar.c.Visible);
+        Assert.Equal(V.ClientRect.Bottom, V.HorizontalBar.c.Bottom);
     }
 
     // The row stays in its edit, which the filter would hide, until the current row leaves it.
