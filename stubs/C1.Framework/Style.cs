@@ -137,8 +137,8 @@ namespace C1.Framework
             }
             set
             {
-                // A plain colour replaces a brush provider set before.
-                _values.Remove("BackBrushProvider");
+                // A plain colour replaces a brush or brush provider set before.
+                if (_values.Remove("BackBrushProvider") | _values.Remove("BackBrush")) _values.Remove("BackColor");
                 Set("BackColor", value);
             }
         }
