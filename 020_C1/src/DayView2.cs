@@ -529,7 +529,8 @@ internal class DayView2 : DayColumnBase
   {
     if (!this.DisplayedDates.Contains(start.Date))
     {
-      this.SelectCellOnBottomPanel();
+      if (this.SlotsSelected)
+        this.SelectCellOnBottomPanel();
       return (AppointmentElement) null;
     }
     if (!this.IsAppointmentVisibleOnDay(appt, start.Date))
@@ -594,9 +595,13 @@ internal class DayView2 : DayColumnBase
     this.LayoutBottomAppointments(groupsDictionary1);
     for (int day = 0; day < this._dayCount; ++day)
       this.SelectCellOnBottomPanel(day);
-    this.SelectCellOnBottomPanel();
+    if (this.SlotsSelected)
+      this.SelectCellOnBottomPanel();
     ((Element) this).SetDirty(true);
   }
+
+  // A range from midnight to midnight is whole days, shown in the all-day row, not as time slots.
+  private bool SlotsSelected => this.ScheduleControl.SelectedInterval.Start.TimeOfDay.Ticks != 0L || this.ScheduleControl.SelectedInterval.End.TimeOfDay.Ticks != 0L;
 
   internal override void UpdateAppointmentItem(AppointmentElement view)
   {
