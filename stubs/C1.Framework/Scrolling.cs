@@ -134,11 +134,13 @@ namespace C1.Framework
     }
 
     /// <summary>A scroll bar drawn with elements: line buttons at the ends, page areas and a thumb.
-    /// Value runs from Minimum to Maximum - LargeChange + 1.</summary>
+    /// Value runs from Minimum to Maximum - LargeChange + 1; where LargeChange is never set, from Minimum
+    /// to Maximum, a page being the bar's own length.</summary>
     public class ScrollBarElement : Element
     {
         readonly bool _horizontal;
         int _min, _max = 100, _value, _small = 1, _large = 10;
+        bool _largeSet;
 
         public ScrollBarElement() : this(false) { }
 
@@ -181,8 +183,8 @@ namespace C1.Framework
         public int Minimum { get => _min; set { _min = value; Clamp(); SetDirty(); } }
         public int Maximum { get => _max; set { _max = value; Clamp(); SetDirty(); } }
         public int SmallChange { get => _small; set => _small = Math.Max(1, value); }
-        public int LargeChange { get => _large; set { _large = Math.Max(1, value); Clamp(); SetDirty(); } }
-        internal int MaxValue => Math.Max(_min, _max - _large + 1);
+        public int LargeChange { get => _largeSet ? _large : Math.Max(1, _horizontal ? Width : Height); set { _large = Math.Max(1, value); _largeSet = true; Clamp(); SetDirty(); } }
+        internal int MaxValue => Math.Max(_min, _largeSet ? _max - _large + 1 : _max);
 
         public int Value
         {
@@ -202,7 +204,7 @@ namespace C1.Framework
             if (_value > MaxValue || _value < _min) Value = _value;
         }
 
-        internal void Step(int dir, bool page) => Value += dir * (page ? _large : _small);
+        internal void Step(int dir, bool page) => Value += dir * (page ? LargeChange : _small);
 
         protected override void LayoutChildren(Graphics g)
         {
@@ -213,8 +215,8 @@ namespace C1.Framework
             int across = _horizontal ? cb.Height : cb.Width;
             int btn = Math.Min((int)(across * Math.Max(0.1f, ZoomFactor)), len / 2);
             int track = Math.Max(0, len - 2 * btn);
-            int range = Math.Max(1, _max - _min + 1);
-            int thumb = ProportionalThumb ? Math.Max(Math.Min(track, (int)(across * 0.8)), (int)((long)track * _large / range)) : Math.Min(track, across);
+            int range = Math.Max(1, MaxValue - _min + LargeChange);
+            int thumb = ProportionalThumb ? Math.Max(Math.Min(track, (int)(across * 0.8)), (int)((long)track * LargeChange / range)) : Math.Min(track, across);
             thumb = Math.Min(thumb, track);
             int span = MaxValue - _min;
             int tpos = span > 0 ? (int)((long)(track - thumb) * (_value - _min) / span) : 0;
