@@ -658,10 +658,13 @@ namespace C1.Framework
             return v != null ? v.PointToScreen(client) : client;
         }
 
-        /// <summary>The deepest visible hit-testable element under a client point of the host control.</summary>
+        /// <summary>The deepest visible hit-testable element under a point: a client point of the host
+        /// control for the root, a point in the element's own coordinates for an element inside another
+        /// (020's views hit-test their cell grids so).</summary>
         public virtual Element HitTest(Point pt)
         {
             Rectangle r = ViewBounds;
+            if (_parent != null) pt.Offset(r.Location);
             return r.Contains(pt) ? HitTestCore(pt, r) : null;
         }
 
