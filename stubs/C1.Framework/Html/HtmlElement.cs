@@ -215,5 +215,8 @@ namespace C1.Framework.Html
         }
 
         protected override void AlignChildren(Graphics g) { }
+
+        // words that do not fit its bounds (020's subject of a short appointment) are cut there
+        internal override bool ClipsChildren => true;
     }
 }
