@@ -518,7 +518,7 @@ internal class ScheduleGroupRow : DayColumnBase
                 }
                 else
                 {
-                    item.Width = (y - item.Left) - (int)(end.Width * (app.Start.TimeOfDay.TotalMinutes - end.Start.TimeOfDay.TotalMinutes) / totalMinutes);
+                    item.Width = Math.Max(0, (y - item.Left) - (int)(end.Width * (app.Start.TimeOfDay.TotalMinutes - end.Start.TimeOfDay.TotalMinutes) / totalMinutes));
                 }
             }
             else
@@ -544,7 +544,7 @@ internal class ScheduleGroupRow : DayColumnBase
                 }
                 else
                 {
-                    item.Width = (end.Left - item.Left) + (int)(end.Width * (item.ViewEnd.TimeOfDay.TotalMinutes - end.Start.TimeOfDay.TotalMinutes) / totalMinutes);
+                    item.Width = Math.Max(0, (end.Left - item.Left) + (int)(end.Width * (item.ViewEnd.TimeOfDay.TotalMinutes - end.Start.TimeOfDay.TotalMinutes) / totalMinutes));
                 }
             }
             // Very short bars are widened to the minimum width and pulled back left if that would
