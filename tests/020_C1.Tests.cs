@@ -295,6 +295,82 @@ namespace Part020
         }
 
         [Fact]
+        public void AppointmentIsDrawnInItsLabelColour()
+        {
+            Appointment a = Add(monday.AddHours(2), 1, "Meeting");
+            C1.Schedule.Label important = schedule.DataStorage.LabelStorage.Labels[1];
+            a.Label = important;
+            schedule.ViewType = ScheduleViewEnum.WeekView;
+            Application.DoEvents();
+            Rectangle r = schedule.View.GetBounds(ElementOf(a));
+            using (var shot = new Bitmap(schedule.View.Width, schedule.View.Height))
+            {
+                schedule.View.DrawToBitmap(shot, new Rectangle(Point.Empty, shot.Size));
+                Assert.Equal(important.Color.ToArgb(), shot.GetPixel(r.X + r.Width / 2, r.Bottom - 6).ToArgb());
+            }
+        }
+
+        ScrollableDayView Scrolled(ScheduleViewEnum view, int offset)
+        {
+            schedule.ViewType = view;
+            Application.DoEvents();
+            var days = (ScrollableDayView)schedule.View.Element;
+            days.ScrollOffset = offset;
+            schedule.View.Invalidate();
+            schedule.View.Update();
+            return days;
+        }
+
+        [Fact]
+        public void DayViewStaysWhereItIsWhenItReloadsAndReachesTheEndOfTheDay()
+        {
+            // the whole day selected shows in the all-day row: the view opens at its top and a reload
+            // does not scroll to the day's last slot
+            ScrollableDayView days = Scrolled(ScheduleViewEnum.WeekView, 0);
+            Assert.Equal(0, days.ScrollOffset);
+            days.ScrollOffset = -100;
+            days.ReloadAppointments(true);
+            schedule.View.Update();
+            Assert.Equal(-100, days.ScrollOffset);
+            // scrolled to the end, the last slot shows whole at the bottom
+            Scrolled(ScheduleViewEnum.WeekView, -10000);
+            var bottom = new Point(schedule.View.ClientSize.Width / 2, schedule.View.ClientSize.Height - 15);
+            C1.Framework.Element hit = schedule.View.HitTest(bottom);
+            while (!(hit is TimeRangePanel)) hit = hit.Parent;
+            Assert.Equal(new TimeSpan(23, 30, 0), ((TimeRangePanel)hit).Start.TimeOfDay);
+        }
+
+        [Fact]
+        public void PointInTheViewGivesTheSlotUnderItScrolledOrNot()
+        {
+            foreach (ScheduleViewEnum view in new[] { ScheduleViewEnum.WeekView, ScheduleViewEnum.TimeLineView })
+                foreach (int offset in new[] { 0, -200 })
+                {
+                    ScrollableDayView days = Scrolled(view, offset);
+                    int checkedSlots = 0;
+                    foreach (TimeRangePanel slot in Flatten(days).OfType<TimeRangePanel>())
+                    {
+                        Rectangle r = schedule.View.GetBounds(slot);
+                        var c = new Point(r.X + r.Width / 2, r.Y + r.Height / 2);
+                        C1.Framework.Element hit = schedule.View.HitTest(c);
+                        if (hit == null || (hit != slot && !hit.IsChildOf(slot)))
+                            continue;       // hidden or under a header
+                        Assert.Equal(slot.Start, Panel.GetDateAt(Panel.ToContentPoint(c)));
+                        checkedSlots++;
+                    }
+                    Assert.True(checkedSlots > 5);
+                }
+        }
+
+        [Fact]
+        public void TimeLineBarEndingWithinItsSlotStaysNarrowScrolledPast()
+        {
+            Appointment a = Add(monday.AddHours(1.5), 0.6, "Call");
+            Scrolled(ScheduleViewEnum.TimeLineView, -600);
+            Assert.True(ElementOf(a).Width < 100);
+        }
+
+        [Fact]
         public void DialogsHoldEveryRowAndButton()
         {
             Appointment a = Add(monday.AddHours(9), 1, "Meeting");
