@@ -469,7 +469,7 @@ public class TrueDBGridTests : IDisposable
         Assert.Equal("Bozo", orders.Rows[6]["Customer"]);
     }
 
-    // The date editor takes typed digits and Up in its selected field; its calendar's days fit their cells.
+    // The date editor takes typed digits and Up in its selected field, a separator goes on to the next field; its calendar's days fit their cells.
     [Fact]
     public void DateEditorTakesTypedDigitsAndUp_CalendarDaysFitTheirCells()
     {
@@ -481,6 +481,10 @@ public class TrueDBGridTests : IDisposable
             .Invoke(date, new object[] { new KeyEventArgs(Keys.Up) });
         Assert.True(V.ExitEdit());
         Assert.Equal(new DateTime(2024, 3, 1), orders.Rows[0]["Date"]);
+        V.SetCurrentCell(1, 2);
+        Type(V, "03/01/2025");
+        Assert.True(V.ExitEdit());
+        Assert.Equal(new DateTime(2025, 3, 1), orders.Rows[1]["Date"]);
         using (Graphics g = date.CreateGraphics())
             Assert.True(g.MeasureString("30", date.CalendarFont).Height <= date.CalendarFont.Height);
     }

@@ -103,6 +103,20 @@ internal class C1InputDate : DateTimePicker {
 	/// <summary>Types a character into the selected field.</summary>
 	internal void TypeChar(char c) { OnKeyPress(new KeyPressEventArgs(c)); }
 
+	/// <summary>A typed date or time separator goes on to the next field, as the native picker does
+	/// (Mono's stays in its field, so "03/01/2024" would leave only the last number in the month).</summary>
+	protected override void OnKeyPress(KeyPressEventArgs e)
+	{
+		DateTimeFormatInfo dtf = CultureInfo.CurrentCulture.DateTimeFormat;
+		if (dtf.DateSeparator.IndexOf(e.KeyChar) >= 0 || dtf.TimeSeparator.IndexOf(e.KeyChar) >= 0)
+		{
+			OnKeyDown(new KeyEventArgs(Keys.Right));
+			e.Handled = true;
+			return;
+		}
+		base.OnKeyPress(e);
+	}
+
 	/// <summary>
 	/// Mono's calendar draws each day in a cell as tall as its font's Height and drops a line that
 	/// does not fit, and libgdiplus measures some fonts (DejaVu Sans) a pixel taller than that: the
