@@ -140,7 +140,11 @@ internal class DropDownPopup :
       }
       this._parentForm = (Form) null;
     }
+    // A list that took the keyboard (a click on an item) gives it back to the owner's header.
+    bool hadFocus = this.ContainsFocus;
     this.Hide();
+    if (hadFocus && this._owner != null)
+      ((Control) this._owner).Focus();
   }
 
   /// <summary>
