@@ -413,17 +413,17 @@ namespace C1.Framework
             {
                 if (v)
                 {
-                    ScrollBarVertical.Arrange(g, new Rectangle(rtl ? cb.X : cb.Right - vw, cb.Y, vw, view.Height));
                     ScrollBarVertical.Maximum = Math.Max(0, cs.Height - 1);
                     ScrollBarVertical.LargeChange = Math.Max(1, view.Height);
                     ScrollBarVertical.SmallChange = Math.Max(1, view.Height / 10);
+                    ScrollBarVertical.Arrange(g, new Rectangle(rtl ? cb.X : cb.Right - vw, cb.Y, vw, view.Height));
                 }
                 if (h)
                 {
-                    ScrollBarHorizontal.Arrange(g, new Rectangle(view.X, cb.Bottom - hh, view.Width, hh));
                     ScrollBarHorizontal.Maximum = Math.Max(0, cs.Width - 1);
                     ScrollBarHorizontal.LargeChange = Math.Max(1, view.Width);
                     ScrollBarHorizontal.SmallChange = Math.Max(1, view.Width / 10);
+                    ScrollBarHorizontal.Arrange(g, new Rectangle(view.X, cb.Bottom - hh, view.Width, hh));
                 }
             }
             finally { _syncing = false; }
