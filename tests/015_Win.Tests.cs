@@ -164,6 +164,11 @@ public class InputPanelTests
         splitElement.inside_elem.PerformClick();
         Assert.InRange(splitElement.DropDown.Width, 1, 150);     // its item's width, not a window's default
         splitElement.CloseDropDown(false);
+        // the split's main part shows hot while the split has the focus, and no longer once it goes
+        splitElement.SetFocus(false);
+        Assert.True(splitElement.MainButton.IsHot);
+        element.SetFocus(false);
+        Assert.False(splitElement.MainButton.IsHot);
         Close(panel);
     }
 

@@ -478,7 +478,7 @@ internal class MenuItemElement : InputElementBase, IButtonImageOptions
 	protected virtual void SetHot(bool entered)
 	{
 		if (!DelayDynamicStyling)
-			inside_elem.IsHot = entered;
+			SyncHotElements(entered);
 	}
 
 	protected virtual void HandleEnterKey(KeyEventArgs e)
