@@ -285,7 +285,7 @@ namespace C1.Framework
             set
             {
                 if (_element == value) return;
-                if (_element != null) { OnElementRemoved(_element); _element._view = null; }
+                if (_element != null) { SetHot(null); OnElementRemoved(_element); _element._view = null; }    // a removed tree is left cold
                 _element = value;
                 if (_element != null)
                 {
@@ -916,7 +916,7 @@ namespace C1.Framework
                 target.PerformClickInternal();
             else if (!over)
                 target.OnMouseLostCapture(e);
-            SetHot(hit);
+            SetHot(target.HostView == this ? hit : null);    // a click that took the element out of the view (a menu item closing its drop-down) leaves it cold
         }
 
         protected override void OnMouseCaptureChanged(EventArgs e)
