@@ -51,6 +51,15 @@ namespace Example
                 { Path + @"Group\Background", "ThemeSolidBrush #FF3E3E42" },
                 { Path + @"Group\ForeColor", Color.White },
                 { Path + @"Group\BorderColor", Color.Orange },
+                // every state gets its background (the panel paints a state without one white)
+                { Path + @"Common\Hot\Background", "ThemeSolidBrush #FF2D2D30" },
+                { Path + @"Group\Hot\Background", "ThemeSolidBrush #FF505057" },
+                { Path + @"Group\Hot\ForeColor", Color.White },
+                { Path + @"Group\Hot\BorderColor", Color.Orange },
+                { Path + @"Group\Pressed\Background", "ThemeSolidBrush #FF007ACC" },
+                { Path + @"Group\Pressed\ForeColor", Color.White },
+                { Path + @"ClearButton\Background", "ThemeSolidBrush #00000000" },
+                { Path + @"ClearButton\Hot\Background", "ThemeSolidBrush #00000000" },
             };
 
             public bool HasValue(string path) => _values.ContainsKey(path);
