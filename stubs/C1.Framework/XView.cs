@@ -24,8 +24,13 @@ namespace C1.Framework
     /// <summary>A control with managed scroll bars over a scrollable area of ScrollSize.</summary>
     public class ScrollableControl : Control
     {
-        readonly VScrollBar _vbar = new VScrollBar { Visible = false, TabStop = false };
-        readonly HScrollBar _hbar = new HScrollBar { Visible = false, TabStop = false };
+        readonly VScrollBar _vbar = new ViewVScrollBar { Visible = false, TabStop = false };
+        readonly HScrollBar _hbar = new ViewHScrollBar { Visible = false, TabStop = false };
+
+        // the view's scroll bars take no focus, as a window's own do: a click scrolls and leaves the
+        // keyboard where it was (007's page headers keep their keys after the accordion is scrolled)
+        sealed class ViewVScrollBar : VScrollBar { public ViewVScrollBar() => SetStyle(ControlStyles.Selectable, false); }
+        sealed class ViewHScrollBar : HScrollBar { public ViewHScrollBar() => SetStyle(ControlStyles.Selectable, false); }
         ScrollBars _scrollBars = ScrollBars.None;
         BorderStyle _borderStyle = BorderStyle.None;
         Color _borderColor = Color.Empty;
