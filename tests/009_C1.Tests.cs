@@ -135,12 +135,15 @@ public class ExpressionEditorJobTests
         using (Host(panel, editor))
         {
             // a mouse click through the view inserts the operator once
-            var plus = Tree(Root(panel)).OfType<OperatorButton>().First(b => b.Key == "Plus");
             var view = (XView)panel.Controls[0];
-            var r = view.GetBounds(plus);
-            var at = new MouseEventArgs(MouseButtons.Left, 1, r.X + r.Width / 2, r.Y + r.Height / 2, 0);
-            Raise(view, "OnMouseDown", at);
-            Raise(view, "OnMouseUp", at);
+            void Click(FwElement element)
+            {
+                var r = view.GetBounds(element);
+                var at = new MouseEventArgs(MouseButtons.Left, 1, r.X + r.Width / 2, r.Y + r.Height / 2, 0);
+                Raise(view, "OnMouseDown", at);
+                Raise(view, "OnMouseUp", at);
+            }
+            Click(Tree(Root(panel)).OfType<OperatorButton>().First(b => b.Key == "Plus"));
             Assert.Equal(" + ", editor.Expression);
 
             var categories = Tree(Root(panel)).OfType<CategoryListPanel>().Single();
@@ -149,7 +152,8 @@ public class ExpressionEditorJobTests
             var items = Tree(Root(panel)).OfType<ItemList>().Single();
             Assert.All(items.Items, i => Assert.Equal(ItemType.MathFuncs, i.ItemType));
             var abs = Tree(Root(panel)).OfType<ItemButton>().First(b => b.Item.Name == "Abs");
-            abs.OnMouseDown(new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0));
+            Click(abs);
+            Assert.True(abs.IsPressed);     // the clicked item stays selected
             Assert.Contains("Abs", Tree(Root(panel)).OfType<DescriptionPanel>().Single().Html);
             abs.OnDoubleClick(EventArgs.Empty);
             Assert.Contains("Abs()", editor.Expression);

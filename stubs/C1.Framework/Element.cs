@@ -275,8 +275,11 @@ namespace C1.Framework
         public bool IsPressed
         {
             get => GetFlags(ElementFlags.Pressed);
-            set => SetFlags(ElementFlags.Pressed, value);
+            set { PressedSet = true; SetFlags(ElementFlags.Pressed, value); }
         }
+
+        // the element set its pressed state in a mouse handler: the view leaves it as set
+        internal bool PressedSet;
 
         public bool HitTestable
         {

@@ -275,6 +275,7 @@ namespace C1.Framework
         string _toolTipShown;
         Point _downPoint;
         bool _pressedBefore;    // the captured element's pressed state before the view pressed it
+        bool _pressOwned;       // the captured element set its pressed state itself on the press
 
         public XView()
         {
@@ -897,7 +898,9 @@ namespace C1.Framework
             Capture = true;
             _pressedBefore = hit.IsPressed;
             if (e.Button == MouseButtons.Left) hit.IsPressed = true;
+            hit.PressedSet = false;
             hit.OnMouseDown(e);
+            _pressOwned = hit.PressedSet;
         }
 
         protected override void OnMouseUp(MouseEventArgs e)
@@ -912,11 +915,13 @@ namespace C1.Framework
             bool wasPressed = target.IsPressed, clicked = false;
             EventHandler onClick = (s, a) => clicked = true;
             target.Click += onClick;
+            target.PressedSet = false;
             target.OnMouseUp(e);    // the element still sees itself pressed (a click counts only while pressed)
             target.Click -= onClick;
-            // the press is undone (a toggle keeps its state), and an element that raised its click
-            // on mouse up itself (009's operator buttons) is not clicked again
-            target.IsPressed = _pressedBefore;
+            // the press is undone (a toggle keeps its state) unless the element set its pressed state
+            // itself on the press or release (009's list items stay selected), and an element that
+            // raised its click on mouse up itself (009's operator buttons) is not clicked again
+            if (!_pressOwned && !target.PressedSet) target.IsPressed = _pressedBefore;
             if (over && wasPressed && !clicked && e.Button == MouseButtons.Left && target.HostView == this && target.IsEnabled)
                 target.PerformClickInternal();
             else if (!over)
@@ -948,6 +953,7 @@ namespace C1.Framework
             {
                 _captured = parent;
                 _pressedBefore = parent.IsPressed;
+                _pressOwned = false;
                 using (var g = CreateGraphics()) EnsureLayout(g);
             }
         }
