@@ -24,8 +24,13 @@ namespace C1.Framework
     /// <summary>A control with managed scroll bars over a scrollable area of ScrollSize.</summary>
     public class ScrollableControl : Control
     {
-        readonly VScrollBar _vbar = new VScrollBar { Visible = false, TabStop = false };
-        readonly HScrollBar _hbar = new HScrollBar { Visible = false, TabStop = false };
+        readonly VScrollBar _vbar = new ViewVScrollBar { Visible = false, TabStop = false };
+        readonly HScrollBar _hbar = new ViewHScrollBar { Visible = false, TabStop = false };
+
+        // the view's scroll bars take no focus, as a window's own do: a click scrolls and leaves the
+        // keyboard where it was (007's page headers keep their keys after the accordion is scrolled)
+        sealed class ViewVScrollBar : VScrollBar { public ViewVScrollBar() => SetStyle(ControlStyles.Selectable, false); }
+        sealed class ViewHScrollBar : HScrollBar { public ViewHScrollBar() => SetStyle(ControlStyles.Selectable, false); }
         ScrollBars _scrollBars = ScrollBars.None;
         BorderStyle _borderStyle = BorderStyle.None;
         Color _borderColor = Color.Empty;
@@ -270,6 +275,7 @@ namespace C1.Framework
         string _toolTipShown;
         Point _downPoint;
         bool _pressedBefore;    // the captured element's pressed state before the view pressed it
+        bool _pressOwned;       // the captured element set its pressed state itself on the press
 
         public XView()
         {
@@ -892,7 +898,9 @@ namespace C1.Framework
             Capture = true;
             _pressedBefore = hit.IsPressed;
             if (e.Button == MouseButtons.Left) hit.IsPressed = true;
+            hit.PressedSet = false;
             hit.OnMouseDown(e);
+            _pressOwned = hit.PressedSet;
         }
 
         protected override void OnMouseUp(MouseEventArgs e)
@@ -907,11 +915,13 @@ namespace C1.Framework
             bool wasPressed = target.IsPressed, clicked = false;
             EventHandler onClick = (s, a) => clicked = true;
             target.Click += onClick;
+            target.PressedSet = false;
             target.OnMouseUp(e);    // the element still sees itself pressed (a click counts only while pressed)
             target.Click -= onClick;
-            // the press is undone (a toggle keeps its state), and an element that raised its click
-            // on mouse up itself (009's operator buttons) is not clicked again
-            target.IsPressed = _pressedBefore;
+            // the press is undone (a toggle keeps its state) unless the element set its pressed state
+            // itself on the press or release (009's list items stay selected), and an element that
+            // raised its click on mouse up itself (009's operator buttons) is not clicked again
+            if (!_pressOwned && !target.PressedSet) target.IsPressed = _pressedBefore;
             if (over && wasPressed && !clicked && e.Button == MouseButtons.Left && target.HostView == this && target.IsEnabled)
                 target.PerformClickInternal();
             else if (!over)
@@ -943,6 +953,7 @@ namespace C1.Framework
             {
                 _captured = parent;
                 _pressedBefore = parent.IsPressed;
+                _pressOwned = false;
                 using (var g = CreateGraphics()) EnsureLayout(g);
             }
         }
