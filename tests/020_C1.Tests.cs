@@ -307,6 +307,8 @@ namespace Part020
             {
                 schedule.View.DrawToBitmap(shot, new Rectangle(Point.Empty, shot.Size));
                 Assert.Equal(important.Color.ToArgb(), shot.GetPixel(r.X + r.Width / 2, r.Bottom - 6).ToArgb());
+                // the "Show time as" strip at its left edge from the first view on
+                Assert.Equal(a.BusyStatus.Color.ToArgb(), shot.GetPixel(r.X + 3, r.Y + r.Height / 2).ToArgb());
             }
         }
 

@@ -82,6 +82,7 @@ namespace C1.Framework
         Style _renderStyle;
         internal XView _view;       // set on the root element of an XView
         internal bool _arranging;   // bounds were given by the parent: size is fixed for this pass
+        Size _declared;             // a fixed size a parent's SetBounds placed smaller (0: none), see SetBounds
         protected string _toolTipText;
 
         public Element() { }
@@ -493,6 +494,7 @@ namespace C1.Framework
                 {
                     SetFlags(ElementFlags.AutoWidth, false, false);
                     SetFlags(ElementFlags.AutoHeight, false, false);
+                    _declared = Size.Empty;
                 }
                 SetBoundsCore(value, value.Size != _bounds.Size);
             }
@@ -537,6 +539,7 @@ namespace C1.Framework
             {
                 if (value < 0) { SetFlags(ElementFlags.AutoWidth, true, false); SetDirty(); return; }
                 SetFlags(ElementFlags.AutoWidth, false, false);
+                _declared.Width = 0;
                 SetBoundsCore(new Rectangle(_bounds.X, _bounds.Y, Math.Max(0, value), _bounds.Height), true);
             }
         }
@@ -549,6 +552,7 @@ namespace C1.Framework
             {
                 if (value < 0) { SetFlags(ElementFlags.AutoHeight, true, false); SetDirty(); return; }
                 SetFlags(ElementFlags.AutoHeight, false, false);
+                _declared.Height = 0;
                 SetBoundsCore(new Rectangle(_bounds.X, _bounds.Y, _bounds.Width, Math.Max(0, value)), true);
             }
         }
@@ -563,8 +567,22 @@ namespace C1.Framework
         public void SetSize(int width, int height) => Size = new Size(width, height);
         public void SetWidth(int width) => Width = width;
 
-        /// <summary>Places the element and lays it out at that size.</summary>
-        public void SetBounds(Graphics g, Rectangle r) => Arrange(g, r);
+        /// <summary>Places the element and lays it out at that size. A fixed width or height placed smaller
+        /// is not lost: the parent's next layout starts again from it (020's docked status strip keeps
+        /// its 6 pixels after a first layout of its appointment at no size).</summary>
+        public void SetBounds(Graphics g, Rectangle r)
+        {
+            if (!AutoWidth && _declared.Width == 0 && r.Width < _bounds.Width) _declared.Width = _bounds.Width;
+            if (!AutoHeight && _declared.Height == 0 && r.Height < _bounds.Height) _declared.Height = _bounds.Height;
+            Arrange(g, r);
+        }
+
+        void RestoreDeclaredSize()
+        {
+            if (_declared.Width > _bounds.Width) _bounds.Width = _declared.Width;
+            if (_declared.Height > _bounds.Height) _bounds.Height = _declared.Height;
+            _declared = Size.Empty;
+        }
 
         public bool AutoWidth
         {
@@ -768,6 +786,8 @@ namespace C1.Framework
         public virtual void Layout(Graphics g)
         {
             if (!IsDirty) return;
+            if (_children != null)
+                foreach (Element c in _children) c?.RestoreDeclaredSize();
             LayoutChildren(g);
             AlignChildren(g);
             SetDirty(false);
