@@ -504,6 +504,11 @@ namespace Part020
             calendar.SelectedDates = new[] { monday, monday.AddDays(1) };
             Build.Call(calendar, "CheckDatesRange");
             Assert.Equal(new[] { monday, monday.AddDays(1) }, schedule.SelectedDates);
+            // the wheel (plain mouse arguments under Mono) turns the calendar a month on
+            var strip = (MonthStripPanel)Build.Get(calendar, "_calendarElement");
+            DateTime month = strip.DisplayMonth;
+            Build.Call(calendar, "OnMouseWheel", new MouseEventArgs(MouseButtons.None, 0, 5, 5, -120));
+            Assert.Equal(month.AddMonths(1), strip.DisplayMonth);
         }
 
         [Fact]

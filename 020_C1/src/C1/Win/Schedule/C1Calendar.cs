@@ -936,9 +936,9 @@ namespace C1.Win.Schedule
         {
             base.OnMouseWheel(e);
 
-            // Expects the HandledMouseEventArgs that WinForms supplies for wheel messages. A
+            // WinForms supplies HandledMouseEventArgs for wheel messages (Mono plain ones). A
             // MouseWheel handler that sets Handled keeps the calendar from scrolling.
-            if (!((HandledMouseEventArgs)e).Handled)
+            if (!(e is HandledMouseEventArgs h && h.Handled))
             {
                 if (this.ClientRectangle.Contains(e.Location))
                     this._calendarElement.HandleMouseWheel(e);
