@@ -243,7 +243,8 @@ namespace C1.Win.FenleVel
 			for (int i = 0; i < maxColumnWidths.Length; i++)
 				contentSize.Width += maxColumnWidths[i];
 			pageOrder = maxColumnWidths;
-			UpdateCurrentPage(!incremental);
+			// A full layout keeps the start page: the scroll offset still belongs to the old grid.
+			UpdateCurrentPage(!incremental, !incremental);
 			layoutDepth--;
 		}
 

@@ -903,7 +903,7 @@ namespace C1.Win.FenleVel
             return Math.Abs(initOffsetY - previewScrollOffset.Y) > 1;
         }
         // this one recalculates the firstRowIndex and visibleRowCount variables used to track the current layout:
-        private void UpdateCurrentPage(bool chkTopLayoutRow)
+        private void UpdateCurrentPage(bool chkTopLayoutRow, bool keepStartPage = false)
         {
             // this algorithm is good for Y offsets only...
 
@@ -984,7 +984,7 @@ namespace C1.Win.FenleVel
                                 pageIdx = pageGrid[r, c].pageIndex;
                             }
                         }
-                this.TrySetStartPage(pageIdx);
+                this.TrySetStartPage(keepStartPage ? StartPageIdx : pageIdx);
                 visibleFirst = true;
             }
 
