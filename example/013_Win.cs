@@ -26,7 +26,9 @@ namespace Example
             var bound = new C1TagEditor { Location = new Point(20, 110), Size = new Size(360, 28) };
             bound.BindingInfo.DisplayMemberPath = "Name";
             bound.BindingInfo.DataSource = table;
-            var grid = new DataGridView { Location = new Point(20, 150), Size = new Size(360, 150), DataSource = table, AllowUserToAddRows = false };
+            // The grid shows a view of its own on the table: Mono's default view, where the tag editor adds its rows,
+            // raises ItemAdded twice for one row (at AddNew and at its commit), another view once.
+            var grid = new DataGridView { Location = new Point(20, 150), Size = new Size(360, 150), DataSource = new DataView(table), AllowUserToAddRows = false };
 
             var names = new List<string> { "Ann", "Bob", "Cid", "Dora", "Eve", "Finn", "Gus" };
             var multi = new C1MultiSelect { Location = new Point(420, 40), Width = 300, ShowSelectAll = true, MaxHeaderItems = 3, Placeholder = "Pick names", AutoCompleteMode = AutoCompleteMode.SuggestAppend };
