@@ -286,14 +286,20 @@ public class FlexViewerTests
         var culture = Thread.CurrentThread.CurrentCulture;
         Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
         var pane = Build(Document());
-        int left = pane.PageSettings.Margins.Left;
+        int left = pane.PageSettings.Margins.Left, pages = pane.PageCount;
+        var settings = pane.PageSettings;
+        settings.Margins.Top = 500;
+        pane.PageSettings = settings;
+        Pump(() => pane.PageCount > pages);
+        Assert.True(pane.PageCount > pages);
         var ok = new System.Windows.Forms.Timer { Interval = 300 };
         ok.Tick += (s, e) => { ok.Stop(); Application.OpenForms[Application.OpenForms.Count - 1].AcceptButton.PerformClick(); };
         ok.Start();
         Assert.True(pane.PageSetup());
         Thread.CurrentThread.CurrentCulture = culture;
-        // Mono's dialog shows whole millimetres: 0.75 in is 19 mm, read back as 0.74 in.
+        // Mono's dialog shows whole millimetres: 0.75 in is 19 mm, read back as 0.74 in; 5 in is 127 mm.
         Assert.InRange(pane.PageSettings.Margins.Left, left - 1, left);
+        Assert.Equal(500, pane.PageSettings.Margins.Top);
         Close(pane);
     }
 

@@ -198,25 +198,29 @@ namespace C1.Win.Document
         public UnitTypeEnum MeasurementUnits => UnitTypeEnum.Document;
     }
 
-    /// <summary>Page size and margins in inches; Width and Height are the page as laid out (landscape swapped).</summary>
+    /// <summary>Page size and margins in inches; Width and Height are the page as laid out (landscape swapped),
+    /// Margin is the left margin.</summary>
     public class C1PageSettings
     {
         public Unit Width { get; set; } = new Unit(8.5, UnitTypeEnum.Inch);
         public Unit Height { get; set; } = new Unit(11, UnitTypeEnum.Inch);
         public bool Landscape { get; set; }
         public double Margin { get; set; } = 0.75;
+        public double TopMargin { get; set; } = 0.75;
+        public double RightMargin { get; set; } = 0.75;
+        public double BottomMargin { get; set; } = 0.75;
 
         public C1PageSettings Clone() => (C1PageSettings)MemberwiseClone();
 
         public PageSettings ToPageSettings(PrinterSettings printer)
         {
             double w = Landscape ? Height.Value : Width.Value, h = Landscape ? Width.Value : Height.Value;
-            int m = (int)Math.Round(Margin * 100);
+            int H(double inches) => (int)Math.Round(inches * 100);
             return new PageSettings(printer)
             {
                 PaperSize = new PaperSize("Custom", (int)Math.Round(w * 100), (int)Math.Round(h * 100)),
                 Landscape = Landscape,
-                Margins = new Margins(m, m, m, m)
+                Margins = new Margins(H(Margin), H(RightMargin), H(TopMargin), H(BottomMargin))
             };
         }
 
@@ -227,6 +231,9 @@ namespace C1.Win.Document
             Width = new Unit(Landscape ? h : w, UnitTypeEnum.Inch);
             Height = new Unit(Landscape ? w : h, UnitTypeEnum.Inch);
             Margin = settings.Margins.Left / 100.0;
+            TopMargin = settings.Margins.Top / 100.0;
+            RightMargin = settings.Margins.Right / 100.0;
+            BottomMargin = settings.Margins.Bottom / 100.0;
         }
     }
 

@@ -223,7 +223,7 @@ namespace C1.Win.Document
         private static readonly Graphics measure = Graphics.FromImage(new System.Drawing.Bitmap(1, 1));
         private static readonly Dictionary<string, float> widths = new Dictionary<string, float>();
         private readonly C1DocumentSource source;
-        private readonly float width, height, margin;
+        private readonly float width, height, left, top, right, bottom;
         private readonly bool paginated;
         private readonly List<C1Page> pages = new List<C1Page>();
         private C1Page page;
@@ -235,7 +235,8 @@ namespace C1.Win.Document
             this.source = source;
             width = (float)Unit.Convert(settings.Width.Value, UnitTypeEnum.Inch, UnitTypeEnum.Document);
             height = (float)Unit.Convert(settings.Height.Value, UnitTypeEnum.Inch, UnitTypeEnum.Document);
-            margin = (float)Unit.Convert(settings.Margin, UnitTypeEnum.Inch, UnitTypeEnum.Document);
+            float Doc(double inches) => (float)Unit.Convert(inches, UnitTypeEnum.Inch, UnitTypeEnum.Document);
+            (left, top, right, bottom) = (Doc(settings.Margin), Doc(settings.TopMargin), Doc(settings.RightMargin), Doc(settings.BottomMargin));
             this.paginated = paginated;
         }
 
@@ -263,7 +264,7 @@ namespace C1.Win.Document
         {
             page = new C1Page(source, pages.Count, width, paginated ? height : 0f);
             pages.Add(page);
-            y = margin;
+            y = top;
         }
 
         internal List<C1Page> Run(List<DocumentParagraph> paragraphs, Dictionary<string, C1BookmarkPosition> bookmarks, out C1Document document)
@@ -284,11 +285,11 @@ namespace C1.Win.Document
                 {
                     // As many words as fit the width between the margins, at least one.
                     string line = words.Length == 0 ? string.Empty : words[i++];
-                    while (i < words.Length && Measure(line + " " + words[i], font) <= width - 2 * margin)
+                    while (i < words.Length && Measure(line + " " + words[i], font) <= width - left - right)
                         line += " " + words[i++];
-                    if (paginated && y + lineHeight > height - margin && page.Lines.Count > 0)
+                    if (paginated && y + lineHeight > height - bottom && page.Lines.Count > 0)
                         NewPage();
-                    var tl = new C1TextLine(page, page.Lines.Count, offset, line, font, margin, y, lineHeight, para.Hyperlink);
+                    var tl = new C1TextLine(page, page.Lines.Count, offset, line, font, left, y, lineHeight, para.Hyperlink);
                     page.Lines.Add(tl);
                     offset += line.Length + 1;
                     y += lineHeight;
@@ -311,7 +312,7 @@ namespace C1.Win.Document
                 }
             }
             if (!paginated)
-                page.FullHeight = y + margin;
+                page.FullHeight = y + bottom;
             return pages;
         }
     }
