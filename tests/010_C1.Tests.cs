@@ -22,6 +22,13 @@ namespace Part010
             OnMouseUp(e);
             OnMouseClick(e);
         }
+
+        public void Drag(Point from, Point to)
+        {
+            OnMouseDown(new MouseEventArgs(MouseButtons.Left, 1, from.X, from.Y, 0));
+            OnMouseMove(new MouseEventArgs(MouseButtons.Left, 0, to.X, to.Y, 0));
+            OnMouseUp(new MouseEventArgs(MouseButtons.Left, 1, to.X, to.Y, 0));
+        }
     }
 
     // Joins the part's classes to a grid as C1FlexGridBandedView does (the view's constructor asks for a
@@ -181,6 +188,29 @@ namespace Part010
             // dropped right of the last band: last
             new DropAt(host) { Drop = new Point(grid.GetCellRect(0, 4).Right + 20, 5) }.OnDragEnd(new DragRowColEventArgs(0, 1, 4));
             Assert.Equal(new[] { "Name", "Address" }, host.Bands.Select(b => b.Name));
+        }
+
+        [Fact]
+        public void ABandDroppedOnAHeaderGoesBeforeOrAfterItsColumnByTheHalfItIsDroppedOn()
+        {
+            var grid = new Grid { Size = new Size(700, 300) };
+            grid.Cols.Count = 7;
+            for (int c = 1; c <= 6; c++)
+                grid.Cols[c].Name = "c" + c;
+            var host = new Host(grid, new Band("A", "A", new Band("c1"), new Band("c2")), new Band("B", "B", new Band("c3"), new Band("c4")), new Band("c5"), new Band("c6"));
+            Point drop = Point.Empty;
+            grid.BeforeDragColumn += (s, e) => new DropAt(host) { Drop = drop }.OnDragEnd(e);
+
+            // leftward onto the right half of A's last column: after A, before B, not into A
+            drop = Inside(grid, 0, 2, -6);
+            grid.Drag(Inside(grid, 0, 6), drop);
+            Assert.Equal(new[] { "A", "c6", "B", "c5" }, host.Bands.Select(b => b.Name));
+            Assert.Equal(new[] { "c1", "c2" }, host.Bands["A"].Children.Select(b => b.Name));
+
+            // rightward onto the left half of c5: before it
+            drop = Inside(grid, 0, 6);
+            grid.Drag(Inside(grid, 0, 1), drop);
+            Assert.Equal(new[] { "c6", "B", "A", "c5" }, host.Bands.Select(b => b.Name));
         }
 
         [Fact]

@@ -672,13 +672,13 @@ namespace C1.Win.FlexGrid
             }
         }
 
-        /// <summary>Index of the scrollable column under x (the nearest one when x is outside them).</summary>
+        /// <summary>Index the dragged column takes when dropped at x: before the scrollable column under x, after it over
+        /// its right half (first or last when x is outside them).</summary>
         int DropPosition(int x)
         {
             int col = x < _fixedWidth ? -1 : ColAt(x);
-            if (col < 0)
-                col = x < _fixedWidth ? _cols.Fixed : _cols.Count - 1;
-            return Math.Max(_cols.Fixed, Math.Min(col, _cols.Count - 1));
+            int before = col < 0 ? (x < _fixedWidth ? _cols.Fixed : _cols.Count) : 2 * (x - ColX(col)) < _colLeft[col + 1] - _colLeft[col] ? col : col + 1;
+            return before > _down.Column ? before - 1 : before;
         }
 
         protected override void OnMouseUp(MouseEventArgs e)
