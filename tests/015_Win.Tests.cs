@@ -267,7 +267,7 @@ public class InputPanelTests
     }
 
     [Fact]
-    public void DatePickerStepsTheFieldAndPicksFromTheCalendar()
+    public void DatePickerStepsTheFieldPicksFromTheCalendarAndTakesTypedDates()
     {
         var date = new InputDatePicker { Format = "dd/MM/yyyy", Value = new DateTime(2024, 5, 17) };
         var panel = Show(400, 300, date);
@@ -288,6 +288,15 @@ public class InputPanelTests
         Assert.Equal(new DateTime(2024, 5, 25), date.Value);
         Assert.Equal(2, commits);
         Assert.Null(element.DropDown);
+
+        // a separator goes on to the next field, but ends nothing more right after a field that finished by itself
+        foreach (var typed in new[] { Tuple.Create("20/06/2024", new DateTime(2024, 6, 20)), Tuple.Create("2/7/2023", new DateTime(2023, 7, 2)) })
+        {
+            foreach (char ch in typed.Item1)
+                typeof(Control).GetMethod("OnKeyPress", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(element.EditTextBox, new object[] { new KeyPressEventArgs(ch) });
+            Key(element.EditTextBox, Keys.Enter);
+            Assert.Equal(typed.Item2, date.Value);
+        }
         Close(panel);
     }
 
@@ -335,17 +344,22 @@ public class InputPanelTests
     {
         var combo = new InputComboBox { DropDownStyle = InputComboBoxStyle.DropDownList };
         foreach (string s in new[] { "Red", "Green", "Blue" }) combo.Items.Add(new InputOption(s));
-        combo.SelectedIndex = 0;
+        combo.Items[1].Visibility = Visibility.Hidden;      // the keys step over the option the list does not show
+        combo.SelectedIndex = 2;
         var panel = Show(400, 200, combo);
         combo.ComboElement.Focus();
-        Key(panel, Keys.Down);                              // the closed combo takes the next option
-        Assert.Equal("Green", combo.Text);
+        Key(panel, Keys.Up);                                // the closed combo takes the option above
+        Assert.Equal("Red", combo.Text);
         Key(panel, Keys.F4);                                // the open list highlights the chosen option
-        Key(combo.ComboElement.DropDown, Keys.Up);          // the keys the drop-down gets move the highlight
-        Assert.True(combo.Items[0].XInputElement.IsHot);
-        Assert.False(combo.Items[1].XInputElement.IsHot);
-        Key(combo.ComboElement.DropDown, Keys.Enter);       // and pick it
-        Assert.Equal(0, combo.SelectedIndex);
+        Key(combo.ComboElement.DropDown, Keys.Down);        // the keys the drop-down gets move the highlight
+        C1.Framework.XView view = combo.ComboElement.DropDown.HostControl;
+        var red = combo.Items[0].XInputElement;
+        typeof(Control).GetMethod("OnMouseMove", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(view,
+            new object[] { new MouseEventArgs(MouseButtons.None, 0, 5, view.GetBounds(red).Top + 5, 0) });
+        Assert.True(red.IsHot && !red.IsPressed);           // the option under the mouse is told apart from the highlight
+        Assert.True(combo.Items[2].XInputElement.IsPressed && !combo.Items[2].XInputElement.IsHot);
+        Key(combo.ComboElement.DropDown, Keys.Enter);       // which Enter picks
+        Assert.Equal(2, combo.SelectedIndex);
         Assert.Null(combo.ComboElement.DropDown);
         Close(panel);
     }

@@ -20,6 +20,8 @@ internal class DatePickerPanel : InputElementBase {
 	private DateTime _prevValue = DateTime.Now.Date;
 	private System.Collections.Generic.List<DateSegment> _parts = new System.Collections.Generic.List<DateSegment>();
 	private int _currentIndex = -1;
+	// The last typed key finished its field by itself and went on to the next.
+	private bool _partFinished;
 	private bool _allowDropDown = true;
 
 	internal DatePickerPanel(InputDatePicker inputComp) : base(inputComp) {
@@ -589,6 +591,7 @@ internal class DatePickerPanel : InputElementBase {
 	}
 
 	private void ClearCurrentPart(bool up) {
+		_partFinished = false;
 		if (_currentPart != null) {
 			_currentPart.Leave(up);
 			_currentPart = null;
@@ -1031,12 +1034,15 @@ internal class DatePickerPanel : InputElementBase {
 				}
 				if (_currentPart != null) {
 					KeyResult result = _currentPart.HandleKey(e);
+					bool finished = _partFinished;
+					_partFinished = false;
 					if (result == KeyResult.ValueAccepted) {
 						_helper.IsModified = true;
 						e.Handled = true;
 					} else if (result == KeyResult.FinishedEditing) {
 						_helper.IsModified = true;
 						ActivateNextTogglePart(false);
+						_partFinished = true;
 						e.Handled = true;
 					} else {
 						if (char.IsControl(e.KeyChar)) {
@@ -1046,9 +1052,12 @@ internal class DatePickerPanel : InputElementBase {
 							return;
 						}
 						// A typed separator character moves to the next field, so "5/" after a day
-						// jumps to the month.
+						// jumps to the month; right after a field that finished by itself it ends
+						// nothing more, so "06/20" gives June 20.
 						if (_currentIndex + 1 < _parts.Count && _parts[_currentIndex + 1].Accepts(e.KeyChar)) {
-							ActivateNextTogglePart(false);
+							if (!finished) {
+								ActivateNextTogglePart(false);
+							}
 							e.Handled = true;
 						}
 					}

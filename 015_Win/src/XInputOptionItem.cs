@@ -62,8 +62,13 @@ internal class ComboOptionElement : XInputElement
 		{
 			case "OptionElement":
 			{
-				// Only the hot state changes the background; otherwise the base style is kept.
-				if (_optionElement.IsHot)
+				// Only the pressed state (the option the keys highlight) and the hot state change the
+				// background; otherwise the base style is kept.
+				if (_optionElement.IsPressed)
+				{
+					style.BackBrushProvider = currentStyle.BrushSet.GetBrushProvider(C1.Win.InputPanel.StyleBrush.MenuPressed);
+				}
+				else if (_optionElement.IsHot)
 				{
 					style.BackBrushProvider = currentStyle.BrushSet.GetBrushProvider(C1.Win.InputPanel.StyleBrush.MenuHot);
 				}
@@ -75,7 +80,11 @@ internal class ComboOptionElement : XInputElement
 			{
 				if (this.IsEnabled)
 				{
-					if (this.IsHot)
+					if (this.IsPressed)
+					{
+						style.ForeColor = InputComponent.StyleResolver.ConvertForeColor(colorSet[C1.Win.InputPanel.StyleColor.MenuPressedText]);
+					}
+					else if (this.IsHot)
 					{
 						style.ForeColor = InputComponent.StyleResolver.ConvertForeColor(colorSet[C1.Win.InputPanel.StyleColor.MenuHotText]);
 					}
@@ -132,7 +141,8 @@ internal class ComboOptionElement : XInputElement
 
 	internal void SetHighlight(bool state)
 	{
-		// Preview key handling is suppressed while the hot and pressed flags change, and the
+		// The highlight is the pressed state, apart from the hot state of the option under the
+		// mouse. Preview key handling is suppressed while the pressed flag changes, and the
 		// previous flag is restored afterwards.
 		bool oldFlag = false;
 		if (this.pkContainer != null)
@@ -141,15 +151,7 @@ internal class ComboOptionElement : XInputElement
 			this.pkContainer._ignorePreviewKeyDown = true;
 		}
 
-		if (state)
-		{
-			_optionElement.IsHot = true;
-		}
-		else
-		{
-			_optionElement.IsPressed = false;
-			_optionElement.IsHot = false;
-		}
+		_optionElement.IsPressed = state;
 
 		if (this.pkContainer != null)
 		{

@@ -404,15 +404,15 @@ internal class XInputComboBox : MenuItemElement
         for (int i = 0; i < Combo.Items.Count; i++) ((ComboOptionElement)Combo.Items[i].XInputElement).SetHighlight(i == index);
     }
 
-    /// <summary>Up and Down choose the option above or below, in the open list they move the highlight,
-    /// which Enter picks.</summary>
+    /// <summary>Up and Down choose the visible option above or below, in the open list they move the highlight
+    /// (the pressed option, told apart from the hot one under the mouse), which Enter picks.</summary>
     protected override void HandleEnterKey(KeyEventArgs e)
     {
         InputComboBoxItemCollection items = Combo.Items;
-        int hot = -1, step = e.KeyData == Keys.Down ? 1 : e.KeyData == Keys.Up ? -1 : 0;
-        for (int i = 0; i < items.Count && hot < 0; i++) if (items[i].XInputElement.IsHot) hot = i;
-        if (pressed && e.KeyData == Keys.Enter && hot >= 0)
-            items[hot].XInputElement.OnClick();
+        int lit = -1, step = e.KeyData == Keys.Down ? 1 : e.KeyData == Keys.Up ? -1 : 0;
+        for (int i = 0; i < items.Count && lit < 0; i++) if (items[i].XInputElement.IsPressed) lit = i;
+        if (pressed && e.KeyData == Keys.Enter && lit >= 0)
+            items[lit].XInputElement.OnClick();
         else if (step == 0 || items.Count == 0)
         {
             base.HandleEnterKey(e);
@@ -420,9 +420,12 @@ internal class XInputComboBox : MenuItemElement
         }
         else
         {
-            int i = Math.Max(0, Math.Min(items.Count - 1, (pressed && hot >= 0 ? hot : Combo.SelectedIndex) + step));
+            // the next option that way that the list shows; with none, the choice stays
+            int i = pressed && lit >= 0 ? lit : Combo.SelectedIndex;
+            for (int j = Math.Max(0, i + step); j < items.Count && j >= 0; j += step)
+                if (items[j].Visibility == Visibility.Visible) { i = j; break; }
             if (pressed) Highlight(i);
-            else if (!ReadOnly) Combo.OnItemClick(items[i]);
+            else if (!ReadOnly && i >= 0) Combo.OnItemClick(items[i]);
         }
         e.Handled = true;
     }
