@@ -324,6 +324,42 @@ public class TrueDBGridTests : IDisposable
         Assert.Contains(grid.PrintInfo.CreateDocument(null).Lines(), l => l.Contains("Centro"));
     }
 
+    // A printed order shows the glyph the screen draws for it (an open band the collapse glyph, a closed one the expand
+    // glyph); an order without items prints none. Printed cells keep their alignment: numbers and dates far, text near.
+    [Fact]
+    public void PrintedOrdersShowTheScreenGlyphs_CellsKeepTheirAlignment()
+    {
+        orders.Rows.Add(7, "Empty", new DateTime(2024, 2, 1), 1m, 0, "");
+        Show(DataViewEnum.Hierarchical);
+        ((HierarchyView)V).ToggleRowExpansion(2, 0);
+        C1.FenleVelClient.C1PrintDocument document = grid.PrintInfo.CreateDocument(null);
+        string[][] lines = document.Lines().ToArray();
+        Image[] glyphs = document.Images().SelectMany(t => t).Select(l => l[0]).ToArray();
+        Image Printed(string id) => glyphs[Array.FindIndex(lines, l => l[0] == id)];
+        bool Plus(Image glyph) => ((Bitmap)glyph).GetPixel(5, 4).GetBrightness() < 0.5f;
+        bool Screen(bool expanded)
+        {
+            using (Bitmap b = new Bitmap(12, 12))
+            {
+                using (Graphics g = Graphics.FromImage(b))
+                    V.e(g, null, new Rectangle(0, 0, 12, 12), expanded);
+                return Plus(b);
+            }
+        }
+        Assert.False(Plus(Printed("3")));
+        Assert.Equal(Screen(true), Plus(Printed("3")));
+        Assert.True(Plus(Printed("1")));
+        Assert.Equal(Screen(false), Plus(Printed("1")));
+        Assert.Null(Printed("7"));
+        form.Controls.Clear();
+
+        Show();
+        C1.FenleVel.RenderTable table = grid.PrintInfo.CreatePages(null).Body.Children.OfType<C1.FenleVel.RenderTable>().First();
+        int row = Enumerable.Range(0, table.Rows.Count).First(r => table.Cells[r, 1].Text == "Alfreds");
+        Assert.Equal(new[] { StringAlignment.Far, StringAlignment.Near, StringAlignment.Far, StringAlignment.Far },
+            Enumerable.Range(0, 4).Select(c => table.Cells[row, c].Alignment).ToArray());
+    }
+
     [Fact]
     public void StyleInheritsFromItsParentUntilItSetsItsOwn_BuiltInStylesKeepTheirNames()
     {

@@ -3329,6 +3329,8 @@ internal class GridPrintRenderer : System.IDisposable
                     column.ImageTag = collapsed ? GroupClosedImageTag : GroupOpenedImageTag;
                     isExpanderRow = true;
                 }
+                else
+                    column.ImageTag = "";
 
                 if (column.Merged && previousText == column.Text && (!topLevel || currentColumn.Merge != MergeEnum.None))
                 {

@@ -885,6 +885,9 @@ namespace C1.FenleVel
         /// <summary>An image drawn at the top of the cell, above the text lines.</summary>
         public Image Image;
 
+        /// <summary>Where the text lines sit across the cell (near, centered or far); they are cut at its edges.</summary>
+        public StringAlignment Alignment;
+
         /// <summary>The size of an image in page units (points), at 96 dpi where it has no resolution (Mono's new bitmaps).</summary>
         public static SizeF ImageSize(Image image) => new SizeF(image.Width * 72f / (image.HorizontalResolution > 0 ? image.HorizontalResolution : 96),
             image.Height * 72f / (image.VerticalResolution > 0 ? image.VerticalResolution : 96));
@@ -899,9 +902,14 @@ namespace C1.FenleVel
             SizeF image = Image == null ? SizeF.Empty : ImageSize(Image);
             if (Image != null)
                 g.DrawImage(Image, _bounds.X + _padding, _bounds.Y + _padding, image.Width, image.Height);
+            System.Drawing.Drawing2D.GraphicsState state = g.Save();
+            g.IntersectClip(_bounds);
             using (Brush b = new SolidBrush(_color))
+            using (StringFormat format = new StringFormat(StringFormat.GenericTypographic) { Alignment = Alignment, FormatFlags = StringFormatFlags.NoWrap | StringFormatFlags.NoClip })
                 for (int i = 0; i < _lines.Count; i++)
-                    g.DrawString(_lines[i], _font, b, _bounds.X + _padding, _bounds.Y + _padding + image.Height + i * _lineHeight, StringFormat.GenericTypographic);
+                    g.DrawString(_lines[i], _font, b, new RectangleF(_bounds.X + _padding, _bounds.Y + _padding + image.Height + i * _lineHeight,
+                        _bounds.Width - 2 * _padding, _lineHeight), format);
+            g.Restore(state);
         }
     }
 

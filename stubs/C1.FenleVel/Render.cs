@@ -468,6 +468,9 @@ namespace C1.FenleVel
 
         /// <summary>An image drawn at the top of the cell, above its text (not serialized).</summary>
         public Image Image { get; set; }
+
+        /// <summary>Where the text lines sit across the cell: near, centered or far (not serialized).</summary>
+        public StringAlignment Alignment { get; set; }
     }
 
     /// <summary>Cells by row and column; asking for a cell past the end grows the table.</summary>
@@ -606,7 +609,7 @@ namespace C1.FenleVel
                 Font font = ctx.GetFont(style.Font);
                 RectangleF rc = new RectangleF((float)(x + c * colWidth), (float)ctx.Y, (float)colWidth, (float)height);
                 ctx.Page.Items.Add(new PageCell(ctx.Wrap(cell == null ? string.Empty : ctx.ExpandTags(cell.Text), font, colWidth - 2 * CellPadding),
-                    font, font.GetHeight(ctx.Graphics), style.TextColor, style.BackColor, rc, (float)CellPadding) { Image = cell?.Image });
+                    font, font.GetHeight(ctx.Graphics), style.TextColor, style.BackColor, rc, (float)CellPadding) { Image = cell?.Image, Alignment = cell?.Alignment ?? StringAlignment.Near });
             }
             if (own)
             {

@@ -1,7 +1,8 @@
 // Stand-in for the C1.FenleVelClient print-document object model (the maker's print engine, outside
 // the parts): the members part 021's grid print renderer calls. It holds the document the renderer
 // builds (body tables, cells, texts, images, styles, page settings) and hands its tables on as cell
-// texts and images (021 lays them out into pages with part 006's print document); it is no layout engine.
+// texts, images and text alignments (021 lays them out into pages with part 006's print document); it is
+// no layout engine.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -160,6 +161,9 @@ namespace C1.FenleVelClient
         internal virtual string PlainText => string.Empty;
         /// <summary>The image the object shows when printed as a plain page, or null.</summary>
         internal virtual Image PlainImage => null;
+        /// <summary>How the object's text is aligned across it when printed as a plain page.</summary>
+        internal virtual StringAlignment PlainAlign => Style.TextAlignHorz == AlignHorzEnum.Right ? StringAlignment.Far
+            : Style.TextAlignHorz == AlignHorzEnum.Center ? StringAlignment.Center : StringAlignment.Near;
     }
 
     public class RenderObjectCollection : List<RenderObject>
@@ -196,6 +200,7 @@ namespace C1.FenleVelClient
         }
 
         internal override Image PlainImage => br.Find(o => o.PlainImage != null)?.PlainImage;
+        internal override StringAlignment PlainAlign => br.Find(o => o.PlainText.Length > 0)?.PlainAlign ?? StringAlignment.Near;
     }
 
     public class RenderText : RenderObject
@@ -470,6 +475,9 @@ namespace C1.FenleVelClient
 
         /// <summary>The images of the cells of Tables(), null where a cell shows none.</summary>
         public IEnumerable<Image[][]> Images() => Tables(o => o.PlainImage, null);
+
+        /// <summary>The text alignments of the cells of Tables().</summary>
+        public IEnumerable<StringAlignment[][]> Alignments() => Tables(o => o.PlainAlign, StringAlignment.Near);
 
         private IEnumerable<T[][]> Tables<T>(Func<RenderObject, T> content, T empty)
         {

@@ -20,8 +20,8 @@ internal static class GridGlyphImages
             g.DrawLine(Pens.Black, 2, 4, 10, 8);
             g.DrawLine(Pens.Black, 2, 8, 10, 4);
         }));
-        glyphs.SetDefaultGlyph(GlyphType.Collapsed, Box(true));
-        glyphs.SetDefaultGlyph(GlyphType.Expanded, Box(false));
+        glyphs.SetDefaultGlyph(GlyphType.Collapsed, Box(false));
+        glyphs.SetDefaultGlyph(GlyphType.Expanded, Box(true));
         glyphs.SetDefaultGlyph(GlyphType.ExpressionEditor, Draw(g => g.DrawString("fx", SystemFonts.DefaultFont, Brushes.Black, -1, -2)));
     }
 

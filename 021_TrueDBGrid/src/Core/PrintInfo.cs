@@ -106,15 +106,18 @@ namespace C1.Win.TrueDBGrid
             C1.FenleVel.C1PrintDocument pages = new C1.FenleVel.C1PrintDocument();
             C1PrintDocument document = CreateDocument(dialog);
             IEnumerator<Image[][]> images = document.Images().GetEnumerator();
+            IEnumerator<StringAlignment[][]> aligns = document.Alignments().GetEnumerator();
             foreach (string[][] table in document.Tables())
             {
                 images.MoveNext();
+                aligns.MoveNext();
                 C1.FenleVel.RenderTable t = new C1.FenleVel.RenderTable();
                 for (int r = 0; r < table.Length; r++)
                     for (int c = 0; c < table[r].Length; c++)
                     {
                         t.Cells[r, c].Text = table[r][c];
                         t.Cells[r, c].Image = images.Current[r][c];
+                        t.Cells[r, c].Alignment = aligns.Current[r][c];
                     }
                 pages.Body.Children.Add(t);
             }

@@ -385,10 +385,10 @@ namespace C1.Win.TrueDBGrid.BaseGrid
             col.ColumnDivider.DrawRight(pe.Graphics, rect, DividerContext);
         }
 
-        /// <summary>Draws the expand (minus) or collapse (plus) icon of a band.</summary>
+        /// <summary>Draws the icon of a band: the collapse glyph (minus) on an expanded band, the expand glyph (plus) on a closed one.</summary>
         internal void e(Graphics g, Style style, Rectangle r, bool expanded)
         {
-            Image glyph = Grid.Glyphs[expanded ? GlyphType.Expanded : GlyphType.Collapsed];
+            Image glyph = Grid.Glyphs[expanded ? GlyphType.Collapsed : GlyphType.Expanded];
             if (glyph != null)
                 g.DrawImageUnscaled(glyph, r.X + (r.Width - glyph.Width) / 2, r.Y + (r.Height - glyph.Height) / 2);
         }
