@@ -525,6 +525,24 @@ public class TrueDBGridTests : IDisposable
             Assert.True(g.MeasureString("30", date.CalendarFont).Height <= date.CalendarFont.Height);
     }
 
+    // Alt+Down in a date cell opens the calendar as F4 does: the date and the current row stay.
+    [Fact]
+    public void AltDownInADateCellOpensTheCalendar()
+    {
+        Show();
+        V.SetCurrentCell(0, 2);
+        Assert.True(V.BeginEdit('\0', false, true));
+        C1InputDate date = grid.Controls.OfType<C1InputDate>().Single();
+        bool dropped = false;
+        date.DropDown += (s, e) => dropped = true;
+        typeof(Control).GetMethod("OnKeyDown", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+            .Invoke(date, new object[] { new KeyEventArgs(Keys.Alt | Keys.Down) });
+        Assert.True(dropped);
+        Assert.True(V.IsEditing);
+        Assert.Equal(0, V.CurrentRow);
+        Assert.Equal(new DateTime(2024, 1, 1), date.Value);
+    }
+
     [Fact]
     public void DesignerResetKeepsAColumnVisible()
     {

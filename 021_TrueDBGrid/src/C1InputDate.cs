@@ -117,6 +117,20 @@ internal class C1InputDate : DateTimePicker {
 		base.OnKeyPress(e);
 	}
 
+	/// <summary>Alt+Down opens the calendar as F4 does, as the native picker does (Mono's takes it as
+	/// Down and turns the selected field back, and the grid would then move down a row).</summary>
+	protected override void OnKeyDown(KeyEventArgs e)
+	{
+		if (e.KeyCode == Keys.Down && e.Alt)
+		{
+			KeyEventArgs f4 = new KeyEventArgs(Keys.F4);
+			base.OnKeyDown(f4);
+			e.Handled = f4.Handled;
+			return;
+		}
+		base.OnKeyDown(e);
+	}
+
 	/// <summary>
 	/// Mono's calendar draws each day in a cell as tall as its font's Height and drops a line that
 	/// does not fit, and libgdiplus measures some fonts (DejaVu Sans) a pixel taller than that: the
