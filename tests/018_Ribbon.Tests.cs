@@ -214,6 +214,76 @@ namespace Part018
         }
 
         [Fact]
+        public void MenuRowLimitShowsAScrollButtonOnlyWhereRowsAreHidden()
+        {
+            var menu = Menu("A", "B", "C", "D", "E", "F", "G");
+            menu.MaxDropDownItems = 5;
+            menu.DroppedDown = true;
+            var popup = menu.XDropDown.DropDownControl;
+            var pane = (DropDownPane)menu.XRibbonMenu.PaneElement;
+            pane.Layout();     // as the view does before it paints
+            var selector = pane.Selector;
+            var rows = pane.ItemElements.Cast<FElement>().ToList();
+            // the scroll buttons shown, the rows wholly in view, the first and the last among them
+            (bool, bool, int, bool, bool) View()
+            {
+                int y = pane.SizeContent.ScrollPosition.Y, height = pane.SizeContent.Height;
+                var whole = rows.Where(r => r.Top + y >= 0 && r.Bottom + y <= height).ToList();
+                return (selector.ButtonPrevious.Visible, selector.ButtonNext.Visible, whole.Count, whole.Contains(rows[0]), whole.Contains(rows[6]));
+            }
+            Assert.Equal((false, true, 5, true, false), View());
+            Key(popup, Keys.End);
+            Assert.Equal((true, false, 5, false, true), View());
+            Key(popup, Keys.Home);
+            Assert.Equal((false, true, 5, true, false), View());
+            // the down arrow held scrolls until it goes
+            var press = new MouseEventArgs(MouseButtons.Left, 1, 1, 1, 0);
+            for (int i = 0; i < 20 && selector.ButtonNext.Visible; i++)
+            {
+                selector.ButtonNext.OnMouseDown(press);
+                selector.ButtonNext.OnMouseUp(press);
+                selector.Layout();
+            }
+            Assert.Equal((true, false, 5, false, true), View());
+            // the wheel over the rows: back to the top
+            pane.SizeContent.OnMouseWheel(new MouseEventArgs(MouseButtons.None, 0, 1, 1, 360));
+            pane.Layout();
+            Assert.Equal((false, true, 5, true, false), View());
+        }
+
+        [Fact]
+        public void PressOrWheelOutsideTheOpenPopupsClosesThemButNotOnTheOwner()
+        {
+            var menu = Menu("A");
+            var sub = new RibbonMenu { Text = "Sub" };
+            sub.Items.Add(new RibbonButton("S1"));
+            menu.Items.Add(sub);
+            var gallery = Gallery("", "", "");
+            // a mouse message with the pointer at p, as the message loop filters it
+            void Mouse(int msg, System.Drawing.Point p)
+            {
+                Cursor.Position = p;
+                var m = Message.Create(_form.Handle, msg, IntPtr.Zero, IntPtr.Zero);
+                Application.FilterMessage(ref m);
+            }
+            const int WM_LBUTTONDOWN = 0x201, WM_MOUSEWHEEL = 0x20A;
+            var outside = _form.PointToScreen(new System.Drawing.Point(500, 300));
+            menu.DroppedDown = true;
+            var popup = menu.XDropDown.DropDownControl;
+            Mouse(WM_LBUTTONDOWN, _ribbon.PointToScreen(_ribbon.GetBounds(menu.XRibbonElement).Location + new System.Drawing.Size(3, 3)));
+            Mouse(WM_LBUTTONDOWN, popup.Location + new System.Drawing.Size(3, 3));
+            Assert.True(menu.DroppedDown);
+            Key(popup, Keys.End);
+            Key(popup, Keys.Right);
+            Assert.True(sub.DroppedDown);
+            Mouse(WM_LBUTTONDOWN, outside);
+            Assert.Equal((false, false), (menu.DroppedDown, sub.DroppedDown));
+            gallery.XRibbonGallery.OpenDropDown();
+            Mouse(WM_MOUSEWHEEL, outside);
+            Assert.False(gallery.XRibbonGallery.DroppedDown);
+        }
+
+        [Fact]
         public void EscapeInASubMenuClosesOnlyItAndSelectsItsOwner()
         {
             var menu = Menu("A");

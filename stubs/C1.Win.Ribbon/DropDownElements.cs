@@ -653,6 +653,9 @@ namespace C1.Win.Ribbon
     /// can scroll that way.</summary>
     internal class MenuSelector : ScrollableStackPanel
     {
+        // the wheel scrolls the items' panel itself: the buttons follow at the next layout
+        internal MenuSelector() => ScrollablePanel.ScrollPositionChanged += (s, e) => SetDirty();
+
         protected override void LayoutChildren(Graphics g)
         {
             Element content = ContentElement;
@@ -661,8 +664,10 @@ namespace C1.Win.Ribbon
             SizeToContent(g, false, need);
             Rectangle cb = ContentBounds;
             int b = ButtonSize, offset = ScrollablePanel.GetScrollOrigin().Y;
-            bool prev = need.Height > cb.Height && offset > 0;
-            bool next = need.Height > cb.Height && offset + cb.Height - (prev ? b : 0) - b < need.Height;
+            // the list's padding alone scrolls no button into view: the items' ends count
+            Rectangle items = content?.ContentBounds ?? Rectangle.Empty;
+            bool prev = need.Height > cb.Height && offset > items.Top;
+            bool next = need.Height > cb.Height && offset + cb.Height - (prev ? b : 0) < items.Bottom;
             ButtonPrevious.Visible = prev;
             ButtonNext.Visible = next;
             if (prev) ButtonPrevious.SetBounds(g, new Rectangle(cb.X, cb.Y, cb.Width, b));

@@ -1,8 +1,8 @@
 // Stand-in for the ribbon's popup windows (C1.Win.Ribbon.DropDownBase, AccessibleViewBase, GalleryPopup,
 // MenuPopup): a borderless window that shows a drop-down's pane in a view below (or beside) its owner
-// element, takes the keyboard while open, closes when another window takes the keyboard, and keeps the
-// chain of popups opened from one another. GalleryPopup shows the application menu's list, MenuPopup a
-// gallery's drop-down.
+// element, takes the keyboard while open, closes when another window takes the keyboard (or, as its flags
+// ask, on a mouse press or wheel outside the open popups), and keeps the chain of popups opened from one
+// another. GalleryPopup shows the application menu's list, MenuPopup a gallery's drop-down.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -21,6 +21,7 @@ namespace C1.Win.Ribbon
     public class DropDownBase : Form, ISupportUia
     {
         static readonly List<DropDownBase> s_open = new List<DropDownBase>();
+        static readonly OutsideMouse s_outside = new OutsideMouse();
         readonly XRibbonDropDownBase _owner;
         readonly XView _view;
         Rectangle _exclude;
@@ -148,6 +149,7 @@ namespace C1.Win.Ribbon
             height += 2;
             _showing = true;
             SetBounds(left, top, width, height);
+            if (s_open.Count == 0) Application.AddMessageFilter(s_outside);
             s_open.Add(this);
             AttachElementHandlers();
             SelectDefaultItem();
@@ -194,6 +196,7 @@ namespace C1.Win.Ribbon
             while (all && last.ParentPopup != null && last.ParentPopup.IsOpen) last = last.ParentPopup;
             var focus = last.FocusControl();
             s_open.Remove(this);
+            if (s_open.Count == 0) Application.RemoveMessageFilter(s_outside);
             DetachElementHandlers();
             ReleaseItems();
             ClosedAt = DateTime.UtcNow;
@@ -208,6 +211,26 @@ namespace C1.Win.Ribbon
                 focus.Focus();
             }
             if (s_open.Count == 0) _owner.Ribbon?.HideKeyTips();
+        }
+
+        /// <summary>While a popup is open: a mouse press (or wheel) outside every open popup closes the ones
+        /// that hide on it (HideOnMouseDown, HideOnMouseWheel), unless it is on the element that opened them.</summary>
+        sealed class OutsideMouse : IMessageFilter
+        {
+            public bool PreFilterMessage(ref Message m)
+            {
+                const int WM_LBUTTONDOWN = 0x201, WM_RBUTTONDOWN = 0x204, WM_MBUTTONDOWN = 0x207, WM_MOUSEWHEEL = 0x20A,
+                    WM_NCLBUTTONDOWN = 0xA1, WM_NCRBUTTONDOWN = 0xA4, WM_NCMBUTTONDOWN = 0xA7;
+                bool wheel = m.Msg == WM_MOUSEWHEEL;
+                if (!wheel && m.Msg != WM_LBUTTONDOWN && m.Msg != WM_RBUTTONDOWN && m.Msg != WM_MBUTTONDOWN
+                    && m.Msg != WM_NCLBUTTONDOWN && m.Msg != WM_NCRBUTTONDOWN && m.Msg != WM_NCMBUTTONDOWN) return false;
+                Point p = Control.MousePosition;
+                if (s_open.Any(x => x.Bounds.Contains(p))) return false;
+                foreach (var popup in s_open.ToArray())
+                    if (popup.IsOpen && (wheel ? popup.HideOnMouseWheel : popup.HideOnMouseDown) && !popup._exclude.Contains(p))
+                        popup.ClosePopup(false);
+                return false;
+            }
         }
 
         /// <summary>Closes every open popup.</summary>
@@ -416,6 +439,7 @@ namespace C1.Win.Ribbon
             ShowDropShadow = true;
             HandleKeyboard = true;
             EnableSelection = true;
+            HideOnMouseDown = HideOnMouseWheel = true;
         }
 
         XRibbonGallery Gallery => (XRibbonGallery)Owner;
