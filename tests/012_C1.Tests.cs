@@ -30,6 +30,16 @@ namespace Part012
         }
 
         public void Key(Keys key) => OnKeyDown(new KeyEventArgs(key));
+
+        // A press as the mouse gives it, x pixels into the cell: button down, click, button up.
+        public void Press(int row, int col, int x)
+        {
+            Rectangle r = GetCellRect(row, col);
+            var e = new MouseEventArgs(MouseButtons.Left, 1, r.X + x, r.Y + 2, 0);
+            OnMouseDown(e);
+            OnMouseClick(e);
+            OnMouseUp(e);
+        }
     }
 
     // The view's owner as far as the view uses it: the drop-down state.
@@ -183,6 +193,45 @@ namespace Part012
             Assert.Equal(2, view.SelectedIndex);
 
             ((View)view).Click(1, 1);
+            Assert.True(owner.DroppedDown);
+            Assert.Equal(2, view.SelectedIndex);
+        }
+
+        static View Grouped(Owner owner = null)
+        {
+            IDropDownView view = Bound(owner);
+            view.GroupDescriptions = new List<GroupDescription> { new GroupDescription("Kind", ListSortDirection.Ascending, true) };
+            return (View)view;
+        }
+
+        [Fact]
+        public void Grouping_UpAndDownInTheListStepOverGroupRowsAndReachEveryItem()
+        {
+            View view = Grouped();
+            view.SelectedIndex = 2;
+
+            view.Key(Keys.Down);
+            Assert.Equal(4, view.SelectedIndex);
+            view.Key(Keys.Up);
+            Assert.Equal(2, view.SelectedIndex);
+            view.Key(Keys.Up);
+            view.Key(Keys.Up);
+            Assert.Equal(1, view.SelectedIndex);
+        }
+
+        [Fact]
+        public void Grouping_APressOnAGroupRowNeitherPicksNorCloses_ItsGlyphStillCollapsesTheGroup()
+        {
+            var owner = new Owner();
+            View view = Grouped(owner);
+            view.Height = view.Rows.DefaultSize * 4;
+            view.SelectedIndex = 2;
+            view.ShowCell(view.Rows.Count - 1, 1);
+
+            view.Press(4, 1, 60);
+            view.Press(4, 1, 4);
+            Assert.Equal(0, view.GetCellRect(5, 1).Height);
+
             Assert.True(owner.DroppedDown);
             Assert.Equal(2, view.SelectedIndex);
         }

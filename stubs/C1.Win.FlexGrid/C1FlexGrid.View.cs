@@ -29,6 +29,7 @@ namespace C1.Win.FlexGrid
         HitTestInfo _down;
         int _clickCol = -1, _resizeCol = -1, _resizeStartX, _resizeStartW, _dragPos, _hoverRow = -1;
         bool _dragging, _dragRefused, _suppressClick;
+        Node _glyphNode;
 
         void InitView()
         {
@@ -605,6 +606,7 @@ namespace C1.Win.FlexGrid
             _down = null;
             _clickCol = -1;
             _dragging = _suppressClick = false;
+            _glyphNode = null;
             if (e.Button != MouseButtons.Left)
                 return;
             HitTestInfo hit = HitTest(e.X, e.Y);
@@ -623,17 +625,19 @@ namespace C1.Win.FlexGrid
                     }
                     break;
                 case HitTestTypeEnum.RowHeader:
-                    Select(hit.Row, _cols.Fixed);
+                    if (!_rows[hit.Row].IsNode)
+                        Select(hit.Row, _cols.Fixed);
                     if (RowDetailProvider != null && !_rows[hit.Row].IsNode)
                         _rows[hit.Row].DetailsVisible = !_rows[hit.Row].DetailsVisible;
                     break;
                 case HitTestTypeEnum.Cell:
                     Row row = _rows[hit.Row];
-                    // The node glyph collapses or expands its group and leaves the selection as it is.
-                    if (row.IsNode && e.X >= _fixedWidth && e.X <= NodeGlyphRect(row.Node, 0, 0).Right + 2)
-                        row.Node.Collapsed = !row.Node.Collapsed;
-                    else
+                    // A group row is never selected; its node glyph collapses or expands the group when the
+                    // button is released, after the click, so the click still finds the group row under it.
+                    if (!row.IsNode)
                         Select(hit.Row, hit.Column);
+                    else if (e.X >= _fixedWidth && e.X <= NodeGlyphRect(row.Node, 0, 0).Right + 2)
+                        _glyphNode = row.Node;
                     break;
             }
         }
@@ -704,7 +708,10 @@ namespace C1.Win.FlexGrid
                 if ((hit.Type == HitTestTypeEnum.ColumnHeader || hit.Type == HitTestTypeEnum.ColumnResize) && hit.Column >= _cols.Fixed)
                     OpenHeaderMenu(hit.Column, e.Location);
             }
+            if (_glyphNode != null)
+                _glyphNode.Collapsed = !_glyphNode.Collapsed;
             _down = null;
+            _glyphNode = null;
             base.OnMouseUp(e);
         }
 
@@ -790,13 +797,13 @@ namespace C1.Win.FlexGrid
             e.Handled = true;
         }
 
-        /// <summary>The shown data row count rows away from row (the first one when row is -1).</summary>
+        /// <summary>The shown data row count rows away from row (the first one when row is -1), group rows stepped over.</summary>
         int StepRow(int row, int dir, int count)
         {
             int result = row < 0 && dir > 0 ? _rows.Fixed - 1 : row;
             for (int i = result + dir; i >= _rows.Fixed && i < _rows.Count && count > 0; i += dir)
             {
-                if (_rows[i].IsShown)
+                if (_rows[i].IsShown && !_rows[i].IsNode)
                 {
                     result = i;
                     count--;
