@@ -159,7 +159,7 @@ namespace Part011
             try
             {
                 GridErrorEventArgs error = null;
-                grid.GridError += (s, e) => error = e;
+                grid.GridError += (s, e) => { error = e; e.Handled = true; };   // else the grid shows it in a message box
                 grid.Rows[3].DetailsVisible = true;
                 var detail = grid.Controls.OfType<PanelDetail>().Single();
                 var id = detail.Panel.Items.OfType<InputNumericBox>().Single(c => c.DataField == "Id");

@@ -404,9 +404,12 @@ namespace C1.Win.FlexGrid
             return StyleFor(row, col);
         }
 
+        /// <summary>Raises GridError; an error no handler marked handled is shown to the user.</summary>
         public void RaiseGridError(GridErrorEventArgs e)
         {
             GridError?.Invoke(this, e);
+            if (!e.Handled)
+                MessageBox.Show(this, e.Exception.Message, Name, MessageBoxButtons.OK, MessageBoxIcon.Warning);
         }
 
         /// <summary>Sets the view the column-picker button (the top-left header cell) opens.</summary>
