@@ -259,18 +259,26 @@ internal class DataBindingSync : IDisposable
     private void InsertItemIntoList(IList list, int index)
     {
         // Non-generic binding lists create items through AddNew, so the list decides where the
-        // item goes. The index only selects which tag supplies the value.
+        // item goes. The index selects which tag supplies the value, and the tag then moves to
+        // where the item went, so that chips and rows keep one order.
         if (list is IBindingList bindingList && list.GetType().GetGenericArguments().Length == 0)
         {
             if (bindingList.AllowNew)
             {
                 var newItem = bindingList.AddNew();
-                SetItemValue(newItem, _itemsManager.Tags[index]);
+                var tag = _itemsManager.Tags[index];
+                SetItemValue(newItem, tag);
                 // Commits the new item on a BindingSource, or the new row of a DataView.
                 if ((bindingList is BindingSource bindingsource))
                     bindingsource.EndEdit();
                 else if (newItem is IEditableObject editable)
                     editable.EndEdit();
+                var at = bindingList.IndexOf(newItem);
+                if (at > -1 && at != index)
+                {
+                    _itemsManager.Tags.RemoveAt(index);
+                    _itemsManager.Tags.Insert(at, tag);
+                }
             }
         }
         else
