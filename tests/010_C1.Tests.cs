@@ -214,6 +214,23 @@ namespace Part010
         }
 
         [Fact]
+        public void ADropOnAColumnsOwnEdgeChangesNothingAndABandDropsAlikeWhereverGrabbed()
+        {
+            var (grid, host) = Banded();
+            Point drop = Point.Empty;
+            grid.BeforeDragColumn += (s, e) => new DropAt(host) { Drop = drop }.OnDragEnd(e);
+
+            drop = Inside(grid, 1, 2);
+            grid.Drag(Inside(grid, 1, 1), drop);
+            Assert.Equal(new[] { "FirstName", "LastName" }, host.Bands["Name"].Children.Select(b => b.Name));
+
+            // Name grabbed over LastName onto the left half of City: into Address before City
+            drop = Inside(grid, 1, 3);
+            grid.Drag(Inside(grid, 0, 2), drop);
+            Assert.Equal(new[] { "Name", "City", "Country" }, host.Bands["Address"].Children.Select(b => b.Name));
+        }
+
+        [Fact]
         public void HeaderMenuItemsToggleBandHeadersAndShowAllColumnsAndBands()
         {
             var (grid, host) = Banded();

@@ -620,7 +620,8 @@ namespace C1.Win.FlexGrid
                 case HitTestTypeEnum.ColumnHeader:
                     if (hit.Column >= _cols.Fixed)
                     {
-                        _down = hit;
+                        // a merged header cell is dragged as its block, pressed at the block's first column
+                        _down = new HitTestInfo(hit.Type, hit.Row, MergedRange(hit.Row, hit.Column).c1, hit.Point);
                         _clickCol = hit.Column;
                     }
                     break;
@@ -677,10 +678,12 @@ namespace C1.Win.FlexGrid
         }
 
         /// <summary>Index the dragged column takes when dropped at x: before the scrollable column under x, after it over
-        /// its right half (first or last when x is outside them).</summary>
+        /// its right half (first or last when x is outside them); its own index over the merged header block it was pressed in.</summary>
         int DropPosition(int x)
         {
             int col = x < _fixedWidth ? -1 : ColAt(x);
+            if (col >= _down.Column && col <= MergedRange(_down.Row, _down.Column).c2)
+                return _down.Column;
             int before = col < 0 ? (x < _fixedWidth ? _cols.Fixed : _cols.Count) : 2 * (x - ColX(col)) < _colLeft[col + 1] - _colLeft[col] ? col : col + 1;
             return before > _down.Column ? before - 1 : before;
         }
@@ -697,7 +700,8 @@ namespace C1.Win.FlexGrid
                 _dragging = false;
                 _suppressClick = true;
                 var args = new DragRowColEventArgs(_down.Row, _down.Column, _dragPos);
-                BeforeDragColumn?.Invoke(this, args);
+                if (_dragPos != _down.Column)
+                    BeforeDragColumn?.Invoke(this, args);
                 if (!args.Cancel && !_dragRefused && _dragPos != _down.Column && _down.Column < _cols.Count)
                     _cols.Move(_down.Column, _dragPos);
                 Invalidate();
