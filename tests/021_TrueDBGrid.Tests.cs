@@ -310,7 +310,7 @@ public class TrueDBGridTests : IDisposable
             t => Enumerable.Range(0, t.Rows.Count).Any(r => t.Cells[r, 4].Image != null));
     }
 
-    // The hierarchical view prints its child rows, the group-by view its group rows.
+    // The hierarchical view prints its child rows, the group-by view its group rows, but not those of a collapsed group.
     [Fact]
     public void PrintDocumentHoldsChildRowsAndGroupRows()
     {
@@ -322,6 +322,9 @@ public class TrueDBGridTests : IDisposable
         Show(DataViewEnum.GroupBy);
         grid.SetGrouped(grid.Columns["Status"], true);
         Assert.Contains(grid.PrintInfo.CreateDocument(null).Lines(), l => l.Contains("Centro"));
+        V.CollapseGroupRow(6); // status 2: Bolido, Centro
+        Assert.DoesNotContain(grid.PrintInfo.CreateDocument(null).Lines(), l => l.Contains("Centro"));
+        Assert.Contains(grid.PrintInfo.CreateDocument(null).Lines(), l => l.Contains("Cactus"));
     }
 
     // A printed order shows the glyph the screen draws for it (an open band the collapse glyph, a closed one the expand

@@ -2418,6 +2418,9 @@ internal class GridPrintRenderer : System.IDisposable
         for (int rowIdx = 0; rowIdx < groupView.Rows.Count; rowIdx++)
         {
             C1.Win.TrueDBGrid.BaseGrid.ViewRow viewRow = groupView.Rows[rowIdx];
+            // The rows of a collapsed group stay in Rows, hidden; only the rows the view shows print.
+            if (!viewRow.Visible)
+                continue;
 
             // Group rows keep the view's height; only data rows are measured and clamped as in
             // PrepareDataRows.

@@ -406,6 +406,9 @@ namespace C1.FenleVel
 
         public RenderTable Owner { get { return _owner; } }
 
+        /// <summary>The widths of the columns in points, by index; a column with none (or 0) shares what the others leave (not serialized).</summary>
+        public List<double> Widths { get; } = new List<double>();
+
         public int Count
         {
             get { return _count; }
@@ -471,6 +474,9 @@ namespace C1.FenleVel
 
         /// <summary>Where the text lines sit across the cell: near, centered or far (not serialized).</summary>
         public StringAlignment Alignment { get; set; }
+
+        /// <summary>The number of columns the cell covers, from its own rightwards (not serialized).</summary>
+        public int SpanCols { get; set; } = 1;
     }
 
     /// <summary>Cells by row and column; asking for a cell past the end grows the table.</summary>
@@ -550,19 +556,49 @@ namespace C1.FenleVel
             return new RenderTableFragment();
         }
 
+        /// <summary>The widths of the columns as laid out, in points.</summary>
+        double[] _colWidths = new double[0];
+
+        /// <summary>The columns the cell at <paramref name="col"/> covers (1 past the table's end).</summary>
+        int Span(int row, int col)
+        {
+            TableCell cell = FindCell(row, col);
+            return Math.Max(1, Math.Min(cell == null ? 1 : cell.SpanCols, _colWidths.Length - col));
+        }
+
+        /// <summary>The width of <paramref name="count"/> columns from <paramref name="col"/>.</summary>
+        double ColumnsWidth(int col, int count)
+        {
+            double w = 0;
+            for (int c = col; c < col + count; c++)
+                w += _colWidths[c];
+            return w;
+        }
+
         internal override void LayoutContent(LayoutContext ctx, double x, double width)
         {
-            int nCols = Math.Max(1, _cols.Count);
-            double colWidth = width / nCols;
+            int nCols = Math.Max(1, _cols.Count), free = 0;
+            double given = 0;
+            _colWidths = new double[nCols];
+            for (int c = 0; c < nCols; c++)
+            {
+                _colWidths[c] = c < _cols.Widths.Count ? _cols.Widths[c] : 0;
+                given += _colWidths[c];
+                if (_colWidths[c] <= 0)
+                    free++;
+            }
+            for (int c = 0; c < nCols; c++)
+                if (_colWidths[c] <= 0)
+                    _colWidths[c] = (given < width ? width - given : width) / free;
             double[] heights = new double[_rows.Count];
             for (int r = 0; r < heights.Length; r++)
             {
                 double h = 0;
-                for (int c = 0; c < _cols.Count; c++)
+                for (int c = 0; c < _cols.Count; c += Span(r, c))
                 {
                     TableCell cell = FindCell(r, c);
                     Font font = ctx.GetFont(GetCellStyle(r, c).Font);
-                    int lines = cell == null ? 1 : cell.Image != null && cell.Text.Length == 0 ? 0 : ctx.Wrap(ctx.ExpandTags(cell.Text), font, colWidth - 2 * CellPadding).Count;
+                    int lines = cell == null ? 1 : cell.Image != null && cell.Text.Length == 0 ? 0 : ctx.Wrap(ctx.ExpandTags(cell.Text), font, ColumnsWidth(c, Span(r, c)) - 2 * CellPadding).Count;
                     h = Math.Max(h, lines * font.GetHeight(ctx.Graphics) + (cell?.Image == null ? 0 : PageCell.ImageSize(cell.Image).Height));
                 }
                 heights[r] = h + 2 * CellPadding;
@@ -570,22 +606,31 @@ namespace C1.FenleVel
 
             TableVectorGroup header = _rowGroups.GetPageHeader();
             _tablePages.Clear();
-            for (int r = 0; r < heights.Length; r++)
+            // Columns that do not fit across the body go on in further bands, each band's rows on pages of their own.
+            for (int first = 0, last; first < nCols; first = last)
             {
-                TableVectorGroup keep = FindUnsplittableGroupAt(r);
-                if (keep != null)
+                double used = _colWidths[first];
+                for (last = first + 1; last < nCols && used + _colWidths[last] <= width + 0.5; last++)
+                    used += _colWidths[last];
+                if (first > 0 && ctx.Y > 0)
+                    ctx.NewPage();
+                for (int r = 0; r < heights.Length; r++)
                 {
-                    double groupHeight = 0;
-                    for (int i = keep.Position; i <= keep.LastPosition && i < heights.Length; i++)
-                        groupHeight += heights[i];
-                    if (groupHeight <= ctx.BodyHeight)
-                        ctx.Reserve(groupHeight);
+                    TableVectorGroup keep = FindUnsplittableGroupAt(r);
+                    if (keep != null)
+                    {
+                        double groupHeight = 0;
+                        for (int i = keep.Position; i <= keep.LastPosition && i < heights.Length; i++)
+                            groupHeight += heights[i];
+                        if (groupHeight <= ctx.BodyHeight)
+                            ctx.Reserve(groupHeight);
+                    }
+                    bool newPage = ctx.Reserve(heights[r]);
+                    if (newPage && header != null && r > header.LastPosition)
+                        for (int h = header.Position; h <= header.LastPosition && h < heights.Length; h++)
+                            PlaceRow(ctx, h, heights[h], x, first, last, false);
+                    PlaceRow(ctx, r, heights[r], x, first, last, true);
                 }
-                bool newPage = ctx.Reserve(heights[r]);
-                if (newPage && header != null && r > header.LastPosition)
-                    for (int h = header.Position; h <= header.LastPosition && h < heights.Length; h++)
-                        PlaceRow(ctx, h, heights[h], x, colWidth, nCols, false);
-                PlaceRow(ctx, r, heights[r], x, colWidth, nCols, true);
             }
         }
 
@@ -597,17 +642,22 @@ namespace C1.FenleVel
             return null;
         }
 
-        /// <summary>Rows placed on each page, with their heights, for the fragments.</summary>
+        /// <summary>Rows placed on each page (row, height, top, band of columns first..last-1), for the fragments.</summary>
         internal readonly List<KeyValuePair<C1Page, List<double[]>>> _tablePages = new List<KeyValuePair<C1Page, List<double[]>>>();
 
-        void PlaceRow(LayoutContext ctx, int row, double height, double x, double colWidth, int nCols, bool own)
+        /// <summary>Places the cells of a row that lie in the columns first..last-1; a cell spanning past them is cut to them.</summary>
+        void PlaceRow(LayoutContext ctx, int row, double height, double x, int first, int last, bool own)
         {
-            for (int c = 0; c < nCols; c++)
+            for (int c = 0; c < last; c += Span(row, c))
             {
+                int from = Math.Max(c, first), to = Math.Min(c + Span(row, c), last);
+                if (to <= from)
+                    continue;
                 Style style = GetCellStyle(row, c);
                 TableCell cell = FindCell(row, c);
                 Font font = ctx.GetFont(style.Font);
-                RectangleF rc = new RectangleF((float)(x + c * colWidth), (float)ctx.Y, (float)colWidth, (float)height);
+                double colWidth = ColumnsWidth(from, to - from);
+                RectangleF rc = new RectangleF((float)(x + ColumnsWidth(first, from - first)), (float)ctx.Y, (float)colWidth, (float)height);
                 ctx.Page.Items.Add(new PageCell(ctx.Wrap(cell == null ? string.Empty : ctx.ExpandTags(cell.Text), font, colWidth - 2 * CellPadding),
                     font, font.GetHeight(ctx.Graphics), style.TextColor, style.BackColor, rc, (float)CellPadding) { Image = cell?.Image, Alignment = cell?.Alignment ?? StringAlignment.Near });
             }
@@ -615,7 +665,7 @@ namespace C1.FenleVel
             {
                 if (_tablePages.Count == 0 || _tablePages[_tablePages.Count - 1].Key != ctx.Page)
                     _tablePages.Add(new KeyValuePair<C1Page, List<double[]>>(ctx.Page, new List<double[]>()));
-                _tablePages[_tablePages.Count - 1].Value.Add(new double[] { row, height, ctx.Y });
+                _tablePages[_tablePages.Count - 1].Value.Add(new double[] { row, height, ctx.Y, first, last });
             }
             ctx.Advance(height);
         }
@@ -674,13 +724,14 @@ namespace C1.FenleVel
             f._vectorsRowHt = rows.ConvertAll(r => r[1]).ToArray();
             // Repeated header rows sit above the table's own rows on the page.
             f._offsetOnPageY = rows.Count > 0 ? rows[0][2] - (f.BoundsOnPage.Y - f.Page.ResolvedPage.Body.Bounds.Y) : 0;
-            int nCols = Math.Max(1, _cols.Count);
-            f._vectorsCol = new int[_cols.Count];
-            f._vectorsColWd = new double[_cols.Count];
-            for (int c = 0; c < _cols.Count; c++)
+            // The page's band of columns.
+            int first = rows.Count > 0 ? (int)rows[0][3] : 0, last = Math.Min(rows.Count > 0 ? (int)rows[0][4] : _cols.Count, _cols.Count);
+            f._vectorsCol = new int[Math.Max(0, last - first)];
+            f._vectorsColWd = new double[f._vectorsCol.Length];
+            for (int c = first; c < last; c++)
             {
-                f._vectorsCol[c] = c;
-                f._vectorsColWd[c] = _width / nCols;
+                f._vectorsCol[c - first] = c;
+                f._vectorsColWd[c - first] = _colWidths[c];
             }
             f._widthon_ = f.Bounds.Width;
             f._heighton_ = f.Bounds.Height;

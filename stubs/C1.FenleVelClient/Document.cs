@@ -1,14 +1,16 @@
 // Stand-in for the C1.FenleVelClient print-document object model (the maker's print engine, outside
 // the parts): the members part 021's grid print renderer calls. It holds the document the renderer
 // builds (body tables, cells, texts, images, styles, page settings) and hands its tables on as cell
-// texts, images and text alignments (021 lays them out into pages with part 006's print document); it is
-// no layout engine.
+// texts, images, text alignments, column spans and column widths (021 lays them out into pages with part
+// 006's print document); it is no layout engine.
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Printing;
 using System.Globalization;
+using System.Linq;
+using System.Text.RegularExpressions;
 
 namespace C1.FenleVelClient
 {
@@ -59,6 +61,16 @@ namespace C1.FenleVelClient
         public static explicit operator Unit(string expression) => new Unit(expression);
 
         public override string ToString() => Expression ?? Value.ToString(CultureInfo.InvariantCulture);
+
+        /// <summary>The length in points (0 for auto): a percent is of <paramref name="whole"/> points, a document unit ("doc") 1/300 inch.</summary>
+        internal double Points(double whole)
+        {
+            if (Expression == null)
+                return Value * 72 / (Units == UnitTypeEnum.InHs ? 100 : Units == UnitTypeEnum.Pixel ? 96 : Units == UnitTypeEnum.Point ? 72
+                    : Units == UnitTypeEnum.Inch ? 1 : Units == UnitTypeEnum.Mm ? 25.4 : 300);
+            Match m = Regex.Match(Expression, @"^([0-9.]+)(%|doc)");
+            return m.Success ? double.Parse(m.Groups[1].Value, CultureInfo.InvariantCulture) * (m.Groups[2].Value == "%" ? whole / 100 : 72.0 / 300) : 0;
+        }
     }
 
     /// <summary>A line width and color (Empty draws nothing).</summary>
@@ -159,8 +171,8 @@ namespace C1.FenleVelClient
 
         /// <summary>The text the object shows when printed as a plain page.</summary>
         internal virtual string PlainText => string.Empty;
-        /// <summary>The image the object shows when printed as a plain page, or null.</summary>
-        internal virtual Image PlainImage => null;
+        /// <summary>The image the object shows when printed as a plain page in a document (its dictionary images), or null.</summary>
+        internal virtual Image PlainImage(C1PrintDocument document) => null;
         /// <summary>How the object's text is aligned across it when printed as a plain page.</summary>
         internal virtual StringAlignment PlainAlign => Style.TextAlignHorz == AlignHorzEnum.Right ? StringAlignment.Far
             : Style.TextAlignHorz == AlignHorzEnum.Center ? StringAlignment.Center : StringAlignment.Near;
@@ -199,7 +211,7 @@ namespace C1.FenleVelClient
             }
         }
 
-        internal override Image PlainImage => br.Find(o => o.PlainImage != null)?.PlainImage;
+        internal override Image PlainImage(C1PrintDocument document) => br.Select(o => o.PlainImage(document)).FirstOrDefault(i => i != null);
         internal override StringAlignment PlainAlign => br.Find(o => o.PlainText.Length > 0)?.PlainAlign ?? StringAlignment.Near;
     }
 
@@ -226,10 +238,10 @@ namespace C1.FenleVelClient
             this.document = document;
         }
 
-        /// <summary>The image, and the name of a dictionary image to use instead.</summary>
+        /// <summary>The image, and the name of a dictionary image to use instead (of the document printing it, when made with none).</summary>
         public Image c;
         public string d;
-        internal override Image PlainImage => co == VisibilityEnum.Collapse ? null : d == null ? c : document?.Dictionary.b(d);
+        internal override Image PlainImage(C1PrintDocument document) => co == VisibilityEnum.Collapse ? null : d == null ? c : (this.document ?? document).Dictionary.b(d);
     }
 
     public class TableVector : IStyleOwner
@@ -474,18 +486,33 @@ namespace C1.FenleVelClient
         public IEnumerable<string[][]> Tables() => Tables(o => o.PlainText, string.Empty);
 
         /// <summary>The images of the cells of Tables(), null where a cell shows none.</summary>
-        public IEnumerable<Image[][]> Images() => Tables(o => o.PlainImage, null);
+        public IEnumerable<Image[][]> Images() => Tables(o => o.PlainImage(this), null);
 
         /// <summary>The text alignments of the cells of Tables().</summary>
         public IEnumerable<StringAlignment[][]> Alignments() => Tables(o => o.PlainAlign, StringAlignment.Near);
 
+        /// <summary>The number of columns each cell of Tables() spans.</summary>
+        public IEnumerable<int[][]> Spans() => Printed.Select(o => !(o is RenderTable t) ? new[] { new[] { 1 } }
+            : Enumerable.Range(0, t.Rows.Count).Select(r => Enumerable.Range(0, t.Cols.Count).Select(c => t.Cells.Find(r, c)?.SpanCols ?? 1).ToArray()).ToArray());
+
+        /// <summary>The column widths of Tables() in points, 0 where none is given (a percent is of the page body's width).</summary>
+        public IEnumerable<double[]> Widths()
+        {
+            C1PageSettings ps = dw.PageSettings;
+            double whole = (ps.Landscape ? ps.Height : ps.Width).Points(0) - ps.LeftMargin.Points(0) - ps.RightMargin.Points(0);
+            return Printed.Select(o => !(o is RenderTable t) ? new double[1] : Enumerable.Range(0, t.Cols.Count).Select(c => t.Cols[c].Width.Points(whole)).ToArray());
+        }
+
+        /// <summary>The body's objects that print: tables, and other objects that show a text or an image.</summary>
+        private IEnumerable<RenderObject> Printed => body.br.Where(o => o is RenderTable || o.PlainText.Length > 0 || o.PlainImage(this) != null);
+
         private IEnumerable<T[][]> Tables<T>(Func<RenderObject, T> content, T empty)
         {
-            foreach (RenderObject o in body.br)
+            foreach (RenderObject o in Printed)
             {
                 if (o is RenderTable table)
                     yield return new List<T[]>(table.Lines(content, empty)).ToArray();
-                else if (o.PlainText.Length > 0 || o.PlainImage != null)
+                else
                     yield return new[] { new[] { content(o) } };
             }
         }

@@ -107,17 +107,23 @@ namespace C1.Win.TrueDBGrid
             C1PrintDocument document = CreateDocument(dialog);
             IEnumerator<Image[][]> images = document.Images().GetEnumerator();
             IEnumerator<StringAlignment[][]> aligns = document.Alignments().GetEnumerator();
+            IEnumerator<int[][]> spans = document.Spans().GetEnumerator();
+            IEnumerator<double[]> widths = document.Widths().GetEnumerator();
             foreach (string[][] table in document.Tables())
             {
                 images.MoveNext();
                 aligns.MoveNext();
+                spans.MoveNext();
+                widths.MoveNext();
                 C1.FenleVel.RenderTable t = new C1.FenleVel.RenderTable();
+                t.Cols.Widths.AddRange(widths.Current);
                 for (int r = 0; r < table.Length; r++)
                     for (int c = 0; c < table[r].Length; c++)
                     {
                         t.Cells[r, c].Text = table[r][c];
                         t.Cells[r, c].Image = images.Current[r][c];
                         t.Cells[r, c].Alignment = aligns.Current[r][c];
+                        t.Cells[r, c].SpanCols = spans.Current[r][c];
                     }
                 pages.Body.Children.Add(t);
             }
