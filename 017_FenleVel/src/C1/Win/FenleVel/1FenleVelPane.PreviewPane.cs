@@ -291,6 +291,7 @@ namespace C1.Win.FenleVel
         }
 
         void RefreshLayout(bool a, bool b) {
+            int loc3 = StartPageIdx;
             if (a) ArrangePages(b);
             double loc1 = ZoomFactor;
             ApplyZoomMode(); // recalculate zoom
@@ -298,10 +299,15 @@ namespace C1.Win.FenleVel
             CenterSinglePage();
             bool loc2 = !(loc1 == ZoomFactor);
             // A changed zoom rebuilds the scrollbars. Otherwise the current scroll position is
-            // applied again against the new layout.
+            // applied again against the new layout. After a new layout that offset belongs to the
+            // old grid: when it makes another page current or has to be clamped, the page that was
+            // current is set again and scrolled to as the StartPageIdx setter does.
             UpdateScrollBars(loc2);
             if (!loc2) {
-                SetScrollPosition(previewScrollOffset.X, previewScrollOffset.Y, true);
+                bool loc5 = SetScrollPosition(previewScrollOffset.X, previewScrollOffset.Y, true);
+                PageSlot loc4 = GetPageByIndex(loc3);
+                if (a && loc4 != null && (TrySetStartPage(loc3) || loc5))
+                    SetScrollPosition(-loc4.pageBounds.X - documentOffset.X + Math.Min(SidesPadding.Width, PagesPaddingCurr.Width), -loc4.pageBounds.Y - documentOffset.Y + Math.Min(SidesPadding.Height, PagesPaddingCurr.Height), true);
             }
             base.Invalidate();
         }
