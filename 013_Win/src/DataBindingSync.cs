@@ -225,6 +225,9 @@ internal class DataBindingSync : IDisposable
                 {
                     var index = e.OldStartingIndex;
                     SetItemValue(bindingList[index], _itemsManager.Tags[index]);
+                    // Commits the item, which the currency manager may hold in edit as its current one.
+                    if (bindingList[index] is IEditableObject editable)
+                        editable.EndEdit();
                 }
                 break;
 
