@@ -214,7 +214,7 @@ namespace Part010
         }
 
         [Fact]
-        public void ADropOnAColumnsOwnEdgeChangesNothingAndABandDropsAlikeWhereverGrabbed()
+        public void ADropOnAColumnsOwnEdgeInsideItsBandChangesNothingAndABandDropsAlikeWhereverGrabbed()
         {
             var (grid, host) = Banded();
             Point drop = Point.Empty;
@@ -228,6 +228,16 @@ namespace Part010
             drop = Inside(grid, 1, 3);
             grid.Drag(Inside(grid, 0, 2), drop);
             Assert.Equal(new[] { "Name", "City", "Country" }, host.Bands["Address"].Children.Select(b => b.Name));
+
+            // Name, now nested, dragged out left of all bands: first of the top bands again
+            drop = new Point(5, 25);
+            grid.Drag(Inside(grid, 1, 1), drop);
+            Assert.Equal(new[] { "Name", "Address" }, host.Bands.Select(b => b.Name));
+
+            // City onto LastName's right half, its own edge across the band boundary: into Name
+            drop = Inside(grid, 1, 2, -6);
+            grid.Drag(Inside(grid, 1, 3), drop);
+            Assert.Equal(new[] { "FirstName", "LastName", "City" }, host.Bands["Name"].Children.Select(b => b.Name));
         }
 
         [Fact]

@@ -28,7 +28,7 @@ namespace C1.Win.FlexGrid
         // mouse state
         HitTestInfo _down;
         int _clickCol = -1, _resizeCol = -1, _resizeStartX, _resizeStartW, _dragPos, _hoverRow = -1;
-        bool _dragging, _dragRefused, _suppressClick;
+        bool _dragging, _dragRefused, _dragOwn, _suppressClick;
         Node _glyphNode;
 
         void InitView()
@@ -501,7 +501,7 @@ namespace C1.Win.FlexGrid
                 dataCell && SearchHighlight ? SearchText : null);
 
             SortFlags sort = _cols[col].Sort;
-            if (row == _rows.Fixed - 1 && col >= _cols.Fixed && sort != SortFlags.None && rect.Width > 16)
+            if (col >= _cols.Fixed && sort != SortFlags.None && rect.Width > 16 && MergedRange(row, col).r2 == _rows.Fixed - 1)
             {
                 int cx = rect.Right - 9, cy = rect.Top + rect.Height / 2;
                 Point[] glyph = sort == SortFlags.Ascending
@@ -678,14 +678,20 @@ namespace C1.Win.FlexGrid
         }
 
         /// <summary>Index the dragged column takes when dropped at x: before the scrollable column under x, after it over
-        /// its right half (first or last when x is outside them); its own index over the merged header block it was pressed in.</summary>
+        /// its right half (first or last when x is outside them); its own index over the merged header block it was pressed in.
+        /// Sets _dragOwn for a drop over that block, or on its own edge by a column under the same header cells above it.</summary>
         int DropPosition(int x)
         {
             int col = x < _fixedWidth ? -1 : ColAt(x);
-            if (col >= _down.Column && col <= MergedRange(_down.Row, _down.Column).c2)
+            CellRange block = MergedRange(_down.Row, _down.Column);
+            if (_dragOwn = col >= _down.Column && col <= block.c2)
                 return _down.Column;
             int before = col < 0 ? (x < _fixedWidth ? _cols.Fixed : _cols.Count) : 2 * (x - ColX(col)) < _colLeft[col + 1] - _colLeft[col] ? col : col + 1;
-            return before > _down.Column ? before - 1 : before;
+            before = before > _down.Column ? before - 1 : before;
+            _dragOwn = before == _down.Column && col >= 0;
+            for (int r = 0; _dragOwn && r < block.r1; r++)
+                _dragOwn = MergedRange(r, col).c1 == MergedRange(r, _down.Column).c1;
+            return before;
         }
 
         protected override void OnMouseUp(MouseEventArgs e)
@@ -700,7 +706,7 @@ namespace C1.Win.FlexGrid
                 _dragging = false;
                 _suppressClick = true;
                 var args = new DragRowColEventArgs(_down.Row, _down.Column, _dragPos);
-                if (_dragPos != _down.Column)
+                if (!_dragOwn)
                     BeforeDragColumn?.Invoke(this, args);
                 if (!args.Cancel && !_dragRefused && _dragPos != _down.Column && _down.Column < _cols.Count)
                     _cols.Move(_down.Column, _dragPos);
