@@ -328,7 +328,8 @@ public class TrueDBGridTests : IDisposable
     }
 
     // A printed order shows the glyph the screen draws for it (an open band the collapse glyph, a closed one the expand
-    // glyph); an order without items prints none. Printed cells keep their alignment: numbers and dates far, text near.
+    // glyph, at the left of its ID); an order without items prints none. Printed cells keep their alignment (numbers and
+    // dates far, text near) and the grid's font.
     [Fact]
     public void PrintedOrdersShowTheScreenGlyphs_CellsKeepTheirAlignment()
     {
@@ -354,13 +355,17 @@ public class TrueDBGridTests : IDisposable
         Assert.True(Plus(Printed("1")));
         Assert.Equal(Screen(false), Plus(Printed("1")));
         Assert.Null(Printed("7"));
+        C1.FenleVel.RenderTable first = grid.PrintInfo.CreatePages(null).Body.Children.OfType<C1.FenleVel.RenderTable>().First();
+        Assert.Contains(Enumerable.Range(0, first.Rows.Count), r => first.Cells[r, 0].Text == "3" && first.Cells[r, 0].ImageLeft);
         form.Controls.Clear();
 
         Show();
+        grid.Style.Font = new Font(FontFamily.GenericSerif, 11f);
         C1.FenleVel.RenderTable table = grid.PrintInfo.CreatePages(null).Body.Children.OfType<C1.FenleVel.RenderTable>().First();
         int row = Enumerable.Range(0, table.Rows.Count).First(r => table.Cells[r, 1].Text == "Alfreds");
         Assert.Equal(new[] { StringAlignment.Far, StringAlignment.Near, StringAlignment.Far, StringAlignment.Far },
             Enumerable.Range(0, 4).Select(c => table.Cells[row, c].Alignment).ToArray());
+        Assert.Equal(new object[] { grid.Style.Font.Name, grid.Style.Font.SizeInPoints }, new object[] { table.Cells[row, 1].Font.Name, table.Cells[row, 1].Font.SizeInPoints });
     }
 
     [Fact]

@@ -882,8 +882,12 @@ namespace C1.FenleVel
             _padding = padding;
         }
 
-        /// <summary>An image drawn at the top of the cell, above the text lines.</summary>
+        /// <summary>An image drawn at the top of the cell, above the text lines or at their left (ImageLeft).</summary>
         public Image Image;
+        public bool ImageLeft;
+
+        /// <summary>Where the text lines sit across the cell: their left off its left and their width (0: on to its right edge).</summary>
+        public float TextLeft, TextWidth;
 
         /// <summary>Where the text lines sit across the cell (near, centered or far); they are cut at its edges.</summary>
         public StringAlignment Alignment;
@@ -902,13 +906,15 @@ namespace C1.FenleVel
             SizeF image = Image == null ? SizeF.Empty : ImageSize(Image);
             if (Image != null)
                 g.DrawImage(Image, _bounds.X + _padding, _bounds.Y + _padding, image.Width, image.Height);
+            float left = TextLeft + (ImageLeft ? image.Width : 0), top = ImageLeft ? 0 : image.Height;
+            float width = (TextWidth > 0 ? TextWidth : _bounds.Width - TextLeft) - (ImageLeft ? image.Width : 0);
             System.Drawing.Drawing2D.GraphicsState state = g.Save();
             g.IntersectClip(_bounds);
             using (Brush b = new SolidBrush(_color))
             using (StringFormat format = new StringFormat(StringFormat.GenericTypographic) { Alignment = Alignment, FormatFlags = StringFormatFlags.NoWrap | StringFormatFlags.NoClip })
                 for (int i = 0; i < _lines.Count; i++)
-                    g.DrawString(_lines[i], _font, b, new RectangleF(_bounds.X + _padding, _bounds.Y + _padding + image.Height + i * _lineHeight,
-                        _bounds.Width - 2 * _padding, _lineHeight), format);
+                    g.DrawString(_lines[i], _font, b, new RectangleF(_bounds.X + _padding + left, _bounds.Y + _padding + top + i * _lineHeight,
+                        width - 2 * _padding, _lineHeight), format);
             g.Restore(state);
         }
     }
@@ -1109,20 +1115,23 @@ namespace C1.FenleVel
                 return;
             try
             {
-                PaperSize paper = ps.PaperSize;
-                bool landscape = ps.Landscape;
-                Margins m = ps.Margins;
-                _width = new Unit(paper.Width, UnitTypeEnum.HundredthsOfAnInch);
-                _height = new Unit(paper.Height, UnitTypeEnum.HundredthsOfAnInch);
-                _landscape = landscape;
-                _left = new Unit(m.Left, UnitTypeEnum.HundredthsOfAnInch);
-                _top = new Unit(m.Top, UnitTypeEnum.HundredthsOfAnInch);
-                _right = new Unit(m.Right, UnitTypeEnum.HundredthsOfAnInch);
-                _bottom = new Unit(m.Bottom, UnitTypeEnum.HundredthsOfAnInch);
+                AssignFrom(ps.PaperSize, ps.Margins, ps.Landscape);
             }
             catch (InvalidPrinterException)
             {
             }
+        }
+
+        /// <summary>Takes the paper (its portrait size), the margins and the orientation.</summary>
+        public void AssignFrom(PaperSize paper, Margins m, bool landscape)
+        {
+            _width = new Unit(paper.Width, UnitTypeEnum.HundredthsOfAnInch);
+            _height = new Unit(paper.Height, UnitTypeEnum.HundredthsOfAnInch);
+            _landscape = landscape;
+            _left = new Unit(m.Left, UnitTypeEnum.HundredthsOfAnInch);
+            _top = new Unit(m.Top, UnitTypeEnum.HundredthsOfAnInch);
+            _right = new Unit(m.Right, UnitTypeEnum.HundredthsOfAnInch);
+            _bottom = new Unit(m.Bottom, UnitTypeEnum.HundredthsOfAnInch);
         }
 
         public void AssignFrom(C1PageSettings source)

@@ -469,8 +469,19 @@ namespace C1.FenleVel
             set { _text = value ?? string.Empty; }
         }
 
-        /// <summary>An image drawn at the top of the cell, above its text (not serialized).</summary>
+        /// <summary>An image drawn at the top of the cell, above its text or at its left (not serialized).</summary>
         public Image Image { get; set; }
+
+        /// <summary>Whether the image sits at the left of the text, the text beside it (not serialized).</summary>
+        public bool ImageLeft { get; set; }
+
+        /// <summary>The font of the text, or null for the table's style, and whether its lines wrap at the cell's width (not serialized).</summary>
+        public Font Font { get; set; }
+        public bool WordWrap { get; set; } = true;
+
+        /// <summary>Where the text sits across the cell: its left off the cell's and its width, in points; a width of 0 goes on to the cell's right edge (not serialized).</summary>
+        public double TextLeft { get; set; }
+        public double TextWidth { get; set; }
 
         /// <summary>Where the text lines sit across the cell: near, centered or far (not serialized).</summary>
         public StringAlignment Alignment { get; set; }
@@ -507,7 +518,7 @@ namespace C1.FenleVel
     }
 
     /// <summary>
-    /// A grid of text cells (each may hold an image above its text) in equal-width columns. Rows
+    /// A grid of text cells (each may hold an image above or left of its text) in equal-width columns. Rows
     /// are kept whole and flow across pages; the rows of the page-header group are repeated at the
     /// top of every page the table continues on, and a group that must not split starts a new page
     /// when it does not fit.
@@ -566,6 +577,13 @@ namespace C1.FenleVel
             return Math.Max(1, Math.Min(cell == null ? 1 : cell.SpanCols, _colWidths.Length - col));
         }
 
+        /// <summary>The width a cell's text lines wrap at in <paramref name="width"/> (the cell's columns): its text's, less the padding and an image at its left (none when it does not wrap).</summary>
+        double TextWidth(TableCell cell, double width)
+        {
+            return cell != null && !cell.WordWrap ? double.MaxValue : (cell != null && cell.TextWidth > 0 ? cell.TextWidth : width - (cell == null ? 0 : cell.TextLeft)) - 2 * CellPadding
+                - (cell != null && cell.Image != null && cell.ImageLeft ? PageCell.ImageSize(cell.Image).Width : 0);
+        }
+
         /// <summary>The width of <paramref name="count"/> columns from <paramref name="col"/>.</summary>
         double ColumnsWidth(int col, int count)
         {
@@ -597,9 +615,10 @@ namespace C1.FenleVel
                 for (int c = 0; c < _cols.Count; c += Span(r, c))
                 {
                     TableCell cell = FindCell(r, c);
-                    Font font = ctx.GetFont(GetCellStyle(r, c).Font);
-                    int lines = cell == null ? 1 : cell.Image != null && cell.Text.Length == 0 ? 0 : ctx.Wrap(ctx.ExpandTags(cell.Text), font, ColumnsWidth(c, Span(r, c)) - 2 * CellPadding).Count;
-                    h = Math.Max(h, lines * font.GetHeight(ctx.Graphics) + (cell?.Image == null ? 0 : PageCell.ImageSize(cell.Image).Height));
+                    Font font = ctx.GetFont(cell?.Font ?? GetCellStyle(r, c).Font);
+                    int lines = cell == null ? 1 : cell.Image != null && cell.Text.Length == 0 ? 0 : ctx.Wrap(ctx.ExpandTags(cell.Text), font, TextWidth(cell, ColumnsWidth(c, Span(r, c)))).Count;
+                    double text = lines * font.GetHeight(ctx.Graphics), image = cell?.Image == null ? 0 : PageCell.ImageSize(cell.Image).Height;
+                    h = Math.Max(h, cell != null && cell.ImageLeft ? Math.Max(text, image) : text + image);
                 }
                 heights[r] = h + 2 * CellPadding;
             }
@@ -655,11 +674,12 @@ namespace C1.FenleVel
                     continue;
                 Style style = GetCellStyle(row, c);
                 TableCell cell = FindCell(row, c);
-                Font font = ctx.GetFont(style.Font);
+                Font font = ctx.GetFont(cell?.Font ?? style.Font);
                 double colWidth = ColumnsWidth(from, to - from);
                 RectangleF rc = new RectangleF((float)(x + ColumnsWidth(first, from - first)), (float)ctx.Y, (float)colWidth, (float)height);
-                ctx.Page.Items.Add(new PageCell(ctx.Wrap(cell == null ? string.Empty : ctx.ExpandTags(cell.Text), font, colWidth - 2 * CellPadding),
-                    font, font.GetHeight(ctx.Graphics), style.TextColor, style.BackColor, rc, (float)CellPadding) { Image = cell?.Image, Alignment = cell?.Alignment ?? StringAlignment.Near });
+                ctx.Page.Items.Add(new PageCell(ctx.Wrap(cell == null ? string.Empty : ctx.ExpandTags(cell.Text), font, TextWidth(cell, colWidth)),
+                    font, font.GetHeight(ctx.Graphics), style.TextColor, style.BackColor, rc, (float)CellPadding) { Image = cell?.Image, Alignment = cell?.Alignment ?? StringAlignment.Near,
+                    ImageLeft = cell != null && cell.ImageLeft, TextLeft = cell == null ? 0 : (float)cell.TextLeft, TextWidth = cell == null ? 0 : (float)cell.TextWidth });
             }
             if (own)
             {

@@ -1,8 +1,9 @@
 // Stand-in for the C1.FenleVelClient print-document object model (the maker's print engine, outside
 // the parts): the members part 021's grid print renderer calls. It holds the document the renderer
 // builds (body tables, cells, texts, images, styles, page settings) and hands its tables on as cell
-// texts, images, text alignments, column spans and column widths (021 lays them out into pages with part
-// 006's print document); it is no layout engine.
+// texts, images (at the left of the text or above it), text alignments and places, fonts, wrapping, column spans
+// and column widths, and its paper and margins (021 lays them out into pages with part 006's print
+// document); it is no layout engine.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -120,6 +121,8 @@ namespace C1.FenleVelClient
 
         private object Get(string key) => values.ContainsKey(key) ? values[key] : Parent?.Get(key);
         private void Set(string key, object value) => values[key] = value;
+        /// <summary>The value this style sets itself, or null.</summary>
+        internal object Own(string key) => values[key];
 
         public Color BackColor { get => (Color)(Get("BackColor") ?? Color.Empty); set => Set("BackColor", value); }
         public Color TextColor { get => (Color)(Get("TextColor") ?? Color.Black); set => Set("TextColor", value); }
@@ -176,6 +179,12 @@ namespace C1.FenleVelClient
         /// <summary>How the object's text is aligned across it when printed as a plain page.</summary>
         internal virtual StringAlignment PlainAlign => Style.TextAlignHorz == AlignHorzEnum.Right ? StringAlignment.Far
             : Style.TextAlignHorz == AlignHorzEnum.Center ? StringAlignment.Center : StringAlignment.Near;
+        /// <summary>Whether the object shows its image at the left of its text rather than above it.</summary>
+        internal virtual bool PlainImageLeft(C1PrintDocument document) => false;
+        /// <summary>The left and the width of the object's text in points where given in units (0: none given).</summary>
+        internal virtual double[] PlainPlace => new[] { by.Points(0), ca.Points(0) };
+        /// <summary>The styles the object's text takes its font and wrapping from, nearest first.</summary>
+        internal virtual IEnumerable<Style> PlainStyles => new[] { Style };
     }
 
     public class RenderObjectCollection : List<RenderObject>
@@ -213,6 +222,16 @@ namespace C1.FenleVelClient
 
         internal override Image PlainImage(C1PrintDocument document) => br.Select(o => o.PlainImage(document)).FirstOrDefault(i => i != null);
         internal override StringAlignment PlainAlign => br.Find(o => o.PlainText.Length > 0)?.PlainAlign ?? StringAlignment.Near;
+        internal override double[] PlainPlace => br.Find(o => o.PlainText.Length > 0)?.PlainPlace ?? base.PlainPlace;
+        internal override IEnumerable<Style> PlainStyles => (br.Find(o => o.PlainText.Length > 0)?.PlainStyles ?? new Style[0]).Concat(base.PlainStyles);
+
+        /// <summary>The image is at the left of the text when the children go left to right, image first, or the text is placed at the right of the next child, the image.</summary>
+        internal override bool PlainImageLeft(C1PrintDocument document)
+        {
+            int image = br.FindIndex(o => o.PlainImage(document) != null), text = br.FindIndex(o => o.PlainText.Length > 0);
+            return image >= 0 && text >= 0 && (image == text ? br[text].PlainImageLeft(document)
+                : bs == StackingRulesEnum.BlockLeftToRight ? image < text : image == text + 1 && br[text].by.Expression == "next.right");
+        }
     }
 
     public class RenderText : RenderObject
@@ -433,7 +452,18 @@ namespace C1.FenleVelClient
         {
             Landscape = settings.Landscape;
             PaperKind = settings.PaperSize.Kind;
+            Width = new Unit(settings.PaperSize.Width, UnitTypeEnum.InHs);
+            Height = new Unit(settings.PaperSize.Height, UnitTypeEnum.InHs);
+            LeftMargin = new Unit(settings.Margins.Left, UnitTypeEnum.InHs);
+            TopMargin = new Unit(settings.Margins.Top, UnitTypeEnum.InHs);
+            RightMargin = new Unit(settings.Margins.Right, UnitTypeEnum.InHs);
+            BottomMargin = new Unit(settings.Margins.Bottom, UnitTypeEnum.InHs);
         }
+
+        /// <summary>The paper (portrait) and the margins, in hundredths of an inch.</summary>
+        public PaperSize PaperSize => new PaperSize(PaperKind.ToString(), Hundredths(Width), Hundredths(Height));
+        public Margins Margins => new Margins(Hundredths(LeftMargin), Hundredths(RightMargin), Hundredths(TopMargin), Hundredths(BottomMargin));
+        private static int Hundredths(Unit u) => (int)Math.Round(u.Points(0) * 100 / 72);
 
         public static bool IsPaperKindKnown(PaperKind kind) => kind != PaperKind.Custom && Enum.IsDefined(typeof(PaperKind), kind);
     }
@@ -490,6 +520,25 @@ namespace C1.FenleVelClient
 
         /// <summary>The text alignments of the cells of Tables().</summary>
         public IEnumerable<StringAlignment[][]> Alignments() => Tables(o => o.PlainAlign, StringAlignment.Near);
+
+        /// <summary>Whether the image of each cell of Tables() sits at the left of its text (else above it).</summary>
+        public IEnumerable<bool[][]> ImagesLeft() => Tables(o => o.PlainImageLeft(this), false);
+
+        /// <summary>The left and the width in points of the text of each cell of Tables() where its object gives them (0: none given).</summary>
+        public IEnumerable<double[][][]> Places() => Tables(o => o.PlainPlace, new double[2]);
+
+        /// <summary>The font of each cell of Tables(), and whether its text wraps.</summary>
+        public IEnumerable<Font[][]> Fonts() => Styled("Font", Style.Font);
+        public IEnumerable<bool[][]> Wraps() => Styled("WordWrap", Style.WordWrap);
+
+        /// <summary>A style value of each cell of Tables(): the first set by its text object (and the areas holding it), its cell, column, row, table, else <paramref name="value"/>.</summary>
+        private IEnumerable<T[][]> Styled<T>(string key, T value)
+        {
+            T First(IEnumerable<Style> styles) => (T)(styles.Select(s => s?.Own(key)).FirstOrDefault(v => v != null) ?? value);
+            return Printed.Select(o => !(o is RenderTable t) ? new[] { new[] { First(o.PlainStyles) } }
+                : Enumerable.Range(0, t.Rows.Count).Select(r => Enumerable.Range(0, t.Cols.Count).Select(c => First((t.Cells.Find(r, c)?.RenderObject?.PlainStyles ?? new Style[0])
+                    .Concat(new[] { t.Cells.Find(r, c)?.Style, t.Cols[c].Style, t.Rows[r].Style, t.Style }))).ToArray()).ToArray());
+        }
 
         /// <summary>The number of columns each cell of Tables() spans.</summary>
         public IEnumerable<int[][]> Spans() => Printed.Select(o => !(o is RenderTable t) ? new[] { new[] { 1 } }

@@ -109,12 +109,22 @@ namespace C1.Win.TrueDBGrid
             IEnumerator<StringAlignment[][]> aligns = document.Alignments().GetEnumerator();
             IEnumerator<int[][]> spans = document.Spans().GetEnumerator();
             IEnumerator<double[]> widths = document.Widths().GetEnumerator();
+            IEnumerator<Font[][]> fonts = document.Fonts().GetEnumerator();
+            IEnumerator<bool[][]> wraps = document.Wraps().GetEnumerator();
+            IEnumerator<bool[][]> lefts = document.ImagesLeft().GetEnumerator();
+            IEnumerator<double[][][]> places = document.Places().GetEnumerator();
+            C1.FenleVelClient.C1PageSettings paper = document.dw.PageSettings;
+            pages.PageLayout.PageSettings.AssignFrom(paper.PaperSize, paper.Margins, paper.Landscape);
             foreach (string[][] table in document.Tables())
             {
                 images.MoveNext();
                 aligns.MoveNext();
                 spans.MoveNext();
                 widths.MoveNext();
+                fonts.MoveNext();
+                wraps.MoveNext();
+                lefts.MoveNext();
+                places.MoveNext();
                 C1.FenleVel.RenderTable t = new C1.FenleVel.RenderTable();
                 t.Cols.Widths.AddRange(widths.Current);
                 for (int r = 0; r < table.Length; r++)
@@ -124,6 +134,11 @@ namespace C1.Win.TrueDBGrid
                         t.Cells[r, c].Image = images.Current[r][c];
                         t.Cells[r, c].Alignment = aligns.Current[r][c];
                         t.Cells[r, c].SpanCols = spans.Current[r][c];
+                        t.Cells[r, c].Font = fonts.Current[r][c];
+                        t.Cells[r, c].WordWrap = wraps.Current[r][c];
+                        t.Cells[r, c].ImageLeft = lefts.Current[r][c];
+                        t.Cells[r, c].TextLeft = places.Current[r][c][0];
+                        t.Cells[r, c].TextWidth = places.Current[r][c][1];
                     }
                 pages.Body.Children.Add(t);
             }
