@@ -518,7 +518,7 @@ namespace C1.FenleVel
     }
 
     /// <summary>
-    /// A grid of text cells (each may hold an image above or left of its text) in equal-width columns. Rows
+    /// A grid of text cells (each may hold an image above or left of its text) in columns of their given widths (the others share what is left). Rows
     /// are kept whole and flow across pages; the rows of the page-header group are repeated at the
     /// top of every page the table continues on, and a group that must not split starts a new page
     /// when it does not fit.
