@@ -30,9 +30,14 @@ namespace C1.Win.Input
     /// <summary>Colours of one state of an editor part.</summary>
     public class StateColors
     {
-        public Color BackColor { get; set; }
-        public Color BorderColor { get; set; }
-        public Color ForeColor { get; set; }
+        Color _back, _border, _fore;
+
+        /// <summary>Raised when a colour is set (a text box shows its styles again).</summary>
+        internal event EventHandler Changed;
+
+        public Color BackColor { get => _back; set { _back = value; Changed?.Invoke(this, EventArgs.Empty); } }
+        public Color BorderColor { get => _border; set { _border = value; Changed?.Invoke(this, EventArgs.Empty); } }
+        public Color ForeColor { get => _fore; set { _fore = value; Changed?.Invoke(this, EventArgs.Empty); } }
     }
 
     public class EditorButtonColors
@@ -87,6 +92,8 @@ namespace C1.Win.Input
         public C1TextBox()
         {
             BorderStyle = BorderStyle.FixedSingle;
+            // a changed colour shows at once: the invalidated box shows its styles
+            foreach (var s in new[] { Styles.Default, Styles.Hot, Styles.Focused, Styles.Disabled }) s.Changed += (o, e) => Invalidate();
         }
 
         public event EventHandler ValueChanged;
