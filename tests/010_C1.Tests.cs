@@ -229,15 +229,20 @@ namespace Part010
             grid.Drag(Inside(grid, 0, 2), drop);
             Assert.Equal(new[] { "Name", "City", "Country" }, host.Bands["Address"].Children.Select(b => b.Name));
 
-            // Name, now nested, dragged out left of all bands: first of the top bands again
-            drop = new Point(5, 25);
+            // City onto LastName's right half, its own edge under the nested Name: into Name
+            drop = Inside(grid, 2, 2, -6);
+            grid.Drag(Inside(grid, 1, 3), drop);
+            Assert.Equal(new[] { "FirstName", "LastName", "City" }, host.Bands["Address"].Children["Name"].Children.Select(b => b.Name));
+
+            // Name, nested, dragged out past the grid's left border: first of the top bands again
+            drop = new Point(-5, 25);
             grid.Drag(Inside(grid, 1, 1), drop);
             Assert.Equal(new[] { "Name", "Address" }, host.Bands.Select(b => b.Name));
 
-            // City onto LastName's right half, its own edge across the band boundary: into Name
-            drop = Inside(grid, 1, 2, -6);
+            // City onto Country's left half, its own edge across the band boundary: into Address
+            drop = Inside(grid, 1, 4);
             grid.Drag(Inside(grid, 1, 3), drop);
-            Assert.Equal(new[] { "FirstName", "LastName", "City" }, host.Bands["Name"].Children.Select(b => b.Name));
+            Assert.Equal(new[] { "Country", "City" }, host.Bands["Address"].Children.Select(b => b.Name));
         }
 
         [Fact]

@@ -187,7 +187,7 @@ internal class ColumnDragHandler : IDragBandHandler
                 dstBands = _extender.Bands;
                 // Moving bands to the top level puts the band first when the drop lands left of
                 // the bands, otherwise last.
-                toPos = hit.Column >= 0 && hit.Column < _extender.Layout.OffsetColumn ? 0 : _extender.Bands.Count;
+                toPos = hit.Point.X < flexGrid.GetCellRect(0, _extender.Layout.OffsetColumn - 1).Right ? 0 : _extender.Bands.Count;
             }
             else if (fromBand.Children.Count == 0)
             {

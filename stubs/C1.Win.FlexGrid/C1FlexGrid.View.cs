@@ -436,7 +436,7 @@ namespace C1.Win.FlexGrid
                     if (mr.r1 == mr.r2 && mr.c1 == mr.c2)
                         PaintCellAt(g, i, j, new Rectangle(x, y, w, row.HeightDisplay));
                     else if (drawn.Add(((long)mr.r1 << 32) | (uint)mr.c1))
-                        PaintCellAt(g, mr.r1, mr.c1, GetCellRect(i, j));
+                        PaintCellAt(g, FindIndex(_rowTop, mr.r1, mr.r2 + 1, _rowTop[mr.r1]), mr.c1, GetCellRect(i, j));
                 }
             }
         }
@@ -679,7 +679,8 @@ namespace C1.Win.FlexGrid
 
         /// <summary>Index the dragged column takes when dropped at x: before the scrollable column under x, after it over
         /// its right half (first or last when x is outside them); its own index over the merged header block it was pressed in.
-        /// Sets _dragOwn for a drop over that block, or on its own edge by a column under the same header cells above it.</summary>
+        /// Sets _dragOwn for a drop over that block, or on its own edge by a column whose own header cell starts in the block's
+        /// top row under the same header cells above it.</summary>
         int DropPosition(int x)
         {
             int col = x < _fixedWidth ? -1 : ColAt(x);
@@ -688,7 +689,7 @@ namespace C1.Win.FlexGrid
                 return _down.Column;
             int before = col < 0 ? (x < _fixedWidth ? _cols.Fixed : _cols.Count) : 2 * (x - ColX(col)) < _colLeft[col + 1] - _colLeft[col] ? col : col + 1;
             before = before > _down.Column ? before - 1 : before;
-            _dragOwn = before == _down.Column && col >= 0;
+            _dragOwn = before == _down.Column && col >= 0 && MergedRange(_rows.Fixed - 1, col).r1 == block.r1;
             for (int r = 0; _dragOwn && r < block.r1; r++)
                 _dragOwn = MergedRange(r, col).c1 == MergedRange(r, _down.Column).c1;
             return before;
