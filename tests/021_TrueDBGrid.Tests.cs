@@ -293,7 +293,8 @@ public class TrueDBGridTests : IDisposable
         }
     }
 
-    // Job 5: the print renderer builds a document of the grid's rows (owner-drawn cells record metafiles).
+    // Job 5: the print renderer builds a document of the grid's rows (owner-drawn cells record metafiles); its page
+    // header and footer go to the pages in their parts, page tags in the pages' brackets.
     [Fact]
     public void PrintDocumentHoldsTheGridRows()
     {
@@ -304,13 +305,21 @@ public class TrueDBGridTests : IDisposable
         Assert.Contains(lines, l => l.Contains("Customer"));
         Assert.Contains(lines, l => l.Contains("Alfreds"));
         Assert.NotEmpty(grid.PrintInfo.CreatePages(null).Pages);
-        // Check box cells print their check box images (column 4 is Status).
+        grid.PrintInfo.PageHeader = @"Orders\t\tPage \p of \P";
+        grid.PrintInfo.PageFooter = @"\tSigned";
+        C1.FenleVel.C1PrintDocument pages = grid.PrintInfo.CreatePages(null);
+        C1.FenleVel.TableCell header = ((C1.FenleVel.RenderTable)pages.PageLayout.PageHeader).Cells[0, 0], footer = ((C1.FenleVel.RenderTable)pages.PageLayout.PageFooter).Cells[0, 0];
+        string Tag(string name) => pages.TagOpenParen + name + pages.TagCloseParen;
+        Assert.Equal(("Orders", "Page " + Tag("PageNo") + " of " + Tag("PageCount"), StringAlignment.Far), (header.Text, header.Texts[0].Text, header.Texts[0].Alignment));
+        Assert.Equal(("Signed", StringAlignment.Center), (footer.Text, footer.Alignment));
+        // Check box cells print their check box images where the column's alignment puts them (column 4 is Status, a number: far).
         grid.Columns["Status"].ValueItems.Presentation = PresentationEnum.CheckBox;
         Assert.Contains(grid.PrintInfo.CreatePages(null).Body.Children.OfType<C1.FenleVel.RenderTable>(),
-            t => Enumerable.Range(0, t.Rows.Count).Any(r => t.Cells[r, 4].Image != null));
+            t => Enumerable.Range(0, t.Rows.Count).Any(r => t.Cells[r, 4].Image != null && t.Cells[r, 4].ImageAlignHorz == StringAlignment.Far));
     }
 
-    // The hierarchical view prints its child rows, the group-by view its group rows, but not those of a collapsed group.
+    // The hierarchical view prints its child rows, the group-by view its group rows, but not those of a collapsed group;
+    // a second grouped column's marker prints at its own place, right of and below the first, and its group rows indented.
     [Fact]
     public void PrintDocumentHoldsChildRowsAndGroupRows()
     {
@@ -325,6 +334,12 @@ public class TrueDBGridTests : IDisposable
         V.CollapseGroupRow(6); // status 2: Bolido, Centro
         Assert.DoesNotContain(grid.PrintInfo.CreateDocument(null).Lines(), l => l.Contains("Centro"));
         Assert.Contains(grid.PrintInfo.CreateDocument(null).Lines(), l => l.Contains("Cactus"));
+        grid.SetGrouped(grid.Columns["Customer"], true);
+        C1.FenleVel.RenderTable table = grid.PrintInfo.CreatePages(null).Body.Children.OfType<C1.FenleVel.RenderTable>().First();
+        C1.FenleVel.TableCell First(string text) => Enumerable.Range(0, table.Rows.Count).Select(r => table.Cells[r, 0]).First(c => c.Text.StartsWith(text));
+        var marker = First("Status").Texts.Single();
+        Assert.True(marker.Text == "Customer" && marker.Left > First("Status").TextLeft && marker.Top > First("Status").TextTop);
+        Assert.True(First("Customer:").TextLeft > First("Status:").TextLeft);
     }
 
     // A printed order shows the glyph the screen draws for it (an open band the collapse glyph, a closed one the expand

@@ -1,5 +1,6 @@
 // Stand-in for the print-document engine (C1.FenleVel): the document. Its body of render objects
-// is laid out into pages (text wrapped with System.Drawing, tables cut by rows), and a page is
+// is laid out into pages (text wrapped with System.Drawing, tables cut by rows; a page header and
+// footer on every page), and a page is
 // drawn into a metafile (carrying its links as metafile comments) or an image. Also page settings,
 // document info, tags and the document's events. Compiled into C1.PrintDocument.8 (see README).
 using System;
@@ -109,6 +110,10 @@ namespace C1.FenleVel
         }
 
         public DocumentInfo DocumentInfo { get { return _documentInfo; } }
+
+        /// <summary>The brackets of a tag name in the document's texts (not serialized).</summary>
+        public string TagOpenParen { get; set; } = "[";
+        public string TagCloseParen { get; set; } = "]";
 
         public OutlineNodeCollection Outlines { get { return _outlines; } }
 
@@ -323,6 +328,19 @@ namespace C1.FenleVel
                 ps.TopMargin.ConvertUnit(UnitTypeEnum.Point, CreationDpi), 0, 0);
             body.Width = Math.Max(36, width - body.X - ps.RightMargin.ConvertUnit(UnitTypeEnum.Point, CreationDpi));
             body.Height = Math.Max(36, height - body.Y - ps.BottomMargin.ConvertUnit(UnitTypeEnum.Point, CreationDpi));
+            // The page header and footer take their heights off the body of every page.
+            RenderObject[] bars = { _pageLayout.PageHeader, _pageLayout.PageFooter };
+            double[] heights = new double[2];
+            for (int i = 0; i < 2; i++)
+                if (bars[i] != null)
+                {
+                    bars[i].ClearLayout(this);
+                    LayoutContext measure = new LayoutContext(this, new C1Page(this, 0, width, height, body), 0);
+                    bars[i].Layout(measure, 0, body.Width);
+                    heights[i] = measure.Y;
+                }
+            body.Y += heights[0];
+            body.Height = Math.Max(36, body.Height - heights[0] - heights[1]);
 
             _body.ClearLayout(this);
             LayoutContext ctx = new LayoutContext(this, width, height, body);
@@ -337,6 +355,11 @@ namespace C1.FenleVel
                 completed = false;
             }
             ctx.Finish();
+            // Laid out once the pages are counted, they show each page's number and count.
+            foreach (C1Page page in _pageList)
+                for (int i = 0; i < 2; i++)
+                    if (bars[i] != null)
+                        bars[i].Layout(new LayoutContext(this, page, i == 0 ? -heights[0] : body.Height), 0, body.Width);
             MakeFragments(_body, null);
             OnLongOperation(1, false);
             return completed;
@@ -862,7 +885,7 @@ namespace C1.FenleVel
         }
     }
 
-    /// <summary>A table cell or a button: a framed box with lines of text.</summary>
+    /// <summary>A table cell or a button: a box (framed unless Framed is off) with lines of text.</summary>
     internal class PageCell : PageItem
     {
         readonly IList<string> _lines;
@@ -886,8 +909,15 @@ namespace C1.FenleVel
         public Image Image;
         public bool ImageLeft;
 
-        /// <summary>Where the text lines sit across the cell: their left off its left and their width (0: on to its right edge).</summary>
-        public float TextLeft, TextWidth;
+        /// <summary>Where the text lines sit across the cell: their left off its left (an image at their left there) and their width (0: on to its right edge), and how far below its top (or the image above them).</summary>
+        public float TextLeft, TextWidth, TextTop;
+
+        /// <summary>Where an image not at the left of the text sits across the cell, and down it when the cell shows no text.</summary>
+        public StringAlignment ImageAlignHorz, ImageAlignVert;
+
+        /// <summary>Further texts, each one line at its own place (as in TableCell.Texts), and whether the cell is framed.</summary>
+        public List<(string Text, double Left, double Width, double Top, StringAlignment Alignment, Font Font)> Texts = new List<(string, double, double, double, StringAlignment, Font)>();
+        public bool Framed = true;
 
         /// <summary>Where the text lines sit across the cell (near, centered or far); they are cut at its edges.</summary>
         public StringAlignment Alignment;
@@ -901,20 +931,31 @@ namespace C1.FenleVel
             if (!_back.IsEmpty)
                 using (Brush b = new SolidBrush(_back))
                     g.FillRectangle(b, _bounds);
-            using (Pen p = new Pen(Color.Gray, 0.5f))
-                g.DrawRectangle(p, _bounds.X, _bounds.Y, _bounds.Width, _bounds.Height);
+            if (Framed)
+                using (Pen p = new Pen(Color.Gray, 0.5f))
+                    g.DrawRectangle(p, _bounds.X, _bounds.Y, _bounds.Width, _bounds.Height);
             SizeF image = Image == null ? SizeF.Empty : ImageSize(Image);
+            // An alignment's room share: none near, half centered, all far.
             if (Image != null)
-                g.DrawImage(Image, _bounds.X + _padding, _bounds.Y + _padding, image.Width, image.Height);
-            float left = TextLeft + (ImageLeft ? image.Width : 0), top = ImageLeft ? 0 : image.Height;
+                g.DrawImage(Image, _bounds.X + _padding + (ImageLeft ? TextLeft : (int)ImageAlignHorz * (_bounds.Width - 2 * _padding - image.Width) / 2),
+                    _bounds.Y + _padding + (ImageLeft || string.Concat(_lines).Length > 0 ? 0 : (int)ImageAlignVert * (_bounds.Height - 2 * _padding - image.Height) / 2), image.Width, image.Height);
+            float left = TextLeft + (ImageLeft ? image.Width : 0), top = TextTop + (ImageLeft ? 0 : image.Height);
             float width = (TextWidth > 0 ? TextWidth : _bounds.Width - TextLeft) - (ImageLeft ? image.Width : 0);
             System.Drawing.Drawing2D.GraphicsState state = g.Save();
             g.IntersectClip(_bounds);
             using (Brush b = new SolidBrush(_color))
             using (StringFormat format = new StringFormat(StringFormat.GenericTypographic) { Alignment = Alignment, FormatFlags = StringFormatFlags.NoWrap | StringFormatFlags.NoClip })
+            {
                 for (int i = 0; i < _lines.Count; i++)
                     g.DrawString(_lines[i], _font, b, new RectangleF(_bounds.X + _padding + left, _bounds.Y + _padding + top + i * _lineHeight,
                         width - 2 * _padding, _lineHeight), format);
+                foreach (var t in Texts)
+                {
+                    format.Alignment = t.Alignment;
+                    g.DrawString(t.Text, t.Font, b, new RectangleF(_bounds.X + _padding + (float)t.Left, _bounds.Y + _padding + (float)t.Top,
+                        (float)(t.Width > 0 ? t.Width : _bounds.Width - t.Left) - 2 * _padding, _bounds.Height), format);
+                }
+            }
             g.Restore(state);
         }
     }
@@ -927,6 +968,7 @@ namespace C1.FenleVel
         readonly RectangleD _body;
         readonly List<RenderObject> _open = new List<RenderObject>();
         readonly List<double> _openTop = new List<double>();
+        readonly bool _pageTags;
 
         public LayoutContext(C1PrintDocument doc, double width, double height, RectangleD body)
         {
@@ -934,6 +976,14 @@ namespace C1.FenleVel
             _width = width;
             _height = height;
             _body = body;
+        }
+
+        /// <summary>Lays out on <paramref name="page"/> from <paramref name="y"/> on, without page breaks, with its page tags: a page header or footer.</summary>
+        public LayoutContext(C1PrintDocument doc, C1Page page, double y) : this(doc, 0, 0, new RectangleD(0, 0, 0, double.MaxValue))
+        {
+            Page = page;
+            Y = y;
+            _pageTags = true;
         }
 
         public Graphics Graphics { get { return _doc.CreationGraphics; } }
@@ -1012,13 +1062,16 @@ namespace C1.FenleVel
             return f;
         }
 
-        /// <summary>Replaces "[name]" with the value of the document's tag of that name.</summary>
+        /// <summary>Replaces "[name]" (in the document's tag brackets) with the value of the document's tag of that name, and in a page header or footer the page tags "[PageNo]" and "[PageCount]" with the page's number and count.</summary>
         public string ExpandTags(string text)
         {
-            if (text.IndexOf('[') < 0)
+            string open = _doc.TagOpenParen, close = _doc.TagCloseParen;
+            if (text.IndexOf(open, StringComparison.Ordinal) < 0)
                 return text;
             foreach (Tag t in _doc.Tags)
-                text = text.Replace("[" + t.Name + "]", Convert.ToString(t.Value, System.Globalization.CultureInfo.CurrentCulture));
+                text = text.Replace(open + t.Name + close, Convert.ToString(t.Value, System.Globalization.CultureInfo.CurrentCulture));
+            if (_pageTags)
+                text = text.Replace(open + "PageNo" + close, Page.PageNo.ToString()).Replace(open + "PageCount" + close, Page.DocumentPageCount.ToString());
             return text;
         }
 
@@ -1053,6 +1106,10 @@ namespace C1.FenleVel
     public class PageLayout
     {
         [XmlElement("PageSettings"), C1TypeSerialization(C1TypeSerializationEnum.Content)] C1PageSettings _pageSettings = new C1PageSettings();
+
+        /// <summary>What is laid out at the top and at the bottom of every page, in the body's width (not serialized).</summary>
+        public RenderObject PageHeader { get; set; }
+        public RenderObject PageFooter { get; set; }
 
         public C1PageSettings PageSettings
         {

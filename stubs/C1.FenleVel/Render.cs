@@ -479,9 +479,19 @@ namespace C1.FenleVel
         public Font Font { get; set; }
         public bool WordWrap { get; set; } = true;
 
-        /// <summary>Where the text sits across the cell: its left off the cell's and its width, in points; a width of 0 goes on to the cell's right edge (not serialized).</summary>
+        /// <summary>Where the text sits across the cell: its left off the cell's and its width, in points; a width of 0 goes on to the cell's right edge; an image at the left of the text sits at that left (not serialized).</summary>
         public double TextLeft { get; set; }
         public double TextWidth { get; set; }
+
+        /// <summary>How far the text sits below the cell's top (or its image above it), in points (not serialized).</summary>
+        public double TextTop { get; set; }
+
+        /// <summary>Where an image not at the left of the text sits across the cell, and down it when the cell shows no text: near, centered or far (not serialized).</summary>
+        public StringAlignment ImageAlignHorz { get; set; }
+        public StringAlignment ImageAlignVert { get; set; }
+
+        /// <summary>Further texts of the cell, each one line at its own left, width (0: on to the cell's right edge) and top in points, with its own alignment and font (null: the cell's) (not serialized).</summary>
+        public List<(string Text, double Left, double Width, double Top, StringAlignment Alignment, Font Font)> Texts { get; } = new List<(string, double, double, double, StringAlignment, Font)>();
 
         /// <summary>Where the text lines sit across the cell: near, centered or far (not serialized).</summary>
         public StringAlignment Alignment { get; set; }
@@ -518,7 +528,7 @@ namespace C1.FenleVel
     }
 
     /// <summary>
-    /// A grid of text cells (each may hold an image above or left of its text) in columns of their given widths (the others share what is left). Rows
+    /// A grid of text cells (each may hold an image above or left of its text, and further texts at their own places), framed unless GridLines is off, in columns of their given widths (the others share what is left). Rows
     /// are kept whole and flow across pages; the rows of the page-header group are repeated at the
     /// top of every page the table continues on, and a group that must not split starts a new page
     /// when it does not fit.
@@ -545,6 +555,9 @@ namespace C1.FenleVel
         public TableVectorGroupCollection RowGroups { get { return _rowGroups; } }
         public TableVectorGroupCollection ColGroups { get { return _colGroups; } }
         public TableCellCollection Cells { get { return new TableCellCollection(this); } }
+
+        /// <summary>Whether the cells are framed (not serialized).</summary>
+        public bool GridLines { get; set; } = true;
 
         internal TableCell FindCell(int row, int col)
         {
@@ -617,8 +630,11 @@ namespace C1.FenleVel
                     TableCell cell = FindCell(r, c);
                     Font font = ctx.GetFont(cell?.Font ?? GetCellStyle(r, c).Font);
                     int lines = cell == null ? 1 : cell.Image != null && cell.Text.Length == 0 ? 0 : ctx.Wrap(ctx.ExpandTags(cell.Text), font, TextWidth(cell, ColumnsWidth(c, Span(r, c)))).Count;
-                    double text = lines * font.GetHeight(ctx.Graphics), image = cell?.Image == null ? 0 : PageCell.ImageSize(cell.Image).Height;
+                    double text = (cell == null ? 0 : cell.TextTop) + lines * font.GetHeight(ctx.Graphics), image = cell?.Image == null ? 0 : PageCell.ImageSize(cell.Image).Height;
                     h = Math.Max(h, cell != null && cell.ImageLeft ? Math.Max(text, image) : text + image);
+                    if (cell != null)
+                        foreach (var t in cell.Texts)
+                            h = Math.Max(h, t.Top + (t.Font == null ? font : ctx.GetFont(t.Font)).GetHeight(ctx.Graphics));
                 }
                 heights[r] = h + 2 * CellPadding;
             }
@@ -673,13 +689,15 @@ namespace C1.FenleVel
                 if (to <= from)
                     continue;
                 Style style = GetCellStyle(row, c);
-                TableCell cell = FindCell(row, c);
-                Font font = ctx.GetFont(cell?.Font ?? style.Font);
+                TableCell cell = FindCell(row, c) ?? new TableCell();
+                Font font = ctx.GetFont(cell.Font ?? style.Font);
                 double colWidth = ColumnsWidth(from, to - from);
                 RectangleF rc = new RectangleF((float)(x + ColumnsWidth(first, from - first)), (float)ctx.Y, (float)colWidth, (float)height);
-                ctx.Page.Items.Add(new PageCell(ctx.Wrap(cell == null ? string.Empty : ctx.ExpandTags(cell.Text), font, TextWidth(cell, colWidth)),
-                    font, font.GetHeight(ctx.Graphics), style.TextColor, style.BackColor, rc, (float)CellPadding) { Image = cell?.Image, Alignment = cell?.Alignment ?? StringAlignment.Near,
-                    ImageLeft = cell != null && cell.ImageLeft, TextLeft = cell == null ? 0 : (float)cell.TextLeft, TextWidth = cell == null ? 0 : (float)cell.TextWidth });
+                ctx.Page.Items.Add(new PageCell(ctx.Wrap(ctx.ExpandTags(cell.Text), font, TextWidth(cell, colWidth)),
+                    font, font.GetHeight(ctx.Graphics), style.TextColor, style.BackColor, rc, (float)CellPadding) { Image = cell.Image, Alignment = cell.Alignment,
+                    ImageLeft = cell.ImageLeft, TextLeft = (float)cell.TextLeft, TextWidth = (float)cell.TextWidth, TextTop = (float)cell.TextTop,
+                    ImageAlignHorz = cell.ImageAlignHorz, ImageAlignVert = cell.ImageAlignVert, Framed = GridLines,
+                    Texts = cell.Texts.ConvertAll(t => (ctx.ExpandTags(t.Text), t.Left, t.Width, t.Top, t.Alignment, (t.Font == null ? font : ctx.GetFont(t.Font)))) });
             }
             if (own)
             {

@@ -1,9 +1,10 @@
 // Stand-in for the C1.FenleVelClient print-document object model (the maker's print engine, outside
 // the parts): the members part 021's grid print renderer calls. It holds the document the renderer
 // builds (body tables, cells, texts, images, styles, page settings) and hands its tables on as cell
-// texts, images (at the left of the text or above it), text alignments and places, fonts, wrapping, column spans
+// texts, images (at the left of the text or above it, placed by their alignment), text alignments and places
+// (left padding included), an area's further texts at their own places, fonts, wrapping, column spans
 // and column widths, and its paper and margins (021 lays them out into pages with part 006's print
-// document); it is no layout engine.
+// document, the page header and footer too); it is no layout engine.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -181,8 +182,14 @@ namespace C1.FenleVelClient
             : Style.TextAlignHorz == AlignHorzEnum.Center ? StringAlignment.Center : StringAlignment.Near;
         /// <summary>Whether the object shows its image at the left of its text rather than above it.</summary>
         internal virtual bool PlainImageLeft(C1PrintDocument document) => false;
-        /// <summary>The left and the width of the object's text in points where given in units (0: none given).</summary>
-        internal virtual double[] PlainPlace => new[] { by.Points(0), ca.Points(0) };
+        /// <summary>The left (after the left padding), the width and the top of the object's text in points where given in units (0: none given).</summary>
+        internal virtual double[] PlainPlace => new[] { by.Points(0) + Indent, ca.Points(0) > 0 ? ca.Points(0) - Indent : 0, bz.Points(0) };
+        /// <summary>The left padding in points.</summary>
+        internal double Indent => Style.Padding.Left.Points(0);
+        /// <summary>The objects that show the object's texts, in order.</summary>
+        internal virtual IEnumerable<RenderObject> PlainTexts => PlainText.Length > 0 ? new[] { this } : new RenderObject[0];
+        /// <summary>How the object's image is aligned in its place.</summary>
+        internal virtual ImageAlign PlainImageAlign(C1PrintDocument document) => Style.ImageAlign;
         /// <summary>The styles the object's text takes its font and wrapping from, nearest first.</summary>
         internal virtual IEnumerable<Style> PlainStyles => new[] { Style };
     }
@@ -208,21 +215,26 @@ namespace C1.FenleVelClient
         /// <summary>How the children stack.</summary>
         public StackingRulesEnum bs;
 
-        internal override string PlainText
-        {
-            get
-            {
-                List<string> parts = new List<string>();
-                foreach (RenderObject o in br)
-                    if (o.PlainText.Length > 0)
-                        parts.Add(o.PlainText);
-                return string.Join(" ", parts.ToArray());
-            }
-        }
+        /// <summary>The first text; the others are the area's further texts (PlainTexts), each at its own place.</summary>
+        internal override string PlainText => br.Find(o => o.PlainText.Length > 0)?.PlainText ?? string.Empty;
+        internal override IEnumerable<RenderObject> PlainTexts => br.SelectMany(o => o.PlainTexts);
+        internal override ImageAlign PlainImageAlign(C1PrintDocument document) => br.Find(o => o.PlainImage(document) != null)?.PlainImageAlign(document) ?? default(ImageAlign);
 
         internal override Image PlainImage(C1PrintDocument document) => br.Select(o => o.PlainImage(document)).FirstOrDefault(i => i != null);
         internal override StringAlignment PlainAlign => br.Find(o => o.PlainText.Length > 0)?.PlainAlign ?? StringAlignment.Near;
-        internal override double[] PlainPlace => br.Find(o => o.PlainText.Length > 0)?.PlainPlace ?? base.PlainPlace;
+        /// <summary>The first text's place, moved on by the area's left padding and, left to right, by that of the children before it (an indented group glyph).</summary>
+        internal override double[] PlainPlace
+        {
+            get
+            {
+                int text = br.FindIndex(o => o.PlainText.Length > 0);
+                if (text < 0)
+                    return base.PlainPlace;
+                double[] place = br[text].PlainPlace;
+                place[0] += Indent + (bs == StackingRulesEnum.BlockLeftToRight ? br.Take(text).Sum(o => o.Indent) : 0);
+                return place;
+            }
+        }
         internal override IEnumerable<Style> PlainStyles => (br.Find(o => o.PlainText.Length > 0)?.PlainStyles ?? new Style[0]).Concat(base.PlainStyles);
 
         /// <summary>The image is at the left of the text when the children go left to right, image first, or the text is placed at the right of the next child, the image.</summary>
@@ -524,8 +536,15 @@ namespace C1.FenleVelClient
         /// <summary>Whether the image of each cell of Tables() sits at the left of its text (else above it).</summary>
         public IEnumerable<bool[][]> ImagesLeft() => Tables(o => o.PlainImageLeft(this), false);
 
-        /// <summary>The left and the width in points of the text of each cell of Tables() where its object gives them (0: none given).</summary>
-        public IEnumerable<double[][][]> Places() => Tables(o => o.PlainPlace, new double[2]);
+        /// <summary>The left, the width and the top in points of the text of each cell of Tables() where its object gives them (0: none given).</summary>
+        public IEnumerable<double[][][]> Places() => Tables(o => o.PlainPlace, new double[3]);
+
+        /// <summary>How the image of each cell of Tables() is aligned.</summary>
+        public IEnumerable<ImageAlign[][]> ImageAligns() => Tables(o => o.PlainImageAlign(this), default(ImageAlign));
+
+        /// <summary>The further texts of each cell of Tables() (an area's texts after the first), each with its left, width and top in points, alignment and own font (null: the cell's).</summary>
+        public IEnumerable<(string, double, double, double, StringAlignment, Font)[][][]> Texts() => Tables(o => o.PlainTexts.Skip(1)
+            .Select(t => (t.PlainText, t.PlainPlace[0], t.PlainPlace[1], t.PlainPlace[2], t.PlainAlign, (Font)t.Style.Own("Font"))).ToArray(), new (string, double, double, double, StringAlignment, Font)[0]);
 
         /// <summary>The font of each cell of Tables(), and whether its text wraps.</summary>
         public IEnumerable<Font[][]> Fonts() => Styled("Font", Style.Font);

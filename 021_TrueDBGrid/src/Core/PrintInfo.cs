@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Printing;
+using System.Linq;
 using System.Windows.Forms;
 using C1.FenleVelClient;
 
@@ -100,11 +101,38 @@ namespace C1.Win.TrueDBGrid
             }
         }
 
-        /// <summary>The grid's printout laid out into pages by the print document of part 006.</summary>
+        /// <summary>The grid's printout laid out into pages by the print document of part 006, its page header and footer on every page.</summary>
         internal C1.FenleVel.C1PrintDocument CreatePages(C1PrintProgress dialog)
         {
             C1.FenleVel.C1PrintDocument pages = new C1.FenleVel.C1PrintDocument();
             C1PrintDocument document = CreateDocument(dialog);
+            C1.FenleVelClient.C1PageSettings paper = document.dw.PageSettings;
+            pages.PageLayout.PageSettings.AssignFrom(paper.PaperSize, paper.Margins, paper.Landscape);
+            pages.TagOpenParen = document.TagOpenParen;
+            pages.TagCloseParen = document.TagCloseParen;
+            foreach (C1.FenleVel.RenderTable t in Tables(document))
+                pages.Body.Children.Add(t);
+            pages.PageLayout.PageHeader = PageArea(document, document.dw.p);
+            pages.PageLayout.PageFooter = PageArea(document, document.dw.q);
+            pages.Generate();
+            return pages;
+        }
+
+        /// <summary>A page header or footer as a table without grid lines (null when it shows nothing), taken from the document's body in its stead.</summary>
+        private static C1.FenleVel.RenderTable PageArea(C1PrintDocument document, RenderObject area)
+        {
+            document.t();
+            if (area != null)
+                document.Body.f.c(area);
+            C1.FenleVel.RenderTable table = Tables(document).FirstOrDefault();
+            if (table != null)
+                table.GridLines = false;
+            return table;
+        }
+
+        /// <summary>The document's body objects as tables of part 006.</summary>
+        private static IEnumerable<C1.FenleVel.RenderTable> Tables(C1PrintDocument document)
+        {
             IEnumerator<Image[][]> images = document.Images().GetEnumerator();
             IEnumerator<StringAlignment[][]> aligns = document.Alignments().GetEnumerator();
             IEnumerator<int[][]> spans = document.Spans().GetEnumerator();
@@ -113,8 +141,8 @@ namespace C1.Win.TrueDBGrid
             IEnumerator<bool[][]> wraps = document.Wraps().GetEnumerator();
             IEnumerator<bool[][]> lefts = document.ImagesLeft().GetEnumerator();
             IEnumerator<double[][][]> places = document.Places().GetEnumerator();
-            C1.FenleVelClient.C1PageSettings paper = document.dw.PageSettings;
-            pages.PageLayout.PageSettings.AssignFrom(paper.PaperSize, paper.Margins, paper.Landscape);
+            IEnumerator<ImageAlign[][]> imageAligns = document.ImageAligns().GetEnumerator();
+            IEnumerator<(string, double, double, double, StringAlignment, Font)[][][]> texts = document.Texts().GetEnumerator();
             foreach (string[][] table in document.Tables())
             {
                 images.MoveNext();
@@ -125,6 +153,8 @@ namespace C1.Win.TrueDBGrid
                 wraps.MoveNext();
                 lefts.MoveNext();
                 places.MoveNext();
+                imageAligns.MoveNext();
+                texts.MoveNext();
                 C1.FenleVel.RenderTable t = new C1.FenleVel.RenderTable();
                 t.Cols.Widths.AddRange(widths.Current);
                 for (int r = 0; r < table.Length; r++)
@@ -139,11 +169,14 @@ namespace C1.Win.TrueDBGrid
                         t.Cells[r, c].ImageLeft = lefts.Current[r][c];
                         t.Cells[r, c].TextLeft = places.Current[r][c][0];
                         t.Cells[r, c].TextWidth = places.Current[r][c][1];
+                        t.Cells[r, c].TextTop = places.Current[r][c][2];
+                        // Left, center and right (top, center, bottom) in the order of near, center and far.
+                        t.Cells[r, c].ImageAlignHorz = (StringAlignment)imageAligns.Current[r][c].AlignHorz;
+                        t.Cells[r, c].ImageAlignVert = (StringAlignment)imageAligns.Current[r][c].AlignVert;
+                        t.Cells[r, c].Texts.AddRange(texts.Current[r][c]);
                     }
-                pages.Body.Children.Add(t);
+                yield return t;
             }
-            pages.Generate();
-            return pages;
         }
 
         /// <summary>Shows the pages of the grid's printout.</summary>
