@@ -292,6 +292,7 @@ namespace C1.Win.FenleVel
 
         void RefreshLayout(bool a, bool b) {
             int loc3 = StartPageIdx;
+            double? loc6 = a && zoomMode != ZoomModeEnum.TextWidth ? (GetPageByIndex(loc3)?.pageBounds.X + documentOffset.X + previewScrollOffset.X) * ZoomFactor : null;
             if (a) ArrangePages(b);
             double loc1 = ZoomFactor;
             ApplyZoomMode(); // recalculate zoom
@@ -299,18 +300,17 @@ namespace C1.Win.FenleVel
             CenterSinglePage();
             bool loc2 = !(loc1 == ZoomFactor);
             // A changed zoom rebuilds the scrollbars. Otherwise the current scroll position is
-            // applied again against the new layout. After a new layout that offset belongs to the
-            // old grid, zoom changed or not: when it makes another page current, has to be clamped
-            // or shows across less than half of what fits of the page that was current, that page
-            // is set again and scrolled to as the StartPageIdx setter does.
+            // applied again against the new layout. After a new layout, zoom changed or not, the
+            // page that was current keeps its left edge where it showed in the view (clamped),
+            // except at Text width, whose zoom puts the text's edge at the left. The vertical
+            // offset belongs to the old grid: when it makes another page current or has to be
+            // clamped, that page is scrolled to and stays current.
             UpdateScrollBars(loc2);
-            bool loc5 = !loc2 && SetScrollPosition(previewScrollOffset.X, previewScrollOffset.Y, true);
             PageSlot loc4 = GetPageByIndex(loc3);
-            if (a && loc4 != null) {
-                float loc6 = -previewScrollOffset.X - documentOffset.X, loc7 = (float)(PreviewRectangle.Width / ZoomFactor);
-                bool loc8 = Math.Min(loc6 + loc7, loc4.pageBounds.Right) - Math.Max(loc6, loc4.pageBounds.X) < Math.Min(loc7, loc4.pageBounds.Width) / 2;
-                if (TrySetStartPage(loc3) || loc5 || loc8)
-                    SetScrollPosition(-loc4.pageBounds.X - documentOffset.X + Math.Min(SidesPadding.Width, PagesPaddingCurr.Width), -loc4.pageBounds.Y - documentOffset.Y + Math.Min(SidesPadding.Height, PagesPaddingCurr.Height), true);
+            bool loc5 = (loc6 != null || !loc2) && SetScrollPosition(loc6 / ZoomFactor - loc4?.pageBounds.X - documentOffset.X ?? previewScrollOffset.X, previewScrollOffset.Y, true);
+            if (a && loc4 != null && (TrySetStartPage(loc3) || loc5)) {
+                ScrollToPage(loc4);
+                TrySetStartPage(loc3);
             }
             base.Invalidate();
         }
