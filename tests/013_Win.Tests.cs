@@ -172,6 +172,15 @@ namespace Part013
         }
 
         [Fact]
+        public void TheViewsFontReachesTheTextBoxAndStays()
+        {
+            var ed = new Editor("red");
+            ed.View.Font = new Font(FontFamily.GenericSansSerif, 14);
+            typeof(Control).GetMethod("OnGotFocus", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(ed.Box, new object[] { EventArgs.Empty });
+            Assert.Equal(14, ed.Box.Font.Size);
+        }
+
+        [Fact]
         public void TextModeEnterCompletesTheTagUnderTheCaret()
         {
             var ed = new Editor();

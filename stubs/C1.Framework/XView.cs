@@ -401,8 +401,9 @@ namespace C1.Framework
         {
             base.OnFontChanged(e);
             _element?.SetDirty();
-            // every element measures its text again with the new font
+            // every element measures its text again with the new font; hosted controls take it as when placed
             MarkDirty(_element);
+            foreach (var h in _hosts.ToArray()) h.ApplyStyle();
         }
 
         static void MarkDirty(Element e)

@@ -63,10 +63,11 @@ namespace C1.Win.Input
         public StateColors Disabled { get; } = new StateColors();
         public EditorButtonColors Button { get; } = new EditorButtonColors();
 
-        /// <summary>Shows the styles on a control in the state it is in.</summary>
+        /// <summary>Shows the styles on a control in the state it is in (a font only when one was given,
+        /// so a font set on the control stays).</summary>
         internal void Apply(Control c, bool hot)
         {
-            if (Font != null && !Equals(c.Font, Font)) c.Font = Font;
+            if (_font != null && !Equals(c.Font, _font)) c.Font = _font;
             var s = !c.Enabled ? Disabled : c.Focused ? Focused : hot ? Hot : Default;
             var back = s.BackColor.IsEmpty || s.BackColor.A < 255 ? Default.BackColor : s.BackColor;
             var fore = s.ForeColor.IsEmpty ? Default.ForeColor : s.ForeColor;
