@@ -310,8 +310,17 @@ public class TrueDBGridTests : IDisposable
         C1.FenleVel.C1PrintDocument pages = grid.PrintInfo.CreatePages(null);
         C1.FenleVel.TableCell header = ((C1.FenleVel.RenderTable)pages.PageLayout.PageHeader).Cells[0, 0], footer = ((C1.FenleVel.RenderTable)pages.PageLayout.PageFooter).Cells[0, 0];
         string Tag(string name) => pages.TagOpenParen + name + pages.TagCloseParen;
-        Assert.Equal(("Orders", "Page " + Tag("PageNo") + " of " + Tag("PageCount"), StringAlignment.Far), (header.Text, header.Texts[0].Text, header.Texts[0].Alignment));
+        Assert.Equal(("Orders", "Page " + Tag("PageNo") + " of " + Tag("PageCount"), StringAlignment.Far, StringAlignment.Center), (header.Text, header.Texts[0].Text, header.Texts[0].Alignment, header.TextAlignVert));
         Assert.Equal(("Signed", StringAlignment.Center), (footer.Text, footer.Alignment));
+        // A header part's second line takes room below its first; a header of a given height (1 inch) takes that height.
+        double BodyTop() => grid.PrintInfo.CreatePages(null).Pages[0].ResolvedPage.Body.Bounds.Y;
+        double oneLine = BodyTop();
+        grid.PrintInfo.PageHeader = "Orders\\t\\tPage \\p\nof \\P";
+        Assert.True(BodyTop() > oneLine);
+        grid.PrintInfo.PageHeaderHeight = 100;
+        double inch = BodyTop();
+        grid.PrintInfo.PageHeader = "";
+        Assert.Equal(72, inch - BodyTop(), 3);
         // Check box cells print their check box images where the column's alignment puts them (column 4 is Status, a number: far).
         grid.Columns["Status"].ValueItems.Presentation = PresentationEnum.CheckBox;
         Assert.Contains(grid.PrintInfo.CreatePages(null).Body.Children.OfType<C1.FenleVel.RenderTable>(),

@@ -915,7 +915,10 @@ namespace C1.FenleVel
         /// <summary>Where an image not at the left of the text sits across the cell, and down it when the cell shows no text.</summary>
         public StringAlignment ImageAlignHorz, ImageAlignVert;
 
-        /// <summary>Further texts, each one line at its own place (as in TableCell.Texts), and whether the cell is framed.</summary>
+        /// <summary>Where the text lines, and each further text, sit down the room below their top (as in TableCell.TextAlignVert).</summary>
+        public StringAlignment TextAlignVert;
+
+        /// <summary>Further texts, each at its own place (as in TableCell.Texts), and whether the cell is framed.</summary>
         public List<(string Text, double Left, double Width, double Top, StringAlignment Alignment, Font Font)> Texts = new List<(string, double, double, double, StringAlignment, Font)>();
         public bool Framed = true;
 
@@ -941,6 +944,7 @@ namespace C1.FenleVel
                     _bounds.Y + _padding + (ImageLeft || string.Concat(_lines).Length > 0 ? 0 : (int)ImageAlignVert * (_bounds.Height - 2 * _padding - image.Height) / 2), image.Width, image.Height);
             float left = TextLeft + (ImageLeft ? image.Width : 0), top = TextTop + (ImageLeft ? 0 : image.Height);
             float width = (TextWidth > 0 ? TextWidth : _bounds.Width - TextLeft) - (ImageLeft ? image.Width : 0);
+            top += (int)TextAlignVert * (_bounds.Height - 2 * _padding - top - _lines.Count * _lineHeight) / 2;
             System.Drawing.Drawing2D.GraphicsState state = g.Save();
             g.IntersectClip(_bounds);
             using (Brush b = new SolidBrush(_color))
@@ -952,8 +956,9 @@ namespace C1.FenleVel
                 foreach (var t in Texts)
                 {
                     format.Alignment = t.Alignment;
+                    format.LineAlignment = TextAlignVert;
                     g.DrawString(t.Text, t.Font, b, new RectangleF(_bounds.X + _padding + (float)t.Left, _bounds.Y + _padding + (float)t.Top,
-                        (float)(t.Width > 0 ? t.Width : _bounds.Width - t.Left) - 2 * _padding, _bounds.Height), format);
+                        (float)(t.Width > 0 ? t.Width : _bounds.Width - t.Left) - 2 * _padding, _bounds.Height - 2 * _padding - (float)t.Top), format);
                 }
             }
             g.Restore(state);

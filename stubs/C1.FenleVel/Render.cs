@@ -409,6 +409,9 @@ namespace C1.FenleVel
         /// <summary>The widths of the columns in points, by index; a column with none (or 0) shares what the others leave (not serialized).</summary>
         public List<double> Widths { get; } = new List<double>();
 
+        /// <summary>The heights of the rows in points, by index; a row with none (or 0) is as high as its cells need (not serialized).</summary>
+        public List<double> Heights { get; } = new List<double>();
+
         public int Count
         {
             get { return _count; }
@@ -490,7 +493,10 @@ namespace C1.FenleVel
         public StringAlignment ImageAlignHorz { get; set; }
         public StringAlignment ImageAlignVert { get; set; }
 
-        /// <summary>Further texts of the cell, each one line at its own left, width (0: on to the cell's right edge) and top in points, with its own alignment and font (null: the cell's) (not serialized).</summary>
+        /// <summary>Where the text lines, and each further text, sit down the room below their top in a cell higher than they are: near, centered or far (not serialized).</summary>
+        public StringAlignment TextAlignVert { get; set; }
+
+        /// <summary>Further texts of the cell, each at its own left, width (0: on to the cell's right edge) and top in points, its lines one under another, with its own alignment and font (null: the cell's) (not serialized).</summary>
         public List<(string Text, double Left, double Width, double Top, StringAlignment Alignment, Font Font)> Texts { get; } = new List<(string, double, double, double, StringAlignment, Font)>();
 
         /// <summary>Where the text lines sit across the cell: near, centered or far (not serialized).</summary>
@@ -634,9 +640,9 @@ namespace C1.FenleVel
                     h = Math.Max(h, cell != null && cell.ImageLeft ? Math.Max(text, image) : text + image);
                     if (cell != null)
                         foreach (var t in cell.Texts)
-                            h = Math.Max(h, t.Top + (t.Font == null ? font : ctx.GetFont(t.Font)).GetHeight(ctx.Graphics));
+                            h = Math.Max(h, t.Top + t.Text.Split('\n').Length * (t.Font == null ? font : ctx.GetFont(t.Font)).GetHeight(ctx.Graphics));
                 }
-                heights[r] = h + 2 * CellPadding;
+                heights[r] = r < _rows.Heights.Count && _rows.Heights[r] > 0 ? _rows.Heights[r] : h + 2 * CellPadding;
             }
 
             TableVectorGroup header = _rowGroups.GetPageHeader();
@@ -696,6 +702,7 @@ namespace C1.FenleVel
                 ctx.Page.Items.Add(new PageCell(ctx.Wrap(ctx.ExpandTags(cell.Text), font, TextWidth(cell, colWidth)),
                     font, font.GetHeight(ctx.Graphics), style.TextColor, style.BackColor, rc, (float)CellPadding) { Image = cell.Image, Alignment = cell.Alignment,
                     ImageLeft = cell.ImageLeft, TextLeft = (float)cell.TextLeft, TextWidth = (float)cell.TextWidth, TextTop = (float)cell.TextTop,
+                    TextAlignVert = cell.TextAlignVert,
                     ImageAlignHorz = cell.ImageAlignHorz, ImageAlignVert = cell.ImageAlignVert, Framed = GridLines,
                     Texts = cell.Texts.ConvertAll(t => (ctx.ExpandTags(t.Text), t.Left, t.Width, t.Top, t.Alignment, (t.Font == null ? font : ctx.GetFont(t.Font)))) });
             }

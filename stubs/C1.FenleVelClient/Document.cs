@@ -180,6 +180,9 @@ namespace C1.FenleVelClient
         /// <summary>How the object's text is aligned across it when printed as a plain page.</summary>
         internal virtual StringAlignment PlainAlign => Style.TextAlignHorz == AlignHorzEnum.Right ? StringAlignment.Far
             : Style.TextAlignHorz == AlignHorzEnum.Center ? StringAlignment.Center : StringAlignment.Near;
+        /// <summary>How the object's text is aligned down it when printed as a plain page.</summary>
+        internal virtual StringAlignment PlainAlignVert => Style.TextAlignVert == AlignVertEnum.Bottom ? StringAlignment.Far
+            : Style.TextAlignVert == AlignVertEnum.Center ? StringAlignment.Center : StringAlignment.Near;
         /// <summary>Whether the object shows its image at the left of its text rather than above it.</summary>
         internal virtual bool PlainImageLeft(C1PrintDocument document) => false;
         /// <summary>The left (after the left padding), the width and the top of the object's text in points where given in units (0: none given).</summary>
@@ -222,6 +225,7 @@ namespace C1.FenleVelClient
 
         internal override Image PlainImage(C1PrintDocument document) => br.Select(o => o.PlainImage(document)).FirstOrDefault(i => i != null);
         internal override StringAlignment PlainAlign => br.Find(o => o.PlainText.Length > 0)?.PlainAlign ?? StringAlignment.Near;
+        internal override StringAlignment PlainAlignVert => br.Find(o => o.PlainText.Length > 0)?.PlainAlignVert ?? StringAlignment.Near;
         /// <summary>The first text's place, moved on by the area's left padding and, left to right, by that of the children before it (an indented group glyph).</summary>
         internal override double[] PlainPlace
         {
@@ -533,6 +537,9 @@ namespace C1.FenleVelClient
         /// <summary>The text alignments of the cells of Tables().</summary>
         public IEnumerable<StringAlignment[][]> Alignments() => Tables(o => o.PlainAlign, StringAlignment.Near);
 
+        /// <summary>The text alignments down the cells of Tables().</summary>
+        public IEnumerable<StringAlignment[][]> AlignmentsVert() => Tables(o => o.PlainAlignVert, StringAlignment.Near);
+
         /// <summary>Whether the image of each cell of Tables() sits at the left of its text (else above it).</summary>
         public IEnumerable<bool[][]> ImagesLeft() => Tables(o => o.PlainImageLeft(this), false);
 
@@ -570,6 +577,9 @@ namespace C1.FenleVelClient
             double whole = (ps.Landscape ? ps.Height : ps.Width).Points(0) - ps.LeftMargin.Points(0) - ps.RightMargin.Points(0);
             return Printed.Select(o => !(o is RenderTable t) ? new double[1] : Enumerable.Range(0, t.Cols.Count).Select(c => t.Cols[c].Width.Points(whole)).ToArray());
         }
+
+        /// <summary>The height in points each object of Tables() is given (0: none given).</summary>
+        public IEnumerable<double> Heights() => Printed.Select(o => o.cb.Points(0));
 
         /// <summary>The body's objects that print: tables, and other objects that show a text or an image.</summary>
         private IEnumerable<RenderObject> Printed => body.br.Where(o => o is RenderTable || o.PlainText.Length > 0 || o.PlainImage(this) != null);

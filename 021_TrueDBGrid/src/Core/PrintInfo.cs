@@ -118,7 +118,8 @@ namespace C1.Win.TrueDBGrid
             return pages;
         }
 
-        /// <summary>A page header or footer as a table without grid lines (null when it shows nothing), taken from the document's body in its stead.</summary>
+        /// <summary>A page header or footer as a table without grid lines (null when it shows nothing), taken from the document's body in its stead:
+        /// of the area's height where it is given, its texts placed down it as they are aligned.</summary>
         private static C1.FenleVel.RenderTable PageArea(C1PrintDocument document, RenderObject area)
         {
             document.t();
@@ -126,7 +127,11 @@ namespace C1.Win.TrueDBGrid
                 document.Body.f.c(area);
             C1.FenleVel.RenderTable table = Tables(document).FirstOrDefault();
             if (table != null)
+            {
                 table.GridLines = false;
+                table.Rows.Heights.Add(document.Heights().First());
+                table.Cells[0, 0].TextAlignVert = document.AlignmentsVert().First()[0][0];
+            }
             return table;
         }
 
