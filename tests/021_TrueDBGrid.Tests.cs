@@ -294,7 +294,7 @@ public class TrueDBGridTests : IDisposable
     }
 
     // Job 5: the print renderer builds a document of the grid's rows (owner-drawn cells record metafiles); its page
-    // header and footer go to the pages in their parts, page tags in the pages' brackets.
+    // header and footer go to the pages in their parts, page tags in the pages' brackets; texts and cells keep their colours.
     [Fact]
     public void PrintDocumentHoldsTheGridRows()
     {
@@ -312,13 +312,26 @@ public class TrueDBGridTests : IDisposable
         string Tag(string name) => pages.TagOpenParen + name + pages.TagCloseParen;
         Assert.Equal(("Orders", "Page " + Tag("PageNo") + " of " + Tag("PageCount"), StringAlignment.Far), (header.Text, header.Texts[0].Text, header.Texts[0].Alignment));
         Assert.Equal(("Signed", StringAlignment.Center), (footer.Text, footer.Alignment));
+        grid.PrintInfo.UseGridColors = true;
+        grid.PrintInfo.PageHeaderStyle.ForeColor = Color.Red;
+        V.DisplayColumns["Amount"].Style.BackColor = Color.Yellow;
+        grid.PrintInfo.OwnerDrawPageFooter = true;
+        grid.OwnerDrawPageFooter += (s, e) => { e.OwnerDrawPrint.RenderDirectText(0, 0, "A", 1, grid.Font, Color.Blue); e.OwnerDrawPrint.RenderDirectText(2, 0, "B", 1, grid.Font, Color.Green); };
+        pages = grid.PrintInfo.CreatePages(null);
+        header = ((C1.FenleVel.RenderTable)pages.PageLayout.PageHeader).Cells[0, 0];
+        footer = ((C1.FenleVel.RenderTable)pages.PageLayout.PageFooter).Cells[0, 0];
+        Assert.Equal(new[] { Color.Red, Color.Red, Color.Blue, Color.Green }.Select(c => c.ToArgb()),
+            new[] { header.TextColor, header.Texts[0].Color, footer.TextColor, footer.Texts[0].Color }.Select(c => c.ToArgb()));
+        C1.FenleVel.RenderTable body = pages.Body.Children.OfType<C1.FenleVel.RenderTable>().First();
+        Assert.Equal(Color.Yellow.ToArgb(), body.Cells[Enumerable.Range(0, body.Rows.Count).First(r => body.Cells[r, 1].Text == "Alfreds"), 3].BackColor.ToArgb());
         // Check box cells print their check box images where the column's alignment puts them (column 4 is Status, a number: far).
         grid.Columns["Status"].ValueItems.Presentation = PresentationEnum.CheckBox;
         Assert.Contains(grid.PrintInfo.CreatePages(null).Body.Children.OfType<C1.FenleVel.RenderTable>(),
             t => Enumerable.Range(0, t.Rows.Count).Any(r => t.Cells[r, 4].Image != null && t.Cells[r, 4].ImageAlignHorz == StringAlignment.Far));
     }
 
-    // The hierarchical view prints its child rows, the group-by view its group rows, but not those of a collapsed group;
+    // The hierarchical view prints its child rows beside the expanded order's cells, which span them; the group-by view
+    // its group rows, but not those of a collapsed group;
     // a second grouped column's marker prints at its own place, right of and below the first, and its group rows indented.
     [Fact]
     public void PrintDocumentHoldsChildRowsAndGroupRows()
@@ -326,6 +339,8 @@ public class TrueDBGridTests : IDisposable
         Show(DataViewEnum.Hierarchical);
         ((HierarchyView)V).ToggleRowExpansion(2, 0);
         Assert.Contains(grid.PrintInfo.CreateDocument(null).Lines(), l => l.Contains("P2"));
+        C1.FenleVel.RenderTable printed = grid.PrintInfo.CreatePages(null).Body.Children.OfType<C1.FenleVel.RenderTable>().First();
+        Assert.Equal(3, printed.Cells[Enumerable.Range(0, printed.Rows.Count).First(r => printed.Cells[r, 1].Text == "Bolido"), 1].SpanRows);
         form.Controls.Clear();
 
         Show(DataViewEnum.GroupBy);

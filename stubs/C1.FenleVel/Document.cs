@@ -916,7 +916,7 @@ namespace C1.FenleVel
         public StringAlignment ImageAlignHorz, ImageAlignVert;
 
         /// <summary>Further texts, each one line at its own place (as in TableCell.Texts), and whether the cell is framed.</summary>
-        public List<(string Text, double Left, double Width, double Top, StringAlignment Alignment, Font Font)> Texts = new List<(string, double, double, double, StringAlignment, Font)>();
+        public List<(string Text, double Left, double Width, double Top, StringAlignment Alignment, Font Font, Color Color)> Texts = new List<(string, double, double, double, StringAlignment, Font, Color)>();
         public bool Framed = true;
 
         /// <summary>Where the text lines sit across the cell (near, centered or far); they are cut at its edges.</summary>
@@ -943,7 +943,7 @@ namespace C1.FenleVel
             float width = (TextWidth > 0 ? TextWidth : _bounds.Width - TextLeft) - (ImageLeft ? image.Width : 0);
             System.Drawing.Drawing2D.GraphicsState state = g.Save();
             g.IntersectClip(_bounds);
-            using (Brush b = new SolidBrush(_color))
+            using (SolidBrush b = new SolidBrush(_color))
             using (StringFormat format = new StringFormat(StringFormat.GenericTypographic) { Alignment = Alignment, FormatFlags = StringFormatFlags.NoWrap | StringFormatFlags.NoClip })
             {
                 for (int i = 0; i < _lines.Count; i++)
@@ -951,6 +951,7 @@ namespace C1.FenleVel
                         width - 2 * _padding, _lineHeight), format);
                 foreach (var t in Texts)
                 {
+                    b.Color = t.Color;
                     format.Alignment = t.Alignment;
                     g.DrawString(t.Text, t.Font, b, new RectangleF(_bounds.X + _padding + (float)t.Left, _bounds.Y + _padding + (float)t.Top,
                         (float)(t.Width > 0 ? t.Width : _bounds.Width - t.Left) - 2 * _padding, _bounds.Height), format);

@@ -479,6 +479,10 @@ namespace C1.FenleVel
         public Font Font { get; set; }
         public bool WordWrap { get; set; } = true;
 
+        /// <summary>The colour of the text and of the cell's back, or Empty for the table's style (not serialized).</summary>
+        public Color TextColor { get; set; }
+        public Color BackColor { get; set; }
+
         /// <summary>Where the text sits across the cell: its left off the cell's and its width, in points; a width of 0 goes on to the cell's right edge; an image at the left of the text sits at that left (not serialized).</summary>
         public double TextLeft { get; set; }
         public double TextWidth { get; set; }
@@ -490,14 +494,15 @@ namespace C1.FenleVel
         public StringAlignment ImageAlignHorz { get; set; }
         public StringAlignment ImageAlignVert { get; set; }
 
-        /// <summary>Further texts of the cell, each one line at its own left, width (0: on to the cell's right edge) and top in points, with its own alignment and font (null: the cell's) (not serialized).</summary>
-        public List<(string Text, double Left, double Width, double Top, StringAlignment Alignment, Font Font)> Texts { get; } = new List<(string, double, double, double, StringAlignment, Font)>();
+        /// <summary>Further texts of the cell, each one line at its own left, width (0: on to the cell's right edge) and top in points, with its own alignment, font (null: the cell's) and colour (Empty: the cell's) (not serialized).</summary>
+        public List<(string Text, double Left, double Width, double Top, StringAlignment Alignment, Font Font, Color Color)> Texts { get; } = new List<(string, double, double, double, StringAlignment, Font, Color)>();
 
         /// <summary>Where the text lines sit across the cell: near, centered or far (not serialized).</summary>
         public StringAlignment Alignment { get; set; }
 
-        /// <summary>The number of columns the cell covers, from its own rightwards (not serialized).</summary>
+        /// <summary>The number of columns the cell covers, from its own rightwards, and of rows, from its own downwards (not serialized).</summary>
         public int SpanCols { get; set; } = 1;
+        public int SpanRows { get; set; } = 1;
     }
 
     /// <summary>Cells by row and column; asking for a cell past the end grows the table.</summary>
@@ -528,7 +533,7 @@ namespace C1.FenleVel
     }
 
     /// <summary>
-    /// A grid of text cells (each may hold an image above or left of its text, and further texts at their own places), framed unless GridLines is off, in columns of their given widths (the others share what is left). Rows
+    /// A grid of text cells (each may hold an image above or left of its text, and further texts at their own places, and span columns and rows), framed unless GridLines is off, in columns of their given widths (the others share what is left). Rows
     /// are kept whole and flow across pages; the rows of the page-header group are repeated at the
     /// top of every page the table continues on, and a group that must not split starts a new page
     /// when it does not fit.
@@ -580,8 +585,8 @@ namespace C1.FenleVel
             return new RenderTableFragment();
         }
 
-        /// <summary>The widths of the columns as laid out, in points.</summary>
-        double[] _colWidths = new double[0];
+        /// <summary>The widths of the columns and the heights of the rows as laid out, in points.</summary>
+        double[] _colWidths = new double[0], _rowHeights = new double[0];
 
         /// <summary>The columns the cell at <paramref name="col"/> covers (1 past the table's end).</summary>
         int Span(int row, int col)
@@ -606,6 +611,31 @@ namespace C1.FenleVel
             return w;
         }
 
+        /// <summary>The height of <paramref name="count"/> rows from <paramref name="row"/> (up to the table's end).</summary>
+        double RowsHeight(int row, int count)
+        {
+            double h = 0;
+            for (int r = row; r < Math.Min(row + count, _rowHeights.Length); r++)
+                h += _rowHeights[r];
+            return h;
+        }
+
+        /// <summary>The most rows a cell of <paramref name="row"/> spans.</summary>
+        int SpanDown(int row)
+        {
+            int n = 1;
+            foreach (TableCell c in _cells)
+                if (c._row == row)
+                    n = Math.Max(n, c.SpanRows);
+            return n;
+        }
+
+        /// <summary>Whether a cell of a row above spans down over the cell at <paramref name="row"/>, <paramref name="col"/>.</summary>
+        bool Covered(int row, int col)
+        {
+            return _cells.Exists(c => c._row < row && row < c._row + c.SpanRows && c._col <= col && col < c._col + Span(c._row, c._col));
+        }
+
         internal override void LayoutContent(LayoutContext ctx, double x, double width)
         {
             int nCols = Math.Max(1, _cols.Count), free = 0;
@@ -621,7 +651,7 @@ namespace C1.FenleVel
             for (int c = 0; c < nCols; c++)
                 if (_colWidths[c] <= 0)
                     _colWidths[c] = (given < width ? width - given : width) / free;
-            double[] heights = new double[_rows.Count];
+            double[] heights = _rowHeights = new double[_rows.Count];
             for (int r = 0; r < heights.Length; r++)
             {
                 double h = 0;
@@ -660,7 +690,8 @@ namespace C1.FenleVel
                         if (groupHeight <= ctx.BodyHeight)
                             ctx.Reserve(groupHeight);
                     }
-                    bool newPage = ctx.Reserve(heights[r]);
+                    // The rows a cell spans down go onto one page where they fit.
+                    bool newPage = ctx.Reserve(Math.Min(RowsHeight(r, SpanDown(r)), ctx.BodyHeight));
                     if (newPage && header != null && r > header.LastPosition)
                         for (int h = header.Position; h <= header.LastPosition && h < heights.Length; h++)
                             PlaceRow(ctx, h, heights[h], x, first, last, false);
@@ -680,24 +711,25 @@ namespace C1.FenleVel
         /// <summary>Rows placed on each page (row, height, top, band of columns first..last-1), for the fragments.</summary>
         internal readonly List<KeyValuePair<C1Page, List<double[]>>> _tablePages = new List<KeyValuePair<C1Page, List<double[]>>>();
 
-        /// <summary>Places the cells of a row that lie in the columns first..last-1; a cell spanning past them is cut to them.</summary>
+        /// <summary>Places the cells of a row that lie in the columns first..last-1 (a cell spanning past them is cut to them), each over the rows it spans, but those a cell above spans over.</summary>
         void PlaceRow(LayoutContext ctx, int row, double height, double x, int first, int last, bool own)
         {
             for (int c = 0; c < last; c += Span(row, c))
             {
                 int from = Math.Max(c, first), to = Math.Min(c + Span(row, c), last);
-                if (to <= from)
+                if (to <= from || Covered(row, c))
                     continue;
                 Style style = GetCellStyle(row, c);
                 TableCell cell = FindCell(row, c) ?? new TableCell();
                 Font font = ctx.GetFont(cell.Font ?? style.Font);
                 double colWidth = ColumnsWidth(from, to - from);
-                RectangleF rc = new RectangleF((float)(x + ColumnsWidth(first, from - first)), (float)ctx.Y, (float)colWidth, (float)height);
+                RectangleF rc = new RectangleF((float)(x + ColumnsWidth(first, from - first)), (float)ctx.Y, (float)colWidth, (float)RowsHeight(row, cell.SpanRows));
+                Color color = cell.TextColor.IsEmpty ? style.TextColor : cell.TextColor;
                 ctx.Page.Items.Add(new PageCell(ctx.Wrap(ctx.ExpandTags(cell.Text), font, TextWidth(cell, colWidth)),
-                    font, font.GetHeight(ctx.Graphics), style.TextColor, style.BackColor, rc, (float)CellPadding) { Image = cell.Image, Alignment = cell.Alignment,
+                    font, font.GetHeight(ctx.Graphics), color, cell.BackColor.IsEmpty ? style.BackColor : cell.BackColor, rc, (float)CellPadding) { Image = cell.Image, Alignment = cell.Alignment,
                     ImageLeft = cell.ImageLeft, TextLeft = (float)cell.TextLeft, TextWidth = (float)cell.TextWidth, TextTop = (float)cell.TextTop,
                     ImageAlignHorz = cell.ImageAlignHorz, ImageAlignVert = cell.ImageAlignVert, Framed = GridLines,
-                    Texts = cell.Texts.ConvertAll(t => (ctx.ExpandTags(t.Text), t.Left, t.Width, t.Top, t.Alignment, (t.Font == null ? font : ctx.GetFont(t.Font)))) });
+                    Texts = cell.Texts.ConvertAll(t => (ctx.ExpandTags(t.Text), t.Left, t.Width, t.Top, t.Alignment, (t.Font == null ? font : ctx.GetFont(t.Font)), t.Color.IsEmpty ? color : t.Color)) });
             }
             if (own)
             {

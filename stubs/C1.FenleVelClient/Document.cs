@@ -2,8 +2,8 @@
 // the parts): the members part 021's grid print renderer calls. It holds the document the renderer
 // builds (body tables, cells, texts, images, styles, page settings) and hands its tables on as cell
 // texts, images (at the left of the text or above it, placed by their alignment), text alignments and places
-// (left padding included), an area's further texts at their own places, fonts, wrapping, column spans
-// and column widths, and its paper and margins (021 lays them out into pages with part 006's print
+// (left padding included), an area's further texts at their own places, fonts, colours, wrapping, column and
+// row spans and column widths, and its paper and margins (021 lays them out into pages with part 006's print
 // document, the page header and footer too); it is no layout engine.
 using System;
 using System.Collections;
@@ -542,26 +542,34 @@ namespace C1.FenleVelClient
         /// <summary>How the image of each cell of Tables() is aligned.</summary>
         public IEnumerable<ImageAlign[][]> ImageAligns() => Tables(o => o.PlainImageAlign(this), default(ImageAlign));
 
-        /// <summary>The further texts of each cell of Tables() (an area's texts after the first), each with its left, width and top in points, alignment and own font (null: the cell's).</summary>
-        public IEnumerable<(string, double, double, double, StringAlignment, Font)[][][]> Texts() => Tables(o => o.PlainTexts.Skip(1)
-            .Select(t => (t.PlainText, t.PlainPlace[0], t.PlainPlace[1], t.PlainPlace[2], t.PlainAlign, (Font)t.Style.Own("Font"))).ToArray(), new (string, double, double, double, StringAlignment, Font)[0]);
+        /// <summary>The further texts of each cell of Tables() (an area's texts after the first), each with its left, width and top in points, alignment, own font (null: the cell's) and own colour (Empty: the cell's).</summary>
+        public IEnumerable<(string, double, double, double, StringAlignment, Font, Color)[][][]> Texts() => Tables(o => o.PlainTexts.Skip(1)
+            .Select(t => (t.PlainText, t.PlainPlace[0], t.PlainPlace[1], t.PlainPlace[2], t.PlainAlign, (Font)t.Style.Own("Font"), (Color)(t.Style.Own("TextColor") ?? Color.Empty))).ToArray(),
+            new (string, double, double, double, StringAlignment, Font, Color)[0]);
 
         /// <summary>The font of each cell of Tables(), and whether its text wraps.</summary>
         public IEnumerable<Font[][]> Fonts() => Styled("Font", Style.Font);
         public IEnumerable<bool[][]> Wraps() => Styled("WordWrap", Style.WordWrap);
 
-        /// <summary>A style value of each cell of Tables(): the first set by its text object (and the areas holding it), its cell, column, row, table, else <paramref name="value"/>.</summary>
-        private IEnumerable<T[][]> Styled<T>(string key, T value)
+        /// <summary>The text colour of each cell of Tables(), and its back colour (the areas holding its text before it: the outermost box that sets one fills the cell).</summary>
+        public IEnumerable<Color[][]> TextColors() => Styled("TextColor", Style.TextColor);
+        public IEnumerable<Color[][]> BackColors() => Styled("BackColor", Style.BackColor, true);
+
+        /// <summary>A style value of each cell of Tables(): the first set by its text object and the areas holding it (innermost first, outermost first when <paramref name="outerFirst"/>), its cell, column, row, table, else <paramref name="value"/>.</summary>
+        private IEnumerable<T[][]> Styled<T>(string key, T value, bool outerFirst = false)
         {
             T First(IEnumerable<Style> styles) => (T)(styles.Select(s => s?.Own(key)).FirstOrDefault(v => v != null) ?? value);
-            return Printed.Select(o => !(o is RenderTable t) ? new[] { new[] { First(o.PlainStyles) } }
-                : Enumerable.Range(0, t.Rows.Count).Select(r => Enumerable.Range(0, t.Cols.Count).Select(c => First((t.Cells.Find(r, c)?.RenderObject?.PlainStyles ?? new Style[0])
+            IEnumerable<Style> Styles(RenderObject o) => o == null ? new Style[0] : outerFirst ? o.PlainStyles.Reverse() : o.PlainStyles;
+            return Printed.Select(o => !(o is RenderTable t) ? new[] { new[] { First(Styles(o)) } }
+                : Enumerable.Range(0, t.Rows.Count).Select(r => Enumerable.Range(0, t.Cols.Count).Select(c => First(Styles(t.Cells.Find(r, c)?.RenderObject)
                     .Concat(new[] { t.Cells.Find(r, c)?.Style, t.Cols[c].Style, t.Rows[r].Style, t.Style }))).ToArray()).ToArray());
         }
 
-        /// <summary>The number of columns each cell of Tables() spans.</summary>
-        public IEnumerable<int[][]> Spans() => Printed.Select(o => !(o is RenderTable t) ? new[] { new[] { 1 } }
-            : Enumerable.Range(0, t.Rows.Count).Select(r => Enumerable.Range(0, t.Cols.Count).Select(c => t.Cells.Find(r, c)?.SpanCols ?? 1).ToArray()).ToArray());
+        /// <summary>The number of columns each cell of Tables() spans, and of rows.</summary>
+        public IEnumerable<int[][]> Spans() => Spans(c => c.SpanCols);
+        public IEnumerable<int[][]> RowSpans() => Spans(c => c.SpanRows);
+        private IEnumerable<int[][]> Spans(Func<TableCell, int> span) => Printed.Select(o => !(o is RenderTable t) ? new[] { new[] { 1 } }
+            : Enumerable.Range(0, t.Rows.Count).Select(r => Enumerable.Range(0, t.Cols.Count).Select(c => t.Cells.Find(r, c) is TableCell cell ? span(cell) : 1).ToArray()).ToArray());
 
         /// <summary>The column widths of Tables() in points, 0 where none is given (a percent is of the page body's width).</summary>
         public IEnumerable<double[]> Widths()

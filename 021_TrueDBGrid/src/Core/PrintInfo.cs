@@ -136,20 +136,26 @@ namespace C1.Win.TrueDBGrid
             IEnumerator<Image[][]> images = document.Images().GetEnumerator();
             IEnumerator<StringAlignment[][]> aligns = document.Alignments().GetEnumerator();
             IEnumerator<int[][]> spans = document.Spans().GetEnumerator();
+            IEnumerator<int[][]> rowSpans = document.RowSpans().GetEnumerator();
             IEnumerator<double[]> widths = document.Widths().GetEnumerator();
             IEnumerator<Font[][]> fonts = document.Fonts().GetEnumerator();
+            IEnumerator<Color[][]> colors = document.TextColors().GetEnumerator();
+            IEnumerator<Color[][]> backColors = document.BackColors().GetEnumerator();
             IEnumerator<bool[][]> wraps = document.Wraps().GetEnumerator();
             IEnumerator<bool[][]> lefts = document.ImagesLeft().GetEnumerator();
             IEnumerator<double[][][]> places = document.Places().GetEnumerator();
             IEnumerator<ImageAlign[][]> imageAligns = document.ImageAligns().GetEnumerator();
-            IEnumerator<(string, double, double, double, StringAlignment, Font)[][][]> texts = document.Texts().GetEnumerator();
+            IEnumerator<(string, double, double, double, StringAlignment, Font, Color)[][][]> texts = document.Texts().GetEnumerator();
             foreach (string[][] table in document.Tables())
             {
                 images.MoveNext();
                 aligns.MoveNext();
                 spans.MoveNext();
+                rowSpans.MoveNext();
                 widths.MoveNext();
                 fonts.MoveNext();
+                colors.MoveNext();
+                backColors.MoveNext();
                 wraps.MoveNext();
                 lefts.MoveNext();
                 places.MoveNext();
@@ -164,7 +170,10 @@ namespace C1.Win.TrueDBGrid
                         t.Cells[r, c].Image = images.Current[r][c];
                         t.Cells[r, c].Alignment = aligns.Current[r][c];
                         t.Cells[r, c].SpanCols = spans.Current[r][c];
+                        t.Cells[r, c].SpanRows = rowSpans.Current[r][c];
                         t.Cells[r, c].Font = fonts.Current[r][c];
+                        t.Cells[r, c].TextColor = colors.Current[r][c];
+                        t.Cells[r, c].BackColor = backColors.Current[r][c];
                         t.Cells[r, c].WordWrap = wraps.Current[r][c];
                         t.Cells[r, c].ImageLeft = lefts.Current[r][c];
                         t.Cells[r, c].TextLeft = places.Current[r][c][0];
