@@ -293,6 +293,7 @@ namespace C1.Win.FenleVel
         void RefreshLayout(bool a, bool b) {
             int loc3 = StartPageIdx;
             double? loc6 = a && zoomMode != ZoomModeEnum.TextWidth ? (GetPageByIndex(loc3)?.pageBounds.X + documentOffset.X + previewScrollOffset.X) * ZoomFactor : null;
+            double? loc7 = a ? (GetPageByIndex(loc3)?.pageBounds.Y + documentOffset.Y + previewScrollOffset.Y) * ZoomFactor : null;
             if (a) ArrangePages(b);
             double loc1 = ZoomFactor;
             ApplyZoomMode(); // recalculate zoom
@@ -301,14 +302,14 @@ namespace C1.Win.FenleVel
             bool loc2 = !(loc1 == ZoomFactor);
             // A changed zoom rebuilds the scrollbars. Otherwise the current scroll position is
             // applied again against the new layout. After a new layout, zoom changed or not, the
-            // page that was current keeps its left edge where it showed in the view (clamped),
-            // except at Text width, whose zoom puts the text's edge at the left. The vertical
-            // offset belongs to the old grid: when it makes another page current or has to be
-            // clamped, that page is scrolled to and stays current.
+            // page that was current keeps its top and left edge where they showed in the view
+            // (clamped), except the left edge at Text width, whose zoom puts the text's edge at
+            // the left. When that makes another page current, that page is scrolled to and stays
+            // current.
             UpdateScrollBars(loc2);
             PageSlot loc4 = GetPageByIndex(loc3);
-            bool loc5 = (loc6 != null || !loc2) && SetScrollPosition(loc6 / ZoomFactor - loc4?.pageBounds.X - documentOffset.X ?? previewScrollOffset.X, previewScrollOffset.Y, true);
-            if (a && loc4 != null && (TrySetStartPage(loc3) || loc5)) {
+            if (loc7 != null || !loc2) SetScrollPosition(loc6 / ZoomFactor - loc4?.pageBounds.X - documentOffset.X ?? previewScrollOffset.X, loc7 / ZoomFactor - loc4?.pageBounds.Y - documentOffset.Y ?? previewScrollOffset.Y, true);
+            if (a && loc4 != null && TrySetStartPage(loc3)) {
                 ScrollToPage(loc4);
                 TrySetStartPage(loc3);
             }
