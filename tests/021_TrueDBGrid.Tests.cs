@@ -294,7 +294,8 @@ public class TrueDBGridTests : IDisposable
     }
 
     // Job 5: the print renderer builds a document of the grid's rows (owner-drawn cells record metafiles); its page
-    // header and footer go to the pages in their parts, page tags in the pages' brackets; texts and cells keep their colours.
+    // header and footer go to the pages in their parts, page tags in the pages' brackets; texts and cells keep their colours;
+    // the column header row tops every page the table goes on to, unless RepeatColumnHeaders is off.
     [Fact]
     public void PrintDocumentHoldsTheGridRows()
     {
@@ -337,6 +338,9 @@ public class TrueDBGridTests : IDisposable
         grid.Columns["Status"].ValueItems.Presentation = PresentationEnum.CheckBox;
         Assert.Contains(grid.PrintInfo.CreatePages(null).Body.Children.OfType<C1.FenleVel.RenderTable>(),
             t => Enumerable.Range(0, t.Rows.Count).Any(r => t.Cells[r, 4].Image != null && t.Cells[r, 4].ImageAlignHorz == StringAlignment.Far));
+        Assert.Equal("ID", body.Cells[body.RowGroups.GetPageHeader().Position, 0].Text);
+        grid.PrintInfo.RepeatColumnHeaders = false;
+        Assert.Null(grid.PrintInfo.CreatePages(null).Body.Children.OfType<C1.FenleVel.RenderTable>().First().RowGroups.GetPageHeader());
     }
 
     // The hierarchical view prints its child rows beside the expanded order's cells, which span them; the group-by view

@@ -688,16 +688,17 @@ namespace C1.FenleVel
                 for (int r = 0; r < heights.Length; r++)
                 {
                     TableVectorGroup keep = FindUnsplittableGroupAt(r);
+                    bool newPage = false;
                     if (keep != null)
                     {
                         double groupHeight = 0;
                         for (int i = keep.Position; i <= keep.LastPosition && i < heights.Length; i++)
                             groupHeight += heights[i];
                         if (groupHeight <= ctx.BodyHeight)
-                            ctx.Reserve(groupHeight);
+                            newPage = ctx.Reserve(groupHeight);
                     }
                     // The rows a cell spans down go onto one page where they fit.
-                    bool newPage = ctx.Reserve(Math.Min(RowsHeight(r, SpanDown(r)), ctx.BodyHeight));
+                    newPage |= ctx.Reserve(Math.Min(RowsHeight(r, SpanDown(r)), ctx.BodyHeight));
                     if (newPage && header != null && r > header.LastPosition)
                         for (int h = header.Position; h <= header.LastPosition && h < heights.Length; h++)
                             PlaceRow(ctx, h, heights[h], x, first, last, false);

@@ -3,7 +3,7 @@
 // builds (body tables, cells, texts, images, styles, page settings) and hands its tables on as cell
 // texts, images (at the left of the text or above it, placed by their alignment), text alignments and places
 // (left padding included), an area's further texts at their own places, fonts, colours, wrapping, column and
-// row spans and column widths, and its paper and margins (021 lays them out into pages with part 006's print
+// row spans, column widths and page-header rows, and its paper and margins (021 lays them out into pages with part 006's print
 // document, the page header and footer too); it is no layout engine.
 using System;
 using System.Collections;
@@ -338,6 +338,9 @@ namespace C1.FenleVelClient
                 return g;
             }
         }
+
+        /// <summary>The first row and the count of the page-header group (null: none).</summary>
+        internal int[] PageHeader => groups.Where(g => g.Value.PageHeader).Select(g => new[] { (int)(g.Key >> 32), (int)g.Key }).FirstOrDefault();
     }
 
     public class TableCell : IStyleOwner
@@ -585,6 +588,9 @@ namespace C1.FenleVelClient
             double whole = (ps.Landscape ? ps.Height : ps.Width).Points(0) - ps.LeftMargin.Points(0) - ps.RightMargin.Points(0);
             return Printed.Select(o => !(o is RenderTable t) ? new double[1] : Enumerable.Range(0, t.Cols.Count).Select(c => t.Cols[c].Width.Points(whole)).ToArray());
         }
+
+        /// <summary>The first row and the count of each table's rows of Tables() that print at the top of every page it goes on to (null: none).</summary>
+        public IEnumerable<int[]> HeaderRows() => Printed.Select(o => (o as RenderTable)?.RowGroups.PageHeader);
 
         /// <summary>The height in points each object of Tables() is given (0: none given).</summary>
         public IEnumerable<double> Heights() => Printed.Select(o => o.cb.Points(0));

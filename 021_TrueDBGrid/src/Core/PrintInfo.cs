@@ -135,7 +135,7 @@ namespace C1.Win.TrueDBGrid
             return table;
         }
 
-        /// <summary>The document's body objects as tables of part 006.</summary>
+        /// <summary>The document's body objects as tables of part 006, with their rows that repeat at the top of each page.</summary>
         private static IEnumerable<C1.FenleVel.RenderTable> Tables(C1PrintDocument document)
         {
             IEnumerator<Image[][]> images = document.Images().GetEnumerator();
@@ -151,6 +151,7 @@ namespace C1.Win.TrueDBGrid
             IEnumerator<double[][][]> places = document.Places().GetEnumerator();
             IEnumerator<ImageAlign[][]> imageAligns = document.ImageAligns().GetEnumerator();
             IEnumerator<(string, double, double, double, StringAlignment, Font, Color)[][][]> texts = document.Texts().GetEnumerator();
+            IEnumerator<int[]> headers = document.HeaderRows().GetEnumerator();
             foreach (string[][] table in document.Tables())
             {
                 images.MoveNext();
@@ -166,6 +167,7 @@ namespace C1.Win.TrueDBGrid
                 places.MoveNext();
                 imageAligns.MoveNext();
                 texts.MoveNext();
+                headers.MoveNext();
                 C1.FenleVel.RenderTable t = new C1.FenleVel.RenderTable();
                 t.Cols.Widths.AddRange(widths.Current);
                 for (int r = 0; r < table.Length; r++)
@@ -189,6 +191,8 @@ namespace C1.Win.TrueDBGrid
                         t.Cells[r, c].ImageAlignVert = (StringAlignment)imageAligns.Current[r][c].AlignVert;
                         t.Cells[r, c].Texts.AddRange(texts.Current[r][c]);
                     }
+                if (headers.Current != null)
+                    t.RowGroups[headers.Current[0], headers.Current[1]].PageHeader = true;
                 yield return t;
             }
         }
