@@ -324,22 +324,31 @@ public class TrueDBGridTests : IDisposable
             new[] { header.TextColor, header.Texts[0].Color, footer.TextColor, footer.Texts[0].Color }.Select(c => c.ToArgb()));
         C1.FenleVel.RenderTable body = pages.Body.Children.OfType<C1.FenleVel.RenderTable>().First();
         Assert.Equal(Color.Yellow.ToArgb(), body.Cells[Enumerable.Range(0, body.Rows.Count).First(r => body.Cells[r, 1].Text == "Alfreds"), 3].BackColor.ToArgb());
-        // A header part's second line takes room below its first; a header of a given height (1 inch) takes that height.
+        // A header part's second line takes room below its first, each line aligned (here both end at the right); a header of a given
+        // height (1 inch) takes that height, owner-drawn too when the handler draws nothing.
         double BodyTop() => grid.PrintInfo.CreatePages(null).Pages[0].ResolvedPage.Body.Bounds.Y;
         double oneLine = BodyTop();
         grid.PrintInfo.PageHeader = "Orders\\t\\tPage \\p\nof \\P";
         Assert.True(BodyTop() > oneLine);
+        using (Bitmap page = grid.PrintInfo.CreatePages(null).Pages[0].AsImage(72))
+        {
+            // The rightmost ink of each pixel row above the body in the page's right half: the upper line's rows, then the lower's.
+            int[] ends = Enumerable.Range(0, (int)BodyTop()).Select(y => Enumerable.Range(page.Width / 2, page.Width / 2).LastOrDefault(x => page.GetPixel(x, y).GetBrightness() < 0.8f)).Where(x => x > 0).ToArray();
+            Assert.InRange(ends.Take(ends.Length / 2).Max() - ends.Skip(ends.Length / 2).Max(), -1, 1);
+        }
         grid.PrintInfo.PageHeaderHeight = 100;
         double inch = BodyTop();
         grid.PrintInfo.PageHeader = "";
         Assert.Equal(72, inch - BodyTop(), 3);
+        grid.PrintInfo.OwnerDrawPageHeader = true;
+        Assert.Equal(inch, BodyTop(), 3);
         // Check box cells print their check box images where the column's alignment puts them (column 4 is Status, a number: far).
         grid.Columns["Status"].ValueItems.Presentation = PresentationEnum.CheckBox;
         Assert.Contains(grid.PrintInfo.CreatePages(null).Body.Children.OfType<C1.FenleVel.RenderTable>(),
             t => Enumerable.Range(0, t.Rows.Count).Any(r => t.Cells[r, 4].Image != null && t.Cells[r, 4].ImageAlignHorz == StringAlignment.Far));
     }
 
-    // The hierarchical view prints its child rows beside the expanded order's cells, which span them; the group-by view
+    // The hierarchical view prints its child rows beside the expanded order's cells, which span them (texts centred down them); the group-by view
     // its group rows, but not those of a collapsed group;
     // a second grouped column's marker prints at its own place, right of and below the first, and its group rows indented.
     [Fact]
@@ -349,7 +358,8 @@ public class TrueDBGridTests : IDisposable
         ((HierarchyView)V).ToggleRowExpansion(2, 0);
         Assert.Contains(grid.PrintInfo.CreateDocument(null).Lines(), l => l.Contains("P2"));
         C1.FenleVel.RenderTable printed = grid.PrintInfo.CreatePages(null).Body.Children.OfType<C1.FenleVel.RenderTable>().First();
-        Assert.Equal(3, printed.Cells[Enumerable.Range(0, printed.Rows.Count).First(r => printed.Cells[r, 1].Text == "Bolido"), 1].SpanRows);
+        C1.FenleVel.TableCell bolido = printed.Cells[Enumerable.Range(0, printed.Rows.Count).First(r => printed.Cells[r, 1].Text == "Bolido"), 1];
+        Assert.Equal((3, StringAlignment.Center), (bolido.SpanRows, bolido.TextAlignVert));
         form.Controls.Clear();
 
         Show(DataViewEnum.GroupBy);

@@ -957,9 +957,12 @@ namespace C1.FenleVel
                 {
                     b.Color = t.Color;
                     format.Alignment = t.Alignment;
-                    format.LineAlignment = TextAlignVert;
-                    g.DrawString(t.Text, t.Font, b, new RectangleF(_bounds.X + _padding + (float)t.Left, _bounds.Y + _padding + (float)t.Top,
-                        (float)(t.Width > 0 ? t.Width : _bounds.Width - t.Left) - 2 * _padding, _bounds.Height - 2 * _padding - (float)t.Top), format);
+                    // Each line on its own, as the cell's lines, so that each is aligned across.
+                    string[] lines = t.Text.Split('\n');
+                    float lineHeight = t.Font.GetHeight(72), textTop = (float)t.Top + (int)TextAlignVert * (_bounds.Height - 2 * _padding - (float)t.Top - lines.Length * lineHeight) / 2;
+                    for (int i = 0; i < lines.Length; i++)
+                        g.DrawString(lines[i], t.Font, b, new RectangleF(_bounds.X + _padding + (float)t.Left, _bounds.Y + _padding + textTop + i * lineHeight,
+                            (float)(t.Width > 0 ? t.Width : _bounds.Width - t.Left) - 2 * _padding, lineHeight), format);
                 }
             }
             g.Restore(state);

@@ -589,8 +589,8 @@ namespace C1.FenleVelClient
         /// <summary>The height in points each object of Tables() is given (0: none given).</summary>
         public IEnumerable<double> Heights() => Printed.Select(o => o.cb.Points(0));
 
-        /// <summary>The body's objects that print: tables, and other objects that show a text or an image.</summary>
-        private IEnumerable<RenderObject> Printed => body.br.Where(o => o is RenderTable || o.PlainText.Length > 0 || o.PlainImage(this) != null);
+        /// <summary>The body's objects that print: tables, and other objects that show a text or an image or are given a height.</summary>
+        private IEnumerable<RenderObject> Printed => body.br.Where(o => o is RenderTable || o.PlainText.Length > 0 || o.PlainImage(this) != null || o.cb.Points(0) > 0);
 
         private IEnumerable<T[][]> Tables<T>(Func<RenderObject, T> content, T empty)
         {

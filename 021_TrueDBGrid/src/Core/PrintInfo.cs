@@ -118,7 +118,7 @@ namespace C1.Win.TrueDBGrid
             return pages;
         }
 
-        /// <summary>A page header or footer as a table without grid lines (null when it shows nothing), taken from the document's body in its stead:
+        /// <summary>A page header or footer as a table without grid lines (null when it shows nothing and is given no height), taken from the document's body in its stead:
         /// of the area's height where it is given, its texts placed down it as they are aligned.</summary>
         private static C1.FenleVel.RenderTable PageArea(C1PrintDocument document, RenderObject area)
         {
@@ -130,7 +130,6 @@ namespace C1.Win.TrueDBGrid
             {
                 table.GridLines = false;
                 table.Rows.Heights.Add(document.Heights().First());
-                table.Cells[0, 0].TextAlignVert = document.AlignmentsVert().First()[0][0];
             }
             return table;
         }
@@ -140,6 +139,7 @@ namespace C1.Win.TrueDBGrid
         {
             IEnumerator<Image[][]> images = document.Images().GetEnumerator();
             IEnumerator<StringAlignment[][]> aligns = document.Alignments().GetEnumerator();
+            IEnumerator<StringAlignment[][]> alignsVert = document.AlignmentsVert().GetEnumerator();
             IEnumerator<int[][]> spans = document.Spans().GetEnumerator();
             IEnumerator<int[][]> rowSpans = document.RowSpans().GetEnumerator();
             IEnumerator<double[]> widths = document.Widths().GetEnumerator();
@@ -155,6 +155,7 @@ namespace C1.Win.TrueDBGrid
             {
                 images.MoveNext();
                 aligns.MoveNext();
+                alignsVert.MoveNext();
                 spans.MoveNext();
                 rowSpans.MoveNext();
                 widths.MoveNext();
@@ -174,6 +175,7 @@ namespace C1.Win.TrueDBGrid
                         t.Cells[r, c].Text = table[r][c];
                         t.Cells[r, c].Image = images.Current[r][c];
                         t.Cells[r, c].Alignment = aligns.Current[r][c];
+                        t.Cells[r, c].TextAlignVert = alignsVert.Current[r][c];
                         t.Cells[r, c].SpanCols = spans.Current[r][c];
                         t.Cells[r, c].SpanRows = rowSpans.Current[r][c];
                         t.Cells[r, c].Font = fonts.Current[r][c];
