@@ -293,7 +293,7 @@ namespace C1.Win.FenleVel
         void RefreshLayout(bool a, bool b) {
             int loc3 = StartPageIdx;
             double? loc6 = a && zoomMode != ZoomModeEnum.TextWidth ? (GetPageByIndex(loc3)?.pageBounds.X + documentOffset.X + previewScrollOffset.X) * ZoomFactor : null;
-            double? loc7 = a ? (GetPageByIndex(loc3)?.pageBounds.Y + documentOffset.Y + previewScrollOffset.Y) * ZoomFactor : null;
+            double? loc7 = a ? (GetPageByIndex(loc3)?.pageBounds.Y + documentOffset.Y + (previewScrollOffset.Y == (float)relayoutScrollOffsetY ? relayoutScrollOffsetY : previewScrollOffset.Y)) * ZoomFactor : null;
             if (a) ArrangePages(b);
             double loc1 = ZoomFactor;
             ApplyZoomMode(); // recalculate zoom
@@ -305,10 +305,12 @@ namespace C1.Win.FenleVel
             // page that was current keeps its top and left edge where they showed in the view
             // (clamped), except the left edge at Text width, whose zoom puts the text's edge at
             // the left. When that makes another page current, that page is scrolled to and stays
-            // current.
+            // current. While the view keeps the vertical offset a relayout set, the next one takes
+            // the page's top from that offset unrounded, so a layout shown again gets back the very
+            // offset it had (a history item of it finds the view where it recorded it).
             UpdateScrollBars(loc2);
             PageSlot loc4 = GetPageByIndex(loc3);
-            if (loc7 != null || !loc2) SetScrollPosition(loc6 / ZoomFactor - loc4?.pageBounds.X - documentOffset.X ?? previewScrollOffset.X, loc7 / ZoomFactor - loc4?.pageBounds.Y - documentOffset.Y ?? previewScrollOffset.Y, true);
+            if (loc7 != null || !loc2) SetScrollPosition(loc6 / ZoomFactor - loc4?.pageBounds.X - documentOffset.X ?? previewScrollOffset.X, relayoutScrollOffsetY = loc7 / ZoomFactor - loc4?.pageBounds.Y - documentOffset.Y ?? previewScrollOffset.Y, true);
             if (a && loc4 != null && TrySetStartPage(loc3)) {
                 ScrollToPage(loc4);
                 TrySetStartPage(loc3);

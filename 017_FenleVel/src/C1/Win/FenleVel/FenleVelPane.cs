@@ -89,6 +89,7 @@ namespace C1.Win.FenleVel
 		PageSlot[,] pageGrid = new PageSlot[0, 0];
 		Point documentOffset = Point.Empty;
 		PointF previewScrollOffset = PointF.Empty;
+		double relayoutScrollOffsetY; // the vertical offset RefreshLayout last set, before previewScrollOffset rounded it
 		Size contentSize = Size.Empty;
 		int firstRowIndex;
 		int visibleRowCount;
