@@ -295,7 +295,8 @@ public class TrueDBGridTests : IDisposable
 
     // Job 5: the print renderer builds a document of the grid's rows (owner-drawn cells record metafiles); its page
     // header and footer go to the pages in their parts, page tags in the pages' brackets; texts and cells keep their colours;
-    // the column header row tops every page the table goes on to, unless RepeatColumnHeaders is off.
+    // the column header row tops every page the table goes on to, unless RepeatColumnHeaders is off, and the column footer row
+    // ends every page the table goes on from when RepeatColumnFooters is on.
     [Fact]
     public void PrintDocumentHoldsTheGridRows()
     {
@@ -349,7 +350,12 @@ public class TrueDBGridTests : IDisposable
             t => Enumerable.Range(0, t.Rows.Count).Any(r => t.Cells[r, 4].Image != null && t.Cells[r, 4].ImageAlignHorz == StringAlignment.Far));
         Assert.Equal("ID", body.Cells[body.RowGroups.GetPageHeader().Position, 0].Text);
         grid.PrintInfo.RepeatColumnHeaders = false;
-        Assert.Null(grid.PrintInfo.CreatePages(null).Body.Children.OfType<C1.FenleVel.RenderTable>().First().RowGroups.GetPageHeader());
+        grid.ColumnFooters = true;
+        body = grid.PrintInfo.CreatePages(null).Body.Children.OfType<C1.FenleVel.RenderTable>().First();
+        Assert.Null(body.RowGroups.GetPageHeader() ?? body.RowGroups.GetPageFooter());
+        grid.PrintInfo.RepeatColumnFooters = true;
+        body = grid.PrintInfo.CreatePages(null).Body.Children.OfType<C1.FenleVel.RenderTable>().First();
+        Assert.Equal(body.Rows.Count - 1, body.RowGroups.GetPageFooter().Position);
     }
 
     // The hierarchical view prints its child rows beside the expanded order's cells, which span them (texts centred down them); the group-by view

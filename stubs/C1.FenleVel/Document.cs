@@ -891,7 +891,7 @@ namespace C1.FenleVel
         readonly IList<string> _lines;
         readonly Font _font;
         readonly Color _color, _back;
-        readonly RectangleF _bounds;
+        RectangleF _bounds;
         readonly float _padding, _lineHeight;
 
         public PageCell(IList<string> lines, Font font, float lineHeight, Color color, Color back, RectangleF bounds, float padding)
@@ -903,6 +903,13 @@ namespace C1.FenleVel
             _back = back;
             _bounds = bounds;
             _padding = padding;
+        }
+
+        /// <summary>Ends the cell at <paramref name="bottom"/> (a page break in the rows it spans) and gives the cell going on from there: its frame and back, at <paramref name="top"/> over <paramref name="height"/>.</summary>
+        internal PageCell Split(float bottom, float top, float height)
+        {
+            _bounds.Height = bottom - _bounds.Y;
+            return new PageCell(new string[0], _font, _lineHeight, _color, _back, new RectangleF(_bounds.X, top, _bounds.Width, height), _padding) { Framed = Framed };
         }
 
         /// <summary>An image drawn at the top of the cell, above the text lines or at their left (ImageLeft).</summary>

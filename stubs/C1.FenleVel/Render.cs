@@ -675,37 +675,56 @@ namespace C1.FenleVel
                 heights[r] = r < _rows.Heights.Count && _rows.Heights[r] > 0 ? _rows.Heights[r] : h + 2 * CellPadding;
             }
 
-            TableVectorGroup header = _rowGroups.GetPageHeader();
+            TableVectorGroup header = _rowGroups.GetPageHeader(), footer = _rowGroups.GetPageFooter();
+            double headerHeight = header == null ? 0 : RowsHeight(header.Position, header.Count), footerHeight = footer == null ? 0 : RowsHeight(footer.Position, footer.Count);
             _tablePages.Clear();
             // Columns that do not fit across the body go on in further bands, each band's rows on pages of their own.
             for (int first = 0, last; first < nCols; first = last)
             {
-                double used = _colWidths[first];
+                double used = _colWidths[first], top = 0;
                 for (last = first + 1; last < nCols && used + _colWidths[last] <= width + 0.5; last++)
                     used += _colWidths[last];
                 if (first > 0 && ctx.Y > 0)
                     ctx.NewPage();
+                _spans.Clear();
                 for (int r = 0; r < heights.Length; r++)
                 {
+                    // A page the rows go on from ends with the footer rows, and the next begins with the header rows:
+                    // a keep-together group, and the rows a cell spans down, go onto one page where they fit in the room those leave.
+                    bool headed = header != null && r > header.LastPosition, footed = footer != null && r < footer.Position;
+                    double room = ctx.BodyHeight - (headed ? headerHeight : 0) - (footed ? footerHeight : 0), need = heights[r];
                     TableVectorGroup keep = FindUnsplittableGroupAt(r);
-                    bool newPage = false;
-                    if (keep != null)
+                    if (keep != null && RowsHeight(keep.Position, keep.Count) <= room)
+                        need = Math.Max(need, RowsHeight(keep.Position, keep.Count));
+                    if (RowsHeight(r, SpanDown(r)) <= room)
+                        need = Math.Max(need, RowsHeight(r, SpanDown(r)));
+                    if (ctx.Y > top && ctx.Y + need + (footed ? footerHeight : 0) > ctx.BodyHeight)
                     {
-                        double groupHeight = 0;
-                        for (int i = keep.Position; i <= keep.LastPosition && i < heights.Length; i++)
-                            groupHeight += heights[i];
-                        if (groupHeight <= ctx.BodyHeight)
-                            newPage = ctx.Reserve(groupHeight);
+                        double end = ctx.Y;
+                        if (footed)
+                            for (int f = footer.Position; f <= footer.LastPosition && f < heights.Length; f++)
+                                PlaceRow(ctx, f, heights[f], x, first, last, false);
+                        ctx.NewPage();
+                        if (headed)
+                            for (int h = header.Position; h <= header.LastPosition && h < heights.Length; h++)
+                                PlaceRow(ctx, h, heights[h], x, first, last, false);
+                        top = ctx.Y;
+                        // A cell spanning down over the break is cut there and goes on (its frame and back) over its rows here.
+                        _spans.RemoveAll(s => s.Value <= r);
+                        for (int i = 0; i < _spans.Count; i++)
+                        {
+                            PageCell rest = _spans[i].Key.Split((float)end, (float)ctx.Y, (float)RowsHeight(r, _spans[i].Value - r));
+                            ctx.Page.Items.Add(rest);
+                            _spans[i] = new KeyValuePair<PageCell, int>(rest, _spans[i].Value);
+                        }
                     }
-                    // The rows a cell spans down go onto one page where they fit.
-                    newPage |= ctx.Reserve(Math.Min(RowsHeight(r, SpanDown(r)), ctx.BodyHeight));
-                    if (newPage && header != null && r > header.LastPosition)
-                        for (int h = header.Position; h <= header.LastPosition && h < heights.Length; h++)
-                            PlaceRow(ctx, h, heights[h], x, first, last, false);
                     PlaceRow(ctx, r, heights[r], x, first, last, true);
                 }
             }
         }
+
+        /// <summary>The cells placed that span down, each with the row below its last.</summary>
+        readonly List<KeyValuePair<PageCell, int>> _spans = new List<KeyValuePair<PageCell, int>>();
 
         TableVectorGroup FindUnsplittableGroupAt(int row)
         {
@@ -732,12 +751,15 @@ namespace C1.FenleVel
                 double colWidth = ColumnsWidth(from, to - from);
                 RectangleF rc = new RectangleF((float)(x + ColumnsWidth(first, from - first)), (float)ctx.Y, (float)colWidth, (float)RowsHeight(row, cell.SpanRows));
                 Color color = cell.TextColor.IsEmpty ? style.TextColor : cell.TextColor;
-                ctx.Page.Items.Add(new PageCell(ctx.Wrap(ctx.ExpandTags(cell.Text), font, TextWidth(cell, colWidth)),
+                PageCell item;
+                ctx.Page.Items.Add(item = new PageCell(ctx.Wrap(ctx.ExpandTags(cell.Text), font, TextWidth(cell, colWidth)),
                     font, font.GetHeight(ctx.Graphics), color, cell.BackColor.IsEmpty ? style.BackColor : cell.BackColor, rc, (float)CellPadding) { Image = cell.Image, Alignment = cell.Alignment,
                     ImageLeft = cell.ImageLeft, TextLeft = (float)cell.TextLeft, TextWidth = (float)cell.TextWidth, TextTop = (float)cell.TextTop,
                     TextAlignVert = cell.TextAlignVert,
                     ImageAlignHorz = cell.ImageAlignHorz, ImageAlignVert = cell.ImageAlignVert, Framed = GridLines,
                     Texts = cell.Texts.ConvertAll(t => (ctx.ExpandTags(t.Text), t.Left, t.Width, t.Top, t.Alignment, (t.Font == null ? font : ctx.GetFont(t.Font)), t.Color.IsEmpty ? color : t.Color)) });
+                if (own && cell.SpanRows > 1)
+                    _spans.Add(new KeyValuePair<PageCell, int>(item, row + cell.SpanRows));
             }
             if (own)
             {

@@ -341,6 +341,9 @@ namespace C1.FenleVelClient
 
         /// <summary>The first row and the count of the page-header group (null: none).</summary>
         internal int[] PageHeader => groups.Where(g => g.Value.PageHeader).Select(g => new[] { (int)(g.Key >> 32), (int)g.Key }).FirstOrDefault();
+
+        /// <summary>The first row and the count of the page-footer group (null: none).</summary>
+        internal int[] PageFooter => groups.Where(g => g.Value.PageFooter).Select(g => new[] { (int)(g.Key >> 32), (int)g.Key }).FirstOrDefault();
     }
 
     public class TableCell : IStyleOwner
@@ -591,6 +594,9 @@ namespace C1.FenleVelClient
 
         /// <summary>The first row and the count of each table's rows of Tables() that print at the top of every page it goes on to (null: none).</summary>
         public IEnumerable<int[]> HeaderRows() => Printed.Select(o => (o as RenderTable)?.RowGroups.PageHeader);
+
+        /// <summary>The first row and the count of each table's rows of Tables() that print at the foot of every page it goes on from (null: none).</summary>
+        public IEnumerable<int[]> FooterRows() => Printed.Select(o => (o as RenderTable)?.RowGroups.PageFooter);
 
         /// <summary>The height in points each object of Tables() is given (0: none given).</summary>
         public IEnumerable<double> Heights() => Printed.Select(o => o.cb.Points(0));

@@ -152,6 +152,7 @@ namespace C1.Win.TrueDBGrid
             IEnumerator<ImageAlign[][]> imageAligns = document.ImageAligns().GetEnumerator();
             IEnumerator<(string, double, double, double, StringAlignment, Font, Color)[][][]> texts = document.Texts().GetEnumerator();
             IEnumerator<int[]> headers = document.HeaderRows().GetEnumerator();
+            IEnumerator<int[]> footers = document.FooterRows().GetEnumerator();
             foreach (string[][] table in document.Tables())
             {
                 images.MoveNext();
@@ -169,6 +170,7 @@ namespace C1.Win.TrueDBGrid
                 imageAligns.MoveNext();
                 texts.MoveNext();
                 headers.MoveNext();
+                footers.MoveNext();
                 C1.FenleVel.RenderTable t = new C1.FenleVel.RenderTable();
                 t.Cols.Widths.AddRange(widths.Current);
                 for (int r = 0; r < table.Length; r++)
@@ -195,6 +197,8 @@ namespace C1.Win.TrueDBGrid
                     }
                 if (headers.Current != null)
                     t.RowGroups[headers.Current[0], headers.Current[1]].PageHeader = true;
+                if (footers.Current != null)
+                    t.RowGroups[footers.Current[0], footers.Current[1]].PageFooter = true;
                 yield return t;
             }
         }
