@@ -3,7 +3,7 @@
 // builds (body tables, cells, texts, images, styles, page settings) and hands its tables on as cell
 // texts, images (at the left of the text or above it, placed by their alignment), text alignments and places
 // (left padding included), an area's further texts at their own places, fonts, colours, wrapping, column and
-// row spans, column widths and page-header rows, and its paper and margins (021 lays them out into pages with part 006's print
+// row spans, column widths, page-header and page-footer rows, and its paper and margins (021 lays them out into pages with part 006's print
 // document, the page header and footer too); it is no layout engine.
 using System;
 using System.Collections;

@@ -134,7 +134,7 @@ namespace C1.Win.TrueDBGrid
             return table;
         }
 
-        /// <summary>The document's body objects as tables of part 006, with their rows that repeat at the top of each page.</summary>
+        /// <summary>The document's body objects as tables of part 006, with their rows that repeat at the top and at the foot of each page.</summary>
         private static IEnumerable<C1.FenleVel.RenderTable> Tables(C1PrintDocument document)
         {
             IEnumerator<Image[][]> images = document.Images().GetEnumerator();
