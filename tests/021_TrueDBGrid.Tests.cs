@@ -358,7 +358,8 @@ public class TrueDBGridTests : IDisposable
         Assert.Equal(body.Rows.Count - 1, body.RowGroups.GetPageFooter().Position);
     }
 
-    // The hierarchical view prints its child rows beside the expanded order's cells, which span them (texts centred down them); the group-by view
+    // The hierarchical view prints its child rows beside the expanded order's cells, which span them (texts centred down them, once);
+    // a merged column's cell spans its rows, its content in each page's part; the group-by view
     // its group rows, but not those of a collapsed group;
     // a second grouped column's marker prints at its own place, right of and below the first, and its group rows indented.
     [Fact]
@@ -369,7 +370,16 @@ public class TrueDBGridTests : IDisposable
         Assert.Contains(grid.PrintInfo.CreateDocument(null).Lines(), l => l.Contains("P2"));
         C1.FenleVel.RenderTable printed = grid.PrintInfo.CreatePages(null).Body.Children.OfType<C1.FenleVel.RenderTable>().First();
         C1.FenleVel.TableCell bolido = printed.Cells[Enumerable.Range(0, printed.Rows.Count).First(r => printed.Cells[r, 1].Text == "Bolido"), 1];
-        Assert.Equal((3, StringAlignment.Center), (bolido.SpanRows, bolido.TextAlignVert));
+        Assert.Equal((3, StringAlignment.Center, false), (bolido.SpanRows, bolido.TextAlignVert, bolido.VertSplitCopy));
+        form.Controls.Clear();
+
+        // A merged column's cell spans its equal values; it shows them again in each part a page break makes.
+        orders.Rows[1]["Customer"] = "Alfreds";
+        Show();
+        V.DisplayColumns["Customer"].Merge = MergeEnum.Free;
+        printed = grid.PrintInfo.CreatePages(null).Body.Children.OfType<C1.FenleVel.RenderTable>().First();
+        C1.FenleVel.TableCell alfreds = printed.Cells[Enumerable.Range(0, printed.Rows.Count).First(r => printed.Cells[r, 1].Text == "Alfreds"), 1];
+        Assert.Equal((2, true), (alfreds.SpanRows, alfreds.VertSplitCopy));
         form.Controls.Clear();
 
         Show(DataViewEnum.GroupBy);

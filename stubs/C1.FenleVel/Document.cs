@@ -905,12 +905,17 @@ namespace C1.FenleVel
             _padding = padding;
         }
 
-        /// <summary>Ends the cell at <paramref name="bottom"/> (a page break in the rows it spans) and gives the cell going on from there: its frame and back, at <paramref name="top"/> over <paramref name="height"/>.</summary>
+        /// <summary>Ends the cell at <paramref name="bottom"/> (a page break in the rows it spans) and gives the cell going on from there: its frame and back (and its content where Copied), at <paramref name="top"/> over <paramref name="height"/>.</summary>
         internal PageCell Split(float bottom, float top, float height)
         {
+            PageCell rest = Copied ? (PageCell)MemberwiseClone() : new PageCell(new string[0], _font, _lineHeight, _color, _back, _bounds, _padding) { Framed = Framed };
+            rest._bounds = new RectangleF(_bounds.X, top, _bounds.Width, height);
             _bounds.Height = bottom - _bounds.Y;
-            return new PageCell(new string[0], _font, _lineHeight, _color, _back, new RectangleF(_bounds.X, top, _bounds.Width, height), _padding) { Framed = Framed };
+            return rest;
         }
+
+        /// <summary>Whether the parts Split gives show the cell's content again, each placed in its part as in the first.</summary>
+        public bool Copied;
 
         /// <summary>An image drawn at the top of the cell, above the text lines or at their left (ImageLeft).</summary>
         public Image Image;

@@ -509,6 +509,9 @@ namespace C1.FenleVel
         /// <summary>The number of columns the cell covers, from its own rightwards, and of rows, from its own downwards (not serialized).</summary>
         public int SpanCols { get; set; } = 1;
         public int SpanRows { get; set; } = 1;
+
+        /// <summary>Whether a page break in the rows the cell spans leaves them to go on over the page, the cell showing its content again in each part (not serialized).</summary>
+        public bool VertSplitCopy { get; set; }
     }
 
     /// <summary>Cells by row and column; asking for a cell past the end grows the table.</summary>
@@ -626,12 +629,12 @@ namespace C1.FenleVel
             return h;
         }
 
-        /// <summary>The most rows a cell of <paramref name="row"/> spans.</summary>
+        /// <summary>The most rows a cell of <paramref name="row"/> spans that keeps them together.</summary>
         int SpanDown(int row)
         {
             int n = 1;
             foreach (TableCell c in _cells)
-                if (c._row == row)
+                if (c._row == row && !c.VertSplitCopy)
                     n = Math.Max(n, c.SpanRows);
             return n;
         }
@@ -690,7 +693,7 @@ namespace C1.FenleVel
                 for (int r = 0; r < heights.Length; r++)
                 {
                     // A page the rows go on from ends with the footer rows, and the next begins with the header rows:
-                    // a keep-together group, and the rows a cell spans down, go onto one page where they fit in the room those leave.
+                    // a keep-together group, and the rows a cell spans down (but one that shows its content in each part), go onto one page where they fit in the room those leave.
                     bool headed = header != null && r > header.LastPosition, footed = footer != null && r < footer.Position;
                     double room = ctx.BodyHeight - (headed ? headerHeight : 0) - (footed ? footerHeight : 0), need = heights[r];
                     TableVectorGroup keep = FindUnsplittableGroupAt(r);
@@ -709,7 +712,7 @@ namespace C1.FenleVel
                             for (int h = header.Position; h <= header.LastPosition && h < heights.Length; h++)
                                 PlaceRow(ctx, h, heights[h], x, first, last, false);
                         top = ctx.Y;
-                        // A cell spanning down over the break is cut there and goes on (its frame and back) over its rows here.
+                        // A cell spanning down over the break is cut there and goes on (its frame and back, and its content where it copies it) over its rows here.
                         _spans.RemoveAll(s => s.Value <= r);
                         for (int i = 0; i < _spans.Count; i++)
                         {
@@ -757,7 +760,7 @@ namespace C1.FenleVel
                     ImageLeft = cell.ImageLeft, TextLeft = (float)cell.TextLeft, TextWidth = (float)cell.TextWidth, TextTop = (float)cell.TextTop,
                     TextAlignVert = cell.TextAlignVert,
                     ImageAlignHorz = cell.ImageAlignHorz, ImageAlignVert = cell.ImageAlignVert, Framed = GridLines,
-                    Texts = cell.Texts.ConvertAll(t => (ctx.ExpandTags(t.Text), t.Left, t.Width, t.Top, t.Alignment, (t.Font == null ? font : ctx.GetFont(t.Font)), t.Color.IsEmpty ? color : t.Color)) });
+                    Copied = cell.VertSplitCopy, Texts = cell.Texts.ConvertAll(t => (ctx.ExpandTags(t.Text), t.Left, t.Width, t.Top, t.Alignment, (t.Font == null ? font : ctx.GetFont(t.Font)), t.Color.IsEmpty ? color : t.Color)) });
                 if (own && cell.SpanRows > 1)
                     _spans.Add(new KeyValuePair<PageCell, int>(item, row + cell.SpanRows));
             }

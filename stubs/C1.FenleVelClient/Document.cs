@@ -579,10 +579,13 @@ namespace C1.FenleVelClient
         }
 
         /// <summary>The number of columns each cell of Tables() spans, and of rows.</summary>
-        public IEnumerable<int[][]> Spans() => Spans(c => c.SpanCols);
-        public IEnumerable<int[][]> RowSpans() => Spans(c => c.SpanRows);
-        private IEnumerable<int[][]> Spans(Func<TableCell, int> span) => Printed.Select(o => !(o is RenderTable t) ? new[] { new[] { 1 } }
-            : Enumerable.Range(0, t.Rows.Count).Select(r => Enumerable.Range(0, t.Cols.Count).Select(c => t.Cells.Find(r, c) is TableCell cell ? span(cell) : 1).ToArray()).ToArray());
+        public IEnumerable<int[][]> Spans() => Spans(c => c.SpanCols, 1);
+        public IEnumerable<int[][]> RowSpans() => Spans(c => c.SpanRows, 1);
+
+        /// <summary>Whether each cell of Tables() shows its content again in each part of its span a page break makes (VertSplitBehavior Copy).</summary>
+        public IEnumerable<bool[][]> VertSplitCopies() => Spans(c => c.VertSplitBehavior == CellSplitBehaviorEnum.Copy, false);
+        private IEnumerable<T[][]> Spans<T>(Func<TableCell, T> span, T none) => Printed.Select(o => !(o is RenderTable t) ? new[] { new[] { none } }
+            : Enumerable.Range(0, t.Rows.Count).Select(r => Enumerable.Range(0, t.Cols.Count).Select(c => t.Cells.Find(r, c) is TableCell cell ? span(cell) : none).ToArray()).ToArray());
 
         /// <summary>The column widths of Tables() in points, 0 where none is given (a percent is of the page body's width).</summary>
         public IEnumerable<double[]> Widths()

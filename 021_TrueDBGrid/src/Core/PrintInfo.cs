@@ -153,6 +153,7 @@ namespace C1.Win.TrueDBGrid
             IEnumerator<(string, double, double, double, StringAlignment, Font, Color)[][][]> texts = document.Texts().GetEnumerator();
             IEnumerator<int[]> headers = document.HeaderRows().GetEnumerator();
             IEnumerator<int[]> footers = document.FooterRows().GetEnumerator();
+            IEnumerator<bool[][]> copies = document.VertSplitCopies().GetEnumerator();
             foreach (string[][] table in document.Tables())
             {
                 images.MoveNext();
@@ -171,6 +172,7 @@ namespace C1.Win.TrueDBGrid
                 texts.MoveNext();
                 headers.MoveNext();
                 footers.MoveNext();
+                copies.MoveNext();
                 C1.FenleVel.RenderTable t = new C1.FenleVel.RenderTable();
                 t.Cols.Widths.AddRange(widths.Current);
                 for (int r = 0; r < table.Length; r++)
@@ -182,6 +184,7 @@ namespace C1.Win.TrueDBGrid
                         t.Cells[r, c].TextAlignVert = alignsVert.Current[r][c];
                         t.Cells[r, c].SpanCols = spans.Current[r][c];
                         t.Cells[r, c].SpanRows = rowSpans.Current[r][c];
+                        t.Cells[r, c].VertSplitCopy = copies.Current[r][c];
                         t.Cells[r, c].Font = fonts.Current[r][c];
                         t.Cells[r, c].TextColor = colors.Current[r][c];
                         t.Cells[r, c].BackColor = backColors.Current[r][c];
