@@ -1027,15 +1027,11 @@ namespace C1.FenleVel
             Y = 0;
         }
 
-        /// <summary>Starts a new page when <paramref name="height"/> does not fit below the position; true when it did.</summary>
-        public bool Reserve(double height)
+        /// <summary>Starts a new page when <paramref name="height"/> does not fit below the position.</summary>
+        public void Reserve(double height)
         {
             if (Y > 0 && Y + height > _body.Height)
-            {
                 NewPage();
-                return true;
-            }
-            return false;
         }
 
         public void Advance(double height)
