@@ -117,9 +117,8 @@ namespace C1.Win.FlexGrid
 
         internal void ResetFont()
         {
-            // Resetting sets the font to null rather than the prototype's font.
-            // ShouldSerializeFont then reports a change whenever the prototype has a font.
-            this.Font = null;
+            // Resetting restores the prototype's font.
+            this.Font = ((GroupPanelCommonStyle)this.DefaultStyle).Font;
         }
 
         /// <summary>
