@@ -318,14 +318,14 @@ internal class ThemeValueReader
 	}
 
 	/// <summary>
-	/// When the path has no value this returns null, not defaultValue.
+	/// When the path has no value this returns defaultValue.
 	/// </summary>
 	public System.Drawing.Drawing2D.Blend GetBlend(string path, System.Drawing.Drawing2D.Blend defaultValue)
 	{
 		if (HasValue(path))
             return (System.Drawing.Drawing2D.Blend)mth_GetBlend.Invoke(theme, new object[1] {path});
         else
-            return null;
+            return defaultValue;
 	}
 
 	public System.Drawing.Drawing2D.ColorBlend GetColorBlend(string path)
@@ -334,7 +334,7 @@ internal class ThemeValueReader
 	}
 
 	/// <summary>
-	/// When the path has no value this returns null, not defaultValue.
+	/// When the path has no value this returns defaultValue.
 	/// </summary>
 	public System.Drawing.Drawing2D.ColorBlend GetColorBlend(string path, 
 		System.Drawing.Drawing2D.ColorBlend defaultValue)
@@ -342,7 +342,7 @@ internal class ThemeValueReader
 		if (HasValue(path))
             return (System.Drawing.Drawing2D.ColorBlend)mth_GetColorBlend.Invoke(theme, new object[1] {path});
         else
-            return null;
+            return defaultValue;
 	}
 
 	public string GetString(string path)
