@@ -377,11 +377,12 @@ internal class MultiColorLinearThemeBrush : AngledGradientThemeBrush
 			return null;
 
 		// White and black are placeholders; InterpolationColors replaces them with the blend
-		// colors.
+		// colors when a blend is set.
 		LinearGradientBrush brush = new LinearGradientBrush(rect,
 			Color.White, Color.Black, Angle);
 		brush.GammaCorrection = base.IsAngleScaled;
-		brush.InterpolationColors = this._colorBlend;
+		if (this._colorBlend != null)
+			brush.InterpolationColors = this._colorBlend;
 
 		return brush;
 	}
