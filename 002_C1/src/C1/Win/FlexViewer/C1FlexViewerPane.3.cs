@@ -1149,11 +1149,12 @@ namespace C1.Win.FlexViewer
                 // depend on the zoom.
                 if (previousView != null && canPrint)
                 {
-                    if (previousView.IsRectangle)
-                        ScrollToPageView(previousView);
-                    else
-                        ApplyViewPosition(previousView, false, null);
+                    PageView view = previousView;
                     previousView = null;
+                    if (view.IsRectangle)
+                        ScrollToPageView(view);
+                    else
+                        ApplyViewPosition(view, false, null);
                 }
                 if (zoomDialog != null)
                     zoomDialog.UpdateState();
