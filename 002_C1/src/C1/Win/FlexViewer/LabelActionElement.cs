@@ -57,9 +57,9 @@ namespace C1.Win.FlexViewer
                 {
                     _strTextStat = value;
 
-                    // The viewer refreshes the rendered labels for this action only while
-                    // _bInitialized is false; otherwise only the stored format changes here.
-                    if (!FlexViewer._bInitialized)
+                    // The viewer refreshes the rendered labels for this action only once
+                    // _bInitialized is true; before that only the stored format changes here.
+                    if (FlexViewer._bInitialized)
                         FlexViewer.UpdateLabelElements(Action);
                 }
             }
