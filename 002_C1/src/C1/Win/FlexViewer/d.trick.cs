@@ -112,8 +112,8 @@ public partial class C1FlexViewerPane
 	/// <summary>
 	/// With a null editor, every editor is committed and the first error is focused. With a given
 	/// editor, only the errors belonging to that editor, matched by Spacing, are shown. Returns
-	/// false whenever the source reports any errors. Any exception is swallowed and returns the
-	/// state reached so far.
+	/// false whenever the source reports any errors. Any exception is swallowed, re-enables the
+	/// panel and returns false.
 	/// </summary>
 	internal bool ValidateEditors(ParameterEditor editor)
 	{
@@ -206,6 +206,8 @@ public partial class C1FlexViewerPane
 		}
 		catch
 		{
+			this.inputPanel.Enabled = true;
+			hasError = true;
 		}
 		return !hasError;
 	}
@@ -674,6 +676,7 @@ public partial class C1FlexViewerPane
 					}
 				}
 			}
+			printer = (PrinterSettings)printerSettings.Clone();
 			printer.PrinterName = winSpoolerName;
 			settings = PageSettings;
 		}
