@@ -171,10 +171,12 @@ internal static class ImagePainter
 				else
 				{
 					// A metafile is copied into a bitmap before drawing under the narrowed clip.
+					Bitmap bitmap = null;
 					if (image is Metafile)
-						image = new Bitmap(image);
+						image = bitmap = new Bitmap(image);
 					// The previous clip is saved and put back after drawing, so the narrowed clip
 					// does not affect later painting.
+					using (bitmap)
 					using (Region clip = g.Clip)
 					{
 						g.IntersectClip(rect);
