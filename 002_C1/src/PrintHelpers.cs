@@ -39,7 +39,8 @@ internal static partial class PrintHelpers
     {
         if (first.Length != second.Length)
             return false;
-        for (int i = 0; i < first.Length; i += 8)
+        int i = 0;
+        for (; i <= first.Length - 8; i += 8)
         {
             if ((first[i + 0] != second[i + 0])
                 || (first[i + 1] != second[i + 1])
@@ -49,6 +50,11 @@ internal static partial class PrintHelpers
                 || (first[i + 5] != second[i + 5])
                 || (first[i + 6] != second[i + 6])
                 || (first[i + 7] != second[i + 7]))
+                return false;
+        }
+        for (; i < first.Length; i++)
+        {
+            if (first[i] != second[i])
                 return false;
         }
         return true;
