@@ -200,10 +200,12 @@ internal class MultilineTextEditor:ParameterEditor
 
 	bool ParseDouble(string s, out double result)
 	{
-		// The UI culture is tried first; invariant culture is the fallback, so "1.5" is still
-		// accepted where the UI culture uses a comma separator.
-		if (double.TryParse(s, NumberStyles.Any, CultureInfo.CurrentUICulture, out result)) return true;
-		return double.TryParse(s, NumberStyles.Any, CultureInfo.InvariantCulture, out result);
+		// The UI culture is tried first without group separators, so a point is not taken for one;
+		// invariant culture is the fallback, so "1.5" is still accepted where the UI culture uses a
+		// comma separator. Grouped UI culture text such as "1.000,5" is tried last.
+		if (double.TryParse(s, NumberStyles.Any & ~NumberStyles.AllowThousands, CultureInfo.CurrentUICulture, out result)) return true;
+		return double.TryParse(s, NumberStyles.Any, CultureInfo.InvariantCulture, out result)
+			|| double.TryParse(s, NumberStyles.Any, CultureInfo.CurrentUICulture, out result);
 	}
 }
 
