@@ -167,7 +167,7 @@ namespace C1.FenleVel
 
         /// <summary>
         /// Returns the last page number of the numbering run that contains this item. After this
-        /// item is found, counting goes on through the next item unless that item restarts
+        /// item is found, counting goes on through the following items until one restarts
         /// numbering. Example: two items of 3 and 4 pages with no changes, asked for the first
         /// item: 1 + 3 + 4 = 8, then 8 - 1 = 7.
         /// </summary>
@@ -180,7 +180,7 @@ namespace C1.FenleVel
                 C1MultiDocumentItem item = Owner[i];
                 if (item.PageNumberingChange != null)
                 {
-                    // The item right after this one restarts its own numbering, so the current run
+                    // A later item restarts its own numbering, so the current run
                     // ends here.
                     if (isThisDocFound)
                         break;
@@ -190,7 +190,7 @@ namespace C1.FenleVel
 
                 lastPageNumber += item.PageCount;
 
-                isThisDocFound = item == this;
+                isThisDocFound = isThisDocFound || item == this;
             }
 
             // The counter holds the next free number, so subtracting one gives the last number
