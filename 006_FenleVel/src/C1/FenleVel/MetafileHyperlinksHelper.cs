@@ -312,6 +312,9 @@ namespace C1.FenleVel
                 _anchors = null;
                 _metafile = null;
                 _pendingHyperlink = null;
+                _pendingAnchor = null;
+                _state = PendingState.None;
+                _textBoundsSet = false;
             }
         }
 
