@@ -142,9 +142,9 @@ namespace C1.FenleVel
 					_count = stream.ReadInt32();
 					break;
 				case NSTag_Flags:
-					// This path bypasses the SerializeFlags setter, so the split bit is taken as
-					// stored, with no migration into _splitBehavior.
-					_flags = stream.ReadInt32();
+					// This path goes through the SerializeFlags setter, so a cleared split bit
+					// is migrated into _splitBehavior as on the XML path.
+					SerializeFlags = stream.ReadInt32();
 					break;
 				case NSTag_MinVectorsBefore:
 					_minVectorsBefore = stream.ReadInt32();
