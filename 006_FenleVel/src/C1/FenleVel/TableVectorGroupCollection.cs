@@ -202,7 +202,7 @@ namespace C1.FenleVel
 		public void AssignFrom(TableVectorGroupCollection source)
 		{
 			// The source groups are assumed to be in sorted order already, because they are
-			// appended without sorting. The position map is not rebuilt here.
+			// appended without sorting. The position map is rebuilt afterwards.
 			Clear();
 			foreach (TableVectorGroup srcGroup in source)
 			{
@@ -210,6 +210,7 @@ namespace C1.FenleVel
 				destGroup.AssignFrom(srcGroup);
 				InnerList.Add(destGroup);
 			}
+			RebuildPositionMap();
 		}
 		#endregion
 
