@@ -788,6 +788,7 @@ internal class DropDownComboBox : ThemedControlBase
 
             protected override void OnMouseUp(MouseEventArgs e)
             {
+                OwnerCombo.CommitSelection();
                 OwnerCombo.HideDropDown();
                 base.OnMouseUp(e);
             }
