@@ -137,10 +137,10 @@ internal abstract class ReportDocumentBase : PreviewDocumentBase
         if (session == null)
             return false;
 
-        // Replaces an existing generated document with the session's document; when none exists,
-        // it stays null.
+        // Hands an existing generated document to the session; when none exists,
+        // the session keeps its own document.
         if (generatedDocument != null)
-            generatedDocument = session.Document;
+            session.Document = generatedDocument;
 
         _storageForResolveTasks = Settings.PageRange;
 
