@@ -351,6 +351,8 @@ internal class XpsDocumentBuilder : IDisposable
 		xmlWriter.Flush();
 		// do not forget to commit as well
 		mDocumentStructure.Commit();
+		mDocumentStructure = null;
+		mOutlineEntries = null;
 	}
 
 	private IXpsFixedPageWriter mpage;
