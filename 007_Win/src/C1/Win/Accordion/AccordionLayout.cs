@@ -144,8 +144,8 @@ namespace C1.Win.Accordion
 						{
 							if (horiz)
 							{
-								// set the height of the headers in this container to the width of the owner c1accordion: 
-								ahp.Header.Height = _owner.Width;
+								// set the height of the headers in this container to the height of the owner c1accordion: 
+								ahp.Header.Height = _owner.Height;
 							}
 							else // vertical
 							{
