@@ -317,7 +317,7 @@ namespace C1.Win.Accordion
                 }
             }
 
-            if (_accordionPage.Bounds.Contains((int)x, (int)y))
+            if ((_accordionPage.Parent?.RectangleToScreen(_accordionPage.Bounds) ?? _accordionPage.Bounds).Contains((int)x, (int)y))
             {
                 return _accordionPage.AutomationProvider;
             }
