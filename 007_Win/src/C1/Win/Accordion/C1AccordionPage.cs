@@ -130,6 +130,7 @@ namespace C1.Win.Accordion
             SetIconVisibility(HeaderSection.Icon, ps.ShowIcon);
             SetIconVisibility(HeaderSection.ExpandButton, ps.ShowExpandIcon);
             SetIconVisibility(HeaderSection.CloseButton, ps.ShowCloseButton);
+            SetElementFlag(ps.HighlightWholeHeader);
             Orientation = accordion.Orientation;
             Element.SetExpandDirection(this.Accordion.ExpandDirection, false);
 

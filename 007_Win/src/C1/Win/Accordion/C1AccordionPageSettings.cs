@@ -21,7 +21,7 @@ namespace C1.Win.Accordion
 		private bool _showIcon = true;
 		private bool _showExpandIcon = true;
 		private bool _showCloseButton;
-		private bool _needToHighlightWholeHeader;
+		private bool _needToHighlightWholeHeader = true;
 		/// <summary>
 		/// A null image means no custom image is set. Null is also the DefaultValue, so a null
 		/// image never counts in HasSerializableChanges.
