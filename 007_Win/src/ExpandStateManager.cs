@@ -36,7 +36,7 @@ internal class ExpandStateManager
 
         // In single mode the chosen page is opened before the others are closed, so at no point
         // are all pages closed.
-        if (!allowMultiSelection)
+        if (!allowMultiSelection && Pages.Count > 0)
         {
             Pages[selectedIndex].IsExpanded = true;
         }
