@@ -196,7 +196,8 @@ internal class PageCloseButtonProvider : IRawElementProviderFragment, IRawElemen
             return null;
         }
 
-        return new int[] { 3 };
+        return new int[] { AutomationInteropProvider.AppendRuntimeId,
+            System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(this) };
     }
 
     public IRawElementProviderFragment Navigate(NavigateDirection direction)

@@ -118,6 +118,11 @@ namespace System.Windows.Automation.Provider
     public static class AutomationInteropProvider
     {
         /// <summary>
+        /// The first entry of a runtime id that the provider makes unique by the entries after it.
+        /// </summary>
+        public const int AppendRuntimeId = 3;
+
+        /// <summary>
         /// The answer to WM_GETOBJECT for the provider: no UI Automation core runs here, so none.
         /// </summary>
         public static IntPtr ReturnRawElementProvider(IntPtr hwnd, IntPtr wParam, IntPtr lParam, IRawElementProviderSimple el)
