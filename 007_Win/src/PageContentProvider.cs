@@ -248,7 +248,7 @@ internal class PageContentProvider : IRawElementProviderFragmentRoot, IRawElemen
 
     public int[] GetRuntimeId()
     {
-        return new int[] { 3 };
+        return new int[] { AutomationInteropProvider.AppendRuntimeId, GetHashCode() };
     }
 
     public IRawElementProviderFragment Navigate(NavigateDirection direction)
@@ -314,9 +314,10 @@ internal class PageContentProvider : IRawElementProviderFragmentRoot, IRawElemen
         {
             if (_ownerPage is not null && HorizontallyScrollable)
             {
-                // Returns the raw scroll value as the percentage; -1 means the content cannot
-                // scroll.
-                return _ownerPage.HorizontalScroll.Value;
+                // The scroll value as a percentage of the scrollbar's range; -1 means the
+                // content cannot scroll.
+                return (double)(_ownerPage.HorizontalScroll.Value - _ownerPage.HorizontalScroll.Minimum) * 100 /
+                    (_ownerPage.HorizontalScroll.Maximum - _ownerPage.HorizontalScroll.Minimum);
             }
 
             return -1;
@@ -357,9 +358,10 @@ internal class PageContentProvider : IRawElementProviderFragmentRoot, IRawElemen
         {
             if (_ownerPage is not null && VerticallyScrollable)
             {
-                // Returns the raw scroll value, treated as a percentage; -1 means the content
-                // cannot scroll.
-                return _ownerPage.VerticalScroll.Value;
+                // The scroll value as a percentage of the scrollbar's range; -1 means the
+                // content cannot scroll.
+                return (double)(_ownerPage.VerticalScroll.Value - _ownerPage.VerticalScroll.Minimum) * 100 /
+                    (_ownerPage.VerticalScroll.Maximum - _ownerPage.VerticalScroll.Minimum);
             }
 
             return -1;
@@ -382,8 +384,8 @@ internal class PageContentProvider : IRawElementProviderFragmentRoot, IRawElemen
     }
 
     /// <summary>
-    /// Each axis moves only when it can scroll; the value is clamped to 0..100 to match the
-    /// percentage scale used here.
+    /// Each axis moves only when it can scroll; the value is clamped to 0..Maximum of the
+    /// scrollbar.
     /// </summary>
     public void Scroll(ScrollAmount horizontalAmount, ScrollAmount verticalAmount)
     {
@@ -400,7 +402,7 @@ internal class PageContentProvider : IRawElementProviderFragmentRoot, IRawElemen
 
                 case ScrollAmount.LargeIncrement:
                     _ownerPage.VerticalScroll.Value = Math.Min(
-                        pos + _ownerPage.VerticalScroll.LargeChange, 100);
+                        pos + _ownerPage.VerticalScroll.LargeChange, _ownerPage.VerticalScroll.Maximum);
                     break;
 
                 case ScrollAmount.SmallDecrement:
@@ -410,7 +412,7 @@ internal class PageContentProvider : IRawElementProviderFragmentRoot, IRawElemen
 
                 case ScrollAmount.SmallIncrement:
                     _ownerPage.VerticalScroll.Value = Math.Min(
-                        pos + _ownerPage.VerticalScroll.SmallChange, 100);
+                        pos + _ownerPage.VerticalScroll.SmallChange, _ownerPage.VerticalScroll.Maximum);
                     break;
             }
         }
@@ -428,7 +430,7 @@ internal class PageContentProvider : IRawElementProviderFragmentRoot, IRawElemen
 
                 case ScrollAmount.LargeIncrement:
                     _ownerPage.HorizontalScroll.Value = Math.Min(
-                        pos + _ownerPage.HorizontalScroll.LargeChange, 100);
+                        pos + _ownerPage.HorizontalScroll.LargeChange, _ownerPage.HorizontalScroll.Maximum);
                     break;
 
                 case ScrollAmount.SmallDecrement:
@@ -438,7 +440,7 @@ internal class PageContentProvider : IRawElementProviderFragmentRoot, IRawElemen
 
                 case ScrollAmount.SmallIncrement:
                     _ownerPage.HorizontalScroll.Value = Math.Min(
-                        pos + _ownerPage.HorizontalScroll.SmallChange, 100);
+                        pos + _ownerPage.HorizontalScroll.SmallChange, _ownerPage.HorizontalScroll.Maximum);
                     break;
             }
         }
@@ -453,12 +455,14 @@ internal class PageContentProvider : IRawElementProviderFragmentRoot, IRawElemen
 
         if (HorizontallyScrollable && 0 <= ha && ha <= 100)
         {
-            _ownerPage.HorizontalScroll.Value = ha;
+            _ownerPage.HorizontalScroll.Value = _ownerPage.HorizontalScroll.Minimum +
+                (_ownerPage.HorizontalScroll.Maximum - _ownerPage.HorizontalScroll.Minimum) * ha / 100;
         }
 
         if (VerticallyScrollable && 0 <= va && va <= 100)
         {
-            _ownerPage.VerticalScroll.Value = va;
+            _ownerPage.VerticalScroll.Value = _ownerPage.VerticalScroll.Minimum +
+                (_ownerPage.VerticalScroll.Maximum - _ownerPage.VerticalScroll.Minimum) * va / 100;
         }
     }
 
