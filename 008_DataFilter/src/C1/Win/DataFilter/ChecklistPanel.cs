@@ -332,7 +332,7 @@ namespace C1.Win.DataFilter
         {
           // RTL layout.
           // always "sticked" to "right" side (that's why we use "+=" logic at first and "-=" later).
-          position.X += bounds.Width;
+          position.X += bounds.Width - colWidth;
           int minX = position.X;
           foreach ( Element child in Children )
           {
