@@ -332,9 +332,9 @@ internal class FilterManager : IDisposable
     }
 
     /// <summary>
-    /// Recursion adds each accepted child to NestedProperties. Only a property with the same type
-    /// and name as its parent is skipped, so other cycles through types depend on listeners
-    /// cancelling them.
+    /// Recursion adds each accepted child to NestedProperties. A property with the same type
+    /// and name as its parent is skipped, and a property whose type already appears on the path
+    /// is listed but not expanded further.
     /// </summary>
     void GetProperties(PropertyItem item)
     {
@@ -363,7 +363,10 @@ internal class FilterManager : IDisposable
                         item.NestedProperties = new List<PropertyItem>();
                     }
                     item.NestedProperties.Add(propertyItem);
-                    GetProperties(propertyItem);
+                    if (!list.Exists(p => p.PropertyType == propertyInfo.PropertyType))
+                    {
+                        GetProperties(propertyItem);
+                    }
                 }
             }
         }
