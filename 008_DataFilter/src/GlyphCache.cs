@@ -884,7 +884,7 @@ internal class GlyphCache : IDisposable
 	{
 		var width = image.Width;
 		var height = image.Height;
-		var imageSize = width * height * Image.GetPixelFormatSize(image.PixelFormat) / 8;
+		var imageSize = width * height * Image.GetPixelFormatSize(PixelFormat.Format32bppArgb) / 8;
 		var buffer = new byte[imageSize];
 		// Drawing into a 32bpp ARGB bitmap first gives a known byte layout whatever format the
 		// source image had. This layout is not premultiplied, so writing RGB directly leaves alpha
@@ -918,8 +918,9 @@ internal class GlyphCache : IDisposable
 		var resource = GetResource(fileName);
 		Image image;
 		using (var stream = Assembly.GetExecutingAssembly().GetManifestResourceStream(resource))
+		using (var loaded = Image.FromStream(stream))
 		{
-			image = Image.FromStream(stream);
+			image = new Bitmap(loaded);
 		}
 		return image;
 	}
