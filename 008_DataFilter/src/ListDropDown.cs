@@ -52,7 +52,7 @@ internal class ListDropDown : ToolStripDropDown
 			element.Click -= OnItemClick;
 		}
 		panel.Children.Clear();
-		foreach (OperationItem item in items)
+		foreach (OperationItem item in items ?? Array.Empty<OperationItem>())
 		{
 			var element = new ItemElement(this)
 			{
