@@ -28,7 +28,7 @@ internal class OperationListControl : TextElement
 	private void DropDown_SelectedItemChanged(object? sender, EventArgs? e)
 	{
 		// Text is updated before SelectedItemChanged2 fires, so handlers see the new label.
-		Text = DropDown.SelectedItem.Text;
+		Text = DropDown.SelectedItem?.Text ?? string.Empty;
 		this.OnSelectedItemChanged();
 	}
 
