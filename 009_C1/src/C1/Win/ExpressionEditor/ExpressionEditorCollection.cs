@@ -553,7 +553,16 @@ namespace C1.Win.ExpressionEditor
                 // own name succeeds. The editor and its attached handler are kept, so later
                 // ExpressionChanged events report the new name.
                 this.dic.Remove(oldColumnName);
-                this.dic.Add(newColumnName, expressionEditor);
+                try
+                {
+                    this.dic.Add(newColumnName, expressionEditor);
+                }
+                catch (ArgumentException)
+                {
+                    this.dic.Add(oldColumnName, expressionEditor);
+                    throw;
+                }
+
                 return true;
             }
 
