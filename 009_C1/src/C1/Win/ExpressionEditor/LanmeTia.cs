@@ -230,10 +230,11 @@ public class LanmeTia : Control, ISupportInitialize, IC1ThemeControl
             case "CurrentTheme":
             case "EditorTheme":
                 this.ApplyStyles();
+                _metaColorizer.HighlightAll();
                 break;
             default:
                 this.ApplyStyles();
-                // Highlighting is rebuilt only in the default branch, where the change may affect
+                // Highlighting is rebuilt here as well, since the change may affect
                 // token colors.
                 _metaColorizer.HighlightAll();
                 break;
