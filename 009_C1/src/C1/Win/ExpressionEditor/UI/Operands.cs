@@ -202,7 +202,7 @@ namespace C1.Win.ExpressionEditor.UI
 		/// Gets or sets the style for items of operands items.
 		/// </summary>
 		[C1Description("Style.Items", "Gets or sets the style to be used for items of operands.")]
-		[DesignerSerializationVisibility(DesignerSerializationVisibility.Visible)]
+		[DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
 		public virtual ItemsOperandsStyle Items
 		{
 			get { return (ItemsOperandsStyle)this.GetProperty("Items"); }
