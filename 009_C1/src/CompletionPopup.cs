@@ -113,7 +113,7 @@ internal class CompletionPopup : ScrollBarArrowPanel
             else
             {
                 // no such item - select the first
-                this.SelectedItem = items.First();
+                this.SelectedItem = items.FirstOrDefault();
             }
         }
     }
