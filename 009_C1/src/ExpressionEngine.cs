@@ -560,7 +560,7 @@ internal class ExpressionEngine : C1.ExpressionEditor.Engine.IEngine
                 count++;
             }
         }
-        if (current != '"')
+        if (current != '"' || count + this.position >= this.length)
         {
             this.AddError(this.position, 1, C1.ExpressionEditor.Engine.ErrorType.CanNotFindFinalQuote);
             return;
@@ -783,7 +783,7 @@ internal class ExpressionEngine : C1.ExpressionEditor.Engine.IEngine
                     // A sign straight after E or e is taken into the literal, so "1e-3" is read as
                     // one number. A second E ends it.
                     hasExponent = true;
-                    current = this.source[this.position + count + 1];
+                    current = this.position + count + 1 < this.length ? this.source[this.position + count + 1] : ' ';
                     if (current == '+' || current == '-')
                     {
                         count++;
@@ -805,7 +805,15 @@ internal class ExpressionEngine : C1.ExpressionEditor.Engine.IEngine
             {
                 // With an exponent the collected text is parsed again with the culture rules, and
                 // the digits built up above are discarded.
-                number = ExpressionEngine.ParseNumber(this.source.Substring(this.position, count), this.culture);
+                try
+                {
+                    number = ExpressionEngine.ParseNumber(this.source.Substring(this.position, count), this.culture);
+                }
+                catch (System.FormatException)
+                {
+                    this.AddError(this.position, count, C1.ExpressionEditor.Engine.ErrorType.SyntaxError);
+                    return;
+                }
             }
             this.token = new ParsedToken((object)number, OperatorKind.Operand, OperatorGroup.Constant);
             this.position += count;
