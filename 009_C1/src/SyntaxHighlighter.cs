@@ -493,8 +493,10 @@ internal class SyntaxHighlighter : HostedController
         int count = option.Items.Count;
         for (int i = 0; i < count; i++)
         {
+            // \b only where the item's own edge is a word character, so symbols such as "+" match too.
             string item = option.Items[i];
-            str += (i == count - 1) ? @"\b" + item + @"\b" : @"\b" + item + @"\b|";
+            item = (Regex.IsMatch(item, @"^\w") ? @"\b" : "") + Regex.Escape(item) + (Regex.IsMatch(item, @"\w$") ? @"\b" : "");
+            str += (i == count - 1) ? item : item + "|";
         }
 
         return str;
