@@ -83,7 +83,8 @@ internal class BandContextMenu : IContextMenuProvider, IDisposable
     void HideBandMenuItem_Click(object sender, EventArgs e)
     {
         // _currentBand is set when the menu opens; if no band was under the cursor it stays null.
-        _currentBand.Visible = false;
+        if (_currentBand != null)
+            _currentBand.Visible = false;
     }
 
     void ShowBandColumnsMenuItem_Click(object sender, EventArgs e)
