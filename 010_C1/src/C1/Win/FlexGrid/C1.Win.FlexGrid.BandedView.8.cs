@@ -957,7 +957,7 @@ namespace C1.Win.FlexGrid
                 if (this.bandsColumnsRelation != value)
                 {
                     this.bandsColumnsRelation = value;
-                    this.UpdateGrid();
+                    this.host.Reset();
                 }
             }
         }
