@@ -173,9 +173,8 @@ internal class CheckItemAutomationProvider : IRawElementProviderFragment, IRawEl
 
 	public object GetPropertyValue(int propertyId)
 	{
-		// A name is reported only for rows that have children; rows without children fall through
-		// and get null.
-		if (propertyId == AutomationElementIdentifiers.NameProperty.Id && _owner.Children.Count > 0)
+		// A name is reported for every row, with or without children.
+		if (propertyId == AutomationElementIdentifiers.NameProperty.Id)
 		{
 			return _grid?.Owner.GetItemText(_owner);
 		}
