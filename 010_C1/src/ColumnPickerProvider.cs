@@ -33,7 +33,7 @@ internal class ColumnPickerProvider : IRawElementProviderFragmentRoot, IScrollPr
             {
                 return Rect.Empty;
             }
-            return Owner.RectangleToScreen(Owner.Bounds).ToRect();
+            return (Owner.Parent?.RectangleToScreen(Owner.Bounds) ?? Owner.Bounds).ToRect();
         }
     }
 
@@ -74,6 +74,7 @@ internal class ColumnPickerProvider : IRawElementProviderFragmentRoot, IScrollPr
             return;
         }
 
+        enabled = Owner.Enabled;
         Owner.BoundsChangedEvent += OnBoundsChanged;
         Owner.EnabledChanged += OnEnabledChanged;
         Owner.LostFocus += OnLostFocus;
@@ -136,7 +137,7 @@ internal class ColumnPickerProvider : IRawElementProviderFragmentRoot, IScrollPr
 
     private void OnBoundsChanged(object sender, C1.Win.Util.BoundsChangedEventArgs e)
     {
-        this.RaiseUiaEvent(new AutomationPropertyChangedEventArgs(AutomationElementIdentifiers.BoundingRectangleProperty, e.OldValue.ToDouble(), Owner.RectangleToScreen(Owner.Bounds).ToDouble()));
+        this.RaiseUiaEvent(new AutomationPropertyChangedEventArgs(AutomationElementIdentifiers.BoundingRectangleProperty, e.OldValue.ToDouble(), (Owner.Parent?.RectangleToScreen(Owner.Bounds) ?? Owner.Bounds).ToDouble()));
     }
 
     private void OnGotFocus(object? sender, System.EventArgs? e)
@@ -151,8 +152,8 @@ internal class ColumnPickerProvider : IRawElementProviderFragmentRoot, IScrollPr
 
     private void OnEnabledChanged(object? sender, System.EventArgs? e)
     {
-        // The old and new values come from a local flag that flips on every event; it starts false
-        // and doesn't read Owner.Enabled, so it stays correct only if every change raises this
+        // The old and new values come from a local flag that flips on every event; it is read from
+        // Owner.Enabled at Attach, so it stays correct only if every later change raises this
         // event.
         this.RaiseUiaEvent(new AutomationPropertyChangedEventArgs(AutomationElementIdentifiers.IsEnabledProperty, this.enabled, !enabled));
         enabled = !enabled;
@@ -173,8 +174,9 @@ internal class ColumnPickerProvider : IRawElementProviderFragmentRoot, IScrollPr
             Owner.SearchBox.SearchBox.automation = null;
         }
 
-        // Item providers are detached but stay in children, so a later Attach adds a second set.
+        // Item providers are detached and dropped from children, so a later Attach builds a fresh set.
         children.ForEach(x => x.Detach());
+        children.Clear();
 
         IsSubscribed = false;
     }
@@ -359,18 +361,18 @@ internal class ColumnPickerProvider : IRawElementProviderFragmentRoot, IScrollPr
         switch (verticalAmount)
         {
             case ScrollAmount.SmallIncrement:
-                // Value is set straight from the arithmetic; a ScrollBar throws if the result
-                // falls outside Minimum..Maximum.
-                Owner.ScrollPanel.ScrollBarVertical.Value += Owner.ScrollPanel.ScrollBarVertical.SmallChange;
+                // Value is kept within Minimum..Maximum, since a ScrollBar throws if set outside
+                // that range.
+                Owner.ScrollPanel.ScrollBarVertical.Value = System.Math.Min(Owner.ScrollPanel.ScrollBarVertical.Value + Owner.ScrollPanel.ScrollBarVertical.SmallChange, Owner.ScrollPanel.ScrollBarVertical.Maximum);
                 break;
             case ScrollAmount.SmallDecrement:
-                Owner.ScrollPanel.ScrollBarVertical.Value -= Owner.ScrollPanel.ScrollBarVertical.SmallChange;
+                Owner.ScrollPanel.ScrollBarVertical.Value = System.Math.Max(Owner.ScrollPanel.ScrollBarVertical.Value - Owner.ScrollPanel.ScrollBarVertical.SmallChange, Owner.ScrollPanel.ScrollBarVertical.Minimum);
                 break;
             case ScrollAmount.LargeIncrement:
-                Owner.ScrollPanel.ScrollBarVertical.Value += Owner.ScrollPanel.ScrollBarVertical.LargeChange;
+                Owner.ScrollPanel.ScrollBarVertical.Value = System.Math.Min(Owner.ScrollPanel.ScrollBarVertical.Value + Owner.ScrollPanel.ScrollBarVertical.LargeChange, Owner.ScrollPanel.ScrollBarVertical.Maximum);
                 break;
             case ScrollAmount.LargeDecrement:
-                Owner.ScrollPanel.ScrollBarVertical.Value -= Owner.ScrollPanel.ScrollBarVertical.LargeChange;
+                Owner.ScrollPanel.ScrollBarVertical.Value = System.Math.Max(Owner.ScrollPanel.ScrollBarVertical.Value - Owner.ScrollPanel.ScrollBarVertical.LargeChange, Owner.ScrollPanel.ScrollBarVertical.Minimum);
                 break;
             default:
                 break;
