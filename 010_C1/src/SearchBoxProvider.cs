@@ -189,7 +189,8 @@ internal class SearchBoxProvider : IRawElementProviderFragment, IValueProvider
 
             // Returns the preceding sibling of the current element.
             case NavigateDirection.PreviousSibling:
-                return fragmentRoot?.GetLastChild();
+                // As the first child of the root, it has no preceding sibling.
+                return null;
             default:
                 return null;
         }
