@@ -58,6 +58,20 @@ namespace C1.Win.Input.MultiColumnCombo
     }
 
     /// <summary>
+    /// Replaces the element at the specified index.
+    /// </summary>
+    /// <param name="index">The zero-based index of the element to replace.</param>
+    /// <param name="item">The new value for the element at the specified index.</param>
+    protected override void SetItem(int index, DisplayColumn item)
+    {
+      if (this[index] != null)
+        this[index].PropertyChanged -= item_PropertyChanged;
+      base.SetItem(index, item);
+      if (item != null)
+        item.PropertyChanged += item_PropertyChanged;
+    }
+
+    /// <summary>
     /// Removes the element at the specified index of the <see cref="T:System.Collections.ObjectModel.ObservableCollection`1"/>.
     /// </summary>
     /// <param name="index">The zero-based index of the element to remove.</param>
