@@ -82,7 +82,7 @@ internal class ComboDropDownForm : DropDownForm
             switch (m.Msg)
             {
                 case WM_KEYDOWN:
-                    _owner.ProcessMouseMessage(ref m);
+                    _owner.ProcessKeyMessage(ref m);
                     break;
                 case WM_KEYUP:
                     _owner.ProcessKeyMessage(ref m);
