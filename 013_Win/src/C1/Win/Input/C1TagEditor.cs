@@ -821,7 +821,10 @@ namespace C1.Win.Input
 		public void CopyTo(Array array, int index)
 		{
 			string[] destinationArray = array as string[];
-			this.items.CopyTo(destinationArray, index);
+			if (destinationArray != null)
+				this.items.CopyTo(destinationArray, index);
+			else
+				((ICollection)this.items).CopyTo(array, index);
 		}
 
 		public IEnumerator GetEnumerator()
