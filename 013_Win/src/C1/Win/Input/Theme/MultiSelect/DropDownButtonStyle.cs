@@ -42,6 +42,7 @@ namespace C1.Win.Input.Theme.MultiSelect
 		{
 			// The normal state is written first; each state style below starts from the same
 			// layout and then applies its own colours.
+			this._ApplyCustomToStyle(dst);
 			base.ApplyToStyle(dst);
 
 			// A state Style is created only when missing; an existing one is updated in place.
