@@ -44,6 +44,7 @@ namespace C1.Win.Input.Theme.MultiSelect
             // The base class applies the normal-state settings first, and the state sub-styles are
             // then layered onto dst.Hot and dst.Disabled.
             base.ApplyToStyle(dst);
+            this.ApplyToLocalStyle(dst);
 
             // A state style is created only when it is missing, so an existing dst.Hot keeps any
             // values this method does not overwrite.
@@ -316,6 +317,7 @@ namespace C1.Win.Input.Theme.MultiSelect
             // The order matches RemoveButtonStyle: base normal state first, then each state gets
             // the shared font, padding, margins and corners, then its own colours on top.
             base.ApplyToStyle(dst);
+            this.ApplyToLocalStyle(dst);
 
             if (dst.Hot == null)
             {
