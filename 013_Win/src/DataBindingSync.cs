@@ -85,7 +85,9 @@ internal class DataBindingSync : IDisposable
         if (_listSource == null || _itemsManager.IsRefreshing || lockUpdating > 0)
             return;
 
-        IList list = (IList)_listSourceBound;
+        IList list = _listSourceBound as IList;
+        if (list == null)
+            return;
         // Binding lists take a separate path that honours AllowNew, AllowRemove and AllowEdit.
         if (list is IBindingList bindingList)
         {
@@ -94,6 +96,8 @@ internal class DataBindingSync : IDisposable
         }
 
         lockUpdating++;
+        try
+        {
 
         switch (e.Action)
         {
@@ -127,8 +131,11 @@ internal class DataBindingSync : IDisposable
                 }
                 break;
         }
-
-        lockUpdating--;
+        }
+        finally
+        {
+            lockUpdating--;
+        }
     }
 
     #endregion
@@ -203,6 +210,8 @@ internal class DataBindingSync : IDisposable
     private void OnItemsCollectionChanged(System.Collections.Specialized.NotifyCollectionChangedEventArgs e, IBindingList bindingList)
     {
         lockUpdating++;
+        try
+        {
 
         switch (e.Action)
         {
@@ -251,8 +260,11 @@ internal class DataBindingSync : IDisposable
                 }
                 break;
         }
-
-        lockUpdating--;
+        }
+        finally
+        {
+            lockUpdating--;
+        }
     }
 
     #endregion
