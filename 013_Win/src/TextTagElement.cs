@@ -326,7 +326,11 @@ internal class TextTagElement : ControlHostElement, IDisposable
     {
       // In tag mode the raw text is both the commit source and the search term; in text mode only
       // the tag under the caret is searched.
-      TryAddTagBeforeSeparator(text);
+      if (TryAddTagBeforeSeparator(text) && EditText != text)
+      {
+        // the cleared box already raised this handler for its new text
+        return;
+      }
       CommitTag(text);
       searchText = text;
     }
