@@ -49,12 +49,12 @@ internal class ColorComboItem : LabeledColorItem<ComboBoxItemStyle>, IStyleAppli
 
       if( IsEnabled )
       {
-         // Framed when focused, or while pressed and hot; the hot case uses the pressed border
+         // Framed when focused, or while pressed and hot; the hot case uses the hot-pressed border
          // brush.
          if( Focused || IsPressed && IsHot )
          {
             b = Style.Margins.Deflate( b );
-            DrawUtil.DrawHighlightSelector( b, a, IsHot ? Style.Pressed.BorderBrush : Style.HotPressed.BorderBrush, RightToLeft, false );
+            DrawUtil.DrawHighlightSelector( b, a, IsHot ? Style.HotPressed.BorderBrush : Style.Pressed.BorderBrush, RightToLeft, false );
          }
       }
    }
