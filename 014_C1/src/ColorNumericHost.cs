@@ -137,14 +137,14 @@ internal class ColorNumericHost : ControlHostElement, IStyledControl, IStyleable
             a.Succeeded = false;
             a.ErrorInfo.ValueOnError = 0;
             a.ErrorInfo.ShowErrorMessage = false;
-            a.ErrorInfo.ErrorAction = C1.Win.Input.ErrorAction.RestoreText;
+            a.ErrorInfo.ErrorAction = C1.Win.Input.ErrorAction.SetValueOnError;
          }
          else if( value > 255 )
          {
             a.Succeeded = false;
             a.ErrorInfo.ValueOnError = 255;
             a.ErrorInfo.ShowErrorMessage = false;
-            a.ErrorInfo.ErrorAction = C1.Win.Input.ErrorAction.RestoreText;
+            a.ErrorInfo.ErrorAction = C1.Win.Input.ErrorAction.SetValueOnError;
          }
 
          base.OnPostValidated( a );

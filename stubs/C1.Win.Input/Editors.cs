@@ -12,7 +12,7 @@ using C1.Framework;
 
 namespace C1.Win.Input
 {
-    public enum ErrorAction { None, Limit, RestoreText }
+    public enum ErrorAction { None, Limit, RestoreText, SetValueOnError }
 
     public enum FormatType { DefaultFormat, Date }
 
@@ -193,7 +193,8 @@ namespace C1.Win.Input
         }
 
         /// <summary>The value. With PostValidationType.Rules a value is checked by OnPostValidated
-        /// first: one it rejects with RestoreText is replaced by ErrorInfo.ValueOnError.</summary>
+        /// first: one it rejects with SetValueOnError is replaced by ErrorInfo.ValueOnError, one it
+        /// rejects with RestoreText by the value before.</summary>
         public new object Value
         {
             get => base.Value;
@@ -203,7 +204,8 @@ namespace C1.Win.Input
                 {
                     var a = new PostValidationEventArgs(Convert.ChangeType(value, DataType ?? typeof(string), CultureInfo.CurrentCulture));
                     OnPostValidated(a);
-                    value = !a.Succeeded && a.ErrorInfo.ErrorAction == ErrorAction.RestoreText ? a.ErrorInfo.ValueOnError : a.Value;
+                    value = a.Succeeded ? a.Value : a.ErrorInfo.ErrorAction == ErrorAction.SetValueOnError ? a.ErrorInfo.ValueOnError
+                        : a.ErrorInfo.ErrorAction == ErrorAction.RestoreText ? base.Value : a.Value;
                 }
                 _committing = true;
                 try { base.Value = value; }
