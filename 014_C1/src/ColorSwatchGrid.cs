@@ -18,8 +18,8 @@ internal class ColorSwatchGrid : ColorSwatchPanelBase<ColorSwatch, PickerButtonS
    private int row;
    private int column;
    /// <summary>
-   /// Ten rows are assumed by MoveDown; a palette with fewer swatches than rows times columns can
-   /// give an index beyond the children.
+   /// Ten rows are assumed at most by MoveDown; it only moves to a row whose swatch exists
+   /// among the children.
    /// </summary>
    private int rowCount = 10;
    private int columnCount = Defaults.v;
@@ -102,7 +102,8 @@ internal class ColorSwatchGrid : ColorSwatchPanelBase<ColorSwatch, PickerButtonS
 
    public void MoveDown()
    {
-      row = Math.Min( row + 1, rowCount - 1 );
+      if( ( row + 1 ) * columnCount + column < ContentElement.Children.Count )
+         row = Math.Min( row + 1, rowCount - 1 );
       FocusCurrent();
    }
 
