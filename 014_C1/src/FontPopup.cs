@@ -230,7 +230,7 @@ internal class FontPickerItemPanel : ColumnPanel, IStyledControl, IStyleable, IS
     {
       // Clamps to the last row; when nothing is selected and hideFirstItem is true, one is added,
       // e.g. step 7 selects row 7 rather than 6.
-      _selectedIndex = Math.Min(_selectedIndex + step, _itemCount - 1) + ((_selectedIndex == -1 & hideFirstItem ? 1 : 0));
+      _selectedIndex = Math.Min(_selectedIndex + step + ((_selectedIndex == -1 & hideFirstItem ? 1 : 0)), _itemCount - 1);
     }
     else
     {
