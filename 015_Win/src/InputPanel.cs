@@ -370,8 +370,9 @@ internal class RadioButtonElement : XInputElement
     public override void OnGotFocus(EventArgs e)
     {
         // Focus moves the choice to this item, as a standard radio button does, except in
-        // read-only mode. The event is raised only when the state really changed.
-        if (!IsChecked && !ReadOnly)
+        // read-only mode or with AutoCheck off. The event is raised only when the state really
+        // changed.
+        if (!IsChecked && !ReadOnly && AutoCheck)
         {
             IsChecked = true;
             RadioButton.RaiseCheckedChanged(true);
@@ -612,10 +613,10 @@ internal class RadioButtonElement : XInputElement
                 if (!Owner.ReadOnly)
                 {
                     // The check goes ahead only if the item is not checked yet. With AutoCheck off
-                    // it goes ahead at once; with AutoCheck on, OnCheckedChanging must agree
+                    // a click leaves it unchecked; with AutoCheck on, OnCheckedChanging must agree
                     // first. A checked item cannot be cleared by a click, because a radio item is
                     // cleared only by its group.
-                    if (!Checked && (!Owner.AutoCheck || Owner.OnCheckedChanging(false)))
+                    if (!Checked && Owner.AutoCheck && Owner.OnCheckedChanging(false))
                     {
                         Checked = true;
                         Owner.RadioButton.RaiseCheckedChanged(true);
