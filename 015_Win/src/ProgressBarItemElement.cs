@@ -223,7 +223,7 @@ internal class ProgressBarItemElement : XInputElement
 	{
 		// The theme is reapplied only when the enabled state flips, and only once the inner bar
 		// exists.
-		if (null != _mouseReceiver && this.Enabled ^ ((oldState & ElementFlags.Disabled) == ElementFlags.Disabled))
+		if (null != _mouseReceiver && this.Enabled ^ ((oldState & ElementFlags.Disabled) != ElementFlags.Disabled))
 		{
 			this.ReapplyTheme();
 		}
