@@ -42,7 +42,7 @@ namespace C1.FlexMap
 
             XNamespace defaultNamespace = rootElement.GetDefaultNamespace();
 
-            IEnumerable<XElement> xitems = null;
+            IEnumerable<XElement> xitems = new List<XElement>();
             // Only the root decides the format: "rss" reads items under channel, and "feed" reads
             // Atom entries. Both comparisons use the root's default namespace.
             if (rootElement.Name == defaultNamespace + "rss")
@@ -516,9 +516,9 @@ namespace C1.FlexMap
             GeoPoint point = null;
             if (!string.IsNullOrEmpty(value))
             {
-                // The split keeps empty entries, so values beyond the first two are ignored. Fewer
+                // The split drops empty entries, and values beyond the first two are ignored. Fewer
                 // than two parts return null.
-                string[] coordinates = value.Split(new char[] { ' ', ',' });
+                string[] coordinates = value.Replace(',', ' ').Split(new char[] { }, StringSplitOptions.RemoveEmptyEntries);
                 if (coordinates.Length >= 2)
                 {
                     // The text is "lat lon": coordinates[1] is the longitude for X, and
