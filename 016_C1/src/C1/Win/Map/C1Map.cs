@@ -580,9 +580,9 @@ namespace C1.Win.Map
     /// <param name="repaint">Indicates whether to refresh control.</param>
     public void EndUpdate(Boolean repaint)
     {
-                // Does not invalidate the layout; changes that were skipped while updating show
-                // only after a later layout rebuild.
+                // Invalidates the layout so that changes skipped while updating are shown.
                 isUpdating = false;
+                InvalidateLayout();
                 if (repaint)
                     Invalidate();
         }
@@ -1225,8 +1225,7 @@ namespace C1.Win.Map
 
     #region Protected
     /// <summary>
-    /// Changes made during an update are only marked for repaint later; the layout itself is not
-    /// rebuilt.
+    /// Changes made during an update are skipped here; EndUpdate rebuilds the layout for them.
     /// </summary>
     private void NotifyChanged()
     {
