@@ -79,6 +79,10 @@ internal static class MapDrawingHelpers
             while (enumerator.MoveNext())
             {
                 Rectangle current = enumerator.Current;
+                if (current.Width == 0 || current.Height == 0)
+                {
+                    continue;
+                }
                 // Empty rectangles are never unioned with the accumulator. While the accumulator
                 // is still empty, the next rectangle replaces it, so a leading zero-size rectangle
                 // does not stretch the result toward its origin.
