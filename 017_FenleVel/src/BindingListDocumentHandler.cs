@@ -236,9 +236,13 @@ internal class BindingListDocumentHandler : DocumentHandlerBase
 					try
 					{
 						// A reset with NewIndex 0 keeps the current pages. Any failure while
-						// clearing is swallowed.
+						// clearing or rebuilding is swallowed.
 						if (e.NewIndex != 0)
+						{
 							Pages.Clear();
+							for (int i = 0; i < _documentObject.Count; i++)
+								Pages.Add(new PreviewPageExternal(_documentObject, i));
+						}
 					}
 					catch
 					{
