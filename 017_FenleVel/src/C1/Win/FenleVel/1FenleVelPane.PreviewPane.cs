@@ -324,7 +324,7 @@ namespace C1.Win.FenleVel
 
         void RefreshPage(int a) {
             if (TryReplaceSinglePage(a)) {
-                if (a >= firstRowIndex && a < firstRowIndex + visibleRowCount) {
+                if (GetVisiblePage(a) != null) {
                     Invalidate();
                 }
             } else {
