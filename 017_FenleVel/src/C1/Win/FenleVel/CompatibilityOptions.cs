@@ -21,8 +21,8 @@ namespace C1.Win.FenleVel
 		const bool	_defaultHideMarginsOnSingleClick = false;
 		const bool	_defaultDefaultSmoothingMode = false;
 		/// <summary>
-		/// ClipboardHtmlSupport reports DefaultValue true, but its bit is clear in
-		/// _defaultCompatOptions (0), so a new or Reset object returns false for it.
+		/// ClipboardHtmlSupport reports DefaultValue true, and its bit is set in
+		/// _defaultCompatOptions, so a new or Reset object returns true for it.
 		/// </summary>
 		const bool	_defaultClipboardHtmlSupport = true;
 
@@ -35,7 +35,7 @@ namespace C1.Win.FenleVel
 		const int	DefaultSmoothingModeFlag = 0x0008;
 		const int	ClipboardHtmlSupportFlag = 0x0010;
 
-		const int	_defaultCompatOptions = 0;
+		const int	_defaultCompatOptions = ClipboardHtmlSupportFlag;
 		int			_flags = _defaultCompatOptions;
 
 		/// <summary>
@@ -63,8 +63,7 @@ namespace C1.Win.FenleVel
 		/// <returns><b>True</b> if the compatibility options are different from their default values, <b>false</b> otherwise.</returns>
 		public bool ShouldSerialize()
 		{
-			// Comparing against 0 means any set bit, ClipboardHtmlSupport included, counts as
-			// non-default.
+			// Any bit that differs from the default bit set counts as non-default.
 			return _flags != _defaultCompatOptions;
 		}
 
