@@ -147,12 +147,28 @@ namespace C1.Win.FenleVel
 			// The tree belongs to the pane's document, so it is emptied as soon as the pane is
 			// detached.
 			ClearTree();
+			DetachDocumentHandlers();
 		}
 
 		// removes all nodes
 		private void ClearTree()
 		{
 			Nodes.Clear();
+		}
+
+		// removes pending document end handlers
+		private void DetachDocumentHandlers()
+		{
+			if (_lastPrintDoc != null)
+			{
+				_lastPrintDoc.DocumentEnded -= new EventHandler(OnLayoutDone);
+				_lastPrintDoc = null;
+			}
+			if (_lastMultiDoc != null)
+			{
+				_lastMultiDoc.DocumentEnded -= new EventHandler(OnMultiLayoutDone);
+				_lastMultiDoc = null;
+			}
 		}
 
 		// converts outlines to tree nodes (and calls itself recursively)
@@ -186,6 +202,7 @@ namespace C1.Win.FenleVel
 			// Clearing comes before the null check, so setting PreviewPane to null also leaves an
 			// empty tree.
 			ClearTree();
+			DetachDocumentHandlers();
 
 			if (PreviewPane == null)
 				return;
