@@ -567,14 +567,15 @@ namespace C1.Win.FenleVel
 						SizeF printerZoomedPage = new SizeF(actual.Width, actual.Height);
 						if (Utils.SamePaperSizes(zoomedPage, printerZoomedPage))
 						{
-							// The default paper is swapped in only to read PrintableArea for this
-							// size, then put back so the shared settings keep their own paper.
-							PaperSize origSize = ps.DefaultPageSettings.PaperSize;
-							ps.DefaultPageSettings.PaperSize = actual;
+							// The paper of one copy of the default page settings is swapped in
+							// only to read PrintableArea for this size, then put back.
+							PageSettings paperSettings = ps.DefaultPageSettings;
+							PaperSize origSize = paperSettings.PaperSize;
+							paperSettings.PaperSize = actual;
 							// PrintableArea is in hundredths of an inch, and multiplying by DPI /
 							// 100 brings it back to screen pixels.
-							RectangleF result = DrawingUtil.ZoomRect(ps.DefaultPageSettings.PrintableArea, DpiX / 100f, DpiY / 100f);
-							ps.DefaultPageSettings.PaperSize = origSize;
+							RectangleF result = DrawingUtil.ZoomRect(paperSettings.PrintableArea, DpiX / 100f, DpiY / 100f);
+							paperSettings.PaperSize = origSize;
 							paperRectCache[zoomedPage] = result;
 							found = true;
 							return result;
