@@ -259,9 +259,9 @@ namespace C1.Win.FenleVel
 		/// <param name="allowRowChange">Indicates whether the offset should affect more records</param>
 		public void ScrollClient(int dx, int dy, bool allowRowChange)
 		{
-			// Client offsets are multiplied by ZoomFactor before scrolling. ScrollClient(10, 0) at
-			// ZoomFactor 2 scrolls by 20.
-			ScrollByOffset(dx * ZoomFactor, dy * ZoomFactor, allowRowChange);
+			// Client offsets are divided by ZoomFactor before scrolling. ScrollClient(10, 0) at
+			// ZoomFactor 2 scrolls by 5.
+			ScrollByOffset(dx / ZoomFactor, dy / ZoomFactor, allowRowChange);
 		}
 
 		/// <summary>
