@@ -475,7 +475,7 @@ namespace C1.Win.FenleVel
             // below DefaultMinZoom, the pages do not fit the paper, the document cannot be
             // reflowed, or small padding is in use. Only the start page is tested, within 6 px,
             // with units from the current region's metric setting.
-            if (UseSmallVerticalPadding || firstRowIndex == -1 || ZoomFactor < DefaultMinZoom || (ShowRulers & ShowRulersFlags.Horizontal) == 0 || !PagesFitPaper || !Reflowable)
+            if (UseSmallVerticalPadding || firstRowIndex == -1 || ZoomFactor < DefaultMinZoom || (ShowRulers & ShowRulersFlags.Vertical) == 0 || !PagesFitPaper || !Reflowable)
                 return null;
             PageSlot layout = GetVisiblePage(StartPageIdx);
             if (layout != null)
