@@ -506,7 +506,7 @@ namespace C1.Win.FenleVel
 			// no reference to it.
 			try
 			{
-				using (FileStream stream = new FileStream(fileName, FileMode.Open))
+				using (FileStream stream = new FileStream(fileName, FileMode.Open, FileAccess.Read))
 				{
 					return ReadPrintDocument(stream);
 				}
