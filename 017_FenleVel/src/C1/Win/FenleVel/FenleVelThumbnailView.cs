@@ -514,6 +514,8 @@ namespace C1.Win.FenleVel
 
             if (ThumbnailNavigation)
                 InvalidateNavigation();
+
+            base.OnSelectedIndexChanged(e);
         }
 
         void timer_Tick(object sender, EventArgs e)
@@ -734,7 +736,7 @@ namespace C1.Win.FenleVel
                         {
                             dst.FillRectangle(Brushes.White, imgRect);
                             Image tempImage = null;
-                            if (useImageAsThumbnail)
+                            if (!useImageAsThumbnail)
                                 tempImage = image.GetThumbnailImage(imageRectangle.Width, imageRectangle.Height,
                                 alwaysFalse, IntPtr.Zero);
                             else
