@@ -251,9 +251,9 @@ namespace C1.Win.FenleVel
                 #region Zoom
                 // The width and height are kept at least 12 pixels (twice the handle size) and
                 // inside the thumbnail, which prevents zero or negative sizes reaching GetMinProp.
-                x = Math.Max(x, thumbnail.Left + Ch_R * 2);
+                x = Math.Max(x, lastBox.Left + Ch_R * 2);
                 x = Math.Min(x, thumbnail.Right);
-                y = Math.Max(y, thumbnail.Top + Ch_R * 2);
+                y = Math.Max(y, lastBox.Top + Ch_R * 2);
                 y = Math.Min(y, thumbnail.Bottom);
                 // The box grows from its fixed top-left corner to the mouse position.
                 Size newSize = new Size(x - lastBox.X, y - lastBox.Y);        // new visible size
