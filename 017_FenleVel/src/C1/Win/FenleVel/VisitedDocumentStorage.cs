@@ -83,10 +83,9 @@ namespace C1.Win.FenleVel
 				}
 				else
 				{
-					using (MemoryStream ms = new MemoryStream(arr))
-					{
-						img = Image.FromStream(ms);
-					}
+					// the stream must stay open for the lifetime of the image
+					MemoryStream ms = new MemoryStream(arr);
+					img = Image.FromStream(ms);
 				}
 				if (img != null)
 					al.Add(img);
