@@ -148,6 +148,8 @@ internal class EnumerableDocumentHandler : DocumentHandlerBase
 	{
 		foreach (Image image in (IEnumerable)_documentObject)
 		{
+			if (image == null)
+				continue;
 			MemoryStream ms = GraphicsUtils.SaveImageToStream(image, image.RawFormat);
 			if (ms != null)
 			{
