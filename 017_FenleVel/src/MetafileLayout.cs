@@ -198,7 +198,7 @@ using C1.FenleVel;
 		public string GetLinkAt( Metafile mf, Point p )
 		{
 			MetafileRegion h = HitTestFiltered(p, RegionKind.Primary);
-			if( h == null ) return string.Empty;
+			if( h == null || !h.Bounds.Contains(p) ) return string.Empty;
 
 			return h.LinkName;
 		}
