@@ -224,6 +224,7 @@ internal class PreviewSelection
         {
             if (this.IsCollapsed)
             {
+                this.Reset();
                 this.StartAt(0, Point.Empty);
                 return;
             }
@@ -678,6 +679,11 @@ internal class PreviewSelection
                 start = index + 1;
                 break;
             }
+        }
+        if (start > position)
+        {
+            length = 0;
+            return;
         }
         length = text.Length - start;
         for (int index = start; index < text.Length; index++)
