@@ -196,6 +196,7 @@ using DCHolder = C1.FenleVel.GraphicsHolder;
 					Utils.WriteInt( stream, (int)buff.Length );
 					stream.Write( buff, 0, buff.Length ); 
 				}
+				img.Dispose();
 			}
 		}
     }
