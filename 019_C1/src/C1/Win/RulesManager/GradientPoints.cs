@@ -339,8 +339,10 @@ namespace C1.Win.RulesManager
 			}
 			// A self-closing element carries only attributes; reading on would try to consume
 			// child nodes that do not exist.
+			reader.MoveToElement();
 			if (reader.IsEmptyElement)
 			{
+				reader.Read();
 				return;
 			}
 			reader.ReadStartElement(name);
