@@ -479,7 +479,7 @@ internal class FilterFormatter
 				// Between is equivalent to value <= column <= value2, with both ends inclusive.
 				return string.Format("Iif({0}>={1},{0}<={2},false)", _bracketedName, value, value2);
 		case ConditionType.NotBetween:
-				return string.Format("Iif({0}<{1},{0}>{2},true)", _bracketedName, value, value2);
+				return string.Format("Iif({0}>={1},{0}>{2},true)", _bracketedName, value, value2);
 			case ConditionType.None2:
 			default:
 				return value;
@@ -635,15 +635,17 @@ internal class FilterFormatter
 				}
 			}
 			string str3 = "Iif(";
-			// num5 is the length of the operator after each name: 2 for ">=" and "<=" in Between,
-			// 1 for "<" and ">" in NotBetween.
+			// num5 and num6 are the lengths of the operators after the first and second names: 2 and
+			// 2 for ">=" and "<=" in Between, 2 and 1 for ">=" and ">" in NotBetween.
 			if (expr.StartsWith(str3) && num2 == num1 + str3.Length)
 			{
 				int num3 = -1;
 				int num5 = 1;
+				int num6 = 1;
 				if (expr.EndsWith(",false)"))
 				{
 					num5 = 2;
+					num6 = 2;
 					opsType = ConditionType.Between;
 					num3 = expr.LastIndexOf(",false)");
 				}
@@ -651,6 +653,7 @@ internal class FilterFormatter
 				{
 					opsType = ConditionType.NotBetween;
 					num3 = expr.LastIndexOf(",true)");
+					num5 = expr[num2 + _bracketedName.Length + 1] == '=' ? 2 : 1;
 				}
 				// num3 stays -1 when the text ends in neither suffix, so the type stays None2.
 				if (num3 > 0)
@@ -662,7 +665,7 @@ internal class FilterFormatter
 						// The -1 drops the comma before the second name. For example,
 						// "Iif([Qty]>=1,[Qty]<=9,false)" gives value "1" and value2 "9".
 						value = expr.Substring(num1, num4 - num1 - 1);
-						num1 = num4 + _bracketedName.Length + num5;
+						num1 = num4 + _bracketedName.Length + num6;
 						value2 = expr.Substring(num1, num3 - num1);
 						return;
 					}
