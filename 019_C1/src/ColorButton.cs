@@ -72,7 +72,7 @@ internal class ColorButton : BoundButton<Color>
 			// A known color name is tried first; otherwise the text goes through HTML parsing,
 			// such as "#RRGGBB", and anything that fails to parse becomes Color.Empty.
 			var color = Color.FromName(value);
-			if (color.IsEmpty)
+			if (!color.IsKnownColor)
 			{
 				try
 				{
