@@ -41,7 +41,7 @@ internal class ColorSwatch : Element, IValueEditor<Color>, IStyledControl
         }
         set
         {
-            this.Style.BackColor = this.Value;
+            this.Style.BackColor = value;
         }
     }
 
