@@ -25,9 +25,9 @@ internal class DataSourceEngine : ExpressionEngine, C1.CalcEngine.IEngine
       // Setting the same instance again does nothing, so fields are not re-registered or reparsed.
       if ((object) this.source == value)
         return;
-      if (value is FieldSource fieldSource)
+      if (value == null || value is FieldSource)
       {
-        this.source = fieldSource;
+        this.source = value as FieldSource;
         // Fields are registered before reparsing so the existing expression resolves against the
         // new source.
         this.Syntax.RegisterFields();

@@ -49,8 +49,8 @@ internal class ExpressionEngineAdapter : DataSourceEngine, C1.ExpressionEditor.E
       return;
     foreach (string name in fieldNames)
       this.items.Add(new C1.ExpressionEditor.Engine.ExpressionItem(name, name, name, C1.ExpressionEditor.Engine.ItemType.Field));
-    // Assigned last, after the field items exist; the base setter ignores values that are not a
-    // FieldSource.
+    // Assigned last, after the field items exist; the base setter ignores values that are neither
+    // null nor a FieldSource.
     this.DataSource = this.ruleEngine.Tag;
   }
 
