@@ -70,6 +70,11 @@ internal class FieldExpression : IExpression, IComparable<IExpression>
   private void ReportNameErrors()
   {
     string str1 = this.args.FirstOrDefault<object>()?.ToString();
+    if (str1 == null)
+    {
+      this.engine.AddError(0, 0, C1.CalcEngine.ErrorType.Name);
+      return;
+    }
     int startIndex = 0;
     string expression = this.engine.Expression;
     // Each match found in the expression text is checked by its neighbouring characters.
