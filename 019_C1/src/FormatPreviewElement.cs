@@ -32,9 +32,10 @@ internal class FormatPreviewElement : StyledTextElement
         var styleEx = rule?.Style;
         if (styleEx != null)
         {
-            // The previous font is disposed before being replaced because this element created it.
-            this.font?.Dispose();
+            // The previous font is disposed after being replaced because this element created it.
+            var oldFont = this.font;
             Style.Font = this.font = new Font(GetFont(this), styleEx.FontStyle);
+            oldFont?.Dispose();
             ruleForeColor = styleEx.ForeColor;
             // An empty rule colour falls back to the theme default, then to transparent.
             Style.ForeColor = ruleForeColor.IsEmpty ? (defaultForeColor.IsEmpty ? Color.Transparent : defaultForeColor) : ruleForeColor;
