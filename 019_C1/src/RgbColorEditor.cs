@@ -98,11 +98,11 @@ internal class RgbColorEditor : StyledColumnPanel, IValueEditor<Color>, IStyledC
     }
 
     /// <summary>
-    /// Blocks every non-digit key, Backspace included.
+    /// Blocks every non-digit key except Backspace.
     /// </summary>
     private void Digits_KeyPress(object sender, KeyPressEventArgs e)
     {
-        if (!Char.IsDigit(e.KeyChar))
+        if (!Char.IsDigit(e.KeyChar) && e.KeyChar != '\b')
         {
             e.Handled = true;
         }
