@@ -328,7 +328,7 @@ internal class RuleEditorElement : StyledColumnPanel, IRuleTypePanel, IUpdatable
 	{
 		// Unchanged text is not parsed again. The SetRange result sets the box validity, and an
 		// invalid box keeps its text through the refresh in EndUpdate.
-		if (!IsUpdating && ((Element)RangeBox).Visible && rule != null && rule.AppliesTo.ToString() != RangeBox.Text)
+		if (!IsUpdating && ((Element)RangeBox).Visible && rule != null && rule.AppliesTo != null && rule.AppliesTo.ToString() != RangeBox.Text)
 		{
 			BeginUpdate();
 			RangeBox.IsValid = rule.AppliesTo.SetRange(RangeBox.Text);
@@ -394,12 +394,19 @@ internal class RuleEditorElement : StyledColumnPanel, IRuleTypePanel, IUpdatable
 		{
 			BeginUpdate();
 			RuleTypeSelector.ApplyToRule(this.rule);
-			// Saves use the rule held by the editor, and the name box text is written last.
-			RangeBox.IsValid = this.rule.AppliesTo.SetRange(RangeBox.Text);
+			// Saves use the rule held by the editor, and the name box text is written last when the
+			// name is shown and editable.
+			if (this.rule.AppliesTo != null)
+			{
+				RangeBox.IsValid = this.rule.AppliesTo.SetRange(RangeBox.Text);
+			}
 			SolidEditor.SaveToRule(this.rule);
 			GradientEditor.SaveToRule(this.rule);
 			formatToolbar.SaveToRule(this.rule);
-			this.rule.Name = nameBox.Text;
+			if (((Element)nameBox).Visible && IsNameEditable && (viewOptions == null || viewOptions.CanEditName))
+			{
+				this.rule.Name = nameBox.Text;
+			}
 			EndUpdate();
 		}
 	}
