@@ -159,12 +159,13 @@ internal class RuleItem : StyledRowPanel, IStyledControl, IAccessibleItem
 	public void Bind(IRule rule)
 	{
 		Rule = rule;
-		// Rule is dereferenced here and in SetChecked before the null check below, so the null
-		// branch is reached only if both calls tolerate a null rule.
+		// The preview clears itself for a null rule; the toggle state is applied only when a rule
+		// is given.
 		_fbPreview.ApplyRule(Rule);
 
 		_fbEnable.Visible = IsEnabledButtonVisible;
-		_fbEnable.SetChecked(Rule.Enabled);
+		if (Rule != null)
+			_fbEnable.SetChecked(Rule.Enabled);
 		_btnPanel.DeleteButton.Visible = IsDeleteVisible;
 		_btnPanel.MoveDownButton.Visible = _btnPanel.MoveUpButton.Visible = AreMoveButtonsVisible;
 
