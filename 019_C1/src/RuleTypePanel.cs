@@ -157,11 +157,9 @@ internal class RuleTypePanel : StyledRowPanel, IRuleTypePanel, IUpdatable, IDisp
 			bool empty = true;
 			if (rule?.Style != null)
 			{
-				// A rule counts as solid when it has no gradient or no background points. A rule
+				// A rule counts as solid when it has no gradient. A rule
 				// with no style also counts as solid.
-				empty = rule.Style.Gradient == null ||
-						rule.Style.Gradient.BackgroundPoints == null ||
-						rule.Style.Gradient.BackgroundPoints.Length == 0;
+				empty = rule.Style.Gradient == null;
 			}
 
 			if (empty && _rbSolid.Visible)
