@@ -113,6 +113,7 @@ internal class SelectionList<T> : StyledColumnPanel, IEditorContainer<T>, IValue
         }
 
         this.Children.Clear();
+        this.ItemCount = -1;
     }
 
     public override void ApplyStyles(RulesManagerStyles styles)
