@@ -146,8 +146,9 @@ internal class ValidatingTextBox : StyledRowPanel, ITextRuleEditor, IStyledContr
         if (CurrentStyles == null)
             return;
 
-        // Only the normal state is restored from the theme here. The state styles keep what was
-        // last written into them.
+        // The theme styles are applied again, so the normal, hot, pressed and hot-pressed states
+        // are all restored from the theme.
+        base.ApplyStyles(this.CurrentStyles);
         BaseC1FrameworkStyle label = CreateThemeStyle(this.CurrentStyles);
         if (label != null)
             label.ApplyToStyle(this.Style);
