@@ -419,7 +419,7 @@ internal abstract class AppointmentPanelBase : BasePanel
 			{
 				AppointmentElement e = elements[i];
 				if (e == null || e.BoundAppointment.ParentRecurrence != app.ParentRecurrence ||
-					e.BoundAppointment.RecurrenceState != RecurrenceStateEnum.Exception)
+					e.BoundAppointment.RecurrenceState != RecurrenceStateEnum.Occurrence)
 					continue;
 				if (e.BoundAppointment.Start.Date == app.Start.Date)
 				{
