@@ -293,7 +293,7 @@ namespace C1.Schedule.Printing
 				end = varDateTime;
 			}
 
-            while (start <= end)
+            while (start.Date <= end)
             {
 				// Keys are whole dates, because GetKeyForItem returns Date and lookups elsewhere
 				// use midnight values.
