@@ -125,7 +125,7 @@ namespace C1.Schedule.Printing
 			{
 				if (printDocument != null && C1PrintPreviewDialog != null)
 				{
-					_previewFormType.GetProperty("Document").SetValue(_form, printDocument, null);
+					_form.GetType().GetProperty("Document").SetValue(_form, printDocument, null);
 					String caption = this.Caption;
 					// Only the default caption is replaced with the localized text. A caption the
 					// user set is kept as is.
