@@ -199,7 +199,7 @@ namespace C1.Schedule.Printing
             eventInfo = _c1pdocType.GetEvent("LongOperation");
             // The handler is attached only when the event's delegate type matches this library's
             // handler type.
-            if (eventInfo != null && eventInfo.ReflectedType.Equals(typeof(C1.Win.LongOperationEventHandler)))
+            if (eventInfo != null && eventInfo.EventHandlerType.Equals(typeof(C1.Win.LongOperationEventHandler)))
                 eventInfo.AddEventHandler(_c1pdoc,
                     new C1.Win.LongOperationEventHandler(c1PrintDocument1_LongOperation));
         }
@@ -214,7 +214,7 @@ namespace C1.Schedule.Printing
                 eventInfo.RemoveEventHandler(_c1pdoc, _handler);
 
             eventInfo = _c1pdocType.GetEvent("LongOperation");
-            if (eventInfo != null && eventInfo.ReflectedType.Equals(typeof(C1.Win.LongOperationEventHandler)))
+            if (eventInfo != null && eventInfo.EventHandlerType.Equals(typeof(C1.Win.LongOperationEventHandler)))
                 eventInfo.RemoveEventHandler(_c1pdoc,
                     new C1.Win.LongOperationEventHandler(c1PrintDocument1_LongOperation));
         }
@@ -317,7 +317,9 @@ namespace C1.Schedule.Printing
                 if (di != null)
                 {
 #pragma warning disable
-                    return _docInfoType.GetProperty(propertyName).GetValue(di, null).ToString();
+                    PropertyInfo dpi = _docInfoType.GetProperty(propertyName);
+                    object value = dpi == null ? null : dpi.GetValue(di, null);
+                    return value == null ? null : value.ToString();
 #pragma warning restore
                 }
             }
