@@ -26,6 +26,7 @@ namespace C1.Schedule.Printing
 		private bool _privateAppoitments, _selectedCalendar;
 		private PrintStyle _currentStyle;
 		private List<Appointment> _appointments;
+		private DateTime? _rangeStart, _rangeEnd;
 		private bool _showOptionsForm = true, _printingEnabled = true, _showProgressForm = true;
 		#endregion
 		#region constructors
@@ -431,9 +432,10 @@ namespace C1.Schedule.Printing
 
 		private bool initPrint(Appointment appointment)
 		{
-			// The list is rebuilt on each call, so a previous print's appointments never carry
-			// over.
+			// The list and the range are rebuilt on each call, so a previous print's appointments
+			// and dates never carry over.
 			_appointments = null;
+			_rangeStart = _rangeEnd = null;
 			bool showOptions = ShowOptionsForm;
 			if (appointment != null)
 			{
@@ -490,10 +492,10 @@ namespace C1.Schedule.Printing
 			if (null == _currentStyle)
 				return;
 
-			// The bounds come from the control's current selection with the time of day dropped,
-			// not from the range passed to SetBounds.
-			DateTime start = schedule.SelectedDates[0].Date;
-			DateTime end = schedule.SelectedDates[schedule.SelectedDates.Length - 1].Date;
+			// The bounds come from the range last passed to ApplyStyleRange, or from the control's
+			// current selection when none was passed, with the time of day dropped.
+			DateTime start = (_rangeStart ?? schedule.SelectedDates[0]).Date;
+			DateTime end = (_rangeEnd ?? schedule.SelectedDates[schedule.SelectedDates.Length - 1]).Date;
 			CalendarInfo info = schedule.CalendarInfo;
 			// This expects DataStorage to be a C1ScheduleStorage; any other type throws
 			// InvalidCastException.
@@ -509,6 +511,8 @@ namespace C1.Schedule.Printing
 			// the load succeeds. SetBounds is still applied to the style in either case.
 			LoadStyle(style);
 			style.SetBounds(start, end);
+			_rangeStart = start;
+			_rangeEnd = end;
 		}
 
 		private void doPreview()
