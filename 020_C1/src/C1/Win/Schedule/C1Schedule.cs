@@ -226,7 +226,7 @@ namespace C1.Win.Schedule
                     this.selectedDates.Clear();
                     this.selectedDates.Add(newSel[0]);
                     for (int i = 1; i < newSel.Count; i++)
-                        if (this.selectedDates[i - 1] != newSel[i])
+                        if (newSel[i - 1] != newSel[i])
                             this.selectedDates.Add(newSel[i]);
                 }
                 else
