@@ -362,9 +362,10 @@ namespace C1.Win.Schedule.UI
 
         protected virtual void Dispose(bool disposing)
         {
-            // Styles are released on both paths. The Disposed event fires only on an explicit
+            // Styles are released only on an explicit Dispose. The Disposed event fires only on an explicit
             // Dispose, never from the finalizer.
-            DisposeStyles();
+            if (disposing)
+                DisposeStyles();
             _prevImage = null;
             _nextImage = null;
             if (disposing && Disposed != null)
