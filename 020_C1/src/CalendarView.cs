@@ -480,6 +480,7 @@ using C1.Framework;
 			{
 				if(CalendarPopup.__ActiveMonthPopup == this)
 				{
+					Application.RemoveMessageFilter(this);
 					CalendarPopup.__ActiveMonthPopup = null;
 				}
 				if(this._xview != null)
