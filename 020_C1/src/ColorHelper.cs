@@ -27,6 +27,9 @@ internal static class ColorHelper
             string[] components = a.Split(new char[] { ',' });
             if (components.Length >= 3 && components.Length <= 4)
             {
+                // three components carry no alpha, so treat them as opaque
+                if (components.Length == 3)
+                    rvalue[0] = 255;
                 // fill components from right to left...
                 int i = 3;
                 for (int j = components.Length - 1; j >= 0; --j)
@@ -43,8 +46,8 @@ internal static class ColorHelper
                 }
             }
         }
-        // Components fill from the right, so three values set R, G, B and leave A at 0: "255,0,0"
-        // gives A=0, R=255, G=0, B=0, a fully transparent red. A part that fails to parse stays 0.
+        // Components fill from the right, so three values set R, G, B with A at 255: "255,0,0"
+        // gives A=255, R=255, G=0, B=0, an opaque red. A part that fails to parse stays 0.
         // Color.FromArgb throws if any value is outside 0..255.
         return empty ? Color.Empty : Color.FromArgb(rvalue[0], rvalue[1], rvalue[2], rvalue[3]);
     }
