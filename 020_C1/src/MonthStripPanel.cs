@@ -803,8 +803,8 @@ internal class MonthStripPanel : BasePanel
                 }
             case SelectionMode.Toggle:
                 {
-                    // Toggling off removes the 7 days from the clicked date; toggling on adds them
-                    // without checking for duplicates, and RefreshSelection sorts the list.
+                    // Toggling off removes the 7 days from the clicked date; toggling on adds those
+                    // not already selected, and RefreshSelection sorts the list.
                     if (selectedDates.Contains(date))
                     {
                         for (int j = 0; j < 7; j++)
@@ -823,7 +823,10 @@ internal class MonthStripPanel : BasePanel
                     }
                     for (int j = 0; j < 7; j++)
                     {
-                        selectedDates.Add(date.AddDays(j));
+                        if (!selectedDates.Contains(date.AddDays(j)))
+                        {
+                            selectedDates.Add(date.AddDays(j));
+                        }
                     }
                     break;
                 }
@@ -907,7 +910,7 @@ internal class MonthStripPanel : BasePanel
             }
             foreach (Element item2 in children)
             {
-                if (column > 0 && location.X + cellWidth > contentBounds.Width)
+                if (column > 0 && location.X + cellWidth > contentBounds.Right)
                 {
                     column = 0;
                     location.Y += cellHeight + spacing;
