@@ -118,7 +118,7 @@ internal class MonthView2 : DateRangeView
 
 		// The month gap between the current date and the first shown day is kept, so the selection
 		// stays in the same relative month after shifting.
-		int monthOffset = newDate.Month - this.StartDate.Month;
+		int monthOffset = (newDate.Year - this.StartDate.Year) * 12 + newDate.Month - this.StartDate.Month;
 
 		// A five-week view moves by calendar months, anchored to the 1st found in the first row.
 		// Other sizes move by their total day count.
@@ -148,7 +148,7 @@ internal class MonthView2 : DateRangeView
 
 		// If adding months rolled into a further month, for example 31 Jan plus one month, the
 		// date is moved back to the last day of the previous month.
-		if ((newDate.Month - newStart.Month) > monthOffset)
+		if (((newDate.Year - newStart.Year) * 12 + newDate.Month - newStart.Month) > monthOffset)
 		{
 			newDate = new DateTime(newDate.Year, newDate.Month, 1).AddDays(-1);
 		}
