@@ -310,7 +310,7 @@ internal class AppointmentPanel2 : BasePanel, IDisposable {
 
         // The delayed edit is cancelled once the pointer moves at least the system double-click
         // size (for example 4x4 px) from the press point.
-        if (_timer.Enabled && e.Delta != 0)
+        if (_timer.Enabled)
         {
             Point movePos = e.Location;
             Size sysSz = SystemInformation.DoubleClickSize;
