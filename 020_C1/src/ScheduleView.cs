@@ -775,7 +775,7 @@ internal class ScheduleView : XView
 		Element el = this.HitTest(e.Location);
 		if (el == null)
 			return;
-		ColumnPanel2 column = m_ViewPanel.ColumnAt(e.Location);
+		ColumnPanel2 column = m_ViewPanel.ColumnAt(m_ViewPanel.ToContentPoint(e.Location));
 		if (column != null) column.GroupItem.IsSelected = true;
 
 		// A click inside an appointment may land on a child element, so the parent appointment
@@ -824,7 +824,7 @@ internal class ScheduleView : XView
 
 	protected override void OnMouseWheel(MouseEventArgs e)
 	{
-		if (!(m_ViewPanel is ScrollableDayView))
+		if (m_ViewPanel != null && !(m_ViewPanel is ScrollableDayView))
 		{
 			// Views that cannot scroll themselves scroll by rows here, and only when no mouse
 			// button is held. The position is snapped to a row index, and nothing happens if it
