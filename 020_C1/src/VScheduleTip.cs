@@ -111,7 +111,9 @@ internal class UniformGridPanel : GridPanel
 
     private void UpdateHeights()
     {
-        // This divides by zero when there are no rows.
+        // Nothing to size when there are no rows.
+        if (Rows.Count == 0)
+            return;
         int rowHeight = ContentBounds.Height / Rows.Count;
         int last = Rows.Count - 1;
 
