@@ -489,6 +489,8 @@ namespace C1.Win.TrueDBGrid
 			}
 			if(index == 1 && this.ShowsColumnHeaders && this.ShowsFilterBar)
 				return new FilterBarRow(this, -2);
+			if(index == 1 && (this.ShowsColumnHeaders != this.ShowsFilterBar) && this.ShowsFooters)
+				return new FooterRow(this, -3);
 			if(index == 2 && this.ShowsColumnHeaders && this.ShowsFilterBar && this.ShowsFooters)
 				return new FooterRow(this, -3);
 
