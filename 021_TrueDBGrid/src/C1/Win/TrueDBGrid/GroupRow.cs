@@ -52,8 +52,9 @@ namespace C1.Win.TrueDBGrid
 			this.LastRow = gr.LastRow;
 			this.GroupValue = gr.GroupValue;
 			this.Depth = gr.Depth;
-			// The child row list is copied into a new ViewRowList; Kind, Items and Lookup are not
-			// copied, so a clone keeps the default Kind.
+			this.Kind = gr.Kind;
+			// The child row list is copied into a new ViewRowList; Items and Lookup are not
+			// copied.
 			this.m_rows = new ViewRowList(null, gr.m_rows);
 			this.m_IsGroupRowExpanded = gr.IsExpanded;
 		}
