@@ -86,13 +86,12 @@ internal class ColumnFooterAccessible : GridRowAccessible
     }
 
     /// <summary>
-    /// The early Right check runs before translation, so a raw Right always yields null; in Form
-    /// view a raw Left does too.
+    /// The early check runs before translation, so in Form view a raw Left or Right yields null.
     /// </summary>
     public override AccessibleObject Navigate(AccessibleNavigation navdir)
     {
-        if ((Grid.DataView == DataViewEnum.Form && navdir == AccessibleNavigation.Left) ||
-            navdir == AccessibleNavigation.Right)
+        if (Grid.DataView == DataViewEnum.Form &&
+            (navdir == AccessibleNavigation.Left || navdir == AccessibleNavigation.Right))
         {
             return null;
         }
