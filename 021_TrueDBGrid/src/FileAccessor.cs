@@ -891,9 +891,10 @@ internal class FileAccessor
 			throw new Exception(Strings.StreamReaderNotInitialized);
 		}
 
-		// Seeking the base stream does not clear StreamReader's buffer, so this only reads the
-		// real first line when nothing was read through this reader before.
+		// Seeking the base stream does not clear StreamReader's buffer, so the buffer is
+		// discarded after the seek.
 		fileStreamReader.BaseStream.Seek(0, SeekOrigin.Begin);
+		fileStreamReader.DiscardBufferedData();
 
 		return fileStreamReader.ReadLine();
 	}
@@ -1114,10 +1115,10 @@ internal class FileAccessor
 	{
 		// Readers and writers go first because closing any of them also closes the shared
 		// FileStream; the final Close then only clears the field.
-		CloseTextReader();
-		CloseBinaryReader();
 		CloseTextWriter();
 		CloseBinaryWriter();
+		CloseTextReader();
+		CloseBinaryReader();
 		if (fileStream != null)
 		{
 			fileStream.Close();
