@@ -205,8 +205,8 @@ internal class GridPrintRenderer : System.IDisposable
             }
             else
             {
-                paperWidth = ConvertFromInchPixels(8);
-                paperHeight = ConvertFromInchPixels(11);
+                paperWidth = ConvertFromInchPixels(850);
+                paperHeight = ConvertFromInchPixels(1100);
             }
 
             // PaperSize gives portrait dimensions, so landscape swaps width and height before the
@@ -3088,8 +3088,8 @@ internal class GridPrintRenderer : System.IDisposable
 
             // The metafile is closed before it is read back from the stream. The image is returned
             // only when the handler set Handled.
-            metafile.Dispose();
             g.Dispose();
+            metafile.Dispose();
             ms.Flush();
             ms.Seek(0, SeekOrigin.Begin);
             Metafile img = new Metafile(ms);
