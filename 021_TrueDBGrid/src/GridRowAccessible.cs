@@ -207,10 +207,10 @@ internal class GridRowAccessible : AccessibleObject
 
     public override AccessibleObject Navigate(AccessibleNavigation navdir)
     {
-        // This test uses the untranslated direction, so a raw Right is rejected before translation
-        // can map it to Down.
-        if ((Grid.DataView == DataViewEnum.Form && navdir == AccessibleNavigation.Left) ||
-            navdir == AccessibleNavigation.Right)
+        // This test uses the untranslated direction, so in Form view a raw Right is rejected before
+        // translation can map it to Down.
+        if (Grid.DataView == DataViewEnum.Form && (navdir == AccessibleNavigation.Left ||
+            navdir == AccessibleNavigation.Right))
             return null;
 
         navdir = TranslateNavigation(navdir);
