@@ -1163,7 +1163,7 @@ internal class HierarchyView : Split
 			bool flag3 = flag2 && col.m_dataCol.RelationState == RelationState.Parent;
 			if (flag3)
 			{
-				this.RefreshChildRow(new ChildViewRef(hierarchyRow, col.m_dataCol.Level));
+				this.RefreshChildRow(new ChildViewRef(hierarchyRow, col.m_dataCol.Level + 1));
 			}
 			result = flag2;
 		}
@@ -1842,7 +1842,7 @@ internal class HierarchyView : Split
 			this.VScrollBar.c.Enabled = true;
 		}
 		this.IsFiltering = false;
-		bool flag3 = this.CurrentRow > this.Rows.Count;
+		bool flag3 = this.CurrentRow >= this.Rows.Count;
 		if (flag3)
 		{
 			this.CurrentRow = 0;
