@@ -671,7 +671,7 @@ internal class MultiLineSplit : Split
         }
         // This is meant to undo the scaling in setAutoSizeRowHeight. If subtracting the dividers
         // leaves nothing, the full height is used so the row height never drops to zero or below.
-        int temp = newHeight/SplitSize - (SplitSize-1) * GridLineStyle.DividerWidth;
+        int temp = (newHeight - (SplitSize-1) * GridLineStyle.DividerWidth)/SplitSize;
         Grid.fixedRowHeight = temp <= 0 ? newHeight : temp;                                    
     }
 
