@@ -635,7 +635,7 @@ internal class SubRowSplit : C1.Win.TrueDBGrid.Split
         {
             // The reverse of setAutoSizeRowHeight; when the result is not positive, the whole
             // height is used instead.
-            int num = rowHeight / SubRows - (SubRows - 1) * GridLineStyle.Thickness;
+            int num = (rowHeight - (SubRows - 1) * GridLineStyle.Thickness) / SubRows;
             Grid.SubRowHeight = num <= 0 ? rowHeight : num;
         }
     }
