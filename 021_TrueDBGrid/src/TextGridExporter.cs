@@ -140,17 +140,17 @@ internal class TextGridExporter : FileAccessor
 						if (dCol.Visible == true)
 						{
 							// A cell that fails RowFilterTest is still written as a single space
-							// with its enclosing delimiters, but no column separator is added
-							// before it.
+							// with its enclosing delimiters, preceded by the column separator
+							// like any other cell.
 							string sTempData = " ";  // basic case - column must be a placeholder in csv row
+							if (!fNoDelimiter) 
+							{
+								rowLineBuffer += primaryDelimiter; // column separator
+							}
+							fNoDelimiter = false;
 
 							if (grid.Splits[j].RowFilterTest(rowIndex, colIndex))
 							{
-								if (!fNoDelimiter) 
-								{
-									rowLineBuffer += primaryDelimiter; // column separator
-								}
-								fNoDelimiter = false;
 								sTempData = grid.Splits[j].GetData(rowIndex, dCol, -1).ToString(); // the column value			
 							                   
 								// check the editor 
