@@ -261,6 +261,9 @@ public class FlexViewerTests
         Assert.True(viewer._btnCopyText.Enabled);
         viewer.ContextMenuElements.CopyText.Enabled = false;
         Assert.False(viewer._btnCopyText.Enabled);
+        var label = new C1.Win.Ribbon.RibbonLabel("Zoom");
+        new LabelActionElement(viewer, label, FlexViewerAction.ZoomIn).Text = "Zoom level";
+        Assert.Equal("Zoom level", label.Text);
         Close(pane);
     }
 
@@ -353,6 +356,21 @@ public class FlexViewerTests
     {
         var editor = new MultilineTextEditor { ParameterModel = new Parameter("x", ParameterType.Float) };
         Assert.IsType<double>(editor.NormalizeValue(2));
+        var ui = Thread.CurrentThread.CurrentUICulture;
+        Thread.CurrentThread.CurrentUICulture = new CultureInfo("de-DE");
+        var pointLine = new object[] { "1.5", null };
+        var groupedLine = new object[] { "1.000,5", null };
+        try
+        {
+            typeof(MultilineTextEditor).GetMethod("ParseParameterValue", Any).Invoke(editor, pointLine);
+            typeof(MultilineTextEditor).GetMethod("ParseParameterValue", Any).Invoke(editor, groupedLine);
+        }
+        finally
+        {
+            Thread.CurrentThread.CurrentUICulture = ui;
+        }
+        Assert.Equal(1.5, pointLine[1]);
+        Assert.Equal(1000.5, groupedLine[1]);
     }
 
     [Fact]
