@@ -403,6 +403,8 @@ public class FlexViewerTests
         Assert.True(flexviewer::ThemeBrush.TryParse(brush.Serialize(), out flexviewer::ThemeBrush copy));
         Assert.Equal(brush, copy);
         Assert.False(flexviewer::ThemeBrush.TryParse("ThemeSolidBrush nocolor", out copy));
+        using (var unset = new flexviewer::MultiColorLinearThemeBrush().CreateBrush(new Rectangle(0, 0, 10, 10)))
+            Assert.NotNull(unset);
     }
 
     [Fact]
