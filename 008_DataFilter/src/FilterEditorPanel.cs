@@ -73,7 +73,7 @@ class FilterEditorPanel : FilterEditorElement
 
     private void OperationList_SelectedItemChanged(object sender, EventArgs e)
     {
-        if (_filter != null)
+        if (_filter != null && _operationList.SelectedItem != null)
         {
             // Operation keys are the enum names, so Parse only fails if a list item has some other
             // key.
