@@ -100,6 +100,14 @@ public class FenleVelTests
         Assert.Equal(new[] { 1, 2, 1, 2, 3 }, numbers);
         Assert.Equal(2, md.Items[0].GetLastPageNumber());
         Assert.Equal(3, md.Items[1].GetLastPageNumber());
+
+        // A restart two items further on also ends the first item's run.
+        var three = new C1MultiDocument();
+        three.Items.Add(MakeDocument(2));
+        three.Items.Add(MakeDocument(1));
+        three.Items.Add(MakeDocument(3)).PageNumberingChange = new PageNumberingChange(10);
+        three.Generate();
+        Assert.Equal(3, three.Items[0].GetLastPageNumber());
     }
 
     [Fact]

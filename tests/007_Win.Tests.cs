@@ -179,6 +179,10 @@ public class AccordionTests
         a.AllowCollapseAll = false;
         Assert.True(a.Pages[0].IsExpanded);
         Close(a);
+        var empty = Build();
+        empty.CollapseAll();
+        Assert.Empty(empty.Pages);
+        Close(empty);
     }
 
     [Fact]

@@ -267,6 +267,12 @@ public class DataFilterRuleTests
         public string City { get; set; }
     }
 
+    class Node
+    {
+        public Node Parent { get; set; }
+        public Node Next { get; set; }
+    }
+
     [Fact]
     public async System.Threading.Tasks.Task FilterManager_NestedPropertiesByPath_ListingCanLeaveOut_CancelledChangeKeepsTheData()
     {
@@ -279,6 +285,12 @@ public class DataFilterRuleTests
         manager.PropertyListing += (s, e) => e.Cancel = e.Name == "Name";
         var address = manager.GetListingProperties().Single();
         Assert.Equal("Address.City", address.NestedProperties.Single().PropertyName);
+
+        // Two properties of the item's own type: each lists the other once, without walking on.
+        var nodes = new FilterManager { ShowNestedProperties = true, DataSource = new C1FilterDataCollection<Node>(new[] { new Node() }) };
+        PropertyItem next = nodes.GetListingProperties().First().NestedProperties.Single();
+        Assert.Equal("Parent.Next", next.PropertyName);
+        Assert.Null(next.NestedProperties);
 
         manager.SetFilter(new C1.DataFilter.OperationExpression("Address.City", FilterOperation.EqualText, "lund"));
         manager.BeforeFilterChange += (s, e) => e.Cancel = true;
