@@ -63,6 +63,9 @@ public class ExpressionEditorJobTests
             Assert.Equal(10m, editor.Evaluate());
             box.Select(1, 5);
             Assert.Equal(editor.Theme.SyntaxStyles.Field.ForeColor.ToArgb(), box.SelectionColor.ToArgb());
+            editor.Theme.SyntaxStyles.Operator.ForeColor = System.Drawing.Color.Orange;
+            box.Select(8, 1);
+            Assert.Equal(System.Drawing.Color.Orange.ToArgb(), box.SelectionColor.ToArgb());
 
             box.Text = "[Price] *";
             Assert.False(editor.IsValid);
@@ -184,6 +187,9 @@ public class ExpressionEditorJobTests
         collection.Update("Total", "[Price] * [Qty]");
         Assert.Equal("Total: [Price] * [Qty]", changed);
         Assert.Equal(10m, collection.Evaluate("Total"));
+        collection.Add("Tax");
+        Assert.Throws<ArgumentException>(() => collection.Rename("Tax", "Total"));
+        Assert.True(collection.Contains("Tax"));
 
         var grid = new C1.Win.FlexGrid.C1FlexGrid();
         Assert.True(((IExtenderProvider)collection).CanExtend(grid));
@@ -272,6 +278,8 @@ public class ExpressionEngineTests
     [InlineData("Abs(1, 2)", ErrorType.TooManyParameters, 3, 6)]
     [InlineData("1 + Foo", ErrorType.UnexpectedIdentifier, 4, 3)]
     [InlineData("\"abc", ErrorType.CanNotFindFinalQuote, 0, 1)]
+    [InlineData("1 + \"", ErrorType.CanNotFindFinalQuote, 4, 1)]
+    [InlineData("1e", ErrorType.SyntaxError, 0, 2)]
     [InlineData("[Price", ErrorType.CanNotFindFinalSquareBracket, 0, 1)]
     [InlineData("1 + #2024-01", ErrorType.CanNotFindFinalDateDelimiter, 4, 8)]
     [InlineData("#no date#", ErrorType.IncorrectDateFormat, 0, 8)]

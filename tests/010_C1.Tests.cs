@@ -253,6 +253,8 @@ namespace Part010
             menu.OnColumnContextMenuOpening(new ColumnContextMenuOpeningEventArgs(3, new ContextMenuStrip()));
             Assert.Equal(5, menu.MenuItems.Length);
             Assert.Equal("Hide Band Headers", menu.MenuItems[2].Text);
+            menu.OnColumnContextMenuOpening(new ColumnContextMenuOpeningEventArgs(0, new ContextMenuStrip()));
+            menu.MenuItems[3].PerformClick();
 
             menu.MenuItems[2].PerformClick();
             Assert.False(host.ShowBandHeaders);

@@ -327,6 +327,14 @@ namespace Part012
 
             Assert.Equal("Fruit", view.Cols[view.Cols.IndexOf("Name")].Caption);
             Assert.Equal(3, ((IDropDownView)view).GetColumnIndex("Note"));
+
+            var old = columns["Note"];
+            columns[columns.IndexOf(old)] = new DisplayColumn { Name = "Note" };
+            var changed = new List<DisplayColumn>();
+            columns.ColumnChanged += (s, e) => changed.Add(e.Column);
+            old.Caption = "Old";
+            columns["Note"].Caption = "Remark";
+            Assert.Equal(new[] { columns["Note"] }, changed);
         }
 
         [Fact]

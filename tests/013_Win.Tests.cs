@@ -149,6 +149,7 @@ namespace Part013
             model.DataSource = new BindingList<Person> { new Person { Name = "Ann" }, new Person { Name = "Bob" } };
             model.RefreshTags();
             Assert.Equal(new[] { "Ann", "Bob" }, model.Tags.ToArray());
+            Assert.Equal(new object[] { "Ann", "Bob" }, new System.Collections.ArrayList(model.Tags).ToArray());
         }
 
         [Fact]
