@@ -495,7 +495,7 @@ namespace C1.Win.FenleVel
         {
             // Same rules as HitTestVertRuler, applied to the left and right markers of the start
             // page.
-            if (UseSmallHorizontalPadding || firstRowIndex == -1 || ZoomFactor < DefaultMinZoom || (ShowRulers & ShowRulersFlags.Vertical) == 0 || !PagesFitPaper || !Reflowable)
+            if (UseSmallHorizontalPadding || firstRowIndex == -1 || ZoomFactor < DefaultMinZoom || (ShowRulers & ShowRulersFlags.Horizontal) == 0 || !PagesFitPaper || !Reflowable)
                 return null;
             PageSlot layout = GetVisiblePage(StartPageIdx);
             if (layout != null)
