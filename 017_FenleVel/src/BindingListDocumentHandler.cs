@@ -170,9 +170,11 @@ internal class BindingListDocumentHandler : DocumentHandlerBase
 	{
 		// Record layout: an int flag (1 for a metafile, else 0), an int byte length, then the
 		// encoded image bytes. VisitedDocumentStorageImages.CreateDocument reads this back, so
-		// both must change together. Images that fail to encode are skipped.
+		// both must change together. Null items and images that fail to encode are skipped.
 		foreach (Image image in _documentObject)
 		{
+			if (image == null)
+				continue;
 			MemoryStream ms = GraphicsUtils.SaveImageToStream(image, image.RawFormat);
 			if (ms != null)
 			{
