@@ -215,6 +215,17 @@ namespace Part017
             Assert.Equal(ThumbnailNavigator.NavigatorOperation.Pan, navigator.HitTest(new Point(15, 45)));
             navigator.EndMouseOp(15, 25, false, host);
             Assert.Equal(ThumbnailNavigator.NavigatorOperation.None, navigator.OpInProgress);
+
+            // Dragging the zoom handle onto the box's own corner keeps the box at its least size.
+            area = new Rectangle(40, 40, 24, 24);
+            navigator.Refresh(Point.Empty);
+            double zoom = 0;
+            navigator.Zoom += (s, e) => zoom = e.ZoomQ;
+            navigator.BeginMouseOp(63, 63);
+            Assert.Equal(ThumbnailNavigator.NavigatorOperation.Zoom, navigator.OpInProgress);
+            navigator.UpdateMouseOp(40, 40, new Rectangle(0, 0, 100, 100), host);
+            navigator.EndMouseOp(40, 40, false, host);
+            Assert.Equal(2.0, zoom);
         }
 
         // Job 4: a print-engine document saved through the file actions opens again.
@@ -306,6 +317,15 @@ namespace Part017
             Assert.Equal("<p>Grüße</p>", fragment);
             Assert.StartsWith("<html>", System.Text.Encoding.UTF8.GetString(bytes, offset("StartHTML"), 6));
             Assert.Equal(bytes.Length, offset("EndHTML"));
+
+            // HTML is on by default, and a reset brings it back.
+            var options = new CompatibilityOptions();
+            Assert.True(options.ClipboardHtmlSupport);
+            Assert.False(options.ShouldSerialize());
+            options.ClipboardHtmlSupport = false;
+            Assert.True(options.ShouldSerialize());
+            options.Reset();
+            Assert.True(options.ClipboardHtmlSupport);
         }
 
         // Job 6: part 020 finds the preview dialog by name in this assembly and sets its Document.
