@@ -201,8 +201,9 @@ internal class ExpressionEditorElement : StyledRowPanel, ITextRuleEditor, IStyle
     {
         if (base.CurrentStyles != null)
         {
-            // Only the base Style is restored; the Hot, Pressed and HotPressed copies keep
-            // whatever was last applied to them.
+            // The theme styles are applied again, so the normal, hot, pressed and hot-pressed
+            // states are all restored from the theme.
+            base.ApplyStyles(base.CurrentStyles);
             var stateElementStyle = CreateThemeStyle(base.CurrentStyles);
             if (stateElementStyle != null)
             {
