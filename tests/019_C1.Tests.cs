@@ -196,6 +196,7 @@ public class RulesManagerTests
     [Theory]
     [InlineData("GreaterThan2", "5", "", "[CurrentValue]>5")]
     [InlineData("Between", "1", "9", "Iif([CurrentValue]>=1,[CurrentValue]<=9,false)")]
+    [InlineData("NotBetween", "1", "9", "Iif([CurrentValue]>=1,[CurrentValue]>9,true)")]
     [InlineData("IsNull", "", "", "IsNull([CurrentValue])")]
     public void Conditions_AConditionIsWrittenAsAnExpressionAndReadBack(string condition, string value, string value2, string expression)
     {
@@ -220,6 +221,10 @@ public class RulesManagerTests
         Assert.Null(view.Format(2, "Qty"));
         Assert.NotNull(view.Format(2, "Product"));
         Assert.Null(view.Format(1, "Product"));
+
+        var outside = new TableView(0, 4, 12);
+        Engine(outside, NewRule(formatter.ToExpression(ConditionType.NotBetween, "1", "9"), "[Qty]", new ItemStyle { BackColor = Color.Red }));
+        Assert.Equal(new[] { true, false, true }, Enumerable.Range(0, 3).Select(i => outside.Format(i, "Qty") != null));
     }
 
     // ---------------------------------------------------------------- job 2: the rules UI
@@ -272,6 +277,12 @@ public class RulesManagerTests
         Assert.Equal(IconListKey.Star, rule.Style.Gradient.IconList);
         Assert.Same(rule.Style.Gradient.BackgroundPoints, rule.Style.Gradient.IconPoints);
         Assert.Equal(3, IconCatalog.Instance.GetIconList(IconListKey.Star).Count(i => i != null));
+
+        var histogramOnly = new Rule { Style = new ItemStyle { Gradient = new GradientSettings { HistogramColor = Color.Blue, HistogramPoints = rule.Style.Gradient.BackgroundPoints } } };
+        var types = new RuleTypePanel();
+        types.UpdateFromRule(histogramOnly);
+        types.ApplyToRule(histogramOnly);
+        Assert.Equal(Color.Blue.ToArgb(), histogramOnly.Style.Gradient.HistogramColor.ToArgb());
     }
 
     [Fact]
@@ -320,6 +331,8 @@ public class RulesManagerTests
         Assert.Equal(1, changes);
         button.Value = Color.FromArgb(1, 2, 3);
         Assert.True(selector.Contains(Color.FromArgb(1, 2, 3)));
+        swatch.Value = Color.Navy;
+        Assert.Equal(Color.Navy.ToArgb(), swatch.Value.ToArgb());
     }
 
     // ---------------------------------------------------------------- job 3: XML
@@ -365,6 +378,11 @@ public class RulesManagerTests
 
         var options = RoundTrip(new ViewOptions { AllowedRules = RuleTypes.Gradient, IsHeaderVisible = false, PopupPlacement = PopupPlacement.Picker });
         Assert.Equal((RuleTypes.Gradient, false, PopupPlacement.Picker), (options.AllowedRules, options.IsHeaderVisible, options.PopupPlacement));
+
+        var styles = RoundTrip(new[] { new ItemStyle { Gradient = new GradientSettings() }, new ItemStyle { ForeColor = Color.Red } });
+        Assert.Equal(2, styles.Length);
+        Assert.NotNull(styles[0].Gradient);
+        Assert.Equal(Color.Red.ToArgb(), styles[1].ForeColor.ToArgb());
     }
 
     [Fact]
@@ -403,6 +421,12 @@ public class RulesManagerTests
         Assert.NotEmpty(changes);
         panel.ApplyStyles(styles);
         Assert.Equal(Color.Orange.ToArgb(), row.Style.Hot.BackColor.ToArgb());
+
+        var box = new ValidatingTextBox();
+        box.ApplyStyles(styles);
+        box.IsValid = false;
+        box.IsValid = true;
+        Assert.Equal(SystemColors.WindowText.ToArgb(), box.Style.Hot.BorderColor.ToArgb());
     }
 
     [Fact]
