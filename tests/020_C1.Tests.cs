@@ -152,6 +152,8 @@ namespace Part020
             Assert.Equal(new[] { monday.AddDays(2) }, schedule.SelectedDates);
             schedule.View.ScrollBy(1);
             Assert.Equal(new[] { monday.AddDays(3) }, schedule.SelectedDates);
+            schedule.RaiseSelectionChanged(new SelectionChangedEventArgs(new[] { monday, monday, monday.AddDays(1) }));
+            Assert.Equal(new[] { monday, monday.AddDays(1) }, schedule.SelectedDates);
         }
     
         AppointmentPanelBase Panel => (AppointmentPanelBase)schedule.View.Element;
@@ -535,6 +537,8 @@ namespace Part020
             daily.Load(apps, null, monday, monday.AddDays(1), true, schedule.CalendarInfo, false, null, "", schedule.AppointmentComparison);
             Assert.Equal(new[] { "Public" }, daily.Appointments[monday].Appointments.Select(x => x.Subject));
             Assert.False(daily.Appointments[monday.AddDays(1)].HasAppointments);
+            var days = new DateAppointmentsCollection(monday.AddHours(15), monday.AddDays(2).AddHours(10), apps);
+            Assert.Equal(new[] { "Later" }, days[monday.AddDays(2)].Appointments.Select(x => x.Subject));
         }
 
         [Fact]
@@ -551,6 +555,10 @@ namespace Part020
                 Assert.StartsWith("Daily Style", texts[0]);
                 Assert.Single(texts, t => t.Contains("Standup (Room 1)"));
             }
+            Add(monday.AddDays(3).AddHours(9), 1, "Review");
+            info.ApplyStyleRange(info.PrintStyles["Daily"], monday.AddDays(3), monday.AddDays(3));
+            Assert.True(info.PrintDocumentHelper.Generate());
+            Assert.Contains(body.Children.Cast<C1.FenleVel.RenderText>(), t => t.Text.Contains("Review"));
         }
     }
 }
