@@ -673,7 +673,7 @@ internal class FontPickerItem : ItemElementBase<ComboBoxItemStyle>, INamedItem
     {
       r = Style.Margins.Deflate(r);
 			//Draw highlight rectangle
-			System.Drawing.Brush brush = IsHot ? Style.Pressed.BorderBrush : Style.HotPressed.BorderBrush;
+			System.Drawing.Brush brush = IsHot ? Style.HotPressed.BorderBrush : Style.Pressed.BorderBrush;
 
       DrawUtil.DrawHighlightSelector(r, graph, brush, RightToLeft, false);
     }
