@@ -121,9 +121,9 @@ internal class MaskedTextBoxElement : XInputElement
   }
 
   protected override void OnStateChanged(C1.Framework.Element.ElementFlags flags) {
-    // Invalidates only when Enabled disagrees with the Disabled bit in flags. The host check skips
-    // calls made before Initialize has created it.
-    if(host != null && (Enabled ^ ((flags & ElementFlags.Disabled) == ElementFlags.Disabled))) {
+    // Invalidates only when the enabled state flipped. The host check skips calls made before
+    // Initialize has created it.
+    if(host != null && (Enabled ^ ((flags & ElementFlags.Disabled) != ElementFlags.Disabled))) {
       // note: disabled or enabled state changed for the sub-control
       this.Invalidate();
     }
