@@ -1335,7 +1335,7 @@ namespace C1.Win.TrueDBGrid
 
 		public override AccessibleObject Navigate(AccessibleNavigation navdir)
 		{
-			if(this.Grid.DataView == DataViewEnum.Form && navdir == AccessibleNavigation.Left || navdir == AccessibleNavigation.Right)
+			if(this.Grid.DataView == DataViewEnum.Form && (navdir == AccessibleNavigation.Left || navdir == AccessibleNavigation.Right))
 				return null;
 
 			// Navigation directions go through TranslateNavigation before use; Down from a header
@@ -1525,7 +1525,7 @@ namespace C1.Win.TrueDBGrid
 
 		public override AccessibleObject Navigate(AccessibleNavigation navdir)
 		{
-			if(this.Grid.DataView == DataViewEnum.Form && navdir == AccessibleNavigation.Left || navdir == AccessibleNavigation.Right)
+			if(this.Grid.DataView == DataViewEnum.Form && (navdir == AccessibleNavigation.Left || navdir == AccessibleNavigation.Right))
 				return null;
 
 			navdir = base.TranslateNavigation(navdir);
