@@ -210,6 +210,10 @@ namespace Part014
 
             list.Key(Keys.Down);        // wraps to the first font
             Assert.Equal("Arial", list.SelectedName);
+
+            var shortList = new FontList(Fonts("Arial", "Courier New", "Times New Roman"));
+            shortList.Key(Keys.PageDown);   // nothing selected, fewer fonts than a page: the last one
+            Assert.Equal("Times New Roman", shortList.SelectedName);
         }
 
         [Fact]
