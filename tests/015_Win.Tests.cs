@@ -126,6 +126,14 @@ public class InputPanelTests
         Key(panel, Keys.Up);
         Assert.True(ra.Checked);
         Assert.False(rb.Checked);
+
+        rb.AutoCheck = false;               // a click on it then leaves the choice where it is
+        Rectangle r = panel.GetItemBounds(rb);
+        var at = new MouseEventArgs(MouseButtons.Left, 1, r.X + 5, r.Y + r.Height / 2, 0);
+        foreach (string handler in new[] { "OnMouseDown", "OnMouseUp" })
+            typeof(Control).GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(panel, new object[] { at });
+        Assert.False(rb.Checked);
+        Assert.True(ra.Checked);
         Close(panel);
     }
 
