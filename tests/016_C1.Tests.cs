@@ -226,6 +226,9 @@ namespace Part016
             Assert.Equal(45.256, a.Y);
             Assert.Equal(3, Assert.IsType<GeoLineString>(records[1].Geometry).Points.Count);
             Assert.Equal(20.25, ((GeoPoint)records[2].Geometry).X);
+            var indented = Read("<rss xmlns:georss='http://www.georss.org/georss'><channel><item><title>D</title><georss:point>\n    45.5, -71.5\n  </georss:point></item></channel></rss>");
+            Assert.Equal(-71.5, ((GeoPoint)Assert.Single(indented).Geometry).X);
+            Assert.Empty(Read("<rdf:RDF xmlns:rdf='http://www.w3.org/1999/02/22-rdf-syntax-ns#'><item><title>E</title></item></rdf:RDF>"));
             // what the reader gives a vector layer shows
             var engine = Engine(records.Select(r => Item(r.Geometry, Color.Blue, Color.Blue)).ToArray());
             Assert.Equal(3, engine.Layers[0].Vectors.Count);
