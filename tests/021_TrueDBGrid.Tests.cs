@@ -234,6 +234,9 @@ public class TrueDBGridTests : IDisposable
         h.ToggleRowExpansion(2, 0);
         Assert.Equal(orders.Rows.Count + 2, V.RowCount);
         Assert.Equal("P2", V.GetData(4, V.DisplayColumns[grid.Columns["Product"]]));
+        Assert.True(h.SetCellValue(2, V.DisplayColumns["Customer"], "Bolido SA"));   // a parent row's own value
+        Assert.Equal("Bolido SA", orders.Rows[2]["Customer"]);
+        Assert.Equal(orders.Rows.Count + 2, V.RowCount);
         form.Controls.Clear();
 
         Show(DataViewEnum.MultipleLinesFixed);
