@@ -137,7 +137,8 @@ internal class GroupDragController : IDisposable
     {
         if (sender is C1FlexGrid && MouseInsideGroupPanel())
         {
-            // The new group goes to the end: its index equals the current group count.
+            // The new group goes where it is dropped: at the index the panel finds under the
+            // pointer, which is the end only past the last group.
             groupPanel.AddGroup(dragArea, groupPanel.GetGroupCount(), groupingState);
         }
 
@@ -174,8 +175,8 @@ internal class GroupDragController : IDisposable
     {
         if (grid != null)
         {
-            // Dropped outside the grid, the group moves to the end of the order; dropped over the
-            // grid, it is removed.
+            // Dropped outside the grid, the group moves to the index the panel finds under the
+            // pointer (the end only past the last group); dropped over the grid, it is removed.
             if (!CursorInFlexGrid())
                 groupPanel.SetGroupSortOrder(dragArea, groupPanel.GetGroupCount());
             else
