@@ -22,7 +22,7 @@ internal class GroupDragController : IDisposable
     /// Holds the field being dragged, from either the grid or the panel; null means no drag is in
     /// progress.
     /// </summary>
-    private string dragArea = null;
+    private string draggedFieldName = null;
     private C1FlexGridGroupPanel groupPanel;
 
     #endregion
@@ -31,8 +31,8 @@ internal class GroupDragController : IDisposable
 
     internal string DraggedFieldName
     {
-        get { return dragArea; }
-        set { dragArea = value; }
+        get { return draggedFieldName; }
+        set { draggedFieldName = value; }
     }
 
     #endregion
@@ -86,8 +86,8 @@ internal class GroupDragController : IDisposable
                 if (hti.Column < cols.Fixed)
                     return;
 
-                dragArea = ((IFlexDataGrid)grid).GetFieldNameByPos(hti.Row, hti.Column);
-                if (dragArea == null)
+                draggedFieldName = ((IFlexDataGrid)grid).GetFieldNameByPos(hti.Row, hti.Column);
+                if (draggedFieldName == null)
                     return;
 
                 groupingState = groupPanel.GetGroups();
@@ -101,7 +101,7 @@ internal class GroupDragController : IDisposable
     /// </summary>
     private void OnFlexGridBeforeDragColumn(object sender, DragRowColEventArgs e)
     {
-        if (sender is C1FlexGrid && MouseInsideGroupPanel() && !string.IsNullOrEmpty(dragArea))
+        if (sender is C1FlexGrid && MouseInsideGroupPanel() && !string.IsNullOrEmpty(draggedFieldName))
         {
             e.Cancel = true;
         }
@@ -109,7 +109,7 @@ internal class GroupDragController : IDisposable
 
     private void OnFlexGridDraggingColumn(object sender, DragRowColEventArgs e)
     {
-        if (sender is C1FlexGrid && MouseInsideGroupPanel() && !string.IsNullOrEmpty(dragArea))
+        if (sender is C1FlexGrid && MouseInsideGroupPanel() && !string.IsNullOrEmpty(draggedFieldName))
         {
             e.Cancel = true;
         }
@@ -117,18 +117,19 @@ internal class GroupDragController : IDisposable
 
     private void OnFlexGridMouseMove(object sender, MouseEventArgs e)
     {
-        if (sender is C1FlexGrid && !string.IsNullOrEmpty(dragArea))
+        if (sender is C1FlexGrid && !string.IsNullOrEmpty(draggedFieldName))
         {
             var state = groupPanel.GetGroups();
-            // The panel is shown only while the pointer is over it and more groups can be added.
+            // The drop marker is shown only while the pointer is over the panel and more groups
+            // can be added.
             if (MouseInsideGroupPanel() && groupPanel.CanAddGroups(state))
             {
-                groupPanel.SetGroupPanelVisible(true);
+                groupPanel.SetDropMarkerVisible(true);
                 return;
             }
             else
             {
-                groupPanel.SetGroupPanelVisible(false);
+                groupPanel.SetDropMarkerVisible(false);
             }
         }
     }
@@ -139,12 +140,12 @@ internal class GroupDragController : IDisposable
         {
             // The new group goes where it is dropped: at the index the panel finds under the
             // pointer, which is the end only past the last group.
-            groupPanel.AddGroup(dragArea, groupPanel.GetGroupCount(), groupingState);
+            groupPanel.AddGroup(draggedFieldName, groupPanel.GetDropIndex(), groupingState);
         }
 
         // Every grid mouse-up ends the drag, whether it was dropped on the panel or not.
-        groupPanel.SetGroupPanelVisible(false);
-        dragArea = null;
+        groupPanel.SetDropMarkerVisible(false);
+        draggedFieldName = null;
 
     }
 
@@ -153,20 +154,20 @@ internal class GroupDragController : IDisposable
         // Reads the live button state, so only a left-button press starts dragging a group.
         if (Control.MouseButtons == MouseButtons.Left)
         {
-            dragArea = e.GridColumnName;
+            draggedFieldName = e.GridColumnName;
         }
     }
 
     private void OnFlexGridPanelMouseMove(object sender, GroupMouseEventArgs e)
     {
-        if (sender is C1FlexGridGroupPanel && !string.IsNullOrEmpty(dragArea))
+        if (sender is C1FlexGridGroupPanel && !string.IsNullOrEmpty(draggedFieldName))
         {
             if (CursorInFlexGrid())
             {
-                groupPanel.SetGroupPanelVisible(false);
+                groupPanel.SetDropMarkerVisible(false);
                 return;
             }
-            groupPanel.SetGroupPanelVisible(true);
+            groupPanel.SetDropMarkerVisible(true);
         }
 
     }
@@ -178,13 +179,13 @@ internal class GroupDragController : IDisposable
             // Dropped outside the grid, the group moves to the index the panel finds under the
             // pointer (the end only past the last group); dropped over the grid, it is removed.
             if (!CursorInFlexGrid())
-                groupPanel.SetGroupSortOrder(dragArea, groupPanel.GetGroupCount());
+                groupPanel.SetGroupSortOrder(draggedFieldName, groupPanel.GetDropIndex());
             else
-                groupPanel.RemoveGroup(dragArea);
+                groupPanel.RemoveGroup(draggedFieldName);
         }
 
-        groupPanel.SetGroupPanelVisible(false);
-        dragArea = null;
+        groupPanel.SetDropMarkerVisible(false);
+        draggedFieldName = null;
     }
 
     #endregion

@@ -682,9 +682,9 @@ namespace C1.Win.FlexGrid
 		}
 
 		/// <exclude/>
-		internal int GetGroupCount()
+		internal int GetDropIndex()
 		{
-            // The drop index found by the container is used as the count of groups placed.
+            // The index under the pointer where a dropped group goes, found by the container.
             return _vw.FindDropIndex();
 		}
 
@@ -733,9 +733,9 @@ namespace C1.Win.FlexGrid
 			_vwmodel.CollapseAll();
 		}
 
-        internal void SetGroupPanelVisible(bool value)
+        internal void SetDropMarkerVisible(bool visible)
         {
-            _vw.SetDragging(value);
+            _vw.SetDragging(visible);
         }
 
 		internal void ShowAboutBox()
