@@ -13,42 +13,42 @@ internal abstract class BackgroundBase
 
 internal class SolidBackground : BackgroundBase
 {
-    internal Color a; // colour
+    internal Color Color;
 }
 
 internal abstract class GradientBackgroundBase : BackgroundBase
 {
-    internal bool a = true; // gamma correction
-    internal float b; // angle in degrees
+    internal bool GammaCorrection = true;
+    internal float Angle; // in degrees
 }
 
 internal class LinearGradientBackground : GradientBackgroundBase
 {
-    internal new Color a; // start colour
-    internal new Color b; // end colour
-    internal Blend c;
+    internal Color StartColor;
+    internal Color EndColor;
+    internal Blend Blend;
 }
 
 internal class LinearInterpolatedBackground : GradientBackgroundBase
 {
-    internal new ColorBlend a;
+    internal ColorBlend InterpolationColors;
 }
 
 internal abstract class CenteredBackgroundBase : BackgroundBase
 {
-    internal Point r_ = new Point(50, 50); // centre, in per cent of the box
+    internal Point Center = new Point(50, 50); // in per cent of the box
 }
 
 internal class PathGradientBackground : CenteredBackgroundBase
 {
-    internal Color a; // centre colour
-    internal Color b; // surround colour
-    internal Blend c;
+    internal Color CenterColor;
+    internal Color SurroundColor;
+    internal Blend Blend;
 }
 
 internal class PathInterpolatedBackground : CenteredBackgroundBase
 {
-    internal ColorBlend a;
+    internal ColorBlend InterpolationColors;
 }
 
 internal static class BackgroundReader
@@ -57,7 +57,7 @@ internal static class BackgroundReader
     /// The background the theme holds at path, read from the fields of its theme brush; defaultValue
     /// when there is none.
     /// </summary>
-    internal static BackgroundBase h(ThemeReader tp, string path, BackgroundBase defaultValue)
+    internal static BackgroundBase Read(ThemeReader tp, string path, BackgroundBase defaultValue)
     {
         ThemeBrush brush = tp.TryGetBrush(path, null);
         if (brush == null)
@@ -67,26 +67,26 @@ internal static class BackgroundReader
         switch (s.Value)
         {
             case "ThemeSolidBrush":
-                return new SolidBackground { a = ReadColor(s) };
+                return new SolidBackground { Color = ReadColor(s) };
             case "ThemeTwoColorLinearBrush":
                 var linear = new LinearGradientBackground();
                 ReadLinear(s, linear);
-                linear.a = ReadColor(s);
-                linear.b = ReadColor(s);
-                ThemeSerializer.TryParseBlend(Next(s), out linear.c);
+                linear.StartColor = ReadColor(s);
+                linear.EndColor = ReadColor(s);
+                ThemeSerializer.TryParseBlend(Next(s), out linear.Blend);
                 return linear;
             case "ThemeMultiColorLinearBrush":
                 var interpolated = new LinearInterpolatedBackground();
                 ReadLinear(s, interpolated);
-                ThemeSerializer.TryParseColorBlend(Next(s), out interpolated.a);
+                ThemeSerializer.TryParseColorBlend(Next(s), out interpolated.InterpolationColors);
                 return interpolated;
             case "ThemeTwoColorRadialBrush":
-                var radial = new PathGradientBackground { a = ReadColor(s), b = ReadColor(s) };
-                ThemeSerializer.TryParseBlend(Next(s), out radial.c);
+                var radial = new PathGradientBackground { CenterColor = ReadColor(s), SurroundColor = ReadColor(s) };
+                ThemeSerializer.TryParseBlend(Next(s), out radial.Blend);
                 return radial;
             case "ThemeMultiColorRadialBrush":
                 var radialInterpolated = new PathInterpolatedBackground();
-                ThemeSerializer.TryParseColorBlend(Next(s), out radialInterpolated.a);
+                ThemeSerializer.TryParseColorBlend(Next(s), out radialInterpolated.InterpolationColors);
                 return radialInterpolated;
         }
         return defaultValue;
@@ -105,8 +105,8 @@ internal static class BackgroundReader
 
     static void ReadLinear(ThemeTokenStream s, GradientBackgroundBase g)
     {
-        ThemeSerializer.TryParseBool(Next(s), out g.a);
-        float.TryParse(Next(s), NumberStyles.Any, CultureInfo.InvariantCulture, out g.b);
+        ThemeSerializer.TryParseBool(Next(s), out g.GammaCorrection);
+        float.TryParse(Next(s), NumberStyles.Any, CultureInfo.InvariantCulture, out g.Angle);
     }
 }
 
@@ -116,7 +116,7 @@ internal static class GradientModeConverter
     /// The linear gradient direction nearest to an angle: 0 horizontal, 45 forward diagonal,
     /// 90 vertical, 135 backward diagonal (and the same half a turn on).
     /// </summary>
-    internal static GradientMode e(float angle)
+    internal static GradientMode FromAngle(float angle)
     {
         int step = (int)Math.Round(angle / 45.0) % 4;
         switch (step < 0 ? step + 4 : step)

@@ -133,7 +133,7 @@ namespace C1.Win.FlexGrid
         /// </summary>
         internal static void LoadBackground(BackgroundBrushProvider bbp, ThemeReader tp, string path)
         {
-            BackgroundBase value = BackgroundReader.h(tp, path, null);
+            BackgroundBase value = BackgroundReader.Read(tp, path, null);
 
             bbp.BackColor = Color.Transparent;
             bbp.GradientColor = Color.Transparent;
@@ -144,43 +144,43 @@ namespace C1.Win.FlexGrid
             bbp.GammaCorrection = true;
             if (value is SolidBackground)
             {
-                bbp.BackColor = ((SolidBackground)value).a;
+                bbp.BackColor = ((SolidBackground)value).Color;
                 return;
             }
             if (value is LinearGradientBackground)
             {
                 LinearGradientBackground linear = (LinearGradientBackground)value;
-                bbp.GradientMode = (GradientMode)(byte)(int)GradientModeConverter.e(((GradientBackgroundBase)linear).b);
-                bbp.GammaCorrection = ((GradientBackgroundBase)linear).a;
-                bbp.BackColor = linear.a;
-                bbp.GradientColor = linear.b;
-                bbp.Blend = linear.c;
+                bbp.GradientMode = (GradientMode)(byte)(int)GradientModeConverter.FromAngle(((GradientBackgroundBase)linear).Angle);
+                bbp.GammaCorrection = ((GradientBackgroundBase)linear).GammaCorrection;
+                bbp.BackColor = linear.StartColor;
+                bbp.GradientColor = linear.EndColor;
+                bbp.Blend = linear.Blend;
                 return;
             }
             if (value is PathGradientBackground)
             {
                 PathGradientBackground pathGradient = (PathGradientBackground)value;
-                bbp.Center = ((CenteredBackgroundBase)pathGradient).r_;
+                bbp.Center = ((CenteredBackgroundBase)pathGradient).Center;
                 bbp.GradientMode = GradientMode.Radial;
-                bbp.BackColor = pathGradient.a;
-                bbp.GradientColor = pathGradient.b;
-                bbp.Blend = pathGradient.c;
+                bbp.BackColor = pathGradient.CenterColor;
+                bbp.GradientColor = pathGradient.SurroundColor;
+                bbp.Blend = pathGradient.Blend;
                 return;
             }
             if (value is LinearInterpolatedBackground)
             {
                 LinearInterpolatedBackground interpolated = (LinearInterpolatedBackground)value;
-                bbp.GradientMode = (GradientMode)(byte)(int)GradientModeConverter.e(interpolated.b);
-                bbp.GammaCorrection = ((GradientBackgroundBase)interpolated).a;
-                bbp.InterpolationColors = interpolated.a;
+                bbp.GradientMode = (GradientMode)(byte)(int)GradientModeConverter.FromAngle(interpolated.Angle);
+                bbp.GammaCorrection = ((GradientBackgroundBase)interpolated).GammaCorrection;
+                bbp.InterpolationColors = interpolated.InterpolationColors;
                 return;
             }
             if (value is PathInterpolatedBackground)
             {
                 PathInterpolatedBackground pathInterpolated = (PathInterpolatedBackground)value;
-                bbp.Center = ((CenteredBackgroundBase)pathInterpolated).r_;
+                bbp.Center = ((CenteredBackgroundBase)pathInterpolated).Center;
                 bbp.GradientMode = GradientMode.Radial;
-                bbp.InterpolationColors = pathInterpolated.a;
+                bbp.InterpolationColors = pathInterpolated.InterpolationColors;
                 return;
             }
             // A value of none of the five types, null included, ends as a white back color.
