@@ -150,8 +150,8 @@ namespace C1.Win.FlexGrid
             if (value is LinearGradientBackground)
             {
                 LinearGradientBackground linear = (LinearGradientBackground)value;
-                bbp.GradientMode = (GradientMode)(byte)(int)GradientModeConverter.FromAngle(((GradientBackgroundBase)linear).Angle);
-                bbp.GammaCorrection = ((GradientBackgroundBase)linear).GammaCorrection;
+                bbp.GradientMode = GradientModeConverter.FromAngle(linear.Angle);
+                bbp.GammaCorrection = linear.GammaCorrection;
                 bbp.BackColor = linear.StartColor;
                 bbp.GradientColor = linear.EndColor;
                 bbp.Blend = linear.Blend;
@@ -160,7 +160,7 @@ namespace C1.Win.FlexGrid
             if (value is PathGradientBackground)
             {
                 PathGradientBackground pathGradient = (PathGradientBackground)value;
-                bbp.Center = ((CenteredBackgroundBase)pathGradient).Center;
+                bbp.Center = pathGradient.Center;
                 bbp.GradientMode = GradientMode.Radial;
                 bbp.BackColor = pathGradient.CenterColor;
                 bbp.GradientColor = pathGradient.SurroundColor;
@@ -170,15 +170,15 @@ namespace C1.Win.FlexGrid
             if (value is LinearInterpolatedBackground)
             {
                 LinearInterpolatedBackground interpolated = (LinearInterpolatedBackground)value;
-                bbp.GradientMode = (GradientMode)(byte)(int)GradientModeConverter.FromAngle(interpolated.Angle);
-                bbp.GammaCorrection = ((GradientBackgroundBase)interpolated).GammaCorrection;
+                bbp.GradientMode = GradientModeConverter.FromAngle(interpolated.Angle);
+                bbp.GammaCorrection = interpolated.GammaCorrection;
                 bbp.InterpolationColors = interpolated.InterpolationColors;
                 return;
             }
             if (value is PathInterpolatedBackground)
             {
                 PathInterpolatedBackground pathInterpolated = (PathInterpolatedBackground)value;
-                bbp.Center = ((CenteredBackgroundBase)pathInterpolated).Center;
+                bbp.Center = pathInterpolated.Center;
                 bbp.GradientMode = GradientMode.Radial;
                 bbp.InterpolationColors = pathInterpolated.InterpolationColors;
                 return;
