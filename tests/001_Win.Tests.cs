@@ -88,7 +88,7 @@ namespace Part001
         public void StyleChangeReachesTheViewAndRaisesAChange()
         {
             var changed = new List<string>();
-            theme.PropertyChanged2 += (s, e) => changed.Add(e.PropertyName);
+            theme.PropertyChanged += (s, e) => changed.Add(e.PropertyName);
             Assert.True(theme.ActiveTheme.IsInitialized);
 
             ((GroupPanelStyles)theme.ActiveTheme).Common.BackColor = Color.Red;
@@ -108,7 +108,7 @@ namespace Part001
                 [@"C1FlexGrid\C1FlexGridGroupPanel\Group\Background"] = "ThemeSolidBrush Navy",
             };
             var changed = new List<string>();
-            theme.PropertyChanged2 += (s, e) => changed.Add(e.PropertyName);
+            theme.PropertyChanged += (s, e) => changed.Add(e.PropertyName);
 
             theme.ApplySettings(new ThemeReader(new Theme(values)));
 

@@ -146,7 +146,7 @@ internal class GroupPanelContainer : RowPanel, IDisposable
 		_ctrlCore = core;
 		_clv = theme;
 
-		_ctrlCore.GroupUpdated2 += GroupPanelChanged;
+		_ctrlCore.GroupsChanged += GroupPanelChanged;
 		_ctrlCore.PropertyChanged += OnPropertyChanged;
 		//---------------------------------------
 		this.HitTestable = true;
@@ -345,7 +345,7 @@ internal class GroupPanelContainer : RowPanel, IDisposable
 	/// </summary>
 	public void Dispose() {
 		if (_ctrlCore != null) {
-			_ctrlCore.GroupUpdated2 -= GroupPanelChanged;
+			_ctrlCore.GroupsChanged -= GroupPanelChanged;
 			_ctrlCore.PropertyChanged -= OnPropertyChanged;
 		}
 	}

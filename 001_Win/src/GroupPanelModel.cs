@@ -24,7 +24,7 @@ internal class GroupPanelModel : INotifyPropertyChanged, IDisposable
     private bool _showGroupPanel = true;
     private string _text;
     /// <summary>
-    /// Holds the groups seen at the last AfterGroupUpdate, so GroupUpdated2 fires only when the
+    /// Holds the groups seen at the last AfterGroupUpdate, so GroupsChanged fires only when the
     /// list differs from them.
     /// </summary>
     private IList<GroupDescription> _oldColl;
@@ -140,7 +140,7 @@ internal class GroupPanelModel : INotifyPropertyChanged, IDisposable
         }
     }
 
-    public event GroupsChangedEventHandler GroupUpdated2;
+    public event GroupsChangedEventHandler GroupsChanged;
 
     public event PropertyChangedEventHandler PropertyChanged;
 
@@ -453,9 +453,9 @@ internal class GroupPanelModel : INotifyPropertyChanged, IDisposable
 
     private void OnGroupUpdated(GroupsChangedEventArgs arg)
     {
-        if (GroupUpdated2 != null)
+        if (GroupsChanged != null)
         {
-            GroupUpdated2(this, arg);
+            GroupsChanged(this, arg);
         }
     }
 

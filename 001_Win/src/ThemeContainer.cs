@@ -6,21 +6,21 @@ using System;
 
 /// <summary>
 /// Holds a cached basic theme and the active theme. Active theme events are re-raised as
-/// PropertyChanged2 with this container as the sender.
+/// PropertyChanged with this container as the sender.
 /// </summary>
 internal abstract class ThemeContainer : IDisposable
 {
 
-    public event PropertyChangedEventHandler PropertyChanged2;
+    public event PropertyChangedEventHandler PropertyChanged;
 
     /// <summary>
-    /// Fires PropertyChanged2
+    /// Fires PropertyChanged
     /// </summary>
     /// <param name="propertyName"></param>
     protected void RaisePropertyChanged(string propertyName)
     {
-        if (PropertyChanged2 != null)
-            PropertyChanged2(this, new PropertyChangedEventArgs(propertyName));
+        if (PropertyChanged != null)
+            PropertyChanged(this, new PropertyChangedEventArgs(propertyName));
     }
 
     /// <summary>
@@ -30,8 +30,8 @@ internal abstract class ThemeContainer : IDisposable
     /// <param name="e">Event arguments</param>
     protected void ForwardPropertyChanged(object sender, PropertyChangedEventArgs e)
     {
-        if (PropertyChanged2 != null)
-            PropertyChanged2(this, e);
+        if (PropertyChanged != null)
+            PropertyChanged(this, e);
     }
 
     private BaseTheme _basicTheme;

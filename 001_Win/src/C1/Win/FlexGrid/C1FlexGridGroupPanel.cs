@@ -128,7 +128,7 @@ namespace C1.Win.FlexGrid
 
             // The theme's change notifications drive BackColorChanged, ForeColorChanged, relayout
             // and StylesChanged; see _repovm_PropertyChanged.
-            _repovm.PropertyChanged2 += new PropertyChangedEventHandler(_repovm_PropertyChanged);
+            _repovm.PropertyChanged += new PropertyChangedEventHandler(_repovm_PropertyChanged);
 
             // The colours and font are read from the styles after these are created; the cached
             // values are the baseline later compared against to decide whether colour-changed
@@ -518,7 +518,7 @@ namespace C1.Win.FlexGrid
                 {
                     // Unsubscribing with a new delegate instance works because delegate removal
                     // compares target and method, not the instance.
-                    _repovm.PropertyChanged2 -= new PropertyChangedEventHandler(_repovm_PropertyChanged);
+                    _repovm.PropertyChanged -= new PropertyChangedEventHandler(_repovm_PropertyChanged);
                     _repovm.Dispose();
                 }
 
