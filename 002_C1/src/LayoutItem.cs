@@ -120,7 +120,7 @@ internal class LayoutItem : IDisposable
       {
         // Only one item per host may be active; the previous one is cleared and its topmost chain
         // dropped before this one takes the slot.
-        LayoutItem active = owner.cm;
+        LayoutItem active = owner.activeItem;
         if (active != null)
         {
           active.ClearFlags(ActiveFlag);
@@ -143,7 +143,7 @@ internal class LayoutItem : IDisposable
             InvalidateLayout();
             break;
         }
-        owner.cm = this;
+        owner.activeItem = this;
       }
       else
       {
@@ -156,7 +156,7 @@ internal class LayoutItem : IDisposable
             InvalidateLayout();
             break;
         }
-        owner.cm = null;
+        owner.activeItem = null;
       }
     }
   }
@@ -171,9 +171,9 @@ internal class LayoutItem : IDisposable
       DirectRenderHost owner = Host;
       // A hover claim is refused while another item holds the host's hover slot, so the old one
       // must clear first.
-      if (owner == null || !IsConnected || value && owner.cn != null || !UpdateFlag(HoveredFlag, value))
+      if (owner == null || !IsConnected || value && owner.hoveredItem != null || !UpdateFlag(HoveredFlag, value))
         return;
-      owner.cn = value ? this : null;
+      owner.hoveredItem = value ? this : null;
     }
   }
 
@@ -184,9 +184,9 @@ internal class LayoutItem : IDisposable
     {
       DirectRenderHost owner = Host;
       // Same single-holder rule as hover, for the pressed slot.
-      if (owner == null || !IsConnected || value && owner.co != null || !UpdateFlag(PressedFlag, value))
+      if (owner == null || !IsConnected || value && owner.pressedItem != null || !UpdateFlag(PressedFlag, value))
         return;
-      owner.co = value ? this : null;
+      owner.pressedItem = value ? this : null;
       if (InvalidatesOnPress)
       {
         InvalidateLayout();
@@ -210,7 +210,7 @@ internal class LayoutItem : IDisposable
       // accepting ancestor.
       if (value || owner == null || !UpdateFlag(MarkedFlag, value))
         return;
-      owner.cp = null;
+      owner.focusedItem = null;
       if (InvalidatesOnActivate)
       {
         InvalidateLayout();
@@ -449,7 +449,7 @@ internal class LayoutItem : IDisposable
       if (item == null)
         return false;
     }
-    LayoutItem current = owner.cp;
+    LayoutItem current = owner.focusedItem;
     if (current == item)
       return true;
     if (current != null)
@@ -461,7 +461,7 @@ internal class LayoutItem : IDisposable
         current.InvalidateFromItems();
     }
     item.SetFlags(MarkedFlag);
-    owner.cp = item;
+    owner.focusedItem = item;
     if (item.InvalidatesOnActivate)
       item.InvalidateLayout();
     else if (item.ClosesOnActivate)
@@ -571,25 +571,25 @@ internal class LayoutItem : IDisposable
       if (Defaults)
       {
         ClearFlags(PressedFlag);
-        host.co = null;
+        host.pressedItem = null;
       }
       if (IsHovered)
       {
         ClearFlags(HoveredFlag);
-        host.cn = null;
+        host.hoveredItem = null;
       }
       if (IsMarked)
       {
         ClearFlags(MarkedFlag);
-        host.cp = null;
+        host.focusedItem = null;
       }
       if (IsTopmost)
       {
         DirectRenderHost owner = host;
-        LayoutItem active = owner.cm;
+        LayoutItem active = owner.activeItem;
         active.ClearFlags(ActiveFlag);
         active.UpdateTopmost(false);
-        owner.cm = null;
+        owner.activeItem = null;
       }
       if (IsActivated)
         SetActivated(false);
@@ -717,25 +717,25 @@ internal class LayoutItem : IDisposable
       if (Defaults)
       {
         ClearFlags(PressedFlag);
-        host.co = null;
+        host.pressedItem = null;
       }
       if (IsHovered)
       {
         ClearFlags(HoveredFlag);
-        host.cn = null;
+        host.hoveredItem = null;
       }
       if (IsMarked)
       {
         ClearFlags(MarkedFlag);
-        host.cp = null;
+        host.focusedItem = null;
       }
       if (IsTopmost)
       {
         DirectRenderHost owner = host;
-        LayoutItem active = owner.cm;
+        LayoutItem active = owner.activeItem;
         active.ClearFlags(ActiveFlag);
         active.UpdateTopmost(false);
-        owner.cm = null;
+        owner.activeItem = null;
       }
       ClearFlags(ConnectedFlag);
       Collapse();

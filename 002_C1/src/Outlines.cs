@@ -672,9 +672,9 @@ internal class OutlineController : StackLayoutEngine
                     _pane.OutlineLayoutPanel.ScrollIntoView(Items[value], 0f, 15f, -1f, -1f);
                 }
 
-                if (_pane.cm != null)
+                if (_pane.activeItem != null)
                 {
-                    _pane.cm.IsActive = false;
+                    _pane.activeItem.IsActive = false;
                 }
 
                 base.InvalidateLayout();

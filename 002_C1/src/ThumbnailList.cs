@@ -37,7 +37,7 @@ internal class ThumbnailList : StackPanel
 					_pane.ThumbPanel.ScrollIntoView(Items[value], _pane.LinkOverpan.Width, _pane.LinkOverpan.Height, -1f, -1f);
 				}
 
-				if (_pane.cm != null) _pane.cm.IsActive = false;
+				if (_pane.activeItem != null) _pane.activeItem.IsActive = false;
 				this.InvalidateFromItems();
 			}
 		}

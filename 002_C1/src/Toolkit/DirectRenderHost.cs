@@ -11,8 +11,8 @@ internal class StyleRegistry
 {
     private readonly Dictionary<string, object> styles = new Dictionary<string, object>();
 
-    /// <summary>f: the style under the key, made by create the first time.</summary>
-    internal T f<T>(string key, Func<T> create)
+    /// <summary>The style under the key, made by create the first time.</summary>
+    internal T GetOrCreate<T>(string key, Func<T> create)
     {
         if (!styles.TryGetValue(key, out object s))
             styles[key] = s = create();
@@ -25,15 +25,15 @@ internal class StyleRegistry
 /// then every item whose layout was requested), paints them through a device context over the
 /// paint surface, routes mouse events from the item under the pointer (or the one holding the
 /// capture) and key commands from the focused item up to the root, and tracks the host-wide
-/// slots: cm active (hot), cn hovered, co pressed, cp marked (focused).
+/// slots: the active (hot), hovered, pressed and marked (focused) items.
 /// </summary>
 public class DirectRenderHost : Control
 {
-    internal LayoutItem cm, cn, co, cp;
-    /// <summary>ct: the device was lost; its resources are made again before use.</summary>
-    internal bool ct;
-    /// <summary>cq: the styles of this host's items.</summary>
-    internal readonly StyleRegistry cq = new StyleRegistry();
+    internal LayoutItem activeItem, hoveredItem, pressedItem, focusedItem;
+    /// <summary>The device was lost; its resources are made again before use.</summary>
+    internal bool isDeviceLost;
+    /// <summary>The styles of this host's items.</summary>
+    internal readonly StyleRegistry ItemStyles = new StyleRegistry();
 
     private bool layoutNeeded = true, rootDirty = true, inLayout;
     private LayoutItem capture, pressed;
@@ -69,9 +69,9 @@ public class DirectRenderHost : Control
     internal bool ContentVisible => Visible;
     internal PanelState RootPanel { get; }
     /// <summary>The item that has the keys.</summary>
-    internal LayoutItem FocusedChild => cp;
+    internal LayoutItem FocusedChild => focusedItem;
     /// <summary>The item that gets the mouse: the one holding the capture, else the hot one.</summary>
-    internal LayoutItem MouseTrapper => capture ?? cm;
+    internal LayoutItem MouseTrapper => capture ?? activeItem;
     internal CursorMode MouseFlags => mouseFlags;
 
     internal void InvalidateContent() => Invalidate();
@@ -110,7 +110,7 @@ public class DirectRenderHost : Control
     {
         DeviceContext = new DeviceContext();
         RenderTarget = new DeviceContext();
-        ct = false;
+        isDeviceLost = false;
     }
 
     protected virtual void DiscardDeviceResources()
@@ -296,8 +296,8 @@ public class DirectRenderHost : Control
         {
             if (target != null && target.IsHitTestable)
                 target.IsActive = true;
-            else if (cm != null)
-                cm.IsActive = false;
+            else if (activeItem != null)
+                activeItem.IsActive = false;
         }
         UpdateCursor(Dispatch(MouseActions.MouseMove, target, e));
         base.OnMouseMove(e);
@@ -318,8 +318,8 @@ public class DirectRenderHost : Control
 
     protected override void OnMouseLeave(EventArgs e)
     {
-        if (capture == null && cm != null)
-            cm.IsActive = false;
+        if (capture == null && activeItem != null)
+            activeItem.IsActive = false;
         base.OnMouseLeave(e);
     }
 
@@ -366,7 +366,7 @@ public class DirectRenderHost : Control
     internal bool ExecuteCommand(CommandIds id)
     {
         EnsureLayout();
-        var target = cp ?? RootPanel;
+        var target = focusedItem ?? RootPanel;
         var query = new CommandArgs(id);
         target.RouteMouseDown(query);
         if (!query.Handled)

@@ -101,7 +101,7 @@ internal class ScrollBarControl : LayoutItem
         var host = Host;
         if (!IsOpen || host == null)
             return;
-        var style = host.cq.f("DxScrollBar", () => new ScrollBarStyle());
+        var style = host.ItemStyles.GetOrCreate("DxScrollBar", () => new ScrollBarStyle());
         var b = Bounds;
         b.Offset(x, y);
         var brush = host.SolidBrush;

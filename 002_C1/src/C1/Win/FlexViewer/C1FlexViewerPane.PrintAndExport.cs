@@ -508,7 +508,7 @@ public partial class C1FlexViewerPane
 		}
 
 		// create device dependent resources
-		if (host.ct)
+		if (host.isDeviceLost)
 		{
 			DiscardDeviceResources();
 		}
@@ -560,7 +560,7 @@ public partial class C1FlexViewerPane
 						{
 							// A failed EndDraw means the device was lost. Setting this flag makes
 							// the next export discard and recreate the device resources.
-							host.ct = true;
+							host.isDeviceLost = true;
 							break;
 						}
 					}
@@ -935,7 +935,7 @@ public partial class C1FlexViewerPane
 	{
 		inputPanel.ThemeChanged(theme);
 
-		var scroll = (ScrollBarControl.ScrollBarStyle)((DirectRenderHost)this).cq.f("DxScrollBar", () => new ScrollBarControl.ScrollBarStyle());
+		var scroll = (ScrollBarControl.ScrollBarStyle)((DirectRenderHost)this).ItemStyles.GetOrCreate("DxScrollBar", () => new ScrollBarControl.ScrollBarStyle());
 		// A null theme restores the pane's own defaults and the scroll bar defaults.
 		if (theme == null)
 		{
