@@ -403,8 +403,8 @@ internal class FillerItem : PanelStateBase
     internal bool PagesChanged { get; set; } = true;
     /// <summary>While false (a splitter drag), scroll settings changes are not announced.</summary>
     internal bool ItemsChangedEnabled { get; set; } = true;
-    /// <summary>g: takes mouse input (off while the document is generated).</summary>
-    internal bool g = true;
+    /// <summary>Takes mouse input (off while the document is generated).</summary>
+    internal bool AcceptsMouseInput = true;
 
     /// <summary>What page drawing needs from the viewport (its text rendering choice).</summary>
     internal FillerItem RenderCache => this;
@@ -480,14 +480,14 @@ internal class FillerItem : PanelStateBase
     internal float PositionX => scrollX / Scale;
     internal float PositionY => scrollY / Scale;
     internal bool IsScrollable => extentH > RectHeight + 0.5f;
-    /// <summary>o: the content is wider than the viewport.</summary>
-    internal bool o => extentW > RectWidth + 0.5f;
+    /// <summary>The content is wider than the viewport.</summary>
+    internal bool IsHorizontallyScrollable => extentW > RectWidth + 0.5f;
     internal float ContentHeight => extentH;
-    /// <summary>j_: the extent's width.</summary>
-    internal float j_ => extentW;
+    /// <summary>The extent's width.</summary>
+    internal float ContentWidth => extentW;
     internal float LineHeight => 20f * Scale;
-    /// <summary>f_: the horizontal line step.</summary>
-    internal float f_ => 20f * Scale;
+    /// <summary>The horizontal line step.</summary>
+    internal float LineWidth => 20f * Scale;
 
     internal float ScrollTop
     {
@@ -495,8 +495,8 @@ internal class FillerItem : PanelStateBase
         set => ScrollTo(scrollX, value);
     }
 
-    /// <summary>h_: the horizontal scroll offset.</summary>
-    internal float h_
+    /// <summary>The horizontal scroll offset.</summary>
+    internal float ScrollLeft
     {
         get => scrollX;
         set => ScrollTo(value, scrollY);
@@ -653,8 +653,8 @@ internal class FillerItem : PanelStateBase
         {
             case CommandIds.ListPrevItem: y -= LineHeight; break;
             case CommandIds.ListNextItem: y += LineHeight; break;
-            case CommandIds.GotoLeftPage: x -= f_; break;
-            case CommandIds.GotoRightPage: x += f_; break;
+            case CommandIds.GotoLeftPage: x -= LineWidth; break;
+            case CommandIds.GotoRightPage: x += LineWidth; break;
             case CommandIds.ListPrevPage: y -= RectHeight * 0.9f; break;
             case CommandIds.ListNextPage: y += RectHeight * 0.9f; break;
             case CommandIds.ListFirstItem: y = 0f; break;

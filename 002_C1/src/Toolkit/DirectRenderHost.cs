@@ -257,7 +257,7 @@ public class DirectRenderHost : Control
         float ox = 0f, oy = 0f;
         for (var i = target; i != null; i = i.Parent)
         {
-            if (i is FillerItem f && !f.g)
+            if (i is FillerItem f && !f.AcceptsMouseInput)
                 return null;
             ox += i.RectLeft;
             oy += i.RectTop;
@@ -328,7 +328,7 @@ public class DirectRenderHost : Control
     {
         for (var i = HitAt(e.Location); i != null; i = i.Parent)
         {
-            if (i is FillerItem f && f.g)
+            if (i is FillerItem f && f.AcceptsMouseInput)
             {
                 if ((Control.ModifierKeys & Keys.Control) != 0)
                     f.ZoomIn(e.Delta > 0);

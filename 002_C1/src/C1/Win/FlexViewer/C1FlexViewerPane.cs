@@ -23,8 +23,8 @@ namespace C1.Win.FlexViewer
       {
         Busy = false;
         isThemeApplied = false;
-        pageRenderer.g = true;
-        outlineRenderer.g = true;
+        pageRenderer.AcceptsMouseInput = true;
+        outlineRenderer.AcceptsMouseInput = true;
         inputPanel.Enabled = true;
         if (inputPanel.Items.Count > 0)
         {
@@ -90,8 +90,8 @@ namespace C1.Win.FlexViewer
         if (currentSource.IsBusy)
         {
           isThemeApplied = true;
-          pageRenderer.g = false;
-          outlineRenderer.g = false;
+          pageRenderer.AcceptsMouseInput = false;
+          outlineRenderer.AcceptsMouseInput = false;
           inputPanel.Enabled = false;
           if (!busyChanging)
             Busy = true;
@@ -230,8 +230,8 @@ namespace C1.Win.FlexViewer
       if (state == C1DocumentSourceBusyState.Generating)
       {
         isThemeApplied = true;
-        pageRenderer.g = false;
-        outlineRenderer.g = false;
+        pageRenderer.AcceptsMouseInput = false;
+        outlineRenderer.AcceptsMouseInput = false;
         inputPanel.Enabled = false;
         this.ClearHoverState();
       }
@@ -280,8 +280,8 @@ namespace C1.Win.FlexViewer
           ShowPages();
 
         isThemeApplied = false;
-        pageRenderer.g = true;
-        outlineRenderer.g = true;
+        pageRenderer.AcceptsMouseInput = true;
+        outlineRenderer.AcceptsMouseInput = true;
         inputPanel.Enabled = true;
         UpdateOutlines(true);
         if (this.ThumbViewActive)
@@ -406,11 +406,11 @@ namespace C1.Win.FlexViewer
       canPrint = true;
 
       C1BookmarkPosition pos;
-      // A saved previousView with yw is rebuilt from the position the source now reports, giving
+      // A saved previousView with a LinkTarget is rebuilt from the position the source now reports, giving
       // its current page index and bounds.
-      if (previousView?.yw != null)
+      if (previousView?.LinkTarget != null)
       {
-        pos = currentSource.GetLinkTargetPosition(previousView.yw);
+        pos = currentSource.GetLinkTargetPosition(previousView.LinkTarget);
         RectF rect = BoundsToRectF(currentSource.Document, pos.PageBounds);
         previousView = new PageView(pos.PageIndex, rect);
       }
@@ -783,13 +783,13 @@ namespace C1.Win.FlexViewer
         panelLayout.IsOpen = false;
       }
 
-      if (currentView.o)
+      if (currentView.IsHorizontallyScrollable)
       {
         previewLayout.IsOpen = true;
-        previewLayout.Maximum = currentView.j_;
+        previewLayout.Maximum = currentView.ContentWidth;
         previewLayout.LargeChange = currentView.RectWidth;
-        previewLayout.SmallChange = currentView.f_;
-        previewLayout.Value = currentView.h_;
+        previewLayout.SmallChange = currentView.LineWidth;
+        previewLayout.Value = currentView.ScrollLeft;
       }
       else
       {
@@ -813,8 +813,8 @@ namespace C1.Win.FlexViewer
         FillerItem currentView = (ThumbViewActive) ? (outlineRenderer) : (pageRenderer);
         if (currentView.IsScrollable)
           panelLayout.Value = currentView.ScrollTop;
-        if (currentView.o)
-          previewLayout.Value = currentView.h_;
+        if (currentView.IsHorizontallyScrollable)
+          previewLayout.Value = currentView.ScrollLeft;
         zoomChanged = false;
       }
 
@@ -849,7 +849,7 @@ namespace C1.Win.FlexViewer
       {
         FillerItem currentView = (ThumbViewActive) ? (outlineRenderer) : (pageRenderer);
         thumbsVisible = true;
-        currentView.h_ = e.NewValue;
+        currentView.ScrollLeft = e.NewValue;
         thumbsVisible = false;
       }
     }

@@ -63,8 +63,8 @@ namespace C1.Win.FlexViewer
         internal bool IsRectangle { get; set; }
         internal object Context { get; set; }
         internal bool HasContext => Context != null;
-        /// <summary>yw: a link whose position is looked up again when the pages are shown.</summary>
-        internal Document.C1LinkTargetBase yw { get; set; }
+        /// <summary>A link whose position is looked up again when the pages are shown.</summary>
+        internal Document.C1LinkTargetBase LinkTarget { get; set; }
 
         internal PageView Clone() => (PageView)MemberwiseClone();
 
