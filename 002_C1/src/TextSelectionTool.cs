@@ -774,8 +774,8 @@ internal class TextSelectionTool : GridLayoutEngine
             var tmp4 = et;
             et = eu;
             eu =tmp4;
-            et.Host = false;
-            eu.Host = true;
+            et.IsEndGrip = false;
+            eu.IsEndGrip = true;
         }
 
         var coord = posS.PageCoords;

@@ -4,8 +4,8 @@ using C1.Win.FlexViewer;
 using C1.Win.Touch;
 
 /// <summary>
-/// A round touch handle at one end of a text selection. Host false marks the start handle and true
-/// marks the end handle.
+/// A round touch handle at one end of a text selection. IsEndGrip false marks the start handle and
+/// true marks the end handle.
 /// </summary>
 internal class TouchGrip : LayoutItem, ITouchDestination
 {
@@ -13,22 +13,22 @@ internal class TouchGrip : LayoutItem, ITouchDestination
     /// Radius of the drawn ring in device-independent units, before the screen scale factor is
     /// applied.
     /// </summary>
-    private const float eg = 9f;
+    private const float RingRadius = 9f;
 
-    private RectF eh;
-    private float ei;
-    private float ej;
-    private bool ek;
+    private RectF dragStartBounds;
+    private float dragOriginX;
+    private float dragOriginY;
+    private bool isEndGrip;
 
-    public TouchGrip(bool a)
+    public TouchGrip(bool isEndGrip)
     {
-        ek = a;
+        this.isEndGrip = isEndGrip;
     }
 
-    internal bool Host
+    internal bool IsEndGrip
     {
-        get { return ek; }
-        set { ek = value; }
+        get { return isEndGrip; }
+        set { isEndGrip = value; }
     }
 
     internal override bool IsHitTestable
@@ -41,124 +41,124 @@ internal class TouchGrip : LayoutItem, ITouchDestination
         get { return true; }
     }
 
-    void ITouchDestination.StartManipulation(TouchManipulation a)
+    void ITouchDestination.StartManipulation(TouchManipulation manipulation)
     {
-        TextSelectionTool br = this.Parent as TextSelectionTool;
-        if (br != null)
+        TextSelectionTool tool = this.Parent as TextSelectionTool;
+        if (tool != null)
         {
             // Saves the bounds and touch origin at the start of the drag so each later move is
             // applied as an offset from them, not added step by step.
-            eh = this.Bounds;
-            ei = a.OriginX * ScreenMetrics.ScaleFactor;
-            ej = a.OriginY * ScreenMetrics.ScaleFactor;
+            dragStartBounds = this.Bounds;
+            dragOriginX = manipulation.OriginX * ScreenMetrics.ScaleFactor;
+            dragOriginY = manipulation.OriginY * ScreenMetrics.ScaleFactor;
             // Only panning is requested, so pinch and rotate gestures do not reach the handle.
-            a.Configuration.SupportedManipulations = Manipulations.TranslateX | Manipulations.TranslateY;
+            manipulation.Configuration.SupportedManipulations = Manipulations.TranslateX | Manipulations.TranslateY;
 
-            if (!ek)
+            if (!isEndGrip)
             {
-                br.IsDraggingStart = true;
+                tool.IsDraggingStart = true;
             }
             else
             {
-                br.IsDraggingEnd = true;
+                tool.IsDraggingEnd = true;
             }
         }
     }
 
-    void ITouchDestination.ProcessManipulation(TouchManipulation a)
+    void ITouchDestination.ProcessManipulation(TouchManipulation manipulation)
     {
-        DirectRenderHost yeh = base.Host;
-        TextSelectionTool br = this.Parent as TextSelectionTool;
-        if (br != null)
+        DirectRenderHost host = base.Host;
+        TextSelectionTool tool = this.Parent as TextSelectionTool;
+        if (tool != null)
         {
             // When the gesture ends, only the dragging flag is cleared; the bounds stay where the
             // last move left them.
-            if (a.End)
+            if (manipulation.End)
             {
-                if (!ek)
+                if (!isEndGrip)
                 {
-                    br.IsDraggingStart = false;
+                    tool.IsDraggingStart = false;
                 }
                 else
                 {
-                    br.IsDraggingEnd = false;
+                    tool.IsDraggingEnd = false;
                 }
             }
             else
             {
-                float ef = a.OriginX* ScreenMetrics.ScaleFactor - ei;
-                float el = a.OriginY * ScreenMetrics.ScaleFactor - ej;
+                float dx = manipulation.OriginX* ScreenMetrics.ScaleFactor - dragOriginX;
+                float dy = manipulation.OriginY * ScreenMetrics.ScaleFactor - dragOriginY;
                 // Moves the handle by the total distance travelled since the drag started.
-                this.Bounds = RectF.Offset(eh, ef, el);
+                this.Bounds = RectF.Offset(dragStartBounds, dx, dy);
 
                 // The selection is extended from the handle's top-centre point, which sits on the
                 // text line, not from the finger position lower on the handle.
-                br.ExtendSelection(ek, (RectLeft + RectRight) / 2f, RectTop);
+                tool.ExtendSelection(isEndGrip, (RectLeft + RectRight) / 2f, RectTop);
             }
-            yeh.InvalidateContent();
+            host.InvalidateContent();
         }
     }
 
-    internal override void AccumulateOffset(MouseArgs a)
+    internal override void AccumulateOffset(MouseArgs e)
     {
         // Marks mouse input on a handle as handled so the tool underneath does not also start a
         // selection or a pan.
-        a.Handled = true;
+        e.Handled = true;
     }
 
-    internal override void DrawOverlay(float a, float b, C1.Util.DX.RectF c)
+    internal override void DrawOverlay(float x, float y, C1.Util.DX.RectF dirty)
     {
-        C1.Util.DX.RectF @do = this.Bounds;
-        @do.Offset(a, b);
+        C1.Util.DX.RectF bounds = this.Bounds;
+        bounds.Offset(x, y);
 
-        DirectRenderHost ee = base.Host;
+        DirectRenderHost host = base.Host;
         // When the handle reaches past the dirty area, it is drawn only if it still lies within
         // the parent layout's bounds, plus a margin below.
-        if (@do.Bottom > c.Bottom || @do.Top < c.Top)
+        if (bounds.Bottom > dirty.Bottom || bounds.Top < dirty.Top)
         {
-            TextSelectionTool ef = this.Parent as TextSelectionTool;
-            if (ef != null && ef.Parent != null)
+            TextSelectionTool tool = this.Parent as TextSelectionTool;
+            if (tool != null && tool.Parent != null)
             {
-                RectF el;
-                ee.TryGetItemBounds(ef.Parent, false, out el);
-                // GC #80181: Halved additional area for display touch glyph
-                double em = @do.Height * 0.5 - eg * ScreenMetrics.ScaleFactor;
-                if (@do.Bottom > el.Bottom + em || @do.Top < el.Top)
+                RectF parentBounds;
+                host.TryGetItemBounds(tool.Parent, false, out parentBounds);
+                // Halved additional area for display touch glyph
+                double margin = bounds.Height * 0.5 - RingRadius * ScreenMetrics.ScaleFactor;
+                if (bounds.Bottom > parentBounds.Bottom + margin || bounds.Top < parentBounds.Top)
                 {
                     return;
                 }
             }
         }
 
-        c.IntersectFast(ref @do);
-        if (c.HasSpace)
+        dirty.IntersectFast(ref bounds);
+        if (dirty.HasSpace)
         {
-            C1FlexViewerPane en = (C1FlexViewerPane)ee;
-            DeviceContext eo = ee.DeviceContext;
-            SolidColorBrush ep = ee.SolidBrush;
-            C1.Util.DX.Point2F eq = @do.Center;
+            C1FlexViewerPane pane = (C1FlexViewerPane)host;
+            DeviceContext context = host.DeviceContext;
+            SolidColorBrush brush = host.SolidBrush;
+            C1.Util.DX.Point2F center = bounds.Center;
 
-            if (en.TouchGripBackColor.A != 0)
+            if (pane.TouchGripBackColor.A != 0)
             {
-                ep.SetColor(new C1.Util.DX.ColorF(en.TouchGripBackColor));
-                Ellipse es = new Ellipse(eq, @do.Width / 2, @do.Height / 2);
-                eo.FillEllipse(es, ep);
+                brush.SetColor(new C1.Util.DX.ColorF(pane.TouchGripBackColor));
+                Ellipse fill = new Ellipse(center, bounds.Width / 2, bounds.Height / 2);
+                context.FillEllipse(fill, brush);
             }
             // The ring has a fixed radius while the fill follows the bounds. The short line at the
             // top marks the point that touches the text.
-            if (en.TouchGripBorderColor.A != 0)
+            if (pane.TouchGripBorderColor.A != 0)
             {
-                ep.SetColor(new C1.Util.DX.ColorF(en.TouchGripBorderColor));
-                float et = eg * ScreenMetrics.ScaleFactor;
-                Ellipse eu = new Ellipse(eq, et, et);
-                float ev = ScreenMetrics.ScaleFactor * 2;
+                brush.SetColor(new C1.Util.DX.ColorF(pane.TouchGripBorderColor));
+                float radius = RingRadius * ScreenMetrics.ScaleFactor;
+                Ellipse ring = new Ellipse(center, radius, radius);
+                float lineWidth = ScreenMetrics.ScaleFactor * 2;
 
-                eo.DrawEllipse(eu, ep, ev);
+                context.DrawEllipse(ring, brush, lineWidth);
 
-                Point2F ew = new Point2F(eq.X, @do.Top);
-                Point2F ex = new Point2F(eq.X, @do.Top + ScreenMetrics.ScaleFactor * 3);
+                Point2F lineTop = new Point2F(center.X, bounds.Top);
+                Point2F lineBottom = new Point2F(center.X, bounds.Top + ScreenMetrics.ScaleFactor * 3);
 
-                eo.DrawLine(ew, ex, ep, ev);
+                context.DrawLine(lineTop, lineBottom, brush, lineWidth);
             }
         }
     }
