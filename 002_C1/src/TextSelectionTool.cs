@@ -11,48 +11,48 @@ using C1.Win.Touch;
 /// </summary>
 internal class TextSelectionTool : GridLayoutEngine
 {
-    private string eq =  string.Empty;
+    private string toolTip =  string.Empty;
     /// <summary>
-    /// Half the width of a handle and half its height before screen scaling; each handle is 2*el
-    /// wide and 2*el tall.
+    /// Half the width of a handle and half its height before screen scaling; each handle is
+    /// 2*GripHalfSize wide and 2*GripHalfSize tall.
     /// </summary>
-    private const float el = 12.5f;
+    private const float GripHalfSize = 12.5f;
 
-    private C1FlexViewerPane ec;
-    private float em;
-    private float en;
-    private int ei;
-    private int ej;
-    private FillerItem eo;
-    private float ep;
+    private C1FlexViewerPane pane;
+    private float panStartOffsetX;
+    private float panStartOffsetY;
+    private int panStartX;
+    private int panStartY;
+    private FillerItem panView;
+    private float wordSelectScale;
 
     /// <summary>
     /// Offsets in page units from a handle point back into the line of text, set in UpdateGrips and
     /// subtracted in ExtendSelection.
     /// </summary>
-    private double er;
-    private double es;
+    private double glyphOffsetX;
+    private double glyphOffsetY;
 
-    private TouchGrip et;
-    private TouchGrip eu;
-    private C1DocumentTextPosition ev;
-    private C1DocumentTextPosition ew;
+    private TouchGrip startGrip;
+    private TouchGrip endGrip;
+    private C1DocumentTextPosition selectionStart;
+    private C1DocumentTextPosition selectionEnd;
 
-    private OutlineItem ex;
-    private OutlineItem ey;
-    private bool ez;
-    private bool fa;
-    private bool fb;
+    private OutlineItem startPageItem;
+    private OutlineItem endPageItem;
+    private bool gripsVisible;
+    private bool isDraggingStart;
+    private bool isDraggingEnd;
 
     internal TextSelectionTool(C1FlexViewerPane a)
     {
-        this.ec = a;
+        this.pane = a;
 
-        et = new TouchGrip(false);
-        eu = new TouchGrip(true);
+        startGrip = new TouchGrip(false);
+        endGrip = new TouchGrip(true);
 
-        et.SetParent(this);
-        eu.SetParent(this);
+        startGrip.SetParent(this);
+        endGrip.SetParent(this);
     }
 
     public override void Dispose()
@@ -61,42 +61,44 @@ internal class TextSelectionTool : GridLayoutEngine
 
         this.ResetSelectionState();
 
-        // Both handles are created and released together, so the null check on et also covers eu.
+        // Both handles are created and released together, so the null check on startGrip also
+        // covers endGrip.
         // Setting the fields to null first makes a second call do nothing.
-        var take = et;
+        var take = startGrip;
         if (take != null)
         {
-            et = null;
+            startGrip = null;
             take.SetParent(null);
             take.Dispose();
 
-            take = eu;
-            eu = null;
+            take = endGrip;
+            endGrip = null;
             take.SetParent(null);
             take.Dispose();
         }
     }
 
     /// <summary>
-    /// Turns off the touch-handle display. ex and ey are read only while ez is true.
+    /// Turns off the touch-handle display. startPageItem and endPageItem are read only while
+    /// gripsVisible is true.
     /// </summary>
     internal void ResetSelectionState()
     {
-        ez = false;
-        ex = null;
-        ey = null;
+        gripsVisible = false;
+        startPageItem = null;
+        endPageItem = null;
     }
 
     internal bool IsDraggingStart
     {
-        get { return fa; }
-        set { fa = value; }
+        get { return isDraggingStart; }
+        set { isDraggingStart = value; }
     }
 
     internal bool IsDraggingEnd
     {
-        get { return fb; }
-        set { fb = value; }
+        get { return isDraggingEnd; }
+        set { isDraggingEnd = value; }
     }
 
     internal override bool AcceptsActivation
@@ -122,15 +124,15 @@ internal class TextSelectionTool : GridLayoutEngine
     {
         get
         {
-            if (this.ec.SelectMouseMode)
+            if (this.pane.SelectMouseMode)
             {
                 return 4;
             }
-            if (this.ec.IsHyperlinkHovered)
+            if (this.pane.IsHyperlinkHovered)
             {
                 return 1;
             }
-            if (eo != null)
+            if (panView != null)
             {
                 return 3;
             }
@@ -141,7 +143,7 @@ internal class TextSelectionTool : GridLayoutEngine
     internal override bool IsOverlay
     {
         // Acts as an overlay only while at least one handle's page is being rendered.
-        get { return ez && (ex.Renderer != null || ey.Renderer != null); }
+        get { return gripsVisible && (startPageItem.Renderer != null || endPageItem.Renderer != null); }
     }
 
     internal override bool HasCustomFlow
@@ -151,7 +153,7 @@ internal class TextSelectionTool : GridLayoutEngine
 
     internal override string Path
     {
-        get { return eq; }
+        get { return toolTip; }
     }
 
     /// <summary>
@@ -163,13 +165,13 @@ internal class TextSelectionTool : GridLayoutEngine
         {
             case CommandIds.ShowHideOutlines:
             case CommandIds.CloseOutlines:
-                a.Handled = this.ec.OutlinePanelVisible;
+                a.Handled = this.pane.OutlinePanelVisible;
                 break;
 
             case CommandIds.SelectAll | CommandIds.NeedsPagesState:
-                if (this.ec.HasPages && this.ec.SelectMouseMode)
+                if (this.pane.HasPages && this.pane.SelectMouseMode)
                 {
-                    var doc = this.ec.DocumentSource;
+                    var doc = this.pane.DocumentSource;
                     if (!doc.Paginated || doc.Features.SupportsTextSelectionInPaginatedMode)
                     {
                         a.Handled = true;
@@ -178,18 +180,18 @@ internal class TextSelectionTool : GridLayoutEngine
                 break;
 
             case CommandIds.Copy:
-                a.Handled = this.ec.HasSelection;
+                a.Handled = this.pane.HasSelection;
                 break;
 
             case CommandIds.ToggleOutlines | CommandIds.NeedsPagesState:
-                if (this.ec.CanShowOutlines)
+                if (this.pane.CanShowOutlines)
                 {
                     a.Handled = true;
                 }
                 break;
 
             case CommandIds.ToggleThumbnails | CommandIds.NeedsPagesState:
-                if (this.ec.CanShowThumbnails)
+                if (this.pane.CanShowThumbnails)
                 {
                     a.Handled = true;
                 }
@@ -216,53 +218,53 @@ internal class TextSelectionTool : GridLayoutEngine
         switch (a.CommandId)
         {
             case CommandIds.ShowHideOutlines:
-                if (this.ec.OutlinePanelVisible)
+                if (this.pane.OutlinePanelVisible)
                 {
-                    this.ec.OutlineContentView.TryActivate();
+                    this.pane.OutlineContentView.TryActivate();
                     a.Handled = true;
                 }
                 break;
 
             case CommandIds.CloseOutlines:
-                if (this.ec.OutlinePanelVisible)
+                if (this.pane.OutlinePanelVisible)
                 {
-                    this.ec.ShowOutlines = false;
+                    this.pane.ShowOutlines = false;
                     a.Handled = true;
                 }
                 break;
 
             case CommandIds.SelectAll | CommandIds.NeedsPagesState:
-                if (this.ec.SelectMouseMode)
+                if (this.pane.SelectMouseMode)
                 {
-                    this.ec.SelectAll();
+                    this.pane.SelectAll();
                     a.Handled = true;
                 }
                 break;
 
             case CommandIds.Copy:
-                this.ec.CopySelectionToClipboard();
+                this.pane.CopySelectionToClipboard();
                 a.Handled = true;
                 break;
 
             case CommandIds.ToggleOutlines | CommandIds.NeedsPagesState:
-                if (this.ec.CanShowOutlines)
+                if (this.pane.CanShowOutlines)
                 {
-                    if (this.ec.HasOutlines)
+                    if (this.pane.HasOutlines)
                     {
                         // Reports the command as handled whenever outlines can be shown, even if
                         // there are none to toggle.
-                        this.ec.ShowOutlines = !this.ec.ShowOutlines;
+                        this.pane.ShowOutlines = !this.pane.ShowOutlines;
                     }
                     a.Handled = true;
                 }
                 break;
 
             case CommandIds.ToggleThumbnails | CommandIds.NeedsPagesState:
-                if (this.ec.CanShowThumbnails)
+                if (this.pane.CanShowThumbnails)
                 {
-                    if (this.ec.HasPages && this.ec.Paginated)
+                    if (this.pane.HasPages && this.pane.Paginated)
                     {
-                        this.ec.ShowThumbnails = !this.ec.ShowThumbnails;
+                        this.pane.ShowThumbnails = !this.pane.ShowThumbnails;
                     }
                     a.Handled = true;
                 }
@@ -270,7 +272,7 @@ internal class TextSelectionTool : GridLayoutEngine
 
             case CommandIds.ContextMenu:
             case CommandIds.ApplicationKey | CommandIds.KeyDownEvent:
-                this.ec.OnContextMenuPopup(true, 0, 0);
+                this.pane.OnContextMenuPopup(true, 0, 0);
                 a.Handled = true;
                 break;
 
@@ -312,9 +314,9 @@ internal class TextSelectionTool : GridLayoutEngine
 
     private void GoBack(CommandArgs a)
     {
-        if (this.ec.HasBackwardHistory)
+        if (this.pane.HasBackwardHistory)
         {
-            this.ec.NavigateBackward();
+            this.pane.NavigateBackward();
         }
         // Back and forward always count as handled, even with empty history, so the key is not
         // passed on.
@@ -323,19 +325,19 @@ internal class TextSelectionTool : GridLayoutEngine
 
     private void GoForward(CommandArgs a)
     {
-        if (this.ec.HasForwardHistory)
+        if (this.pane.HasForwardHistory)
         {
-            this.ec.NavigateForward();
+            this.pane.NavigateForward();
         }
         a.Handled = true;
     }
 
     internal override void SetHost(DirectRenderHost a)
     {
-        if (et != null)
+        if (startGrip != null)
         {
-            et.SetHost(a);
-            eu.SetHost(a);
+            startGrip.SetHost(a);
+            endGrip.SetHost(a);
         }
         base.SetHost(a);
     }
@@ -350,20 +352,20 @@ internal class TextSelectionTool : GridLayoutEngine
         {
             // GC #80518: Handle touch order issue. Touches for the grip and pages are the same.
             // For page grip, the one further away should be targeted
-            if (ez)
+            if (gripsVisible)
             {
-                if (ex.Renderer != null)
+                if (startPageItem.Renderer != null)
                 {
-                    if (et.Bounds.Contains(a, b))
+                    if (startGrip.Bounds.Contains(a, b))
                     {
-                        return et;
+                        return startGrip;
                     }
                 }
-                if (ey.Renderer != null)
+                if (endPageItem.Renderer != null)
                 {
-                    if (eu.Bounds.Contains(a, b))
+                    if (endGrip.Bounds.Contains(a, b))
                     {
-                        return eu;
+                        return endGrip;
                     }
                 }
             }
@@ -399,22 +401,22 @@ internal class TextSelectionTool : GridLayoutEngine
 
     internal override void AccumulateOffset(MouseArgs a)
     {
-        var ec = this.ec;
+        var pane = this.pane;
         PageRenderer x = this.HitTestPage(a.LayoutX, a.LayoutY);
         switch (a.EventType)
         {
             case MouseActions.Move:
                 if (!a.IsButtonDown)
                 {
-                    this.UpdateHover(ec, x, a);
+                    this.UpdateHover(pane, x, a);
                 }
                 else if (a.IsLeftButton)
                 {
-                    if (ec.SelectMouseMode)
+                    if (pane.SelectMouseMode)
                     {
                         // GC #96706
                         RectF bounds;
-                        if (ec.TryGetItemBounds(this, true, out bounds))
+                        if (pane.TryGetItemBounds(this, true, out bounds))
                         {
                             // When a drag selection leaves the visible area, the view scrolls 10
                             // units per move event toward the pointer, with the horizontal
@@ -450,7 +452,7 @@ internal class TextSelectionTool : GridLayoutEngine
                                     ch = -ch;
                                 }
 
-                                var s = ec.MenuExtPageView;
+                                var s = pane.MenuExtPageView;
                                 s.ScrollTo(s.OffsetX + ch, s.OffsetY + cv);
                             }
                         }
@@ -458,34 +460,34 @@ internal class TextSelectionTool : GridLayoutEngine
                         var pos = HitTestResult.Create(this, x, a);
                         if (pos != null)
                         {
-                            ec.UpdateDragSelection(pos);
+                            pane.UpdateDragSelection(pos);
                         }
                         a.Handled = true;
                     }
-                    else if (ec.IsHyperlinkHovered)
+                    else if (pane.IsHyperlinkHovered)
                     {
-                        var pos = ec.DragStartPosition;
+                        var pos = pane.DragStartPosition;
                         // If the mouse moves outside the double-click box while a button is held
                         // over a link, the hover is cleared, so the click is no longer taken as
                         // that link.
                         if (Math.Abs(a.X - pos.offsetX) > DoubleClickMetrics.DoubleClickHalfWidth ||
                             Math.Abs(a.Y - pos.offsetY) > DoubleClickMetrics.DoubleClickHalfHeight)
                         {
-                            ec.ClearHoverState();
+                            pane.ClearHoverState();
                         }
                     }
-                    else if (eo != null)
+                    else if (panView != null)
                     {
                         if (!this.State)
                         {
                             // Panning scrolls by the pointer's distance from the press point,
                             // starting from the offsets saved at press time. For example, a press
                             // at x 100, offset 50, then a move to x 80 gives offset 70.
-                            eo.ScrollTo(em + this.ei - a.X, en + ej - a.Y);
+                            panView.ScrollTo(panStartOffsetX + this.panStartX - a.X, panStartOffsetY + panStartY - a.Y);
                         }
                         else
                         {
-                            eo.ScrollTo(em + a.X - this.ei, en + ej - a.Y);
+                            panView.ScrollTo(panStartOffsetX + a.X - this.panStartX, panStartOffsetY + panStartY - a.Y);
                         }
                         a.Handled = true;
                     }
@@ -496,21 +498,21 @@ internal class TextSelectionTool : GridLayoutEngine
                 this.TryActivate();
                 if (a.IsLeftButton)
                 {
-                    if (ec.SelectMouseMode && !a.IsTouch)
+                    if (pane.SelectMouseMode && !a.IsTouch)
                     {
                         var pos = HitTestResult.Create(this, x, a);
                         if (pos == null)
                         {
-                            ec.ClearSelection();
+                            pane.ClearSelection();
                         }
                         else if (a.ModifierKeys == 2) // shift
                         {
-                            ec.SelectWordAt(pos);
+                            pane.SelectWordAt(pos);
                         }
                         else
                         {
-                            ec.ClearSelection();
-                            ec.DragStartPosition = pos;
+                            pane.ClearSelection();
+                            pane.DragStartPosition = pos;
                         }
 
                         a.Handled = true;
@@ -519,25 +521,25 @@ internal class TextSelectionTool : GridLayoutEngine
                     {
                         if (a.IsTouch && TouchProcessor.IsWindows8)
                         {
-                            this.UpdateHover(ec, x, a);
+                            this.UpdateHover(pane, x, a);
                         }
 
-                        if (ec.IsHyperlinkHovered)
+                        if (pane.IsHyperlinkHovered)
                         {
                             var pos = HitTestResult.Create(this, x, a);
                             if (pos != null)
                             {
-                                ec.DragStartPosition = pos;
+                                pane.DragStartPosition = pos;
                             }
                             a.Handled = true;
                         }
                         else if (!a.IsTouch && a.AllowsPanning)
                         {
-                            eo = ec.MenuExtPageView;
-                            ei = a.X;
-                            ej = a.Y;
-                            em = eo.OffsetX;
-                            en = eo.OffsetY;
+                            panView = pane.MenuExtPageView;
+                            panStartX = a.X;
+                            panStartY = a.Y;
+                            panStartOffsetX = panView.OffsetX;
+                            panStartOffsetY = panView.OffsetY;
                             a.Handled = true;
                         }
                     }
@@ -547,14 +549,14 @@ internal class TextSelectionTool : GridLayoutEngine
             case MouseActions.Up:
                 if (a.IsLeftButton)
                 {
-                    if (ec.SelectMouseMode && !a.IsTouch)
+                    if (pane.SelectMouseMode && !a.IsTouch)
                     {
-                        ec.ClearDragStart();
+                        pane.ClearDragStart();
                         a.Handled = true;
                     }
-                    else if (eo != null)
+                    else if (panView != null)
                     {
-                        eo = null;
+                        panView = null;
                         a.Handled = true;
                     }
                 }
@@ -563,18 +565,18 @@ internal class TextSelectionTool : GridLayoutEngine
             case MouseActions.DoubleClick:
                 if (a.IsTouch && !TouchProcessor.IsWindows8)
                 {
-                    this.UpdateHover(ec, x, a);
+                    this.UpdateHover(pane, x, a);
                 }
-                if (!ec.IsHyperlinkHovered)
+                if (!pane.IsHyperlinkHovered)
                 {
-                    if (a.IsMouse || a.IsTouch && ec.HasSelection)
+                    if (a.IsMouse || a.IsTouch && pane.HasSelection)
                     {
-                        if (ec.SelectWordAtAnchor())
+                        if (pane.SelectWordAtAnchor())
                         {
                             // Records the zoom at which a word was selected, so that a touch
                             // right-click at a different zoom is not taken as a context-menu
                             // request.
-                            ep = this.Scale;
+                            wordSelectScale = this.Scale;
                             a.Consumed = true;
                         }
                     }
@@ -585,11 +587,11 @@ internal class TextSelectionTool : GridLayoutEngine
             case MouseActions.Click:
                 if (a.IsRightButton)
                 {
-                    if (!a.IsTouch || ep == this.Scale)
+                    if (!a.IsTouch || wordSelectScale == this.Scale)
                     {
                         var pt = new Point(a.X, a.Y);
-                        pt = ec.PointToScreen(pt);
-                        ec.OnContextMenuPopup(
+                        pt = pane.PointToScreen(pt);
+                        pane.OnContextMenuPopup(
                             false,
                             pt.X,
                             pt.Y);
@@ -598,24 +600,24 @@ internal class TextSelectionTool : GridLayoutEngine
                 }
                 else if (a.IsLeftButton)
                 {
-                    if (ec.IsHyperlinkHovered)
+                    if (pane.IsHyperlinkHovered)
                     {
                         var p = HitTestResult.Create(this, x, a);
                         if (p != null)
                         {
                             // A link is followed only when the press and release fall in the same
                             // hit area, and the HyperlinkClicked handler can cancel it.
-                            if (ec.DragStartPosition != null && p.hitInfo.IsSameArea(ec.DragStartPosition.hitInfo))
+                            if (pane.DragStartPosition != null && p.hitInfo.IsSameArea(pane.DragStartPosition.hitInfo))
                             {
                                 var link = p.hitInfo.Hyperlink;
                                 if (!ReferenceEquals(link, null))
                                 {
                                     var hdea = new HyperlinkClickedEventArgs(link);
-                                    ec.OnHyperlinkClicked(hdea);
+                                    pane.OnHyperlinkClicked(hdea);
 
                                     if (!hdea.Cancel)
                                     {
-                                        ec.NavigateLink(link.LinkTarget);
+                                        pane.NavigateLink(link.LinkTarget);
                                     }
                                 }
                             }
@@ -626,11 +628,11 @@ internal class TextSelectionTool : GridLayoutEngine
                             p = HitTestResult.Create(this, x, a);
                             if (p != null)
                             {
-                                ec.UpdateHoverState(p.hitInfo);
+                                pane.UpdateHoverState(p.hitInfo);
                             }
                             else
                             {
-                                ec.ClearHoverState();
+                                pane.ClearHoverState();
                             }
 
                             a.Handled = true;
@@ -638,24 +640,24 @@ internal class TextSelectionTool : GridLayoutEngine
                     }
                     else if (a.IsTouch)
                     {
-                        if (ec.HasSelection)
+                        if (pane.HasSelection)
                         {
-                            ec.ClearSelection();
+                            pane.ClearSelection();
                         }
-                        else if (ec.HasPages)
+                        else if (pane.HasPages)
                         {
                             var pos = HitTestResult.Create(this, x, a);
                             if (pos != null)
                             {
-                                ec.SelectWordAt(pos);
+                                pane.SelectWordAt(pos);
 
-                                if (ec.SelectionRange != null)
+                                if (pane.SelectionRange != null)
                                 {
                                     // After a touch selects text, both handles start on the tapped
-                                    // page; ez turns on their display.
-                                    this.ex = x.Host;
-                                    this.ey = x.Host;
-                                    this.ez = true;
+                                    // page; gripsVisible turns on their display.
+                                    this.startPageItem = x.Host;
+                                    this.endPageItem = x.Host;
+                                    this.gripsVisible = true;
                                 }
                             }
                         }
@@ -673,30 +675,31 @@ internal class TextSelectionTool : GridLayoutEngine
 
     internal override void DrawBackground(float a, float b, RectF c)
     {
-        if (ez)
+        if (gripsVisible)
         {
-            // UpdateGrips can clear ez when the selection has gone, so the flag is checked again.
+            // UpdateGrips can clear gripsVisible when the selection has gone, so the flag is checked
+            // again.
             this.UpdateGrips();
-            if (!ez)
+            if (!gripsVisible)
             {
                 return;
             }
 
-            if (this.ex.Renderer != null)
+            if (this.startPageItem.Renderer != null)
             {
-                this.et.DrawOverlay(a, b, c);
+                this.startGrip.DrawOverlay(a, b, c);
             }
 
-            if (this.ey.Renderer != null)
+            if (this.endPageItem.Renderer != null)
             {
-                this.eu.DrawOverlay(a, b, c);
+                this.endGrip.DrawOverlay(a, b, c);
             }
         }
     }
 
     internal void SetToolTip(string a)
     {
-        this.eq = a;
+        this.toolTip = a;
     }
 
     // GC #95119
@@ -709,31 +712,31 @@ internal class TextSelectionTool : GridLayoutEngine
         var q = HitTestPage(b, c);
         if (q != null && TryGetBounds(q, false, out @do))
         {
-            var el = q.Host;
-            // Converts to unscaled page units, then steps back by er/es so the test lands inside
-            // the glyph, not below it.
-            b = (b - @do.Left) / Scale - (float)er;
-            c = (c - @do.Top) / Scale - (float)es;
-            var pos = el.HitTest(b, c).TextPosition;
+            var pageItem = q.Host;
+            // Converts to unscaled page units, then steps back by glyphOffsetX/glyphOffsetY so the
+            // test lands inside the glyph, not below it.
+            b = (b - @do.Left) / Scale - (float)glyphOffsetX;
+            c = (c - @do.Top) / Scale - (float)glyphOffsetY;
+            var pos = pageItem.HitTest(b, c).TextPosition;
             if (pos != null)
             {
-                var ec = (C1FlexViewerPane)base.Host;
-                var range = ec.DocumentSource.GetDocumentRange(a ? ev : pos, a ? pos : ew, ec.DxGraphics);
+                var pane = (C1FlexViewerPane)base.Host;
+                var range = pane.DocumentSource.GetDocumentRange(a ? selectionStart : pos, a ? pos : selectionEnd, pane.DxGraphics);
                 if (range != null)
                 {
                     if (!a)
                     {
-                        ex = el;
-                        ev = pos;
+                        startPageItem = pageItem;
+                        selectionStart = pos;
                     }
                     else
                     {
-                        ey = el;
-                        ew = pos;
+                        endPageItem = pageItem;
+                        selectionEnd = pos;
                     }
                     // The stored page and position change only when the document returns a range
                     // for the new end points.
-                    ec.SelectionRange = range;
+                    pane.SelectionRange = range;
                 }
             }
         }
@@ -741,8 +744,8 @@ internal class TextSelectionTool : GridLayoutEngine
 
     private void UpdateGrips()
     {
-        var ec = (C1FlexViewerPane)base.Host;
-        var range = ec.SelectionRange;
+        var pane = (C1FlexViewerPane)base.Host;
+        var range = pane.SelectionRange;
         C1DocumentTextPosition posS = null, posE = null;
         if (range != null)
         {
@@ -757,51 +760,51 @@ internal class TextSelectionTool : GridLayoutEngine
         // If the handles have crossed, the start and end roles are swapped, along with their
         // pages, positions, dragging flags and handle objects, so each handle follows its end of
         // the text.
-        if (ReferenceEquals(ev, posE) || ReferenceEquals(ew, posS))
+        if (ReferenceEquals(selectionStart, posE) || ReferenceEquals(selectionEnd, posS))
         {
-            var tmp = ey;
-            ey = ex;
-            ex = tmp;
+            var tmp = endPageItem;
+            endPageItem = startPageItem;
+            startPageItem = tmp;
 
-            var tmp2 = ew;
-            ew = ev;
-            ev = tmp2;
+            var tmp2 = selectionEnd;
+            selectionEnd = selectionStart;
+            selectionStart = tmp2;
 
-            var tmp3 = fa;
-            fa = fb;
-            fb = tmp3;
+            var tmp3 = isDraggingStart;
+            isDraggingStart = isDraggingEnd;
+            isDraggingEnd = tmp3;
 
-            var tmp4 = et;
-            et = eu;
-            eu =tmp4;
-            et.IsEndGrip = false;
-            eu.IsEndGrip = true;
+            var tmp4 = startGrip;
+            startGrip = endGrip;
+            endGrip =tmp4;
+            startGrip.IsEndGrip = false;
+            endGrip.IsEndGrip = true;
         }
 
         var coord = posS.PageCoords;
         double maxX1 = coord.Max.X, maxY1 = coord.Max.Y;
-        // er/es is one third of the glyph box size, averaged over the first and last glyphs, and
-        // converted to DIPs below.
-        this.er = (maxX1 - coord.Min.X) / 3;
-        this.es = (maxY1 - coord.Min.Y) / 3;
+        // glyphOffsetX/glyphOffsetY is one third of the glyph box size, averaged over the first and
+        // last glyphs, and converted to DIPs below.
+        this.glyphOffsetX = (maxX1 - coord.Min.X) / 3;
+        this.glyphOffsetY = (maxY1 - coord.Min.Y) / 3;
 
         coord = posE.PageCoords;
         double maxX2 = coord.Max.X, maxY2 = coord.Max.Y;
-        this.er += (maxX2 - coord.Min.X) / 3;
-        this.es += (maxY2 - coord.Min.Y) / 3;
-        this.er /= 2;
-        this.es /= 2;
+        this.glyphOffsetX += (maxX2 - coord.Min.X) / 3;
+        this.glyphOffsetY += (maxY2 - coord.Min.Y) / 3;
+        this.glyphOffsetX /= 2;
+        this.glyphOffsetY /= 2;
 
         // normal coord
-        var unit = this.ex.Source.Document.MeasurementUnits;
+        var unit = this.startPageItem.Source.Document.MeasurementUnits;
         if (unit != UnitTypeEnum.Dip)
         {
-            this.er =
-                C1.Win.Document.Unit.Convert(this.er,
+            this.glyphOffsetX =
+                C1.Win.Document.Unit.Convert(this.glyphOffsetX,
                     unit,
                     UnitTypeEnum.Dip);
-            this.es =
-                C1.Win.Document.Unit.Convert(this.es,
+            this.glyphOffsetY =
+                C1.Win.Document.Unit.Convert(this.glyphOffsetY,
                     unit,
                     UnitTypeEnum.Dip);
             maxX1 =
@@ -824,41 +827,41 @@ internal class TextSelectionTool : GridLayoutEngine
 
         // convert to pane coord.
         var sca = this.Scale;
-        var grip = TextSelectionTool.el * ScreenMetrics.ScaleFactor;
+        var grip = TextSelectionTool.GripHalfSize * ScreenMetrics.ScaleFactor;
         RectF rect;
         // A handle being dragged keeps the position set by the drag; only the other handle is
         // placed from the selection.
-        if (!this.fa &&
-            this.ex.Renderer != null &&
-            this.TryGetBounds(this.ex.Renderer, false, out rect))
+        if (!this.isDraggingStart &&
+            this.startPageItem.Renderer != null &&
+            this.TryGetBounds(this.startPageItem.Renderer, false, out rect))
         {
             rect.Offset(this.RectLeft, this.RectTop);
-            switch (ec.ViewRotation)
+            switch (pane.ViewRotation)
             {
                 case FlexViewerRotateView.Rotation90Clockwise:
                     // Rotates the glyph's bottom-right corner to match PageRenderer. For 90°
                     // clockwise, the new x is the page height minus y, and the new y is the old x.
-                    var t3 = this.ex.PageHeight - maxY1;
+                    var t3 = this.startPageItem.PageHeight - maxY1;
                     maxY1 = maxX1;
                     maxX1 = t3;
                     break;
 
                 case FlexViewerRotateView.Rotation90CounterClockwise:
-                    var t4 = this.ex.PageWidth - maxX1;
+                    var t4 = this.startPageItem.PageWidth - maxX1;
                     maxX1 = maxY1;
                     maxY1 = t4;
                     break;
 
                 case FlexViewerRotateView.Rotation180:
-                    maxX1 = this.ex.PageWidth - maxX1;
-                    maxY1 = this.ex.PageHeight - maxY1;
+                    maxX1 = this.startPageItem.PageWidth - maxX1;
+                    maxY1 = this.startPageItem.PageHeight - maxY1;
                     break;
 
             }
             maxX1 = maxX1 * sca + rect.Left;
             maxY1 = maxY1 * sca + rect.Top;
             // The handle hangs below the glyph corner and is centred on it horizontally.
-            this.et.Bounds = new RectF()
+            this.startGrip.Bounds = new RectF()
             {
                 Left = (float)maxX1 - grip,
                 Top = (float)maxY1,
@@ -866,42 +869,42 @@ internal class TextSelectionTool : GridLayoutEngine
                 Bottom = (float)maxY1 + grip + grip
             };
 
-            this.ev = posS;
+            this.selectionStart = posS;
         }
-        if (!this.fb &&
-            this.ey.Renderer != null &&
-            this.TryGetBounds(this.ey.Renderer, false, out rect))
+        if (!this.isDraggingEnd &&
+            this.endPageItem.Renderer != null &&
+            this.TryGetBounds(this.endPageItem.Renderer, false, out rect))
         {
             rect.Offset(this.RectLeft, this.RectTop);
-            switch (ec.ViewRotation)
+            switch (pane.ViewRotation)
             {
                 case FlexViewerRotateView.Rotation90Clockwise:
-                    var t2 = this.ey.PageHeight - maxY2;
+                    var t2 = this.endPageItem.PageHeight - maxY2;
                     maxY2 = maxX2;
                     maxX2 = t2;
                     break;
 
                 case FlexViewerRotateView.Rotation90CounterClockwise:
-                    var t4 = this.ey.PageWidth - maxX2;
+                    var t4 = this.endPageItem.PageWidth - maxX2;
                     maxX2 = maxY2;
                     maxY2 = t4;
                     break;
 
                 case FlexViewerRotateView.Rotation180:
-                    maxX2 = this.ey.PageWidth - maxX2;
-                    maxY2 = this.ey.PageHeight - maxY2;
+                    maxX2 = this.endPageItem.PageWidth - maxX2;
+                    maxY2 = this.endPageItem.PageHeight - maxY2;
                     break;
             }
             maxX2 = maxX2 * sca + rect.Left;
             maxY2 = maxY2 * sca + rect.Top;
-            this.eu.Bounds = new RectF()
+            this.endGrip.Bounds = new RectF()
             {
                 Left = (float)maxX2 - grip,
                 Top = (float)maxY2,
                 Right = (float)maxX2 + grip,
                 Bottom = (float)maxY2 + grip + grip
             };
-            this.ew = posE;
+            this.selectionEnd = posE;
         }
     }
 
