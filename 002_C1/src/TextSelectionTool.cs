@@ -350,7 +350,7 @@ internal class TextSelectionTool : GridLayoutEngine
     {
         if (this.IsConnected && !this.IsHidden)
         {
-            // GC #80518: Handle touch order issue. Touches for the grip and pages are the same.
+            // Handle touch order. Touches for the grip and pages are the same.
             // For page grip, the one further away should be targeted
             if (gripsVisible)
             {
@@ -414,7 +414,6 @@ internal class TextSelectionTool : GridLayoutEngine
                 {
                     if (pane.SelectMouseMode)
                     {
-                        // GC #96706
                         RectF bounds;
                         if (pane.TryGetItemBounds(this, true, out bounds))
                         {
@@ -702,7 +701,6 @@ internal class TextSelectionTool : GridLayoutEngine
         this.toolTip = a;
     }
 
-    // GC #95119
     internal void ExtendSelection(bool a, float b, float c)
     {
         b -= this.RectLeft;
