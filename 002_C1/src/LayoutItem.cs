@@ -780,7 +780,7 @@ internal class LayoutItem : IDisposable
 
   internal virtual void RouteKeyEvent(KeyEventArgs e)
   {
-    if (e.d || parent == null)
+    if (e.Handled || parent == null)
       return;
     parent.RouteKeyEvent(e);
   }
@@ -809,8 +809,8 @@ internal class LayoutItem : IDisposable
     if (e.Handled || parent == null)
       return;
     // Adds this item's origin at each level to turn local into host coordinates.
-    e.ab += bounds.Left;
-    e.ac += bounds.Top;
+    e.layoutOffsetX += bounds.Left;
+    e.layoutOffsetY += bounds.Top;
     parent.AccumulateOffset(e);
   }
 

@@ -68,20 +68,20 @@ internal class CommandArgs
     internal bool Handled { get; set; }
 }
 
-/// <summary>A key routed through the items (d: handled).</summary>
+/// <summary>A key routed through the items.</summary>
 internal class KeyEventArgs
 {
-    internal bool d;
+    internal bool Handled;
 }
 
 /// <summary>
 /// A mouse event routed from the item under the pointer (or holding the capture) up to the root.
 /// X and Y are control coordinates; LayoutX and LayoutY are in the receiving item's content space,
-/// the offsets ab and ac growing by each item's origin as the event goes up.
+/// the offsets layoutOffsetX and layoutOffsetY growing by each item's origin as the event goes up.
 /// </summary>
 internal class MouseArgs
 {
-    internal float ab, ac;
+    internal float layoutOffsetX, layoutOffsetY;
     private readonly float x, y;
 
     internal MouseArgs(MouseActions action, int controlX, int controlY, float localX, float localY, bool left, bool right, bool buttonDown, int modifiers)
@@ -107,8 +107,8 @@ internal class MouseArgs
 
     internal int X { get; }
     internal int Y { get; }
-    internal float LayoutX => x + ab;
-    internal float LayoutY => y + ac;
+    internal float LayoutX => x + layoutOffsetX;
+    internal float LayoutY => y + layoutOffsetY;
     internal float ControlX => LayoutX;
     internal float ControlY => LayoutY;
     internal bool IsLeftButton { get; }
