@@ -6,27 +6,27 @@ namespace C1.Win.DxToolkit
 {
     /// <summary>
     /// A render host with a work loop: StartWork has OnDoWork called on the UI thread at each tick
-    /// of the act timer (for a short time slice) until it returns false, then OnRunWorkerCompleted.
+    /// of the workTimer timer (for a short time slice) until it returns false, then OnRunWorkerCompleted.
     /// </summary>
     public class DxControl : DirectRenderHost
     {
-        /// <summary>act: the work timer; others may listen to its ticks.</summary>
-        internal readonly Timer act = new Timer { Interval = 30 };
-        /// <summary>qa: Direct2D 1.1 and its print API are there (not with the System.Drawing renderer).</summary>
-        internal bool qa;
+        /// <summary>The work timer; others may listen to its ticks.</summary>
+        internal readonly Timer workTimer = new Timer { Interval = 30 };
+        /// <summary>Direct2D 1.1 and its print API are there (not with the System.Drawing renderer).</summary>
+        internal bool isD2D11Available;
         private bool working;
         private int idleTicks;
 
         public DxControl()
         {
-            act.Tick += OnWorkTick;
+            workTimer.Tick += OnWorkTick;
         }
 
         internal void StartWork()
         {
             working = true;
             idleTicks = 0;
-            act.Start();
+            workTimer.Start();
         }
 
         internal void CancelWork()
@@ -44,7 +44,7 @@ namespace C1.Win.DxToolkit
             {
                 // A few idle ticks let the timer's other listeners see the last work done.
                 if (++idleTicks > 2)
-                    act.Stop();
+                    workTimer.Stop();
                 return;
             }
             var time = Stopwatch.StartNew();
@@ -68,7 +68,7 @@ namespace C1.Win.DxToolkit
             if (disposing)
             {
                 working = false;
-                act.Dispose();
+                workTimer.Dispose();
             }
             base.Dispose(disposing);
         }

@@ -497,7 +497,7 @@ public partial class C1FlexViewerPane
 		DirectRenderHost host = this;
 
 		// check D2D version
-		if (!qa)
+		if (!isD2D11Available)
 		{
 			if (!IsDisposed)
 			{

@@ -894,7 +894,7 @@ namespace C1.Win.FlexViewer
 		{
 			this.renderQueue = new Queue<ThumbnailItem>();
 			this.renderedPageIndexes = new HashSet<int>();
-			this.act.Tick += new EventHandler(this.OnWorkTimerTick);
+			this.workTimer.Tick += new EventHandler(this.OnWorkTimerTick);
 		}
 
 		/// <summary>
