@@ -8,29 +8,29 @@ using C1.Win.FlexViewer;
 /// </summary>
 internal class PageRenderer : LayoutItem
 {
-    private OutlineItem ef;
+    private OutlineItem page;
 
     /// <summary>
     /// Registers itself as the item's renderer, so the item's Renderer is non-null only while this
     /// object is alive.
     /// </summary>
-    internal PageRenderer(OutlineItem a)
+    internal PageRenderer(OutlineItem page)
     {
-        ef = a;
-        a.Renderer = this;
+        this.page = page;
+        page.Renderer = this;
     }
 
     public override void Dispose()
     {
         // Detaches from the item before the base cleanup, so code that checks Renderer for null
         // stops treating the page as on screen.
-        ef.Renderer = null;
+        page.Renderer = null;
         base.Dispose();
     }
 
     internal OutlineItem Host
     {
-        get { return ef; }
+        get { return page; }
     }
 
     internal override void DrawOverlay(float a, float b, C1.Util.DX.RectF c)
@@ -118,7 +118,7 @@ internal class PageRenderer : LayoutItem
         // The item renders in unscaled page units, so the clip is divided by the zoom to match.
         c.Scale(1 / em);
         
-        this.ef.Render(ek.MenuExtPageView.RenderCache, ei, ee, ref c, @do.Left / em, @do.Top / em);
+        this.page.Render(ek.MenuExtPageView.RenderCache, ei, ee, ref c, @do.Left / em, @do.Top / em);
 
 
         // Resets the transform and pops the clip so later overlays draw in plain pane coordinates.
