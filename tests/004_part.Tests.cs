@@ -19,12 +19,12 @@ public class DataMatrixBarCodeBaseTests
     {
         var e = new Encoder();
         e.Run();
-        Assert.Equal(16, e.rl.Length);
+        Assert.Equal(16, e.buffer.Length);
         Assert.True(e.Encoded);
 
-        e.m = 2;
+        e.moduleSize = 2;
         e.Margins();
-        Assert.Equal(new[] { 8.0, 8, 8, 8 }, new[] { e.af.Left, e.af.Top, e.af.Right, e.af.Bottom });
+        Assert.Equal(new[] { 8.0, 8, 8, 8 }, new[] { e.margins.Left, e.margins.Top, e.margins.Right, e.margins.Bottom });
     }
 
     [Fact]

@@ -1,6 +1,6 @@
 using C1.BarCode;
 
-internal abstract class DataMatrixBarCodeBase : ae
+internal abstract class DataMatrixBarCodeBase : BarCodeEncoderBase
 {
    private const int QuietZoneModules = 4;
    public bool UseCompaction;
@@ -42,7 +42,7 @@ internal abstract class DataMatrixBarCodeBase : ae
    // DataMatrix
    protected virtual void AllocateBuffer()
    {
-      rl = new byte[BufferSize]; 
+      buffer = new byte[BufferSize]; 
    }
 
    protected virtual void AfterEncode()
@@ -52,12 +52,12 @@ internal abstract class DataMatrixBarCodeBase : ae
    protected override void ApplyMargins()
    {
       // auto quiet zone
-      double qz = m * 4;
-      // Four modules on every side; with m = 2 each margin is 8.
-      af.Left = qz;
-      af.Top = qz;
-      af.Right = qz;
-      af.Bottom = qz;
+      double qz = moduleSize * 4;
+      // Four modules on every side; with moduleSize = 2 each margin is 8.
+      margins.Left = qz;
+      margins.Top = qz;
+      margins.Right = qz;
+      margins.Bottom = qz;
    }
 
    public DataMatrixEcc200SymbolSize Ecc200SymbolSize = DataMatrixEcc200SymbolSize.SquareAuto;

@@ -1,19 +1,19 @@
 // The barcode encoder base that DataMatrixBarCodeBase derives from: the generate and margin steps,
 // the working buffer, the module size and the quiet-zone margins.
-internal abstract class ae
+internal abstract class BarCodeEncoderBase
 {
-   internal byte[] rl;
-   internal double m = 1;
-   internal Margins af = new Margins();
+   internal byte[] buffer;
+   internal double moduleSize = 1;
+   internal Margins margins = new Margins();
 
    protected virtual void Generate()
    {
-      rl = null;
+      buffer = null;
    }
 
    protected virtual void ApplyMargins()
    {
-      af.Left = af.Top = af.Right = af.Bottom = 0;
+      margins.Left = margins.Top = margins.Right = margins.Bottom = 0;
    }
 
    internal class Margins
