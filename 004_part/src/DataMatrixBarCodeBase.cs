@@ -52,7 +52,7 @@ internal abstract class DataMatrixBarCodeBase : BarCodeEncoderBase
    protected override void ApplyMargins()
    {
       // auto quiet zone
-      double qz = moduleSize * 4;
+      double qz = moduleSize * QuietZoneModules;
       // Four modules on every side; with moduleSize = 2 each margin is 8.
       margins.Left = qz;
       margins.Top = qz;
