@@ -39,7 +39,7 @@ internal class TableElement : BlockContainer, by, IAttributed, IBoundsLayout, Co
     this.cellStyle.cw = VerticalAlignment.Center;
     this.cellStyle.cv = HorizontalAlignment.Left;
     this.cellStyle.cc = new Thickness(cellPadding);
-    var dictionary = new Dictionary<StyleFactory.zv, object> { { StyleFactory.zv.d, true } };
+    var dictionary = new Dictionary<StyleFactory.FormattingKey, object> { { StyleFactory.FormattingKey.Bold, true } };
     this.headerStyle = StyleFactory.d(null, this, dictionary);
     this.headerStyle.cw = VerticalAlignment.Center;
     this.headerStyle.cv = HorizontalAlignment.Center;
@@ -359,7 +359,7 @@ internal class TableElement : BlockContainer, by, IAttributed, IBoundsLayout, Co
       }
     }
 
-    Dictionary<StyleFactory.zv, object> formatting;
+    Dictionary<StyleFactory.FormattingKey, object> formatting;
     style = state.d(style, this, oldTag, out formatting);
     d(formatting);
     state.SkipWhitespace();
@@ -403,7 +403,7 @@ internal class TableElement : BlockContainer, by, IAttributed, IBoundsLayout, Co
     }
 
     // store the layout mode, used later when the cells are created
-    var od3 = state.g(state.m, StyleFactory.zv.ab);
+    var od3 = state.g(state.m, StyleFactory.FormattingKey.BorderModel);
     if (od3 != null)
     {
       this.LayoutMode = (LayoutMode)od3;

@@ -99,7 +99,7 @@ internal class BlockContainer : Element, ContainerNode
   /// <summary>Applies the attributes of this block's start tag to its style and background.</summary>
   protected virtual void ApplyAttributes(ElementState state)
   {
-    Dictionary<StyleFactory.zv, object> formatting;
+    Dictionary<StyleFactory.FormattingKey, object> formatting;
     aj = state.d(state.a(aj, this, SupportedAttributes), this, state.m, out formatting);
     if (aj.cj)
       j = aj.bf;
@@ -129,7 +129,7 @@ internal class BlockContainer : Element, ContainerNode
   }
 
   /// <summary>Applies formatting to this block's style.</summary>
-  internal void d(Dictionary<StyleFactory.zv, object> formatting)
+  internal void d(Dictionary<StyleFactory.FormattingKey, object> formatting)
   {
     aj = StyleFactory.d(aj, this, formatting);
   }

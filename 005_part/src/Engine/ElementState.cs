@@ -182,14 +182,14 @@ internal class ElementState
   }
 
   /// <summary>Like <see cref="c"/>, also handing back the formatting applied.</summary>
-  internal StyleSettings d(StyleSettings style, Element owner, string tag, out Dictionary<StyleFactory.zv, object> formatting)
+  internal StyleSettings d(StyleSettings style, Element owner, string tag, out Dictionary<StyleFactory.FormattingKey, object> formatting)
   {
     formatting = Formatting(tag);
     return StyleFactory.d(style, owner, formatting);
   }
 
   /// <summary>One formatting value of the named tag with the current style attribute, or null.</summary>
-  internal object g(string tag, StyleFactory.zv key)
+  internal object g(string tag, StyleFactory.FormattingKey key)
   {
     object value;
     return Formatting(tag).TryGetValue(key, out value) ? value : null;
@@ -229,11 +229,11 @@ internal class ElementState
 
   // formatting a tag gives by itself (b, strong and th are bold), then what the current style
   // attribute says (font-weight, border-collapse)
-  private Dictionary<StyleFactory.zv, object> Formatting(string tag)
+  private Dictionary<StyleFactory.FormattingKey, object> Formatting(string tag)
   {
-    var formatting = new Dictionary<StyleFactory.zv, object>();
+    var formatting = new Dictionary<StyleFactory.FormattingKey, object>();
     if (tag == "b" || tag == "strong" || tag == "th")
-      formatting[StyleFactory.zv.d] = true;
+      formatting[StyleFactory.FormattingKey.Bold] = true;
     string css = GetAttribute("style");
     if (css == null)
       return formatting;
@@ -246,10 +246,10 @@ internal class ElementState
       switch (pair[0].Trim().ToLowerInvariant())
       {
         case "font-weight":
-          formatting[StyleFactory.zv.d] = value == "bold" || value == "bolder" || StyleFactory.aj(value) >= 600;
+          formatting[StyleFactory.FormattingKey.Bold] = value == "bold" || value == "bolder" || StyleFactory.aj(value) >= 600;
           break;
         case "border-collapse":
-          formatting[StyleFactory.zv.ab] = value == "collapse" ? LayoutMode.b : value == "inherit" ? LayoutMode.c : LayoutMode.a;
+          formatting[StyleFactory.FormattingKey.BorderModel] = value == "collapse" ? LayoutMode.b : value == "inherit" ? LayoutMode.c : LayoutMode.a;
           break;
       }
     }

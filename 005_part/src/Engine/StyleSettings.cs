@@ -55,15 +55,15 @@ internal class StyleSettings
 }
 
 /// <summary>
-/// Makes styles: defaults, and styles with formatting (keyed by <see cref="zv"/>) applied.
+/// Makes styles: defaults, and styles with formatting (keyed by <see cref="FormattingKey"/>) applied.
 /// </summary>
 internal static class StyleFactory
 {
   /// <summary>Formatting keys.</summary>
-  internal enum zv
+  internal enum FormattingKey
   {
-    d,    // bold (bool)
-    ab    // table border model (LayoutMode)
+    Bold,         // bool
+    BorderModel   // table border model (LayoutMode)
   }
 
   private static readonly Regex number = new Regex(@"^\s*[-+]?(\d+\.?\d*|\.\d+)", RegexOptions.Compiled);
@@ -78,10 +78,10 @@ internal static class StyleFactory
   /// A copy of <paramref name="baseStyle"/> (or a default style when it is no style) with the
   /// formatting applied.
   /// </summary>
-  internal static StyleSettings d(object baseStyle, Element owner, Dictionary<zv, object> formatting)
+  internal static StyleSettings d(object baseStyle, Element owner, Dictionary<FormattingKey, object> formatting)
   {
     var style = baseStyle is StyleSettings settings ? settings.l(owner, false) : c(owner);
-    if (formatting != null && formatting.TryGetValue(zv.d, out var bold))
+    if (formatting != null && formatting.TryGetValue(FormattingKey.Bold, out var bold))
       style.Bold = (bool)bold;
     return style;
   }
