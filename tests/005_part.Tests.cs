@@ -101,7 +101,7 @@ public class FontElementTests
     {
         var root = new ResourceSet(StyleFactory.c(null));
         root.Render(new ElementState("<sub size=5>2</sub>"));
-        var run = (TableCellSet.wp)root.q[0];
+        var run = (TableCellSet.InlineChunk)root.q[0];
         Assert.Equal(10f, run.aj.FontSize);
         Assert.Equal(-4f, run.Offset);
     }
@@ -116,7 +116,7 @@ public class TableElementTests
         return root;
     }
 
-    static string Text(BlockContainer block) => string.Concat(block.q.OfType<TableCellSet.wp>().Select(w => w.Text));
+    static string Text(BlockContainer block) => string.Concat(block.q.OfType<TableCellSet.InlineChunk>().Select(w => w.Text));
 
     [Fact]
     public void BuildsCaptionRowsCellsSpansSpacingBordersAndWidths()
@@ -146,8 +146,8 @@ public class TableElementTests
         var wide = grid[0, 0].c;
         Assert.Equal(2, grid[0, 0].e);
         Assert.Equal("x", Text(grid[0, 2].c));
-        var chunk = (TableCellSet.wp)wide.q[0];
-        Assert.Equal((float)(int)(chunk.m(wide).Width / 2), grid.b[0].a);
+        var chunk = (TableCellSet.InlineChunk)wide.q[0];
+        Assert.Equal((float)(int)(chunk.Measure(wide).Width / 2), grid.b[0].a);
         Assert.Equal(0f, grid.b[1].a);
     }
 
@@ -244,7 +244,7 @@ public class TableElementTests
         var root = Render("<table><tr><td>a</td></div><tr><td>b</td></tr></table>after");
         var grid = ((TableElement)root.q[0]).RowGroup;
         Assert.Single(grid.q);
-        Assert.Equal("after", ((TableCellSet.wp)root.q.Last()).Text);
+        Assert.Equal("after", ((TableCellSet.InlineChunk)root.q.Last()).Text);
     }
 }
 

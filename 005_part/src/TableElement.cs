@@ -289,15 +289,15 @@ internal class TableElement : BlockContainer, by, IAttributed, IBoundsLayout, Co
   {
     foreach (Element current in node.q)
     {
-      if (current is TableCellSet.wp)
+      if (current is TableCellSet.InlineChunk)
       {
-        TableCellSet.wp wp = current as TableCellSet.wp;
-        if (wp.x > 0f)
+        TableCellSet.InlineChunk chunk = current as TableCellSet.InlineChunk;
+        if (chunk.x > 0f)
         {
-          width = Math.Max(width, wp.x);
+          width = Math.Max(width, chunk.x);
           continue;
         }
-        SizeF size = wp.m(((cg)wp).a);
+        SizeF size = chunk.Measure(((MeasurableNode)chunk).a);
         // Width is split evenly over the span and truncated; 250 over a span of 2 gives 125.
         width = Math.Max(width, (float)(int)(size.Width / span));
         continue;

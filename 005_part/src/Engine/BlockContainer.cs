@@ -41,7 +41,7 @@ internal class BlockContainer : Element, ContainerNode
   /// <summary>Appends a text chunk at the current baseline offset.</summary>
   public void n(string text, StyleSettings style)
   {
-    h(new TableCellSet.wp(style, text) { Offset = aa, BreakBefore = u });
+    h(new TableCellSet.InlineChunk(style, text) { Offset = aa, BreakBefore = u });
     u = false;
   }
 

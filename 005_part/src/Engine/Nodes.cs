@@ -7,12 +7,12 @@ using Image = GrapeCity.Documents.Drawing.Image;
 /// <summary>
 /// A node whose size can be measured.
 /// </summary>
-internal abstract class cg : Element
+internal abstract class MeasurableNode : Element
 {
-  protected cg(StyleSettings style) : base(style) { }
+  protected MeasurableNode(StyleSettings style) : base(style) { }
 
   /// <summary>Measures the node; <paramref name="owner"/> is the node it sits in.</summary>
-  internal abstract SizeF m(object owner);
+  internal abstract SizeF Measure(object owner);
 }
 
 /// <summary>
@@ -24,9 +24,9 @@ internal static class TableCellSet
   /// An inline chunk: a run of text, or (in the derived nodes) an image or drawing, which has a
   /// fixed size when x/y are set.
   /// </summary>
-  internal class wp : cg
+  internal class InlineChunk : MeasurableNode
   {
-    internal wp(StyleSettings style, string text) : base(style)
+    internal InlineChunk(StyleSettings style, string text) : base(style)
     {
       Text = text;
     }
@@ -40,7 +40,7 @@ internal static class TableCellSet
     internal bool BreakBefore;
 
     /// <summary>Size of the text in this chunk's font (or the owner's, when it has no style).</summary>
-    internal override SizeF m(object owner)
+    internal override SizeF Measure(object owner)
     {
       if (string.IsNullOrEmpty(Text))
         return SizeF.Empty;
@@ -103,7 +103,7 @@ internal class AnchorNode : Element
 /// <summary>
 /// An image in the text.
 /// </summary>
-internal class ImageNode : TableCellSet.wp
+internal class ImageNode : TableCellSet.InlineChunk
 {
   /// <param name="context">Object the nodes are made for; images keep nothing of it.</param>
   internal ImageNode(object context, Image image) : base(null, null)
@@ -118,7 +118,7 @@ internal class ImageNode : TableCellSet.wp
 /// <summary>
 /// An SVG drawing in the text; drawing it is the renderer's work.
 /// </summary>
-internal class SvgNode : TableCellSet.wp
+internal class SvgNode : TableCellSet.InlineChunk
 {
   private string markup;
 
