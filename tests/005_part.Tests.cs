@@ -128,7 +128,7 @@ public class TableElementTests
         Assert.Equal(2, grid.q.Count);
         Assert.Equal(2, grid.b.Count);
         Assert.Equal("A", Text(grid[0, 0].c));
-        Assert.Equal(2, ((ei)grid[0, 0].c).RowSpan);
+        Assert.Equal(2, ((TableCell)grid[0, 0].c).RowSpan);
         Assert.Equal("B", Text(grid[0, 1].c));
         Assert.Null(grid[1, 0].c);
         Assert.Equal("C", Text(grid[1, 1].c));

@@ -6,7 +6,7 @@ using System.Drawing;
 /// <summary>
 /// Represents an &lt;table&gt; tag.
 /// </summary>
-internal class TableElement : BlockContainer, by, IAttributed, IBoundsLayout, ContainerNode, IRenderable
+internal class TableElement : BlockContainer, ITable, IAttributed, IBoundsLayout, ContainerNode, IRenderable
 {
   /// <summary>
   /// Still 0 when InitializeStyles runs in the constructor, so the starting cell padding is always
@@ -186,7 +186,7 @@ internal class TableElement : BlockContainer, by, IAttributed, IBoundsLayout, Co
       if (state.m == "td")
       {
         StyleSettings bx3 = (LayoutMode == LayoutMode.b) ? rowStyle.l(this, false) : rowStyle;
-        cell = new ei(false, row, bx3);
+        cell = new TableCell(false, row, bx3);
       }
       else
       {
@@ -198,7 +198,7 @@ internal class TableElement : BlockContainer, by, IAttributed, IBoundsLayout, Co
           this.RowGroup.h(row);
         }
         StyleSettings bx4 = (LayoutMode == LayoutMode.b) ? rowHeaderStyle.l(this, false) : rowHeaderStyle;
-        cell = new ei(true, row, bx4);
+        cell = new TableCell(true, row, bx4);
       }
       if (rowStyle != null && rowStyle.cj)
       {

@@ -93,7 +93,7 @@ internal interface IElementRenderer { }
 internal interface IRenderable { }
 internal interface IBoxOwner { }
 internal interface ITableRowPart { }
-internal interface by { }
+internal interface ITable { }
 
 /// <summary>The top node of a tree, whose text keeps its whitespace.</summary>
 internal interface IRootNode { }

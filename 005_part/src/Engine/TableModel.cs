@@ -70,7 +70,7 @@ internal class TableRow : Element
   /// <summary>Row span (or column span) of the cell placed at that column; 1 where there is none.</summary>
   internal int a(int column, bool rowSpan)
   {
-    var cell = column < slots.Count ? slots[column].c as ei : null;
+    var cell = column < slots.Count ? slots[column].c as TableCell : null;
     if (cell == null)
       return 1;
     return rowSpan ? cell.RowSpan : cell.ColumnSpan;
@@ -89,7 +89,7 @@ internal class TableSlot
   {
     get
     {
-      var cell = c as ei;
+      var cell = c as TableCell;
       return cell != null ? cell.ColumnSpan : 1;
     }
   }
@@ -121,12 +121,12 @@ internal class TableColumn
 /// A table cell (td, or th for a header cell): a block that also reads its rowspan and colspan.
 /// Its parent is its row, when it has one.
 /// </summary>
-internal class ei : BlockContainer
+internal class TableCell : BlockContainer
 {
   internal int ColumnSpan = 1;
   internal int RowSpan = 1;
 
-  internal ei(bool header, TableRow row, StyleSettings style) : base(style)
+  internal TableCell(bool header, TableRow row, StyleSettings style) : base(style)
   {
     Tag = header ? "th" : "td";
     a = row;
