@@ -16,40 +16,40 @@ internal class AnchorElement : HtmlElement
   public override void Render(ElementState state)
   {
     // create the anchor node
-    AnchorNode a2 = new AnchorNode(state.f)
+    AnchorNode anchor = new AnchorNode(state.f)
     {
       d = true,
       c = state.GetAttribute("name"),
       a = state.GetAttribute("href"),
       b = state.GetAttribute("target")
     };
-    Parent.h(a2);
+    Parent.h(anchor);
 
     // add inner text
-    int formula1 = Parent.q.Count;
+    int start = Parent.q.Count;
     base.Render(state);
-    int formula2 = Parent.q.Count;
+    int end = Parent.q.Count;
 
     // disable the attribute after we're done
-    a2 = (AnchorNode)a2.br();
-    a2.d = false;
-    Parent.h(a2);
+    anchor = (AnchorNode)anchor.br();
+    anchor.d = false;
+    Parent.h(anchor);
 
     // apply link style to inner tags
-    for (int formula3 = formula1; formula3 <= formula2; formula3++)
-      Parent.q[formula3].f = true;
+    for (int index = start; index <= end; index++)
+      Parent.q[index].f = true;
   }
 
   /// <override/>
   protected override void ApplyAttributes(ElementState state)
   {
     // if the link has a destination, add hyperlink information
-    int ol = Parent.q.Count - 1;
+    int last = Parent.q.Count - 1;
     // The anchor node added by Render is the parent's last child here. Only one with an href gets
     // link styling; a name-only anchor is styled as a span.
-    var stJ1 = Parent.q[ol] as AnchorNode;
+    var anchor = Parent.q[last] as AnchorNode;
     var name =
-      stJ1 != null && stJ1.a != null
+      anchor != null && anchor.a != null
       ? "a" : "span";
 
     this.aj = state.c(this.aj, Parent as Element, name);

@@ -185,8 +185,8 @@ internal class TableElement : BlockContainer, ITable, IAttributed, IBoundsLayout
       BlockContainer cell;
       if (state.m == "td")
       {
-        StyleSettings bx3 = (LayoutMode == LayoutMode.b) ? rowStyle.l(this, false) : rowStyle;
-        cell = new TableCell(false, row, bx3);
+        StyleSettings tdStyle = (LayoutMode == LayoutMode.b) ? rowStyle.l(this, false) : rowStyle;
+        cell = new TableCell(false, row, tdStyle);
       }
       else
       {
@@ -197,8 +197,8 @@ internal class TableElement : BlockContainer, ITable, IAttributed, IBoundsLayout
           row = new TableRow(this.RowGroup);
           this.RowGroup.h(row);
         }
-        StyleSettings bx4 = (LayoutMode == LayoutMode.b) ? rowHeaderStyle.l(this, false) : rowHeaderStyle;
-        cell = new TableCell(true, row, bx4);
+        StyleSettings thStyle = (LayoutMode == LayoutMode.b) ? rowHeaderStyle.l(this, false) : rowHeaderStyle;
+        cell = new TableCell(true, row, thStyle);
       }
       if (rowStyle != null && rowStyle.cj)
       {
@@ -336,12 +336,12 @@ internal class TableElement : BlockContainer, ITable, IAttributed, IBoundsLayout
     string oldTag = state.m;
 
     // inherit alignment
-    for (Element od = ((Element)this).a; od != null; od = od.a)
+    for (Element ancestor = ((Element)this).a; ancestor != null; ancestor = ancestor.a)
     {
-      if (od.aj != null && od.aj.cv != 0)
+      if (ancestor.aj != null && ancestor.aj.cv != 0)
       {
         style = (style != null) ? style.l(this, false) : StyleFactory.c(this);
-        style.cv = od.aj.cv;
+        style.cv = ancestor.aj.cv;
         break;
       }
     }
@@ -390,23 +390,23 @@ internal class TableElement : BlockContainer, ITable, IAttributed, IBoundsLayout
       ((Element)this).y = -1;
     }
 
-    object od2;
-    if (state.n.TryGetValue("cellspacing", out od2) && od2 is string)
+    object value;
+    if (state.n.TryGetValue("cellspacing", out value) && value is string)
     {
       // Negative values are clamped to zero.
-      this.RowGroup.c = Math.Max(0, StyleFactory.aj(od2.ToString()));
+      this.RowGroup.c = Math.Max(0, StyleFactory.aj(value.ToString()));
     }
-    if (state.n.TryGetValue("cellpadding", out od2) && od2 is string)
+    if (state.n.TryGetValue("cellpadding", out value) && value is string)
     {
-      this.cellPadding = Math.Max(0, StyleFactory.aj(od2.ToString()));
+      this.cellPadding = Math.Max(0, StyleFactory.aj(value.ToString()));
       this.cellStyle.cc = this.headerStyle.cc = new Thickness(this.cellPadding);
     }
 
     // store the layout mode, used later when the cells are created
-    var od3 = state.g(state.m, StyleFactory.FormattingKey.BorderModel);
-    if (od3 != null)
+    var borderModel = state.g(state.m, StyleFactory.FormattingKey.BorderModel);
+    if (borderModel != null)
     {
-      this.LayoutMode = (LayoutMode)od3;
+      this.LayoutMode = (LayoutMode)borderModel;
     }
   }
 
