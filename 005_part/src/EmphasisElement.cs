@@ -16,29 +16,29 @@ internal class EmphasisElement : HtmlElement
   public override void Render(ElementState state)
   {
     // render
-    int ol = Parent.q.Count;
+    int first = Parent.q.Count;
     base.Render(state);
-    int vr = Parent.q.Count;
+    int end = Parent.q.Count;
 
     // mark the elements added by the content and set
     // their border position (first, last or middle)
-    if (vr - ol > 1)
+    if (end - first > 1)
     {
-      for (int i = ol; i < vr; i++)
+      for (int i = first; i < end; i++)
       {
-        var txt = Parent.q[i];
-        txt.f = true;
-        if (i == ol)
+        var node = Parent.q[i];
+        node.f = true;
+        if (i == first)
         {
-          txt.d_ = BorderPosition.b;
+          node.d_ = BorderPosition.b;
         }
-        else if (i == vr - 1)
+        else if (i == end - 1)
         {
-          txt.d_ = BorderPosition.d;
+          node.d_ = BorderPosition.d;
         }
         else
         {
-          txt.d_ = BorderPosition.c;
+          node.d_ = BorderPosition.c;
         }
       }
     }

@@ -59,57 +59,57 @@ internal class HtmlElement : ElementNode, IContainer, IAttributed, IBoundsLayout
     state.o("span");
     // Sub and sup change the parent's aa while their content renders; it is saved here and
     // restored after the loop.
-    var otp = Parent.aa;
+    var baselineOffset = Parent.aa;
     if (state.i)
     {
       ApplyAttributes(state);
       state.h();
     }
-    ContainerNode at = Parent;
+    ContainerNode container = Parent;
     while (!state.IsAtEnd())
     {
       if (state.m == string.Empty)
       {
         // Whitespace is kept at the root, or when the style turns wrapping off.
-        bool preserve = at is IRootNode || (at.aj != null && !at.aj.cm);
+        bool preserve = container is IRootNode || (container.aj != null && !container.aj.cm);
         string text = state.GetText(preserve);
         if (text.Length > 0)
-          at.n(text, aj);
+          container.n(text, aj);
         state.h();
       }
       else if (state.m == "br")
       {
-        at.n("\r\n", aj);
+        container.n("\r\n", aj);
         state.SkipWhitespace();
-        at.u = true;
+        container.u = true;
         state.h();
       }
       else if (state.m == "hr")
       {
-        if (at.q.Count > 0)
+        if (container.q.Count > 0)
         {
-          var dr = at as BlockBox;
-          if (dr != null)
+          var block = container as BlockBox;
+          if (block != null)
           {
-            var dr2_1 = ((Element)dr).a;
+            var blockParent = ((Element)block).a;
             // A horizontal rule after existing content starts a new sibling block, so the rule
             // appears on its own line.
-            var dr2_2 = new BlockBox(dr2_1.aj?.l(dr, false));
-            dr2_2.ay(dr2_1);
-            (dr2_1 as ContainerNode)?.h(dr2_2);
-            at = dr2_2;
+            var nextBlock = new BlockBox(blockParent.aj?.l(block, false));
+            nextBlock.ay(blockParent);
+            (blockParent as ContainerNode)?.h(nextBlock);
+            container = nextBlock;
           }
         }
-        var ox = new TextRun(aj);
-        ox.b(state);
-        at.h(ox);
+        var rule = new TextRun(aj);
+        rule.b(state);
+        container.h(rule);
         state.SkipWhitespace();
-        at.u = true;
+        container.u = true;
         state.h();
       }
       else if (state.i)
       {
-        Create(state.m, at, aj.l(at, true)).Render(state);
+        Create(state.m, container, aj.l(container, true)).Render(state);
       }
       else
       {
@@ -127,11 +127,11 @@ internal class HtmlElement : ElementNode, IContainer, IAttributed, IBoundsLayout
         {
           break;
         }
-        at.u |= state.SkipWhitespace();
+        container.u |= state.SkipWhitespace();
         state.h();
       }
     }
-    at.aa = otp;
+    container.aa = baselineOffset;
     state.p("span");
   }
   protected virtual void ApplyAttributes(ElementState state)
