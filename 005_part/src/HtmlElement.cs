@@ -91,7 +91,7 @@ internal class HtmlElement : ElementNode, IContainer, IAttributed, IBoundsLayout
           var block = container as BlockBox;
           if (block != null)
           {
-            var blockParent = ((Element)block).a;
+            var blockParent = block.a;
             // A horizontal rule after existing content starts a new sibling block, so the rule
             // appears on its own line.
             var nextBlock = new BlockBox(blockParent.aj?.l(block, false));

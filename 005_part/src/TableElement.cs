@@ -129,7 +129,7 @@ internal class TableElement : BlockContainer, ITable, IAttributed, IBoundsLayout
         else
         {
           container.q.Insert(num3, caption);
-          ((Element)caption).a = container;
+          caption.a = container;
         }
         continue;
       }
@@ -297,7 +297,7 @@ internal class TableElement : BlockContainer, ITable, IAttributed, IBoundsLayout
           width = Math.Max(width, chunk.x);
           continue;
         }
-        SizeF size = chunk.Measure(((MeasurableNode)chunk).a);
+        SizeF size = chunk.Measure(chunk.a);
         // Width is split evenly over the span and truncated; 250 over a span of 2 gives 125.
         width = Math.Max(width, (float)(int)(size.Width / span));
         continue;
@@ -336,7 +336,7 @@ internal class TableElement : BlockContainer, ITable, IAttributed, IBoundsLayout
     string oldTag = state.m;
 
     // inherit alignment
-    for (Element ancestor = ((Element)this).a; ancestor != null; ancestor = ancestor.a)
+    for (Element ancestor = this.a; ancestor != null; ancestor = ancestor.a)
     {
       if (ancestor.aj != null && ancestor.aj.cv != 0)
       {
@@ -367,7 +367,7 @@ internal class TableElement : BlockContainer, ITable, IAttributed, IBoundsLayout
     if (style.cr > 0)
       this.x = style.cr;
     if (style.cs > 0)
-      ((Element)this).y = style.cs;
+      this.y = style.cs;
     if (style.cj)
       this.j = this.RowGroup.j = style.bf;
 
@@ -386,8 +386,8 @@ internal class TableElement : BlockContainer, ITable, IAttributed, IBoundsLayout
     }
     if (!this.ah)
     {
-      this.RowGroup.y = ((Element)this).y;
-      ((Element)this).y = -1;
+      this.RowGroup.y = this.y;
+      this.y = -1;
     }
 
     object value;
