@@ -213,9 +213,9 @@ public class TableElementTests
             "<table style='border-collapse:inherit'><tr><td>x</td></tr></table></td></tr></table>").q[0];
         var inner = (TableElement)outer.RowGroup[0, 0].c.q.OfType<TableElement>().Single();
         // compared by name: another part declares a LayoutMode of its own
-        Assert.Equal("b", inner.LayoutMode.ToString());
+        Assert.Equal("Collapse", inner.LayoutMode.ToString());
         var alone = (TableElement)Render("<table style='border-collapse:inherit'></table>").q[0];
-        Assert.Equal("a", alone.LayoutMode.ToString());
+        Assert.Equal("Separate", alone.LayoutMode.ToString());
     }
 
     [Fact]

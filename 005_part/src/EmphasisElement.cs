@@ -30,15 +30,15 @@ internal class EmphasisElement : HtmlElement
         node.f = true;
         if (i == first)
         {
-          node.d_ = BorderPosition.b;
+          node.d_ = BorderPosition.First;
         }
         else if (i == end - 1)
         {
-          node.d_ = BorderPosition.d;
+          node.d_ = BorderPosition.Last;
         }
         else
         {
-          node.d_ = BorderPosition.c;
+          node.d_ = BorderPosition.Middle;
         }
       }
     }

@@ -58,13 +58,13 @@ internal class TableElement : BlockContainer, ITable, IAttributed, IBoundsLayout
   {
     get
     {
-      // Mode c means inherit from the enclosing table; with no such table, mode a is used.
-      if (layoutMode == LayoutMode.c)
+      // Inherit means as the enclosing table; with no such table, Separate is used.
+      if (layoutMode == LayoutMode.Inherit)
       {
         var element = (TableElement)i(typeof(TableElement));
         if (element != null)
           return element.LayoutMode;
-        return LayoutMode.a;
+        return LayoutMode.Separate;
       }
       return layoutMode;
     }
@@ -185,7 +185,7 @@ internal class TableElement : BlockContainer, ITable, IAttributed, IBoundsLayout
       BlockContainer cell;
       if (state.m == "td")
       {
-        StyleSettings tdStyle = (LayoutMode == LayoutMode.b) ? rowStyle.l(this, false) : rowStyle;
+        StyleSettings tdStyle = (LayoutMode == LayoutMode.Collapse) ? rowStyle.l(this, false) : rowStyle;
         cell = new TableCell(false, row, tdStyle);
       }
       else
@@ -197,7 +197,7 @@ internal class TableElement : BlockContainer, ITable, IAttributed, IBoundsLayout
           row = new TableRow(this.RowGroup);
           this.RowGroup.h(row);
         }
-        StyleSettings thStyle = (LayoutMode == LayoutMode.b) ? rowHeaderStyle.l(this, false) : rowHeaderStyle;
+        StyleSettings thStyle = (LayoutMode == LayoutMode.Collapse) ? rowHeaderStyle.l(this, false) : rowHeaderStyle;
         cell = new TableCell(true, row, thStyle);
       }
       if (rowStyle != null && rowStyle.cj)
@@ -245,9 +245,9 @@ internal class TableElement : BlockContainer, ITable, IAttributed, IBoundsLayout
     }
 
     // adjust cell spacing and padding
-    if (this.LayoutMode == LayoutMode.b)
+    if (this.LayoutMode == LayoutMode.Collapse)
     {
-      // In layout mode b the spacing is replaced by each cell's border. Edge cells keep their
+      // In the Collapse layout mode the spacing is replaced by each cell's border. Edge cells keep their
       // outer border only where the row group has no border on that side; inner cells keep only
       // their left and top borders, so no border is drawn twice.
       this.RowGroup.c = 0f;

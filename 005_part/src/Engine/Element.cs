@@ -113,20 +113,20 @@ internal enum VerticalAlignment
   Bottom
 }
 
-/// <summary>Table border model: a separate borders, b collapsed borders, c as the enclosing table.</summary>
+/// <summary>Table border model: separate borders, collapsed borders, or as the enclosing table.</summary>
 internal enum LayoutMode
 {
-  a,
-  b,
-  c
+  Separate,
+  Collapse,
+  Inherit
 }
 
-/// <summary>Place in a bordered run: b first, c middle, d last; 0 when not in a run.</summary>
+/// <summary>Place in a bordered run; 0 when not in a run.</summary>
 internal enum BorderPosition
 {
-  b = 1,
-  c,
-  d
+  First = 1,
+  Middle,
+  Last
 }
 
 /// <summary>How an image fills its node; 0 is its own size.</summary>

@@ -249,7 +249,7 @@ internal class ElementState
           formatting[StyleFactory.FormattingKey.Bold] = value == "bold" || value == "bolder" || StyleFactory.aj(value) >= 600;
           break;
         case "border-collapse":
-          formatting[StyleFactory.FormattingKey.BorderModel] = value == "collapse" ? LayoutMode.b : value == "inherit" ? LayoutMode.c : LayoutMode.a;
+          formatting[StyleFactory.FormattingKey.BorderModel] = value == "collapse" ? LayoutMode.Collapse : value == "inherit" ? LayoutMode.Inherit : LayoutMode.Separate;
           break;
       }
     }
