@@ -134,8 +134,8 @@ public class TableElementTests
         Assert.Equal("C", Text(grid[1, 1].c));
         Assert.Equal(4f, grid.c);
         var cell = grid[1, 1].c.aj;
-        Assert.Equal(new[] { 0.75f, 0.75f, 0.75f, 0.75f }, new[] { cell.ce.g, cell.ce.h, cell.ce.i, cell.ce.j });
-        Assert.Equal(3f, cell.cc.g);
+        Assert.Equal(new[] { 0.75f, 0.75f, 0.75f, 0.75f }, new[] { cell.ce.Left, cell.ce.Top, cell.ce.Right, cell.ce.Bottom });
+        Assert.Equal(3f, cell.cc.Left);
         Assert.All(grid.b, column => Assert.True(column.a > 0));
     }
 
@@ -189,7 +189,7 @@ public class TableElementTests
             "<tr><td>a</td><td>b</td></tr><tr><td>c</td><td>d</td></tr></table>").q[0];
         var grid = table.RowGroup;
         Assert.Equal(0f, grid.c);
-        float[] Sides(int r, int c) { var t = grid[r, c].c.aj.ce; return new[] { t.g, t.h, t.i, t.j }; }
+        float[] Sides(int r, int c) { var t = grid[r, c].c.aj.ce; return new[] { t.Left, t.Top, t.Right, t.Bottom }; }
         Assert.Equal(new[] { 0f, 0f, 0f, 0f }, Sides(0, 0));
         Assert.Equal(new[] { 0.75f, 0f, 0f, 0f }, Sides(0, 1));
         Assert.Equal(new[] { 0f, 0.75f, 0f, 0f }, Sides(1, 0));
@@ -203,7 +203,7 @@ public class TableElementTests
             "<tr><td rowspan=2>a</td><td>b</td><td>c</td></tr><tr><td>d</td></tr></table>").q[0]).RowGroup;
         Assert.Null(grid[1, 0].c);
         Assert.Null(grid[1, 2].c);
-        Assert.Equal(0.75f, grid[1, 1].c.aj.ce.h);
+        Assert.Equal(0.75f, grid[1, 1].c.aj.ce.Top);
     }
 
     [Fact]

@@ -69,13 +69,13 @@ internal class ImageElement : HtmlElement
     style = state.a(style, Parent as Element, attr);
     style = state.b(style, Parent as Element);
     imageNode.aj = style;
-    var r = style.ch;
+    var margins = style.ch;
 
-    // Explicit sizes include the style's r.m and r.l extents as well.
+    // Explicit sizes include the style's horizontal and vertical margins as well.
     if (style.cr > 0)
-      imageNode.x = style.cr + r.m;
+      imageNode.x = style.cr + margins.Horizontal;
     if (style.cs > 0)
-      imageNode.y = style.cs + r.l;
+      imageNode.y = style.cs + margins.Vertical;
     if (style.cj)
       imageNode.j = style.bf;
 

@@ -41,12 +41,12 @@ internal class SvgElement : HtmlElement
     // SVG content is always stretched to the node's bounds.
     style.da = ImageScaling.Stretch;
     svgNode.aj = style;
-    var r = style.ch;
+    var margins = style.ch;
 
     if (style.cr > 0)
-      svgNode.x = style.cr + r.m;
+      svgNode.x = style.cr + margins.Horizontal;
     if (style.cs > 0)
-      svgNode.y = style.cs + r.l;
+      svgNode.y = style.cs + margins.Vertical;
     if (style.cj)
       svgNode.j = style.bf;
 

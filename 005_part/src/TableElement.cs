@@ -33,7 +33,7 @@ internal class TableElement : BlockContainer, ITable, IAttributed, IBoundsLayout
   {
     this.tableStyle = StyleFactory.c(this);
     this.tableStyle.bt = Color.Gray;
-    this.tableStyle.ce = Thickness.f;
+    this.tableStyle.ce = Thickness.Empty;
     this.tableStyle.be = true;
     this.cellStyle = StyleFactory.c(this);
     this.cellStyle.cw = VerticalAlignment.Center;
@@ -260,10 +260,10 @@ internal class TableElement : BlockContainer, ITable, IAttributed, IBoundsLayout
       if (this.RowGroup.aj != null)
       {
         Thickness thickness = this.RowGroup.aj.ce;
-        flag2 = (thickness.g == 0f);
-        flag3 = (thickness.h == 0f);
-        flag4 = (thickness.i == 0f);
-        flag5 = (thickness.j == 0f);
+        flag2 = (thickness.Left == 0f);
+        flag3 = (thickness.Top == 0f);
+        flag4 = (thickness.Right == 0f);
+        flag5 = (thickness.Bottom == 0f);
       }
       for (int num8 = 0; num8 < this.RowGroup.q.Count; num8++)
       {
@@ -272,10 +272,10 @@ internal class TableElement : BlockContainer, ITable, IAttributed, IBoundsLayout
           StyleSettings style = this.RowGroup[num8, num9].c?.aj;
           if (style == null) continue;
           Thickness thickness = style.ce;
-          float num10 = (num9 == 0 && !flag2) ? 0f : thickness.g;
-          float num11 = (num8 == 0 && !flag3) ? 0f : thickness.h;
-          float num12 = (num9 == num7 && flag4) ? thickness.i : 0f;
-          float num13 = (num8 == num6 && flag5) ? thickness.j : 0f;
+          float num10 = (num9 == 0 && !flag2) ? 0f : thickness.Left;
+          float num11 = (num8 == 0 && !flag3) ? 0f : thickness.Top;
+          float num12 = (num9 == num7 && flag4) ? thickness.Right : 0f;
+          float num13 = (num8 == num6 && flag5) ? thickness.Bottom : 0f;
           style.ce = new Thickness(num10, num11, num12, num13);
         }
       }
@@ -350,7 +350,7 @@ internal class TableElement : BlockContainer, ITable, IAttributed, IBoundsLayout
     {
       // Any table border makes every cell and header get a 0.75 border in the table's border
       // color.
-      if (style.ce.m > 0f)
+      if (style.ce.Horizontal > 0f)
       {
         cellStyle.ce = new Thickness(0.75f);
         cellStyle.bt = style.bt;

@@ -141,24 +141,24 @@ internal enum ImageScaling
 internal struct Thickness
 {
   /// <summary>No thickness on any side.</summary>
-  internal static readonly Thickness f = new Thickness(0f);
+  internal static readonly Thickness Empty = new Thickness(0f);
 
   // left, top, right, bottom
-  internal readonly float g, h, i, j;
+  internal readonly float Left, Top, Right, Bottom;
 
   internal Thickness(float all) : this(all, all, all, all) { }
 
   internal Thickness(float left, float top, float right, float bottom)
   {
-    g = left;
-    h = top;
-    i = right;
-    j = bottom;
+    Left = left;
+    Top = top;
+    Right = right;
+    Bottom = bottom;
   }
 
   /// <summary>Top plus bottom.</summary>
-  internal float l => h + j;
+  internal float Vertical => Top + Bottom;
 
   /// <summary>Left plus right.</summary>
-  internal float m => g + i;
+  internal float Horizontal => Left + Right;
 }

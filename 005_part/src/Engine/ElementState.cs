@@ -159,10 +159,10 @@ internal class ElementState
           style.cs = length;
           break;
         case "hspace":
-          style.ch = new Thickness(length, style.ch.h, length, style.ch.j);
+          style.ch = new Thickness(length, style.ch.Top, length, style.ch.Bottom);
           break;
         case "vspace":
-          style.ch = new Thickness(style.ch.g, length, style.ch.i, length);
+          style.ch = new Thickness(style.ch.Left, length, style.ch.Right, length);
           break;
       }
     }
