@@ -1,7 +1,7 @@
 using System.Globalization;
 
 /// <summary>
-/// Number formatting for XPS markup (x.cs calls it as dc.b): invariant culture, no exponent, at
+/// Number formatting for XPS markup (XpsDocumentBuilder calls it as dc.b): invariant culture, no exponent, at
 /// most four decimals, as XPS attribute values are written.
 /// </summary>
 internal static class dc
