@@ -245,7 +245,7 @@ internal class XpsDocumentBuilder : IDisposable
 
 	private static string As(double d)
 	{
-		return dc.b(d);
+		return XpsNumberFormat.Format(d);
 	}
 
 	private byte[] GetEncryptionKey(XpsFont font, byte[] fontBuffer, int fontBufferSize)
