@@ -946,7 +946,7 @@ namespace C1.FenleVel
         public IndexEntryStyles LevelStyles { get { return _levelStyles; } }
 
         /// <summary>An entry was put into an index: that index sorts its entries again before layout.</summary>
-        internal static void a(IndexEntry entry)
+        internal static void OnEntryAdded(IndexEntry entry)
         {
             RenderIndex index = entry.Index;
             if (index != null)

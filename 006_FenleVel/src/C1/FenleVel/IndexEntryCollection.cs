@@ -19,13 +19,13 @@ namespace C1.FenleVel
 			base.OnSetComplete (index, oldValue, newValue);
 			// Replacing an entry links the new entry to its index after the base bookkeeping has
 			// run.
-			RenderIndex.a((IndexEntry)newValue);
+			RenderIndex.OnEntryAdded((IndexEntry)newValue);
 		}
 
 		protected override void OnInsertComplete(int index, object value)
 		{
 			base.OnInsertComplete (index, value);
-			RenderIndex.a((IndexEntry)value);
+			RenderIndex.OnEntryAdded((IndexEntry)value);
         }
 
         /// <include file='docs/IndexEntryCollection.xml' path="doc/GetItemType/*"/> 	
