@@ -126,36 +126,36 @@ public class TableElementTests
         Assert.Equal("T", Text((BlockBox)root.q[0]));
         var grid = ((TableElement)root.q[1]).RowGroup;
         Assert.Equal(2, grid.q.Count);
-        Assert.Equal(2, grid.b.Count);
-        Assert.Equal("A", Text(grid[0, 0].c));
-        Assert.Equal(2, ((TableCell)grid[0, 0].c).RowSpan);
-        Assert.Equal("B", Text(grid[0, 1].c));
-        Assert.Null(grid[1, 0].c);
-        Assert.Equal("C", Text(grid[1, 1].c));
-        Assert.Equal(4f, grid.c);
-        var cell = grid[1, 1].c.aj;
+        Assert.Equal(2, grid.Columns.Count);
+        Assert.Equal("A", Text(grid[0, 0].Cell));
+        Assert.Equal(2, ((TableCell)grid[0, 0].Cell).RowSpan);
+        Assert.Equal("B", Text(grid[0, 1].Cell));
+        Assert.Null(grid[1, 0].Cell);
+        Assert.Equal("C", Text(grid[1, 1].Cell));
+        Assert.Equal(4f, grid.CellSpacing);
+        var cell = grid[1, 1].Cell.aj;
         Assert.Equal(new[] { 0.75f, 0.75f, 0.75f, 0.75f }, new[] { cell.ce.Left, cell.ce.Top, cell.ce.Right, cell.ce.Bottom });
         Assert.Equal(3f, cell.cc.Left);
-        Assert.All(grid.b, column => Assert.True(column.a > 0));
+        Assert.All(grid.Columns, column => Assert.True(column.Width > 0));
     }
 
     [Fact]
     public void ColspanMovesTheNextCellAndSplitsTheMeasuredWidth()
     {
         var grid = ((TableElement)Render("<table><tr><td colspan=2>WWWW</td><td>x</td></tr></table>").q[0]).RowGroup;
-        var wide = grid[0, 0].c;
-        Assert.Equal(2, grid[0, 0].e);
-        Assert.Equal("x", Text(grid[0, 2].c));
+        var wide = grid[0, 0].Cell;
+        Assert.Equal(2, grid[0, 0].ColumnSpan);
+        Assert.Equal("x", Text(grid[0, 2].Cell));
         var chunk = (TableCellSet.InlineChunk)wide.q[0];
-        Assert.Equal((float)(int)(chunk.Measure(wide).Width / 2), grid.b[0].a);
-        Assert.Equal(0f, grid.b[1].a);
+        Assert.Equal((float)(int)(chunk.Measure(wide).Width / 2), grid.Columns[0].Width);
+        Assert.Equal(0f, grid.Columns[1].Width);
     }
 
     [Fact]
     public void ImageWidthSetsTheColumnWidthUnsplit()
     {
         var grid = ((TableElement)Render("<table><tr><td colspan=2><img width=120 hspace=5></td></tr></table>").q[0]).RowGroup;
-        Assert.Equal(130f, grid.b[0].a);
+        Assert.Equal(130f, grid.Columns[0].Width);
     }
 
     [Fact]
@@ -164,22 +164,22 @@ public class TableElementTests
         var table = (TableElement)Render("<table><th>H</th><td>D</td></table>").q[0];
         var grid = table.RowGroup;
         Assert.Single(grid.q);
-        Assert.True(grid[0, 0].c.aj.Bold);
-        Assert.Equal(HorizontalAlignment.Center, grid[0, 0].c.aj.cv);
-        Assert.False(grid[0, 1].c.aj.Bold);
-        Assert.Equal(HorizontalAlignment.Left, grid[0, 1].c.aj.cv);
-        Assert.Equal(2f, grid.c);
+        Assert.True(grid[0, 0].Cell.aj.Bold);
+        Assert.Equal(HorizontalAlignment.Center, grid[0, 0].Cell.aj.cv);
+        Assert.False(grid[0, 1].Cell.aj.Bold);
+        Assert.Equal(HorizontalAlignment.Left, grid[0, 1].Cell.aj.cv);
+        Assert.Equal(2f, grid.CellSpacing);
     }
 
     [Fact]
     public void CellAttributesSetWrappingAndVerticalAlignment()
     {
         var grid = ((TableElement)Render("<table><tr><td nowrap valign=top>a</td><td valign=bottom>b</td><td>c</td></tr></table>").q[0]).RowGroup;
-        Assert.False(grid[0, 0].c.aj.cm);
-        Assert.Equal(VerticalAlignment.Top, grid[0, 0].c.aj.cw);
-        Assert.True(grid[0, 1].c.aj.cm);
-        Assert.Equal(VerticalAlignment.Bottom, grid[0, 1].c.aj.cw);
-        Assert.Equal(VerticalAlignment.Center, grid[0, 2].c.aj.cw);
+        Assert.False(grid[0, 0].Cell.aj.cm);
+        Assert.Equal(VerticalAlignment.Top, grid[0, 0].Cell.aj.cw);
+        Assert.True(grid[0, 1].Cell.aj.cm);
+        Assert.Equal(VerticalAlignment.Bottom, grid[0, 1].Cell.aj.cw);
+        Assert.Equal(VerticalAlignment.Center, grid[0, 2].Cell.aj.cw);
     }
 
     [Fact]
@@ -188,8 +188,8 @@ public class TableElementTests
         var table = (TableElement)Render("<table border=1 style='border-collapse:collapse'>" +
             "<tr><td>a</td><td>b</td></tr><tr><td>c</td><td>d</td></tr></table>").q[0];
         var grid = table.RowGroup;
-        Assert.Equal(0f, grid.c);
-        float[] Sides(int r, int c) { var t = grid[r, c].c.aj.ce; return new[] { t.Left, t.Top, t.Right, t.Bottom }; }
+        Assert.Equal(0f, grid.CellSpacing);
+        float[] Sides(int r, int c) { var t = grid[r, c].Cell.aj.ce; return new[] { t.Left, t.Top, t.Right, t.Bottom }; }
         Assert.Equal(new[] { 0f, 0f, 0f, 0f }, Sides(0, 0));
         Assert.Equal(new[] { 0.75f, 0f, 0f, 0f }, Sides(0, 1));
         Assert.Equal(new[] { 0f, 0.75f, 0f, 0f }, Sides(1, 0));
@@ -201,9 +201,9 @@ public class TableElementTests
     {
         var grid = ((TableElement)Render("<table border=1 style='border-collapse:collapse'>" +
             "<tr><td rowspan=2>a</td><td>b</td><td>c</td></tr><tr><td>d</td></tr></table>").q[0]).RowGroup;
-        Assert.Null(grid[1, 0].c);
-        Assert.Null(grid[1, 2].c);
-        Assert.Equal(0.75f, grid[1, 1].c.aj.ce.Top);
+        Assert.Null(grid[1, 0].Cell);
+        Assert.Null(grid[1, 2].Cell);
+        Assert.Equal(0.75f, grid[1, 1].Cell.aj.ce.Top);
     }
 
     [Fact]
@@ -211,7 +211,7 @@ public class TableElementTests
     {
         var outer = (TableElement)Render("<table style='border-collapse:collapse'><tr><td>" +
             "<table style='border-collapse:inherit'><tr><td>x</td></tr></table></td></tr></table>").q[0];
-        var inner = (TableElement)outer.RowGroup[0, 0].c.q.OfType<TableElement>().Single();
+        var inner = (TableElement)outer.RowGroup[0, 0].Cell.q.OfType<TableElement>().Single();
         // compared by name: another part declares a LayoutMode of its own
         Assert.Equal("Collapse", inner.LayoutMode.ToString());
         var alone = (TableElement)Render("<table style='border-collapse:inherit'></table>").q[0];
@@ -233,7 +233,7 @@ public class TableElementTests
         var grid = table.RowGroup;
         Assert.Equal(Color.Red.ToArgb(), table.j.ToArgb());
         Assert.Equal(Color.Red.ToArgb(), grid.j.ToArgb());
-        Assert.Equal(Color.Lime.ToArgb(), grid[0, 0].c.j.ToArgb());
+        Assert.Equal(Color.Lime.ToArgb(), grid[0, 0].Cell.j.ToArgb());
         Assert.Equal(300f, grid.x);
         Assert.Equal(-1f, table.x);
     }

@@ -25,7 +25,7 @@ internal class TableElement : BlockContainer, ITable, IAttributed, IBoundsLayout
     Tag = "table";
     h(new TableRowGroup(this, 0, 0));
     // Default cell spacing of 2 until the cellspacing attribute overrides it.
-    this.RowGroup.c = 2f;
+    this.RowGroup.CellSpacing = 2f;
     InitializeStyles();
   }
 
@@ -227,17 +227,17 @@ internal class TableElement : BlockContainer, ITable, IAttributed, IBoundsLayout
         }
         cell.aj = style;
       }
-      this.RowGroup[num, num2].c = cell;
+      this.RowGroup[num, num2].Cell = cell;
       cell.Render(state);
-      int num4 = this.RowGroup[num, num2].e;
+      int num4 = this.RowGroup[num, num2].ColumnSpan;
       if (this.ae)
       {
         // Widens the column to the cell's content; a spanned cell contributes its width divided by
         // the span.
-        float num5 = ComputeColumnWidth(cell, this.RowGroup.b[num2].a, num4);
-        if (this.RowGroup.b[num2].a != num5)
+        float num5 = ComputeColumnWidth(cell, this.RowGroup.Columns[num2].Width, num4);
+        if (this.RowGroup.Columns[num2].Width != num5)
         {
-          this.RowGroup.b[num2].b = num5;
+          this.RowGroup.Columns[num2].ContentWidth = num5;
         }
       }
       // Moves past all columns this cell spans.
@@ -250,9 +250,9 @@ internal class TableElement : BlockContainer, ITable, IAttributed, IBoundsLayout
       // In the Collapse layout mode the spacing is replaced by each cell's border. Edge cells keep their
       // outer border only where the row group has no border on that side; inner cells keep only
       // their left and top borders, so no border is drawn twice.
-      this.RowGroup.c = 0f;
+      this.RowGroup.CellSpacing = 0f;
       int num6 = this.RowGroup.q.Count - 1;
-      int num7 = this.RowGroup.b.Count - 1;
+      int num7 = this.RowGroup.Columns.Count - 1;
       bool flag2 = false;
       bool flag3 = false;
       bool flag4 = false;
@@ -267,9 +267,9 @@ internal class TableElement : BlockContainer, ITable, IAttributed, IBoundsLayout
       }
       for (int num8 = 0; num8 < this.RowGroup.q.Count; num8++)
       {
-        for (int num9 = 0; num9 < this.RowGroup.b.Count; num9++)
+        for (int num9 = 0; num9 < this.RowGroup.Columns.Count; num9++)
         {
-          StyleSettings style = this.RowGroup[num8, num9].c?.aj;
+          StyleSettings style = this.RowGroup[num8, num9].Cell?.aj;
           if (style == null) continue;
           Thickness thickness = style.ce;
           float num10 = (num9 == 0 && !flag2) ? 0f : thickness.Left;
@@ -394,7 +394,7 @@ internal class TableElement : BlockContainer, ITable, IAttributed, IBoundsLayout
     if (state.n.TryGetValue("cellspacing", out value) && value is string)
     {
       // Negative values are clamped to zero.
-      this.RowGroup.c = Math.Max(0, StyleFactory.aj(value.ToString()));
+      this.RowGroup.CellSpacing = Math.Max(0, StyleFactory.aj(value.ToString()));
     }
     if (state.n.TryGetValue("cellpadding", out value) && value is string)
     {
@@ -428,9 +428,9 @@ internal class TableElement : BlockContainer, ITable, IAttributed, IBoundsLayout
         break;
       }
       TableRow tableRow = (TableRow)this.RowGroup.q[i];
-      if (tableRow.h)
+      if (tableRow.HasSpans)
       {
-        for (int j = 0; j < this.RowGroup.b.Count; j++)
+        for (int j = 0; j < this.RowGroup.Columns.Count; j++)
         {
           if (j > column)
           {
@@ -438,8 +438,8 @@ internal class TableElement : BlockContainer, ITable, IAttributed, IBoundsLayout
           }
           // Reads the row span and column span starting at column j; cells spanning one row and
           // one column cannot cover other positions.
-          int num = tableRow.a(j, true);
-          int num2 = tableRow.a(j, false);
+          int num = tableRow.Span(j, true);
+          int num2 = tableRow.Span(j, false);
           if (num > 1 || num2 > 1)
           {
             int num3 = i + num - 1;

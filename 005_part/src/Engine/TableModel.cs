@@ -12,17 +12,17 @@ internal class TableRowGroup : Element, NodeCollection
     for (int row = 0; row < rows; row++)
       h(new TableRow(this));
     for (int column = 0; column < columns; column++)
-      b.Add(new TableColumn());
+      Columns.Add(new TableColumn());
   }
 
   /// <summary>Rows (<see cref="TableRow"/>).</summary>
   public List<Element> q { get; } = new List<Element>();
 
   /// <summary>Columns.</summary>
-  internal readonly List<TableColumn> b = new List<TableColumn>();
+  internal readonly List<TableColumn> Columns = new List<TableColumn>();
 
   /// <summary>Space between cells.</summary>
-  internal float c;
+  internal float CellSpacing;
 
   /// <summary>Appends a row.</summary>
   internal void h(Element row)
@@ -38,8 +38,8 @@ internal class TableRowGroup : Element, NodeCollection
     {
       while (q.Count <= row)
         h(new TableRow(this));
-      while (b.Count <= column)
-        b.Add(new TableColumn());
+      while (Columns.Count <= column)
+        Columns.Add(new TableColumn());
       return ((TableRow)q[row]).Slot(column);
     }
   }
@@ -58,7 +58,7 @@ internal class TableRow : Element
   }
 
   /// <summary>A cell of this row spans more than one row or column.</summary>
-  internal bool h;
+  internal bool HasSpans;
 
   internal TableSlot Slot(int column)
   {
@@ -68,9 +68,9 @@ internal class TableRow : Element
   }
 
   /// <summary>Row span (or column span) of the cell placed at that column; 1 where there is none.</summary>
-  internal int a(int column, bool rowSpan)
+  internal int Span(int column, bool rowSpan)
   {
-    var cell = column < slots.Count ? slots[column].c as TableCell : null;
+    var cell = column < slots.Count ? slots[column].Cell as TableCell : null;
     if (cell == null)
       return 1;
     return rowSpan ? cell.RowSpan : cell.ColumnSpan;
@@ -82,14 +82,14 @@ internal class TableRow : Element
 /// </summary>
 internal class TableSlot
 {
-  internal BlockContainer c;
+  internal BlockContainer Cell;
 
   /// <summary>Columns the cell spans (1 when empty).</summary>
-  internal int e
+  internal int ColumnSpan
   {
     get
     {
-      var cell = c as TableCell;
+      var cell = Cell as TableCell;
       return cell != null ? cell.ColumnSpan : 1;
     }
   }
@@ -101,18 +101,18 @@ internal class TableSlot
 internal class TableColumn
 {
   /// <summary>Width.</summary>
-  internal float a;
+  internal float Width;
 
   /// <summary>Width as set from the cells' content.</summary>
-  internal float b
+  internal float ContentWidth
   {
     get
     {
-      return a;
+      return Width;
     }
     set
     {
-      a = value;
+      Width = value;
     }
   }
 }
@@ -143,7 +143,7 @@ internal class TableCell : BlockContainer
     ColumnSpan = Span(state.GetAttribute("colspan"));
     RowSpan = Span(state.GetAttribute("rowspan"));
     if (row != null && (ColumnSpan > 1 || RowSpan > 1))
-      row.h = true;
+      row.HasSpans = true;
   }
 
   private static int Span(string value)
