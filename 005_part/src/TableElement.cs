@@ -230,7 +230,7 @@ internal class TableElement : BlockContainer, ITable, IAttributed, IBoundsLayout
       this.RowGroup[num, num2].Cell = cell;
       cell.Render(state);
       int num4 = this.RowGroup[num, num2].ColumnSpan;
-      if (this.ae)
+      if (this.AutoColumnWidths)
       {
         // Widens the column to the cell's content; a spanned cell contributes its width divided by
         // the span.
@@ -378,13 +378,13 @@ internal class TableElement : BlockContainer, ITable, IAttributed, IBoundsLayout
     {
       this.aj.cv = alignment;
     }
-    // A width or height is moved from the table to its row group unless ag or ah is set.
-    if (!this.ag)
+    // A width or height is moved from the table to its row group unless KeepWidth or KeepHeight is set.
+    if (!this.KeepWidth)
     {
       this.RowGroup.x = this.x;
       this.x = -1;
     }
-    if (!this.ah)
+    if (!this.KeepHeight)
     {
       this.RowGroup.y = this.y;
       this.y = -1;

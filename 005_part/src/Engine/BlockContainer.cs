@@ -24,13 +24,13 @@ internal class BlockContainer : Element, ContainerNode
   public bool u { get; set; }
 
   /// <summary>Columns are sized to their cells' content.</summary>
-  internal bool ae = true;
+  internal bool AutoColumnWidths = true;
 
   /// <summary>A width given to a table stays on the table rather than going to its row group.</summary>
-  internal bool ag;
+  internal bool KeepWidth;
 
   /// <summary>A height given to a table stays on the table rather than going to its row group.</summary>
-  internal bool ah;
+  internal bool KeepHeight;
 
   public void h(Element node)
   {
