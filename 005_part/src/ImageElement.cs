@@ -98,21 +98,21 @@ internal class ImageElement : HtmlElement
     // check for local image
     var images = ((Element)Parent).i(typeof(ResourceSet)) as ResourceSet;
     string basePath;
-    if (images != null && images.j_.Count > 0)
+    if (images != null && images.Images.Count > 0)
     {
       var key = source.StartsWith("res://") ? source.Substring(6) : source;
       Image image;
-      if ((image = images.j_[key]) != null)
+      if ((image = images.Images[key]) != null)
       {
         this.SetImage(image);
         return;
       }
     }
 
-    basePath = images != null ? images.a : string.Empty;
-    // Only a resource set with c set, and a source that ImageFetcher.e rejects, is loaded on a
+    basePath = images != null ? images.BasePath : string.Empty;
+    // Only a resource set with LoadInBackground set, and a source that is not local, is loaded on a
     // separate thread; everything else loads at once on this thread.
-    if ((images != null ? images.c : false) && !ImageFetcher.e(basePath, source))
+    if ((images != null ? images.LoadInBackground : false) && !ImageFetcher.IsLocal(basePath, source))
     {
       // start background thread to load the image
       // pass 'this' explicitly so we're not dependent on thread order
@@ -125,7 +125,7 @@ internal class ImageElement : HtmlElement
       try
       {
         // A failed load is ignored, so the node stays empty.
-        SetImage(ImageFetcher.d(basePath, source, true));
+        SetImage(ImageFetcher.Load(basePath, source, true));
       }
       catch (Exception)
       {
@@ -165,7 +165,7 @@ internal class ImageElement : HtmlElement
     {
       try
       {
-        owner.SetImage(ImageFetcher.d(this.basePath, source, true));
+        owner.SetImage(ImageFetcher.Load(this.basePath, source, true));
       }
       catch (Exception)
       {

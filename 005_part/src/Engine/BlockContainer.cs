@@ -161,13 +161,13 @@ internal class ResourceSet : BlockContainer, IRootNode
   }
 
   /// <summary>Images by name, looked up for img sources (with or without "res://").</summary>
-  internal readonly ImageTable j_ = new ImageTable();
+  internal readonly ImageTable Images = new ImageTable();
 
   /// <summary>Folder or address relative image sources are resolved against.</summary>
-  internal new string a = string.Empty;
+  internal string BasePath = string.Empty;
 
   /// <summary>Images that are not local files load on a thread of their own.</summary>
-  internal bool c;
+  internal bool LoadInBackground;
 
   internal class ImageTable : Dictionary<string, Image>
   {

@@ -138,14 +138,14 @@ internal class SvgNode : TableCellSet.InlineChunk
 internal static class ImageFetcher
 {
   /// <summary>Whether the source is a local file (quick to load).</summary>
-  internal static bool e(string basePath, string source)
+  internal static bool IsLocal(string basePath, string source)
   {
     Uri uri;
     return !Uri.TryCreate(Resolve(basePath, source), UriKind.Absolute, out uri) || uri.IsFile;
   }
 
   /// <summary>Loads the image; on failure throws, or returns null when <paramref name="throwOnError"/> is false.</summary>
-  internal static Image d(string basePath, string source, bool throwOnError)
+  internal static Image Load(string basePath, string source, bool throwOnError)
   {
     try
     {
