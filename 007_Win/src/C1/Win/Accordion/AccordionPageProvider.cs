@@ -167,7 +167,7 @@ namespace C1.Win.Accordion
             }
             else if (propertyId == AutomationElementIdentifiers.IsEnabledProperty.Id)
             {
-                // The page reports enabled only when both the owning accordion and the page's c_
+                // The page reports enabled only when both the owning accordion and the page's
                 // element are enabled.
                 return _accordionPage != null && Accordion != null && Accordion.Enabled && _accordionPage.Element.Enabled;
             }
@@ -307,7 +307,7 @@ namespace C1.Win.Accordion
             }
 
             // Hit testing goes from the innermost part to the outermost. The close button is
-            // checked first, then the page area, which maps to the g_ child, and finally this
+            // checked first, then the page area, which maps to the AutomationProvider child, and finally this
             // provider's own bounds. A point that misses all three returns null.
             if (Accordion.PageSettings.ShowCloseButton && _accordionPage.Header.HeaderController != null)
             {
