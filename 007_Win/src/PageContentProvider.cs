@@ -61,7 +61,7 @@ internal class PageContentProvider : IRawElementProviderFragmentRoot, IRawElemen
         }
 
         _ownerPage.EnabledChanged += ownerPage_EnablingChanged;
-        _ownerPage.BoundsChanged2 += OwnerPage_BoundsChanged;
+        _ownerPage.BoundsChanged += OwnerPage_BoundsChanged;
 
         UiAutomationExt.RaiseUiaEvent(this,
           AutomationElementIdentifiers.AsyncContentLoadedEvent,
@@ -75,7 +75,7 @@ internal class PageContentProvider : IRawElementProviderFragmentRoot, IRawElemen
     /// </summary>
     internal void Unsubscribe()
     {
-        _ownerPage.BoundsChanged2 -= OwnerPage_BoundsChanged;
+        _ownerPage.BoundsChanged -= OwnerPage_BoundsChanged;
         _ownerPage.EnabledChanged -= ownerPage_EnablingChanged;
 
         IsSubscribed = false; 

@@ -34,7 +34,7 @@ namespace C1.Win.Accordion
         private bool _isClosed;
         internal delegate void PageBoundsChangedHandler(object sender, RectangleChangedEventArgs e);
         private readonly AccordionPage _headerElement;
-        internal event PageBoundsChangedHandler BoundsChanged2;
+        internal event PageBoundsChangedHandler BoundsChanged;
         private bool _nextFocusOutside;
 
         private PageContentProvider _automationProvider;
@@ -1058,7 +1058,7 @@ namespace C1.Win.Accordion
         }
 
         /// <summary>
-        /// BoundsChanged2 is raised only when the bounds actually differ after the base call, and
+        /// BoundsChanged is raised only when the bounds actually differ after the base call, and
         /// it carries both the old and the new rectangle.
         /// </summary>
         protected override void SetBoundsCore(int x, int y, int width, int height, BoundsSpecified specified)
@@ -1071,8 +1071,8 @@ namespace C1.Win.Accordion
 
             if (!oldBounds.Equals(newBounds))
             {
-                if (this.BoundsChanged2 != null)
-                    this.BoundsChanged2(this, new RectangleChangedEventArgs(oldBounds, newBounds));
+                if (this.BoundsChanged != null)
+                    this.BoundsChanged(this, new RectangleChangedEventArgs(oldBounds, newBounds));
             }
         }
     }
