@@ -116,7 +116,7 @@ internal class AccordionPage : DockPanel, IToolTipElement
             if (_icon != value)
             {
                 _icon = value;
-                _buttonBar.HeaderClick2(value);
+                _buttonBar.SetHeaderIcon(value);
             }
         }
     }

@@ -93,17 +93,17 @@ internal class PageHeader : C1.Framework.DockPanel, C1.Framework.IToolTipElement
     }
 
     /// <summary>
-    /// Despite its name, this sets the content's header icon (the button panel), while SetIcon
-    /// below sets the icon panel.
+    /// Sets the content's header icon (the button panel), while SetIcon below sets the icon
+    /// panel.
     /// </summary>
-    public void HeaderClick2(C1.Framework.C1Icon icon)
+    public void SetHeaderIcon(C1.Framework.C1Icon icon)
     {
         this.HeaderContent.SetIcon(icon);
     }
 
     public void SetIcon(C1.Framework.C1Icon icon)
     {
-        this.HeaderContent.IconPanel(icon);
+        this.HeaderContent.SetIconPanelIcon(icon);
     }
 
     public void SetCollapseIcon(C1.Framework.C1Icon icon)
@@ -128,12 +128,12 @@ internal class PageHeader : C1.Framework.DockPanel, C1.Framework.IToolTipElement
     {
         get
         {
-            return this.HeaderContent.IconVisible2;
+            return this.HeaderContent.IconPanelVisible;
         }
 
         set
         {
-            this.HeaderContent.IconVisible2 = value;
+            this.HeaderContent.IconPanelVisible = value;
         }
     }
 
