@@ -539,8 +539,8 @@ internal class AccordionAutomationProvider : IRawElementProviderFragmentRoot, IR
             // fits the viewport the divisor is zero.
             if (_owner != null && HorizontallyScrollable)
             {
-                double num = _owner.ScrollSize.Width - _owner.ScrollableRectangle.Width;
-                return Math.Abs((double)_owner.ScrollPosition.X / num * 100.0);
+                double scrollRange = _owner.ScrollSize.Width - _owner.ScrollableRectangle.Width;
+                return Math.Abs((double)_owner.ScrollPosition.X / scrollRange * 100.0);
             }
             // -1 matches UI Automation's NoScroll value for an axis that cannot scroll.
             return -1.0;
@@ -589,8 +589,8 @@ internal class AccordionAutomationProvider : IRawElementProviderFragmentRoot, IR
         {
             if (_owner != null && VerticallyScrollable)
             {
-                double num = _owner.ScrollSize.Height - _owner.ScrollableRectangle.Height;
-                return Math.Abs((double)_owner.ScrollPosition.Y / num * 100.0);
+                double scrollRange = _owner.ScrollSize.Height - _owner.ScrollableRectangle.Height;
+                return Math.Abs((double)_owner.ScrollPosition.Y / scrollRange * 100.0);
             }
             return -1.0;
         }
@@ -614,8 +614,8 @@ internal class AccordionAutomationProvider : IRawElementProviderFragmentRoot, IR
         {
             return;
         }
-        double num = 0.0;
-        double num2 = 0.0;
+        double horizontalPercent = 0.0;
+        double verticalPercent = 0.0;
         // Only one axis can scroll, so the other amount is ignored and its percent stays 0.
         if (VerticallyScrollable)
         {
@@ -625,16 +625,16 @@ internal class AccordionAutomationProvider : IRawElementProviderFragmentRoot, IR
                     // The pixel sizes of the scroll steps are added directly to a percentage.
                     // SmallScrollStep adds 10 points and LargeScrollStep adds 100, so a large
                     // increment always reaches 100 percent.
-                    num2 = Math.Min(VerticalScrollPercent + (double)AccordionResources.SmallScrollStep.Height, 100.0);
+                    verticalPercent = Math.Min(VerticalScrollPercent + (double)AccordionResources.SmallScrollStep.Height, 100.0);
                     break;
                 case ScrollAmount.SmallDecrement:
-                    num2 = Math.Max(VerticalScrollPercent - (double)AccordionResources.SmallScrollStep.Height, 0.0);
+                    verticalPercent = Math.Max(VerticalScrollPercent - (double)AccordionResources.SmallScrollStep.Height, 0.0);
                     break;
                 case ScrollAmount.LargeIncrement:
-                    num2 = Math.Min(VerticalScrollPercent + (double)AccordionResources.LargeScrollStep.Height, 100.0);
+                    verticalPercent = Math.Min(VerticalScrollPercent + (double)AccordionResources.LargeScrollStep.Height, 100.0);
                     break;
                 case ScrollAmount.LargeDecrement:
-                    num2 = Math.Max(VerticalScrollPercent - (double)AccordionResources.LargeScrollStep.Height, 0.0);
+                    verticalPercent = Math.Max(VerticalScrollPercent - (double)AccordionResources.LargeScrollStep.Height, 0.0);
                     break;
             }
         }
@@ -643,22 +643,22 @@ internal class AccordionAutomationProvider : IRawElementProviderFragmentRoot, IR
             switch (horizontalAmount)
             {
                 case ScrollAmount.SmallIncrement:
-                    num = Math.Min(HorizontalScrollPercent + (double)AccordionResources.SmallScrollStep.Width, 100.0);
+                    horizontalPercent = Math.Min(HorizontalScrollPercent + (double)AccordionResources.SmallScrollStep.Width, 100.0);
                     break;
                 case ScrollAmount.SmallDecrement:
-                    num = Math.Max(HorizontalScrollPercent - (double)AccordionResources.SmallScrollStep.Width, 0.0);
+                    horizontalPercent = Math.Max(HorizontalScrollPercent - (double)AccordionResources.SmallScrollStep.Width, 0.0);
                     break;
                 case ScrollAmount.LargeIncrement:
-                    num = Math.Min(HorizontalScrollPercent + (double)AccordionResources.LargeScrollStep.Width, 100.0);
+                    horizontalPercent = Math.Min(HorizontalScrollPercent + (double)AccordionResources.LargeScrollStep.Width, 100.0);
                     break;
                 case ScrollAmount.LargeDecrement:
-                    num = Math.Max(HorizontalScrollPercent - (double)AccordionResources.LargeScrollStep.Width, 0.0);
+                    horizontalPercent = Math.Max(HorizontalScrollPercent - (double)AccordionResources.LargeScrollStep.Width, 0.0);
                     break;
             }
         }
         // The ScrollAmount values not handled above, such as NoAmount, leave the percent at 0, so
         // that call scrolls back to the start.
-        _owner.ScrollPosition = GetScrollPt(num, num2);
+        _owner.ScrollPosition = GetScrollPt(horizontalPercent, verticalPercent);
     }
 
     public void SetScrollPercent(double horizontalPercent, double verticalPercent)
@@ -695,10 +695,10 @@ internal class AccordionAutomationProvider : IRawElementProviderFragmentRoot, IR
     {
         if (_owner != null)
         {
-            int num = _owner.GetFirstEnabledPageIndex();
-            if (num >= 0)
+            int pageIndex = _owner.GetFirstEnabledPageIndex();
+            if (pageIndex >= 0)
             {
-                return _owner.Pages[num].Element.PageLayout;
+                return _owner.Pages[pageIndex].Element.PageLayout;
             }
         }
         return null;
@@ -708,10 +708,10 @@ internal class AccordionAutomationProvider : IRawElementProviderFragmentRoot, IR
     {
         if (_owner != null)
         {
-            int num = _owner.GetLastEnabledPageIndex();
-            if (num >= 0)
+            int pageIndex = _owner.GetLastEnabledPageIndex();
+            if (pageIndex >= 0)
             {
-                return _owner.Pages[num].Element.PageLayout;
+                return _owner.Pages[pageIndex].Element.PageLayout;
             }
         }
         return null;
@@ -751,10 +751,10 @@ internal class AccordionAutomationProvider : IRawElementProviderFragmentRoot, IR
         {
             vertPercent = 100.0;
         }
-        double num = width * horzPercent;
-        double num2 = height * vertPercent;
-        int x = -(int)(num / 100.0);
-        int y = -(int)(num2 / 100.0);
+        double scaledX = width * horzPercent;
+        double scaledY = height * vertPercent;
+        int x = -(int)(scaledX / 100.0);
+        int y = -(int)(scaledY / 100.0);
         return new System.Drawing.Point(x, y);
     }
 }
