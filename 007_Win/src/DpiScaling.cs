@@ -14,8 +14,8 @@ internal static class DpiScaling
 		// GetDeviceCaps indexes 88 and 90 are LOGPIXELSX and LOGPIXELSY. Their sum divided by 192
 		// averages the two axes against 96 DPI, so 144 x 144 gives 1.5.
 		IntPtr hdc = C1.Util.Win.Win32.CreateIC("DISPLAY", IntPtr.Zero, IntPtr.Zero, IntPtr.Zero);
-		int dpiX = C1.Util.Win.Win32.GetDeviceCaps(hdc, 88);
-		int dpiY = C1.Util.Win.Win32.GetDeviceCaps(hdc, 90);
+		int dpiX = C1.Util.Win.Win32.GetDeviceCaps(hdc, (int)C1.Util.Win.DeviceCap.LOGPIXELSX);
+		int dpiY = C1.Util.Win.Win32.GetDeviceCaps(hdc, (int)C1.Util.Win.DeviceCap.LOGPIXELSY);
 		C1.Util.Win.Win32.DeleteDC(hdc);
 		_dpiFactor = (float)(dpiX + dpiY) / 192f;
 	}
