@@ -135,8 +135,8 @@ namespace C1.Win.Accordion
 			foreach (Element elm in Children)
 			{
 				// Children that are not AccordionPage are not placed or measured.
-				AccordionPage ahp = elm as AccordionPage;
-				if (ahp != null)
+				AccordionPage page = elm as AccordionPage;
+				if (page != null)
 				{
 					if (elm.Visible)
 					{
@@ -145,12 +145,12 @@ namespace C1.Win.Accordion
 							if (horiz)
 							{
 								// set the height of the headers in this container to the height of the owner c1accordion: 
-								ahp.Header.Height = _owner.Height;
+								page.Header.Height = _owner.Height;
 							}
 							else // vertical
 							{
 								// set the width of the headers in this container to the width of the owner c1accordion:
-								ahp.Header.Width = _owner.Width;
+								page.Header.Width = _owner.Width;
 							}
 
 							// first, if AutoSize==false, resize the pages and headers to the maximum size:

@@ -1372,7 +1372,7 @@ namespace C1.Win.Accordion
 		}
 		#endregion
 
-		#region ele Navigation
+		#region Page Navigation
 
 		internal int GetNextEnabledPageIndex(int pageIndex, bool cycle)
 		{
@@ -1511,15 +1511,15 @@ namespace C1.Win.Accordion
 			}
 		}
 
-		internal bool IsOutOfView(Rectangle ele)
+		internal bool IsOutOfView(Rectangle bounds)
 		{
 			// Intersect is applied to a copy of the rectangle. A rectangle that only touches the
 			// scrollable area's edge intersects it with an empty result, so it still counts as out
 			// of view.
-			if (ele.IntersectsWith(ScrollableRectangle))
+			if (bounds.IntersectsWith(ScrollableRectangle))
 			{
-				ele.Intersect(ScrollableRectangle);
-				if (!ele.IsEmpty)
+				bounds.Intersect(ScrollableRectangle);
+				if (!bounds.IsEmpty)
 				{
 					return false;
 				}
