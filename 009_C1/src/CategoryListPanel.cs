@@ -26,10 +26,10 @@ internal class CategoryListPanel : C1.Framework.ColumnPanel, IWidthAdjustable, I
         BuildCategories();
     }
 
-    public event EventHandler<ItemSelectedEventArgs2> ItemSelected;
-    protected void OnItemSelected(object sender, ItemSelectedEventArgs2 e)
+    public event EventHandler<CategorySelectedEventArgs> ItemSelected;
+    protected void OnItemSelected(object sender, CategorySelectedEventArgs e)
     {
-        EventHandler<ItemSelectedEventArgs2> handler = ItemSelected;
+        EventHandler<CategorySelectedEventArgs> handler = ItemSelected;
         if (handler != null)
             handler(this, e);
     }
@@ -88,7 +88,7 @@ internal class CategoryListPanel : C1.Framework.ColumnPanel, IWidthAdjustable, I
             if (parent != null)
                 parent.ScrollIntoView(itemPanel);
 
-            OnItemSelected(this, new ItemSelectedEventArgs2(itemPanel.ItemType));
+            OnItemSelected(this, new CategorySelectedEventArgs(itemPanel.ItemType));
         }
 
     }
@@ -261,9 +261,9 @@ internal class CategoryListPanel : C1.Framework.ColumnPanel, IWidthAdjustable, I
     #endregion
 }
 
-internal class ItemSelectedEventArgs2 : EventArgs
+internal class CategorySelectedEventArgs : EventArgs
 {
-    public ItemSelectedEventArgs2(C1.ExpressionEditor.Engine.ItemType itemType)
+    public CategorySelectedEventArgs(C1.ExpressionEditor.Engine.ItemType itemType)
     {
         ItemType = itemType;
     }

@@ -129,7 +129,7 @@ internal class OperandsPanel : RowPanel, IDisposable, IExpressionPanel
         this.SetDirty();
     }
 
-    private void siteitemControlSelectionChanged(object sender, ItemSelectedEventArgs2 e)
+    private void siteitemControlSelectionChanged(object sender, CategorySelectedEventArgs e)
     {
         // Each case loads the list from the matching ExpressionItemManager property; the case
         // labels and the loaded lists must be kept paired exactly as they are.
