@@ -115,7 +115,7 @@ internal class CategoryListPanel : C1.Framework.ColumnPanel, IWidthAdjustable, I
     /// Adds the category and all its subcategories depth first, one level deeper each time, so
     /// deeper items are indented more.
     /// </summary>
-    private void AddCatetory(CategoryPanel category, ExpressionItemCategory item, int level)
+    private void AddCategory(CategoryPanel category, ExpressionItemCategory item, int level)
     {
 
         // A disabled category gets no items, but its subcategories are still walked.
@@ -124,7 +124,7 @@ internal class CategoryListPanel : C1.Framework.ColumnPanel, IWidthAdjustable, I
 
         foreach (ExpressionItemCategory child in item.SubCategories)
         {
-            AddCatetory(category, child, level + 1);
+            AddCategory(category, child, level + 1);
         }
     }
 
@@ -138,7 +138,7 @@ internal class CategoryListPanel : C1.Framework.ColumnPanel, IWidthAdjustable, I
         foreach (ExpressionItemCategory item in Model.Categories)
         {
             CategoryPanel category = new CategoryPanel(this);
-            AddCatetory(category, item, 1);
+            AddCategory(category, item, 1);
             category.UpdateStyle();
 
             m_Categories.Add(category);
