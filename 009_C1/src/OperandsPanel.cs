@@ -13,11 +13,11 @@ internal class OperandsPanel : RowPanel, IDisposable, IExpressionPanel
     #region Field
 
     EditorPanel _parent;
-    CategoryListPanel _smLstBox;
-    ItemList _hiLstBox;
-    ScrollBarArrowPanel _itempanel;
-    ScrollBarArrowPanel _snypanel;
-    SplitterElement _sw;
+    CategoryListPanel _categoryList;
+    ItemList _itemList;
+    ScrollBarArrowPanel _itemPane;
+    ScrollBarArrowPanel _categoryPane;
+    SplitterElement _splitter;
     System.Drawing.Point gridPos;
 
     #endregion
@@ -29,7 +29,7 @@ internal class OperandsPanel : RowPanel, IDisposable, IExpressionPanel
 
         _parent = parent;
 
-        initialzed();
+        Initialize();
 
     }
 
@@ -52,71 +52,71 @@ internal class OperandsPanel : RowPanel, IDisposable, IExpressionPanel
     /// </summary>
     internal ScrollBarArrowPanel[] Panes
     {
-        get { return new ScrollBarArrowPanel[] { _itempanel, _snypanel }; }
+        get { return new ScrollBarArrowPanel[] { _itemPane, _categoryPane }; }
     }
 
     #endregion
 
     #region Methods
 
-    private void initialzed()
+    private void Initialize()
     {
         Style = new Style();
         Style.Border = Theme.Operands.Border;
         Style.BorderColor = Theme.Operands.BorderColor;
         Style.Corners = (Corners)Theme.Operands.Corners;
 
-        _smLstBox = new CategoryListPanel(this);
-        CategoryListPanel silb = _smLstBox;
-        silb.Focusable = true;
-        silb.ShowFocusRectangle = false;
-        silb.ItemSelected += siteitemControlSelectionChanged;
+        _categoryList = new CategoryListPanel(this);
+        CategoryListPanel categoryList = _categoryList;
+        categoryList.Focusable = true;
+        categoryList.ShowFocusRectangle = false;
+        categoryList.ItemSelected += categorySelectionChanged;
 
-        _snypanel = new ScrollBarArrowPanel();
-        _snypanel.ContentElement = _smLstBox;
-        _snypanel.Style = new Style(); ;
-        _snypanel.Style.BackBrush = Theme.Operands.GetStyle().BackBrush;
-        _snypanel.Style.BackColor = Theme.Operands.GetStyle().BackColor;
+        _categoryPane = new ScrollBarArrowPanel();
+        _categoryPane.ContentElement = _categoryList;
+        _categoryPane.Style = new Style(); ;
+        _categoryPane.Style.BackBrush = Theme.Operands.GetStyle().BackBrush;
+        _categoryPane.Style.BackColor = Theme.Operands.GetStyle().BackColor;
         // The category pane keeps only the left corners and the item pane only the right, so
         // together they match the outer rounding.
-        _snypanel.Style.Corners = new Corners(Theme.Operands.GetStyle().Corners.LeftTop, 0, Theme.Operands.GetStyle().Corners.LeftBottom, 0);
-        this.Children.Add(_snypanel);
+        _categoryPane.Style.Corners = new Corners(Theme.Operands.GetStyle().Corners.LeftTop, 0, Theme.Operands.GetStyle().Corners.LeftBottom, 0);
+        this.Children.Add(_categoryPane);
 
-        _sw = new SplitterElement(this) { Orientation = System.Windows.Forms.Orientation.Vertical };
+        _splitter = new SplitterElement(this) { Orientation = System.Windows.Forms.Orientation.Vertical };
 
-        _sw.DragMoved += swSizeChanged;
-        this.Children.Add(_sw);
+        _splitter.DragMoved += splitterDragMoved;
+        this.Children.Add(_splitter);
 
-        _hiLstBox = new ItemList(this);
-        ItemList hilb = _hiLstBox;
-        hilb.Focusable = true;
-        hilb.ShowFocusRectangle = false;
-        hilb.ItemSelected += this.itemControlSelectionChanged;
+        _itemList = new ItemList(this);
+        ItemList itemList = _itemList;
+        itemList.Focusable = true;
+        itemList.ShowFocusRectangle = false;
+        itemList.ItemSelected += this.itemControlSelectionChanged;
 
-        _itempanel = new ScrollBarArrowPanel();
-        _itempanel.ContentElement = _hiLstBox;
-        _itempanel.Style = new Style();
-        _itempanel.Style.BackBrush = Theme.Operands.GetStyle().BackBrush;
-        _itempanel.Style.BackColor = Theme.Operands.GetStyle().BackColor;
-        _itempanel.Style.Corners = new Corners(0, Theme.Operands.GetStyle().Corners.RightTop, 0, Theme.Operands.GetStyle().Corners.RightBottom);
-        this.Children.Add(_itempanel);
+        _itemPane = new ScrollBarArrowPanel();
+        _itemPane.ContentElement = _itemList;
+        _itemPane.Style = new Style();
+        _itemPane.Style.BackBrush = Theme.Operands.GetStyle().BackBrush;
+        _itemPane.Style.BackColor = Theme.Operands.GetStyle().BackColor;
+        _itemPane.Style.Corners = new Corners(0, Theme.Operands.GetStyle().Corners.RightTop, 0, Theme.Operands.GetStyle().Corners.RightBottom);
+        this.Children.Add(_itemPane);
     }
 
     public void Dispose()
     {
-        if (_smLstBox != null)
-        { _smLstBox.ItemSelected -= siteitemControlSelectionChanged; }
+        if (_categoryList != null)
+        { _categoryList.ItemSelected -= categorySelectionChanged; }
 
-        if (_hiLstBox != null)
-        { _hiLstBox.ItemSelected -= itemControlSelectionChanged; }
+        if (_itemList != null)
+        { _itemList.ItemSelected -= itemControlSelectionChanged; }
 
-        if (_sw != null)
-        { _sw.DragMoved -= swSizeChanged; }
+        if (_splitter != null)
+        { _splitter.DragMoved -= splitterDragMoved; }
     }
 
     #region Event
 
-    private void swSizeChanged(object sender, SplitterDragEventArgs e)
+    private void splitterDragMoved(object sender, SplitterDragEventArgs e)
     {
 
         // In right-to-left layout the drag offset is reversed so the splitter follows the mouse.
@@ -129,41 +129,41 @@ internal class OperandsPanel : RowPanel, IDisposable, IExpressionPanel
         this.SetDirty();
     }
 
-    private void siteitemControlSelectionChanged(object sender, CategorySelectedEventArgs e)
+    private void categorySelectionChanged(object sender, CategorySelectedEventArgs e)
     {
         // Each case loads the list from the matching ExpressionItemManager property; the case
         // labels and the loaded lists must be kept paired exactly as they are.
         switch (e.ItemType)
         {
             case ItemType.AggregateFuncs:
-                _hiLstBox.Items = Help?.FieldItems;
+                _itemList.Items = Help?.FieldItems;
                 return;
             case ItemType.Constant:
-                _hiLstBox.Items = Help?.MathFunctionItems;
+                _itemList.Items = Help?.MathFunctionItems;
                 return;
             case ItemType.DateTimeFuncs:
-                _hiLstBox.Items = Help?.DateTimeFunctionItems;
+                _itemList.Items = Help?.DateTimeFunctionItems;
                 return;
             case ItemType.Field:
-                _hiLstBox.Items = Help?.FunctionItems;
+                _itemList.Items = Help?.FunctionItems;
                 return;
             case ItemType.LogicalFuncs:
-                _hiLstBox.Items = Help?.ConvertFunctionItems;
+                _itemList.Items = Help?.ConvertFunctionItems;
                 return;
             case ItemType.MathFuncs:
-                _hiLstBox.Items = Help?.ConstantItems;
+                _itemList.Items = Help?.ConstantItems;
                 return;
             case ItemType.Operator:
-                _hiLstBox.Items = Help?.LogicalFunctionItems;
+                _itemList.Items = Help?.LogicalFunctionItems;
                 return;
             case ItemType.ConvertFuncs:
-                _hiLstBox.Items = Help?.OperatorItems;
+                _itemList.Items = Help?.OperatorItems;
                 return;
             case ItemType.TextFuncs:
-                _hiLstBox.Items = Help?.AggregateFunctionItems;
+                _itemList.Items = Help?.AggregateFunctionItems;
                 return;
             default:
-                _hiLstBox.Items = Help?.TextFunctionItems;
+                _itemList.Items = Help?.TextFunctionItems;
                 return;
         }
     }
@@ -194,9 +194,9 @@ internal class OperandsPanel : RowPanel, IDisposable, IExpressionPanel
 
     public void ClearItems()
     {
-        _smLstBox.BuildCategories();
+        _categoryList.BuildCategories();
 
-        _hiLstBox.Items = null;
+        _itemList.Items = null;
     }
 
     /// <summary>
@@ -205,30 +205,30 @@ internal class OperandsPanel : RowPanel, IDisposable, IExpressionPanel
     /// </summary>
     public void FocusCategories()
     {
-        if (_smLstBox.IsNavigable)
+        if (_categoryList.IsNavigable)
         {
-            _smLstBox.Focus();
-            if (_smLstBox.SelectedItem == null)
-            { _smLstBox.SelectItem(_smLstBox.ItemPanels[0].ItemList[0]); }
+            _categoryList.Focus();
+            if (_categoryList.SelectedItem == null)
+            { _categoryList.SelectItem(_categoryList.ItemPanels[0].ItemList[0]); }
         }
     }
 
     public void FocusItems()
     {
-        if (_hiLstBox.CanFocusItems)
+        if (_itemList.CanFocusItems)
         {
-            _hiLstBox.Focus();
+            _itemList.Focus();
             // Safe to index Items[0] because CanFocusItems requires a non-empty list.
-            if (_hiLstBox.SelectedItem == null)
-            { _hiLstBox.SelectItem(_hiLstBox.Items[0]); }
+            if (_itemList.SelectedItem == null)
+            { _itemList.SelectItem(_itemList.Items[0]); }
         }
     }
 
     public void ResetSplitterStyle()
     {
-        _sw.Style = new Style();
-        _sw.Style.BackBrush = Theme.Description.GetStyle().BackBrush;
-        _sw.Style.BackColor = Theme.Description.GetStyle().BackColor;
+        _splitter.Style = new Style();
+        _splitter.Style.BackBrush = Theme.Description.GetStyle().BackBrush;
+        _splitter.Style.BackColor = Theme.Description.GetStyle().BackColor;
     }
 
     #region UpdateStyle
@@ -239,20 +239,20 @@ internal class OperandsPanel : RowPanel, IDisposable, IExpressionPanel
         Style.BorderColor = Theme.Operands.BorderColor;
         Style.Corners = (Corners)Theme.Operands.Corners;
 
-        _itempanel.Style = new Style();
-        _itempanel.Style.BackBrush = Theme.Operands.GetStyle().BackBrush;
-        _itempanel.Style.BackColor = Theme.Operands.GetStyle().BackColor;
-        _itempanel.Style.Corners = new Corners(0, Theme.Operands.GetStyle().Corners.RightTop, 0, Theme.Operands.GetStyle().Corners.RightBottom);
-        _itempanel.ApplyScrollBarStyle(Theme.Operands);
+        _itemPane.Style = new Style();
+        _itemPane.Style.BackBrush = Theme.Operands.GetStyle().BackBrush;
+        _itemPane.Style.BackColor = Theme.Operands.GetStyle().BackColor;
+        _itemPane.Style.Corners = new Corners(0, Theme.Operands.GetStyle().Corners.RightTop, 0, Theme.Operands.GetStyle().Corners.RightBottom);
+        _itemPane.ApplyScrollBarStyle(Theme.Operands);
 
-        _snypanel.Style = new Style();
-        _snypanel.Style.BackBrush = Theme.Operands.GetStyle().BackBrush;
-        _snypanel.Style.BackColor = Theme.Operands.GetStyle().BackColor;
-        _snypanel.Style.Corners = new Corners(Theme.Operands.GetStyle().Corners.LeftTop, 0, Theme.Operands.GetStyle().Corners.LeftBottom, 0);
-        _snypanel.ApplyScrollBarStyle(Theme.Operands);
+        _categoryPane.Style = new Style();
+        _categoryPane.Style.BackBrush = Theme.Operands.GetStyle().BackBrush;
+        _categoryPane.Style.BackColor = Theme.Operands.GetStyle().BackColor;
+        _categoryPane.Style.Corners = new Corners(Theme.Operands.GetStyle().Corners.LeftTop, 0, Theme.Operands.GetStyle().Corners.LeftBottom, 0);
+        _categoryPane.ApplyScrollBarStyle(Theme.Operands);
 
-        _hiLstBox.UpdateStyle();
-        _smLstBox.UpdateStyle();
+        _itemList.UpdateStyle();
+        _categoryList.UpdateStyle();
 
         SetDirty(true);
     }
@@ -270,7 +270,7 @@ internal class OperandsPanel : RowPanel, IDisposable, IExpressionPanel
         {
             // Example: width 400, splitter 4 and border 2 give 394, so each pane starts at 197
             // before any drag.
-            int parentSizew = Width - _sw.SplitterSize - DpiScaler.ScaleInt(Theme.Operands.Border.Width);
+            int parentSizew = Width - _splitter.SplitterSize - DpiScaler.ScaleInt(Theme.Operands.Border.Width);
 
             int setSizew = parentSizew / 2;
 
@@ -280,30 +280,30 @@ internal class OperandsPanel : RowPanel, IDisposable, IExpressionPanel
             if (newWidth > parentSizew)
             { newWidth = parentSizew; }
 
-            IWidthAdjustable _boxEX = _snypanel.ContentElement as IWidthAdjustable;
-            if (_boxEX != null)
+            IWidthAdjustable widthAdjustable = _categoryPane.ContentElement as IWidthAdjustable;
+            if (widthAdjustable != null)
             {
                 // The content width excludes a visible vertical scroll bar so items are not drawn
                 // beneath it.
-                int offsetWith = _snypanel.ScrollBarVertical.IsVisible ? _snypanel.ScrollBarVertical.Width : 0;
-                _boxEX.FitWidth(newWidth - offsetWith);
+                int offsetWith = _categoryPane.ScrollBarVertical.IsVisible ? _categoryPane.ScrollBarVertical.Width : 0;
+                widthAdjustable.FitWidth(newWidth - offsetWith);
             }
 
-            _snypanel.Width = newWidth;
-            _snypanel.Height = Height - DpiScaler.ScaleInt(Theme.Operands.Border.Height);
+            _categoryPane.Width = newWidth;
+            _categoryPane.Height = Height - DpiScaler.ScaleInt(Theme.Operands.Border.Height);
 
             // The item pane gets whatever remains after the category pane, the splitter and the
             // border.
-            newWidth = Width - _snypanel.Width - _sw.SplitterSize - DpiScaler.ScaleInt(Theme.Operands.Border.Width);
-            _boxEX = _itempanel.ContentElement as IWidthAdjustable;
-            if (_boxEX != null)
+            newWidth = Width - _categoryPane.Width - _splitter.SplitterSize - DpiScaler.ScaleInt(Theme.Operands.Border.Width);
+            widthAdjustable = _itemPane.ContentElement as IWidthAdjustable;
+            if (widthAdjustable != null)
             {
-                int offsetWith = _itempanel.ScrollBarVertical.IsVisible ? _itempanel.ScrollBarVertical.Width : 0;
-                _boxEX.FitWidth(newWidth - offsetWith);
+                int offsetWith = _itemPane.ScrollBarVertical.IsVisible ? _itemPane.ScrollBarVertical.Width : 0;
+                widthAdjustable.FitWidth(newWidth - offsetWith);
             }
 
-            _itempanel.Width = newWidth;
-            _itempanel.Height = Height - DpiScaler.ScaleInt(Theme.Operands.Border.Height);
+            _itemPane.Width = newWidth;
+            _itemPane.Height = Height - DpiScaler.ScaleInt(Theme.Operands.Border.Height);
             base.LayoutChildren(g);
         }
     }
