@@ -67,10 +67,9 @@ internal class OperandsPanel : RowPanel, IDisposable, IExpressionPanel
         Style.Corners = (Corners)Theme.Operands.Corners;
 
         _categoryList = new CategoryListPanel(this);
-        CategoryListPanel categoryList = _categoryList;
-        categoryList.Focusable = true;
-        categoryList.ShowFocusRectangle = false;
-        categoryList.ItemSelected += categorySelectionChanged;
+        _categoryList.Focusable = true;
+        _categoryList.ShowFocusRectangle = false;
+        _categoryList.ItemSelected += categorySelectionChanged;
 
         _categoryPane = new ScrollBarArrowPanel();
         _categoryPane.ContentElement = _categoryList;
@@ -88,10 +87,9 @@ internal class OperandsPanel : RowPanel, IDisposable, IExpressionPanel
         this.Children.Add(_splitter);
 
         _itemList = new ItemList(this);
-        ItemList itemList = _itemList;
-        itemList.Focusable = true;
-        itemList.ShowFocusRectangle = false;
-        itemList.ItemSelected += this.itemControlSelectionChanged;
+        _itemList.Focusable = true;
+        _itemList.ShowFocusRectangle = false;
+        _itemList.ItemSelected += this.itemControlSelectionChanged;
 
         _itemPane = new ScrollBarArrowPanel();
         _itemPane.ContentElement = _itemList;
