@@ -78,7 +78,7 @@ internal class AutoCompleteController : HostedController
         // The filter is recomputed on every key press and starts empty. A Ctrl chord leaves it
         // empty and changes nothing else.
         filter = string.Empty;
-        int caret = base.Host.j;
+        int caret = base.Host.SelectionStart;
         string text = base.Host.Text;
         if ((Control.ModifierKeys & Keys.Control) == Keys.Control)
         {
@@ -183,7 +183,7 @@ internal class AutoCompleteController : HostedController
             }
 
             string text = base.Host.Text;
-            int caret = base.Host.j;
+            int caret = base.Host.SelectionStart;
             if (e.KeyData == Keys.Left)
             {
                 caret--;
@@ -207,7 +207,7 @@ internal class AutoCompleteController : HostedController
         }
 
         string text2 = base.Host.Text;
-        int selectionStart = base.Host.j;
+        int selectionStart = base.Host.SelectionStart;
         // The list closes when Delete would empty the text: either everything is selected, or the
         // caret is at 0 with a single character.
         if (base.Host.SelectionLength == text2.Length || (selectionStart == 0 && text2.Length == 1))
@@ -232,20 +232,20 @@ internal class AutoCompleteController : HostedController
 
     protected override void OnActivate()
     {
-        base.Host.p += OnHostMouseDown;
-        base.Host.c += OnHostKeyDown;
-        base.Host.d += OnHostKeyPress;
-        base.Host.l += OnHostLostFocus;
-        base.Host.m += OnHostRightToLeftChanged;
+        base.Host.MouseDown += OnHostMouseDown;
+        base.Host.KeyDown += OnHostKeyDown;
+        base.Host.KeyPress += OnHostKeyPress;
+        base.Host.LostFocus += OnHostLostFocus;
+        base.Host.RightToLeftChanged += OnHostRightToLeftChanged;
     }
 
     protected override void OnDeactivate()
     {
-        base.Host.p -= OnHostMouseDown;
-        base.Host.c -= OnHostKeyDown;
-        base.Host.d -= OnHostKeyPress;
-        base.Host.l -= OnHostLostFocus;
-        base.Host.m -= OnHostRightToLeftChanged;
+        base.Host.MouseDown -= OnHostMouseDown;
+        base.Host.KeyDown -= OnHostKeyDown;
+        base.Host.KeyPress -= OnHostKeyPress;
+        base.Host.LostFocus -= OnHostLostFocus;
+        base.Host.RightToLeftChanged -= OnHostRightToLeftChanged;
     }
 
     private void HideList()
@@ -259,14 +259,14 @@ internal class AutoCompleteController : HostedController
     {
         ExpressionItem item = popup.CurrentItem.Item;
         string text = base.Host.Text;
-        int start = base.Host.j;
-        int end = base.Host.j + base.Host.SelectionLength;
+        int start = base.Host.SelectionStart;
+        int end = base.Host.SelectionStart + base.Host.SelectionLength;
         // With no selection, the whole word around the caret is replaced, not just the part before
         // it.
         if (base.Host.SelectionLength == 0)
         {
-            start = ExpressionText.FindTokenStart(text, base.Host.j);
-            end = ExpressionText.FindTokenEnd(text, base.Host.j);
+            start = ExpressionText.FindTokenStart(text, base.Host.SelectionStart);
+            end = ExpressionText.FindTokenEnd(text, base.Host.SelectionStart);
         }
 
         string insertText = item.Syntax;
@@ -289,7 +289,7 @@ internal class AutoCompleteController : HostedController
         string newText = text.Insert(start, insertText);
         base.Host.Text = newText;
         // The caret is placed just after the inserted text.
-        base.Host.j = start + insertText.Length;
+        base.Host.SelectionStart = start + insertText.Length;
         HideList();
     }
 
@@ -320,7 +320,7 @@ internal class AutoCompleteController : HostedController
             this.popup.Open();
             // The caret position is recorded only when the popup opens. Left and Right keys use it
             // to tell whether a list session is active.
-            this.startPosition = base.Host.j;
+            this.startPosition = base.Host.SelectionStart;
             this.popup.SetFilter(this.filter);
         }
 

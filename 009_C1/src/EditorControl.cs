@@ -7,39 +7,37 @@ using C1.Win.ExpressionEditor.UI;
 
 /// <summary>
 /// The text box the editor's controllers and completion popup work on (ExpressionTextBox).
-/// e is its location, j the caret position, k its client rectangle; c, d, l, m, n, o and p are its
-/// KeyDown, KeyPress, LostFocus, RightToLeftChanged, TextChanged, MouseMove and MouseDown events;
-/// ao() creates its graphics and ap() invalidates it.
+/// SelectionStart is the caret position.
 /// </summary>
 internal interface EditorControl
 {
-    Point e { get; set; }
+    Point Location { get; set; }
 
-    int j { get; set; }
+    int SelectionStart { get; set; }
 
-    Rectangle k { get; }
+    Rectangle ClientRectangle { get; }
 
-    event KeyEventHandler c;
+    event KeyEventHandler KeyDown;
 
-    event KeyPressEventHandler d;
+    event KeyPressEventHandler KeyPress;
 
-    event EventHandler l;
+    event EventHandler LostFocus;
 
-    event EventHandler m;
+    event EventHandler RightToLeftChanged;
 
-    event EventHandler n;
+    event EventHandler TextChanged;
 
-    event MouseEventHandler o;
+    event MouseEventHandler MouseMove;
 
-    event MouseEventHandler p;
+    event MouseEventHandler MouseDown;
 
     Form GetForm();
 
     Point ConvertToScreen(Point point);
 
-    Graphics ao();
+    Graphics CreateGraphics();
 
-    void ap();
+    void Invalidate();
 
     string Text { get; set; }
 

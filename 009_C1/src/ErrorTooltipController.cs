@@ -71,13 +71,13 @@ internal class ErrorTooltipController : HostedController
     protected override void OnActivate()
     {
         m_model.PropertyChangedEvent += OnModelPropertyChanged;
-        base.Host.o += OnHostMouseMove;
+        base.Host.MouseMove += OnHostMouseMove;
     }
 
     protected override void OnDeactivate()
     {
         m_model.PropertyChangedEvent -= OnModelPropertyChanged;
-        base.Host.o -= OnHostMouseMove;
+        base.Host.MouseMove -= OnHostMouseMove;
     }
 
     protected override void ApplyState()

@@ -52,12 +52,12 @@ internal class ExpressionCompletionController : HostedController
             string expr = base.Host.Text;
             if (e.KeyCode == Keys.Left)
             {
-                this.ShowHintAt(expr, base.Host.j - 2);
+                this.ShowHintAt(expr, base.Host.SelectionStart - 2);
                 return;
             }
             if (e.KeyCode == Keys.Right)
             {
-                this.ShowHintAt(expr, base.Host.j);
+                this.ShowHintAt(expr, base.Host.SelectionStart);
                 return;
             }
         }
@@ -69,11 +69,11 @@ internal class ExpressionCompletionController : HostedController
         if (e.KeyChar == '(' || e.KeyChar == ',')
         {
             string expr = base.Host.Text;
-            expr = base.Host.j >= expr.Length ? 
+            expr = base.Host.SelectionStart >= expr.Length ? 
                 expr + e.KeyChar : 
-                expr.Substring(0, base.Host.j) + e.KeyChar + expr.Substring(base.Host.j);
+                expr.Substring(0, base.Host.SelectionStart) + e.KeyChar + expr.Substring(base.Host.SelectionStart);
 
-            this.ShowHintAt(expr, base.Host.j);
+            this.ShowHintAt(expr, base.Host.SelectionStart);
         }
         else
         {
@@ -110,7 +110,7 @@ internal class ExpressionCompletionController : HostedController
         {
             this.m_hintShown = true;
             var argsSoFar = text.Substring(index, endParenthesisIndex - index + 1).Count(t => t == ',');
-            base.Host.ShowItemTipRange(expItem, base.Host.j, argsSoFar);
+            base.Host.ShowItemTipRange(expItem, base.Host.SelectionStart, argsSoFar);
         }
         else
         {
@@ -155,16 +155,16 @@ internal class ExpressionCompletionController : HostedController
     {
         base.Host.WordEntered += OnWordHover;
         base.Host.WordLeft += OnHostChanged;
-        base.Host.d += OnKeyPress;
-        base.Host.c += OnKeyDown;
+        base.Host.KeyPress += OnKeyPress;
+        base.Host.KeyDown += OnKeyDown;
     }
 
     protected override void OnDeactivate()
     {
         base.Host.WordEntered -= OnWordHover;
         base.Host.WordLeft -= OnHostChanged;
-        base.Host.d -= OnKeyPress;
-        base.Host.c -= OnKeyDown;
+        base.Host.KeyPress -= OnKeyPress;
+        base.Host.KeyDown -= OnKeyDown;
     }
 
     protected override void ApplyState()

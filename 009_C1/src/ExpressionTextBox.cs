@@ -350,7 +350,7 @@ internal class ExpressionTextBox : RichTextBox, EditorControl
         WordLeft?.Invoke(this, e);
     }
 
-    Point EditorControl.e
+    Point EditorControl.Location
     {
         get
         {
@@ -362,7 +362,7 @@ internal class ExpressionTextBox : RichTextBox, EditorControl
         }
     }
 
-    int EditorControl.j
+    int EditorControl.SelectionStart
     {
         get
         {
@@ -374,7 +374,7 @@ internal class ExpressionTextBox : RichTextBox, EditorControl
         }
     }
 
-    Rectangle EditorControl.k
+    Rectangle EditorControl.ClientRectangle
     {
         get
         {
@@ -382,7 +382,7 @@ internal class ExpressionTextBox : RichTextBox, EditorControl
         }
     }
 
-    event KeyEventHandler EditorControl.c
+    event KeyEventHandler EditorControl.KeyDown
     {
         add
         {
@@ -394,7 +394,7 @@ internal class ExpressionTextBox : RichTextBox, EditorControl
         }
     }
 
-    event KeyPressEventHandler EditorControl.d
+    event KeyPressEventHandler EditorControl.KeyPress
     {
         add
         {
@@ -406,7 +406,7 @@ internal class ExpressionTextBox : RichTextBox, EditorControl
         }
     }
 
-    event EventHandler EditorControl.l
+    event EventHandler EditorControl.LostFocus
     {
         add
         {
@@ -418,7 +418,7 @@ internal class ExpressionTextBox : RichTextBox, EditorControl
         }
     }
 
-    event EventHandler EditorControl.m
+    event EventHandler EditorControl.RightToLeftChanged
     {
         add
         {
@@ -430,7 +430,7 @@ internal class ExpressionTextBox : RichTextBox, EditorControl
         }
     }
 
-    event EventHandler EditorControl.n
+    event EventHandler EditorControl.TextChanged
     {
         add
         {
@@ -442,7 +442,7 @@ internal class ExpressionTextBox : RichTextBox, EditorControl
         }
     }
 
-    event MouseEventHandler EditorControl.o
+    event MouseEventHandler EditorControl.MouseMove
     {
         add
         {
@@ -454,7 +454,7 @@ internal class ExpressionTextBox : RichTextBox, EditorControl
         }
     }
 
-    event MouseEventHandler EditorControl.p
+    event MouseEventHandler EditorControl.MouseDown
     {
         add
         {
@@ -476,12 +476,12 @@ internal class ExpressionTextBox : RichTextBox, EditorControl
         return PointToScreen(point);
     }
 
-    Graphics EditorControl.ao()
+    Graphics EditorControl.CreateGraphics()
     {
         return CreateGraphics();
     }
 
-    void EditorControl.ap()
+    void EditorControl.Invalidate()
     {
         Invalidate();
     }

@@ -71,18 +71,18 @@ internal class SyntaxHighlighter : HostedController
 
     protected override void OnActivate()
     {
-        base.Host.n += this.OnTextStyleChanged;
-        base.Host.c += this.OnHostKeyDown;
-        base.Host.d += this.OnHostKeyPress;
+        base.Host.TextChanged += this.OnTextStyleChanged;
+        base.Host.KeyDown += this.OnHostKeyDown;
+        base.Host.KeyPress += this.OnHostKeyPress;
         this.m_timer.Tick += this.OnTimerTick;
         this.m_timer.Enabled = base.Enabled;
     }
 
     protected override void OnDeactivate()
     {
-        base.Host.n -= this.OnTextStyleChanged;
-        base.Host.c -= this.OnHostKeyDown;
-        base.Host.d -= this.OnHostKeyPress;
+        base.Host.TextChanged -= this.OnTextStyleChanged;
+        base.Host.KeyDown -= this.OnHostKeyDown;
+        base.Host.KeyPress -= this.OnHostKeyPress;
         if (this.m_timer != null)
         {
             this.m_timer.Tick -= this.OnTimerTick;
@@ -114,7 +114,7 @@ internal class SyntaxHighlighter : HostedController
             if (this.m_underlineErrors != value)
             {
                 this.m_underlineErrors = value;
-                base.Host.ap();
+                base.Host.Invalidate();
             }
         }
     }
@@ -134,7 +134,7 @@ internal class SyntaxHighlighter : HostedController
                     this.ClearStyles();
                 else
                     this.HighlightAll();
-                base.Host.ap();
+                base.Host.Invalidate();
             }
         }
     }
@@ -178,8 +178,8 @@ internal class SyntaxHighlighter : HostedController
 
             if (errors.Count > 0)
             {
-                Rectangle visibleRect = base.Host.k;
-                using (Graphics g = base.Host.ao())
+                Rectangle visibleRect = base.Host.ClientRectangle;
+                using (Graphics g = base.Host.CreateGraphics())
                 {
                     for (int i = 0; i < errors.Count; i++)
                     {
@@ -344,9 +344,9 @@ internal class SyntaxHighlighter : HostedController
     {
         if (base.Enabled && this.m_syntaxHighlighting)
         {
-            int start = base.Host.j, length = base.Host.SelectionLength;
+            int start = base.Host.SelectionStart, length = base.Host.SelectionLength;
             this.ClearStyles();
-            base.Host.j = start;
+            base.Host.SelectionStart = start;
             base.Host.SelectionLength = length;
             this.m_needsHighlighting = this.m_highlightOnChange = true;
         }
@@ -358,7 +358,7 @@ internal class SyntaxHighlighter : HostedController
     // end - the end index in text where error is located
     private void DrawErrorUnderline(Graphics graphics, Rectangle visibleRect, int start, int end)
     {
-        int selStart = base.Host.SelectionLength == 0 ? base.Host.j : -1;
+        int selStart = base.Host.SelectionLength == 0 ? base.Host.SelectionStart : -1;
 
         // start is included, end is not
         if (end == selStart && base.Host.Focused)
@@ -432,7 +432,7 @@ internal class SyntaxHighlighter : HostedController
             return;
 
         base.Host.PaintEnabled = false;
-        var originalCursorPos = base.Host.j;
+        var originalCursorPos = base.Host.SelectionStart;
 
         base.Host.ApplySyntaxStyle(null, start, length);
         SyntaxStyles styles = this.Theme.SyntaxStyles;
