@@ -490,11 +490,11 @@ internal class ExpressionEngine : C1.ExpressionEditor.Engine.IEngine
         }
         // After a full parse the current token must be the kind ReadNextToken gives at end of
         // input. Leftover text is a syntax error ending just before position.
-        if (this.token.a != OperatorKind.u)
+        if (this.token.Kind != OperatorKind.EndOfInput)
         {
             // The error length is the text length of the leftover token, with 0 raised to 1. A
             // token without a value gives -1.
-            int errorLength = this.token.c == null ? -1 : this.token.c.ToString().Length;
+            int errorLength = this.token.Value == null ? -1 : this.token.Value.ToString().Length;
             errorLength = errorLength == 0 ? 1 : errorLength;
             this.AddError(this.position - 1, errorLength, C1.ExpressionEditor.Engine.ErrorType.SyntaxError);
             return null;
@@ -695,7 +695,7 @@ internal class ExpressionEngine : C1.ExpressionEditor.Engine.IEngine
         }
         if (this.position >= this.length)
         {
-            this.token = new ParsedToken(null, OperatorKind.u, OperatorGroup.Group);
+            this.token = new ParsedToken(null, OperatorKind.EndOfInput, OperatorGroup.Group);
             return;
         }
         int count;
@@ -721,7 +721,7 @@ internal class ExpressionEngine : C1.ExpressionEditor.Engine.IEngine
             {
                 if (current == this.listSeparator)
                 {
-                    this.token = new ParsedToken((object)current, OperatorKind.v, OperatorGroup.Group);
+                    this.token = new ParsedToken((object)current, OperatorKind.ListSeparator, OperatorGroup.Group);
                     this.position++;
                     return;
                 }
@@ -884,7 +884,7 @@ internal class ExpressionEngine : C1.ExpressionEditor.Engine.IEngine
         int savedPosition = this.position;
         ParsedToken savedToken = this.token;
         this.ReadNextToken();
-        if (this.token.a != OperatorKind.OpenParen)
+        if (this.token.Kind != OperatorKind.OpenParen)
         {
             this.position = savedPosition;
             this.token = savedToken;
@@ -893,7 +893,7 @@ internal class ExpressionEngine : C1.ExpressionEditor.Engine.IEngine
         // An empty list "()" returns null as well, so it counts the same as no list at all.
         savedPosition = this.position;
         this.ReadNextToken();
-        if (this.token.a == OperatorKind.CloseParen || this.errors.Count > 0)
+        if (this.token.Kind == OperatorKind.CloseParen || this.errors.Count > 0)
         {
             return null;
         }
@@ -901,14 +901,14 @@ internal class ExpressionEngine : C1.ExpressionEditor.Engine.IEngine
         System.Collections.Generic.List<Node> arguments = new System.Collections.Generic.List<Node>();
         Node argument = this.ParseExpression();
         arguments.Add(argument);
-        while (this.token.a == OperatorKind.v && this.errors.Count == 0)
+        while (this.token.Kind == OperatorKind.ListSeparator && this.errors.Count == 0)
         {
             argument = this.ParseExpression();
             arguments.Add(argument);
         }
         // Arguments must end with the same kind of token that marks an empty list above. Otherwise
         // the error points at the last character read.
-        if (this.token.a != OperatorKind.CloseParen)
+        if (this.token.Kind != OperatorKind.CloseParen)
         {
             this.AddError(this.position - 1, 1, C1.ExpressionEditor.Engine.ErrorType.CanNotFindFinalBracket);
             return null;
@@ -924,14 +924,14 @@ internal class ExpressionEngine : C1.ExpressionEditor.Engine.IEngine
         int savedPosition = this.position;
         ParsedToken savedToken = this.token;
         this.ReadNextToken();
-        if (this.token.a != OperatorKind.w)
+        if (this.token.Kind != OperatorKind.MemberAccess)
         {
             this.position = savedPosition;
             this.token = savedToken;
             return null;
         }
         this.ReadNextToken();
-        if (this.token.b != OperatorGroup.Field)
+        if (this.token.Group != OperatorGroup.Field)
         {
             this.AddError(-1, -1, C1.ExpressionEditor.Engine.ErrorType.IdentifierExpected);
             return null;
@@ -956,10 +956,10 @@ internal class ExpressionEngine : C1.ExpressionEditor.Engine.IEngine
         Node left = this.ParseOperatorLevel2();
         // A call applied to the result of an expression ends this loop. No further level-one
         // operators are combined after it.
-        while (this.token.b == OperatorGroup.Logical && this.errors.Count == 0)
+        while (this.token.Group == OperatorGroup.Logical && this.errors.Count == 0)
         {
             ParsedToken op = this.token;
-            if (op.a == OperatorKind.r)
+            if (op.Kind == OperatorKind.CallResult)
             {
                 System.Collections.Generic.List<Node> arguments = this.ReadArguments();
                 left = new CallNode(this, arguments, left);
@@ -975,7 +975,7 @@ internal class ExpressionEngine : C1.ExpressionEditor.Engine.IEngine
     private Node ParseOperatorLevel2()
     {
         Node left = this.ParseOperatorLevel3();
-        while (this.token.b == OperatorGroup.Comparison && this.errors.Count == 0)
+        while (this.token.Group == OperatorGroup.Comparison && this.errors.Count == 0)
         {
             ParsedToken op = this.token;
             this.ReadNextToken();
@@ -987,7 +987,7 @@ internal class ExpressionEngine : C1.ExpressionEditor.Engine.IEngine
     private Node ParseOperatorLevel3()
     {
         Node left = this.ParseOperatorLevel4();
-        while (this.token.b == OperatorGroup.Additive && this.errors.Count == 0)
+        while (this.token.Group == OperatorGroup.Additive && this.errors.Count == 0)
         {
             ParsedToken op = this.token;
             this.ReadNextToken();
@@ -999,7 +999,7 @@ internal class ExpressionEngine : C1.ExpressionEditor.Engine.IEngine
     private Node ParseOperatorLevel4()
     {
         Node left = this.ParseUnary();
-        while (this.token.b == OperatorGroup.Multiplicative && this.errors.Count == 0)
+        while (this.token.Group == OperatorGroup.Multiplicative && this.errors.Count == 0)
         {
             ParsedToken op = this.token;
             this.ReadNextToken();
@@ -1012,7 +1012,7 @@ internal class ExpressionEngine : C1.ExpressionEditor.Engine.IEngine
     {
         // Unary operators take only a primary as operand, so they bind tighter than every binary
         // level.
-        if (this.token.a == OperatorKind.Subtract || this.token.a == OperatorKind.Add || this.token.a == OperatorKind.Not)
+        if (this.token.Kind == OperatorKind.Subtract || this.token.Kind == OperatorKind.Add || this.token.Kind == OperatorKind.Not)
         {
             ParsedToken op = this.token;
             this.ReadNextToken();
@@ -1027,7 +1027,7 @@ internal class ExpressionEngine : C1.ExpressionEditor.Engine.IEngine
         Node node = null;
         FunctionDefinition function = null;
         DelegateFunction delegateFunction = null;
-        switch (this.token.b)
+        switch (this.token.Group)
         {
             case OperatorGroup.Constant:
                 {
@@ -1037,7 +1037,7 @@ internal class ExpressionEngine : C1.ExpressionEditor.Engine.IEngine
             
             case OperatorGroup.Field:
                 {
-                    name = (string)this.token.c;
+                    name = (string)this.token.Value;
                     if (this.definedFunctions.TryGetValue(name, out function))
                     {
                         System.Collections.Generic.List<Node> arguments = this.ReadArguments();
@@ -1069,7 +1069,7 @@ internal class ExpressionEngine : C1.ExpressionEditor.Engine.IEngine
                         // item context is set.
                         for (ParsedToken part = this.token; part != null; part = this.ReadMemberAccess())
                         {
-                            parts.Add(new Argument2((string)part.c, this.ReadArguments()));
+                            parts.Add(new Argument2((string)part.Value, this.ReadArguments()));
                         }
                         node = new ColumnReference(this, parts, this.culture, false);
                     }
@@ -1120,7 +1120,7 @@ internal class ExpressionEngine : C1.ExpressionEditor.Engine.IEngine
             case OperatorGroup.Group:
                 {
                     int start = this.position - 1;
-                    if (this.token.a != OperatorKind.OpenParen)
+                    if (this.token.Kind != OperatorKind.OpenParen)
                     {
                         this.AddError(this.position, 1, C1.ExpressionEditor.Engine.ErrorType.ExpressionExpected);
                         return null;
@@ -1130,7 +1130,7 @@ internal class ExpressionEngine : C1.ExpressionEditor.Engine.IEngine
                     {
                         node = this.ParseOperatorLevel1();
                     }
-                    if (this.token.a != OperatorKind.CloseParen)
+                    if (this.token.Kind != OperatorKind.CloseParen)
                     {
                         this.AddError(start, 1, C1.ExpressionEditor.Engine.ErrorType.UnbalancedParenthesis);
                         return null;

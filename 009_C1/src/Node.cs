@@ -23,7 +23,7 @@ internal class Node
     }
 
     public Node(ExpressionEngine engine, ParsedToken token)
-        : this(engine, token.c)
+        : this(engine, token.Value)
     {
     }
 
@@ -108,7 +108,7 @@ internal class BinaryNode : Node
     public BinaryNode(ExpressionEngine engine, ParsedToken op, Node left, Node right)
         : base(engine, (object)null)
     {
-        this.op = op.a;
+        this.op = op.Kind;
         this.left = left;
         this.right = right;
     }
@@ -198,7 +198,7 @@ internal class UnaryNode : Node
     public UnaryNode(ExpressionEngine engine, ParsedToken op, Node operand)
         : base(engine, (object)null)
     {
-        this.op = op.a;
+        this.op = op.Kind;
         this.operand = operand;
     }
 

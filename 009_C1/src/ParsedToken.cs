@@ -1,6 +1,6 @@
 /// <summary>
 /// What a token does. The lexer registers the operator kinds; the engine makes the others while
-/// reading: u (end of input), v (list separator), w (member access '.'), r (call applied to the
+/// reading: EndOfInput, ListSeparator, MemberAccess ('.') and CallResult (call applied to the
 /// result of an expression).
 /// </summary>
 internal enum OperatorKind
@@ -23,10 +23,10 @@ internal enum OperatorKind
     OpenParen,
     CloseParen,
     Operand,
-    r,
-    u,
-    v,
-    w,
+    CallResult,
+    EndOfInput,
+    ListSeparator,
+    MemberAccess,
 }
 
 /// <summary>
@@ -46,19 +46,19 @@ internal enum OperatorGroup
 }
 
 /// <summary>
-/// A token read from the expression text: a is its kind, b its group, c its value (number, string,
+/// A token read from the expression text: its kind, its group and its value (number, string,
 /// date, name, or the operator's key).
 /// </summary>
 internal class ParsedToken
 {
-    internal OperatorKind a;
-    internal OperatorGroup b;
-    internal object c;
+    internal OperatorKind Kind;
+    internal OperatorGroup Group;
+    internal object Value;
 
     public ParsedToken(object value, OperatorKind kind, OperatorGroup group)
     {
-        this.c = value;
-        this.a = kind;
-        this.b = group;
+        this.Value = value;
+        this.Kind = kind;
+        this.Group = group;
     }
 }
