@@ -106,7 +106,7 @@ internal class ExpressionEngine : C1.ExpressionEditor.Engine.IEngine
         Node node = this.GetParsedExpression();
         if (node != null)
         {
-            object value = node.c();
+            object value = node.Evaluate();
             if (this.errors.Count == 0)
             {
                 return value;
@@ -131,7 +131,7 @@ internal class ExpressionEngine : C1.ExpressionEditor.Engine.IEngine
             Node node = this.GetParsedExpression();
             if (node != null)
             {
-                result = node.c();
+                result = node.Evaluate();
                 if (this.errors.Count == 0)
                 {
                     return true;
@@ -499,11 +499,11 @@ internal class ExpressionEngine : C1.ExpressionEditor.Engine.IEngine
             this.AddError(this.position - 1, errorLength, C1.ExpressionEditor.Engine.ErrorType.SyntaxError);
             return null;
         }
-        // When optimizing is on, the tree is passed through node.b() before it is returned, and
+        // When optimizing is on, the tree is passed through node.FoldConstants() before it is returned, and
         // that result is what comes back.
         if (this.optimize)
         {
-            node = node.b();
+            node = node.FoldConstants();
         }
         return node;
     }

@@ -9,7 +9,7 @@ using C1.ExpressionEditor.Engine;
 
 /// <summary>
 /// A node of a parsed expression. The plain node holds a constant (a literal token or a value);
-/// c() evaluates the node, b() returns the node with constant parts folded.
+/// Evaluate() evaluates the node, FoldConstants() returns the node with constant parts folded.
 /// </summary>
 internal class Node
 {
@@ -28,13 +28,13 @@ internal class Node
     }
 
     /// <summary>Evaluates the node.</summary>
-    public virtual object c()
+    public virtual object Evaluate()
     {
         return this.value;
     }
 
     /// <summary>Returns this node with constant sub-expressions folded into constants.</summary>
-    public virtual Node b()
+    public virtual Node FoldConstants()
     {
         return this;
     }
@@ -52,7 +52,7 @@ internal class Node
     {
         try
         {
-            object result = this.c();
+            object result = this.Evaluate();
             if (this.engine.IsValid)
             {
                 return new Node(this.engine, result);
@@ -77,7 +77,7 @@ internal class Node
         {
             foreach (Node node in nodes)
             {
-                values.Add(node.c());
+                values.Add(node.Evaluate());
             }
         }
         return values;
@@ -89,7 +89,7 @@ internal class Node
         {
             for (int i = 0; i < nodes.Count; i++)
             {
-                nodes[i] = nodes[i].b();
+                nodes[i] = nodes[i].FoldConstants();
             }
         }
     }
@@ -113,25 +113,25 @@ internal class BinaryNode : Node
         this.right = right;
     }
 
-    public override Node b()
+    public override Node FoldConstants()
     {
-        this.left = this.left.b();
-        this.right = this.right.b();
+        this.left = this.left.FoldConstants();
+        this.right = this.right.FoldConstants();
         return this.left.IsConstant && this.right.IsConstant ? this.Fold() : this;
     }
 
-    public override object c()
+    public override object Evaluate()
     {
         CultureInfo culture = this.Culture;
         switch (this.op)
         {
             case OperatorKind.And:
-                return Values.ToBoolean(this.left.c(), culture) && Values.ToBoolean(this.right.c(), culture);
+                return Values.ToBoolean(this.left.Evaluate(), culture) && Values.ToBoolean(this.right.Evaluate(), culture);
             case OperatorKind.Or:
-                return Values.ToBoolean(this.left.c(), culture) || Values.ToBoolean(this.right.c(), culture);
+                return Values.ToBoolean(this.left.Evaluate(), culture) || Values.ToBoolean(this.right.Evaluate(), culture);
         }
-        object l = this.left.c();
-        object r = this.right.c();
+        object l = this.left.Evaluate();
+        object r = this.right.Evaluate();
         switch (this.op)
         {
             case OperatorKind.Concat:
@@ -202,15 +202,15 @@ internal class UnaryNode : Node
         this.operand = operand;
     }
 
-    public override Node b()
+    public override Node FoldConstants()
     {
-        this.operand = this.operand.b();
+        this.operand = this.operand.FoldConstants();
         return this.operand.IsConstant ? this.Fold() : this;
     }
 
-    public override object c()
+    public override object Evaluate()
     {
-        object value = this.operand.c();
+        object value = this.operand.Evaluate();
         if (Values.IsNull(value))
         {
             return null;
@@ -244,14 +244,14 @@ internal class FunctionCall : Node
         this.arguments = arguments;
     }
 
-    public override Node b()
+    public override Node FoldConstants()
     {
         // The call itself is not folded: functions such as Now or Rand give a new value each time.
         FoldAll(this.arguments);
         return this;
     }
 
-    public override object c()
+    public override object Evaluate()
     {
         return this.function.Function(EvaluateAll(this.arguments));
     }
@@ -270,13 +270,13 @@ internal class DelegateCall : Node
         this.arguments = arguments;
     }
 
-    public override Node b()
+    public override Node FoldConstants()
     {
         FoldAll(this.arguments);
         return this;
     }
 
-    public override object c()
+    public override object Evaluate()
     {
         return this.function.Function(EvaluateAll(this.arguments));
     }
@@ -295,16 +295,16 @@ internal class CallNode : Node
         this.target = target;
     }
 
-    public override Node b()
+    public override Node FoldConstants()
     {
-        this.target = this.target.b();
+        this.target = this.target.FoldConstants();
         FoldAll(this.arguments);
         return this;
     }
 
-    public override object c()
+    public override object Evaluate()
     {
-        object target = this.target.c();
+        object target = this.target.Evaluate();
         List<object> values = EvaluateAll(this.arguments);
         Func<List<object>, object> function = target as Func<List<object>, object>;
         if (function != null)
@@ -328,7 +328,7 @@ internal class VariableReference : Node
         this.name = name;
     }
 
-    public override object c()
+    public override object Evaluate()
     {
         return this.variables[this.name];
     }
@@ -367,7 +367,7 @@ internal class ColumnReference : Node
         this.dataSourceMode = dataSourceMode;
     }
 
-    public override object c()
+    public override object Evaluate()
     {
         object value = this.dataSourceMode ? GetCurrentItem(this.engine.DataSource) : this.engine.ItemContext;
         foreach (Argument2 part in this.parts)
