@@ -76,7 +76,7 @@ internal class ExpressionEngine : C1.ExpressionEditor.Engine.IEngine
                 this.itemContext = value;
                 if ((wasNull || isNull) && this.resolver != null && !string.IsNullOrEmpty(this.Expression))
                 {
-                    this.resolver.a(this.Expression);
+                    this.resolver.Remove(this.Expression);
                 }
             }
         }
@@ -111,7 +111,7 @@ internal class ExpressionEngine : C1.ExpressionEditor.Engine.IEngine
             {
                 return value;
             }
-            this.resolver.a(this.Expression);
+            this.resolver.Remove(this.Expression);
         }
         if (this.errors.Count > 0)
         {
@@ -136,7 +136,7 @@ internal class ExpressionEngine : C1.ExpressionEditor.Engine.IEngine
                 {
                     return true;
                 }
-                this.resolver.a(this.Expression);
+                this.resolver.Remove(this.Expression);
             }
             result = null;
             return false;

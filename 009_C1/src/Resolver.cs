@@ -3,7 +3,7 @@ using System.Collections.Generic;
 /// <summary>
 /// Parse cache of an engine: the indexer gives the parsed tree of an expression, parsing it only
 /// when no valid tree is kept for it (or the data source or the presence of an item context has
-/// changed since); a(expression) drops the kept tree.
+/// changed since); Remove(expression) drops the kept tree.
 /// </summary>
 internal class Resolver
 {
@@ -51,7 +51,7 @@ internal class Resolver
         }
     }
 
-    public void a(string expression)
+    public void Remove(string expression)
     {
         this.entries.Remove(expression);
     }
