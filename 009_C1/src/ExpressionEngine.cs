@@ -1042,7 +1042,7 @@ internal class ExpressionEngine : C1.ExpressionEditor.Engine.IEngine
                     {
                         System.Collections.Generic.List<Node> arguments = this.ReadArguments();
                         int count = arguments == null ? 0 : arguments.Count;
-                        if (this.CheckParameterCount(function.a, function.b, count))
+                        if (this.CheckParameterCount(function.MinArgs, function.MaxArgs, count))
                         {
                             node = new FunctionCall(this, function, arguments);
                         }
@@ -1051,7 +1051,7 @@ internal class ExpressionEngine : C1.ExpressionEditor.Engine.IEngine
                     {
                         System.Collections.Generic.List<Node> arguments = this.ReadArguments();
                         int count = arguments == null ? 0 : arguments.Count;
-                        if (this.CheckParameterCount(delegateFunction.a, delegateFunction.b, count))
+                        if (this.CheckParameterCount(delegateFunction.MinArgs, delegateFunction.MaxArgs, count))
                         {
                             node = new DelegateCall(this, delegateFunction, arguments);
                         }

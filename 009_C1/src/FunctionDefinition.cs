@@ -5,16 +5,16 @@ using C1.ExpressionEditor.Engine;
 /// <summary>A built-in function: takes the evaluated arguments and gives the result.</summary>
 internal delegate object MathFunctionDelegate(List<object> arguments);
 
-/// <summary>A built-in function of the engine: a is the least, b the most number of arguments.</summary>
+/// <summary>A built-in function of the engine: MinArgs is the least, MaxArgs the most number of arguments.</summary>
 internal class FunctionDefinition
 {
-    internal int a;
-    internal int b;
+    internal int MinArgs;
+    internal int MaxArgs;
 
     public FunctionDefinition(int minParameters, int maxParameters, MathFunctionDelegate function, ItemType itemType)
     {
-        this.a = minParameters;
-        this.b = maxParameters;
+        this.MinArgs = minParameters;
+        this.MaxArgs = maxParameters;
         this.Function = function;
         this.ItemType = itemType;
     }
@@ -24,16 +24,16 @@ internal class FunctionDefinition
     public ItemType ItemType { get; private set; }
 }
 
-/// <summary>A function added by the caller: a is the least, b the most number of arguments.</summary>
+/// <summary>A function added by the caller: MinArgs is the least, MaxArgs the most number of arguments.</summary>
 internal class DelegateFunction
 {
-    internal int a;
-    internal int b;
+    internal int MinArgs;
+    internal int MaxArgs;
 
     public DelegateFunction(int minParameters, int maxParameters, Func<List<object>, object> function, ItemType itemType)
     {
-        this.a = minParameters;
-        this.b = maxParameters;
+        this.MinArgs = minParameters;
+        this.MaxArgs = maxParameters;
         this.Function = function;
         this.ItemType = itemType;
     }
