@@ -1062,21 +1062,21 @@ internal class ExpressionEngine : C1.ExpressionEditor.Engine.IEngine
                     }
                     else if (this.ItemContext != null)
                     {
-                        System.Collections.Generic.List<Argument2> parts = new System.Collections.Generic.List<Argument2>();
+                        System.Collections.Generic.List<MemberChainStep> parts = new System.Collections.Generic.List<MemberChainStep>();
                         // With an item context, every name becomes a member chain such as
                         // a.b(x).c, each part with its own optional arguments. This comes before
                         // the column and display-name checks, so those are never used while an
                         // item context is set.
                         for (ParsedToken part = this.token; part != null; part = this.ReadMemberAccess())
                         {
-                            parts.Add(new Argument2((string)part.Value, this.ReadArguments()));
+                            parts.Add(new MemberChainStep((string)part.Value, this.ReadArguments()));
                         }
                         node = new ColumnReference(this, parts, this.culture, false);
                     }
                     else if (this.DataSource != null && this.columnNames.Contains(name))
                     {
-                        System.Collections.Generic.List<Argument2> parts = new System.Collections.Generic.List<Argument2>();
-                        parts.Add(new Argument2(name, null));
+                        System.Collections.Generic.List<MemberChainStep> parts = new System.Collections.Generic.List<MemberChainStep>();
+                        parts.Add(new MemberChainStep(name, null));
                         node = new ColumnReference(this, parts, this.culture, true);
                     }
                     else
@@ -1094,8 +1094,8 @@ internal class ExpressionEngine : C1.ExpressionEditor.Engine.IEngine
                         }
                         if (isDisplayName)
                         {
-                            System.Collections.Generic.List<Argument2> parts = new System.Collections.Generic.List<Argument2>();
-                            parts.Add(new Argument2(name, null));
+                            System.Collections.Generic.List<MemberChainStep> parts = new System.Collections.Generic.List<MemberChainStep>();
+                            parts.Add(new MemberChainStep(name, null));
                             node = new ColumnReference(this, parts, this.culture, true);
                         }
                         else

@@ -335,9 +335,9 @@ internal class VariableReference : Node
 }
 
 /// <summary>One step of a member chain: a name and, for a method call, its arguments.</summary>
-internal class Argument2
+internal class MemberChainStep
 {
-    public Argument2(string name, List<Node> arguments)
+    public MemberChainStep(string name, List<Node> arguments)
     {
         this.Name = name;
         this.Arguments = arguments;
@@ -355,11 +355,11 @@ internal class Argument2
 /// </summary>
 internal class ColumnReference : Node
 {
-    private readonly List<Argument2> parts;
+    private readonly List<MemberChainStep> parts;
     private readonly CultureInfo culture;
     private readonly bool dataSourceMode;
 
-    public ColumnReference(ExpressionEngine engine, List<Argument2> parts, CultureInfo culture, bool dataSourceMode)
+    public ColumnReference(ExpressionEngine engine, List<MemberChainStep> parts, CultureInfo culture, bool dataSourceMode)
         : base(engine, (object)null)
     {
         this.parts = parts;
@@ -370,7 +370,7 @@ internal class ColumnReference : Node
     public override object Evaluate()
     {
         object value = this.dataSourceMode ? GetCurrentItem(this.engine.DataSource) : this.engine.ItemContext;
-        foreach (Argument2 part in this.parts)
+        foreach (MemberChainStep part in this.parts)
         {
             if (Values.IsNull(value))
             {
@@ -404,7 +404,7 @@ internal class ColumnReference : Node
         return dataSource;
     }
 
-    private bool TryReadMember(object target, Argument2 part, out object value)
+    private bool TryReadMember(object target, MemberChainStep part, out object value)
     {
         value = null;
         if (part.Arguments != null)
