@@ -177,20 +177,20 @@ class ExpressionItemManager: IDisposable
     }
 
     /// <summary>
-    /// Moves the PropertyChanged2 subscription from the old model to the new one. Passing null just
+    /// Moves the PropertyChanged subscription from the old model to the new one. Passing null just
     /// detaches.
     /// </summary>
     public void SetItemSource(ExpressionItemsModel itemsModel)
     {
         if (_itemsModel != null)
         {
-            _itemsModel.PropertyChanged2 -= OwnerPropertyChanged;
+            _itemsModel.PropertyChanged -= OwnerPropertyChanged;
         }
         _itemsModel = itemsModel;
 
         if (_itemsModel != null)
         {
-            _itemsModel.PropertyChanged2 += OwnerPropertyChanged;
+            _itemsModel.PropertyChanged += OwnerPropertyChanged;
         }
     }
 
@@ -233,7 +233,7 @@ class ExpressionItemManager: IDisposable
         {
             if (_itemsModel != null)
             {
-                _itemsModel.PropertyChanged2 -= OwnerPropertyChanged;
+                _itemsModel.PropertyChanged -= OwnerPropertyChanged;
                 _itemsModel = null;
             }
             if (Categories != null)

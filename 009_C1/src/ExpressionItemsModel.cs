@@ -38,7 +38,7 @@ class ExpressionItemsModel : IDisposable
     /// <summary>
     /// Event to notify property changes
     /// </summary>
-    public event PropertyChangedEventHandler PropertyChanged2;
+    public event PropertyChangedEventHandler PropertyChanged;
 
     /// <summary>
     /// Method for notify a property changed
@@ -48,18 +48,18 @@ class ExpressionItemsModel : IDisposable
     {
         // Copying the delegate first means a handler removed on another thread between the check
         // and the call cannot cause a null invocation.
-        var propertyChanged = PropertyChanged2;
+        var propertyChanged = PropertyChanged;
         if (propertyChanged != null)
         {
             propertyChanged(this, new PropertyChangedEventArgs(propertyName));
         }
     }
 
-    public event EventHandler ItemsUpdated2;
+    public event EventHandler ItemsUpdated;
 
     protected void OnItemsUpdated()
     {
-        var itemsUpdated = ItemsUpdated2;
+        var itemsUpdated = ItemsUpdated;
         if (itemsUpdated != null)
         {
             itemsUpdated(this, EventArgs.Empty);
