@@ -412,12 +412,12 @@ internal class SyntaxHighlighter : HostedController
 
             if (newColor != defaultColor)
             {
-                for (int I = 0; I < image.Width; I++)
+                for (int x = 0; x < image.Width; x++)
                 {
-                    for (int J = 0; J < image.Height; J++)
+                    for (int y = 0; y < image.Height; y++)
                     {
-                        if (image.GetPixel(I, J).ToArgb() == defaultColor)
-                            image.SetPixel(I, J, color);
+                        if (image.GetPixel(x, y).ToArgb() == defaultColor)
+                            image.SetPixel(x, y, color);
                     }
                 }
             }
