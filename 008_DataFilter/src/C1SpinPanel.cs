@@ -119,7 +119,7 @@ class SpinEditorPanel : BasePanel
         Children.Add(_spinArrowUp);
         Children.Add(_spinArrowDown);
 
-        // Fills the text box with the starting value of 0 without raising ValueChanged2.
+        // Fills the text box with the starting value of 0 without raising ValueChanged.
         OnValueChanged(_value);
     }
 
@@ -374,7 +374,7 @@ class SpinEditorPanel : BasePanel
     #region ** implementation
 
     /// <summary>
-    /// Goes through Value so text and ValueChanged2 stay in sync.
+    /// Goes through Value so text and ValueChanged stay in sync.
     /// </summary>
     public void Increment()
     {
@@ -463,27 +463,27 @@ class SpinEditorPanel : BasePanel
     #region ** events
 
     /// <summary>
-    /// ValueChanged2 is the public face of this private handler list.
+    /// ValueChanged is the public face of this private handler list.
     /// </summary>
-    private EventHandler ValueChanged;
+    private EventHandler _valueChanged;
 
-    public event EventHandler ValueChanged2
+    public event EventHandler ValueChanged
     {
         add
         {
-            ValueChanged += value;
+            _valueChanged += value;
         }
         remove
         {
-            ValueChanged -= value;
+            _valueChanged -= value;
         }
     }
 
     protected void OnValueChanged()
     {
-        if (ValueChanged != null)
+        if (_valueChanged != null)
         {
-            ValueChanged(this, EventArgs.Empty);
+            _valueChanged(this, EventArgs.Empty);
         }
     }
 

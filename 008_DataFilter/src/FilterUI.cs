@@ -62,7 +62,7 @@ internal class RangeFilterUI : ColumnPanel, IThemedStyleTarget, IElementListProv
         {
             spin.Step = filter.Increment;
             spin.ShowSpinButtons = true;
-            spin.ValueChanged2 += (s, e) => OnSpin();
+            spin.ValueChanged += (s, e) => OnSpin();
             Children.Add(spin);
         }
         Sync();
