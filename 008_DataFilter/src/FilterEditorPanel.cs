@@ -35,14 +35,14 @@ class FilterEditorPanel : FilterEditorElement
         InitializeElement();
 
         _propertyList = new PropertyListControl();
-        _propertyList.SelectedItemChanged4 += PropertyList_SelectedItemChanged;
+        _propertyList.SelectedItemChanged += PropertyList_SelectedItemChanged;
         AddChild(_propertyList, DockStyle.Left);
         // Runs before any filter is set; with no host yet LoadProperties leaves the list empty.
         LoadProperties();
 
         _operationList = new OperationListControl();
         _operationList.ShowValue = true;
-        _operationList.SelectedItemChanged2 += OperationList_SelectedItemChanged;
+        _operationList.SelectedItemChanged += OperationList_SelectedItemChanged;
         LoadOperations();
         AddChild(_operationList, DockStyle.Left);
 

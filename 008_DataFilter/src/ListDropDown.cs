@@ -165,11 +165,11 @@ internal class ListDropDown : ToolStripDropDown
 		}
 	}
 
-	public event EventHandler SelectedItemChanged3;
+	public event EventHandler SelectedItemChanged;
 
 	protected void OnSelectedItemChanged()
 	{
-		SelectedItemChanged3?.Invoke(this, EventArgs.Empty);
+		SelectedItemChanged?.Invoke(this, EventArgs.Empty);
 	}
 
 	/// <summary>
@@ -216,7 +216,7 @@ internal class ListDropDown : ToolStripDropDown
 	protected override void OnOpening(CancelEventArgs e)
 	{
 		// Selection is cleared on every open, so picking the same item again still raises
-		// SelectedItemChanged3. Opening with no items is cancelled.
+		// SelectedItemChanged. Opening with no items is cancelled.
 		selectedItem = null;
 
 		if (!panel.HasChildren)

@@ -22,21 +22,21 @@ internal class OperationListControl : TextElement
 		Style.Hot = new Style();
 		dropDown = new ListDropDown(this);
 
-		DropDown.SelectedItemChanged3 += DropDown_SelectedItemChanged;
+		DropDown.SelectedItemChanged += DropDown_SelectedItemChanged;
 	}
 
 	private void DropDown_SelectedItemChanged(object? sender, EventArgs? e)
 	{
-		// Text is updated before SelectedItemChanged2 fires, so handlers see the new label.
+		// Text is updated before SelectedItemChanged fires, so handlers see the new label.
 		Text = DropDown.SelectedItem?.Text ?? string.Empty;
 		this.OnSelectedItemChanged();
 	}
 
-	public event EventHandler SelectedItemChanged2;
+	public event EventHandler SelectedItemChanged;
 
 	protected void OnSelectedItemChanged()
 	{
-		SelectedItemChanged2?.Invoke(this, EventArgs.Empty);
+		SelectedItemChanged?.Invoke(this, EventArgs.Empty);
 	}
 
 	internal ListDropDown DropDown

@@ -123,10 +123,10 @@ internal class PropertyListControl : TextElement
 		Popup.RightToLeft = RightToLeft ? System.Windows.Forms.RightToLeft.Yes : System.Windows.Forms.RightToLeft.No;
 	}
 
-	public event EventHandler SelectedItemChanged4;
+	public event EventHandler SelectedItemChanged;
 
 	protected void OnSelectedItemChanged()
 	{
-		SelectedItemChanged4?.Invoke(this, EventArgs.Empty);
+		SelectedItemChanged?.Invoke(this, EventArgs.Empty);
 	}
 }

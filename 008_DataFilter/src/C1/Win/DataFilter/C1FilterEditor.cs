@@ -235,7 +235,7 @@ internal class CombinationElement : FilterEditorElement
         Style.VerticalAlignment = Alignment.Near;
         _combination.SetItems(Enum.GetNames(typeof(FilterCombination)).Select(x => new OperationItem() { Value = x, Text = x }));
         _combination.SetSelectedValue(group.FilterCombination.ToString());
-        _combination.SelectedItemChanged2 += (s, e) =>
+        _combination.SelectedItemChanged += (s, e) =>
             _group.FilterCombination = (FilterCombination)Enum.Parse(typeof(FilterCombination), _combination.SelectedItem.Value);
         _add = new ButtonElement()
         {
