@@ -383,7 +383,7 @@ namespace C1.Win.DataFilter
 
   internal class ChecklistItemElement : GlyphCheckElement
   {
-    TextElement textElement, textElement2;
+    TextElement textElement, summaryElement;
     ChecklistPanel panel;
     ChecklistItem _item;
     C1.Win.DataFilter.ChecklistFilter _dataFilter;
@@ -396,9 +396,9 @@ namespace C1.Win.DataFilter
       textElement.Style = new C1.Framework.Style();
       dp.AddChild( textElement, System.Windows.Forms.DockStyle.Left );
 
-      textElement2 = new TextElement();
-      textElement2.Style = new C1.Framework.Style();
-      dp.AddChild( textElement2, System.Windows.Forms.DockStyle.Right );
+      summaryElement = new TextElement();
+      summaryElement.Style = new C1.Framework.Style();
+      dp.AddChild( summaryElement, System.Windows.Forms.DockStyle.Right );
 
       Children.Add( dp );
       HitTestable = true;
@@ -447,7 +447,7 @@ namespace C1.Win.DataFilter
     public void UpdateSummary()
     {
       if ( Item != null )
-        textElement2.Text = _dataFilter.FilterSummary.GetText( Item.ItemInfo );
+        summaryElement.Text = _dataFilter.FilterSummary.GetText( Item.ItemInfo );
     }
 
     void OnItemPropertyChanged( object sender, System.ComponentModel.PropertyChangedEventArgs e )
@@ -486,8 +486,8 @@ namespace C1.Win.DataFilter
       Style.Margins = new Thickness( Style.Margins.Width + 2, Style.Margins.Height );
       textElement.Style.Margins = new Thickness( 2, 0, 0, 0 );
       textElement.Style.FontPadding = true;
-      textElement2.Style.Margins = new Thickness( 10, 0, 0, 0 );
-      textElement2.Style.FontPadding = true;
+      summaryElement.Style.Margins = new Thickness( 10, 0, 0, 0 );
+      summaryElement.Style.FontPadding = true;
     }
     #endregion
 
