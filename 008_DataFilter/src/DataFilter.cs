@@ -976,11 +976,11 @@ internal class DataFilterPanel : Framework.ColumnPanel, IFilterPanelHost
 
 }
 
-internal class CheckBoxValueEditor2 : GlyphCheckElement, C1.Win.DataFilter.IValueEditor
+internal class CheckBoxValueEditorElement : GlyphCheckElement, C1.Win.DataFilter.IValueEditor
 {
     #region Constructor
 
-    public CheckBoxValueEditor2()
+    public CheckBoxValueEditorElement()
     {
         AutoWidth = true;
         AutoHeight = true;
