@@ -780,7 +780,7 @@ internal class DataFilterPanel : Framework.ColumnPanel, IFilterPanelHost
         _panel.ClearRows();
     }
 
-    public void GlyphSizeScaler(string text)
+    public void SetHeaderText(string text)
     {
         _panelHeaderText.Text = text;
     }
