@@ -26,7 +26,7 @@ namespace Part013
     {
         public readonly TagEditorModel Model = new TagEditorModel();
         public readonly TagModel TagModel;
-        public readonly MultiSelectThemeProvider2 Theme = new MultiSelectThemeProvider2(new Control());
+        public readonly TagEditorThemeProvider Theme = new TagEditorThemeProvider(new Control());
         public readonly TagHost Host;
         public readonly XView View;
 

@@ -3,9 +3,9 @@ using C1.Win.Input.Theme.MultiSelect;
 
 internal class CountHeaderElement : TextElement
 {
-  private MultiSelectThemeProvider2 _msCore;
+  private TagEditorThemeProvider _msCore;
 
-  public CountHeaderElement(string text, MultiSelectThemeProvider2 core)
+  public CountHeaderElement(string text, TagEditorThemeProvider core)
     : base(text)
   {
     _msCore = core;

@@ -22,14 +22,14 @@ internal class MultiSelectThemeProvider : StyledThemeProvider
 	/// This second provider holds the tag editor styles that MultiSelectStyles.TagEditor forwards
 	/// to.
 	/// </summary>
-	MultiSelectThemeProvider2 _host;
+	TagEditorThemeProvider _host;
 	#endregion
 
 	#region Properties
 	/// <summary>
 	/// Gets or sets the theme provider that holds the tag editor styles.
 	/// </summary>
-	public MultiSelectThemeProvider2 Host
+	public TagEditorThemeProvider Host
 	{
 		get
 		{

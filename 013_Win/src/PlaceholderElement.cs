@@ -4,14 +4,14 @@ using C1.Win.Input.Theme.MultiSelect;
 
 internal class PlaceholderElement : TextElement
 {
-  private MultiSelectThemeProvider2 _msCore;
-  public PlaceholderElement(MultiSelectThemeProvider2 core)
+  private TagEditorThemeProvider _msCore;
+  public PlaceholderElement(TagEditorThemeProvider core)
   {
     _msCore = core;
     ApplyStyle();
   }
 
-  public PlaceholderElement(string text, MultiSelectThemeProvider2 core) : base(text)
+  public PlaceholderElement(string text, TagEditorThemeProvider core) : base(text)
   {
     _msCore = core;
     base.Text = text;

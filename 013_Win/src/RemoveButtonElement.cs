@@ -10,7 +10,7 @@ internal class RemoveButtonElement : ButtonElement
 {
 	#region Members
 
-	MultiSelectThemeProvider2 _themeProvider;
+	TagEditorThemeProvider _themeProvider;
 	/// <summary>
 	/// Each button keeps its own factory, which turns the one source image into per-state tinted
 	/// images.
@@ -21,10 +21,10 @@ internal class RemoveButtonElement : ButtonElement
 
 	#region Constructors
 	/// <summary>
-	/// Initializes a new instance of the <see cref="RemoveButtonElement"/> class using the specified <see cref="MultiSelectThemeProvider2"/>.
+	/// Initializes a new instance of the <see cref="RemoveButtonElement"/> class using the specified <see cref="TagEditorThemeProvider"/>.
 	/// </summary>
 	/// <param name="themeProvider">The theme provider that supplies the styles.</param>
-	public RemoveButtonElement(MultiSelectThemeProvider2 themeProvider)
+	public RemoveButtonElement(TagEditorThemeProvider themeProvider)
 	{
 		_themeProvider = themeProvider;
 		// prepare images

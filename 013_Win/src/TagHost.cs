@@ -20,7 +20,7 @@ internal class TagHost : FlowPanel, IDisposable
 	private bool _tagEditorCollapsed;
 	private string _oldTagEditorValue = string.Empty;
 	private TagModel _listCore;
-	private MultiSelectThemeProvider2 _disabledStyle;
+	private TagEditorThemeProvider _disabledStyle;
 	private bool _inited;
 	private string _lastupdate = string.Empty;
 	private bool _shouldInitControl = true;
@@ -36,7 +36,7 @@ internal class TagHost : FlowPanel, IDisposable
 
 	#region ** constructor
 
-	public TagHost(TagModel listCore, MultiSelectThemeProvider2 disabledStyle)
+	public TagHost(TagModel listCore, TagEditorThemeProvider disabledStyle)
 		: base()
 	{
 		_disabledStyle = disabledStyle;

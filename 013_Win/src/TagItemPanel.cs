@@ -12,7 +12,7 @@ internal class TagItemPanel : RowPanel
 	/// The provider is shared with the remove button and read on every ApplyStyle, so it must hold
 	/// a TagEditorStyles as its current style.
 	/// </summary>
-	private MultiSelectThemeProvider2 _themeProvider;
+	private TagEditorThemeProvider _themeProvider;
 	// Contains the text value
 	private TagTextElement _content;
 	private RemoveButtonElement _btnRemove;
@@ -23,16 +23,16 @@ internal class TagItemPanel : RowPanel
 	/// Initializes a new instance of the <see cref="TagItemPanel"/> class using a string.
 	/// </summary>
 	/// <param name="value">The value of the <see cref="TagItemPanel"/>.</param>
-	/// <param name="themeProvider">The <see cref="MultiSelectThemeProvider2"/> instance.</param>
-	public TagItemPanel(string value, MultiSelectThemeProvider2 themeProvider) : this(value, true, themeProvider) { }
+	/// <param name="themeProvider">The <see cref="TagEditorThemeProvider"/> instance.</param>
+	public TagItemPanel(string value, TagEditorThemeProvider themeProvider) : this(value, true, themeProvider) { }
 
 	/// <summary>
 	/// Initializes a new instance of the <see cref="TagItemPanel"/> class using a string.
 	/// </summary>
 	/// <param name="value">The value of the <see cref="TagItemPanel"/>.</param>
 	/// <param name="showRemoveButton">Indicates whether the remove button should be displayed within the <see cref="TagItemPanel"/>.</param>
-	/// <param name="themeProvider">The <see cref="MultiSelectThemeProvider2"/> instance.</param>
-	public TagItemPanel(string value, bool showRemoveButton, MultiSelectThemeProvider2 themeProvider)
+	/// <param name="themeProvider">The <see cref="TagEditorThemeProvider"/> instance.</param>
+	public TagItemPanel(string value, bool showRemoveButton, TagEditorThemeProvider themeProvider)
 	{
 		// Assigned before the remove button is created, because the button's constructor applies
 		// the theme through this provider.

@@ -11,13 +11,13 @@ internal class TextTagElement : ControlHostElement, IDisposable
 {
   private bool _isUpdatingText;
   private bool _isDeleting;
-  private MultiSelectThemeProvider2 _themeProvider;
+  private TagEditorThemeProvider _themeProvider;
   private bool _focusPending;
   internal EventHandler TagTextChanged;
 
   public event TagActionHandler AutoCompleting;
 
-  public TextTagElement(MultiSelectThemeProvider2 themeProvider)
+  public TextTagElement(TagEditorThemeProvider themeProvider)
   {
     _themeProvider = themeProvider;
     Control = CreateTextComponent();
@@ -33,7 +33,7 @@ internal class TextTagElement : ControlHostElement, IDisposable
     ApplyTagStyle();
   }
 
-  public TextTagElement(string text, MultiSelectThemeProvider2 themeProvider)
+  public TextTagElement(string text, TagEditorThemeProvider themeProvider)
     : this(themeProvider)
   {
     EditText = text;

@@ -29,7 +29,7 @@ namespace C1.Win.Input
 		private TagEditorModel editorModel;
 		private TagModel tagModel;
 		private DataBindingSync bindingSync;
-		private MultiSelectThemeProvider2 themeHolder;
+		private TagEditorThemeProvider themeHolder;
 		private BorderStyle borderStyle = BorderStyle.FixedSingle;
 		private string lastText = string.Empty;
 
@@ -173,7 +173,7 @@ namespace C1.Win.Input
 			base.XView.AutoSizeElement = C1.Framework.AutoSizeElement.HorizontalAndVertical;
 			((C1.Framework.ScrollableControl)base.XView).ScrollBars = ScrollBars.None;
 			((Control)base.XView).TabStop = false;
-			this.ThemeHolder = new MultiSelectThemeProvider2(this);
+			this.ThemeHolder = new TagEditorThemeProvider(this);
 			this.editorModel = new TagEditorModel();
 			this.tagModel = new TagModel(this.editorModel);
 			this.tagModel.AutoCompleteRequested += new TagActionHandler(this.OnModelAutoCompleteRequested);
@@ -282,7 +282,7 @@ namespace C1.Win.Input
 				{
 					this.ThemeHolder.PropertyChanged -= new PropertyChangedEventHandler(this.OnThemePropertyChanged);
 					this.ThemeHolder.Dispose();
-					this.ThemeHolder = (MultiSelectThemeProvider2)null;
+					this.ThemeHolder = (TagEditorThemeProvider)null;
 				}
 				if (base.XView != null)
 				{
@@ -649,7 +649,7 @@ namespace C1.Win.Input
 			}
 		}
 
-		internal MultiSelectThemeProvider2 ThemeHolder
+		internal TagEditorThemeProvider ThemeHolder
 		{
 			get
 			{

@@ -189,7 +189,7 @@ namespace C1.Win.Input.Theme.MultiSelect
 		#endregion
 
 		[StyledPropertyCollection.ExcludeFromStyledProperty]
-		global::MultiSelectThemeProvider2 _host
+		global::TagEditorThemeProvider _host
 		{
 			get
 			{

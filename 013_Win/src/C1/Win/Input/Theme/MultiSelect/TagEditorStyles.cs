@@ -12,7 +12,7 @@ namespace C1.Win.Input.Theme.MultiSelect
         /// Root names the path under which these styles are kept in the theme. Renaming it would
         /// stop existing themes from matching this control.
         /// </summary>
-        internal TagEditorStyles(MultiSelectThemeProvider2 themeProvider) : base(themeProvider, null, new Themes.StyledPropertyInfo[0])
+        internal TagEditorStyles(TagEditorThemeProvider themeProvider) : base(themeProvider, null, new Themes.StyledPropertyInfo[0])
         {
             Root = "C1Input\\C1MultiSelect\\C1TagEditor";
             // All three element styles are created up front, so Common, Tag and RemoveButton are

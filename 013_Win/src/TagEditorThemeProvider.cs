@@ -5,9 +5,9 @@ using C1.Util.Win;
 using C1.Win.Input.Theme.MultiSelect;
 using C1.Win.Themes;
 
-internal class MultiSelectThemeProvider2 : StyledThemeProvider
+internal class TagEditorThemeProvider : StyledThemeProvider
 {
-    public MultiSelectThemeProvider2(Control c) : base(c)
+    public TagEditorThemeProvider(Control c) : base(c)
     {
     }
 
