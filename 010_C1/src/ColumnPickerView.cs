@@ -318,8 +318,8 @@ internal class ColumnPickerView : XView, IColumnPickerHost, IColumnPickerView
             {
                 if (forward)
                 {
-                    // Compares against the row's siblings, so this applies at the end of any
-                    // level, not only the top one.
+                    // The tree panel keeps every shown row, of any level, in one flat list, so
+                    // this holds only for the last shown row of the whole tree.
                     if (itemRow.Parent.Children.IndexOf(itemRow) == itemRow.Parent.Children.Count-1)
                     {
                         result = SearchBox.SearchBox;
