@@ -105,7 +105,7 @@ internal class BandGridBehavior : IBandAttachable, IDisposable
                         }
                         else
                         {
-                            return bandInfo.Column <= col && bandInfo.Column + bandInfo.RowIndex > col;
+                            return bandInfo.Column <= col && bandInfo.Column + bandInfo.ColSpan > col;
                         }
                     }
                 }

@@ -18,7 +18,7 @@ internal static class BandGridExtensions
             // single header.
             for (int rowIndex = bandInfo.Row + bandInfo.RowSpan, row = bandInfo.Row; row < rowIndex; row++)
             {
-                for (int colIndex = bandInfo.Column + bandInfo.RowIndex, col = bandInfo.Column; col < colIndex; col++)
+                for (int colIndex = bandInfo.Column + bandInfo.ColSpan, col = bandInfo.Column; col < colIndex; col++)
                 {
                     flexGrid[row, col] = text;
                 }
@@ -51,8 +51,8 @@ internal static class BandGridExtensions
         if (flexGrid != null)
         {
             int bottom = bandInfo.Row + bandInfo.RowSpan - 1;
-            // The column extent comes from RowIndex, as in FillSpanText.
-            int right = bandInfo.Column + bandInfo.RowIndex - 1;
+            // The column extent comes from ColSpan, as in FillSpanText.
+            int right = bandInfo.Column + bandInfo.ColSpan - 1;
             CellRange cellBounds = flexGrid.GetCellRange(bandInfo.Row, bandInfo.Column, bottom, right);
             flexGrid.Invalidate(cellBounds);
         }

@@ -75,11 +75,11 @@ internal class ColumnDragHandler : IDragBandHandler
         {
             Point dragDestinationPoint = _dragDestinationPoint.GetValueOrDefault();
             IBandNode bandInfo = _extender.Layout.FindInfo(band);
-            // The band's column extent is read from RowIndex and its row extent from RowSpan, so
+            // The band's column extent is read from ColSpan and its row extent from RowSpan, so
             // the destination cell must fall inside that rectangle.
             if (bandInfo != null &&  
                 dragDestinationPoint.X >= bandInfo.Column &&
-                dragDestinationPoint.X < bandInfo.Column + bandInfo.RowIndex &&
+                dragDestinationPoint.X < bandInfo.Column + bandInfo.ColSpan &&
                 dragDestinationPoint.Y >= bandInfo.Row &&
                 dragDestinationPoint.Y < bandInfo.Row + bandInfo.RowSpan
                 )
@@ -91,11 +91,11 @@ internal class ColumnDragHandler : IDragBandHandler
     public bool IsCellInDragSpan(int row, int col)
     {
         IBandNode bandRect = _bandRect;
-        // Here the row extent comes from ColumnIndex and the column extent from RowIndex, unlike
+        // Here the row extent comes from TotalRowSpan and the column extent from ColSpan, unlike
         // CanMoveBand.
         return bandRect != null && 
-                row >= bandRect.Row && row < bandRect.Row + bandRect.ColumnIndex &&
-                col >= bandRect.Column && col < bandRect.Column + bandRect.RowIndex;
+                row >= bandRect.Row && row < bandRect.Row + bandRect.TotalRowSpan &&
+                col >= bandRect.Column && col < bandRect.Column + bandRect.ColSpan;
     }
 
     public void OnDragStart(DragRowColEventArgs argsForColumn)

@@ -2,8 +2,8 @@ using C1.Win.FlexGrid;
 using System;
 
 /// <summary>
-/// A leaf header cell. Here RowIndex holds its width in columns, taken from ColSpan with a minimum
-/// of 1.
+/// A leaf header cell. Its ColSpan is its width in columns, taken from the band's ColSpan with a
+/// minimum of 1.
 /// </summary>
 internal class LeafCell : BandNode
 {
@@ -14,7 +14,7 @@ internal class LeafCell : BandNode
 
     protected override int CountRows()
     {
-        RowIndex = Math.Max(1, Band.ColSpan);
+        ColSpan = Math.Max(1, Band.ColSpan);
         return RowSpan;
     }
 
@@ -25,12 +25,12 @@ internal class LeafCell : BandNode
     }
 
     /// <summary>
-    /// Returns the band only when the cell lies inside the rectangle of width RowIndex and height
+    /// Returns the band only when the cell lies inside the rectangle of width ColSpan and height
     /// RowSpan that starts at Row and Column.
     /// </summary>
     public override IBand FindBandAt(int rIndex, int cIndex)
     {
-        if ((cIndex < Column) || (cIndex >= (Column + RowIndex)) ||
+        if ((cIndex < Column) || (cIndex >= (Column + ColSpan)) ||
             (rIndex < Row) || (rIndex >= (Row + RowSpan)))
             return null;
         return Band;

@@ -35,17 +35,17 @@ internal class MultiRowLayout : ParentBand
             FillSpace(rowIndex, reference);
             reference.Shift(dRow + rowIndex, dCol + colIndex);
             Children.Add(reference);
-            // A child's ColumnIndex is its height in rows. Example: a child 2 rows tall placed on
+            // A child's TotalRowSpan is its height in rows. Example: a child 2 rows tall placed on
             // row 1 raises rowCount to 3.
-            rowCount = Math.Max(rowCount, rowIndex + reference.ColumnIndex);
-            colIndex += reference.RowIndex;
+            rowCount = Math.Max(rowCount, rowIndex + reference.TotalRowSpan);
+            colIndex += reference.ColSpan;
             // Children whose widths run past the available columns make the layout invalid.
             if (colIndex > colSpan)
                 throw new InvalidOperationException();
             if (colIndex == colSpan)
             {
                 mFixedRowIndex = rowIndex;
-                RowIndex = colIndex;
+                ColSpan = colIndex;
                 Host.BandsOutsideColumns = true;
                 colIndex = 0;
                 rowIndex++;
@@ -62,7 +62,7 @@ internal class MultiRowLayout : ParentBand
             }
         });
         Level = Math.Max(Level, rowCount);
-        RowIndex = Math.Max(RowIndex, colIndex);
+        ColSpan = Math.Max(ColSpan, colIndex);
         return rowCount + RowSpan;
     }
 
@@ -73,7 +73,7 @@ internal class MultiRowLayout : ParentBand
         int col = colIndex - Column;
         if (row >= mTable.Count)
             return null;
-        if (col >= RowIndex)
+        if (col >= ColSpan)
             return null;
         return mTable[row][col].FindBandAt(rowIndex, colIndex);
     }
@@ -90,7 +90,7 @@ internal class MultiRowLayout : ParentBand
         for (int row = mFixedRowIndex + 1; row < rowIndex && row < mTable.Count; row++)
         {
             IList<IBandNode> table2 = mTable[row];
-            for (int col = 0; col < RowIndex; col++)
+            for (int col = 0; col < ColSpan; col++)
             {
                 if (table2.Count <= col)
                 {
@@ -117,7 +117,7 @@ internal class MultiRowLayout : ParentBand
             if (refBase != null)
             {
                 refBase.Activate(rowIndex - refBase.Row);
-                col += refBase.RowIndex - 1;
+                col += refBase.ColSpan - 1;
             }
         }
     }
@@ -149,7 +149,7 @@ internal class MultiRowLayout : ParentBand
     /// </summary>
     private void FillSpace(int rowIndex, IBandNode reference)
     {
-        for (int i = rowIndex + reference.ColumnIndex; rowIndex < i; ++rowIndex)
+        for (int i = rowIndex + reference.TotalRowSpan; rowIndex < i; ++rowIndex)
         {
             IList<IBandNode> mTable1;
             if (mTable.Count <= rowIndex)
@@ -165,7 +165,7 @@ internal class MultiRowLayout : ParentBand
             {
                 mTable1.Add(null);
             }
-            for (int j = 0; j < reference.RowIndex; ++j)
+            for (int j = 0; j < reference.ColSpan; ++j)
             {
                 mTable1.Add(reference);
             }
@@ -179,7 +179,7 @@ internal class MultiRowLayout : ParentBand
     private bool CheckRow(int rowIndex, IBandNode reference)
     {
         int stt1 = reference.Column - Column;
-        int stt2 = stt1 + reference.RowIndex;
+        int stt2 = stt1 + reference.ColSpan;
         for (int i = stt1; i < stt2; ++i)
         {
             if (mTable[rowIndex].Count <= i)

@@ -942,14 +942,14 @@ interface IBandLayout : System.Collections.Generic.IList<IBandNode>, System.Coll
 }
 
 /// <summary>
-/// Position of a node in the layout: Level is its depth, while RowIndex and ColumnIndex locate it
-/// in the grid.
+/// Position of a node in the layout: Row and Column locate it in the grid, ColSpan is its width in
+/// columns, and TotalRowSpan its height in rows together with its children.
 /// </summary>
 interface IBandNode : System.IDisposable
 {
     int Level { get; }
-    int RowIndex { get; }
-    int ColumnIndex { get; }
+    int ColSpan { get; }
+    int TotalRowSpan { get; }
     bool IsMerged { get; }
     void Activate(int index);
     C1.Win.FlexGrid.IBand Band { get; }

@@ -36,22 +36,22 @@ internal class ParentBand : BandNode, IRowGroup
         {
             // The child's span is capped at what is left of this band's ColSpan after the columns
             // already taken by earlier children.
-            IBandNode item = BandNode.Create(this.Host, this, band, colSpan - this.RowIndex);
+            IBandNode item = BandNode.Create(this.Host, this, band, colSpan - this.ColSpan);
             // Children sit below this band's header rows and to the right of earlier siblings.
-            // RowIndex is the width used so far and is read before it grows. With two one-column
+            // ColSpan is the width used so far and is read before it grows. With two one-column
             // leaves, the first goes at Column + 0 and the second at Column + 1.
-            item.Shift(dRow, dCol + this.RowIndex);
+            item.Shift(dRow, dCol + this.ColSpan);
             this.Children.Add(item);
 
             this.Level = System.Math.Max(this.Level, item.Level);
             // Keeps the deepest child, so the result is that depth plus this band's own header
             // rows. For a one-row header over leaves of depth 1, that is 2.
-            rows = System.Math.Max(rows, item.ColumnIndex);
-            this.RowIndex += item.RowIndex;
+            rows = System.Math.Max(rows, item.TotalRowSpan);
+            this.ColSpan += item.ColSpan;
         });
 
         // A band with no children still takes one column.
-        this.RowIndex = System.Math.Max(1, this.RowIndex);
+        this.ColSpan = System.Math.Max(1, this.ColSpan);
 
         return rows + this.RowSpan;
     }
@@ -110,9 +110,9 @@ internal class ParentBand : BandNode, IRowGroup
 
     public override IBand FindBandAt(int row, int col)
     {
-        // A match needs col within [Column, Column + RowIndex) and row at or below this band's
+        // A match needs col within [Column, Column + ColSpan) and row at or below this band's
         // top.
-        if (col < this.Column || col >= this.Column + this.RowIndex || row < this.Row)
+        if (col < this.Column || col >= this.Column + this.ColSpan || row < this.Row)
         {
             return null;
         }
@@ -278,10 +278,10 @@ internal class BandLayout : System.Collections.ObjectModel.ObservableCollection<
             item.Shift(0, this.RowCount);
             this.Add(item);
 
-            this.RowCount += item.RowIndex;
+            this.RowCount += item.ColSpan;
             this.maxLevel = System.Math.Max(this.maxLevel, item.Level);
             // Starts at 1, so an empty band collection still reports one level.
-            this.LevelCount = System.Math.Max(this.LevelCount, item.ColumnIndex);
+            this.LevelCount = System.Math.Max(this.LevelCount, item.TotalRowSpan);
         });
 
         // Activation waits until every band is built, so all bands are given the same depth, the
@@ -438,8 +438,8 @@ internal abstract class BandNode : IBandNode, IMultiRowFieldInfo
         // Runs the derived CountRows from inside this constructor, before any derived constructor
         // body has run; derived types must not depend on their own constructor state there.
         this.RowSpan = System.Math.Max(1, this.Band.RowSpan);
-        this.RowIndex = 0;
-        this.ColumnIndex = this.CountRows();
+        this.ColSpan = 0;
+        this.TotalRowSpan = this.CountRows();
 
         this.AttachHandlers();
     }
@@ -570,17 +570,17 @@ internal abstract class BandNode : IBandNode, IMultiRowFieldInfo
         protected set;
     } // HeaderRowSpan
 
-    public int RowIndex
+    public int ColSpan
     {
         get;
         protected set;
     } // HeaderColSpan
 
-    public int ColumnIndex
+    public int TotalRowSpan
     {
         get;
         private set;
-    } // TotalRowSpan
+    }
 
     public virtual int Level
     {
@@ -609,12 +609,12 @@ internal abstract class BandNode : IBandNode, IMultiRowFieldInfo
     {
         // A node cannot be made shorter than the depth it needs; this throws instead of truncating
         // it.
-        if (rowCount < this.ColumnIndex)
+        if (rowCount < this.TotalRowSpan)
         {
             throw new System.InvalidOperationException();
         }
 
-        this.ColumnIndex = rowCount;
+        this.TotalRowSpan = rowCount;
     }
 
     public virtual IBand FindBandAt(int row, int col) // FindCell
@@ -645,13 +645,13 @@ internal abstract class BandNode : IBandNode, IMultiRowFieldInfo
     }
     #endregion
 
-    #region ** IMultiRowFieldInfo (the cells this node covers, RowIndex columns wide)
+    #region ** IMultiRowFieldInfo (the cells this node covers, ColSpan columns wide)
     string IMultiRowFieldInfo.Name => this.Band.Name;
     string IMultiRowFieldInfo.Caption => this.Band.Caption;
     int IMultiRowFieldInfo.FirstRow => this.Row;
     int IMultiRowFieldInfo.LastRow => this.Row + this.RowSpan - 1;
     int IMultiRowFieldInfo.FirstCol => this.Column;
-    int IMultiRowFieldInfo.LastCol => this.Column + this.RowIndex - 1;
+    int IMultiRowFieldInfo.LastCol => this.Column + this.ColSpan - 1;
     #endregion
 
     #region ** IDisposable
