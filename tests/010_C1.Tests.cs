@@ -62,13 +62,13 @@ namespace Part010
         public IBand GetParentBand(IBand band) => Layout.FindInfo(band)?.Parent?.Band;
         public void BeginUpdate() => updates++;
         public void EndUpdate() { if (--updates == 0) Reset(); }
-        public void SetSuspended(bool visible) { for (int r = 0; r < Layout.ColumnCount; r++) FlexGrid.Rows[r].Visible = visible; }
+        public void SetSuspended(bool visible) { for (int r = 0; r < Layout.HeaderRowCount; r++) FlexGrid.Rows[r].Visible = visible; }
         public bool IsDesignTime => false;
         public bool HideUnbandedColumns { get; set; }
-        public int TotalRowCount => Layout.ColumnCount;
-        public int TotalColCount => Layout.OffsetColumn + Layout.RowCount;
+        public int TotalRowCount => Layout.HeaderRowCount;
+        public int TotalColCount => Layout.OffsetColumn + Layout.ColumnCount;
         public bool BandHeadersShown => shown;
-        public bool HasBandHeaders => Layout.ColumnCount > 0;
+        public bool HasBandHeaders => Layout.HeaderRowCount > 0;
         public bool BandsOutsideColumns { get; set; }
         public void OnCaptionChanged(IBandNode node) => FlexGrid.FillSpanText(node);
         public void OnVisibleChanged(IBandNode node) { FlexGrid.SetSpanColumnsVisible(node); FlexGrid.ToggleSpanCollapse(node); }
@@ -81,7 +81,7 @@ namespace Part010
             FlexGridState.Default.Initialize(FlexGrid);
             Layout.SetBands(Bands);
             Layout.SwapBands(0, FlexGrid.Cols.Fixed);
-            FlexGrid.Rows.Fixed = Layout.LevelCount;
+            FlexGrid.Rows.Fixed = Layout.RowCount;
             foreach (IBandNode node in Layout)
             {
                 OnCaptionChanged(node);

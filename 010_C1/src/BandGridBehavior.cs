@@ -77,7 +77,7 @@ internal class BandGridBehavior : IBandAttachable, IDisposable
         // Finds the first visible row of the band levels; the arrow applies only when that row is
         // the row asked about.
         int topMostRow = Math.Max(0, layout.OffsetRow);
-        int bottomMostRow = Math.Min(flexGrid.Rows.Count, layout.OffsetRow + layout.LevelCount);
+        int bottomMostRow = Math.Min(flexGrid.Rows.Count, layout.OffsetRow + layout.RowCount);
         int rowIndex = topMostRow;
         for (; rowIndex < bottomMostRow; rowIndex++)
         {
@@ -87,7 +87,7 @@ internal class BandGridBehavior : IBandAttachable, IDisposable
         if (rowIndex != row) return false;
         // Scans from the rightmost band column leftwards and jumps to each band's start column, so
         // only the rightmost merged band counts.
-        int rightMostCol = Math.Min(flexGrid.Cols.Count - 1, layout.OffsetColumn + layout.RowCount - 1);
+        int rightMostCol = Math.Min(flexGrid.Cols.Count - 1, layout.OffsetColumn + layout.ColumnCount - 1);
         for (int colIndex = rightMostCol; colIndex >= layout.OffsetColumn && colIndex >= 0; colIndex--)
         {
             if (colIndex < col) return false;

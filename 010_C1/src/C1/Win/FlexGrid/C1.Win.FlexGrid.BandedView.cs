@@ -919,14 +919,14 @@ interface IRowGroup : IBandNode, System.IDisposable
 interface IBandLayout : System.Collections.Generic.IList<IBandNode>, System.Collections.Generic.ICollection<IBandNode>, System.Collections.Generic.IEnumerable<IBandNode>, System.Collections.IEnumerable, System.IDisposable
 {
     /// <summary>
-    /// Depth of band nesting, as distinct from RowCount, which counts grid rows in the layout.
+    /// Grid rows the layout takes: the band header rows and the rows of the fields below them.
     /// </summary>
-    int LevelCount { get; }
     int RowCount { get; }
     int ColumnCount { get; }
+    int HeaderRowCount { get; }
     /// <summary>
-    /// Rebuilds the layout from a band collection; RowCount, ColumnCount and LevelCount reflect the
-    /// last set bands.
+    /// Rebuilds the layout from a band collection; RowCount, ColumnCount and HeaderRowCount reflect
+    /// the last set bands.
     /// </summary>
     void SetBands(C1.Win.FlexGrid.IBandCollection bands);
     /// <summary>

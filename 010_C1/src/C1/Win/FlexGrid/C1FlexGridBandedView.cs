@@ -240,22 +240,22 @@ internal class BandLayout : System.Collections.ObjectModel.ObservableCollection<
         private set;
     } // ColOffset
 
-    public int LevelCount
-    {
-        get;
-        private set;
-    } // RowCount
-
     public int RowCount
     {
         get;
         private set;
-    } // ColCount
+    }
 
     public int ColumnCount
     {
-        // Computed as LevelCount minus the largest Level seen across SetBands calls.
-        get { return this.LevelCount - this.maxLevel; }
+        get;
+        private set;
+    }
+
+    public int HeaderRowCount
+    {
+        // Computed as RowCount minus the largest Level among the bands of the last SetBands call.
+        get { return this.RowCount - this.maxLevel; }
     }
 
     public void SetBands(IBandCollection bands)
@@ -266,29 +266,29 @@ internal class BandLayout : System.Collections.ObjectModel.ObservableCollection<
 
         this.OffsetRow = 0;
         this.OffsetColumn = 0;
-        this.LevelCount = 1;
-        this.RowCount = 0;
+        this.RowCount = 1;
+        this.ColumnCount = 0;
         this.maxLevel = 0;
 
         CollectionExtensions.ForEach<IBand>(bands, band =>
         {
             IBandNode item = BandNode.Create(this.host, null, band, 0);
-            // Top-level bands are placed side by side. RowCount holds the total width so far and
+            // Top-level bands are placed side by side. ColumnCount holds the total width so far and
             // becomes the next band's starting column.
-            item.Shift(0, this.RowCount);
+            item.Shift(0, this.ColumnCount);
             this.Add(item);
 
-            this.RowCount += item.ColSpan;
+            this.ColumnCount += item.ColSpan;
             this.maxLevel = System.Math.Max(this.maxLevel, item.Level);
             // Starts at 1, so an empty band collection still reports one level.
-            this.LevelCount = System.Math.Max(this.LevelCount, item.TotalRowSpan);
+            this.RowCount = System.Math.Max(this.RowCount, item.TotalRowSpan);
         });
 
         // Activation waits until every band is built, so all bands are given the same depth, the
         // deepest one found.
         CollectionExtensions.ForEach<IBandNode>(this, info =>
         {
-            info.Activate(this.LevelCount);
+            info.Activate(this.RowCount);
         });
     }
 
@@ -307,9 +307,9 @@ internal class BandLayout : System.Collections.ObjectModel.ObservableCollection<
 
     public IBand FindBand(int row, int col)
     {
-        // Rejects cells outside the banded column range [OffsetColumn, OffsetColumn + RowCount)
+        // Rejects cells outside the banded column range [OffsetColumn, OffsetColumn + ColumnCount)
         // before walking the nodes.
-        if (row < 0 || col < this.OffsetColumn || col >= this.OffsetColumn + this.RowCount)
+        if (row < 0 || col < this.OffsetColumn || col >= this.OffsetColumn + this.ColumnCount)
         {
             return null;
         }
@@ -876,7 +876,7 @@ namespace C1.Win.FlexGrid
             if (this.BandsColumnsRelation == C1.Win.FlexGrid.BandsColumnsRelation.Bands || (this.BandsColumnsRelation == C1.Win.FlexGrid.BandsColumnsRelation.Default && host.HideUnbandedColumns))
             {
                 // Hides every column to the right of the last banded column.
-                for (int cols = flexGrid.Cols.Count, col = this.layout.OffsetColumn + this.layout.RowCount; col < cols; col++)
+                for (int cols = flexGrid.Cols.Count, col = this.layout.OffsetColumn + this.layout.ColumnCount; col < cols; col++)
                 {
                     flexGrid.Cols[col].Visible = false;
                 }
@@ -1088,13 +1088,13 @@ namespace C1.Win.FlexGrid
         {
             get
             {
-                return this.layout.ColumnCount;
+                return this.layout.HeaderRowCount;
             }
         }
 
         bool global::IBandedGrid.BandHeadersShown => this.showBandHeaders;
 
-        bool global::IBandedGrid.HasBandHeaders => this.layout.ColumnCount > 0;
+        bool global::IBandedGrid.HasBandHeaders => this.layout.HeaderRowCount > 0;
 
         bool global::IBandedGrid.BandsOutsideColumns { get; set; }
 
@@ -1102,7 +1102,7 @@ namespace C1.Win.FlexGrid
         {
             get
             {
-                return this.layout.OffsetColumn + this.layout.RowCount;
+                return this.layout.OffsetColumn + this.layout.ColumnCount;
             }
         }
 
@@ -1121,8 +1121,8 @@ namespace C1.Win.FlexGrid
                 return;
             }
 
-            // The band header rows are the first ColumnCount rows of the grid.
-            for (int col = 0; col < this.layout.ColumnCount; col++)
+            // The band header rows are the first HeaderRowCount rows of the grid.
+            for (int col = 0; col < this.layout.HeaderRowCount; col++)
             {
                 this.FlexGrid.Rows[col].Visible = visible;
             }
