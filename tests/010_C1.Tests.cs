@@ -52,7 +52,7 @@ namespace Part010
         public C1FlexGrid FlexGrid { get; set; }
         public IBandLayout Layout { get; }
         public IBandCollection Bands { get; } = new BandCollection();
-        public bool ShowBandHeaders { get => shown; set => SetSuspended(shown = value); }
+        public bool ShowBandHeaders { get => shown; set => SetHeaderRowsVisible(shown = value); }
         public bool ColumnContextMenuEnabled { get; set; }
         public BandsColumnsRelation BandsColumnsRelation { get; set; }
         public IBand FindBand(int row, int col) => Layout.FindBand(row, col);
@@ -62,7 +62,7 @@ namespace Part010
         public IBand GetParentBand(IBand band) => Layout.FindInfo(band)?.Parent?.Band;
         public void BeginUpdate() => updates++;
         public void EndUpdate() { if (--updates == 0) Reset(); }
-        public void SetSuspended(bool visible) { for (int r = 0; r < Layout.HeaderRowCount; r++) FlexGrid.Rows[r].Visible = visible; }
+        public void SetHeaderRowsVisible(bool visible) { for (int r = 0; r < Layout.HeaderRowCount; r++) FlexGrid.Rows[r].Visible = visible; }
         public bool IsDesignTime => false;
         public bool HideUnbandedColumns { get; set; }
         public int TotalRowCount => Layout.HeaderRowCount;
@@ -80,7 +80,7 @@ namespace Part010
                 return;
             FlexGridState.Default.Initialize(FlexGrid);
             Layout.SetBands(Bands);
-            Layout.SwapBands(0, FlexGrid.Cols.Fixed);
+            Layout.Shift(0, FlexGrid.Cols.Fixed);
             FlexGrid.Rows.Fixed = Layout.RowCount;
             foreach (IBandNode node in Layout)
             {

@@ -86,7 +86,7 @@ internal class BandGridBehavior : IBandAttachable, IDisposable
         }
         if (rowIndex != row) return false;
         // Scans from the rightmost band column leftwards and jumps to each band's start column, so
-        // only the rightmost merged band counts.
+        // only the rightmost visible band counts.
         int rightMostCol = Math.Min(flexGrid.Cols.Count - 1, layout.OffsetColumn + layout.ColumnCount - 1);
         for (int colIndex = rightMostCol; colIndex >= layout.OffsetColumn && colIndex >= 0; colIndex--)
         {
@@ -99,7 +99,7 @@ internal class BandGridBehavior : IBandAttachable, IDisposable
                     IBandNode bandInfo = layout.FindInfo(band);
                     if (bandInfo != null)
                     {
-                        if (!bandInfo.IsMerged)
+                        if (!bandInfo.IsVisible)
                         {
                             colIndex = bandInfo.Column;
                         }
@@ -234,7 +234,7 @@ internal class BandGridBehavior : IBandAttachable, IDisposable
                     // Marks the click so the sort the grid raises for this header click is
                     // cancelled in BeforeSort.
                     _bandClicked = true;
-                    _extender.SetSuspended(!(hit.Row == _extender.Layout.OffsetRow));
+                    _extender.SetHeaderRowsVisible(!(hit.Row == _extender.Layout.OffsetRow));
                 }
             }
         }

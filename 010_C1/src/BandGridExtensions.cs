@@ -31,8 +31,9 @@ internal static class BandGridExtensions
         if (flexGrid != null)
         {
             ColumnCollection cols = flexGrid.Cols;
-            // Columns are shown when the band span is merged and hidden otherwise.
-            bool visible = bandInfo.IsMerged;
+            // Columns are shown when the band and every band above it are visible, and hidden
+            // otherwise.
+            bool visible = bandInfo.IsVisible;
             var collection = bandInfo.GetLeafSpans();
             if (collection == null) return;
             CollectionExtensions.ForEach<IBandNode>(collection, colInfo =>
@@ -60,7 +61,7 @@ internal static class BandGridExtensions
 
     internal static void ToggleSpanCollapse(this C1FlexGrid flexGrid, IBandNode bandInfo)
     {
-        if (flexGrid == null || bandInfo == null || !bandInfo.IsMerged) return;
+        if (flexGrid == null || bandInfo == null || !bandInfo.IsVisible) return;
 
         string colapseTo = bandInfo.Band.CollapseTo;
         if (colapseTo == null) return;

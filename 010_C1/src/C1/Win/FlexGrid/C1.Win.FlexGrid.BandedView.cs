@@ -930,9 +930,10 @@ interface IBandLayout : System.Collections.Generic.IList<IBandNode>, System.Coll
     /// </summary>
     void SetBands(C1.Win.FlexGrid.IBandCollection bands);
     /// <summary>
-    /// Both arguments are indexes into this layout list.
+    /// Moves every node by the given rows and columns; the offsets add up in OffsetRow and
+    /// OffsetColumn.
     /// </summary>
-    void SwapBands(int first, int second);
+    void Shift(int rowOffset, int colOffset);
     System.Collections.Generic.IList<C1.Win.FlexGrid.MultiRow.IMultiRowFieldInfo> GetHeaderFields();
     System.Collections.Generic.IList<C1.Win.FlexGrid.MultiRow.IMultiRowFieldInfo> GetDataFields();
     int OffsetRow { get; }
@@ -950,7 +951,7 @@ interface IBandNode : System.IDisposable
     int Level { get; }
     int ColSpan { get; }
     int TotalRowSpan { get; }
-    bool IsMerged { get; }
+    bool IsVisible { get; }
     void Activate(int index);
     C1.Win.FlexGrid.IBand Band { get; }
     IRowGroup Parent { get; }
@@ -1004,10 +1005,9 @@ interface IBandedGrid : IBandContainer
     void BeginUpdate();
     void EndUpdate();
     /// <summary>
-    /// A separate switch from BeginUpdate and EndUpdate, taking an explicit state instead of a
-    /// paired call.
+    /// Shows or hides the band header rows, the first HeaderRowCount rows of the grid.
     /// </summary>
-    void SetSuspended(bool suspended);
+    void SetHeaderRowsVisible(bool visible);
     bool IsDesignTime { get; }
     bool HideUnbandedColumns { get; set; }
     int TotalRowCount { get; }

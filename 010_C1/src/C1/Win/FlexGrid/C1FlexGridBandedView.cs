@@ -292,7 +292,7 @@ internal class BandLayout : System.Collections.ObjectModel.ObservableCollection<
         });
     }
 
-    public void SwapBands(int rowOffset, int colOffset)
+    public void Shift(int rowOffset, int colOffset)
     {
         int dRow = rowOffset;
         int dCol = colOffset;
@@ -588,12 +588,12 @@ internal abstract class BandNode : IBandNode, IMultiRowFieldInfo
         protected set;
     } = 1; // DeepLevel
 
-    public bool IsMerged
+    public bool IsVisible
     {
         get
         {
             // True only when this band and every band above it are visible.
-            return this.Band.Visible && (this.Parent == null || this.Parent.IsMerged);
+            return this.Band.Visible && (this.Parent == null || this.Parent.IsVisible);
         }
     }
 
@@ -808,7 +808,7 @@ namespace C1.Win.FlexGrid
             global::CollectionExtensions.ForEach<global::IBandNode>(this.layout, host.OnVisibleChanged);
 
             this.HideColumnsAfterBands();
-            this.host.SetSuspended(this.showBandHeaders);
+            this.host.SetHeaderRowsVisible(this.showBandHeaders);
             flexGrid.EndUpdate();
         }
 
@@ -841,7 +841,7 @@ namespace C1.Win.FlexGrid
             // Restores the grid to the state saved when it was attached.
             this.initialState?.Initialize(flexGrid); 
 
-            this.host.SetSuspended(true);
+            this.host.SetHeaderRowsVisible(true);
             this.resetting = false;
             flexGrid.EndUpdate();
         }
@@ -856,11 +856,11 @@ namespace C1.Win.FlexGrid
             {
                 // With ColumnsBeforeBands, the bands start after all existing columns; otherwise
                 // they start after the fixed columns.
-                this.layout.SwapBands(0, num * this.FlexGrid.Cols.Count);
+                this.layout.Shift(0, num * this.FlexGrid.Cols.Count);
             }
             else
             {
-                this.layout.SwapBands(0, num * this.FlexGrid.Cols.Fixed);
+                this.layout.Shift(0, num * this.FlexGrid.Cols.Fixed);
             }
         }
 
@@ -912,9 +912,9 @@ namespace C1.Win.FlexGrid
                 if (this.showBandHeaders != value)
                 {
                     this.showBandHeaders = value;
-                    // Applied at once to the header rows. While updating, SetSuspended does
-                    // nothing, and UpdateGrid applies the value later.
-                    this.host.SetSuspended(this.showBandHeaders);
+                    // Applied at once to the header rows. While updating, SetHeaderRowsVisible
+                    // does nothing, and UpdateGrid applies the value later.
+                    this.host.SetHeaderRowsVisible(this.showBandHeaders);
                     this.FlexGrid?.Invalidate();
                 }
             }
@@ -1005,7 +1005,7 @@ namespace C1.Win.FlexGrid
         {
             // SetBands resets the offsets to zero, so the given offsets become absolute.
             this.layout.SetBands(this.Bands);
-            this.layout.SwapBands(offsetRow, offsetCol);
+            this.layout.Shift(offsetRow, offsetCol);
         }
 
         public (System.Collections.Generic.IList<IMultiRowFieldInfo>, System.Collections.Generic.IList<IMultiRowFieldInfo>) GetHeaderAndFields(int offsetRow = 0, int offsetCol = 0)
@@ -1114,7 +1114,7 @@ namespace C1.Win.FlexGrid
             }
         }
 
-        void global::IBandedGrid.SetSuspended(bool visible) // SetHeaderRowVisible
+        void global::IBandedGrid.SetHeaderRowsVisible(bool visible)
         {
             if (this.IsUpdating || this.FlexGrid == null)
             {
@@ -1122,9 +1122,9 @@ namespace C1.Win.FlexGrid
             }
 
             // The band header rows are the first HeaderRowCount rows of the grid.
-            for (int col = 0; col < this.layout.HeaderRowCount; col++)
+            for (int row = 0; row < this.layout.HeaderRowCount; row++)
             {
-                this.FlexGrid.Rows[col].Visible = visible;
+                this.FlexGrid.Rows[row].Visible = visible;
             }
         }
 
