@@ -14,7 +14,7 @@ internal class ButtonImageFactory
 	/// The built-in image of the given name. The image files are not in the tree: each is a blank
 	/// placeholder of the button's size.
 	/// </summary>
-	public static Image c(string name)
+	public static Image GetImage(string name)
 	{
 		Image image;
 		if (!s_images.TryGetValue(name, out image))
@@ -29,7 +29,7 @@ internal class ButtonImageFactory
 	/// A copy of the image whose pixels take the given colour, keeping their alpha. The flag is
 	/// false at every caller.
 	/// </summary>
-	public Image a(Image image, Color color, bool flag)
+	public Image GetTintedImage(Image image, Color color, bool flag)
 	{
 		var key = new KeyValuePair<Image, Color>(image, color);
 		Image tinted;

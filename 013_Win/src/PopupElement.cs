@@ -10,7 +10,7 @@ class PopupElement : ButtonElement
 {
 	#region Fields
 
-	private ButtonImageFactory myManager;
+	private ButtonImageFactory imageFactory;
 	private MultiSelectThemeProvider myEditor;
 
 	#endregion Fields
@@ -20,7 +20,7 @@ class PopupElement : ButtonElement
 	public PopupElement(MultiSelectThemeProvider editor)
 	{
 		myEditor = editor;
-		myManager = new ButtonImageFactory();
+		imageFactory = new ButtonImageFactory();
 		ApplyDropDownStyle();
 	}
 	#endregion Constructor
@@ -77,14 +77,14 @@ class PopupElement : ButtonElement
 		Image image = this.myStyle.DropDownButton.Image;
 		if (image == null)
 		{
-			image = ButtonImageFactory.c("DropDown.png");
+			image = ButtonImageFactory.GetImage("DropDown.png");
 		}
 
-		this.Style.BackImage = this.myManager.a(image, this.Style.ForeColor, false);
-		this.Style.Hot.BackImage = this.myManager.a(image, this.Style.Hot.ForeColor, false);
-		this.Style.Pressed.BackImage = this.myManager.a(image, this.Style.Pressed.ForeColor, false);
-		this.Style.HotPressed.BackImage = this.myManager.a(image, this.Style.HotPressed.ForeColor, false);
-		this.Style.Disabled.BackImage = this.myManager.a(image, this.Style.Disabled.ForeColor, false);
+		this.Style.BackImage = this.imageFactory.GetTintedImage(image, this.Style.ForeColor, false);
+		this.Style.Hot.BackImage = this.imageFactory.GetTintedImage(image, this.Style.Hot.ForeColor, false);
+		this.Style.Pressed.BackImage = this.imageFactory.GetTintedImage(image, this.Style.Pressed.ForeColor, false);
+		this.Style.HotPressed.BackImage = this.imageFactory.GetTintedImage(image, this.Style.HotPressed.ForeColor, false);
+		this.Style.Disabled.BackImage = this.imageFactory.GetTintedImage(image, this.Style.Disabled.ForeColor, false);
 	}
 
 	/// <summary>

@@ -82,12 +82,12 @@ internal class RemoveButtonElement : ButtonElement
 		// left null.
 		var img = _style.RemoveButton.Image;
 		if (img == null)
-			img = ButtonImageFactory.c("RemoveButton.png");
+			img = ButtonImageFactory.GetImage("RemoveButton.png");
 		// Each state's image is tinted with that state's ForeColor, so the ForeColor values must
 		// be applied before this point.
-		Style.BackImage = _iconCache.a(img, Style.ForeColor, false);
-		Style.Hot.BackImage = _iconCache.a(img, Style.Hot.ForeColor, false);
-		Style.Disabled.BackImage = _iconCache.a(img, Style.Disabled.ForeColor, false);
+		Style.BackImage = _iconCache.GetTintedImage(img, Style.ForeColor, false);
+		Style.Hot.BackImage = _iconCache.GetTintedImage(img, Style.Hot.ForeColor, false);
+		Style.Disabled.BackImage = _iconCache.GetTintedImage(img, Style.Disabled.ForeColor, false);
 
 		// The size follows the image plus margins and padding; for example a 10 px image with 2+2
 		// padding and no margins gives 14 px.
