@@ -3,18 +3,18 @@ using C1.Win.Input.Theme.MultiSelect;
 
 internal class CountHeaderElement : TextElement
 {
-  private TagEditorThemeProvider _msCore;
+  private TagEditorThemeProvider _themeProvider;
 
-  public CountHeaderElement(string text, TagEditorThemeProvider core)
+  public CountHeaderElement(string text, TagEditorThemeProvider themeProvider)
     : base(text)
   {
-    _msCore = core;
+    _themeProvider = themeProvider;
     Init();
   }
 
   private TagEditorStyles TagStyles
   {
-    get { return _msCore.CurrentStyle as TagEditorStyles; }
+    get { return _themeProvider.CurrentStyle as TagEditorStyles; }
   }
 
   /// <summary>

@@ -4,16 +4,16 @@ using C1.Win.Input.Theme.MultiSelect;
 
 internal class PlaceholderElement : TextElement
 {
-  private TagEditorThemeProvider _msCore;
-  public PlaceholderElement(TagEditorThemeProvider core)
+  private TagEditorThemeProvider _themeProvider;
+  public PlaceholderElement(TagEditorThemeProvider themeProvider)
   {
-    _msCore = core;
+    _themeProvider = themeProvider;
     ApplyStyle();
   }
 
-  public PlaceholderElement(string text, TagEditorThemeProvider core) : base(text)
+  public PlaceholderElement(string text, TagEditorThemeProvider themeProvider) : base(text)
   {
-    _msCore = core;
+    _themeProvider = themeProvider;
     base.Text = text;
 
     ApplyStyle();
@@ -33,7 +33,7 @@ internal class PlaceholderElement : TextElement
 
   private TagEditorStyles ts
   {
-    get { return _msCore.CurrentStyle as TagEditorStyles; }
+    get { return _themeProvider.CurrentStyle as TagEditorStyles; }
   }
 
   private Style CreateTagStyle()

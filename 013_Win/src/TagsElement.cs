@@ -10,7 +10,7 @@ using C1.Win.TreeView;
 
 internal partial class TagsElement : RowPanel, IDisposable
 {
-  private MultiSelectThemeProvider _msCore;
+  private MultiSelectThemeProvider _themeProvider;
   private CheckListBridge _ms;
   private TagEditorHost _tds;
   private PopupElement _ddBtnHost;
@@ -24,9 +24,9 @@ internal partial class TagsElement : RowPanel, IDisposable
   /// Subscribes to the owner's collection, property and node-selection events; Dispose removes the
   /// same handlers, so the two lists must stay matched or the owner keeps this element alive.
   /// </summary>
-  public TagsElement(CheckListBridge viewOwner, MultiSelectThemeProvider core)
+  public TagsElement(CheckListBridge viewOwner, MultiSelectThemeProvider themeProvider)
   {
-    _msCore = core;
+    _themeProvider = themeProvider;
     _ms = viewOwner;
     _ms.CollectionChanged += OnCollectionChanged;
     _ms.PropertyChanged += OnPropertyChanged;
@@ -38,7 +38,7 @@ internal partial class TagsElement : RowPanel, IDisposable
 
     // The theme provider is pointed at the tag editor's styles before StylesChanged is hooked, so
     // OnThemeChanged below reads styles from this editor.
-    _msCore.Host = _tds.TagEditor.ThemeHolder;
+    _themeProvider.Host = _tds.TagEditor.ThemeHolder;
     _tds.TagEditor.SizeChanged += TagEditorInner_SizeChanged;
     _tds.TagEditor.StylesChanged += OnStylesChanged;
     _tds.TagEditor.TextChanged += TextBoxInner_TextChanged;
@@ -47,7 +47,7 @@ internal partial class TagsElement : RowPanel, IDisposable
     // AutoSize sizing in LayoutChildren measures the last child.
     children.Add(_tds);
 
-    _ddBtnHost = new PopupElement(_msCore);
+    _ddBtnHost = new PopupElement(_themeProvider);
     children.Add(_ddBtnHost);
 
     Style = new Style(this);
@@ -375,7 +375,7 @@ internal partial class TagsElement : RowPanel, IDisposable
 
   private MultiSelectStyles MultiSelectStyles
   {
-    get { return _msCore.CurrentStyle as MultiSelectStyles; }
+    get { return _themeProvider.CurrentStyle as MultiSelectStyles; }
   }
 
   protected override bool UpdateStyle(DynamicStyle style, Element element)
