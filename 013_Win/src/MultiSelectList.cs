@@ -62,12 +62,12 @@ internal class MultiSelectList : C1CheckList {
       this.Styles.Header.VerticalAlign = checkList.Styles.Header.VerticalAlign;
       this.Styles.Header.WordWrap = checkList.Styles.Header.WordWrap;
       // Each state style is copied separately, so the popup list looks like the source check list.
-      Copiare.CopyTo(((CheckListItemStyles) this.Styles).Default, ((CheckListItemStyles) checkList.Styles).Default);
-      Copiare.CopyTo(((CheckListItemStyles) this.Styles).Disabled, ((CheckListItemStyles) checkList.Styles).Disabled);
-      Copiare.CopyTo(((CheckListItemStyles) this.Styles).Hot, ((CheckListItemStyles) checkList.Styles).Hot);
-      Copiare.CopyTo(((CheckListItemStyles) this.Styles).HotSelected, ((CheckListItemStyles) checkList.Styles).HotSelected);
-      Copiare.CopyTo(((CheckListItemStyles) this.Styles).Selected, ((CheckListItemStyles) checkList.Styles).Selected);
-      Copiare.CopyTo(((CheckListItemStyles) this.Styles).UnfocusedSelected, ((CheckListItemStyles) checkList.Styles).UnfocusedSelected);
+      ItemStyleCopier.CopyTo(((CheckListItemStyles) this.Styles).Default, ((CheckListItemStyles) checkList.Styles).Default);
+      ItemStyleCopier.CopyTo(((CheckListItemStyles) this.Styles).Disabled, ((CheckListItemStyles) checkList.Styles).Disabled);
+      ItemStyleCopier.CopyTo(((CheckListItemStyles) this.Styles).Hot, ((CheckListItemStyles) checkList.Styles).Hot);
+      ItemStyleCopier.CopyTo(((CheckListItemStyles) this.Styles).HotSelected, ((CheckListItemStyles) checkList.Styles).HotSelected);
+      ItemStyleCopier.CopyTo(((CheckListItemStyles) this.Styles).Selected, ((CheckListItemStyles) checkList.Styles).Selected);
+      ItemStyleCopier.CopyTo(((CheckListItemStyles) this.Styles).UnfocusedSelected, ((CheckListItemStyles) checkList.Styles).UnfocusedSelected);
     }
 
     internal void SelectItem(string text)

@@ -3,7 +3,7 @@ using C1.Win.TreeView.Styles;
 /// <summary>
 /// Copies the colours of one check list item state onto another.
 /// </summary>
-internal static class Copiare
+internal static class ItemStyleCopier
 {
 	public static void CopyTo(ItemStyle destination, ItemStyle source)
 	{
