@@ -15,7 +15,7 @@ using System.Drawing.Imaging;
 internal class CheckItemAutomationProvider : IRawElementProviderFragment, IRawElementProviderSimple, IToggleProvider, IScrollItemProvider, IExpandCollapseProvider
 {
 	private ColumnPickerProvider _grid;
-	private int _num;
+	private int _index;
 	private bool _isOffScreen;
 	bool _isEnabled;
 	private readonly PickerRow _owner;
@@ -90,15 +90,15 @@ internal class CheckItemAutomationProvider : IRawElementProviderFragment, IRawEl
 	/// Four row events are hooked here. Detach must unhook the same four, or the row keeps this
 	/// provider alive and keeps raising events for it.
 	/// </summary>
-	internal CheckItemAutomationProvider(PickerRow tree, ColumnPickerProvider grid, int num)
+	internal CheckItemAutomationProvider(PickerRow row, ColumnPickerProvider grid, int index)
 	{
-		_owner = tree;
-		tree.FocusChange += OnFocusedChanged;
-		tree.EnabledChanged += OnEnabledChanged;
-		tree.ExpandButton.Click += _owner_Tapped;
-		tree.CheckBox.CheckedChanged += CheckedChanged;
+		_owner = row;
+		row.FocusChange += OnFocusedChanged;
+		row.EnabledChanged += OnEnabledChanged;
+		row.ExpandButton.Click += _owner_Tapped;
+		row.CheckBox.CheckedChanged += CheckedChanged;
 		_grid = grid;
-		_num = num;
+		_index = index;
 	}
 
 	private void CheckedChanged(object sender, EventArgs e)
@@ -202,9 +202,9 @@ internal class CheckItemAutomationProvider : IRawElementProviderFragment, IRawEl
 
 	public int[] GetRuntimeId()
 	{
-		// The runtime id must be unique among elements: 3 is a fixed prefix and _num tells the
-		// rows apart, so each provider needs a distinct _num.
-		return new int[] { 3, _num };
+		// The runtime id must be unique among elements: 3 is a fixed prefix and _index tells the
+		// rows apart, so each provider needs a distinct _index.
+		return new int[] { 3, _index };
 	}
 
 	public IRawElementProviderFragment Navigate(NavigateDirection direction)
