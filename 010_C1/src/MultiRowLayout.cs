@@ -89,18 +89,18 @@ internal class MultiRowLayout : ParentBand
         // sits in that span. This stretches cells downwards.
         for (int row = mFixedRowIndex + 1; row < rowIndex && row < mTable.Count; row++)
         {
-            IList<IBandNode> table2 = mTable[row];
+            IList<IBandNode> rowCells = mTable[row];
             for (int col = 0; col < ColSpan; col++)
             {
-                if (table2.Count <= col)
+                if (rowCells.Count <= col)
                 {
                     IBandNode refBase = mTable[mFixedRowIndex][col];
-                    table2.Add(CheckRow(row, refBase) ? null : refBase);
+                    rowCells.Add(CheckRow(row, refBase) ? null : refBase);
                 }
-                else if (table2[col] == null)
+                else if (rowCells[col] == null)
                 {
                     IBandNode refBase = mTable[mFixedRowIndex][col];
-                    table2[col] = CheckRow(row, refBase) ? null : refBase;
+                    rowCells[col] = CheckRow(row, refBase) ? null : refBase;
                 }
             }
 
@@ -151,23 +151,23 @@ internal class MultiRowLayout : ParentBand
     {
         for (int i = rowIndex + reference.TotalRowSpan; rowIndex < i; ++rowIndex)
         {
-            IList<IBandNode> mTable1;
+            IList<IBandNode> rowCells;
             if (mTable.Count <= rowIndex)
             {
-                mTable1 = new List<IBandNode>();
-                mTable.Add(mTable1);
+                rowCells = new List<IBandNode>();
+                mTable.Add(rowCells);
             }
             else
             {
-                mTable1 = mTable[rowIndex];
+                rowCells = mTable[rowIndex];
             }
-            while (mTable1.Count < reference.Column)
+            while (rowCells.Count < reference.Column)
             {
-                mTable1.Add(null);
+                rowCells.Add(null);
             }
             for (int j = 0; j < reference.ColSpan; ++j)
             {
-                mTable1.Add(reference);
+                rowCells.Add(reference);
             }
         }
     }
@@ -178,9 +178,9 @@ internal class MultiRowLayout : ParentBand
     /// </summary>
     private bool CheckRow(int rowIndex, IBandNode reference)
     {
-        int stt1 = reference.Column - Column;
-        int stt2 = stt1 + reference.ColSpan;
-        for (int i = stt1; i < stt2; ++i)
+        int start = reference.Column - Column;
+        int end = start + reference.ColSpan;
+        for (int i = start; i < end; ++i)
         {
             if (mTable[rowIndex].Count <= i)
                 return false;

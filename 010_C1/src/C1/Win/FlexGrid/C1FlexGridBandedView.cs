@@ -850,17 +850,17 @@ namespace C1.Win.FlexGrid
         {
             // Removes, during a reset, the offset that UpdateGrid applied, so the layout returns
             // to zero-based columns.
-            int num = (this.resetting ? (-1) : 1);
+            int sign = (this.resetting ? (-1) : 1);
 
             if (this.BandsColumnsRelation == C1.Win.FlexGrid.BandsColumnsRelation.ColumnsBeforeBands)
             {
                 // With ColumnsBeforeBands, the bands start after all existing columns; otherwise
                 // they start after the fixed columns.
-                this.layout.Shift(0, num * this.FlexGrid.Cols.Count);
+                this.layout.Shift(0, sign * this.FlexGrid.Cols.Count);
             }
             else
             {
-                this.layout.Shift(0, num * this.FlexGrid.Cols.Fixed);
+                this.layout.Shift(0, sign * this.FlexGrid.Cols.Fixed);
             }
         }
 
