@@ -65,10 +65,9 @@ namespace C1.Win.FlexGrid
         /// <param name="rowIndex">Row containing related currency manager.</param>
         public virtual void Setup(C1FlexGrid parentGrid, int rowIndex)
         {
-            var g = parentGrid;
-            if (g == null)
+            if (parentGrid == null)
                 return;
-            var dataSource = g.DataSource;
+            var dataSource = parentGrid.DataSource;
             if (dataSource == null)
                 return;
             // Binds only once; later calls on an already bound detail do nothing.
@@ -78,7 +77,7 @@ namespace C1.Win.FlexGrid
             Column col = null;
             // The first column whose data type is a list supplies the child records. byte[] is
             // excluded because it is binary data, not a collection.
-            foreach (Column c in g.Cols)
+            foreach (Column c in parentGrid.Cols)
             {
                 var t = c.DataType;
                 if ((t != null) && (typeof(System.Collections.IList).IsAssignableFrom(t)) && (t != typeof(byte[])))
