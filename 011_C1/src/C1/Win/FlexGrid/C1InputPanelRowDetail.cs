@@ -105,12 +105,12 @@ namespace C1.Win.FlexGrid
                 {
                     // Copies the parent list's sort onto this binding, but only when both lists
                     // support sorting.
-                    var ls = manager.List as IBindingListView;
-                    var lt = _bindingSource.List as IBindingListView; 
-                    if (ls != null && lt != null
-                        && ls.SupportsSorting
-                        && lt.SupportsSorting)
-                        lt.ApplySort(ls.SortDescriptions);
+                    var parentList = manager.List as IBindingListView;
+                    var detailList = _bindingSource.List as IBindingListView; 
+                    if (parentList != null && detailList != null
+                        && parentList.SupportsSorting
+                        && detailList.SupportsSorting)
+                        detailList.ApplySort(parentList.SortDescriptions);
                 }
                 C1InputPanel.DataSource = _bindingSource;
             }
