@@ -287,7 +287,7 @@ namespace C1.Win.Map
     internal class MapRenderer
     {
         private readonly C1Map map;
-        private readonly MapRenderer2 viewport;
+        private readonly ViewportRenderer viewport;
         private readonly PanToolRenderer pan;
         private readonly ZoomToolRenderer zoom;
         private readonly DistanceScaleRenderer scale;
@@ -296,7 +296,7 @@ namespace C1.Win.Map
         internal MapRenderer(C1Map map)
         {
             this.map = map;
-            viewport = new MapRenderer2(map);
+            viewport = new ViewportRenderer(map);
             u_ = viewport.FlexMap;
             pan = new PanToolRenderer(map, map.PanTool);
             zoom = new ZoomToolRenderer(map, map.ZoomTool);

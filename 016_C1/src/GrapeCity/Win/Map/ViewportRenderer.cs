@@ -8,7 +8,7 @@ namespace GrapeCity.Win.Map
 namespace C1.Win.Map
 #endif
 {
-    internal class MapRenderer2 : VisualItemRenderer
+    internal class ViewportRenderer : VisualItemRenderer
     {
         #region Fields
 
@@ -19,7 +19,7 @@ namespace C1.Win.Map
 
         #region Ctor
 
-        public MapRenderer2(C1Map vMap)
+        public ViewportRenderer(C1Map vMap)
             : base(vMap.Viewport)
         {
             this.map = vMap;
