@@ -18,12 +18,12 @@ namespace Example
             var map = new C1Map { Size = new Size(1000, 650), BackColor = Color.FromArgb(220, 235, 245) };
             var layer = new VectorLayer();
             Color city = Color.Firebrick, route = Color.SteelBlue, region = Color.FromArgb(120, Color.OliveDrab);
-            layer.Items.Add(Map016.Area("Alps", region, LabelPosition.Center, 5.8, 45.0, 10.0, 47.4, 16.0, 47.6, 13.5, 46.0, 7.0, 44.0));
-            layer.Items.Add(Map016.Area("Po valley", region, LabelPosition.Bottom, 7.5, 45.3, 12.3, 45.5, 12.0, 44.5, 7.8, 44.6));
-            layer.Items.Add(Map016.Line(route, 2.35, 48.86, 13.40, 52.52, 16.37, 48.21, 12.50, 41.90));
-            layer.Items.Add(Map016.Line(route, -3.70, 40.42, 2.35, 48.86));
+            layer.Items.Add(MapSamples.Area("Alps", region, LabelPosition.Center, 5.8, 45.0, 10.0, 47.4, 16.0, 47.6, 13.5, 46.0, 7.0, 44.0));
+            layer.Items.Add(MapSamples.Area("Po valley", region, LabelPosition.Bottom, 7.5, 45.3, 12.3, 45.5, 12.0, 44.5, 7.8, 44.6));
+            layer.Items.Add(MapSamples.Line(route, 2.35, 48.86, 13.40, 52.52, 16.37, 48.21, 12.50, 41.90));
+            layer.Items.Add(MapSamples.Line(route, -3.70, 40.42, 2.35, 48.86));
             foreach (var c in new[] { ("Paris", 2.35, 48.86), ("Berlin", 13.40, 52.52), ("Rome", 12.50, 41.90), ("Madrid", -3.70, 40.42), ("Vienna", 16.37, 48.21) })
-                layer.Items.Add(Map016.Point(c.Item1, city, c.Item2, c.Item3));
+                layer.Items.Add(MapSamples.Point(c.Item1, city, c.Item2, c.Item3));
 
             const string feed = "<rss xmlns:georss='http://www.georss.org/georss'><channel>"
                 + "<item><title>Prague</title><georss:point>50.08 14.43</georss:point></item>"
@@ -31,7 +31,7 @@ namespace Example
                 + "</channel></rss>";
             foreach (var record in GeoRssReader.Read(new MemoryStream(Encoding.UTF8.GetBytes(feed))))
             {
-                var item = record.Geometry is GeoPoint ? Map016.Point(null, city, 0, 0) : Map016.Line(route);
+                var item = record.Geometry is GeoPoint ? MapSamples.Point(null, city, 0, 0) : MapSamples.Line(route);
                 item.Geometry = record.Geometry;
                 item.Label = (string)record.Data["title"];
                 layer.Items.Add(item);
@@ -40,9 +40,9 @@ namespace Example
 
             var legend = new MapLegend();
             legend.Title.Caption = "Legend";
-            legend.Items.Add(Map016.Swatch("Cities", city));
-            legend.Items.Add(Map016.Swatch("Routes", route));
-            legend.Items.Add(Map016.Swatch("Regions", region));
+            legend.Items.Add(MapSamples.Swatch("Cities", city));
+            legend.Items.Add(MapSamples.Swatch("Routes", route));
+            legend.Items.Add(MapSamples.Swatch("Regions", region));
             map.Legends.Add(legend);
 
             map.CalculateAutoZoomCenter(out double zoom, out C1.Win.Interop.Point center);
@@ -86,7 +86,7 @@ namespace Example
         }
 
         // Sample items of the part 016 tab.
-        static class Map016
+        static class MapSamples
         {
             internal static VectorItem Point(string name, Color color, double x, double y)
             {
