@@ -93,7 +93,7 @@ namespace Example
                         {
                             var doc = new XmlDocument();
                             doc.Load(dialog.FileName);
-                            var reader = new ItemReader018(show);
+                            var reader = new ItemReader(show);
                             foreach (XmlNode node in doc.DocumentElement.ChildNodes)
                                 if (node.NodeType == XmlNodeType.Element)
                                 {
@@ -134,11 +134,11 @@ namespace Example
         }
 
         // Hooks the items read from XML to the status line, as the tab's own items are.
-        class ItemReader018 : ISupportDeserialization
+        class ItemReader : ISupportDeserialization
         {
             readonly System.Action<string> _show;
 
-            public ItemReader018(System.Action<string> show) => _show = show;
+            public ItemReader(System.Action<string> show) => _show = show;
 
             public void RaiseItemDeserialized(ItemDeserializedEventArgs e)
             {
