@@ -289,7 +289,7 @@ public class InputPanelTests
         Assert.Equal(1, commits);
 
         element.inside_elem.PerformClick();
-        var calendar = ((PopupLayout)element._inputBehavior).a;
+        var calendar = ((PopupLayout)element._inputBehavior).Calendar;
         Assert.Equal(new DateTime(2024, 5, 1), calendar.DisplayMonth);
         calendar.OnKeyDown(new KeyEventArgs(Keys.Down));
         calendar.OnKeyDown(new KeyEventArgs(Keys.Enter));

@@ -370,13 +370,13 @@ internal class DatePickerPanel : InputElementBase {
 
 	internal override void BeginEdit() {
 		ClearCurrentPart(true);
-		Layout.a.b(true);
+		Layout.Calendar.ShowPickerDate(true);
 		base.BeginEdit();
 	}
 
 	internal override void FocusTextBox() {
 		base.FocusTextBox();
-		Layout.a.Focus();
+		Layout.Calendar.Focus();
 		Refresh();
 	}
 
@@ -698,7 +698,7 @@ internal class DatePickerPanel : InputElementBase {
 
 	private void SyncDropDown() {
 		if (pressed) {
-			Layout.a.b(true);
+			Layout.Calendar.ShowPickerDate(true);
 			_menuBehavior.Invalidate();
 		}
 	}
@@ -1077,7 +1077,7 @@ internal class DatePickerPanel : InputElementBase {
 		}
 		// Focus arriving while the drop-down is open or a mouse click is in progress does not
 		// select all. The mouse-up handler decides instead.
-		if (!base.f && base.IsFocusRedirected()) {
+		if (!base.focusMoving && base.IsFocusRedirected()) {
 			return;
 		}
 		if (!IsEditorFocused) {
@@ -1096,10 +1096,10 @@ internal class DatePickerPanel : InputElementBase {
 	}
 
 	private void OnTextBoxLostFocus(object sender, EventArgs e) {
-		if (base.f || (_menuBehavior != null && _menuBehavior.DontExecute)) {
+		if (base.focusMoving || (_menuBehavior != null && _menuBehavior.DontExecute)) {
 			return;
 		}
-		if (!base.e) {
+		if (!base.keepsField) {
 			ClearCurrentPart(true);
 		}
 		EditTextBox.Select(0, 0);

@@ -339,7 +339,7 @@ internal class SplitButtonElement : MenuItemElement
         {
             this.inside_elem.IsHot = false;
             this.mainButton.IsHot = true;
-            XInputElement.a(null);
+            XInputElement.SetKeyboardHotElement(null);
         }
         this.SetHotState(false);
     }

@@ -21,9 +21,9 @@ internal class InputElementBase : XInputElement, IMessageFilter
     /// <summary>The drop-down is open.</summary>
     internal bool pressed;
     /// <summary>The focus is moving between the element and its drop-down.</summary>
-    internal bool f;
+    internal bool focusMoving;
     /// <summary>The editor keeps its field while the focus is in the drop-down.</summary>
-    internal bool e;
+    internal bool keepsField;
     internal bool AllowResizeDropDown;
     long _closedTicks;
 
@@ -128,7 +128,7 @@ internal class InputElementBase : XInputElement, IMessageFilter
                 content.Add(el);
             }
         }
-        f = true;
+        focusMoving = true;
         DropDownWindow window = CreateRenderer();
         var view = new XView { Dock = DockStyle.Fill, HandleElementFocus = true, Font = host.Font, RightToLeft = host.RightToLeft, AutoSizeElement = AutoSizeElement.Both };
         view.Element = _inputBehavior;
@@ -162,10 +162,10 @@ internal class InputElementBase : XInputElement, IMessageFilter
         BeginEdit();
         window.Show(host.FindForm());
         Application.AddMessageFilter(this);
-        e = true;
+        keepsField = true;
         FocusTextBox();
         window.DontExecute = false;
-        f = false;
+        focusMoving = false;
         Invalidate();
     }
 
@@ -178,15 +178,15 @@ internal class InputElementBase : XInputElement, IMessageFilter
         Application.RemoveMessageFilter(this);
         DropDownWindow window = _menuBehavior;
         _menuBehavior = null;
-        f = true;
+        focusMoving = true;
         window.DontExecute = true;
-        e = false;
+        keepsField = false;
         window.Hide();
         if (window.HostControl != null) window.HostControl.Element = null;
         window.BeginInvoke((MethodInvoker)window.Dispose);
         ResetEdit();
         if (focusBack && HostView != null) SetFocus(false);
-        f = false;
+        focusMoving = false;
         inside_elem.IsHot = false;
         HostView?.CheckHover();
         Invalidate();
@@ -326,12 +326,12 @@ internal class PopupController : DropDownWindow
 internal class PopupLayout : ElementLayout
 {
     /// <summary>The calendar.</summary>
-    internal readonly CalendarElement a;
+    internal readonly CalendarElement Calendar;
 
     internal PopupLayout(DatePickerPanel owner) : base(owner)
     {
-        a = new CalendarElement(owner);
-        Children.Add(a);
+        Calendar = new CalendarElement(owner);
+        Children.Add(Calendar);
     }
 }
 
@@ -355,7 +355,7 @@ internal class CalendarElement : Element
     internal DateTime DisplayMonth { get { return _month; } }
 
     /// <summary>Shows the picker's date in the calendar.</summary>
-    internal void b(bool select)
+    internal void ShowPickerDate(bool select)
     {
         DateTime d = _picker.SelectedDate;
         _month = new DateTime(d.Year, d.Month, 1);

@@ -327,7 +327,7 @@ internal class XInputElement : Element
     }
 
     /// <summary>Keeps the element that the keyboard holds hot after the mouse left (null: none).</summary>
-    internal static void a(Element element)
+    internal static void SetKeyboardHotElement(Element element)
     {
         KeyboardHotElement = element;
     }

@@ -243,7 +243,7 @@ namespace C1.Win.InputPanel
     internal class InputStyle
     {
         /// <summary>The default colour of the panel border.</summary>
-        internal static readonly Color h = Color.FromArgb(0xAB, 0xAB, 0xAB);
+        internal static readonly Color DefaultBorderColor = Color.FromArgb(0xAB, 0xAB, 0xAB);
 
         internal StyleColorSet ColorSet { get; } = new StyleColorSet();
         internal StyleBrushSet BrushSet { get; } = new StyleBrushSet();
@@ -257,7 +257,7 @@ namespace C1.Win.InputPanel
             var s = new InputStyle();
             StyleColorSet c = s.ColorSet;
             Color text = SystemColors.ControlText, gray = SystemColors.GrayText, window = SystemColors.Window;
-            Color border = h, hotBorder = Color.FromArgb(0x00, 0x78, 0xD7), pressBorder = Color.FromArgb(0x00, 0x54, 0x99);
+            Color border = DefaultBorderColor, hotBorder = Color.FromArgb(0x00, 0x78, 0xD7), pressBorder = Color.FromArgb(0x00, 0x54, 0x99);
             Color hotBack = Color.FromArgb(0xE5, 0xF1, 0xFB), pressBack = Color.FromArgb(0xCC, 0xE4, 0xF7);
             Color disBack = Color.FromArgb(0xF0, 0xF0, 0xF0), disBorder = Color.FromArgb(0xBF, 0xBF, 0xBF);
             Color button = Color.FromArgb(0xE1, 0xE1, 0xE1), mark = Color.FromArgb(0x20, 0x20, 0x20);

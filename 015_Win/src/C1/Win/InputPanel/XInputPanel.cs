@@ -15,7 +15,7 @@ namespace C1.Win.InputPanel
 			_owner = owner;
 
 			// set default values
-			_borderColor = InputStyle.h;
+			_borderColor = InputStyle.DefaultBorderColor;
 			_backImageLayout = System.Windows.Forms.ImageLayout.Tile;
 			// The border brush is created here because the border color is set straight into the
 			// field, bypassing the BorderColor setter that normally builds the brush.
