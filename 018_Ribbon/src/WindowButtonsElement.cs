@@ -19,13 +19,13 @@ internal class WindowButtonsElement : XRibbonElement
 	internal WindowButtonsElement(IRibbonItem item) : base(item)
 	{
 		// create the form buttons
-		_minimize = new WindowButton2(FormButtonStyle.Minimize);
+		_minimize = new WindowButton(FormButtonStyle.Minimize);
 		_minimize.Click += OnMinimize;
 		_minimize.ToolTipText = Strings.WindowButtons.MinimizeWindow;
-		_restore = new WindowButton2(FormButtonStyle.Maximize);
+		_restore = new WindowButton(FormButtonStyle.Maximize);
 		_restore.Click += OnRestore;
 		_restore.ToolTipText = Strings.WindowButtons.RestoreWindow;
-		_close = new WindowButton2(FormButtonStyle.Close);
+		_close = new WindowButton(FormButtonStyle.Close);
 		_close.Click += OnClose;
 		_close.ToolTipText = Strings.WindowButtons.Close;
 	}
@@ -152,8 +152,8 @@ internal class WindowButtonsElement : XRibbonElement
 		// if the glyph is null..
 		if (style.BackImage == null)
 		{
-			// if the element is a WindowButton2..
-			WindowButton2 winBtn = element as WindowButton2;
+			// if the element is a WindowButton..
+			WindowButton winBtn = element as WindowButton;
 			// When the glyph set has no ready-made image, the button renders one from a path icon
 			// in the same color; if that is null too, the back image stays null.
 			if (winBtn != null)
@@ -261,14 +261,14 @@ internal class WindowButtonsElement : XRibbonElement
 	/// Form button that tracks its own left-press state so that a click fires only when the mouse
 	/// is released over it.
 	/// </summary>
-	private class WindowButton2 : ButtonElement, IAccessibleElement
+	private class WindowButton : ButtonElement, IAccessibleElement
 	{
 		private FormButtonStyle m_style;
 
 		private ElementAccessibleObject _helper;
 		private bool _pressed;
 
-		internal WindowButton2(FormButtonStyle style)
+		internal WindowButton(FormButtonStyle style)
 			: base(null, null)
 		{
 			m_style = style;
