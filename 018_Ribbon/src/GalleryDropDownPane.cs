@@ -581,11 +581,11 @@ internal class ResizeGrip : RowPanel, UIAAutomation.Provider.ITransformProvider
 
     /// <summary>
     /// Clamps and applies a drag delta to the drop-down window, the hosting view and the scroll
-    /// panel, all measured from the sizes captured at mouse-down. Here a is the width change and b
+    /// panel, all measured from the sizes captured at mouse-down. Here dx is the width change and dy
     /// is the height change in screen pixels. Every size is recomputed as start + delta, so
     /// repeated moves never accumulate error.
     /// </summary>
-    private void ResizeBy(int a, int b)
+    private void ResizeBy(int dx, int dy)
     {
         DropDownBase ventana = pane.OwnerDropDown.DropDownControl;
         var oView = pane.HostControl as XView;
@@ -594,62 +594,62 @@ internal class ResizeGrip : RowPanel, UIAAutomation.Provider.ITransformProvider
         // has to widen the pane. For example, a drag of -20 becomes +20.
         if (rightToLeft)
         {
-            a = -a;
+            dx = -dx;
         }
 
         //calculate new size
-        if (startViewWidth + a < pane.MinWidth)
+        if (startViewWidth + dx < pane.MinWidth)
         {   //check if new size meets X conditions
-            a = pane.MinWidth - startViewWidth;
+            dx = pane.MinWidth - startViewWidth;
         }
-        // With the grip on top the pane grows upward, so moving the mouse up (negative b) adds
+        // With the grip on top the pane grows upward, so moving the mouse up (negative dy) adds
         // height and moves the window's top edge up by the same amount.
         if (pane.GripOnTop)
         {   //sizing towards window top
-            // Dragging down shrinks the pane here. With startViewHeight 400, MinHeight 150 and b =
-            // 300, b is clamped to 250, leaving a view height of 150.
-            if (startViewHeight - b < pane.MinHeight)
+            // Dragging down shrinks the pane here. With startViewHeight 400, MinHeight 150 and dy =
+            // 300, dy is clamped to 250, leaving a view height of 150.
+            if (startViewHeight - dy < pane.MinHeight)
             {   //check if new size meets Y conditions
-                b = startViewHeight - pane.MinHeight;
+                dy = startViewHeight - pane.MinHeight;
             }
             if (!rightToLeft)
             {
                 // Only Y and Size are given, so the 0 passed for X is ignored and the left edge
                 // stays where it is.
-                ventana.SetBounds(0, startTop + b, startWidth + a, startHeight - b, BoundsSpecified.Y | BoundsSpecified.Size);
+                ventana.SetBounds(0, startTop + dy, startWidth + dx, startHeight - dy, BoundsSpecified.Y | BoundsSpecified.Size);
             }
             else
             {
                 // In right-to-left layout the left edge moves as well, so the right edge stays
                 // anchored while the width changes.
-                ventana.SetBounds(startLeft - a, startTop + b, startWidth + a, startHeight - b, BoundsSpecified.All);
+                ventana.SetBounds(startLeft - dx, startTop + dy, startWidth + dx, startHeight - dy, BoundsSpecified.All);
             }
-            oView.Size = new Size(startViewWidth + a, startViewHeight - b);
-            pane.ScrollPanel.Height = startScrollHeight - b;
+            oView.Size = new Size(startViewWidth + dx, startViewHeight - dy);
+            pane.ScrollPanel.Height = startScrollHeight - dy;
         }
         else
         {   //sizing towards the window bottom
-            // The view height is startViewHeight + b here, so the clamp is the mirror of the
+            // The view height is startViewHeight + dy here, so the clamp is the mirror of the
             // grip-on-top case.
-            if (startViewHeight + b < pane.MinHeight)
+            if (startViewHeight + dy < pane.MinHeight)
             {   //check if new size meets Y conditions
-                b = pane.MinHeight - startViewHeight;
+                dy = pane.MinHeight - startViewHeight;
             }
             if (rightToLeft)
             {
-                ventana.Left = startLeft - a;
+                ventana.Left = startLeft - dx;
             }
-            ventana.Size = new Size(startWidth + a, startHeight + b);
-            oView.Size = new Size(startViewWidth + a, startViewHeight + b);
-            pane.ScrollPanel.Height = startScrollHeight + b;
+            ventana.Size = new Size(startWidth + dx, startHeight + dy);
+            oView.Size = new Size(startViewWidth + dx, startViewHeight + dy);
+            pane.ScrollPanel.Height = startScrollHeight + dy;
         }
-        pane.ScrollPanel.Width = startScrollWidth + a;
-        pane.ScrollPanel.ContentElement.Width = startContentWidth + a;
+        pane.ScrollPanel.Width = startScrollWidth + dx;
+        pane.ScrollPanel.ContentElement.Width = startContentWidth + dx;
         // The content height follows the drag only when gu_ is set; otherwise only its width
         // tracks the resize.
         if (pane.Gallery.gu_)
         {
-            pane.ScrollPanel.ContentElement.Height = startContentHeight + b;
+            pane.ScrollPanel.ContentElement.Height = startContentHeight + dy;
         }
 
         //after drop-down resized, layout needs update
