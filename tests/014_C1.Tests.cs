@@ -102,7 +102,7 @@ namespace Part014
             var swatch = (pickers::ColorSwatch)view.FocusedElement;
             swatch.OnKeyDown(new KeyEventArgs(Keys.Enter));
 
-            Assert.Equal(PaletteDefaults.Default.d[Defaults.v + 2], swatch.SelectedColor);
+            Assert.Equal(PaletteDefaults.Default.GridColors[Defaults.GridColumnCount + 2], swatch.SelectedColor);
             Assert.Equal(swatch.SelectedColor, panel.SelectedColor);
         }
 

@@ -129,7 +129,7 @@ internal class ColorSwatch : ItemElementBase<PickerButtonStyle>, IColorHolder, I
 
          // Only interactive swatches get a fixed DPI-scaled size; others are sized by their owner,
          // as in LabeledColorItem.LayoutSwatch.
-         Size = SizeHelper.a( DpiHelper.ScaleToDPI( Defaults.w, b ) );
+         Size = SizeHelper.Square( DpiHelper.ScaleToDPI( Defaults.SwatchSize, b ) );
       }
    }
 

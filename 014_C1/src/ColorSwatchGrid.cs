@@ -22,11 +22,11 @@ internal class ColorSwatchGrid : ColorSwatchPanelBase<ColorSwatch, PickerButtonS
    /// among the children.
    /// </summary>
    private int rowCount = 10;
-   private int columnCount = Defaults.v;
+   private int columnCount = Defaults.GridColumnCount;
    private static Size itemSpacing = new Size( 1, 1 );
 
    public ColorSwatchGrid()
-      : this( PaletteDefaults.Default.d )
+      : this( PaletteDefaults.Default.GridColors )
    {
    }
 
@@ -40,7 +40,7 @@ internal class ColorSwatchGrid : ColorSwatchPanelBase<ColorSwatch, PickerButtonS
          Orientation = System.Windows.Forms.Orientation.Horizontal,
       };
 
-      CollectionHelper.a( a, SelectColor );
+      CollectionHelper.ForEach( a, SelectColor );
    }
 
    public override void OnGotFocus( EventArgs a )
@@ -54,7 +54,7 @@ internal class ColorSwatchGrid : ColorSwatchPanelBase<ColorSwatch, PickerButtonS
 
    public override void ApplyStyle( BaseStyle a, int b )
    {
-      itemSize = DpiHelper.ScaleToDPI( Defaults.w, b );
+      itemSize = DpiHelper.ScaleToDPI( Defaults.SwatchSize, b );
 
       ContentElement.Style.ChildSpacing = itemSpacing;
       ContentElement.Style.Padding = new Thickness( 0, 2, 0, 2 );

@@ -11,12 +11,12 @@ internal static class Defaults
    /// <summary>
    /// Columns of the swatch grid.
    /// </summary>
-   internal const int v = 10;
+   internal const int GridColumnCount = 10;
 
    /// <summary>
    /// Side of a grid swatch, in logical pixels.
    /// </summary>
-   internal const int w = 21;
+   internal const int SwatchSize = 21;
 
    /// <summary>
    /// Size of the fonts the font list draws the names in, in points.
@@ -36,7 +36,7 @@ internal static class Defaults
 
 /// <summary>
 /// The colour tables of the colour drop-down: the System and Web lists (the known colours) and the
-/// swatch grid (a gray row, then nine rows of Defaults.v hues from light to dark).
+/// swatch grid (a gray row, then nine rows of Defaults.GridColumnCount hues from light to dark).
 /// </summary>
 internal class PaletteDefaults
 {
@@ -51,14 +51,14 @@ internal class PaletteDefaults
       var grid = new List<Color>();
       for( int row = 0; row < 10; row++ )
       {
-         for( int column = 0; column < Defaults.v; column++ )
+         for( int column = 0; column < Defaults.GridColumnCount; column++ )
          {
             grid.Add( row == 0
-               ? FromHsl( 0, 0, 1 - column / ( Defaults.v - 1.0 ) )
-               : FromHsl( column * 360.0 / Defaults.v, 1, 0.9 - ( row - 1 ) * 0.1 ) );
+               ? FromHsl( 0, 0, 1 - column / ( Defaults.GridColumnCount - 1.0 ) )
+               : FromHsl( column * 360.0 / Defaults.GridColumnCount, 1, 0.9 - ( row - 1 ) * 0.1 ) );
          }
       }
-      d = grid.AsReadOnly();
+      GridColors = grid.AsReadOnly();
    }
 
    public List<Color> SystemColors { get; }
@@ -68,7 +68,7 @@ internal class PaletteDefaults
    /// <summary>
    /// The swatch grid's colours, row by row.
    /// </summary>
-   public IList<Color> d { get; }
+   public IList<Color> GridColors { get; }
 
    private static Color FromHsl( double hue, double saturation, double lightness )
    {

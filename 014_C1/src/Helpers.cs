@@ -18,7 +18,7 @@ internal static class SizeHelper
    /// <summary>
    /// A square of the given side.
    /// </summary>
-   internal static Size a( int side )
+   internal static Size Square( int side )
    {
       return new Size( side, side );
    }
@@ -29,7 +29,7 @@ internal static class CollectionHelper
    /// <summary>
    /// Runs the action on each item in order.
    /// </summary>
-   internal static void a<T>( IEnumerable<T> items, Action<T> action )
+   internal static void ForEach<T>( IEnumerable<T> items, Action<T> action )
    {
       foreach( T item in items )
       {

@@ -57,7 +57,7 @@ internal class LabeledColorItem<T0> : ItemElementBase<T0>, IColorHolder where T0
    protected virtual void LayoutSwatch( Graphics a, ColorSwatch b )
    {
       // The swatch is square, with its side equal to the item's inner height.
-      b.Size = SizeHelper.a( Style.Deflate( Size ).Height );
+      b.Size = SizeHelper.Square( Style.Deflate( Size ).Height );
 
       if( b.IsDirty )
       {
