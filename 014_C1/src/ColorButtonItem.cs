@@ -5,18 +5,18 @@ using C1.Win.Themes;
 
 internal class ColorButtonItem : LabeledColorItem<PickerButtonStyle>
 {
-   public ColorButtonItem( Color a )
-      : base( a, 0 )
+   public ColorButtonItem( Color color )
+      : base( color, 0 )
    {
    }
 
    /// <summary>
    /// The swatch takes the same button style as the item, so its border follows the item's states.
    /// </summary>
-   protected override void ApplyStyle( PickerButtonStyle a, int b )
+   protected override void ApplyStyle( PickerButtonStyle style, int dpi )
    {
-      base.ApplyStyle( a, b );
-      Swatch.ApplyStyle( a, b );
+      base.ApplyStyle( style, dpi );
+      Swatch.ApplyStyle( style, dpi );
    }
 
    public event System.EventHandler RequestApplyColor;
@@ -30,9 +30,9 @@ internal class ColorButtonItem : LabeledColorItem<PickerButtonStyle>
       RequestApplyColor?.Invoke( this, System.EventArgs.Empty );
    }
 
-   protected override PickerButtonStyle GetButtonStyle( BaseStyle a )
+   protected override PickerButtonStyle GetButtonStyle( BaseStyle style )
    {
-      var s = a as ColorPickerStyles;
-      return s?.DropDown.Button ?? base.GetButtonStyle( a );
+      var s = style as ColorPickerStyles;
+      return s?.DropDown.Button ?? base.GetButtonStyle( style );
    }
 }

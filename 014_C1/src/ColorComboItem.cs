@@ -9,17 +9,17 @@ internal class ColorComboItem : LabeledColorItem<ComboBoxItemStyle>, IStyleAppli
    private static Thickness ItemPadding = new Thickness( 4, 3, 3, 3 );
    private bool highlightSelection;
 
-   public ColorComboItem( Color a, int b = 0 )
-      : base( a, b )
+   public ColorComboItem( Color color, int insertPosition = 0 )
+      : base( color, insertPosition )
    {
    }
 
-   protected override void ApplyStyle( ComboBoxItemStyle a, int b )
+   protected override void ApplyStyle( ComboBoxItemStyle style, int dpi )
    {
-      base.ApplyStyle( a, b );
+      base.ApplyStyle( style, dpi );
 
       // A selection frame is drawn only when the style asks for highlight selection.
-      highlightSelection = a.SelectionView == C1.Win.Input.SelectionView.Highlight;
+      highlightSelection = style.SelectionView == C1.Win.Input.SelectionView.Highlight;
 
       Style.Padding = base.ScaleToDeviceDPI( ColorComboItem.ItemPadding );
       Style.Hot.Padding = base.ScaleToDeviceDPI( ColorComboItem.ItemPadding );
@@ -28,19 +28,19 @@ internal class ColorComboItem : LabeledColorItem<ComboBoxItemStyle>, IStyleAppli
       Style.Disabled.Padding = base.ScaleToDeviceDPI( ColorComboItem.ItemPadding );
    }
 
-   protected override ComboBoxItemStyle GetItemStyle( BaseStyle a )
+   protected override ComboBoxItemStyle GetItemStyle( BaseStyle style )
    {
-      var s = a as ColorPickerStyles;
-      return s?.DropDown.Item ?? base.GetItemStyle( a );
+      var s = style as ColorPickerStyles;
+      return s?.DropDown.Item ?? base.GetItemStyle( style );
    }
 
-   public override void Render( Graphics a, Rectangle b )
+   public override void Render( Graphics g, Rectangle bounds )
    {
-      base.Render( a, b );
-      this.DrawSelection( a, b );
+      base.Render( g, bounds );
+      this.DrawSelection( g, bounds );
    }
 
-   private void DrawSelection( Graphics a, Rectangle b )
+   private void DrawSelection( Graphics g, Rectangle bounds )
    {
       if( !highlightSelection )
       {
@@ -53,8 +53,8 @@ internal class ColorComboItem : LabeledColorItem<ComboBoxItemStyle>, IStyleAppli
          // brush.
          if( Focused || IsPressed && IsHot )
          {
-            b = Style.Margins.Deflate( b );
-            DrawUtil.DrawHighlightSelector( b, a, IsHot ? Style.HotPressed.BorderBrush : Style.Pressed.BorderBrush, RightToLeft, false );
+            bounds = Style.Margins.Deflate( bounds );
+            DrawUtil.DrawHighlightSelector( bounds, g, IsHot ? Style.HotPressed.BorderBrush : Style.Pressed.BorderBrush, RightToLeft, false );
          }
       }
    }

@@ -125,49 +125,49 @@ internal class ColorCustomizePanel : GridPanel, IColorNotifier, IColorHolder, IS
       AttachButton( applyPanel.ApplyButton );
    }
 
-   private void AttachEdit( ColorNumericHost a )
+   private void AttachEdit( ColorNumericHost edit )
    {
-      a.Edit.ValueChanged += OnEditValueChanged;
+      edit.Edit.ValueChanged += OnEditValueChanged;
    }
 
-   private void DetachEdit( ColorNumericHost a )
+   private void DetachEdit( ColorNumericHost edit )
    {
-      a.Edit.ValueChanged -= OnEditValueChanged;
+      edit.Edit.ValueChanged -= OnEditValueChanged;
    }
 
    /// <summary>
    /// Every field change refreshes the current preview, even while events are suppressed, so the
    /// preview never lags the fields.
    /// </summary>
-   private void OnEditValueChanged( object a, EventArgs b )
+   private void OnEditValueChanged( object sender, EventArgs e )
    {
       currentPreview.SelectedColor = SelectedColor;
       if( raiseEvents )
       {
-         CurrentColorChanged?.Invoke( this, b );
+         CurrentColorChanged?.Invoke( this, e );
       }
    }
 
-   private void AttachButton( ButtonElement a )
+   private void AttachButton( ButtonElement button )
    {
-      a.Click += OnApplyButtonClick;
+      button.Click += OnApplyButtonClick;
    }
 
-   private void DetachButton( ButtonElement a )
+   private void DetachButton( ButtonElement button )
    {
-      a.Click -= OnApplyButtonClick;
+      button.Click -= OnApplyButtonClick;
    }
 
-   private void OnApplyButtonClick( object a, EventArgs b )
+   private void OnApplyButtonClick( object sender, EventArgs e )
    {
-      RaiseColorChanged( this, b );
+      RaiseColorChanged( this, e );
    }
 
    // methods
 
-   public void SetPanelWidth( int a )
+   public void SetPanelWidth( int width )
    {
-      Columns[ 3 ].Width += a - Width;
+      Columns[ 3 ].Width += width - Width;
    }
 
    #region Layouting
@@ -176,11 +176,11 @@ internal class ColorCustomizePanel : GridPanel, IColorNotifier, IColorHolder, IS
    /// Preview heights depend on the field heights known only after the first pass, so a second pass
    /// runs if setting them dirtied the layout again.
    /// </summary>
-   public override void Layout( Graphics a )
+   public override void Layout( Graphics g )
    {
       if( IsDirty )
       {
-         base.Layout( a );
+         base.Layout( g );
 
           initialPreview.Height = redEdit.Height
                      + greenEdit.Height;
@@ -190,7 +190,7 @@ internal class ColorCustomizePanel : GridPanel, IColorNotifier, IColorHolder, IS
 
           if( IsDirty )
           {
-             base.Layout( a );
+             base.Layout( g );
           }
       }
    }
@@ -225,11 +225,11 @@ internal class ColorCustomizePanel : GridPanel, IColorNotifier, IColorHolder, IS
       }
    }
 
-   protected void RaiseColorChanged( object a, EventArgs b )
+   protected void RaiseColorChanged( object sender, EventArgs e )
    {
       if (raiseEvents)
       {
-         ColorChanged?.Invoke( this, b );
+         ColorChanged?.Invoke( this, e );
       }
    }
 
@@ -258,7 +258,7 @@ internal class ColorCustomizePanel : GridPanel, IColorNotifier, IColorHolder, IS
       }
    }
 
-   public void SetSpinUpEnabled( bool a )
+   public void SetSpinUpEnabled( bool enabled )
    {
 
    }
@@ -266,9 +266,9 @@ internal class ColorCustomizePanel : GridPanel, IColorNotifier, IColorHolder, IS
    /// <summary>
    /// Here the spin-down flag enables or disables the alpha field; spin-up has no effect.
    /// </summary>
-   public void SetSpinDownEnabled( bool a )
+   public void SetSpinDownEnabled( bool enabled )
    {
-      alphaEnabled = a;
+      alphaEnabled = enabled;
       UpdateAlphaEditor();
    }
 
@@ -279,7 +279,7 @@ internal class ColorCustomizePanel : GridPanel, IColorNotifier, IColorHolder, IS
 
    #region Styling
 
-   public void ApplyStyle( BaseStyle a, int b )
+   public void ApplyStyle( BaseStyle style, int dpi )
    {
       // Returns early before children exist, so no child style is touched while the panel is
       // empty.
@@ -288,14 +288,14 @@ internal class ColorCustomizePanel : GridPanel, IColorNotifier, IColorHolder, IS
           return;
       }
 
-      initialPreview.ApplyStyle( a, b );
-      currentPreview.ApplyStyle( a, b );
-      redEdit.ApplyStyle( a, b );
-      greenEdit.ApplyStyle( a, b );
-      blueEdit.ApplyStyle( a, b );
-      alphaEdit.ApplyStyle( a, b );
+      initialPreview.ApplyStyle( style, dpi );
+      currentPreview.ApplyStyle( style, dpi );
+      redEdit.ApplyStyle( style, dpi );
+      greenEdit.ApplyStyle( style, dpi );
+      blueEdit.ApplyStyle( style, dpi );
+      alphaEdit.ApplyStyle( style, dpi );
 
-      applyPanel.ApplyStyle( a, b );
+      applyPanel.ApplyStyle( style, dpi );
    }
 
    #endregion
@@ -382,9 +382,9 @@ internal class ColorCustomizePanel : GridPanel, IColorNotifier, IColorHolder, IS
    /// <summary>
    /// Gaining focus moves from the null slot to the red field, provided ResetFocusIndex ran first.
    /// </summary>
-   public override void OnGotFocus( EventArgs a )
+   public override void OnGotFocus( EventArgs e )
    {
-      base.OnGotFocus( a );
+      base.OnGotFocus( e );
       FocusNext();
    }
 

@@ -2,15 +2,15 @@ using C1.Framework;
 
 internal class ColorLabelElement : TextElement
 {
-   public ColorLabelElement( string a, Alignment b = Alignment.LeftCenter )
-      : base( a )
+   public ColorLabelElement( string text, Alignment alignment = Alignment.LeftCenter )
+      : base( text )
    {
       // No wrapping, so labels stay on one line.
       Style = new Style
       {
          WordWrap = false,
          FontPadding = true,
-         HorizontalAlignment = b,
+         HorizontalAlignment = alignment,
          VerticalAlignment = Alignment.CenterBottom
       };
    }

@@ -57,12 +57,12 @@ internal class ColorNumericHost : ControlHostElement, IStyledControl, IStyleable
       }
    }
 
-   public void ApplyStyle( BaseStyle a, int b )
+   public void ApplyStyle( BaseStyle style, int dpi )
    {
-      var s = a as ColorPickerStyles;
+      var s = style as ColorPickerStyles;
       if( s != null )
       {
-         Style.Margins = DpiHelper.ScaleToDPI( s.Margins, b );
+         Style.Margins = DpiHelper.ScaleToDPI( s.Margins, dpi );
 
          edit.ApplyPickerStyle( s.DropDown.Editor );
 
@@ -78,9 +78,9 @@ internal class ColorNumericHost : ControlHostElement, IStyledControl, IStyleable
       }
    }
 
-   public override void OnGotFocus( EventArgs a )
+   public override void OnGotFocus( EventArgs e )
    {
-      base.OnGotFocus( a );
+      base.OnGotFocus( e );
 
       ( (XView) HostControl ).ScrollIntoView( this );
       Control.Focus();
@@ -127,54 +127,54 @@ internal class ColorNumericHost : ControlHostElement, IStyledControl, IStyleable
          }
       }
 
-      protected override void OnPostValidated( C1.Win.Input.PostValidationEventArgs a )
+      protected override void OnPostValidated( C1.Win.Input.PostValidationEventArgs e )
       {
-         int value = (int) a.Value;
+         int value = (int) e.Value;
 
          // Out-of-range input is quietly turned into the nearest bound, 0 or 255, with no message.
          if( value < 0 )
          {
-            a.Succeeded = false;
-            a.ErrorInfo.ValueOnError = 0;
-            a.ErrorInfo.ShowErrorMessage = false;
-            a.ErrorInfo.ErrorAction = C1.Win.Input.ErrorAction.SetValueOnError;
+            e.Succeeded = false;
+            e.ErrorInfo.ValueOnError = 0;
+            e.ErrorInfo.ShowErrorMessage = false;
+            e.ErrorInfo.ErrorAction = C1.Win.Input.ErrorAction.SetValueOnError;
          }
          else if( value > 255 )
          {
-            a.Succeeded = false;
-            a.ErrorInfo.ValueOnError = 255;
-            a.ErrorInfo.ShowErrorMessage = false;
-            a.ErrorInfo.ErrorAction = C1.Win.Input.ErrorAction.SetValueOnError;
+            e.Succeeded = false;
+            e.ErrorInfo.ValueOnError = 255;
+            e.ErrorInfo.ShowErrorMessage = false;
+            e.ErrorInfo.ErrorAction = C1.Win.Input.ErrorAction.SetValueOnError;
          }
 
-         base.OnPostValidated( a );
+         base.OnPostValidated( e );
       }
 
-      public void ApplyPickerStyle( PickerEditorStyle a )
+      public void ApplyPickerStyle( PickerEditorStyle style )
       {
          base.BeginUpdate();
 
          //basic
          C1.Win.Input.Styles.NumericEditStyles s = this.Styles;
-         s.Font = a.Font;
+         s.Font = style.Font;
 
          //border
-         s.Border = a.Border;
+         s.Border = style.Border;
 
          //padding
-         s.Padding = a.Padding;
+         s.Padding = style.Padding;
 
          //margin
-         s.Margins = a.Margins;
+         s.Margins = style.Margins;
 
-         s.Default = a.Default;
-         s.Hot = a.Hot;
-         s.Focused = a.Focused;
-         s.Disabled = a.Disabled;
-         s.Readonly = a.Readonly;
+         s.Default = style.Default;
+         s.Hot = style.Hot;
+         s.Focused = style.Focused;
+         s.Disabled = style.Disabled;
+         s.Readonly = style.Readonly;
 
          //button
-         s.Button = a.Button;
+         s.Button = style.Button;
 
          base.ApplyStyle();
 
@@ -184,28 +184,28 @@ internal class ColorNumericHost : ControlHostElement, IStyledControl, IStyleable
       /// <summary>
       /// Left empty so theme changes do not override the picker style from ApplyPickerStyle.
       /// </summary>
-      public override void ThemeChanged( object a )
+      public override void ThemeChanged( object theme )
       {
 
       }
 
-      protected override bool IsInputKey( Keys a )
+      protected override bool IsInputKey( Keys keyData )
       {
          IView view = Parent as IView;
          // When the view manages element focus, Tab and Shift+Tab go to the view to decide, so
          // they can move between panel fields.
          if( view != null && view.HandleElementFocus )
          {
-            if( a == Keys.Tab || a == ( Keys.Tab | Keys.Shift ) )
+            if( keyData == Keys.Tab || keyData == ( Keys.Tab | Keys.Shift ) )
             {
                if( !AcceptsTab )
                {
-                  return view.IsInputKey( this, a );
+                  return view.IsInputKey( this, keyData );
                }
             }
          }
 
-         return base.IsInputKey( a );
+         return base.IsInputKey( keyData );
       }
    }
 }

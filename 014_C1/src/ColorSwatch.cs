@@ -14,13 +14,13 @@ internal class ColorSwatch : ItemElementBase<PickerButtonStyle>, IColorHolder, I
    private Color color;
    public EventHandler Activated;
 
-   public ColorSwatch( Color a, bool b = false )
-      : base( b )
+   public ColorSwatch( Color color, bool hitTestable = false )
+      : base( hitTestable )
    {
-      SelectedColor = a;
+      SelectedColor = color;
    }
 
-   protected override void OnStateChanged( ElementFlags a )
+   protected override void OnStateChanged( ElementFlags flags )
    {
       // Any state change while hot counts as activation, so hovering a swatch moves grid focus to
       // it.
@@ -30,25 +30,25 @@ internal class ColorSwatch : ItemElementBase<PickerButtonStyle>, IColorHolder, I
       }
    }
 
-   public override void Render( Graphics a, Rectangle b )
+   public override void Render( Graphics g, Rectangle bounds )
    {
-      base.Render( a, b );
+      base.Render( g, bounds );
 
       // For colors flagged by ColorHelper, a red diagonal is drawn, clipped to the content area,
       // in place of the fill.
       if( ColorHelper.IsTransparent( this.SelectedColor ) )
       {
-         b = Style.Deflate( b );
+         bounds = Style.Deflate( bounds );
 
-         RectangleF clip = a.ClipBounds;
-         a.SetClip( b );
+         RectangleF clip = g.ClipBounds;
+         g.SetClip( bounds );
 
          using( Pen pen = new Pen( Color.Red, ScaleToDeviceDPI( LineWidth ) ) )
          {
-            a.DrawLine( pen, new Point( b.Left, b.Bottom ), new Point( b.Right, b.Top ) );
+            g.DrawLine( pen, new Point( bounds.Left, bounds.Bottom ), new Point( bounds.Right, bounds.Top ) );
          }
 
-         a.SetClip( clip );
+         g.SetClip( clip );
          return;
       }
 
@@ -56,27 +56,27 @@ internal class ColorSwatch : ItemElementBase<PickerButtonStyle>, IColorHolder, I
       // strokes reach its edges.
       if( this.SelectedColor.IsEmpty )
       {
-         b = Style.Deflate( b );
+         bounds = Style.Deflate( bounds );
 
-         RectangleF clip = a.ClipBounds;
-         a.SetClip( b );
+         RectangleF clip = g.ClipBounds;
+         g.SetClip( bounds );
 
          using( Pen pen = new Pen( Color.Gray, ScaleToDeviceDPI( LineWidth ) ) )
          {
             Thickness border = Style.Border;
-            b.X -= border.Left;
-            b.Y -= border.Top;
-            b.Width += border.Width;
-            b.Height += border.Height;
+            bounds.X -= border.Left;
+            bounds.Y -= border.Top;
+            bounds.Width += border.Width;
+            bounds.Height += border.Height;
 
-            int x = (int) ( b.Left + ( b.Right - b.Left ) * 0.5 );
-            int y = (int) ( b.Top + ( b.Bottom - b.Top ) * 0.5 );
+            int x = (int) ( bounds.Left + ( bounds.Right - bounds.Left ) * 0.5 );
+            int y = (int) ( bounds.Top + ( bounds.Bottom - bounds.Top ) * 0.5 );
 
-            a.DrawLine( pen, new Point( b.Left, y ), new Point( x, b.Bottom ) );
-            a.DrawLine( pen, new Point( x, b.Top ), new Point( b.Right, y ) );
+            g.DrawLine( pen, new Point( bounds.Left, y ), new Point( x, bounds.Bottom ) );
+            g.DrawLine( pen, new Point( x, bounds.Top ), new Point( bounds.Right, y ) );
          }
 
-         a.SetClip( clip );
+         g.SetClip( clip );
       }
    }
 
@@ -108,35 +108,35 @@ internal class ColorSwatch : ItemElementBase<PickerButtonStyle>, IColorHolder, I
       }
    }
 
-   protected override void ApplyStyle( PickerButtonStyle a, int b )
+   protected override void ApplyStyle( PickerButtonStyle style, int dpi )
    {
       Style.Border = 1;
-      Style.BorderColor = a.Default.BorderColor;
+      Style.BorderColor = style.Default.BorderColor;
 
       if( HitTestable )
       {
          Style.Hot.Border = 1;
-         Style.Hot.BorderColor = a.Hot.BorderColor;
+         Style.Hot.BorderColor = style.Hot.BorderColor;
 
          Style.Pressed.Border = 1;
-         Style.Pressed.BorderColor = a.Pressed.BorderColor;
+         Style.Pressed.BorderColor = style.Pressed.BorderColor;
 
          Style.HotPressed.Border = 1;
-         Style.HotPressed.BorderColor = a.HotPressed.BorderColor;
+         Style.HotPressed.BorderColor = style.HotPressed.BorderColor;
 
          Style.Disabled.Border = 1;
-         Style.Disabled.BorderColor = a.Disabled.BorderColor;
+         Style.Disabled.BorderColor = style.Disabled.BorderColor;
 
          // Only interactive swatches get a fixed DPI-scaled size; others are sized by their owner,
          // as in LabeledColorItem.LayoutSwatch.
-         Size = SizeHelper.Square( DpiHelper.ScaleToDPI( Defaults.SwatchSize, b ) );
+         Size = SizeHelper.Square( DpiHelper.ScaleToDPI( Defaults.SwatchSize, dpi ) );
       }
    }
 
-   protected override PickerButtonStyle GetButtonStyle( BaseStyle a )
+   protected override PickerButtonStyle GetButtonStyle( BaseStyle style )
    {
-      var s = a as ColorPickerStyles;
-      return s?.DropDown.Button ?? base.GetButtonStyle( a );
+      var s = style as ColorPickerStyles;
+      return s?.DropDown.Button ?? base.GetButtonStyle( style );
    }
 
    protected override string DisplayText

@@ -30,7 +30,7 @@ internal class ColorSwatchGrid : ColorSwatchPanelBase<ColorSwatch, PickerButtonS
    {
    }
 
-   protected ColorSwatchGrid( IList<Color> a )
+   protected ColorSwatchGrid( IList<Color> colors )
    {
       ScrollBars = System.Windows.Forms.ScrollBars.None;
 
@@ -40,44 +40,44 @@ internal class ColorSwatchGrid : ColorSwatchPanelBase<ColorSwatch, PickerButtonS
          Orientation = System.Windows.Forms.Orientation.Horizontal,
       };
 
-      CollectionHelper.ForEach( a, SelectColor );
+      CollectionHelper.ForEach( colors, SelectColor );
    }
 
-   public override void OnGotFocus( EventArgs a )
+   public override void OnGotFocus( EventArgs e )
    {
-      base.OnGotFocus( a );
+      base.OnGotFocus( e );
       // Focus always restarts at the top-left swatch.
       row = 0;
       column = 0;
       FocusCurrent();
    }
 
-   public override void ApplyStyle( BaseStyle a, int b )
+   public override void ApplyStyle( BaseStyle style, int dpi )
    {
-      itemSize = DpiHelper.ScaleToDPI( Defaults.SwatchSize, b );
+      itemSize = DpiHelper.ScaleToDPI( Defaults.SwatchSize, dpi );
 
       ContentElement.Style.ChildSpacing = itemSpacing;
       ContentElement.Style.Padding = new Thickness( 0, 2, 0, 2 );
 
-      DpiHelper.ScaleToDPI( ContentElement.Style, b );
+      DpiHelper.ScaleToDPI( ContentElement.Style, dpi );
 
-      base.ApplyStyle( a, b );
+      base.ApplyStyle( style, dpi );
    }
 
-   protected override PickerButtonStyle GetButtonStyle( BaseStyle a )
+   protected override PickerButtonStyle GetButtonStyle( BaseStyle style )
    {
-      var s = a as ColorPickerStyles;
-      return s?.DropDown.Button ?? base.GetButtonStyle( a );
+      var s = style as ColorPickerStyles;
+      return s?.DropDown.Button ?? base.GetButtonStyle( style );
    }
 
-   protected override ColorSwatch CreateItem( Color a )
+   protected override ColorSwatch CreateItem( Color color )
    {
-      return new ColorSwatch( a, true );
+      return new ColorSwatch( color, true );
    }
 
    #region Layouting
 
-   public override void Layout( Graphics a )
+   public override void Layout( Graphics g )
    {
       if( IsDirty )
       {
@@ -88,7 +88,7 @@ internal class ColorSwatchGrid : ColorSwatchPanelBase<ColorSwatch, PickerButtonS
          ContentElement.Width = ( itemSize + style.ChildSpacing.Width ) * columnCount - style.ChildSpacing.Width;
          ContentElement.Width += style.Border.Width + style.Margins.Width + style.Padding.Width;
 
-         base.Layout( a );
+         base.Layout( g );
       }
    }
 
@@ -126,15 +126,15 @@ internal class ColorSwatchGrid : ColorSwatchPanelBase<ColorSwatch, PickerButtonS
       FocusIndex( index );
    }
 
-   public void FocusIndex( int a )
+   public void FocusIndex( int index )
    {
       RaiseGotFocus( EventArgs.Empty );
-      ContentElement.Children[ a ].Focus();
+      ContentElement.Children[ index ].Focus();
    }
 
-   public void OnItemGotFocus( object a, EventArgs b )
+   public void OnItemGotFocus( object sender, EventArgs e )
    {
-      int index = ContentElement.Children.IndexOf( a );
+      int index = ContentElement.Children.IndexOf( sender );
 
       if( index != -1 )
       {
@@ -146,15 +146,15 @@ internal class ColorSwatchGrid : ColorSwatchPanelBase<ColorSwatch, PickerButtonS
       }
    }
 
-   protected override void AttachItemHandler( ColorSwatch a )
+   protected override void AttachItemHandler( ColorSwatch swatch )
    {
-      base.AttachItemHandler( a );
-      a.Activated += OnItemGotFocus;
+      base.AttachItemHandler( swatch );
+      swatch.Activated += OnItemGotFocus;
    }
 
-   protected override void DetachItemHandler( ColorSwatch a )
+   protected override void DetachItemHandler( ColorSwatch swatch )
    {
-      base.DetachItemHandler( a );
-      a.Activated -= OnItemGotFocus;
+      base.DetachItemHandler( swatch );
+      swatch.Activated -= OnItemGotFocus;
    }
 }

@@ -21,29 +21,29 @@ internal class ColorTabPanel : TabStripBase<ColorTab, PickerButtonStyle>, IAcces
       AccessibleObject = new ElementAccessibleObject( this );
    }
 
-   public override void ApplyStyle( BaseStyle a, int b )
+   public override void ApplyStyle( BaseStyle style, int dpi )
    {
-      var s = a as ColorPickerStyles;
+      var s = style as ColorPickerStyles;
 
       if( s != null )
       {
          ContentElement.Style.Padding = 2;
 
-         DpiHelper.ScaleToDPI( ContentElement.Style, b );
+         DpiHelper.ScaleToDPI( ContentElement.Style, dpi );
       }
 
-      base.ApplyStyle( a, b );
+      base.ApplyStyle( style, dpi );
    }
 
-   protected override PickerButtonStyle GetButtonStyle( BaseStyle a )
+   protected override PickerButtonStyle GetButtonStyle( BaseStyle style )
    {
-      var s = a as ColorPickerStyles;
-      return s?.DropDown.Tab ?? base.GetButtonStyle( a );
+      var s = style as ColorPickerStyles;
+      return s?.DropDown.Tab ?? base.GetButtonStyle( style );
    }
 
-   public override void Render( Graphics a, Rectangle b )
+   public override void Render( Graphics g, Rectangle bounds )
    {
-      base.Render( a, b );
+      base.Render( g, bounds );
 
       if( SelectedElement == null )
       {
@@ -62,8 +62,8 @@ internal class ColorTabPanel : TabStripBase<ColorTab, PickerButtonStyle>, IAcces
          Point p3 = new Point( Left + SelectedElement.Bounds.Right, horBorder );
          Point p4 = new Point( Bounds.Right, horBorder );
 
-         a.DrawLine( pen, p1, p2 );
-         a.DrawLine( pen, p3, p4 );
+         g.DrawLine( pen, p1, p2 );
+         g.DrawLine( pen, p3, p4 );
       }
    }
 

@@ -12,14 +12,14 @@ internal class LabeledColorItem<T0> : ItemElementBase<T0>, IColorHolder where T0
    private readonly ColorSwatch swatch;
 
    /// <summary>
-   /// An empty color gets the localized empty-color text instead of its name; b is where the swatch
+   /// An empty color gets the localized empty-color text instead of its name; insertPosition is where the swatch
    /// sits among the children.
    /// </summary>
-   public LabeledColorItem( Color a, int b = 0 )
-      : base( true, new ColorLabelElement( a.IsEmpty ? Strings.ColorPicker.EmptyColor : a.Name, Alignment.LeftCenter ) )
+   public LabeledColorItem( Color color, int insertPosition = 0 )
+      : base( true, new ColorLabelElement( color.IsEmpty ? Strings.ColorPicker.EmptyColor : color.Name, Alignment.LeftCenter ) )
    {
-      this.InsertPosition = b;
-      Children.Insert( b, swatch = new ColorSwatch( a ) );
+      this.InsertPosition = insertPosition;
+      Children.Insert( insertPosition, swatch = new ColorSwatch( color ) );
    }
 
    protected int InsertPosition
@@ -54,26 +54,26 @@ internal class LabeledColorItem<T0> : ItemElementBase<T0>, IColorHolder where T0
       }
    }
 
-   protected virtual void LayoutSwatch( Graphics a, ColorSwatch b )
+   protected virtual void LayoutSwatch( Graphics g, ColorSwatch swatch )
    {
       // The swatch is square, with its side equal to the item's inner height.
-      b.Size = SizeHelper.Square( Style.Deflate( Size ).Height );
+      swatch.Size = SizeHelper.Square( Style.Deflate( Size ).Height );
 
-      if( b.IsDirty )
+      if( swatch.IsDirty )
       {
-         b.Layout( a );
+         swatch.Layout( g );
       }
    }
 
-   protected override void LayoutChildren( Graphics a )
+   protected override void LayoutChildren( Graphics g )
    {
-      base.LayoutChildren( a );
-      LayoutSwatch( a, Swatch );
+      base.LayoutChildren( g );
+      LayoutSwatch( g, Swatch );
    }
 
-   protected override void ApplyStyle( T0 a, int b )
+   protected override void ApplyStyle( T0 style, int dpi )
    {
-      base.ApplyStyle( a, b );
+      base.ApplyStyle( style, dpi );
 
       Style.ChildSpacing = LabeledColorItem<T0>.ChildSpacingSize;
       Style.Hot.ChildSpacing = LabeledColorItem<T0>.ChildSpacingSize;
@@ -87,9 +87,9 @@ internal class LabeledColorItem<T0> : ItemElementBase<T0>, IColorHolder where T0
       return GetTextElement().Style.Clone();
    }
 
-   public override void OnMouseEnter( EventArgs a )
+   public override void OnMouseEnter( EventArgs e )
    {
-      base.OnMouseEnter( a );
+      base.OnMouseEnter( e );
       // Hover highlighting is switched off right after entering.
       IsHot = false;
    }
