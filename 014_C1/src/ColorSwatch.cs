@@ -110,21 +110,21 @@ internal class ColorSwatch : ItemElementBase<PickerButtonStyle>, IColorHolder, I
 
    protected override void ApplyStyle( PickerButtonStyle style, int dpi )
    {
-      Style.Border = 1;
+      Style.Border = BorderWidth;
       Style.BorderColor = style.Default.BorderColor;
 
       if( HitTestable )
       {
-         Style.Hot.Border = 1;
+         Style.Hot.Border = BorderWidth;
          Style.Hot.BorderColor = style.Hot.BorderColor;
 
-         Style.Pressed.Border = 1;
+         Style.Pressed.Border = BorderWidth;
          Style.Pressed.BorderColor = style.Pressed.BorderColor;
 
-         Style.HotPressed.Border = 1;
+         Style.HotPressed.Border = BorderWidth;
          Style.HotPressed.BorderColor = style.HotPressed.BorderColor;
 
-         Style.Disabled.Border = 1;
+         Style.Disabled.Border = BorderWidth;
          Style.Disabled.BorderColor = style.Disabled.BorderColor;
 
          // Only interactive swatches get a fixed DPI-scaled size; others are sized by their owner,
