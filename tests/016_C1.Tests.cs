@@ -57,7 +57,7 @@ namespace Part016
             {
                 g.Clear(Color.White);
                 var controller = new MapController(new MapDrawContext(null, g));
-                engine.Render(controller.ab_);
+                engine.Render(controller.Context);
                 var scale = new MapDistanceScale(null);
                 var layout = MapDrawingHelpers.ComputeItemLayout(scale, new RectangleF(0, 150, 120, 50), false);
                 new DistanceScaleRenderer(scale, engine).Paint(controller, layout);

@@ -553,7 +553,7 @@ namespace C1.Win.Map
             var state = new MapRenderer(this);
             var window = new MapController(new MapDrawContext(this, graphics) { e = emf });
             // Export follows the control's right-to-left setting, as the normal paint does.
-            window.ad_ = RightToLeft == RightToLeft.Yes;
+            window.IsRightToLeft = RightToLeft == RightToLeft.Yes;
             state.a(window, bounds);
         }
     #endregion
@@ -603,7 +603,7 @@ namespace C1.Win.Map
       if(panHitInfo != null)
         return new HitTestInfo(panHitInfo.a, point);
 
-      var hitInfo = renderer.u_.HitTest(controller.ab_, point);
+      var hitInfo = renderer.FlexMap.HitTest(controller.Context, point);
       if(hitInfo != null)
       {
         // Only hits whose vector is a VectorItem are reported; any other hit returns null.
@@ -629,7 +629,7 @@ namespace C1.Win.Map
       // Builds a renderer if needed, so this works before the first paint.
       if (renderer == null)
         renderer = new MapRenderer(this);
-      C1FlexMap map = renderer.u_;
+      C1FlexMap map = renderer.FlexMap;
 
       Interop.Rect bounds = Interop.Rect.Empty;
       var first = true;
@@ -728,9 +728,9 @@ namespace C1.Win.Map
         throw new InvalidOperationException(Strings.ValidAfterRender);
       }
 
-      renderer.u_.Translate(dx, dy);
+      renderer.FlexMap.Translate(dx, dy);
       // Repaints only when the viewport reports a change to zoom or centre.
-      if (viewport.a(renderer.u_.Zoom, renderer.u_.Center))
+      if (viewport.a(renderer.FlexMap.Zoom, renderer.FlexMap.Center))
         Invalidate();
     }
 
@@ -748,9 +748,9 @@ namespace C1.Win.Map
         throw new InvalidOperationException(Strings.ValidAfterRender);
       }
 
-      Interop.Point gLongLat = renderer.u_.ScreenToGeographic(position);
-      renderer.u_.Center = gLongLat;
-      if (viewport.a(renderer.u_.Zoom, renderer.u_.Center))
+      Interop.Point gLongLat = renderer.FlexMap.ScreenToGeographic(position);
+      renderer.FlexMap.Center = gLongLat;
+      if (viewport.a(renderer.FlexMap.Zoom, renderer.FlexMap.Center))
         Invalidate();
     }
 
@@ -769,8 +769,8 @@ namespace C1.Win.Map
         throw new InvalidOperationException(Strings.ValidAfterRender);
       }
 
-      renderer.u_.ZoomDelta(zoomDelta, position);
-      if (viewport.a(renderer.u_.Zoom, renderer.u_.Center))
+      renderer.FlexMap.ZoomDelta(zoomDelta, position);
+      if (viewport.a(renderer.FlexMap.Zoom, renderer.FlexMap.Center))
         Invalidate();
     }
 
@@ -789,9 +789,9 @@ namespace C1.Win.Map
         throw new InvalidOperationException(Strings.ValidAfterRender);
       }
 
-      renderer.u_.Zoom = zoom;
-      renderer.u_.Center = center;
-      if (viewport.a(renderer.u_.Zoom, renderer.u_.Center))
+      renderer.FlexMap.Zoom = zoom;
+      renderer.FlexMap.Center = center;
+      if (viewport.a(renderer.FlexMap.Zoom, renderer.FlexMap.Center))
         Invalidate();
     }
 
@@ -807,7 +807,7 @@ namespace C1.Win.Map
       // first paint.
       EnsureRenderer();
 
-      return renderer.u_.ScreenToGeographic(point);
+      return renderer.FlexMap.ScreenToGeographic(point);
     }
 
     /// <summary>
@@ -820,7 +820,7 @@ namespace C1.Win.Map
     {
       EnsureRenderer();
 
-      return renderer.u_.GeographicToScreen(longLat);
+      return renderer.FlexMap.GeographicToScreen(longLat);
     }
 
     /// <summary>
@@ -833,7 +833,7 @@ namespace C1.Win.Map
     {
       EnsureRenderer();
 
-      return renderer.u_.ScreenToLogic(point);
+      return renderer.FlexMap.ScreenToLogic(point);
     }
 
     /// <summary>
@@ -846,7 +846,7 @@ namespace C1.Win.Map
     {
       EnsureRenderer();
 
-      return renderer.u_.LogicToScreen(point);
+      return renderer.FlexMap.LogicToScreen(point);
     }
 
     /// <summary>
@@ -859,7 +859,7 @@ namespace C1.Win.Map
     {
       EnsureRenderer();
 
-      return renderer.u_.GeographicToLogic(longLat);
+      return renderer.FlexMap.GeographicToLogic(longLat);
     }
 
     /// <summary>
@@ -872,7 +872,7 @@ namespace C1.Win.Map
     {
       EnsureRenderer();
 
-      return renderer.u_.LogicToGeographic(point);
+      return renderer.FlexMap.LogicToGeographic(point);
     }
     #endregion
 
@@ -932,8 +932,8 @@ namespace C1.Win.Map
           return false;
       }
 
-      renderer.u_.ZoomDelta(zoom);
-      if (viewport.a(renderer.u_.Zoom, renderer.u_.Center))
+      renderer.FlexMap.ZoomDelta(zoom);
+      if (viewport.a(renderer.FlexMap.Zoom, renderer.FlexMap.Center))
         Invalidate();
       return true;
     }
@@ -964,8 +964,8 @@ namespace C1.Win.Map
         default:
           return false;
       }
-      renderer.u_.Translate(dx, dy);
-      if (viewport.a(renderer.u_.Zoom, renderer.u_.Center))
+      renderer.FlexMap.Translate(dx, dy);
+      if (viewport.a(renderer.FlexMap.Zoom, renderer.FlexMap.Center))
         Invalidate();
       return true;
     }
@@ -1063,8 +1063,8 @@ namespace C1.Win.Map
       Point pt = e.Location;
       // One standard wheel notch (Delta 120) changes the zoom by 120 / 500 = 0.24 levels, around
       // the cursor position.
-      renderer.u_.ZoomDelta(e.Delta / 500.0, pt);
-      if (viewport.a(renderer.u_.Zoom, renderer.u_.Center))
+      renderer.FlexMap.ZoomDelta(e.Delta / 500.0, pt);
+      if (viewport.a(renderer.FlexMap.Zoom, renderer.FlexMap.Center))
         Invalidate();
     }
 
@@ -1127,9 +1127,9 @@ namespace C1.Win.Map
             hasRendered = true;
 
             EnsureRenderer();
-      controller.ab_.e = emf;
-      controller.ad_ = RightToLeft == RightToLeft.Yes;
-      controller.aa_ = graphics;
+      controller.Context.e = emf;
+      controller.IsRightToLeft = RightToLeft == RightToLeft.Yes;
+      controller.Graphics = graphics;
       if (useAntiAliasedGraphics)
         graphics.SmoothingMode = SmoothingMode.AntiAlias;
       // Exceptions from rendering are dropped, so a failed paint leaves a partly drawn map instead
@@ -1175,7 +1175,7 @@ namespace C1.Win.Map
       if(controller == null)
         return;
 
-      controller.ab_.ae();
+      controller.Context.ae();
     }
 
     private void OnPanToolPan(Object sender, PanEventArgs args)
@@ -1190,11 +1190,11 @@ namespace C1.Win.Map
 
       // The zoom tool reports an absolute level, so it is turned into a delta. Changes of 0.01 or
       // less are ignored to avoid repaints that show nothing new.
-      var zoom = args.a - renderer.u_.Zoom;
+      var zoom = args.a - renderer.FlexMap.Zoom;
       if (Math.Abs(zoom) > 0.01)
       {
-        renderer.u_.ZoomDelta(zoom);
-        if (viewport.a(renderer.u_.Zoom, renderer.u_.Center))
+        renderer.FlexMap.ZoomDelta(zoom);
+        if (viewport.a(renderer.FlexMap.Zoom, renderer.FlexMap.Center))
           Invalidate();
       }
     }

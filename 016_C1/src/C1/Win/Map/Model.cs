@@ -150,7 +150,7 @@ namespace C1.Win.Map
     /// </summary>
     public class VirtualLayer : VectorLayer
     {
-        internal readonly ViewTracker t_ = new ViewTracker();
+        internal readonly ViewTracker Tracker = new ViewTracker();
     }
 
     /// <summary>Remembers the geographic area last in view.</summary>
@@ -159,7 +159,7 @@ namespace C1.Win.Map
         private Interop.Point topLeft, bottomRight;
 
         /// <summary>Returns whether the map's view differs from the one seen last time.</summary>
-        internal bool a(C1FlexMap map, VectorLayer layer)
+        internal bool ViewMoved(C1FlexMap map, VectorLayer layer)
         {
             var bounds = map.ViewportBounds;
             var tl = map.ScreenToGeographic(new Interop.Point(bounds.Left, bounds.Top));

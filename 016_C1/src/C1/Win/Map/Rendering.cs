@@ -119,16 +119,16 @@ namespace C1.Win.Map
 
         internal MapController(MapDrawContext context)
         {
-            ab_ = context;
+            Context = context;
             panTimer.Tick += (s, e) => PanStep();
         }
 
-        internal readonly MapDrawContext ab_;
+        internal readonly MapDrawContext Context;
 
         /// <summary>The map is laid out right to left.</summary>
-        internal bool ad_;
+        internal bool IsRightToLeft;
 
-        internal Graphics aa_ { get => ab_.Graphics; set => ab_.Graphics = value; }
+        internal Graphics Graphics { get => Context.Graphics; set => Context.Graphics = value; }
 
         /// <summary>The pan tool's content box at the last paint.</summary>
         internal RectangleF PanBounds;
@@ -136,7 +136,7 @@ namespace C1.Win.Map
         /// <summary>The zoom tool's +, - buttons, track and thumb at the last paint; null when not drawn.</summary>
         internal RectangleF[] ZoomParts;
 
-        private C1Map Map => ab_.Map;
+        private C1Map Map => Context.Map;
         private PanTargetInfo Pan => (PanTargetInfo)Map.PanTool.a;
 
         /// <summary>The tool part at the point, or null.</summary>
@@ -177,7 +177,7 @@ namespace C1.Win.Map
             switch (hit.b)
             {
                 case ToolPart.Pan:
-                    Pan.af_ = Pan.g = true;
+                    Pan.Pressed = Pan.g = true;
                     Pan.f = e.b.Location;
                     panTimer.Start();
                     break;
@@ -217,8 +217,8 @@ namespace C1.Win.Map
                 e.a = true;
                 return;
             }
-            bool over = Pan.af_ || c(p)?.b == ToolPart.Pan;
-            if (over != Pan.g || Pan.af_)
+            bool over = Pan.Pressed || c(p)?.b == ToolPart.Pan;
+            if (over != Pan.g || Pan.Pressed)
             {
                 Pan.g = over;
                 Pan.f = p;
@@ -238,9 +238,9 @@ namespace C1.Win.Map
         private void End(InteractionArgs e)
         {
             dragging = thumbDragging = false;
-            if (!Pan.af_)
+            if (!Pan.Pressed)
                 return;
-            Pan.af_ = false;
+            Pan.Pressed = false;
             panTimer.Stop();
             Repaint(e);
         }
@@ -254,7 +254,7 @@ namespace C1.Win.Map
         /// <summary>While the pan button is held: moves the map by a third of the press's offset from its centre.</summary>
         internal void PanStep()
         {
-            if (!Pan.af_)
+            if (!Pan.Pressed)
             {
                 panTimer.Stop();
                 return;
@@ -297,19 +297,19 @@ namespace C1.Win.Map
         {
             this.map = map;
             viewport = new ViewportRenderer(map);
-            u_ = viewport.FlexMap;
+            FlexMap = viewport.FlexMap;
             pan = new PanToolRenderer(map, map.PanTool);
             zoom = new ZoomToolRenderer(map, map.ZoomTool);
-            scale = new DistanceScaleRenderer(map.DistanceScale, u_);
+            scale = new DistanceScaleRenderer(map.DistanceScale, FlexMap);
             legends = map.Legends.Select(l => Tuple.Create(l, new LegendItemRenderer(l))).ToList();
         }
 
         /// <summary>The map engine.</summary>
-        internal readonly C1FlexMap u_;
+        internal readonly C1FlexMap FlexMap;
 
         internal void a(MapController controller, RectangleF bounds)
         {
-            bool rtl = controller.ad_;
+            bool rtl = controller.IsRightToLeft;
             var layout = MapDrawingHelpers.ComputeItemLayout(map.Viewport, MapDrawingHelpers.InsetByPadding(bounds, map.Padding, rtl), rtl);
             viewport.Paint(controller, layout);
             var area = layout.c;
@@ -332,7 +332,7 @@ namespace C1.Win.Map
         private static ItemLayout Place(MapController controller, VisualItemRenderer renderer, MapVisualItem item, RectangleF area)
         {
             var size = renderer.Measure(controller, area.Size);
-            var layout = MapDrawingHelpers.ComputeItemLayout(item, Align(area, size, item.Alignment, controller.ad_), controller.ad_);
+            var layout = MapDrawingHelpers.ComputeItemLayout(item, Align(area, size, item.Alignment, controller.IsRightToLeft), controller.IsRightToLeft);
             renderer.Paint(controller, layout);
             return layout;
         }
@@ -395,9 +395,9 @@ namespace C1.Win.Map
             using (var pen = new Pen(color, 2))
             {
                 float cx = b.X + b.Width / 2;
-                a.aa_.DrawLine(pen, cx - 5, plus.Y + Button / 2, cx + 5, plus.Y + Button / 2);
-                a.aa_.DrawLine(pen, cx, plus.Y + Button / 2 - 5, cx, plus.Y + Button / 2 + 5);
-                a.aa_.DrawLine(pen, cx - 5, minus.Y + Button / 2, cx + 5, minus.Y + Button / 2);
+                a.Graphics.DrawLine(pen, cx - 5, plus.Y + Button / 2, cx + 5, plus.Y + Button / 2);
+                a.Graphics.DrawLine(pen, cx, plus.Y + Button / 2 - 5, cx, plus.Y + Button / 2 + 5);
+                a.Graphics.DrawLine(pen, cx - 5, minus.Y + Button / 2, cx + 5, minus.Y + Button / 2);
             }
             a.ZoomParts = new[] { plus, minus, track, thumb };
         }
@@ -407,11 +407,11 @@ namespace C1.Win.Map
             if (!MapDrawingHelpers.HasTransparentBackground(style))
             {
                 using (var brush = MapDrawingHelpers.CreateBackgroundBrush(style, rect, 1.0))
-                using (var path = PathHelper.b(style, rect, a.ad_))
-                    a.aa_.FillPath(brush, path);
+                using (var path = PathHelper.b(style, rect, a.IsRightToLeft))
+                    a.Graphics.FillPath(brush, path);
             }
             if (MapDrawingHelpers.HasVisibleBorder(style))
-                PathHelper.d(a.aa_, style, rect, a.ad_);
+                PathHelper.d(a.Graphics, style, rect, a.IsRightToLeft);
         }
     }
 

@@ -171,7 +171,7 @@ namespace C1.Win.Map
     /// <summary>The pan tool's state: also whether its button is held down.</summary>
     internal class PanTargetInfo : ToolState
     {
-        internal bool af_;
+        internal bool Pressed;
     }
 
     /// <summary>A translation asked for by the pan tool, in pixels.</summary>

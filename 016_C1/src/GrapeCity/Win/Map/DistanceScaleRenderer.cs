@@ -68,45 +68,45 @@ namespace C1.Win.Map
             {
                 if (!MapDrawingHelpers.HasTransparentBackground(barStyle))
                 {
-                    var strData = a.aa_.Save();
+                    var strData = a.Graphics.Save();
                     try
                     {
                         using (var region = new Region(path))
                         {
-                            a.aa_.IntersectClip(region);
+                            a.Graphics.IntersectClip(region);
                             using (var brush = MapDrawingHelpers.CreateBackgroundBrush(barStyle, rectMetricBar, 1.0))
                             {
-                                a.aa_.FillRectangle(brush, rectMetricBar);
+                                a.Graphics.FillRectangle(brush, rectMetricBar);
                             }
                         }
                     }
                     finally
                     {
-                        a.aa_.Restore(strData);
+                        a.Graphics.Restore(strData);
                     }
                 }
                 if (!MapDrawingHelpers.IsLineHidden(barStyle.Stroke))
                 {
                     using (var pen = MapDrawingHelpers.CreateStrokePen(barStyle, 1.0))
                     {
-                        a.aa_.DrawPath(pen, path);
+                        a.Graphics.DrawPath(pen, path);
                     }
                 }
                 using (var brush = new SolidBrush(barStyle.ForeColor))
                 {
-                    using (var format = MapDrawingHelpers.CreateTextFormat(barStyle, a.ad_))
+                    using (var format = MapDrawingHelpers.CreateTextFormat(barStyle, a.IsRightToLeft))
                     {
                         if (this.distanceScale.ShowMetric)
                         {
                             format.LineAlignment = StringAlignment.Far;
                             var text = this.flexMap.DistanceScale.MetricLabel;
-                            a.aa_.DrawString(text, barStyle.Font, brush, rectMetricLabel, format);
+                            a.Graphics.DrawString(text, barStyle.Font, brush, rectMetricLabel, format);
                         }
                         if (this.distanceScale.ShowImperial)
                         {
                             format.LineAlignment = this.distanceScale.ShowMetric ? StringAlignment.Near : StringAlignment.Far;
                             var text = this.flexMap.DistanceScale.ImperialLabel;
-                            a.aa_.DrawString(text, barStyle.Font, brush, rectImperialLabel, format);
+                            a.Graphics.DrawString(text, barStyle.Font, brush, rectImperialLabel, format);
                         }
                     }
                 }
@@ -222,7 +222,7 @@ namespace C1.Win.Map
                     y1 - vRect.Top);
             }
 
-            if (vContext.ad_)
+            if (vContext.IsRightToLeft)
             {
                 FlipVertical(points, vRect);
                 metricBarRect = FlipRectVertical(metricBarRect, vRect);

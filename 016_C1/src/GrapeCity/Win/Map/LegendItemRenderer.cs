@@ -56,7 +56,7 @@ namespace C1.Win.Map
                     break;
             }
 
-            var size = this.layoutEngine.c(a.ab_, new C1.Win.Interop.Size(availableSize.Width, availableSize.Height));
+            var size = this.layoutEngine.c(a.Context, new C1.Win.Interop.Size(availableSize.Width, availableSize.Height));
             float width;
             float height;
             switch (this.legendItem.Title.Position)
@@ -90,7 +90,7 @@ namespace C1.Win.Map
             switch (this.legendItem.Title.Position)
             {
                 case DockStyle.Left:
-                    if (a.ad_)
+                    if (a.IsRightToLeft)
                     {
                         r1.X = r1.Right - titleAvailableSize.Width;
                     }
@@ -100,7 +100,7 @@ namespace C1.Win.Map
                     r1.Height = titleAvailableSize.Height;
                     break;
                 case DockStyle.Right:
-                    if (!a.ad_)
+                    if (!a.IsRightToLeft)
                     {
                         r1.X = r1.Right - titleAvailableSize.Width;
                     }
@@ -124,21 +124,21 @@ namespace C1.Win.Map
                     break;
             }
 
-            var titleContainer = MapDrawingHelpers.ComputeItemLayout(this.legendItem.Title, r1, a.ad_);
+            var titleContainer = MapDrawingHelpers.ComputeItemLayout(this.legendItem.Title, r1, a.IsRightToLeft);
             this.titleRenderer.Paint(a, titleContainer);
 
             var r2 = b;
             switch (this.legendItem.Title.Position)
             {
                 case DockStyle.Left:
-                    if (!a.ad_)
+                    if (!a.IsRightToLeft)
                     {
                         r2.X += r1.Width;
                     }
                     r2.Width = Math.Max(0, r2.Width - r1.Width);
                     break;
                 case DockStyle.Right:
-                    if (a.ad_)
+                    if (a.IsRightToLeft)
                     {
                         r2.X += r1.Width;
                     }
@@ -155,7 +155,7 @@ namespace C1.Win.Map
 
             r2 = this.AlignContent(a, r2);
             this.layoutEngine.b();
-            this.layoutEngine.d(a.ab_, r2);
+            this.layoutEngine.d(a.Context, r2);
         }
 
         private RectangleF AlignContent(MapController a, RectangleF b)
@@ -167,7 +167,7 @@ namespace C1.Win.Map
 
             var saveRight = b.Right;
             var saveLeft = b.Left;
-            var size = this.layoutEngine.c(a.ab_, b.Size);
+            var size = this.layoutEngine.c(a.Context, b.Size);
             var width = (float)size.Width;
             var height = (float)size.Height;
 
@@ -203,7 +203,7 @@ namespace C1.Win.Map
                     break;
             }
 
-            if (a.ad_)
+            if (a.IsRightToLeft)
             {
                 b.X = saveRight - b.X + saveLeft - width;
             }

@@ -38,7 +38,7 @@ namespace C1.Win.Map
 
         protected override void RenderContent(MapController a, RectangleF b)
         {
-            var gra = a.aa_;
+            var gra = a.Graphics;
             var style = this.panTool.PanStyle;
             var radius = Math.Min(b.Width / 2f, b.Height / 2f) - 5;
             if (radius < 15)
@@ -109,7 +109,7 @@ namespace C1.Win.Map
                 return;
             }
 
-            if (!((PanTargetInfo)this.panTool.a).af_)
+            if (!((PanTargetInfo)this.panTool.a).Pressed)
             {
                 return;
             }

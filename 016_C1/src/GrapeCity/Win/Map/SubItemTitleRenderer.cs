@@ -35,9 +35,9 @@ namespace C1.Win.Map
                 return SizeF.Empty;
             }
             var style = this.title.Style;
-            using (var format = MapDrawingHelpers.CreateTextFormat(style, a.ad_))
+            using (var format = MapDrawingHelpers.CreateTextFormat(style, a.IsRightToLeft))
             {
-                var sizeRaw = a.aa_.MeasureString(text, style.Font, int.MaxValue, format);
+                var sizeRaw = a.Graphics.MeasureString(text, style.Font, int.MaxValue, format);
                 var width = Math.Min(b.Width, sizeRaw.Width);
                 var height = Math.Min(b.Height, sizeRaw.Height);
 
@@ -53,11 +53,11 @@ namespace C1.Win.Map
                 return;
             }
             var style = this.title.Style;
-            using (var format = MapDrawingHelpers.CreateTextFormat(style, a.ad_))
+            using (var format = MapDrawingHelpers.CreateTextFormat(style, a.IsRightToLeft))
             {
                 using (var brush = new SolidBrush(style.ForeColor))
                 {
-                    a.aa_.DrawString(text, style.Font, brush, b, format);
+                    a.Graphics.DrawString(text, style.Font, brush, b, format);
                 }
             }
         }

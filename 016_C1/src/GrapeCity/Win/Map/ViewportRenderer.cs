@@ -53,7 +53,7 @@ namespace C1.Win.Map
 
             this.UpdateVirtualLayers();
             this.flexMap.SetFullRepaint();
-            this.flexMap.Render(a.ab_);
+            this.flexMap.Render(a.Context);
         }
 
         private void UpdateVirtualLayers()
@@ -61,7 +61,7 @@ namespace C1.Win.Map
             foreach (var layer in this.flexMap.Layers)
             {
                 var v = layer.Tag as VirtualLayer;
-                if (v != null && v.t_.a(this.flexMap, layer.Tag as VectorLayer))
+                if (v != null && v.Tracker.ViewMoved(this.flexMap, layer.Tag as VectorLayer))
                 {
                     this.flexMap.SetFullRepaint(layer);
                 }

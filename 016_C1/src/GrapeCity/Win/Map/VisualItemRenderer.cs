@@ -64,35 +64,35 @@ namespace C1.Win.Map
             {
                 using (var brush = MapDrawingHelpers.CreateBackgroundBrush(this.item.Style, rect, 1.0))
                 {
-                    using (var path = PathHelper.b(this.item.Style, rect, context.ad_))
+                    using (var path = PathHelper.b(this.item.Style, rect, context.IsRightToLeft))
                     {
-                        context.aa_.FillPath(brush, path);
+                        context.Graphics.FillPath(brush, path);
                     }
                 }
             }
             if (MapDrawingHelpers.HasVisibleBorder(this.item.Style))
             {
-                PathHelper.d(context.aa_, this.item.Style, rect, context.ad_);
+                PathHelper.d(context.Graphics, this.item.Style, rect, context.IsRightToLeft);
             }
             var clipRect = container.c;
             if (!(clipRect.Width <= 0) && !(clipRect.Height <= 0))
             {
-                var strData = context.aa_.Save();
+                var strData = context.Graphics.Save();
                 try
                 {
-                    context.aa_.IntersectClip(clipRect);
-                    using (var path = PathHelper.c(this.item.Style, rect, context.ad_))
+                    context.Graphics.IntersectClip(clipRect);
+                    using (var path = PathHelper.c(this.item.Style, rect, context.IsRightToLeft))
                     {
                         using (var region = new Region(path))
                         {
-                            context.aa_.IntersectClip(region);
+                            context.Graphics.IntersectClip(region);
                         }
                     }
                     this.RenderContent(context, clipRect);
                 }
                 finally
                 {
-                    context.aa_.Restore(strData);
+                    context.Graphics.Restore(strData);
                 }
             }
         }
