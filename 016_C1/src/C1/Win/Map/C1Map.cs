@@ -599,7 +599,7 @@ namespace C1.Win.Map
         return null;
 
       // Tool elements are tested before vector items, so a tool drawn over a vector wins.
-      var panHitInfo = controller.c(point);
+      var panHitInfo = controller.HitTool(point);
       if(panHitInfo != null)
         return new HitTestInfo(panHitInfo.a, point);
 
@@ -988,7 +988,7 @@ namespace C1.Win.Map
         return;
 
       var eArgs = new PointerEventArgs(e);
-      controller.d(eArgs);
+      controller.MouseDown(eArgs);
 
       // Repaints when focus was just gained, or when the controller marks the event as needing a
       // repaint.
@@ -1008,7 +1008,7 @@ namespace C1.Win.Map
         return;
 
       var eArgs = new PointerEventArgs(e);
-      controller.f(eArgs);
+      controller.MouseMove(eArgs);
       if(eArgs.a && ((InteractionArgs)eArgs).b)
         Invalidate();
     }
@@ -1025,7 +1025,7 @@ namespace C1.Win.Map
         return;
 
       var eArgs = new PointerEventArgs(e);
-      controller.e(eArgs);
+      controller.MouseUp(eArgs);
 
       if(eArgs.a && ((InteractionArgs)eArgs).b)
         Invalidate();
@@ -1043,7 +1043,7 @@ namespace C1.Win.Map
         return;
 
       var eArgs = new InteractionArgs();
-      controller.h(eArgs);
+      controller.Click(eArgs);
 
       if(eArgs.a && eArgs.b)
         Invalidate();
@@ -1095,7 +1095,7 @@ namespace C1.Win.Map
         return;
 
       var eArgs = new InteractionArgs();
-      controller.g(eArgs);
+      controller.LostFocus(eArgs);
 
       Invalidate();
     }

@@ -140,7 +140,7 @@ namespace C1.Win.Map
         private PanTargetInfo Pan => (PanTargetInfo)Map.PanTool.a;
 
         /// <summary>The tool part at the point, or null.</summary>
-        internal ToolHit c(Point p)
+        internal ToolHit HitTool(Point p)
         {
             if (Map.PanTool.a.c && !PanBounds.IsEmpty)
             {
@@ -158,12 +158,12 @@ namespace C1.Win.Map
         }
 
         /// <summary>Mouse down.</summary>
-        internal void d(PointerEventArgs e)
+        internal void MouseDown(PointerEventArgs e)
         {
             if (e.b.Button != MouseButtons.Left)
                 return;
             var map = Map;
-            var hit = c(e.b.Location);
+            var hit = HitTool(e.b.Location);
             pressedTool = hit != null;
             if (hit == null)
             {
@@ -198,10 +198,10 @@ namespace C1.Win.Map
         }
 
         /// <summary>Mouse up.</summary>
-        internal void e(PointerEventArgs e) => End(e);
+        internal void MouseUp(PointerEventArgs e) => End(e);
 
         /// <summary>Mouse move.</summary>
-        internal void f(PointerEventArgs e)
+        internal void MouseMove(PointerEventArgs e)
         {
             var p = e.b.Location;
             if (dragging)
@@ -217,7 +217,7 @@ namespace C1.Win.Map
                 e.a = true;
                 return;
             }
-            bool over = Pan.Pressed || c(p)?.b == ToolPart.Pan;
+            bool over = Pan.Pressed || HitTool(p)?.b == ToolPart.Pan;
             if (over != Pan.g || Pan.Pressed)
             {
                 Pan.g = over;
@@ -227,10 +227,10 @@ namespace C1.Win.Map
         }
 
         /// <summary>Lost focus: ends any drag or press.</summary>
-        internal void g(InteractionArgs e) => End(e);
+        internal void LostFocus(InteractionArgs e) => End(e);
 
         /// <summary>Click: handled when the press was on a tool.</summary>
-        internal void h(InteractionArgs e)
+        internal void Click(InteractionArgs e)
         {
             e.a = pressedTool;
         }
