@@ -550,11 +550,11 @@ namespace C1.Win.Map
       if(useAntiAliasedGraphics)
         graphics.SmoothingMode = SmoothingMode.AntiAlias;
 
-            var state = new MapRenderer(this);
-            var window = new MapController(new MapDrawContext(this, graphics) { e = emf });
+            var imageRenderer = new MapRenderer(this);
+            var imageController = new MapController(new MapDrawContext(this, graphics) { e = emf });
             // Export follows the control's right-to-left setting, as the normal paint does.
-            window.IsRightToLeft = RightToLeft == RightToLeft.Yes;
-            state.a(window, bounds);
+            imageController.IsRightToLeft = RightToLeft == RightToLeft.Yes;
+            imageRenderer.Paint(imageController, bounds);
         }
     #endregion
     #region Public methods
@@ -1136,7 +1136,7 @@ namespace C1.Win.Map
       // of an error in WM_PAINT.
       try
       {
-        renderer.a(controller, bounds);
+        renderer.Paint(controller, bounds);
       }
       catch (Exception)
       {

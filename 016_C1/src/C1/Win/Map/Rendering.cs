@@ -18,10 +18,10 @@ namespace C1.Win.Map
     internal static class PathHelper
     {
         /// <summary>The box's outline, filled with the background.</summary>
-        internal static GraphicsPath b(Style style, RectangleF rect, bool rightToLeft) => Rounded(rect, style.Border.RoundRadius.All);
+        internal static GraphicsPath OutlinePath(Style style, RectangleF rect, bool rightToLeft) => Rounded(rect, style.Border.RoundRadius.All);
 
         /// <summary>The inside of the border, which the content is clipped to.</summary>
-        internal static GraphicsPath c(Style style, RectangleF rect, bool rightToLeft)
+        internal static GraphicsPath InnerPath(Style style, RectangleF rect, bool rightToLeft)
         {
             var border = style.Border;
             var inner = MapDrawingHelpers.InsetByBorder(rect, border.Left.Width / 2f, border.Top.Width / 2f, border.Right.Width / 2f, border.Bottom.Width / 2f, rightToLeft);
@@ -29,14 +29,14 @@ namespace C1.Win.Map
         }
 
         /// <summary>Draws the border: round the rounded box when the sides are alike, else side by side.</summary>
-        internal static void d(Graphics graphics, Style style, RectangleF rect, bool rightToLeft)
+        internal static void DrawBorder(Graphics graphics, Style style, RectangleF rect, bool rightToLeft)
         {
             var border = style.Border;
             var sides = new[] { border.Left, border.Top, border.Right, border.Bottom };
             if (sides.All(s => s.Color == border.Left.Color && s.Width == border.Left.Width && s.Style == border.Left.Style))
             {
                 using (var pen = MapDrawingHelpers.CreateLinePen(border.Left))
-                using (var path = b(style, rect, rightToLeft))
+                using (var path = OutlinePath(style, rect, rightToLeft))
                     graphics.DrawPath(pen, path);
                 return;
             }
@@ -307,7 +307,7 @@ namespace C1.Win.Map
         /// <summary>The map engine.</summary>
         internal readonly C1FlexMap FlexMap;
 
-        internal void a(MapController controller, RectangleF bounds)
+        internal void Paint(MapController controller, RectangleF bounds)
         {
             bool rtl = controller.IsRightToLeft;
             var layout = MapDrawingHelpers.ComputeItemLayout(map.Viewport, MapDrawingHelpers.InsetByPadding(bounds, map.Padding, rtl), rtl);
@@ -407,11 +407,11 @@ namespace C1.Win.Map
             if (!MapDrawingHelpers.HasTransparentBackground(style))
             {
                 using (var brush = MapDrawingHelpers.CreateBackgroundBrush(style, rect, 1.0))
-                using (var path = PathHelper.b(style, rect, a.IsRightToLeft))
+                using (var path = PathHelper.OutlinePath(style, rect, a.IsRightToLeft))
                     a.Graphics.FillPath(brush, path);
             }
             if (MapDrawingHelpers.HasVisibleBorder(style))
-                PathHelper.d(a.Graphics, style, rect, a.IsRightToLeft);
+                PathHelper.DrawBorder(a.Graphics, style, rect, a.IsRightToLeft);
         }
     }
 
@@ -429,7 +429,7 @@ namespace C1.Win.Map
         /// The engine shows the viewport's zoom and centre in the rectangle. Its layers read the map
         /// layers' visible items each time they are reloaded.
         /// </summary>
-        internal C1FlexMap a(RectangleF viewportRect)
+        internal C1FlexMap Build(RectangleF viewportRect)
         {
             var viewport = map.Viewport;
             var flexMap = new C1FlexMap(map.CoordinateSystem, viewport.ZoomSize, viewport.MinZoom, viewport.MaxZoom, map.HorizontalLoop, map.TileLayer)
@@ -464,7 +464,7 @@ namespace C1.Win.Map
 
     internal class LegendAdapter
     {
-        internal Legend a(MapLegend legend) => new Legend(legend.Style, legend.Items.ToList());
+        internal Legend Adapt(MapLegend legend) => new Legend(legend.Style, legend.Items.ToList());
     }
 
     /// <summary>Lays out a legend's rows: a swatch in the row's style, then its caption.</summary>
@@ -480,7 +480,7 @@ namespace C1.Win.Map
         }
 
         /// <summary>Forgets the measured rows, so the next layout measures them again.</summary>
-        internal void b()
+        internal void Reset()
         {
             rows = null;
         }
@@ -488,7 +488,7 @@ namespace C1.Win.Map
         private SizeF[] Rows(MapDrawContext context) => rows ?? (rows = legend.Items.Select(i => context.Graphics.MeasureString(i.Label ?? "", legend.Style.Font)).ToArray());
 
         /// <summary>The size the rows take, at most the size available.</summary>
-        internal Interop.Size c(MapDrawContext context, Interop.Size available)
+        internal Interop.Size Measure(MapDrawContext context, Interop.Size available)
         {
             var sizes = Rows(context);
             if (sizes.Length == 0)
@@ -499,7 +499,7 @@ namespace C1.Win.Map
         }
 
         /// <summary>Draws the rows from the top of the rectangle down, as many as fit.</summary>
-        internal void d(MapDrawContext context, RectangleF rect)
+        internal void Render(MapDrawContext context, RectangleF rect)
         {
             var g = context.Graphics;
             var sizes = Rows(context);

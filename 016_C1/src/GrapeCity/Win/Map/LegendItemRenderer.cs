@@ -27,7 +27,7 @@ namespace C1.Win.Map
         {
             this.legendItem = vItem;
             this.titleRenderer = new SubItemTitleRenderer(this.legendItem.Title);
-            var legend = new LegendAdapter().a(this.legendItem);
+            var legend = new LegendAdapter().Adapt(this.legendItem);
             this.layoutEngine = new LegendLayoutEngine(legend);
         }
 
@@ -56,7 +56,7 @@ namespace C1.Win.Map
                     break;
             }
 
-            var size = this.layoutEngine.c(a.Context, new C1.Win.Interop.Size(availableSize.Width, availableSize.Height));
+            var size = this.layoutEngine.Measure(a.Context, new C1.Win.Interop.Size(availableSize.Width, availableSize.Height));
             float width;
             float height;
             switch (this.legendItem.Title.Position)
@@ -154,8 +154,8 @@ namespace C1.Win.Map
             }
 
             r2 = this.AlignContent(a, r2);
-            this.layoutEngine.b();
-            this.layoutEngine.d(a.Context, r2);
+            this.layoutEngine.Reset();
+            this.layoutEngine.Render(a.Context, r2);
         }
 
         private RectangleF AlignContent(MapController a, RectangleF b)
@@ -167,7 +167,7 @@ namespace C1.Win.Map
 
             var saveRight = b.Right;
             var saveLeft = b.Left;
-            var size = this.layoutEngine.c(a.Context, b.Size);
+            var size = this.layoutEngine.Measure(a.Context, b.Size);
             var width = (float)size.Width;
             var height = (float)size.Height;
 

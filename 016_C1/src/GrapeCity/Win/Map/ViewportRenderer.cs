@@ -28,7 +28,7 @@ namespace C1.Win.Map
             var mainRect = this.ApplyMargin(availableRect, vFlip);
             var viewportRect = this.ApplyBorderAndPadding(mainRect, vFlip);
 
-            this.flexMap = new FlexMapBuilder(this.map).a(viewportRect);
+            this.flexMap = new FlexMapBuilder(this.map).Build(viewportRect);
         }
 
         #endregion Ctor

@@ -64,7 +64,7 @@ namespace C1.Win.Map
             {
                 using (var brush = MapDrawingHelpers.CreateBackgroundBrush(this.item.Style, rect, 1.0))
                 {
-                    using (var path = PathHelper.b(this.item.Style, rect, context.IsRightToLeft))
+                    using (var path = PathHelper.OutlinePath(this.item.Style, rect, context.IsRightToLeft))
                     {
                         context.Graphics.FillPath(brush, path);
                     }
@@ -72,7 +72,7 @@ namespace C1.Win.Map
             }
             if (MapDrawingHelpers.HasVisibleBorder(this.item.Style))
             {
-                PathHelper.d(context.Graphics, this.item.Style, rect, context.IsRightToLeft);
+                PathHelper.DrawBorder(context.Graphics, this.item.Style, rect, context.IsRightToLeft);
             }
             var clipRect = container.c;
             if (!(clipRect.Width <= 0) && !(clipRect.Height <= 0))
@@ -81,7 +81,7 @@ namespace C1.Win.Map
                 try
                 {
                     context.Graphics.IntersectClip(clipRect);
-                    using (var path = PathHelper.c(this.item.Style, rect, context.IsRightToLeft))
+                    using (var path = PathHelper.InnerPath(this.item.Style, rect, context.IsRightToLeft))
                     {
                         using (var region = new Region(path))
                         {
