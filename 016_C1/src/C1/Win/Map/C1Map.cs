@@ -551,7 +551,7 @@ namespace C1.Win.Map
         graphics.SmoothingMode = SmoothingMode.AntiAlias;
 
             var imageRenderer = new MapRenderer(this);
-            var imageController = new MapController(new MapDrawContext(this, graphics) { e = emf });
+            var imageController = new MapController(new MapDrawContext(this, graphics) { IsMetafile = emf });
             // Export follows the control's right-to-left setting, as the normal paint does.
             imageController.IsRightToLeft = RightToLeft == RightToLeft.Yes;
             imageRenderer.Paint(imageController, bounds);
@@ -1127,7 +1127,7 @@ namespace C1.Win.Map
             hasRendered = true;
 
             EnsureRenderer();
-      controller.Context.e = emf;
+      controller.Context.IsMetafile = emf;
       controller.IsRightToLeft = RightToLeft == RightToLeft.Yes;
       controller.Graphics = graphics;
       if (useAntiAliasedGraphics)
@@ -1175,7 +1175,7 @@ namespace C1.Win.Map
       if(controller == null)
         return;
 
-      controller.Context.ae();
+      controller.Context.ClearTiles();
     }
 
     private void OnPanToolPan(Object sender, PanEventArgs args)

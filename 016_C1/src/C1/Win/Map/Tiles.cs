@@ -87,10 +87,10 @@ namespace C1.Win.Map
         internal Graphics Graphics { get; set; }
 
         /// <summary>The target is a metafile.</summary>
-        internal bool e;
+        internal bool IsMetafile;
 
         /// <summary>Drops the loaded tiles, after the tile source changed.</summary>
-        internal void ae()
+        internal void ClearTiles()
         {
             lock (tiles)
             {
