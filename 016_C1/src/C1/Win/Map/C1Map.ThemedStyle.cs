@@ -548,7 +548,7 @@ namespace C1.Win.Map
 
                         var panStyle = defaultSettings.PanSettings.PanStyle;
 
-                        panStyle.z();
+                        panStyle.Reset();
                         panStyle.BackColor                             = Color.FromArgb(243, 243, 243);
                         panStyle.BackColor2                            = Color.FromArgb(204, 204, 204);
                         panStyle.GradientStyle                         = GradientStyle.Vertical;
@@ -557,7 +557,7 @@ namespace C1.Win.Map
 
                         var markerStyle = defaultSettings.PanSettings.MarkerStyle;
 
-                        markerStyle.z();
+                        markerStyle.Reset();
                         markerStyle.BackColor                            = Color.FromArgb(131, 176, 202);
                         markerStyle.BackColor2                           = Color.FromArgb(185, 224, 245);
                         markerStyle.GradientStyle                        = GradientStyle.Vertical;
@@ -566,7 +566,7 @@ namespace C1.Win.Map
 
                         var buttonStyle = defaultSettings.ZoomSettings.ButtonStyle;
 
-                        buttonStyle.z();
+                        buttonStyle.Reset();
                         buttonStyle.BackColor                            = Color.FromArgb(243, 243, 243);
                         buttonStyle.BackColor2                           = Color.FromArgb(204, 204, 204);
                         buttonStyle.GradientStyle                        = GradientStyle.Vertical;
@@ -576,7 +576,7 @@ namespace C1.Win.Map
 
                         var trackStyle = defaultSettings.ZoomSettings.TrackStyle;
 
-                        trackStyle.z();
+                        trackStyle.Reset();
                         trackStyle.BackColor                            = Color.FromArgb(203, 203, 203);
                         trackStyle.Border.Color                         = Color.FromArgb(168, 168, 168);
                         trackStyle.Border.Width                         = 1;
@@ -584,7 +584,7 @@ namespace C1.Win.Map
 
                         var thumbStyle = defaultSettings.ZoomSettings.ThumbStyle;
 
-                        thumbStyle.z();
+                        thumbStyle.Reset();
                         thumbStyle.BackColor                            = Color.FromArgb(243, 243, 243);
                         thumbStyle.BackColor2                           = Color.FromArgb(131, 176, 202);
                         thumbStyle.GradientStyle                        = GradientStyle.Vertical;
@@ -596,7 +596,7 @@ namespace C1.Win.Map
 
                         var barStyle = defaultSettings.ScaleSettings.BarStyle;
 
-                        barStyle.z();
+                        barStyle.Reset();
                         barStyle.BackColor                            = Color.Black;
           }
 

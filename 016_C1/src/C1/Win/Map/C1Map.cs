@@ -234,12 +234,12 @@ namespace C1.Win.Map
     public MapViewport Viewport => viewport;
         private bool ShouldSerializeViewport()
     {
-      return viewport.y();
+      return viewport.ShouldSerialize();
     }
 
     private void ResetViewport()
     {
-      viewport.z();
+      viewport.Reset();
       NotifyChanged();
     }
 
@@ -253,12 +253,12 @@ namespace C1.Win.Map
     public TileLayer TileLayer => tileLayer;
         private bool ShouldSerializeTileLayer()
     {
-      return tileLayer.y();
+      return tileLayer.ShouldSerialize();
     }
 
     private void ResetTileLayer()
     {
-      tileLayer.z();
+      tileLayer.Reset();
       NotifyChanged();
     }
 
@@ -313,12 +313,12 @@ namespace C1.Win.Map
 
     private bool ShouldSerializeDistanceScale()
     {
-      return distanceScale.y();
+      return distanceScale.ShouldSerialize();
     }
 
     private void ResetDistanceScale()
     {
-      distanceScale.z();
+      distanceScale.Reset();
       NotifyChanged();
     }
 
@@ -333,12 +333,12 @@ namespace C1.Win.Map
 
     private bool ShouldSerializePanTool()
     {
-      return panTool.y();
+      return panTool.ShouldSerialize();
     }
 
     private void ResetPanTool()
     {
-      panTool.z();
+      panTool.Reset();
       NotifyChanged();
     }
 
@@ -353,12 +353,12 @@ namespace C1.Win.Map
 
     private bool ShouldSerializeZoomTool()
     {
-      return zoomTool.y();
+      return zoomTool.ShouldSerialize();
     }
 
     private void ResetZoomTool()
     {
-      zoomTool.z();
+      zoomTool.Reset();
       NotifyChanged();
     }
 
@@ -421,7 +421,7 @@ namespace C1.Win.Map
 
             viewport.Padding = new Padding(3);
 
-            panTool.z();
+            panTool.Reset();
             var panStyle = panTool.PanStyle;
             panStyle.BackColor = Color.FromArgb(243, 243, 243);
             panStyle.BackColor2 = Color.FromArgb(204, 204, 204);
@@ -433,7 +433,7 @@ namespace C1.Win.Map
             markerStyle.BackColor2 = Color.FromArgb(185, 224, 245);
             markerStyle.GradientStyle = GradientStyle.Vertical;
 
-            zoomTool.z();
+            zoomTool.Reset();
             zoomTool.Margin = new Padding(20, 70, 0, 0);
             var buttonStyle = zoomTool.ButtonStyle;
             buttonStyle.BackColor = Color.FromArgb(243, 243, 243);
@@ -455,7 +455,7 @@ namespace C1.Win.Map
             thumbStyle.Border.Width = 1;
             thumbStyle.Border.RoundRadius.All = 3;
 
-            distanceScale.z();
+            distanceScale.Reset();
             distanceScale.Alignment = ContentAlignment.BottomLeft;
             var scaleStyle = distanceScale.BarStyle;
             scaleStyle.BackColor = Color.Black;

@@ -21,7 +21,7 @@ namespace C1.Win.Map
         {
             Border.a(this);
             Stroke.a(this);
-            z();
+            Reset();
         }
 
         public ContentAlignment Alignment { get => alignment; set => Set(ref alignment, value); }
@@ -36,18 +36,18 @@ namespace C1.Win.Map
         public Line Stroke { get; } = new Line();
 
         /// <summary>Whether any value differs from the defaults.</summary>
-        internal bool y() => !SameSettings(this, new Style());
+        internal bool ShouldSerialize() => !SameSettings(this, new Style());
 
         /// <summary>Restores the defaults.</summary>
-        internal void z()
+        internal void Reset()
         {
             alignment = ContentAlignment.TopLeft;
             backColor = backColor2 = Color.Transparent;
             foreColor = Color.Black;
             font = Control.DefaultFont;
             gradientStyle = GradientStyle.None;
-            Border.z();
-            Stroke.z(Color.Transparent, 1f);
+            Border.Reset();
+            Stroke.Reset(Color.Transparent, 1f);
             Changed();
         }
     }
@@ -67,7 +67,7 @@ namespace C1.Win.Map
         public float Width { get => width; set => Set(ref width, value); }
         public DashStyle Style { get => style; set => Set(ref style, value); }
 
-        internal void z(Color color, float width)
+        internal void Reset(Color color, float width)
         {
             this.color = color;
             this.width = width;
@@ -124,12 +124,12 @@ namespace C1.Win.Map
             set(Bottom);
         }
 
-        internal void z()
+        internal void Reset()
         {
             color = Color.Transparent;
             width = null;
             style = null;
-            ForSides(s => s.z(Color.Transparent, 0f));
+            ForSides(s => s.Reset(Color.Transparent, 0f));
             RoundRadius.All = 0;
         }
     }

@@ -20,7 +20,7 @@ namespace C1.Win.Map
 
         public TileLayer()
         {
-            z();
+            Reset();
         }
 
         /// <summary>Gets the map the layer belongs to.</summary>
@@ -58,9 +58,9 @@ namespace C1.Win.Map
         /// <summary>The address of one tile.</summary>
         internal string Uri(int zoom, int x, int y) => uriFormat.Replace("{z}", zoom.ToString()).Replace("{x}", x.ToString()).Replace("{y}", y.ToString());
 
-        internal bool y() => uriFormat != null || timeout != 30000 || useDefaultCredentials;
+        internal bool ShouldSerialize() => uriFormat != null || timeout != 30000 || useDefaultCredentials;
 
-        internal void z()
+        internal void Reset()
         {
             uriFormat = null;
             timeout = 30000;

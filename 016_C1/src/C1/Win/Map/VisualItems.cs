@@ -21,7 +21,7 @@ namespace C1.Win.Map
         {
             Map = map;
             Style.a(this);
-            z();
+            Reset();
         }
 
         internal C1Map Map { get; }
@@ -36,14 +36,14 @@ namespace C1.Win.Map
         public Style Style { get; } = new Style();
 
         /// <summary>Whether any setting differs from the defaults.</summary>
-        internal bool y() => !SameSettings(this, Activator.CreateInstance(GetType(), BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new object[] { null }, null));
+        internal bool ShouldSerialize() => !SameSettings(this, Activator.CreateInstance(GetType(), BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new object[] { null }, null));
 
         /// <summary>Restores the defaults.</summary>
-        internal virtual void z()
+        internal virtual void Reset()
         {
             margin = padding = Padding.Empty;
             alignment = ContentAlignment.TopLeft;
-            Style.z();
+            Style.Reset();
             Changed();
         }
     }
@@ -144,9 +144,9 @@ namespace C1.Win.Map
             return zoomChanged || centerChanged;
         }
 
-        internal override void z()
+        internal override void Reset()
         {
-            base.z();
+            base.Reset();
             Padding = new Padding(3);
             center = new Interop.Point();
             zoom = minZoom = C1Map.MinZoomValue;
@@ -222,16 +222,16 @@ namespace C1.Win.Map
 
         internal void OnPan(float dx, float dy) => b?.Invoke(this, new PanEventArgs(dx, dy));
 
-        internal override void z()
+        internal override void Reset()
         {
-            base.z();
-            PanStyle.z();
+            base.Reset();
+            PanStyle.Reset();
             PanStyle.BackColor = Color.FromArgb(243, 243, 243);
             PanStyle.BackColor2 = Color.FromArgb(204, 204, 204);
             PanStyle.GradientStyle = GradientStyle.Vertical;
             PanStyle.Stroke.Color = Color.FromArgb(168, 168, 168);
             PanStyle.Stroke.Width = 1;
-            MarkerStyle.z();
+            MarkerStyle.Reset();
             MarkerStyle.BackColor = Color.FromArgb(131, 176, 202);
             MarkerStyle.BackColor2 = Color.FromArgb(185, 224, 245);
             MarkerStyle.GradientStyle = GradientStyle.Vertical;
@@ -259,13 +259,13 @@ namespace C1.Win.Map
 
         internal void OnZoom(double zoom) => a?.Invoke(this, new ZoomEventArgs(zoom));
 
-        internal override void z()
+        internal override void Reset()
         {
-            base.z();
+            base.Reset();
             Margin = new Padding(20, 70, 0, 0);
             foreach (var style in new[] { ButtonStyle, TrackStyle, ThumbStyle })
             {
-                style.z();
+                style.Reset();
                 style.Border.Color = Color.FromArgb(168, 168, 168);
                 style.Border.Width = 1;
                 style.Border.RoundRadius.All = 3;
@@ -300,11 +300,11 @@ namespace C1.Win.Map
         public bool ShowMetric { get => showMetric; set => Set(ref showMetric, value); }
         public bool ShowImperial { get => showImperial; set => Set(ref showImperial, value); }
 
-        internal override void z()
+        internal override void Reset()
         {
-            base.z();
+            base.Reset();
             Alignment = ContentAlignment.BottomLeft;
-            BarStyle.z();
+            BarStyle.Reset();
             BarStyle.BackColor = Color.Black;
             barWidth = 3;
             showMetric = showImperial = true;
@@ -344,9 +344,9 @@ namespace C1.Win.Map
         /// <summary>Gets or sets the box, relative to the viewport, when Layout is Fixed.</summary>
         public RectangleF Bounds { get => bounds; set => Set(ref bounds, value); }
 
-        internal override void z()
+        internal override void Reset()
         {
-            base.z();
+            base.Reset();
             Alignment = ContentAlignment.TopRight;
             Padding = new Padding(4);
             Style.BackColor = Color.White;
@@ -382,9 +382,9 @@ namespace C1.Win.Map
         public string Caption { get => caption; set => Set(ref caption, value); }
         public DockStyle Position { get => position; set => Set(ref position, value); }
 
-        internal override void z()
+        internal override void Reset()
         {
-            base.z();
+            base.Reset();
             position = DockStyle.Top;
         }
     }
