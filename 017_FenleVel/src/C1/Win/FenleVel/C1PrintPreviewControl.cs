@@ -84,12 +84,12 @@ namespace C1.Win.FenleVel
 				};
 			}
 
-			global::g.a(this._fileStrip);
-			global::g.a(this._pageStrip);
-			global::g.a(this._navigationStrip);
-			global::g.a(this._zoomStrip);
-			global::g.a(this._textStrip);
-			global::g.a(this._searchStrip);
+			global::ToolStripSetup.SetUp(this._fileStrip);
+			global::ToolStripSetup.SetUp(this._pageStrip);
+			global::ToolStripSetup.SetUp(this._navigationStrip);
+			global::ToolStripSetup.SetUp(this._zoomStrip);
+			global::ToolStripSetup.SetUp(this._textStrip);
+			global::ToolStripSetup.SetUp(this._searchStrip);
 
 			_toolBars = new PreviewToolBars(this);
 

@@ -161,12 +161,12 @@ namespace C1.Win.FenleVel
 /// Sets up a tool strip of the preview control: its images are scaled to the screen resolution and
 /// it is placed in its tool strip panel's first row after the strips set up before it.
 /// </summary>
-internal static class g
+internal static class ToolStripSetup
 {
 	private static readonly System.Runtime.CompilerServices.ConditionalWeakTable<System.Windows.Forms.Control, System.Collections.Generic.List<System.Windows.Forms.ToolStrip>> s_placed =
 		new System.Runtime.CompilerServices.ConditionalWeakTable<System.Windows.Forms.Control, System.Collections.Generic.List<System.Windows.Forms.ToolStrip>>();
 
-	internal static void a(System.Windows.Forms.ToolStrip toolStrip)
+	internal static void SetUp(System.Windows.Forms.ToolStrip toolStrip)
 	{
 		toolStrip.ImageScalingSize = C1.Win.FenleVel.Util.ScaleToDpi(new System.Drawing.Size(16, 16));
 		if (toolStrip.Parent == null)
