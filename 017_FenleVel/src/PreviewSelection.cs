@@ -58,7 +58,7 @@ internal class PreviewSelection
         Rectangle[] rects = new Rectangle[range.LineCount];
         // Layout lines are computed at the pane's DPI, so spans come out in screen units and are
         // converted back to metafile units at the end.
-        MetafileLayout layout = pane.Pages[pageIndex].a(pane.DpiX, pane.DpiY);
+        MetafileLayout layout = pane.Pages[pageIndex].GetTextLayout(pane.DpiX, pane.DpiY);
         int firstLine = range.GetFirstLine(this.IsForward);
         int lastLine = range.GetLastLine(this.IsForward);
         int index = 0;
@@ -185,7 +185,7 @@ internal class PreviewSelection
         if (pane.ClientToDocument(point, out pageIndex, out docPoint))
         {
             PreviewPageBase page = pane.Pages[pageIndex];
-            this.StartAt(pageIndex, page.a(pane.DpiX, pane.DpiY).ToScreenPoint(docPoint));
+            this.StartAt(pageIndex, page.GetTextLayout(pane.DpiX, pane.DpiY).ToScreenPoint(docPoint));
         }
     }
 
@@ -202,7 +202,7 @@ internal class PreviewSelection
         if (pane.ClientToDocument(point, out pageIndex, out docPoint))
         {
             PreviewPageBase page = pane.Pages[pageIndex];
-            this.ExtendTo(pageIndex, page.a(pane.DpiX, pane.DpiY).ToScreenPoint(docPoint));
+            this.ExtendTo(pageIndex, page.GetTextLayout(pane.DpiX, pane.DpiY).ToScreenPoint(docPoint));
         }
     }
 
@@ -292,7 +292,7 @@ internal class PreviewSelection
             return false;
         }
         PreviewPageBase page = pane.Pages[anchorPage];
-        MetafileLayout layout = page.a(pane.DpiX, pane.DpiY);
+        MetafileLayout layout = page.GetTextLayout(pane.DpiX, pane.DpiY);
         Point screenPoint = layout.ToScreenPoint(docPoint);
         MetafileRegion region = layout.HitTest(screenPoint);
         int column = region.FindColumn(screenPoint);
@@ -332,7 +332,7 @@ internal class PreviewSelection
     {
         this.Reset();
         PreviewPageBase page = pane.Pages[fragment.PageIdx];
-        MetafileLayout layout = page.a(pane.DpiX, pane.DpiY);
+        MetafileLayout layout = page.GetTextLayout(pane.DpiX, pane.DpiY);
         int position;
         ArrayList locations = new ArrayList();
         // Rebuilds the page text the same way FindAll did, so fragment.StartPos indexes the same
@@ -366,7 +366,7 @@ internal class PreviewSelection
         for (int pageIndex = startPage; pageIndex != endPage; pageIndex += step)
         {
             PreviewPageBase page = pane.Pages[pageIndex];
-            MetafileLayout layout = page.a(pane.DpiX, pane.DpiY);
+            MetafileLayout layout = page.GetTextLayout(pane.DpiX, pane.DpiY);
             int position;
             int firstLine = 0;
             int lastLine = layout.RegionCount - 1;
@@ -431,7 +431,7 @@ internal class PreviewSelection
                 this.ExtendTo(pageIndex, endPoint);
             }
             PreviewPageBase page = pane.Pages[pageIndex];
-            MetafileLayout layout = page.a(pane.DpiX, pane.DpiY);
+            MetafileLayout layout = page.GetTextLayout(pane.DpiX, pane.DpiY);
             SelectionRange range = this.GetRange(pageIndex);
             int position;
             ArrayList locations = new ArrayList();
@@ -512,7 +512,7 @@ internal class PreviewSelection
     private void StartAt(int pageIndex, Point point)
     {
         anchorPage = pageIndex;
-        MetafileRegion region = pane.Pages[anchorPage].a(pane.DpiX, pane.DpiY).HitTest(point);
+        MetafileRegion region = pane.Pages[anchorPage].GetTextLayout(pane.DpiX, pane.DpiY).HitTest(point);
         SelectionRange range = new SelectionRange();
         range.StartLine = region.OrderIndex;
         range.StartOffset = Math.Max(region.FindColumn(point), 0);
@@ -536,7 +536,7 @@ internal class PreviewSelection
         {
             forward = pageIndex > anchorPage;
             range = this.GetRange(anchorPage);
-            layout = pane.Pages[anchorPage].a(pane.DpiX, pane.DpiY);
+            layout = pane.Pages[anchorPage].GetTextLayout(pane.DpiX, pane.DpiY);
             if (forward)
             {
                 region = layout.GetRegion(layout.RegionCount - 1);
@@ -566,7 +566,7 @@ internal class PreviewSelection
             }
         }
         range = this.GetRange(pageIndex);
-        layout = pane.Pages[pageIndex].a(pane.DpiX, pane.DpiY);
+        layout = pane.Pages[pageIndex].GetTextLayout(pane.DpiX, pane.DpiY);
         region = layout.HitTest(point);
         column = region.FindColumn(point);
         // A negative column means the point missed the text. The sign of the comparison then
@@ -636,7 +636,7 @@ internal class PreviewSelection
         // A non-space previous text means the first region gets no leading separator, unless its
         // bounds show a gap.
         string previousText = new string('\0', 1);
-        MetafileLayout layout = page.a(pane.DpiX, pane.DpiY);
+        MetafileLayout layout = page.GetTextLayout(pane.DpiX, pane.DpiY);
         Rectangle rowBounds = layout.GetRegion(firstLine).Bounds;
         for (int line = firstLine; line <= lastLine; line++)
         {
@@ -736,7 +736,7 @@ internal class PreviewSelection
             return null;
         }
         List<C1.FenleVel.Export.EmfTextFragment> fragments = new List<C1.FenleVel.Export.EmfTextFragment>();
-        MetafileLayout layout = pane.Pages[pageIndex].a(pane.DpiX, pane.DpiY);
+        MetafileLayout layout = pane.Pages[pageIndex].GetTextLayout(pane.DpiX, pane.DpiY);
         int firstLine = range.GetFirstLine(this.IsForward);
         for (int lastLine = range.GetLastLine(this.IsForward), line = firstLine; line <= lastLine; line++)
         {
@@ -776,7 +776,7 @@ internal class PreviewSelection
             return;
         }
         StringBuilder lineText = new StringBuilder();
-        MetafileLayout layout = pane.Pages[pageIndex].a(pane.DpiX, pane.DpiY);
+        MetafileLayout layout = pane.Pages[pageIndex].GetTextLayout(pane.DpiX, pane.DpiY);
         int firstLine = range.GetFirstLine(this.IsForward);
         int lastLine = range.GetLastLine(this.IsForward);
         string previousText = string.Empty;
@@ -891,7 +891,7 @@ internal class PreviewSelection
 
         public void SetWholePage(C1.Win.FenleVel.FenleVelPane pane, C1.Win.FenleVel.PreviewPageBase page)
         {
-            MetafileLayout layout = page.a(pane.DpiX, pane.DpiY);
+            MetafileLayout layout = page.GetTextLayout(pane.DpiX, pane.DpiY);
             StartLine = 0;
             StartOffset = 0;
             LineCount = layout.RegionCount;
@@ -904,7 +904,7 @@ internal class PreviewSelection
         /// </summary>
         public void SetWholePageFromEnd(C1.Win.FenleVel.FenleVelPane pane, C1.Win.FenleVel.PreviewPageBase page)
         {
-            MetafileLayout layout = page.a(pane.DpiX, pane.DpiY);
+            MetafileLayout layout = page.GetTextLayout(pane.DpiX, pane.DpiY);
             StartLine = layout.RegionCount - 1;
             StartOffset = Math.Max(layout.GetRegion(layout.RegionCount - 1).LinkName.Length - 1, 0);
             LineCount = layout.RegionCount;

@@ -43,7 +43,7 @@ namespace C1.Win.FenleVel
 		/// Gets the text layout of the page (made once); a page whose metafile the platform can't
 		/// read (Mono has no Graphics.EnumerateMetafile) has no text.
 		/// </summary>
-		internal MetafileLayout a(float dpiX, float dpiY)
+		internal MetafileLayout GetTextLayout(float dpiX, float dpiY)
 		{
 			if (_layout == null)
 			{
