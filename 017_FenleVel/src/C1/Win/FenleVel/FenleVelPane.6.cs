@@ -518,8 +518,8 @@ namespace C1.Win.FenleVel
         {
             if (Continuous)
                 return;
-            int w, h;
-            GetVerticalExtent(out w, out h);
+            int top, h;
+            GetVerticalExtent(out top, out h);
             if (h > 0)
             {
                 double scrollTo = PreviewRectangle.Height / ZoomFactor - h;
@@ -544,8 +544,8 @@ namespace C1.Win.FenleVel
             }
             else
             {
-                int w, h;
-                GetVerticalExtent(out w, out h);
+                int top, h;
+                GetVerticalExtent(out top, out h);
                 h += SidesPadding.Height * 2;
                 h = (int)Math.Round(h * ZoomFactor);
                 ConfigureScrollBar(verticalScrollBar, client.Height, h, 10);
@@ -736,8 +736,8 @@ namespace C1.Win.FenleVel
             {
                 if (offsetY < 0)
                 {
-                    int pageW, pageH;
-                    this.GetVerticalExtent(out pageW, out pageH);
+                    int rowsTop, pageH;
+                    this.GetVerticalExtent(out rowsTop, out pageH);
                     // When moving backwards, the relative offset -pageH, clamped by
                     // SetScrollPosition, puts the view at the bottom of the new rows, so scrolling
                     // up carries on from their end instead of their top.

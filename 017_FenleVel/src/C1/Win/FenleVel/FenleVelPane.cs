@@ -477,9 +477,9 @@ namespace C1.Win.FenleVel
 			//Center vertically
 			if (!Continuous)
 			{
-				int height, offset;
-				GetVerticalExtent(out height, out offset);
-				double freeY = (double) rect.Height/ZoomFactor - offset - SidesPadding.Height*2;
+				int offset, height;
+				GetVerticalExtent(out offset, out height);
+				double freeY = (double) rect.Height/ZoomFactor - height - SidesPadding.Height*2;
 				if (freeY > 0)
 					documentOffset.Y = (int)System.Math.Round(freeY/2);
 			}
