@@ -693,7 +693,7 @@ namespace C1.Win.FenleVel
                 set { pageInfo = value; }
             }
 
-            protected override void OnParentChanged(EventArgs a)
+            protected override void OnParentChanged(EventArgs e)
             {
                 parentPane = this.Parent as FenleVelPane;
             }
@@ -708,33 +708,33 @@ namespace C1.Win.FenleVel
                 }
             }
 
-            protected override void OnMouseEnter(EventArgs a)
+            protected override void OnMouseEnter(EventArgs e)
             {
                 // Repaints on enter and leave, so the tracking pointer appears and disappears.
                 base.Invalidate();
-                base.OnMouseEnter(a);
+                base.OnMouseEnter(e);
             }
 
-            protected override void OnMouseLeave(EventArgs a)
+            protected override void OnMouseLeave(EventArgs e)
             {
                 base.Invalidate();
-                base.OnMouseLeave(a);
+                base.OnMouseLeave(e);
             }
 
-            protected override void OnMouseDown(MouseEventArgs a)
+            protected override void OnMouseDown(MouseEventArgs e)
             {
                 if (parentPane != null)
                 {
                     // Converts the ruler point to pane coordinates and forwards the event, so a
                     // press on a ruler acts like a press in the pane. The ruler's own MouseDown
                     // event is then not raised.
-                    Point p = parentPane.PointToClient(this.PointToScreen(new Point(a.X, a.Y)));
-                    a = new MouseEventArgs(a.Button, a.Clicks, p.X, p.Y, a.Delta);
-                    parentPane.OnMouseDown(a);
+                    Point p = parentPane.PointToClient(this.PointToScreen(new Point(e.X, e.Y)));
+                    e = new MouseEventArgs(e.Button, e.Clicks, p.X, p.Y, e.Delta);
+                    parentPane.OnMouseDown(e);
                 }
                 else
                 {
-                    base.OnMouseDown(a);
+                    base.OnMouseDown(e);
                 }
             }
 

@@ -1218,15 +1218,15 @@ namespace C1.Win.FenleVel
 			}
 		}
 
-        private bool TrySetStartPage(int a)
+        private bool TrySetStartPage(int pageIdx)
         {
             // Clamped to an existing page. With 5 pages, 9 becomes 4 and -3 becomes 0, and with no
             // pages the result is 0. If the clamped value equals the current one, nothing scrolls
             // and no history is written.
-            a = Math.Max(0, Math.Min(Pages.Count - 1, a));
-            if (startPage != a)
+            pageIdx = Math.Max(0, Math.Min(Pages.Count - 1, pageIdx));
+            if (startPage != pageIdx)
             {
-                startPage = a;
+                startPage = pageIdx;
                 OnPropertyChanged("StartPageIdx");
                 return true;
             }
