@@ -112,14 +112,14 @@ namespace C1.Win.FenleVel
 
             // refresh current tooltip container
             Point pt = Cursor.Position;
-            bool b = false;
+            bool restart = false;
             // A cursor move restarts the delay, so the tooltip appears only after the cursor rests
             // for the full interval.
             if (lastPoint != pt)               // different position
             {
                 timer.Stop();
                 lastPoint = pt;
-                b = true;
+                restart = true;
             }
             // Equals rather than reference comparison, so boxed or recreated tags that compare
             // equal keep the running delay.
@@ -130,9 +130,9 @@ namespace C1.Win.FenleVel
                 // raised to 1 ms.
                 timer.Interval = Math.Max(1, InitialDelay);
                 timer.Tag = tag;
-                b = true;
+                restart = true;
             }
-            if (b) timer.Start();
+            if (restart) timer.Start();
         }
 
         /// <summary>
