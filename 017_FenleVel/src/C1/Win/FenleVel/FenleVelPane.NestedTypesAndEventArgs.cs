@@ -1001,26 +1001,26 @@ namespace C1.Win.FenleVel
 
         private enum CursorRegion
         {
-            Select = 0,
-            Hand = 1,
-            Zoom = 2,
-            Copy = 3,
-            SelectAll2 = 4,
-            Print2 = 5,
+            Default = 0,
+            HorzRuler = 1,
+            VertRuler = 2,
+            HorzMarginGap = 3,
+            VertMarginGap = 4,
+            AllMarginsGap = 5,
         }
 
         private enum ContextMenuKey
         {
-            Level1 = 0,
-            Level2 = 1,
-            Level3 = 2,
-            Level4 = 3,
-            Level5 = 4,
-            Level6 = 5,
-            Level7 = 6,
-            Level8 = 7,
-            Level9 = 8,
-            Level10 = 9,
+            SelectTool = 0,
+            HandTool = 1,
+            ZoomTool = 2,
+            Copy = 3,
+            SelectAll = 4,
+            DeselectAll = 5,
+            Find = 6,
+            Print = 7,
+            ZoomIn = 8,
+            ZoomOut = 9,
         }
     }
 

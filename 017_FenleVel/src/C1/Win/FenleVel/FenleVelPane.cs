@@ -606,7 +606,7 @@ namespace C1.Win.FenleVel
 					this.MouseMode = MouseModeEnum.Select;
 				});
 			item.Tag = ContextMenuTags.SelectTool;
-			contextMenuItems.Add(ContextMenuKey.Level1, item);
+			contextMenuItems.Add(ContextMenuKey.SelectTool, item);
 
 			menuImages.Add(im = FenleVelAction.GetImage(imageType, FenleVelActionEnum.HandTool));
 			item = new ToolStripMenuItem(Strings.PreviewPane.ContextMenu.HandTool, im,
@@ -615,7 +615,7 @@ namespace C1.Win.FenleVel
 					this.MouseMode = MouseModeEnum.Hand;
 				});
 			item.Tag = ContextMenuTags.HandTool;
-			contextMenuItems.Add(ContextMenuKey.Level2, item);
+			contextMenuItems.Add(ContextMenuKey.HandTool, item);
 
 			menuImages.Add(im = FenleVelAction.GetImage(imageType, FenleVelActionEnum.ZoomInTool));
 			item = new ToolStripMenuItem(Strings.PreviewPane.ContextMenu.ZoomTool, im,
@@ -624,7 +624,7 @@ namespace C1.Win.FenleVel
 					this.MouseMode = MouseModeEnum.Zoom;
 				});
 			item.Tag = ContextMenuTags.ZoomTool;
-			contextMenuItems.Add(ContextMenuKey.Level3, item);
+			contextMenuItems.Add(ContextMenuKey.ZoomTool, item);
 
 			item = new ToolStripMenuItem(Strings.PreviewPane.ContextMenu.Copy,
 				null,
@@ -633,7 +633,7 @@ namespace C1.Win.FenleVel
 					this.CopySelectionToClipboard();
 				});
 			item.Tag = ContextMenuTags.Copy;
-			contextMenuItems.Add(ContextMenuKey.Level4, item);
+			contextMenuItems.Add(ContextMenuKey.Copy, item);
 
 			item = new ToolStripMenuItem(Strings.PreviewPane.ContextMenu.SelectAll,
 				null,				
@@ -642,7 +642,7 @@ namespace C1.Win.FenleVel
 					this.SelectAll();
 				});
 			item.Tag = ContextMenuTags.SelectAll;
-			contextMenuItems.Add(ContextMenuKey.Level5, item);
+			contextMenuItems.Add(ContextMenuKey.SelectAll, item);
 
 			item = new ToolStripMenuItem(Strings.PreviewPane.ContextMenu.DeselectAll,
 				null,				
@@ -651,7 +651,7 @@ namespace C1.Win.FenleVel
 					this.SelectionClear();
 				});
 			item.Tag = ContextMenuTags.DeselectAll;
-			contextMenuItems.Add(ContextMenuKey.Level6, item);
+			contextMenuItems.Add(ContextMenuKey.DeselectAll, item);
 
 			menuImages.Add(im = FenleVelAction.GetImage(imageType, FenleVelActionEnum.Print));
 			item = new ToolStripMenuItem(Strings.PreviewPane.ContextMenu.Print, im,
@@ -660,7 +660,7 @@ namespace C1.Win.FenleVel
 					this.Print();
 				});
 			item.Tag = ContextMenuTags.Print;
-			contextMenuItems.Add(ContextMenuKey.Level8, item);
+			contextMenuItems.Add(ContextMenuKey.Print, item);
 
 			menuImages.Add(im = FenleVelAction.GetImage(imageType, FenleVelActionEnum.Find));
 			item = new ToolStripMenuItem(Strings.PreviewPane.ContextMenu.Find, im,
@@ -669,7 +669,7 @@ namespace C1.Win.FenleVel
 					this.ShowFindPanel();
 				});
 			item.Tag = ContextMenuTags.Find;
-			contextMenuItems.Add(ContextMenuKey.Level7, item);
+			contextMenuItems.Add(ContextMenuKey.Find, item);
 
 			item = new ToolStripMenuItem(Strings.PreviewPane.ContextMenu.ZoomIn,
 				null,
@@ -678,7 +678,7 @@ namespace C1.Win.FenleVel
 					this.ZoomFromMenu(true);
 				});
 			item.Tag = ContextMenuTags.ZoomIn;
-			contextMenuItems.Add(ContextMenuKey.Level9, item);
+			contextMenuItems.Add(ContextMenuKey.ZoomIn, item);
 
 			item = new ToolStripMenuItem(Strings.PreviewPane.ContextMenu.ZoomOut,
 				null,
@@ -687,7 +687,7 @@ namespace C1.Win.FenleVel
 					this.ZoomFromMenu(false);
 				});
 			item.Tag = ContextMenuTags.ZoomOut;
-			contextMenuItems.Add(ContextMenuKey.Level10, item);
+			contextMenuItems.Add(ContextMenuKey.ZoomOut, item);
 
 			contextMenu = new ContextMenuStrip();
 			// Assigned through the overridden property. Its getter hides this built-in menu at
@@ -709,20 +709,20 @@ namespace C1.Win.FenleVel
 		{
 			// Only the items that carry images are updated. Each new image is added to menuImages
 			// so Dispose releases it too.
-			ToolStripItem item = contextMenuItems[ContextMenuKey.Level1];
+			ToolStripItem item = contextMenuItems[ContextMenuKey.SelectTool];
 
 			menuImages.Add(item.Image = FenleVelAction.GetImage(imageType, FenleVelActionEnum.SelectTextTool));
 
-			item = contextMenuItems[ContextMenuKey.Level2];
+			item = contextMenuItems[ContextMenuKey.HandTool];
 			menuImages.Add(item.Image = FenleVelAction.GetImage(imageType, FenleVelActionEnum.HandTool));
 
-			item = contextMenuItems[ContextMenuKey.Level3];
+			item = contextMenuItems[ContextMenuKey.ZoomTool];
 			menuImages.Add(item.Image = FenleVelAction.GetImage(imageType, FenleVelActionEnum.ZoomInTool));
 
-			item = contextMenuItems[ContextMenuKey.Level8];
+			item = contextMenuItems[ContextMenuKey.Print];
 			menuImages.Add(item.Image = FenleVelAction.GetImage(imageType, FenleVelActionEnum.Print));
 
-			item = contextMenuItems[ContextMenuKey.Level7];
+			item = contextMenuItems[ContextMenuKey.Find];
 			menuImages.Add(item.Image = FenleVelAction.GetImage(imageType, FenleVelActionEnum.Find));
 		}
 		#endregion
@@ -789,27 +789,27 @@ namespace C1.Win.FenleVel
 			switch (this.MouseMode)
 			{
 				case MouseModeEnum.Hand:
-					((ToolStripMenuItem)contextMenuItems[ContextMenuKey.Level2]).Checked = true;
+					((ToolStripMenuItem)contextMenuItems[ContextMenuKey.HandTool]).Checked = true;
 					break;
 				case MouseModeEnum.Select:
-					((ToolStripMenuItem)contextMenuItems[ContextMenuKey.Level1]).Checked = true;
+					((ToolStripMenuItem)contextMenuItems[ContextMenuKey.SelectTool]).Checked = true;
 					break;
 				case MouseModeEnum.Zoom:
-					((ToolStripMenuItem)contextMenuItems[ContextMenuKey.Level3]).Checked = true;
+					((ToolStripMenuItem)contextMenuItems[ContextMenuKey.ZoomTool]).Checked = true;
 					break;
 				case MouseModeEnum.None:
 				default:
 					break;
 			}
 
-			contextMenuItems[ContextMenuKey.Level4].Enabled = this.HasSelection;
-			contextMenuItems[ContextMenuKey.Level5].Enabled = this.Document != null;
-			contextMenuItems[ContextMenuKey.Level6].Enabled = this.HasSelection;
-			contextMenuItems[ContextMenuKey.Level7].Enabled = this.ToolsIntegrator != null
+			contextMenuItems[ContextMenuKey.Copy].Enabled = this.HasSelection;
+			contextMenuItems[ContextMenuKey.SelectAll].Enabled = this.Document != null;
+			contextMenuItems[ContextMenuKey.DeselectAll].Enabled = this.HasSelection;
+			contextMenuItems[ContextMenuKey.Find].Enabled = this.ToolsIntegrator != null
 				&& this.ToolsIntegrator.PreviewTextSearchPanel != null;
-			contextMenuItems[ContextMenuKey.Level8].Enabled = this.Document != null;
-			contextMenuItems[ContextMenuKey.Level9].Enabled = this.ZoomFactor < this.MaxZoomFactor;
-			contextMenuItems[ContextMenuKey.Level10].Enabled = this.ZoomFactor > this.MinZoomFactor;
+			contextMenuItems[ContextMenuKey.Print].Enabled = this.Document != null;
+			contextMenuItems[ContextMenuKey.ZoomIn].Enabled = this.ZoomFactor < this.MaxZoomFactor;
+			contextMenuItems[ContextMenuKey.ZoomOut].Enabled = this.ZoomFactor > this.MinZoomFactor;
 
 			FenleVelActionFlags previewActions = (this.ToolsIntegrator == null) ?
 					FenleVelActionFlags.All : this.ToolsIntegrator.AvailablePreviewActions;
@@ -818,27 +818,27 @@ namespace C1.Win.FenleVel
 			// is not shown.
 			switch (toolbarLayout)
 			{
-				case CursorRegion.Select:
+				case CursorRegion.Default:
 					if ((previewActions & FenleVelActionFlags.HandTool) != 0)
 					{
-						strip.Items.Add(contextMenuItems[ContextMenuKey.Level2]);
+						strip.Items.Add(contextMenuItems[ContextMenuKey.HandTool]);
 					}
 					if ((previewActions & FenleVelActionFlags.SelectTextTool) != 0)
 					{
-						strip.Items.Add(contextMenuItems[ContextMenuKey.Level1]);
+						strip.Items.Add(contextMenuItems[ContextMenuKey.SelectTool]);
 					}
 					if ((previewActions & FenleVelActionFlags.ZoomInTool) != 0)
 					{
-						strip.Items.Add(contextMenuItems[ContextMenuKey.Level3]);
+						strip.Items.Add(contextMenuItems[ContextMenuKey.ZoomTool]);
 					}
 					// A separator follows the tool items only if at least one tool was added.
 					if (strip.Items.Count > 0) strip.Items.Add(new ToolStripSeparator());
 
 					if ((previewActions & FenleVelActionFlags.SelectTextTool) != 0)
 					{
-						strip.Items.Add(contextMenuItems[ContextMenuKey.Level4]);
-						strip.Items.Add(contextMenuItems[ContextMenuKey.Level5]);
-						strip.Items.Add(contextMenuItems[ContextMenuKey.Level6]);	
+						strip.Items.Add(contextMenuItems[ContextMenuKey.Copy]);
+						strip.Items.Add(contextMenuItems[ContextMenuKey.SelectAll]);
+						strip.Items.Add(contextMenuItems[ContextMenuKey.DeselectAll]);	
 						strip.Items.Add(new ToolStripSeparator());
 					}
 
@@ -847,21 +847,21 @@ namespace C1.Win.FenleVel
 					int baseItemCount = strip.Items.Count;
 					if ((previewActions & FenleVelActionFlags.ZoomIn) != 0)
 					{
-						strip.Items.Add(contextMenuItems[ContextMenuKey.Level9]);
+						strip.Items.Add(contextMenuItems[ContextMenuKey.ZoomIn]);
 					}
 					if ((previewActions & FenleVelActionFlags.ZoomOut) != 0)
 					{
-						strip.Items.Add(contextMenuItems[ContextMenuKey.Level10]);
+						strip.Items.Add(contextMenuItems[ContextMenuKey.ZoomOut]);
 					}
 					if (strip.Items.Count > baseItemCount) strip.Items.Add(new ToolStripSeparator());
 					if ((previewActions & FenleVelActionFlags.Find) != 0)
 					{
-						strip.Items.Add(contextMenuItems[ContextMenuKey.Level7]);
+						strip.Items.Add(contextMenuItems[ContextMenuKey.Find]);
 					}
 
 					if ((previewActions & FenleVelActionFlags.Print) != 0)
 					{
-						strip.Items.Add(contextMenuItems[ContextMenuKey.Level8]);
+						strip.Items.Add(contextMenuItems[ContextMenuKey.Print]);
 					}
 
 					break;
