@@ -174,17 +174,17 @@ namespace C1.Win.FenleVel
             this.Print();
         }
 
-        private void RefreshPreview(object o, EventArgs ea)
+        private void ShowFindPanelHandler(object o, EventArgs ea)
         {
             this.ShowFindPanel();
         }
 
-        private void ShowRulers2(object o, EventArgs ea)
+        private void ZoomInHandler(object o, EventArgs ea)
         {
             this.ZoomFromMenu(true);
         }
 
-        private void HideRulers(object o, EventArgs ea)
+        private void ZoomOutHandler(object o, EventArgs ea)
         {
             this.ZoomFromMenu(false);
         }
