@@ -404,7 +404,7 @@ namespace C1.Win.FenleVel
 
 		private Cursor ResolveCursor()
 		{
-			toolbarLayout = CursorRegion.Default;
+			cursorRegion = CursorRegion.Default;
 			if( this.Parent == null)
 				return base.Cursor;
 			// While a margin is being dragged, the resize cursor stays on even if the pointer
@@ -427,7 +427,7 @@ namespace C1.Win.FenleVel
 					availHide = HitTestMargins(real, availHide);
 					if( availHide == HideMarginsFlags.Horizontal )
 					{
-						toolbarLayout = CursorRegion.HorzMarginGap;
+						cursorRegion = CursorRegion.HorzMarginGap;
 						if( UseSmallVerticalPadding)
 						{
 							cursorOperation = CursorOpEnum.ShowMarginsHorz;
@@ -441,7 +441,7 @@ namespace C1.Win.FenleVel
 					}
 					else if( availHide == HideMarginsFlags.Vertical )
 					{
-						toolbarLayout = CursorRegion.VertMarginGap;
+						cursorRegion = CursorRegion.VertMarginGap;
 						if( UseSmallHorizontalPadding)
 						{
 							cursorOperation = CursorOpEnum.ShowMarginsVert;
@@ -455,7 +455,7 @@ namespace C1.Win.FenleVel
 					}
 					else if( availHide == HideMarginsFlags.All && UseSmallVerticalPadding == UseSmallHorizontalPadding)
 					{
-						toolbarLayout = CursorRegion.AllMarginsGap;
+						cursorRegion = CursorRegion.AllMarginsGap;
 						if( UseSmallHorizontalPadding)
 						{
 							cursorOperation = CursorOpEnum.ShowMarginsAll;
@@ -472,7 +472,7 @@ namespace C1.Win.FenleVel
 			}
 			else if( this.VertPageRulerRectangle.Contains( real ) )
 			{
-				toolbarLayout = CursorRegion.VertRuler;
+				cursorRegion = CursorRegion.VertRuler;
 				marginResizeState = HitTestVertRuler( real.Y );
 				if( marginResizeState != null )
 				{
@@ -482,7 +482,7 @@ namespace C1.Win.FenleVel
 			}
 			else if( this.HorzPageRulerRectangle.Contains( real ) )
 			{
-				toolbarLayout = CursorRegion.HorzRuler;
+				cursorRegion = CursorRegion.HorzRuler;
 				marginResizeState = HitTestHorzRuler( real.X );
 				if( marginResizeState != null )
 				{

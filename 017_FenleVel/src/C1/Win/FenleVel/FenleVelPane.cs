@@ -141,7 +141,7 @@ namespace C1.Win.FenleVel
 		int[] pageOrder;
 		bool allMarginsHideable;
 		internal FenleVelFileActions fileActions;
-		CursorRegion toolbarLayout;
+		CursorRegion cursorRegion;
 		FenleVelTextSearchPanel textSearchPanel;
 		List<Image> menuImages = new List<Image>();
 		bool continuousMode = true;
@@ -814,9 +814,9 @@ namespace C1.Win.FenleVel
 			FenleVelActionFlags previewActions = (this.ToolsIntegrator == null) ?
 					FenleVelActionFlags.All : this.ToolsIntegrator.AvailablePreviewActions;
 
-			// Only the Select layout fills the menu. Any other value leaves it empty, so the menu
+			// Only the Default region fills the menu. Any other region leaves it empty, so the menu
 			// is not shown.
-			switch (toolbarLayout)
+			switch (cursorRegion)
 			{
 				case CursorRegion.Default:
 					if ((previewActions & FenleVelActionFlags.HandTool) != 0)
