@@ -686,11 +686,11 @@ namespace C1.Win.FenleVel
 
 			TryCleanDefaultToolTipText(_zoomToolBtn, typeof(Strings.PreviewAction), "ToolTipToolZoomIn");
 
-			TryCleanDefaultToolTipText(_zoomTool1, typeof(Strings.PreviewAction), "ToolTipToolZoomIn");
-			TryCleanDefaultText(_zoomTool1, typeof(Strings.PreviewAction), "ToolTipToolZoomIn");
+			TryCleanDefaultToolTipText(_zoomInTool, typeof(Strings.PreviewAction), "ToolTipToolZoomIn");
+			TryCleanDefaultText(_zoomInTool, typeof(Strings.PreviewAction), "ToolTipToolZoomIn");
 
-			TryCleanDefaultToolTipText(_zoomTool2, typeof(Strings.PreviewAction), "ToolTipToolZoomOut");
-			TryCleanDefaultText(_zoomTool2, typeof(Strings.PreviewAction), "ToolTipToolZoomOut");
+			TryCleanDefaultToolTipText(_zoomOutTool, typeof(Strings.PreviewAction), "ToolTipToolZoomOut");
+			TryCleanDefaultText(_zoomOutTool, typeof(Strings.PreviewAction), "ToolTipToolZoomOut");
 
 			TryCleanDefaultToolTipText(_zoomOut, typeof(Strings.PreviewAction), "ToolTipZoomOut");
 			TryCleanDefaultToolTipText(_zoomIn, typeof(Strings.PreviewAction), "ToolTipZoomIn");
@@ -758,8 +758,8 @@ namespace C1.Win.FenleVel
 			this._pageFind = new ToolStripButton();
 			this._zoomStrip = new ToolStrip();
 			this._zoomToolBtn = new ToolStripSplitButton();
-			this._zoomTool1 = new ToolStripMenuItem();
-			this._zoomTool2 = new ToolStripMenuItem();
+			this._zoomInTool = new ToolStripMenuItem();
+			this._zoomOutTool = new ToolStripMenuItem();
 			this._zoomOut = new ToolStripButton();
 			this._zoomFactorText = new ToolStripTextBox();
 			this._zoomFactorDrop = new ToolStripDropDownButton();
@@ -1003,8 +1003,8 @@ namespace C1.Win.FenleVel
 			// btnZoomTool
 			// 
 			this._zoomToolBtn.DropDownItems.AddRange(new ToolStripItem[] {
-			this._zoomTool1,
-			this._zoomTool2});
+			this._zoomInTool,
+			this._zoomOutTool});
 			this._zoomToolBtn.Image = (Image)resources.GetObject("btnZoomTool.Image");
 			this._zoomToolBtn.ImageTransparentColor = Color.Magenta;
 			this._zoomToolBtn.Name = "btnZoomTool";
@@ -1014,23 +1014,23 @@ namespace C1.Win.FenleVel
 			// 
 			// itemZoomInTool
 			// 
-			this._zoomTool1.Image = (Image)resources.GetObject("itemZoomInTool.Image");
-			this._zoomTool1.ImageTransparentColor = Color.Magenta;
-			this._zoomTool1.Name = "itemZoomInTool";
-			this._zoomTool1.Size = new Size(144, 22);
-			this._zoomTool1.Tag = "FenleVelActionEnum.ZoomInTool";
-			this._zoomTool1.Text = Strings.PreviewAction.ToolTipToolZoomIn;
-			this._zoomTool1.ToolTipText = Strings.PreviewAction.ToolTipToolZoomIn;
+			this._zoomInTool.Image = (Image)resources.GetObject("itemZoomInTool.Image");
+			this._zoomInTool.ImageTransparentColor = Color.Magenta;
+			this._zoomInTool.Name = "itemZoomInTool";
+			this._zoomInTool.Size = new Size(144, 22);
+			this._zoomInTool.Tag = "FenleVelActionEnum.ZoomInTool";
+			this._zoomInTool.Text = Strings.PreviewAction.ToolTipToolZoomIn;
+			this._zoomInTool.ToolTipText = Strings.PreviewAction.ToolTipToolZoomIn;
 			// 
 			// itemZoomOutTool
 			// 
-			this._zoomTool2.Image = (Image)resources.GetObject("itemZoomOutTool.Image");
-			this._zoomTool2.ImageTransparentColor = Color.Magenta;
-			this._zoomTool2.Name = "itemZoomOutTool";
-			this._zoomTool2.Size = new Size(144, 22);
-			this._zoomTool2.Tag = "FenleVelActionEnum.ZoomOutTool";
-			this._zoomTool2.Text = Strings.PreviewAction.ToolTipToolZoomOut;
-			this._zoomTool2.ToolTipText = Strings.PreviewAction.ToolTipToolZoomOut;
+			this._zoomOutTool.Image = (Image)resources.GetObject("itemZoomOutTool.Image");
+			this._zoomOutTool.ImageTransparentColor = Color.Magenta;
+			this._zoomOutTool.Name = "itemZoomOutTool";
+			this._zoomOutTool.Size = new Size(144, 22);
+			this._zoomOutTool.Tag = "FenleVelActionEnum.ZoomOutTool";
+			this._zoomOutTool.Text = Strings.PreviewAction.ToolTipToolZoomOut;
+			this._zoomOutTool.ToolTipText = Strings.PreviewAction.ToolTipToolZoomOut;
 			// 
 			// btnZoomOut
 			// 
@@ -3592,7 +3592,7 @@ namespace C1.Win.FenleVel
 			{
 				get
 				{
-					return PreviewControl._zoomTool1;
+					return PreviewControl._zoomInTool;
 				}
 			}
 
@@ -3602,7 +3602,7 @@ namespace C1.Win.FenleVel
 			{
 				get
 				{
-					return PreviewControl._zoomTool2;
+					return PreviewControl._zoomOutTool;
 				}
 			}
 
@@ -4030,8 +4030,8 @@ namespace C1.Win.FenleVel
 		private ToolStripButton _pageFind;
 		private ToolStrip _zoomStrip;
 		private ToolStripSplitButton _zoomToolBtn;
-		private ToolStripMenuItem _zoomTool1;
-		private ToolStripMenuItem _zoomTool2;
+		private ToolStripMenuItem _zoomInTool;
+		private ToolStripMenuItem _zoomOutTool;
 		private ToolStripButton _zoomOut;
 		private ToolStripTextBox _zoomFactorText;
 		private ToolStripDropDownButton _zoomFactorDrop;
