@@ -228,7 +228,7 @@ namespace C1.Win.FenleVel
 		#endregion
 		
 		#region Private properties
-		internal IDesignerHost DesignerHost2
+		internal IDesignerHost DesignerHost
 		{
 			get
 			{
@@ -2018,7 +2018,7 @@ namespace C1.Win.FenleVel
 				get
 				{
 					if (_owner != null)
-						return _owner.DesignerHost2;
+						return _owner.DesignerHost;
 
 					return null;
 				}
