@@ -148,7 +148,7 @@ namespace C1.Win.FenleVel
 				for (int x = 0; x < maxPos.Width; x++)
 				{
 					if (currentDocument.IsCellValid(this, new Point(x, y), maxPos))
-						baseSizes[y - beginY, x] = GetPageSize2(cur++);
+						baseSizes[y - beginY, x] = GetLayoutPageSize(cur++);
 					else
 						baseSizes[y - beginY, x] = SizeF.Empty;
 				}
@@ -255,7 +255,7 @@ namespace C1.Win.FenleVel
 				return false;
 			PageSlot paths = pageGrid[x, y];
 			SizeF oldSz = paths.pageBounds.Size;
-			SizeF newSz = GetPageSize2(pageIdx);
+			SizeF newSz = GetLayoutPageSize(pageIdx);
 			// A page whose size changed cannot be swapped in place, because the row and column
 			// sizes would be wrong. Returning false leaves the caller to do a full layout.
 			if (oldSz != newSz)
@@ -268,7 +268,7 @@ namespace C1.Win.FenleVel
 			return true;
 		}
 
-		private SizeF GetPageSize2(int pageIdx)
+		private SizeF GetLayoutPageSize(int pageIdx)
 		{
 			if (this.PrintingLayout && !this.PrintOptions.AutoPaperSource)
 			{
@@ -477,7 +477,7 @@ namespace C1.Win.FenleVel
 				if( marginResizeState != null )
 				{
 					cursorOperation = marginResizeState.CursorOp;
-					return marginResizeState.Cursor2;
+					return marginResizeState.ResizeCursor;
 				}
 			}
 			else if( this.HorzPageRulerRectangle.Contains( real ) )
@@ -487,7 +487,7 @@ namespace C1.Win.FenleVel
 				if( marginResizeState != null )
 				{
 					cursorOperation = marginResizeState.CursorOp;
-					return marginResizeState.Cursor2;
+					return marginResizeState.ResizeCursor;
 				}
 			}
 			return Cursors.Default;

@@ -440,7 +440,7 @@ namespace C1.Win.FenleVel
                 get { return marginIndex == MarginIndexEnum.Top || marginIndex == MarginIndexEnum.Bottom; }
             }
 
-            public System.Windows.Forms.Cursor Cursor2
+            public System.Windows.Forms.Cursor ResizeCursor
             {
                 get
                 {

@@ -8,7 +8,7 @@ namespace C1.Win.FenleVel
 {
 	public partial class FenleVelPane : Panel, INotifyPropertyChanged, System.ComponentModel.ISupportInitialize, C1.FenleVel.ICollectionOwner, C1.Win.Themes.Shared.IC1ThemeControl
 	{
-        bool IsPageVisible2(int pageIdx) {
+        bool IsPageInCurrentRows(int pageIdx) {
             if (Continuous) return pageIdx >= 0 && pageIdx < Pages.Count;
 
             int row, count;
@@ -198,7 +198,7 @@ namespace C1.Win.FenleVel
         /// 50. A null or hidden page gives 0.
         /// </summary>
         double GetPageVisiblePercent(PageSlot slot) {
-            if (slot == null || !IsPageVisible2(slot.pageIndex)) return 0;
+            if (slot == null || !IsPageInCurrentRows(slot.pageIndex)) return 0;
             RectangleF visibleArea = DrawingUtil.ZoomRect(new RectangleF(PointF.Empty, PreviewRectangle.Size), 1 / ZoomFactor);
             visibleArea.Offset(-previewScrollOffset.X, -previewScrollOffset.Y);
             visibleArea.Intersect(slot.pageBounds);

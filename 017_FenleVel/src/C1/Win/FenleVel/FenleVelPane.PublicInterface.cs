@@ -165,7 +165,7 @@ namespace C1.Win.FenleVel
 		public RectangleF GetPageVisibleArea(int pageIdx)
 		{
 			var pageLoc = GetPageByIndex(pageIdx);
-			if (pageLoc == null || !IsPageVisible2(pageLoc.pageIndex))
+			if (pageLoc == null || !IsPageInCurrentRows(pageLoc.pageIndex))
 			{
 				return RectangleF.Empty;
 			}
@@ -201,7 +201,7 @@ namespace C1.Win.FenleVel
 		public RectangleF GetPagePreviewRect(int pageIdx)
 		{
 			var pageLoc = GetPageByIndex(pageIdx);
-			if (pageLoc == null || !IsPageVisible2(pageLoc.pageIndex))
+			if (pageLoc == null || !IsPageInCurrentRows(pageLoc.pageIndex))
 			{
 				return RectangleF.Empty;
 			}
