@@ -44,7 +44,7 @@ namespace C1.Win.FenleVel
 
         /// <summary>
         /// Format strings are read once per type. Texts made with them must parse back through
-        /// FenleVelToolsIntegrator_GetPercentageFromZoomString.
+        /// GetPercentageFromZoomString.
         /// </summary>
         private static readonly string s_stringZoomPercentItemFmt = Strings.ToolsIntegrator.ZoomPercentItemFmt;
         private static readonly string s_stringZoomPercentTextFmt = Strings.ToolsIntegrator.ZoomPercentTextFmt;
@@ -361,7 +361,7 @@ namespace C1.Win.FenleVel
 
                 // A zoom factor drop-down gets its steps menu built as soon as it is attached.
                 if (FenleVelAction.ActionFromTag(tddb.Tag as string) == FenleVelActionEnum.ZoomFactor)
-                    this.FenleVelToolsIntegrator_UpdateZoomStepsMenu(tddb);
+                    this.UpdateZoomStepsMenu(tddb);
             }
         }
 
@@ -459,7 +459,7 @@ namespace C1.Win.FenleVel
                 if (this.PreviewOutlineView != null)
                     this.PreviewOutlineView.PreviewPane = _preview;
 
-                this.FenleVelToolsIntegrator_UpdateZoomStepsMenu();
+                this.UpdateZoomStepsMenu();
 
                 StateUpdate();
             }
@@ -524,7 +524,7 @@ namespace C1.Win.FenleVel
                     _thumbViewPage = null;
                 }
 
-                FenleVelToolsIntegrator_ComplicatedControlUpdated();
+                ComplicatedControlUpdated();
             }
         }
 
@@ -550,7 +550,7 @@ namespace C1.Win.FenleVel
                     _outlinePage = null;
                 }
 
-                FenleVelToolsIntegrator_ComplicatedControlUpdated();
+                ComplicatedControlUpdated();
             }
         }
 
@@ -731,11 +731,11 @@ namespace C1.Win.FenleVel
             set
             {
                 _navigPanelVisible = value;
-                this.FenleVelToolsIntegrator_OnNavigationPanelVisibleChanged(value);
+                this.OnNavigationPanelVisibleChanged(value);
             }
         }
 
-        private void FenleVelToolsIntegrator_OnNavigationPanelVisibleChanged(bool visible)
+        private void OnNavigationPanelVisibleChanged(bool visible)
         {
             if (_navigPanel != null)
             {
@@ -753,7 +753,7 @@ namespace C1.Win.FenleVel
         /// Updates references to TabControl and splitter which are used for automatic
         /// management of NavigationPanel visibility.
         /// </summary>
-        private void FenleVelToolsIntegrator_ComplicatedControlUpdated()
+        private void ComplicatedControlUpdated()
         {
             _navigPanel = null;
             // The navigation panel is recognized only when both the thumbnail and outline views
@@ -838,7 +838,7 @@ namespace C1.Win.FenleVel
                     this.ResumeLayouts();
 
                     // The images in the zoom in/out drop-down follow the image set too.
-                    this.FenleVelToolsIntegrator_RebuildZoomInOutMenu(value);
+                    this.RebuildZoomInOutMenu(value);
 
                     if (this.PreviewPane != null)
                         this.PreviewPane.UpdateToolImages(value);
@@ -1044,7 +1044,7 @@ namespace C1.Win.FenleVel
                     case FenleVelActionEnum.ZoomFactor:
                         tsi.Enabled = !p.Busy;
                         if (tsi is ToolStripTextBox)
-                            tsi.Text = this.FenleVelToolsIntegrator_ZoomFactorItemText();
+                            tsi.Text = this.ZoomFactorItemText();
                         break;
                     case FenleVelActionEnum.HandTool:
                         tsi.Enabled = !p.Busy;
@@ -1094,7 +1094,7 @@ namespace C1.Win.FenleVel
             if (!_searchBySearchToolbar)
             {
                 _searchBySearchToolbar = true;
-                this.FenleVelToolsIntegrator_ToggleSearchToolstrips();
+                this.ToggleSearchToolstrips();
                 this.StateUpdate();
             }
 
@@ -1109,11 +1109,11 @@ namespace C1.Win.FenleVel
             if (_searchBySearchToolbar)
             {
                 _searchBySearchToolbar = false;
-                this.FenleVelToolsIntegrator_ToggleSearchToolstrips();
+                this.ToggleSearchToolstrips();
                 // _searchBySearchToolbar is cleared before the text box is emptied. The
                 // TextChanged raised by emptying the box therefore does not reset the search a
                 // second time.
-                this.FenleVelToolsIntegrator_ResetSearch();
+                this.ResetSearch();
                 if (_searchTextBox != null)
                     _searchTextBox.Text = string.Empty;
                 _searchText = string.Empty;
@@ -1140,12 +1140,12 @@ namespace C1.Win.FenleVel
         internal void NavigateSearch(bool forward)
         {
             if (forward)
-                this.FenleVelToolsIntegrator_FindNextSetup();
+                this.FindNextSetup();
             else
-                this.FenleVelToolsIntegrator_FindPreviousSetup();
+                this.FindPreviousSetup();
         }
 
-        private void FenleVelToolsIntegrator_ResetSearch()
+        private void ResetSearch()
         {
             // -1 with null results is the "not searched yet" state. The next SearchNext or
             // SearchPrevious then runs TextSearchAll again with the current text and options.
@@ -1155,7 +1155,7 @@ namespace C1.Win.FenleVel
             _currentSearchResult = -1;
         }
 
-        private void FenleVelToolsIntegrator_FindSearchResults(bool goToFirstResult)
+        private void FindSearchResults(bool goToFirstResult)
         {
             C1TextSearchArgs args = new C1TextSearchArgs();
             // Every search covers the whole document from the top, forward, and the results are
@@ -1192,13 +1192,13 @@ namespace C1.Win.FenleVel
             }
         }
 
-        private void FenleVelToolsIntegrator_FindNextSetup()
+        private void FindNextSetup()
         {
             // A negative index means no cached results, so the first call runs the full search and
             // selects result 0 without incrementing.
             if (_currentSearchResult < 0)
             {
-                this.FenleVelToolsIntegrator_FindSearchResults(true);
+                this.FindSearchResults(true);
                 return;
             }
 
@@ -1211,10 +1211,10 @@ namespace C1.Win.FenleVel
             this.PreviewPane.GoToSelection();
         }
 
-        private void FenleVelToolsIntegrator_FindPreviousSetup()
+        private void FindPreviousSetup()
         {
             if (_currentSearchResult < 0)
-                this.FenleVelToolsIntegrator_FindSearchResults(false);
+                this.FindSearchResults(false);
 
             // If the search found nothing, the index stays -1 and no selection is made. When
             // results do exist, this branch wraps backward from 0 to Length - 1.
@@ -1229,7 +1229,7 @@ namespace C1.Win.FenleVel
             }
         }
 
-        private void FenleVelToolsIntegrator_ToggleSearchToolstrips()
+        private void ToggleSearchToolstrips()
         {
             foreach (ToolStrip ts in _toolStrips)
             {
@@ -1342,7 +1342,7 @@ namespace C1.Win.FenleVel
                         System.Windows.Forms.Application.DoEvents();
                     break;
                 case "ZoomSteps":
-                    this.FenleVelToolsIntegrator_UpdateZoomStepsMenu();
+                    this.UpdateZoomStepsMenu();
                     StateUpdate();
                     break;
                 case "StatusText":
@@ -1445,8 +1445,8 @@ namespace C1.Win.FenleVel
                     titem.DropDownItems.RemoveAt(zsndx);
                 _zoomMenuCustomItem = null;
 
-                string zoomItemText = this.FenleVelToolsIntegrator_ZoomFactorItemText();
-                double zoomFactor = this.FenleVelToolsIntegrator_GetPercentageFromZoomString(zoomItemText);
+                string zoomItemText = this.ZoomFactorItemText();
+                double zoomFactor = this.GetPercentageFromZoomString(zoomItemText);
                 bool zsFound = false;
 
                 for (int i = 0; i < titem.DropDownItems.Count; i++)
@@ -1461,7 +1461,7 @@ namespace C1.Win.FenleVel
                         {
                             // The cast requires every menu item in this drop-down to carry a
                             // ZoomModeEnum tag. The items built by
-                            // FenleVelToolsIntegrator_UpdateZoomStepsMenu and the inserted custom
+                            // UpdateZoomStepsMenu and the inserted custom
                             // entry do. A menu item with any other tag throws here.
                             switch ((ZoomModeEnum)item.Tag)
                             {
@@ -1481,20 +1481,20 @@ namespace C1.Win.FenleVel
                                         }
                                         else
                                         {
-                                            double v = FenleVelToolsIntegrator_GetPercentageFromZoomString(item.Text);
+                                            double v = GetPercentageFromZoomString(item.Text);
                                             // The item after the last step is the separator. Its
                                             // text does not parse, so v2 becomes 0. A factor below
                                             // that last step still counts as "between", and it is
                                             // inserted just before the separator.
                                             string s = i + 1 < titem.DropDownItems.Count ? titem.DropDownItems[i + 1].Text : string.Empty;
-                                            double v2 = FenleVelToolsIntegrator_GetPercentageFromZoomString(s);
+                                            double v2 = GetPercentageFromZoomString(s);
                                             // IsBetween excludes both bounds, and it takes them in
                                             // either order, so it works whichever direction the
                                             // steps run. The extra text test skips the insert when
                                             // the next item already shows the current zoom,
                                             // because that item will be checked on the next pass
                                             // instead.
-                                            if (FenleVelToolsIntegrator_IsBetween(zoomFactor, v, v2) && zoomItemText != s)
+                                            if (IsBetween(zoomFactor, v, v2) && zoomItemText != s)
                                             {
                                                 _zoomMenuCustomItem = new ToolStripMenuItem();
                                                 _zoomMenuCustomItem.Text = zoomItemText;
@@ -1552,7 +1552,7 @@ namespace C1.Win.FenleVel
                     // directly.
                     ZoomModeEnum zoomMode = (ZoomModeEnum)menuitem.Tag;
                     if (zoomMode == ZoomModeEnum.Custom)
-                        this.FenleVelToolsIntegrator_SetPreviewPaneZoomFactor(e.ClickedItem.Text);
+                        this.SetPreviewPaneZoomFactor(e.ClickedItem.Text);
                     else
                         this.PreviewPane.ZoomMode = zoomMode;
                 }
@@ -1596,7 +1596,7 @@ namespace C1.Win.FenleVel
                         this._handlingHistory = true;
                         try
                         {
-                            this.FenleVelToolsIntegrator_SetPageNumber(textbox);
+                            this.SetPageNumber(textbox);
                             this.PreviewPane.Focus();
                         }
                         finally
@@ -1614,7 +1614,7 @@ namespace C1.Win.FenleVel
                         this._handlingHistory = true;
                         try
                         {
-                            this.FenleVelToolsIntegrator_SetPreviewPaneZoomFactor(textbox.Text);
+                            this.SetPreviewPaneZoomFactor(textbox.Text);
                             this.PreviewPane.Focus();
                         }
                         finally
@@ -1633,7 +1633,7 @@ namespace C1.Win.FenleVel
                         // handled so the text box does not process Enter itself.
                         if (!string.IsNullOrEmpty(_searchText))
                         {
-                            this.FenleVelToolsIntegrator_FindSearchResults(true);
+                            this.FindSearchResults(true);
                             this.PreviewPane.Focus();
                         }
                         e.Handled = true;
@@ -1652,7 +1652,7 @@ namespace C1.Win.FenleVel
             if (act == FenleVelActionEnum.SearchText && _searchBySearchToolbar)
             {
                 _searchText = ttb.Text;
-                this.FenleVelToolsIntegrator_ResetSearch();
+                this.ResetSearch();
                 StateUpdate();
             }
         }
@@ -1673,7 +1673,7 @@ namespace C1.Win.FenleVel
                     // applied once. A plain loss of focus, with no Enter, still applies what was
                     // typed.
                     if (!_handlingHistory)
-                        this.FenleVelToolsIntegrator_SetPageNumber(tsi);
+                        this.SetPageNumber(tsi);
                     break;
 
                 case FenleVelActionEnum.ZoomFactor:
@@ -1681,7 +1681,7 @@ namespace C1.Win.FenleVel
                         return;
 
                     if (!_handlingHistory)
-                        this.FenleVelToolsIntegrator_SetPreviewPaneZoomFactor(tsi.Text);
+                        this.SetPreviewPaneZoomFactor(tsi.Text);
                     break;
             }
         }
@@ -1895,7 +1895,7 @@ namespace C1.Win.FenleVel
                     // Changing an option drops cached results, so the next search uses the new
                     // option.
                     _searchMatchCase = !_searchMatchCase;
-                    this.FenleVelToolsIntegrator_ResetSearch();
+                    this.ResetSearch();
                     StateUpdate();
                     break;
 
@@ -1904,7 +1904,7 @@ namespace C1.Win.FenleVel
                         return;
 
                     _searchMatchWholeWord = !_searchMatchWholeWord;
-                    this.FenleVelToolsIntegrator_ResetSearch();
+                    this.ResetSearch();
                     StateUpdate();
                     break;
 
@@ -1914,7 +1914,7 @@ namespace C1.Win.FenleVel
 
                     if (!string.IsNullOrEmpty(_searchText))
                     {
-                        this.FenleVelToolsIntegrator_FindNextSetup();
+                        this.FindNextSetup();
                         pane.Focus();
                     }
                     break;
@@ -1925,7 +1925,7 @@ namespace C1.Win.FenleVel
 
                     if (!string.IsNullOrEmpty(_searchText))
                     {
-                        this.FenleVelToolsIntegrator_FindPreviousSetup();
+                        this.FindPreviousSetup();
                         pane.Focus();
                     }
                     break;
@@ -2120,7 +2120,7 @@ namespace C1.Win.FenleVel
 
         // LAYOUT
 
-        private void FenleVelToolsIntegrator_RebuildZoomInOutMenu(ImageSetEnum imageSet)
+        private void RebuildZoomInOutMenu(ImageSetEnum imageSet)
         {
             foreach (ToolStripItem tsi in _toolStripItems)
             {
@@ -2142,16 +2142,16 @@ namespace C1.Win.FenleVel
             }
         }
 
-        private void FenleVelToolsIntegrator_UpdateZoomStepsMenu()
+        private void UpdateZoomStepsMenu()
         {
             foreach (ToolStripItem tsi in _toolStripItems)
             {
                 if ((tsi is ToolStripDropDownButton) && FenleVelAction.ActionFromTag(tsi.Tag as string) == FenleVelActionEnum.ZoomFactor)
-                    this.FenleVelToolsIntegrator_UpdateZoomStepsMenu(tsi as ToolStripDropDownButton);
+                    this.UpdateZoomStepsMenu(tsi as ToolStripDropDownButton);
             }
         }
 
-        private void FenleVelToolsIntegrator_UpdateZoomStepsMenu(
+        private void UpdateZoomStepsMenu(
             ToolStripDropDownButton ibtn)
         {
             // The menu is cleared even when there is no pane, which leaves an empty drop-down.
@@ -2196,7 +2196,7 @@ namespace C1.Win.FenleVel
 
         // LOGIC
 
-        private double FenleVelToolsIntegrator_GetPercentageFromZoomString(string zoomString)
+        private double GetPercentageFromZoomString(string zoomString)
         {
             try
             {
@@ -2215,7 +2215,7 @@ namespace C1.Win.FenleVel
             }
         }
 
-        private void FenleVelToolsIntegrator_SetPreviewPaneZoomFactor(string zoomString)
+        private void SetPreviewPaneZoomFactor(string zoomString)
         {
             if (this.PreviewPane == null)
                 return;
@@ -2223,15 +2223,15 @@ namespace C1.Win.FenleVel
             // When the text equals the current zoom as this integrator formats it, the factor is
             // left alone. If the text format rounds the factor, parsing the displayed text back
             // would replace the exact factor with the rounded one each time the box loses focus.
-            if (zoomString == this.FenleVelToolsIntegrator_ZoomFactorItemText())
+            if (zoomString == this.ZoomFactorItemText())
                 return;
 
-            PreviewPane.ZoomFactor = this.FenleVelToolsIntegrator_GetPercentageFromZoomString(zoomString);
+            PreviewPane.ZoomFactor = this.GetPercentageFromZoomString(zoomString);
         }
 
-        private string FenleVelToolsIntegrator_ZoomFactorItemText()
+        private string ZoomFactorItemText()
         {
-            // Without a pane the text is empty. FenleVelToolsIntegrator_SetPreviewPaneZoomFactor
+            // Without a pane the text is empty. SetPreviewPaneZoomFactor
             // returns early in that case anyway.
             if (this.PreviewPane != null)
                 return string.Format(s_stringZoomPercentTextFmt, this.PreviewPane.ZoomFactor);
@@ -2239,7 +2239,7 @@ namespace C1.Win.FenleVel
                 return string.Empty;
         }
 
-        private static bool FenleVelToolsIntegrator_IsBetween(double value, double bound1, double bound2)
+        private static bool IsBetween(double value, double bound1, double bound2)
         {
             double min = Math.Min(bound1, bound2);
             double max = Math.Max(bound1, bound2);
@@ -2247,7 +2247,7 @@ namespace C1.Win.FenleVel
             return (value > min && value < max);
         }
 
-        private void FenleVelToolsIntegrator_SetPageNumber(ToolStripTextBox tbox)
+        private void SetPageNumber(ToolStripTextBox tbox)
         {
             FenleVelPane p = this.PreviewPane;
             if (p != null && tbox != null)
