@@ -299,7 +299,7 @@ internal class DayView3 : ScrollableDayView
 		Children.Add(ColumnHeader);
 		foreach (ScheduleGroupItem groupItem in Schedule.VisibleGroupItems)
 		{
-			Columns.Add(new DayView2(this, visibleDates, ColumnHeader, groupItem));
+			Columns.Add(new DayGroup(this, visibleDates, ColumnHeader, groupItem));
 		}
 		if (visibleDates.Contains(DateTime.Today))
 		{
@@ -337,7 +337,7 @@ internal class DayView3 : ScrollableDayView
 			maxLabelWidth = DefaultScrollHeight;
 			foreach (ColumnPanel2 panel in this.Columns)
 			{
-				int labelWidth = ((DayView2)panel).MeasureAllDayHeight(maxLabelWidth);
+				int labelWidth = ((DayGroup)panel).MeasureAllDayHeight(maxLabelWidth);
 				if (labelWidth > maxLabelWidth)
 				{
 					maxLabelWidth = labelWidth;
@@ -396,7 +396,7 @@ internal class DayView3 : ScrollableDayView
 		int width = (clientWidth + spaceBetween) / Columns.Count - spaceBetween;
 		if (width > 0 && contentHeight > 0)
 		{
-			foreach (DayView2 panel in this.Columns)
+			foreach (DayGroup panel in this.Columns)
 			{
 				// the last panel takes the remaining pixels
 				if (clientWidth > width && clientWidth - width < width)
@@ -678,7 +678,7 @@ internal class DayView3 : ScrollableDayView
 		((DayRulerPanel)ColumnHeader).SetMarkerLeft(ColumnHeader.Left);
 		foreach (ColumnPanel2 day in Columns)
 		{
-			((DayView2)day).LayoutNavigationButtons();
+			((DayGroup)day).LayoutNavigationButtons();
 		}
 		ColumnHeader.Refresh();
 		foreach (ColumnPanel2 day in Columns)
@@ -694,7 +694,7 @@ internal class DayView3 : ScrollableDayView
 			if (day.IsDirty)
 			{
 				day.Layout(g);
-				((DayView2)day).SetAllDayScrollOffset(this.ScrollOffset);
+				((DayGroup)day).SetAllDayScrollOffset(this.ScrollOffset);
 			}
 		}
 		foreach (Element el in Children)
@@ -750,7 +750,7 @@ internal class DayView3 : ScrollableDayView
 		Point offset = new Point(0, ContentSize);
 		foreach (ColumnPanel2 panel in this.Columns)
 		{
-			((DayView2)panel).SetScrollPosition2(offset);
+			((DayGroup)panel).SetScrollPosition2(offset);
 		}
 	}
 
@@ -811,7 +811,7 @@ internal class DayView3 : ScrollableDayView
 				List<AppointmentElement> found = this[apt];
 				if (found.Count > 0)
 				{
-					DayView2 day = found[0].GetParentOfType(typeof(DayView2)) as DayView2;
+					DayGroup day = found[0].GetParentOfType(typeof(DayGroup)) as DayGroup;
 					if (day != null)
 						day.ScrollAppointmentIntoView(found[0]);
 				}

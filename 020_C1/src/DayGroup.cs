@@ -8,7 +8,7 @@ using System.Drawing;
 using System.Windows.Forms;
 
 #nullable disable
-internal class DayView2 : DayColumnBase
+internal class DayGroup : DayColumnBase
 {
   private int _dayCount;
   private List<BasePanel> _dayCaptionPanels;
@@ -159,7 +159,7 @@ internal class DayView2 : DayColumnBase
 
   internal Style FreeSelectedStyle { get; set; }
 
-  internal DayView2(
+  internal DayGroup(
     DayView3 owner,
     IList<DateTime> selectedDates,
     TimeRulerPanel timeRuler,
