@@ -566,7 +566,7 @@ internal class AppointmentElement : DragPanel, IToolTipElement
         // day view, a change between the all-day and timed layouts also forces a rebuild.
         bool boundChanged = ViewStart == _appointment.Start != _showBorder2 || !(ViewEnd == _appointment.End == _showBorder);
 
-        if (_schedule is DayView3)
+        if (_schedule is DayView)
         {
             bool newIsAllDay = _appointment.Duration.TotalHours >= 24 || _appointment.AllDayEvent;
             if (_isAllDay != newIsAllDay)

@@ -93,7 +93,7 @@ internal class AppointmentGroupCell : TimeRangePanel
 
 	protected override void LayoutChildren(System.Drawing.Graphics g)
 	{
-		if(!(ownerPanel is DayView3))
+		if(!(ownerPanel is DayView))
 		{
 			if(!ownerPanel.View.IsElementVisible(this))return;
 		}
@@ -138,8 +138,8 @@ internal class AppointmentGroupCell : TimeRangePanel
 			// (20+2)*2 = 44, raised to DefaultScrollHeight if smaller.
 			int slotCount = SlotCount > 0 ? SlotCount : 2;
 			int newHeight = (ownerPanel.appointmentHeight+2) * slotCount;
-			if(newHeight < DayView3.DefaultScrollHeight)
-				newHeight = DayView3.DefaultScrollHeight;
+			if(newHeight < DayView.DefaultScrollHeight)
+				newHeight = DayView.DefaultScrollHeight;
 			if(this.Height != newHeight)
 			{
 				this.Height = newHeight;

@@ -929,10 +929,10 @@ internal abstract class AppointmentPanelBase : BasePanel
 		DateTime time = GetDateAt(pos);
 		// The date at the pointer is the start of a unit, so the new end is moved past that unit.
 		// It moves one whole day for daily slots, or for all-day or 24-hour-plus appointments
-		// dropped at midnight in DayView3, and one time-scale step otherwise. Example: a 30-minute
+		// dropped at midnight in DayView, and one time-scale step otherwise. Example: a 30-minute
 		// scale with the pointer on 10:00 gives an end of 10:30.
 		if (SlotDuration.TotalDays == 1 ||
-			(this is DayView3 && ((app.AllDayEvent || app.Duration.TotalHours >= 24) && time.TimeOfDay.Ticks == 0)))
+			(this is DayView && ((app.AllDayEvent || app.Duration.TotalHours >= 24) && time.TimeOfDay.Ticks == 0)))
 		{
 			time = time.AddDays(1);
 		}

@@ -160,7 +160,7 @@ internal class DayGroup : DayColumnBase
   internal Style FreeSelectedStyle { get; set; }
 
   internal DayGroup(
-    DayView3 owner,
+    DayView owner,
     IList<DateTime> selectedDates,
     TimeRulerPanel timeRuler,
     ScheduleGroupItem groupItem)
@@ -914,7 +914,7 @@ internal class DayGroup : DayColumnBase
 
   private void OnBottomScrollPanelPositionChanged(object sender, EventArgs e) => ((ScrollableDayView) this.ScheduleView).ScrollOffset = this.ScrollPanel.ScrollPosition.Y;
 
-  private void OnTopScrollPanelPositionChanged(object sender, EventArgs e) => ((DayView3) this.ScheduleView).ContentSize = this._topScrollablePanel.ScrollPosition.Y;
+  private void OnTopScrollPanelPositionChanged(object sender, EventArgs e) => ((DayView) this.ScheduleView).ContentSize = this._topScrollablePanel.ScrollPosition.Y;
 
   internal override void ScrollToDate(DateTime interval) => base.ScrollToDate(this.DisplayedDates[0].Add(interval.TimeOfDay));
 

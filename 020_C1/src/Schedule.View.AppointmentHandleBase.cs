@@ -174,7 +174,7 @@ internal class AppointmentHandleBase : TextElement, IDisposable
         if ((e.X > contentBounds.Right) || (e.X < contentBounds.X) || (e.Y > contentBounds.Bottom)
             || (e.Y < contentBounds.Y))
         {
-            if ((scheduleView is DayView3) && owner.IsAllDay && scheduleView.Schedule.ShowAllDayArea)
+            if ((scheduleView is DayView) && owner.IsAllDay && scheduleView.Schedule.ShowAllDayArea)
             {
                 var pt = scheduleView.ToContentPoint(e.Location);
                 if (scheduleView.IsInSameGroup(pt, owner))

@@ -215,7 +215,7 @@ internal class ScheduleView : XView
 		get { return m_Owner.ShowWorkTimeOnly; }
 		set
 		{
-			DayView3 dayview = m_ViewPanel as DayView3;
+			DayView dayview = m_ViewPanel as DayView;
 			if (dayview != null)
 				dayview.IsCompact = value;
 			else
@@ -235,7 +235,7 @@ internal class ScheduleView : XView
 		}
 		set
 		{
-			DayView3 view = m_ViewPanel as DayView3;
+			DayView view = m_ViewPanel as DayView;
 			if (view != null)
 				view.ScrollEnabled = value;
 		}
@@ -400,9 +400,9 @@ internal class ScheduleView : XView
 		if (datelist.Count == 0)
 		{
 			// With no dates, a switch from a day panel to the timeline keeps the days now shown.
-			if (view == ScheduleViewEnum.TimeLineView && m_ViewPanel is DayView3)
+			if (view == ScheduleViewEnum.TimeLineView && m_ViewPanel is DayView)
 			{
-				foreach (DateTime dt in ((DayView3)m_ViewPanel).visibleDates)
+				foreach (DateTime dt in ((DayView)m_ViewPanel).visibleDates)
 				{
 					datelist.Add(dt);
 				}
@@ -596,7 +596,7 @@ internal class ScheduleView : XView
 		switch (args.ViewType)
 		{
 			case ScheduleViewEnum.DayView:
-				if (this.m_ViewPanel is DayView3)
+				if (this.m_ViewPanel is DayView)
 				{
 					this.m_ViewPanel.SetDates(ds);
 				}
@@ -604,7 +604,7 @@ internal class ScheduleView : XView
 				{
 					this.m_ViewType = ScheduleViewEnum.DayView;
 					this.Element = null;
-					this.m_ViewPanel = new DayView3(this, days, ds);
+					this.m_ViewPanel = new DayView(this, days, ds);
 					this.Element = this.m_ViewPanel;
 				}
 				break;
@@ -661,7 +661,7 @@ internal class ScheduleView : XView
 					this.Element = null;
 					this.m_ViewType = ScheduleViewEnum.WeekView;
 					// The first WeekViewStyleEnum value selects WeekView2; every other style uses
-					// a full DayView3.
+					// a full DayView.
 					int wsy = (int)this.WeekStyle;
 					if (wsy == 0)
 					{
@@ -669,7 +669,7 @@ internal class ScheduleView : XView
 					}
 					else
 					{
-						this.m_ViewPanel = new DayView3(this, this.days, ds[0], DayView3.DayViewMode.Full);
+						this.m_ViewPanel = new DayView(this, this.days, ds[0], DayView.DayViewMode.Full);
 					}
 					this.Element = this.m_ViewPanel;
 				}
@@ -692,7 +692,7 @@ internal class ScheduleView : XView
 				{
 					this.m_ViewType = ScheduleViewEnum.WorkWeekView;
 					this.Element = null;
-					this.m_ViewPanel = new DayView3(this, this.days, ds[0], DayView3.DayViewMode.WorkingDays);
+					this.m_ViewPanel = new DayView(this, this.days, ds[0], DayView.DayViewMode.WorkingDays);
 					this.Element = this.m_ViewPanel;
 				}
 				break;
@@ -979,7 +979,7 @@ internal class ScheduleView : XView
 			{
 				// A day panel scrolls vertically, while other scrollable panels scroll
 				// horizontally, so the offset is placed on the matching axis.
-				if (vp is DayView3)
+				if (vp is DayView)
 					return new Point(0, vp.ScrollOffset);
 				else
 					return new Point(vp.ScrollOffset, 0);
@@ -992,7 +992,7 @@ internal class ScheduleView : XView
 			ScrollableDayView vp = m_ViewPanel as ScrollableDayView;
 			if (vp != null)
 			{
-				if (vp is DayView3)
+				if (vp is DayView)
 					vp.ScrollOffset = value.Y;
 				else
 					vp.ScrollOffset = value.X;

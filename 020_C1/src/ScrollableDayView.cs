@@ -67,7 +67,7 @@ internal abstract class ScrollableDayView : AppointmentPanelBase
 		{
 			// This uses the first row's scroll content and requires at least one column.
 			Size width = ((DayColumnBase)Columns[0]).ScrollContentSize;
-			if (this is DayView3)
+			if (this is DayView)
 				return new Size(ContentBounds.Width, width.Height);
 			return new Size(width.Width, ContentBounds.Height);
 		}
@@ -79,7 +79,7 @@ internal abstract class ScrollableDayView : AppointmentPanelBase
 		get 
 		{
 			Rectangle bounds = ((DayColumnBase)Columns[0]).VisibleContentBounds;
-			if (this is DayView3)
+			if (this is DayView)
 				return new Rectangle(bounds.X, bounds.Y, ContentBounds.Width, bounds.Height);
 			return new Rectangle(bounds.X, bounds.Y, bounds.Width, ContentBounds.Height);
 		}
@@ -170,7 +170,7 @@ internal abstract class ScrollableDayView : AppointmentPanelBase
 				this.visibleDates.Add(dt);
 				// Day views with sub-day slots are capped at 14 dates; the remaining dates in the
 				// array are ignored.
-				if(DateCount >= 14 && SlotDuration.TotalDays < 1 && this is DayView3)
+				if(DateCount >= 14 && SlotDuration.TotalDays < 1 && this is DayView)
 					break;
 			}
 		}

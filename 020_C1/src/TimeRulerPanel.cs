@@ -43,7 +43,7 @@ internal abstract class TimeRulerPanel : GridPanel
         List<DateTime> days = new List<DateTime>();
         TimeSpan len = model.SlotDuration;
         List<DateTime> dayProvider = model.visibleDates;
-        if (model is DayView3)
+        if (model is DayView)
         {
             dayProvider = new List<DateTime>();
             dayProvider.Add(DateTime.MinValue.AddDays(1));
@@ -104,9 +104,9 @@ internal abstract class TimeRulerPanel : GridPanel
         // than there are slots.
         days.Add(start);
 
-        if (model is DayView3)
+        if (model is DayView)
         {
-            return new C1.Win.Schedule.DayRulerPanel((DayView3)model, days, isClone);
+            return new C1.Win.Schedule.DayRulerPanel((DayView)model, days, isClone);
         }
         return new C1.Win.Schedule.TimelineRulerPanel((TimeLineView2)model, days, isClone);
     }
@@ -333,7 +333,7 @@ internal abstract class TimeRulerPanel : GridPanel
         object parent = this.Parent;
         // Day views scroll vertically and timelines scroll horizontally, so the stored offset
         // comes from the matching axis.
-        if (parent is DayView3)
+        if (parent is DayView)
         {
             ((ScrollableDayView)parent).ScrollOffset = scrollPanel.ScrollPosition.Y;
             return;

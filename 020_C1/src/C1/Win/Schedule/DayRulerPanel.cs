@@ -23,7 +23,7 @@ namespace C1.Win.Schedule
 		private Style _topStyle, _bottomStyle;
 		private UniformGridPanel _paneLeft, _paneRight;
 
-		internal DayRulerPanel( DayView3 scheduler, List<DateTime> times, bool firstDayColumn ) : base( scheduler, times, 2, 1, firstDayColumn )
+		internal DayRulerPanel( DayView scheduler, List<DateTime> times, bool firstDayColumn ) : base( scheduler, times, 2, 1, firstDayColumn )
 		{
 			this[0,0].Element = new Element( viewContext.Theme.TimeRuler );
 

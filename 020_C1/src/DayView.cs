@@ -8,7 +8,7 @@ using C1.Schedule;
 using C1.Framework;
 
 // Represents a day view.
-internal class DayView3 : ScrollableDayView
+internal class DayView : ScrollableDayView
 {
 	internal static int DefaultScrollHeight = 50;
 
@@ -32,16 +32,16 @@ internal class DayView3 : ScrollableDayView
 
 	private int _verticalMaximum = -1;
 
-	// Initializes instance of <see cref="DayView3"/>.
-	internal DayView3(ScheduleView view, DayCollection days, DateTime date, DayViewMode mode) : base(view, days)
+	// Initializes instance of <see cref="DayView"/>.
+	internal DayView(ScheduleView view, DayCollection days, DateTime date, DayViewMode mode) : base(view, days)
 	{
 		_scrollEnabled = view.ShowAllDayArea;
 		_mode = mode;
 		this.NavigateTo(date, false);
 	}
 
-	// Initializes instance of <see cref="DayView3"/> with specified dates range.
-	internal DayView3(ScheduleView view, DayCollection days, DateTime[] dates) : base(view, days)
+	// Initializes instance of <see cref="DayView"/> with specified dates range.
+	internal DayView(ScheduleView view, DayCollection days, DateTime[] dates) : base(view, days)
 	{
 		_verticalMaximum = -1;
 		this.ApplyDateArray(dates);
