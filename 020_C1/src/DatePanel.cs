@@ -340,7 +340,7 @@ internal class WeekTabPanel : DockPanel
 	bool _office2016;
 
 
-	internal WeekTabPanel(Style style, MonthView3 monthView, DateTime date, Style textStyle)
+	internal WeekTabPanel(Style style, MonthGroup monthView, DateTime date, Style textStyle)
 	{
 		_owner = monthView.ScheduleView;
 		_office2016 = _owner.Schedule.Theme.WeekTabStyle == WeekTabStyle.Office2016;

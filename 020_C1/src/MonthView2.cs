@@ -235,7 +235,7 @@ internal class MonthView2 : DateRangeView
 
 		foreach (ColumnPanel2 panel in this.Columns)
 		{
-			((MonthView3)panel).HighlightDays(oldStart, StartDate);
+			((MonthGroup)panel).HighlightDays(oldStart, StartDate);
 		}
 	}
 
@@ -249,7 +249,7 @@ internal class MonthView2 : DateRangeView
 
 		foreach (ScheduleGroupItem groupItem in Schedule.VisibleGroupItems)
 		{
-			this.Columns.Add(new MonthView3(this, days, days.GetFirstWeekDay(calendarInfo.FirstDate), days.GetLastWeekDay(calendarInfo.LastDate), groupItem));
+			this.Columns.Add(new MonthGroup(this, days, days.GetFirstWeekDay(calendarInfo.FirstDate), days.GetLastWeekDay(calendarInfo.LastDate), groupItem));
 		}
 
 		// Measure the grid width for the scheduler and size each day
@@ -318,7 +318,7 @@ internal class MonthView2 : DateRangeView
 		{
 			foreach (ColumnPanel2 vp in this.Columns)
 			{
-				((MonthView3)vp).Rows[1].Height = h;
+				((MonthGroup)vp).Rows[1].Height = h;
 			}
 		}
 
@@ -339,7 +339,7 @@ internal class MonthView2 : DateRangeView
 		if (w > 0 && contentHeight > 0)
 		{
 			// set rows aligned
-			foreach (MonthView3 panel in this.Columns)
+			foreach (MonthGroup panel in this.Columns)
 			{
 				// the last panel takes the remaining pixels
 				if (cl > w && cl - w < w)

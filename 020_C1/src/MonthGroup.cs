@@ -6,7 +6,7 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 
-internal class MonthView3 : WeekSectionBase
+internal class MonthGroup : WeekSectionBase
 {
     internal UniformGridPanel WeekNumberGrid;
     internal Style MonthBodyStyle;
@@ -26,7 +26,7 @@ internal class MonthView3 : WeekSectionBase
     /// Two header rows and two header columns: row 1 holds weekday names and row 2 the days; column
     /// 1 holds week tabs and column 2 the day grid.
     /// </summary>
-    internal MonthView3(MonthView2 view, DayCollection days, DateTime start, DateTime end, ScheduleGroupItem groupItem)
+    internal MonthGroup(MonthView2 view, DayCollection days, DateTime start, DateTime end, ScheduleGroupItem groupItem)
         : base(view, days, start, 2, 2, groupItem)
     {
         // With no visible days the view is left without grids and is not added to View.
