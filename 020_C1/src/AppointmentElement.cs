@@ -118,7 +118,7 @@ internal class AppointmentElement : DragPanel, IToolTipElement
         {
             font = theme.DayViewDayName.Font;
 
-            if (_schedule is MonthView2)
+            if (_schedule is MonthView)
             {
                 font = theme.MonthViewGridHeader.Font;
             }
@@ -148,7 +148,7 @@ internal class AppointmentElement : DragPanel, IToolTipElement
         style1.ForeColor = theme.Appointment.ForeColor;
         style1.BackColor = Color.Transparent;
 
-        _subjCell = new AppointmentPanel2(this, style1, !(_schedule is MonthView2));
+        _subjCell = new AppointmentPanel2(this, style1, !(_schedule is MonthView));
 
         this.Style.BackBrush = Brushes.White;
 

@@ -345,7 +345,7 @@ internal class WeekTabPanel : DockPanel
 		_owner = monthView.ScheduleView;
 		_office2016 = _owner.Schedule.Theme.WeekTabStyle == WeekTabStyle.Office2016;
 		this.RightToLeft = _owner.RightToLeft;
-		WeekTabFormat format = ((MonthView2)_owner).WeekTabStyle;
+		WeekTabFormat format = ((MonthView)_owner).WeekTabStyle;
 		this.Style = style;
 		CultureInfo ci = _owner.Schedule.CalendarInfo.CultureInfo;
 		// compute text
@@ -790,9 +790,9 @@ internal abstract class DateRangeView : AppointmentPanelBase
 		{
 			_movedFrom = newDate;
 		}
-		// Selection is passed to ApplyDate only for MonthView2; other day-range views apply the
+		// Selection is passed to ApplyDate only for MonthView; other day-range views apply the
 		// date without selecting it.
-		ApplyDate(newDate, select && (this is MonthView2));
+		ApplyDate(newDate, select && (this is MonthView));
 		if (select)
 		{
 			DateTime idate = newDate.Date;

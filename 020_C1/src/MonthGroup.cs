@@ -26,7 +26,7 @@ internal class MonthGroup : WeekSectionBase
     /// Two header rows and two header columns: row 1 holds weekday names and row 2 the days; column
     /// 1 holds week tabs and column 2 the day grid.
     /// </summary>
-    internal MonthGroup(MonthView2 view, DayCollection days, DateTime start, DateTime end, ScheduleGroupItem groupItem)
+    internal MonthGroup(MonthView view, DayCollection days, DateTime start, DateTime end, ScheduleGroupItem groupItem)
         : base(view, days, start, 2, 2, groupItem)
     {
         // With no visible days the view is left without grids and is not added to View.
@@ -188,7 +188,7 @@ internal class MonthGroup : WeekSectionBase
         // the trimmed pattern.
         if (!ScheduleControl.ShowWeekends)
         {
-            DateTime last = date.AddDays(7 * ((MonthView2)ScheduleView).WeekCount);
+            DateTime last = date.AddDays(7 * ((MonthView)ScheduleView).WeekCount);
             int month = date.Month;
 
             while (date < last)
@@ -319,7 +319,7 @@ internal class MonthGroup : WeekSectionBase
     internal override void ScrollToDate(DateTime date)
     {
         AppointmentGroupCell cell = GetCell(date);
-        ((MonthView2)ScheduleView).ScrollIntoView(cell.Parent);
+        ((MonthView)ScheduleView).ScrollIntoView(cell.Parent);
     }
 
     internal override AppointmentElement CreateAppointmentItem(Appointment appointment, DateTime start, DateTime end)

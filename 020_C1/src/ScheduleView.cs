@@ -252,7 +252,7 @@ internal class ScheduleView : XView
 		}
 		set
 		{
-			MonthView2 vp = m_ViewPanel as MonthView2;
+			MonthView vp = m_ViewPanel as MonthView;
 			if (vp != null)
 				vp.WeekTabsEnabled = value;
 		}
@@ -266,7 +266,7 @@ internal class ScheduleView : XView
 		}
 		set
 		{
-			MonthView2 vp = m_ViewPanel as MonthView2;
+			MonthView vp = m_ViewPanel as MonthView;
 			if (vp != null)
 				vp.WeekTabStyle = value;
 		}
@@ -642,11 +642,11 @@ internal class ScheduleView : XView
 					m_ViewType = ScheduleViewEnum.MonthView;
 					if (ds[0].DayOfWeek == weekstart && ds.Length == tot && tot % 7 == 0)
 					{
-						m_ViewPanel = new MonthView2(this, this.days, ds[0], tot / 7);
+						m_ViewPanel = new MonthView(this, this.days, ds[0], tot / 7);
 					}
 					else
 					{
-						m_ViewPanel = new MonthView2(this, this.days, ds[0]);
+						m_ViewPanel = new MonthView(this, this.days, ds[0]);
 					}
 					this.Element = this.m_ViewPanel;
 				}

@@ -6,7 +6,7 @@ using C1.Win.Schedule;
 using C1.Framework;
 
 // Represents a view that features a monthly calendar.
-internal class MonthView2 : DateRangeView
+internal class MonthView : DateRangeView
 {
 	private int _rowCount;
 	private WeekTabFormat _weekTabStyle;
@@ -15,8 +15,8 @@ internal class MonthView2 : DateRangeView
 
 	#region Methods and properties: visual layout
 
-	// Initializes instance of <see cref="MonthView2"/>.
-	internal MonthView2(ScheduleView view, DayCollection days, DateTime date) : base(view, days)
+	// Initializes instance of <see cref="MonthView"/>.
+	internal MonthView(ScheduleView view, DayCollection days, DateTime date) : base(view, days)
 	{
 		this._weekTabsEnabled = view.ShowWeekends;
 		this._weekTabStyle = view.WeekTabLabels;
@@ -26,8 +26,8 @@ internal class MonthView2 : DateRangeView
 		this.ReloadAppointments(false);
 	}
 
-	// Initializes instance of <see cref="MonthView2"/> with specified dates range.
-	internal MonthView2(ScheduleView view, DayCollection days, DateTime date, int weeks) :
+	// Initializes instance of <see cref="MonthView"/> with specified dates range.
+	internal MonthView(ScheduleView view, DayCollection days, DateTime date, int weeks) :
 		base(view, days)
 	{
 		this._weekTabsEnabled = view.ShowWeekends;
@@ -81,7 +81,7 @@ internal class MonthView2 : DateRangeView
 		return base.GetSegmentEnd(apt, start, end);
 	}
 
-	// The total number of days displayed in the <see cref="MonthView2"/>.
+	// The total number of days displayed in the <see cref="MonthView"/>.
 	internal override int DateCount
 	{
 		get { return _dateCount; }
