@@ -122,7 +122,7 @@ internal class AppointmentElement : DragPanel, IToolTipElement
             {
                 font = theme.MonthViewGridHeader.Font;
             }
-            else if (_schedule is WeekView2)
+            else if (_schedule is WeekView)
             {
                 font = theme.WeekDayHeader.Font;
             }

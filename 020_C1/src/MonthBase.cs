@@ -525,9 +525,9 @@ internal abstract class WeekSectionBase : ColumnPanel2
 	}
 }
 
-internal class WeekView2 : DateRangeView
+internal class WeekView : DateRangeView
 {
-	internal WeekView2(ScheduleView owner, DayCollection days, DateTime startTime) : base(owner, days)
+	internal WeekView(ScheduleView owner, DayCollection days, DateTime startTime) : base(owner, days)
 	{
 		if (startTime > calendarInfo.LastDate)
 			startTime = calendarInfo.LastDate;

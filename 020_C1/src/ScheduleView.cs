@@ -660,12 +660,12 @@ internal class ScheduleView : XView
 				{
 					this.Element = null;
 					this.m_ViewType = ScheduleViewEnum.WeekView;
-					// The first WeekViewStyleEnum value selects WeekView2; every other style uses
+					// The first WeekViewStyleEnum value selects WeekView; every other style uses
 					// a full DayView.
 					int wsy = (int)this.WeekStyle;
 					if (wsy == 0)
 					{
-						this.m_ViewPanel = new WeekView2(this, this.days, ds[0]);
+						this.m_ViewPanel = new WeekView(this, this.days, ds[0]);
 					}
 					else
 					{
