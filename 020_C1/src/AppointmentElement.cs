@@ -160,7 +160,7 @@ internal class AppointmentElement : DragPanel, IToolTipElement
             {
                 _firstBorder = new AppointmentEdgeHandle(this, true);
 
-                if (_schedule is TimeLineView2 && _schedule.Schedule.ShowAppointmentStatus)
+                if (_schedule is TimeLineView && _schedule.Schedule.ShowAppointmentStatus)
                 {
                     _firstBorder.Style.Corners = new Corners(_radius2, 0, _radius2, 0);
                     _firstBorder.Style.Border = _radius > 0 ? new Thickness(1) : new Thickness(0, 0, 1, 0);
@@ -170,7 +170,7 @@ internal class AppointmentElement : DragPanel, IToolTipElement
                 AddChild(_firstBorder, DockStyle.Left);
             }
             else
-                if (_schedule is TimeLineView2 && _schedule.Schedule.ShowAppointmentStatus)
+                if (_schedule is TimeLineView && _schedule.Schedule.ShowAppointmentStatus)
                 {
                     statChildX = new AppointmentDragHandle(this);
                     statChildX.Style.Corners = new Corners(_radius2, 0, _radius2, 0);
@@ -267,8 +267,8 @@ internal class AppointmentElement : DragPanel, IToolTipElement
 
             // Timeline views draw no extra margin for edges. Other views leave room for the
             // rounded edge when it is visible.
-            int firstBorder = (_showBorder2 && !(_schedule is TimeLineView2)) ? 1 : 0;
-            int lastBorder = (_showBorder && !(_schedule is TimeLineView2)) ? 1 : 0;
+            int firstBorder = (_showBorder2 && !(_schedule is TimeLineView)) ? 1 : 0;
+            int lastBorder = (_showBorder && !(_schedule is TimeLineView)) ? 1 : 0;
 
             _valueCell.Style.ForeColor = _textColor;
 
@@ -349,7 +349,7 @@ internal class AppointmentElement : DragPanel, IToolTipElement
             }
             else
             {
-                if (_schedule is TimeLineView2 && _firstBorder != null && _schedule.Schedule.ShowAppointmentStatus)
+                if (_schedule is TimeLineView && _firstBorder != null && _schedule.Schedule.ShowAppointmentStatus)
                 {
                     _firstBorder.Style.BackBrush = ((C1Brush)_appointment.BusyStatus.Brush).Brush;
                     _firstBorder.Style.BorderColor = _borderColor;

@@ -108,7 +108,7 @@ internal class ScheduleGroupRow : DayColumnBase
     /// <summary>
     /// Constructor
     /// </summary>
-    internal ScheduleGroupRow(TimeLineView2 gantt, IList<DateTime> days, TimeRulerPanel ruler, ScheduleGroupItem item)
+    internal ScheduleGroupRow(TimeLineView gantt, IList<DateTime> days, TimeRulerPanel ruler, ScheduleGroupItem item)
         : base(gantt, days, ruler, item, 1, 4)
     {
         // set timerule style
@@ -549,9 +549,9 @@ internal class ScheduleGroupRow : DayColumnBase
             }
             // Very short bars are widened to the minimum width and pulled back left if that would
             // run past the panel's right edge.
-            if (item.Width < ((TimeLineView2)ScheduleView).MinAppointmentPixels)
+            if (item.Width < ((TimeLineView)ScheduleView).MinAppointmentPixels)
             {
-                item.Width = ((TimeLineView2)ScheduleView).MinAppointmentPixels;
+                item.Width = ((TimeLineView)ScheduleView).MinAppointmentPixels;
                 if (item.Left + item.Width > LayerManager.Bounds.Width)
                 {
                     item.Left = LayerManager.Bounds.Width - item.Width;

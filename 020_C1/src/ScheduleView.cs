@@ -191,7 +191,7 @@ internal class ScheduleView : XView
 			this.m_TimeLineStyle = value;
 			if (this.ViewType == ScheduleViewEnum.TimeLineView)
 			{
-				TimeLineView2 vp = m_ViewPanel as TimeLineView2;
+				TimeLineView vp = m_ViewPanel as TimeLineView;
 				if (vp != null) vp.TimeLineStyle = value;
 			}
 		}
@@ -220,7 +220,7 @@ internal class ScheduleView : XView
 				dayview.IsCompact = value;
 			else
 			{
-				TimeLineView2 timelinview = m_ViewPanel as TimeLineView2;
+				TimeLineView timelinview = m_ViewPanel as TimeLineView;
 				if (timelinview != null)
 					timelinview.IsCompact = value;
 			}
@@ -609,7 +609,7 @@ internal class ScheduleView : XView
 				}
 				break;
 			case ScheduleViewEnum.TimeLineView:
-				if (this.m_ViewPanel is TimeLineView2)
+				if (this.m_ViewPanel is TimeLineView)
 				{
 					this.m_ViewPanel.SetDates(ds);
 				}
@@ -617,7 +617,7 @@ internal class ScheduleView : XView
 				{
 					this.m_ViewType = ScheduleViewEnum.TimeLineView;
 					this.Element = null;
-					this.m_ViewPanel = new TimeLineView2(this, days, ds, this.TimeLineStyle);
+					this.m_ViewPanel = new TimeLineView(this, days, ds, this.TimeLineStyle);
 					this.Element = this.m_ViewPanel;
 				}
 				break;

@@ -91,7 +91,7 @@ internal abstract class ScrollableDayView : AppointmentPanelBase
 		if (Columns.Count == 0 || Columns[0].Bounds.Height <= 0)
 			return;
 
-		bool isTimeLineView = this is TimeLineView2;
+		bool isTimeLineView = this is TimeLineView;
 		if (scrollToFirstAppointment)
 		{
 			if (aptTimeOnCurrenViewDG != DateTime.MinValue)
@@ -515,7 +515,7 @@ internal abstract class DayColumnBase : ColumnPanel2
 /// <summary>
 ///  Timeline view showing one row per visible group item.
 /// </summary>
-internal class TimeLineView2 : ScrollableDayView
+internal class TimeLineView : ScrollableDayView
 {
 	#region fields
 	private Element headerPresenter;
@@ -532,7 +532,7 @@ internal class TimeLineView2 : ScrollableDayView
 	private static int weekTimeLineItemMinWidth = 136;
 	#endregion
 	#region ctor
-	internal TimeLineView2(ScheduleView parent, DayCollection includedDays, DateTime[] shownDates, TimeLineStyleEnum timelineStyle)
+	internal TimeLineView(ScheduleView parent, DayCollection includedDays, DateTime[] shownDates, TimeLineStyleEnum timelineStyle)
 		: base(parent, includedDays)
 	{
 		slotWidth = -1;

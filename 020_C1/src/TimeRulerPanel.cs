@@ -108,7 +108,7 @@ internal abstract class TimeRulerPanel : GridPanel
         {
             return new C1.Win.Schedule.DayRulerPanel((DayView)model, days, isClone);
         }
-        return new C1.Win.Schedule.TimelineRulerPanel((TimeLineView2)model, days, isClone);
+        return new C1.Win.Schedule.TimelineRulerPanel((TimeLineView)model, days, isClone);
     }
 
     private static bool IsWorkTime(DateTime start, DateTime slotEnd, TimeSpan startSpan, TimeSpan endSpan)
@@ -149,7 +149,7 @@ internal abstract class TimeRulerPanel : GridPanel
         this.owner = gantt;
         this.viewContext = this.owner.View;
         this.Style = new Style();
-        this.Style.BackColor = gantt is TimeLineView2 ? viewContext.Theme.TimeLine.BackColor : viewContext.Theme.TimeRuler.BackColor;
+        this.Style.BackColor = gantt is TimeLineView ? viewContext.Theme.TimeLine.BackColor : viewContext.Theme.TimeRuler.BackColor;
 
         this.calendarInfo = viewContext.CalendarInformation;
         // PrepareTimeRuler calls the abstract ApplyFormats while the derived constructor has not

@@ -27,7 +27,7 @@ namespace C1.Win.Schedule
 
 		#endregion
 		
-		internal TimelineRulerPanel( TimeLineView2 scheduler, List<DateTime> times, bool firstDayColumn ) : base( scheduler, times, 1, 3, firstDayColumn )
+		internal TimelineRulerPanel( TimeLineView scheduler, List<DateTime> times, bool firstDayColumn ) : base( scheduler, times, 1, 3, firstDayColumn )
 		{
 			// first column means width of time ruler
 			Columns[0].Width = 10;
