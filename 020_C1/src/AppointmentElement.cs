@@ -148,7 +148,7 @@ internal class AppointmentElement : DragPanel, IToolTipElement
         style1.ForeColor = theme.Appointment.ForeColor;
         style1.BackColor = Color.Transparent;
 
-        _subjCell = new AppointmentPanel2(this, style1, !(_schedule is MonthView));
+        _subjCell = new AppointmentSubjectPanel(this, style1, !(_schedule is MonthView));
 
         this.Style.BackBrush = Brushes.White;
 
@@ -552,7 +552,7 @@ internal class AppointmentElement : DragPanel, IToolTipElement
         _showTimeLabels = showTimeLabels;
     }
 
-    private AppointmentPanel2 _subjCell;
+    private AppointmentSubjectPanel _subjCell;
     private AppointmentHandleBase _resizeBorder0, _resizeBorder1;
 
     private ValueElement _valueCell, _valueCell2;

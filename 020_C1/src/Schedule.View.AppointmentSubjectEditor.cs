@@ -9,11 +9,11 @@ using C1.Schedule;
 /// </summary>
 internal class AppointmentSubjectEditor : TextBoxElement
 {
-    private AppointmentPanel2 _appointmentItem;
+    private AppointmentSubjectPanel _appointmentItem;
 
     private Appointment _appointment;
 
-    internal AppointmentSubjectEditor(AppointmentPanel2 item)
+    internal AppointmentSubjectEditor(AppointmentSubjectPanel item)
     {
         TextBox.Multiline = false;
         // Subjects longer than 255 characters cannot be typed here.

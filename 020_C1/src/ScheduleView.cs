@@ -802,7 +802,7 @@ internal class ScheduleView : XView
 			{
 				if (!linkElem.Start)
 					break;
-				AppointmentPanel2 parentItem = el.GetParentOfType(typeof(AppointmentPanel2)) as AppointmentPanel2;
+				AppointmentSubjectPanel parentItem = el.GetParentOfType(typeof(AppointmentSubjectPanel)) as AppointmentSubjectPanel;
 				if (parentItem == null)
 					break;
 				AppointmentLinkClickedEventArgs args = new AppointmentLinkClickedEventArgs(parentItem.Appointment, e.Button, linkElem.HRef, linkElem.Target);

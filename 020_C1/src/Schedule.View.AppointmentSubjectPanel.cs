@@ -12,7 +12,7 @@ using C1.Win.Schedule;
 /// delayed single activation starts in-place subject editing, and a second activation before the
 /// delay opens the edit dialog.
 /// </summary>
-internal class AppointmentPanel2 : BasePanel, IDisposable {
+internal class AppointmentSubjectPanel : BasePanel, IDisposable {
     private Appointment _app;
 
     private AppointmentElement _control;
@@ -41,7 +41,7 @@ internal class AppointmentPanel2 : BasePanel, IDisposable {
 
     private Style _innerStyle;
 
-    static AppointmentPanel2()
+    static AppointmentSubjectPanel()
     {
         // Shared template for the icon strip; each panel clones it, so changing it affects only
         // panels created afterwards.
@@ -54,7 +54,7 @@ internal class AppointmentPanel2 : BasePanel, IDisposable {
 
     private Timer _timer = new Timer();
 
-    internal AppointmentPanel2(AppointmentElement owner, Style style, bool showIcons)
+    internal AppointmentSubjectPanel(AppointmentElement owner, Style style, bool showIcons)
         : base(style)
     {
         // Without icons the item is also not editable, and RefreshAppearance then never rebuilds
