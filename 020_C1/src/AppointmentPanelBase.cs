@@ -30,7 +30,7 @@ internal abstract class AppointmentPanelBase : BasePanel
 	internal int contentHeight;
 	internal AppointmentList selectedAppointments;
 	private bool _activeMoveAppointment;
-	private List<ColumnPanel2> _headers = new List<ColumnPanel2>();
+	private List<GroupPanelBase> _headers = new List<GroupPanelBase>();
 	DateTime _lastKeyTime;
 	Keys _lastKey;
 
@@ -65,7 +65,7 @@ internal abstract class AppointmentPanelBase : BasePanel
 	{
 		if (!date.HasValue)
 		{
-			foreach (ColumnPanel2 column in _headers)
+			foreach (GroupPanelBase column in _headers)
 			{
 				if (column.GroupItem.IsSelected)
 				{
@@ -88,7 +88,7 @@ internal abstract class AppointmentPanelBase : BasePanel
 	/// <summary>
 	/// Columns of the panel.
 	/// </summary>
-	internal List<ColumnPanel2> Columns
+	internal List<GroupPanelBase> Columns
 	{
 		get
 		{
@@ -203,7 +203,7 @@ internal abstract class AppointmentPanelBase : BasePanel
 	internal void Clear()
 	{
 		elements.Clear();
-		foreach (ColumnPanel2 column in _headers)
+		foreach (GroupPanelBase column in _headers)
 		{
 			column.ClearCells(true);
 			column.ClearItems();
@@ -215,7 +215,7 @@ internal abstract class AppointmentPanelBase : BasePanel
 	/// </summary>
 	internal void RefreshColumns()
 	{
-		foreach (ColumnPanel2 column in _headers)
+		foreach (GroupPanelBase column in _headers)
 			column.RefreshContent();
 	}
 
@@ -224,9 +224,9 @@ internal abstract class AppointmentPanelBase : BasePanel
 	/// </summary>
 	/// <param name="clientPoint"></param>
 	/// <returns></returns>
-	internal ColumnPanel2 ColumnAt(Point clientPoint)
+	internal GroupPanelBase ColumnAt(Point clientPoint)
 	{
-		foreach (ColumnPanel2 column in _headers)
+		foreach (GroupPanelBase column in _headers)
 		{
 			Rectangle bounds = column.GetBounds(this);
 			if (bounds.Contains(clientPoint))
@@ -257,7 +257,7 @@ internal abstract class AppointmentPanelBase : BasePanel
 
 	internal void UpdateColumns()
 	{
-		foreach (ColumnPanel2 column in _headers)
+		foreach (GroupPanelBase column in _headers)
 			column.RefreshSelection();
 	}
 
@@ -275,7 +275,7 @@ internal abstract class AppointmentPanelBase : BasePanel
 
 	internal void ActivateItem(Appointment app)
 	{
-		foreach (ColumnPanel2 column in _headers)
+		foreach (GroupPanelBase column in _headers)
 		{
 			if (!column.GroupItem.IsSelected)
 				continue;
@@ -377,7 +377,7 @@ internal abstract class AppointmentPanelBase : BasePanel
 		{
 			BaseObject prevObj = null;
 			// Records the owner of the column at the drop point and passes it on to CommitEdit.
-			ColumnPanel2 canvas = ColumnAt(screenLocation);
+			GroupPanelBase canvas = ColumnAt(screenLocation);
 			if (canvas != null)
 				prevObj = canvas.OwnerObject;
 			TryReassign(element, screenLocation, newTime);
@@ -438,7 +438,7 @@ internal abstract class AppointmentPanelBase : BasePanel
 		// segment, elements past the clamped end are removed, and any time still left is added as
 		// new segments. Columns whose owner no longer groups the appointment lose all their
 		// elements.
-		foreach (ColumnPanel2 column in _headers)
+		foreach (GroupPanelBase column in _headers)
 		{
 			DateTime currStart = appStart;
 
@@ -674,7 +674,7 @@ internal abstract class AppointmentPanelBase : BasePanel
 	/// <returns></returns>
 	internal bool IsInSameGroup(Point pos, AppointmentElement element)
 	{
-		ColumnPanel2 col = ColumnAt(pos);
+		GroupPanelBase col = ColumnAt(pos);
 		if (col != null && element.BoundAppointment.IsGroupMember(col.OwnerObject, Schedule.GroupBy))
 			return true;
 		return false;
@@ -782,7 +782,7 @@ internal abstract class AppointmentPanelBase : BasePanel
 		if (e.KeyCode == Keys.Up || e.KeyCode == Keys.Down || e.KeyCode == Keys.Left || e.KeyCode == Keys.Right)
 		{
 			BaseObject owner = null;
-			ColumnPanel2 col = element.GetParentOfType(typeof(ColumnPanel2)) as ColumnPanel2;
+			GroupPanelBase col = element.GetParentOfType(typeof(GroupPanelBase)) as GroupPanelBase;
 			// When keyboard dragging is turned off, arrow keys move focus between time slots
 			// instead of moving the appointment.
 			if (!_dataView.CanKeyboardDrag)
@@ -833,7 +833,7 @@ internal abstract class AppointmentPanelBase : BasePanel
 
 	internal void FocusItem(AppointmentElement element, Appointment app)
 	{
-		ColumnPanel2 col;
+		GroupPanelBase col;
 		if (element == null && app != null)
 		{
 			foreach (AppointmentElement el in elements)
@@ -847,7 +847,7 @@ internal abstract class AppointmentPanelBase : BasePanel
 		}
 		if (element == null)
 			return;
-		col = element.GetParentOfType(typeof(ColumnPanel2)) as ColumnPanel2;
+		col = element.GetParentOfType(typeof(GroupPanelBase)) as GroupPanelBase;
 		if (col != null)
 		{
 			// The appointment is deselected and focus passes to the time slot it covers.
@@ -998,7 +998,7 @@ internal abstract class AppointmentPanelBase : BasePanel
 	protected virtual bool TryReassign(AppointmentElement element, Point clientPoint, DateTime time)
 	{
 		Appointment appointment = element.BoundAppointment;
-		var col = element.GetParentOfType(typeof(ColumnPanel2)) as ColumnPanel2;
+		var col = element.GetParentOfType(typeof(GroupPanelBase)) as GroupPanelBase;
 		BaseObject prevObj = null;
 		// When the element is not inside any column, the previous owner is taken from the
 		// appointment itself according to the GroupBy field, so that SetOwner can see whether it
@@ -1028,7 +1028,7 @@ internal abstract class AppointmentPanelBase : BasePanel
 		if (col != null)
 			prevObj = col.OwnerObject;
 
-		ColumnPanel2 newCol = ColumnAt(clientPoint);
+		GroupPanelBase newCol = ColumnAt(clientPoint);
 		if (newCol != col && newCol != null)
 			appointment.SetOwner(newCol.OwnerObject, prevObj, Schedule.GroupBy);
 
@@ -1056,7 +1056,7 @@ internal abstract class AppointmentPanelBase : BasePanel
 		return occEnd;
 	}
 
-	private void AddOccurrences(Appointment app, DateTime start, ColumnPanel2 column)
+	private void AddOccurrences(Appointment app, DateTime start, GroupPanelBase column)
 	{
 		start = ClampStart(app, start);
 		DateTime end = app.End;
@@ -1067,7 +1067,7 @@ internal abstract class AppointmentPanelBase : BasePanel
 		// columns only get their layout shifted.
 		if (end < start)
 		{
-			foreach (ColumnPanel2 element in _headers)
+			foreach (GroupPanelBase element in _headers)
 				element.UpdateNavigationButtons();
 			return;
 		}
@@ -1084,7 +1084,7 @@ internal abstract class AppointmentPanelBase : BasePanel
 				AddOccurrence(column, app, start, newStart);
 			else
 			{
-				foreach (ColumnPanel2 element in _headers)
+				foreach (GroupPanelBase element in _headers)
 					AddOccurrence(element, app, start, newStart);
 			}
 			// If a segment does not advance, the start is pushed one minute forward so the loop
@@ -1094,7 +1094,7 @@ internal abstract class AppointmentPanelBase : BasePanel
 		}
 	}
 
-	private void AddOccurrence(ColumnPanel2 col, Appointment app, DateTime newStart, DateTime newEnd)
+	private void AddOccurrence(GroupPanelBase col, Appointment app, DateTime newStart, DateTime newEnd)
 	{
 		if (app.IsGroupMember(col.OwnerObject, _schedule.GroupBy))
 		{
@@ -1130,7 +1130,7 @@ internal abstract class AppointmentPanelBase : BasePanel
 		if (hit is TimeRulerPanel)
 			return hit;
 
-		foreach (ColumnPanel2 headers in this._headers)
+		foreach (GroupPanelBase headers in this._headers)
 		{
 			hit = headers.GetElementAt(clientPoint);
 			if ((hit is TimeRangePanel || hit is DateCellElement))
@@ -1203,7 +1203,7 @@ internal abstract class AppointmentPanelBase : BasePanel
 
 	private void UpdateColumnLayout()
 	{
-		foreach (ColumnPanel2 column in _headers)
+		foreach (GroupPanelBase column in _headers)
 			column.RefreshLayout();
 	}
 	#endregion
@@ -1227,7 +1227,7 @@ internal abstract class AppointmentPanelBase : BasePanel
 	protected void RemoveItem(AppointmentElement element)
 	{
 		element.EndDrag();
-		foreach (ColumnPanel2 column in _headers)
+		foreach (GroupPanelBase column in _headers)
 			column.RemoveAppointmentItem(element);
 		UpdateColumnLayout();
 	}

@@ -837,7 +837,7 @@ internal abstract class DateRangeView : AppointmentPanelBase
 		// Each column overwrites used, so only the last column's first visible date counts.
 		// MinValue, meaning there are no columns, leaves the date unchanged.
 		DateTime used = DateTime.MinValue;
-		foreach (ColumnPanel2 dp in Columns)
+		foreach (GroupPanelBase dp in Columns)
 		{
 			used = ((WeekSectionBase)dp).GetFirstVisibleDate();
 		}
@@ -880,7 +880,7 @@ internal abstract class DateRangeView : AppointmentPanelBase
 			sd = sd.AddDays(1);
 		}
 		visibleDates.Sort();
-		foreach (ColumnPanel2 dp in Columns)
+		foreach (GroupPanelBase dp in Columns)
 		{
 			((WeekSectionBase)dp).RebuildCells();
 		}
@@ -916,7 +916,7 @@ internal abstract class DateRangeView : AppointmentPanelBase
 			childLoc.Offset(4, 0);
 
 		// arrange columns - offset children.
-		foreach (ColumnPanel2 dp in Columns)
+		foreach (GroupPanelBase dp in Columns)
 		{
 			dp.Location = childLoc;
 			if (dp.Width > 0)
@@ -936,11 +936,11 @@ internal abstract class DateRangeView : AppointmentPanelBase
 
 		// Appointments are arranged in every column before any column lays out, because layout
 		// uses the arranged positions.
-		foreach (ColumnPanel2 dp in Columns)
+		foreach (GroupPanelBase dp in Columns)
 		{
 			dp.RefreshLayout();
 		}
-		foreach (ColumnPanel2 dp in Columns)
+		foreach (GroupPanelBase dp in Columns)
 		{
 			if (dp.IsDirty)
 				dp.Layout(g);
@@ -984,7 +984,7 @@ internal abstract class DateRangeView : AppointmentPanelBase
 		int sh = -GetDayIndex(StartDate);
 		if (View.ScrollPosition.Y != sh)
 			View.ScrollPosition = new Point(0, sh);
-		foreach (ColumnPanel2 dp in Columns)
+		foreach (GroupPanelBase dp in Columns)
 		{
 			dp.LayoutNavigationButtons();
 		}

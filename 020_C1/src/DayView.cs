@@ -140,7 +140,7 @@ internal class DayView : ScrollableDayView
 	{
 		base.BuildItems();
 
-		foreach (ColumnPanel2 p in Columns)
+		foreach (GroupPanelBase p in Columns)
 		{
 			p.CreateNavigationButtons();
 		}
@@ -308,7 +308,7 @@ internal class DayView : ScrollableDayView
 		base.ReloadAppointments(rearrange);
 		if (restoreFocus)
 		{
-			foreach (ColumnPanel2 column in Columns)
+			foreach (GroupPanelBase column in Columns)
 			{
 				if (column.GroupItem.IsSelected)
 				{
@@ -335,7 +335,7 @@ internal class DayView : ScrollableDayView
 		if (_scrollEnabled)
 		{
 			maxLabelWidth = DefaultScrollHeight;
-			foreach (ColumnPanel2 panel in this.Columns)
+			foreach (GroupPanelBase panel in this.Columns)
 			{
 				int labelWidth = ((DayGroup)panel).MeasureAllDayHeight(maxLabelWidth);
 				if (labelWidth > maxLabelWidth)
@@ -596,7 +596,7 @@ internal class DayView : ScrollableDayView
 				apt.EndDrag();
 
 				BaseObject result = null;
-				ColumnPanel2 day = ColumnAt(location);
+				GroupPanelBase day = ColumnAt(location);
 				if (day != null)
 				{
 					result = day.OwnerObject;
@@ -641,7 +641,7 @@ internal class DayView : ScrollableDayView
 			HorizontalScrollBar.Location = new Point(pointer.X, pointer.Y + _vsb.Height);
 
 			pointer.Offset(_vsb.Width, 0);
-			foreach (ColumnPanel2 day in Columns)
+			foreach (GroupPanelBase day in Columns)
 			{
 				day.Location = pointer;
 				if (day.Width > 0)
@@ -662,7 +662,7 @@ internal class DayView : ScrollableDayView
 				pointer.Offset(ColumnHeader.Width, 0);
 			}
 
-			foreach (ColumnPanel2 day in Columns)
+			foreach (GroupPanelBase day in Columns)
 			{
 				day.Location = pointer;
 				if (day.Width > 0)
@@ -676,12 +676,12 @@ internal class DayView : ScrollableDayView
 			HorizontalScrollBar.Location = new Point(pointer.X, pointer.Y + _vsb.Height);
 		}
 		((DayRulerPanel)ColumnHeader).SetMarkerLeft(ColumnHeader.Left);
-		foreach (ColumnPanel2 day in Columns)
+		foreach (GroupPanelBase day in Columns)
 		{
 			((DayGroup)day).LayoutNavigationButtons();
 		}
 		ColumnHeader.Refresh();
-		foreach (ColumnPanel2 day in Columns)
+		foreach (GroupPanelBase day in Columns)
 		{
 			day.RefreshLayout();
 		}
@@ -689,7 +689,7 @@ internal class DayView : ScrollableDayView
 		{
 			ColumnHeader.Layout(g);
 		}
-		foreach (ColumnPanel2 day in Columns)
+		foreach (GroupPanelBase day in Columns)
 		{
 			if (day.IsDirty)
 			{
@@ -748,7 +748,7 @@ internal class DayView : ScrollableDayView
 	private void OnHorizontalChanged(object sender, EventArgs e)
 	{
 		Point offset = new Point(0, ContentSize);
-		foreach (ColumnPanel2 panel in this.Columns)
+		foreach (GroupPanelBase panel in this.Columns)
 		{
 			((DayGroup)panel).SetScrollPosition2(offset);
 		}
@@ -758,7 +758,7 @@ internal class DayView : ScrollableDayView
 	private void OnVScrollBarChanged(object sender, EventArgs e)
 	{
 		Point offset = new Point(0, ScrollOffset);
-		foreach (ColumnPanel2 panel in this.Columns)
+		foreach (GroupPanelBase panel in this.Columns)
 		{
 			((DayColumnBase)panel).SetScrollPosition(offset);
 		}

@@ -208,28 +208,28 @@ internal abstract class TimeRangePanel : C1.Framework.BasePanel
             e.Handled = true;
         }
         else
-            this.GetParentOfType(typeof(ColumnPanel2)).OnKeyDown(e);
+            this.GetParentOfType(typeof(GroupPanelBase)).OnKeyDown(e);
         base.OnKeyDown(e);
     }
 
 
     public override void OnMouseDown(MouseEventArgs e)
     {
-        this.GetParentOfType(typeof(ColumnPanel2)).OnMouseDown(e);
+        this.GetParentOfType(typeof(GroupPanelBase)).OnMouseDown(e);
         base.OnMouseDown(e);
     }
 
     public override void OnMouseUp(MouseEventArgs e)
     {
         if (e.Button == MouseButtons.Left)
-            this.GetParentOfType(typeof(ColumnPanel2)).OnMouseUp(e);
+            this.GetParentOfType(typeof(GroupPanelBase)).OnMouseUp(e);
         base.OnMouseUp(e);
     }
 
     public override void OnMouseMove(MouseEventArgs e)
     {
         if (e.Button == MouseButtons.Left)
-            this.GetParentOfType(typeof(ColumnPanel2)).OnMouseUp(e);
+            this.GetParentOfType(typeof(GroupPanelBase)).OnMouseUp(e);
         base.OnMouseMove(e);
     }
 }
@@ -325,7 +325,7 @@ internal class SlotLayout : List<TimeRangePanel>
     /// </summary>
     /// <param name="scheduler">Scheduler.</param>
     /// <param name="mode">Sorting mode.</param>
-    internal static void LayoutAppointments(ColumnPanel2 scheduler, LayoutMode mode, ref SortedList<DateTime, TimeRangePanel> panels, ref Dictionary<C1.Schedule.Appointment, SlotLayout> overlaps)
+    internal static void LayoutAppointments(GroupPanelBase scheduler, LayoutMode mode, ref SortedList<DateTime, TimeRangePanel> panels, ref Dictionary<C1.Schedule.Appointment, SlotLayout> overlaps)
     {
         foreach (TimeRangePanel panel in panels.Values)
         {
@@ -355,7 +355,7 @@ internal class SlotLayout : List<TimeRangePanel>
         AssignColumns(scheduler, ref overlaps);
     }
 
-    private static void AssignColumns(ColumnPanel2 scheduler, ref Dictionary<C1.Schedule.Appointment, SlotLayout> overlaps)
+    private static void AssignColumns(GroupPanelBase scheduler, ref Dictionary<C1.Schedule.Appointment, SlotLayout> overlaps)
     {
         Dictionary<C1.Schedule.Appointment, List<AppointmentElement>> overlapsCopy = new Dictionary<C1.Schedule.Appointment, List<AppointmentElement>>();
         List<C1.Schedule.Appointment> keys = new List<C1.Schedule.Appointment>(overlaps.Keys);

@@ -7,7 +7,7 @@ using C1.Framework;
 using C1.Schedule;
 using C1.Win.Schedule;
 
-internal abstract class WeekSectionBase : ColumnPanel2
+internal abstract class WeekSectionBase : GroupPanelBase
 {
 	#region fields
 	protected DayCollection VisibleDays;
@@ -297,7 +297,7 @@ internal abstract class WeekSectionBase : ColumnPanel2
 		if ((e.Button == MouseButtons.Left) && (Control.ModifierKeys != Keys.Shift) && GroupItem.IsSelected)
 		{
 			Point pt = ScheduleView.ToContentPoint(e.Location);
-			ColumnPanel2 view = ScheduleView.ColumnAt(pt);
+			GroupPanelBase view = ScheduleView.ColumnAt(pt);
 			if (view != null && view == this)
 			{
 				DateTime dt = ScheduleView.GetDateAt(pt);
@@ -649,7 +649,7 @@ internal class WeekView : DateRangeView
 		int rowInitialHeight = ((WeekSectionBase)Columns[0]).RowCount * contentHeight;
 		if ((colWidth > 0) && (contentHeight > 0))
 		{
-			foreach (ColumnPanel2 dayView in Columns)
+			foreach (GroupPanelBase dayView in Columns)
 			{
 				// Give the left over horizontal space to the last column
 				if ((width > colWidth)

@@ -233,7 +233,7 @@ internal class MonthView : DateRangeView
 			}
 		}
 
-		foreach (ColumnPanel2 panel in this.Columns)
+		foreach (GroupPanelBase panel in this.Columns)
 		{
 			((MonthGroup)panel).HighlightDays(oldStart, StartDate);
 		}
@@ -316,7 +316,7 @@ internal class MonthView : DateRangeView
 		int h = gridHeaderHeight + hdrPadding.Height;
 		if (h > 0)
 		{
-			foreach (ColumnPanel2 vp in this.Columns)
+			foreach (GroupPanelBase vp in this.Columns)
 			{
 				((MonthGroup)vp).Rows[1].Height = h;
 			}

@@ -358,7 +358,7 @@ internal class ScheduleView : XView
 		{
 			// The screen point is made client-relative and then made relative to the panel content
 			// before the column hit test.
-			ColumnPanel2 column = m_ViewPanel.ColumnAt(m_ViewPanel.ToContentPoint(this.PointToClient(p)));
+			GroupPanelBase column = m_ViewPanel.ColumnAt(m_ViewPanel.ToContentPoint(this.PointToClient(p)));
 			if (column != null)
 			{
 				return column.OwnerObject;
@@ -367,7 +367,7 @@ internal class ScheduleView : XView
 		return null;
 	}
 
-	internal ColumnPanel2 HitTestItem(Point p)
+	internal GroupPanelBase HitTestItem(Point p)
 	{
 		// No null check on the panel here; callers must ensure a view exists.
 		return this.m_ViewPanel.ColumnAt(this.m_ViewPanel.ToContentPoint(this.PointToClient(p)));
@@ -775,7 +775,7 @@ internal class ScheduleView : XView
 		Element el = this.HitTest(e.Location);
 		if (el == null)
 			return;
-		ColumnPanel2 column = m_ViewPanel.ColumnAt(m_ViewPanel.ToContentPoint(e.Location));
+		GroupPanelBase column = m_ViewPanel.ColumnAt(m_ViewPanel.ToContentPoint(e.Location));
 		if (column != null) column.GroupItem.IsSelected = true;
 
 		// A click inside an appointment may land on a child element, so the parent appointment

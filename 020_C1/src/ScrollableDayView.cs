@@ -254,7 +254,7 @@ internal abstract class ScrollableDayView : AppointmentPanelBase
 	{
 		get
 		{
-			ColumnPanel2 p = this.Columns[0];
+			GroupPanelBase p = this.Columns[0];
 			if (p != null)
 			{
 				Rectangle r = p.GetBounds(this);
@@ -279,7 +279,7 @@ internal abstract class ScrollableDayView : AppointmentPanelBase
 /// <summary>
 /// Base class for the columns of the view.
 /// </summary>
-internal abstract class DayColumnBase : ColumnPanel2
+internal abstract class DayColumnBase : GroupPanelBase
 {
 	#region fields
 	internal List<AppointmentBlock> SelectedItems; 
@@ -348,7 +348,7 @@ internal abstract class DayColumnBase : ColumnPanel2
 		if (e.Button == MouseButtons.Left && this.GroupItem.IsSelected)
 		{
 			Point p = e.Location;
-			ColumnPanel2 presenter = ScheduleView.ColumnAt(p);
+			GroupPanelBase presenter = ScheduleView.ColumnAt(p);
 			if (presenter != null && presenter == this)
 			{
 				TimeRangePanel easp = ((Element)ScheduleView).HitTest(p) as TimeRangePanel;
@@ -730,7 +730,7 @@ internal class TimeLineView : ScrollableDayView
 		C1.Framework.GridPanel contentPanel = new C1.Framework.GridPanel(groupItems.Count, 1);
 		for (int i = 0; i < groupItems.Count; i++)
 		{
-			ColumnPanel2 view = new ScheduleGroupRow(this, visibleDates, ColumnHeader, groupItems[i]);  
+			GroupPanelBase view = new ScheduleGroupRow(this, visibleDates, ColumnHeader, groupItems[i]);  
 			Columns.Add(view);
 			contentPanel[i, 0].Element = view;
 		}
@@ -838,7 +838,7 @@ internal class TimeLineView : ScrollableDayView
 
 		//Adjust my child heights
 		int eachRowHeight = Math.Max(timeSlotPresenterHeight / Columns.Count, 34);
-		foreach (ColumnPanel2 panel in Columns)
+		foreach (GroupPanelBase panel in Columns)
 		{
 			((ScheduleGroupRow)panel).SetHeight(eachRowHeight);
 			//Correct the last element height so everything fits
@@ -896,7 +896,7 @@ internal class TimeLineView : ScrollableDayView
 	{
 		Rectangle bounds = ContentBounds;
 		Point loc = bounds.Location;
-		foreach (ColumnPanel2 view in Columns)
+		foreach (GroupPanelBase view in Columns)
 		{
 			view.Layout(graphics);
 			view.RefreshLayout();
@@ -911,7 +911,7 @@ internal class TimeLineView : ScrollableDayView
 			loc.Offset(0, ColumnHeader.Height);
 
 		int presenterHeight = 0;
-		foreach (ColumnPanel2 view in Columns)
+		foreach (GroupPanelBase view in Columns)
 		{
 			presenterHeight += view.Height;
 		}
@@ -951,7 +951,7 @@ internal class TimeLineView : ScrollableDayView
 		}
 		else
 			HorizontalScrollBar.Location = new Point(loc.X + this.ColumnHeader.Columns[1].Width + 10, loc.Y);
-		foreach (ColumnPanel2 presenter in Columns)
+		foreach (GroupPanelBase presenter in Columns)
 		{
 			if (presenter.IsDirty)
 				presenter.Layout(graphics);
@@ -986,7 +986,7 @@ internal class TimeLineView : ScrollableDayView
 
 		// resize row headers consistently
 		int columnWidth = 80;
-		foreach (ColumnPanel2 view in Columns)
+		foreach (GroupPanelBase view in Columns)
 		{
 			size = view.MeasureGroupHeader(graphics);
 			int w = size.Width;
@@ -994,7 +994,7 @@ internal class TimeLineView : ScrollableDayView
 			// px.
 			if (columnWidth < w) columnWidth = w;
 		}
-		foreach (ColumnPanel2 view in Columns)
+		foreach (GroupPanelBase view in Columns)
 		{
 			((ScheduleGroupRow)view).Columns[1].Width = columnWidth;
 		}
@@ -1003,7 +1003,7 @@ internal class TimeLineView : ScrollableDayView
 
 		base.Layout(graphics);
 
-		foreach (ColumnPanel2 view in Columns)
+		foreach (GroupPanelBase view in Columns)
 		{
 			((ScheduleGroupRow)view).RestoreScrollPosition();
 		}
@@ -1037,7 +1037,7 @@ internal class TimeLineView : ScrollableDayView
 	{
 		Point sp = new Point(this.ScrollOffset, 0);
 
-		foreach (ColumnPanel2 view in Columns)
+		foreach (GroupPanelBase view in Columns)
 		{
 			((ScheduleGroupRow)view).SetScrollPosition(sp);
 		}

@@ -16,7 +16,7 @@ using C1.Util;
 /// <summary>
 /// Tool for rendering one or several appointments.
 /// </summary>
-internal abstract class ColumnPanel2 : GridPanel
+internal abstract class GroupPanelBase : GridPanel
 {
 	//----------------------------------------------------------------------------
 	protected C1Schedule ScheduleControl;
@@ -51,7 +51,7 @@ internal abstract class ColumnPanel2 : GridPanel
 	//
 	// ** Stuff
 	//---------------------------------------------------------------
-	internal ColumnPanel2(AppointmentPanelBase aContainer, int rows, int columns,
+	internal GroupPanelBase(AppointmentPanelBase aContainer, int rows, int columns,
 		ScheduleGroupItem parent)
 		: base(rows, columns)
 	{
