@@ -512,7 +512,7 @@ internal class DayGroup : DayColumnBase
   protected override void OnAppointmentAttached(AppointmentElement appt)
   {
     if (this._drawAsJournal)
-      this.allDayContainer.Remove2(appt);
+      this.allDayContainer.Remove(appt);
     base.OnAppointmentAttached(appt);
   }
 
@@ -569,15 +569,15 @@ internal class DayGroup : DayColumnBase
           {
             // Remove before Add, so that repeated layouts never hold the same element twice or
             // leave it in both panels.
-            this.LayerManager.Remove2(appointmentView);
-            this.allDayContainer.Remove2(appointmentView);
+            this.LayerManager.Remove(appointmentView);
+            this.allDayContainer.Remove(appointmentView);
             this.allDayContainer.Add(appointmentView);
           }
         }
         else
         {
           if (this._drawAsJournal)
-            this.allDayContainer.Remove2(appointmentView);
+            this.allDayContainer.Remove(appointmentView);
           this.LayerManager.Add(appointmentView);
         }
       }

@@ -410,7 +410,7 @@ internal class AppointmentPanel : C1.Framework.BasePanel
         
     }
 
-    public void Remove2(AppointmentElement element)
+    public void Remove(AppointmentElement element)
     {
         this.Children.Remove(element);
         // -1 clears the column index the element received from AssignColumns.

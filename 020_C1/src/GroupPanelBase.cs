@@ -185,7 +185,7 @@ internal abstract class GroupPanelBase : GridPanel
 	{
 		// Removes the element from the layer and the list only. RemoveAppointmentItem also
 		// unregisters it from the view.
-		LayerManager.Remove2(renderer);
+		LayerManager.Remove(renderer);
 		AppointmentItems.Remove(renderer);
 	}
 	//---------------------------------------------------------------
