@@ -303,7 +303,7 @@ internal class DayView : ScrollableDayView
 		}
 		if (visibleDates.Contains(DateTime.Today))
 		{
-			ColumnHeader.Layout2();
+			ColumnHeader.AddCurrentTimeText();
 		}
 		base.ReloadAppointments(rearrange);
 		if (restoreFocus)

@@ -738,7 +738,7 @@ internal class TimeLineView : ScrollableDayView
 		
 		// The ruler lays itself out again straight away when today is shown.
 		if (visibleDates.Contains(DateTime.Today))
-			ColumnHeader.Layout2();
+			ColumnHeader.AddCurrentTimeText();
 		base.ReloadAppointments(update);
 	}
 	#endregion

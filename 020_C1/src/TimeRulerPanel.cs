@@ -27,7 +27,7 @@ internal abstract class TimeRulerPanel : GridPanel
 
     internal abstract void Refresh();
     internal abstract DateTime GetDateAt(Point location);
-    internal abstract void Layout2();
+    internal abstract void AddCurrentTimeText();
     protected abstract void ApplyFormats();
     internal abstract void SetSlotCount(int count);
 

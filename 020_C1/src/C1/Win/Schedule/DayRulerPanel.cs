@@ -183,7 +183,7 @@ namespace C1.Win.Schedule
 			return DateTime.MinValue;
 		}
 
-		internal override void Layout2()
+		internal override void AddCurrentTimeText()
 		{
 			Style s = viewContext.Theme.CurrentTime.Clone();
 			s.Border = new Thickness( s.Border.Left, 0, s.Border.Right, s.Border.Bottom );

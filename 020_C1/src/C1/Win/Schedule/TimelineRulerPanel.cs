@@ -384,7 +384,7 @@ namespace C1.Win.Schedule
 			return DateTime.MinValue;
 		}
 
-		internal override void Layout2()
+		internal override void AddCurrentTimeText()
 		{
 			Style s = viewContext.Theme.CurrentTimeVertical;
 			timeText = new TextElement( s );
