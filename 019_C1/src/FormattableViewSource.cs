@@ -27,7 +27,7 @@ internal class FormattableViewSource : IRuleSheet
             FormattableView = view;
             // The engine exposes CURRENT as a virtual field whose value comes from
             // TargetFieldName.
-            FieldSource engine = new FormattableViewSource2(view) { VirtualFieldName = CURRENT };
+            FieldSource engine = new FormattableViewFieldSource(view) { VirtualFieldName = CURRENT };
             CalcEngine = new C1CalcEngine(new DataSourceEngine()) { DataSource = engine };
             _itemCount = view.GetItemCount() - 1;
             _fieldName = view.GetFieldNames();
@@ -153,7 +153,7 @@ internal class FormattableViewSource : IRuleSheet
     {
         if (FormattableView != null)
         {
-            FieldSource engine = new FormattableViewSource2(FormattableView) { VirtualFieldName = CURRENT };
+            FieldSource engine = new FormattableViewFieldSource(FormattableView) { VirtualFieldName = CURRENT };
             CalcEngine.DataSource = engine;
             _itemCount = FormattableView.GetItemCount() - 1;
             _fieldName = FormattableView.GetFieldNames();

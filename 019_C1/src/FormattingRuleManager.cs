@@ -148,7 +148,7 @@ internal class FormattingRuleManager : BaseNotifyPropertyChanged, IRuleEngine, I
                 if (CheckAppliesTo(e, rule))
                 {
                     // set the current value.
-                    FormattableViewSource2 customValueEngine = source.CalcEngine.DataSource as FormattableViewSource2;
+                    FormattableViewFieldSource customValueEngine = source.CalcEngine.DataSource as FormattableViewFieldSource;
                     if (customValueEngine != null)
                     {
                         // Lets the CurrentValue virtual field read the field being formatted.

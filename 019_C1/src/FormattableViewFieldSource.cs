@@ -5,7 +5,7 @@ using C1.Win.CoditionalFormatting;
 /// Field source over a formattable view that adds one virtual field name standing for the target
 /// field.
 /// </summary>
-internal class FormattableViewSource2 : FieldSource
+internal class FormattableViewFieldSource : FieldSource
 {
   private IFormattableView view;
   private string targetFieldName;
@@ -23,7 +23,7 @@ internal class FormattableViewSource2 : FieldSource
     set => this.virtualFieldName = value;
   }
 
-  public FormattableViewSource2(IFormattableView view) => this.view = view;
+  public FormattableViewFieldSource(IFormattableView view) => this.view = view;
 
   /// <summary>
   /// Reading the virtual field reads the target field of the same row.
