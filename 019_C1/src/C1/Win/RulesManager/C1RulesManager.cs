@@ -20,7 +20,7 @@ namespace C1.Win.RulesManager
         /// </summary>
         internal Corners _cornerStyle;
         private readonly FormattingRuleManager _engine;
-        private readonly RulesPanel2 _panel;
+        private readonly RulesManagerPanel _panel;
         private readonly RulesView _view;
         private readonly IThemeSource _themeSource;
         private readonly ThemeStyleBinder _binder;
@@ -28,7 +28,7 @@ namespace C1.Win.RulesManager
         public C1RulesManager()
         {
             _engine = new FormattingRuleManager();
-            _panel = new RulesPanel2(_engine);
+            _panel = new RulesManagerPanel(_engine);
             _view = new RulesView
             {
                 Dock = DockStyle.Fill,

@@ -11,7 +11,7 @@ using C1.Win.RulesManager.Localization;
 using C1.Win.RulesManager.Styles;
 using C1.Win.Themes;
 
-internal class RulesPanel2 : StyledColumnPanel, ITooltipRulesHost, IStyledControl, IDisposable, IUpdatable
+internal class RulesManagerPanel : StyledColumnPanel, ITooltipRulesHost, IStyledControl, IDisposable, IUpdatable
 {
     private int _beginUpdateCount;
 
@@ -35,7 +35,7 @@ internal class RulesPanel2 : StyledColumnPanel, ITooltipRulesHost, IStyledContro
 
     private EventHandler<BeforeTooltipShowEventArgs> _beforeTooltipShow;
 
-    public RulesPanel2(IRuleEngine rules)
+    public RulesManagerPanel(IRuleEngine rules)
     {
         this._rules = rules;
 
