@@ -406,7 +406,7 @@ public class RulesManagerTests
     [Fact]
     public void Styles_TheThemeStylesTheRuleRowsAndAChangeIsAnnounced()
     {
-        var source = new IThemeSource(new Control());
+        var source = new RulesManagerThemeProvider(new Control());
         var styles = (RulesManagerStyles)source.CurrentTheme;
         var engine = new FormattingRuleManager();
         engine.Rules.Add(new Rule { Name = "A", Expression = "=true", Style = new ItemStyle() });
@@ -432,7 +432,7 @@ public class RulesManagerTests
     [Fact]
     public void Styles_AppliedAgainATitleKeepsItsSizeOverTheInheritedFont()
     {
-        var styles = (RulesManagerStyles)new IThemeSource(new Control()).CurrentTheme;
+        var styles = (RulesManagerStyles)new RulesManagerThemeProvider(new Control()).CurrentTheme;
         var title = new TitleElement("Rules", 2);
         title.ApplyStyles(styles);
         title.ApplyStyles(styles);

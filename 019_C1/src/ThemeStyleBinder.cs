@@ -11,10 +11,10 @@ internal class ThemeStyleBinder : IDisposable
 {
     private IRuleEngine _rules;
     private ITooltipRulesHost _repeater;
-    private IThemeSource _manager;
+    private RulesManagerThemeProvider _manager;
 
     public ThemeStyleBinder(IRuleEngine rules, ITooltipRulesHost repeater,
-        IThemeSource manager)
+        RulesManagerThemeProvider manager)
     {
         _rules = rules;
         _repeater = repeater;

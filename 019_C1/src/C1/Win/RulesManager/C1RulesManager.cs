@@ -22,7 +22,7 @@ namespace C1.Win.RulesManager
         private readonly FormattingRuleManager _engine;
         private readonly RulesManagerPanel _panel;
         private readonly RulesView _view;
-        private readonly IThemeSource _themeSource;
+        private readonly RulesManagerThemeProvider _themeSource;
         private readonly ThemeStyleBinder _binder;
 
         public C1RulesManager()
@@ -38,7 +38,7 @@ namespace C1.Win.RulesManager
                 Element = _panel
             };
             Controls.Add(_view);
-            _themeSource = new IThemeSource(this);
+            _themeSource = new RulesManagerThemeProvider(this);
             _binder = new ThemeStyleBinder(_engine, _panel, _themeSource);
         }
 

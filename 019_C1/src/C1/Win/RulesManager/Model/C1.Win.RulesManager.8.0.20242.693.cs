@@ -12,9 +12,9 @@ using System.Windows.Forms;
 using C1.Framework;
 
 
-internal class IThemeSource : BaseThemeProvider, IThemeStyles
+internal class RulesManagerThemeProvider : BaseThemeProvider, IThemeStyles
 {
-    public IThemeSource(Control ctrl) : base(ctrl)
+    public RulesManagerThemeProvider(Control ctrl) : base(ctrl)
     {
 	}
 

@@ -10,7 +10,7 @@ namespace C1.Win.RulesManager.Styles
     /// </summary>
     public class RulesManagerStyles : BaseStyle
     {
-        internal RulesManagerStyles(IThemeSource provider) : base(provider, null)
+        internal RulesManagerStyles(RulesManagerThemeProvider provider) : base(provider, null)
         {
             Root = "C1RulesManager";
             Common = new CommonStyle();
