@@ -83,7 +83,7 @@ namespace Example
             var german = new CheckBox { Text = "German texts", AutoSize = true, Appearance = Appearance.Button };
             german.CheckedChanged += (s, e) =>
             {
-                C1.Win.RulesManager.Localization.Strings.ResourceManager = german.Checked ? new GermanTexts019() : null;
+                C1.Win.RulesManager.Localization.Strings.ResourceManager = german.Checked ? new GermanTexts() : null;
                 var fresh = new C1RulesManager { Dock = DockStyle.Right, Width = 420 };
                 fresh.Rules.AddRange(rules.Rules.Select(r => (IRule)r.Clone()).ToList());
                 rules.Detach(grid);
@@ -102,7 +102,7 @@ namespace Example
         }
 
         // A few German texts of the rules manager, by the keys of its Strings.
-        class GermanTexts019 : ResourceManager
+        class GermanTexts : ResourceManager
         {
             readonly Dictionary<string, string> _texts = new Dictionary<string, string>
             {
