@@ -27,7 +27,7 @@ internal class GradientPointEditor : StyledRowPanel, INotifyPropertyChanged, IAc
 
 	/// <summary>
 	/// Each get builds a new GradientPoint from the current state of the three child controls. The
-	/// setter writes the type first because the value setter checks EqualizeHeights to decide
+	/// setter writes the type first because the value setter checks PointType to decide
 	/// whether the text box gets the number or is cleared.
 	/// </summary>
 	public GradientPoint Point
@@ -36,19 +36,19 @@ internal class GradientPointEditor : StyledRowPanel, INotifyPropertyChanged, IAc
 		{
 			return new GradientPoint(this.typeSelector.Value)
 			{
-				Value = EqualizeWidths,
-				Color = CurrentStyles
+				Value = PointValue,
+				Color = PointColor
 			};
 		}
 		set
 		{
-			EqualizeHeights = value.Type;
-			EqualizeWidths = value.Value;
-			CurrentStyles = value.Color;
+			PointType = value.Type;
+			PointValue = value.Value;
+			PointColor = value.Color;
 		}
 	}
 
-	public GradientPointType EqualizeHeights
+	public GradientPointType PointType
 	{
 		get
 		{
@@ -64,18 +64,18 @@ internal class GradientPointEditor : StyledRowPanel, INotifyPropertyChanged, IAc
 	/// The value depends on the type. MaxValue always reads 1. Percent and Numeric read the parsed
 	/// box text. Other types, or a hidden or disabled box, read 0.
 	/// </summary>
-	public float EqualizeWidths
+	public float PointValue
 	{
 		get
 		{
 			float result = 0f;
-			if (this.EqualizeHeights == GradientPointType.MaxValue)
+			if (this.PointType == GradientPointType.MaxValue)
 			{
 				result = 1f;
 			}
 			else if (IsAvailable(this.valueBox))
 			{
-				if (this.EqualizeHeights == GradientPointType.Percent || this.EqualizeHeights == GradientPointType.Numeric)
+				if (this.PointType == GradientPointType.Percent || this.PointType == GradientPointType.Numeric)
 				{
 					// A failed parse leaves result at 0, so "abc" reads as 0. Parsing and the
 					// setter's ToString both use the current culture.
@@ -88,7 +88,7 @@ internal class GradientPointEditor : StyledRowPanel, INotifyPropertyChanged, IAc
 		{
 			// For types other than Percent and Numeric the box is cleared. For those two types a
 			// hidden or disabled box keeps its old text.
-			if (this.EqualizeHeights != GradientPointType.Percent && this.EqualizeHeights != GradientPointType.Numeric)
+			if (this.PointType != GradientPointType.Percent && this.PointType != GradientPointType.Numeric)
 			{
 				this.valueBox.Text = string.Empty;
 			}
@@ -103,7 +103,7 @@ internal class GradientPointEditor : StyledRowPanel, INotifyPropertyChanged, IAc
 	/// Reads Color.Empty while the color button is hidden or disabled. UpdateEnabledState disables
 	/// it for type None, so a None point carries no color.
 	/// </summary>
-	public Color CurrentStyles
+	public Color PointColor
 	{
 		get
 		{

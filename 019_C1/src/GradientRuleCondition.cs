@@ -140,7 +140,7 @@ using System.Linq;
                         // colour instead.
                         this.minPointValue.ResetHeights();
 
-                        this.minPointValue.CurrentStyles = rule.Style.BackColor;
+                        this.minPointValue.PointColor = rule.Style.BackColor;
                     }
 
 
