@@ -88,7 +88,7 @@ internal class RangeConditionElement : StyledRowPanel, IAccessibleItem, IDisposa
         return target != this.separatorLabel;
     }
 
-    public new ExpressionEditorElement EqualizeHeights
+    public ExpressionEditorElement StartEditor
     {
         get
         {
@@ -96,7 +96,7 @@ internal class RangeConditionElement : StyledRowPanel, IAccessibleItem, IDisposa
         }
     }
 
-    public new ExpressionEditorElement EqualizeWidths
+    public ExpressionEditorElement EndEditor
     {
         get
         {

@@ -80,8 +80,8 @@ internal class SolidRuleConditionEditor : StyledColumnPanel, IVisibilityHost, IR
         // add handlers
         _ctlSelectorText.EqualizeWidths += OnValueChanged;
         // Both range editors report edits through the same handler as the text editor.
-        _ctlSelectorValue.EqualizeHeights.EqualizeWidths += OnValueChanged;
-        _ctlSelectorValue.EqualizeWidths.EqualizeWidths += OnValueChanged;
+        _ctlSelectorValue.StartEditor.EqualizeWidths += OnValueChanged;
+        _ctlSelectorValue.EndEditor.EqualizeWidths += OnValueChanged;
         _cmbCondition.ValueChanged2 += cmbCondition_ItemChanged;
 
         // initialize styles
@@ -167,8 +167,8 @@ internal class SolidRuleConditionEditor : StyledColumnPanel, IVisibilityHost, IR
             {
                 // A null rule resets to the has-data condition and clears all three value boxes.
                 _cmbCondition.Value = ConditionType.IsNotNull;
-                _ctlSelectorValue.EqualizeHeights.Text = string.Empty;
-                _ctlSelectorValue.EqualizeWidths.Text = string.Empty;
+                _ctlSelectorValue.StartEditor.Text = string.Empty;
+                _ctlSelectorValue.EndEditor.Text = string.Empty;
                 _ctlSelectorText.Text = string.Empty;
             }
             else
@@ -183,14 +183,14 @@ internal class SolidRuleConditionEditor : StyledColumnPanel, IVisibilityHost, IR
 
                 if (IsRangeSelector)
                 {
-                    if (_ctlSelectorValue.EqualizeHeights.Text != valueText1)
+                    if (_ctlSelectorValue.StartEditor.Text != valueText1)
                     {
-                        _ctlSelectorValue.EqualizeHeights.Text = valueText1;
+                        _ctlSelectorValue.StartEditor.Text = valueText1;
                     }
 
-                    if (_ctlSelectorValue.EqualizeWidths.Text != valueText2)
+                    if (_ctlSelectorValue.EndEditor.Text != valueText2)
                     {
-                        _ctlSelectorValue.EqualizeWidths.Text = valueText2;
+                        _ctlSelectorValue.EndEditor.Text = valueText2;
                     }
                 }
                 else
@@ -212,11 +212,11 @@ internal class SolidRuleConditionEditor : StyledColumnPanel, IVisibilityHost, IR
         {
             BeginUpdate();
 
-            // The first value comes from EqualizeHeights for range conditions and from the text
-            // editor otherwise. The second value is always read from EqualizeWidths, even when the
+            // The first value comes from StartEditor for range conditions and from the text
+            // editor otherwise. The second value is always read from EndEditor, even when the
             // condition is not a range.
-            var valueText1 = (IsRangeSelector) ? _ctlSelectorValue.EqualizeHeights.Text : _ctlSelectorText.Text;
-            rule.Expression = _formatterExFormulaParser.ToExpression(this._cmbCondition.Value, valueText1, _ctlSelectorValue.EqualizeWidths.Text);
+            var valueText1 = (IsRangeSelector) ? _ctlSelectorValue.StartEditor.Text : _ctlSelectorText.Text;
+            rule.Expression = _formatterExFormulaParser.ToExpression(this._cmbCondition.Value, valueText1, _ctlSelectorValue.EndEditor.Text);
 
             EndUpdate();
         }
@@ -257,9 +257,9 @@ internal class SolidRuleConditionEditor : StyledColumnPanel, IVisibilityHost, IR
             case ConditionType.IsNull:
                 return Strings.ExpressionType.NoData;
             case ConditionType.Between:
-                return string.Format(Strings.Between, _ctlSelectorValue.EqualizeHeights.Text, _ctlSelectorValue.EqualizeWidths.Text);
+                return string.Format(Strings.Between, _ctlSelectorValue.StartEditor.Text, _ctlSelectorValue.EndEditor.Text);
             case ConditionType.NotBetween:
-                return string.Format(Strings.NotInRangeFromTo, _ctlSelectorValue.EqualizeHeights.Text, _ctlSelectorValue.EqualizeWidths.Text);
+                return string.Format(Strings.NotInRangeFromTo, _ctlSelectorValue.StartEditor.Text, _ctlSelectorValue.EndEditor.Text);
             case ConditionType.Contains:
                 return string.Format(Strings.TextContains, _ctlSelectorText.Text);
             case ConditionType.NotContains:
@@ -445,14 +445,14 @@ internal class SolidRuleConditionEditor : StyledColumnPanel, IVisibilityHost, IR
 
             if (_ctlSelectorValue != null)
             {
-                if (_ctlSelectorValue.EqualizeHeights != null)
+                if (_ctlSelectorValue.StartEditor != null)
                 {
-                    _ctlSelectorValue.EqualizeHeights.EqualizeWidths -= OnValueChanged;
+                    _ctlSelectorValue.StartEditor.EqualizeWidths -= OnValueChanged;
                 }
 
-                if (_ctlSelectorValue.EqualizeWidths != null)
+                if (_ctlSelectorValue.EndEditor != null)
                 {
-                    _ctlSelectorValue.EqualizeWidths.EqualizeWidths -= OnValueChanged;
+                    _ctlSelectorValue.EndEditor.EqualizeWidths -= OnValueChanged;
                 }
 
                 _ctlSelectorValue.Dispose();
