@@ -31,7 +31,7 @@ internal class CheckBoxRow : StyledRowPanel
         }
     }
 
-    public CheckBoxToggle EqualizeHeights
+    public CheckBoxToggle CheckBox
     {
         get
         {

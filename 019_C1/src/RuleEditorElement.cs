@@ -90,7 +90,7 @@ internal class RuleEditorElement : StyledColumnPanel, IRuleTypePanel, IUpdatable
 		nameBox.EqualizeWidths += OnNameChanged;
 		editNameButton.Click += OnEditNameClick;
 		RangeBox.EqualizeWidths += OnRangeChanged;
-		stopIfTrueRow.EqualizeHeights.Click += OnStopIfTrueClick;
+		stopIfTrueRow.CheckBox.Click += OnStopIfTrueClick;
 		SolidEditor.PropertyChanged += OnSolidChanged;
 		GradientEditor.PropertyChanged += OnGradientChanged;
 		formatToolbar.PropertyChanged += OnFormatChanged;
@@ -240,7 +240,7 @@ internal class RuleEditorElement : StyledColumnPanel, IRuleTypePanel, IUpdatable
 			RangeBox.Text = rule?.AppliesTo != null ? rule.AppliesTo.ToString() : "";
 			RangeBox.IsValid = true;
 		}
-		stopIfTrueRow.EqualizeHeights.SetChecked(this.rule.StopIfTrue);
+		stopIfTrueRow.CheckBox.SetChecked(this.rule.StopIfTrue);
 		SolidEditor.ApplyViewOptions(viewOptions);
 		((Element)SolidEditor).Visible &= RuleTypeSelector.Type == RuleTypes.Solid;
 		SolidEditor.LoadFromRule(this.rule);
@@ -340,7 +340,7 @@ internal class RuleEditorElement : StyledColumnPanel, IRuleTypePanel, IUpdatable
 	{
 		if (!IsUpdating && ((Element)stopIfTrueRow).Visible && rule != null)
 		{
-			rule.StopIfTrue = ((Element)stopIfTrueRow.EqualizeHeights).IsPressed;
+			rule.StopIfTrue = ((Element)stopIfTrueRow.CheckBox).IsPressed;
 		}
 	}
 
@@ -502,7 +502,7 @@ internal class RuleEditorElement : StyledColumnPanel, IRuleTypePanel, IUpdatable
 					arrayList.Add(child);
 				}
 			}
-			arrayList.Add(stopIfTrueRow.EqualizeHeights);
+			arrayList.Add(stopIfTrueRow.CheckBox);
 			arrayList.Add(nameBox);
 			arrayList.Add(editNameButton);
 			arrayList.Add(RangeBox);
@@ -597,9 +597,9 @@ internal class RuleEditorElement : StyledColumnPanel, IRuleTypePanel, IUpdatable
 				}
 				RangeBox.Dispose();
 			}
-			if (stopIfTrueRow?.EqualizeHeights != null)
+			if (stopIfTrueRow?.CheckBox != null)
 			{
-				stopIfTrueRow.EqualizeHeights.Click -= OnStopIfTrueClick;
+				stopIfTrueRow.CheckBox.Click -= OnStopIfTrueClick;
 			}
 			if (SolidEditor != null)
 			{
