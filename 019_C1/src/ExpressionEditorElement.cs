@@ -24,16 +24,12 @@ internal class ExpressionEditorElement : StyledRowPanel, ITextRuleEditor, IStyle
     private Timer endEditTimer;
     private bool isPicking;
     /// <summary>
-    /// Milliseconds between repeated EqualizeWidths raises while the text box has focus.
+    /// Milliseconds between repeated EndEdit raises while the text box has focus.
     /// </summary>
     private const int EndEditInterval = 1000;
     private const int TextHeightPadding = 2;
 
-    /// <summary>
-    /// Hides the base EqualizeWidths flag with an event; the constructor still sets the base flag
-    /// through base.EqualizeWidths.
-    /// </summary>
-    public new event EventHandler EqualizeWidths;
+    public event EventHandler EndEdit;
 
     public ExpressionEditorElement(IRuleHolder ruleEngine)
     {
@@ -219,7 +215,7 @@ internal class ExpressionEditorElement : StyledRowPanel, ITextRuleEditor, IStyle
 
     private void textBox_Enter(object sender, EventArgs e)
     {
-        // While focused, the timer raises EqualizeWidths every second so sibling widths follow the
+        // While focused, the timer raises EndEdit every second so listeners follow the
         // text as it is typed.
         this.endEditTimer.Start();
         this.IsPressed = true;
@@ -241,7 +237,7 @@ internal class ExpressionEditorElement : StyledRowPanel, ITextRuleEditor, IStyle
 
     private void RaiseEndEdit()
     {
-        EqualizeWidths?.Invoke(this, EventArgs.Empty);
+        EndEdit?.Invoke(this, EventArgs.Empty);
     }
 
     private void Element_MouseEnter(object sender, EventArgs e)

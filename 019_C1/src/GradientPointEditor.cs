@@ -166,7 +166,7 @@ internal class GradientPointEditor : StyledRowPanel, INotifyPropertyChanged, IAc
 			Name = "Color"
 		};
 		this.typeSelector.ValueChanged2 += OnPartChanged;
-		this.valueBox.EqualizeWidths += OnPartChanged;
+		this.valueBox.EndEdit += OnPartChanged;
 		this.colorButton.ValueChanged2 += OnPartChanged;
 		((ArrayList)base.Children).Add(this.typeSelector);
 		((ArrayList)base.Children).Add(this.valueBox);
@@ -372,7 +372,7 @@ internal class GradientPointEditor : StyledRowPanel, INotifyPropertyChanged, IAc
 			}
 			if (this.valueBox != null)
 			{
-				this.valueBox.EqualizeWidths -= OnPartChanged;
+				this.valueBox.EndEdit -= OnPartChanged;
 				this.valueBox.Dispose();
 			}
 			if (this.colorButton != null)

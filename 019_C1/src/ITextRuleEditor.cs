@@ -2,10 +2,10 @@ using System;
 using System.Windows.Forms;
 
 /// <summary>
-/// Text editor for a rule; EqualizeWidths asks siblings to line up their widths.
+/// Text editor for a rule; EndEdit reports the text as edited.
 /// </summary>
 internal interface ITextRuleEditor : IStyledControl {
-    event EventHandler EqualizeWidths;
+    event EventHandler EndEdit;
     bool IsValid { get; set; }
     string Text { get; set; }
     TextBoxBase TextBox { get; }

@@ -50,15 +50,15 @@ internal class RgbColorEditor : StyledColumnPanel, IValueEditor<Color>, IStyledC
         this._ok = new ConfirmButtons();
         this._ok.OkClicked += new EventHandler(_ok_OKButtonClick);
         this._ok.CancelButtonClick += new EventHandler(_ok_CancelButtonClick);
-        this._r.EqualizeWidths += new EventHandler(OnValueChanged);
+        this._r.EndEdit += new EventHandler(OnValueChanged);
         this._r.TextBox.KeyPress += new KeyPressEventHandler(Digits_KeyPress);
-        this._b.EqualizeWidths += new EventHandler(OnValueChanged);
+        this._b.EndEdit += new EventHandler(OnValueChanged);
         this._b.TextBox.KeyPress += new KeyPressEventHandler(Digits_KeyPress);
-        this._g.EqualizeWidths += new EventHandler(OnValueChanged);
+        this._g.EndEdit += new EventHandler(OnValueChanged);
         this._g.TextBox.KeyPress += new KeyPressEventHandler(Digits_KeyPress);
         // The hex field uses its own handler because it is parsed as hexadecimal, not as three
         // decimal parts.
-        this._hex.EqualizeWidths += new EventHandler(_hex_ValueChanged);
+        this._hex.EndEdit += new EventHandler(_hex_ValueChanged);
 
         _grid = new GridPanel();
         _grid[0, 0].RowSpan = 4;
@@ -236,7 +236,7 @@ internal class RgbColorEditor : StyledColumnPanel, IValueEditor<Color>, IStyledC
         {
             if (r.TextBox != null)
             {
-                r.EqualizeWidths -= new EventHandler(OnValueChanged);
+                r.EndEdit -= new EventHandler(OnValueChanged);
                 r.TextBox.KeyPress -= new KeyPressEventHandler(Digits_KeyPress);
             }
 

@@ -87,9 +87,9 @@ internal class RuleEditorElement : StyledColumnPanel, IRuleTypePanel, IUpdatable
 		formatToolbar = new FormatToolbar();
 		RuleControl = new ConfirmButtons();
 		RuleTypeSelector.TypeChanged2 += OnRuleTypeChanged;
-		nameBox.EqualizeWidths += OnNameChanged;
+		nameBox.EndEdit += OnNameChanged;
 		editNameButton.Click += OnEditNameClick;
-		RangeBox.EqualizeWidths += OnRangeChanged;
+		RangeBox.EndEdit += OnRangeChanged;
 		stopIfTrueRow.CheckBox.Click += OnStopIfTrueClick;
 		SolidEditor.PropertyChanged += OnSolidChanged;
 		GradientEditor.PropertyChanged += OnGradientChanged;
@@ -585,7 +585,7 @@ internal class RuleEditorElement : StyledColumnPanel, IRuleTypePanel, IUpdatable
 			{
 				if (nameBox.TextBox != null)
 				{
-					nameBox.EqualizeWidths -= OnNameChanged;
+					nameBox.EndEdit -= OnNameChanged;
 				}
 				nameBox.Dispose();
 			}
@@ -593,7 +593,7 @@ internal class RuleEditorElement : StyledColumnPanel, IRuleTypePanel, IUpdatable
 			{
 				if (RangeBox.TextBox != null)
 				{
-					RangeBox.EqualizeWidths -= OnRangeChanged;
+					RangeBox.EndEdit -= OnRangeChanged;
 				}
 				RangeBox.Dispose();
 			}

@@ -78,10 +78,10 @@ internal class SolidRuleConditionEditor : StyledColumnPanel, IVisibilityHost, IR
             new KeyValuePair<ConditionType, string>(ConditionType.None2, Strings.ExpressionType.Formula)});
 
         // add handlers
-        _ctlSelectorText.EqualizeWidths += OnValueChanged;
+        _ctlSelectorText.EndEdit += OnValueChanged;
         // Both range editors report edits through the same handler as the text editor.
-        _ctlSelectorValue.StartEditor.EqualizeWidths += OnValueChanged;
-        _ctlSelectorValue.EndEditor.EqualizeWidths += OnValueChanged;
+        _ctlSelectorValue.StartEditor.EndEdit += OnValueChanged;
+        _ctlSelectorValue.EndEditor.EndEdit += OnValueChanged;
         _cmbCondition.ValueChanged2 += cmbCondition_ItemChanged;
 
         // initialize styles
@@ -439,7 +439,7 @@ internal class SolidRuleConditionEditor : StyledColumnPanel, IVisibilityHost, IR
 
             if (_ctlSelectorText != null)
             {
-                _ctlSelectorText.EqualizeWidths -= OnValueChanged;
+                _ctlSelectorText.EndEdit -= OnValueChanged;
                 _ctlSelectorText.Dispose();
             }
 
@@ -447,12 +447,12 @@ internal class SolidRuleConditionEditor : StyledColumnPanel, IVisibilityHost, IR
             {
                 if (_ctlSelectorValue.StartEditor != null)
                 {
-                    _ctlSelectorValue.StartEditor.EqualizeWidths -= OnValueChanged;
+                    _ctlSelectorValue.StartEditor.EndEdit -= OnValueChanged;
                 }
 
                 if (_ctlSelectorValue.EndEditor != null)
                 {
-                    _ctlSelectorValue.EndEditor.EqualizeWidths -= OnValueChanged;
+                    _ctlSelectorValue.EndEditor.EndEdit -= OnValueChanged;
                 }
 
                 _ctlSelectorValue.Dispose();

@@ -22,17 +22,13 @@ internal class ValidatingTextBox : StyledRowPanel, ITextRuleEditor, IStyledContr
     private IRuleEditorSurface _iconElement;
     private UnderlineStyle _nsl;
     /// <summary>
-    /// While the text box has focus, this timer raises EqualizeWidths once a second, so widths keep
+    /// While the text box has focus, this timer raises EndEdit once a second, so listeners keep
     /// up with typing before focus is lost.
     /// </summary>
     private Timer _timer;
     private const int _timerInterval = 1000;
 
-    /// <summary>
-    /// Hides the base member of the same name. The base flag is still set in the constructor
-    /// through base.EqualizeWidths.
-    /// </summary>
-    public new event EventHandler EqualizeWidths;
+    public event EventHandler EndEdit;
     public ValidatingTextBox()
     {
         _isValid = true;
@@ -176,8 +172,8 @@ internal class ValidatingTextBox : StyledRowPanel, ITextRuleEditor, IStyledContr
 
     private void RaiseEndEdit()
     {
-        if (EqualizeWidths != null)
-            EqualizeWidths(this, EventArgs.Empty);
+        if (EndEdit != null)
+            EndEdit(this, EventArgs.Empty);
     }
 
     private void textBox_MouseEnter(object sender, EventArgs e)
