@@ -36,7 +36,7 @@ internal class ExpressionEditorElement : StyledRowPanel, ITextRuleEditor, IStyle
         this.ruleHolder = ruleEngine;
         this.endEditTimer = new Timer();
         this.endEditTimer.Interval = ExpressionEditorElement.EndEditInterval;
-        this.endEditTimer.Tick += this.Sleep_Tick;
+        this.endEditTimer.Tick += this.endEditTimer_Tick;
         base.EqualizeWidths = true;
         this.expressionEditor = new LanmeTia();
         // Setup between BeginInit and EndInit is applied in one batch; the inner text box is
@@ -230,7 +230,7 @@ internal class ExpressionEditorElement : StyledRowPanel, ITextRuleEditor, IStyle
         this.IsPressed = false;
     }
 
-    private void Sleep_Tick(object sender, EventArgs e)
+    private void endEditTimer_Tick(object sender, EventArgs e)
     {
         this.RaiseEndEdit();
     }
@@ -424,7 +424,7 @@ internal class ExpressionEditorElement : StyledRowPanel, ITextRuleEditor, IStyle
 
             if (endEditTimer != null)
             {
-                endEditTimer.Tick -= this.Sleep_Tick;
+                endEditTimer.Tick -= this.endEditTimer_Tick;
                 endEditTimer.Dispose();
             }
         }

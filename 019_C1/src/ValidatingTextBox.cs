@@ -35,7 +35,7 @@ internal class ValidatingTextBox : StyledRowPanel, ITextRuleEditor, IStyledContr
 
         this._timer = new Timer();
         _timer.Interval = _timerInterval;
-        _timer.Tick += textBox_TextChanged;
+        _timer.Tick += timer_Tick;
 
         // The constructor sets the inherited flag here; the event declared above is a separate
         // member.
@@ -165,7 +165,7 @@ internal class ValidatingTextBox : StyledRowPanel, ITextRuleEditor, IStyledContr
         RaiseEndEdit();
         IsPressed = false;
     }
-    private void textBox_TextChanged(object sender, EventArgs e)
+    private void timer_Tick(object sender, EventArgs e)
     {
         RaiseEndEdit();
     }
@@ -374,7 +374,7 @@ internal class ValidatingTextBox : StyledRowPanel, ITextRuleEditor, IStyledContr
             if (this._timer != null)
             {
                 // The tick handler is removed before the timer is disposed.
-                this._timer.Tick -= textBox_TextChanged;
+                this._timer.Tick -= timer_Tick;
                 this._timer.Dispose();
             }
         }
