@@ -692,10 +692,10 @@ internal class GridPrintRenderer : System.IDisposable
         // Here the margins are converted from hundredths of an inch into the unit the page width
         // uses.
         UnitTypeEnum units = setups.Width.Units;
-        setups.LeftMargin = new Unit(global::j.bf(margins.Left, UnitTypeEnum.InHs, units, 0f, 0f), units);
-        setups.TopMargin = new Unit(global::j.bf(margins.Top, UnitTypeEnum.InHs, units, 0f, 0f), units);
-        setups.RightMargin = new Unit(global::j.bf(margins.Right, UnitTypeEnum.InHs, units, 0f, 0f), units);
-        setups.BottomMargin = new Unit(global::j.bf(margins.Bottom, UnitTypeEnum.InHs, units, 0f, 0f), units);
+        setups.LeftMargin = new Unit(global::PrintConversions.ConvertLength(margins.Left, UnitTypeEnum.InHs, units, 0f, 0f), units);
+        setups.TopMargin = new Unit(global::PrintConversions.ConvertLength(margins.Top, UnitTypeEnum.InHs, units, 0f, 0f), units);
+        setups.RightMargin = new Unit(global::PrintConversions.ConvertLength(margins.Right, UnitTypeEnum.InHs, units, 0f, 0f), units);
+        setups.BottomMargin = new Unit(global::PrintConversions.ConvertLength(margins.Bottom, UnitTypeEnum.InHs, units, 0f, 0f), units);
     }
 
     /// <summary>
@@ -1164,25 +1164,25 @@ internal class GridPrintRenderer : System.IDisposable
             pCell.Style.Borders.All = LineDef.Empty;
             if (style.Borders.Top > 1)
             {
-                double width = global::j.bf(style.Borders.Top, UnitTypeEnum.Pixel, UnitTypeEnum.Point, m_dpi, 0f);
+                double width = global::PrintConversions.ConvertLength(style.Borders.Top, UnitTypeEnum.Pixel, UnitTypeEnum.Point, m_dpi, 0f);
                 widthVal = width.ToString("f", number) + "pt";
                 pCell.Style.Borders.Top = new LineDef((Unit)widthVal, borderColor);
             }
             if (style.Borders.Right > 1)
             {
-                double width = global::j.bf(style.Borders.Right, UnitTypeEnum.Pixel, UnitTypeEnum.Point, m_dpi, 0f);
+                double width = global::PrintConversions.ConvertLength(style.Borders.Right, UnitTypeEnum.Pixel, UnitTypeEnum.Point, m_dpi, 0f);
                 widthVal = width.ToString("f", number) + "pt";
                 pCell.Style.Borders.Right = new LineDef((Unit)widthVal, borderColor);
             }
             if (style.Borders.Bottom > 1)
             {
-                double width = global::j.bf(style.Borders.Bottom, UnitTypeEnum.Pixel, UnitTypeEnum.Point, m_dpi, 0f);
+                double width = global::PrintConversions.ConvertLength(style.Borders.Bottom, UnitTypeEnum.Pixel, UnitTypeEnum.Point, m_dpi, 0f);
                 widthVal = width.ToString("f", number) + "pt";
                 pCell.Style.Borders.Bottom = new LineDef((Unit)widthVal, borderColor);
             }
             if (style.Borders.Left > 1)
             {
-                widthVal = global::j.bf(style.Borders.Left, UnitTypeEnum.Pixel, UnitTypeEnum.Point, m_dpi, 0f).ToString("f", number) + "pt";
+                widthVal = global::PrintConversions.ConvertLength(style.Borders.Left, UnitTypeEnum.Pixel, UnitTypeEnum.Point, m_dpi, 0f).ToString("f", number) + "pt";
                 pCell.Style.Borders.Left = new LineDef((Unit)widthVal, borderColor);
             }
         }
@@ -1257,11 +1257,11 @@ internal class GridPrintRenderer : System.IDisposable
         {
             Color parentColor = (Color)C1.FenleVelClient.Style.GetPropValue(p_fa_pStyle, p_fa_parent, ForeColorPropId, null);
             Color cellColor = cstyle.ForeColor;
-            if (!global::j.aq(parentColor, cellColor))
+            if (!global::PrintConversions.SameColor(parentColor, cellColor))
                 p_fa_cell.Style.TextColor = cellColor;
             Color parentBackColor = (Color)C1.FenleVelClient.Style.GetPropValue(p_fa_pStyle, p_fa_parent, BackColorPropId, null);
             cellColor = cstyle.BackColor;
-            if (!global::j.aq(parentBackColor, cellColor))
+            if (!global::PrintConversions.SameColor(parentBackColor, cellColor))
                 p_fa_cell.Style.BackColor = cellColor;
         }
         Font font = GetFont(cstyle.Font);
@@ -1349,7 +1349,7 @@ internal class GridPrintRenderer : System.IDisposable
     /// <returns>Converted value</returns>
     private C1.FenleVelClient.Unit ConvertToDocument(int p_si_pixels)
     {
-        return new C1.FenleVelClient.Unit(global::j.bf(p_si_pixels,
+        return new C1.FenleVelClient.Unit(global::PrintConversions.ConvertLength(p_si_pixels,
             UnitTypeEnum.Pixel, UnitTypeEnum.Document, m_dpi, 0f), UnitTypeEnum.Document);
     }
 
@@ -1362,7 +1362,7 @@ internal class GridPrintRenderer : System.IDisposable
     {
         // Screen pixels at the DPI read in the constructor, rounded to whole document units.
         return (int)Math.Round(
-            global::j.bf(p_si_pixels, UnitTypeEnum.Pixel, UnitTypeEnum.Document, m_dpi, 0f));
+            global::PrintConversions.ConvertLength(p_si_pixels, UnitTypeEnum.Pixel, UnitTypeEnum.Document, m_dpi, 0f));
     }
 
     private int ConvertFromInchPixels(int size)
@@ -1370,7 +1370,7 @@ internal class GridPrintRenderer : System.IDisposable
         // Hundredths of an inch to document units, rounded. Used for paper size, margins, page
         // header and footer heights and MaxRowHeight.
         return (int)Math.Round(
-            global::j.bf(size, UnitTypeEnum.InHs, UnitTypeEnum.Document, 0f, 0f));
+            global::PrintConversions.ConvertLength(size, UnitTypeEnum.InHs, UnitTypeEnum.Document, 0f, 0f));
     }
 
     /// <summary>
@@ -1381,7 +1381,7 @@ internal class GridPrintRenderer : System.IDisposable
     private int ConvertFromDocPixels(int p_si_pixels)
     {
         return (int)Math.Round(
-            global::j.bf(p_si_pixels, UnitTypeEnum.Document, UnitTypeEnum.Pixel, 0f, m_dpi));
+            global::PrintConversions.ConvertLength(p_si_pixels, UnitTypeEnum.Document, UnitTypeEnum.Pixel, 0f, m_dpi));
     }
 
     /// <summary>
@@ -1429,10 +1429,10 @@ internal class GridPrintRenderer : System.IDisposable
         align.KeepAspectRatio = true;
 
         C1.Win.TrueDBGrid.AlignHorzEnum horzAlign = p_fa_obstyle.HorizontalAlignment;
-        // General alignment is decided per value: fm.b returning true gives Far, otherwise Near.
+        // General alignment is decided per value: NumberText.IsNumber returning true gives Far, otherwise Near.
         if (horzAlign == C1.Win.TrueDBGrid.AlignHorzEnum.General)
         {
-            horzAlign = fm.b(p_fa_data) ? C1.Win.TrueDBGrid.AlignHorzEnum.Far : C1.Win.TrueDBGrid.AlignHorzEnum.Near;
+            horzAlign = NumberText.IsNumber(p_fa_data) ? C1.Win.TrueDBGrid.AlignHorzEnum.Far : C1.Win.TrueDBGrid.AlignHorzEnum.Near;
         }
         switch (horzAlign)
         {
@@ -2574,7 +2574,7 @@ internal class GridPrintRenderer : System.IDisposable
             if (gridCol.DataColumn.Aggregate != C1.Win.TrueDBGrid.AggregateEnum.None)
             {
                 string val = grBy.GetData(p_ss_rowIndex, gridCol, -1).ToString();
-                curStyle.HorizontalAlignment = fm.b(val) ? C1.Win.TrueDBGrid.AlignHorzEnum.Far : C1.Win.TrueDBGrid.AlignHorzEnum.Near;
+                curStyle.HorizontalAlignment = NumberText.IsNumber(val) ? C1.Win.TrueDBGrid.AlignHorzEnum.Far : C1.Win.TrueDBGrid.AlignHorzEnum.Near;
                 C1.FenleVelClient.IStyleOwner targetCell = null;
                 if (mainCell != null)
                 {

@@ -331,7 +331,7 @@ internal class ResizeHintWindow
 }
 
 /// <summary>Unit conversions and color comparison of the print renderer.</summary>
-internal static class j
+internal static class PrintConversions
 {
     private static double PerInch(UnitTypeEnum unit, float dpi)
     {
@@ -347,20 +347,20 @@ internal static class j
     }
 
     /// <summary>Converts a length between units (dpi for pixels; 0 means 96).</summary>
-    internal static double bf(double value, UnitTypeEnum from, UnitTypeEnum to, float dpiFrom, float dpiTo)
+    internal static double ConvertLength(double value, UnitTypeEnum from, UnitTypeEnum to, float dpiFrom, float dpiTo)
     {
         return value / PerInch(from, dpiFrom) * PerInch(to, dpiTo);
     }
 
     /// <summary>Whether two colors are the same.</summary>
-    internal static bool aq(Color a, Color b) => a.ToArgb() == b.ToArgb();
+    internal static bool SameColor(Color a, Color b) => a.ToArgb() == b.ToArgb();
 }
 
 /// <summary>Number test of the print renderer's alignment rule.</summary>
-internal static class fm
+internal static class NumberText
 {
     /// <summary>Whether the text is a number.</summary>
-    internal static bool b(object value)
+    internal static bool IsNumber(object value)
     {
         return value != null && double.TryParse(value.ToString(), System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.CurrentCulture, out _);
     }
