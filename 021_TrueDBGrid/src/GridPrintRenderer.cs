@@ -346,10 +346,10 @@ internal class GridPrintRenderer : System.IDisposable
 
                 // Header and footer are built once per rendering pass, before the rows, so page
                 // tags written as numbers use the counters as they stand here.
-                if (ReportInfo.ao != "" || ReportInfo.OwnerDrawPageHeader)
+                if (ReportInfo.PageHeader != "" || ReportInfo.OwnerDrawPageHeader)
                     _outputDocument.dw.p = CreateHeaderCell();
 
-                if (ReportInfo.ap != "" || ReportInfo.OwnerDrawPageFooter)
+                if (ReportInfo.PageFooter != "" || ReportInfo.OwnerDrawPageFooter)
                     _outputDocument.dw.q = CreateFooterCell();
             }
 
@@ -567,7 +567,7 @@ internal class GridPrintRenderer : System.IDisposable
                 {
                     pass = " " + string.Format(C1.Win.TrueDBGrid.Localization.Strings.Pass, _passNumber, _passCount);
                 }
-                ReportInfo.h(string.Format(C1.Win.TrueDBGrid.Localization.Strings.ProcessingRowOf, Progress + 1, DataRowsCount) + pass);
+                ReportInfo.ReportProgress(string.Format(C1.Win.TrueDBGrid.Localization.Strings.ProcessingRowOf, Progress + 1, DataRowsCount) + pass);
             }
         }
     }
@@ -795,8 +795,8 @@ internal class GridPrintRenderer : System.IDisposable
     void PrepareTags()
     {
         // determine which ranges, if any, to print header and footer text for
-        splittedPageHead = SplitHeaderFooter(ReportInfo.ao);
-        splittedPageFoot = SplitHeaderFooter(ReportInfo.ap);
+        splittedPageHead = SplitHeaderFooter(ReportInfo.PageHeader);
+        splittedPageFoot = SplitHeaderFooter(ReportInfo.PageFooter);
     }
 
     private void InitTogglers()
@@ -1201,8 +1201,8 @@ internal class GridPrintRenderer : System.IDisposable
         {
             // Of the page tags, only the total-count tag forces a second pass. Merged or
             // child-level columns also force it, for the row spans.
-            result = (ReportInfo.ao != "" && (ReportInfo.ao.IndexOf("\\G") >= 0)) ||
-                    (ReportInfo.ap != "" && (ReportInfo.ap.IndexOf("\\G") >= 0));
+            result = (ReportInfo.PageHeader != "" && (ReportInfo.PageHeader.IndexOf("\\G") >= 0)) ||
+                    (ReportInfo.PageFooter != "" && (ReportInfo.PageFooter.IndexOf("\\G") >= 0));
 
             result = result || HasGroupedColumns();
         }
@@ -1782,12 +1782,12 @@ internal class GridPrintRenderer : System.IDisposable
         {
             C1.Win.TrueDBGrid.C1OwnerDrawPrint p = new C1.Win.TrueDBGrid.C1OwnerDrawPrint(_outputDocument);
             // PageHeaderHeight is in hundredths of an inch; divided by 100 it is passed in inches.
-            p.a(ReportInfo.PageHeaderHeight / 100f);
-            p.b();
+            p.SetHeight(ReportInfo.PageHeaderHeight / 100f);
+            p.Open();
             OwnerDrawPageEventArgs args = new OwnerDrawPageEventArgs(p);
             Grid.fr(args);
-            p.c();
-            return p.d();
+            p.Close();
+            return p.GetArea();
         }
 
         RenderArea hdrCell = new RenderArea(_outputDocument);
@@ -1873,12 +1873,12 @@ internal class GridPrintRenderer : System.IDisposable
         {
             C1.Win.TrueDBGrid.C1OwnerDrawPrint p = new C1.Win.TrueDBGrid.C1OwnerDrawPrint(_outputDocument);
             // PageFooterHeight is in hundredths of an inch; divided by 100 it is passed in inches.
-            p.a(ReportInfo.PageFooterHeight / 100f);
-            p.b();
+            p.SetHeight(ReportInfo.PageFooterHeight / 100f);
+            p.Open();
             OwnerDrawPageEventArgs args = new OwnerDrawPageEventArgs(p);
             Grid.fs(args);
-            p.c();
-            return p.d();
+            p.Close();
+            return p.GetArea();
         }
 
         RenderArea footCell = new RenderArea(_outputDocument);

@@ -597,7 +597,7 @@ internal class GridSplitView : Split
         else
             helpButtonLocation = new Point(cellBounds.Right + 7, cellBounds.Bottom - 5);
 
-        ((ResizeHintWindow)da_).a(helpButtonLocation);
+        ResizeHint.Show(helpButtonLocation);
     }
 
     /// <summary>

@@ -50,10 +50,6 @@ namespace C1.Win.TrueDBGrid
         public string PageHeader { get; set; } = string.Empty;
         public string PageFooter { get; set; } = string.Empty;
 
-        /// <summary>Page header (ao) and footer (ap) texts with their page tokens.</summary>
-        internal string ao => PageHeader;
-        internal string ap => PageFooter;
-
         public int PageHeaderHeight { get; set; }
         public int PageFooterHeight { get; set; }
         public Style PageHeaderStyle { get; }
@@ -80,7 +76,7 @@ namespace C1.Win.TrueDBGrid
         public bool OneFormPerPage { get; set; }
 
         /// <summary>Reports progress text to the open progress dialog.</summary>
-        internal void h(string text)
+        internal void ReportProgress(string text)
         {
             if (progress != null)
                 progress.Status = text;
@@ -270,18 +266,18 @@ namespace C1.Win.TrueDBGrid
         }
 
         /// <summary>Sets the area's height in inches.</summary>
-        internal void a(float inches) => area.cb = new Unit(inches * 100, UnitTypeEnum.InHs);
+        internal void SetHeight(float inches) => area.cb = new Unit(inches * 100, UnitTypeEnum.InHs);
 
         /// <summary>Opens the area for the handler.</summary>
-        internal void b() => area.br.Clear();
+        internal void Open() => area.br.Clear();
 
         /// <summary>Closes the area after the handler.</summary>
-        internal void c()
+        internal void Close()
         {
         }
 
         /// <summary>The filled area.</summary>
-        internal RenderObject d() => area;
+        internal RenderObject GetArea() => area;
 
         /// <summary>Adds a text at a position of the area (inches).</summary>
         public void RenderDirectText(float x, float y, string text, float width, Font font, Color color)
@@ -323,7 +319,7 @@ internal class ResizeHintWindow
     internal C1.Win.TrueDBGrid.BaseGrid.View Owner;
 
     /// <summary>Shows the hint at the point of the grid.</summary>
-    internal void a(Point location)
+    internal void Show(Point location)
     {
         if (Owner?.Grid != null)
             tip.Show("\u2194", Owner.Grid, location, 800);

@@ -428,7 +428,7 @@ namespace C1.Win.TrueDBGrid.BaseGrid
         internal bool AllowRowSelection => Grid.AllowRowSelect;
 
         /// <summary>Hint window shown while a record is resized.</summary>
-        internal object da_ = new ResizeHintWindow();
+        internal ResizeHintWindow ResizeHint = new ResizeHintWindow();
 
         /// <summary>The last frozen column (-1 when none).</summary>
         internal int GetColumnWidth
