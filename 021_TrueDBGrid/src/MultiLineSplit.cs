@@ -515,16 +515,16 @@ internal class MultiLineSplit : Split
     }
 		
     // multi-row
-    internal override bool TryGetCellAt(Point p, out int column, out int rowNumber)
+    internal override bool TryGetCellAt(Point p, out int row, out int column)
     {
-        column=0;
-        rowNumber=-1;
+        row=0;
+        column=-1;
         if (ColumnCount > 0)
         {
-            rowNumber=-1;
-            if (ColAt(p, out column))
+            column=-1;
+            if (ColAt(p, out row))
             {
-                return FindColumnInRow(p, column, out rowNumber);
+                return FindColumnInRow(p, row, out column);
             }
         }
         return false;

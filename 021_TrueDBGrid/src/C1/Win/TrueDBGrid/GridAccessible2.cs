@@ -1110,13 +1110,13 @@ namespace C1.Win.TrueDBGrid
 
 			if(this.RowIndex >= 0 && this.RowIndex < this.View.Rows.Count)
 			{
-				int j;
-				int i;
+				int column;
+				int row;
 
 				// Cell column hits are offset by one when the divider cell is child 0. Failing
-				// that, the row-header rectangle ke maps to child 0.
-				if(this.View.TryGetCellAt(pt,out i,out j))
-					return GetChild(j + ((((this.View.HeaderDividerVisible))?1:0)));
+				// that, the row rectangle (GetRowBounds) maps to child 0.
+				if(this.View.TryGetCellAt(pt,out row,out column))
+					return GetChild(column + ((((this.View.HeaderDividerVisible))?1:0)));
 
 				if(this.View.GetRowBounds(this.RowIndex).Contains(pt))
 					return GetChild(0);
