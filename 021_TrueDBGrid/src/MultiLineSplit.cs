@@ -486,16 +486,16 @@ internal class MultiLineSplit : Split
         return false;
     }
 
-    internal override bool FindColumnAtPoint(Point p, out int rowIndex)
+    internal override bool FindColumnAtPoint(Point p, out int column)
     {
-        rowIndex = -1;
+        column = -1;
         for(int i=GetFirstVisibleColumn(false); i <= FindLastVisibleColumn(false); i++)
         {
             if (DisplayColumns[i].Visible)
             {
                 if (GetHeaderCellRect(i).Contains(p))
                 {
-                    rowIndex = i;
+                    column = i;
                     return true;
                 }
             }
@@ -507,7 +507,7 @@ internal class MultiLineSplit : Split
     {
         int x = -1;
         col = -1;
-        if (ColAt(point, out x))
+        if (RowAt(point, out x))
         {
             return FindColumnInRow(point, x, out col);
         }
@@ -522,7 +522,7 @@ internal class MultiLineSplit : Split
         if (ColumnCount > 0)
         {
             column=-1;
-            if (ColAt(p, out row))
+            if (RowAt(p, out row))
             {
                 return FindColumnInRow(p, row, out column);
             }

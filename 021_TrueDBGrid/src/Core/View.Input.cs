@@ -423,7 +423,7 @@ namespace C1.Win.TrueDBGrid.BaseGrid
             return false;
         }
 
-        internal bool ColAt(Point p, out int row) => TryGetHeadingAtPoint(p, out row);
+        internal bool RowAt(Point p, out int row) => TryGetHeadingAtPoint(p, out row);
 
         /// <summary>The row and column of the data cell at the point.</summary>
         internal virtual bool TryGetCellAt(Point p, out int row, out int col)
