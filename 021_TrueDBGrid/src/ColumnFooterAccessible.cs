@@ -6,7 +6,7 @@ using C1.Win.TrueDBGrid;
 /// Accessible object for a footer cell, or for the whole footer row when the column index is
 /// negative.
 /// </summary>
-internal class ColumnFooterAccessible : GridRowAccessible
+internal class ColumnFooterAccessible : CellAccessible
 {
     internal ColumnFooterAccessible(GridAccessible rowAccessibleObject, int row, int column) : base(rowAccessibleObject, row, column)
     {

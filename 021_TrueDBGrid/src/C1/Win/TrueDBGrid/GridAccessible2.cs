@@ -416,7 +416,7 @@ namespace C1.Win.TrueDBGrid
 			return null;
 		}
 
-		internal GridRowAccessible GetCellAccessible(int row, int column)
+		internal CellAccessible GetCellAccessible(int row, int column)
 		{
 			GridAccessible r = this.GetRowAccessible(row);
 
@@ -997,13 +997,13 @@ namespace C1.Win.TrueDBGrid
 		/// A negative column yields the row-header cell only when the divider is visible;
 		/// out-of-range columns give null.
 		/// </summary>
-		internal GridRowAccessible GetCell(int column)
+		internal CellAccessible GetCell(int column)
 		{
 			if(column < 0 && this.View.HeaderDividerVisible)
-				return new GridRowAccessible(this, this.RowIndex, -1);		
+				return new CellAccessible(this, this.RowIndex, -1);		
 
 			if(column >= 0 && column < this.View.DisplayColumns.Count)
-				return new GridRowAccessible(this, this.RowIndex, column);
+				return new CellAccessible(this, this.RowIndex, column);
 
 			return null;
 		}
@@ -1016,13 +1016,13 @@ namespace C1.Win.TrueDBGrid
 		public override AccessibleObject GetChild(int index)
 		{
 			if(index == 0 && this.View.HeaderDividerVisible)
-				return new GridRowAccessible(this, this.RowIndex, -1);
+				return new CellAccessible(this, this.RowIndex, -1);
 
 			if(this.View.HeaderDividerVisible)
 				index--;
 			
 			if(index >= 0 && index < this.View.DisplayColumns.Count)
-				return new GridRowAccessible(this, this.RowIndex, index);
+				return new CellAccessible(this, this.RowIndex, index);
 
 			return null;
 		}
@@ -1233,7 +1233,7 @@ namespace C1.Win.TrueDBGrid
 		}
 	}
 
-	internal class ColumnHeaderCell:GridRowAccessible
+	internal class ColumnHeaderCell:CellAccessible
 	{
 		internal ColumnHeaderCell(GridAccessible a, int b, int c):base(a,b,c)
 		{
@@ -1389,7 +1389,7 @@ namespace C1.Win.TrueDBGrid
 		}
 	}
 
-	internal class FilterCell:GridRowAccessible
+	internal class FilterCell:CellAccessible
 	{
 		internal FilterCell(GridAccessible a, int b, int c):base(a,b,c)
 		{

@@ -6,13 +6,13 @@ using View = C1.Win.TrueDBGrid.BaseGrid.View;
 /// <summary>
 /// Accessible object for one grid cell, or for a row header when ColumnIndex is negative.
 /// </summary>
-internal class GridRowAccessible : AccessibleObject
+internal class CellAccessible : AccessibleObject
 {
     internal GridAccessible Owner;
     internal int RowIndex;
     internal int ColumnIndex;
 
-    internal GridRowAccessible(GridAccessible source, int row, int column)
+    internal CellAccessible(GridAccessible source, int row, int column)
     {
         Owner = source;
         this.RowIndex = row;
