@@ -8,11 +8,11 @@ using View = C1.Win.TrueDBGrid.BaseGrid.View;
 /// </summary>
 internal class CellAccessible : AccessibleObject
 {
-    internal GridAccessible Owner;
+    internal RowAccessible Owner;
     internal int RowIndex;
     internal int ColumnIndex;
 
-    internal CellAccessible(GridAccessible source, int row, int column)
+    internal CellAccessible(RowAccessible source, int row, int column)
     {
         Owner = source;
         this.RowIndex = row;

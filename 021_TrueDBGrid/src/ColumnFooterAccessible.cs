@@ -8,7 +8,7 @@ using C1.Win.TrueDBGrid;
 /// </summary>
 internal class ColumnFooterAccessible : CellAccessible
 {
-    internal ColumnFooterAccessible(GridAccessible rowAccessibleObject, int row, int column) : base(rowAccessibleObject, row, column)
+    internal ColumnFooterAccessible(RowAccessible rowAccessibleObject, int row, int column) : base(rowAccessibleObject, row, column)
     {
     }
 

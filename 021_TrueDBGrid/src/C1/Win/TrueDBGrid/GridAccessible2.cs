@@ -403,7 +403,7 @@ namespace C1.Win.TrueDBGrid
 		/// footer. Each is returned only when its flag on the view is set; data rows must lie
 		/// within Rows.
 		/// </summary>
-		internal GridAccessible GetRowAccessible(int v)
+		internal RowAccessible GetRowAccessible(int v)
 		{
 			if(v == -1 && this.TargetView.ColumnHeaders) // Column header
 				return new ColumnHeaderRow(this, -1);
@@ -412,13 +412,13 @@ namespace C1.Win.TrueDBGrid
 			if(v == -3 && this.TargetView.ShowFooters) // Footer
 				return new FooterRow( this, -3);
 			if(v >= 0 && v < this.TargetView.Rows.Count)
-				return new GridAccessible(this, v);
+				return new RowAccessible(this, v);
 			return null;
 		}
 
 		internal CellAccessible GetCellAccessible(int row, int column)
 		{
-			GridAccessible r = this.GetRowAccessible(row);
+			RowAccessible r = this.GetRowAccessible(row);
 
 			if(r != null)
 				return r.GetCell(column);
@@ -499,7 +499,7 @@ namespace C1.Win.TrueDBGrid
 			if(this.ShowsFooters)index--;
 
 			if(index >= 0 && index < this.TargetView.Rows.Count)
-				return new GridAccessible(this, index);
+				return new RowAccessible(this, index);
 
 			return null;
 		}
@@ -645,7 +645,7 @@ namespace C1.Win.TrueDBGrid
 		}
 	}
 
-	internal class ColumnHeaderRow:GridAccessible
+	internal class ColumnHeaderRow:RowAccessible
 	{		
 		internal ColumnHeaderRow(ViewAccessible a, int b):base(a,b)
 		{
@@ -742,7 +742,7 @@ namespace C1.Win.TrueDBGrid
 		}
 	}
 
-	internal class FilterBarRow:GridAccessible
+	internal class FilterBarRow:RowAccessible
 	{		
 		internal FilterBarRow(ViewAccessible a, int b):base(a,b)
 		{
@@ -826,7 +826,7 @@ namespace C1.Win.TrueDBGrid
 		}
 	}
 
-	internal class FooterRow:GridAccessible
+	internal class FooterRow:RowAccessible
 	{		
 		internal FooterRow(ViewAccessible a, int b):base(a,b)
 		{
@@ -919,12 +919,12 @@ namespace C1.Win.TrueDBGrid
 	/// One row of a view. RowIndex is a data row index, or -1, -2 or -3 for the header, filter bar
 	/// and footer rows.
 	/// </summary>
-	internal class GridAccessible:AccessibleObject
+	internal class RowAccessible:AccessibleObject
 	{
 		internal ViewAccessible ViewAccessible;
 		internal int RowIndex;
 
-		internal GridAccessible(ViewAccessible a, int b)
+		internal RowAccessible(ViewAccessible a, int b)
 		{
 			this.ViewAccessible = a;
 			this.RowIndex = b;
@@ -1235,7 +1235,7 @@ namespace C1.Win.TrueDBGrid
 
 	internal class ColumnHeaderCell:CellAccessible
 	{
-		internal ColumnHeaderCell(GridAccessible a, int b, int c):base(a,b,c)
+		internal ColumnHeaderCell(RowAccessible a, int b, int c):base(a,b,c)
 		{
 		}
 
@@ -1391,7 +1391,7 @@ namespace C1.Win.TrueDBGrid
 
 	internal class FilterCell:CellAccessible
 	{
-		internal FilterCell(GridAccessible a, int b, int c):base(a,b,c)
+		internal FilterCell(RowAccessible a, int b, int c):base(a,b,c)
 		{
 		}
 
