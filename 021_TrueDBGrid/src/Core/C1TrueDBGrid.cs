@@ -1380,7 +1380,7 @@ namespace C1.Win.TrueDBGrid
             Invalidate();
         }
 
-        protected override AccessibleObject CreateAccessibilityInstance() => new GridAccessible2(this);
+        protected override AccessibleObject CreateAccessibilityInstance() => new GridAccessible(this);
 
         /// <summary>Writes rows to a delimited text file, optionally with a line of column captions.</summary>
         public void ExportToDelimitedFile(string path, RowSelectorEnum rows, string delimiter = " ", string prefix = "", string suffix = "", bool includeColumnHeaders = false)

@@ -4,9 +4,9 @@ using System.Windows.Forms;
 
 namespace C1.Win.TrueDBGrid
 {
-	internal class GridAccessible2:Control.ControlAccessibleObject
+	internal class GridAccessible:Control.ControlAccessibleObject
 	{
-		public GridAccessible2(C1TrueDBGrid owner):base(owner)
+		public GridAccessible(C1TrueDBGrid owner):base(owner)
 		{
 		}
 
@@ -132,9 +132,9 @@ namespace C1.Win.TrueDBGrid
 
 	internal class GroupBarAccessible:AccessibleObject
 	{
-		internal GridAccessible2 ParentAccessible;
+		internal GridAccessible ParentAccessible;
 
-		internal GroupBarAccessible(GridAccessible2 parent)
+		internal GroupBarAccessible(GridAccessible parent)
 		{
 			this.ParentAccessible = parent;
 		}
@@ -193,10 +193,10 @@ namespace C1.Win.TrueDBGrid
 
 	internal class ViewAccessible:AccessibleObject
 	{
-		internal GridAccessible2 GroupAccessible;
+		internal GridAccessible GroupAccessible;
 		internal BaseGrid.View Target;
 
-		internal ViewAccessible(GridAccessible2 parent, BaseGrid.View view)
+		internal ViewAccessible(GridAccessible parent, BaseGrid.View view)
 		{
 			this.GroupAccessible = parent;
 			this.Target = view;
