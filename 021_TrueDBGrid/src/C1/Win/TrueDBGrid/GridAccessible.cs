@@ -403,16 +403,16 @@ namespace C1.Win.TrueDBGrid
 		/// footer. Each is returned only when its flag on the view is set; data rows must lie
 		/// within Rows.
 		/// </summary>
-		internal RowAccessible GetRowAccessible(int v)
+		internal RowAccessible GetRowAccessible(int row)
 		{
-			if(v == -1 && this.TargetView.ColumnHeaders) // Column header
+			if(row == -1 && this.TargetView.ColumnHeaders) // Column header
 				return new ColumnHeaderRow(this, -1);
-			if(v == -2 && this.TargetView.FilterBar) // Filter Bar
+			if(row == -2 && this.TargetView.FilterBar) // Filter Bar
 				return new FilterBarRow(this, -2);
-			if(v == -3 && this.TargetView.ShowFooters) // Footer
+			if(row == -3 && this.TargetView.ShowFooters) // Footer
 				return new FooterRow( this, -3);
-			if(v >= 0 && v < this.TargetView.Rows.Count)
-				return new RowAccessible(this, v);
+			if(row >= 0 && row < this.TargetView.Rows.Count)
+				return new RowAccessible(this, row);
 			return null;
 		}
 
@@ -647,7 +647,7 @@ namespace C1.Win.TrueDBGrid
 
 	internal class ColumnHeaderRow:RowAccessible
 	{		
-		internal ColumnHeaderRow(ViewAccessible a, int b):base(a,b)
+		internal ColumnHeaderRow(ViewAccessible view, int row):base(view,row)
 		{
 		}
 
@@ -744,7 +744,7 @@ namespace C1.Win.TrueDBGrid
 
 	internal class FilterBarRow:RowAccessible
 	{		
-		internal FilterBarRow(ViewAccessible a, int b):base(a,b)
+		internal FilterBarRow(ViewAccessible view, int row):base(view,row)
 		{
 		}
 
@@ -828,7 +828,7 @@ namespace C1.Win.TrueDBGrid
 
 	internal class FooterRow:RowAccessible
 	{		
-		internal FooterRow(ViewAccessible a, int b):base(a,b)
+		internal FooterRow(ViewAccessible view, int row):base(view,row)
 		{
 		}
 
@@ -924,10 +924,10 @@ namespace C1.Win.TrueDBGrid
 		internal ViewAccessible ViewAccessible;
 		internal int RowIndex;
 
-		internal RowAccessible(ViewAccessible a, int b)
+		internal RowAccessible(ViewAccessible view, int row)
 		{
-			this.ViewAccessible = a;
-			this.RowIndex = b;
+			this.ViewAccessible = view;
+			this.RowIndex = row;
 		}
 
 		internal C1TrueDBGrid Grid
@@ -1235,7 +1235,7 @@ namespace C1.Win.TrueDBGrid
 
 	internal class ColumnHeaderCell:CellAccessible
 	{
-		internal ColumnHeaderCell(RowAccessible a, int b, int c):base(a,b,c)
+		internal ColumnHeaderCell(RowAccessible owner, int row, int column):base(owner,row,column)
 		{
 		}
 
@@ -1391,7 +1391,7 @@ namespace C1.Win.TrueDBGrid
 
 	internal class FilterCell:CellAccessible
 	{
-		internal FilterCell(RowAccessible a, int b, int c):base(a,b,c)
+		internal FilterCell(RowAccessible owner, int row, int column):base(owner,row,column)
 		{
 		}
 
