@@ -4,7 +4,7 @@ using C1.Win.TrueDBGrid;
 /// Layout state of one column. -1 marks AlignmentCode, Position, VisibilityCode and SortIndex as
 /// unset.
 /// </summary>
-internal class ColumnStyle2
+internal class ColumnLayoutState
 {
     internal bool IsLocked;
     internal bool IsModified = false;
