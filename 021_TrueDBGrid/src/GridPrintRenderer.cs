@@ -1785,7 +1785,7 @@ internal class GridPrintRenderer : System.IDisposable
             p.SetHeight(ReportInfo.PageHeaderHeight / 100f);
             p.Open();
             OwnerDrawPageEventArgs args = new OwnerDrawPageEventArgs(p);
-            Grid.fr(args);
+            Grid.OnOwnerDrawPageHeader(args);
             p.Close();
             return p.GetArea();
         }
@@ -1876,7 +1876,7 @@ internal class GridPrintRenderer : System.IDisposable
             p.SetHeight(ReportInfo.PageFooterHeight / 100f);
             p.Open();
             OwnerDrawPageEventArgs args = new OwnerDrawPageEventArgs(p);
-            Grid.fs(args);
+            Grid.OnOwnerDrawPageFooter(args);
             p.Close();
             return p.GetArea();
         }
@@ -3084,7 +3084,7 @@ internal class GridPrintRenderer : System.IDisposable
 
             C1.Win.TrueDBGrid.OwnerDrawCellEventArgs ev = new C1.Win.TrueDBGrid.OwnerDrawCellEventArgs(g, new Rectangle(0, 0, width, height),
                 matrixRow, matrixColumn, rowIndex, text, style, displayColumn);
-            Grid.fq(ev);
+            Grid.OnOwnerDrawCellPrint(ev);
 
             // The metafile is closed before it is read back from the stream. The image is returned
             // only when the handler set Handled.

@@ -828,7 +828,7 @@ internal class GridSplitView : Split
             col.Height = height;
         }
         ColResizeEventArgs del = new ColResizeEventArgs(PendingColumn, col);
-        Grid.fm(del);
+        Grid.OnColResize(del);
 
         // If the event is cancelled, or the field does not allow sizing, both Height and Visible
         // are restored from the values saved before the change.
@@ -940,7 +940,7 @@ internal class GridSplitView : Split
         }
 
         CancelEventArgs del = new CancelEventArgs();
-        Grid.fv(del);
+        Grid.OnRowResize(del);
         if (del.Cancel)
         {
             if (PendingRow == -1)

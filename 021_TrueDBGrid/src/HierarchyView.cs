@@ -469,11 +469,11 @@ internal class HierarchyView : Split
 				BandEventArgs bandArgs = new BandEventArgs(this.GetBandLevel(col));
 				if (flag2)
 				{
-					this.Grid.gx(bandArgs);
+					this.Grid.OnCollapse(bandArgs);
 				}
 				else
 				{
-					this.Grid.gz(bandArgs);
+					this.Grid.OnExpand(bandArgs);
 				}
 				bool cancel = bandArgs.Cancel;
 				if (cancel)
@@ -484,11 +484,11 @@ internal class HierarchyView : Split
 				BandChangedEventArgs changedArgs = new BandChangedEventArgs(this.GetBandLevel(col));
 				if (flag2)
 				{
-					this.Grid.gy(changedArgs);
+					this.Grid.OnCollapsed(changedArgs);
 				}
 				else
 				{
-					this.Grid.ha(changedArgs);
+					this.Grid.OnExpanded(changedArgs);
 				}
 				this.SetExpansionState(num, this.GetRowHash(row), !flag2);
 			}
@@ -1059,7 +1059,7 @@ internal class HierarchyView : Split
 					this.Grid.PendingEditSpec = null;
 					this.cj(num, this.CurrentRow, num2, this.CurrentColumn);
 					RowColChangeEventArgs changeArgs = new RowColChangeEventArgs(this.arh ? 0 : num, num2);
-					this.Grid.fu(changeArgs);
+					this.Grid.OnRowColChange(changeArgs);
 				}
 			}
 		}
@@ -1335,7 +1335,7 @@ internal class HierarchyView : Split
 					{
 						int splitIndex = this.Grid.Splits.IndexOf(this);
 						OwnerDrawCellEventArgs ownerArgs = new OwnerDrawCellEventArgs(paintArgs.Graphics, rect2, splitIndex, row, col, text, cellStyle, displayColumn);
-						this.Grid.fp(ownerArgs);
+						this.Grid.OnOwnerDrawCell(ownerArgs);
 						bool handled = ownerArgs.Handled;
 						if (handled)
 						{

@@ -1171,17 +1171,17 @@ namespace C1.Win.TrueDBGrid
         public event CancelEventHandler RowResize;
         public event CancelEventHandler FirstRowAdding;
 
-        internal void fm(ColResizeEventArgs e) => ColResize?.Invoke(this, e);
-        internal void fp(OwnerDrawCellEventArgs e) => OwnerDrawCell?.Invoke(this, e);
-        internal void fq(OwnerDrawCellEventArgs e) => OwnerDrawCellPrint?.Invoke(this, e);
-        internal void fr(OwnerDrawPageEventArgs e) => OwnerDrawPageHeader?.Invoke(this, e);
-        internal void fs(OwnerDrawPageEventArgs e) => OwnerDrawPageFooter?.Invoke(this, e);
-        internal void fu(RowColChangeEventArgs e) => RowColChange?.Invoke(this, e);
-        internal void fv(CancelEventArgs e) => RowResize?.Invoke(this, e);
-        internal void gx(BandEventArgs e) => Collapse?.Invoke(this, e);
-        internal void gz(BandEventArgs e) => Expand?.Invoke(this, e);
-        internal void gy(BandChangedEventArgs e) => Collapsed?.Invoke(this, e);
-        internal void ha(BandChangedEventArgs e) => Expanded?.Invoke(this, e);
+        internal void OnColResize(ColResizeEventArgs e) => ColResize?.Invoke(this, e);
+        internal void OnOwnerDrawCell(OwnerDrawCellEventArgs e) => OwnerDrawCell?.Invoke(this, e);
+        internal void OnOwnerDrawCellPrint(OwnerDrawCellEventArgs e) => OwnerDrawCellPrint?.Invoke(this, e);
+        internal void OnOwnerDrawPageHeader(OwnerDrawPageEventArgs e) => OwnerDrawPageHeader?.Invoke(this, e);
+        internal void OnOwnerDrawPageFooter(OwnerDrawPageEventArgs e) => OwnerDrawPageFooter?.Invoke(this, e);
+        internal void OnRowColChange(RowColChangeEventArgs e) => RowColChange?.Invoke(this, e);
+        internal void OnRowResize(CancelEventArgs e) => RowResize?.Invoke(this, e);
+        internal void OnCollapse(BandEventArgs e) => Collapse?.Invoke(this, e);
+        internal void OnExpand(BandEventArgs e) => Expand?.Invoke(this, e);
+        internal void OnCollapsed(BandChangedEventArgs e) => Collapsed?.Invoke(this, e);
+        internal void OnExpanded(BandChangedEventArgs e) => Expanded?.Invoke(this, e);
         internal void OnColMove(ColMoveEventArgs e) => ColMove?.Invoke(this, e);
         internal void OnResizeEnding(CancelEventArgs e) => RowResize?.Invoke(this, e);
         internal void OnFirstRowAdding(CancelEventArgs e) => FirstRowAdding?.Invoke(this, e);

@@ -189,7 +189,7 @@ namespace C1.Win.TrueDBGrid.BaseGrid
             if (oldRow != CurrentRow || oldCol != CurrentColumn)
             {
                 cj(oldRow, CurrentRow, oldCol, CurrentColumn);
-                Grid.fu(new RowColChangeEventArgs(oldRow, oldCol));
+                Grid.OnRowColChange(new RowColChangeEventArgs(oldRow, oldCol));
             }
             if (Marquee == MarqueeEnum.FloatingEditor)
                 ShowFloatingEditor(false);
@@ -254,7 +254,7 @@ namespace C1.Win.TrueDBGrid.BaseGrid
 
         internal void NotifyRowColChange(int row, int col)
         {
-            Grid.fu(new RowColChangeEventArgs(row, col));
+            Grid.OnRowColChange(new RowColChangeEventArgs(row, col));
             InvalidateClientRect();
         }
 
@@ -969,7 +969,7 @@ namespace C1.Win.TrueDBGrid.BaseGrid
             int old = c.Width;
             c.Width = Math.Max(0, width);
             ColResizeEventArgs args = new ColResizeEventArgs(PendingColumn, c);
-            Grid.fm(args);
+            Grid.OnColResize(args);
             if (args.Cancel)
                 c.Width = old;
             RecalcLayout(false);
@@ -989,7 +989,7 @@ namespace C1.Win.TrueDBGrid.BaseGrid
             if (height > 2)
             {
                 CancelEventArgs args = new CancelEventArgs();
-                Grid.fv(args);
+                Grid.OnRowResize(args);
                 if (!args.Cancel)
                     setAutoSizeRowHeight(PendingRow, height - GridLineStyle.Width);
             }

@@ -311,7 +311,7 @@ namespace C1.Win.TrueDBGrid.BaseGrid
                 if (dc.OwnerDraw)
                 {
                     OwnerDrawCellEventArgs args = new OwnerDrawCellEventArgs(pe.Graphics, content, Grid.Splits.IndexOf(this), row, col, text, style, dc);
-                    Grid.fp(args);
+                    Grid.OnOwnerDrawCell(args);
                     handled = args.Handled;
                 }
                 if (!handled)
