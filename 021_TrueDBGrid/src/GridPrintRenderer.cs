@@ -731,7 +731,7 @@ internal class GridPrintRenderer : System.IDisposable
         }
 
         // count of printed rows (the hierarchical and group-by views print their view rows: child and group rows too)
-        _dataRowsCount = Grid.DataView == DataViewEnum.Hierarchical || Grid.DataView == DataViewEnum.GroupBy ? Grid.Splits[0].Rows.Count : Grid.ei();
+        _dataRowsCount = Grid.DataView == DataViewEnum.Hierarchical || Grid.DataView == DataViewEnum.GroupBy ? Grid.Splits[0].Rows.Count : Grid.GetRowCount();
         // Must come before the switch below, which reads MaxRowHeight.
         AdjustRowHeightStyle();
         InitForEachPage();
@@ -2517,7 +2517,7 @@ internal class GridPrintRenderer : System.IDisposable
         p_fa_Table.Rows[_row].Height = new C1.FenleVelClient.Unit(p_si_height, C1.FenleVelClient.UnitTypeEnum.Document);
 
         GroupByView grBy = p_fa_grid;
-        C1.Win.TrueDBGrid.C1DataColumn grdGrBy = Grid.aom[p_fa_Row.Level];
+        C1.Win.TrueDBGrid.C1DataColumn grdGrBy = Grid.GroupedColumns[p_fa_Row.Level];
         C1.Win.TrueDBGrid.C1DisplayColumn dispGrBy = p_fa_grid.DisplayColumns[grdGrBy];
         string grData = p_fa_grid.getGroupedData(p_ss_rowIndex, dispGrBy);
         C1.Win.TrueDBGrid.Style srcStyle = null;
@@ -2662,7 +2662,7 @@ internal class GridPrintRenderer : System.IDisposable
                 groupByView = Grid.Splits[splitIdx] as GroupByView;
 
                 // With no grouped columns, the area shows GroupByCaption instead of markers.
-                if (Grid.aom.Count == 0)
+                if (Grid.GroupedColumns.Count == 0)
                 {
                     RenderObject markerCaption = CreateCellRenderObject(groupByView.GroupStyle, Grid.GroupByCaption, 100, area, EmptyField);
                     markerCaption.bu = C1.FenleVelClient.SplitBehaviorEnum.SplitIfNeeded;
@@ -2678,7 +2678,7 @@ internal class GridPrintRenderer : System.IDisposable
                     // Markers form a staircase: each sits half its height lower than the previous
                     // one and is joined to it by an L-shaped connector drawn with left and bottom
                     // borders.
-                    for (int markerIdx = 0; markerIdx < Grid.aom.Count; markerIdx++)
+                    for (int markerIdx = 0; markerIdx < Grid.GroupedColumns.Count; markerIdx++)
                     {
                         // connectors are needed only between markers
                         if (height != 0)
@@ -2705,11 +2705,11 @@ internal class GridPrintRenderer : System.IDisposable
                             regionEnd = rcRegion.X + rcRegion.Width;
                         }
 
-                        C1.Win.TrueDBGrid.C1DataColumn itemColumn = Grid.aom[markerIdx];
+                        C1.Win.TrueDBGrid.C1DataColumn itemColumn = Grid.GroupedColumns[markerIdx];
                         C1.Win.TrueDBGrid.C1DisplayColumn itemDisplayCol = groupByView.DisplayColumns[itemColumn];
                         RenderObject markerCaption = CreateCellRenderObject(itemDisplayCol.HeadingStyle, itemDisplayCol.DataColumn.Caption, 0, area, null);
 
-                        Rectangle markerBounds = Grid.e(markerIdx);
+                        Rectangle markerBounds = Grid.GetGroupMarkerBounds(markerIdx);
                         Rectangle rcMarkerItem = new Rectangle(ConvertToDocumentPixels(markerBounds.X), ConvertToDocumentPixels(markerBounds.Y),
                                                             ConvertToDocumentPixels(markerBounds.Width), ConvertToDocumentPixels(markerBounds.Height));
 

@@ -355,7 +355,7 @@ internal class HierarchyView : Split
 	internal void SubscribeChildView(HierarchyRow row, int level)
 	{
 		row.FormatKey(level);
-		IBindingList list = this.Grid.cx(row.KeyValues, level, true);
+		IBindingList list = this.Grid.GetChildBindingList(row.KeyValues, level, true);
 		bool flag = list != null && !this.ChildViews.ContainsKey(list);
 		if (flag)
 		{
@@ -376,7 +376,7 @@ internal class HierarchyView : Split
 	internal void UnsubscribeChildView(HierarchyRow row, int level)
 	{
 		row.FormatKey(level);
-		IBindingList list = this.Grid.cx(row.KeyValues, level, false);
+		IBindingList list = this.Grid.GetChildBindingList(row.KeyValues, level, false);
 		bool flag = this.ChildViews.ContainsKey(list);
 		if (flag)
 		{
@@ -494,7 +494,7 @@ internal class HierarchyView : Split
 			}
 			int[] keyValues = hierarchyRow.KeyValues;
 			// With no children a toggle does nothing, and a rebuild marks the band closed.
-			int childCount = this.Grid.ex(keyValues, num);
+			int childCount = this.Grid.GetChildRowCount(keyValues, num);
 			bool flag3 = childCount <= 0;
 			if (flag3)
 			{
@@ -734,7 +734,7 @@ internal class HierarchyView : Split
 			HierarchyRow hierarchyRow = this.Rows[num2] as HierarchyRow;
 			int level = displayColumn.m_dataCol.Level;
 			int num3 = level + 1;
-			bool flag2 = num3 > this.Grid.ew();
+			bool flag2 = num3 > this.Grid.GetMaxChildLevel();
 			if (flag2)
 			{
 				result = false;
@@ -743,7 +743,7 @@ internal class HierarchyView : Split
 			{
 				try
 				{
-					num = this.Grid.ex(hierarchyRow.KeyValues, num3);
+					num = this.Grid.GetChildRowCount(hierarchyRow.KeyValues, num3);
 				}
 				catch
 				{
@@ -834,7 +834,7 @@ internal class HierarchyView : Split
 				}
 			}
 		}
-		this.Grid.cy();
+		this.Grid.RefreshViews();
 	}
 
 	internal override void DeleteBandAt(int row)
@@ -873,7 +873,7 @@ internal class HierarchyView : Split
 				bool flag5 = selectedRow != null;
 				if (flag5)
 				{
-					this.Grid.et(selectedRow.KeyValues, depth);
+					this.Grid.DeleteRowAt(selectedRow.KeyValues, depth);
 				}
 			}
 		}
@@ -1028,11 +1028,11 @@ internal class HierarchyView : Split
 					bool flag7 = hierarchyRow != null;
 					if (flag7)
 					{
-						bool bv_ = this.Grid.bv_;
-						this.Grid.co();
+						bool wasUpdating = this.Grid.IsHierarchyUpdating;
+						this.Grid.BeginHierarchyUpdate();
 						try
 						{
-							bool flag8 = !this.Grid.de(hierarchyRow.KeyValues, level);
+							bool flag8 = !this.Grid.MakeRowCurrent(hierarchyRow.KeyValues, level);
 							if (flag8)
 							{
 								this.CurrentRow = num;
@@ -1041,9 +1041,9 @@ internal class HierarchyView : Split
 						}
 						finally
 						{
-							if (!bv_)
+							if (!wasUpdating)
 							{
-								this.Grid.cp();
+								this.Grid.EndHierarchyUpdate();
 							}
 						}
 					}
@@ -1216,7 +1216,7 @@ internal class HierarchyView : Split
 				C1DataColumn m_dataCol = this.DisplayColumns[this.EditCell.X].m_dataCol;
 				if (commit)
 				{
-					this.Grid.el(hierarchyRow.KeyValues, m_dataCol);
+					this.Grid.BeginEditAt(hierarchyRow.KeyValues, m_dataCol);
 				}
 				string t = this.CellEditor.t;
 				string text = this.CellEditor.C1EditorGetValue().ToString();
@@ -1585,7 +1585,7 @@ internal class HierarchyView : Split
 	{
 		get
 		{
-			return this.Grid.ew();
+			return this.Grid.GetMaxChildLevel();
 		}
 	}
 
@@ -1681,7 +1681,7 @@ internal class HierarchyView : Split
 				bool flag4 = hierarchyRow != null;
 				if (flag4)
 				{
-					this.Grid.ef(hierarchyRow.KeyValues, i, "");
+					this.Grid.SetChildFilter(hierarchyRow.KeyValues, i, "");
 				}
 			}
 		}
@@ -1710,7 +1710,7 @@ internal class HierarchyView : Split
 					bool flag3 = hierarchyRow != null;
 					if (flag3)
 					{
-						this.Grid.ef(hierarchyRow.KeyValues, i, text);
+						this.Grid.SetChildFilter(hierarchyRow.KeyValues, i, text);
 					}
 				}
 			}
@@ -2020,7 +2020,7 @@ internal class HierarchyView : Split
 		C1DisplayColumn displayColumn = this.DisplayColumns[col];
 		HierarchyRow hierarchyRow = (HierarchyRow)this.Rows[row];
 		int level = displayColumn.m_dataCol.Level;
-		bool flag = level < this.Grid.ew() && hierarchyRow.KeyValues[level + 1] != 0;
+		bool flag = level < this.Grid.GetMaxChildLevel() && hierarchyRow.KeyValues[level + 1] != 0;
 		bool result;
 		if (flag)
 		{
@@ -2052,7 +2052,7 @@ internal class HierarchyView : Split
 		}
 		else
 		{
-			result = this.Grid.hw(hierarchyRow.KeyValues, hierarchyRow.Depth);
+			result = this.Grid.RowHasError(hierarchyRow.KeyValues, hierarchyRow.Depth);
 		}
 		return result;
 	}
@@ -2068,22 +2068,22 @@ internal class HierarchyView : Split
 		}
 		else
 		{
-			result = this.Grid.hx(hierarchyRow.KeyValues, c);
+			result = this.Grid.CellHasError(hierarchyRow.KeyValues, c);
 		}
 		return result;
 	}
 
 	internal override int GetLargestCount()
 	{
-		bool flag = this.Grid.eh() <= this.Grid.ei();
+		bool flag = this.Grid.GetChildLevelRowCount() <= this.Grid.GetRowCount();
 		int result;
 		if (flag)
 		{
-			result = this.Grid.ei();
+			result = this.Grid.GetRowCount();
 		}
 		else
 		{
-			result = this.Grid.eh();
+			result = this.Grid.GetChildLevelRowCount();
 		}
 		return result;
 	}
@@ -2101,7 +2101,7 @@ internal class HierarchyView : Split
 		else
 		{
 			int num = 0;
-			this.Grid.dw();
+			this.Grid.SuspendGridLayout();
 			try
 			{
 				this.Grid.SuspendLayout();
@@ -2110,7 +2110,7 @@ internal class HierarchyView : Split
 				{
 					num = this.Grid.bba.k_;
 				}
-				this.Grid.bbh = true;
+				this.Grid.BuildingFilterValues = true;
 				bool flag3 = column.Level > 0;
 				if (flag3)
 				{
@@ -2141,7 +2141,7 @@ internal class HierarchyView : Split
 							bool flag7 = i == 0;
 							if (flag7)
 							{
-								this.Grid.ee("");
+								this.Grid.SetFilter("");
 							}
 							else
 							{
@@ -2151,7 +2151,7 @@ internal class HierarchyView : Split
 									bool flag8 = hierarchyRow != null;
 									if (flag8)
 									{
-										this.Grid.ef(hierarchyRow.KeyValues, i, "");
+										this.Grid.SetChildFilter(hierarchyRow.KeyValues, i, "");
 									}
 								}
 							}
@@ -2168,7 +2168,7 @@ internal class HierarchyView : Split
 							bool flag10 = k == 0;
 							if (flag10)
 							{
-								this.Grid.ee(array[k]);
+								this.Grid.SetFilter(array[k]);
 							}
 							else
 							{
@@ -2178,7 +2178,7 @@ internal class HierarchyView : Split
 									bool flag11 = row != null;
 									if (flag11)
 									{
-										this.Grid.ef(row.KeyValues, k, array[k]);
+										this.Grid.SetChildFilter(row.KeyValues, k, array[k]);
 									}
 								}
 							}
@@ -2204,8 +2204,8 @@ internal class HierarchyView : Split
 				{
 					this.Grid.bba.k_ = num;
 				}
-				this.Grid.bbh = false;
-				this.Grid.dx();
+				this.Grid.BuildingFilterValues = false;
+				this.Grid.ResumeGridLayout();
 			}
 		}
 	}
@@ -2372,7 +2372,7 @@ internal class HierarchyView : Split
 		else
 		{
 			int num = 0;
-			this.Grid.dw();
+			this.Grid.SuspendGridLayout();
 			try
 			{
 				this.Grid.SuspendLayout();
@@ -2381,7 +2381,7 @@ internal class HierarchyView : Split
 				{
 					num = this.Grid.bba.k_;
 				}
-				this.Grid.bbh = true;
+				this.Grid.BuildingFilterValues = true;
 				bool flag3 = pColumn.Level > 0;
 				if (flag3)
 				{
@@ -2412,7 +2412,7 @@ internal class HierarchyView : Split
 							bool flag7 = i == 0;
 							if (flag7)
 							{
-								this.Grid.ee("");
+								this.Grid.SetFilter("");
 							}
 							else
 							{
@@ -2422,7 +2422,7 @@ internal class HierarchyView : Split
 									bool flag8 = hierarchyRow != null;
 									if (flag8)
 									{
-										this.Grid.ef(hierarchyRow.KeyValues, i, "");
+										this.Grid.SetChildFilter(hierarchyRow.KeyValues, i, "");
 									}
 								}
 							}
@@ -2439,7 +2439,7 @@ internal class HierarchyView : Split
 							bool flag10 = k == 0;
 							if (flag10)
 							{
-								this.Grid.ee(array[k]);
+								this.Grid.SetFilter(array[k]);
 							}
 							else
 							{
@@ -2449,7 +2449,7 @@ internal class HierarchyView : Split
 									bool flag11 = row != null;
 									if (flag11)
 									{
-										this.Grid.ef(row.KeyValues, k, array[k]);
+										this.Grid.SetChildFilter(row.KeyValues, k, array[k]);
 									}
 								}
 							}
@@ -2474,8 +2474,8 @@ internal class HierarchyView : Split
 				{
 					this.Grid.bba.k_ = num;
 				}
-				this.Grid.bbh = false;
-				this.Grid.dx();
+				this.Grid.BuildingFilterValues = false;
+				this.Grid.ResumeGridLayout();
 			}
 		}
 		return result;

@@ -507,14 +507,12 @@ namespace C1.Win.TrueDBGrid
         /// <summary>Number of rows in the top list.</summary>
         internal int GetRowCount() => cm == null ? 0 : cm.Count;
 
-        /// <summary>Rows in the top list (ei) and rows of the first child level (eh).</summary>
-        internal int ei() => GetRowCount();
-
-        internal int eh()
+        /// <summary>Rows of the first child level.</summary>
+        internal int GetChildLevelRowCount()
         {
             int n = 0;
             for (int i = 0; i < GetRowCount(); i++)
-                n += ex(new[] { i, 0, 0, 0, 0, 0, 0, 0 }, 1);
+                n += GetChildRowCount(new[] { i, 0, 0, 0, 0, 0, 0, 0 }, 1);
             return n;
         }
 
@@ -665,7 +663,7 @@ namespace C1.Win.TrueDBGrid
         private int[] editKeys;
 
         /// <summary>Starts an edit at a hierarchical row (the next ApplyEditSpec writes there).</summary>
-        internal void el(int[] keys, C1DataColumn col)
+        internal void BeginEditAt(int[] keys, C1DataColumn col)
         {
             editKeys = (int[])keys.Clone();
         }
@@ -767,23 +765,23 @@ namespace C1.Win.TrueDBGrid
         #region Hierarchy
 
         /// <summary>Deepest child level of the data.</summary>
-        internal int ew() => relations.Count > 0 && levelProperties.Count > 1 ? 1 : 0;
+        internal int GetMaxChildLevel() => relations.Count > 0 && levelProperties.Count > 1 ? 1 : 0;
 
         /// <summary>Number of child rows at the given level under the row's keys.</summary>
-        internal int ex(int[] keys, int level)
+        internal int GetChildRowCount(int[] keys, int level)
         {
             IList child = ChildList(ItemAt(keys, level - 1), level);
             return child?.Count ?? 0;
         }
 
         /// <summary>The child list at a level (as a binding list for change notification).</summary>
-        internal IBindingList cx(int[] keys, int level, bool subscribe)
+        internal IBindingList GetChildBindingList(int[] keys, int level, bool subscribe)
         {
             return ChildList(ItemAt(keys, level - 1), level) as IBindingList;
         }
 
         /// <summary>Makes the row's top-level item current; false when the list refuses.</summary>
-        internal bool de(int[] keys, int level)
+        internal bool MakeRowCurrent(int[] keys, int level)
         {
             if (cm == null || keys[0] < 0 || keys[0] >= cm.Count)
                 return false;
@@ -800,7 +798,7 @@ namespace C1.Win.TrueDBGrid
         }
 
         /// <summary>Deletes the hierarchical row at the depth.</summary>
-        internal void et(int[] keys, int depth)
+        internal void DeleteRowAt(int[] keys, int depth)
         {
             if (!AllowDelete)
                 return;
@@ -812,19 +810,19 @@ namespace C1.Win.TrueDBGrid
             IList child = ChildList(ItemAt(keys, depth - 1), depth);
             if (child != null && keys[depth] < child.Count)
                 child.RemoveAt(keys[depth]);
-            cy();
+            RefreshViews();
         }
 
         /// <summary>Rebuilds the views after rows of a band were removed.</summary>
-        internal void cy()
+        internal void RefreshViews()
         {
             foreach (View v in Splits)
                 v.RefreshLayout();
             Invalidate();
         }
 
-        /// <summary>Sets the filter of the top list (ee) or of a row's child list (ef).</summary>
-        internal void ee(string filter)
+        /// <summary>Sets the filter of the top list (SetFilter) or of a row's child list (SetChildFilter).</summary>
+        internal void SetFilter(string filter)
         {
             if (cm?.List is IBindingListView lv && lv.SupportsFiltering)
             {
@@ -840,30 +838,30 @@ namespace C1.Win.TrueDBGrid
             }
         }
 
-        internal void ef(int[] keys, int level, string filter)
+        internal void SetChildFilter(int[] keys, int level, string filter)
         {
             if (ChildList(ItemAt(keys, level - 1), level) is IBindingListView lv && lv.SupportsFiltering)
                 lv.Filter = filter;
         }
 
-        /// <summary>Whether the row (hw) or a column of it (hx) carries an error.</summary>
-        internal bool hw(int[] keys, int depth) => ItemAt(keys, depth) is DataRowView r && r.Row.HasErrors;
+        /// <summary>Whether the row (RowHasError) or a column of it (CellHasError) carries an error.</summary>
+        internal bool RowHasError(int[] keys, int depth) => ItemAt(keys, depth) is DataRowView r && r.Row.HasErrors;
 
-        internal bool hx(int[] keys, C1DataColumn col)
+        internal bool CellHasError(int[] keys, C1DataColumn col)
         {
             return ItemAt(keys, col.Level) is DataRowView r && col.ajw != null && r.Row.Table.Columns.Contains(col.DataField) &&
                 r.Row.GetColumnError(col.DataField).Length > 0;
         }
 
-        /// <summary>Update block of the hierarchy (co begins, cp ends; bv_ tells whether one is open).</summary>
-        internal bool bv_;
-        internal void co() => bv_ = true;
-        internal void cp() => bv_ = false;
+        /// <summary>Update block of the hierarchy (BeginHierarchyUpdate begins, EndHierarchyUpdate ends; IsHierarchyUpdating tells whether one is open).</summary>
+        internal bool IsHierarchyUpdating;
+        internal void BeginHierarchyUpdate() => IsHierarchyUpdating = true;
+        internal void EndHierarchyUpdate() => IsHierarchyUpdating = false;
 
         /// <summary>Set while filter value lists are being built.</summary>
-        internal bool bbh;
-        internal void dw() => SuspendLayout();
-        internal void dx() => ResumeLayout(false);
+        internal bool BuildingFilterValues;
+        internal void SuspendGridLayout() => SuspendLayout();
+        internal void ResumeGridLayout() => ResumeLayout(false);
 
         /// <summary>Saved display columns of child levels, keyed by field name and level.</summary>
         internal Hashtable bdv;
@@ -890,7 +888,7 @@ namespace C1.Win.TrueDBGrid
             string condition = builder.ToString();
             FilterEventArgs args = new FilterEventArgs(condition);
             Filter?.Invoke(this, args);
-            ee(condition);
+            SetFilter(condition);
             SelectedRows.Clear();
             foreach (View v in Splits)
                 v.ReapplyFilters(false, true);
@@ -899,12 +897,12 @@ namespace C1.Win.TrueDBGrid
         }
 
         /// <summary>Whether a header click may sort.</summary>
-        internal bool dq() => AllowSort && cm?.List is IBindingList bl && bl.SupportsSorting;
+        internal bool CanSort() => AllowSort && cm?.List is IBindingList bl && bl.SupportsSorting;
 
         /// <summary>Sorts the bound list by the column, toggling the direction.</summary>
         internal void SortBy(C1DataColumn col)
         {
-            if (!dq() || col.ajw == null)
+            if (!CanSort() || col.ajw == null)
                 return;
             SortDirEnum dir = col.SortDirection == SortDirEnum.Ascending ? SortDirEnum.Descending : SortDirEnum.Ascending;
             foreach (C1DataColumn c in columns)
@@ -931,21 +929,21 @@ namespace C1.Win.TrueDBGrid
         #region Grouping
 
         /// <summary>The columns the GroupBy view groups on, outermost first.</summary>
-        internal readonly C1DataColumnCollectionBase aom = new C1DataColumnCollectionBase();
+        internal readonly C1DataColumnCollectionBase GroupedColumns = new C1DataColumnCollectionBase();
 
         public bool GroupByAreaVisible { get; set; } = true;
         public string GroupByCaption { get; set; } = "Drag a column header here to group by that column";
 
         /// <summary>Bounds of the group-by area's marker for the grouped column at the index.</summary>
-        internal Rectangle e(int index)
+        internal Rectangle GetGroupMarkerBounds(int index)
         {
             Rectangle area = bt_;
             int x = area.X + 6;
             using (Graphics g = CreateGraphics())
             {
-                for (int i = 0; i < aom.Count; i++)
+                for (int i = 0; i < GroupedColumns.Count; i++)
                 {
-                    int w = (int)g.MeasureString(aom[i].Caption, groupStyle.Font).Width + 12;
+                    int w = (int)g.MeasureString(GroupedColumns[i].Caption, groupStyle.Font).Width + 12;
                     Rectangle r = new Rectangle(x, area.Y + 6 + i * 4, w, CaptionHeight - 2);
                     if (i == index)
                         return r;
@@ -958,10 +956,10 @@ namespace C1.Win.TrueDBGrid
         /// <summary>Groups the GroupBy view by a column (or removes it from the grouping).</summary>
         internal void SetGrouped(C1DataColumn col, bool grouped)
         {
-            if (grouped && !aom.Contains(col))
-                aom.Add(col);
+            if (grouped && !GroupedColumns.Contains(col))
+                GroupedColumns.Add(col);
             else if (!grouped)
-                aom.Remove(col);
+                GroupedColumns.Remove(col);
             viewManager.SetColumnSort(col, grouped);
             foreach (View v in Splits)
                 v.RebuildRows(v.DataRowCount);
@@ -1233,14 +1231,14 @@ namespace C1.Win.TrueDBGrid
             Rectangle area = bt_;
             using (SolidBrush b = new SolidBrush(SystemColors.ControlDark))
                 g.FillRectangle(b, area);
-            if (aom.Count == 0)
+            if (GroupedColumns.Count == 0)
             {
                 using (SolidBrush t = new SolidBrush(SystemColors.ControlLightLight))
                     g.DrawString(GroupByCaption, Font, t, area.X + 6, area.Y + 6);
                 return;
             }
-            for (int i = 0; i < aom.Count; i++)
-                groupStyle.DrawCell(g, e(i), aom[i].Caption, false, false);
+            for (int i = 0; i < GroupedColumns.Count; i++)
+                groupStyle.DrawCell(g, GetGroupMarkerBounds(i), GroupedColumns[i].Caption, false, false);
         }
 
         protected override void OnMouseDown(MouseEventArgs e)
@@ -1255,10 +1253,10 @@ namespace C1.Win.TrueDBGrid
             }
             if (!bt_.IsEmpty && bt_.Contains(e.Location))
             {
-                for (int i = 0; i < aom.Count; i++)
-                    if (this.e(i).Contains(e.Location))
+                for (int i = 0; i < GroupedColumns.Count; i++)
+                    if (this.GetGroupMarkerBounds(i).Contains(e.Location))
                     {
-                        SetGrouped(aom[i], false);
+                        SetGrouped(GroupedColumns[i], false);
                         return;
                     }
                 return;

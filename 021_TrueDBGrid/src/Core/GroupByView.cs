@@ -58,7 +58,7 @@ namespace C1.Win.TrueDBGrid
         }
 
         /// <summary>Indent of the data in front of the group levels.</summary>
-        internal int kv() => Grid.aom.Count * bjw.Width;
+        internal int kv() => Grid.GroupedColumns.Count * bjw.Width;
 
         /// <summary>Builds the rows: bound rows ordered by the grouped columns, a group row before each group.</summary>
         internal override void RebuildRows(int num)
@@ -68,7 +68,7 @@ namespace C1.Win.TrueDBGrid
             List<int> order = new List<int>();
             for (int i = 0; i < count; i++)
                 order.Add(i);
-            C1DataColumnCollectionBase groups = Grid.aom;
+            C1DataColumnCollectionBase groups = Grid.GroupedColumns;
             if (groups.Count > 0)
             {
                 Comparer cmp = Comparer.Default;
@@ -112,7 +112,7 @@ namespace C1.Win.TrueDBGrid
 
         private void AddGroups(List<int> order, int first, int last, int level, bool shown, string parentKey)
         {
-            C1DataColumn col = Grid.aom[level];
+            C1DataColumn col = Grid.GroupedColumns[level];
             int start = first;
             while (start <= last)
             {
@@ -128,7 +128,7 @@ namespace C1.Win.TrueDBGrid
                 Rows.AppendRow(gr);
                 SetShown(gr, shown);
                 bool childShown = shown && gr.IsExpanded;
-                if (level + 1 < Grid.aom.Count)
+                if (level + 1 < Grid.GroupedColumns.Count)
                     AddGroups(order, start, end, level + 1, childShown, key);
                 else
                 {
@@ -188,10 +188,10 @@ namespace C1.Win.TrueDBGrid
         /// <summary>A row shows when every group above it is open.</summary>
         private void RefreshVisibility()
         {
-            bool[] open = new bool[Grid.aom.Count + 1];
+            bool[] open = new bool[Grid.GroupedColumns.Count + 1];
             for (int i = 0; i < Rows.Count; i++)
             {
-                int depth = Rows[i] is GroupRow g ? g.Depth : Grid.aom.Count;
+                int depth = Rows[i] is GroupRow g ? g.Depth : Grid.GroupedColumns.Count;
                 bool shown = true;
                 for (int d = 0; d < depth; d++)
                     shown &= open[d];
@@ -245,7 +245,7 @@ namespace C1.Win.TrueDBGrid
                 if (!(Rows[row] is GroupRow gr) || !gr.Visible)
                     continue;
                 Rectangle r = new Rectangle(bku.IsEmpty ? ScrollableBounds.Left : bku.Left, GetRowTop(row), ScrollableBounds.Right - (bku.IsEmpty ? ScrollableBounds.Left : bku.Left), GetRowPixelHeight(row));
-                C1DisplayColumn dc = DisplayColumns[Grid.aom[gr.Level]];
+                C1DisplayColumn dc = DisplayColumns[Grid.GroupedColumns[gr.Level]];
                 using (Style s = ah(gr, row, dc, true, null))
                 {
                     s.DrawCell(pe.Graphics, r, string.Empty, false, false);

@@ -82,13 +82,13 @@ namespace C1.Win.TrueDBGrid.BaseGrid
         protected internal virtual bool HasRowError(int rowId)
         {
             int data = GetDataRow(rowId);
-            return data >= 0 && Grid.hw(new[] { data, 0, 0, 0, 0, 0, 0, 0 }, 0);
+            return data >= 0 && Grid.RowHasError(new[] { data, 0, 0, 0, 0, 0, 0, 0 }, 0);
         }
 
         protected internal virtual bool HasColError(int rowId, C1DataColumn c)
         {
             int data = GetDataRow(rowId);
-            return data >= 0 && c.Level == 0 && Grid.hx(new[] { data, 0, 0, 0, 0, 0, 0, 0 }, c);
+            return data >= 0 && c.Level == 0 && Grid.CellHasError(new[] { data, 0, 0, 0, 0, 0, 0, 0 }, c);
         }
 
         /// <summary>Deletes the selected rows (Delete key).</summary>

@@ -1302,13 +1302,13 @@ namespace C1.Win.TrueDBGrid
 		/// </summary>
 		public override string DefaultAction
 		{
-			// Sorting is offered only for real columns and only while dq returns true.
+			// Sorting is offered only for real columns and only while CanSort returns true.
 			get
 			{
 				if(this.ColumnIndex < 0)
 					return null;
 
-				if(!this.Grid.dq())
+				if(!this.Grid.CanSort())
 					return null;
 
 				return "Press to sort column";
@@ -1323,7 +1323,7 @@ namespace C1.Win.TrueDBGrid
 			if(this.ColumnIndex < 0)
 				return;
 			
-			if(!this.Grid.dq())
+			if(!this.Grid.CanSort())
 				return;
 			
 			// Columns with an empty DataField are not sorted.
