@@ -108,11 +108,11 @@ internal class HierarchyView : Split
 			if (flag)
 			{
 				C1DisplayColumn displayColumn = null;
-				bool flag2 = this.Grid.bdv != null;
+				bool flag2 = this.Grid.SavedDisplayColumns != null;
 				if (flag2)
 				{
 					string key = dataColumn.DataField + dataColumn.Level.ToString();
-					displayColumn = (this.Grid.bdv[key] as C1DisplayColumn);
+					displayColumn = (this.Grid.SavedDisplayColumns[key] as C1DisplayColumn);
 				}
 				bool flag3 = displayColumn == null;
 				if (flag3)
@@ -2105,10 +2105,10 @@ internal class HierarchyView : Split
 			try
 			{
 				this.Grid.SuspendLayout();
-				bool flag2 = this.Grid.bba != null;
+				bool flag2 = this.Grid.ListPosition != null;
 				if (flag2)
 				{
-					num = this.Grid.bba.k_;
+					num = this.Grid.ListPosition.Position;
 				}
 				this.Grid.BuildingFilterValues = true;
 				bool flag3 = column.Level > 0;
@@ -2199,10 +2199,10 @@ internal class HierarchyView : Split
 			finally
 			{
 				this.Grid.ResumeLayout();
-				bool flag13 = this.Grid.bba != null;
+				bool flag13 = this.Grid.ListPosition != null;
 				if (flag13)
 				{
-					this.Grid.bba.k_ = num;
+					this.Grid.ListPosition.Position = num;
 				}
 				this.Grid.BuildingFilterValues = false;
 				this.Grid.ResumeGridLayout();
@@ -2376,10 +2376,10 @@ internal class HierarchyView : Split
 			try
 			{
 				this.Grid.SuspendLayout();
-				bool flag2 = this.Grid.bba != null;
+				bool flag2 = this.Grid.ListPosition != null;
 				if (flag2)
 				{
-					num = this.Grid.bba.k_;
+					num = this.Grid.ListPosition.Position;
 				}
 				this.Grid.BuildingFilterValues = true;
 				bool flag3 = pColumn.Level > 0;
@@ -2469,10 +2469,10 @@ internal class HierarchyView : Split
 			finally
 			{
 				this.Grid.ResumeLayout();
-				bool flag13 = this.Grid.bba != null;
+				bool flag13 = this.Grid.ListPosition != null;
 				if (flag13)
 				{
-					this.Grid.bba.k_ = num;
+					this.Grid.ListPosition.Position = num;
 				}
 				this.Grid.BuildingFilterValues = false;
 				this.Grid.ResumeGridLayout();

@@ -29,8 +29,8 @@ namespace C1.Win.TrueDBGrid
         private readonly Style normalStyle, headingStyle, footerStyle, captionStyle, selectedStyle, highlightStyle,
             recordSelectorStyle, editorStyle, filterBarStyle, groupStyle, evenRowStyle, oddRowStyle, inactiveStyle;
 
-        /// <summary>The current list position is kept here while the view rebuilds (bba.k_).</summary>
-        internal readonly ListPosition bba;
+        /// <summary>The current list position is kept here while the view rebuilds.</summary>
+        internal readonly ListPosition ListPosition;
         /// <summary>The properties of each relation level's items: index 0 the top list, 1 the child list.</summary>
         private readonly List<PropertyDescriptorCollection> levelProperties = new List<PropertyDescriptorCollection>();
         private readonly List<PropertyDescriptor> relations = new List<PropertyDescriptor>();
@@ -38,7 +38,7 @@ namespace C1.Win.TrueDBGrid
         public C1TrueDBGrid()
         {
             columns = new C1DataColumnCollection(this);
-            bba = new ListPosition(this);
+            ListPosition = new ListPosition(this);
             Font = Control.DefaultFont;
             normalStyle = Styles.AddBuiltIn("Normal", null);
             normalStyle.BackColor = SystemColors.Window;
@@ -864,7 +864,7 @@ namespace C1.Win.TrueDBGrid
         internal void ResumeGridLayout() => ResumeLayout(false);
 
         /// <summary>Saved display columns of child levels, keyed by field name and level.</summary>
-        internal Hashtable bdv;
+        internal Hashtable SavedDisplayColumns;
 
         public GridLines RowDivider { get; } = new GridLines();
 
@@ -1413,7 +1413,7 @@ namespace C1.Win.TrueDBGrid
             this.grid = grid;
         }
 
-        internal int k_
+        internal int Position
         {
             get => grid.CurrencyManager?.Position ?? -1;
             set
