@@ -18,10 +18,10 @@ internal class AnchorElement : HtmlElement
     // create the anchor node
     AnchorNode anchor = new AnchorNode(state.f)
     {
-      d = true,
-      c = state.GetAttribute("name"),
-      a = state.GetAttribute("href"),
-      b = state.GetAttribute("target")
+      IsStart = true,
+      Name = state.GetAttribute("name"),
+      Href = state.GetAttribute("href"),
+      Target = state.GetAttribute("target")
     };
     Parent.h(anchor);
 
@@ -31,8 +31,8 @@ internal class AnchorElement : HtmlElement
     int end = Parent.q.Count;
 
     // disable the attribute after we're done
-    anchor = (AnchorNode)anchor.br();
-    anchor.d = false;
+    anchor = (AnchorNode)anchor.Clone();
+    anchor.IsStart = false;
     Parent.h(anchor);
 
     // apply link style to inner tags
@@ -49,7 +49,7 @@ internal class AnchorElement : HtmlElement
     // link styling; a name-only anchor is styled as a span.
     var anchor = Parent.q[last] as AnchorNode;
     var name =
-      anchor != null && anchor.a != null
+      anchor != null && anchor.Href != null
       ? "a" : "span";
 
     this.aj = state.c(this.aj, Parent as Element, name);

@@ -101,7 +101,7 @@ internal class HtmlElement : ElementNode, IContainer, IAttributed, IBoundsLayout
           }
         }
         var rule = new TextRun(aj);
-        rule.b(state);
+        rule.ApplyAttributes(state);
         container.h(rule);
         state.SkipWhitespace();
         container.u = true;

@@ -116,7 +116,7 @@ internal class ImageElement : HtmlElement
     {
       // start background thread to load the image
       // pass 'this' explicitly so we're not dependent on thread order
-      imageNode.a = placeholder;
+      imageNode.Image = placeholder;
       new ImageLoader(this, source, basePath).Start();
     }
     else
@@ -140,7 +140,7 @@ internal class ImageElement : HtmlElement
   internal void SetImage(Image image)
   {
     // This is also called from the loader thread, which writes the node without any locking.
-    this.imageNode.a = image;
+    this.imageNode.Image = image;
     this.imageNode.aj.da = ImageScaling.Stretch;
   }
 

@@ -54,7 +54,7 @@ internal class SvgElement : HtmlElement
     // receives a complete svg document.
     var svg = state.ReadInnerHtml(false);
     state.h();
-    svgNode.a(svg);
+    svgNode.SetMarkup(svg);
     state.p("svg");
   }
 

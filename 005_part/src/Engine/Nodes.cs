@@ -64,7 +64,7 @@ internal class TextRun : Element
   internal TextRun(StyleSettings style) : base(style) { }
 
   /// <summary>Takes the rule's thickness (size, default 2) and width from the current hr tag.</summary>
-  internal void b(ElementState state)
+  internal void ApplyAttributes(ElementState state)
   {
     string size = state.GetAttribute("size");
     string width = state.GetAttribute("width");
@@ -75,26 +75,26 @@ internal class TextRun : Element
 }
 
 /// <summary>
-/// Marks where a link or named anchor starts (d set) or ends (d clear).
+/// Marks where a link or named anchor starts (IsStart set) or ends (IsStart clear).
 /// </summary>
 internal class AnchorNode : Element
 {
   /// <param name="context">Object the nodes are made for; anchors keep nothing of it.</param>
   internal AnchorNode(object context) : base(null) { }
 
-  internal bool d;
+  internal bool IsStart;
 
   /// <summary>Link target address (href).</summary>
-  internal new string a;
+  internal string Href;
 
   /// <summary>Window or frame the link opens in (target).</summary>
-  internal string b;
+  internal string Target;
 
   /// <summary>Anchor name (name).</summary>
-  internal string c;
+  internal string Name;
 
   /// <summary>A copy of this node.</summary>
-  internal Element br()
+  internal Element Clone()
   {
     return (Element)MemberwiseClone();
   }
@@ -108,11 +108,11 @@ internal class ImageNode : TableCellSet.InlineChunk
   /// <param name="context">Object the nodes are made for; images keep nothing of it.</param>
   internal ImageNode(object context, Image image) : base(null, null)
   {
-    a = image;
+    Image = image;
   }
 
   /// <summary>The image; it may be set later by a loading thread.</summary>
-  internal new Image a;
+  internal Image Image;
 }
 
 /// <summary>
@@ -126,7 +126,7 @@ internal class SvgNode : TableCellSet.InlineChunk
   internal SvgNode(object context) : base(null, null) { }
 
   /// <summary>Sets the svg document to draw.</summary>
-  internal void a(string svg)
+  internal void SetMarkup(string svg)
   {
     markup = svg;
   }
