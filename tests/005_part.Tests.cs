@@ -102,7 +102,7 @@ public class FontElementTests
         var root = new ResourceSet(StyleFactory.c(null));
         root.Render(new ElementState("<sub size=5>2</sub>"));
         var run = (TableCellSet.InlineChunk)root.q[0];
-        Assert.Equal(10f, run.aj.FontSize);
+        Assert.Equal(10f, run.Style.FontSize);
         Assert.Equal(-4f, run.Offset);
     }
 }
@@ -133,7 +133,7 @@ public class TableElementTests
         Assert.Null(grid[1, 0].Cell);
         Assert.Equal("C", Text(grid[1, 1].Cell));
         Assert.Equal(4f, grid.CellSpacing);
-        var cell = grid[1, 1].Cell.aj;
+        var cell = grid[1, 1].Cell.Style;
         Assert.Equal(new[] { 0.75f, 0.75f, 0.75f, 0.75f }, new[] { cell.ce.Left, cell.ce.Top, cell.ce.Right, cell.ce.Bottom });
         Assert.Equal(3f, cell.cc.Left);
         Assert.All(grid.Columns, column => Assert.True(column.Width > 0));
@@ -164,10 +164,10 @@ public class TableElementTests
         var table = (TableElement)Render("<table><th>H</th><td>D</td></table>").q[0];
         var grid = table.RowGroup;
         Assert.Single(grid.q);
-        Assert.True(grid[0, 0].Cell.aj.Bold);
-        Assert.Equal(HorizontalAlignment.Center, grid[0, 0].Cell.aj.cv);
-        Assert.False(grid[0, 1].Cell.aj.Bold);
-        Assert.Equal(HorizontalAlignment.Left, grid[0, 1].Cell.aj.cv);
+        Assert.True(grid[0, 0].Cell.Style.Bold);
+        Assert.Equal(HorizontalAlignment.Center, grid[0, 0].Cell.Style.cv);
+        Assert.False(grid[0, 1].Cell.Style.Bold);
+        Assert.Equal(HorizontalAlignment.Left, grid[0, 1].Cell.Style.cv);
         Assert.Equal(2f, grid.CellSpacing);
     }
 
@@ -175,11 +175,11 @@ public class TableElementTests
     public void CellAttributesSetWrappingAndVerticalAlignment()
     {
         var grid = ((TableElement)Render("<table><tr><td nowrap valign=top>a</td><td valign=bottom>b</td><td>c</td></tr></table>").q[0]).RowGroup;
-        Assert.False(grid[0, 0].Cell.aj.cm);
-        Assert.Equal(VerticalAlignment.Top, grid[0, 0].Cell.aj.cw);
-        Assert.True(grid[0, 1].Cell.aj.cm);
-        Assert.Equal(VerticalAlignment.Bottom, grid[0, 1].Cell.aj.cw);
-        Assert.Equal(VerticalAlignment.Center, grid[0, 2].Cell.aj.cw);
+        Assert.False(grid[0, 0].Cell.Style.cm);
+        Assert.Equal(VerticalAlignment.Top, grid[0, 0].Cell.Style.cw);
+        Assert.True(grid[0, 1].Cell.Style.cm);
+        Assert.Equal(VerticalAlignment.Bottom, grid[0, 1].Cell.Style.cw);
+        Assert.Equal(VerticalAlignment.Center, grid[0, 2].Cell.Style.cw);
     }
 
     [Fact]
@@ -189,7 +189,7 @@ public class TableElementTests
             "<tr><td>a</td><td>b</td></tr><tr><td>c</td><td>d</td></tr></table>").q[0];
         var grid = table.RowGroup;
         Assert.Equal(0f, grid.CellSpacing);
-        float[] Sides(int r, int c) { var t = grid[r, c].Cell.aj.ce; return new[] { t.Left, t.Top, t.Right, t.Bottom }; }
+        float[] Sides(int r, int c) { var t = grid[r, c].Cell.Style.ce; return new[] { t.Left, t.Top, t.Right, t.Bottom }; }
         Assert.Equal(new[] { 0f, 0f, 0f, 0f }, Sides(0, 0));
         Assert.Equal(new[] { 0.75f, 0f, 0f, 0f }, Sides(0, 1));
         Assert.Equal(new[] { 0f, 0.75f, 0f, 0f }, Sides(1, 0));
@@ -203,7 +203,7 @@ public class TableElementTests
             "<tr><td rowspan=2>a</td><td>b</td><td>c</td></tr><tr><td>d</td></tr></table>").q[0]).RowGroup;
         Assert.Null(grid[1, 0].Cell);
         Assert.Null(grid[1, 2].Cell);
-        Assert.Equal(0.75f, grid[1, 1].Cell.aj.ce.Top);
+        Assert.Equal(0.75f, grid[1, 1].Cell.Style.ce.Top);
     }
 
     [Fact]
@@ -231,11 +231,11 @@ public class TableElementTests
     {
         var table = (TableElement)Render("<table bgcolor=red width=300><tr bgcolor=#00ff00><td>a</td></tr></table>").q[0];
         var grid = table.RowGroup;
-        Assert.Equal(Color.Red.ToArgb(), table.j.ToArgb());
-        Assert.Equal(Color.Red.ToArgb(), grid.j.ToArgb());
-        Assert.Equal(Color.Lime.ToArgb(), grid[0, 0].Cell.j.ToArgb());
-        Assert.Equal(300f, grid.x);
-        Assert.Equal(-1f, table.x);
+        Assert.Equal(Color.Red.ToArgb(), table.BackColor.ToArgb());
+        Assert.Equal(Color.Red.ToArgb(), grid.BackColor.ToArgb());
+        Assert.Equal(Color.Lime.ToArgb(), grid[0, 0].Cell.BackColor.ToArgb());
+        Assert.Equal(300f, grid.Width);
+        Assert.Equal(-1f, table.Width);
     }
 
     [Fact]

@@ -37,7 +37,7 @@ internal class AnchorElement : HtmlElement
 
     // apply link style to inner tags
     for (int index = start; index <= end; index++)
-      Parent.q[index].f = true;
+      Parent.q[index].IsMarked = true;
   }
 
   /// <override/>
@@ -52,7 +52,7 @@ internal class AnchorElement : HtmlElement
       anchor != null && anchor.Href != null
       ? "a" : "span";
 
-    this.aj = state.c(this.aj, Parent as Element, name);
+    this.Style = state.c(this.Style, Parent as Element, name);
   }
   #endregion // IHTMLElement
 }

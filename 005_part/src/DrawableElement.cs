@@ -3,10 +3,10 @@ class DrawableElement : ViewBase, IRenderable, IBoundsLayout
 	string _caption;
 
 	/// <summary>
-	/// The base constructor receives only context.aj; other members of the context are not stored
+	/// The base constructor receives only context.Style; other members of the context are not stored
 	/// here.
 	/// </summary>
-	internal DrawableElement(object owner, ElementContext context) : base(owner, context.aj)
+	internal DrawableElement(object owner, ElementContext context) : base(owner, context.Style)
 	{
 	}
 

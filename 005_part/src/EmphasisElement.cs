@@ -27,18 +27,18 @@ internal class EmphasisElement : HtmlElement
       for (int i = first; i < end; i++)
       {
         var node = Parent.q[i];
-        node.f = true;
+        node.IsMarked = true;
         if (i == first)
         {
-          node.d_ = BorderPosition.First;
+          node.BorderPosition = BorderPosition.First;
         }
         else if (i == end - 1)
         {
-          node.d_ = BorderPosition.Last;
+          node.BorderPosition = BorderPosition.Last;
         }
         else
         {
-          node.d_ = BorderPosition.Middle;
+          node.BorderPosition = BorderPosition.Middle;
         }
       }
     }

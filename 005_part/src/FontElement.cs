@@ -22,15 +22,15 @@ internal class FontElement : HtmlElement
         // content.
         state.n["size"] = "-1";
         Parent.aa -= 4;
-        this.aj = state.ApplyFontAttributes(this.aj, Parent as Element);
+        this.Style = state.ApplyFontAttributes(this.Style, Parent as Element);
         break;
       case "sup":
         state.n["size"] = "-1";
         Parent.aa += 4;
-        this.aj = state.ApplyFontAttributes(this.aj, Parent as Element);
+        this.Style = state.ApplyFontAttributes(this.Style, Parent as Element);
         break;
       default:
-        this.aj = state.ApplyFontAttributes(this.aj, Parent as Element);
+        this.Style = state.ApplyFontAttributes(this.Style, Parent as Element);
         break;
     }
     base.ApplyAttributes(state);

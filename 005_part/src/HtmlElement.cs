@@ -40,7 +40,7 @@ internal class HtmlElement : ElementNode, IContainer, IAttributed, IBoundsLayout
 
   internal HtmlElement(ContainerNode parent, StyleSettings style) : base(style)
   {
-    base.a = parent as Element;
+    base.ParentNode = parent as Element;
     InitializeTag();
   }
 
@@ -71,15 +71,15 @@ internal class HtmlElement : ElementNode, IContainer, IAttributed, IBoundsLayout
       if (state.m == string.Empty)
       {
         // Whitespace is kept at the root, or when the style turns wrapping off.
-        bool preserve = container is IRootNode || (container.aj != null && !container.aj.cm);
+        bool preserve = container is IRootNode || (container.Style != null && !container.Style.cm);
         string text = state.GetText(preserve);
         if (text.Length > 0)
-          container.n(text, aj);
+          container.n(text, Style);
         state.h();
       }
       else if (state.m == "br")
       {
-        container.n("\r\n", aj);
+        container.n("\r\n", Style);
         state.SkipWhitespace();
         container.u = true;
         state.h();
@@ -91,16 +91,16 @@ internal class HtmlElement : ElementNode, IContainer, IAttributed, IBoundsLayout
           var block = container as BlockBox;
           if (block != null)
           {
-            var blockParent = block.a;
+            var blockParent = block.ParentNode;
             // A horizontal rule after existing content starts a new sibling block, so the rule
             // appears on its own line.
-            var nextBlock = new BlockBox(blockParent.aj?.l(block, false));
+            var nextBlock = new BlockBox(blockParent.Style?.l(block, false));
             nextBlock.ay(blockParent);
             (blockParent as ContainerNode)?.h(nextBlock);
             container = nextBlock;
           }
         }
-        var rule = new TextRun(aj);
+        var rule = new TextRun(Style);
         rule.ApplyAttributes(state);
         container.h(rule);
         state.SkipWhitespace();
@@ -109,7 +109,7 @@ internal class HtmlElement : ElementNode, IContainer, IAttributed, IBoundsLayout
       }
       else if (state.i)
       {
-        Create(state.m, container, aj.l(container, true)).Render(state);
+        Create(state.m, container, Style.l(container, true)).Render(state);
       }
       else
       {
@@ -137,7 +137,7 @@ internal class HtmlElement : ElementNode, IContainer, IAttributed, IBoundsLayout
   protected virtual void ApplyAttributes(ElementState state)
   {
     // add the owner element to the current style
-    this.aj = state.b(this.aj, base.a);
+    this.Style = state.b(this.Style, base.ParentNode);
   }
   #endregion
 
@@ -145,7 +145,7 @@ internal class HtmlElement : ElementNode, IContainer, IAttributed, IBoundsLayout
   {
     get
     {
-      return base.a as ContainerNode;
+      return base.ParentNode as ContainerNode;
     }
   }
 

@@ -68,16 +68,16 @@ internal class ImageElement : HtmlElement
     var style = StyleFactory.c(this);
     style = state.a(style, Parent as Element, attr);
     style = state.b(style, Parent as Element);
-    imageNode.aj = style;
+    imageNode.Style = style;
     var margins = style.ch;
 
     // Explicit sizes include the style's horizontal and vertical margins as well.
     if (style.cr > 0)
-      imageNode.x = style.cr + margins.Horizontal;
+      imageNode.Width = style.cr + margins.Horizontal;
     if (style.cs > 0)
-      imageNode.y = style.cs + margins.Vertical;
+      imageNode.Height = style.cs + margins.Vertical;
     if (style.cj)
-      imageNode.j = style.bf;
+      imageNode.BackColor = style.bf;
 
     // load image
     var src = state.GetAttribute("src");
@@ -96,7 +96,7 @@ internal class ImageElement : HtmlElement
   private void LoadImage(ElementState state, string source)
   {
     // check for local image
-    var images = ((Element)Parent).i(typeof(ResourceSet)) as ResourceSet;
+    var images = ((Element)Parent).FindAncestor(typeof(ResourceSet)) as ResourceSet;
     string basePath;
     if (images != null && images.Images.Count > 0)
     {
@@ -141,7 +141,7 @@ internal class ImageElement : HtmlElement
   {
     // This is also called from the loader thread, which writes the node without any locking.
     this.imageNode.Image = image;
-    this.imageNode.aj.da = ImageScaling.Stretch;
+    this.imageNode.Style.da = ImageScaling.Stretch;
   }
 
   private class ImageLoader

@@ -23,13 +23,13 @@ internal class ObjectElement : ElementNode, IBoxOwner, IAttributed, IBoundsLayou
   /// </summary>
   /// <param name="content">The content of the element.</param>
   /// <param name="parent">The parent element.</param>
-  internal ObjectElement(object content, DrawableElement parent) : base(parent.aj)
+  internal ObjectElement(object content, DrawableElement parent) : base(parent.Style)
   {
     this.content = content;
     this.owner = parent;
   }
 
-  internal ObjectElement(object content, ElementContext parent) : base(parent.aj)
+  internal ObjectElement(object content, ElementContext parent) : base(parent.Style)
   {
     this.content = content;
     this.owner = parent;

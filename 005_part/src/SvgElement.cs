@@ -40,15 +40,15 @@ internal class SvgElement : HtmlElement
     style = state.b(style, Parent as Element);
     // SVG content is always stretched to the node's bounds.
     style.da = ImageScaling.Stretch;
-    svgNode.aj = style;
+    svgNode.Style = style;
     var margins = style.ch;
 
     if (style.cr > 0)
-      svgNode.x = style.cr + margins.Horizontal;
+      svgNode.Width = style.cr + margins.Horizontal;
     if (style.cs > 0)
-      svgNode.y = style.cs + margins.Vertical;
+      svgNode.Height = style.cs + margins.Vertical;
     if (style.cj)
-      svgNode.j = style.bf;
+      svgNode.BackColor = style.bf;
 
     // The inner markup is read up to "</svg>" with the tag and attributes rebuilt, so the node
     // receives a complete svg document.

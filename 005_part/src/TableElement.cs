@@ -61,7 +61,7 @@ internal class TableElement : BlockContainer, ITable, IAttributed, IBoundsLayout
       // Inherit means as the enclosing table; with no such table, Separate is used.
       if (layoutMode == LayoutMode.Inherit)
       {
-        var element = (TableElement)i(typeof(TableElement));
+        var element = (TableElement)FindAncestor(typeof(TableElement));
         if (element != null)
           return element.LayoutMode;
         return LayoutMode.Separate;
@@ -101,10 +101,10 @@ internal class TableElement : BlockContainer, ITable, IAttributed, IBoundsLayout
     {
       // A caption is accepted only before any row or cell. It goes after the container's last
       // existing child, or at the end when align="bottom".
-      if (state.m == "caption" && num < 0 && num2 == 0 && this.RowGroup.a is TableElement && this.RowGroup.a.a is BlockContainer)
+      if (state.m == "caption" && num < 0 && num2 == 0 && this.RowGroup.ParentNode is TableElement && this.RowGroup.ParentNode.ParentNode is BlockContainer)
       {
         bool flag = false;
-        BlockContainer container = this.RowGroup.a.a as BlockContainer;
+        BlockContainer container = this.RowGroup.ParentNode.ParentNode as BlockContainer;
         int num3 = Math.Max(0, container.q.Count - 1);
 
         foreach (var current in state.n.Keys)
@@ -114,9 +114,9 @@ internal class TableElement : BlockContainer, ITable, IAttributed, IBoundsLayout
             flag = state.n[current].ToString().ToLower().Equals("bottom");
           }
         }
-        BlockBox caption = new BlockBox(aj)
+        BlockBox caption = new BlockBox(Style)
         {
-          aj = new StyleSettings(this, null)
+          Style = new StyleSettings(this, null)
           {
             cv = HorizontalAlignment.Center
           }
@@ -124,12 +124,12 @@ internal class TableElement : BlockContainer, ITable, IAttributed, IBoundsLayout
         caption.Render(state);
         if (flag)
         {
-          ((BlockContainer)this.RowGroup.a.a).h(caption);
+          ((BlockContainer)this.RowGroup.ParentNode.ParentNode).h(caption);
         }
         else
         {
           container.q.Insert(num3, caption);
-          caption.a = container;
+          caption.ParentNode = container;
         }
         continue;
       }
@@ -202,11 +202,11 @@ internal class TableElement : BlockContainer, ITable, IAttributed, IBoundsLayout
       }
       if (rowStyle != null && rowStyle.cj)
       {
-        cell.j = rowStyle.bf;
+        cell.BackColor = rowStyle.bf;
       }
-      if (cell.aj != null && state.n.Count > 0)
+      if (cell.Style != null && state.n.Count > 0)
       {
-        var style = cell.aj.l(this, false);
+        var style = cell.Style.l(this, false);
         // Any attribute on a cell resets wrapping, turning it off only when nowrap is present.
         style.cm = !state.n.ContainsKey("nowrap");
         if (state.n.TryGetValue("valign", out var valign))
@@ -225,7 +225,7 @@ internal class TableElement : BlockContainer, ITable, IAttributed, IBoundsLayout
               break;
           }
         }
-        cell.aj = style;
+        cell.Style = style;
       }
       this.RowGroup[num, num2].Cell = cell;
       cell.Render(state);
@@ -257,9 +257,9 @@ internal class TableElement : BlockContainer, ITable, IAttributed, IBoundsLayout
       bool flag3 = false;
       bool flag4 = false;
       bool flag5 = false;
-      if (this.RowGroup.aj != null)
+      if (this.RowGroup.Style != null)
       {
-        Thickness thickness = this.RowGroup.aj.ce;
+        Thickness thickness = this.RowGroup.Style.ce;
         flag2 = (thickness.Left == 0f);
         flag3 = (thickness.Top == 0f);
         flag4 = (thickness.Right == 0f);
@@ -269,7 +269,7 @@ internal class TableElement : BlockContainer, ITable, IAttributed, IBoundsLayout
       {
         for (int num9 = 0; num9 < this.RowGroup.Columns.Count; num9++)
         {
-          StyleSettings style = this.RowGroup[num8, num9].Cell?.aj;
+          StyleSettings style = this.RowGroup[num8, num9].Cell?.Style;
           if (style == null) continue;
           Thickness thickness = style.ce;
           float num10 = (num9 == 0 && !flag2) ? 0f : thickness.Left;
@@ -292,12 +292,12 @@ internal class TableElement : BlockContainer, ITable, IAttributed, IBoundsLayout
       if (current is TableCellSet.InlineChunk)
       {
         TableCellSet.InlineChunk chunk = current as TableCellSet.InlineChunk;
-        if (chunk.x > 0f)
+        if (chunk.Width > 0f)
         {
-          width = Math.Max(width, chunk.x);
+          width = Math.Max(width, chunk.Width);
           continue;
         }
-        SizeF size = chunk.Measure(chunk.a);
+        SizeF size = chunk.Measure(chunk.ParentNode);
         // Width is split evenly over the span and truncated; 250 over a span of 2 gives 125.
         width = Math.Max(width, (float)(int)(size.Width / span));
         continue;
@@ -336,12 +336,12 @@ internal class TableElement : BlockContainer, ITable, IAttributed, IBoundsLayout
     string oldTag = state.m;
 
     // inherit alignment
-    for (Element ancestor = this.a; ancestor != null; ancestor = ancestor.a)
+    for (Element ancestor = this.ParentNode; ancestor != null; ancestor = ancestor.ParentNode)
     {
-      if (ancestor.aj != null && ancestor.aj.cv != 0)
+      if (ancestor.Style != null && ancestor.Style.cv != 0)
       {
         style = (style != null) ? style.l(this, false) : StyleFactory.c(this);
-        style.cv = ancestor.aj.cv;
+        style.cv = ancestor.Style.cv;
         break;
       }
     }
@@ -365,29 +365,29 @@ internal class TableElement : BlockContainer, ITable, IAttributed, IBoundsLayout
     state.SkipWhitespace();
 
     if (style.cr > 0)
-      this.x = style.cr;
+      this.Width = style.cr;
     if (style.cs > 0)
-      this.y = style.cs;
+      this.Height = style.cs;
     if (style.cj)
-      this.j = this.RowGroup.j = style.bf;
+      this.BackColor = this.RowGroup.BackColor = style.bf;
 
-    this.RowGroup.aj = style.l(this.RowGroup, false);
+    this.RowGroup.Style = style.l(this.RowGroup, false);
     HorizontalAlignment alignment = style.cv;
-    this.aj = StyleFactory.c(this);
+    this.Style = StyleFactory.c(this);
     if (alignment != 0)
     {
-      this.aj.cv = alignment;
+      this.Style.cv = alignment;
     }
     // A width or height is moved from the table to its row group unless KeepWidth or KeepHeight is set.
     if (!this.KeepWidth)
     {
-      this.RowGroup.x = this.x;
-      this.x = -1;
+      this.RowGroup.Width = this.Width;
+      this.Width = -1;
     }
     if (!this.KeepHeight)
     {
-      this.RowGroup.y = this.y;
-      this.y = -1;
+      this.RowGroup.Height = this.Height;
+      this.Height = -1;
     }
 
     object value;

@@ -34,7 +34,7 @@ internal class BlockContainer : Element, ContainerNode
 
   public void h(Element node)
   {
-    node.a = this;
+    node.ParentNode = this;
     q.Add(node);
   }
 
@@ -78,7 +78,7 @@ internal class BlockContainer : Element, ContainerNode
       }
       else if (state.m == "table")
       {
-        var table = new TableElement(aj?.l(this, true));
+        var table = new TableElement(Style?.l(this, true));
         h(table);
         table.Render(state);
       }
@@ -90,7 +90,7 @@ internal class BlockContainer : Element, ContainerNode
       }
       else
       {
-        HtmlElement.Create(state.i ? state.m : "span", this, aj?.l(this, true)).Render(state);
+        HtmlElement.Create(state.i ? state.m : "span", this, Style?.l(this, true)).Render(state);
       }
     }
     state.p(Tag);
@@ -100,9 +100,9 @@ internal class BlockContainer : Element, ContainerNode
   protected virtual void ApplyAttributes(ElementState state)
   {
     Dictionary<StyleFactory.FormattingKey, object> formatting;
-    aj = state.d(state.a(aj, this, SupportedAttributes), this, state.m, out formatting);
-    if (aj.cj)
-      j = aj.bf;
+    Style = state.d(state.a(Style, this, SupportedAttributes), this, state.m, out formatting);
+    if (Style.cj)
+      BackColor = Style.bf;
   }
 
   public virtual bool IsSupportedAttribute(string name)
@@ -123,15 +123,15 @@ internal class BlockContainer : Element, ContainerNode
   /// Returns the nearest enclosing node (not this block) of the given type, or null: a table looks
   /// for the table around it.
   /// </summary>
-  public new object i(Type type)
+  public new object FindAncestor(Type type)
   {
-    return a?.i(type);
+    return ParentNode?.FindAncestor(type);
   }
 
   /// <summary>Applies formatting to this block's style.</summary>
   internal void d(Dictionary<StyleFactory.FormattingKey, object> formatting)
   {
-    aj = StyleFactory.d(aj, this, formatting);
+    Style = StyleFactory.d(Style, this, formatting);
   }
 }
 
@@ -145,7 +145,7 @@ internal class BlockBox : BlockContainer
   /// <summary>Places this block under the given parent.</summary>
   internal void ay(Element parent)
   {
-    a = parent;
+    ParentNode = parent;
   }
 }
 

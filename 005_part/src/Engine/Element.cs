@@ -9,36 +9,36 @@ internal abstract class Element
 {
   protected Element(StyleSettings style)
   {
-    aj = style;
+    Style = style;
   }
 
   /// <summary>Parent node.</summary>
-  public Element a { get; set; }
+  public Element ParentNode { get; set; }
 
   /// <summary>Style of this node.</summary>
-  public StyleSettings aj { get; set; }
+  public StyleSettings Style { get; set; }
 
   /// <summary>Fixed width; -1 (or any value not above 0) means the content decides.</summary>
-  public float x { get; set; } = -1;
+  public float Width { get; set; } = -1;
 
   /// <summary>Fixed height; -1 (or any value not above 0) means the content decides.</summary>
-  public float y { get; set; } = -1;
+  public float Height { get; set; } = -1;
 
   /// <summary>Background colour.</summary>
-  public Color j { get; set; }
+  public Color BackColor { get; set; }
 
   /// <summary>Set on nodes inside a link or an emphasis.</summary>
-  public bool f { get; set; }
+  public bool IsMarked { get; set; }
 
   /// <summary>Where this node sits in a run of nodes sharing one border.</summary>
-  public BorderPosition d_ { get; set; }
+  public BorderPosition BorderPosition { get; set; }
 
   /// <summary>
   /// Returns this node or its nearest ancestor of the given type, or null.
   /// </summary>
-  public object i(Type type)
+  public object FindAncestor(Type type)
   {
-    for (var node = this; node != null; node = node.a)
+    for (var node = this; node != null; node = node.ParentNode)
     {
       if (type.IsInstanceOfType(node))
         return node;
@@ -82,7 +82,7 @@ internal interface ContainerNode : NodeCollection
   /// <summary>Set when a break (whitespace or line break) comes before the text appended next.</summary>
   bool u { get; set; }
 
-  StyleSettings aj { get; }
+  StyleSettings Style { get; }
 }
 
 // Roles the elements declare; the element classes themselves carry their members.

@@ -22,7 +22,7 @@ internal static class TableCellSet
 {
   /// <summary>
   /// An inline chunk: a run of text, or (in the derived nodes) an image or drawing, which has a
-  /// fixed size when x/y are set.
+  /// fixed size when Width/Height are set.
   /// </summary>
   internal class InlineChunk : MeasurableNode
   {
@@ -44,7 +44,7 @@ internal static class TableCellSet
     {
       if (string.IsNullOrEmpty(Text))
         return SizeF.Empty;
-      var style = aj ?? (owner as Element)?.aj ?? StyleFactory.c(this);
+      var style = Style ?? (owner as Element)?.Style ?? StyleFactory.c(this);
       using (var font = new Font(FontFamily.GenericSansSerif, style.FontSize, style.Bold ? FontStyle.Bold : FontStyle.Regular, GraphicsUnit.Point))
       using (var bitmap = new Bitmap(1, 1))
       using (var graphics = Graphics.FromImage(bitmap))
@@ -68,9 +68,9 @@ internal class TextRun : Element
   {
     string size = state.GetAttribute("size");
     string width = state.GetAttribute("width");
-    y = size != null ? StyleFactory.aj(size) : 2f;
+    Height = size != null ? StyleFactory.aj(size) : 2f;
     if (width != null)
-      x = StyleFactory.aj(width);
+      Width = StyleFactory.aj(width);
   }
 }
 

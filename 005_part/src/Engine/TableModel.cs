@@ -8,7 +8,7 @@ internal class TableRowGroup : Element, NodeCollection
 {
   internal TableRowGroup(TableElement owner, int rows, int columns) : base(null)
   {
-    a = owner;
+    ParentNode = owner;
     for (int row = 0; row < rows; row++)
       h(new TableRow(this));
     for (int column = 0; column < columns; column++)
@@ -27,7 +27,7 @@ internal class TableRowGroup : Element, NodeCollection
   /// <summary>Appends a row.</summary>
   internal void h(Element row)
   {
-    row.a = this;
+    row.ParentNode = this;
     q.Add(row);
   }
 
@@ -54,7 +54,7 @@ internal class TableRow : Element
 
   internal TableRow(TableRowGroup group) : base(null)
   {
-    base.a = group;
+    base.ParentNode = group;
   }
 
   /// <summary>A cell of this row spans more than one row or column.</summary>
@@ -129,7 +129,7 @@ internal class TableCell : BlockContainer
   internal TableCell(bool header, TableRow row, StyleSettings style) : base(style)
   {
     Tag = header ? "th" : "td";
-    a = row;
+    ParentNode = row;
   }
 
   /// <summary>
@@ -139,7 +139,7 @@ internal class TableCell : BlockContainer
   protected override void ApplyAttributes(ElementState state)
   {
     base.ApplyAttributes(state);
-    var row = a as TableRow;
+    var row = ParentNode as TableRow;
     ColumnSpan = Span(state.GetAttribute("colspan"));
     RowSpan = Span(state.GetAttribute("rowspan"));
     if (row != null && (ColumnSpan > 1 || RowSpan > 1))

@@ -5,7 +5,7 @@ using System.Drawing;
 /// </summary>
 internal abstract class ParentContext
 {
-  public StyleSettings aj { get; set; }
+  public StyleSettings Style { get; set; }
 }
 
 /// <summary>
@@ -37,7 +37,7 @@ internal abstract class ViewBase : ParentContext
   /// <param name="style">Its style.</param>
   protected ViewBase(object owner, StyleSettings style)
   {
-    aj = style;
+    Style = style;
   }
 
   public abstract void Reset();
