@@ -101,7 +101,7 @@ public class FontElementTests
     {
         var root = new ResourceSet(StyleFactory.c(null));
         root.Render(new ElementState("<sub size=5>2</sub>"));
-        var run = (TableCellSet.InlineChunk)root.q[0];
+        var run = (TableCellSet.InlineChunk)root.Children[0];
         Assert.Equal(10f, run.Style.FontSize);
         Assert.Equal(-4f, run.Offset);
     }
@@ -116,16 +116,16 @@ public class TableElementTests
         return root;
     }
 
-    static string Text(BlockContainer block) => string.Concat(block.q.OfType<TableCellSet.InlineChunk>().Select(w => w.Text));
+    static string Text(BlockContainer block) => string.Concat(block.Children.OfType<TableCellSet.InlineChunk>().Select(w => w.Text));
 
     [Fact]
     public void BuildsCaptionRowsCellsSpansSpacingBordersAndWidths()
     {
         var root = Render("<table border=1 cellspacing=4 cellpadding=3>\n<caption>T</caption>\n" +
             "<tr><td rowspan=2>A</td><td>B</td></tr>\n<tr><td>C</td></tr></table>");
-        Assert.Equal("T", Text((BlockBox)root.q[0]));
-        var grid = ((TableElement)root.q[1]).RowGroup;
-        Assert.Equal(2, grid.q.Count);
+        Assert.Equal("T", Text((BlockBox)root.Children[0]));
+        var grid = ((TableElement)root.Children[1]).RowGroup;
+        Assert.Equal(2, grid.Children.Count);
         Assert.Equal(2, grid.Columns.Count);
         Assert.Equal("A", Text(grid[0, 0].Cell));
         Assert.Equal(2, ((TableCell)grid[0, 0].Cell).RowSpan);
@@ -142,11 +142,11 @@ public class TableElementTests
     [Fact]
     public void ColspanMovesTheNextCellAndSplitsTheMeasuredWidth()
     {
-        var grid = ((TableElement)Render("<table><tr><td colspan=2>WWWW</td><td>x</td></tr></table>").q[0]).RowGroup;
+        var grid = ((TableElement)Render("<table><tr><td colspan=2>WWWW</td><td>x</td></tr></table>").Children[0]).RowGroup;
         var wide = grid[0, 0].Cell;
         Assert.Equal(2, grid[0, 0].ColumnSpan);
         Assert.Equal("x", Text(grid[0, 2].Cell));
-        var chunk = (TableCellSet.InlineChunk)wide.q[0];
+        var chunk = (TableCellSet.InlineChunk)wide.Children[0];
         Assert.Equal((float)(int)(chunk.Measure(wide).Width / 2), grid.Columns[0].Width);
         Assert.Equal(0f, grid.Columns[1].Width);
     }
@@ -154,16 +154,16 @@ public class TableElementTests
     [Fact]
     public void ImageWidthSetsTheColumnWidthUnsplit()
     {
-        var grid = ((TableElement)Render("<table><tr><td colspan=2><img width=120 hspace=5></td></tr></table>").q[0]).RowGroup;
+        var grid = ((TableElement)Render("<table><tr><td colspan=2><img width=120 hspace=5></td></tr></table>").Children[0]).RowGroup;
         Assert.Equal(130f, grid.Columns[0].Width);
     }
 
     [Fact]
     public void HeaderCellMakesItsOwnRowAndIsBoldAndCentred()
     {
-        var table = (TableElement)Render("<table><th>H</th><td>D</td></table>").q[0];
+        var table = (TableElement)Render("<table><th>H</th><td>D</td></table>").Children[0];
         var grid = table.RowGroup;
-        Assert.Single(grid.q);
+        Assert.Single(grid.Children);
         Assert.True(grid[0, 0].Cell.Style.Bold);
         Assert.Equal(HorizontalAlignment.Center, grid[0, 0].Cell.Style.cv);
         Assert.False(grid[0, 1].Cell.Style.Bold);
@@ -174,7 +174,7 @@ public class TableElementTests
     [Fact]
     public void CellAttributesSetWrappingAndVerticalAlignment()
     {
-        var grid = ((TableElement)Render("<table><tr><td nowrap valign=top>a</td><td valign=bottom>b</td><td>c</td></tr></table>").q[0]).RowGroup;
+        var grid = ((TableElement)Render("<table><tr><td nowrap valign=top>a</td><td valign=bottom>b</td><td>c</td></tr></table>").Children[0]).RowGroup;
         Assert.False(grid[0, 0].Cell.Style.cm);
         Assert.Equal(VerticalAlignment.Top, grid[0, 0].Cell.Style.cw);
         Assert.True(grid[0, 1].Cell.Style.cm);
@@ -186,7 +186,7 @@ public class TableElementTests
     public void CollapsedBordersKeepOnlyInnerLeftAndTopBorders()
     {
         var table = (TableElement)Render("<table border=1 style='border-collapse:collapse'>" +
-            "<tr><td>a</td><td>b</td></tr><tr><td>c</td><td>d</td></tr></table>").q[0];
+            "<tr><td>a</td><td>b</td></tr><tr><td>c</td><td>d</td></tr></table>").Children[0];
         var grid = table.RowGroup;
         Assert.Equal(0f, grid.CellSpacing);
         float[] Sides(int r, int c) { var t = grid[r, c].Cell.Style.ce; return new[] { t.Left, t.Top, t.Right, t.Bottom }; }
@@ -200,7 +200,7 @@ public class TableElementTests
     public void CollapsedBordersSkipCoveredAndMissingSlots()
     {
         var grid = ((TableElement)Render("<table border=1 style='border-collapse:collapse'>" +
-            "<tr><td rowspan=2>a</td><td>b</td><td>c</td></tr><tr><td>d</td></tr></table>").q[0]).RowGroup;
+            "<tr><td rowspan=2>a</td><td>b</td><td>c</td></tr><tr><td>d</td></tr></table>").Children[0]).RowGroup;
         Assert.Null(grid[1, 0].Cell);
         Assert.Null(grid[1, 2].Cell);
         Assert.Equal(0.75f, grid[1, 1].Cell.Style.ce.Top);
@@ -210,11 +210,11 @@ public class TableElementTests
     public void InheritedLayoutModeComesFromTheEnclosingTable()
     {
         var outer = (TableElement)Render("<table style='border-collapse:collapse'><tr><td>" +
-            "<table style='border-collapse:inherit'><tr><td>x</td></tr></table></td></tr></table>").q[0];
-        var inner = (TableElement)outer.RowGroup[0, 0].Cell.q.OfType<TableElement>().Single();
+            "<table style='border-collapse:inherit'><tr><td>x</td></tr></table></td></tr></table>").Children[0];
+        var inner = (TableElement)outer.RowGroup[0, 0].Cell.Children.OfType<TableElement>().Single();
         // compared by name: another part declares a LayoutMode of its own
         Assert.Equal("Collapse", inner.LayoutMode.ToString());
-        var alone = (TableElement)Render("<table style='border-collapse:inherit'></table>").q[0];
+        var alone = (TableElement)Render("<table style='border-collapse:inherit'></table>").Children[0];
         Assert.Equal("Separate", alone.LayoutMode.ToString());
     }
 
@@ -222,14 +222,14 @@ public class TableElementTests
     public void BottomCaptionGoesAfterTheTable()
     {
         var root = Render("<table><caption align=bottom>C</caption><tr><td>x</td></tr></table>");
-        Assert.IsType<TableElement>(root.q[0]);
-        Assert.Equal("C", Text((BlockBox)root.q[1]));
+        Assert.IsType<TableElement>(root.Children[0]);
+        Assert.Equal("C", Text((BlockBox)root.Children[1]));
     }
 
     [Fact]
     public void BackgroundsAndSizeGoToRowGroupAndCells()
     {
-        var table = (TableElement)Render("<table bgcolor=red width=300><tr bgcolor=#00ff00><td>a</td></tr></table>").q[0];
+        var table = (TableElement)Render("<table bgcolor=red width=300><tr bgcolor=#00ff00><td>a</td></tr></table>").Children[0];
         var grid = table.RowGroup;
         Assert.Equal(Color.Red.ToArgb(), table.BackColor.ToArgb());
         Assert.Equal(Color.Red.ToArgb(), grid.BackColor.ToArgb());
@@ -242,9 +242,9 @@ public class TableElementTests
     public void StrayEndTagEndsTheTableAndIsLeftToTheEnclosingBlock()
     {
         var root = Render("<table><tr><td>a</td></div><tr><td>b</td></tr></table>after");
-        var grid = ((TableElement)root.q[0]).RowGroup;
-        Assert.Single(grid.q);
-        Assert.Equal("after", ((TableCellSet.InlineChunk)root.q.Last()).Text);
+        var grid = ((TableElement)root.Children[0]).RowGroup;
+        Assert.Single(grid.Children);
+        Assert.Equal("after", ((TableCellSet.InlineChunk)root.Children.Last()).Text);
     }
 }
 

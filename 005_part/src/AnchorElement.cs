@@ -23,31 +23,31 @@ internal class AnchorElement : HtmlElement
       Href = state.GetAttribute("href"),
       Target = state.GetAttribute("target")
     };
-    Parent.h(anchor);
+    Parent.AddChild(anchor);
 
     // add inner text
-    int start = Parent.q.Count;
+    int start = Parent.Children.Count;
     base.Render(state);
-    int end = Parent.q.Count;
+    int end = Parent.Children.Count;
 
     // disable the attribute after we're done
     anchor = (AnchorNode)anchor.Clone();
     anchor.IsStart = false;
-    Parent.h(anchor);
+    Parent.AddChild(anchor);
 
     // apply link style to inner tags
     for (int index = start; index <= end; index++)
-      Parent.q[index].IsMarked = true;
+      Parent.Children[index].IsMarked = true;
   }
 
   /// <override/>
   protected override void ApplyAttributes(ElementState state)
   {
     // if the link has a destination, add hyperlink information
-    int last = Parent.q.Count - 1;
+    int last = Parent.Children.Count - 1;
     // The anchor node added by Render is the parent's last child here. Only one with an href gets
     // link styling; a name-only anchor is styled as a span.
-    var anchor = Parent.q[last] as AnchorNode;
+    var anchor = Parent.Children[last] as AnchorNode;
     var name =
       anchor != null && anchor.Href != null
       ? "a" : "span";

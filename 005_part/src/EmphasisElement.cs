@@ -16,9 +16,9 @@ internal class EmphasisElement : HtmlElement
   public override void Render(ElementState state)
   {
     // render
-    int first = Parent.q.Count;
+    int first = Parent.Children.Count;
     base.Render(state);
-    int end = Parent.q.Count;
+    int end = Parent.Children.Count;
 
     // mark the elements added by the content and set
     // their border position (first, last or middle)
@@ -26,7 +26,7 @@ internal class EmphasisElement : HtmlElement
     {
       for (int i = first; i < end; i++)
       {
-        var node = Parent.q[i];
+        var node = Parent.Children[i];
         node.IsMarked = true;
         if (i == first)
         {

@@ -21,12 +21,12 @@ internal class FontElement : HtmlElement
         // Because of the restore in the base Render, the offset applies only to this element's
         // content.
         state.n["size"] = "-1";
-        Parent.aa -= 4;
+        Parent.BaselineOffset -= 4;
         this.Style = state.ApplyFontAttributes(this.Style, Parent as Element);
         break;
       case "sup":
         state.n["size"] = "-1";
-        Parent.aa += 4;
+        Parent.BaselineOffset += 4;
         this.Style = state.ApplyFontAttributes(this.Style, Parent as Element);
         break;
       default:

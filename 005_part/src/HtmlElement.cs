@@ -57,9 +57,9 @@ internal class HtmlElement : ElementNode, IContainer, IAttributed, IBoundsLayout
   public virtual void Render(ElementState state)
   {
     state.o("span");
-    // Sub and sup change the parent's aa while their content renders; it is saved here and
+    // Sub and sup change the parent's BaselineOffset while their content renders; it is saved here and
     // restored after the loop.
-    var baselineOffset = Parent.aa;
+    var baselineOffset = Parent.BaselineOffset;
     if (state.i)
     {
       ApplyAttributes(state);
@@ -74,19 +74,19 @@ internal class HtmlElement : ElementNode, IContainer, IAttributed, IBoundsLayout
         bool preserve = container is IRootNode || (container.Style != null && !container.Style.cm);
         string text = state.GetText(preserve);
         if (text.Length > 0)
-          container.n(text, Style);
+          container.AddText(text, Style);
         state.h();
       }
       else if (state.m == "br")
       {
-        container.n("\r\n", Style);
+        container.AddText("\r\n", Style);
         state.SkipWhitespace();
-        container.u = true;
+        container.PendingBreak = true;
         state.h();
       }
       else if (state.m == "hr")
       {
-        if (container.q.Count > 0)
+        if (container.Children.Count > 0)
         {
           var block = container as BlockBox;
           if (block != null)
@@ -95,16 +95,16 @@ internal class HtmlElement : ElementNode, IContainer, IAttributed, IBoundsLayout
             // A horizontal rule after existing content starts a new sibling block, so the rule
             // appears on its own line.
             var nextBlock = new BlockBox(blockParent.Style?.l(block, false));
-            nextBlock.ay(blockParent);
-            (blockParent as ContainerNode)?.h(nextBlock);
+            nextBlock.SetParent(blockParent);
+            (blockParent as ContainerNode)?.AddChild(nextBlock);
             container = nextBlock;
           }
         }
         var rule = new TextRun(Style);
         rule.ApplyAttributes(state);
-        container.h(rule);
+        container.AddChild(rule);
         state.SkipWhitespace();
-        container.u = true;
+        container.PendingBreak = true;
         state.h();
       }
       else if (state.i)
@@ -127,11 +127,11 @@ internal class HtmlElement : ElementNode, IContainer, IAttributed, IBoundsLayout
         {
           break;
         }
-        container.u |= state.SkipWhitespace();
+        container.PendingBreak |= state.SkipWhitespace();
         state.h();
       }
     }
-    container.aa = baselineOffset;
+    container.BaselineOffset = baselineOffset;
     state.p("span");
   }
   protected virtual void ApplyAttributes(ElementState state)

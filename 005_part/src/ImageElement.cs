@@ -60,7 +60,7 @@ internal class ImageElement : HtmlElement
     // The node is added before the image is known, so the layout has a slot to fill when loading
     // finishes.
     imageNode = new ImageNode(state.f, null);
-    Parent.h(imageNode);
+    Parent.AddChild(imageNode);
 
     string[] attr = new string[] {
       "border","width","height","hspace","vspace","dir"

@@ -33,7 +33,7 @@ internal class SvgElement : HtmlElement
   {
     state.o("svg");
     svgNode = new SvgNode(state.f);
-    Parent.h(svgNode);
+    Parent.AddChild(svgNode);
 
     var style = StyleFactory.c(this);
     style = state.a(style, Parent as Element, attributes);

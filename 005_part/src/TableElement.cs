@@ -23,7 +23,7 @@ internal class TableElement : BlockContainer, ITable, IAttributed, IBoundsLayout
   internal TableElement(StyleSettings style) : base(style)
   {
     Tag = "table";
-    h(new TableRowGroup(this, 0, 0));
+    AddChild(new TableRowGroup(this, 0, 0));
     // Default cell spacing of 2 until the cellspacing attribute overrides it.
     this.RowGroup.CellSpacing = 2f;
     InitializeStyles();
@@ -50,7 +50,7 @@ internal class TableElement : BlockContainer, ITable, IAttributed, IBoundsLayout
   {
     get
     {
-      return q[0] as TableRowGroup;
+      return Children[0] as TableRowGroup;
     }
   }
 
@@ -105,7 +105,7 @@ internal class TableElement : BlockContainer, ITable, IAttributed, IBoundsLayout
       {
         bool flag = false;
         BlockContainer container = this.RowGroup.ParentNode.ParentNode as BlockContainer;
-        int num3 = Math.Max(0, container.q.Count - 1);
+        int num3 = Math.Max(0, container.Children.Count - 1);
 
         foreach (var current in state.n.Keys)
         {
@@ -124,11 +124,11 @@ internal class TableElement : BlockContainer, ITable, IAttributed, IBoundsLayout
         caption.Render(state);
         if (flag)
         {
-          ((BlockContainer)this.RowGroup.ParentNode.ParentNode).h(caption);
+          ((BlockContainer)this.RowGroup.ParentNode.ParentNode).AddChild(caption);
         }
         else
         {
-          container.q.Insert(num3, caption);
+          container.Children.Insert(num3, caption);
           caption.ParentNode = container;
         }
         continue;
@@ -138,10 +138,10 @@ internal class TableElement : BlockContainer, ITable, IAttributed, IBoundsLayout
         num++;
         num2 = 0;
         // Rows are appended until the index exists, so a table can grow by several rows at once.
-        while (this.RowGroup.q.Count <= num)
+        while (this.RowGroup.Children.Count <= num)
         {
           row = new TableRow(this.RowGroup);
-          this.RowGroup.h(row);
+          this.RowGroup.AddRow(row);
         }
         rowStyle = CreateRowStyle(state, cellStyle);
         rowHeaderStyle = CreateRowStyle(state, headerStyle);
@@ -195,7 +195,7 @@ internal class TableElement : BlockContainer, ITable, IAttributed, IBoundsLayout
         if (row == null)
         {
           row = new TableRow(this.RowGroup);
-          this.RowGroup.h(row);
+          this.RowGroup.AddRow(row);
         }
         StyleSettings thStyle = (LayoutMode == LayoutMode.Collapse) ? rowHeaderStyle.l(this, false) : rowHeaderStyle;
         cell = new TableCell(true, row, thStyle);
@@ -251,7 +251,7 @@ internal class TableElement : BlockContainer, ITable, IAttributed, IBoundsLayout
       // outer border only where the row group has no border on that side; inner cells keep only
       // their left and top borders, so no border is drawn twice.
       this.RowGroup.CellSpacing = 0f;
-      int num6 = this.RowGroup.q.Count - 1;
+      int num6 = this.RowGroup.Children.Count - 1;
       int num7 = this.RowGroup.Columns.Count - 1;
       bool flag2 = false;
       bool flag3 = false;
@@ -265,7 +265,7 @@ internal class TableElement : BlockContainer, ITable, IAttributed, IBoundsLayout
         flag4 = (thickness.Right == 0f);
         flag5 = (thickness.Bottom == 0f);
       }
-      for (int num8 = 0; num8 < this.RowGroup.q.Count; num8++)
+      for (int num8 = 0; num8 < this.RowGroup.Children.Count; num8++)
       {
         for (int num9 = 0; num9 < this.RowGroup.Columns.Count; num9++)
         {
@@ -287,7 +287,7 @@ internal class TableElement : BlockContainer, ITable, IAttributed, IBoundsLayout
 
   internal static float ComputeColumnWidth(NodeCollection node, float width, int span)
   {
-    foreach (Element current in node.q)
+    foreach (Element current in node.Children)
     {
       if (current is TableCellSet.InlineChunk)
       {
@@ -361,7 +361,7 @@ internal class TableElement : BlockContainer, ITable, IAttributed, IBoundsLayout
 
     Dictionary<StyleFactory.FormattingKey, object> formatting;
     style = state.d(style, this, oldTag, out formatting);
-    d(formatting);
+    ApplyFormatting(formatting);
     state.SkipWhitespace();
 
     if (style.cr > 0)
@@ -421,13 +421,13 @@ internal class TableElement : BlockContainer, ITable, IAttributed, IBoundsLayout
   // returns true if a row/column position is occupied by a cell
   private bool IsCellOccupied(int row, int column)
   {
-    for (int i = 0; i < this.RowGroup.q.Count; i++)
+    for (int i = 0; i < this.RowGroup.Children.Count; i++)
     {
       if (i > row)
       {
         break;
       }
-      TableRow tableRow = (TableRow)this.RowGroup.q[i];
+      TableRow tableRow = (TableRow)this.RowGroup.Children[i];
       if (tableRow.HasSpans)
       {
         for (int j = 0; j < this.RowGroup.Columns.Count; j++)

@@ -17,11 +17,11 @@ internal class BlockContainer : Element, ContainerNode
   /// <summary>Tag this block reads; null to take the tag current when it renders, "" for none.</summary>
   public string Tag { get; set; }
 
-  public List<Element> q { get; } = new List<Element>();
+  public List<Element> Children { get; } = new List<Element>();
 
-  public float aa { get; set; }
+  public float BaselineOffset { get; set; }
 
-  public bool u { get; set; }
+  public bool PendingBreak { get; set; }
 
   /// <summary>Columns are sized to their cells' content.</summary>
   internal bool AutoColumnWidths = true;
@@ -32,17 +32,17 @@ internal class BlockContainer : Element, ContainerNode
   /// <summary>A height given to a table stays on the table rather than going to its row group.</summary>
   internal bool KeepHeight;
 
-  public void h(Element node)
+  public void AddChild(Element node)
   {
     node.ParentNode = this;
-    q.Add(node);
+    Children.Add(node);
   }
 
   /// <summary>Appends a text chunk at the current baseline offset.</summary>
-  public void n(string text, StyleSettings style)
+  public void AddText(string text, StyleSettings style)
   {
-    h(new TableCellSet.InlineChunk(style, text) { Offset = aa, BreakBefore = u });
-    u = false;
+    AddChild(new TableCellSet.InlineChunk(style, text) { Offset = BaselineOffset, BreakBefore = PendingBreak });
+    PendingBreak = false;
   }
 
   /// <summary>
@@ -79,7 +79,7 @@ internal class BlockContainer : Element, ContainerNode
       else if (state.m == "table")
       {
         var table = new TableElement(Style?.l(this, true));
-        h(table);
+        AddChild(table);
         table.Render(state);
       }
       else if (state.j)
@@ -129,7 +129,7 @@ internal class BlockContainer : Element, ContainerNode
   }
 
   /// <summary>Applies formatting to this block's style.</summary>
-  internal void d(Dictionary<StyleFactory.FormattingKey, object> formatting)
+  internal void ApplyFormatting(Dictionary<StyleFactory.FormattingKey, object> formatting)
   {
     Style = StyleFactory.d(Style, this, formatting);
   }
@@ -143,7 +143,7 @@ internal class BlockBox : BlockContainer
   internal BlockBox(StyleSettings style) : base(style) { }
 
   /// <summary>Places this block under the given parent.</summary>
-  internal void ay(Element parent)
+  internal void SetParent(Element parent)
   {
     ParentNode = parent;
   }

@@ -64,23 +64,23 @@ internal abstract class ElementNode : Element
 /// <summary>A node with child nodes.</summary>
 internal interface NodeCollection
 {
-  List<Element> q { get; }
+  List<Element> Children { get; }
 }
 
 /// <summary>A node that inline content is added to.</summary>
 internal interface ContainerNode : NodeCollection
 {
   /// <summary>Appends a child node.</summary>
-  void h(Element node);
+  void AddChild(Element node);
 
   /// <summary>Appends a run of text.</summary>
-  void n(string text, StyleSettings style);
+  void AddText(string text, StyleSettings style);
 
   /// <summary>Baseline offset given to the text appended next (sub/sup move it).</summary>
-  float aa { get; set; }
+  float BaselineOffset { get; set; }
 
   /// <summary>Set when a break (whitespace or line break) comes before the text appended next.</summary>
-  bool u { get; set; }
+  bool PendingBreak { get; set; }
 
   StyleSettings Style { get; }
 }

@@ -10,13 +10,13 @@ internal class TableRowGroup : Element, NodeCollection
   {
     ParentNode = owner;
     for (int row = 0; row < rows; row++)
-      h(new TableRow(this));
+      AddRow(new TableRow(this));
     for (int column = 0; column < columns; column++)
       Columns.Add(new TableColumn());
   }
 
   /// <summary>Rows (<see cref="TableRow"/>).</summary>
-  public List<Element> q { get; } = new List<Element>();
+  public List<Element> Children { get; } = new List<Element>();
 
   /// <summary>Columns.</summary>
   internal readonly List<TableColumn> Columns = new List<TableColumn>();
@@ -25,10 +25,10 @@ internal class TableRowGroup : Element, NodeCollection
   internal float CellSpacing;
 
   /// <summary>Appends a row.</summary>
-  internal void h(Element row)
+  internal void AddRow(Element row)
   {
     row.ParentNode = this;
-    q.Add(row);
+    Children.Add(row);
   }
 
   /// <summary>The place at that row and column, adding rows and columns up to it.</summary>
@@ -36,11 +36,11 @@ internal class TableRowGroup : Element, NodeCollection
   {
     get
     {
-      while (q.Count <= row)
-        h(new TableRow(this));
+      while (Children.Count <= row)
+        AddRow(new TableRow(this));
       while (Columns.Count <= column)
         Columns.Add(new TableColumn());
-      return ((TableRow)q[row]).Slot(column);
+      return ((TableRow)Children[row]).Slot(column);
     }
   }
 }
