@@ -16,7 +16,7 @@ internal class AnchorElement : HtmlElement
   public override void Render(ElementState state)
   {
     // create the anchor node
-    AnchorNode anchor = new AnchorNode(state.f)
+    AnchorNode anchor = new AnchorNode(state.Context)
     {
       IsStart = true,
       Name = state.GetAttribute("name"),
@@ -52,7 +52,7 @@ internal class AnchorElement : HtmlElement
       anchor != null && anchor.Href != null
       ? "a" : "span";
 
-    this.Style = state.c(this.Style, Parent as Element, name);
+    this.Style = state.ApplyFormatting(this.Style, Parent as Element, name);
   }
   #endregion // IHTMLElement
 }

@@ -14,18 +14,18 @@ internal class FontElement : HtmlElement
   /// <param name="state">Current parsing state.</param>
   protected override void ApplyAttributes(ElementState state)
   {
-    switch (state.m)
+    switch (state.TagName)
     {
       case "sub":
         // Sub and sup shrink the font by one step and move the baseline 4 units down or up.
         // Because of the restore in the base Render, the offset applies only to this element's
         // content.
-        state.n["size"] = "-1";
+        state.Attributes["size"] = "-1";
         Parent.BaselineOffset -= 4;
         this.Style = state.ApplyFontAttributes(this.Style, Parent as Element);
         break;
       case "sup":
-        state.n["size"] = "-1";
+        state.Attributes["size"] = "-1";
         Parent.BaselineOffset += 4;
         this.Style = state.ApplyFontAttributes(this.Style, Parent as Element);
         break;

@@ -56,35 +56,35 @@ internal class HtmlElement : ElementNode, IContainer, IAttributed, IBoundsLayout
   }
   public virtual void Render(ElementState state)
   {
-    state.o("span");
+    state.OpenElement("span");
     // Sub and sup change the parent's BaselineOffset while their content renders; it is saved here and
     // restored after the loop.
     var baselineOffset = Parent.BaselineOffset;
-    if (state.i)
+    if (state.IsInlineStart)
     {
       ApplyAttributes(state);
-      state.h();
+      state.ReadNext();
     }
     ContainerNode container = Parent;
     while (!state.IsAtEnd())
     {
-      if (state.m == string.Empty)
+      if (state.TagName == string.Empty)
       {
         // Whitespace is kept at the root, or when the style turns wrapping off.
         bool preserve = container is IRootNode || (container.Style != null && !container.Style.cm);
         string text = state.GetText(preserve);
         if (text.Length > 0)
           container.AddText(text, Style);
-        state.h();
+        state.ReadNext();
       }
-      else if (state.m == "br")
+      else if (state.TagName == "br")
       {
         container.AddText("\r\n", Style);
         state.SkipWhitespace();
         container.PendingBreak = true;
-        state.h();
+        state.ReadNext();
       }
-      else if (state.m == "hr")
+      else if (state.TagName == "hr")
       {
         if (container.Children.Count > 0)
         {
@@ -105,39 +105,39 @@ internal class HtmlElement : ElementNode, IContainer, IAttributed, IBoundsLayout
         container.AddChild(rule);
         state.SkipWhitespace();
         container.PendingBreak = true;
-        state.h();
+        state.ReadNext();
       }
-      else if (state.i)
+      else if (state.IsInlineStart)
       {
-        Create(state.m, container, Style.l(container, true)).Render(state);
+        Create(state.TagName, container, Style.l(container, true)).Render(state);
       }
       else
       {
         // A stray end tag is consumed and closes this span.
-        if (state.k) // handle solitary end element </...>
+        if (state.IsInlineEnd) // handle solitary end element </...>
         {
-          state.h();
+          state.ReadNext();
           break;
         }
-        if (state.j)
+        if (state.IsBlockStart)
         {
           break;
         }
-        if (state.l)
+        if (state.IsEndTag)
         {
           break;
         }
         container.PendingBreak |= state.SkipWhitespace();
-        state.h();
+        state.ReadNext();
       }
     }
     container.BaselineOffset = baselineOffset;
-    state.p("span");
+    state.CloseElement("span");
   }
   protected virtual void ApplyAttributes(ElementState state)
   {
     // add the owner element to the current style
-    this.Style = state.b(this.Style, base.ParentNode);
+    this.Style = state.ApplyFormatting(this.Style, base.ParentNode);
   }
   #endregion
 

@@ -56,18 +56,18 @@ internal class ImageElement : HtmlElement
   /// <param name="state">Current parsing state.</param>
   public override void Render(ElementState state)
   {
-    state.o("img");
+    state.OpenElement("img");
     // The node is added before the image is known, so the layout has a slot to fill when loading
     // finishes.
-    imageNode = new ImageNode(state.f, null);
+    imageNode = new ImageNode(state.Context, null);
     Parent.AddChild(imageNode);
 
     string[] attr = new string[] {
       "border","width","height","hspace","vspace","dir"
     };
     var style = StyleFactory.c(this);
-    style = state.a(style, Parent as Element, attr);
-    style = state.b(style, Parent as Element);
+    style = state.ApplyAttributes(style, Parent as Element, attr);
+    style = state.ApplyFormatting(style, Parent as Element);
     imageNode.Style = style;
     var margins = style.ch;
 
@@ -84,8 +84,8 @@ internal class ImageElement : HtmlElement
     if (src != null && src.Length > 0)
       LoadImage(state, src);
 
-    state.h();
-    state.p("img");
+    state.ReadNext();
+    state.CloseElement("img");
   }
 
   /// <summary>

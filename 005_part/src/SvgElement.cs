@@ -31,13 +31,13 @@ internal class SvgElement : HtmlElement
   /// <param name="state">Current parsing state.</param>
   public override void Render(ElementState state)
   {
-    state.o("svg");
-    svgNode = new SvgNode(state.f);
+    state.OpenElement("svg");
+    svgNode = new SvgNode(state.Context);
     Parent.AddChild(svgNode);
 
     var style = StyleFactory.c(this);
-    style = state.a(style, Parent as Element, attributes);
-    style = state.b(style, Parent as Element);
+    style = state.ApplyAttributes(style, Parent as Element, attributes);
+    style = state.ApplyFormatting(style, Parent as Element);
     // SVG content is always stretched to the node's bounds.
     style.da = ImageScaling.Stretch;
     svgNode.Style = style;
@@ -53,9 +53,9 @@ internal class SvgElement : HtmlElement
     // The inner markup is read up to "</svg>" with the tag and attributes rebuilt, so the node
     // receives a complete svg document.
     var svg = state.ReadInnerHtml(false);
-    state.h();
+    state.ReadNext();
     svgNode.SetMarkup(svg);
-    state.p("svg");
+    state.CloseElement("svg");
   }
 
   #endregion // IHTMLElement members

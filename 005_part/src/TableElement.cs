@@ -84,11 +84,11 @@ internal class TableElement : BlockContainer, ITable, IAttributed, IBoundsLayout
   public override void Render(ElementState state)
   {
     // initialize
-    state.o("table");
+    state.OpenElement("table");
 
     // process the table start tag
     this.ApplyAttributes(state);
-    state.h();
+    state.ReadNext();
 
     // num is the current row index (-1 before the first tr) and num2 the current column.
     int num = -1;
@@ -101,17 +101,17 @@ internal class TableElement : BlockContainer, ITable, IAttributed, IBoundsLayout
     {
       // A caption is accepted only before any row or cell. It goes after the container's last
       // existing child, or at the end when align="bottom".
-      if (state.m == "caption" && num < 0 && num2 == 0 && this.RowGroup.ParentNode is TableElement && this.RowGroup.ParentNode.ParentNode is BlockContainer)
+      if (state.TagName == "caption" && num < 0 && num2 == 0 && this.RowGroup.ParentNode is TableElement && this.RowGroup.ParentNode.ParentNode is BlockContainer)
       {
         bool flag = false;
         BlockContainer container = this.RowGroup.ParentNode.ParentNode as BlockContainer;
         int num3 = Math.Max(0, container.Children.Count - 1);
 
-        foreach (var current in state.n.Keys)
+        foreach (var current in state.Attributes.Keys)
         {
           if (current.ToString().ToLower() == "align")
           {
-            flag = state.n[current].ToString().ToLower().Equals("bottom");
+            flag = state.Attributes[current].ToString().ToLower().Equals("bottom");
           }
         }
         BlockBox caption = new BlockBox(Style)
@@ -133,7 +133,7 @@ internal class TableElement : BlockContainer, ITable, IAttributed, IBoundsLayout
         }
         continue;
       }
-      if (state.m == "tr")
+      if (state.TagName == "tr")
       {
         num++;
         num2 = 0;
@@ -145,30 +145,30 @@ internal class TableElement : BlockContainer, ITable, IAttributed, IBoundsLayout
         }
         rowStyle = CreateRowStyle(state, cellStyle);
         rowHeaderStyle = CreateRowStyle(state, headerStyle);
-        state.h();
+        state.ReadNext();
         state.SkipWhitespace();
         continue;
       }
-      if (state.m == "/tr")
+      if (state.TagName == "/tr")
       {
-        state.h();
+        state.ReadNext();
         state.SkipWhitespace();
         continue;
       }
-      if (!(state.m == "td") && !(state.m == "th"))
+      if (!(state.TagName == "td") && !(state.TagName == "th"))
       {
-        if (state.l)
+        if (state.IsEndTag)
         {
           // Only the matching end tag is consumed; any other end tag stops the table and is left
           // for the enclosing element.
-          if (string.Compare(state.m, 1, Tag, 0, Tag.Length, true) != 0)
+          if (string.Compare(state.TagName, 1, Tag, 0, Tag.Length, true) != 0)
             break;
-          state.h();
+          state.ReadNext();
           break;
         }
         else
         {
-          state.h();
+          state.ReadNext();
         }
         continue;
       }
@@ -183,7 +183,7 @@ internal class TableElement : BlockContainer, ITable, IAttributed, IBoundsLayout
         num2++;
       }
       BlockContainer cell;
-      if (state.m == "td")
+      if (state.TagName == "td")
       {
         StyleSettings tdStyle = (LayoutMode == LayoutMode.Collapse) ? rowStyle.l(this, false) : rowStyle;
         cell = new TableCell(false, row, tdStyle);
@@ -204,12 +204,12 @@ internal class TableElement : BlockContainer, ITable, IAttributed, IBoundsLayout
       {
         cell.BackColor = rowStyle.bf;
       }
-      if (cell.Style != null && state.n.Count > 0)
+      if (cell.Style != null && state.Attributes.Count > 0)
       {
         var style = cell.Style.l(this, false);
         // Any attribute on a cell resets wrapping, turning it off only when nowrap is present.
-        style.cm = !state.n.ContainsKey("nowrap");
-        if (state.n.TryGetValue("valign", out var valign))
+        style.cm = !state.Attributes.ContainsKey("nowrap");
+        if (state.Attributes.TryGetValue("valign", out var valign))
         {
           switch (valign.ToString().ToLower())
           {
@@ -282,7 +282,7 @@ internal class TableElement : BlockContainer, ITable, IAttributed, IBoundsLayout
     }
 
     // terminate
-    state.p("table");
+    state.CloseElement("table");
   }
 
   internal static float ComputeColumnWidth(NodeCollection node, float width, int span)
@@ -333,7 +333,7 @@ internal class TableElement : BlockContainer, ITable, IAttributed, IBoundsLayout
   {
     // get attributes
     var style = tableStyle;
-    string oldTag = state.m;
+    string oldTag = state.TagName;
 
     // inherit alignment
     for (Element ancestor = this.ParentNode; ancestor != null; ancestor = ancestor.ParentNode)
@@ -345,7 +345,7 @@ internal class TableElement : BlockContainer, ITable, IAttributed, IBoundsLayout
         break;
       }
     }
-    style = state.a(style, this, SupportedAttributes);
+    style = state.ApplyAttributes(style, this, SupportedAttributes);
     if (style != null)
     {
       // Any table border makes every cell and header get a 0.75 border in the table's border
@@ -360,7 +360,7 @@ internal class TableElement : BlockContainer, ITable, IAttributed, IBoundsLayout
     }
 
     Dictionary<StyleFactory.FormattingKey, object> formatting;
-    style = state.d(style, this, oldTag, out formatting);
+    style = state.ApplyFormatting(style, this, oldTag, out formatting);
     ApplyFormatting(formatting);
     state.SkipWhitespace();
 
@@ -391,19 +391,19 @@ internal class TableElement : BlockContainer, ITable, IAttributed, IBoundsLayout
     }
 
     object value;
-    if (state.n.TryGetValue("cellspacing", out value) && value is string)
+    if (state.Attributes.TryGetValue("cellspacing", out value) && value is string)
     {
       // Negative values are clamped to zero.
       this.RowGroup.CellSpacing = Math.Max(0, StyleFactory.aj(value.ToString()));
     }
-    if (state.n.TryGetValue("cellpadding", out value) && value is string)
+    if (state.Attributes.TryGetValue("cellpadding", out value) && value is string)
     {
       this.cellPadding = Math.Max(0, StyleFactory.aj(value.ToString()));
       this.cellStyle.cc = this.headerStyle.cc = new Thickness(this.cellPadding);
     }
 
     // store the layout mode, used later when the cells are created
-    var borderModel = state.g(state.m, StyleFactory.FormattingKey.BorderModel);
+    var borderModel = state.GetFormatting(state.TagName, StyleFactory.FormattingKey.BorderModel);
     if (borderModel != null)
     {
       this.LayoutMode = (LayoutMode)borderModel;
@@ -413,8 +413,8 @@ internal class TableElement : BlockContainer, ITable, IAttributed, IBoundsLayout
   private StyleSettings CreateRowStyle(ElementState state, StyleSettings baseStyle)
   {
     var style = baseStyle.l(this, false);
-    style = state.a(style, this, SupportedAttributes);
-    style = state.b(style, this);
+    style = state.ApplyAttributes(style, this, SupportedAttributes);
+    style = state.ApplyFormatting(style, this);
     return style;
   }
 

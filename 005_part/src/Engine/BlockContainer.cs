@@ -55,52 +55,52 @@ internal class BlockContainer : Element, ContainerNode
   public virtual void Render(ElementState state)
   {
     if (Tag == null)
-      Tag = state.m;
-    state.o(Tag);
+      Tag = state.TagName;
+    state.OpenElement(Tag);
     if (Tag.Length > 0)
     {
       ApplyAttributes(state);
-      state.h();
+      state.ReadNext();
     }
     while (!state.IsAtEnd())
     {
-      if (state.l && !state.k)
+      if (state.IsEndTag && !state.IsInlineEnd)
       {
-        if (state.m.Substring(1) == Tag)
+        if (state.TagName.Substring(1) == Tag)
         {
-          state.h();
+          state.ReadNext();
           break;
         }
-        if (state.IsOpen(state.m.Substring(1)))
+        if (state.IsOpen(state.TagName.Substring(1)))
           break;
         // an end tag nothing opened
-        state.h();
+        state.ReadNext();
       }
-      else if (state.m == "table")
+      else if (state.TagName == "table")
       {
         var table = new TableElement(Style?.l(this, true));
         AddChild(table);
         table.Render(state);
       }
-      else if (state.j)
+      else if (state.IsBlockStart)
       {
-        if (Array.IndexOf(tableParts, state.m) >= 0 && state.IsOpen("table"))
+        if (Array.IndexOf(tableParts, state.TagName) >= 0 && state.IsOpen("table"))
           break;
-        state.h();
+        state.ReadNext();
       }
       else
       {
-        HtmlElement.Create(state.i ? state.m : "span", this, Style?.l(this, true)).Render(state);
+        HtmlElement.Create(state.IsInlineStart ? state.TagName : "span", this, Style?.l(this, true)).Render(state);
       }
     }
-    state.p(Tag);
+    state.CloseElement(Tag);
   }
 
   /// <summary>Applies the attributes of this block's start tag to its style and background.</summary>
   protected virtual void ApplyAttributes(ElementState state)
   {
     Dictionary<StyleFactory.FormattingKey, object> formatting;
-    Style = state.d(state.a(Style, this, SupportedAttributes), this, state.m, out formatting);
+    Style = state.ApplyFormatting(state.ApplyAttributes(Style, this, SupportedAttributes), this, state.TagName, out formatting);
     if (Style.cj)
       BackColor = Style.bf;
   }

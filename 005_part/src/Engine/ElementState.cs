@@ -24,35 +24,35 @@ internal class ElementState
   internal ElementState(string html, object context = null)
   {
     tokenizer = new HtmlTokenizer(html);
-    f = context;
+    Context = context;
     tokenizer.ReadNextToken();
   }
 
   #region Current token
 
   /// <summary>Object the nodes are made for.</summary>
-  internal object f { get; }
+  internal object Context { get; }
 
   /// <summary>Current tag name: "" for text, "/name" for an end tag, "!--" for a comment.</summary>
-  internal string m => tokenizer.TagName;
+  internal string TagName => tokenizer.TagName;
 
   /// <summary>Attributes of the current tag.</summary>
-  internal Dictionary<string, object> n => tokenizer.Attributes;
+  internal Dictionary<string, object> Attributes => tokenizer.Attributes;
 
   /// <summary>The current token is the start tag of an inline element.</summary>
-  internal bool i => Array.IndexOf(HtmlElement.InlineTags, m) >= 0;
+  internal bool IsInlineStart => Array.IndexOf(HtmlElement.InlineTags, TagName) >= 0;
 
   /// <summary>The current token is the start tag of any other element (block, table part ...).</summary>
-  internal bool j => m.Length > 0 && char.IsLetter(m[0]) && m != "br" && m != "hr" && !i;
+  internal bool IsBlockStart => TagName.Length > 0 && char.IsLetter(TagName[0]) && TagName != "br" && TagName != "hr" && !IsInlineStart;
 
   /// <summary>The current token is the end tag of an inline element.</summary>
-  internal bool k => l && Array.IndexOf(HtmlElement.InlineTags, m.Substring(1)) >= 0;
+  internal bool IsInlineEnd => IsEndTag && Array.IndexOf(HtmlElement.InlineTags, TagName.Substring(1)) >= 0;
 
   /// <summary>The current token is an end tag.</summary>
-  internal bool l => m.StartsWith("/");
+  internal bool IsEndTag => TagName.StartsWith("/");
 
   /// <summary>Reads the next token.</summary>
-  internal void h()
+  internal void ReadNext()
   {
     tokenizer.ReadNextToken();
   }
@@ -81,7 +81,7 @@ internal class ElementState
   internal string GetAttribute(string name)
   {
     object value;
-    return n.TryGetValue(name, out value) ? value as string : null;
+    return Attributes.TryGetValue(name, out value) ? value as string : null;
   }
 
   #endregion
@@ -89,13 +89,13 @@ internal class ElementState
   #region Open elements
 
   /// <summary>Marks an element as being rendered.</summary>
-  internal void o(string tag)
+  internal void OpenElement(string tag)
   {
     scopes.Add(tag);
   }
 
   /// <summary>Ends the rendering of the innermost open element of that name and of all inside it.</summary>
-  internal void p(string tag)
+  internal void CloseElement(string tag)
   {
     int index = scopes.LastIndexOf(tag);
     if (index >= 0)
@@ -117,7 +117,7 @@ internal class ElementState
   /// listed attributes applied that the current tag has: align, bgcolor, border, bordercolor,
   /// width, height, hspace and vspace (others, such as dir, are not modelled).
   /// </summary>
-  internal StyleSettings a(StyleSettings style, Element owner, string[] attributes)
+  internal StyleSettings ApplyAttributes(StyleSettings style, Element owner, string[] attributes)
   {
     style = style != null ? style.l(owner, false) : StyleFactory.c(owner);
     foreach (string name in attributes)
@@ -170,26 +170,26 @@ internal class ElementState
   }
 
   /// <summary>Applies the current tag's own formatting and its style attribute.</summary>
-  internal StyleSettings b(StyleSettings style, Element owner)
+  internal StyleSettings ApplyFormatting(StyleSettings style, Element owner)
   {
-    return StyleFactory.d(style, owner, Formatting(m));
+    return StyleFactory.d(style, owner, Formatting(TagName));
   }
 
   /// <summary>Applies the formatting of the named tag and the current style attribute.</summary>
-  internal StyleSettings c(StyleSettings style, Element owner, string tag)
+  internal StyleSettings ApplyFormatting(StyleSettings style, Element owner, string tag)
   {
     return StyleFactory.d(style, owner, Formatting(tag));
   }
 
-  /// <summary>Like <see cref="c"/>, also handing back the formatting applied.</summary>
-  internal StyleSettings d(StyleSettings style, Element owner, string tag, out Dictionary<StyleFactory.FormattingKey, object> formatting)
+  /// <summary>Like <see cref="ApplyFormatting(StyleSettings, Element, string)"/>, also handing back the formatting applied.</summary>
+  internal StyleSettings ApplyFormatting(StyleSettings style, Element owner, string tag, out Dictionary<StyleFactory.FormattingKey, object> formatting)
   {
     formatting = Formatting(tag);
     return StyleFactory.d(style, owner, formatting);
   }
 
   /// <summary>One formatting value of the named tag with the current style attribute, or null.</summary>
-  internal object g(string tag, StyleFactory.FormattingKey key)
+  internal object GetFormatting(string tag, StyleFactory.FormattingKey key)
   {
     object value;
     return Formatting(tag).TryGetValue(key, out value) ? value : null;
