@@ -134,8 +134,8 @@ public class TableElementTests
         Assert.Equal("C", Text(grid[1, 1].Cell));
         Assert.Equal(4f, grid.CellSpacing);
         var cell = grid[1, 1].Cell.Style;
-        Assert.Equal(new[] { 0.75f, 0.75f, 0.75f, 0.75f }, new[] { cell.ce.Left, cell.ce.Top, cell.ce.Right, cell.ce.Bottom });
-        Assert.Equal(3f, cell.cc.Left);
+        Assert.Equal(new[] { 0.75f, 0.75f, 0.75f, 0.75f }, new[] { cell.Border.Left, cell.Border.Top, cell.Border.Right, cell.Border.Bottom });
+        Assert.Equal(3f, cell.Padding.Left);
         Assert.All(grid.Columns, column => Assert.True(column.Width > 0));
     }
 
@@ -165,9 +165,9 @@ public class TableElementTests
         var grid = table.RowGroup;
         Assert.Single(grid.Children);
         Assert.True(grid[0, 0].Cell.Style.Bold);
-        Assert.Equal(HorizontalAlignment.Center, grid[0, 0].Cell.Style.cv);
+        Assert.Equal(HorizontalAlignment.Center, grid[0, 0].Cell.Style.HorizontalAlignment);
         Assert.False(grid[0, 1].Cell.Style.Bold);
-        Assert.Equal(HorizontalAlignment.Left, grid[0, 1].Cell.Style.cv);
+        Assert.Equal(HorizontalAlignment.Left, grid[0, 1].Cell.Style.HorizontalAlignment);
         Assert.Equal(2f, grid.CellSpacing);
     }
 
@@ -175,11 +175,11 @@ public class TableElementTests
     public void CellAttributesSetWrappingAndVerticalAlignment()
     {
         var grid = ((TableElement)Render("<table><tr><td nowrap valign=top>a</td><td valign=bottom>b</td><td>c</td></tr></table>").Children[0]).RowGroup;
-        Assert.False(grid[0, 0].Cell.Style.cm);
-        Assert.Equal(VerticalAlignment.Top, grid[0, 0].Cell.Style.cw);
-        Assert.True(grid[0, 1].Cell.Style.cm);
-        Assert.Equal(VerticalAlignment.Bottom, grid[0, 1].Cell.Style.cw);
-        Assert.Equal(VerticalAlignment.Center, grid[0, 2].Cell.Style.cw);
+        Assert.False(grid[0, 0].Cell.Style.Wrap);
+        Assert.Equal(VerticalAlignment.Top, grid[0, 0].Cell.Style.VerticalAlignment);
+        Assert.True(grid[0, 1].Cell.Style.Wrap);
+        Assert.Equal(VerticalAlignment.Bottom, grid[0, 1].Cell.Style.VerticalAlignment);
+        Assert.Equal(VerticalAlignment.Center, grid[0, 2].Cell.Style.VerticalAlignment);
     }
 
     [Fact]
@@ -189,7 +189,7 @@ public class TableElementTests
             "<tr><td>a</td><td>b</td></tr><tr><td>c</td><td>d</td></tr></table>").Children[0];
         var grid = table.RowGroup;
         Assert.Equal(0f, grid.CellSpacing);
-        float[] Sides(int r, int c) { var t = grid[r, c].Cell.Style.ce; return new[] { t.Left, t.Top, t.Right, t.Bottom }; }
+        float[] Sides(int r, int c) { var t = grid[r, c].Cell.Style.Border; return new[] { t.Left, t.Top, t.Right, t.Bottom }; }
         Assert.Equal(new[] { 0f, 0f, 0f, 0f }, Sides(0, 0));
         Assert.Equal(new[] { 0.75f, 0f, 0f, 0f }, Sides(0, 1));
         Assert.Equal(new[] { 0f, 0.75f, 0f, 0f }, Sides(1, 0));
@@ -203,7 +203,7 @@ public class TableElementTests
             "<tr><td rowspan=2>a</td><td>b</td><td>c</td></tr><tr><td>d</td></tr></table>").Children[0]).RowGroup;
         Assert.Null(grid[1, 0].Cell);
         Assert.Null(grid[1, 2].Cell);
-        Assert.Equal(0.75f, grid[1, 1].Cell.Style.ce.Top);
+        Assert.Equal(0.75f, grid[1, 1].Cell.Style.Border.Top);
     }
 
     [Fact]

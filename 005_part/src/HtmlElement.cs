@@ -71,7 +71,7 @@ internal class HtmlElement : ElementNode, IContainer, IAttributed, IBoundsLayout
       if (state.TagName == string.Empty)
       {
         // Whitespace is kept at the root, or when the style turns wrapping off.
-        bool preserve = container is IRootNode || (container.Style != null && !container.Style.cm);
+        bool preserve = container is IRootNode || (container.Style != null && !container.Style.Wrap);
         string text = state.GetText(preserve);
         if (text.Length > 0)
           container.AddText(text, Style);
@@ -94,7 +94,7 @@ internal class HtmlElement : ElementNode, IContainer, IAttributed, IBoundsLayout
             var blockParent = block.ParentNode;
             // A horizontal rule after existing content starts a new sibling block, so the rule
             // appears on its own line.
-            var nextBlock = new BlockBox(blockParent.Style?.l(block, false));
+            var nextBlock = new BlockBox(blockParent.Style?.Copy(block, false));
             nextBlock.SetParent(blockParent);
             (blockParent as ContainerNode)?.AddChild(nextBlock);
             container = nextBlock;
@@ -109,7 +109,7 @@ internal class HtmlElement : ElementNode, IContainer, IAttributed, IBoundsLayout
       }
       else if (state.IsInlineStart)
       {
-        Create(state.TagName, container, Style.l(container, true)).Render(state);
+        Create(state.TagName, container, Style.Copy(container, true)).Render(state);
       }
       else
       {

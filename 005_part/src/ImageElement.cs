@@ -69,15 +69,15 @@ internal class ImageElement : HtmlElement
     style = state.ApplyAttributes(style, Parent as Element, attr);
     style = state.ApplyFormatting(style, Parent as Element);
     imageNode.Style = style;
-    var margins = style.ch;
+    var margins = style.Margins;
 
     // Explicit sizes include the style's horizontal and vertical margins as well.
-    if (style.cr > 0)
-      imageNode.Width = style.cr + margins.Horizontal;
-    if (style.cs > 0)
-      imageNode.Height = style.cs + margins.Vertical;
-    if (style.cj)
-      imageNode.BackColor = style.bf;
+    if (style.Width > 0)
+      imageNode.Width = style.Width + margins.Horizontal;
+    if (style.Height > 0)
+      imageNode.Height = style.Height + margins.Vertical;
+    if (style.HasBackColor)
+      imageNode.BackColor = style.BackColor;
 
     // load image
     var src = state.GetAttribute("src");
@@ -141,7 +141,7 @@ internal class ImageElement : HtmlElement
   {
     // This is also called from the loader thread, which writes the node without any locking.
     this.imageNode.Image = image;
-    this.imageNode.Style.da = ImageScaling.Stretch;
+    this.imageNode.Style.ImageScaling = ImageScaling.Stretch;
   }
 
   private class ImageLoader

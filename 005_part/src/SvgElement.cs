@@ -39,16 +39,16 @@ internal class SvgElement : HtmlElement
     style = state.ApplyAttributes(style, Parent as Element, attributes);
     style = state.ApplyFormatting(style, Parent as Element);
     // SVG content is always stretched to the node's bounds.
-    style.da = ImageScaling.Stretch;
+    style.ImageScaling = ImageScaling.Stretch;
     svgNode.Style = style;
-    var margins = style.ch;
+    var margins = style.Margins;
 
-    if (style.cr > 0)
-      svgNode.Width = style.cr + margins.Horizontal;
-    if (style.cs > 0)
-      svgNode.Height = style.cs + margins.Vertical;
-    if (style.cj)
-      svgNode.BackColor = style.bf;
+    if (style.Width > 0)
+      svgNode.Width = style.Width + margins.Horizontal;
+    if (style.Height > 0)
+      svgNode.Height = style.Height + margins.Vertical;
+    if (style.HasBackColor)
+      svgNode.BackColor = style.BackColor;
 
     // The inner markup is read up to "</svg>" with the tag and attributes rebuilt, so the node
     // receives a complete svg document.

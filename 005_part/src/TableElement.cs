@@ -32,18 +32,18 @@ internal class TableElement : BlockContainer, ITable, IAttributed, IBoundsLayout
   private void InitializeStyles()
   {
     this.tableStyle = StyleFactory.c(this);
-    this.tableStyle.bt = Color.Gray;
-    this.tableStyle.ce = Thickness.Empty;
-    this.tableStyle.be = true;
+    this.tableStyle.BorderColor = Color.Gray;
+    this.tableStyle.Border = Thickness.Empty;
+    this.tableStyle.RaisedBorder = true;
     this.cellStyle = StyleFactory.c(this);
-    this.cellStyle.cw = VerticalAlignment.Center;
-    this.cellStyle.cv = HorizontalAlignment.Left;
-    this.cellStyle.cc = new Thickness(cellPadding);
+    this.cellStyle.VerticalAlignment = VerticalAlignment.Center;
+    this.cellStyle.HorizontalAlignment = HorizontalAlignment.Left;
+    this.cellStyle.Padding = new Thickness(cellPadding);
     var dictionary = new Dictionary<StyleFactory.FormattingKey, object> { { StyleFactory.FormattingKey.Bold, true } };
     this.headerStyle = StyleFactory.d(null, this, dictionary);
-    this.headerStyle.cw = VerticalAlignment.Center;
-    this.headerStyle.cv = HorizontalAlignment.Center;
-    this.headerStyle.cc = new Thickness(cellPadding);
+    this.headerStyle.VerticalAlignment = VerticalAlignment.Center;
+    this.headerStyle.HorizontalAlignment = HorizontalAlignment.Center;
+    this.headerStyle.Padding = new Thickness(cellPadding);
   }
 
   public TableRowGroup RowGroup
@@ -118,7 +118,7 @@ internal class TableElement : BlockContainer, ITable, IAttributed, IBoundsLayout
         {
           Style = new StyleSettings(this, null)
           {
-            cv = HorizontalAlignment.Center
+            HorizontalAlignment = HorizontalAlignment.Center
           }
         };
         caption.Render(state);
@@ -185,7 +185,7 @@ internal class TableElement : BlockContainer, ITable, IAttributed, IBoundsLayout
       BlockContainer cell;
       if (state.TagName == "td")
       {
-        StyleSettings tdStyle = (LayoutMode == LayoutMode.Collapse) ? rowStyle.l(this, false) : rowStyle;
+        StyleSettings tdStyle = (LayoutMode == LayoutMode.Collapse) ? rowStyle.Copy(this, false) : rowStyle;
         cell = new TableCell(false, row, tdStyle);
       }
       else
@@ -197,31 +197,31 @@ internal class TableElement : BlockContainer, ITable, IAttributed, IBoundsLayout
           row = new TableRow(this.RowGroup);
           this.RowGroup.AddRow(row);
         }
-        StyleSettings thStyle = (LayoutMode == LayoutMode.Collapse) ? rowHeaderStyle.l(this, false) : rowHeaderStyle;
+        StyleSettings thStyle = (LayoutMode == LayoutMode.Collapse) ? rowHeaderStyle.Copy(this, false) : rowHeaderStyle;
         cell = new TableCell(true, row, thStyle);
       }
-      if (rowStyle != null && rowStyle.cj)
+      if (rowStyle != null && rowStyle.HasBackColor)
       {
-        cell.BackColor = rowStyle.bf;
+        cell.BackColor = rowStyle.BackColor;
       }
       if (cell.Style != null && state.Attributes.Count > 0)
       {
-        var style = cell.Style.l(this, false);
+        var style = cell.Style.Copy(this, false);
         // Any attribute on a cell resets wrapping, turning it off only when nowrap is present.
-        style.cm = !state.Attributes.ContainsKey("nowrap");
+        style.Wrap = !state.Attributes.ContainsKey("nowrap");
         if (state.Attributes.TryGetValue("valign", out var valign))
         {
           switch (valign.ToString().ToLower())
           {
             case "top":
-              style.cw = VerticalAlignment.Top;
+              style.VerticalAlignment = VerticalAlignment.Top;
               break;
             case "bottom":
-              style.cw = VerticalAlignment.Bottom;
+              style.VerticalAlignment = VerticalAlignment.Bottom;
               break;
             case "middle":
             case "baseline":
-              style.cw = VerticalAlignment.Center;
+              style.VerticalAlignment = VerticalAlignment.Center;
               break;
           }
         }
@@ -259,7 +259,7 @@ internal class TableElement : BlockContainer, ITable, IAttributed, IBoundsLayout
       bool flag5 = false;
       if (this.RowGroup.Style != null)
       {
-        Thickness thickness = this.RowGroup.Style.ce;
+        Thickness thickness = this.RowGroup.Style.Border;
         flag2 = (thickness.Left == 0f);
         flag3 = (thickness.Top == 0f);
         flag4 = (thickness.Right == 0f);
@@ -271,12 +271,12 @@ internal class TableElement : BlockContainer, ITable, IAttributed, IBoundsLayout
         {
           StyleSettings style = this.RowGroup[num8, num9].Cell?.Style;
           if (style == null) continue;
-          Thickness thickness = style.ce;
+          Thickness thickness = style.Border;
           float num10 = (num9 == 0 && !flag2) ? 0f : thickness.Left;
           float num11 = (num8 == 0 && !flag3) ? 0f : thickness.Top;
           float num12 = (num9 == num7 && flag4) ? thickness.Right : 0f;
           float num13 = (num8 == num6 && flag5) ? thickness.Bottom : 0f;
-          style.ce = new Thickness(num10, num11, num12, num13);
+          style.Border = new Thickness(num10, num11, num12, num13);
         }
       }
     }
@@ -338,10 +338,10 @@ internal class TableElement : BlockContainer, ITable, IAttributed, IBoundsLayout
     // inherit alignment
     for (Element ancestor = this.ParentNode; ancestor != null; ancestor = ancestor.ParentNode)
     {
-      if (ancestor.Style != null && ancestor.Style.cv != 0)
+      if (ancestor.Style != null && ancestor.Style.HorizontalAlignment != 0)
       {
-        style = (style != null) ? style.l(this, false) : StyleFactory.c(this);
-        style.cv = ancestor.Style.cv;
+        style = (style != null) ? style.Copy(this, false) : StyleFactory.c(this);
+        style.HorizontalAlignment = ancestor.Style.HorizontalAlignment;
         break;
       }
     }
@@ -350,12 +350,12 @@ internal class TableElement : BlockContainer, ITable, IAttributed, IBoundsLayout
     {
       // Any table border makes every cell and header get a 0.75 border in the table's border
       // color.
-      if (style.ce.Horizontal > 0f)
+      if (style.Border.Horizontal > 0f)
       {
-        cellStyle.ce = new Thickness(0.75f);
-        cellStyle.bt = style.bt;
-        headerStyle.ce = new Thickness(0.75f);
-        headerStyle.bt = style.bt;
+        cellStyle.Border = new Thickness(0.75f);
+        cellStyle.BorderColor = style.BorderColor;
+        headerStyle.Border = new Thickness(0.75f);
+        headerStyle.BorderColor = style.BorderColor;
       }
     }
 
@@ -364,19 +364,19 @@ internal class TableElement : BlockContainer, ITable, IAttributed, IBoundsLayout
     ApplyFormatting(formatting);
     state.SkipWhitespace();
 
-    if (style.cr > 0)
-      this.Width = style.cr;
-    if (style.cs > 0)
-      this.Height = style.cs;
-    if (style.cj)
-      this.BackColor = this.RowGroup.BackColor = style.bf;
+    if (style.Width > 0)
+      this.Width = style.Width;
+    if (style.Height > 0)
+      this.Height = style.Height;
+    if (style.HasBackColor)
+      this.BackColor = this.RowGroup.BackColor = style.BackColor;
 
-    this.RowGroup.Style = style.l(this.RowGroup, false);
-    HorizontalAlignment alignment = style.cv;
+    this.RowGroup.Style = style.Copy(this.RowGroup, false);
+    HorizontalAlignment alignment = style.HorizontalAlignment;
     this.Style = StyleFactory.c(this);
     if (alignment != 0)
     {
-      this.Style.cv = alignment;
+      this.Style.HorizontalAlignment = alignment;
     }
     // A width or height is moved from the table to its row group unless KeepWidth or KeepHeight is set.
     if (!this.KeepWidth)
@@ -399,7 +399,7 @@ internal class TableElement : BlockContainer, ITable, IAttributed, IBoundsLayout
     if (state.Attributes.TryGetValue("cellpadding", out value) && value is string)
     {
       this.cellPadding = Math.Max(0, StyleFactory.aj(value.ToString()));
-      this.cellStyle.cc = this.headerStyle.cc = new Thickness(this.cellPadding);
+      this.cellStyle.Padding = this.headerStyle.Padding = new Thickness(this.cellPadding);
     }
 
     // store the layout mode, used later when the cells are created
@@ -412,7 +412,7 @@ internal class TableElement : BlockContainer, ITable, IAttributed, IBoundsLayout
 
   private StyleSettings CreateRowStyle(ElementState state, StyleSettings baseStyle)
   {
-    var style = baseStyle.l(this, false);
+    var style = baseStyle.Copy(this, false);
     style = state.ApplyAttributes(style, this, SupportedAttributes);
     style = state.ApplyFormatting(style, this);
     return style;

@@ -78,7 +78,7 @@ internal class BlockContainer : Element, ContainerNode
       }
       else if (state.TagName == "table")
       {
-        var table = new TableElement(Style?.l(this, true));
+        var table = new TableElement(Style?.Copy(this, true));
         AddChild(table);
         table.Render(state);
       }
@@ -90,7 +90,7 @@ internal class BlockContainer : Element, ContainerNode
       }
       else
       {
-        HtmlElement.Create(state.IsInlineStart ? state.TagName : "span", this, Style?.l(this, true)).Render(state);
+        HtmlElement.Create(state.IsInlineStart ? state.TagName : "span", this, Style?.Copy(this, true)).Render(state);
       }
     }
     state.CloseElement(Tag);
@@ -101,8 +101,8 @@ internal class BlockContainer : Element, ContainerNode
   {
     Dictionary<StyleFactory.FormattingKey, object> formatting;
     Style = state.ApplyFormatting(state.ApplyAttributes(Style, this, SupportedAttributes), this, state.TagName, out formatting);
-    if (Style.cj)
-      BackColor = Style.bf;
+    if (Style.HasBackColor)
+      BackColor = Style.BackColor;
   }
 
   public virtual bool IsSupportedAttribute(string name)

@@ -119,7 +119,7 @@ internal class ElementState
   /// </summary>
   internal StyleSettings ApplyAttributes(StyleSettings style, Element owner, string[] attributes)
   {
-    style = style != null ? style.l(owner, false) : StyleFactory.c(owner);
+    style = style != null ? style.Copy(owner, false) : StyleFactory.c(owner);
     foreach (string name in attributes)
     {
       string value = GetAttribute(name);
@@ -132,37 +132,37 @@ internal class ElementState
           switch (value.ToLowerInvariant())
           {
             case "left":
-              style.cv = HorizontalAlignment.Left;
+              style.HorizontalAlignment = HorizontalAlignment.Left;
               break;
             case "center":
-              style.cv = HorizontalAlignment.Center;
+              style.HorizontalAlignment = HorizontalAlignment.Center;
               break;
             case "right":
-              style.cv = HorizontalAlignment.Right;
+              style.HorizontalAlignment = HorizontalAlignment.Right;
               break;
           }
           break;
         case "bgcolor":
-          style.bf = ParseColor(value);
-          style.cj = true;
+          style.BackColor = ParseColor(value);
+          style.HasBackColor = true;
           break;
         case "border":
-          style.ce = new Thickness(Math.Max(0f, length));
+          style.Border = new Thickness(Math.Max(0f, length));
           break;
         case "bordercolor":
-          style.bt = ParseColor(value);
+          style.BorderColor = ParseColor(value);
           break;
         case "width":
-          style.cr = length;
+          style.Width = length;
           break;
         case "height":
-          style.cs = length;
+          style.Height = length;
           break;
         case "hspace":
-          style.ch = new Thickness(length, style.ch.Top, length, style.ch.Bottom);
+          style.Margins = new Thickness(length, style.Margins.Top, length, style.Margins.Bottom);
           break;
         case "vspace":
-          style.ch = new Thickness(style.ch.Left, length, style.ch.Right, length);
+          style.Margins = new Thickness(style.Margins.Left, length, style.Margins.Right, length);
           break;
       }
     }
@@ -201,7 +201,7 @@ internal class ElementState
   /// </summary>
   internal StyleSettings ApplyFontAttributes(StyleSettings style, Element owner)
   {
-    style = style != null ? style.l(owner, false) : StyleFactory.c(owner);
+    style = style != null ? style.Copy(owner, false) : StyleFactory.c(owner);
     string size = GetAttribute("size");
     int steps;
     if (size != null && int.TryParse(size.Trim(), out steps))

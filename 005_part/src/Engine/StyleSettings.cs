@@ -9,19 +9,19 @@ using System.Text.RegularExpressions;
 /// </summary>
 internal class StyleSettings
 {
-  internal bool be;                 // border drawn raised (3-D), as HTML tables draw theirs
-  internal Color bf;                // background colour, when cj is set
-  internal Color bt;                // border colour
-  internal Thickness cc;            // padding
-  internal Thickness ce;            // border widths
-  internal Thickness ch;            // margins
-  internal bool cj;                 // has a background colour
-  internal bool cm = true;          // text wraps
-  internal float cr;                // width, 0 when not set
-  internal float cs;                // height, 0 when not set
-  internal HorizontalAlignment cv;
-  internal VerticalAlignment cw;
-  internal ImageScaling da;
+  internal bool RaisedBorder;              // border drawn raised (3-D), as HTML tables draw theirs
+  internal Color BackColor;                // background colour, when HasBackColor is set
+  internal Color BorderColor;              // border colour
+  internal Thickness Padding;              // padding
+  internal Thickness Border;               // border widths
+  internal Thickness Margins;              // margins
+  internal bool HasBackColor;              // has a background colour
+  internal bool Wrap = true;               // text wraps
+  internal float Width;                    // width, 0 when not set
+  internal float Height;                   // height, 0 when not set
+  internal HorizontalAlignment HorizontalAlignment;
+  internal VerticalAlignment VerticalAlignment;
+  internal ImageScaling ImageScaling;
   internal float FontSize = 12f;    // points
   internal bool Bold;
 
@@ -32,23 +32,23 @@ internal class StyleSettings
   /// Returns a copy for the given owner. With <paramref name="inherit"/> only what a child inherits
   /// (font, wrapping, horizontal alignment) is kept; the box settings start anew.
   /// </summary>
-  internal StyleSettings l(object owner, bool inherit)
+  internal StyleSettings Copy(object owner, bool inherit)
   {
     var style = (StyleSettings)MemberwiseClone();
     if (inherit)
     {
       var box = new StyleSettings(owner, null);
-      style.be = box.be;
-      style.bf = box.bf;
-      style.bt = box.bt;
-      style.cc = box.cc;
-      style.ce = box.ce;
-      style.ch = box.ch;
-      style.cj = box.cj;
-      style.cr = box.cr;
-      style.cs = box.cs;
-      style.cw = box.cw;
-      style.da = box.da;
+      style.RaisedBorder = box.RaisedBorder;
+      style.BackColor = box.BackColor;
+      style.BorderColor = box.BorderColor;
+      style.Padding = box.Padding;
+      style.Border = box.Border;
+      style.Margins = box.Margins;
+      style.HasBackColor = box.HasBackColor;
+      style.Width = box.Width;
+      style.Height = box.Height;
+      style.VerticalAlignment = box.VerticalAlignment;
+      style.ImageScaling = box.ImageScaling;
     }
     return style;
   }
@@ -80,7 +80,7 @@ internal static class StyleFactory
   /// </summary>
   internal static StyleSettings d(object baseStyle, Element owner, Dictionary<FormattingKey, object> formatting)
   {
-    var style = baseStyle is StyleSettings settings ? settings.l(owner, false) : c(owner);
+    var style = baseStyle is StyleSettings settings ? settings.Copy(owner, false) : c(owner);
     if (formatting != null && formatting.TryGetValue(FormattingKey.Bold, out var bold))
       style.Bold = (bool)bold;
     return style;
