@@ -99,7 +99,7 @@ public class FontElementTests
     [Fact]
     public void SubWithASizeShrinksOneStepAndLowersTheBaseline()
     {
-        var root = new ResourceSet(StyleFactory.c(null));
+        var root = new ResourceSet(StyleFactory.CreateDefault(null));
         root.Render(new ElementState("<sub size=5>2</sub>"));
         var run = (TableCellSet.InlineChunk)root.Children[0];
         Assert.Equal(10f, run.Style.FontSize);
@@ -111,7 +111,7 @@ public class TableElementTests
 {
     static ResourceSet Render(string html)
     {
-        var root = new ResourceSet(StyleFactory.c(null));
+        var root = new ResourceSet(StyleFactory.CreateDefault(null));
         root.Render(new ElementState(html));
         return root;
     }

@@ -65,7 +65,7 @@ internal class ImageElement : HtmlElement
     string[] attr = new string[] {
       "border","width","height","hspace","vspace","dir"
     };
-    var style = StyleFactory.c(this);
+    var style = StyleFactory.CreateDefault(this);
     style = state.ApplyAttributes(style, Parent as Element, attr);
     style = state.ApplyFormatting(style, Parent as Element);
     imageNode.Style = style;

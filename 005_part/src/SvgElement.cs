@@ -35,7 +35,7 @@ internal class SvgElement : HtmlElement
     svgNode = new SvgNode(state.Context);
     Parent.AddChild(svgNode);
 
-    var style = StyleFactory.c(this);
+    var style = StyleFactory.CreateDefault(this);
     style = state.ApplyAttributes(style, Parent as Element, attributes);
     style = state.ApplyFormatting(style, Parent as Element);
     // SVG content is always stretched to the node's bounds.

@@ -31,16 +31,16 @@ internal class TableElement : BlockContainer, ITable, IAttributed, IBoundsLayout
 
   private void InitializeStyles()
   {
-    this.tableStyle = StyleFactory.c(this);
+    this.tableStyle = StyleFactory.CreateDefault(this);
     this.tableStyle.BorderColor = Color.Gray;
     this.tableStyle.Border = Thickness.Empty;
     this.tableStyle.RaisedBorder = true;
-    this.cellStyle = StyleFactory.c(this);
+    this.cellStyle = StyleFactory.CreateDefault(this);
     this.cellStyle.VerticalAlignment = VerticalAlignment.Center;
     this.cellStyle.HorizontalAlignment = HorizontalAlignment.Left;
     this.cellStyle.Padding = new Thickness(cellPadding);
     var dictionary = new Dictionary<StyleFactory.FormattingKey, object> { { StyleFactory.FormattingKey.Bold, true } };
-    this.headerStyle = StyleFactory.d(null, this, dictionary);
+    this.headerStyle = StyleFactory.WithFormatting(null, this, dictionary);
     this.headerStyle.VerticalAlignment = VerticalAlignment.Center;
     this.headerStyle.HorizontalAlignment = HorizontalAlignment.Center;
     this.headerStyle.Padding = new Thickness(cellPadding);
@@ -340,7 +340,7 @@ internal class TableElement : BlockContainer, ITable, IAttributed, IBoundsLayout
     {
       if (ancestor.Style != null && ancestor.Style.HorizontalAlignment != 0)
       {
-        style = (style != null) ? style.Copy(this, false) : StyleFactory.c(this);
+        style = (style != null) ? style.Copy(this, false) : StyleFactory.CreateDefault(this);
         style.HorizontalAlignment = ancestor.Style.HorizontalAlignment;
         break;
       }
@@ -373,7 +373,7 @@ internal class TableElement : BlockContainer, ITable, IAttributed, IBoundsLayout
 
     this.RowGroup.Style = style.Copy(this.RowGroup, false);
     HorizontalAlignment alignment = style.HorizontalAlignment;
-    this.Style = StyleFactory.c(this);
+    this.Style = StyleFactory.CreateDefault(this);
     if (alignment != 0)
     {
       this.Style.HorizontalAlignment = alignment;
@@ -394,11 +394,11 @@ internal class TableElement : BlockContainer, ITable, IAttributed, IBoundsLayout
     if (state.Attributes.TryGetValue("cellspacing", out value) && value is string)
     {
       // Negative values are clamped to zero.
-      this.RowGroup.CellSpacing = Math.Max(0, StyleFactory.aj(value.ToString()));
+      this.RowGroup.CellSpacing = Math.Max(0, StyleFactory.ParseLength(value.ToString()));
     }
     if (state.Attributes.TryGetValue("cellpadding", out value) && value is string)
     {
-      this.cellPadding = Math.Max(0, StyleFactory.aj(value.ToString()));
+      this.cellPadding = Math.Max(0, StyleFactory.ParseLength(value.ToString()));
       this.cellStyle.Padding = this.headerStyle.Padding = new Thickness(this.cellPadding);
     }
 

@@ -131,7 +131,7 @@ internal class BlockContainer : Element, ContainerNode
   /// <summary>Applies formatting to this block's style.</summary>
   internal void ApplyFormatting(Dictionary<StyleFactory.FormattingKey, object> formatting)
   {
-    Style = StyleFactory.d(Style, this, formatting);
+    Style = StyleFactory.WithFormatting(Style, this, formatting);
   }
 }
 

@@ -119,13 +119,13 @@ internal class ElementState
   /// </summary>
   internal StyleSettings ApplyAttributes(StyleSettings style, Element owner, string[] attributes)
   {
-    style = style != null ? style.Copy(owner, false) : StyleFactory.c(owner);
+    style = style != null ? style.Copy(owner, false) : StyleFactory.CreateDefault(owner);
     foreach (string name in attributes)
     {
       string value = GetAttribute(name);
       if (value == null)
         continue;
-      float length = StyleFactory.aj(value);
+      float length = StyleFactory.ParseLength(value);
       switch (name)
       {
         case "align":
@@ -172,20 +172,20 @@ internal class ElementState
   /// <summary>Applies the current tag's own formatting and its style attribute.</summary>
   internal StyleSettings ApplyFormatting(StyleSettings style, Element owner)
   {
-    return StyleFactory.d(style, owner, Formatting(TagName));
+    return StyleFactory.WithFormatting(style, owner, Formatting(TagName));
   }
 
   /// <summary>Applies the formatting of the named tag and the current style attribute.</summary>
   internal StyleSettings ApplyFormatting(StyleSettings style, Element owner, string tag)
   {
-    return StyleFactory.d(style, owner, Formatting(tag));
+    return StyleFactory.WithFormatting(style, owner, Formatting(tag));
   }
 
   /// <summary>Like <see cref="ApplyFormatting(StyleSettings, Element, string)"/>, also handing back the formatting applied.</summary>
   internal StyleSettings ApplyFormatting(StyleSettings style, Element owner, string tag, out Dictionary<StyleFactory.FormattingKey, object> formatting)
   {
     formatting = Formatting(tag);
-    return StyleFactory.d(style, owner, formatting);
+    return StyleFactory.WithFormatting(style, owner, formatting);
   }
 
   /// <summary>One formatting value of the named tag with the current style attribute, or null.</summary>
@@ -201,7 +201,7 @@ internal class ElementState
   /// </summary>
   internal StyleSettings ApplyFontAttributes(StyleSettings style, Element owner)
   {
-    style = style != null ? style.Copy(owner, false) : StyleFactory.c(owner);
+    style = style != null ? style.Copy(owner, false) : StyleFactory.CreateDefault(owner);
     string size = GetAttribute("size");
     int steps;
     if (size != null && int.TryParse(size.Trim(), out steps))
@@ -246,7 +246,7 @@ internal class ElementState
       switch (pair[0].Trim().ToLowerInvariant())
       {
         case "font-weight":
-          formatting[StyleFactory.FormattingKey.Bold] = value == "bold" || value == "bolder" || StyleFactory.aj(value) >= 600;
+          formatting[StyleFactory.FormattingKey.Bold] = value == "bold" || value == "bolder" || StyleFactory.ParseLength(value) >= 600;
           break;
         case "border-collapse":
           formatting[StyleFactory.FormattingKey.BorderModel] = value == "collapse" ? LayoutMode.Collapse : value == "inherit" ? LayoutMode.Inherit : LayoutMode.Separate;

@@ -44,7 +44,7 @@ internal static class TableCellSet
     {
       if (string.IsNullOrEmpty(Text))
         return SizeF.Empty;
-      var style = Style ?? (owner as Element)?.Style ?? StyleFactory.c(this);
+      var style = Style ?? (owner as Element)?.Style ?? StyleFactory.CreateDefault(this);
       using (var font = new Font(FontFamily.GenericSansSerif, style.FontSize, style.Bold ? FontStyle.Bold : FontStyle.Regular, GraphicsUnit.Point))
       using (var bitmap = new Bitmap(1, 1))
       using (var graphics = Graphics.FromImage(bitmap))
@@ -68,9 +68,9 @@ internal class TextRun : Element
   {
     string size = state.GetAttribute("size");
     string width = state.GetAttribute("width");
-    Height = size != null ? StyleFactory.aj(size) : 2f;
+    Height = size != null ? StyleFactory.ParseLength(size) : 2f;
     if (width != null)
-      Width = StyleFactory.aj(width);
+      Width = StyleFactory.ParseLength(width);
   }
 }
 

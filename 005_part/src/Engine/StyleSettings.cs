@@ -69,7 +69,7 @@ internal static class StyleFactory
   private static readonly Regex number = new Regex(@"^\s*[-+]?(\d+\.?\d*|\.\d+)", RegexOptions.Compiled);
 
   /// <summary>The default style for an element.</summary>
-  internal static StyleSettings c(Element owner)
+  internal static StyleSettings CreateDefault(Element owner)
   {
     return new StyleSettings(owner, null);
   }
@@ -78,9 +78,9 @@ internal static class StyleFactory
   /// A copy of <paramref name="baseStyle"/> (or a default style when it is no style) with the
   /// formatting applied.
   /// </summary>
-  internal static StyleSettings d(object baseStyle, Element owner, Dictionary<FormattingKey, object> formatting)
+  internal static StyleSettings WithFormatting(object baseStyle, Element owner, Dictionary<FormattingKey, object> formatting)
   {
-    var style = baseStyle is StyleSettings settings ? settings.Copy(owner, false) : c(owner);
+    var style = baseStyle is StyleSettings settings ? settings.Copy(owner, false) : CreateDefault(owner);
     if (formatting != null && formatting.TryGetValue(FormattingKey.Bold, out var bold))
       style.Bold = (bool)bold;
     return style;
@@ -90,7 +90,7 @@ internal static class StyleFactory
   /// Reads a length such as "2", "1.5" or "10px" (the unit is not converted); 0 when there is no
   /// number.
   /// </summary>
-  internal static float aj(string text)
+  internal static float ParseLength(string text)
   {
     var match = number.Match(text ?? string.Empty);
     return match.Success ? float.Parse(match.Value, CultureInfo.InvariantCulture) : 0f;
