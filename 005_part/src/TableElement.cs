@@ -90,9 +90,9 @@ internal class TableElement : BlockContainer, ITable, IAttributed, IBoundsLayout
     this.ApplyAttributes(state);
     state.ReadNext();
 
-    // num is the current row index (-1 before the first tr) and num2 the current column.
-    int num = -1;
-    int num2 = 0;
+    // currentRow is the current row index (-1 before the first tr) and currentColumn the current column.
+    int currentRow = -1;
+    int currentColumn = 0;
     TableRow row = null;
     StyleSettings rowStyle = this.cellStyle;
     StyleSettings rowHeaderStyle = this.headerStyle;
@@ -101,17 +101,17 @@ internal class TableElement : BlockContainer, ITable, IAttributed, IBoundsLayout
     {
       // A caption is accepted only before any row or cell. It goes after the container's last
       // existing child, or at the end when align="bottom".
-      if (state.TagName == "caption" && num < 0 && num2 == 0 && this.RowGroup.ParentNode is TableElement && this.RowGroup.ParentNode.ParentNode is BlockContainer)
+      if (state.TagName == "caption" && currentRow < 0 && currentColumn == 0 && this.RowGroup.ParentNode is TableElement && this.RowGroup.ParentNode.ParentNode is BlockContainer)
       {
-        bool flag = false;
+        bool captionAtBottom = false;
         BlockContainer container = this.RowGroup.ParentNode.ParentNode as BlockContainer;
-        int num3 = Math.Max(0, container.Children.Count - 1);
+        int captionIndex = Math.Max(0, container.Children.Count - 1);
 
         foreach (var current in state.Attributes.Keys)
         {
           if (current.ToString().ToLower() == "align")
           {
-            flag = state.Attributes[current].ToString().ToLower().Equals("bottom");
+            captionAtBottom = state.Attributes[current].ToString().ToLower().Equals("bottom");
           }
         }
         BlockBox caption = new BlockBox(Style)
@@ -122,23 +122,23 @@ internal class TableElement : BlockContainer, ITable, IAttributed, IBoundsLayout
           }
         };
         caption.Render(state);
-        if (flag)
+        if (captionAtBottom)
         {
           ((BlockContainer)this.RowGroup.ParentNode.ParentNode).AddChild(caption);
         }
         else
         {
-          container.Children.Insert(num3, caption);
+          container.Children.Insert(captionIndex, caption);
           caption.ParentNode = container;
         }
         continue;
       }
       if (state.TagName == "tr")
       {
-        num++;
-        num2 = 0;
+        currentRow++;
+        currentColumn = 0;
         // Rows are appended until the index exists, so a table can grow by several rows at once.
-        while (this.RowGroup.Children.Count <= num)
+        while (this.RowGroup.Children.Count <= currentRow)
         {
           row = new TableRow(this.RowGroup);
           this.RowGroup.AddRow(row);
@@ -173,14 +173,14 @@ internal class TableElement : BlockContainer, ITable, IAttributed, IBoundsLayout
         continue;
       }
       // A cell before any tr is placed in row 0.
-      if (num < 0)
+      if (currentRow < 0)
       {
-        num = 0;
+        currentRow = 0;
       }
       // Columns covered by a rowspan or colspan from an earlier cell are skipped.
-      while (this.IsCellOccupied(num, num2))
+      while (this.IsCellOccupied(currentRow, currentColumn))
       {
-        num2++;
+        currentColumn++;
       }
       BlockContainer cell;
       if (state.TagName == "td")
@@ -227,21 +227,21 @@ internal class TableElement : BlockContainer, ITable, IAttributed, IBoundsLayout
         }
         cell.Style = style;
       }
-      this.RowGroup[num, num2].Cell = cell;
+      this.RowGroup[currentRow, currentColumn].Cell = cell;
       cell.Render(state);
-      int num4 = this.RowGroup[num, num2].ColumnSpan;
+      int columnSpan = this.RowGroup[currentRow, currentColumn].ColumnSpan;
       if (this.AutoColumnWidths)
       {
         // Widens the column to the cell's content; a spanned cell contributes its width divided by
         // the span.
-        float num5 = ComputeColumnWidth(cell, this.RowGroup.Columns[num2].Width, num4);
-        if (this.RowGroup.Columns[num2].Width != num5)
+        float width = ComputeColumnWidth(cell, this.RowGroup.Columns[currentColumn].Width, columnSpan);
+        if (this.RowGroup.Columns[currentColumn].Width != width)
         {
-          this.RowGroup.Columns[num2].ContentWidth = num5;
+          this.RowGroup.Columns[currentColumn].ContentWidth = width;
         }
       }
       // Moves past all columns this cell spans.
-      num2 += num4;
+      currentColumn += columnSpan;
     }
 
     // adjust cell spacing and padding
@@ -251,32 +251,32 @@ internal class TableElement : BlockContainer, ITable, IAttributed, IBoundsLayout
       // outer border only where the row group has no border on that side; inner cells keep only
       // their left and top borders, so no border is drawn twice.
       this.RowGroup.CellSpacing = 0f;
-      int num6 = this.RowGroup.Children.Count - 1;
-      int num7 = this.RowGroup.Columns.Count - 1;
-      bool flag2 = false;
-      bool flag3 = false;
-      bool flag4 = false;
-      bool flag5 = false;
+      int lastRow = this.RowGroup.Children.Count - 1;
+      int lastColumn = this.RowGroup.Columns.Count - 1;
+      bool noLeftBorder = false;
+      bool noTopBorder = false;
+      bool noRightBorder = false;
+      bool noBottomBorder = false;
       if (this.RowGroup.Style != null)
       {
         Thickness thickness = this.RowGroup.Style.Border;
-        flag2 = (thickness.Left == 0f);
-        flag3 = (thickness.Top == 0f);
-        flag4 = (thickness.Right == 0f);
-        flag5 = (thickness.Bottom == 0f);
+        noLeftBorder = (thickness.Left == 0f);
+        noTopBorder = (thickness.Top == 0f);
+        noRightBorder = (thickness.Right == 0f);
+        noBottomBorder = (thickness.Bottom == 0f);
       }
-      for (int num8 = 0; num8 < this.RowGroup.Children.Count; num8++)
+      for (int rowIndex = 0; rowIndex < this.RowGroup.Children.Count; rowIndex++)
       {
-        for (int num9 = 0; num9 < this.RowGroup.Columns.Count; num9++)
+        for (int columnIndex = 0; columnIndex < this.RowGroup.Columns.Count; columnIndex++)
         {
-          StyleSettings style = this.RowGroup[num8, num9].Cell?.Style;
+          StyleSettings style = this.RowGroup[rowIndex, columnIndex].Cell?.Style;
           if (style == null) continue;
           Thickness thickness = style.Border;
-          float num10 = (num9 == 0 && !flag2) ? 0f : thickness.Left;
-          float num11 = (num8 == 0 && !flag3) ? 0f : thickness.Top;
-          float num12 = (num9 == num7 && flag4) ? thickness.Right : 0f;
-          float num13 = (num8 == num6 && flag5) ? thickness.Bottom : 0f;
-          style.Border = new Thickness(num10, num11, num12, num13);
+          float left = (columnIndex == 0 && !noLeftBorder) ? 0f : thickness.Left;
+          float top = (rowIndex == 0 && !noTopBorder) ? 0f : thickness.Top;
+          float right = (columnIndex == lastColumn && noRightBorder) ? thickness.Right : 0f;
+          float bottom = (rowIndex == lastRow && noBottomBorder) ? thickness.Bottom : 0f;
+          style.Border = new Thickness(left, top, right, bottom);
         }
       }
     }
@@ -438,13 +438,13 @@ internal class TableElement : BlockContainer, ITable, IAttributed, IBoundsLayout
           }
           // Reads the row span and column span starting at column j; cells spanning one row and
           // one column cannot cover other positions.
-          int num = tableRow.Span(j, true);
-          int num2 = tableRow.Span(j, false);
-          if (num > 1 || num2 > 1)
+          int rowSpan = tableRow.Span(j, true);
+          int columnSpan = tableRow.Span(j, false);
+          if (rowSpan > 1 || columnSpan > 1)
           {
-            int num3 = i + num - 1;
-            int num4 = j + num2 - 1;
-            if (num3 >= row && num4 >= column)
+            int lastRow = i + rowSpan - 1;
+            int lastColumn = j + columnSpan - 1;
+            if (lastRow >= row && lastColumn >= column)
             {
               // The cell's own starting position does not count as occupied.
               if (i != row || j != column)
