@@ -324,19 +324,19 @@ internal class HtmlTokenizer
       // caller decodes the result a second time.
       s = HttpUtility.HtmlDecode(s);
       var result = new StringBuilder();
-      int at = 0;
+      int column = 0;
       foreach(var c in s)
       {
         switch (c)
         {
           case '\t':
             result.Append(' ');
-            at++;
+            column++;
             // pad with spaces up to the next tab stop
-            while (at % tabLength != 0)
+            while (column % tabLength != 0)
             {
               result.Append(' ');
-              at++;
+              column++;
             }
             break;
           case '\r':
@@ -344,11 +344,11 @@ internal class HtmlTokenizer
             result.Append(c);
             // The column count restarts on each line break, so tab stops are measured from the
             // start of every line.
-            at = 0;
+            column = 0;
             break;
           default:
             result.Append(c);
-            at++;
+            column++;
             break;
         }
       }
