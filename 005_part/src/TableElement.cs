@@ -109,7 +109,7 @@ internal class TableElement : BlockContainer, ITable, IAttributed, IBoundsLayout
 
         foreach (var current in state.Attributes.Keys)
         {
-          if (current.ToString().ToLower() == "align")
+          if (current.ToLower() == "align")
           {
             captionAtBottom = state.Attributes[current].ToString().ToLower().Equals("bottom");
           }
@@ -124,7 +124,7 @@ internal class TableElement : BlockContainer, ITable, IAttributed, IBoundsLayout
         caption.Render(state);
         if (captionAtBottom)
         {
-          ((BlockContainer)this.RowGroup.ParentNode.ParentNode).AddChild(caption);
+          container.AddChild(caption);
         }
         else
         {
