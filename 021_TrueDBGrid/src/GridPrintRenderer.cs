@@ -862,12 +862,12 @@ internal class GridPrintRenderer : System.IDisposable
                 if (ReportInfo.PageBreak == PrintInfo.PageBreaksEnum.NoBreaks)
                 {
                     // table should fit within page
-                    newTable.ca = new Unit("100%parent");
+                    newTable.Width = new Unit("100%parent");
                 }
                 else
                 {
                     // allow table to span pages
-                    newTable.ca = (Unit)"auto";
+                    newTable.Width = (Unit)"auto";
                     newTable.bu = C1.FenleVelClient.SplitBehaviorEnum.SplitIfNeeded;
 
                     if (ReportInfo.FillAreaWidth == C1.Win.TrueDBGrid.PrintInfo.FillEmptyEnum.ExtendAll)
@@ -885,12 +885,12 @@ internal class GridPrintRenderer : System.IDisposable
             case DataViewEnum.MultipleLines:
             case DataViewEnum.MultipleLinesFixed:
                 // table should fit within page
-                newTable.ca = new Unit("100%parent");
+                newTable.Width = new Unit("100%parent");
                 break;
 
             case DataViewEnum.Inverted:
                 // allow table to span pages
-                newTable.ca = (Unit)"auto";
+                newTable.Width = (Unit)"auto";
                 newTable.bu = C1.FenleVelClient.SplitBehaviorEnum.SplitIfNeeded;
                 break;
 
@@ -1488,7 +1488,7 @@ internal class GridPrintRenderer : System.IDisposable
             else
             {
                 if (p_d_colWidth > 0)
-                    renderText.ca = (Unit)string.Format(CultureInfo.InvariantCulture, "{0}{1}", p_d_colWidth, DocumentWidthTag);
+                    renderText.Width = (Unit)string.Format(CultureInfo.InvariantCulture, "{0}{1}", p_d_colWidth, DocumentWidthTag);
                 PrepareSubTagSettingsCell(renderText, p_fa_obstyle, p_d_parent, p_d_parent.HasStyle ? p_d_parent.Style : null);
             }
 
@@ -1518,7 +1518,7 @@ internal class GridPrintRenderer : System.IDisposable
         else
         {
             if (p_d_colWidth > 0)
-                area.ca = (Unit)string.Format(CultureInfo.InvariantCulture, "{0}{1}", p_d_colWidth, DocumentWidthTag);
+                area.Width = (Unit)string.Format(CultureInfo.InvariantCulture, "{0}{1}", p_d_colWidth, DocumentWidthTag);
             PrepareSubTagSettingsCell(area, p_fa_obstyle, p_d_parent, p_d_parent.HasStyle ? p_d_parent.Style : null);
         }
         // Order matters: the text is added before the image, so "next" in the text's expressions
@@ -1540,49 +1540,49 @@ internal class GridPrintRenderer : System.IDisposable
             // Near puts the image at the left edge and the text after it in the remaining width.
             // Far starts the text at the left edge and puts the image at the right edge.
             case C1.Win.TrueDBGrid.ForeGroundPicturePositionEnum.Near:
-                renderText.by = (Unit)"next.right";
-                renderText.bz = (Unit)0;
-                renderText.ca = (Unit)"parent.width-next.width";
-                renderImage.by = (Unit)0;
-                renderImage.bz = (Unit)0;
-                renderImage.ca = Unit.Auto;
+                renderText.X = (Unit)"next.right";
+                renderText.Y = (Unit)0;
+                renderText.Width = (Unit)"parent.width-next.width";
+                renderImage.X = (Unit)0;
+                renderImage.Y = (Unit)0;
+                renderImage.Width = Unit.Auto;
                 break;
             case C1.Win.TrueDBGrid.ForeGroundPicturePositionEnum.Far:
-                renderText.by = (Unit)0;
-                renderText.bz = (Unit)0;
-                renderText.ca = (Unit)"parent.width-next.width";
-                renderImage.by = (Unit)"parent.right-width";
-                renderImage.bz = (Unit)0;
-                renderImage.ca = Unit.Auto;
+                renderText.X = (Unit)0;
+                renderText.Y = (Unit)0;
+                renderText.Width = (Unit)"parent.width-next.width";
+                renderImage.X = (Unit)"parent.right-width";
+                renderImage.Y = (Unit)0;
+                renderImage.Width = Unit.Auto;
                 break;
             case C1.Win.TrueDBGrid.ForeGroundPicturePositionEnum.LeftOfText:
-                renderText.by = (Unit)"parent.right-width";
-                renderText.bz = (Unit)0;
-                renderText.ca = Unit.Auto;
-                renderImage.by = (Unit)"prev.left-width";
-                renderImage.bz = (Unit)0;
-                renderImage.ca = Unit.Auto;
+                renderText.X = (Unit)"parent.right-width";
+                renderText.Y = (Unit)0;
+                renderText.Width = Unit.Auto;
+                renderImage.X = (Unit)"prev.left-width";
+                renderImage.Y = (Unit)0;
+                renderImage.Width = Unit.Auto;
                 break;
             case C1.Win.TrueDBGrid.ForeGroundPicturePositionEnum.RightOfText:
-                renderText.ca = Unit.Auto;
-                renderImage.by = (Unit)"prev.right";
-                renderImage.bz = (Unit)0;
-                renderImage.ca = Unit.Auto;
+                renderText.Width = Unit.Auto;
+                renderImage.X = (Unit)"prev.right";
+                renderImage.Y = (Unit)0;
+                renderImage.Width = Unit.Auto;
                 break;
             // TopOfText puts the text below the image. BottomOfText sets only the image width and
             // relies on the default stacking of the area.
             case C1.Win.TrueDBGrid.ForeGroundPicturePositionEnum.TopOfText:
-                renderText.by = (Unit)0;
-                renderText.bz = (Unit)"next.bottom";
-                renderImage.ca = (Unit)"100%";
+                renderText.X = (Unit)0;
+                renderText.Y = (Unit)"next.bottom";
+                renderImage.Width = (Unit)"100%";
                 break;
             case C1.Win.TrueDBGrid.ForeGroundPicturePositionEnum.BottomOfText:
-                renderImage.ca = (Unit)"100%";
+                renderImage.Width = (Unit)"100%";
                 break;
             // A collapsed object takes no space.
             case C1.Win.TrueDBGrid.ForeGroundPicturePositionEnum.PictureOnly:
                 renderText.co = C1.FenleVelClient.VisibilityEnum.Collapse;
-                renderImage.ca = (Unit)"100%";
+                renderImage.Width = (Unit)"100%";
                 break;
             case C1.Win.TrueDBGrid.ForeGroundPicturePositionEnum.TextOnly:
                 renderImage.co = C1.FenleVelClient.VisibilityEnum.Collapse;
@@ -1792,7 +1792,7 @@ internal class GridPrintRenderer : System.IDisposable
 
         RenderArea hdrCell = new RenderArea(_outputDocument);
         hdrCell.Name = "pageHeader";
-        hdrCell.cb = new C1.FenleVelClient.Unit(_headerHeight, UnitTypeEnum.Document);
+        hdrCell.Height = new C1.FenleVelClient.Unit(_headerHeight, UnitTypeEnum.Document);
 
         C1.Win.TrueDBGrid.Style style = ReportInfo.PageHeaderStyle;
 
@@ -1810,7 +1810,7 @@ internal class GridPrintRenderer : System.IDisposable
                 style.HorizontalAlignment = C1.Win.TrueDBGrid.AlignHorzEnum.Near;
             }
             ro = CreateCellRenderObject(style, PrepareCellParams(splittedPageHead[(int)OptionKind.str_head]), 100, _currentCell, EmptyField);
-            ro.cb = (Unit)"100%parent";
+            ro.Height = (Unit)"100%parent";
             hdrCell.br.c(ro);
         }
         else if (splittedPageHead[(int)OptionKind.str_head] == "" && splittedPageHead[(int)OptionKind.str_split] == "")
@@ -1819,14 +1819,14 @@ internal class GridPrintRenderer : System.IDisposable
             // prints Far.
             style.HorizontalAlignment = C1.Win.TrueDBGrid.AlignHorzEnum.Center;
             RenderObject ro = CreateCellRenderObject(style, PrepareCellParams(splittedPageHead[(int)OptionKind.str_footer]), 100, _currentCell, EmptyField);
-            ro.cb = (Unit)"100%parent";
+            ro.Height = (Unit)"100%parent";
             hdrCell.br.c(ro);
         }
         else if (splittedPageHead[(int)OptionKind.str_head] == "" && splittedPageHead[(int)OptionKind.str_footer] == "")
         {
             style.HorizontalAlignment = C1.Win.TrueDBGrid.AlignHorzEnum.Far;
             RenderObject ro = CreateCellRenderObject(style, PrepareCellParams(splittedPageHead[(int)OptionKind.str_split]), 100, _currentCell, EmptyField);
-            ro.cb = (Unit)"100%parent";
+            ro.Height = (Unit)"100%parent";
             hdrCell.br.c(ro);
         }
         else
@@ -1834,9 +1834,9 @@ internal class GridPrintRenderer : System.IDisposable
             // Mixed parts: three overlapping full-width objects aligned left, center and right.
             style.HorizontalAlignment = C1.Win.TrueDBGrid.AlignHorzEnum.Near;
             RenderObject ro = CreateCellRenderObject(style, PrepareCellParams(splittedPageHead[(int)OptionKind.str_head]), 100, _currentCell, EmptyField);
-            ro.by = (Unit)0;
-            ro.bz = (Unit)0;
-            ro.cb = (Unit)"100%parent";
+            ro.X = (Unit)0;
+            ro.Y = (Unit)0;
+            ro.Height = (Unit)"100%parent";
             // All three parts start at the same origin and span the full width, so they overlap.
             // Making a white background transparent keeps the center and right parts from hiding
             // the left one.
@@ -1845,17 +1845,17 @@ internal class GridPrintRenderer : System.IDisposable
 
             style.HorizontalAlignment = C1.Win.TrueDBGrid.AlignHorzEnum.Center;
             RenderObject ro1 = CreateCellRenderObject(style, PrepareCellParams(splittedPageHead[(int)OptionKind.str_footer]), 100, _currentCell, EmptyField);
-            ro1.by = (Unit)0;
-            ro1.bz = (Unit)0;
-            ro1.cb = (Unit)"100%parent";
+            ro1.X = (Unit)0;
+            ro1.Y = (Unit)0;
+            ro1.Height = (Unit)"100%parent";
             AdjustColor(ro1.Style);
             hdrCell.br.c(ro1);
 
             style.HorizontalAlignment = C1.Win.TrueDBGrid.AlignHorzEnum.Far;
             RenderObject ro2 = CreateCellRenderObject(style, PrepareCellParams(splittedPageHead[(int)OptionKind.str_split]), 100, _currentCell, EmptyField);
-            ro2.by = (Unit)0;
-            ro2.bz = (Unit)0;
-            ro2.cb = (Unit)"100%parent";
+            ro2.X = (Unit)0;
+            ro2.Y = (Unit)0;
+            ro2.Height = (Unit)"100%parent";
             AdjustColor(ro2.Style);
             hdrCell.br.c(ro2);
         }
@@ -1883,7 +1883,7 @@ internal class GridPrintRenderer : System.IDisposable
 
         RenderArea footCell = new RenderArea(_outputDocument);
         footCell.Name = "pageFooter";
-        footCell.cb = new C1.FenleVelClient.Unit(_footerHeight, UnitTypeEnum.Document);
+        footCell.Height = new C1.FenleVelClient.Unit(_footerHeight, UnitTypeEnum.Document);
 
         C1.Win.TrueDBGrid.Style style = ReportInfo.PageFooterStyle;
 
@@ -1899,21 +1899,21 @@ internal class GridPrintRenderer : System.IDisposable
                 style.HorizontalAlignment = C1.Win.TrueDBGrid.AlignHorzEnum.Near;
             }
             ro = CreateCellRenderObject(style, PrepareCellParams(splittedPageFoot[(int)OptionKind.str_head]), 100, _currentCell, EmptyField);
-            ro.cb = (Unit)"100%parent";
+            ro.Height = (Unit)"100%parent";
             footCell.br.c(ro);
         }
         else if (splittedPageFoot[(int)OptionKind.str_head] == "" && splittedPageFoot[(int)OptionKind.str_split] == "")
         {
             style.HorizontalAlignment = C1.Win.TrueDBGrid.AlignHorzEnum.Center;
             RenderObject ro = CreateCellRenderObject(style, PrepareCellParams(splittedPageFoot[(int)OptionKind.str_footer]), 100, _currentCell, EmptyField);
-            ro.cb = (Unit)"100%parent";
+            ro.Height = (Unit)"100%parent";
             footCell.br.c(ro);
         }
         else if (splittedPageFoot[(int)OptionKind.str_head] == "" && splittedPageFoot[(int)OptionKind.str_footer] == "")
         {
             style.HorizontalAlignment = C1.Win.TrueDBGrid.AlignHorzEnum.Far;
             RenderObject ro = CreateCellRenderObject(style, PrepareCellParams(splittedPageFoot[(int)OptionKind.str_split]), 100, _currentCell, EmptyField);
-            ro.cb = (Unit)"100%parent";
+            ro.Height = (Unit)"100%parent";
             footCell.br.c(ro);
         }
         else
@@ -1922,25 +1922,25 @@ internal class GridPrintRenderer : System.IDisposable
             footCell.bs = StackingRulesEnum.BlockLeftToRight;
             style.HorizontalAlignment = C1.Win.TrueDBGrid.AlignHorzEnum.Near;
             RenderObject ro = CreateCellRenderObject(style, PrepareCellParams(splittedPageFoot[(int)OptionKind.str_head]), 100, _currentCell, EmptyField);
-            ro.by = (Unit)0;
-            ro.bz = (Unit)0;
-            ro.cb = (Unit)"100%parent";
+            ro.X = (Unit)0;
+            ro.Y = (Unit)0;
+            ro.Height = (Unit)"100%parent";
             AdjustColor(ro.Style);
             footCell.br.c(ro);
 
             style.HorizontalAlignment = C1.Win.TrueDBGrid.AlignHorzEnum.Center;
             RenderObject ro1 = CreateCellRenderObject(style, PrepareCellParams(splittedPageFoot[(int)OptionKind.str_footer]), 100, _currentCell, EmptyField);
-            ro1.by = (Unit)0;
-            ro1.bz = (Unit)0;
-            ro1.cb = (Unit)"100%parent";
+            ro1.X = (Unit)0;
+            ro1.Y = (Unit)0;
+            ro1.Height = (Unit)"100%parent";
             AdjustColor(ro1.Style);
             footCell.br.c(ro1);
 
             style.HorizontalAlignment = C1.Win.TrueDBGrid.AlignHorzEnum.Far;
             RenderObject ro2 = CreateCellRenderObject(style, PrepareCellParams(splittedPageFoot[(int)OptionKind.str_split]), 100, _currentCell, EmptyField);
-            ro2.by = (Unit)0;
-            ro2.bz = (Unit)0;
-            ro2.cb = (Unit)"100%parent";
+            ro2.X = (Unit)0;
+            ro2.Y = (Unit)0;
+            ro2.Height = (Unit)"100%parent";
             AdjustColor(ro2.Style);
             footCell.br.c(ro2);
         }
@@ -2615,7 +2615,7 @@ internal class GridPrintRenderer : System.IDisposable
                 {
                     mainCell.br.c(childCell);
                     // Fills whatever width the expander leaves.
-                    childCell.ca = (Unit)"parent.width-prev.width";
+                    childCell.Width = (Unit)"parent.width-prev.width";
                 }
 
                 p_fa_Table.Cells[_row, posIdx].RenderObject = mainCell;
@@ -2689,10 +2689,10 @@ internal class GridPrintRenderer : System.IDisposable
                             RenderText region = new RenderText(_outputDocument);
 
                             Rectangle rcRegion = new Rectangle(last.X, last.Y, spacing * 2, regionHeight - height / 2);
-                            region.cb = new Unit(rcRegion.Height, UnitTypeEnum.Document);
-                            region.ca = new Unit(rcRegion.Width, UnitTypeEnum.Document);
-                            region.by = new Unit(rcRegion.Left, UnitTypeEnum.Document);
-                            region.bz = new Unit(rcRegion.Top, UnitTypeEnum.Document);
+                            region.Height = new Unit(rcRegion.Height, UnitTypeEnum.Document);
+                            region.Width = new Unit(rcRegion.Width, UnitTypeEnum.Document);
+                            region.X = new Unit(rcRegion.Left, UnitTypeEnum.Document);
+                            region.Y = new Unit(rcRegion.Top, UnitTypeEnum.Document);
 
                             region.Text = "";
                             region.Style.Borders.All = LineDef.Empty;
@@ -2724,10 +2724,10 @@ internal class GridPrintRenderer : System.IDisposable
                             rcMarkerItem.X = regionEnd;
                         }
                         height = rcMarkerItem.Height;
-                        markerCaption.cb = new Unit(rcMarkerItem.Height, UnitTypeEnum.Document);
-                        markerCaption.ca = new Unit(rcMarkerItem.Width, UnitTypeEnum.Document);
-                        markerCaption.by = new Unit(rcMarkerItem.Left, UnitTypeEnum.Document);
-                        markerCaption.bz = new Unit(top, UnitTypeEnum.Document);
+                        markerCaption.Height = new Unit(rcMarkerItem.Height, UnitTypeEnum.Document);
+                        markerCaption.Width = new Unit(rcMarkerItem.Width, UnitTypeEnum.Document);
+                        markerCaption.X = new Unit(rcMarkerItem.Left, UnitTypeEnum.Document);
+                        markerCaption.Y = new Unit(top, UnitTypeEnum.Document);
 
                         last.X = rcMarkerItem.Right - spacing;
                         last.Y = top + height;
@@ -3253,7 +3253,7 @@ internal class GridPrintRenderer : System.IDisposable
 
             // Auto-width tables get absolute widths such as "800doc"; fixed-width tables get
             // percents of their own width.
-            if (_outputTable.ca.IsAuto)
+            if (_outputTable.Width.IsAuto)
             {
                 _outputTable.Cols[cIdx].Width = (Unit)(column.Extent.ToString() + DocumentUnitTag);
             }
@@ -3485,7 +3485,7 @@ internal class GridPrintRenderer : System.IDisposable
         DoIterateandInitRows();
         // Set only after EvaluateGridDataViewRows has chosen absolute or percent column widths
         // from the width InitNewTable gave.
-        _outputTable.ca = (Unit)"auto";
+        _outputTable.Width = (Unit)"auto";
         string caption = Grid.Caption;
         // Cleared so the child table prints no caption, and restored below.
         Grid.Caption = "";

@@ -166,7 +166,7 @@ namespace C1.FenleVelClient
         public Style Style { get; } = new Style();
         public bool HasStyle => true;
         /// <summary>Left, top, width and height.</summary>
-        public Unit by, bz, ca, cb;
+        public Unit X, Y, Width, Height;
         /// <summary>How the object splits across pages.</summary>
         public SplitBehaviorEnum bu;
         /// <summary>Visibility.</summary>
@@ -186,7 +186,7 @@ namespace C1.FenleVelClient
         /// <summary>Whether the object shows its image at the left of its text rather than above it.</summary>
         internal virtual bool PlainImageLeft(C1PrintDocument document) => false;
         /// <summary>The left (after the left padding), the width and the top of the object's text in points where given in units (0: none given).</summary>
-        internal virtual double[] PlainPlace => new[] { by.Points(0) + Indent, ca.Points(0) > 0 ? ca.Points(0) - Indent : 0, bz.Points(0) };
+        internal virtual double[] PlainPlace => new[] { X.Points(0) + Indent, Width.Points(0) > 0 ? Width.Points(0) - Indent : 0, Y.Points(0) };
         /// <summary>The left padding in points.</summary>
         internal double Indent => Style.Padding.Left.Points(0);
         /// <summary>The objects that show the object's texts, in order.</summary>
@@ -246,7 +246,7 @@ namespace C1.FenleVelClient
         {
             int image = br.FindIndex(o => o.PlainImage(document) != null), text = br.FindIndex(o => o.PlainText.Length > 0);
             return image >= 0 && text >= 0 && (image == text ? br[text].PlainImageLeft(document)
-                : bs == StackingRulesEnum.BlockLeftToRight ? image < text : image == text + 1 && br[text].by.Expression == "next.right");
+                : bs == StackingRulesEnum.BlockLeftToRight ? image < text : image == text + 1 && br[text].X.Expression == "next.right");
         }
     }
 
@@ -602,10 +602,10 @@ namespace C1.FenleVelClient
         public IEnumerable<int[]> FooterRows() => Printed.Select(o => (o as RenderTable)?.RowGroups.PageFooter);
 
         /// <summary>The height in points each object of Tables() is given (0: none given).</summary>
-        public IEnumerable<double> Heights() => Printed.Select(o => o.cb.Points(0));
+        public IEnumerable<double> Heights() => Printed.Select(o => o.Height.Points(0));
 
         /// <summary>The body's objects that print: tables, and other objects that show a text or an image or are given a height.</summary>
-        private IEnumerable<RenderObject> Printed => body.br.Where(o => o is RenderTable || o.PlainText.Length > 0 || o.PlainImage(this) != null || o.cb.Points(0) > 0);
+        private IEnumerable<RenderObject> Printed => body.br.Where(o => o is RenderTable || o.PlainText.Length > 0 || o.PlainImage(this) != null || o.Height.Points(0) > 0);
 
         private IEnumerable<T[][]> Tables<T>(Func<RenderObject, T> content, T empty)
         {

@@ -266,7 +266,7 @@ namespace C1.Win.TrueDBGrid
         }
 
         /// <summary>Sets the area's height in inches.</summary>
-        internal void SetHeight(float inches) => area.cb = new Unit(inches * 100, UnitTypeEnum.InHs);
+        internal void SetHeight(float inches) => area.Height = new Unit(inches * 100, UnitTypeEnum.InHs);
 
         /// <summary>Opens the area for the handler.</summary>
         internal void Open() => area.br.Clear();
@@ -282,7 +282,7 @@ namespace C1.Win.TrueDBGrid
         /// <summary>Adds a text at a position of the area (inches).</summary>
         public void RenderDirectText(float x, float y, string text, float width, Font font, Color color)
         {
-            RenderText t = new RenderText(document) { Text = text, by = new Unit(x * 100, UnitTypeEnum.InHs), bz = new Unit(y * 100, UnitTypeEnum.InHs), ca = new Unit(width * 100, UnitTypeEnum.InHs) };
+            RenderText t = new RenderText(document) { Text = text, X = new Unit(x * 100, UnitTypeEnum.InHs), Y = new Unit(y * 100, UnitTypeEnum.InHs), Width = new Unit(width * 100, UnitTypeEnum.InHs) };
             t.Style.Font = font;
             t.Style.TextColor = color;
             area.br.c(t);
