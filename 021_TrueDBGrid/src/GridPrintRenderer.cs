@@ -868,7 +868,7 @@ internal class GridPrintRenderer : System.IDisposable
                 {
                     // allow table to span pages
                     newTable.Width = (Unit)"auto";
-                    newTable.bu = C1.FenleVelClient.SplitBehaviorEnum.SplitIfNeeded;
+                    newTable.SplitHorzBehavior = C1.FenleVelClient.SplitBehaviorEnum.SplitIfNeeded;
 
                     if (ReportInfo.FillAreaWidth == C1.Win.TrueDBGrid.PrintInfo.FillEmptyEnum.ExtendAll)
                     {
@@ -891,7 +891,7 @@ internal class GridPrintRenderer : System.IDisposable
             case DataViewEnum.Inverted:
                 // allow table to span pages
                 newTable.Width = (Unit)"auto";
-                newTable.bu = C1.FenleVelClient.SplitBehaviorEnum.SplitIfNeeded;
+                newTable.SplitHorzBehavior = C1.FenleVelClient.SplitBehaviorEnum.SplitIfNeeded;
                 break;
 
             default:
@@ -1422,7 +1422,7 @@ internal class GridPrintRenderer : System.IDisposable
         }
         renderText.Text = p_fa_data;
         // A text object is never split across pages.
-        renderText.bu = C1.FenleVelClient.SplitBehaviorEnum.Never;
+        renderText.SplitHorzBehavior = C1.FenleVelClient.SplitBehaviorEnum.Never;
 
         ImageAlign align = default(ImageAlign);
         align.BestFit = false;
@@ -1581,11 +1581,11 @@ internal class GridPrintRenderer : System.IDisposable
                 break;
             // A collapsed object takes no space.
             case C1.Win.TrueDBGrid.ForeGroundPicturePositionEnum.PictureOnly:
-                renderText.co = C1.FenleVelClient.VisibilityEnum.Collapse;
+                renderText.Visibility = C1.FenleVelClient.VisibilityEnum.Collapse;
                 renderImage.Width = (Unit)"100%";
                 break;
             case C1.Win.TrueDBGrid.ForeGroundPicturePositionEnum.TextOnly:
-                renderImage.co = C1.FenleVelClient.VisibilityEnum.Collapse;
+                renderImage.Visibility = C1.FenleVelClient.VisibilityEnum.Collapse;
                 break;
             default:
                 break;
@@ -2665,7 +2665,7 @@ internal class GridPrintRenderer : System.IDisposable
                 if (Grid.GroupedColumns.Count == 0)
                 {
                     RenderObject markerCaption = CreateCellRenderObject(groupByView.GroupStyle, Grid.GroupByCaption, 100, area, EmptyField);
-                    markerCaption.bu = C1.FenleVelClient.SplitBehaviorEnum.SplitIfNeeded;
+                    markerCaption.SplitHorzBehavior = C1.FenleVelClient.SplitBehaviorEnum.SplitIfNeeded;
                     markerCaption.Style.TextAlignHorz = C1.FenleVelClient.AlignHorzEnum.Left;
                     area.br.c(markerCaption);
                 }
@@ -3477,7 +3477,7 @@ internal class GridPrintRenderer : System.IDisposable
         this._childOpened = _columns;
         Grid.ViewManager.SetActiveView(Grid.Splits[0]);
         RenderTable _outputTable = InitNewTable();
-        _outputTable.bt = C1.FenleVelClient.SplitBehaviorEnum.SplitIfNeeded;
+        _outputTable.SplitVertBehavior = C1.FenleVelClient.SplitBehaviorEnum.SplitIfNeeded;
         // Changes the child grid's PrintInfo, which keeps the value afterwards. It must be set
         // before EvaluateGridDataViewRows, which reads it for the fill ratio.
         ReportInfo.PageBreak = PrintInfo.PageBreaksEnum.FitIntoArea;

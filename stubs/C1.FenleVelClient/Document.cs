@@ -167,10 +167,10 @@ namespace C1.FenleVelClient
         public bool HasStyle => true;
         /// <summary>Left, top, width and height.</summary>
         public Unit X, Y, Width, Height;
-        /// <summary>How the object splits across pages.</summary>
-        public SplitBehaviorEnum bu;
+        /// <summary>How the object splits sideways across pages (when wider than the page).</summary>
+        public SplitBehaviorEnum SplitHorzBehavior;
         /// <summary>Visibility.</summary>
-        public VisibilityEnum co;
+        public VisibilityEnum Visibility;
         public string Name { get; set; }
 
         /// <summary>The text the object shows when printed as a plain page.</summary>
@@ -257,7 +257,7 @@ namespace C1.FenleVelClient
         }
 
         public string Text { get; set; } = string.Empty;
-        internal override string PlainText => co == VisibilityEnum.Collapse ? string.Empty : Text ?? string.Empty;
+        internal override string PlainText => Visibility == VisibilityEnum.Collapse ? string.Empty : Text ?? string.Empty;
     }
 
     public class RenderImage : RenderObject
@@ -276,7 +276,7 @@ namespace C1.FenleVelClient
         /// <summary>The image, and the name of a dictionary image to use instead (of the document printing it, when made with none).</summary>
         public Image c;
         public string d;
-        internal override Image PlainImage(C1PrintDocument document) => co == VisibilityEnum.Collapse ? null : d == null ? c : (this.document ?? document).Dictionary.b(d);
+        internal override Image PlainImage(C1PrintDocument document) => Visibility == VisibilityEnum.Collapse ? null : d == null ? c : (this.document ?? document).Dictionary.b(d);
     }
 
     public class TableVector : IStyleOwner
@@ -412,9 +412,9 @@ namespace C1.FenleVelClient
         public TableVectorGroupCollection RowGroups { get; } = new TableVectorGroupCollection();
         public Style CellStyle { get; } = new Style();
         public StretchTableEnum StretchColumns { get; set; }
-        /// <summary>Whether the table breaks before it when it does not fit (bm), and how it splits across pages (bt).</summary>
+        /// <summary>Whether the table breaks before it when it does not fit (bm), and how it splits down across pages.</summary>
         public bool bm;
-        public SplitBehaviorEnum bt;
+        public SplitBehaviorEnum SplitVertBehavior;
 
         /// <summary>The table's rows as lines of what <paramref name="content"/> takes from the cells' objects (texts, images).</summary>
         internal IEnumerable<T[]> Lines<T>(Func<RenderObject, T> content, T empty)
