@@ -417,7 +417,7 @@ internal class GridPrintRenderer : System.IDisposable
                 System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Warning);
         }
 
-        _outputDocument.Body.f.c(_mainTable);
+        _outputDocument.Body.Children.Add(_mainTable);
 
         return _outputDocument;
     }
@@ -1523,8 +1523,8 @@ internal class GridPrintRenderer : System.IDisposable
         }
         // Order matters: the text is added before the image, so "next" in the text's expressions
         // refers to the image and "prev" in the image's expressions refers to the text.
-        area.br.c(renderText);
-        area.br.c(renderImage);
+        area.Children.Add(renderText);
+        area.Children.Add(renderImage);
 
         // picture beside the text follows the text alignment
         if (picLoc == C1.Win.TrueDBGrid.ForeGroundPicturePositionEnum.LeftOfText && horzAlign != C1.Win.TrueDBGrid.AlignHorzEnum.Far)
@@ -1811,7 +1811,7 @@ internal class GridPrintRenderer : System.IDisposable
             }
             ro = CreateCellRenderObject(style, PrepareCellParams(splittedPageHead[(int)OptionKind.str_head]), 100, _currentCell, EmptyField);
             ro.Height = (Unit)"100%parent";
-            hdrCell.br.c(ro);
+            hdrCell.Children.Add(ro);
         }
         else if (splittedPageHead[(int)OptionKind.str_head] == "" && splittedPageHead[(int)OptionKind.str_split] == "")
         {
@@ -1820,14 +1820,14 @@ internal class GridPrintRenderer : System.IDisposable
             style.HorizontalAlignment = C1.Win.TrueDBGrid.AlignHorzEnum.Center;
             RenderObject ro = CreateCellRenderObject(style, PrepareCellParams(splittedPageHead[(int)OptionKind.str_footer]), 100, _currentCell, EmptyField);
             ro.Height = (Unit)"100%parent";
-            hdrCell.br.c(ro);
+            hdrCell.Children.Add(ro);
         }
         else if (splittedPageHead[(int)OptionKind.str_head] == "" && splittedPageHead[(int)OptionKind.str_footer] == "")
         {
             style.HorizontalAlignment = C1.Win.TrueDBGrid.AlignHorzEnum.Far;
             RenderObject ro = CreateCellRenderObject(style, PrepareCellParams(splittedPageHead[(int)OptionKind.str_split]), 100, _currentCell, EmptyField);
             ro.Height = (Unit)"100%parent";
-            hdrCell.br.c(ro);
+            hdrCell.Children.Add(ro);
         }
         else
         {
@@ -1841,7 +1841,7 @@ internal class GridPrintRenderer : System.IDisposable
             // Making a white background transparent keeps the center and right parts from hiding
             // the left one.
             AdjustColor(ro.Style);
-            hdrCell.br.c(ro);
+            hdrCell.Children.Add(ro);
 
             style.HorizontalAlignment = C1.Win.TrueDBGrid.AlignHorzEnum.Center;
             RenderObject ro1 = CreateCellRenderObject(style, PrepareCellParams(splittedPageHead[(int)OptionKind.str_footer]), 100, _currentCell, EmptyField);
@@ -1849,7 +1849,7 @@ internal class GridPrintRenderer : System.IDisposable
             ro1.Y = (Unit)0;
             ro1.Height = (Unit)"100%parent";
             AdjustColor(ro1.Style);
-            hdrCell.br.c(ro1);
+            hdrCell.Children.Add(ro1);
 
             style.HorizontalAlignment = C1.Win.TrueDBGrid.AlignHorzEnum.Far;
             RenderObject ro2 = CreateCellRenderObject(style, PrepareCellParams(splittedPageHead[(int)OptionKind.str_split]), 100, _currentCell, EmptyField);
@@ -1857,7 +1857,7 @@ internal class GridPrintRenderer : System.IDisposable
             ro2.Y = (Unit)0;
             ro2.Height = (Unit)"100%parent";
             AdjustColor(ro2.Style);
-            hdrCell.br.c(ro2);
+            hdrCell.Children.Add(ro2);
         }
 
         return hdrCell;
@@ -1900,33 +1900,33 @@ internal class GridPrintRenderer : System.IDisposable
             }
             ro = CreateCellRenderObject(style, PrepareCellParams(splittedPageFoot[(int)OptionKind.str_head]), 100, _currentCell, EmptyField);
             ro.Height = (Unit)"100%parent";
-            footCell.br.c(ro);
+            footCell.Children.Add(ro);
         }
         else if (splittedPageFoot[(int)OptionKind.str_head] == "" && splittedPageFoot[(int)OptionKind.str_split] == "")
         {
             style.HorizontalAlignment = C1.Win.TrueDBGrid.AlignHorzEnum.Center;
             RenderObject ro = CreateCellRenderObject(style, PrepareCellParams(splittedPageFoot[(int)OptionKind.str_footer]), 100, _currentCell, EmptyField);
             ro.Height = (Unit)"100%parent";
-            footCell.br.c(ro);
+            footCell.Children.Add(ro);
         }
         else if (splittedPageFoot[(int)OptionKind.str_head] == "" && splittedPageFoot[(int)OptionKind.str_footer] == "")
         {
             style.HorizontalAlignment = C1.Win.TrueDBGrid.AlignHorzEnum.Far;
             RenderObject ro = CreateCellRenderObject(style, PrepareCellParams(splittedPageFoot[(int)OptionKind.str_split]), 100, _currentCell, EmptyField);
             ro.Height = (Unit)"100%parent";
-            footCell.br.c(ro);
+            footCell.Children.Add(ro);
         }
         else
         {
             // Unlike the header, the footer stacks its three parts left to right.
-            footCell.bs = StackingRulesEnum.BlockLeftToRight;
+            footCell.Stacking = StackingRulesEnum.BlockLeftToRight;
             style.HorizontalAlignment = C1.Win.TrueDBGrid.AlignHorzEnum.Near;
             RenderObject ro = CreateCellRenderObject(style, PrepareCellParams(splittedPageFoot[(int)OptionKind.str_head]), 100, _currentCell, EmptyField);
             ro.X = (Unit)0;
             ro.Y = (Unit)0;
             ro.Height = (Unit)"100%parent";
             AdjustColor(ro.Style);
-            footCell.br.c(ro);
+            footCell.Children.Add(ro);
 
             style.HorizontalAlignment = C1.Win.TrueDBGrid.AlignHorzEnum.Center;
             RenderObject ro1 = CreateCellRenderObject(style, PrepareCellParams(splittedPageFoot[(int)OptionKind.str_footer]), 100, _currentCell, EmptyField);
@@ -1934,7 +1934,7 @@ internal class GridPrintRenderer : System.IDisposable
             ro1.Y = (Unit)0;
             ro1.Height = (Unit)"100%parent";
             AdjustColor(ro1.Style);
-            footCell.br.c(ro1);
+            footCell.Children.Add(ro1);
 
             style.HorizontalAlignment = C1.Win.TrueDBGrid.AlignHorzEnum.Far;
             RenderObject ro2 = CreateCellRenderObject(style, PrepareCellParams(splittedPageFoot[(int)OptionKind.str_split]), 100, _currentCell, EmptyField);
@@ -1942,7 +1942,7 @@ internal class GridPrintRenderer : System.IDisposable
             ro2.Y = (Unit)0;
             ro2.Height = (Unit)"100%parent";
             AdjustColor(ro2.Style);
-            footCell.br.c(ro2);
+            footCell.Children.Add(ro2);
         }
 
         return footCell;
@@ -2539,7 +2539,7 @@ internal class GridPrintRenderer : System.IDisposable
             if (prevLine < curCol.SplitIndex)
             {
                 mainCell = new RenderArea();
-                mainCell.bs = StackingRulesEnum.BlockLeftToRight;
+                mainCell.Stacking = StackingRulesEnum.BlockLeftToRight;
 
                 string capStart = string.Empty;
                 // group expander sign
@@ -2556,7 +2556,7 @@ internal class GridPrintRenderer : System.IDisposable
                     {
                         expCol.Style.Padding.Left = this.ConvertToDocument(p_fa_Row.Level * p_fa_grid.bjw.Width);
                     }
-                    mainCell.br.c(expCol);
+                    mainCell.Children.Add(expCol);
                 }
                 grBy = Grid.Splits[curCol.SplitIndex] as GroupByView;
                 srcStyle = grBy.ah(p_fa_Row, p_ss_rowIndex, dispGrBy, true, null);
@@ -2613,7 +2613,7 @@ internal class GridPrintRenderer : System.IDisposable
             {
                 if (childCell != null)
                 {
-                    mainCell.br.c(childCell);
+                    mainCell.Children.Add(childCell);
                     // Fills whatever width the expander leaves.
                     childCell.Width = (Unit)"parent.width-prev.width";
                 }
@@ -2649,7 +2649,7 @@ internal class GridPrintRenderer : System.IDisposable
                 GroupByView groupByView = Grid.Splits[splitIdx] as GroupByView;
 
                 RenderArea area = new RenderArea(_outputDocument);
-                area.bs = StackingRulesEnum.BlockLeftToRight;
+                area.Stacking = StackingRulesEnum.BlockLeftToRight;
                 area.Name = "GroupByArea";
 
                 p_fa_pTable.Rows[_row].Height = new Unit(ConvertToDocumentPixels(groupByView.ap_.Height), UnitTypeEnum.Document);
@@ -2667,7 +2667,7 @@ internal class GridPrintRenderer : System.IDisposable
                     RenderObject markerCaption = CreateCellRenderObject(groupByView.GroupStyle, Grid.GroupByCaption, 100, area, EmptyField);
                     markerCaption.SplitHorzBehavior = C1.FenleVelClient.SplitBehaviorEnum.SplitIfNeeded;
                     markerCaption.Style.TextAlignHorz = C1.FenleVelClient.AlignHorzEnum.Left;
-                    area.br.c(markerCaption);
+                    area.Children.Add(markerCaption);
                 }
                 else
                 {
@@ -2698,7 +2698,7 @@ internal class GridPrintRenderer : System.IDisposable
                             region.Style.Borders.All = LineDef.Empty;
                             region.Style.Borders.Bottom = LineDef.Default;
                             region.Style.Borders.Left = LineDef.Default;
-                            area.br.c(region);
+                            area.Children.Add(region);
                             // The next marker starts where the connector ends. Example: previous
                             // marker right edge 100 and spacing 17 give a connector from 83 to
                             // 117, and the next marker at 117.
@@ -2735,7 +2735,7 @@ internal class GridPrintRenderer : System.IDisposable
                         // each next marker is shifted down by half of its height
                         top += height / 2;
 
-                        area.br.c(markerCaption);
+                        area.Children.Add(markerCaption);
                     }
                 }
                 _row++;

@@ -199,8 +199,6 @@ namespace C1.FenleVelClient
 
     public class RenderObjectCollection : List<RenderObject>
     {
-        /// <summary>Adds an object.</summary>
-        public void c(RenderObject item) => Add(item);
     }
 
     public class RenderArea : RenderObject
@@ -214,39 +212,39 @@ namespace C1.FenleVelClient
         }
 
         /// <summary>Child objects.</summary>
-        public RenderObjectCollection br { get; } = new RenderObjectCollection();
+        public RenderObjectCollection Children { get; } = new RenderObjectCollection();
         /// <summary>How the children stack.</summary>
-        public StackingRulesEnum bs;
+        public StackingRulesEnum Stacking;
 
         /// <summary>The first text; the others are the area's further texts (PlainTexts), each at its own place.</summary>
-        internal override string PlainText => br.Find(o => o.PlainText.Length > 0)?.PlainText ?? string.Empty;
-        internal override IEnumerable<RenderObject> PlainTexts => br.SelectMany(o => o.PlainTexts);
-        internal override ImageAlign PlainImageAlign(C1PrintDocument document) => br.Find(o => o.PlainImage(document) != null)?.PlainImageAlign(document) ?? default(ImageAlign);
+        internal override string PlainText => Children.Find(o => o.PlainText.Length > 0)?.PlainText ?? string.Empty;
+        internal override IEnumerable<RenderObject> PlainTexts => Children.SelectMany(o => o.PlainTexts);
+        internal override ImageAlign PlainImageAlign(C1PrintDocument document) => Children.Find(o => o.PlainImage(document) != null)?.PlainImageAlign(document) ?? default(ImageAlign);
 
-        internal override Image PlainImage(C1PrintDocument document) => br.Select(o => o.PlainImage(document)).FirstOrDefault(i => i != null);
-        internal override StringAlignment PlainAlign => br.Find(o => o.PlainText.Length > 0)?.PlainAlign ?? StringAlignment.Near;
-        internal override StringAlignment PlainAlignVert => br.Find(o => o.PlainText.Length > 0)?.PlainAlignVert ?? StringAlignment.Near;
+        internal override Image PlainImage(C1PrintDocument document) => Children.Select(o => o.PlainImage(document)).FirstOrDefault(i => i != null);
+        internal override StringAlignment PlainAlign => Children.Find(o => o.PlainText.Length > 0)?.PlainAlign ?? StringAlignment.Near;
+        internal override StringAlignment PlainAlignVert => Children.Find(o => o.PlainText.Length > 0)?.PlainAlignVert ?? StringAlignment.Near;
         /// <summary>The first text's place, moved on by the area's left padding and, left to right, by that of the children before it (an indented group glyph).</summary>
         internal override double[] PlainPlace
         {
             get
             {
-                int text = br.FindIndex(o => o.PlainText.Length > 0);
+                int text = Children.FindIndex(o => o.PlainText.Length > 0);
                 if (text < 0)
                     return base.PlainPlace;
-                double[] place = br[text].PlainPlace;
-                place[0] += Indent + (bs == StackingRulesEnum.BlockLeftToRight ? br.Take(text).Sum(o => o.Indent) : 0);
+                double[] place = Children[text].PlainPlace;
+                place[0] += Indent + (Stacking == StackingRulesEnum.BlockLeftToRight ? Children.Take(text).Sum(o => o.Indent) : 0);
                 return place;
             }
         }
-        internal override IEnumerable<Style> PlainStyles => (br.Find(o => o.PlainText.Length > 0)?.PlainStyles ?? new Style[0]).Concat(base.PlainStyles);
+        internal override IEnumerable<Style> PlainStyles => (Children.Find(o => o.PlainText.Length > 0)?.PlainStyles ?? new Style[0]).Concat(base.PlainStyles);
 
         /// <summary>The image is at the left of the text when the children go left to right, image first, or the text is placed at the right of the next child, the image.</summary>
         internal override bool PlainImageLeft(C1PrintDocument document)
         {
-            int image = br.FindIndex(o => o.PlainImage(document) != null), text = br.FindIndex(o => o.PlainText.Length > 0);
-            return image >= 0 && text >= 0 && (image == text ? br[text].PlainImageLeft(document)
-                : bs == StackingRulesEnum.BlockLeftToRight ? image < text : image == text + 1 && br[text].X.Expression == "next.right");
+            int image = Children.FindIndex(o => o.PlainImage(document) != null), text = Children.FindIndex(o => o.PlainText.Length > 0);
+            return image >= 0 && text >= 0 && (image == text ? Children[text].PlainImageLeft(document)
+                : Stacking == StackingRulesEnum.BlockLeftToRight ? image < text : image == text + 1 && Children[text].X.Expression == "next.right");
         }
     }
 
@@ -517,7 +515,7 @@ namespace C1.FenleVelClient
             }
 
             /// <summary>The objects of the body.</summary>
-            public RenderObjectCollection f => owner.body.br;
+            public RenderObjectCollection Children => owner.body.Children;
         }
 
         public BodyObjects Body { get; }
@@ -605,7 +603,7 @@ namespace C1.FenleVelClient
         public IEnumerable<double> Heights() => Printed.Select(o => o.Height.Points(0));
 
         /// <summary>The body's objects that print: tables, and other objects that show a text or an image or are given a height.</summary>
-        private IEnumerable<RenderObject> Printed => body.br.Where(o => o is RenderTable || o.PlainText.Length > 0 || o.PlainImage(this) != null || o.Height.Points(0) > 0);
+        private IEnumerable<RenderObject> Printed => body.Children.Where(o => o is RenderTable || o.PlainText.Length > 0 || o.PlainImage(this) != null || o.Height.Points(0) > 0);
 
         private IEnumerable<T[][]> Tables<T>(Func<RenderObject, T> content, T empty)
         {

@@ -120,7 +120,7 @@ namespace C1.Win.TrueDBGrid
         {
             document.t();
             if (area != null)
-                document.Body.f.c(area);
+                document.Body.Children.Add(area);
             C1.FenleVel.RenderTable table = Tables(document).FirstOrDefault();
             if (table != null)
             {
@@ -269,7 +269,7 @@ namespace C1.Win.TrueDBGrid
         internal void SetHeight(float inches) => area.Height = new Unit(inches * 100, UnitTypeEnum.InHs);
 
         /// <summary>Opens the area for the handler.</summary>
-        internal void Open() => area.br.Clear();
+        internal void Open() => area.Children.Clear();
 
         /// <summary>Closes the area after the handler.</summary>
         internal void Close()
@@ -285,7 +285,7 @@ namespace C1.Win.TrueDBGrid
             RenderText t = new RenderText(document) { Text = text, X = new Unit(x * 100, UnitTypeEnum.InHs), Y = new Unit(y * 100, UnitTypeEnum.InHs), Width = new Unit(width * 100, UnitTypeEnum.InHs) };
             t.Style.Font = font;
             t.Style.TextColor = color;
-            area.br.c(t);
+            area.Children.Add(t);
         }
     }
 
