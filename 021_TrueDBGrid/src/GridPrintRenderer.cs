@@ -825,23 +825,23 @@ internal class GridPrintRenderer : System.IDisposable
     {
         // Each image is added at most once per document; tags other than the four image tags are
         // ignored.
-        if (_outputDocument.Dictionary.c(p_tagName) == -1)
+        if (_outputDocument.Dictionary.IndexOf(p_tagName) == -1)
         {
             if (p_tagName == CheckedImageTag)
             {
-                _outputDocument.Dictionary.a(new DictionaryImage(CheckedImageTag, _checkedImage));
+                _outputDocument.Dictionary.Add(new DictionaryImage(CheckedImageTag, _checkedImage));
             }
             else if (p_tagName == UncheckedImageTag)
             {
-                _outputDocument.Dictionary.a(new DictionaryImage(UncheckedImageTag, _uncheckedImage));
+                _outputDocument.Dictionary.Add(new DictionaryImage(UncheckedImageTag, _uncheckedImage));
             }
             else if (p_tagName == GroupOpenedImageTag)
             {
-                _outputDocument.Dictionary.a(new DictionaryImage(GroupOpenedImageTag, _groupOpenedImage));
+                _outputDocument.Dictionary.Add(new DictionaryImage(GroupOpenedImageTag, _groupOpenedImage));
             }
             else if (p_tagName == GroupClosedImageTag)
             {
-                _outputDocument.Dictionary.a(new DictionaryImage(GroupClosedImageTag, _groupClosedImage));
+                _outputDocument.Dictionary.Add(new DictionaryImage(GroupClosedImageTag, _groupClosedImage));
             }
         }
     }
@@ -1499,12 +1499,12 @@ internal class GridPrintRenderer : System.IDisposable
         // dictionary and added there on first use.
         if (string.IsNullOrEmpty(p_fa_newTag))
         {
-            renderImage.c = image;
+            renderImage.Image = image;
         }
         else
         {
             CheckDictionaryImage(p_fa_newTag);
-            renderImage.d = p_fa_newTag;
+            renderImage.ImageName = p_fa_newTag;
         }
         renderImage.Style.ImageAlign = align;
 
@@ -2551,7 +2551,7 @@ internal class GridPrintRenderer : System.IDisposable
                         GroupOpenedImageTag : GroupClosedImageTag;
                     // With GroupTextHidden the standalone expander gets no image, and the expander
                     // tag is passed to the group text object instead (last argument below).
-                    expCol.d = GroupTextHidden ? string.Empty : capStart;
+                    expCol.ImageName = GroupTextHidden ? string.Empty : capStart;
                     if (p_fa_Row.Level > 0)
                     {
                         expCol.Style.Padding.Left = this.ConvertToDocument(p_fa_Row.Level * p_fa_grid.bjw.Width);

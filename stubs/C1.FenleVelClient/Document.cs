@@ -272,9 +272,9 @@ namespace C1.FenleVelClient
         }
 
         /// <summary>The image, and the name of a dictionary image to use instead (of the document printing it, when made with none).</summary>
-        public Image c;
-        public string d;
-        internal override Image PlainImage(C1PrintDocument document) => Visibility == VisibilityEnum.Collapse ? null : d == null ? c : (this.document ?? document).Dictionary.b(d);
+        public Image Image;
+        public string ImageName;
+        internal override Image PlainImage(C1PrintDocument document) => Visibility == VisibilityEnum.Collapse ? null : ImageName == null ? Image : (this.document ?? document).Dictionary.FindImage(ImageName);
     }
 
     public class TableVector : IStyleOwner
@@ -447,13 +447,13 @@ namespace C1.FenleVelClient
         private readonly List<DictionaryImage> items = new List<DictionaryImage>();
 
         /// <summary>Adds an item.</summary>
-        public void a(DictionaryImage item) => items.Add(item);
+        public void Add(DictionaryImage item) => items.Add(item);
 
         /// <summary>Index of the named item, or -1.</summary>
-        public int c(string name) => items.FindIndex(i => i.Name == name);
+        public int IndexOf(string name) => items.FindIndex(i => i.Name == name);
 
         /// <summary>The named item's image, or null.</summary>
-        internal Image b(string name) => items.Find(i => i.Name == name)?.Image;
+        internal Image FindImage(string name) => items.Find(i => i.Name == name)?.Image;
     }
 
     public class C1PageSettings
