@@ -299,25 +299,25 @@ internal class GridPrintRenderer : System.IDisposable
 
             if (ReportInfo.MeasurementDevice == C1.Win.TrueDBGrid.PrintInfo.MeasurementDeviceEnum.Printer)
             {
-                _outputDocument.de = C1.FenleVelClient.MeasurementDeviceEnum.Printer;
+                _outputDocument.MeasurementDevice = C1.FenleVelClient.MeasurementDeviceEnum.Printer;
             }
             else
             {
-                _outputDocument.de = C1.FenleVelClient.MeasurementDeviceEnum.Screen;
+                _outputDocument.MeasurementDevice = C1.FenleVelClient.MeasurementDeviceEnum.Screen;
             }
 
-            _outputDocument.df = ReportInfo.MeasurementPrinterName;
+            _outputDocument.MeasurementPrinterName = ReportInfo.MeasurementPrinterName;
             // ReplacePageTokens builds its tags from these brackets, so the tags it produces only
             // match a document that uses the same ones.
             _outputDocument.TagOpenParen = "@@@[";
             _outputDocument.TagCloseParen = "]@@@";
         }
         else
-            _outputDocument.t();
+            _outputDocument.Clear();
 
         // Page settings are replaced on every call, also when the document is reused.
-        _outputDocument.dw.PageSettings = new C1.FenleVelClient.C1PageSettings();
-        SetupPageSettings(_outputDocument.dw.PageSettings, ReportInfo.PageSettings);
+        _outputDocument.PageLayout.PageSettings = new C1.FenleVelClient.C1PageSettings();
+        SetupPageSettings(_outputDocument.PageLayout.PageSettings, ReportInfo.PageSettings);
         RenderTable _mainTable = InitNewTable();
         _mainTable.bm = false;
         // Collects the printed columns and sets the table column widths; DoIterateandInitRows
@@ -347,10 +347,10 @@ internal class GridPrintRenderer : System.IDisposable
                 // Header and footer are built once per rendering pass, before the rows, so page
                 // tags written as numbers use the counters as they stand here.
                 if (ReportInfo.PageHeader != "" || ReportInfo.OwnerDrawPageHeader)
-                    _outputDocument.dw.p = CreateHeaderCell();
+                    _outputDocument.PageLayout.PageHeader = CreateHeaderCell();
 
                 if (ReportInfo.PageFooter != "" || ReportInfo.OwnerDrawPageFooter)
-                    _outputDocument.dw.q = CreateFooterCell();
+                    _outputDocument.PageLayout.PageFooter = CreateFooterCell();
             }
 
             switch (Grid.DataView)

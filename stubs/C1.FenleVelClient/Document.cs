@@ -488,11 +488,11 @@ namespace C1.FenleVelClient
         public static bool IsPaperKindKnown(PaperKind kind) => kind != PaperKind.Custom && Enum.IsDefined(typeof(PaperKind), kind);
     }
 
-    /// <summary>The page layout: page settings, page header (p) and page footer (q).</summary>
+    /// <summary>The page layout: page settings, page header and page footer.</summary>
     public class PageLayout
     {
         public C1PageSettings PageSettings { get; set; } = new C1PageSettings();
-        public RenderObject p, q;
+        public RenderObject PageHeader, PageFooter;
     }
 
     public class C1PrintDocument : IStyleOwner
@@ -524,13 +524,13 @@ namespace C1.FenleVelClient
         public Style Style { get; } = new Style();
         public string TagOpenParen { get; set; } = "[";
         public string TagCloseParen { get; set; } = "]";
-        /// <summary>Measurement device (de), its printer name (df), page layout (dw).</summary>
-        public MeasurementDeviceEnum de;
-        public string df;
-        public PageLayout dw { get; } = new PageLayout();
+        /// <summary>The measurement device, its printer name and the page layout.</summary>
+        public MeasurementDeviceEnum MeasurementDevice;
+        public string MeasurementPrinterName;
+        public PageLayout PageLayout { get; } = new PageLayout();
 
         /// <summary>Clears the document's content.</summary>
-        public void t() => body = new RenderArea();
+        public void Clear() => body = new RenderArea();
 
         /// <summary>The body's objects as tables of cell texts (a text object is a one-cell table).</summary>
         public IEnumerable<string[][]> Tables() => Tables(o => o.PlainText, string.Empty);
@@ -588,7 +588,7 @@ namespace C1.FenleVelClient
         /// <summary>The column widths of Tables() in points, 0 where none is given (a percent is of the page body's width).</summary>
         public IEnumerable<double[]> Widths()
         {
-            C1PageSettings ps = dw.PageSettings;
+            C1PageSettings ps = PageLayout.PageSettings;
             double whole = (ps.Landscape ? ps.Height : ps.Width).Points(0) - ps.LeftMargin.Points(0) - ps.RightMargin.Points(0);
             return Printed.Select(o => !(o is RenderTable t) ? new double[1] : Enumerable.Range(0, t.Cols.Count).Select(c => t.Cols[c].Width.Points(whole)).ToArray());
         }

@@ -102,14 +102,14 @@ namespace C1.Win.TrueDBGrid
         {
             C1.FenleVel.C1PrintDocument pages = new C1.FenleVel.C1PrintDocument();
             C1PrintDocument document = CreateDocument(dialog);
-            C1.FenleVelClient.C1PageSettings paper = document.dw.PageSettings;
+            C1.FenleVelClient.C1PageSettings paper = document.PageLayout.PageSettings;
             pages.PageLayout.PageSettings.AssignFrom(paper.PaperSize, paper.Margins, paper.Landscape);
             pages.TagOpenParen = document.TagOpenParen;
             pages.TagCloseParen = document.TagCloseParen;
             foreach (C1.FenleVel.RenderTable t in Tables(document))
                 pages.Body.Children.Add(t);
-            pages.PageLayout.PageHeader = PageArea(document, document.dw.p);
-            pages.PageLayout.PageFooter = PageArea(document, document.dw.q);
+            pages.PageLayout.PageHeader = PageArea(document, document.PageLayout.PageHeader);
+            pages.PageLayout.PageFooter = PageArea(document, document.PageLayout.PageFooter);
             pages.Generate();
             return pages;
         }
@@ -118,7 +118,7 @@ namespace C1.Win.TrueDBGrid
         /// of the area's height where it is given, its texts placed down it as they are aligned.</summary>
         private static C1.FenleVel.RenderTable PageArea(C1PrintDocument document, RenderObject area)
         {
-            document.t();
+            document.Clear();
             if (area != null)
                 document.Body.Children.Add(area);
             C1.FenleVel.RenderTable table = Tables(document).FirstOrDefault();
