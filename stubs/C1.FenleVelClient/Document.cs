@@ -138,7 +138,6 @@ namespace C1.FenleVelClient
         public Sides<LineDef> GridLines { get; } = new Sides<LineDef>();
         public Sides<Unit> Padding { get; } = new Sides<Unit>();
 
-        /// <summary>The value of a style property as the owner sees it (own, else inherited).</summary>
         /// <summary>The value of a style property (27 font, 29 text color, 47 back color) as the owner sees it.</summary>
         public static object GetPropValue(Style style, IStyleOwner owner, int propId, object defaultValue)
         {
