@@ -514,20 +514,20 @@ internal class GridPrintRenderer : System.IDisposable
         if (first >= 0)
         {
             if (first > 0)
-                retValue[(int)OptionKind.str_head] = p_s_Text.Substring(0, first);
+                retValue[(int)OptionKind.Left] = p_s_Text.Substring(0, first);
             p_s_Text = p_s_Text.Substring(first + TildaTag.Length);
             first = p_s_Text.IndexOf(TildaTag);
             if (first >= 0)
             {
                 if (first > 0)
-                    retValue[(int)OptionKind.str_footer] = p_s_Text.Substring(0, first);
-                retValue[(int)OptionKind.str_split] = p_s_Text.Substring(first + TildaTag.Length);
+                    retValue[(int)OptionKind.Center] = p_s_Text.Substring(0, first);
+                retValue[(int)OptionKind.Right] = p_s_Text.Substring(first + TildaTag.Length);
             }
             else
-                retValue[(int)OptionKind.str_footer] = p_s_Text;
+                retValue[(int)OptionKind.Center] = p_s_Text;
         }
         else
-            retValue[(int)OptionKind.str_head] = p_s_Text;
+            retValue[(int)OptionKind.Left] = p_s_Text;
 
         // The escaped separator comes back in its escaped form; it is not reduced to a bare
         // separator here.
@@ -1800,7 +1800,7 @@ internal class GridPrintRenderer : System.IDisposable
 
         // Only the left part: its alignment is kept if it is Near, Center or Far, and anything
         // else becomes Near. All parts empty also lands here, with empty text.
-        if (splittedPageHead[(int)OptionKind.str_footer] == "" && splittedPageHead[(int)OptionKind.str_split] == "")
+        if (splittedPageHead[(int)OptionKind.Center] == "" && splittedPageHead[(int)OptionKind.Right] == "")
         {
             RenderObject ro;
             C1.Win.TrueDBGrid.AlignHorzEnum alignment = style.HorizontalAlignment;
@@ -1809,23 +1809,23 @@ internal class GridPrintRenderer : System.IDisposable
             {
                 style.HorizontalAlignment = C1.Win.TrueDBGrid.AlignHorzEnum.Near;
             }
-            ro = CreateCellRenderObject(style, PrepareCellParams(splittedPageHead[(int)OptionKind.str_head]), 100, _currentCell, EmptyField);
+            ro = CreateCellRenderObject(style, PrepareCellParams(splittedPageHead[(int)OptionKind.Left]), 100, _currentCell, EmptyField);
             ro.Height = (Unit)"100%parent";
             hdrCell.Children.Add(ro);
         }
-        else if (splittedPageHead[(int)OptionKind.str_head] == "" && splittedPageHead[(int)OptionKind.str_split] == "")
+        else if (splittedPageHead[(int)OptionKind.Left] == "" && splittedPageHead[(int)OptionKind.Right] == "")
         {
             // Only the center part prints centered; only the right part, in the next branch,
             // prints Far.
             style.HorizontalAlignment = C1.Win.TrueDBGrid.AlignHorzEnum.Center;
-            RenderObject ro = CreateCellRenderObject(style, PrepareCellParams(splittedPageHead[(int)OptionKind.str_footer]), 100, _currentCell, EmptyField);
+            RenderObject ro = CreateCellRenderObject(style, PrepareCellParams(splittedPageHead[(int)OptionKind.Center]), 100, _currentCell, EmptyField);
             ro.Height = (Unit)"100%parent";
             hdrCell.Children.Add(ro);
         }
-        else if (splittedPageHead[(int)OptionKind.str_head] == "" && splittedPageHead[(int)OptionKind.str_footer] == "")
+        else if (splittedPageHead[(int)OptionKind.Left] == "" && splittedPageHead[(int)OptionKind.Center] == "")
         {
             style.HorizontalAlignment = C1.Win.TrueDBGrid.AlignHorzEnum.Far;
-            RenderObject ro = CreateCellRenderObject(style, PrepareCellParams(splittedPageHead[(int)OptionKind.str_split]), 100, _currentCell, EmptyField);
+            RenderObject ro = CreateCellRenderObject(style, PrepareCellParams(splittedPageHead[(int)OptionKind.Right]), 100, _currentCell, EmptyField);
             ro.Height = (Unit)"100%parent";
             hdrCell.Children.Add(ro);
         }
@@ -1833,7 +1833,7 @@ internal class GridPrintRenderer : System.IDisposable
         {
             // Mixed parts: three overlapping full-width objects aligned left, center and right.
             style.HorizontalAlignment = C1.Win.TrueDBGrid.AlignHorzEnum.Near;
-            RenderObject ro = CreateCellRenderObject(style, PrepareCellParams(splittedPageHead[(int)OptionKind.str_head]), 100, _currentCell, EmptyField);
+            RenderObject ro = CreateCellRenderObject(style, PrepareCellParams(splittedPageHead[(int)OptionKind.Left]), 100, _currentCell, EmptyField);
             ro.X = (Unit)0;
             ro.Y = (Unit)0;
             ro.Height = (Unit)"100%parent";
@@ -1844,7 +1844,7 @@ internal class GridPrintRenderer : System.IDisposable
             hdrCell.Children.Add(ro);
 
             style.HorizontalAlignment = C1.Win.TrueDBGrid.AlignHorzEnum.Center;
-            RenderObject ro1 = CreateCellRenderObject(style, PrepareCellParams(splittedPageHead[(int)OptionKind.str_footer]), 100, _currentCell, EmptyField);
+            RenderObject ro1 = CreateCellRenderObject(style, PrepareCellParams(splittedPageHead[(int)OptionKind.Center]), 100, _currentCell, EmptyField);
             ro1.X = (Unit)0;
             ro1.Y = (Unit)0;
             ro1.Height = (Unit)"100%parent";
@@ -1852,7 +1852,7 @@ internal class GridPrintRenderer : System.IDisposable
             hdrCell.Children.Add(ro1);
 
             style.HorizontalAlignment = C1.Win.TrueDBGrid.AlignHorzEnum.Far;
-            RenderObject ro2 = CreateCellRenderObject(style, PrepareCellParams(splittedPageHead[(int)OptionKind.str_split]), 100, _currentCell, EmptyField);
+            RenderObject ro2 = CreateCellRenderObject(style, PrepareCellParams(splittedPageHead[(int)OptionKind.Right]), 100, _currentCell, EmptyField);
             ro2.X = (Unit)0;
             ro2.Y = (Unit)0;
             ro2.Height = (Unit)"100%parent";
@@ -1889,7 +1889,7 @@ internal class GridPrintRenderer : System.IDisposable
 
         style.VerticalAlignment = C1.Win.TrueDBGrid.AlignVertEnum.Center;
 
-        if (splittedPageFoot[(int)OptionKind.str_footer] == "" && splittedPageFoot[(int)OptionKind.str_split] == "")
+        if (splittedPageFoot[(int)OptionKind.Center] == "" && splittedPageFoot[(int)OptionKind.Right] == "")
         {
             RenderObject ro;
             C1.Win.TrueDBGrid.AlignHorzEnum alignment = style.HorizontalAlignment;
@@ -1898,21 +1898,21 @@ internal class GridPrintRenderer : System.IDisposable
             {
                 style.HorizontalAlignment = C1.Win.TrueDBGrid.AlignHorzEnum.Near;
             }
-            ro = CreateCellRenderObject(style, PrepareCellParams(splittedPageFoot[(int)OptionKind.str_head]), 100, _currentCell, EmptyField);
+            ro = CreateCellRenderObject(style, PrepareCellParams(splittedPageFoot[(int)OptionKind.Left]), 100, _currentCell, EmptyField);
             ro.Height = (Unit)"100%parent";
             footCell.Children.Add(ro);
         }
-        else if (splittedPageFoot[(int)OptionKind.str_head] == "" && splittedPageFoot[(int)OptionKind.str_split] == "")
+        else if (splittedPageFoot[(int)OptionKind.Left] == "" && splittedPageFoot[(int)OptionKind.Right] == "")
         {
             style.HorizontalAlignment = C1.Win.TrueDBGrid.AlignHorzEnum.Center;
-            RenderObject ro = CreateCellRenderObject(style, PrepareCellParams(splittedPageFoot[(int)OptionKind.str_footer]), 100, _currentCell, EmptyField);
+            RenderObject ro = CreateCellRenderObject(style, PrepareCellParams(splittedPageFoot[(int)OptionKind.Center]), 100, _currentCell, EmptyField);
             ro.Height = (Unit)"100%parent";
             footCell.Children.Add(ro);
         }
-        else if (splittedPageFoot[(int)OptionKind.str_head] == "" && splittedPageFoot[(int)OptionKind.str_footer] == "")
+        else if (splittedPageFoot[(int)OptionKind.Left] == "" && splittedPageFoot[(int)OptionKind.Center] == "")
         {
             style.HorizontalAlignment = C1.Win.TrueDBGrid.AlignHorzEnum.Far;
-            RenderObject ro = CreateCellRenderObject(style, PrepareCellParams(splittedPageFoot[(int)OptionKind.str_split]), 100, _currentCell, EmptyField);
+            RenderObject ro = CreateCellRenderObject(style, PrepareCellParams(splittedPageFoot[(int)OptionKind.Right]), 100, _currentCell, EmptyField);
             ro.Height = (Unit)"100%parent";
             footCell.Children.Add(ro);
         }
@@ -1921,7 +1921,7 @@ internal class GridPrintRenderer : System.IDisposable
             // Unlike the header, the footer stacks its three parts left to right.
             footCell.Stacking = StackingRulesEnum.BlockLeftToRight;
             style.HorizontalAlignment = C1.Win.TrueDBGrid.AlignHorzEnum.Near;
-            RenderObject ro = CreateCellRenderObject(style, PrepareCellParams(splittedPageFoot[(int)OptionKind.str_head]), 100, _currentCell, EmptyField);
+            RenderObject ro = CreateCellRenderObject(style, PrepareCellParams(splittedPageFoot[(int)OptionKind.Left]), 100, _currentCell, EmptyField);
             ro.X = (Unit)0;
             ro.Y = (Unit)0;
             ro.Height = (Unit)"100%parent";
@@ -1929,7 +1929,7 @@ internal class GridPrintRenderer : System.IDisposable
             footCell.Children.Add(ro);
 
             style.HorizontalAlignment = C1.Win.TrueDBGrid.AlignHorzEnum.Center;
-            RenderObject ro1 = CreateCellRenderObject(style, PrepareCellParams(splittedPageFoot[(int)OptionKind.str_footer]), 100, _currentCell, EmptyField);
+            RenderObject ro1 = CreateCellRenderObject(style, PrepareCellParams(splittedPageFoot[(int)OptionKind.Center]), 100, _currentCell, EmptyField);
             ro1.X = (Unit)0;
             ro1.Y = (Unit)0;
             ro1.Height = (Unit)"100%parent";
@@ -1937,7 +1937,7 @@ internal class GridPrintRenderer : System.IDisposable
             footCell.Children.Add(ro1);
 
             style.HorizontalAlignment = C1.Win.TrueDBGrid.AlignHorzEnum.Far;
-            RenderObject ro2 = CreateCellRenderObject(style, PrepareCellParams(splittedPageFoot[(int)OptionKind.str_split]), 100, _currentCell, EmptyField);
+            RenderObject ro2 = CreateCellRenderObject(style, PrepareCellParams(splittedPageFoot[(int)OptionKind.Right]), 100, _currentCell, EmptyField);
             ro2.X = (Unit)0;
             ro2.Y = (Unit)0;
             ro2.Height = (Unit)"100%parent";
@@ -3567,9 +3567,9 @@ internal class GridPrintRenderer : System.IDisposable
         /// <summary>
         /// Indexes into the three-part header and footer arrays: 0 is left, 1 center, 2 right.
         /// </summary>
-        str_head = 0,
-        str_footer = 1,
-        str_split = 2
+        Left = 0,
+        Center = 1,
+        Right = 2
     }
 
     private enum ItemKind
