@@ -278,7 +278,7 @@ internal class ExpressionEditorElement : StyledRowPanel, ITextRuleEditor, IStyle
     protected override void OnRightToLeftChanged()
     {
         base.OnRightToLeftChanged();
-        this.ruleHolder.IsActive = this.RightToLeft;
+        this.ruleHolder.IsRightToLeft = this.RightToLeft;
     }
 
     /// <summary>

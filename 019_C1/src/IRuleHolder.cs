@@ -4,7 +4,7 @@
 internal interface IRuleHolder
 {
     IRuleEngine Owner { get; }
-    bool IsActive { get; set; }
+    bool IsRightToLeft { get; set; }
     void Reload();
     C1.ExpressionEditor.Engine.IEngine Engine { get; }
     C1.ExpressionEditor.Engine.IExpressionLexer Lexer { get; }

@@ -735,7 +735,7 @@ internal class ExpressionEditorDialog : IRuleHolder
     }
 
     private bool _isRtl;
-    public bool IsActive
+    public bool IsRightToLeft
     {
         get { return _isRtl; }
         set
