@@ -29,7 +29,7 @@ internal class ColorPalettePicker:
 
     #region Events
 
-    private EventHandler ValueChanged;
+    private EventHandler _valueChanged;
 
     #endregion
 
@@ -121,8 +121,8 @@ internal class ColorPalettePicker:
 
                 // Raised only when the index actually changes; reselecting the same swatch is
                 // silent.
-                if (ValueChanged != null)
-                    ValueChanged(this, EventArgs.Empty);
+                if (_valueChanged != null)
+                    _valueChanged(this, EventArgs.Empty);
             }
         }
     }
@@ -287,11 +287,11 @@ internal class ColorPalettePicker:
     {
         add
         {
-            ValueChanged += value;
+            _valueChanged += value;
         }
         remove
         {
-            ValueChanged -= value;
+            _valueChanged -= value;
         }
     }
 

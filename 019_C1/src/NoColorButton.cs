@@ -19,7 +19,7 @@ internal class NoColorButton :
 
     #region Events
 
-    private EventHandler ValueChanged;
+    private EventHandler _valueChanged;
 
     #endregion
 
@@ -49,11 +49,11 @@ internal class NoColorButton :
     {
         add
         {
-            ValueChanged += value;
+            _valueChanged += value;
         }
         remove
         {
-            ValueChanged -= value;
+            _valueChanged -= value;
         }
     }
 
@@ -97,8 +97,8 @@ internal class NoColorButton :
 
     public override void OnClick(EventArgs e)
     {
-        if (ValueChanged != null)
-            ValueChanged(this, e);
+        if (_valueChanged != null)
+            _valueChanged(this, e);
     }
 
     public override void OnMouseEnter(EventArgs e)
