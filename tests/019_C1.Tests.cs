@@ -322,7 +322,7 @@ public class RulesManagerTests
     {
         var button = new ColorButton(IconExtensions.ToSquarePathIcon(IconCatalog.Instance.ApplyCaption, 16));
         int changes = 0;
-        button.ValueChanged2 += (s, e) => changes++;
+        button.ValueChanged += (s, e) => changes++;
         var selector = (ColorSelector)button.ValueElement;
         var palette = (ColorPalettePicker)selector.Children[1];
         var swatch = (ColorSwatch)palette.Children[11];

@@ -68,7 +68,7 @@ internal class AlignmentGrid : GridPanel, IValueEditor<ContentAlignment>, IStyle
             this.selected = sender as IconButtonElement;
         }
 
-        this.ValueChanged2?.Invoke(this, e);
+        this.ValueChanged?.Invoke(this, e);
     }
 
     /// <summary>
@@ -101,7 +101,7 @@ internal class AlignmentGrid : GridPanel, IValueEditor<ContentAlignment>, IStyle
         element.Style.HotPressed.BorderColor = element.Style.HotPressed.ForeColor;
     }
 
-    public event EventHandler ValueChanged2;
+    public event EventHandler ValueChanged;
 
     /// <summary>
     /// With nothing selected, the getter returns default(ContentAlignment), which is not one of the
@@ -193,8 +193,8 @@ internal class AlignmentGrid : GridPanel, IValueEditor<ContentAlignment>, IStyle
             // changes.
             if (previous != this.selected)
             {
-                // Raise the ValueChanged2 event.
-                this.ValueChanged2?.Invoke(this, EventArgs.Empty);
+                // Raise the ValueChanged event.
+                this.ValueChanged?.Invoke(this, EventArgs.Empty);
             }
         }
     }

@@ -57,7 +57,7 @@ internal class ColorPalettePicker:
         {
             _addButton = new ColorEditorButton();
             _addButton.Click += new EventHandler(_addButton_Click);
-            _addButton.ValueChanged2 += new System.EventHandler(_addButton_ValueChanged);
+            _addButton.ValueChanged += new System.EventHandler(_addButton_ValueChanged);
             Children.Add(_addButton);
         }
     }
@@ -156,7 +156,7 @@ internal class ColorPalettePicker:
     {
         // The swatch gets half the cell pitch as its size; with a pitch of 22 that is 11.
         ColorSwatch item = new ColorSwatch(color, (Int32)(_sz * 0.5));
-        item.ValueChanged2 += new EventHandler(item_Click);
+        item.ValueChanged += new EventHandler(item_Click);
         // Inserting at Count - 1 keeps the add button as the last cell.
         if (_addButton != null)
             Children.Insert(Children.Count - 1, item);
@@ -283,7 +283,7 @@ internal class ColorPalettePicker:
 
     #region IValueEditor Members
 
-    public event EventHandler ValueChanged2
+    public event EventHandler ValueChanged
     {
         add
         {
@@ -369,11 +369,11 @@ internal class ColorPalettePicker:
             {
                 IValueEditor<Color> child = chld as IValueEditor<Color>;
                 if (child != null)
-                    child.ValueChanged2 -= new EventHandler(item_Click);
+                    child.ValueChanged -= new EventHandler(item_Click);
             }
             if (_addButton != null)
             {
-                _addButton.ValueChanged2 -= new System.EventHandler(_addButton_ValueChanged);
+                _addButton.ValueChanged -= new System.EventHandler(_addButton_ValueChanged);
                 _addButton.Dispose();
             }
         }

@@ -20,7 +20,7 @@ internal class ColorSelector : StyledColumnPanel, IValueEditor<Color>, IStyledCo
     private ColorPalettePicker customColors;
     private IValueEditor<Color> current;
 
-    public event EventHandler ValueChanged2;
+    public event EventHandler ValueChanged;
     #endregion
 
     #region Constructor
@@ -33,9 +33,9 @@ internal class ColorSelector : StyledColumnPanel, IValueEditor<Color>, IStyledCo
         this.customColors = new ColorPalettePicker((IEnumerable<Color>)null, true);
         this.otherLabel = new LabelElement(Strings.Other);
 
-        this.noColorButton.ValueChanged2 += new EventHandler(this.OnChildValueChanged);
-        this.palette.ValueChanged2 += new EventHandler(this.OnChildValueChanged);
-        this.customColors.ValueChanged2 += new EventHandler(this.OnChildValueChanged);
+        this.noColorButton.ValueChanged += new EventHandler(this.OnChildValueChanged);
+        this.palette.ValueChanged += new EventHandler(this.OnChildValueChanged);
+        this.customColors.ValueChanged += new EventHandler(this.OnChildValueChanged);
 
         this.Children.Add(this.noColorButton);
         this.Children.Add(this.palette);
@@ -58,7 +58,7 @@ internal class ColorSelector : StyledColumnPanel, IValueEditor<Color>, IStyledCo
             if (this.current == null || this.current.Value.ToArgb() != value.ToArgb())
             {
                 // The updating flag makes OnChildValueChanged ignore the events raised while
-                // children are cleared and set below, so only one ValueChanged2 is raised.
+                // children are cleared and set below, so only one ValueChanged is raised.
                 this.updating = true;
                 if (this.current != null)
                 {
@@ -83,9 +83,9 @@ internal class ColorSelector : StyledColumnPanel, IValueEditor<Color>, IStyledCo
                 }
 
                 this.updating = false;
-                if (this.ValueChanged2 != null)
+                if (this.ValueChanged != null)
                 {
-                    this.ValueChanged2(this, EventArgs.Empty);
+                    this.ValueChanged(this, EventArgs.Empty);
                 }
             }
         }
@@ -120,9 +120,9 @@ internal class ColorSelector : StyledColumnPanel, IValueEditor<Color>, IStyledCo
             // child goes through the Value setter so the previous child is cleared first.
             if (this.current == sender)
             {
-                if (this.ValueChanged2 != null)
+                if (this.ValueChanged != null)
                 {
-                    this.ValueChanged2(this, EventArgs.Empty);
+                    this.ValueChanged(this, EventArgs.Empty);
                 }
                 return;
             }
@@ -144,18 +144,18 @@ internal class ColorSelector : StyledColumnPanel, IValueEditor<Color>, IStyledCo
         {
             if (this.noColorButton != null)
             {
-                this.noColorButton.ValueChanged2 -= new EventHandler(this.OnChildValueChanged);
+                this.noColorButton.ValueChanged -= new EventHandler(this.OnChildValueChanged);
             }
 
             if (this.palette != null)
             {
-                this.palette.ValueChanged2 -= new EventHandler(this.OnChildValueChanged);
+                this.palette.ValueChanged -= new EventHandler(this.OnChildValueChanged);
                 this.palette.Dispose();
             }
 
             if (this.customColors != null)
             {
-                this.customColors.ValueChanged2 -= new EventHandler(this.OnChildValueChanged);
+                this.customColors.ValueChanged -= new EventHandler(this.OnChildValueChanged);
                 this.customColors.Dispose();
             }
         }

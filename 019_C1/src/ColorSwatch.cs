@@ -5,12 +5,12 @@ using System.Windows.Forms;
 using C1.Win.RulesManager.Styles;
 
 /// <summary>
-/// Round color chip of diameter radius * 2 that raises ValueChanged2 when clicked and draws a check
+/// Round color chip of diameter radius * 2 that raises ValueChanged when clicked and draws a check
 /// mark while pressed.
 /// </summary>
 internal class ColorSwatch : Element, IValueEditor<Color>, IStyledControl
 {
-    public event EventHandler ValueChanged2;
+    public event EventHandler ValueChanged;
 
     public ColorSwatch(Color color, int radius)
     {
@@ -77,9 +77,9 @@ internal class ColorSwatch : Element, IValueEditor<Color>, IStyledControl
     #region Events
     public override void OnClick(EventArgs e)
     {
-        if (this.ValueChanged2 != null)
+        if (this.ValueChanged != null)
         {
-            this.ValueChanged2(this, e);
+            this.ValueChanged(this, e);
         }
     }
 

@@ -56,15 +56,15 @@ using C1.Win.RulesManager.Localization;
 			underline.Click		+= OnToolbarClick;
 			strikeOut.Click			+= OnToolbarClick;
 
-			alignment.ValueChanged2	+= OnToolbarClick;
-			foreColor.ValueChanged2	+= OnToolbarClick;
-			backColor.ValueChanged2	+= OnToolbarClick;
-			borderColor.ValueChanged2	+= OnToolbarClick;
+			alignment.ValueChanged	+= OnToolbarClick;
+			foreColor.ValueChanged	+= OnToolbarClick;
+			backColor.ValueChanged	+= OnToolbarClick;
+			borderColor.ValueChanged	+= OnToolbarClick;
 
-			histogram.ValueChanged2	+= OnToolbarClick;
+			histogram.ValueChanged	+= OnToolbarClick;
 			gradientHistogram.Click		+= OnToolbarClick;
 
-            iconList.ValueChanged2 += OnToolbarClick;
+            iconList.ValueChanged += OnToolbarClick;
 
 			this.Children.Add(bold);
 			this.Children.Add(italic);
@@ -659,12 +659,12 @@ using C1.Win.RulesManager.Localization;
                 if (underline != null) underline.Click -= OnToolbarClick;
                 if (strikeOut != null) strikeOut.Click -= OnToolbarClick;
 
-                if (alignment != null) { alignment.ValueChanged2 -= OnToolbarClick; alignment.Dispose(); }
-                if (foreColor != null) { foreColor.ValueChanged2 -= OnToolbarClick; foreColor.Dispose(); }
-                if (backColor != null) { backColor.ValueChanged2 -= OnToolbarClick; backColor.Dispose(); }
-                if (borderColor != null) { borderColor.ValueChanged2 -= OnToolbarClick; borderColor.Dispose(); }
+                if (alignment != null) { alignment.ValueChanged -= OnToolbarClick; alignment.Dispose(); }
+                if (foreColor != null) { foreColor.ValueChanged -= OnToolbarClick; foreColor.Dispose(); }
+                if (backColor != null) { backColor.ValueChanged -= OnToolbarClick; backColor.Dispose(); }
+                if (borderColor != null) { borderColor.ValueChanged -= OnToolbarClick; borderColor.Dispose(); }
 
-                if (histogram != null) { histogram.ValueChanged2 -= OnToolbarClick; histogram.Dispose(); }
+                if (histogram != null) { histogram.ValueChanged -= OnToolbarClick; histogram.Dispose(); }
                 if (gradientHistogram != null) gradientHistogram.Click -= OnToolbarClick;
             }
         }

@@ -165,9 +165,9 @@ internal class GradientPointEditor : StyledRowPanel, INotifyPropertyChanged, IAc
 		{
 			Name = "Color"
 		};
-		this.typeSelector.ValueChanged2 += OnPartChanged;
+		this.typeSelector.ValueChanged += OnPartChanged;
 		this.valueBox.EndEdit += OnPartChanged;
-		this.colorButton.ValueChanged2 += OnPartChanged;
+		this.colorButton.ValueChanged += OnPartChanged;
 		((ArrayList)base.Children).Add(this.typeSelector);
 		((ArrayList)base.Children).Add(this.valueBox);
 		((ArrayList)base.Children).Add(this.colorButton);
@@ -367,7 +367,7 @@ internal class GradientPointEditor : StyledRowPanel, INotifyPropertyChanged, IAc
 			// Handlers are detached before each child is disposed.
 			if (this.typeSelector != null)
 			{
-				this.typeSelector.ValueChanged2 -= OnPartChanged;
+				this.typeSelector.ValueChanged -= OnPartChanged;
 				this.typeSelector.Dispose();
 			}
 			if (this.valueBox != null)
@@ -377,7 +377,7 @@ internal class GradientPointEditor : StyledRowPanel, INotifyPropertyChanged, IAc
 			}
 			if (this.colorButton != null)
 			{
-				this.colorButton.ValueChanged2 -= OnPartChanged;
+				this.colorButton.ValueChanged -= OnPartChanged;
 				this.colorButton.Dispose();
 			}
 		}

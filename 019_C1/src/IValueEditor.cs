@@ -1,11 +1,11 @@
 using System;
 
 /// <summary>
-/// Typed editor whose Value change is reported through ValueChanged2.
+/// Typed editor whose Value change is reported through ValueChanged.
 /// </summary>
 internal interface IValueEditor<T> : IStyledControl {
     T Value { get; set; }
-    event EventHandler ValueChanged2;
+    event EventHandler ValueChanged;
 }
 
 /// <summary>

@@ -12,7 +12,7 @@ internal class IconListItem : StyledRowPanel, IValueEditor<IList<C1Icon>>, IStyl
 {
     private Element emptyIcon;
 
-    public event EventHandler ValueChanged2;
+    public event EventHandler ValueChanged;
 
     public IconListItem(IList<Image> images)
     {
@@ -117,7 +117,7 @@ internal class IconListItem : StyledRowPanel, IValueEditor<IList<C1Icon>>, IStyl
 
     public override void OnClick(EventArgs e)
     {
-        ValueChanged2?.Invoke(this, EventArgs.Empty);
+        ValueChanged?.Invoke(this, EventArgs.Empty);
     }
 
     Style IStyledControl.Style

@@ -11,7 +11,7 @@ internal class ListItem<T> : StyledTextElement, IValueEditor<T>, IStyledControl
     private SelectedStateElementStyle SelectedStyle;
     private StateElementStyle DefaultStyle;
 
-    public event EventHandler ValueChanged2;
+    public event EventHandler ValueChanged;
 
     public ListItem(T value, string text = null)
         : base(text ?? value.ToString())
@@ -54,7 +54,7 @@ internal class ListItem<T> : StyledTextElement, IValueEditor<T>, IStyledControl
 
     public override void OnClick(EventArgs e)
     {
-        ValueChanged2?.Invoke(this, EventArgs.Empty);
+        ValueChanged?.Invoke(this, EventArgs.Empty);
     }
 
     public override void Render(Graphics g, Rectangle bounds)

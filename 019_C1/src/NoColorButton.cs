@@ -45,7 +45,7 @@ internal class NoColorButton :
 
     #region IValueEditor Members
 
-    public event EventHandler ValueChanged2
+    public event EventHandler ValueChanged
     {
         add
         {

@@ -130,9 +130,9 @@ internal class RgbColorEditor : StyledColumnPanel, IValueEditor<Color>, IStyledC
 
     private void _ok_OKButtonClick(object sender, EventArgs e)
     {
-        if (this.ValueChanged2 != null)
+        if (this.ValueChanged != null)
         {
-            this.ValueChanged2(this, EventArgs.Empty);
+            this.ValueChanged(this, EventArgs.Empty);
         }
     }
 
@@ -145,7 +145,7 @@ internal class RgbColorEditor : StyledColumnPanel, IValueEditor<Color>, IStyledC
     }
 
     #region Public
-    public event EventHandler ValueChanged2;
+    public event EventHandler ValueChanged;
 
     public Color Value
     {

@@ -10,7 +10,7 @@ internal class SelectionList<T> : StyledColumnPanel, IEditorContainer<T>, IValue
 {
     private int selectedIndex = -1;
 
-    public event EventHandler ValueChanged2;
+    public event EventHandler ValueChanged;
 
     public SelectionList()
     {
@@ -150,18 +150,18 @@ internal class SelectionList<T> : StyledColumnPanel, IEditorContainer<T>, IValue
 
     private void OnValueChanged(IValueEditor<T> element)
     {
-        if (this.ValueChanged2 != null)
-            this.ValueChanged2(element, EventArgs.Empty);
+        if (this.ValueChanged != null)
+            this.ValueChanged(element, EventArgs.Empty);
     }
 
     private void AttachEvents(IValueEditor<T> element)
     {
-        element.ValueChanged2 += this.OnItemClick;
+        element.ValueChanged += this.OnItemClick;
     }
 
     private void DetachEvents(IValueEditor<T> element)
     {
-        element.ValueChanged2 -= this.OnItemClick;
+        element.ValueChanged -= this.OnItemClick;
     }
 
     #region IDisposable Members

@@ -82,7 +82,7 @@ internal class SolidRuleConditionEditor : StyledColumnPanel, IVisibilityHost, IR
         // Both range editors report edits through the same handler as the text editor.
         _ctlSelectorValue.StartEditor.EndEdit += OnValueChanged;
         _ctlSelectorValue.EndEditor.EndEdit += OnValueChanged;
-        _cmbCondition.ValueChanged2 += cmbCondition_ItemChanged;
+        _cmbCondition.ValueChanged += cmbCondition_ItemChanged;
 
         // initialize styles
         Style = new Style
@@ -433,7 +433,7 @@ internal class SolidRuleConditionEditor : StyledColumnPanel, IVisibilityHost, IR
         {
             if (_cmbCondition != null)
             {
-                _cmbCondition.ValueChanged2 -= cmbCondition_ItemChanged;
+                _cmbCondition.ValueChanged -= cmbCondition_ItemChanged;
                 _cmbCondition.Dispose();
             }
 

@@ -417,7 +417,7 @@ internal abstract class BoundButton<T> : StyledButton, IValueEditor<T>, IDisposa
     private IValueEditor<T> _valueElement;
     private ElementBehavior _editor;
 
-    public event EventHandler ValueChanged2;
+    public event EventHandler ValueChanged;
 
     protected BoundButton(string text) : base(EditorMode.ReadOnly, text)
     {
@@ -431,7 +431,7 @@ internal abstract class BoundButton<T> : StyledButton, IValueEditor<T>, IDisposa
             if (_valueElement == null)
             {
                 _valueElement = CreateValueElement();
-                _valueElement.ValueChanged2 += OnValueModelChanged;
+                _valueElement.ValueChanged += OnValueModelChanged;
                 if (CurrentStyles != null)
                     _valueElement.ApplyStyles(CurrentStyles);
             }
@@ -454,7 +454,7 @@ internal abstract class BoundButton<T> : StyledButton, IValueEditor<T>, IDisposa
     /// </summary>
     protected virtual void OnValueModelChanged(object sender, EventArgs e)
     {
-        ValueChanged2?.Invoke(this, e);
+        ValueChanged?.Invoke(this, e);
         if (_editor != null && _editor.Visible)
             _editor.Close();
     }
@@ -492,7 +492,7 @@ internal abstract class BoundButton<T> : StyledButton, IValueEditor<T>, IDisposa
     public void Dispose()
     {
         if (_valueElement != null)
-            _valueElement.ValueChanged2 -= OnValueModelChanged;
+            _valueElement.ValueChanged -= OnValueModelChanged;
         if (_editor != null)
         {
             _editor.VisibleChanged -= OnEditorVisibleChanged;
