@@ -103,10 +103,10 @@ internal class DropDownSplitButton<T> :
     {
         if (text == _valueNoText)
         {
-            ListElement.Add2(new ListSeparator<T>());
+            ListElement.Add(new ListSeparator<T>());
             return;
         }
-        ListElement.Add2(new ListItem<T>(value, text));
+        ListElement.Add(new ListItem<T>(value, text));
     }
 
     /// <summary>
@@ -126,7 +126,7 @@ internal class DropDownSplitButton<T> :
     /// </summary>
     public void Clear()
     {
-        ListElement.Clear2();
+        ListElement.Clear();
     }
 
     SelectionList<T> ListElement

@@ -15,7 +15,7 @@ internal interface IValueEditor<T> : IStyledControl {
 internal interface IEditorContainer<T> : IValueEditor<T>, IStyledControl, IDisposable {
     IValueEditor<T> ValueEditor { get; set; }
     int ItemCount { get; set; }
-    void Add2(IStyledControl item);
+    void Add(IStyledControl item);
     void AddRange(System.Collections.Generic.IEnumerable<IStyledControl> items);
-    void Clear2();
+    void Clear();
 }

@@ -94,25 +94,25 @@ internal class IconPicker : BoundButton<IList<C1Icon>>
         SelectionList<IList<C1Icon>> list = new SelectionList<IList<C1Icon>>();
         // The null item at position 0 stands for no icon set; the order here must match the
         // offsets used by SelectedIcon.
-        list.Add2(new IconListItem(null));
-        list.Add2(new StyledTextElement(o.Strings.Directional));
-        list.Add2(new IconListItem(IconCatalog.Instance.TriangleIcons));
-        list.Add2(new IconListItem(IconCatalog.Instance.Arrow3Icons));
-        list.Add2(new IconListItem(IconCatalog.Instance.Arrow4Icons));
-        list.Add2(new IconListItem(IconCatalog.Instance.Arrow5Icons));
-        list.Add2(new StyledTextElement(o.Strings.Shapes));
-        list.Add2(new IconListItem(IconCatalog.Instance.TrafficLightIcons));
-        list.Add2(new IconListItem(IconCatalog.Instance.RimmedTrafficLightIcons));
-        list.Add2(new IconListItem(IconCatalog.Instance.SignIcons));
-        list.Add2(new StyledTextElement(o.Strings.Indicators));
-        list.Add2(new IconListItem(IconCatalog.Instance.SymbolIcons));
-        list.Add2(new IconListItem(IconCatalog.Instance.UncircledSymbolIcons));
-        list.Add2(new IconListItem(IconCatalog.Instance.FlagIcons));
-        list.Add2(new StyledTextElement(o.Strings.Ratings));
-        list.Add2(new IconListItem(IconCatalog.Instance.StarIcons));
-        list.Add2(new IconListItem(IconCatalog.Instance.QuarterIcons));
-        list.Add2(new IconListItem(IconCatalog.Instance.BoxIcons));
-        list.Add2(new IconListItem(IconCatalog.Instance.RatingIcons));
+        list.Add(new IconListItem(null));
+        list.Add(new StyledTextElement(o.Strings.Directional));
+        list.Add(new IconListItem(IconCatalog.Instance.TriangleIcons));
+        list.Add(new IconListItem(IconCatalog.Instance.Arrow3Icons));
+        list.Add(new IconListItem(IconCatalog.Instance.Arrow4Icons));
+        list.Add(new IconListItem(IconCatalog.Instance.Arrow5Icons));
+        list.Add(new StyledTextElement(o.Strings.Shapes));
+        list.Add(new IconListItem(IconCatalog.Instance.TrafficLightIcons));
+        list.Add(new IconListItem(IconCatalog.Instance.RimmedTrafficLightIcons));
+        list.Add(new IconListItem(IconCatalog.Instance.SignIcons));
+        list.Add(new StyledTextElement(o.Strings.Indicators));
+        list.Add(new IconListItem(IconCatalog.Instance.SymbolIcons));
+        list.Add(new IconListItem(IconCatalog.Instance.UncircledSymbolIcons));
+        list.Add(new IconListItem(IconCatalog.Instance.FlagIcons));
+        list.Add(new StyledTextElement(o.Strings.Ratings));
+        list.Add(new IconListItem(IconCatalog.Instance.StarIcons));
+        list.Add(new IconListItem(IconCatalog.Instance.QuarterIcons));
+        list.Add(new IconListItem(IconCatalog.Instance.BoxIcons));
+        list.Add(new IconListItem(IconCatalog.Instance.RatingIcons));
         // Starts at position 0, the no-icon entry, which also becomes the first pressed item.
         list.ItemCount = 0;
         _hot = (Element)list.ValueEditor;

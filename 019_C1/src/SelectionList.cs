@@ -85,7 +85,7 @@ internal class SelectionList<T> : StyledColumnPanel, IEditorContainer<T>, IValue
     /// Only children that edit values get click handlers; separators and other controls are added
     /// passively.
     /// </summary>
-    public void Add2(IStyledControl element)
+    public void Add(IStyledControl element)
     {
         this.Children.Add(element);
 
@@ -97,13 +97,13 @@ internal class SelectionList<T> : StyledColumnPanel, IEditorContainer<T>, IValue
     public void AddRange(IEnumerable<IStyledControl> elements)
     {
         foreach (var element in elements)
-            this.Add2(element);
+            this.Add(element);
     }
 
     /// <summary>
     /// Handlers are detached before the children are removed, so old items stop reaching this list.
     /// </summary>
-    public void Clear2()
+    public void Clear()
     {
         foreach (var element in this.Children)
         {
@@ -175,7 +175,7 @@ internal class SelectionList<T> : StyledColumnPanel, IEditorContainer<T>, IValue
     protected virtual void Dispose(bool disposing)
     {
         if (disposing)
-            this.Clear2();
+            this.Clear();
     }
 
     #endregion
