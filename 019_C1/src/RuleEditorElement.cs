@@ -86,7 +86,7 @@ internal class RuleEditorElement : StyledColumnPanel, IRuleTypePanel, IUpdatable
 		preview = new FormatPreviewElement();
 		formatToolbar = new FormatToolbar();
 		RuleControl = new ConfirmButtons();
-		RuleTypeSelector.TypeChanged2 += OnRuleTypeChanged;
+		RuleTypeSelector.TypeChanged += OnRuleTypeChanged;
 		nameBox.EndEdit += OnNameChanged;
 		editNameButton.Click += OnEditNameClick;
 		RangeBox.EndEdit += OnRangeChanged;
@@ -574,7 +574,7 @@ internal class RuleEditorElement : StyledColumnPanel, IRuleTypePanel, IUpdatable
 		{
 			if (RuleTypeSelector != null)
 			{
-				RuleTypeSelector.TypeChanged2 -= OnRuleTypeChanged;
+				RuleTypeSelector.TypeChanged -= OnRuleTypeChanged;
 				RuleTypeSelector.Dispose();
 			}
 			if (editNameButton != null)

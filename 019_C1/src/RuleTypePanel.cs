@@ -22,7 +22,7 @@ internal class RuleTypePanel : StyledRowPanel, IRuleTypePanel, IUpdatable, IDisp
 
 	private int _updateCounter;
 
-	public event EventHandler TypeChanged2;
+	public event EventHandler TypeChanged;
 
 	public RuleTypePanel()
 	{
@@ -116,10 +116,10 @@ internal class RuleTypePanel : StyledRowPanel, IRuleTypePanel, IUpdatable, IDisp
 	private void RaiseChanged()
 	{
 		// No event is raised inside Begin/EndUpdate, so UpdateFromRule and ApplyToRule never raise
-		// TypeChanged2.
+		// TypeChanged.
 		if (!IsUpdating && IsVisible)
 		{
-			TypeChanged2?.Invoke(this, EventArgs.Empty);
+			TypeChanged?.Invoke(this, EventArgs.Empty);
 		}
 	}
 
