@@ -65,7 +65,7 @@ namespace Part010
         public void SetHeaderRowsVisible(bool visible) { for (int r = 0; r < Layout.HeaderRowCount; r++) FlexGrid.Rows[r].Visible = visible; }
         public bool IsDesignTime => false;
         public bool HideUnbandedColumns { get; set; }
-        public int TotalRowCount => Layout.HeaderRowCount;
+        public int HeaderRowCount => Layout.HeaderRowCount;
         public int TotalColCount => Layout.OffsetColumn + Layout.ColumnCount;
         public bool BandHeadersShown => shown;
         public bool HasBandHeaders => Layout.HeaderRowCount > 0;
@@ -339,7 +339,7 @@ namespace Part010
             var host = new Host(Grid(2), new Band("M", "M", new Band("c1"), new Band("c2")) { ColSpan = 1 });
             host.Bands.Clear();
             host.Bands.Add(new Band("N", "N", new Band("c1"), new Band("c2")));
-            Assert.Equal(1, host.TotalRowCount);
+            Assert.Equal(1, host.HeaderRowCount);
         }
 
         [Fact]

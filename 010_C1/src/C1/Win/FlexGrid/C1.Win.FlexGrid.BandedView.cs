@@ -1010,7 +1010,7 @@ interface IBandedGrid : IBandContainer
     void SetHeaderRowsVisible(bool visible);
     bool IsDesignTime { get; }
     bool HideUnbandedColumns { get; set; }
-    int TotalRowCount { get; }
+    int HeaderRowCount { get; }
     int TotalColCount { get; }
     bool BandHeadersShown { get; }
     bool HasBandHeaders { get; }

@@ -99,11 +99,11 @@ internal class ParentBand : BandNode, IRowGroup
                 item.Activate(rowCount);
             });
 
-            // When every child is a LeafCell, this header is stretched down to TotalRowCount,
+            // When every child is a LeafCell, this header is stretched down to HeaderRowCount,
             // counted from its own Row.
-            if (isAllColumns && this.Row < this.Host.TotalRowCount - 1)
+            if (isAllColumns && this.Row < this.Host.HeaderRowCount - 1)
             {
-                this.RowSpan = this.Host.TotalRowCount - this.Row;
+                this.RowSpan = this.Host.HeaderRowCount - this.Row;
             }
         }
     }
@@ -168,9 +168,9 @@ internal class ParentBand : BandNode, IRowGroup
             headers.AddRange(baseList);
         }
 
-        // Child headers are added only when this header ends above TotalRowCount; if it reaches
+        // Child headers are added only when this header ends above HeaderRowCount; if it reaches
         // the bottom, there are no rows left for them.
-        if (this.Row + this.RowSpan < this.Host.TotalRowCount)
+        if (this.Row + this.RowSpan < this.Host.HeaderRowCount)
         {
             CollectionExtensions.ForEach<IBandNode>(this.Children, Item =>
             {
@@ -1084,7 +1084,7 @@ namespace C1.Win.FlexGrid
             }
         }
 
-        int global::IBandedGrid.TotalRowCount // TotalRowCount
+        int global::IBandedGrid.HeaderRowCount
         {
             get
             {
