@@ -93,7 +93,7 @@ internal class PageHeader : C1.Framework.DockPanel, C1.Framework.IToolTipElement
     }
 
     /// <summary>
-    /// Sets the content's header icon (the button panel), while SetIcon below sets the icon
+    /// Sets the content's header icon (the icon panel), while SetIcon below sets the button
     /// panel.
     /// </summary>
     public void SetHeaderIcon(C1.Framework.C1Icon icon)

@@ -1,14 +1,14 @@
 /// <summary>
-/// Header body for one accordion page: a dock panel holding an icon panel, a button panel and, once
+/// Header body for one accordion page: a dock panel holding an button panel, a icon panel and, once
 /// created, a text element that fills the remaining space.
 /// </summary>
 internal class PageHeaderContent : PageHeaderButtonElement
 {
     private C1.Framework.DockPanel dockPanel;
 
-    private C1.Framework.StackPanel iconPanel;
-
     private C1.Framework.StackPanel buttonPanel;
+
+    private C1.Framework.StackPanel iconPanel;
 
     private C1.Framework.StackPanel contentPanel;
 
@@ -22,13 +22,13 @@ internal class PageHeaderContent : PageHeaderButtonElement
     {
         base.Style = new C1.Framework.Style();
         this.dockPanel = new C1.Framework.DockPanel(new C1.Framework.Style());
-        this.iconPanel = new C1.Framework.StackPanel(new C1.Framework.Style());
         this.buttonPanel = new C1.Framework.StackPanel(new C1.Framework.Style());
+        this.iconPanel = new C1.Framework.StackPanel(new C1.Framework.Style());
         this.contentPanel = new C1.Framework.StackPanel(new C1.Framework.Style() { VerticalAlignment = C1.Framework.Alignment.Stretch, HorizontalAlignment = C1.Framework.Alignment.Stretch });
-        // The icon panel and button panel dock to opposite edges chosen by GetDock, so their sides
+        // The button panel and icon panel dock to opposite edges chosen by GetDock, so their sides
         // swap with header position and right-to-left layout.
-        this.dockPanel.AddChild(this.iconPanel, this.GetDock(HeaderSection.ExpandButton));
-        this.dockPanel.AddChild(this.buttonPanel, this.GetDock(HeaderSection.Icon));
+        this.dockPanel.AddChild(this.buttonPanel, this.GetDock(HeaderSection.ExpandButton));
+        this.dockPanel.AddChild(this.iconPanel, this.GetDock(HeaderSection.Icon));
         this.Children.Add(this.dockPanel);
     }
 
@@ -74,19 +74,19 @@ internal class PageHeaderContent : PageHeaderButtonElement
             C1.Framework.TextElement textElement;
             if (this.icon != null && this.iconVisible)
             {
-                C1.Framework.Thickness iconBorder = base.ScaleToDeviceDPI(this.iconPanel.Style.Border);
+                C1.Framework.Thickness iconBorder = base.ScaleToDeviceDPI(this.buttonPanel.Style.Border);
                 this.icon.Size = iconSize;
                 // Flat headers fix the panel width and let height follow content; sideways headers
                 // fix height and let width follow, because the icons sit along the long axis.
                 if (this.position == HeaderPosition.Top)
                 {
-                    this.iconPanel.Width = iconSize.Width + iconBorder.Width;
-                    this.iconPanel.AutoHeight = true;
+                    this.buttonPanel.Width = iconSize.Width + iconBorder.Width;
+                    this.buttonPanel.AutoHeight = true;
                 }
                 else
                 {
-                    this.iconPanel.Height = iconSize.Height + iconBorder.Height;
-                    this.iconPanel.AutoWidth = true;
+                    this.buttonPanel.Height = iconSize.Height + iconBorder.Height;
+                    this.buttonPanel.AutoWidth = true;
                 }
 
                 // iconsWidth and iconsHeight start from this icon and then add the header icon, so
@@ -98,7 +98,7 @@ internal class PageHeaderContent : PageHeaderButtonElement
             {
                 // With no visible icon, the panel shrinks to its content, leaving the extra space
                 // to the text.
-                this.iconPanel.AutoWidth = this.iconPanel.AutoHeight = true;
+                this.buttonPanel.AutoWidth = this.buttonPanel.AutoHeight = true;
             }
 
             if (base.HeaderIcon != null && base.IconVisible)
@@ -106,13 +106,13 @@ internal class PageHeaderContent : PageHeaderButtonElement
                 base.HeaderIcon.Size = iconSize;
                 if (this.position == HeaderPosition.Top)
                 {
-                    this.buttonPanel.Width = iconSize.Width;
-                    this.buttonPanel.AutoHeight = true;
+                    this.iconPanel.Width = iconSize.Width;
+                    this.iconPanel.AutoHeight = true;
                 }
                 else
                 {
-                    this.buttonPanel.Height = iconSize.Height;
-                    this.buttonPanel.AutoWidth = true;
+                    this.iconPanel.Height = iconSize.Height;
+                    this.iconPanel.AutoWidth = true;
                 }
 
                 iconsWidth += base.HeaderIcon.Width;
@@ -120,7 +120,7 @@ internal class PageHeaderContent : PageHeaderButtonElement
             }
             else
             {
-                this.buttonPanel.AutoWidth = this.buttonPanel.AutoHeight = true;
+                this.iconPanel.AutoWidth = this.iconPanel.AutoHeight = true;
             }
 
             textElement = base.GetTextElement();
@@ -179,80 +179,80 @@ internal class PageHeaderContent : PageHeaderButtonElement
             C1.Win.Util.DpiHelper.ScaleToDPI(textElement.Style, dpi);
         }
 
-        this.iconPanel.Style.HorizontalAlignment = styles.Pages.Header.HorizontalAlignment;
-        this.iconPanel.Style.VerticalAlignment = styles.Pages.Header.VerticalAlignment;
-        this.iconPanel.Style.Corners = styles.Pages.Header.HeaderButton.Corners;
+        this.buttonPanel.Style.HorizontalAlignment = styles.Pages.Header.HorizontalAlignment;
+        this.buttonPanel.Style.VerticalAlignment = styles.Pages.Header.VerticalAlignment;
+        this.buttonPanel.Style.Corners = styles.Pages.Header.HeaderButton.Corners;
         // Empty Hot, Pressed and Disabled substyles are created before the theme is applied, so
         // the state colors always have a style to land in.
-        if (this.iconPanel.Style.Hot == null)
+        if (this.buttonPanel.Style.Hot == null)
         {
-            this.iconPanel.Style.Hot = new C1.Framework.Style();
+            this.buttonPanel.Style.Hot = new C1.Framework.Style();
         }
 
-        if (this.iconPanel.Style.Pressed == null)
+        if (this.buttonPanel.Style.Pressed == null)
         {
-            this.iconPanel.Style.Pressed = new C1.Framework.Style();
+            this.buttonPanel.Style.Pressed = new C1.Framework.Style();
         }
 
-        if (this.iconPanel.Style.Disabled == null)
+        if (this.buttonPanel.Style.Disabled == null)
         {
-            this.iconPanel.Style.Disabled = new C1.Framework.Style();
+            this.buttonPanel.Style.Disabled = new C1.Framework.Style();
         }
 
         // The active-page button style is applied first and the general header button style after
         // it, so any value both set ends up with the general one.
         if (isActive)
         {
-            styles.ActivePage.Header.HeaderButton.ApplyToStyle(this.iconPanel.Style);
+            styles.ActivePage.Header.HeaderButton.ApplyToStyle(this.buttonPanel.Style);
         }
 
-        styles.Pages.Header.HeaderButton.ApplyToStyle(this.iconPanel.Style);
-        this.buttonPanel.Style.HorizontalAlignment = styles.Pages.Header.HorizontalAlignment;
-        this.buttonPanel.Style.VerticalAlignment = styles.Pages.Header.VerticalAlignment;
-        C1.Win.Util.DpiHelper.ScaleToDPI(this.iconPanel.Style, dpi);
+        styles.Pages.Header.HeaderButton.ApplyToStyle(this.buttonPanel.Style);
+        this.iconPanel.Style.HorizontalAlignment = styles.Pages.Header.HorizontalAlignment;
+        this.iconPanel.Style.VerticalAlignment = styles.Pages.Header.VerticalAlignment;
         C1.Win.Util.DpiHelper.ScaleToDPI(this.buttonPanel.Style, dpi);
+        C1.Win.Util.DpiHelper.ScaleToDPI(this.iconPanel.Style, dpi);
         C1.Win.Util.DpiHelper.ScaleToDPI(this.contentPanel.Style, dpi);
         this.UpdateDocking();
         base.SetDirty(true, true);
     }
 
     /// <summary>
-    /// Replaces the header icon shown in the button panel; a null icon only removes the current
+    /// Replaces the header icon shown in the icon panel; a null icon only removes the current
     /// one. The previous icon element stays in HeaderIcon.
     /// </summary>
     public override void SetIcon(C1.Framework.C1Icon newIcon)
     {
         if (base.HeaderIcon != null)
         {
-            // The whole button panel is cleared, not just the old icon element.
-            this.buttonPanel.Children.Clear();
+            // The whole icon panel is cleared, not just the old icon element.
+            this.iconPanel.Children.Clear();
         }
 
         if (newIcon != null)
         {
             base.HeaderIcon = C1.Framework.IconElement.CreateElement(newIcon, new C1.Framework.Style());
             base.HeaderIcon.Visible = base.IconVisible;
-            this.buttonPanel.Children.Insert(0, base.HeaderIcon);
+            this.iconPanel.Children.Insert(0, base.HeaderIcon);
         }
 
         base.SetDirty();
     }
 
     /// <summary>
-    /// Same replacement as SetIcon, but for the icon panel and its own icon and visibility flag.
+    /// Same replacement as SetIcon, but for the button panel and its own icon and visibility flag.
     /// </summary>
     public void SetIconPanelIcon(C1.Framework.C1Icon newIcon)
     {
         if (this.icon != null)
         {
-            this.iconPanel.Children.Clear();
+            this.buttonPanel.Children.Clear();
         }
 
         if (newIcon != null)
         {
             this.icon = C1.Framework.IconElement.CreateElement(newIcon, new C1.Framework.Style());
             this.icon.Visible = this.iconVisible;
-            this.iconPanel.Children.Insert(0, this.icon);
+            this.buttonPanel.Children.Insert(0, this.icon);
         }
 
         base.SetDirty();
@@ -262,7 +262,7 @@ internal class PageHeaderContent : PageHeaderButtonElement
     {
         get
         {
-            return this.iconPanel;
+            return this.buttonPanel;
         }
     }
 
@@ -316,8 +316,8 @@ internal class PageHeaderContent : PageHeaderButtonElement
         // textElement is dereferenced below without a null check, so a text element must exist
         // before the position or right-to-left setting changes.
         C1.Framework.TextElement textElement = base.GetTextElement();
-        this.dockPanel.SetDock(this.iconPanel, this.GetDock(HeaderSection.ExpandButton));
-        this.dockPanel.SetDock(this.buttonPanel, this.GetDock(HeaderSection.Icon));
+        this.dockPanel.SetDock(this.buttonPanel, this.GetDock(HeaderSection.ExpandButton));
+        this.dockPanel.SetDock(this.iconPanel, this.GetDock(HeaderSection.Icon));
         this.dockPanel.SetDock(textElement, System.Windows.Forms.DockStyle.Fill);
         switch (this.position)
         {
@@ -336,7 +336,7 @@ internal class PageHeaderContent : PageHeaderButtonElement
     }
 
     /// <summary>
-    /// Position a puts the button panel Left and the icon panel Right. For b and c the two panels
+    /// Position a puts the icon panel Left and the button panel Right. For b and c the two panels
     /// go Top and Bottom in opposite pairs, and right-to-left swaps each pair.
     /// </summary>
     private System.Windows.Forms.DockStyle GetDock(HeaderSection section)
