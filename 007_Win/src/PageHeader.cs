@@ -103,7 +103,7 @@ internal class PageHeader : C1.Framework.DockPanel, C1.Framework.IToolTipElement
 
     public void SetIcon(C1.Framework.C1Icon icon)
     {
-        this.HeaderContent.SetIconPanelIcon(icon);
+        this.HeaderContent.SetButtonPanelIcon(icon);
     }
 
     public void SetCollapseIcon(C1.Framework.C1Icon icon)
@@ -128,12 +128,12 @@ internal class PageHeader : C1.Framework.DockPanel, C1.Framework.IToolTipElement
     {
         get
         {
-            return this.HeaderContent.IconPanelVisible;
+            return this.HeaderContent.ButtonPanelVisible;
         }
 
         set
         {
-            this.HeaderContent.IconPanelVisible = value;
+            this.HeaderContent.ButtonPanelVisible = value;
         }
     }
 

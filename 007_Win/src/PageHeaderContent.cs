@@ -241,7 +241,7 @@ internal class PageHeaderContent : PageHeaderButtonElement
     /// <summary>
     /// Same replacement as SetIcon, but for the button panel and its own icon and visibility flag.
     /// </summary>
-    public void SetIconPanelIcon(C1.Framework.C1Icon newIcon)
+    public void SetButtonPanelIcon(C1.Framework.C1Icon newIcon)
     {
         if (this.icon != null)
         {
@@ -266,7 +266,7 @@ internal class PageHeaderContent : PageHeaderButtonElement
         }
     }
 
-    public bool IconPanelVisible
+    public bool ButtonPanelVisible
     {
         get
         {
@@ -275,7 +275,7 @@ internal class PageHeaderContent : PageHeaderButtonElement
 
         set
         {
-            // The flag is kept even when no icon exists yet, and SetIconPanelIcon copies it to the next
+            // The flag is kept even when no icon exists yet, and SetButtonPanelIcon copies it to the next
             // icon it creates.
             this.iconVisible = value;
             if (this.icon != null)
