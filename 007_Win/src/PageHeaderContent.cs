@@ -336,7 +336,7 @@ internal class PageHeaderContent : PageHeaderButtonElement
     }
 
     /// <summary>
-    /// Position a puts the icon panel Left and the button panel Right. For b and c the two panels
+    /// Position Top puts the icon panel Left and the button panel Right. For Right and Left the two panels
     /// go Top and Bottom in opposite pairs, and right-to-left swaps each pair.
     /// </summary>
     private System.Windows.Forms.DockStyle GetDock(HeaderSection section)
