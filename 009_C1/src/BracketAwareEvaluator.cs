@@ -1,17 +1,6 @@
 using System;
 using System.Globalization;
 using System.Collections.Generic;
-using System.Text.RegularExpressions;
-using System.Linq;
-using System.Data.Common;
-using System.Text;
-using C1.ExpressionEditor.Engine;
-using System.Windows.Forms.Design;
-using System.Windows.Forms;
-using System.ComponentModel;
-using System.Drawing.Text;
-using System.Drawing.Design;
-using C1.ExpressionEditor.Localization;
 internal class BracketAwareEvaluator : ExpressionEngine
 {
 protected override bool IsDateDelimiter(char c)
