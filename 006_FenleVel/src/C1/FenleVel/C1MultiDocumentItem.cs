@@ -299,7 +299,7 @@ namespace C1.FenleVel
             {
                 return null;
             }
-            return _docHandler.GetHyperlinks2(pageIndex, x, y);
+            return _docHandler.GetHyperlinks(pageIndex, x, y);
         }
 
         internal C1AnchorInfo FindAnchor(string name)
