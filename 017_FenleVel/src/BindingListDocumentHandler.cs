@@ -129,7 +129,7 @@ internal class BindingListDocumentHandler : DocumentHandlerBase
 		C1.FenleVel.PrintingUtil.LayoutPage(pane.Pages[index].GetImage(false), this.DefaultPageSettings, UnitTypeEnum.Document, pane.DpiX, pane.DpiY, out displayRectSize, out pageRect);
 		extraHP = extraFP = 0;
 	}
-	public override C1HyperlinkInfoCollection GetHyperlinks2(int pageIndex)
+	public override C1HyperlinkInfoCollection GetHyperlinks(int pageIndex)
 	{
 		Metafile mf = _documentObject[pageIndex] as Metafile;
 		if (mf == null)

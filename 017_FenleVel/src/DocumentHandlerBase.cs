@@ -305,7 +305,7 @@ internal abstract class DocumentHandlerBase : IDisposable
         /// <param name="pageIndex">Page to return hyperlink info for.</param>
         /// <returns>C1HyperlinkInfoCollection, or null if no hyperlinks are present on the page.</returns>
         /// <remarks>Override in derived handlers to work with non-C1PrintDocument data.</remarks>
-        public virtual C1HyperlinkInfoCollection GetHyperlinks2(int pageIndex)
+        public virtual C1HyperlinkInfoCollection GetHyperlinks(int pageIndex)
 	{
 		return null;
 	}

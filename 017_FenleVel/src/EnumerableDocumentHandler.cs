@@ -94,7 +94,7 @@ internal class EnumerableDocumentHandler : DocumentHandlerBase
 		C1.FenleVel.PrintingUtil.LayoutPage(image, null, UnitTypeEnum.Document, pane.DpiX, pane.DpiY, out displayRectSize, out pageRect);
 		extraHP = extraFP = 0;
 	}
-	public override C1HyperlinkInfoCollection GetHyperlinks2(int pageIndex)
+	public override C1HyperlinkInfoCollection GetHyperlinks(int pageIndex)
 	{
             int i = 0;
 		Metafile mf = null;

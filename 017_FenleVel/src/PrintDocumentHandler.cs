@@ -142,7 +142,7 @@ using DCHolder = C1.FenleVel.GraphicsHolder;
 			}
 		}
 
-		public override C1.FenleVel.C1HyperlinkInfoCollection GetHyperlinks2(int pageIndex )
+		public override C1.FenleVel.C1HyperlinkInfoCollection GetHyperlinks(int pageIndex )
 		{
 			if( pane.Pages.Count <= pageIndex ) 	return null;
 

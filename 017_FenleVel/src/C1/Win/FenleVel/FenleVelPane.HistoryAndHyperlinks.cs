@@ -894,7 +894,7 @@ namespace C1.Win.FenleVel
 
 			PreviewPageBase pageBase = Pages[pageIndex];
 			if (pageBase.m_hyperlinkInfo == null)
-				pageBase.m_hyperlinkInfo = currentDocument.GetHyperlinks2(pageIndex);
+				pageBase.m_hyperlinkInfo = currentDocument.GetHyperlinks(pageIndex);
 
 			if (pageBase.m_hyperlinkInfo != null)
 				return pageBase.m_hyperlinkInfo.FindHyperlink(pageIndex, (PointD)ptDocument);

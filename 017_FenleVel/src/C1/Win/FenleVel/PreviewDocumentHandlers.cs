@@ -494,7 +494,7 @@ namespace C1.Win.FenleVel
 					UnitTypeEnum.Document, pane.DpiX));
 		}
 
-		public override C1HyperlinkInfoCollection GetHyperlinks2(int pageIdx)
+		public override C1HyperlinkInfoCollection GetHyperlinks(int pageIdx)
 		{
 			C1HyperlinkInfoCollection coll = _document.Pages[pageIdx].GetHyperlinks();
 			if (coll == null)
@@ -1063,7 +1063,7 @@ namespace C1.Win.FenleVel
 			footer = page.FooterHeight;
 		}
 
-		public override C1HyperlinkInfoCollection GetHyperlinks2(int pageIdx)
+		public override C1HyperlinkInfoCollection GetHyperlinks(int pageIdx)
 		{
 			return _document.GetPageHyperlinks(pageIdx, pane.DpiX, pane.DpiY);
 		}
