@@ -80,7 +80,7 @@ internal abstract class DocumentHandler : IDisposable
     public abstract int GetPageIndex(C1Page page);
     public abstract ResolvedPage GetResolvedPage(int pageIndex);
     public abstract PageSettings GetPageSettings(int pageIndex, PrinterSettings printerSettings);
-    public abstract C1HyperlinkInfoCollection GetHyperlinks(int pageIndex, float x, float y);
+    public abstract C1HyperlinkInfoCollection GetHyperlinks(int pageIndex, float dpiX, float dpiY);
     public abstract C1AnchorInfo FindAnchor(string name);
     public abstract void ClearLayout();
     public abstract OutlineNodeCollection Outlines { get; }

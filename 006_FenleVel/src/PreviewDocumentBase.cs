@@ -178,7 +178,7 @@ internal abstract class PreviewDocumentBase : DocumentHandler, ICollectionOwner
     // Returns collection of hyperlinks. Returns null if there are no hyperlinks.
     // Argument should be 0-based.
     // All rectangles are in pixel units
-    public override C1HyperlinkInfoCollection GetHyperlinks(int pageIndex, float pageWidth, float pageHeight)
+    public override C1HyperlinkInfoCollection GetHyperlinks(int pageIndex, float dpiX, float dpiY)
     {
         C1HyperlinkInfoCollection hyps = this.CurrentDocument.Pages[pageIndex].GetHyperlinks();
         if (hyps == null || hyps.Count == 0)
@@ -198,7 +198,7 @@ internal abstract class PreviewDocumentBase : DocumentHandler, ICollectionOwner
             {
                 // Converts item-relative page indices to indices across the whole multi-document.
                 area.PageIndex = area.PageIndex + Item.FirstPageIndex;
-                this.CurrentDocument.FromRU(area.Region, UnitTypeEnum.Pixel, pageWidth, pageHeight);
+                this.CurrentDocument.FromRU(area.Region, UnitTypeEnum.Pixel, dpiX, dpiY);
             }
         }
         return hyps;

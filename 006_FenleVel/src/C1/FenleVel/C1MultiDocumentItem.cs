@@ -293,13 +293,13 @@ namespace C1.FenleVel
             return _docHandler.GetPageSettings(pageIndex, printerSettings);
         }
 
-        internal C1HyperlinkInfoCollection GetHyperlinks(int pageIndex, float x, float y)
+        internal C1HyperlinkInfoCollection GetHyperlinks(int pageIndex, float dpiX, float dpiY)
         {
             if (_docHandler == null)
             {
                 return null;
             }
-            return _docHandler.GetHyperlinks(pageIndex, x, y);
+            return _docHandler.GetHyperlinks(pageIndex, dpiX, dpiY);
         }
 
         internal C1AnchorInfo FindAnchor(string name)
