@@ -1138,7 +1138,7 @@ internal class TagHost : FlowPanel, IDisposable
 
 	}
 
-	private int getChildIndex2(int dataIndex)
+	private int getChildIndexToRemove(int dataIndex)
 	{
 		ElementList children = this.Children;
 		int index = 0;
@@ -1608,7 +1608,7 @@ internal class TagHost : FlowPanel, IDisposable
 	private void removeTag(int index)
 	{
 		ElementList children = this.Children;
-		int innerIndex = getChildIndex2(index);
+		int innerIndex = getChildIndexToRemove(index);
 		// Out-of-range positions are ignored, for example when the tag element was already
 		// removed.
 		if ((innerIndex) < children.Count)
