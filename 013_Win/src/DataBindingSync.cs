@@ -347,7 +347,7 @@ internal class DataBindingSync : IDisposable
     private void SetDataSource(object value, BindingMemberInfo memberInfo)
     {
         // The source is recorded and the guard released only when the assignment went through.
-        if (AssignDataSource2(value, memberInfo))
+        if (TryBindDataSource(value, memberInfo))
         {
             _bindingMemberInfo = memberInfo;
 
@@ -357,7 +357,7 @@ internal class DataBindingSync : IDisposable
         }
     }
 
-    private bool AssignDataSource2(object value, BindingMemberInfo bindingMemberInfo)
+    private bool TryBindDataSource(object value, BindingMemberInfo bindingMemberInfo)
     {
         if (_updatingSource)
             return false;
