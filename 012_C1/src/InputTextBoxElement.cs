@@ -7,11 +7,11 @@ class EditorTextBox : TextEditorBase
 {
 }
 
-class DropDownView2 : DropDownEditorViewBase, IComboViewHost, ITextBoxBaseView
+class TextBoxDropDownView : DropDownEditorViewBase, IComboViewHost, ITextBoxBaseView
 {
     #region Overrides
 
-    public DropDownView2()
+    public TextBoxDropDownView()
         : base(new ButtonsSettings(false, true, false, false))
     { }
 

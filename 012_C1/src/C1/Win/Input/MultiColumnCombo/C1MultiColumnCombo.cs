@@ -77,7 +77,7 @@ namespace C1.Win.Input.MultiColumnCombo
             // The order matters. The text view must exist before its text box becomes
             // HostedControl and before _editor is taken from it. The drop-down form must be
             // fetched before InitDropdownView assigns the grid into it.
-            _textBox = new DropDownView2();
+            _textBox = new TextBoxDropDownView();
             this.HostedControl = ((ITextBoxBaseView)_textBox).GetTextBox();
             InitilizeView((IDropDownControlViewBase)_textBox);
             _editor = _textBox.GetViewSurface();
