@@ -7,23 +7,23 @@ static class ColumnExtensions
   /// Writes the same twelve settings that DisplayColumn.LoadFromColumn reads, in the same order, so
   /// the two stay mirror images.
   /// </summary>
-  public static void ApplyDisplayColumn(this Column col1, DisplayColumn col2)
+  public static void ApplyDisplayColumn(this Column column, DisplayColumn displayColumn)
   {
-    col1.Aggregate = col2.Aggregate;
-    col1.AllowFiltering = col2.AllowFiltering;
-    col1.AllowNull = col2.AllowNull;
-    col1.AllowResizing = col2.AllowResizing;
-    col1.AllowSorting = col2.AllowSorting;
-    col1.Caption = col2.Caption;
-    col1.GroupExpression = col2.GroupExpression;
-    col1.ImageAlign = col2.ImageAlign;
-    col1.Name = col2.Name;
-    col1.TextAlign = col2.TextAlign;
-    col1.Visible = col2.Visible;
-    col1.Width = col2.Width;
+    column.Aggregate = displayColumn.Aggregate;
+    column.AllowFiltering = displayColumn.AllowFiltering;
+    column.AllowNull = displayColumn.AllowNull;
+    column.AllowResizing = displayColumn.AllowResizing;
+    column.AllowSorting = displayColumn.AllowSorting;
+    column.Caption = displayColumn.Caption;
+    column.GroupExpression = displayColumn.GroupExpression;
+    column.ImageAlign = displayColumn.ImageAlign;
+    column.Name = displayColumn.Name;
+    column.TextAlign = displayColumn.TextAlign;
+    column.Visible = displayColumn.Visible;
+    column.Width = displayColumn.Width;
   }
 
-  public static void ApplyDisplayColumnProperty(this Column col1, DisplayColumn col2, string property)
+  public static void ApplyDisplayColumnProperty(this Column column, DisplayColumn displayColumn, string property)
   {
     // Keys are the DisplayColumn property names that SetField supplies through CallerMemberName.
     // An unknown or null name matches no case and changes nothing; a new DisplayColumn property
@@ -31,40 +31,40 @@ static class ColumnExtensions
     switch (property)
     {
       case "Aggregate":
-        col1.Aggregate = col2.Aggregate;
+        column.Aggregate = displayColumn.Aggregate;
         break;
       case "AllowFiltering":
-        col1.AllowFiltering = col2.AllowFiltering;
+        column.AllowFiltering = displayColumn.AllowFiltering;
         break;
       case "AllowNull":
-        col1.AllowNull = col2.AllowNull;
+        column.AllowNull = displayColumn.AllowNull;
         break;
       case "AllowResizing":
-        col1.AllowResizing = col2.AllowResizing;
+        column.AllowResizing = displayColumn.AllowResizing;
         break;
       case "AllowSorting":
-        col1.AllowSorting = col2.AllowSorting;
+        column.AllowSorting = displayColumn.AllowSorting;
         break;
       case "Caption":
-        col1.Caption = col2.Caption;
+        column.Caption = displayColumn.Caption;
         break;
       case "GroupExpression":
-        col1.GroupExpression = col2.GroupExpression;
+        column.GroupExpression = displayColumn.GroupExpression;
         break;
       case "ImageAlign":
-        col1.ImageAlign = col2.ImageAlign;
+        column.ImageAlign = displayColumn.ImageAlign;
         break;
       case "Name":
-        col1.Name = col2.Name;
+        column.Name = displayColumn.Name;
         break;
       case "TextAlign":
-        col1.TextAlign = col2.TextAlign;
+        column.TextAlign = displayColumn.TextAlign;
         break;
       case "Visible":
-        col1.Visible = col2.Visible;
+        column.Visible = displayColumn.Visible;
         break;
       case "Width":
-        col1.Width = col2.Width;
+        column.Width = displayColumn.Width;
         break;
     }
   }
