@@ -11,7 +11,7 @@ using C1.Win.TreeView;
 internal partial class TagsElement : RowPanel, IDisposable
 {
   private MultiSelectThemeProvider _themeProvider;
-  private CheckListBridge _ms;
+  private CheckListBridge _owner;
   private TagEditorHost _tds;
   private PopupElement _ddBtnHost;
 
@@ -27,10 +27,10 @@ internal partial class TagsElement : RowPanel, IDisposable
   public TagsElement(CheckListBridge viewOwner, MultiSelectThemeProvider themeProvider)
   {
     _themeProvider = themeProvider;
-    _ms = viewOwner;
-    _ms.CollectionChanged += OnCollectionChanged;
-    _ms.PropertyChanged += OnPropertyChanged;
-    _ms.ItemValueChanged += OnNodeSelected;
+    _owner = viewOwner;
+    _owner.CollectionChanged += OnCollectionChanged;
+    _owner.PropertyChanged += OnPropertyChanged;
+    _owner.ItemValueChanged += OnNodeSelected;
 
     var children = this.Children;
 
@@ -150,7 +150,7 @@ internal partial class TagsElement : RowPanel, IDisposable
 
   public void SelectAutocompleteItem(string text)
   {
-    _ms.SelectItem(text);
+    _owner.SelectItem(text);
   }
 
   /// <summary>
@@ -169,11 +169,11 @@ internal partial class TagsElement : RowPanel, IDisposable
       _tds = null;
     }
 
-    if (_ms != null)
+    if (_owner != null)
     {
-      _ms.CollectionChanged -= OnCollectionChanged;
-      _ms.PropertyChanged -= OnPropertyChanged;
-      _ms.ItemValueChanged -= OnNodeSelected;
+      _owner.CollectionChanged -= OnCollectionChanged;
+      _owner.PropertyChanged -= OnPropertyChanged;
+      _owner.ItemValueChanged -= OnNodeSelected;
     }
   }
 
@@ -276,17 +276,17 @@ internal partial class TagsElement : RowPanel, IDisposable
 
   public void FilterDataSource(string searchFilterText)
   {
-    _ms.DeselectItem(searchFilterText);
+    _owner.DeselectItem(searchFilterText);
   }
 
   public void UpdateSearchText(string oldText, string newText)
   {
-    _ms.ReplaceItem(oldText, newText);
+    _owner.ReplaceItem(oldText, newText);
   }
 
   public void SelectItems(string[] items)
   {
-    _ms.SetSelectedItems(items);
+    _owner.SetSelectedItems(items);
   }
 
   /// <summary>
@@ -463,7 +463,7 @@ internal partial class TagsElement : RowPanel, IDisposable
     // Only selections are forwarded; deselections are ignored here.
     if (e.Item.Selected)
     {
-      var idx = _ms.IndexOfItem(e.Item);
+      var idx = _owner.IndexOfItem(e.Item);
       OnDataSelected(e.Item, idx);
     }
   }
@@ -575,7 +575,7 @@ internal partial class TagsElement : RowPanel, IDisposable
       case NotifyCollectionChangedAction.Reset:
         // Reset carries no item lists, so the whole tag set is rebuilt from the owner's current
         // checked items.
-        OnDataReset(_ms.SelectedItemsArray);
+        OnDataReset(_owner.SelectedItemsArray);
         break;
     }
   }
@@ -589,43 +589,43 @@ internal partial class TagsElement : RowPanel, IDisposable
     switch (e.PropertyName)
     {
       case "ReadOnly":
-        _tds.SetReadOnly(_ms.ReadOnly);
+        _tds.SetReadOnly(_owner.ReadOnly);
         break;
       case "DisplayMode":
-        SetDisplayMode(_ms.DisplayMode);
+        SetDisplayMode(_owner.DisplayMode);
         break;
       case "HeaderFormat":
-        SetHeaderFormat(_ms.HeaderFormat);
+        SetHeaderFormat(_owner.HeaderFormat);
         break;
       case "MaxHeaderItems":
-        SetMaxHeaderItems(_ms.MaxHeaderItems);
+        SetMaxHeaderItems(_owner.MaxHeaderItems);
         break;
       case "Placeholder":
-        SetPlaceholder(_ms.Placeholder);
+        SetPlaceholder(_owner.Placeholder);
         break;
       case "ShowDropDownButton":
-        SetShowDropDownButton(_ms.ShowDropDownButton);
+        SetShowDropDownButton(_owner.ShowDropDownButton);
         break;
       case "Separator":
-        SetTagsSeperator(_ms.Separator);
+        SetTagsSeperator(_owner.Separator);
         break;
       case "ShowRemoveButton":
-        SetTagShowRemoveButton(_ms.ShowRemoveButton);
+        SetTagShowRemoveButton(_owner.ShowRemoveButton);
         break;
       case "TagWrap":
-        SetTagWrap(_ms.TagWrap);
+        SetTagWrap(_owner.TagWrap);
         break;
       // Either binding property rebinds with both current values, so the two can change in any
       // order.
       case "TagsMemberPath":
       case "TagsDataSource":
-        BindSelectedDisplayString(_ms.TagsDataSource, _ms.TagsMemberPath);
+        BindSelectedDisplayString(_owner.TagsDataSource, _owner.TagsMemberPath);
         break;
     }
   }
 
   private void TagsDisplayElement_SearchFilterChanged(object sender, TagCancelArgs e)
   {
-    _ms.HandleAutoComplete(e);
+    _owner.HandleAutoComplete(e);
   }
 }
