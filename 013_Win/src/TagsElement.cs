@@ -12,12 +12,12 @@ internal partial class TagsElement : RowPanel, IDisposable
 {
   private MultiSelectThemeProvider _themeProvider;
   private CheckListBridge _owner;
-  private TagEditorHost _tds;
+  private TagEditorHost _tagsDisplay;
   private PopupElement _ddBtnHost;
 
   internal TagEditorHost TagsDisplayElement
   {
-    get { return _tds; }
+    get { return _tagsDisplay; }
   }
 
   /// <summary>
@@ -34,18 +34,18 @@ internal partial class TagsElement : RowPanel, IDisposable
 
     var children = this.Children;
 
-    _tds = new TagEditorHost();
+    _tagsDisplay = new TagEditorHost();
 
     // The theme provider is pointed at the tag editor's styles before StylesChanged is hooked, so
     // OnThemeChanged below reads styles from this editor.
-    _themeProvider.Host = _tds.TagEditor.ThemeHolder;
-    _tds.TagEditor.SizeChanged += TagEditorInner_SizeChanged;
-    _tds.TagEditor.StylesChanged += OnStylesChanged;
-    _tds.TagEditor.TextChanged += TextBoxInner_TextChanged;
-    _tds.AutoCompleteRequested += TagsDisplayElement_SearchFilterChanged;
+    _themeProvider.Host = _tagsDisplay.TagEditor.ThemeHolder;
+    _tagsDisplay.TagEditor.SizeChanged += TagEditorInner_SizeChanged;
+    _tagsDisplay.TagEditor.StylesChanged += OnStylesChanged;
+    _tagsDisplay.TagEditor.TextChanged += TextBoxInner_TextChanged;
+    _tagsDisplay.AutoCompleteRequested += TagsDisplayElement_SearchFilterChanged;
     // Child order matters: the tags area is added first and the drop-down button last, and the
     // AutoSize sizing in LayoutChildren measures the last child.
-    children.Add(_tds);
+    children.Add(_tagsDisplay);
 
     _ddBtnHost = new PopupElement(_themeProvider);
     children.Add(_ddBtnHost);
@@ -62,7 +62,7 @@ internal partial class TagsElement : RowPanel, IDisposable
   {
     get
     {
-      return _tds.TagEditor;
+      return _tagsDisplay.TagEditor;
     }
   }
 
@@ -74,18 +74,18 @@ internal partial class TagsElement : RowPanel, IDisposable
   {
     get
     {
-      if (_tds != null && _tds.TagEditor != null)
+      if (_tagsDisplay != null && _tagsDisplay.TagEditor != null)
       {
-        return _tds.TagEditor.ElementFlag;
+        return _tagsDisplay.TagEditor.ElementFlag;
       }
 
       return false;
     }
     set
     {
-      if (_tds != null && _tds.TagEditor != null)
+      if (_tagsDisplay != null && _tagsDisplay.TagEditor != null)
       {
-        _tds.TagEditor.ElementFlag = value;
+        _tagsDisplay.TagEditor.ElementFlag = value;
       }
     }
   }
@@ -94,18 +94,18 @@ internal partial class TagsElement : RowPanel, IDisposable
   {
     get
     {
-      if (_tds != null && _tds.TagEditor != null)
+      if (_tagsDisplay != null && _tagsDisplay.TagEditor != null)
       {
-        return _tds.TagEditor.AutoSize;
+        return _tagsDisplay.TagEditor.AutoSize;
       }
 
       return false;
     }
     set
     {
-      if (_tds != null && _tds.TagEditor != null)
+      if (_tagsDisplay != null && _tagsDisplay.TagEditor != null)
       {
-        _tds.TagEditor.AutoSize = value;
+        _tagsDisplay.TagEditor.AutoSize = value;
       }
     }
   }
@@ -114,11 +114,11 @@ internal partial class TagsElement : RowPanel, IDisposable
   {
     get
     {
-      return _tds.TagText;
+      return _tagsDisplay.TagText;
     }
     set
     {
-      _tds.TagText = value;
+      _tagsDisplay.TagText = value;
     }
   }
 
@@ -126,7 +126,7 @@ internal partial class TagsElement : RowPanel, IDisposable
   {
     get
     {
-      return _tds.IsTagEditing;
+      return _tagsDisplay.IsTagEditing;
     }
   }
 
@@ -140,12 +140,12 @@ internal partial class TagsElement : RowPanel, IDisposable
 
   public void DestroyAutocompleteTimer()
   {
-    _tds?.Reflow();
+    _tagsDisplay?.Reflow();
   }
 
   public bool Focus()
   {
-    return _tds.TagEditor.Focus();
+    return _tagsDisplay.TagEditor.Focus();
   }
 
   public void SelectAutocompleteItem(string text)
@@ -159,14 +159,14 @@ internal partial class TagsElement : RowPanel, IDisposable
   /// </summary>
   public void Dispose()
   {
-    if (_tds != null)
+    if (_tagsDisplay != null)
     {
-      _tds.AutoCompleteRequested -= TagsDisplayElement_SearchFilterChanged;
-      _tds.TagEditor.SizeChanged -= TagEditorInner_SizeChanged;
-      _tds.TagEditor.StylesChanged -= OnStylesChanged;
-      _tds.TagEditor.TextChanged -= TextBoxInner_TextChanged;
-      _tds.Dispose();
-      _tds = null;
+      _tagsDisplay.AutoCompleteRequested -= TagsDisplayElement_SearchFilterChanged;
+      _tagsDisplay.TagEditor.SizeChanged -= TagEditorInner_SizeChanged;
+      _tagsDisplay.TagEditor.StylesChanged -= OnStylesChanged;
+      _tagsDisplay.TagEditor.TextChanged -= TextBoxInner_TextChanged;
+      _tagsDisplay.Dispose();
+      _tagsDisplay = null;
     }
 
     if (_owner != null)
@@ -179,9 +179,9 @@ internal partial class TagsElement : RowPanel, IDisposable
 
   public void ToggleDropDown()
   {
-    if (_tds != null)
+    if (_tagsDisplay != null)
     {
-      _tds.Reflow();
+      _tagsDisplay.Reflow();
     }
 
     // Input forwarding only works while the host control sits directly inside a C1MultiSelect;
@@ -295,7 +295,7 @@ internal partial class TagsElement : RowPanel, IDisposable
   public void RightToLeftCHanged(RightToLeft rtl)
   {
     this.RightToLeft = rtl == System.Windows.Forms.RightToLeft.Yes;
-    _tds.TagEditor.Select();
+    _tagsDisplay.TagEditor.Select();
   }
 
   protected override void LayoutChildren(Graphics g)
@@ -322,13 +322,13 @@ internal partial class TagsElement : RowPanel, IDisposable
     // button matches its height.
     if (!this.AutoSize)
     {
-      _tds.Width = cb.Width - _ddBtnHost.Width;
+      _tagsDisplay.Width = cb.Width - _ddBtnHost.Width;
     }
     else
     {
-      _tds.Width = _tds.TagEditor.Width;
-      _tds.Height = _tds.TagEditor.Height;
-      _ddBtnHost.Height = _tds.Height;
+      _tagsDisplay.Width = _tagsDisplay.TagEditor.Width;
+      _tagsDisplay.Height = _tagsDisplay.TagEditor.Height;
+      _ddBtnHost.Height = _tagsDisplay.Height;
     }
 
     base.LayoutChildren(g);
@@ -385,7 +385,7 @@ internal partial class TagsElement : RowPanel, IDisposable
     if (!(element is TagsElement))
       return base.UpdateStyle(style, element);
 
-    var displayElement = _tds.GetElement();
+    var displayElement = _tagsDisplay.GetElement();
     var theStyle = displayElement.Style;
     style.Border = MultiSelectStyles.TagEditor.Common.Border;
     style.BorderBrush = theStyle.BorderBrush;
@@ -430,7 +430,7 @@ internal partial class TagsElement : RowPanel, IDisposable
       SetBorderless();
     }
     // Marks dirty last so the repaint picks up every style set above.
-    _tds.ClearStyleCorners();
+    _tagsDisplay.ClearStyleCorners();
     this.SetDirty(true);
   }
 
@@ -470,28 +470,28 @@ internal partial class TagsElement : RowPanel, IDisposable
 
   private void BindSelectedDisplayString(object binding, string displayMemberPath)
   {
-    _tds.TagEditor.BindingInfo.DisplayMemberPath = displayMemberPath;
-    _tds.TagEditor.BindingInfo.DataSource = binding;
+    _tagsDisplay.TagEditor.BindingInfo.DisplayMemberPath = displayMemberPath;
+    _tagsDisplay.TagEditor.BindingInfo.DataSource = binding;
   }
 
   private void OnDataAdded(C1CheckListItem item)
   {
-    _tds.AddTag(item);
+    _tagsDisplay.AddTag(item);
   }
 
   private void OnDataRemoved(C1CheckListItem item)
   {
-    _tds.RemoveTag(item);
+    _tagsDisplay.RemoveTag(item);
   }
 
   private void OnDataReset(C1CheckListItem[] items)
   {
-    _tds.AddTags(items);
+    _tagsDisplay.AddTags(items);
   }
 
   private void OnDataSelected(C1CheckListItem item, int index)
   {
-    _tds.SetTagValue(item, index);      
+    _tagsDisplay.SetTagValue(item, index);      
   }
 
   private void TagEditorInner_SizeChanged(object sender, EventArgs e)
@@ -517,27 +517,27 @@ internal partial class TagsElement : RowPanel, IDisposable
   #region Redirect properties change 
   private void SetDisplayMode(DisplayMode displayMode)
   {
-    _tds.SetDisplayMode(displayMode);
+    _tagsDisplay.SetDisplayMode(displayMode);
   }
 
   private void SetHeaderFormat(string headerFormat)
   {
-    _tds.SetHeaderFormat(headerFormat);
+    _tagsDisplay.SetHeaderFormat(headerFormat);
   }
 
   private void SetMaxHeaderItems(int maxHeaderItems)
   {
-    _tds.SetMaxHeaderItems(maxHeaderItems);
+    _tagsDisplay.SetMaxHeaderItems(maxHeaderItems);
   }
 
   private void SetPlaceholder(string placeholder)
   {
-    _tds.SetPlaceholder(placeholder);
+    _tagsDisplay.SetPlaceholder(placeholder);
   }
 
   private void SetTagsSeperator(string sep)
   {
-    _tds.SetSeparator(sep);
+    _tagsDisplay.SetSeparator(sep);
   }
 
   private void SetShowDropDownButton(bool show)
@@ -547,12 +547,12 @@ internal partial class TagsElement : RowPanel, IDisposable
 
   private void SetTagShowRemoveButton(bool show)
   {
-    _tds.SetShowRemoveButton(show);
+    _tagsDisplay.SetShowRemoveButton(show);
   }
 
   private void SetTagWrap(bool wrap)
   {
-    _tds.SetTagWrap(wrap);
+    _tagsDisplay.SetTagWrap(wrap);
   }
   #endregion
 
@@ -589,7 +589,7 @@ internal partial class TagsElement : RowPanel, IDisposable
     switch (e.PropertyName)
     {
       case "ReadOnly":
-        _tds.SetReadOnly(_owner.ReadOnly);
+        _tagsDisplay.SetReadOnly(_owner.ReadOnly);
         break;
       case "DisplayMode":
         SetDisplayMode(_owner.DisplayMode);
