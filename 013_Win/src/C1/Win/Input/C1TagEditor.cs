@@ -59,15 +59,15 @@ namespace C1.Win.Input
 			C1MultiSelect c1MultiSelect = this.GetOwnerMultiSelect();
 			if (c1MultiSelect != null)
 			{
-				string str2 = c1MultiSelect.GetItemDisplayText(str);
+				string displayText = c1MultiSelect.GetItemDisplayText(str);
 				List<int> list = new List<int>();
 				// Collects every tag position whose name equals the display text, comparing
 				// case-sensitively. Duplicates give several indexes: tags ["A","B","A"] and "A"
 				// give [0, 2].
 				for (int i = 0; i < this.tagModel.TagNames.Length; i++)
-					if (this.tagModel.TagNames[i] == str2)
+					if (this.tagModel.TagNames[i] == displayText)
 						list.Add(i);
-				bool flag = c1MultiSelect.HasItemWithText(str2);
+				bool flag = c1MultiSelect.HasItemWithText(displayText);
 				// The conditional operator binds loosest, so the test is "the display text is
 				// already a tag and a tag is being edited". In that case the text is available if
 				// the drop-down has an item with that text, or if the item text exists and one of
