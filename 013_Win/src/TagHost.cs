@@ -1123,16 +1123,16 @@ internal class TagHost : FlowPanel, IDisposable
 	{
 		ElementList children = this.Children;
 		int index = 0;
-		int index2 = 0;
+		int tagCount = 0;
 		for (; index < children.Count; index++)
 		{
 			// Maps a data index to a child index by skipping children that are not tags, such as
 			// the header or text tag. For example, children [Tag, Text, Tag] with data index 1
 			// give 1. The text tag itself stands at that position.
-			if (index2 == dataIndex)
+			if (tagCount == dataIndex)
 				break;
 			if (children[index] is TagItemPanel)
-				index2++;
+				tagCount++;
 		}
 		return index;
 
@@ -1142,14 +1142,14 @@ internal class TagHost : FlowPanel, IDisposable
 	{
 		ElementList children = this.Children;
 		int index = 0;
-		int index2 = 0;
+		int tagCount = 0;
 		for (; index < children.Count; index++)
 		{
 			// While a tag is being edited, every child is counted, so the text tag that stands in
 			// for the edited tag keeps its place in the numbering.
 			if (children[index] is TagItemPanel || _listCore.EditingTagIndex > -1)
-				index2++;
-			if (index2 == dataIndex + 1)
+				tagCount++;
+			if (tagCount == dataIndex + 1)
 				break;
 		}
 		return index;
