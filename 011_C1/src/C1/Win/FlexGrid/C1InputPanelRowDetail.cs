@@ -140,9 +140,9 @@ namespace C1.Win.FlexGrid
             {
                 // Items defined in advance keep their own sources. Only components with a
                 // DataField and no source get the panel's source.
-                foreach (var l in items)
+                foreach (var item in items)
                 {
-                    var component = l as InputComponent;
+                    var component = item as InputComponent;
 
                     if (component != null &&
                         !string.IsNullOrEmpty(component.DataField) &&
@@ -160,9 +160,9 @@ namespace C1.Win.FlexGrid
                 _commitEditsOnGridFocus = true;
                 foreach (var item in items)
                 {
-                    var c = item as InputComponent;
-                    if (c != null)
-                        c.ChangeCommitted += Component_ChangeCommitted;
+                    var component = item as InputComponent;
+                    if (component != null)
+                        component.ChangeCommitted += Component_ChangeCommitted;
                 }
             }
         }
