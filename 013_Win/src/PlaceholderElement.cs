@@ -31,7 +31,7 @@ internal class PlaceholderElement : TextElement
     SetDirty(true);
   }
 
-  private TagEditorStyles ts
+  private TagEditorStyles TagStyles
   {
     get { return _themeProvider.CurrentStyle as TagEditorStyles; }
   }
@@ -39,7 +39,7 @@ internal class PlaceholderElement : TextElement
   private Style CreateTagStyle()
   {
     var style = new Style();
-    ts.Common.ApplyToStyle(style);
+    TagStyles.Common.ApplyToStyle(style);
     style.Border = Thickness.Empty;
     style.Padding = Thickness.Empty;
     style.Margins = new Thickness(3);
