@@ -8,7 +8,7 @@ using C1.Win.Input;
 using C1.Win.TreeView;
 
 /// <summary>
-/// Connects the drop-down check list to the tag editor. _helper is the visible list. _helperBK
+/// Connects the drop-down check list to the tag editor. _helper is the visible list. _suggestList
 /// mirrors its item values for suggestion filtering, and checks made in it are moved back to
 /// _helper.
 /// </summary>
@@ -17,7 +17,7 @@ internal class CheckListBridge : INotifyPropertyChanged, INotifyCollectionChange
     private System.Windows.Forms.AutoCompleteMode _autoCompleteMode;
     private AutoSuggestMode _autoSuggestMode;
     private MultiSelectList _helper;
-    private MultiSelectList _helperBK;
+    private MultiSelectList _suggestList;
     private C1.Win.Input.DisplayMode _displayMode;
     /// <summary>
     /// _isChanging is set while list changes are forwarded, and editor requests made during that
@@ -38,15 +38,15 @@ internal class CheckListBridge : INotifyPropertyChanged, INotifyCollectionChange
     private bool _showRemoveButton = true;
     private string _tagsMemberPath = string.Empty;
 
-    public CheckListBridge(MultiSelectList helper, MultiSelectList bk)
+    public CheckListBridge(MultiSelectList helper, MultiSelectList suggestions)
     {
         _helper = helper;
         _helper.SelectedItems.CollectionChanged += OnCollectionChanged;
         _helper.Items.CollectionChanged += _list_CollectionChanged;
         _helper.ItemValueChanged += _list_ItemValueChanged;
 
-        _helperBK = bk;
-        _helperBK.SelectedItems.CollectionChanged += Bk_SelectedItems_CollectionChanged;
+        _suggestList = suggestions;
+        _suggestList.SelectedItems.CollectionChanged += SuggestList_SelectedItems_CollectionChanged;
     }
 
     public System.Windows.Forms.AutoCompleteMode AutoCompleteMode
@@ -301,7 +301,7 @@ internal class CheckListBridge : INotifyPropertyChanged, INotifyCollectionChange
             _helper.SelectedItems.CollectionChanged -= OnCollectionChanged;
             _helper.Items.CollectionChanged -= _list_CollectionChanged;
             _helper.ItemValueChanged -= _list_ItemValueChanged;
-            _helperBK.SelectedItems.CollectionChanged -= Bk_SelectedItems_CollectionChanged;
+            _suggestList.SelectedItems.CollectionChanged -= SuggestList_SelectedItems_CollectionChanged;
         }
     }
 
@@ -331,7 +331,7 @@ internal class CheckListBridge : INotifyPropertyChanged, INotifyCollectionChange
 
                     // Suggest modes filter the backing list against the query; when FilterItems
                     // returns false, the request is cancelled.
-                    if (!_helperBK.FilterItems(e.SearchText, _helper.Items, AutoSuggestMode == AutoSuggestMode.Contains || AutoSuggestMode == AutoSuggestMode.StartsWith))
+                    if (!_suggestList.FilterItems(e.SearchText, _helper.Items, AutoSuggestMode == AutoSuggestMode.Contains || AutoSuggestMode == AutoSuggestMode.StartsWith))
                     {
                         e.Cancel = true;
                     }
@@ -366,7 +366,7 @@ internal class CheckListBridge : INotifyPropertyChanged, INotifyCollectionChange
 
     /// <summary>
     /// Copies item changes of the visible list into the backing list by value at the same indexes.
-    /// Bk_SelectedItems_CollectionChanged relies on those indexes matching. Moves are not copied.
+    /// SuggestList_SelectedItems_CollectionChanged relies on those indexes matching. Moves are not copied.
     /// </summary>
     private void _list_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
     {
@@ -375,7 +375,7 @@ internal class CheckListBridge : INotifyPropertyChanged, INotifyCollectionChange
             case NotifyCollectionChangedAction.Add:
                 for (int i = 0; i < e.NewItems.Count; i++)
                 {
-                    _helperBK.Items.Insert(e.NewStartingIndex + i, (e.NewItems[i] as C1CheckListItem).Value);
+                    _suggestList.Items.Insert(e.NewStartingIndex + i, (e.NewItems[i] as C1CheckListItem).Value);
                 }
                 break;
             case NotifyCollectionChangedAction.Move:
@@ -386,20 +386,20 @@ internal class CheckListBridge : INotifyPropertyChanged, INotifyCollectionChange
                 for (int i = 0; i < e.OldItems.Count; i++)
                 {
                     var item = e.OldItems[i] as C1CheckListItem;
-                    if (item != null && _helperBK.Items.Contains(item.Value))
+                    if (item != null && _suggestList.Items.Contains(item.Value))
                     {
-                        _helperBK.Items.Remove(item.Value);
+                        _suggestList.Items.Remove(item.Value);
                     }
                 }
                 break;
             case NotifyCollectionChangedAction.Replace:
-                _helperBK.Items[e.OldStartingIndex].Value = (e.NewItems[0] as C1CheckListItem).Value;
+                _suggestList.Items[e.OldStartingIndex].Value = (e.NewItems[0] as C1CheckListItem).Value;
                 break;
             case NotifyCollectionChangedAction.Reset:
-                _helperBK.Items.Clear();
+                _suggestList.Items.Clear();
                 foreach (var item in _helper.Items)
                 {
-                    _helperBK.Items.Add(item.Value);
+                    _suggestList.Items.Add(item.Value);
                 }
                 break;
         }
@@ -434,7 +434,7 @@ internal class CheckListBridge : INotifyPropertyChanged, INotifyCollectionChange
     /// A check in the backing list selects the item at the same index in the visible list. The
     /// backing item is then unchecked at once, so the selection lives in the visible list.
     /// </summary>
-    private void Bk_SelectedItems_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
+    private void SuggestList_SelectedItems_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
     {
         if (e.Action == NotifyCollectionChangedAction.Add)
         {
@@ -443,7 +443,7 @@ internal class CheckListBridge : INotifyPropertyChanged, INotifyCollectionChange
                 var item = e.NewItems[i] as C1CheckListItem;
                 if (item != null)
                 {
-                    _helper.Items[_helperBK.Items.IndexOf(item)].Selected = true;
+                    _helper.Items[_suggestList.Items.IndexOf(item)].Selected = true;
 
                     item.Selected = false;
                 }
