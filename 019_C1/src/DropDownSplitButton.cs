@@ -68,12 +68,11 @@ internal class DropDownSplitButton<T> :
     {
         get
         {
-            // ItemCount of the selection list serves as the selected position here.
-            return ListElement.ItemCount;
+            return ListElement.SelectedIndex;
         }
         set
         {
-            ListElement.ItemCount = value;
+            ListElement.SelectedIndex = value;
         }
     }
 

@@ -9,12 +9,11 @@ internal interface IValueEditor<T> : IStyledControl {
 }
 
 /// <summary>
-/// Container that is itself a value editor and hosts child controls; ItemCount is settable, unlike
-/// a plain count.
+/// Container that is itself a value editor and hosts child controls.
 /// </summary>
 internal interface IEditorContainer<T> : IValueEditor<T>, IStyledControl, IDisposable {
     IValueEditor<T> ValueEditor { get; set; }
-    int ItemCount { get; set; }
+    int SelectedIndex { get; set; }
     void Add(IStyledControl item);
     void AddRange(System.Collections.Generic.IEnumerable<IStyledControl> items);
     void Clear();

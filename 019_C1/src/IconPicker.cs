@@ -25,15 +25,15 @@ internal class IconPicker : BoundButton<IList<C1Icon>>
     /// <summary>
     /// Raw list position, counting header rows; SelectedIcon maps it to IconListKey.
     /// </summary>
-    public Int32 DefaultToolTip
+    public Int32 SelectedIndex
     {
         get
         {
-            return ((SelectionList<IList<C1Icon>>)ValueElement).ItemCount;
+            return ((SelectionList<IList<C1Icon>>)ValueElement).SelectedIndex;
         }
         set
         {
-            ((SelectionList<IList<C1Icon>>)ValueElement).ItemCount = value;
+            ((SelectionList<IList<C1Icon>>)ValueElement).SelectedIndex = value;
         }
     }
 
@@ -41,7 +41,7 @@ internal class IconPicker : BoundButton<IList<C1Icon>>
     {
         get
         {
-            Int32 i = DefaultToolTip;
+            Int32 i = SelectedIndex;
             // Headers sit at positions 1, 5, 9 and 13; each step skips one, so position 6 maps to
             // key 3.
             if (i > 0) i--;
@@ -59,7 +59,7 @@ internal class IconPicker : BoundButton<IList<C1Icon>>
             if ((Int32)value > 4) i++;
             if ((Int32)value > 7) i++;
             if ((Int32)value > 10) i++;
-            DefaultToolTip = i;
+            SelectedIndex = i;
         }
     }
 
@@ -114,7 +114,7 @@ internal class IconPicker : BoundButton<IList<C1Icon>>
         list.Add(new IconListItem(IconCatalog.Instance.BoxIcons));
         list.Add(new IconListItem(IconCatalog.Instance.RatingIcons));
         // Starts at position 0, the no-icon entry, which also becomes the first pressed item.
-        list.ItemCount = 0;
+        list.SelectedIndex = 0;
         _hot = (Element)list.ValueEditor;
         return list;
     }

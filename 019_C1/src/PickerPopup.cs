@@ -48,9 +48,9 @@ internal class PickerPopup<T> : ElementDropDown
             if (this.placement == PopupPlacement.Picker)
             {
                 // Shifts up by the selected item's offset within the list, so that item lines up
-                // with the anchor. ItemCount is the selected index and must be valid here, because
+                // with the anchor. The selected index must be valid here, because
                 // -1 would index out of range.
-                location.Y = location.Y - this.ContentElement.Children[((IEditorContainer<T>)this.ContentElement).ItemCount].Location.Y;
+                location.Y = location.Y - this.ContentElement.Children[((IEditorContainer<T>)this.ContentElement).SelectedIndex].Location.Y;
                 location.Y -= this.AnchorElement.Height;
             }
             else if (location.Y + this.Height >= Screen.PrimaryScreen.WorkingArea.Height)

@@ -25,20 +25,20 @@ internal class SelectionList<T> : StyledColumnPanel, IEditorContainer<T>, IValue
     {
         get
         {
-            if (this.ItemCount >= 0 && this.ItemCount < this.Children.Count)
-                return this.Children[this.ItemCount] as IValueEditor<T>;
+            if (this.SelectedIndex >= 0 && this.SelectedIndex < this.Children.Count)
+                return this.Children[this.SelectedIndex] as IValueEditor<T>;
 
             return null;
         }
         // A value that is not a child gives IndexOf -1, which clears the selection.
-        set { this.ItemCount = this.Children.IndexOf(value); }
+        set { this.SelectedIndex = this.Children.IndexOf(value); }
     }
 
     /// <summary>
-    /// Despite its name, this holds the selected index. Out-of-range values become -1, and the
+    /// The selected index. Out-of-range values become -1, and the
     /// change event fires only on a real change.
     /// </summary>
-    public int ItemCount
+    public int SelectedIndex
     {
         get { return this.selectedIndex; }
         set
@@ -75,7 +75,7 @@ internal class SelectionList<T> : StyledColumnPanel, IEditorContainer<T>, IValue
                 {
                     IValueEditor<T> child = this.Children[index] as IValueEditor<T>;
                     if (child != null && object.Equals(child.Value, value))
-                        this.ItemCount = index;
+                        this.SelectedIndex = index;
                 }
             }
         }
@@ -113,7 +113,7 @@ internal class SelectionList<T> : StyledColumnPanel, IEditorContainer<T>, IValue
         }
 
         this.Children.Clear();
-        this.ItemCount = -1;
+        this.SelectedIndex = -1;
     }
 
     public override void ApplyStyles(RulesManagerStyles styles)
