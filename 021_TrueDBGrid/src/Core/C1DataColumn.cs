@@ -20,7 +20,7 @@ namespace C1.Win.TrueDBGrid
         /// <summary>The bound property (null for an unbound column).</summary>
         internal PropertyDescriptor ajw;
         /// <summary>Settings a data source gives the column's display (button, alignment, visibility, width).</summary>
-        internal DataColumnSettings ay = new DataColumnSettings();
+        internal DataColumnSettings SourceSettings = new DataColumnSettings();
         /// <summary>Expression editing settings of the column.</summary>
         internal ExpressionSettings ajv = new ExpressionSettings();
         /// <summary>Whether the filter value lists held blank values (all rows / visible rows).</summary>
@@ -120,15 +120,15 @@ namespace C1.Win.TrueDBGrid
     internal class DataColumnSettings
     {
         /// <summary>Show a cell button.</summary>
-        internal bool q;
-        /// <summary>Visibility is given (n) and its value.</summary>
-        internal bool n, Visible = true;
-        /// <summary>Alignment is given (o), its value (p), and the alignment saved before it (j).</summary>
-        internal bool o;
-        internal AlignHorzEnum p, j;
-        /// <summary>Width is given as a count (s) of characters (r).</summary>
-        internal bool r;
-        internal int s;
+        internal bool Button;
+        /// <summary>Visibility is given, and its value.</summary>
+        internal bool HasVisible, Visible = true;
+        /// <summary>Alignment is given, its value, and the alignment saved before it.</summary>
+        internal bool HasAlignment;
+        internal AlignHorzEnum Alignment, SavedAlignment;
+        /// <summary>Width is given as a count of characters, and the count.</summary>
+        internal bool HasCharWidth;
+        internal int CharWidth;
     }
 
     /// <summary>Expression editing settings of a data column.</summary>

@@ -93,16 +93,16 @@ namespace C1.Win.TrueDBGrid
     /// </summary>
     internal void ApplyDataSettings()
     {
-      if (this.m_dataCol.ay.q)
+      if (this.m_dataCol.SourceSettings.Button)
         this.Button = true;
       this.ApplyDataAlignment();
-      if (this.m_dataCol.ay.n)
-        this.Visible = this.m_dataCol.ay.Visible;
-      if (!this.m_dataCol.ay.r)
+      if (this.m_dataCol.SourceSettings.HasVisible)
+        this.Visible = this.m_dataCol.SourceSettings.Visible;
+      if (!this.m_dataCol.SourceSettings.HasCharWidth)
         return;
       // Sample string used only to average glyph width across letters and digits in the cell font.
       string str = "ABCDEFGHIJKLMNOPQRSTUVWXYZabcdefghijklmnopqrstuvwxyz0123456789";
-      int charCount = this.m_dataCol.ay.s;
+      int charCount = this.m_dataCol.SourceSettings.CharWidth;
       // Width can only be measured once a grid is attached; without one the column keeps its
       // current width even when a character count was requested.
       if (this.gridView == null || this.gridView.Grid == null)
@@ -121,20 +121,20 @@ namespace C1.Win.TrueDBGrid
     {
       // The alignment in effect before any data-driven override is saved here so ResetFromData can
       // put it back.
-      this.m_dataCol.ay.j = this.Style.HorizontalAlignment;
-      if (!this.m_dataCol.ay.o)
+      this.m_dataCol.SourceSettings.SavedAlignment = this.Style.HorizontalAlignment;
+      if (!this.m_dataCol.SourceSettings.HasAlignment)
         return;
-      this.Style.HorizontalAlignment = this.m_dataCol.ay.p;
+      this.Style.HorizontalAlignment = this.m_dataCol.SourceSettings.Alignment;
     }
 
     internal void ResetFromData()
     {
       // Undoes ApplyDataAlignment by restoring the alignment saved before the override was
       // applied.
-      if (this.m_dataCol.ay.o)
-        this.Style.HorizontalAlignment = this.m_dataCol.ay.j;
+      if (this.m_dataCol.SourceSettings.HasAlignment)
+        this.Style.HorizontalAlignment = this.m_dataCol.SourceSettings.SavedAlignment;
       // Visibility is only forced back to true when the data settings had taken control of it.
-      if (!this.m_dataCol.ay.n)
+      if (!this.m_dataCol.SourceSettings.HasVisible)
         return;
       this.Visible = true;
     }
