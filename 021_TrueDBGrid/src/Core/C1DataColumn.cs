@@ -18,7 +18,7 @@ namespace C1.Win.TrueDBGrid
         private string filterText = string.Empty;
 
         /// <summary>The bound property (null for an unbound column).</summary>
-        internal PropertyDescriptor ajw;
+        internal PropertyDescriptor BoundProperty;
         /// <summary>Settings a data source gives the column's display (button, alignment, visibility, width).</summary>
         internal DataColumnSettings SourceSettings = new DataColumnSettings();
         /// <summary>Expression editing settings of the column.</summary>
@@ -47,7 +47,7 @@ namespace C1.Win.TrueDBGrid
 
         internal C1DataColumn(PropertyDescriptor descriptor, int level)
         {
-            ajw = descriptor;
+            BoundProperty = descriptor;
             DataField = descriptor.Name;
             caption = descriptor.DisplayName;
             Level = level;

@@ -547,9 +547,9 @@ namespace C1.Win.TrueDBGrid
 
         private static object ReadValue(C1DataColumn col, object item)
         {
-            if (item == null || col.ajw == null)
+            if (item == null || col.BoundProperty == null)
                 return null;
-            return col.ajw.GetValue(item);
+            return col.BoundProperty.GetValue(item);
         }
 
         /// <summary>The value of a column in a top-level row (a child column: in the row's first child).</summary>
@@ -564,7 +564,7 @@ namespace C1.Win.TrueDBGrid
         {
             if (col == null)
                 return null;
-            if (col.ajw == null)
+            if (col.BoundProperty == null)
             {
                 UnboundColumnFetchEventArgs e = new UnboundColumnFetchEventArgs(keys[0], columns.IndexOf(col), col);
                 UnboundColumnFetch?.Invoke(this, e);
@@ -590,7 +590,7 @@ namespace C1.Win.TrueDBGrid
         internal bool SetData(int[] keys, C1DataColumn col, object value)
         {
             object item = ItemAt(keys, col.Level);
-            if (item == null || col.ajw == null || col.ajw.IsReadOnly)
+            if (item == null || col.BoundProperty == null || col.BoundProperty.IsReadOnly)
                 return false;
             object converted;
             if (col.ValueItems.Translate && value is string display)
@@ -616,7 +616,7 @@ namespace C1.Win.TrueDBGrid
                 converted = null;
             IEditableObject edit = item as IEditableObject;
             edit?.BeginEdit();
-            col.ajw.SetValue(item, converted);
+            col.BoundProperty.SetValue(item, converted);
             // a row added through the add-new row stays in its edit (a filter would hide it) until it is left
             if (!(item is DataRowView added && added.IsNew))
                 edit?.EndEdit();
@@ -849,7 +849,7 @@ namespace C1.Win.TrueDBGrid
 
         internal bool CellHasError(int[] keys, C1DataColumn col)
         {
-            return ItemAt(keys, col.Level) is DataRowView r && col.ajw != null && r.Row.Table.Columns.Contains(col.DataField) &&
+            return ItemAt(keys, col.Level) is DataRowView r && col.BoundProperty != null && r.Row.Table.Columns.Contains(col.DataField) &&
                 r.Row.GetColumnError(col.DataField).Length > 0;
         }
 
@@ -902,7 +902,7 @@ namespace C1.Win.TrueDBGrid
         /// <summary>Sorts the bound list by the column, toggling the direction.</summary>
         internal void SortBy(C1DataColumn col)
         {
-            if (!CanSort() || col.ajw == null)
+            if (!CanSort() || col.BoundProperty == null)
                 return;
             SortDirEnum dir = col.SortDirection == SortDirEnum.Ascending ? SortDirEnum.Descending : SortDirEnum.Ascending;
             foreach (C1DataColumn c in columns)
@@ -911,7 +911,7 @@ namespace C1.Win.TrueDBGrid
             updatingBinding = true;
             try
             {
-                ((IBindingList)cm.List).ApplySort(col.ajw, dir == SortDirEnum.Ascending ? ListSortDirection.Ascending : ListSortDirection.Descending);
+                ((IBindingList)cm.List).ApplySort(col.BoundProperty, dir == SortDirEnum.Ascending ? ListSortDirection.Ascending : ListSortDirection.Descending);
             }
             finally
             {

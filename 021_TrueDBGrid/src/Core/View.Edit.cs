@@ -149,7 +149,7 @@ namespace C1.Win.TrueDBGrid.BaseGrid
             if (CurrentColumn < 0 || CurrentColumn >= ColumnCount)
                 return true;
             C1DisplayColumn dc = DisplayColumns[CurrentColumn];
-            return dc.Locked || dc.Style.Locked || (dc.DataColumn?.ajw != null && dc.DataColumn.ajw.IsReadOnly);
+            return dc.Locked || dc.Style.Locked || (dc.DataColumn?.BoundProperty != null && dc.DataColumn.BoundProperty.IsReadOnly);
         }
 
         internal bool IsValid() => !IsEditing || editor.IsValid;

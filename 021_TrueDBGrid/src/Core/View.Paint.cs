@@ -539,7 +539,7 @@ namespace C1.Win.TrueDBGrid.BaseGrid
             return s;
         }
 
-        private static bool IsReadOnlyColumn(C1DisplayColumn dc) => dc.DataColumn?.ajw != null && dc.DataColumn.ajw.IsReadOnly;
+        private static bool IsReadOnlyColumn(C1DisplayColumn dc) => dc.DataColumn?.BoundProperty != null && dc.DataColumn.BoundProperty.IsReadOnly;
 
         #endregion
 

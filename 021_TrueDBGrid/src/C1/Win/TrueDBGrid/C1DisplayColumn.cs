@@ -162,7 +162,7 @@ namespace C1.Win.TrueDBGrid
       if (defaultWidth != 0)
         this.size.Width = defaultWidth;
       // A read-only source column makes this display column locked.
-      if (dataColumn.ajw != null && dataColumn.ajw.IsReadOnly)
+      if (dataColumn.BoundProperty != null && dataColumn.BoundProperty.IsReadOnly)
         this.Locked = true;
       this.ApplyDataSettings();
     }
