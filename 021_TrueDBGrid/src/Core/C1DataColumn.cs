@@ -22,7 +22,7 @@ namespace C1.Win.TrueDBGrid
         /// <summary>Settings a data source gives the column's display (button, alignment, visibility, width).</summary>
         internal DataColumnSettings SourceSettings = new DataColumnSettings();
         /// <summary>Expression editing settings of the column.</summary>
-        internal ExpressionSettings ajv = new ExpressionSettings();
+        internal ExpressionSettings ExpressionSettings = new ExpressionSettings();
         /// <summary>Whether the filter value lists held blank values (all rows / visible rows).</summary>
         internal bool bh, bi;
         /// <summary>Whether the filter values held a null (bj) or an empty string (bn).</summary>
@@ -135,7 +135,7 @@ namespace C1.Win.TrueDBGrid
     internal class ExpressionSettings
     {
         internal object ExpressionEditors;
-        internal void ib(object factory) => ExpressionEditors = factory;
+        internal void SetExpressionEditors(object factory) => ExpressionEditors = factory;
     }
 
     /// <summary>Grouping settings of a column (GroupBy view).</summary>

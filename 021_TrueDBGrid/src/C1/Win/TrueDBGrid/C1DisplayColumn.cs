@@ -597,8 +597,8 @@ namespace C1.Win.TrueDBGrid
         this.allowExpressionEditing = value;
         // Turning this on for a data column that has no expression editors installs the default
         // factory.
-        if (this.allowExpressionEditing && this.DataColumn != null && this.DataColumn.ajv != null && this.DataColumn.ajv.ExpressionEditors == null)
-          this.DataColumn.ajv.ib(ExpressionEditorFactory.Instance);
+        if (this.allowExpressionEditing && this.DataColumn != null && this.DataColumn.ExpressionSettings != null && this.DataColumn.ExpressionSettings.ExpressionEditors == null)
+          this.DataColumn.ExpressionSettings.SetExpressionEditors(ExpressionEditorFactory.Instance);
         if (this.gridView == null)
           return;
         this.gridView.InvalidateGrid();
