@@ -1799,7 +1799,7 @@ internal class HierarchyView : Split
 		}
 		for (int j = 0; j < this.DisplayColumns.Count; j++)
 		{
-			bool flag = !string.IsNullOrEmpty(this.DisplayColumns[j].GetFilterExpression()) && !this.DisplayColumns[j].m_dataCol.bh;
+			bool flag = !string.IsNullOrEmpty(this.DisplayColumns[j].GetFilterExpression()) && !this.DisplayColumns[j].m_dataCol.HasBlankValue;
 			if (flag)
 			{
 				for (int k = 0; k < this.RowCount; k++)
@@ -2096,7 +2096,7 @@ internal class HierarchyView : Split
 		bool flag = !column.FilterMultiSelect && ((C1TrueDBGrid)this.Grid).FilterBar;
 		if (flag)
 		{
-			column.bh = (column.bi = this.pa(values, column, true, false));
+			column.HasBlankValue = (column.HasBlankVisibleValue = this.pa(values, column, true, false));
 		}
 		else
 		{
@@ -2158,7 +2158,7 @@ internal class HierarchyView : Split
 						}
 					}
 					view.ExpandAllLevel(0);
-					column.bh = this.pa(values, column, false, false);
+					column.HasBlankValue = this.pa(values, column, false, false);
 					view.CollapseAllLevel(0);
 					for (int k = 0; k <= view.MaxLevel; k++)
 					{
@@ -2184,7 +2184,7 @@ internal class HierarchyView : Split
 							}
 						}
 					}
-					column.bi = this.pa(visibleValues, column, false, true);
+					column.HasBlankVisibleValue = this.pa(visibleValues, column, false, true);
 					view.ApplyFilterStates();
 					view.ApplyVisibilityFilter();
 					view.IsFiltering = false;
@@ -2223,8 +2223,8 @@ internal class HierarchyView : Split
 			this.VScrollBar.c.Enabled = false;
 		}
 		HierarchyView view = this;
-		pColumn.bh = false;
-		pColumn.bi = false;
+		pColumn.HasBlankValue = false;
+		pColumn.HasBlankVisibleValue = false;
 		bool flag2 = view != null;
 		if (flag2)
 		{
@@ -2255,7 +2255,7 @@ internal class HierarchyView : Split
 				}
 				else
 				{
-					pColumn.bh = true;
+					pColumn.HasBlankValue = true;
 				}
 			}
 			view.RestoreColumnValues();
@@ -2276,7 +2276,7 @@ internal class HierarchyView : Split
 				}
 				else
 				{
-					pColumn.bi = true;
+					pColumn.HasBlankVisibleValue = true;
 				}
 			}
 			view.ApplyFilterStates();
@@ -2319,8 +2319,8 @@ internal class HierarchyView : Split
 				view.CollapseAllLevel(i);
 			}
 			int x = view.RowCount;
-			pColumn.bn = false;
-			pColumn.bj = false;
+			pColumn.HasEmptyValue = false;
+			pColumn.HasNullValue = false;
 			for (int j = 0; j < x; j++)
 			{
 				string text = this.Grid.GetDisplayData(j, pColumn, -1).ToString();
@@ -2339,11 +2339,11 @@ internal class HierarchyView : Split
 					bool flag6 = text == string.Empty;
 					if (flag6)
 					{
-						pColumn.bn = true;
+						pColumn.HasEmptyValue = true;
 					}
 					else
 					{
-						pColumn.bj = true;
+						pColumn.HasNullValue = true;
 					}
 				}
 			}

@@ -24,9 +24,9 @@ namespace C1.Win.TrueDBGrid
         /// <summary>Expression editing settings of the column.</summary>
         internal ExpressionSettings ExpressionSettings = new ExpressionSettings();
         /// <summary>Whether the filter value lists held blank values (all rows / visible rows).</summary>
-        internal bool bh, bi;
-        /// <summary>Whether the filter values held a null (bj) or an empty string (bn).</summary>
-        internal bool bj, bn;
+        internal bool HasBlankValue, HasBlankVisibleValue;
+        /// <summary>Whether the filter values held a null or an empty string.</summary>
+        internal bool HasNullValue, HasEmptyValue;
         /// <summary>The computed footer value; when set it is shown instead of FooterText.</summary>
         internal object bu;
         /// <summary>The value list filter (check list) and the condition filter of the column.</summary>

@@ -498,8 +498,8 @@ namespace C1.Win.TrueDBGrid.BaseGrid
         /// <summary>The column's distinct values (all rows, and the rows the current filter shows).</summary>
         internal virtual void BuildFilterLists(C1DataColumn column, SortedList<object, string> values, SortedList<object, string> visibleValues)
         {
-            column.bh = pa(values, column, true, false);
-            column.bi = pa(visibleValues, column, false, true);
+            column.HasBlankValue = pa(values, column, true, false);
+            column.HasBlankVisibleValue = pa(visibleValues, column, false, true);
         }
 
         /// <summary>Collects distinct values and their texts; true when a blank value was met.</summary>
