@@ -270,7 +270,7 @@ public class TrueDBGridTests : IDisposable
         editor.List.SetChecked(0, false);
         editor.List.SetChecked(1, false);
         editor.ApplyChanges();
-        grid.Columns["Customer"].ca = filter;
+        grid.Columns["Customer"].FilterConditionSource = filter;
         grid.ApplyFilters();
         Assert.Equal(4, V.RowCount);
         Assert.Equal("Bolido", V.GetData(0, V.DisplayColumns["Customer"]));

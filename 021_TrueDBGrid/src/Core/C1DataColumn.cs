@@ -30,7 +30,7 @@ namespace C1.Win.TrueDBGrid
         /// <summary>The computed footer value; when set it is shown instead of FooterText.</summary>
         internal object bu;
         /// <summary>The value list filter (check list) and the condition filter of the column.</summary>
-        internal FilterBase bz, ca;
+        internal FilterBase FilterSource, FilterConditionSource;
         internal bool Relation;
         internal bool IsComboUpdating;
         internal string ComboFilterValue = string.Empty;

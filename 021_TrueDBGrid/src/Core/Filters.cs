@@ -213,7 +213,7 @@ internal class FilterExpressionBuilder
             }
             And(string.Join(" OR ", parts.ToArray()));
         }
-        if (dc.ca is CompositeFilter filter)
+        if (dc.FilterConditionSource is CompositeFilter filter)
         {
             if (filter.PrimaryActive)
             {

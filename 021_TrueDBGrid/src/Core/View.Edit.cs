@@ -464,7 +464,7 @@ namespace C1.Win.TrueDBGrid.BaseGrid
             if (!ExitEdit() || !Grid.AllowFilter)
                 return;
             C1DisplayColumn dc = DisplayColumns[col];
-            CompositeFilter filter = dc.DataColumn.ca as CompositeFilter ?? new CompositeFilter();
+            CompositeFilter filter = dc.DataColumn.FilterConditionSource as CompositeFilter ?? new CompositeFilter();
             SortedList<object, string> all = new SortedList<object, string>(new DisplayComparer());
             SortedList<object, string> visible = new SortedList<object, string>(new DisplayComparer());
             BuildFilterLists(dc.DataColumn, all, visible);
@@ -477,7 +477,7 @@ namespace C1.Win.TrueDBGrid.BaseGrid
                 if (!fe.Cancelled)
                 {
                     fe.ApplyChanges();
-                    dc.DataColumn.ca = filter.HasFilter ? filter : null;
+                    dc.DataColumn.FilterConditionSource = filter.HasFilter ? filter : null;
                     Grid.ApplyFilters();
                 }
                 popup.Dispose();

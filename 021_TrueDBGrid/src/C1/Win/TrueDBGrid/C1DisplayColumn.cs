@@ -826,7 +826,7 @@ namespace C1.Win.TrueDBGrid
     {
       // A filter is active when a bound column has filter text, or when a condition filter exists
       // even on an unbound column.
-      return this.DataColumn.DataField.Length > 0 && this.DataColumn.FilterText.Length > 0 || this.DataColumn.ca != null;
+      return this.DataColumn.DataField.Length > 0 && this.DataColumn.FilterText.Length > 0 || this.DataColumn.FilterConditionSource != null;
     }
 
     /// <summary>
@@ -1088,18 +1088,18 @@ namespace C1.Win.TrueDBGrid
 
     FilterBase IColumnFilter.FilterSource
     {
-      get => this.DataColumn == null ? (FilterBase) null : this.DataColumn.bz;
+      get => this.DataColumn == null ? (FilterBase) null : this.DataColumn.FilterSource;
       set
       {
         if (this.DataColumn == null)
           return;
-        this.DataColumn.bz = value;
+        this.DataColumn.FilterSource = value;
       }
     }
 
-    FilterBase IColumnFilter.FilterConditionSource => this.DataColumn == null ? (FilterBase) null : this.DataColumn.ca;
+    FilterBase IColumnFilter.FilterConditionSource => this.DataColumn == null ? (FilterBase) null : this.DataColumn.FilterConditionSource;
 
-    bool IColumnFilter.HasFilterCondition => this.DataColumn?.ca != null;
+    bool IColumnFilter.HasFilterCondition => this.DataColumn?.FilterConditionSource != null;
 
     ValueItems IColumnFilter.ValueItemsList => this.DataColumn == null ? (ValueItems) null : this.DataColumn.ValueItems;
 
