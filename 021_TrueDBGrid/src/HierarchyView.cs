@@ -1159,7 +1159,7 @@ internal class HierarchyView : Split
 		bool result;
 		if (flag)
 		{
-			bool flag2 = base.hw(hierarchyRow.KeyValues, col, value);
+			bool flag2 = base.SetCellValueByKeys(hierarchyRow.KeyValues, col, value);
 			bool flag3 = flag2 && col.m_dataCol.RelationState == RelationState.Parent;
 			if (flag3)
 			{

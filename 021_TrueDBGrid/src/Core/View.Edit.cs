@@ -66,7 +66,7 @@ namespace C1.Win.TrueDBGrid.BaseGrid
         }
 
         /// <summary>Writes a value into a hierarchical row.</summary>
-        internal bool hw(int[] keys, C1DisplayColumn col, object value) => Grid.SetData(keys, col.DataColumn, value);
+        internal bool SetCellValueByKeys(int[] keys, C1DisplayColumn col, object value) => Grid.SetData(keys, col.DataColumn, value);
 
         /// <summary>A cell's text as shown: value items translated, FormatText applied.</summary>
         internal object GetCellText(int row, C1DisplayColumn col)
