@@ -2096,7 +2096,7 @@ internal class HierarchyView : Split
 		bool flag = !column.FilterMultiSelect && ((C1TrueDBGrid)this.Grid).FilterBar;
 		if (flag)
 		{
-			column.HasBlankValue = (column.HasBlankVisibleValue = this.pa(values, column, true, false));
+			column.HasBlankValue = (column.HasBlankVisibleValue = this.CollectFilterValues(values, column, true, false));
 		}
 		else
 		{
@@ -2158,7 +2158,7 @@ internal class HierarchyView : Split
 						}
 					}
 					view.ExpandAllLevel(0);
-					column.HasBlankValue = this.pa(values, column, false, false);
+					column.HasBlankValue = this.CollectFilterValues(values, column, false, false);
 					view.CollapseAllLevel(0);
 					for (int k = 0; k <= view.MaxLevel; k++)
 					{
@@ -2184,7 +2184,7 @@ internal class HierarchyView : Split
 							}
 						}
 					}
-					column.HasBlankVisibleValue = this.pa(visibleValues, column, false, true);
+					column.HasBlankVisibleValue = this.CollectFilterValues(visibleValues, column, false, true);
 					view.ApplyFilterStates();
 					view.ApplyVisibilityFilter();
 					view.IsFiltering = false;
@@ -2367,7 +2367,7 @@ internal class HierarchyView : Split
 		bool flag = !pColumn.FilterMultiSelect && ((C1TrueDBGrid)this.Grid).FilterBar;
 		if (flag)
 		{
-			result = this.pb(pValues, pColumn);
+			result = this.CollectFilterTexts(pValues, pColumn);
 		}
 		else
 		{
@@ -2429,7 +2429,7 @@ internal class HierarchyView : Split
 						}
 					}
 					view.ExpandAllLevel(0);
-					result = this.pb(pValues, pColumn);
+					result = this.CollectFilterTexts(pValues, pColumn);
 					view.CollapseAllLevel(0);
 					for (int k = 0; k <= view.MaxLevel; k++)
 					{

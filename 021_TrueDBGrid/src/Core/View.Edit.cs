@@ -498,12 +498,12 @@ namespace C1.Win.TrueDBGrid.BaseGrid
         /// <summary>The column's distinct values (all rows, and the rows the current filter shows).</summary>
         internal virtual void BuildFilterLists(C1DataColumn column, SortedList<object, string> values, SortedList<object, string> visibleValues)
         {
-            column.HasBlankValue = pa(values, column, true, false);
-            column.HasBlankVisibleValue = pa(visibleValues, column, false, true);
+            column.HasBlankValue = CollectFilterValues(values, column, true, false);
+            column.HasBlankVisibleValue = CollectFilterValues(visibleValues, column, false, true);
         }
 
         /// <summary>Collects distinct values and their texts; true when a blank value was met.</summary>
-        internal bool pa(SortedList<object, string> values, C1DataColumn column, bool all, bool visibleOnly)
+        internal bool CollectFilterValues(SortedList<object, string> values, C1DataColumn column, bool all, bool visibleOnly)
         {
             bool blank = false;
             foreach (object value in ColumnValues(column, !visibleOnly))
@@ -520,7 +520,7 @@ namespace C1.Win.TrueDBGrid.BaseGrid
         }
 
         /// <summary>Collects the distinct texts of a column; true when a blank value was met.</summary>
-        internal bool pb(List<string> values, C1DataColumn column)
+        internal bool CollectFilterTexts(List<string> values, C1DataColumn column)
         {
             bool blank = false;
             foreach (object value in ColumnValues(column, false))
@@ -534,7 +534,7 @@ namespace C1.Win.TrueDBGrid.BaseGrid
             return blank;
         }
 
-        internal virtual bool LoadFilterValues(C1DataColumn column, List<string> values) => pb(values, column);
+        internal virtual bool LoadFilterValues(C1DataColumn column, List<string> values) => CollectFilterTexts(values, column);
 
         /// <summary>The column's values in the bound rows (all rows of the table, or the filtered view's).</summary>
         private IEnumerable<object> ColumnValues(C1DataColumn column, bool unfiltered)
