@@ -420,14 +420,14 @@ internal class HierarchyView : Split
 		if (!syncing)
 		{
 			this.SetBandExpanded(num, col, false);
-			this.bj();
+			this.ReleaseCurrentCell();
 			this.UpdateCell();
 			if (select)
 			{
 				bool flag2 = this.arg;
 				if (flag2)
 				{
-					this.oi();
+					this.EnsureCurrentRowVisible();
 				}
 				this.SetCurrentCell(num, col, true);
 				this.RefreshLayout();
@@ -1228,7 +1228,7 @@ internal class HierarchyView : Split
 				this.Grid.PendingEditSpec = new ColumnEditSpec(m_dataCol, t, text);
 				if (commit)
 				{
-					this.lf(this.CurrentRow);
+					this.CommitPendingEdit(this.CurrentRow);
 				}
 			}
 		}

@@ -602,14 +602,11 @@ namespace C1.Win.TrueDBGrid.BaseGrid
         {
         }
 
-        /// <summary>Commits and hides the editor before the rows change.</summary>
-        internal void bj() => ReleaseCurrentCell();
-
         /// <summary>Brings the current row into view.</summary>
-        internal void oi() => EnsureRowVisible(CurrentRow);
+        internal void EnsureCurrentRowVisible() => EnsureRowVisible(CurrentRow);
 
         /// <summary>Commits a pending hierarchical edit into the row.</summary>
-        internal void lf(int row)
+        internal void CommitPendingEdit(int row)
         {
             ColumnEditSpec spec = Grid.PendingEditSpec;
             if (spec == null)
