@@ -182,7 +182,7 @@ internal class FilterExpressionBuilder
     }
 
     /// <summary>Adds the condition of one column's filter text and filter list.</summary>
-    internal void i(C1DisplayColumn col)
+    internal void AddColumn(C1DisplayColumn col)
     {
         C1DataColumn dc = col.DataColumn;
         string name = Column(dc.DataField);
@@ -241,7 +241,7 @@ internal class FilterExpressionBuilder
             return;
         foreach (C1DisplayColumn col in grid.Splits[0].DisplayColumns)
             if (col.DataColumn != null && col.DataColumn.Level == 0 && col.HasActiveFilter())
-                i(col);
+                AddColumn(col);
     }
 
     public override string ToString() => text.ToString();

@@ -558,7 +558,7 @@ namespace C1.Win.TrueDBGrid.BaseGrid
             FilterExpressionBuilder builder = new FilterExpressionBuilder(Grid);
             foreach (C1DisplayColumn c in DisplayColumns)
                 if (c.DataColumn != null && c.DataColumn.Level == level && c.HasActiveFilter())
-                    builder.i(c);
+                    builder.AddColumn(c);
             return builder.ToString();
         }
 

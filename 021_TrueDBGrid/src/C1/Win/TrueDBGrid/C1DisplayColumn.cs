@@ -836,7 +836,7 @@ namespace C1.Win.TrueDBGrid
     {
       FilterExpressionBuilder builder = new FilterExpressionBuilder((C1TrueDBGrid) this.gridView.Grid);
       if (this.HasActiveFilter())
-        builder.i(this);
+        builder.AddColumn(this);
       return builder.ToString();
     }
 
