@@ -481,12 +481,12 @@ public class TrueDBGridTests : IDisposable
     {
         Show();
         grid.Columns["Customer"].FilterText = "app'";
-        Assert.Equal("([Customer] LIKE '*app''*')", V.i(0));
+        Assert.Equal("([Customer] LIKE '*app''*')", V.LevelFilterExpression(0));
         grid.Columns["Customer"].FilterText = "*";
-        Assert.Equal("([Customer] LIKE '*[*]*')", V.i(0));
+        Assert.Equal("([Customer] LIKE '*[*]*')", V.LevelFilterExpression(0));
         grid.Columns["Customer"].FilterText = "";
         grid.Columns["Amount"].FilterText = "30";
-        Assert.Equal("([Amount] = 30)", V.i(0));
+        Assert.Equal("([Amount] = 30)", V.LevelFilterExpression(0));
         Assert.Equal(1, V.RowCount);
     }
 

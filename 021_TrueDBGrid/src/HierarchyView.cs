@@ -1663,7 +1663,7 @@ internal class HierarchyView : Split
 			bool flag = !a;
 			if (flag)
 			{
-				string text = base.i(i);
+				string text = base.LevelFilterExpression(i);
 				bool flag2 = text != "";
 				if (flag2)
 				{
@@ -2133,7 +2133,7 @@ internal class HierarchyView : Split
 					string[] array = new string[view.MaxLevel + 1];
 					for (int i = 0; i <= view.MaxLevel; i++)
 					{
-						string text = base.i(i);
+						string text = base.LevelFilterExpression(i);
 						array[i] = text;
 						bool flag6 = text != "";
 						if (flag6)
@@ -2404,7 +2404,7 @@ internal class HierarchyView : Split
 					string[] array = new string[view.MaxLevel + 1];
 					for (int i = 0; i <= view.MaxLevel; i++)
 					{
-						string text = base.i(i);
+						string text = base.LevelFilterExpression(i);
 						array[i] = text;
 						bool flag6 = text != "";
 						if (flag6)

@@ -553,7 +553,7 @@ namespace C1.Win.TrueDBGrid.BaseGrid
         }
 
         /// <summary>The filter expression of the columns of one level.</summary>
-        internal string i(int level)
+        internal string LevelFilterExpression(int level)
         {
             FilterExpressionBuilder builder = new FilterExpressionBuilder(Grid);
             foreach (C1DisplayColumn c in DisplayColumns)
