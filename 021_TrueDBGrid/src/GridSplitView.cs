@@ -589,7 +589,7 @@ internal class GridSplitView : Split
 
     internal override void ShowResizeHint(int row, Point pt)
     {
-        bool bottom = ky(row, pt);
+        bool bottom = IsInLowerHeaderHalf(row, pt);
         Rectangle cellBounds = GetHeaderBounds(row);
         Point helpButtonLocation;
         if (bottom)
@@ -844,7 +844,7 @@ internal class GridSplitView : Split
             // The cached right field is cleared because field heights changed.
             bit = CachedRightColumn = -1;
         }
-        oh(0);
+        SyncScrollBars(0);
     }
 
     internal override void SetHeaderClip(PaintEventArgs pe)

@@ -1022,7 +1022,7 @@ internal class HierarchyView : Split
 				if (flag6)
 				{
 					flag4 = true;
-					bool atLastRow = this.gl(row);
+					bool atLastRow = this.IsPastLastRow(row);
 					int level = this.DisplayColumns[col].m_dataCol.Level;
 					HierarchyRow hierarchyRow = this.Rows[row] as HierarchyRow;
 					bool flag7 = hierarchyRow != null;

@@ -144,7 +144,7 @@ namespace C1.Win.TrueDBGrid.BaseGrid
         internal virtual bool CanSelectColumn(int col) => col >= 0 && col < ColumnCount && DisplayColumns[col].Visible && DisplayColumns[col].AllowFocus;
 
         /// <summary>Whether a row index lies past the last row.</summary>
-        internal bool gl(int row) => row >= RowCount;
+        internal bool IsPastLastRow(int row) => row >= RowCount;
 
         /// <summary>Moves the current cell: commits the edit, moves the bound position, scrolls and raises RowColChange.</summary>
         internal virtual void SetCurrentCell(int row, int col, bool select = true)
@@ -198,7 +198,7 @@ namespace C1.Win.TrueDBGrid.BaseGrid
         internal void NavigateXY(int row, int col) => SetCurrentCell(row, col);
 
         /// <summary>Makes a column current (in the current row, or alone when there are no rows).</summary>
-        internal void cy(int col, bool select)
+        internal void SetCurrentColumn(int col, bool select)
         {
             if (RowCount == 0)
                 CurrentColumn = col;
@@ -210,7 +210,7 @@ namespace C1.Win.TrueDBGrid.BaseGrid
         internal void UpdateBookmarkScrollPosition(int row, bool select) => ScrollToRow(row, select);
 
         /// <summary>Keeps the scroll bars in step after a layout change.</summary>
-        internal void oh(int band)
+        internal void SyncScrollBars(int band)
         {
             SyncVerticalScroll();
             SyncHorizontalScroll();
@@ -536,7 +536,7 @@ namespace C1.Win.TrueDBGrid.BaseGrid
             return false;
         }
 
-        internal int nu(Point pt) => filterColumnAt(pt, out int col) ? col : -1;
+        internal int GetFilterColumnAt(Point pt) => filterColumnAt(pt, out int col) ? col : -1;
 
         internal virtual int GetColumnIndexAtY(Point pt) => GetHeaderColumnAt(pt);
 
@@ -686,13 +686,13 @@ namespace C1.Win.TrueDBGrid.BaseGrid
                 return;
             }
             if (!IsSortingDisabled())
-                jy(col);
+                SortByColumn(col);
         }
 
         internal virtual bool IsSortingDisabled() => RecordsSideBySide;
 
         /// <summary>Sorts the data by the column.</summary>
-        internal void jy(int col)
+        internal void SortByColumn(int col)
         {
             if (!ExitEdit())
                 return;
@@ -1036,7 +1036,7 @@ namespace C1.Win.TrueDBGrid.BaseGrid
         }
 
         /// <summary>Fits a column's width to its widest text.</summary>
-        internal void qq(C1DisplayColumn col)
+        internal void AutoSizeColumn(C1DisplayColumn col)
         {
             int index = DisplayColumns.IndexOf(col);
             if (index < 0)
@@ -1057,7 +1057,7 @@ namespace C1.Win.TrueDBGrid.BaseGrid
         }
 
         /// <summary>Whether the point lies in the lower half of the record's header.</summary>
-        internal bool ky(int row, Point pt)
+        internal bool IsInLowerHeaderHalf(int row, Point pt)
         {
             Rectangle r = GetHeaderBounds(Math.Max(0, Math.Min(row, ColumnCount - 1)));
             return pt.Y > r.Top + r.Height / 2;

@@ -1067,7 +1067,7 @@ namespace C1.Win.TrueDBGrid
       this.OnChanged(C1DisplayColumn.ColumnChangedEnum.CellCondition);
     }
 
-    public void AutoSize() => this.gridView.qq(this);
+    public void AutoSize() => this.gridView.AutoSizeColumn(this);
 
     public string Name => this.m_dataCol.Caption;
 

@@ -790,7 +790,7 @@ namespace C1.Win.TrueDBGrid
 			Point pt = new Point(x,y);
 			pt = this.Grid.PointToClient(pt);
 
-			int ret = this.View.nu(pt);
+			int ret = this.View.GetFilterColumnAt(pt);
 			if(ret >= 0)
 				return GetChild(ret + ((((this.View.HeaderDividerVisible))?1:0)));
 
@@ -1329,7 +1329,7 @@ namespace C1.Win.TrueDBGrid
 			// Columns with an empty DataField are not sorted.
 			if(this.GridView.DisplayColumns[ColumnIndex].DataColumn.DataField.Length > 0)
 			{
-				this.GridView.jy(this.ColumnIndex);
+				this.GridView.SortByColumn(this.ColumnIndex);
 			}
 		}
 
@@ -1515,7 +1515,7 @@ namespace C1.Win.TrueDBGrid
 				{
 					// The cell is made current and FilterActive is set before of opens the editor,
 					// passing '\0' as its character argument.
-					this.GridView.cy(this.ColumnIndex, true);
+					this.GridView.SetCurrentColumn(this.ColumnIndex, true);
 					split.FilterActive = true;
 					
 					this.GridView.BeginEdit('\0', false, true);
