@@ -1033,10 +1033,10 @@ internal class GridSplitView : Split
         int newoffset = 0;
         if (HasVerticalOverflow())
         {
-            newoffset = bt();
+            newoffset = ScrollLeft;
         }
 
-        cb(newoffset);
+        SetScrollLeft(newoffset);
     }
 
     internal override void SyncHorizontalScroll()
@@ -1044,12 +1044,12 @@ internal class GridSplitView : Split
         int newoffset = 0;
         if (HasHorizontalOverflow())
         {
-            newoffset = bs();
+            newoffset = TopOffset;
         }
 
         // Setting the offset alone does not move the scroll bar, so SetVerticalScrollValue must
         // follow to keep the bar in step.
-        bu(newoffset);
+        SetTopOffset(newoffset);
         SetVerticalScrollValue(newoffset);
     }
 
@@ -1298,7 +1298,7 @@ internal class GridSplitView : Split
             ScrollColumnIntoView(width + 1);
             return;
         }
-        bu(TopOffset + offset);
+        SetTopOffset(TopOffset + offset);
         SetVerticalScrollValue(TopOffset);
     }
 
@@ -1519,27 +1519,27 @@ internal class GridSplitView : Split
 
     internal override void PropagateVerticalScroll()
     {
-        int newoffset = this.bt();
+        int newoffset = this.ScrollLeft;
         // Only other views that share the same LastEditRow follow this view's vertical offset. The
         // current view is skipped, so it is never set twice.
         foreach (View view in this.Grid.Splits)
         {
             if (view != this && this.LastEditRow == view.LastEditRow)
             {
-                view.cb(newoffset);
+                view.SetScrollLeft(newoffset);
             }
         }
     }
 
     internal override void PropagateHorizontalScroll()
     {
-        int newoffset = bs();
+        int newoffset = TopOffset;
         // Only other views with an equal bjc value follow the horizontal offset.
         foreach (View view in this.Grid.Splits)
         {
             if (view != this && this.VerticalSplitGroup == view.VerticalSplitGroup)
             {
-                view.bu(newoffset);
+                view.SetTopOffset(newoffset);
                 // The base offset is set first, then each scroll bar is synced from that view's
                 // own TopOffset. The value is clamped to the bar range before it is assigned.
                 view.SetVerticalScrollValue(view.TopOffset);

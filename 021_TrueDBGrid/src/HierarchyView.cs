@@ -263,11 +263,11 @@ internal class HierarchyView : Split
 		bool flag = this.bis < this.ScrollableBounds.Height;
 		if (flag)
 		{
-			this.bu(0);
+			this.SetTopOffset(0);
 		}
 		else
 		{
-			this.bu(this.TopOffset);
+			this.SetTopOffset(this.TopOffset);
 		}
 		this.bo();
 		this.ResetTopBottomRow();

@@ -584,11 +584,11 @@ namespace C1.Win.TrueDBGrid.BaseGrid
 
         #region Scrolling
 
-        /// <summary>Sets the row-axis offset (bu) and reads it clamped (bs).</summary>
         /// <summary>Whether records lie side by side (inverted and form layouts): rows scroll horizontally.</summary>
         internal bool RecordsSideBySide => this is GridSplitView;
 
-        internal void bu(int offset)
+        /// <summary>Sets the row-axis offset, clamped to the rows' extent.</summary>
+        internal void SetTopOffset(int offset)
         {
             int max = Math.Max(0, bis - (RecordsSideBySide ? ScrollableBounds.Width : ScrollableBounds.Height));
             TopOffset = Math.Max(0, Math.Min(offset, max));
@@ -597,10 +597,8 @@ namespace C1.Win.TrueDBGrid.BaseGrid
             InvalidateClientRect();
         }
 
-        internal int bs() => TopOffset;
-
-        /// <summary>Sets the column-axis offset (cb) and reads it (bt).</summary>
-        internal void cb(int offset)
+        /// <summary>Sets the column-axis offset, clamped to the columns' extent.</summary>
+        internal void SetScrollLeft(int offset)
         {
             int max = Math.Max(0, bix - (RecordsSideBySide ? ScrollableBounds.Height : ScrollableBounds.Width));
             ScrollLeft = Math.Max(0, Math.Min(offset, max));
@@ -608,8 +606,6 @@ namespace C1.Win.TrueDBGrid.BaseGrid
             OnScrollPositionChanged(1);
             InvalidateClientRect();
         }
-
-        internal int bt() => ScrollLeft;
 
         internal virtual void OnScrollPositionChanged(int band)
         {
@@ -619,13 +615,13 @@ namespace C1.Win.TrueDBGrid.BaseGrid
 
         internal virtual void SyncVerticalScroll()
         {
-            bu(HasVerticalOverflow() ? bs() : 0);
+            SetTopOffset(HasVerticalOverflow() ? TopOffset : 0);
             SetVerticalScrollValue(TopOffset);
         }
 
         internal virtual void SyncHorizontalScroll()
         {
-            cb(HasHorizontalOverflow() ? bt() : 0);
+            SetScrollLeft(HasHorizontalOverflow() ? ScrollLeft : 0);
             SetScrollPosition(ScrollLeft);
         }
 
@@ -670,12 +666,12 @@ namespace C1.Win.TrueDBGrid.BaseGrid
 
         internal virtual void PropagateVerticalScroll()
         {
-            int offset = bs();
+            int offset = TopOffset;
             foreach (View view in Grid.Splits)
             {
                 if (view != this && view.LastEditRow == LastEditRow)
                 {
-                    view.bu(offset);
+                    view.SetTopOffset(offset);
                     view.SetVerticalScrollValue(view.TopOffset);
                 }
             }
@@ -683,12 +679,12 @@ namespace C1.Win.TrueDBGrid.BaseGrid
 
         internal virtual void PropagateHorizontalScroll()
         {
-            int offset = bt();
+            int offset = ScrollLeft;
             foreach (View view in Grid.Splits)
             {
                 if (view != this && view.VerticalSplitGroup == VerticalSplitGroup)
                 {
-                    view.cb(offset);
+                    view.SetScrollLeft(offset);
                     view.SetScrollPosition(view.ScrollLeft);
                 }
             }
@@ -763,7 +759,7 @@ namespace C1.Win.TrueDBGrid.BaseGrid
                 default:
                     return;
             }
-            bu(offset);
+            SetTopOffset(offset);
             SetVerticalScrollValue(TopOffset);
             PropagateVerticalScroll();
         }
@@ -816,7 +812,7 @@ namespace C1.Win.TrueDBGrid.BaseGrid
         /// <summary>Scrolls the columns to an offset.</summary>
         internal void goTo(int offset)
         {
-            cb(offset);
+            SetScrollLeft(offset);
             SetScrollPosition(ScrollLeft);
             PropagateHorizontalScroll();
         }
@@ -869,9 +865,9 @@ namespace C1.Win.TrueDBGrid.BaseGrid
             int top = GetRowOffset(row);
             int height = GetRowPixelHeight(row);
             if (top < TopOffset)
-                bu(top);
+                SetTopOffset(top);
             else if (top + height > TopOffset + ScrollableBounds.Height)
-                bu(top + height - ScrollableBounds.Height);
+                SetTopOffset(top + height - ScrollableBounds.Height);
             else
                 return;
             SetVerticalScrollValue(TopOffset);
@@ -883,14 +879,14 @@ namespace C1.Win.TrueDBGrid.BaseGrid
         {
             if (row < 0 || row >= Rows.Count)
                 return;
-            bu(GetRowOffset(row));
+            SetTopOffset(GetRowOffset(row));
             SetVerticalScrollValue(TopOffset);
             PropagateVerticalScroll();
         }
 
         internal void ScrollToBottom()
         {
-            bu(bis);
+            SetTopOffset(bis);
             SetVerticalScrollValue(TopOffset);
         }
 
