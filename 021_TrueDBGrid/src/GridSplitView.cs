@@ -285,11 +285,11 @@ internal class GridSplitView : Split
     /// </summary>
     internal override Rectangle GetCellBounds2(int row, int col)
     {
-        if (!du(row, col))
+        if (!IsMergedCell(row, col))
         {
             return ComputeCellBounds(row, col);
         }
-        Split.CellRange r = base.f(row, col);
+        Split.CellRange r = base.GetMergedRange(row, col);
         var rect = ComputeCellBounds(r.r1, r.c1);
         Rectangle lastCell = ComputeCellBounds(r.r2, r.c2);
         Rectangle cellBounds = Rectangle.Union(rect, lastCell);
@@ -1243,7 +1243,7 @@ internal class GridSplitView : Split
     internal override void NotifySplitChanged(int value, int offset)
     {
         base.NotifySplitChangedBase(value, offset);
-        cr();
+        PropagateScroll();
     }
 
     internal override void NotifySplitChangedBase(int value, int offset)

@@ -269,7 +269,7 @@ internal class HierarchyView : Split
 		{
 			this.SetTopOffset(this.TopOffset);
 		}
-		this.bo();
+		this.LayoutScrollBars();
 		this.ResetTopBottomRow();
 		this.InvalidateGrid();
 	}

@@ -44,7 +44,7 @@ namespace C1.Win.TrueDBGrid.BaseGrid
             }
             ReduceForScrollBars();
             CachedLeftColumn = CachedRightColumn = bit = -1;
-            bo();
+            LayoutScrollBars();
             SyncVerticalScroll();
             SyncHorizontalScroll();
             ResetTopBottomRow();
@@ -65,7 +65,7 @@ namespace C1.Win.TrueDBGrid.BaseGrid
         }
 
         /// <summary>Places the scroll bars (the vertical one in UpdateScrollBarLayout, which layouts override) and sets their ranges.</summary>
-        internal void bo()
+        internal void LayoutScrollBars()
         {
             VerticalBar.Visible = VerticalBar.g;
             HorizontalBar.Visible = HorizontalBar.g;
@@ -305,7 +305,7 @@ namespace C1.Win.TrueDBGrid.BaseGrid
         internal virtual int GetOverflowBelow(int row) => 0;
 
         /// <summary>The top of the column's cell in the current row.</summary>
-        internal int pc(C1DisplayColumn col)
+        internal int GetCellTop(C1DisplayColumn col)
         {
             int i = DisplayColumns.IndexOf(col);
             return i < 0 ? -1 : GetCellBounds2(CurrentRow, i).Top;
@@ -325,9 +325,9 @@ namespace C1.Win.TrueDBGrid.BaseGrid
             if (col < 0 || col >= ColumnCount)
                 return Rectangle.Empty;
             Rectangle r = new Rectangle(GetColumnLeft(col, ScrollLeft), GetRowTop(row), GetDisplayColumnWidth(col), GetRowPixelHeight(row));
-            if (du(row, col))
+            if (IsMergedCell(row, col))
             {
-                Split.CellRange range = f(row, col);
+                Split.CellRange range = GetMergedRange(row, col);
                 int bottom = GetRowTop(range.r2) + GetRowPixelHeight(range.r2);
                 r.Y = GetRowTop(range.r1);
                 r.Height = bottom - r.Y;
@@ -423,18 +423,18 @@ namespace C1.Win.TrueDBGrid.BaseGrid
         internal virtual Rectangle GetHeaderAreaBounds() => SplitBounds;
 
         /// <summary>Whether the cell belongs to a merged range (consecutive equal values).</summary>
-        internal bool du(int row, int col)
+        internal bool IsMergedCell(int row, int col)
         {
             if (col < 0 || col >= ColumnCount || row < 0 || row >= RowCount)
                 return false;
             if (DisplayColumns[col].Merge == MergeEnum.None)
                 return false;
-            Split.CellRange r = f(row, col);
+            Split.CellRange r = GetMergedRange(row, col);
             return r.r1 != r.r2;
         }
 
         /// <summary>The merged range of equal values around the cell.</summary>
-        internal Split.CellRange f(int row, int col)
+        internal Split.CellRange GetMergedRange(int row, int col)
         {
             string text = GetData(row, DisplayColumns[col], -1)?.ToString();
             int first = row, last = row;
@@ -457,7 +457,7 @@ namespace C1.Win.TrueDBGrid.BaseGrid
         /// <summary>Whether a cell is drawn by another cell (merged below its first row).</summary>
         internal virtual bool ShouldSkipCell(int row, int col)
         {
-            return du(row, col) && f(row, col).r1 != row && row != GetTopRowIndex();
+            return IsMergedCell(row, col) && GetMergedRange(row, col).r1 != row && row != GetTopRowIndex();
         }
 
         #endregion
@@ -704,7 +704,7 @@ namespace C1.Win.TrueDBGrid.BaseGrid
         }
 
         /// <summary>Keeps the scroll bars and neighbour splits in step after a split is resized.</summary>
-        internal void cr()
+        internal void PropagateScroll()
         {
             PropagateVerticalScroll();
             PropagateHorizontalScroll();

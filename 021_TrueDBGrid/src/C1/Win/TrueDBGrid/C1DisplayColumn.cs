@@ -560,7 +560,7 @@ namespace C1.Win.TrueDBGrid
 
     [Browsable(false)]
     [C1Description("C1DisplayColumn.CellTop", "Returns the vertical offset of the top of the cell for the current row.")]
-    public int CellTop => this.gridView.pc(this);
+    public int CellTop => this.gridView.GetCellTop(this);
 
     [DefaultValue(false)]
     [C1Description("C1DisplayColumn.DropDownList", "Sets or retrieves whether dropdown acts like a dropdown list (text portion is not editable).")]
