@@ -418,7 +418,7 @@ public class TrueDBGridTests : IDisposable
             using (Bitmap b = new Bitmap(12, 12))
             {
                 using (Graphics g = Graphics.FromImage(b))
-                    V.e(g, null, new Rectangle(0, 0, 12, 12), expanded);
+                    V.DrawExpandIcon(g, null, new Rectangle(0, 0, 12, 12), expanded);
                 return Plus(b);
             }
         }

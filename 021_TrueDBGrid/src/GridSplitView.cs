@@ -798,7 +798,7 @@ internal class GridSplitView : Split
         // The cursor is confined before the first drag line is drawn, so the pointer cannot leave
         // the valid range.
         ClipCursorForVerticalResize();
-        this.da(this.m_mouseDownPoint);
+        this.ToggleRowDragLine(this.m_mouseDownPoint);
     }
 
     /// <summary>
@@ -807,7 +807,7 @@ internal class GridSplitView : Split
     /// </summary>
     internal override void EndVerticalResizing()
     {
-        this.da(this.m_mouseDownPoint);
+        this.ToggleRowDragLine(this.m_mouseDownPoint);
         HideColSplit();
         ResetCursor();
         EditState = global::EditState.None;

@@ -1057,7 +1057,7 @@ internal class HierarchyView : Split
 				if (flag9)
 				{
 					this.Grid.PendingEditSpec = null;
-					this.cj(num, this.CurrentRow, num2, this.CurrentColumn);
+					this.InvalidateCellMove(num, this.CurrentRow, num2, this.CurrentColumn);
 					RowColChangeEventArgs changeArgs = new RowColChangeEventArgs(this.arh ? 0 : num, num2);
 					this.Grid.OnRowColChange(changeArgs);
 				}
@@ -1326,7 +1326,7 @@ internal class HierarchyView : Split
 						rect.Y += this.GridLineStyle.Width;
 						rect.Width = this.bjw.Width;
 						rect.Height = this.bjw.Height;
-						this.e(paintArgs.Graphics, cellStyle, rect, !collapsed);
+						this.DrawExpandIcon(paintArgs.Graphics, cellStyle, rect, !collapsed);
 						rect2.X += this.bjw.Width;
 						rect2.Width -= this.bjw.Width;
 					}
@@ -1343,7 +1343,7 @@ internal class HierarchyView : Split
 							return;
 						}
 					}
-					this.qc(paintArgs.Graphics, cellStyle, rect2, row, col, text, hasError);
+					this.DrawCellContent(paintArgs.Graphics, cellStyle, rect2, row, col, text, hasError);
 				}
 				this.kj(paintArgs, cellRect, displayColumn);
 				bool flag7 = !this.IsEditing && row == this.CurrentRow;

@@ -250,7 +250,7 @@ namespace C1.Win.TrueDBGrid
                 {
                     s.DrawCell(pe.Graphics, r, string.Empty, false, false);
                     Rectangle icon = new Rectangle(r.X + gr.Level * bjw.Width, r.Y, bjw.Width, r.Height);
-                    e(pe.Graphics, s, icon, gr.IsExpanded);
+                    DrawExpandIcon(pe.Graphics, s, icon, gr.IsExpanded);
                     Rectangle text = new Rectangle(icon.Right + 2, r.Y, r.Right - icon.Right - 2, r.Height);
                     s.DrawTextClipped(pe.Graphics, text, getGroupedData(row, dc));
                 }

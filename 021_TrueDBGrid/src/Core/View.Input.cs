@@ -188,7 +188,7 @@ namespace C1.Win.TrueDBGrid.BaseGrid
             NavigationHandled = true;
             if (oldRow != CurrentRow || oldCol != CurrentColumn)
             {
-                cj(oldRow, CurrentRow, oldCol, CurrentColumn);
+                InvalidateCellMove(oldRow, CurrentRow, oldCol, CurrentColumn);
                 Grid.OnRowColChange(new RowColChangeEventArgs(oldRow, oldCol));
             }
             if (Marquee == MarqueeEnum.FloatingEditor)
@@ -798,9 +798,9 @@ namespace C1.Win.TrueDBGrid.BaseGrid
                         HideSplitter(m_mouseDownPoint);
                         return;
                     case EditState.d:
-                        da(m_mouseDownPoint);
+                        ToggleRowDragLine(m_mouseDownPoint);
                         m_mouseDownPoint = pt;
-                        da(m_mouseDownPoint);
+                        ToggleRowDragLine(m_mouseDownPoint);
                         return;
                     case EditState.Pending:
                         if (Math.Abs(pt.X - m_mouseDownPoint.X) + Math.Abs(pt.Y - m_mouseDownPoint.Y) > 4)
@@ -927,7 +927,7 @@ namespace C1.Win.TrueDBGrid.BaseGrid
             EditState = EditState.d;
             m_mouseDownPoint = pt;
             ClipCursorForVerticalResize();
-            da(pt);
+            ToggleRowDragLine(pt);
         }
 
         internal virtual void ClipCursorForHorizontalResize()
@@ -979,7 +979,7 @@ namespace C1.Win.TrueDBGrid.BaseGrid
         /// <summary>Applies the dragged height to the row (all rows or the one row).</summary>
         internal virtual void EndVerticalResizing()
         {
-            da(m_mouseDownPoint);
+            ToggleRowDragLine(m_mouseDownPoint);
             HideColSplit();
             ResetCursor();
             EditState = EditState.None;

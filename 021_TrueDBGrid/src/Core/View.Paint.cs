@@ -315,7 +315,7 @@ namespace C1.Win.TrueDBGrid.BaseGrid
                     handled = args.Handled;
                 }
                 if (!handled)
-                    qc(pe.Graphics, style, content, row, col, text, hasError);
+                    DrawCellContent(pe.Graphics, style, content, row, col, text, hasError);
             }
             kj(pe, cellRect, dc);
             if (!IsEditing && row == CurrentRow && (Marquee == MarqueeEnum.DottedRowBorder || col == CurrentColumn))
@@ -323,7 +323,7 @@ namespace C1.Win.TrueDBGrid.BaseGrid
         }
 
         /// <summary>Draws a cell's content as its column presents it: check box, radio buttons, image or text, and its button.</summary>
-        internal void qc(Graphics g, Style style, Rectangle r, int row, int col, string text, bool hasError)
+        internal void DrawCellContent(Graphics g, Style style, Rectangle r, int row, int col, string text, bool hasError)
         {
             C1DisplayColumn dc = DisplayColumns[col];
             ValueItems vi = dc.DataColumn.ValueItems;
@@ -386,7 +386,7 @@ namespace C1.Win.TrueDBGrid.BaseGrid
         }
 
         /// <summary>Draws the icon of a band: the collapse glyph (minus) on an expanded band, the expand glyph (plus) on a closed one.</summary>
-        internal void e(Graphics g, Style style, Rectangle r, bool expanded)
+        internal void DrawExpandIcon(Graphics g, Style style, Rectangle r, bool expanded)
         {
             Image glyph = Grid.Glyphs[expanded ? GlyphType.Collapsed : GlyphType.Expanded];
             if (glyph != null)
@@ -431,7 +431,7 @@ namespace C1.Win.TrueDBGrid.BaseGrid
         #region Drag feedback
 
         /// <summary>Toggles the horizontal drag line at the point (row and field resizing).</summary>
-        internal void da(Point pt)
+        internal void ToggleRowDragLine(Point pt)
         {
             Rectangle line = new Rectangle(ClientArea.Left, pt.Y, ClientArea.Width, 1);
             dragLineH = dragLineH == line ? (Rectangle?)null : line;
@@ -588,7 +588,7 @@ namespace C1.Win.TrueDBGrid.BaseGrid
         internal void SetFlatMode(FlatModeEnum mode) => InvalidateClientRect();
 
         /// <summary>Repaints the cells of the old and the new current cell and their rows.</summary>
-        internal void cj(int oldRow, int newRow, int oldCol, int newCol)
+        internal void InvalidateCellMove(int oldRow, int newRow, int oldCol, int newCol)
         {
             InvalidateRow(oldRow);
             InvalidateRow(newRow);
