@@ -1339,13 +1339,13 @@ internal class HierarchyView : Split
 						bool handled = ownerArgs.Handled;
 						if (handled)
 						{
-							this.kj(paintArgs, cellRect, displayColumn);
+							this.DrawCell(paintArgs, cellRect, displayColumn);
 							return;
 						}
 					}
 					this.DrawCellContent(paintArgs.Graphics, cellStyle, rect2, row, col, text, hasError);
 				}
-				this.kj(paintArgs, cellRect, displayColumn);
+				this.DrawCell(paintArgs, cellRect, displayColumn);
 				bool flag7 = !this.IsEditing && row == this.CurrentRow;
 				if (flag7)
 				{

@@ -317,7 +317,7 @@ namespace C1.Win.TrueDBGrid.BaseGrid
                 if (!handled)
                     DrawCellContent(pe.Graphics, style, content, row, col, text, hasError);
             }
-            kj(pe, cellRect, dc);
+            DrawCell(pe, cellRect, dc);
             if (!IsEditing && row == CurrentRow && (Marquee == MarqueeEnum.DottedRowBorder || col == CurrentColumn))
                 MarqueeVisible = true;
         }
@@ -371,8 +371,6 @@ namespace C1.Win.TrueDBGrid.BaseGrid
         }
 
         /// <summary>Draws a cell's grid line and column divider.</summary>
-        internal void kj(PaintEventArgs pe, Rectangle cellRect, C1DisplayColumn dc) => DrawCell(pe, cellRect, dc);
-
         internal virtual void DrawCell(PaintEventArgs pe, Rectangle r, C1DisplayColumn col) => PaintCellBackground(pe, r, col);
 
         internal virtual void PaintCellBackground(PaintEventArgs pe, Rectangle r, C1DisplayColumn dc) => PaintColumnDivider(pe, r, dc);
