@@ -86,13 +86,13 @@ namespace C1.Win.TrueDBGrid.BaseGrid
             FooterStyle = Style.CreateChild(null, source?.FooterStyle ?? Grid.FooterStyle);
             EditorStyle = Style.CreateChild(null, source?.EditorStyle ?? Grid.EditorStyle);
             RecordSelectorStyle = Style.CreateChild(null, source?.RecordSelectorStyle ?? Grid.RecordSelectorStyle);
-            bgl = Style.CreateChild(null, source?.bgl ?? Grid.HeadingStyle);
-            bgm = Style.CreateChild(null, source?.bgm ?? Grid.HeadingStyle);
+            ColumnSelectorStyle = Style.CreateChild(null, source?.ColumnSelectorStyle ?? Grid.HeadingStyle);
+            HeadingHotStyle = Style.CreateChild(null, source?.HeadingHotStyle ?? Grid.HeadingStyle);
             RowStyle.Changed += OnStyleChanged;
             HeadingStyle.Changed += OnStyleChangedRefresh;
             FooterStyle.Changed += OnStyleChangedRefresh;
             RecordSelectorStyle.Changed += OnStyleChangedInvalidate;
-            bgm.Changed += OnHeaderDividerStyleChanged;
+            HeadingHotStyle.Changed += OnHeaderDividerStyleChanged;
             CaptionHeight = Grid.CaptionHeight;
             RowHeight = Grid.CaptionHeight;
             FooterHeight = Grid.CaptionHeight;
@@ -126,8 +126,8 @@ namespace C1.Win.TrueDBGrid.BaseGrid
         internal Style FooterStyle;
         internal Style EditorStyle;
         internal Style RecordSelectorStyle;
-        /// <summary>Parent styles of the columns' selected-header (bgl) and hot-header (bgm) styles.</summary>
-        internal Style bgl, bgm;
+        /// <summary>Parent styles of the columns' column-selector and hot-header styles.</summary>
+        internal Style ColumnSelectorStyle, HeadingHotStyle;
 
         #endregion
 

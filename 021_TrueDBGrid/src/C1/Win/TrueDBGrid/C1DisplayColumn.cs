@@ -194,9 +194,9 @@ namespace C1.Win.TrueDBGrid
       this.gridView = view;
       this.headingStyle = Style.CreateChild(null, this.gridView.HeadingStyle);
       this.headingStyle.CopyAllFrom(source.headingStyle);
-      this.columnSelectorStyle = Style.CreateChild(null, this.gridView.bgl);
+      this.columnSelectorStyle = Style.CreateChild(null, this.gridView.ColumnSelectorStyle);
       this.columnSelectorStyle.CopyAllFrom(source.columnSelectorStyle);
-      this.headingHotStyle = Style.CreateChild(null, this.gridView.bgm);
+      this.headingHotStyle = Style.CreateChild(null, this.gridView.HeadingHotStyle);
       this.headingHotStyle.CopyAllFrom(source.headingHotStyle);
       this.style = Style.CreateChild(null, this.gridView.RowStyle);
       this.style.CopyAllFrom(source.style);
@@ -268,8 +268,8 @@ namespace C1.Win.TrueDBGrid
     {
       this.gridView = view;
       this.headingStyle.Attach(view.Grid);
-      this.AttachDerivedStyle(ref this.columnSelectorStyle, this.gridView.bgl);
-      this.AttachDerivedStyle(ref this.headingHotStyle, this.gridView.bgm);
+      this.AttachDerivedStyle(ref this.columnSelectorStyle, this.gridView.ColumnSelectorStyle);
+      this.AttachDerivedStyle(ref this.headingHotStyle, this.gridView.HeadingHotStyle);
       this.style.Attach(view.Grid);
       this.footerStyle.Attach(view.Grid);
       this.editorStyle.Attach(view.Grid);
@@ -436,10 +436,10 @@ namespace C1.Win.TrueDBGrid
     private void CreateStyles()
     {
       this.headingStyle = Style.CreateChild(null, this.gridView.HeadingStyle);
-      this.columnSelectorStyle = Style.CreateChild(null, this.gridView.bgl);
-      this.columnSelectorStyle.NotificationsEnabled = this.gridView.bgl.NotificationsEnabled;
-      this.headingHotStyle = Style.CreateChild(null, this.gridView.bgm);
-      this.headingHotStyle.NotificationsEnabled = this.gridView.bgm.NotificationsEnabled;
+      this.columnSelectorStyle = Style.CreateChild(null, this.gridView.ColumnSelectorStyle);
+      this.columnSelectorStyle.NotificationsEnabled = this.gridView.ColumnSelectorStyle.NotificationsEnabled;
+      this.headingHotStyle = Style.CreateChild(null, this.gridView.HeadingHotStyle);
+      this.headingHotStyle.NotificationsEnabled = this.gridView.HeadingHotStyle.NotificationsEnabled;
       this.style = Style.CreateChild(null, this.gridView.RowStyle);
       this.footerStyle = Style.CreateChild(null, this.gridView.FooterStyle);
       this.editorStyle = Style.CreateChild(null, this.gridView.EditorStyle);
