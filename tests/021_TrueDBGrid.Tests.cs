@@ -563,8 +563,8 @@ public class TrueDBGridTests : IDisposable
         Rectangle cell = V.GetCellBounds2(0, 0);
         V.RecalcLayout(false);
         Assert.Equal(cell, V.GetCellBounds2(0, 0));
-        Assert.True(V.HorizontalBar.c.Visible);
-        Assert.Equal(V.ClientRect.Bottom, V.HorizontalBar.c.Bottom);
+        Assert.True(V.HorizontalBar.Bar.Visible);
+        Assert.Equal(V.ClientRect.Bottom, V.HorizontalBar.Bar.Bottom);
     }
 
     // The row stays in its edit, which the filter would hide, until the current row leaves it.

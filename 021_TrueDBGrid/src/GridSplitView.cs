@@ -382,8 +382,8 @@ internal class GridSplitView : Split
         {
             height = 0;
         }
-        VerticalBar.h = new Point(ClientRect.Right - VScrollBar.Width, ClientRect.Top + height);
-        VerticalBar.a = ClientRect.Height - height;
+        VerticalBar.Location = new Point(ClientRect.Right - VScrollBar.Width, ClientRect.Top + height);
+        VerticalBar.Length = ClientRect.Height - height;
     }
 
     /// <summary>
@@ -467,12 +467,12 @@ internal class GridSplitView : Split
 
     internal override void ReduceForScrollBars()
     {
-        if (VerticalBar.g)
+        if (VerticalBar.LayoutVisible)
         {
             ScrollableBounds.Width -= VerticalBar.Width;
             bku.Width -= VerticalBar.Width;
         }
-        if (HorizontalBar.g)
+        if (HorizontalBar.LayoutVisible)
         {
             ScrollableBounds.Height -= HorizontalBar.Height;
         }
@@ -1059,13 +1059,13 @@ internal class GridSplitView : Split
     /// </summary>
     internal override int ClampVerticalScroll(int offset)
     {
-        if (offset < HorizontalBar.j)
+        if (offset < HorizontalBar.Minimum)
         {
-            offset = HorizontalBar.j;
+            offset = HorizontalBar.Minimum;
         }
-        else if (offset > HorizontalBar.i)
+        else if (offset > HorizontalBar.Maximum)
         {
-            offset = HorizontalBar.i;
+            offset = HorizontalBar.Maximum;
         }
         return offset;
     }
@@ -1081,20 +1081,20 @@ internal class GridSplitView : Split
 
     internal override void UpdateVerticalScrollRange()
     {
-        VerticalBar.j = 0;
+        VerticalBar.Minimum = 0;
         // The maximum is one less than the total field height, floored at 0. With no scrolling
         // fields, bix is 0 and the range becomes 0..0.
-        VerticalBar.i = Math.Max(0, bix - 1);
-        VerticalBar.k = Math.Max(0, ScrollableBounds.Height);
-        VerticalBar.l = 1;
+        VerticalBar.Maximum = Math.Max(0, bix - 1);
+        VerticalBar.LargeChange = Math.Max(0, ScrollableBounds.Height);
+        VerticalBar.SmallChange = 1;
     }
 
     internal override int ClampScrollPosition(int offset)
     {
         // Only the upper bound is enforced here. Values below zero pass through unchanged.
-        if (offset > VerticalBar.i)
+        if (offset > VerticalBar.Maximum)
         {
-            offset = VerticalBar.i;
+            offset = VerticalBar.Maximum;
         }
         return offset;
     }
@@ -1109,13 +1109,13 @@ internal class GridSplitView : Split
 
     internal override void UpdateHorizontalScrollRange()
     {
-        HorizontalBar.j = 0;
+        HorizontalBar.Minimum = 0;
         // The trailing spacing after the last record is removed from the total width. Unlike the
         // vertical range, this value is not floored at 0.
-        HorizontalBar.i = bis - GetRowSpacing() - 1;
+        HorizontalBar.Maximum = bis - GetRowSpacing() - 1;
         // The large change is at least 1, even when the scrollable width is zero or negative.
-        HorizontalBar.k = Math.Max(1, ScrollableBounds.Width);
-        HorizontalBar.l = 1;
+        HorizontalBar.LargeChange = Math.Max(1, ScrollableBounds.Width);
+        HorizontalBar.SmallChange = 1;
     }
 
     /// <summary>

@@ -1822,10 +1822,10 @@ internal class HierarchyView : Split
 	internal override void ReapplyFilters(bool reset = false, bool notify = false)
 	{
 		base.ReapplyFilters(reset, false);
-		bool flag = this.VScrollBar != null && this.VScrollBar.c.Created;
+		bool flag = this.VScrollBar != null && this.VScrollBar.Bar.Created;
 		if (flag)
 		{
-			this.VScrollBar.c.Enabled = false;
+			this.VScrollBar.Bar.Enabled = false;
 		}
 		this.IsFiltering = true;
 		for (int i = 0; i < this.MaxLevel; i++)
@@ -1836,10 +1836,10 @@ internal class HierarchyView : Split
 		this.RestoreColumnValues();
 		this.ApplyFilterStates();
 		this.ApplyVisibilityFilter();
-		bool flag2 = this.VScrollBar != null && this.VScrollBar.c.Created;
+		bool flag2 = this.VScrollBar != null && this.VScrollBar.Bar.Created;
 		if (flag2)
 		{
-			this.VScrollBar.c.Enabled = true;
+			this.VScrollBar.Bar.Enabled = true;
 		}
 		this.IsFiltering = false;
 		bool flag3 = this.CurrentRow >= this.Rows.Count;
@@ -2124,10 +2124,10 @@ internal class HierarchyView : Split
 					{
 						view.CaptureExpansionStates();
 					}
-					bool flag5 = this.VScrollBar != null && this.VScrollBar.c.Created;
+					bool flag5 = this.VScrollBar != null && this.VScrollBar.Bar.Created;
 					if (flag5)
 					{
-						this.VScrollBar.c.Enabled = false;
+						this.VScrollBar.Bar.Enabled = false;
 					}
 					view.IsFiltering = true;
 					string[] array = new string[view.MaxLevel + 1];
@@ -2188,10 +2188,10 @@ internal class HierarchyView : Split
 					view.ApplyFilterStates();
 					view.ApplyVisibilityFilter();
 					view.IsFiltering = false;
-					bool flag12 = this.VScrollBar != null && this.VScrollBar.c.Created;
+					bool flag12 = this.VScrollBar != null && this.VScrollBar.Bar.Created;
 					if (flag12)
 					{
-						this.VScrollBar.c.Enabled = true;
+						this.VScrollBar.Bar.Enabled = true;
 					}
 					view.RefreshLayout();
 				}
@@ -2217,10 +2217,10 @@ internal class HierarchyView : Split
 	/// </summary>
 	internal void BuildChildFilterLists(C1DataColumn pColumn, SortedList<object, string> pValues, SortedList<object, string> pVisibleValues)
 	{
-		bool flag = this.VScrollBar != null && this.VScrollBar.c.Created;
+		bool flag = this.VScrollBar != null && this.VScrollBar.Bar.Created;
 		if (flag)
 		{
-			this.VScrollBar.c.Enabled = false;
+			this.VScrollBar.Bar.Enabled = false;
 		}
 		HierarchyView view = this;
 		pColumn.HasBlankValue = false;
@@ -2284,10 +2284,10 @@ internal class HierarchyView : Split
 			view.IsFiltering = false;
 			view.RefreshLayout();
 		}
-		bool flag8 = this.VScrollBar != null && this.VScrollBar.c.Created;
+		bool flag8 = this.VScrollBar != null && this.VScrollBar.Bar.Created;
 		if (flag8)
 		{
-			this.VScrollBar.c.Enabled = true;
+			this.VScrollBar.Bar.Enabled = true;
 		}
 	}
 
@@ -2298,10 +2298,10 @@ internal class HierarchyView : Split
 	internal bool CollectChildFilterValues(C1DataColumn pColumn, List<string> pValues)
 	{
 		bool result = false;
-		bool flag = this.VScrollBar != null && this.VScrollBar.c.Created;
+		bool flag = this.VScrollBar != null && this.VScrollBar.Bar.Created;
 		if (flag)
 		{
-			this.VScrollBar.c.Enabled = false;
+			this.VScrollBar.Bar.Enabled = false;
 		}
 		HierarchyView view = this;
 		bool flag2 = view != null;
@@ -2353,10 +2353,10 @@ internal class HierarchyView : Split
 			view.IsFiltering = false;
 			view.RefreshLayout();
 		}
-		bool flag7 = this.VScrollBar != null && this.VScrollBar.c.Created;
+		bool flag7 = this.VScrollBar != null && this.VScrollBar.Bar.Created;
 		if (flag7)
 		{
-			this.VScrollBar.c.Enabled = true;
+			this.VScrollBar.Bar.Enabled = true;
 		}
 		return result;
 	}
@@ -2395,10 +2395,10 @@ internal class HierarchyView : Split
 					{
 						view.CaptureExpansionStates();
 					}
-					bool flag5 = this.VScrollBar != null && this.VScrollBar.c.Created;
+					bool flag5 = this.VScrollBar != null && this.VScrollBar.Bar.Created;
 					if (flag5)
 					{
-						this.VScrollBar.c.Enabled = false;
+						this.VScrollBar.Bar.Enabled = false;
 					}
 					view.IsFiltering = true;
 					string[] array = new string[view.MaxLevel + 1];
@@ -2458,10 +2458,10 @@ internal class HierarchyView : Split
 					view.ApplyFilterStates();
 					view.ApplyVisibilityFilter();
 					view.IsFiltering = false;
-					bool flag12 = this.VScrollBar != null && this.VScrollBar.c.Created;
+					bool flag12 = this.VScrollBar != null && this.VScrollBar.Bar.Created;
 					if (flag12)
 					{
-						this.VScrollBar.c.Enabled = true;
+						this.VScrollBar.Bar.Enabled = true;
 					}
 					view.RefreshLayout();
 				}

@@ -198,19 +198,19 @@ namespace C1.Win.TrueDBGrid.BaseGrid
         }
 
         /// <summary>The scroll bar control.</summary>
-        internal ScrollBar c => bar;
+        internal ScrollBar Bar => bar;
 
         /// <summary>Whether the bar takes space in the layout.</summary>
-        internal bool g;
+        internal bool LayoutVisible;
 
-        /// <summary>Location (h) and length (a) of the bar.</summary>
-        internal Point h
+        /// <summary>Location and length of the bar.</summary>
+        internal Point Location
         {
             get => bar.Location;
             set => bar.Location = value;
         }
 
-        internal int a
+        internal int Length
         {
             get => bar is VScrollBar ? bar.Height : bar.Width;
             set
@@ -223,26 +223,26 @@ namespace C1.Win.TrueDBGrid.BaseGrid
             }
         }
 
-        /// <summary>Maximum (i), minimum (j), large change (k) and small change (l).</summary>
-        internal int i
+        /// <summary>Maximum (read back as the largest value a scroll reaches), minimum, large change and small change.</summary>
+        internal int Maximum
         {
             get => Math.Max(bar.Minimum, bar.Maximum - bar.LargeChange + 1);
             set => bar.Maximum = Math.Max(value, bar.Minimum);
         }
 
-        internal int j
+        internal int Minimum
         {
             get => bar.Minimum;
             set => bar.Minimum = value;
         }
 
-        internal int k
+        internal int LargeChange
         {
             get => bar.LargeChange;
             set => bar.LargeChange = Math.Max(1, value);
         }
 
-        internal int l
+        internal int SmallChange
         {
             get => bar.SmallChange;
             set => bar.SmallChange = Math.Max(1, value);
@@ -254,10 +254,10 @@ namespace C1.Win.TrueDBGrid.BaseGrid
             set => bar.Value = Math.Max(bar.Minimum, Math.Min(value, bar.Maximum));
         }
 
-        /// <summary>Whether the bar is shown: during a layout pass, what the pass has decided so far (g).</summary>
+        /// <summary>Whether the bar is shown: during a layout pass, what the pass has decided so far (LayoutVisible).</summary>
         internal bool Visible
         {
-            get => g;
+            get => LayoutVisible;
             set
             {
                 if (bar.IsDisposed)

@@ -25,7 +25,7 @@ namespace C1.Win.TrueDBGrid.BaseGrid
             ResetTopBottomRow();
             CachedLeftColumn = CachedRightColumn = bit = -1;
             ComputeFixedArea();
-            VerticalBar.g = HorizontalBar.g = false;
+            VerticalBar.LayoutVisible = HorizontalBar.LayoutVisible = false;
             for (int pass = 0; pass < 4; pass++)
             {
                 int subRows = SubRows;
@@ -37,10 +37,10 @@ namespace C1.Win.TrueDBGrid.BaseGrid
                     bix = MaxRowWidth;
                 ComputeRowSizes();
                 bool v = HasVerticalOverflow(), h = HasHorizontalOverflow();
-                if (v == VerticalBar.g && h == HorizontalBar.g && subRows == SubRows)
+                if (v == VerticalBar.LayoutVisible && h == HorizontalBar.LayoutVisible && subRows == SubRows)
                     break;
-                VerticalBar.g = v;
-                HorizontalBar.g = h;
+                VerticalBar.LayoutVisible = v;
+                HorizontalBar.LayoutVisible = h;
             }
             ReduceForScrollBars();
             CachedLeftColumn = CachedRightColumn = bit = -1;
@@ -67,11 +67,11 @@ namespace C1.Win.TrueDBGrid.BaseGrid
         /// <summary>Places the scroll bars (the vertical one in UpdateScrollBarLayout, which layouts override) and sets their ranges.</summary>
         internal void LayoutScrollBars()
         {
-            VerticalBar.Visible = VerticalBar.g;
-            HorizontalBar.Visible = HorizontalBar.g;
+            VerticalBar.Visible = VerticalBar.LayoutVisible;
+            HorizontalBar.Visible = HorizontalBar.LayoutVisible;
             UpdateScrollBarLayout();
-            HorizontalBar.h = new Point(ClientArea.Left, ClientArea.Bottom - HorizontalBar.Height);
-            HorizontalBar.a = ClientArea.Width - (VerticalBar.g ? VerticalBar.Width : 0);
+            HorizontalBar.Location = new Point(ClientArea.Left, ClientArea.Bottom - HorizontalBar.Height);
+            HorizontalBar.Length = ClientArea.Width - (VerticalBar.LayoutVisible ? VerticalBar.Width : 0);
             UpdateVerticalScrollRange();
             UpdateHorizontalScrollRange();
         }
@@ -131,9 +131,9 @@ namespace C1.Win.TrueDBGrid.BaseGrid
             }
             ScrollableBounds.X += EffectiveHeaderDividerHeight;
             ScrollableBounds.Width -= EffectiveHeaderDividerHeight;
-            if (VerticalBar.g)
+            if (VerticalBar.LayoutVisible)
                 ScrollableBounds.Width -= VerticalBar.Width;
-            if (HorizontalBar.g)
+            if (HorizontalBar.LayoutVisible)
                 ScrollableBounds.Height -= HorizontalBar.Height;
             ArrangeHeaderArea();
             ArrangeFooterArea();
@@ -625,7 +625,7 @@ namespace C1.Win.TrueDBGrid.BaseGrid
             SetScrollPosition(ScrollLeft);
         }
 
-        internal virtual int ClampVerticalScroll(int offset) => Math.Max(VerticalBar.j, Math.Min(offset, VerticalBar.i));
+        internal virtual int ClampVerticalScroll(int offset) => Math.Max(VerticalBar.Minimum, Math.Min(offset, VerticalBar.Maximum));
 
         internal virtual void SetVerticalScrollValue(int offset)
         {
@@ -633,35 +633,35 @@ namespace C1.Win.TrueDBGrid.BaseGrid
                 VerticalBar.Value = ClampVerticalScroll(offset);
         }
 
-        internal virtual int ClampScrollPosition(int offset) => Math.Min(offset, HorizontalBar.i);
+        internal virtual int ClampScrollPosition(int offset) => Math.Min(offset, HorizontalBar.Maximum);
 
         internal virtual void SetScrollPosition(int offset)
         {
             if (HorizontalBar.Visible)
-                HorizontalBar.Value = Math.Max(HorizontalBar.j, ClampScrollPosition(offset));
+                HorizontalBar.Value = Math.Max(HorizontalBar.Minimum, ClampScrollPosition(offset));
         }
 
         internal virtual void UpdateScrollBarLayout()
         {
             int split = AllowVerticalSplit ? SplitDividerWidth * 2 + 2 : 0;
-            VerticalBar.h = new Point(ClientArea.Right - VerticalBar.Width, ClientArea.Top + split);
-            VerticalBar.a = ClientArea.Height - split - (HorizontalBar.g ? HorizontalBar.Height : 0);
+            VerticalBar.Location = new Point(ClientArea.Right - VerticalBar.Width, ClientArea.Top + split);
+            VerticalBar.Length = ClientArea.Height - split - (HorizontalBar.LayoutVisible ? HorizontalBar.Height : 0);
         }
 
         internal virtual void UpdateVerticalScrollRange()
         {
-            VerticalBar.j = 0;
-            VerticalBar.i = Math.Max(0, bis - 1);
-            VerticalBar.k = Math.Max(1, ScrollableBounds.Height);
-            VerticalBar.l = Math.Max(1, ScrollOffset);
+            VerticalBar.Minimum = 0;
+            VerticalBar.Maximum = Math.Max(0, bis - 1);
+            VerticalBar.LargeChange = Math.Max(1, ScrollableBounds.Height);
+            VerticalBar.SmallChange = Math.Max(1, ScrollOffset);
         }
 
         internal virtual void UpdateHorizontalScrollRange()
         {
-            HorizontalBar.j = 0;
-            HorizontalBar.i = Math.Max(0, bix - 1);
-            HorizontalBar.k = Math.Max(1, ScrollableBounds.Width);
-            HorizontalBar.l = 1;
+            HorizontalBar.Minimum = 0;
+            HorizontalBar.Maximum = Math.Max(0, bix - 1);
+            HorizontalBar.LargeChange = Math.Max(1, ScrollableBounds.Width);
+            HorizontalBar.SmallChange = 1;
         }
 
         internal virtual void PropagateVerticalScroll()
