@@ -86,7 +86,7 @@ internal class HierarchyView : Split
 				C1DataColumn dataColumn = columns[i];
 				C1DisplayColumn newColumn = this.ju(dataColumn);
 				newColumn.Visible = true;
-				this.DisplayColumns.a(newColumn);
+				this.DisplayColumns.Add(newColumn);
 			}
 		}
 		this.ScrollLeft = 0;
@@ -119,7 +119,7 @@ internal class HierarchyView : Split
 				{
 					displayColumn = this.ju(dataColumn);
 				}
-				this.DisplayColumns.a(displayColumn);
+				this.DisplayColumns.Add(displayColumn);
 				displayColumn.Visible = true;
 			}
 		}

@@ -114,7 +114,7 @@ namespace C1.Win.TrueDBGrid
         internal void Insert(int index, C1DisplayColumn column) => InnerList.Insert(index, column);
 
         /// <summary>Adds a column.</summary>
-        internal int a(C1DisplayColumn column)
+        internal int Add(C1DisplayColumn column)
         {
             column.gridView = owner;
             return InnerList.Add(column);

@@ -57,7 +57,7 @@ namespace C1.Win.TrueDBGrid.BaseGrid
             SizeMode = source.SizeMode;
             SizeWidth = source.SizeWidth;
             foreach (C1DisplayColumn c in source.DisplayColumns)
-                DisplayColumns.a(new C1DisplayColumn(this, c));
+                DisplayColumns.Add(new C1DisplayColumn(this, c));
             Rows = new ViewRowList(this, source.Rows);
             CurrentRow = source.CurrentRow;
             CurrentColumn = source.CurrentColumn;
@@ -143,7 +143,7 @@ namespace C1.Win.TrueDBGrid.BaseGrid
         internal C1DisplayColumn CreateDisplayColumn(C1DataColumn c)
         {
             C1DisplayColumn dc = ju(c);
-            DisplayColumns.a(dc);
+            DisplayColumns.Add(dc);
             return dc;
         }
 
