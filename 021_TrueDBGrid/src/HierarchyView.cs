@@ -84,7 +84,7 @@ internal class HierarchyView : Split
 			for (int i = 0; i < columns.Count; i++)
 			{
 				C1DataColumn dataColumn = columns[i];
-				C1DisplayColumn newColumn = this.ju(dataColumn);
+				C1DisplayColumn newColumn = this.NewDisplayColumn(dataColumn);
 				newColumn.Visible = true;
 				this.DisplayColumns.Add(newColumn);
 			}
@@ -117,7 +117,7 @@ internal class HierarchyView : Split
 				bool flag3 = displayColumn == null;
 				if (flag3)
 				{
-					displayColumn = this.ju(dataColumn);
+					displayColumn = this.NewDisplayColumn(dataColumn);
 				}
 				this.DisplayColumns.Add(displayColumn);
 				displayColumn.Visible = true;

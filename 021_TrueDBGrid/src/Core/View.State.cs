@@ -137,12 +137,12 @@ namespace C1.Win.TrueDBGrid.BaseGrid
         internal ViewRowList Rows;
         internal int[] ColumnIndexes;
 
-        /// <summary>Makes a display column for a data column (ju), and appends it (CreateDisplayColumn).</summary>
-        internal C1DisplayColumn ju(C1DataColumn c) => new C1DisplayColumn(this, c) { unbound = false };
+        /// <summary>Makes a display column for a data column (NewDisplayColumn), and appends it (CreateDisplayColumn).</summary>
+        internal C1DisplayColumn NewDisplayColumn(C1DataColumn c) => new C1DisplayColumn(this, c) { unbound = false };
 
         internal C1DisplayColumn CreateDisplayColumn(C1DataColumn c)
         {
-            C1DisplayColumn dc = ju(c);
+            C1DisplayColumn dc = NewDisplayColumn(c);
             DisplayColumns.Add(dc);
             return dc;
         }
