@@ -49,7 +49,7 @@ internal class GridSplitView : Split
         Rectangle cellBounds = GetCellBounds2(CurrentRow, row);
         if (row > -1 && row <= ((View)this).GetColumnWidth)
         {
-            if (cellBounds.Bottom > bku.Bottom || cellBounds.Top < bku.Top)
+            if (cellBounds.Bottom > FrozenDataRect.Bottom || cellBounds.Top < FrozenDataRect.Top)
             {
                 return true;
             }
@@ -121,7 +121,7 @@ internal class GridSplitView : Split
         Rectangle cellBounds = ScrollableBounds;
         if (((View)this).GetColumnWidth > -1)
         {
-            cellBounds = Rectangle.Union(bku, ScrollableBounds);
+            cellBounds = Rectangle.Union(FrozenDataRect, ScrollableBounds);
         }
         // The scan runs from the top record to the bottom record. The cell is stretched to the
         // full area height and clipped, so only X decides the match.
@@ -264,7 +264,7 @@ internal class GridSplitView : Split
         var cellBounds = Rectangle.Empty;
         if (col <= ((View)this).GetColumnWidth)
         {
-            cellBounds = bku;
+            cellBounds = FrozenDataRect;
         }
         else
         {
@@ -316,7 +316,7 @@ internal class GridSplitView : Split
         Rectangle cellBounds = Rectangle.Empty;
         if (col <= ((View)this).GetColumnWidth)
         {
-            cellBounds = bkv;
+            cellBounds = FrozenHeaderRect;
         }
         else
         {
@@ -433,10 +433,10 @@ internal class GridSplitView : Split
         }
         if (((View)this).GetColumnWidth > -1)
         {
-            bku = ScrollableBounds;
-            bku.Y += RecordSelectorWidth;
-            bku.Height = this.FixedHeight;
-            bkv = bku;
+            FrozenDataRect = ScrollableBounds;
+            FrozenDataRect.Y += RecordSelectorWidth;
+            FrozenDataRect.Height = this.FixedHeight;
+            FrozenHeaderRect = FrozenDataRect;
         }
         ScrollableBounds.Y += RecordSelectorWidth + this.FixedHeight;
         ScrollableBounds.Height -= RecordSelectorWidth + this.FixedHeight;
@@ -450,9 +450,9 @@ internal class GridSplitView : Split
         {
             if (((View)this).GetColumnWidth > -1)
             {
-                bku.X += (this.CaptionWidth);
-                bku.Width -= (this.CaptionWidth);
-                bkv.Width = this.CaptionWidth;
+                FrozenDataRect.X += (this.CaptionWidth);
+                FrozenDataRect.Width -= (this.CaptionWidth);
+                FrozenHeaderRect.Width = this.CaptionWidth;
             }
             ScrollableBounds.X += (this.CaptionWidth);
             ScrollableBounds.Width -= (this.CaptionWidth);
@@ -470,7 +470,7 @@ internal class GridSplitView : Split
         if (VerticalBar.LayoutVisible)
         {
             ScrollableBounds.Width -= VerticalBar.Width;
-            bku.Width -= VerticalBar.Width;
+            FrozenDataRect.Width -= VerticalBar.Width;
         }
         if (HorizontalBar.LayoutVisible)
         {
@@ -1218,7 +1218,7 @@ internal class GridSplitView : Split
         Rectangle rect = ScrollableBounds;
         if (((View)this).GetColumnWidth > -1)
         {
-            rect = Rectangle.Union(ScrollableBounds, bku);
+            rect = Rectangle.Union(ScrollableBounds, FrozenDataRect);
         }
 
         if (RecordSelectors)
@@ -1569,7 +1569,7 @@ internal class GridSplitView : Split
 
             if (CurrentColumn <= ((View)this).GetColumnWidth)
             {
-                cellBounds.Intersect(bku);
+                cellBounds.Intersect(FrozenDataRect);
             }
             else
             {

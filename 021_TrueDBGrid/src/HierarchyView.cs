@@ -1377,7 +1377,7 @@ internal class HierarchyView : Split
 					bool flag2 = base.GetColumnWidth > -1;
 					if (flag2)
 					{
-						paintArgs.Graphics.SetClip(this.bku);
+						paintArgs.Graphics.SetClip(this.FrozenDataRect);
 						for (int j = 0; j <= base.GetColumnWidth; j++)
 						{
 							bool flag3 = i <= this.GetTopRowIndex() || this.IsCellVisibleInRow(i, j);

@@ -239,12 +239,12 @@ namespace C1.Win.TrueDBGrid
             int top = GetTopRowIndex();
             if (top < 0)
                 return;
-            pe.Graphics.SetClip(bku.IsEmpty ? ScrollableBounds : Rectangle.Union(bku, ScrollableBounds));
+            pe.Graphics.SetClip(FrozenDataRect.IsEmpty ? ScrollableBounds : Rectangle.Union(FrozenDataRect, ScrollableBounds));
             for (int row = top; row <= GetBottomRowIndex() && row < Rows.Count; row++)
             {
                 if (!(Rows[row] is GroupRow gr) || !gr.Visible)
                     continue;
-                Rectangle r = new Rectangle(bku.IsEmpty ? ScrollableBounds.Left : bku.Left, GetRowTop(row), ScrollableBounds.Right - (bku.IsEmpty ? ScrollableBounds.Left : bku.Left), GetRowPixelHeight(row));
+                Rectangle r = new Rectangle(FrozenDataRect.IsEmpty ? ScrollableBounds.Left : FrozenDataRect.Left, GetRowTop(row), ScrollableBounds.Right - (FrozenDataRect.IsEmpty ? ScrollableBounds.Left : FrozenDataRect.Left), GetRowPixelHeight(row));
                 C1DisplayColumn dc = DisplayColumns[Grid.GroupedColumns[gr.Level]];
                 using (Style s = ah(gr, row, dc, true, null))
                 {

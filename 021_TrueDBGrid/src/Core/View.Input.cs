@@ -350,7 +350,7 @@ namespace C1.Win.TrueDBGrid.BaseGrid
 
         internal bool IsPointInCells(Point pt)
         {
-            return ScrollableBounds.Contains(pt) || (!bku.IsEmpty && bku.Contains(pt));
+            return ScrollableBounds.Contains(pt) || (!FrozenDataRect.IsEmpty && FrozenDataRect.Contains(pt));
         }
 
         internal virtual bool IsPointOutsideRows(Point pt) => !IsPointInCells(pt);

@@ -137,15 +137,15 @@ namespace C1.Win.TrueDBGrid.BaseGrid
                 ScrollableBounds.Height -= HorizontalBar.Height;
             ArrangeHeaderArea();
             ArrangeFooterArea();
-            bku = bkv = Rectangle.Empty;
+            FrozenDataRect = FrozenHeaderRect = Rectangle.Empty;
             if (GetColumnWidth > -1 && FrozenOffset > 0)
             {
-                bku = ScrollableBounds;
-                bku.Width = Math.Min(FrozenOffset, ScrollableBounds.Width);
-                bkv = SplitBounds;
-                bkv.Width = bku.Width;
-                ScrollableBounds.X += bku.Width;
-                ScrollableBounds.Width -= bku.Width;
+                FrozenDataRect = ScrollableBounds;
+                FrozenDataRect.Width = Math.Min(FrozenOffset, ScrollableBounds.Width);
+                FrozenHeaderRect = SplitBounds;
+                FrozenHeaderRect.Width = FrozenDataRect.Width;
+                ScrollableBounds.X += FrozenDataRect.Width;
+                ScrollableBounds.Width -= FrozenDataRect.Width;
             }
         }
 
@@ -418,7 +418,7 @@ namespace C1.Win.TrueDBGrid.BaseGrid
         }
 
         /// <summary>The area selection highlights cover.</summary>
-        internal virtual Rectangle GetSelectionBounds() => Rectangle.Union(ScrollableBounds, bku.IsEmpty ? ScrollableBounds : bku);
+        internal virtual Rectangle GetSelectionBounds() => Rectangle.Union(ScrollableBounds, FrozenDataRect.IsEmpty ? ScrollableBounds : FrozenDataRect);
 
         internal virtual Rectangle GetHeaderAreaBounds() => SplitBounds;
 

@@ -61,7 +61,7 @@ namespace C1.Win.TrueDBGrid.BaseGrid
             if (!ColumnHeaders)
                 return;
             if (RecordsSideBySide)
-                pe.Graphics.SetClip(bkv.IsEmpty ? SplitBounds : Rectangle.Union(SplitBounds, bkv));
+                pe.Graphics.SetClip(FrozenHeaderRect.IsEmpty ? SplitBounds : Rectangle.Union(SplitBounds, FrozenHeaderRect));
             else
                 SetHeaderClip(pe);
             int top = GetTopRowIndex();
@@ -100,8 +100,8 @@ namespace C1.Win.TrueDBGrid.BaseGrid
         internal virtual void SetHeaderClip(PaintEventArgs pe)
         {
             Rectangle r = SplitBounds;
-            if (!bkv.IsEmpty)
-                r = Rectangle.Union(r, bkv);
+            if (!FrozenHeaderRect.IsEmpty)
+                r = Rectangle.Union(r, FrozenHeaderRect);
             pe.Graphics.SetClip(r);
         }
 
@@ -165,7 +165,7 @@ namespace C1.Win.TrueDBGrid.BaseGrid
         {
             if (!FilterBar || filterRect.Height <= 0)
                 return;
-            pe.Graphics.SetClip(Rectangle.Union(filterRect, bku.IsEmpty ? filterRect : new Rectangle(bku.X, filterRect.Y, bku.Width, filterRect.Height)));
+            pe.Graphics.SetClip(Rectangle.Union(filterRect, FrozenDataRect.IsEmpty ? filterRect : new Rectangle(FrozenDataRect.X, filterRect.Y, FrozenDataRect.Width, filterRect.Height)));
             foreach (int col in VisibleColumns())
             {
                 C1DisplayColumn c = DisplayColumns[col];
@@ -257,7 +257,7 @@ namespace C1.Win.TrueDBGrid.BaseGrid
 
         internal void ClipDataRect(PaintEventArgs pe)
         {
-            pe.Graphics.SetClip(bku.IsEmpty ? ScrollableBounds : Rectangle.Union(ScrollableBounds, bku));
+            pe.Graphics.SetClip(FrozenDataRect.IsEmpty ? ScrollableBounds : Rectangle.Union(ScrollableBounds, FrozenDataRect));
         }
 
         /// <summary>Paints the visible rows: frozen columns under their clip, then the scrolling ones.</summary>
@@ -276,7 +276,7 @@ namespace C1.Win.TrueDBGrid.BaseGrid
                     continue;
                 if (fixedLast > -1)
                 {
-                    pe.Graphics.SetClip(!bku.IsEmpty ? (RecordsSideBySide ? Rectangle.Union(bku, ScrollableBounds) : bku)
+                    pe.Graphics.SetClip(!FrozenDataRect.IsEmpty ? (RecordsSideBySide ? Rectangle.Union(FrozenDataRect, ScrollableBounds) : FrozenDataRect)
                         : !singleColDataRect.IsEmpty ? Rectangle.Union(singleColDataRect, ScrollableBounds) : ScrollableBounds);
                     for (int col = 0; col <= fixedLast; col++)
                         if (!ShouldSkipCell(row, col))
@@ -405,7 +405,7 @@ namespace C1.Win.TrueDBGrid.BaseGrid
                 r = Rectangle.Union(GetInnerCellRect(CurrentRow, NextVisibleColumn(0)), GetInnerCellRect(CurrentRow, PreviousVisibleColumn(ColumnCount - 1)));
             r.Width--;
             r.Height--;
-            pe.Graphics.SetClip(bku.IsEmpty ? ScrollableBounds : Rectangle.Union(ScrollableBounds, bku));
+            pe.Graphics.SetClip(FrozenDataRect.IsEmpty ? ScrollableBounds : Rectangle.Union(ScrollableBounds, FrozenDataRect));
             using (Style s = GetCellStyle(CurrentRow, dc, false, false))
             using (Pen p1 = new Pen(s.MarqueeBorderColor, 1), p2 = new Pen(s.ForeColor, 1))
                 DrawDottedRectangle(Marquee, p1, p2, pe.Graphics, r);

@@ -321,8 +321,8 @@ namespace C1.Win.TrueDBGrid.BaseGrid
         internal Rectangle SplitBounds;
         internal Rectangle FooterRect;
         internal Rectangle filterRect;
-        /// <summary>The frozen part of the data area (bku) and of the header band (bkv).</summary>
-        internal Rectangle bku, bkv;
+        /// <summary>The frozen part of the data area and of the header band.</summary>
+        internal Rectangle FrozenDataRect, FrozenHeaderRect;
         /// <summary>Data area of the fixed fields of the form view.</summary>
         internal Rectangle singleColDataRect, singleColTrueDataRect;
         internal int TopOffset;
