@@ -367,12 +367,12 @@ internal class GridSplitView : Split
 
     internal override bool HasVerticalOverflow()
     {
-        return (bix > ScrollableBounds.Height);
+        return (ColumnAxisExtent > ScrollableBounds.Height);
     }
 
     internal override bool HasHorizontalOverflow()
     {
-        return (bis > ScrollableBounds.Width);
+        return (RowAxisExtent > ScrollableBounds.Width);
     }
 
     internal override void UpdateScrollBarLayout()
@@ -521,13 +521,13 @@ internal class GridSplitView : Split
     /// <summary>
     /// Frozen fields get positions starting from 0 in their own area, and hidden ones keep the
     /// current position. Scrolling fields restart at 0, skip hidden and frozen fields, and add to
-    /// bix, the total scrolling height.
+    /// ColumnAxisExtent, the total scrolling height.
     /// </summary>
     internal override void ComputeRowOffsets()
     {
         int columnYPos = 0;
         int i;
-        bix = 0;
+        ColumnAxisExtent = 0;
         int scrollCols = ColumnCount;
         for (i = 0; i <= ((View)this).GetColumnWidth; i++)
         {
@@ -549,7 +549,7 @@ internal class GridSplitView : Split
             {
                 col.PositionY = columnYPos;
                 columnYPos += col.Height + col.ColumnDivider.Width;
-                bix += col.Height + col.ColumnDivider.Width;
+                ColumnAxisExtent += col.Height + col.ColumnDivider.Width;
             }
         }
     }
@@ -561,12 +561,12 @@ internal class GridSplitView : Split
 
     /// <summary>
     /// Records are laid out left to right from 0. Only records with b set advance the position and
-    /// the total width bis. The loop stops at the smaller of RowCount and Rows.Count.
+    /// the total width RowAxisExtent. The loop stops at the smaller of RowCount and Rows.Count.
     /// </summary>
     internal override void ComputeRowSizes()
     {
         int leftPos = 0;
-        bis = 0;
+        RowAxisExtent = 0;
 
         if (Rows.Count == 0)
         {
@@ -582,7 +582,7 @@ internal class GridSplitView : Split
             {
                 scrollCol.d = leftPos;
                 leftPos += GetColumnWidth(i) + GetRowSpacing();
-                bis += GetColumnWidth(i) + GetRowSpacing();
+                RowAxisExtent += GetColumnWidth(i) + GetRowSpacing();
             }
         }
     }
@@ -842,7 +842,7 @@ internal class GridSplitView : Split
             RecalcLayout(false);
             InvalidateGrid();
             // The cached right field is cleared because field heights changed.
-            bit = CachedRightColumn = -1;
+            CachedLastColumn = CachedRightColumn = -1;
         }
         SyncScrollBars(0);
     }
@@ -1083,8 +1083,8 @@ internal class GridSplitView : Split
     {
         VerticalBar.Minimum = 0;
         // The maximum is one less than the total field height, floored at 0. With no scrolling
-        // fields, bix is 0 and the range becomes 0..0.
-        VerticalBar.Maximum = Math.Max(0, bix - 1);
+        // fields, ColumnAxisExtent is 0 and the range becomes 0..0.
+        VerticalBar.Maximum = Math.Max(0, ColumnAxisExtent - 1);
         VerticalBar.LargeChange = Math.Max(0, ScrollableBounds.Height);
         VerticalBar.SmallChange = 1;
     }
@@ -1112,7 +1112,7 @@ internal class GridSplitView : Split
         HorizontalBar.Minimum = 0;
         // The trailing spacing after the last record is removed from the total width. Unlike the
         // vertical range, this value is not floored at 0.
-        HorizontalBar.Maximum = bis - GetRowSpacing() - 1;
+        HorizontalBar.Maximum = RowAxisExtent - GetRowSpacing() - 1;
         // The large change is at least 1, even when the scrollable width is zero or negative.
         HorizontalBar.LargeChange = Math.Max(1, ScrollableBounds.Width);
         HorizontalBar.SmallChange = 1;

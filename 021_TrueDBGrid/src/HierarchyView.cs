@@ -91,7 +91,7 @@ internal class HierarchyView : Split
 		}
 		this.ScrollLeft = 0;
 		// -1 marks the cached right column as unknown so it is recomputed on next use.
-		this.bit = (this.CachedRightColumn = -1);
+		this.CachedLastColumn = (this.CachedRightColumn = -1);
 		this.CurrentColumn = 0;
 		this.bjx = false;
 	}
@@ -260,7 +260,7 @@ internal class HierarchyView : Split
 	internal void RefreshLayout()
 	{
 		this.ComputeRowSizes();
-		bool flag = this.bis < this.ScrollableBounds.Height;
+		bool flag = this.RowAxisExtent < this.ScrollableBounds.Height;
 		if (flag)
 		{
 			this.SetTopOffset(0);

@@ -23,7 +23,7 @@ namespace C1.Win.TrueDBGrid.BaseGrid
             }
             LayoutPending = false;
             ResetTopBottomRow();
-            CachedLeftColumn = CachedRightColumn = bit = -1;
+            CachedLeftColumn = CachedRightColumn = CachedLastColumn = -1;
             ComputeFixedArea();
             VerticalBar.LayoutVisible = HorizontalBar.LayoutVisible = false;
             for (int pass = 0; pass < 4; pass++)
@@ -34,7 +34,7 @@ namespace C1.Win.TrueDBGrid.BaseGrid
                 ComputeRowOffsets();
                 RedisplayColumnsNoSort();
                 if (SubRows > 0)
-                    bix = MaxRowWidth;
+                    ColumnAxisExtent = MaxRowWidth;
                 ComputeRowSizes();
                 bool v = HasVerticalOverflow(), h = HasHorizontalOverflow();
                 if (v == VerticalBar.LayoutVisible && h == HorizontalBar.LayoutVisible && subRows == SubRows)
@@ -43,7 +43,7 @@ namespace C1.Win.TrueDBGrid.BaseGrid
                 HorizontalBar.LayoutVisible = h;
             }
             ReduceForScrollBars();
-            CachedLeftColumn = CachedRightColumn = bit = -1;
+            CachedLeftColumn = CachedRightColumn = CachedLastColumn = -1;
             LayoutScrollBars();
             SyncVerticalScroll();
             SyncHorizontalScroll();
@@ -208,14 +208,14 @@ namespace C1.Win.TrueDBGrid.BaseGrid
         {
         }
 
-        /// <summary>Positions the columns (LayoutColumns) and takes their total width (bix).</summary>
+        /// <summary>Positions the columns (LayoutColumns) and takes their total width (ColumnAxisExtent).</summary>
         internal virtual void ComputeRowOffsets()
         {
             LayoutColumns();
-            bix = MaxRowWidth;
+            ColumnAxisExtent = MaxRowWidth;
         }
 
-        /// <summary>Y offsets of the rows (hidden rows take no space) and their total (bis).</summary>
+        /// <summary>Y offsets of the rows (hidden rows take no space) and their total (RowAxisExtent).</summary>
         internal virtual void ComputeRowSizes()
         {
             int y = 0;
@@ -227,7 +227,7 @@ namespace C1.Win.TrueDBGrid.BaseGrid
                 if (r.b)
                     y += GetRowPixelHeight(i);
             }
-            bis = y;
+            RowAxisExtent = y;
         }
 
         internal virtual int GetRowSpacing() => 0;
@@ -238,8 +238,8 @@ namespace C1.Win.TrueDBGrid.BaseGrid
             LayoutPending = true;
         }
 
-        internal virtual bool HasVerticalOverflow() => bis > ScrollableBounds.Height;
-        internal virtual bool HasHorizontalOverflow() => bix > ScrollableBounds.Width;
+        internal virtual bool HasVerticalOverflow() => RowAxisExtent > ScrollableBounds.Height;
+        internal virtual bool HasHorizontalOverflow() => ColumnAxisExtent > ScrollableBounds.Width;
 
         #endregion
 
@@ -590,7 +590,7 @@ namespace C1.Win.TrueDBGrid.BaseGrid
         /// <summary>Sets the row-axis offset, clamped to the rows' extent.</summary>
         internal void SetTopOffset(int offset)
         {
-            int max = Math.Max(0, bis - (RecordsSideBySide ? ScrollableBounds.Width : ScrollableBounds.Height));
+            int max = Math.Max(0, RowAxisExtent - (RecordsSideBySide ? ScrollableBounds.Width : ScrollableBounds.Height));
             TopOffset = Math.Max(0, Math.Min(offset, max));
             ResetTopBottomRow();
             OnScrollPositionChanged(0);
@@ -600,9 +600,9 @@ namespace C1.Win.TrueDBGrid.BaseGrid
         /// <summary>Sets the column-axis offset, clamped to the columns' extent.</summary>
         internal void SetScrollLeft(int offset)
         {
-            int max = Math.Max(0, bix - (RecordsSideBySide ? ScrollableBounds.Height : ScrollableBounds.Width));
+            int max = Math.Max(0, ColumnAxisExtent - (RecordsSideBySide ? ScrollableBounds.Height : ScrollableBounds.Width));
             ScrollLeft = Math.Max(0, Math.Min(offset, max));
-            CachedLeftColumn = CachedRightColumn = bit = -1;
+            CachedLeftColumn = CachedRightColumn = CachedLastColumn = -1;
             OnScrollPositionChanged(1);
             InvalidateClientRect();
         }
@@ -651,7 +651,7 @@ namespace C1.Win.TrueDBGrid.BaseGrid
         internal virtual void UpdateVerticalScrollRange()
         {
             VerticalBar.Minimum = 0;
-            VerticalBar.Maximum = Math.Max(0, bis - 1);
+            VerticalBar.Maximum = Math.Max(0, RowAxisExtent - 1);
             VerticalBar.LargeChange = Math.Max(1, ScrollableBounds.Height);
             VerticalBar.SmallChange = Math.Max(1, ScrollOffset);
         }
@@ -659,7 +659,7 @@ namespace C1.Win.TrueDBGrid.BaseGrid
         internal virtual void UpdateHorizontalScrollRange()
         {
             HorizontalBar.Minimum = 0;
-            HorizontalBar.Maximum = Math.Max(0, bix - 1);
+            HorizontalBar.Maximum = Math.Max(0, ColumnAxisExtent - 1);
             HorizontalBar.LargeChange = Math.Max(1, ScrollableBounds.Width);
             HorizontalBar.SmallChange = 1;
         }
@@ -750,7 +750,7 @@ namespace C1.Win.TrueDBGrid.BaseGrid
                     offset = 0;
                     break;
                 case ScrollEventType.Last:
-                    offset = bis;
+                    offset = RowAxisExtent;
                     break;
                 case ScrollEventType.ThumbTrack:
                 case ScrollEventType.ThumbPosition:
@@ -793,7 +793,7 @@ namespace C1.Win.TrueDBGrid.BaseGrid
                     goTo(0);
                     break;
                 case ScrollEventType.Last:
-                    goTo(bix);
+                    goTo(ColumnAxisExtent);
                     break;
             }
         }
@@ -886,7 +886,7 @@ namespace C1.Win.TrueDBGrid.BaseGrid
 
         internal void ScrollToBottom()
         {
-            SetTopOffset(bis);
+            SetTopOffset(RowAxisExtent);
             SetVerticalScrollValue(TopOffset);
         }
 

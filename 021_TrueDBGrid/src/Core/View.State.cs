@@ -328,11 +328,11 @@ namespace C1.Win.TrueDBGrid.BaseGrid
         internal int TopOffset;
         internal int ScrollLeft;
         internal int FrozenOffset;
-        /// <summary>Total extent of the scrolling columns (bix) and of the rows (bis).</summary>
-        internal int bix, bis;
+        /// <summary>Total extent of the scrolling columns and of the rows.</summary>
+        internal int ColumnAxisExtent, RowAxisExtent;
         internal int CachedTopRow = -1, CachedBottomRow = -1, CachedLeftColumn = -1, CachedRightColumn = -1;
         /// <summary>Cached last column of the split.</summary>
-        internal int bit = -1;
+        internal int CachedLastColumn = -1;
         internal int MaxRowWidth;
         internal int SubRows;
         internal int RowHeight;
