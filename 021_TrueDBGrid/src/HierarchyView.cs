@@ -71,7 +71,7 @@ internal class HierarchyView : Split
 	{
 		// The flag stays set while the display columns are torn down and rebuilt; it is cleared
 		// only after scroll and current-column state are reset.
-		this.bjx = true;
+		this.RebuildingColumns = true;
 		foreach (object obj in this.DisplayColumns)
 		{
 			C1DisplayColumn displayColumn = (C1DisplayColumn)obj;
@@ -93,14 +93,14 @@ internal class HierarchyView : Split
 		// -1 marks the cached right column as unknown so it is recomputed on next use.
 		this.CachedLastColumn = (this.CachedRightColumn = -1);
 		this.CurrentColumn = 0;
-		this.bjx = false;
+		this.RebuildingColumns = false;
 	}
 
 	internal override void AddBandColumns()
 	{
 		// Only child-level columns are added here; level-0 columns are already present. A saved
 		// display column keyed by field name plus level is reused so its settings survive.
-		this.bkz = true;
+		this.AddingBandColumns = true;
 		for (int i = 0; i < this.Grid.Columns.Count; i++)
 		{
 			C1DataColumn dataColumn = this.Grid.Columns[i];
@@ -123,7 +123,7 @@ internal class HierarchyView : Split
 				displayColumn.Visible = true;
 			}
 		}
-		this.bkz = false;
+		this.AddingBandColumns = false;
 		this.UpdateRelationFlags();
 	}
 
@@ -424,7 +424,7 @@ internal class HierarchyView : Split
 			this.UpdateCell();
 			if (select)
 			{
-				bool flag2 = this.arg;
+				bool flag2 = this.FlatRows;
 				if (flag2)
 				{
 					this.EnsureCurrentRowVisible();
@@ -503,7 +503,7 @@ internal class HierarchyView : Split
 				{
 					return;
 				}
-				hierarchyRow.SetExpandState(num, false, this.arg);
+				hierarchyRow.SetExpandState(num, false, this.FlatRows);
 			}
 			bool flag5 = rebuild && !flag2;
 			if (!flag5)
@@ -946,7 +946,7 @@ internal class HierarchyView : Split
 	internal override Rectangle GetCellRectangle(Style style)
 	{
 		Rectangle result = base.GetCellRectangle(style);
-		bool flag = this.arg;
+		bool flag = this.FlatRows;
 		if (!flag)
 		{
 			bool flag2 = this.ShowExpandIcons && this.CanExpandRow(this.CurrentRow, this.CurrentColumn);
@@ -989,7 +989,7 @@ internal class HierarchyView : Split
 	/// </summary>
 	internal override void SetCurrentCell(int row, int col, bool select = true)
 	{
-		bool flag = this.arg;
+		bool flag = this.FlatRows;
 		if (flag)
 		{
 			base.SetCurrentCell(row, col, true);
@@ -1067,7 +1067,7 @@ internal class HierarchyView : Split
 
 	internal override bool CanCommitRow()
 	{
-		bool arg = this.arg;
+		bool arg = this.FlatRows;
 		bool result;
 		if (arg)
 		{
@@ -1206,7 +1206,7 @@ internal class HierarchyView : Split
 	/// </summary>
 	internal override void CommitEditorValue(bool commit = true)
 	{
-		bool flag = !this.arg && this.IsEditing && this.Rows.Count > this.CurrentRow;
+		bool flag = !this.FlatRows && this.IsEditing && this.Rows.Count > this.CurrentRow;
 		if (flag)
 		{
 			HierarchyRow hierarchyRow = this.Rows[this.CurrentRow] as HierarchyRow;
@@ -1312,7 +1312,7 @@ internal class HierarchyView : Split
 					Rectangle rect2 = this.GetCellRect(row, col);
 					Style cellStyle = this.GetCellStyle(row, col, text, false);
 					bool collapsed = true;
-					bool flag5 = !this.bkr;
+					bool flag5 = !this.CellBackgroundPainted;
 					if (flag5)
 					{
 						using (SolidBrush backBrush = new SolidBrush(cellStyle.BackColor))

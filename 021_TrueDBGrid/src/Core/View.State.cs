@@ -344,12 +344,12 @@ namespace C1.Win.TrueDBGrid.BaseGrid
         internal bool ViewFlag;
         internal bool fixedCol;
         internal bool NavigationHandled;
-        /// <summary>Set while a hierarchical view rebuilds its columns (bjx) or adds band columns (bkz).</summary>
-        internal bool bjx, bkz;
+        /// <summary>Set while a hierarchical view rebuilds its columns or adds band columns.</summary>
+        internal bool RebuildingColumns, AddingBandColumns;
         /// <summary>Set when the cell background is painted elsewhere.</summary>
-        internal bool bkr;
-        /// <summary>Rows are shown flat (bands off) (arg); the last move reset the row (arh).</summary>
-        internal bool arg, arh;
+        internal bool CellBackgroundPainted;
+        /// <summary>Rows are shown flat (bands off); the last move reset the row (arh).</summary>
+        internal bool FlatRows, arh;
         internal Border3DSide borderSide;
         internal Border3DStyle borderStyle = Border3DStyle.Flat;
         internal bool allowHorizontalSplit = true;
