@@ -1513,7 +1513,7 @@ internal class GridSplitView : Split
         }
         set
         {
-            arf = value;
+            filterBarVisible = value;
         }
     }
 

@@ -1075,7 +1075,7 @@ namespace C1.Win.TrueDBGrid
         public bool FilterBar
         {
             get => filterBar;
-            set { filterBar = value; ForSplits(v => v.arf = value); }
+            set { filterBar = value; ForSplits(v => v.filterBarVisible = value); }
         }
         public bool AllowFilter { get; set; } = true;
         public bool AllowSort { get; set; } = true;

@@ -46,7 +46,7 @@ namespace C1.Win.TrueDBGrid.BaseGrid
             CreateStyles(source);
             ColumnHeaders = source.ColumnHeaders;
             footerVisible = source.footerVisible;
-            arf = source.arf;
+            filterBarVisible = source.filterBarVisible;
             HeaderDividerVisible = source.HeaderDividerVisible;
             HeaderDividerHeight = source.HeaderDividerHeight;
             LastEditRow = source.LastEditRow;
@@ -70,7 +70,7 @@ namespace C1.Win.TrueDBGrid.BaseGrid
         {
             ColumnHeaders = Grid.ColumnHeaders;
             footerVisible = Grid.ColumnFooters;
-            arf = Grid.FilterBar;
+            filterBarVisible = Grid.FilterBar;
             HeaderDividerVisible = Grid.RecordSelectors;
             Marquee = Grid.MarqueeStyle;
             AllowRowSizing = Grid.AllowRowSizing;
@@ -381,7 +381,7 @@ namespace C1.Win.TrueDBGrid.BaseGrid
         internal RowSizingEnum _rowSizing => AllowRowSizing;
         internal bool footerVisible;
         /// <summary>The filter bar setting (FilterBar's backing field).</summary>
-        internal bool arf;
+        internal bool filterBarVisible;
         internal bool HeaderDividerVisible = true;
         internal int HeaderDividerHeight = 16;
         internal bool ColumnHeaders = true;
@@ -407,8 +407,8 @@ namespace C1.Win.TrueDBGrid.BaseGrid
         /// <summary>Whether the filter bar shows.</summary>
         public virtual bool FilterBar
         {
-            get => arf;
-            set { arf = value; RecalcLayout(false); InvalidateGrid(); }
+            get => filterBarVisible;
+            set { filterBarVisible = value; RecalcLayout(false); InvalidateGrid(); }
         }
 
         internal bool filterBarAvailable => FilterBar;
