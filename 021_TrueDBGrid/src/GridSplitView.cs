@@ -693,7 +693,7 @@ internal class GridSplitView : Split
                 return true;
             }
 
-            if (!c.ButtonHeader && bif &&
+            if (!c.ButtonHeader && AllowColumnSelection &&
                 bounds.Contains(pt))
             {
                 SetCursor((Cursor)Frame.CursorTable[(object)CursorKeys.e]);
@@ -757,7 +757,7 @@ internal class GridSplitView : Split
                     PendingRow = i;
                     return;
                 }
-                if (big && bounds.Contains(pt))
+                if (AllowRowSelection && bounds.Contains(pt))
                 {
                     SetCursor((Cursor)Frame.CursorTable[(object)CursorKeys.b]);
                     return;
@@ -871,7 +871,7 @@ internal class GridSplitView : Split
     {
         int gridBottom = grid.Bounds.Height;
         Rectangle bounds = GetCellBounds2(CurrentRow, FindLastVisibleColumn(false));
-        return Math.Min(gridBottom, bounds.Bottom - this.aj.Top);
+        return Math.Min(gridBottom, bounds.Bottom - this.ClientArea.Top);
     }
 
     internal override void PaintHeaderOverlay(PaintEventArgs pe)

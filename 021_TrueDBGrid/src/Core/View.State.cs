@@ -389,7 +389,6 @@ namespace C1.Win.TrueDBGrid.BaseGrid
         /// <summary>Context of the column dividers (the view itself).</summary>
         internal object DividerContext => this;
         internal object hvSpace => this;
-        internal Rectangle aj => ClientArea;
         internal ViewScrollBar VerticalBar, HorizontalBar;
         internal ViewScrollBar VScrollBar => VerticalBar;
 
@@ -422,9 +421,8 @@ namespace C1.Win.TrueDBGrid.BaseGrid
         /// <summary>Width of the record selectors a layout asks for (-1: none of its own).</summary>
         internal virtual int RecordSelectorWidth => EffectiveHeaderDividerHeight;
 
-        /// <summary>Whether the columns may be selected by their headers (bif) and rows by their selectors (big).</summary>
-        internal bool bif => Grid.AllowColSelect;
-        internal bool big => Grid.AllowRowSelect;
+        /// <summary>Whether the columns may be selected by their headers and rows by their selectors.</summary>
+        internal bool AllowColumnSelection => Grid.AllowColSelect;
         internal bool AllowRowSelection => Grid.AllowRowSelect;
 
         /// <summary>Hint window shown while a record is resized.</summary>
