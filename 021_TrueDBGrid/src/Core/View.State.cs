@@ -441,7 +441,7 @@ namespace C1.Win.TrueDBGrid.BaseGrid
         }
 
         /// <summary>Whether the view freezes the column besides its own setting (no split-level freezing).</summary>
-        internal bool he(C1DisplayColumn col) => false;
+        internal bool IsFrozenByView(C1DisplayColumn col) => false;
 
         internal C1.Win.TrueDBGrid.SelectedRowCollection SelectedRows => Grid.SelectedRows;
         internal SelectedColumnCollection SelectedCols => Grid.SelectedCols;

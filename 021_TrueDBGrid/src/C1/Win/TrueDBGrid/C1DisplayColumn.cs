@@ -809,7 +809,7 @@ namespace C1.Win.TrueDBGrid
       {
         // The view can report a column as frozen even when its own flag is false. The setter and
         // serialization use only the flag.
-        if (this.gridView != null && this.gridView.he(this))
+        if (this.gridView != null && this.gridView.IsFrozenByView(this))
           return true;
         return this.frozenFlag;
       }
