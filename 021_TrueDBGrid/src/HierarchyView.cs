@@ -1374,11 +1374,11 @@ internal class HierarchyView : Split
 				bool visible = this.Rows[i].b;
 				if (visible)
 				{
-					bool flag2 = base.GetColumnWidth > -1;
+					bool flag2 = base.LastFrozenColumn > -1;
 					if (flag2)
 					{
 						paintArgs.Graphics.SetClip(this.FrozenDataRect);
-						for (int j = 0; j <= base.GetColumnWidth; j++)
+						for (int j = 0; j <= base.LastFrozenColumn; j++)
 						{
 							bool flag3 = i <= this.GetTopRowIndex() || this.IsCellVisibleInRow(i, j);
 							if (flag3)

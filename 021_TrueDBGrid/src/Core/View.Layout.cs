@@ -80,7 +80,7 @@ namespace C1.Win.TrueDBGrid.BaseGrid
         internal virtual void LayoutColumns()
         {
             int x = 0;
-            int fixedLast = GetColumnWidth;
+            int fixedLast = LastFrozenColumn;
             for (int i = 0; i <= fixedLast; i++)
             {
                 DisplayColumns[i].PositionX = x;
@@ -115,7 +115,7 @@ namespace C1.Win.TrueDBGrid.BaseGrid
         protected internal virtual void ComputeFixedArea()
         {
             FrozenOffset = 0;
-            for (int i = 0; i <= GetColumnWidth; i++)
+            for (int i = 0; i <= LastFrozenColumn; i++)
                 if (DisplayColumns[i].Visible)
                     FrozenOffset += GetDisplayColumnWidth(i);
         }
@@ -138,7 +138,7 @@ namespace C1.Win.TrueDBGrid.BaseGrid
             ArrangeHeaderArea();
             ArrangeFooterArea();
             FrozenDataRect = FrozenHeaderRect = Rectangle.Empty;
-            if (GetColumnWidth > -1 && FrozenOffset > 0)
+            if (LastFrozenColumn > -1 && FrozenOffset > 0)
             {
                 FrozenDataRect = ScrollableBounds;
                 FrozenDataRect.Width = Math.Min(FrozenOffset, ScrollableBounds.Width);
@@ -287,7 +287,7 @@ namespace C1.Win.TrueDBGrid.BaseGrid
         /// <summary>Left of a column on screen (frozen columns do not scroll).</summary>
         internal virtual int GetColumnLeft(int col, int leftCol)
         {
-            if (col <= GetColumnWidth)
+            if (col <= LastFrozenColumn)
                 return ScrollableBounds.Left - FrozenOffset + DisplayColumns[col].PositionX;
             return ScrollableBounds.Left + GetColumnOffset(col) - leftCol;
         }
@@ -554,7 +554,7 @@ namespace C1.Win.TrueDBGrid.BaseGrid
 
         internal virtual bool IsColumnOutOfHorizontalView(int col)
         {
-            if (col <= GetColumnWidth)
+            if (col <= LastFrozenColumn)
                 return false;
             Rectangle r = GetHeaderRect(col);
             return r.Right > ScrollableBounds.Right || r.Left < ScrollableBounds.Left;
@@ -806,7 +806,7 @@ namespace C1.Win.TrueDBGrid.BaseGrid
         {
             int first = FindFirstVisibleColumn(ScrollLeft);
             int target = DisplayColumns.Count > 0 && first >= 0 && DisplayColumns[first].PositionX < ScrollLeft ? first : PreviousVisibleColumn(first - 1);
-            goTo(target > GetColumnWidth ? DisplayColumns[target].PositionX : 0);
+            goTo(target > LastFrozenColumn ? DisplayColumns[target].PositionX : 0);
         }
 
         /// <summary>Scrolls the columns to an offset.</summary>
@@ -820,21 +820,21 @@ namespace C1.Win.TrueDBGrid.BaseGrid
         /// <summary>Scrolls so that the column is the first scrolling one.</summary>
         internal void gotoCol(int col)
         {
-            if (col > GetColumnWidth && col < ColumnCount)
+            if (col > LastFrozenColumn && col < ColumnCount)
                 goTo(DisplayColumns[col].PositionX);
         }
 
         /// <summary>Scrolls so that the column's right edge is on screen.</summary>
         internal void moveRightEdgeToVisible(int col)
         {
-            if (col > GetColumnWidth && col < ColumnCount)
+            if (col > LastFrozenColumn && col < ColumnCount)
                 goTo(DisplayColumns[col].PositionX + GetDisplayColumnWidth(col) - ScrollableBounds.Width);
         }
 
         /// <summary>Scrolls a column into view.</summary>
         internal virtual void ScrollColumnIntoView(int col)
         {
-            if (col <= GetColumnWidth || col >= ColumnCount)
+            if (col <= LastFrozenColumn || col >= ColumnCount)
                 return;
             C1DisplayColumn c = DisplayColumns[col];
             if (c.PositionX < ScrollLeft)

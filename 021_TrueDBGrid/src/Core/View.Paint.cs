@@ -84,7 +84,7 @@ namespace C1.Win.TrueDBGrid.BaseGrid
         /// <summary>The frozen columns, then the visible scrolling ones.</summary>
         internal System.Collections.Generic.IEnumerable<int> VisibleColumns()
         {
-            int fixedLast = GetColumnWidth;
+            int fixedLast = LastFrozenColumn;
             for (int i = 0; i <= fixedLast && i < ColumnCount; i++)
                 if (DisplayColumns[i].Visible)
                     yield return i;
@@ -269,7 +269,7 @@ namespace C1.Win.TrueDBGrid.BaseGrid
             int bottom = GetBottomRowIndex();
             int first = GetFirstVisibleColumn(false);
             int last = FindLastVisibleColumn(false);
-            int fixedLast = GetColumnWidth;
+            int fixedLast = LastFrozenColumn;
             for (int row = top; row <= bottom && row < Rows.Count; row++)
             {
                 if (!Rows[row].b)

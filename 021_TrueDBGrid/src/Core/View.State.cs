@@ -429,7 +429,7 @@ namespace C1.Win.TrueDBGrid.BaseGrid
         internal ResizeHintWindow ResizeHint = new ResizeHintWindow();
 
         /// <summary>The last frozen column (-1 when none).</summary>
-        internal int GetColumnWidth
+        internal int LastFrozenColumn
         {
             get
             {

@@ -123,9 +123,9 @@ internal class ColumnHeaderLayout : GridSplitView
 		}
 		// Reads the base View member through a cast, because this class's GetColumnWidth(int)
 		// method hides it. Values above -1 turn on the separate singleColDataRect area.
-		if (((C1.Win.TrueDBGrid.BaseGrid.View)this).GetColumnWidth > -1)
+		if (((C1.Win.TrueDBGrid.BaseGrid.View)this).LastFrozenColumn > -1)
 		{
-			// Columns up to the base GetColumnWidth value are drawn from this rectangle.
+			// Columns up to LastFrozenColumn are drawn from this rectangle.
 			// ScrollLeft is never applied to it, so those columns stay put while the rest scroll.
 			singleColDataRect = ScrollableBounds;
 			singleColDataRect.Y += RecordSelectorWidth + 1;		// + 1 for border
@@ -225,7 +225,7 @@ internal class ColumnHeaderLayout : GridSplitView
 
 		// Columns inside the fixed count use the fixed rectangle. All others are shifted up by the
 		// scroll offset.
-		if (col <= ((C1.Win.TrueDBGrid.BaseGrid.View)this).GetColumnWidth)
+		if (col <= ((C1.Win.TrueDBGrid.BaseGrid.View)this).LastFrozenColumn)
 		{
 			r = singleColDataRect;
 		}
@@ -278,7 +278,7 @@ internal class ColumnHeaderLayout : GridSplitView
 			r.X = GetRowLeft(row);
 			r.Width = GetColumnWidth(row);
 
-			if (((C1.Win.TrueDBGrid.BaseGrid.View)this).GetColumnWidth > -1)
+			if (((C1.Win.TrueDBGrid.BaseGrid.View)this).LastFrozenColumn > -1)
 			{
 				// The row strip sits above the fixed area when that area is in use, or else above
 				// the scrollable area.
@@ -441,9 +441,9 @@ internal class ColumnHeaderLayout : GridSplitView
 			// tested first, then the visible split columns.
 			for (int vt = GetTopRowIndex(); vt >= 0 && vt <= GetRightmostVisibleColumn(); vt++)
 			{
-				if (((C1.Win.TrueDBGrid.BaseGrid.View)this).GetColumnWidth > -1)
+				if (((C1.Win.TrueDBGrid.BaseGrid.View)this).LastFrozenColumn > -1)
 				{
-					for (int col = 0; col <= ((C1.Win.TrueDBGrid.BaseGrid.View)this).GetColumnWidth; col++)
+					for (int col = 0; col <= ((C1.Win.TrueDBGrid.BaseGrid.View)this).LastFrozenColumn; col++)
 					{
 						if (TrySetResizeCursor(vt, col, tp))
 							return;

@@ -753,7 +753,7 @@ namespace C1.Win.TrueDBGrid.BaseGrid
             if (includeFrozen)
                 first = NextVisibleColumn(0);
             else
-                first = NextVisibleColumn(GetColumnWidth + 1);
+                first = NextVisibleColumn(LastFrozenColumn + 1);
 
             int result = first;
             for (int col = first; col < ColumnCount; col++)
