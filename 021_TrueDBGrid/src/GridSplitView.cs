@@ -47,7 +47,7 @@ internal class GridSplitView : Split
     internal override bool IsRowOutOfVerticalView(int row)
     {
         Rectangle cellBounds = GetCellBounds2(CurrentRow, row);
-        if (row > -1 && row <= ((View)this).LastFrozenColumn)
+        if (row > -1 && row <= LastFrozenColumn)
         {
             if (cellBounds.Bottom > FrozenDataRect.Bottom || cellBounds.Top < FrozenDataRect.Top)
             {
@@ -83,9 +83,9 @@ internal class GridSplitView : Split
     internal override bool TryGetHeadingAtPoint(Point pt, out int row)
     {
         row = -1;
-        if (((View)this).LastFrozenColumn > -1)
+        if (LastFrozenColumn > -1)
         {
-            for (int i = 0; i <= ((View)this).LastFrozenColumn; i++)
+            for (int i = 0; i <= LastFrozenColumn; i++)
             {
                 C1DisplayColumn col = DisplayColumns[i];
                 if (col != null && col.Visible)
@@ -119,7 +119,7 @@ internal class GridSplitView : Split
     {
         column = -1;
         Rectangle cellBounds = ScrollableBounds;
-        if (((View)this).LastFrozenColumn > -1)
+        if (LastFrozenColumn > -1)
         {
             cellBounds = Rectangle.Union(FrozenDataRect, ScrollableBounds);
         }
@@ -147,9 +147,9 @@ internal class GridSplitView : Split
 
     internal override int GetColumnIndexAtY(Point pt)
     {
-        if (((View)this).LastFrozenColumn > -1)
+        if (LastFrozenColumn > -1)
         {
-            for (int i = 0; i <= ((View)this).LastFrozenColumn; i++)
+            for (int i = 0; i <= LastFrozenColumn; i++)
             {
                 Rectangle bounds = GetCellBounds2(0, i);
                 if (pt.Y >= bounds.Top && pt.Y <= bounds.Bottom)
@@ -262,7 +262,7 @@ internal class GridSplitView : Split
             return Rectangle.Empty;
         }
         var cellBounds = Rectangle.Empty;
-        if (col <= ((View)this).LastFrozenColumn)
+        if (col <= LastFrozenColumn)
         {
             cellBounds = FrozenDataRect;
         }
@@ -314,7 +314,7 @@ internal class GridSplitView : Split
     internal override Rectangle GetHeaderBounds(int col)
     {
         Rectangle cellBounds = Rectangle.Empty;
-        if (col <= ((View)this).LastFrozenColumn)
+        if (col <= LastFrozenColumn)
         {
             cellBounds = FrozenHeaderRect;
         }
@@ -431,7 +431,7 @@ internal class GridSplitView : Split
             ScrollableBounds.Y += RowHeight;
             ScrollableBounds.Height -= RowHeight;
         }
-        if (((View)this).LastFrozenColumn > -1)
+        if (LastFrozenColumn > -1)
         {
             FrozenDataRect = ScrollableBounds;
             FrozenDataRect.Y += RecordSelectorWidth;
@@ -448,7 +448,7 @@ internal class GridSplitView : Split
     {
         if (ColumnHeaders)
         {
-            if (((View)this).LastFrozenColumn > -1)
+            if (LastFrozenColumn > -1)
             {
                 FrozenDataRect.X += (this.CaptionWidth);
                 FrozenDataRect.Width -= (this.CaptionWidth);
@@ -508,7 +508,7 @@ internal class GridSplitView : Split
     protected internal override void ComputeFixedArea()
     {
         this.FixedHeight = 0;
-        for (int i = 0; i <= ((View)this).LastFrozenColumn; i++)
+        for (int i = 0; i <= LastFrozenColumn; i++)
         {
             C1DisplayColumn col = DisplayColumns[i];
             if (col != null && col.Visible)
@@ -529,7 +529,7 @@ internal class GridSplitView : Split
         int i;
         ColumnAxisExtent = 0;
         int scrollCols = ColumnCount;
-        for (i = 0; i <= ((View)this).LastFrozenColumn; i++)
+        for (i = 0; i <= LastFrozenColumn; i++)
         {
             C1DisplayColumn col = DisplayColumns[i];
             if (col != null)
@@ -542,7 +542,7 @@ internal class GridSplitView : Split
             }
         }
         columnYPos = 0;
-        for (i = ((View)this).LastFrozenColumn + 1; i < scrollCols; i++)
+        for (i = LastFrozenColumn + 1; i < scrollCols; i++)
         {
             C1DisplayColumn col = DisplayColumns[i];
             if (col != null && col.Visible && !col.Frozen)
@@ -711,9 +711,9 @@ internal class GridSplitView : Split
     {
         if (ColumnHeaders)
         {
-            if (((View)this).LastFrozenColumn > -1)
+            if (LastFrozenColumn > -1)
             {
-                for (int i = 0; i <= ((View)this).LastFrozenColumn; i++)
+                for (int i = 0; i <= LastFrozenColumn; i++)
                 {
                     if (UpdateHeaderCursor(i, pt))
                     {
@@ -1216,7 +1216,7 @@ internal class GridSplitView : Split
     internal override Rectangle GetSelectionBounds()
     {
         Rectangle rect = ScrollableBounds;
-        if (((View)this).LastFrozenColumn > -1)
+        if (LastFrozenColumn > -1)
         {
             rect = Rectangle.Union(ScrollableBounds, FrozenDataRect);
         }
@@ -1320,7 +1320,7 @@ internal class GridSplitView : Split
         if (starExists)
             r = NextVisibleColumn(0);
         else
-            r = NextVisibleColumn(((View)this).LastFrozenColumn + 1);
+            r = NextVisibleColumn(LastFrozenColumn + 1);
         top = r;
         int i;
         for (i = r; i < ColumnCount; i++)
@@ -1567,7 +1567,7 @@ internal class GridSplitView : Split
                 cellBounds.Inflate(-1, -1);
             }
 
-            if (CurrentColumn <= ((View)this).LastFrozenColumn)
+            if (CurrentColumn <= LastFrozenColumn)
             {
                 cellBounds.Intersect(FrozenDataRect);
             }

@@ -121,9 +121,8 @@ internal class ColumnHeaderLayout : GridSplitView
 			ScrollableBounds.Height = totalHeight;
 			ScrollableBounds.Y = top;
 		}
-		// Reads the base View member through a cast, because this class's GetColumnWidth(int)
-		// method hides it. Values above -1 turn on the separate singleColDataRect area.
-		if (((C1.Win.TrueDBGrid.BaseGrid.View)this).LastFrozenColumn > -1)
+		// Values above -1 turn on the separate singleColDataRect area.
+		if (LastFrozenColumn > -1)
 		{
 			// Columns up to LastFrozenColumn are drawn from this rectangle.
 			// ScrollLeft is never applied to it, so those columns stay put while the rest scroll.
@@ -225,7 +224,7 @@ internal class ColumnHeaderLayout : GridSplitView
 
 		// Columns inside the fixed count use the fixed rectangle. All others are shifted up by the
 		// scroll offset.
-		if (col <= ((C1.Win.TrueDBGrid.BaseGrid.View)this).LastFrozenColumn)
+		if (col <= LastFrozenColumn)
 		{
 			r = singleColDataRect;
 		}
@@ -278,7 +277,7 @@ internal class ColumnHeaderLayout : GridSplitView
 			r.X = GetRowLeft(row);
 			r.Width = GetColumnWidth(row);
 
-			if (((C1.Win.TrueDBGrid.BaseGrid.View)this).LastFrozenColumn > -1)
+			if (LastFrozenColumn > -1)
 			{
 				// The row strip sits above the fixed area when that area is in use, or else above
 				// the scrollable area.
@@ -441,9 +440,9 @@ internal class ColumnHeaderLayout : GridSplitView
 			// tested first, then the visible split columns.
 			for (int vt = GetTopRowIndex(); vt >= 0 && vt <= GetRightmostVisibleColumn(); vt++)
 			{
-				if (((C1.Win.TrueDBGrid.BaseGrid.View)this).LastFrozenColumn > -1)
+				if (LastFrozenColumn > -1)
 				{
-					for (int col = 0; col <= ((C1.Win.TrueDBGrid.BaseGrid.View)this).LastFrozenColumn; col++)
+					for (int col = 0; col <= LastFrozenColumn; col++)
 					{
 						if (TrySetResizeCursor(vt, col, tp))
 							return;
