@@ -895,11 +895,11 @@ internal class GridSplitView : Split
             case RowSizingEnum.AllRows:
                 GridColumnWidth = width;
                 this.DefaultColumnWidth = width;
-                Rows[col].p.Width = -1;
+                Rows[col].Width = -1;
                 return;
 
             case RowSizingEnum.IndividualRows:
-                Rows[col].p.Width = width - GridLineStyle.Width;
+                Rows[col].Width = width - GridLineStyle.Width;
                 return;
         }
     }
@@ -957,11 +957,11 @@ internal class GridSplitView : Split
                     case RowSizingEnum.AllRows:
                         GridColumnWidth = oldWidth;
                         DefaultColumnWidth = oldWidth;
-                        Rows[PendingRow].p.Width = -1;
+                        Rows[PendingRow].Width = -1;
                         Grid.ViewManager.EndEdits();
                         break;
                     case RowSizingEnum.IndividualRows:
-                        Rows[PendingRow].p.Width = oldWidth;
+                        Rows[PendingRow].Width = oldWidth;
                         RecalcLayout(false);
                         break;
                 }

@@ -2533,11 +2533,11 @@ internal class HierarchyView : Split
 		{
 			get
 			{
-				bool flag = this.l != null;
+				bool flag = this.Rows != null;
 				int result;
 				if (flag)
 				{
-					result = this.l.IndexOfRow(this);
+					result = this.Rows.IndexOfRow(this);
 				}
 				else
 				{

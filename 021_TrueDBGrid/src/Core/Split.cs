@@ -142,8 +142,6 @@ namespace C1.Win.TrueDBGrid.BaseGrid
         }
 
         internal ViewRowList Rows;
-        internal ViewRowList l => Rows;
-        internal ViewRow p => this;
 
         /// <summary>Own height and width (-1: the view's default).</summary>
         internal int Height = -1;
