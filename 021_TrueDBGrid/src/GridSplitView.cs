@@ -198,7 +198,7 @@ internal class GridSplitView : Split
     {
         if (Rows.Count != 0)
         {
-            return (ScrollableBounds.Left + Rows[col].d - leftCol);
+            return (ScrollableBounds.Left + Rows[col].Offset - leftCol);
         }
         return 0;
     }
@@ -580,7 +580,7 @@ internal class GridSplitView : Split
             ViewRow scrollCol = Rows[i];
             if (scrollCol != null && scrollCol.b)
             {
-                scrollCol.d = leftPos;
+                scrollCol.Offset = leftPos;
                 leftPos += GetColumnWidth(i) + GetRowSpacing();
                 RowAxisExtent += GetColumnWidth(i) + GetRowSpacing();
             }
@@ -1289,7 +1289,7 @@ internal class GridSplitView : Split
         // This offset is the distance by which the record's right edge lies past the right edge of
         // the scrollable area at the current TopOffset. Example: Left 100, record start 300, width
         // 80, TopOffset 0, Right 400 gives 80.
-        int offset = ScrollableBounds.Left + c.d + GetColumnWidth(width) - TopOffset - ScrollableBounds.Right;
+        int offset = ScrollableBounds.Left + c.Offset + GetColumnWidth(width) - TopOffset - ScrollableBounds.Right;
         // If the target offset would go below zero, the search moves to the next record instead of
         // scrolling to a negative position. The recursion stops at the range check above once the
         // index passes Rows.Count - 1.
@@ -1304,7 +1304,7 @@ internal class GridSplitView : Split
 
     internal override int GetRowOffset(int column)
     {
-        return Rows[column].d;
+        return Rows[column].Offset;
     }
 
     internal override int GetColumnOffset(int row)

@@ -138,7 +138,7 @@ namespace C1.Win.TrueDBGrid.BaseGrid
             visible = source.visible;
             Height = source.Height;
             Width = source.Width;
-            c = source.c;
+            Selected = source.Selected;
         }
 
         internal ViewRowList Rows;
@@ -147,9 +147,9 @@ namespace C1.Win.TrueDBGrid.BaseGrid
         internal int Height = -1;
         internal int Width = -1;
         /// <summary>Offset of the row along the row axis.</summary>
-        internal int d;
+        internal int Offset;
         /// <summary>Whether the row is selected.</summary>
-        internal bool c;
+        internal bool Selected;
 
         public bool Visible
         {

@@ -223,7 +223,7 @@ namespace C1.Win.TrueDBGrid.BaseGrid
             for (int i = 0; i < count; i++)
             {
                 ViewRow r = Rows[i];
-                r.d = y;
+                r.Offset = y;
                 if (r.b)
                     y += GetRowPixelHeight(i);
             }
@@ -276,7 +276,7 @@ namespace C1.Win.TrueDBGrid.BaseGrid
 
         #region Positions
 
-        internal virtual int GetRowOffset(int row) => row >= 0 && row < Rows.Count ? Rows[row].d : 0;
+        internal virtual int GetRowOffset(int row) => row >= 0 && row < Rows.Count ? Rows[row].Offset : 0;
 
         internal virtual int GetColumnOffset(int col) => DisplayColumns[col].PositionX;
 

@@ -967,7 +967,7 @@ namespace C1.Win.TrueDBGrid
 				if(this.RowIndex >= 0)
 				{
 					BaseGrid.ViewRow row = this.View.Rows[this.RowIndex];
-					if(row.c)
+					if(row.Selected)
 						states |= AccessibleStates.Selected;
 
 					if(!row.Visible)
