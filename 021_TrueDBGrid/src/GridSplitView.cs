@@ -182,7 +182,7 @@ internal class GridSplitView : Split
         }
         int w = this.DefaultColumnWidth + GridLineStyle.Width;
         if (AllowRowSizing == RowSizingEnum.IndividualRows && Rows[col].Width > 0 &&
-            Rows[col].b)
+            Rows[col].Visible)
         {
             w = Rows[col].Width + GridLineStyle.Width;
         }
@@ -578,7 +578,7 @@ internal class GridSplitView : Split
         for (i = 0; i < length; i++)
         {
             ViewRow scrollCol = Rows[i];
-            if (scrollCol != null && scrollCol.b)
+            if (scrollCol != null && scrollCol.Visible)
             {
                 scrollCol.Offset = leftPos;
                 leftPos += GetColumnWidth(i) + GetRowSpacing();
@@ -1427,7 +1427,7 @@ internal class GridSplitView : Split
                 int col = GetRowLeft(i);
                 // A record counts only when its span covers ScrollableBounds.Right and Rows[i].b
                 // is set.
-                if (col <= ScrollableBounds.Right && col + GetColumnWidth(i) >= ScrollableBounds.Right && Rows[i].b)
+                if (col <= ScrollableBounds.Right && col + GetColumnWidth(i) >= ScrollableBounds.Right && Rows[i].Visible)
                 {
                     this.CachedBottomRow = i;
                     break;

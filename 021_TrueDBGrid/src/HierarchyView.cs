@@ -691,7 +691,7 @@ internal class HierarchyView : Split
 		}
 		for (int i = row + 1; i <= num; i++)
 		{
-			bool visible = this.Rows[i].b;
+			bool visible = this.Rows[i].Visible;
 			if (!visible)
 			{
 				span--;
@@ -1371,7 +1371,7 @@ internal class HierarchyView : Split
 			// still draw. An exception in one cell is swallowed so the other cells still paint.
 			for (int i = this.GetTopRowIndex(); i <= this.GetBottomRowIndex(); i++)
 			{
-				bool visible = this.Rows[i].b;
+				bool visible = this.Rows[i].Visible;
 				if (visible)
 				{
 					bool flag2 = base.LastFrozenColumn > -1;
@@ -1438,7 +1438,7 @@ internal class HierarchyView : Split
 			this.CachedTopRow = 0;
 			for (int i = 0; i < this.RowCount; i++)
 			{
-				bool visible = this.Rows[i].b;
+				bool visible = this.Rows[i].Visible;
 				if (visible)
 				{
 					int num = this.GetRowTop(i);
@@ -1468,7 +1468,7 @@ internal class HierarchyView : Split
 			this.CachedBottomRow = this.GetTopRowIndex();
 			for (int i = this.CachedBottomRow; i < this.RowCount; i++)
 			{
-				bool visible = this.Rows[i].b;
+				bool visible = this.Rows[i].Visible;
 				if (visible)
 				{
 					this.CachedBottomRow = i;
@@ -1499,8 +1499,8 @@ internal class HierarchyView : Split
 				{
 					num--;
 				}
-				while (num > 0 && !this.Rows[num].b);
-				bool flag4 = num >= 0 && this.Rows[num].b;
+				while (num > 0 && !this.Rows[num].Visible);
+				bool flag4 = num >= 0 && this.Rows[num].Visible;
 				if (flag4)
 				{
 					this.SetCurrentCell(num, this.CurrentColumn);
@@ -1536,8 +1536,8 @@ internal class HierarchyView : Split
 				{
 					num++;
 				}
-				while (num < this.RowCount && !this.Rows[num].b);
-				bool flag4 = num < this.RowCount && this.Rows[num].b;
+				while (num < this.RowCount && !this.Rows[num].Visible);
+				bool flag4 = num < this.RowCount && this.Rows[num].Visible;
 				if (flag4)
 				{
 					this.SetCurrentCell(num, this.CurrentColumn);

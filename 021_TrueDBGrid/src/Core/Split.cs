@@ -163,9 +163,6 @@ namespace C1.Win.TrueDBGrid.BaseGrid
             }
         }
 
-        /// <summary>Whether the row takes space in the layout.</summary>
-        internal bool b => visible;
-
         public virtual RowTypeEnum RowType => RowTypeEnum.DataRow;
 
         internal virtual ViewRow Clone() => CloneViewRow();

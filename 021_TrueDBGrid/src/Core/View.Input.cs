@@ -399,7 +399,7 @@ namespace C1.Win.TrueDBGrid.BaseGrid
             int bottom = GetBottomRowIndex();
             for (int r = top; r <= bottom && r < Rows.Count; r++)
             {
-                if (!Rows[r].b)
+                if (!Rows[r].Visible)
                     continue;
                 if (RecordsSideBySide)
                 {
@@ -614,7 +614,7 @@ namespace C1.Win.TrueDBGrid.BaseGrid
             int top = GetTopRowIndex();
             for (int r = top; r >= 0 && r <= GetBottomRowIndex() && r < Rows.Count; r++)
             {
-                if (Rows[r].b && GetRowBounds(r).Contains(pt))
+                if (Rows[r].Visible && GetRowBounds(r).Contains(pt))
                 {
                     row = r;
                     return true;
@@ -888,7 +888,7 @@ namespace C1.Win.TrueDBGrid.BaseGrid
                 for (int r = GetTopRowIndex(); r >= 0 && r <= GetBottomRowIndex() && r < Rows.Count; r++)
                 {
                     Rectangle rb = GetRowBounds(r);
-                    if (Rows[r].b && Math.Abs(pt.Y - rb.Bottom) < 3)
+                    if (Rows[r].Visible && Math.Abs(pt.Y - rb.Bottom) < 3)
                     {
                         SetCursor(Cursors.SizeNS);
                         PendingRow = r;

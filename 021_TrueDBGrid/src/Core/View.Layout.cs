@@ -224,7 +224,7 @@ namespace C1.Win.TrueDBGrid.BaseGrid
             {
                 ViewRow r = Rows[i];
                 r.Offset = y;
-                if (r.b)
+                if (r.Visible)
                     y += GetRowPixelHeight(i);
             }
             RowAxisExtent = y;
@@ -260,7 +260,7 @@ namespace C1.Win.TrueDBGrid.BaseGrid
             if (row < 0 || row >= Rows.Count)
                 return ContentWidth;
             ViewRow r = Rows[row];
-            if (!r.b)
+            if (!r.Visible)
                 return 0;
             return r.Height > 0 ? r.Height + GridLineStyle.Width : ContentWidth;
         }
@@ -438,9 +438,9 @@ namespace C1.Win.TrueDBGrid.BaseGrid
         {
             string text = GetData(row, DisplayColumns[col], -1)?.ToString();
             int first = row, last = row;
-            while (first > 0 && Rows[first - 1].b && shouldMerge(text, row, col, first - 1 - row))
+            while (first > 0 && Rows[first - 1].Visible && shouldMerge(text, row, col, first - 1 - row))
                 first--;
-            while (last + 1 < RowCount && Rows[last + 1].b && shouldMerge(text, row, col, last + 1 - row))
+            while (last + 1 < RowCount && Rows[last + 1].Visible && shouldMerge(text, row, col, last + 1 - row))
                 last++;
             return new Split.CellRange(first, col, last, col);
         }
@@ -514,7 +514,7 @@ namespace C1.Win.TrueDBGrid.BaseGrid
         internal int GetVisibleRowPos(int row)
         {
             for (int i = Math.Max(row, 0); i < RowCount && i < Rows.Count; i++)
-                if (Rows[i].b)
+                if (Rows[i].Visible)
                     return i;
             return -1;
         }
@@ -522,7 +522,7 @@ namespace C1.Win.TrueDBGrid.BaseGrid
         internal int GetPreviousVisibleRowPos(int row)
         {
             for (int i = Math.Min(row, Math.Min(RowCount, Rows.Count) - 1); i >= 0; i--)
-                if (Rows[i].b)
+                if (Rows[i].Visible)
                     return i;
             return -1;
         }

@@ -75,7 +75,7 @@ namespace C1.Win.TrueDBGrid.BaseGrid
                     continue;
                 }
                 for (int row = top; row <= bottom && row < Rows.Count; row++)
-                    if (Rows[row].b)
+                    if (Rows[row].Visible)
                         PaintColumnHeader(pe, row, col);
             }
             PaintHeaderOverlay(pe);
@@ -231,7 +231,7 @@ namespace C1.Win.TrueDBGrid.BaseGrid
                 pe.Graphics.SetClip(new Rectangle(ClientArea.X, ScrollableBounds.Y, ClientArea.Width, ScrollableBounds.Height));
             for (int row = top; row <= bottom && row < Rows.Count; row++)
             {
-                if (!Rows[row].b)
+                if (!Rows[row].Visible)
                     continue;
                 Rectangle r = GetRowBounds(row);
                 if (r.Width <= 0 || r.Height <= 0)
@@ -272,7 +272,7 @@ namespace C1.Win.TrueDBGrid.BaseGrid
             int fixedLast = LastFrozenColumn;
             for (int row = top; row <= bottom && row < Rows.Count; row++)
             {
-                if (!Rows[row].b)
+                if (!Rows[row].Visible)
                     continue;
                 if (fixedLast > -1)
                 {
