@@ -43,7 +43,7 @@ namespace C1.Win.TrueDBGrid
 
 		/// <summary>
 		/// Negative indices give null. Index 0 is the group bar only while IsGroupBarShown; other
-		/// indices are offsets into bap after that shift.
+		/// indices are offsets into Grid.Splits after that shift.
 		/// </summary>
 		public override AccessibleObject GetChild(int index)
 		{
@@ -72,7 +72,7 @@ namespace C1.Win.TrueDBGrid
 			Point pt = new Point(x,y);
 			pt = this.Grid.PointToClient(pt);
 
-			// The group bar is tested before the views, so a point inside bt_ resolves to the bar
+			// The group bar is tested before the views, so a point inside Grid.bt_ resolves to the bar
 			// even if a view rectangle also contains it.
 			if(this.IsGroupBarShown)
 			{
@@ -91,7 +91,7 @@ namespace C1.Win.TrueDBGrid
 
 		/// <summary>
 		/// Focus is reported only while the grid control itself has keyboard focus; otherwise null,
-		/// even if db_ is set.
+		/// even if the view manager has an active view.
 		/// </summary>
 		public override AccessibleObject GetFocused()
 		{
@@ -169,7 +169,7 @@ namespace C1.Win.TrueDBGrid
 		}
 
 		/// <summary>
-		/// bt_ is in grid client coordinates and is converted to screen coordinates here, as
+		/// Grid.bt_ is in grid client coordinates and is converted to screen coordinates here, as
 		/// accessibility clients expect.
 		/// </summary>
 		public override Rectangle Bounds
@@ -244,8 +244,8 @@ namespace C1.Win.TrueDBGrid
 		}
 
 		/// <summary>
-		/// Focusable and Selectable are added only when bjr is set; Selected is added only for the
-		/// view that is the grid's db_.
+		/// Focusable and Selectable are added only when IsFocusable is set; Selected is added only for the
+		/// view that is the view manager's ActiveView.
 		/// </summary>
 		public override AccessibleStates State
 		{
@@ -274,7 +274,7 @@ namespace C1.Win.TrueDBGrid
 		}
 		
 		/// <summary>
-		/// Name falls back in order: bfx, then bfw, then the view's position in bap as
+		/// Name falls back in order: SplitMarker, then Label, then the view's position in Grid.Splits as
 		/// "Split[j,i]". If the view is not found the name is empty.
 		/// </summary>
 		public override string Name 
@@ -287,8 +287,8 @@ namespace C1.Win.TrueDBGrid
 				if(!string.IsNullOrEmpty(this.Target.Label))
 					return this.Target.Label;
 
-				// The outer loop runs over aqc and the inner over aqb, while the label keeps bap's
-				// index order. A view at bap[1,0] is named "Split[1,0]".
+				// The outer loop runs over NumberVerticalSplits and the inner over NumberHorizontalSplits, while
+				// the label keeps Splits' index order. A view at Splits[1,0] is named "Split[1,0]".
 				for(int i=0; i < this.Grid.Splits.NumberVerticalSplits; i++)
 				{
 					for(int j = 0; j < this.Grid.Splits.NumberHorizontalSplits; j++)
@@ -311,7 +311,7 @@ namespace C1.Win.TrueDBGrid
 		}	
 
 		/// <summary>
-		/// bdj is forced to true only around the bn call and then restored, so the grid's setting
+		/// CanTabAcrossSplits is forced to true only around the GetNextFocusableView call and then restored, so the grid's setting
 		/// is unchanged afterwards.
 		/// </summary>
 		private BaseGrid.View GetNextView()
@@ -330,7 +330,7 @@ namespace C1.Win.TrueDBGrid
 		}
 
 		/// <summary>
-		/// This mirrors GetNextView with bo. bdj is restored the same way, and a self result maps
+		/// This mirrors GetNextView with GetPreviousFocusableView. CanTabAcrossSplits is restored the same way, and a self result maps
 		/// to null.
 		/// </summary>
 		private BaseGrid.View GetPreviousView()
@@ -347,8 +347,8 @@ namespace C1.Win.TrueDBGrid
 		}
 
 		/// <summary>
-		/// The first index of bap is the vertical position. The first row has no upper neighbour,
-		/// and a neighbour whose bjr is false is not offered.
+		/// The first index of Grid.Splits is the vertical position. The first row has no upper neighbour,
+		/// and a neighbour whose IsFocusable is false is not offered.
 		/// </summary>
 		private BaseGrid.View GetUpperView()
 		{
@@ -373,8 +373,8 @@ namespace C1.Win.TrueDBGrid
 		}
 
 		/// <summary>
-		/// The last row (aqb - 1) has no lower neighbour. As with GetUpperView, only a neighbour
-		/// with bjr set is returned.
+		/// The last row (NumberHorizontalSplits - 1) has no lower neighbour. As with GetUpperView, only a neighbour
+		/// with IsFocusable set is returned.
 		/// </summary>
 		private BaseGrid.View GetLowerView()
 		{
@@ -514,7 +514,7 @@ namespace C1.Win.TrueDBGrid
 		}
 
 		/// <summary>
-		/// j counts the fixed rows already passed, so a data row index from ls is offset by j to
+		/// j counts the fixed rows already passed, so a data row index from TryGetHeadingAtPoint is offset by j to
 		/// get the child index. With header and footer shown, data row 2 is child 4.
 		/// </summary>
 		public override AccessibleObject HitTest(int x, int y)
@@ -574,8 +574,8 @@ namespace C1.Win.TrueDBGrid
 		}
 
 		/// <summary>
-		/// Down and Up move between rows of bap, while Right/Next and Left/Previous follow the
-		/// grid's own view order. Only the first pair checks bjr.
+		/// Down and Up move between rows of Grid.Splits, while Right/Next and Left/Previous follow the
+		/// grid's own view order. Only the first pair checks IsFocusable.
 		/// </summary>
 		public override AccessibleObject Navigate(AccessibleNavigation navdir)
 		{
@@ -700,7 +700,7 @@ namespace C1.Win.TrueDBGrid
 			Point pt = new Point(x,y);
 			pt = this.Grid.PointToClient(pt);
 
-			// Column hits from qn are shifted by one when the divider cell occupies child 0.
+			// Column hits from GetHeaderColumnAt are shifted by one when the divider cell occupies child 0.
 			int ret = this.View.GetHeaderColumnAt(pt);
 			if(ret >= 0)
 				return GetChild(ret + ((((this.View.HeaderDividerVisible))?1:0)));
@@ -841,7 +841,7 @@ namespace C1.Win.TrueDBGrid
 		}
 
 		/// <summary>
-		/// Same layout rule as the column header row, applied to the footer rectangle bfv.
+		/// Same layout rule as the column header row, applied to the footer rectangle FooterRect.
 		/// </summary>
 		public override Rectangle Bounds
 		{
@@ -955,7 +955,7 @@ namespace C1.Win.TrueDBGrid
 
 		/// <summary>
 		/// Fixed rows (negative index) are always just focusable and selectable. Data rows add
-		/// Selected when c is set, and Invisible when the row is hidden.
+		/// Selected when the row's Selected is set, and Invisible when the row is hidden.
 		/// </summary>
 		public override AccessibleStates State
 		{
@@ -1028,9 +1028,9 @@ namespace C1.Win.TrueDBGrid
 		}
 
 		/// <summary>
-		/// In Inverted and Form views a record is a vertical strip: X comes from y and the width
+		/// In Inverted and Form views a record is a vertical strip: X comes from GetRowLeft and the width
 		/// from the column width, running from the client top to the scrollable bottom. Otherwise
-		/// it is a horizontal band from lv and px. Hidden, fixed or out-of-range rows give an empty
+		/// it is a horizontal band from GetRowTop and GetRowPixelHeight. Hidden, fixed or out-of-range rows give an empty
 		/// rectangle.
 		/// </summary>
 		public override Rectangle Bounds
@@ -1047,7 +1047,7 @@ namespace C1.Win.TrueDBGrid
 						global::ColumnHeaderLayout tvc = this.View as global::ColumnHeaderLayout;
                         global::GridSplitView tvr = this.View as global::GridSplitView;
 
-                        // Only GridSplitView and ColumnHeaderLayout provide GetColumnWidth; other
+                        // Only GridSplitView and ColumnHeaderLayout provide GetColumnWidth(int); other
                         // views get an empty rectangle.
                         if (tvr == null && tvc == null)
 							return ret;
@@ -1169,7 +1169,7 @@ namespace C1.Win.TrueDBGrid
 				case AccessibleNavigation.LastChild:
 					return GetChild(childCount - 1);											
 
-				// The footer (-3) is the last row. bx maps the next index to a displayable row,
+				// The footer (-3) is the last row. GetVisibleRowPos maps the next index to a displayable row,
 				// and a result of -1 goes to the filter bar.
 				case AccessibleNavigation.Down:	
 				case AccessibleNavigation.Next:
@@ -1183,7 +1183,7 @@ namespace C1.Win.TrueDBGrid
 					return this.ViewAccessible.GetRowAccessible(index);
 								
 				// The header (-1) is the first row. Moving up from the footer lands on the last
-				// displayable data row given by by.
+				// displayable data row given by GetPreviousVisibleRowPos.
 				case AccessibleNavigation.Up:				
 				case AccessibleNavigation.Previous:
 					if(index == -1)
@@ -1203,7 +1203,7 @@ namespace C1.Win.TrueDBGrid
 
 		/// <summary>
 		/// RemoveSelection is applied first, so Remove with Add leaves the row selected.
-		/// TakeSelection calls fc before adding this row.
+		/// TakeSelection calls UpdateCell before adding this row.
 		/// </summary>
 		public override void Select(AccessibleSelection flags)
 		{
@@ -1221,7 +1221,7 @@ namespace C1.Win.TrueDBGrid
 				this.View.SelectedRows.Add(this.RowIndex);
 			}
 
-			// The current cell moves to this row only when bs accepts the view; if it returns
+			// The current cell moves to this row only when TrySetActiveView accepts the view; if it returns
 			// false nothing more happens.
 			if(((int)flags & (int)AccessibleSelection.TakeFocus) != 0)
 			{
@@ -1358,7 +1358,7 @@ namespace C1.Win.TrueDBGrid
 					if(i == -1)
 						return null;
 
-					// bz and bw map column indices to displayable ones. Past the last column,
+					// PreviousVisibleColumn and NextVisibleColumn map column indices to displayable ones. Past the last column,
 					// Right wraps to the top-left cell (-1).
 					i = this.GridView.PreviousVisibleColumn(i);
 					i--;
@@ -1500,7 +1500,7 @@ namespace C1.Win.TrueDBGrid
 		public override void DoDefaultAction()
 		{
 			// Editing starts only on a Split. Columns showing a filter button are not given the
-			// inline editor; only fc and bih.d run for them.
+			// inline editor; only UpdateCell and SelectedCols.Clear run for them.
 			if(this.ColumnIndex < 0)
 				return;
 
@@ -1513,7 +1513,7 @@ namespace C1.Win.TrueDBGrid
 
 				if(!this.GridView.DisplayColumns[ColumnIndex].FilterButton)
 				{
-					// The cell is made current and FilterActive is set before of opens the editor,
+					// The cell is made current and FilterActive is set before BeginEdit opens the editor,
 					// passing '\0' as its character argument.
 					this.GridView.SetCurrentColumn(this.ColumnIndex, true);
 					split.FilterActive = true;
