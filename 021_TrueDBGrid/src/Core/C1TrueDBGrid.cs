@@ -292,10 +292,8 @@ namespace C1.Win.TrueDBGrid
 
         public new SplitCollection Splits => base.Splits;
 
-        internal Rectangle GroupByArea => bt_;
-
         /// <summary>The group-by area above the splits (GroupBy view).</summary>
-        internal Rectangle bt_
+        internal Rectangle GroupByArea
         {
             get
             {
@@ -315,7 +313,7 @@ namespace C1.Win.TrueDBGrid
             get
             {
                 Rectangle r = ClientRectangle;
-                int top = CaptionRectHeight + bt_.Height;
+                int top = CaptionRectHeight + GroupByArea.Height;
                 r.Y += top;
                 r.Height -= top;
                 return r;
@@ -937,7 +935,7 @@ namespace C1.Win.TrueDBGrid
         /// <summary>Bounds of the group-by area's marker for the grouped column at the index.</summary>
         internal Rectangle GetGroupMarkerBounds(int index)
         {
-            Rectangle area = bt_;
+            Rectangle area = GroupByArea;
             int x = area.X + 6;
             using (Graphics g = CreateGraphics())
             {
@@ -1221,14 +1219,14 @@ namespace C1.Win.TrueDBGrid
                 e.Graphics.FillRectangle(b, ClientRectangle);
             if (caption.Length > 0)
                 captionStyle.DrawCell(e.Graphics, new Rectangle(0, 0, Width, CaptionHeight), caption, false, false);
-            if (!bt_.IsEmpty)
+            if (!GroupByArea.IsEmpty)
                 PaintGroupArea(e.Graphics);
             viewManager?.ForwardPaint(e);
         }
 
         private void PaintGroupArea(Graphics g)
         {
-            Rectangle area = bt_;
+            Rectangle area = GroupByArea;
             using (SolidBrush b = new SolidBrush(SystemColors.ControlDark))
                 g.FillRectangle(b, area);
             if (GroupedColumns.Count == 0)
@@ -1251,7 +1249,7 @@ namespace C1.Win.TrueDBGrid
                 dividerPos = dividerVertical ? e.X : e.Y;
                 return;
             }
-            if (!bt_.IsEmpty && bt_.Contains(e.Location))
+            if (!GroupByArea.IsEmpty && GroupByArea.Contains(e.Location))
             {
                 for (int i = 0; i < GroupedColumns.Count; i++)
                     if (this.GetGroupMarkerBounds(i).Contains(e.Location))
@@ -1293,7 +1291,7 @@ namespace C1.Win.TrueDBGrid
                 return;
             }
             View v = viewManager?.ActiveView;
-            if (v != null && v.EditState == EditState.MovingColumn && !bt_.IsEmpty && bt_.Contains(e.Location) && v is GroupByView gv)
+            if (v != null && v.EditState == EditState.MovingColumn && !GroupByArea.IsEmpty && GroupByArea.Contains(e.Location) && v is GroupByView gv)
             {
                 gv.DropOnGroupArea();
                 return;

@@ -72,11 +72,11 @@ namespace C1.Win.TrueDBGrid
 			Point pt = new Point(x,y);
 			pt = this.Grid.PointToClient(pt);
 
-			// The group bar is tested before the views, so a point inside Grid.bt_ resolves to the bar
+			// The group bar is tested before the views, so a point inside Grid.GroupByArea resolves to the bar
 			// even if a view rectangle also contains it.
 			if(this.IsGroupBarShown)
 			{
-				if(this.Grid.bt_.Contains(pt))
+				if(this.Grid.GroupByArea.Contains(pt))
 					return new GroupBarAccessible(this);
 			}
 
@@ -169,14 +169,14 @@ namespace C1.Win.TrueDBGrid
 		}
 
 		/// <summary>
-		/// Grid.bt_ is in grid client coordinates and is converted to screen coordinates here, as
+		/// Grid.GroupByArea is in grid client coordinates and is converted to screen coordinates here, as
 		/// accessibility clients expect.
 		/// </summary>
 		public override Rectangle Bounds
 		{
 			get
 			{
-				Rectangle r = this.Grid.bt_;
+				Rectangle r = this.Grid.GroupByArea;
 
 				return this.Grid.RectangleToScreen(r);
 			}
