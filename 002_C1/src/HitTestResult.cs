@@ -18,7 +18,7 @@ internal class HitTestResult
     {
         this.page = page;
         float factor = page.Scale;
-        hitInfo = page.Host.HitTest(x / factor, y / factor);
+        hitInfo = page.Page.HitTest(x / factor, y / factor);
         this.offsetX = e.X;
         this.offsetY = e.Y;
     }

@@ -28,7 +28,7 @@ internal class PageRenderer : LayoutItem
         base.Dispose();
     }
 
-    internal OutlineItem Host
+    internal OutlineItem Page
     {
         get { return page; }
     }

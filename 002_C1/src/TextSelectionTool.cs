@@ -654,8 +654,8 @@ internal class TextSelectionTool : GridLayoutEngine
                                 {
                                     // After a touch selects text, both handles start on the tapped
                                     // page; gripsVisible turns on their display.
-                                    this.startPageItem = x.Host;
-                                    this.endPageItem = x.Host;
+                                    this.startPageItem = x.Page;
+                                    this.endPageItem = x.Page;
                                     this.gripsVisible = true;
                                 }
                             }
@@ -710,7 +710,7 @@ internal class TextSelectionTool : GridLayoutEngine
         var q = HitTestPage(b, c);
         if (q != null && TryGetBounds(q, false, out @do))
         {
-            var pageItem = q.Host;
+            var pageItem = q.Page;
             // Converts to unscaled page units, then steps back by glyphOffsetX/glyphOffsetY so the
             // test lands inside the glyph, not below it.
             b = (b - @do.Left) / Scale - (float)glyphOffsetX;

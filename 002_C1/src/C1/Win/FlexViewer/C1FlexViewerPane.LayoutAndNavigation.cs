@@ -1425,7 +1425,7 @@ namespace C1.Win.FlexViewer
 					x = pv.PositionX + buttonSize.Width - x / pv.Scale;
 					y = pv.PositionY + buttonSize.Height - y / pv.Scale;
 					float nx, ny;
-					OutlineItem pcView = pc.Host;
+					OutlineItem pcView = pc.Page;
 					switch (ViewRotation)
 					{
 						// This undoes a 90° clockwise view: page x is the view's y, and page y is

@@ -95,7 +95,7 @@ namespace C1.Win.FlexViewer
             PageRenderer page = (PageRenderer)((PanelStateBase)((LayoutContainer)scrollController).Children[pageSetIndex - zoomIndex]).Content;
             RectF visibleRect = pos.VisibleRect;
             RectF rect;
-            OutlineItem pageSize = page.Host;
+            OutlineItem pageSize = page.Page;
 
             // The rectangle is in unrotated page units. For example, at 90 degrees clockwise on a
             // 600 x 800 page, (100, 50, 200, 100) becomes (650, 100, 100, 200): x is measured from
@@ -208,7 +208,7 @@ namespace C1.Win.FlexViewer
             if (pos.HasPoint)
             {
                 float px, py;
-                OutlineItem pageSize = page.Host;
+                OutlineItem pageSize = page.Page;
                 switch (rotateView)
                 {
                     case FlexViewerRotateView.Rotation90Clockwise:
