@@ -48,7 +48,7 @@ namespace C1.Win.FlexViewer
             mistyRoseColor = Color.FromArgb(0, 120, 215), tomatoColor = Color.FromArgb(0, 84, 153), darkBlueColor = Color.Transparent,
             bannerTextColor = Color.Black, buttonTextColor = Color.White;
 
-        private static readonly Size defaultButtonSize = new Size(10, 10), defaultItemSize = new Size(20, 20), defaultGlyphSize = new Size(10, 10),
+        private static readonly Size defaultLinkOverpan = new Size(10, 10), defaultPageOverpan = new Size(20, 20), defaultPageSpacing = new Size(10, 10),
             defaultViewSize = new Size(816, 1056), defaultThumbSize = new Size(100, 130), defaultOutlineSize = new Size(30, 20);
         private static readonly Padding defaultPadding = new Padding(10), defaultThumbPadding = new Padding(10), defaultOutlinePadding = new Padding(5),
             zeroPadding = Padding.Empty;
@@ -66,14 +66,14 @@ namespace C1.Win.FlexViewer
         private MiscStrings miscStrings;
 
         // page layout and zoom
-        private bool isFitToWidth, isFitToPage, isAutoZoom, zoomChanged, thumbsVisible, scrollSyncPending, layoutRefreshPending, isDxEnabled, scrollBarsEnabled;
-        private int pageStep, zoomPercent, rowHeight, borderSize;
+        private bool continuous, wideLayout, facingPages, zoomChanged, thumbsVisible, scrollSyncPending, layoutRefreshPending, isDxEnabled, scrollBarsEnabled;
+        private int pageColumns, pageRows, rowHeight, borderSize;
         private FlexViewerRotateView rotateView;
         private FlexViewerContentAlignment contentAlignment;
         private FlexViewerZoomMode zoomMode;
         private ScrollBars scrollBarsMode;
         private Padding viewPadding, itemPadding;
-        private Size buttonSize, itemSize, iconSize, viewSize;
+        private Size linkOverpan, pageOverpan, pageSpacing, viewSize;
         private float zoomLevel, thumbScale;
         internal C1FlexViewer zoomDialog;
 
@@ -167,18 +167,18 @@ namespace C1.Win.FlexViewer
             pendingPageIndex = -1;
             syncLock = new object();
 
-            isFitToWidth = true;
-            isFitToPage = true;
-            pageStep = 1;
-            zoomPercent = 1;
+            continuous = true;
+            wideLayout = true;
+            pageColumns = 1;
+            pageRows = 1;
             borderSize = 6;
             scrollBarsMode = ScrollBars.Both;
             scrollBarsEnabled = true;
             viewPadding = zeroPadding;
             itemPadding = defaultPadding;
-            buttonSize = defaultButtonSize;
-            itemSize = defaultItemSize;
-            iconSize = defaultGlyphSize;
+            linkOverpan = defaultLinkOverpan;
+            pageOverpan = defaultPageOverpan;
+            pageSpacing = defaultPageSpacing;
             viewSize = defaultViewSize;
 
             isPanelAutoShow = true;

@@ -291,20 +291,20 @@ namespace C1.Win.FlexViewer
 		{
 			get
 			{
-				return isFitToWidth;
+				return continuous;
 			}
 			set
 			{
-				if (isFitToWidth != value)
+				if (continuous != value)
 				{
 					// save page-set index here so that the flag value is not used when calculating it
 					if (!canPrint || !Paginated)
-						isFitToWidth = value;
+						continuous = value;
 					else
 					{
 						int psc = PageSetCount;
 						int psi = PageSetIndex;
-						isFitToWidth = value;
+						continuous = value;
 						UpdateReport(psc, psi);
 					}
 					OnPropertyChanged("Continuous");
@@ -322,20 +322,20 @@ namespace C1.Win.FlexViewer
 		{
 			get
 			{
-				return isFitToPage;
+				return wideLayout;
 			}
 			set
 			{
-				if (isFitToPage != value)
+				if (wideLayout != value)
 				{
 					// save page-set index here so that the flag value is not used when calculating it
-					if (!deviceLost || isAutoZoom || pageStep > 1)
-						isFitToPage = value;
+					if (!deviceLost || facingPages || pageColumns > 1)
+						wideLayout = value;
 					else
 					{
 						int psc = PageSetCount;
 						int psi = PageSetIndex;
-						isFitToPage = value;
+						wideLayout = value;
 						UpdateReport(psc, psi);
 					}
 					OnPropertyChanged("WideLayout");
@@ -353,20 +353,20 @@ namespace C1.Win.FlexViewer
 		{
 			get
 			{
-				return isAutoZoom;
+				return facingPages;
 			}
 			set
 			{
-				if (isAutoZoom != value)
+				if (facingPages != value)
 				{
 					// save page-set index here so that the flag value is not used when calculating it
 					if (!canPrint || !Paginated)
-						isAutoZoom = value;
+						facingPages = value;
 					else
 					{
 						int psc = PageSetCount;
 						int psi = PageSetIndex;
-						isAutoZoom = value;
+						facingPages = value;
 						UpdateReport(psc, psi);
 					}
 					OnPropertyChanged("FacingPages");
@@ -384,7 +384,7 @@ namespace C1.Win.FlexViewer
 		{
 			get
 			{
-				return zoomPercent;
+				return pageRows;
 			}
 			set
 			{
@@ -392,16 +392,16 @@ namespace C1.Win.FlexViewer
 				if (value < 1)
 					throw new ArgumentOutOfRangeException();
 
-				if (zoomPercent != value)
+				if (pageRows != value)
 				{
 					// save page-set index here so that the flag value is not used when calculating it
-					if (!canPrint || isFitToWidth || !Paginated)
-						zoomPercent = value;
+					if (!canPrint || continuous || !Paginated)
+						pageRows = value;
 					else
 					{
 						int psc = PageSetCount;
 						int psi = PageSetIndex;
-						zoomPercent = value;
+						pageRows = value;
 						UpdateReport(psc, psi);
 					}
 					OnPropertyChanged("PageRows");
@@ -420,23 +420,23 @@ namespace C1.Win.FlexViewer
 		{
 			get
 			{
-				return pageStep;
+				return pageColumns;
 			}
 			set
 			{
 				if (value < 1)
 					throw new ArgumentOutOfRangeException();
 
-				if (pageStep != value)
+				if (pageColumns != value)
 				{
 					// save page-set index here so that the flag value is not used when calculating it
 					if (!canPrint || !Paginated)
-						pageStep = value;
+						pageColumns = value;
 					else
 					{
 						int psc = PageSetCount;
 						int psi = PageSetIndex;
-						pageStep = value;
+						pageColumns = value;
 						UpdateReport(psc, psi);
 					}
 					OnPropertyChanged("PageColumns");
@@ -546,13 +546,13 @@ namespace C1.Win.FlexViewer
 		{
 			get
 			{
-				return buttonSize;
+				return linkOverpan;
 			}
 			set
 			{
-				if (buttonSize != value)
+				if (linkOverpan != value)
 				{
-					buttonSize = value;
+					linkOverpan = value;
 					OnPropertyChanged("LinkOverpan");
 				}
 			}
@@ -561,13 +561,13 @@ namespace C1.Win.FlexViewer
 		///<exclude />
 		protected internal bool ShouldSerializeLinkOverpan()
 		{
-			return buttonSize != defaultButtonSize;
+			return linkOverpan != defaultLinkOverpan;
 		}
 
 		///<exclude />
 		public void ResetLinkOverpan()
 		{
-			LinkOverpan = defaultButtonSize;
+			LinkOverpan = defaultLinkOverpan;
 		}
 
 		/// <summary>
@@ -580,13 +580,13 @@ namespace C1.Win.FlexViewer
 		{
 			get
 			{
-				return itemSize;
+				return pageOverpan;
 			}
 			set
 			{
-				if (itemSize != value)
+				if (pageOverpan != value)
 				{
-					itemSize = value;
+					pageOverpan = value;
 					OnPropertyChanged("PageOverpan");
 				}
 			}
@@ -595,13 +595,13 @@ namespace C1.Win.FlexViewer
 		///<exclude />
 		protected internal bool ShouldSerializePageOverpan()
 		{
-			return itemSize != defaultItemSize;
+			return pageOverpan != defaultPageOverpan;
 		}
 
 		///<exclude />
 		public void ResetPageOverpan()
 		{
-			PageOverpan = defaultItemSize;
+			PageOverpan = defaultPageOverpan;
 		}
 
 		/// <summary>
@@ -613,13 +613,13 @@ namespace C1.Win.FlexViewer
 		{
 			get
 			{
-				return iconSize;
+				return pageSpacing;
 			}
 			set
 			{
-				if (iconSize != value)
+				if (pageSpacing != value)
 				{
-					iconSize = value;
+					pageSpacing = value;
 					// Height becomes the vertical gap between pages and Width the horizontal gap.
 					scrollController.VerticalSpacing = value.Height;
 					scrollController.HorizontalSpacing = value.Width;
@@ -631,13 +631,13 @@ namespace C1.Win.FlexViewer
 		///<exclude />
 		protected internal bool ShouldSerializePageSpacing()
 		{
-			return iconSize != defaultGlyphSize;
+			return pageSpacing != defaultPageSpacing;
 		}
 
 		///<exclude />
 		public void ResetPageSpacing()
 		{
-			PageSpacing = defaultGlyphSize;
+			PageSpacing = defaultPageSpacing;
 		}
 
 		/// <summary>
@@ -837,8 +837,8 @@ namespace C1.Win.FlexViewer
 			l.SetCell(pageRenderer, 1, 6);
 
 			scrollController = new TextSelectionTool(this);
-			scrollController.VerticalSpacing = iconSize.Height;
-			scrollController.HorizontalSpacing = iconSize.Width;
+			scrollController.VerticalSpacing = pageSpacing.Height;
+			scrollController.HorizontalSpacing = pageSpacing.Width;
 			pageRenderer.Content = scrollController;
 
 			panelLayout.ScrollTarget = scrollController;
@@ -901,10 +901,10 @@ namespace C1.Win.FlexViewer
 			bool segmentMode = false;
 			if (Paginated)
 			{
-				columns = isAutoZoom ? 2 : pageStep;
+				columns = facingPages ? 2 : pageColumns;
 				// The wide layout applies only in a single-column, non-facing view. There, pages
 				// are placed by their own X/Y instead of by index.
-				if (deviceLost && isFitToPage && columns == 1)
+				if (deviceLost && wideLayout && columns == 1)
 					return UpdateLayoutByWideMode(forceChange, idx);
 				segmentMode = true;
 			}
@@ -921,7 +921,7 @@ namespace C1.Win.FlexViewer
 				zoomIndex = idx;
 				scrollOffsetX = idx;
 			}
-			else if (isFitToWidth)
+			else if (continuous)
 			{
 				zoomIndex = 0;
 				scrollOffsetX = columnWidth - 1;
@@ -929,8 +929,8 @@ namespace C1.Win.FlexViewer
 			else
 			{
 				changedPageSetTop = ComputePageSetIndex(idx);
-				int cp = zoomPercent * columns;
-				if (!isAutoZoom)
+				int cp = pageRows * columns;
+				if (!facingPages)
 				{
 					zoomIndex = cp * changedPageSetTop;
 					scrollOffsetX = zoomIndex + cp - 1;
@@ -970,7 +970,7 @@ namespace C1.Win.FlexViewer
 				scrollController.ClearRowLimits();
 				// In the first facing set, slot i (1-based) goes to row i / 2, column i % 2. This
 				// puts page 0 alone in the right column.
-				if (segmentMode && isAutoZoom && changedPageSetTop == 0)
+				if (segmentMode && facingPages && changedPageSetTop == 0)
 				{
 					scrollController.SetRowSize(0, -1f);
 					scrollController.SetRowSize(1, -1f);
@@ -1005,7 +1005,7 @@ namespace C1.Win.FlexViewer
 
 				for (int i = changedIndexEnd; i <= scrollOffsetX; i++)
 					panels.Add(new OutlineHost(outlineItems[i]));
-				if (segmentMode && isAutoZoom && changedPageSetTop == 0)
+				if (segmentMode && facingPages && changedPageSetTop == 0)
 				{
 					for (int i = changedIndexEnd + 1; i <= panels.Count; i++)
 						scrollController.UpdateCell(panels[i - 1], i / 2, i % 2);
@@ -1042,7 +1042,7 @@ namespace C1.Win.FlexViewer
 			int changedColumns = 0;
 			int oldPageCount = scrollOffsetY;
 			scrollOffsetY = 0;
-			if (isFitToWidth)
+			if (continuous)
 			{
 				zoomIndex = 0;
 				scrollOffsetX = columnWidth - 1;
@@ -1068,7 +1068,7 @@ namespace C1.Win.FlexViewer
 					idx--;
 					if (page != null)
 					{
-						changedRow = page.Y / zoomPercent;
+						changedRow = page.Y / pageRows;
 						scrollOffsetY++;
 						if (changedColumns < page.X)
 						{
@@ -1082,7 +1082,7 @@ namespace C1.Win.FlexViewer
 					C1Page pageInRow = outlineItems[idx].Page;
 					if (pageInRow != null)
 					{
-						if (pageInRow.Y / zoomPercent != changedRow)
+						if (pageInRow.Y / pageRows != changedRow)
 						{
 							break;
 						}
@@ -1106,7 +1106,7 @@ namespace C1.Win.FlexViewer
 					C1Page pageInRow = outlineItems[idx].Page;
 					if (pageInRow != null)
 					{
-						if (pageInRow.Y / zoomPercent != changedRow)
+						if (pageInRow.Y / pageRows != changedRow)
 						{
 							break;
 						}
@@ -1138,7 +1138,7 @@ namespace C1.Win.FlexViewer
 				{
 					scrollController.SetRowSize(column, -1f);
 				}
-				int rowTop = changedRow * zoomPercent;
+				int rowTop = changedRow * pageRows;
 				for (int i = zoomIndex; i <= scrollOffsetX; i++)
 				{
 					OutlineItem pageView = outlineItems[i];
@@ -1214,17 +1214,17 @@ namespace C1.Win.FlexViewer
 			{
 				if (columnWidth == 0) return 0;
 				if (!Paginated) return columnWidth;
-				if (isFitToWidth) return 1;
-				if (isAutoZoom) return (columnWidth / (zoomPercent * 2)) + 1;
-				if (!deviceLost || !isFitToPage || pageStep > 1)
+				if (continuous) return 1;
+				if (facingPages) return (columnWidth / (pageRows * 2)) + 1;
+				if (!deviceLost || !wideLayout || pageColumns > 1)
 				{
-					return ((columnWidth - 1) / (pageStep * zoomPercent)) + 1;
+					return ((columnWidth - 1) / (pageColumns * pageRows)) + 1;
 				}
 				for (int i = outlineItems.Count - 1; i > 0; i--)
 				{
 					C1Page indexPage = outlineItems[i].Page;
 					if (indexPage != null)
-						return (indexPage.Y / zoomPercent) + 1;
+						return (indexPage.Y / pageRows) + 1;
 				}
 				return 1;
 			}
@@ -1376,17 +1376,17 @@ namespace C1.Win.FlexViewer
 				previousView = new PageView();
 				if (!Paginated)
 					previousView.PageIndex = pageSetIndex;
-				else if (isAutoZoom)
-					previousView.PageIndex = pageSetIndex == 0 ? 0 : pageSetIndex * zoomPercent * 2 - 1;
-				else if (!deviceLost || !isFitToPage || pageStep > 1)
-					previousView.PageIndex = pageStep * zoomPercent * pageSetIndex;
+				else if (facingPages)
+					previousView.PageIndex = pageSetIndex == 0 ? 0 : pageSetIndex * pageRows * 2 - 1;
+				else if (!deviceLost || !wideLayout || pageColumns > 1)
+					previousView.PageIndex = pageColumns * pageRows * pageSetIndex;
 				else
 				{
 					int viewsCount = outlineItems.Count;
 					for (int i = 0; i < viewsCount; i++)
 					{
 						C1Page page = outlineItems[i].Page;
-						if (page != null && page.Y / zoomPercent == pageSetIndex)
+						if (page != null && page.Y / pageRows == pageSetIndex)
 						{
 							previousView.PageIndex = i;
 							break;
@@ -1422,8 +1422,8 @@ namespace C1.Win.FlexViewer
 					// content instead of the left.
 					float x = (!scrollController.State) ? bounds.Left + pv.HorizontalOffset : scrollController.RectWidth - bounds.Right + pv.RightOffset;
 					float y = bounds.Top + pv.VerticalOffset;
-					x = pv.PositionX + buttonSize.Width - x / pv.Scale;
-					y = pv.PositionY + buttonSize.Height - y / pv.Scale;
+					x = pv.PositionX + linkOverpan.Width - x / pv.Scale;
+					y = pv.PositionY + linkOverpan.Height - y / pv.Scale;
 					float nx, ny;
 					OutlineItem pcView = pc.Page;
 					switch (ViewRotation)

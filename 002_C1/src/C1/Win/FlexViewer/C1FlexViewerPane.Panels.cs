@@ -119,7 +119,7 @@ namespace C1.Win.FlexViewer
                     break;
             }
 
-            pageRenderer.ScrollTo(page, rect, buttonSize.Width, buttonSize.Height, -1f, -1f);
+            pageRenderer.ScrollTo(page, rect, linkOverpan.Width, linkOverpan.Height, -1f, -1f);
 
             // PageIndex is raised only on an actual change.
             if (currentPageIndex != pageSetIndex)
@@ -204,7 +204,7 @@ namespace C1.Win.FlexViewer
 
             // The point is in unrotated page units and is first mapped into the rotated page. For
             // example, at 180 degrees on a 600 x 800 page, (100, 50) becomes (500, 750).
-            // buttonSize is then subtracted and the result scaled by zoom.
+            // linkOverpan is then subtracted and the result scaled by zoom.
             if (pos.HasPoint)
             {
                 float px, py;
@@ -231,15 +231,15 @@ namespace C1.Win.FlexViewer
                         py = pos.Y;
                         break;
                 }
-                x += (px - buttonSize.Width) * zoom;
-                y += (py - buttonSize.Height) * zoom;
+                x += (px - linkOverpan.Width) * zoom;
+                y += (py - linkOverpan.Height) * zoom;
             }
             else
             {
-                // Without a point, the target is the page's top-left offset by itemSize scaled by
+                // Without a point, the target is the page's top-left offset by pageOverpan scaled by
                 // zoom.
-                x -= itemSize.Width * zoom;
-                y -= itemSize.Height * zoom;
+                x -= pageOverpan.Width * zoom;
+                y -= pageOverpan.Height * zoom;
             }
 
             viewer.ScrollToPoint(x, y);
@@ -282,17 +282,17 @@ namespace C1.Win.FlexViewer
         {
             if (!Paginated)
                 return pages;
-            if (isFitToWidth || pages <= 0)
+            if (continuous || pages <= 0)
                 return 0;
-            // With zoomPercent 1, pages 1 and 2 map to set 1 and page 3 to set 2. Page 0 stands
+            // With pageRows 1, pages 1 and 2 map to set 1 and page 3 to set 2. Page 0 stands
             // alone and later pages go in pairs.
-            if (isAutoZoom)
-                return (pages + 1) / (zoomPercent * 2);
-            // For example, pageStep 2 and zoomPercent 1 put page 5 in set 2. The outline-based
-            // book mode below runs only when deviceLost and isFitToPage hold and pageStep is at
+            if (facingPages)
+                return (pages + 1) / (pageRows * 2);
+            // For example, pageColumns 2 and pageRows 1 put page 5 in set 2. The outline-based
+            // book mode below runs only when deviceLost and wideLayout hold and pageColumns is at
             // most 1.
-            if (!deviceLost || !isFitToPage || pageStep > 1)
-                return pages / (pageStep * zoomPercent);
+            if (!deviceLost || !wideLayout || pageColumns > 1)
+                return pages / (pageColumns * pageRows);
 
             // calculate page count for the book mode.
 
@@ -300,13 +300,13 @@ namespace C1.Win.FlexViewer
                 pages = outlineItems.Count - 1;
 
             // An index past the end is clamped to the last outline item. The loop walks back to
-            // the nearest item that has a page and uses its Y divided by zoomPercent. Index 0 is
+            // the nearest item that has a page and uses its Y divided by pageRows. Index 0 is
             // never examined, so reaching it, or having no items at all, yields 0.
             while (pages > 0)
             {
                 C1Page page = outlineItems[pages].Page;
                 if (page != null)
-                    return page.Y / zoomPercent;
+                    return page.Y / pageRows;
                 --pages;
             }
 
@@ -1099,7 +1099,7 @@ namespace C1.Win.FlexViewer
                         // smaller of this and the height scale.
                         float scale = ((LayoutItem)viewport).ScaledWidth / (((LayoutItem)scrollController).ScaledWidth + ((PanelStateBase)viewport).FrameSize.Width);
 
-                        if (!isFitToWidth)
+                        if (!continuous)
                         {
                             float hScale = ((LayoutItem)viewport).ScaledHeight / (((LayoutItem)scrollController).ScaledHeight + ((PanelStateBase)viewport).FrameSize.Height);
                             if (scale > hScale)

@@ -878,7 +878,7 @@ namespace C1.Win.FlexViewer
 				}
 
 				LayoutItem item = this.thumbScroller.Items[index];
-				this.outlineRenderer.ScrollIntoView(item, this.buttonSize.Width, this.buttonSize.Height, this.thumbScale, -1f);
+				this.outlineRenderer.ScrollIntoView(item, this.linkOverpan.Width, this.linkOverpan.Height, this.thumbScale, -1f);
 			}
 		}
 

@@ -276,7 +276,7 @@ namespace C1.Win.FlexViewer
 
         // columnWidth holds the page count last shown by ShowPages, so this catches pages added
         // after the last pageRefreshCount multiple.
-        if (columnWidth < currentSource.PageCount || (deviceLost && isFitToPage && !isAutoZoom && pageStep == 1))
+        if (columnWidth < currentSource.PageCount || (deviceLost && wideLayout && !facingPages && pageColumns == 1))
           ShowPages();
 
         isThemeApplied = false;
