@@ -58,7 +58,7 @@ namespace C1.Win.FlexViewer
         private bool parametersEnabled, paginatedValue, paginatedOverride, isLayoutDirty, busyChanging, isThemeApplied, deviceLost;
         private bool canPrint, hasOutlinesFlag, initializing, busy, asyncRenderingFlag;
         private string statusText;
-        private int columnWidth, currentPageIndex, zoomIndex, scrollOffsetX, scrollOffsetY, pageCursor, pageRefreshCount;
+        private int shownPageCount, currentPageIndex, firstLaidOutIndex, lastLaidOutIndex, placedPageCount, pageCursor, pageRefreshCount;
         private List<OutlineItem> outlineItems;
         private PageView previousView, pendingView, thumbView;
         private List<PageView> pageViews, thumbViews;

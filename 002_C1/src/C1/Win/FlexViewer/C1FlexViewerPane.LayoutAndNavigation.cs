@@ -882,7 +882,7 @@ namespace C1.Win.FlexViewer
 		}
 
 		/// <summary>
-		/// Picks the page indices [zoomIndex, scrollOffsetX] shown in scrollController, places them
+		/// Picks the page indices [firstLaidOutIndex, lastLaidOutIndex] shown in scrollController, places them
 		/// in the grid, and returns the page-set index. Example with two columns and one row: page
 		/// set 3 shows pages 6..7. With facing pages, set 0 shows only page 0, set 1 shows 1..2,
 		/// and set 2 shows 3..4.
@@ -890,10 +890,10 @@ namespace C1.Win.FlexViewer
 		private int UpdatePageRange(bool forceChange)
 		{
 			// A pending previousView wins over currentPageIndex. The index is clamped to [0,
-			// columnWidth - 1]; with no pages it ends at 0.
+			// shownPageCount - 1]; with no pages it ends at 0.
 			int idx = previousView != null ? previousView.PageIndex : currentPageIndex;
-			if (idx >= columnWidth)
-				idx = columnWidth - 1;
+			if (idx >= shownPageCount)
+				idx = shownPageCount - 1;
 			if (idx < 0)
 				idx = 0;
 
@@ -912,19 +912,19 @@ namespace C1.Win.FlexViewer
 			int changedPageSetTop = 0;
 			// The old range is kept so the grid can be left alone, or only extended, when the
 			// start is unchanged.
-			int changedIndexStart = zoomIndex;
-			int changedIndexEnd = scrollOffsetX;
+			int changedIndexStart = firstLaidOutIndex;
+			int changedIndexEnd = lastLaidOutIndex;
 
 			if (!segmentMode)
 			{
 				changedPageSetTop = idx;
-				zoomIndex = idx;
-				scrollOffsetX = idx;
+				firstLaidOutIndex = idx;
+				lastLaidOutIndex = idx;
 			}
 			else if (continuous)
 			{
-				zoomIndex = 0;
-				scrollOffsetX = columnWidth - 1;
+				firstLaidOutIndex = 0;
+				lastLaidOutIndex = shownPageCount - 1;
 			}
 			else
 			{
@@ -932,8 +932,8 @@ namespace C1.Win.FlexViewer
 				int cp = pageRows * columns;
 				if (!facingPages)
 				{
-					zoomIndex = cp * changedPageSetTop;
-					scrollOffsetX = zoomIndex + cp - 1;
+					firstLaidOutIndex = cp * changedPageSetTop;
+					lastLaidOutIndex = firstLaidOutIndex + cp - 1;
 				}
 				else
 				{
@@ -941,18 +941,18 @@ namespace C1.Win.FlexViewer
 					{
 						// A facing set k > 0 starts at k * cp - 1, because set 0 holds one page
 						// fewer. For example, with cp = 2, set 2 starts at page 3.
-						zoomIndex = changedPageSetTop * cp - 1;
-						scrollOffsetX = zoomIndex + cp - 1;
+						firstLaidOutIndex = changedPageSetTop * cp - 1;
+						lastLaidOutIndex = firstLaidOutIndex + cp - 1;
 					}
 					else
 					{
-						zoomIndex = 0;
-						scrollOffsetX = cp - 2;
+						firstLaidOutIndex = 0;
+						lastLaidOutIndex = cp - 2;
 					}
 				}
 				// The last set may be short, so its end is clamped to the last page.
-				if (scrollOffsetX >= columnWidth)
-					scrollOffsetX = columnWidth - 1;
+				if (lastLaidOutIndex >= shownPageCount)
+					lastLaidOutIndex = shownPageCount - 1;
 			}
 
 			OwnedItemCollection panels = scrollController.Items;
@@ -961,11 +961,11 @@ namespace C1.Win.FlexViewer
 			// or when the range shrank. If only the end grew, the branch below appends the new
 			// pages.
 			if (forceChange || panels.Count == 0
-				|| zoomIndex != changedIndexStart || scrollOffsetX < changedIndexEnd)
+				|| firstLaidOutIndex != changedIndexStart || lastLaidOutIndex < changedIndexEnd)
 			{
 				panels.ClearAndMaybeDispose(true);
 
-				for (int i = zoomIndex; i <= scrollOffsetX; i++)
+				for (int i = firstLaidOutIndex; i <= lastLaidOutIndex; i++)
 					panels.Add(new OutlineHost(outlineItems[i]));
 				scrollController.ClearRowLimits();
 				// In the first facing set, slot i (1-based) goes to row i / 2, column i % 2. This
@@ -996,14 +996,14 @@ namespace C1.Win.FlexViewer
 						scrollController.UpdateCell(panels[i], i / columns, i % columns);
 				}
 			}
-			else if (changedIndexEnd < scrollOffsetX)
+			else if (changedIndexEnd < lastLaidOutIndex)
 			{
 				// From here changedIndexEnd is the first newly added page. In this branch
-				// zoomIndex equals changedIndexStart, so changedIndexEnd - changedIndexStart is
+				// firstLaidOutIndex equals changedIndexStart, so changedIndexEnd - changedIndexStart is
 				// that page's position in panels.
 				changedIndexEnd++;
 
-				for (int i = changedIndexEnd; i <= scrollOffsetX; i++)
+				for (int i = changedIndexEnd; i <= lastLaidOutIndex; i++)
 					panels.Add(new OutlineHost(outlineItems[i]));
 				if (segmentMode && facingPages && changedPageSetTop == 0)
 				{
@@ -1040,18 +1040,18 @@ namespace C1.Win.FlexViewer
 		{
 			int changedRow = 0;
 			int changedColumns = 0;
-			int oldPageCount = scrollOffsetY;
-			scrollOffsetY = 0;
+			int oldPageCount = placedPageCount;
+			placedPageCount = 0;
 			if (continuous)
 			{
-				zoomIndex = 0;
-				scrollOffsetX = columnWidth - 1;
-				for (int i = 0; i < columnWidth; i++)
+				firstLaidOutIndex = 0;
+				lastLaidOutIndex = shownPageCount - 1;
+				for (int i = 0; i < shownPageCount; i++)
 				{
 					C1Page page = outlineItems[i].Page;
 					if (page != null)
 					{
-						scrollOffsetY++;
+						placedPageCount++;
 						if (changedColumns < page.X)
 							changedColumns = page.X;
 					}
@@ -1069,7 +1069,7 @@ namespace C1.Win.FlexViewer
 					if (page != null)
 					{
 						changedRow = page.Y / pageRows;
-						scrollOffsetY++;
+						placedPageCount++;
 						if (changedColumns < page.X)
 						{
 							changedColumns = page.X;
@@ -1088,7 +1088,7 @@ namespace C1.Win.FlexViewer
 						}
 						else
 						{
-							scrollOffsetY++;
+							placedPageCount++;
 							if (changedColumns < pageInRow.X)
 							{
 								changedColumns = pageInRow.X;
@@ -1099,9 +1099,9 @@ namespace C1.Win.FlexViewer
 				}
 				// The scans stop at the first loaded page of another band. The range then spans
 				// from just after that page back down to the next one after targetIndex.
-				zoomIndex = idx + 1;
+				firstLaidOutIndex = idx + 1;
 				idx = targetIndex + 1;
-				for (; idx < columnWidth; idx++)
+				for (; idx < shownPageCount; idx++)
 				{
 					C1Page pageInRow = outlineItems[idx].Page;
 					if (pageInRow != null)
@@ -1112,7 +1112,7 @@ namespace C1.Win.FlexViewer
 						}
 						else
 						{
-							scrollOffsetY++;
+							placedPageCount++;
 							if (changedColumns < pageInRow.X)
 							{
 								changedColumns = pageInRow.X;
@@ -1120,14 +1120,14 @@ namespace C1.Win.FlexViewer
 						}
 					}
 				}
-				scrollOffsetX = idx - 1;
+				lastLaidOutIndex = idx - 1;
 			}
 
 			OwnedItemCollection panels = scrollController.Items;
 
 			// Unless forced, the grid is rebuilt only when it is empty or when the count of placed
 			// pages changed.
-			if (forceChange || panels.Count == 0 || scrollOffsetY != oldPageCount)
+			if (forceChange || panels.Count == 0 || placedPageCount != oldPageCount)
 			{
 				panels.ClearAndMaybeDispose(true);
 				scrollController.ClearRowLimits();
@@ -1139,7 +1139,7 @@ namespace C1.Win.FlexViewer
 					scrollController.SetRowSize(column, -1f);
 				}
 				int rowTop = changedRow * pageRows;
-				for (int i = zoomIndex; i <= scrollOffsetX; i++)
+				for (int i = firstLaidOutIndex; i <= lastLaidOutIndex; i++)
 				{
 					OutlineItem pageView = outlineItems[i];
 					if (pageView.Page != null)
@@ -1184,7 +1184,7 @@ namespace C1.Win.FlexViewer
 		{
 			get
 			{
-				return columnWidth;
+				return shownPageCount;
 			}
 		}
 
@@ -1212,13 +1212,13 @@ namespace C1.Win.FlexViewer
 			// checked, so the fallback is 1.
 			get
 			{
-				if (columnWidth == 0) return 0;
-				if (!Paginated) return columnWidth;
+				if (shownPageCount == 0) return 0;
+				if (!Paginated) return shownPageCount;
 				if (continuous) return 1;
-				if (facingPages) return (columnWidth / (pageRows * 2)) + 1;
+				if (facingPages) return (shownPageCount / (pageRows * 2)) + 1;
 				if (!deviceLost || !wideLayout || pageColumns > 1)
 				{
-					return ((columnWidth - 1) / (pageColumns * pageRows)) + 1;
+					return ((shownPageCount - 1) / (pageColumns * pageRows)) + 1;
 				}
 				for (int i = outlineItems.Count - 1; i > 0; i--)
 				{
@@ -1410,7 +1410,7 @@ namespace C1.Win.FlexViewer
 			if (canPrint)
 			{
 				FillerItem pv = pageRenderer;
-				int viewIndex = currentPageIndex - zoomIndex;
+				int viewIndex = currentPageIndex - firstLaidOutIndex;
 				if (viewIndex < 0)
 					return null;
 
@@ -1488,7 +1488,7 @@ namespace C1.Win.FlexViewer
 			if (position != null)
 			{
 				int pageIndex = position.PageIndex;
-				if (pageIndex < columnWidth)
+				if (pageIndex < shownPageCount)
 				{
 					if (!ThumbViewActive)
 					{

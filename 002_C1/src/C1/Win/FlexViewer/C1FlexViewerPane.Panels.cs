@@ -75,7 +75,7 @@ namespace C1.Win.FlexViewer
         {
             int pageSetIndex = pos.PageIndex;
 
-            if (!pos.IsRectangle || pageSetIndex >= columnWidth || pageSetIndex < 0)
+            if (!pos.IsRectangle || pageSetIndex >= shownPageCount || pageSetIndex < 0)
             {
                 ApplyViewPosition(pos, false, null);
                 return;
@@ -83,7 +83,7 @@ namespace C1.Win.FlexViewer
 
             // The target set is not laid out, so the view is rebuilt and LayoutPages retries with
             // previousView.
-            if (pageSetIndex < zoomIndex || pageSetIndex > scrollOffsetX)
+            if (pageSetIndex < firstLaidOutIndex || pageSetIndex > lastLaidOutIndex)
             {
                 previousView = pos;
                 UpdatePageRange(true);
@@ -91,8 +91,8 @@ namespace C1.Win.FlexViewer
                 return;
             }
 
-            // Children hold only the laid-out sets, starting at zoomIndex.
-            PageRenderer page = (PageRenderer)((PanelStateBase)((LayoutContainer)scrollController).Children[pageSetIndex - zoomIndex]).Content;
+            // Children hold only the laid-out sets, starting at firstLaidOutIndex.
+            PageRenderer page = (PageRenderer)((PanelStateBase)((LayoutContainer)scrollController).Children[pageSetIndex - firstLaidOutIndex]).Content;
             RectF visibleRect = pos.VisibleRect;
             RectF rect;
             OutlineItem pageSize = page.Page;
@@ -157,11 +157,11 @@ namespace C1.Win.FlexViewer
             // An index past the end goes to the last page and one below 0 to the first. The point
             // and rectangle are dropped because they do not apply to the substituted page, so the
             // view lands on the page origin.
-            if (pageSetIndex >= columnWidth)
+            if (pageSetIndex >= shownPageCount)
             {
                 pos.IsRectangle = false;
                 pos.HasPoint = false;
-                pageSetIndex = columnWidth - 1;
+                pageSetIndex = shownPageCount - 1;
             }
             if (pageSetIndex < 0)
             {
@@ -170,9 +170,9 @@ namespace C1.Win.FlexViewer
                 pageSetIndex = 0;
             }
 
-            // Sets outside zoomIndex..scrollOffsetX are not laid out, so the history entry is
+            // Sets outside firstLaidOutIndex..lastLaidOutIndex are not laid out, so the history entry is
             // added now and the scroll happens on the next layout.
-            if (pageSetIndex < zoomIndex || pageSetIndex > scrollOffsetX)
+            if (pageSetIndex < firstLaidOutIndex || pageSetIndex > lastLaidOutIndex)
             {
                 if (addToHistory)
                     PushPageNavTarget(oldPos, null);
@@ -185,7 +185,7 @@ namespace C1.Win.FlexViewer
             FillerItem viewer = pageRenderer;
             float zoom = viewer.Zoom;
             float x, y;
-            PageRenderer page = (PageRenderer)((PanelStateBase)((LayoutContainer)scrollController).Children[pageSetIndex - zoomIndex]).Content;
+            PageRenderer page = (PageRenderer)((PanelStateBase)((LayoutContainer)scrollController).Children[pageSetIndex - firstLaidOutIndex]).Content;
             RectF bounds;
             // The page has no bounds yet, so the position is kept for the next layout. This path
             // adds no history entry.
@@ -267,7 +267,7 @@ namespace C1.Win.FlexViewer
                 PushPageNavTarget(thumbView, null);
 
             previousView = new PageView(index);
-            if (index < zoomIndex || index > scrollOffsetX)
+            if (index < firstLaidOutIndex || index > lastLaidOutIndex)
             {
                 UpdatePageRange(true);
                 OnPropertyChanged("PageSetIndex");
@@ -330,9 +330,9 @@ namespace C1.Win.FlexViewer
                 return;
             }
 
-            // Children are indexed from zoomIndex, so the old page index is turned into a child
+            // Children are indexed from firstLaidOutIndex, so the old page index is turned into a child
             // position, clamped to the last child, and kept as the preferred answer.
-            int idx = currentPageIndex - zoomIndex;
+            int idx = currentPageIndex - firstLaidOutIndex;
             if (idx >= infoCount)
                 idx = infoCount - 1;
 
@@ -455,7 +455,7 @@ namespace C1.Win.FlexViewer
             }
 
             // Converts the child position back to a page index.
-            idx += zoomIndex;
+            idx += firstLaidOutIndex;
 
             if (currentPageIndex != idx)
             {

@@ -352,8 +352,8 @@ public partial class C1FlexViewerPane
 		// select printer
 		PrinterSettings settings = printerSettings;
 		settings.MinimumPage = 1;
-		// columnWidth holds the page count here and is used as the upper bound of the range.
-		settings.MaximumPage = columnWidth;
+		// shownPageCount holds the page count here and is used as the upper bound of the range.
+		settings.MaximumPage = shownPageCount;
 		settings.FromPage = settings.MinimumPage;
 		settings.ToPage = settings.MaximumPage;
 		settings.PrintRange = PrintRange.AllPages;
@@ -385,7 +385,7 @@ public partial class C1FlexViewerPane
 		if (pr == PrintRange.AllPages)
 		{
 			fromPage = 1;
-			toPage = columnWidth;
+			toPage = shownPageCount;
 		}
 		else if (pr != PrintRange.CurrentPage)
 		{
@@ -396,9 +396,9 @@ public partial class C1FlexViewerPane
 		{
 			fromPage = 1;
 		}
-		if (toPage > columnWidth)
+		if (toPage > shownPageCount)
 		{
-			toPage = columnWidth;
+			toPage = shownPageCount;
 		}
 		if (fromPage > toPage)
 		{
@@ -530,7 +530,7 @@ public partial class C1FlexViewerPane
 				using (DeviceContext context = DeviceContext.Create(host.GraphicsDevice, DeviceContextOptions.None))
 				{
 					// render each page into separated command list
-					for (int i = 0; i < columnWidth; i++)
+					for (int i = 0; i < shownPageCount; i++)
 					{
 						using (var list = CommandList.Create(context))
 						{
@@ -594,7 +594,7 @@ public partial class C1FlexViewerPane
 		// select printer
 		PrinterSettings settings = printerSettings;
 		settings.MinimumPage = 1;
-		settings.MaximumPage = columnWidth;
+		settings.MaximumPage = shownPageCount;
 		settings.FromPage = settings.MinimumPage;
 		settings.ToPage = settings.MaximumPage;
 		settings.PrintRange = PrintRange.AllPages;
@@ -684,7 +684,7 @@ public partial class C1FlexViewerPane
 		{
 			// select printer and page format
 			printer.MinimumPage = 1;
-			printer.MaximumPage = columnWidth;
+			printer.MaximumPage = shownPageCount;
 			printer.FromPage = printer.MinimumPage;
 			printer.ToPage = printer.MaximumPage;
 			printer.PrintRange = PrintRange.AllPages;

@@ -274,9 +274,9 @@ namespace C1.Win.FlexViewer
           }
         }
 
-        // columnWidth holds the page count last shown by ShowPages, so this catches pages added
+        // shownPageCount holds the page count last shown by ShowPages, so this catches pages added
         // after the last pageRefreshCount multiple.
-        if (columnWidth < currentSource.PageCount || (deviceLost && wideLayout && !facingPages && pageColumns == 1))
+        if (shownPageCount < currentSource.PageCount || (deviceLost && wideLayout && !facingPages && pageColumns == 1))
           ShowPages();
 
         isThemeApplied = false;
@@ -354,8 +354,8 @@ namespace C1.Win.FlexViewer
 
       ClearHoverState();
 
-      columnWidth = 0;
-      scrollOffsetY = 0;
+      shownPageCount = 0;
+      placedPageCount = 0;
       pageCursor = 0;
 
       currentPageIndex = 0;
@@ -396,11 +396,11 @@ namespace C1.Win.FlexViewer
 
     private void ShowPages()
     {
-      // Old counts are read before columnWidth is overwritten, so each notification below fires
+      // Old counts are read before shownPageCount is overwritten, so each notification below fires
       // only for a value that changed.
-      int oldPageCount = columnWidth;
+      int oldPageCount = shownPageCount;
       int oldPageSetCount = this.PageSetCount;
-      columnWidth = currentSource.PageCount;
+      shownPageCount = currentSource.PageCount;
 
       var oldHasPages = canPrint;
       canPrint = true;
@@ -422,7 +422,7 @@ namespace C1.Win.FlexViewer
 
       // The list only grows here; items for pages already present are kept.
       int pageIndex = outlineItems.Count;
-      for (; pageIndex < columnWidth; ++pageIndex)
+      for (; pageIndex < shownPageCount; ++pageIndex)
         outlineItems.Add(new OutlineItem(this, pageIndex));
 
       InitPaginationEditingValue(false);
@@ -449,7 +449,7 @@ namespace C1.Win.FlexViewer
         OnPropertyChanged("PageSetCount");
       }
 
-      if (oldPageCount != columnWidth)
+      if (oldPageCount != shownPageCount)
       {
         OnPropertyChanged("PageCount");
       }
@@ -1111,7 +1111,7 @@ namespace C1.Win.FlexViewer
 
         // With LimitSearchToCurrentPage only the current page is searched, and lastHighlightIndex
         // records it so SearchNext and SearchPrevious can tell when the user has moved.
-        if (isSearchActive && currentPageIndex >= 0 && columnWidth > 0)
+        if (isSearchActive && currentPageIndex >= 0 && shownPageCount > 0)
         {
           searchScope = SearchScope.CurrentPage;
           pageIndexToBeginSearcth = currentPageIndex;
