@@ -81,11 +81,11 @@ namespace C1.Win.FlexViewer
         private C1TextSearchManager searchManager;
         private string searchText;
         private C1FindTextParams findParams;
-        private bool isRenderQueued, isOutlineExpanded, isSearchActive, isScrollLocked, isWheelHandled, isDesigning;
+        private bool searchUpPending, searchStarted, isSearchActive, queuedMatchWholeWord, queuedMatchCase, queuedSearchUp;
         private int lastHighlightIndex;
         private C1DocumentRange selectionRange;
-        private HitTestResult searchState;
-        private bool isPageDragging, isThumbnailScrolling, isZoomAnimating, isSelecting, cursorResetPending, isRendering;
+        private HitTestResult dragStartPosition;
+        private bool isPageDragging, selectMouseMode, isHyperlinkHovered, statusFromLink, cursorResetPending, isRendering;
         private C1HighlightAttrs highlightNormal, highlightCurrent, highlightSelected;
 
         // views
@@ -422,9 +422,9 @@ namespace C1.Win.FlexViewer
         /// <summary>A double click selects the word where the mouse went down; true when one was.</summary>
         internal bool SelectWordAtAnchor()
         {
-            if (searchState == null)
+            if (dragStartPosition == null)
                 return false;
-            SelectWordAt(searchState);
+            SelectWordAt(dragStartPosition);
             return selectionRange != null;
         }
 

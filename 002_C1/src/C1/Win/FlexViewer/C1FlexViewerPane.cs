@@ -937,7 +937,7 @@ namespace C1.Win.FlexViewer
     {
       get
       {
-        return isThumbnailScrolling;
+        return selectMouseMode;
       }
       set
       {
@@ -946,9 +946,9 @@ namespace C1.Win.FlexViewer
         if (value && this.HasPages && this.Paginated && !this.currentSource.Features.SupportsTextSelectionInPaginatedMode)
           value = false;
 
-        if (isThumbnailScrolling != value)
+        if (selectMouseMode != value)
         {
-          isThumbnailScrolling = value;
+          selectMouseMode = value;
           OnPropertyChanged("SelectMouseMode");
 
           base.InvalidateContent();
@@ -962,7 +962,7 @@ namespace C1.Win.FlexViewer
     {
       get
       {
-        return isOutlineExpanded;
+        return searchStarted;
       }
     }
 
@@ -1049,19 +1049,19 @@ namespace C1.Win.FlexViewer
       StatusText = string.Empty;
       this.searchText = null;
 
-      isRenderQueued = false;
+      searchUpPending = false;
       findParams = null;
       lastHighlightIndex = -1;
 
-      // isOutlineExpanded is the field behind SearchStarted. The manager and selection are cleared
+      // searchStarted is the field behind SearchStarted. The manager and selection are cleared
       // only when a search had started; otherwise false is returned.
-      if (isOutlineExpanded)
+      if (searchStarted)
       {
         searchManager.Reset();
         bool hasSelection = selectionRange != null;
         selectionRange = null;
         scrollController.ResetSelectionState();
-        isOutlineExpanded = false;
+        searchStarted = false;
         scrollController.Invalidate();
         if (hasSelection)
           OnPropertyChanged("HasSelection");
@@ -1092,18 +1092,18 @@ namespace C1.Win.FlexViewer
           // HandleFoundPosition replays the stored text and flags once the running search
           // completes.
           this.searchText = text;
-          this.isScrollLocked = matchWholeWord;
-          this.isWheelHandled = matchCase;
-          this.isDesigning = searchUp;
+          this.queuedMatchWholeWord = matchWholeWord;
+          this.queuedMatchCase = matchCase;
+          this.queuedSearchUp = searchUp;
           return;
         }
 
-        // ResetSearch clears isRenderQueued and findParams, so both are set after it.
+        // ResetSearch clears searchUpPending and findParams, so both are set after it.
         ResetSearch();
 
         // An upward search still starts forwards; HandleFoundPosition then asks for the match
         // before the first one found, before anything is shown.
-        isRenderQueued = searchUp;
+        searchUpPending = searchUp;
         findParams = new C1FindTextParams(text, matchWholeWord, matchCase);
 
         var pageIndexToBeginSearcth = 0;
@@ -1129,7 +1129,7 @@ namespace C1.Win.FlexViewer
     /// </summary>
     public void SearchNext()
     {
-      if (this.isOutlineExpanded)
+      if (this.searchStarted)
       {
         if (this.searchManager.IsSearching())
           return;
@@ -1160,7 +1160,7 @@ namespace C1.Win.FlexViewer
     /// </summary>
     public void SearchPrevious()
     {
-      if (this.isOutlineExpanded)
+      if (this.searchStarted)
       {
         if (this.searchManager.IsSearching())
           return;
@@ -1176,7 +1176,7 @@ namespace C1.Win.FlexViewer
           ResetSearch();
           // Set after ResetSearch, which clears it, so the restarted search steps back from its
           // first match.
-          this.isRenderQueued = true;
+          this.searchUpPending = true;
           this.findParams = options;
           this.lastHighlightIndex = this.currentPageIndex;
           this.searchManager.FindStartAsync(this.currentPageIndex, SearchScope.CurrentPage, options, false);
@@ -1189,13 +1189,13 @@ namespace C1.Win.FlexViewer
     {
       get
       {
-        return isZoomAnimating;
+        return isHyperlinkHovered;
       }
       set
       {
-        if (this.isZoomAnimating != value)
+        if (this.isHyperlinkHovered != value)
         {
-          this.isZoomAnimating = value;
+          this.isHyperlinkHovered = value;
           base.InvalidateContent();
         }
       }
@@ -1223,29 +1223,29 @@ namespace C1.Win.FlexViewer
 
         if (!string.IsNullOrEmpty(link.StatusText))
         {
-          // isSelecting records that StatusText came from a link, so it is blanked only when this
+          // statusFromLink records that StatusText came from a link, so it is blanked only when this
           // code set it.
-          isSelecting = true;
+          statusFromLink = true;
           StatusText = link.StatusText;
           return;
         }
       }
 
-      if (isSelecting)
+      if (statusFromLink)
       {
-        isSelecting = false;
+        statusFromLink = false;
         StatusText = " ";
       }
     }
 
     internal void ClearHoverState()
     {
-      if (this.isZoomAnimating)
+      if (this.isHyperlinkHovered)
       {
         this.IsHyperlinkHovered = false;
-        if (isSelecting)
+        if (statusFromLink)
         {
-          isSelecting = false;
+          statusFromLink = false;
           StatusText = " ";
         }
       }
@@ -1282,11 +1282,11 @@ namespace C1.Win.FlexViewer
 
     internal HitTestResult DragStartPosition
     {
-      get { return searchState; }
+      get { return dragStartPosition; }
       set
       {
         ClearDragStart();
-        searchState = value;
+        dragStartPosition = value;
       }
     }
 
@@ -1295,10 +1295,10 @@ namespace C1.Win.FlexViewer
       var hitTextPosition = hitTestInfo.hitInfo.TextPosition;
 
       // judge EditingByMouse start in MouseMove
-      if (!isPageDragging && searchState != null && hitTextPosition != null && searchState.hitInfo.TextPosition != null)
+      if (!isPageDragging && dragStartPosition != null && hitTextPosition != null && dragStartPosition.hitInfo.TextPosition != null)
       {
-        var startPtX = searchState.offsetX;
-        var startPtY = searchState.offsetY;
+        var startPtX = dragStartPosition.offsetX;
+        var startPtY = dragStartPosition.offsetY;
         // Dragging starts only once the pointer leaves the double-click box around the start point
         // in either axis. With a half width of 2, a move of 3 along x starts it.
         if (Math.Abs(hitTestInfo.offsetX - startPtX) > DoubleClickMetrics.DoubleClickHalfWidth ||
@@ -1309,7 +1309,7 @@ namespace C1.Win.FlexViewer
       }
 
       if (isPageDragging && hitTextPosition != null)
-        SelectionRange = currentSource.GetDocumentRange(this.searchState.hitInfo.TextPosition, hitTextPosition, dxGraphics);
+        SelectionRange = currentSource.GetDocumentRange(this.dragStartPosition.hitInfo.TextPosition, hitTextPosition, dxGraphics);
     }
 
     internal void ClearDragStart()
@@ -1318,7 +1318,7 @@ namespace C1.Win.FlexViewer
       if (isPageDragging)
       {
         isPageDragging = false;
-        searchState = null;
+        dragStartPosition = null;
       }
     }
 
@@ -1335,7 +1335,7 @@ namespace C1.Win.FlexViewer
     {
       // Cleared before the manager is released, so the ResetSearch call later made by
       // ResetViewState does not reach searchManager.Reset with a null manager.
-      isOutlineExpanded = false;
+      searchStarted = false;
       searchManager.FindActionCompleted -= OnFindActionCompleted;
       searchManager.Dispose();
       searchManager = null;
@@ -1365,19 +1365,19 @@ namespace C1.Win.FlexViewer
       if (searchText != null)
       {
         if (searchText.Length > 0)
-          this.SearchText(searchText, isScrollLocked, isWheelHandled, isDesigning);
+          this.SearchText(searchText, queuedMatchWholeWord, queuedMatchCase, queuedSearchUp);
         else
         {
           // Set first so ResetSearch takes its full path and clears the manager and selection.
-          isOutlineExpanded = true;
+          searchStarted = true;
           ResetSearch();
         }
         return;
       }
 
-      // isRenderQueued carries the searchUp flag of the search that just completed.
-      var isSearchPrevious = isRenderQueued;
-      isRenderQueued = false;
+      // searchUpPending carries the searchUp flag of the search that just completed.
+      var isSearchPrevious = searchUpPending;
+      searchUpPending = false;
 
       if (foundPosition == null)
       {
@@ -1385,7 +1385,7 @@ namespace C1.Win.FlexViewer
         return;
       }
 
-      isOutlineExpanded = true;
+      searchStarted = true;
 
       if (isSearchPrevious)
       {
