@@ -55,8 +55,8 @@ namespace C1.Win.FlexViewer
 
         // document and state
         private C1DocumentSource currentSource;
-        private bool parametersEnabled, paginatedValue, paginatedOverride, isLayoutDirty, busyChanging, isThemeApplied, deviceLost;
-        private bool canPrint, hasOutlinesFlag, initializing, busy, asyncRenderingFlag;
+        private bool isAttached, paginatedValue, paginatedOverride, isLayoutDirty, busyChanging, isGenerating, wideLayoutApplicable;
+        private bool hasPages, hasOutlinesFlag, initializing, busy, asyncRenderingFlag;
         private string statusText;
         private int shownPageCount, currentPageIndex, firstLaidOutIndex, lastLaidOutIndex, placedPageCount, pageCursor, pageRefreshCount;
         private List<OutlineItem> outlineItems;
@@ -123,7 +123,7 @@ namespace C1.Win.FlexViewer
 
         // printing and export
         private PrinterSettings printerSettings;
-        private string inputText;
+        private string printJobName;
         private PrintControl printControl;
         private PrintDocumentPackageTarget packageTarget;
         private ComStream comStream;
@@ -293,7 +293,7 @@ namespace C1.Win.FlexViewer
             {
                 previousView = pendingView;
                 pendingView = null;
-                if (canPrint)
+                if (hasPages)
                     UpdatePageRange(true);
             }
             if (changed)
@@ -316,7 +316,7 @@ namespace C1.Win.FlexViewer
                 paginatedValue = value;
                 // A busy or absent source takes the request when it is attached or idle again.
                 paginatedOverride = true;
-                if (parametersEnabled && !currentSource.IsBusy)
+                if (isAttached && !currentSource.IsBusy)
                 {
                     paginatedOverride = false;
                     if (value && !currentSource.Features.SupportsPaginated || !value && !currentSource.Features.SupportsNonPaginated)
@@ -335,7 +335,7 @@ namespace C1.Win.FlexViewer
 
         /// <summary>Gets whether the document has pages to show.</summary>
         [Browsable(false), DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
-        public bool HasPages => canPrint;
+        public bool HasPages => hasPages;
 
         /// <summary>Gets whether the document has outlines.</summary>
         [Browsable(false), DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
@@ -399,7 +399,7 @@ namespace C1.Win.FlexViewer
         internal bool IsOperationPending => busy;
 
         /// <summary>The document is being generated: loading pages show, page setup waits.</summary>
-        internal bool IsRenderEnabled => isThemeApplied;
+        internal bool IsRenderEnabled => isGenerating;
 
         /// <summary>The renderer started (its factories exist).</summary>
         internal bool PackageInitialized => D2DFactory != null;
@@ -413,9 +413,9 @@ namespace C1.Win.FlexViewer
         /// </summary>
         private void InitPaginationEditingValue(bool forceChange)
         {
-            deviceLost = false;
+            wideLayoutApplicable = false;
             foreach (var item in outlineItems)
-                deviceLost |= item.Page != null && item.Page.X > 0;
+                wideLayoutApplicable |= item.Page != null && item.Page.X > 0;
             UpdatePageRange(forceChange);
         }
 

@@ -298,7 +298,7 @@ namespace C1.Win.FlexViewer
 				if (continuous != value)
 				{
 					// save page-set index here so that the flag value is not used when calculating it
-					if (!canPrint || !Paginated)
+					if (!hasPages || !Paginated)
 						continuous = value;
 					else
 					{
@@ -329,7 +329,7 @@ namespace C1.Win.FlexViewer
 				if (wideLayout != value)
 				{
 					// save page-set index here so that the flag value is not used when calculating it
-					if (!deviceLost || facingPages || pageColumns > 1)
+					if (!wideLayoutApplicable || facingPages || pageColumns > 1)
 						wideLayout = value;
 					else
 					{
@@ -360,7 +360,7 @@ namespace C1.Win.FlexViewer
 				if (facingPages != value)
 				{
 					// save page-set index here so that the flag value is not used when calculating it
-					if (!canPrint || !Paginated)
+					if (!hasPages || !Paginated)
 						facingPages = value;
 					else
 					{
@@ -395,7 +395,7 @@ namespace C1.Win.FlexViewer
 				if (pageRows != value)
 				{
 					// save page-set index here so that the flag value is not used when calculating it
-					if (!canPrint || continuous || !Paginated)
+					if (!hasPages || continuous || !Paginated)
 						pageRows = value;
 					else
 					{
@@ -430,7 +430,7 @@ namespace C1.Win.FlexViewer
 				if (pageColumns != value)
 				{
 					// save page-set index here so that the flag value is not used when calculating it
-					if (!canPrint || !Paginated)
+					if (!hasPages || !Paginated)
 						pageColumns = value;
 					else
 					{
@@ -865,11 +865,11 @@ namespace C1.Win.FlexViewer
 		/// Rebuilds the page layout after a page-set setting changes. History is cleared and the
 		/// view returns to the top-left. PageSetCount and PageSetIndex are raised only if they
 		/// differ from the values the caller captured before changing the flag. Nothing happens
-		/// while canPrint is false.
+		/// while hasPages is false.
 		/// </summary>
 		private void UpdateReport(int oldPageSetCount, int oldPageSetIndex)
 		{
-			if (canPrint)
+			if (hasPages)
 			{
 				ClearHistory();
 				pageRenderer.ScrollTo(0f, 0f);
@@ -904,7 +904,7 @@ namespace C1.Win.FlexViewer
 				columns = facingPages ? 2 : pageColumns;
 				// The wide layout applies only in a single-column, non-facing view. There, pages
 				// are placed by their own X/Y instead of by index.
-				if (deviceLost && wideLayout && columns == 1)
+				if (wideLayoutApplicable && wideLayout && columns == 1)
 					return UpdateLayoutByWideMode(forceChange, idx);
 				segmentMode = true;
 			}
@@ -1216,7 +1216,7 @@ namespace C1.Win.FlexViewer
 				if (!Paginated) return shownPageCount;
 				if (continuous) return 1;
 				if (facingPages) return (shownPageCount / (pageRows * 2)) + 1;
-				if (!deviceLost || !wideLayout || pageColumns > 1)
+				if (!wideLayoutApplicable || !wideLayout || pageColumns > 1)
 				{
 					return ((shownPageCount - 1) / (pageColumns * pageRows)) + 1;
 				}
@@ -1265,12 +1265,12 @@ namespace C1.Win.FlexViewer
 		/// <param name="navigationTarget">Navigation target.</param>
 		public void NavigateTo(INavigationTarget navigationTarget)
 		{
-			// A target that is not a PageView fails the cast. While canPrint is false it is only
+			// A target that is not a PageView fails the cast. While hasPages is false it is only
 			// stored, to be applied by the next page-range update.
 			if (navigationTarget != null)
 			{
 				PageView entry = (PageView)navigationTarget;
-				if (!canPrint)
+				if (!hasPages)
 					previousView = entry;
 				else
 				{
@@ -1300,7 +1300,7 @@ namespace C1.Win.FlexViewer
 		/// </summary>
 		public void NavigateBackward()
 		{
-			if (canPrint)
+			if (hasPages)
 			{
 				// pageViews is the backward stack and thumbViews the forward stack. The current
 				// position moves to the other stack before the jump, with context only if the
@@ -1322,7 +1322,7 @@ namespace C1.Win.FlexViewer
 		/// </summary>
 		public void NavigateForward()
 		{
-			if (canPrint)
+			if (hasPages)
 			{
 				int i = thumbViews.Count - 1;
 				if (i >= 0)
@@ -1378,7 +1378,7 @@ namespace C1.Win.FlexViewer
 					previousView.PageIndex = pageSetIndex;
 				else if (facingPages)
 					previousView.PageIndex = pageSetIndex == 0 ? 0 : pageSetIndex * pageRows * 2 - 1;
-				else if (!deviceLost || !wideLayout || pageColumns > 1)
+				else if (!wideLayoutApplicable || !wideLayout || pageColumns > 1)
 					previousView.PageIndex = pageColumns * pageRows * pageSetIndex;
 				else
 				{
@@ -1400,14 +1400,14 @@ namespace C1.Win.FlexViewer
 
 		/// <summary>
 		/// Returns the viewport's top-left position in the current page's coordinates, offset by
-		/// LinkOverpan and converted back from the view rotation. Returns null when canPrint is
+		/// LinkOverpan and converted back from the view rotation. Returns null when hasPages is
 		/// false, when the current page is before the first shown page, or when its bounds are
 		/// unavailable.
 		/// </summary>
 		PageView GetPageNavTarget(bool acquireContext)
 		{
 			PageView position = null;
-			if (canPrint)
+			if (hasPages)
 			{
 				FillerItem pv = pageRenderer;
 				int viewIndex = currentPageIndex - firstLaidOutIndex;

@@ -289,9 +289,9 @@ namespace C1.Win.FlexViewer
             if (facingPages)
                 return (pages + 1) / (pageRows * 2);
             // For example, pageColumns 2 and pageRows 1 put page 5 in set 2. The outline-based
-            // book mode below runs only when deviceLost and wideLayout hold and pageColumns is at
+            // book mode below runs only when wideLayoutApplicable and wideLayout hold and pageColumns is at
             // most 1.
-            if (!deviceLost || !wideLayout || pageColumns > 1)
+            if (!wideLayoutApplicable || !wideLayout || pageColumns > 1)
                 return pages / (pageColumns * pageRows);
 
             // calculate page count for the book mode.
@@ -590,7 +590,7 @@ namespace C1.Win.FlexViewer
 
                         // The tree is built only on the first show, and zoomLevel is reset to 0.
                         // Later shows reuse the existing items.
-                        if (canPrint && ((PanelStateBase)thumbRenderer).Content == null)
+                        if (hasPages && ((PanelStateBase)thumbRenderer).Content == null)
                         {
                             RebuildOutlineItems();
                             ((PanelStateBase)thumbRenderer).Content = highlightManager;
@@ -1068,8 +1068,8 @@ namespace C1.Win.FlexViewer
 
         internal override void LayoutPages(int step)
         {
-            // On the first layout where canPrint holds, focus goes to the active pane once.
-            if (!isDxEnabled && canPrint)
+            // On the first layout where hasPages holds, focus goes to the active pane once.
+            if (!isDxEnabled && hasPages)
             {
                 isDxEnabled = true;
                 FocusActivePane(false);
@@ -1125,7 +1125,7 @@ namespace C1.Win.FlexViewer
                         scrollSyncPending = false;
                     }
                 }
-                else if (ZoomMode == FlexViewerZoomMode.PageWidth && canPrint && !scrollController.IsHidden)
+                else if (ZoomMode == FlexViewerZoomMode.PageWidth && hasPages && !scrollController.IsHidden)
                 {
                     FillerItem viewport = pageRenderer;
                     scrollSyncPending = true;
@@ -1147,7 +1147,7 @@ namespace C1.Win.FlexViewer
             {
                 // The pending view is applied only after zoom fitting, because the scroll offsets
                 // depend on the zoom.
-                if (previousView != null && canPrint)
+                if (previousView != null && hasPages)
                 {
                     PageView view = previousView;
                     previousView = null;

@@ -231,8 +231,8 @@ public partial class C1FlexViewerPane
 	[DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
 	public string PrintJobName
 	{
-		get => inputText;
-		set => inputText = value;
+		get => printJobName;
+		set => printJobName = value;
 	}
 
 	[Browsable(false)]
@@ -241,7 +241,7 @@ public partial class C1FlexViewerPane
 	{
 		get
 		{
-			if (!canPrint)
+			if (!hasPages)
 			{
 				return printerSettings.DefaultPageSettings;
 			}
@@ -313,7 +313,7 @@ public partial class C1FlexViewerPane
 	/// <returns>True if a user clicked 'OK' and False otherwise.</returns>
 	public bool PageSetup()
 	{
-		if (!canPrint || !Paginated || IsRenderEnabled)
+		if (!hasPages || !Paginated || IsRenderEnabled)
 		{
 			return false;
 		}
@@ -344,7 +344,7 @@ public partial class C1FlexViewerPane
 	public bool Print()
 	{
 		// check state before print
-		if (!canPrint || !Paginated || IsRenderEnabled)
+		if (!hasPages || !Paginated || IsRenderEnabled)
 		{
 			return false;
 		}
@@ -442,7 +442,7 @@ public partial class C1FlexViewerPane
 
 	private string GetPrintJobName()
 	{
-		string text = inputText;
+		string text = printJobName;
 		// A job name the user has not set falls back to the formatted document name, or to
 		// "C1FlexViewer" if that is also empty.
 		if (string.IsNullOrEmpty(text))
@@ -490,7 +490,7 @@ public partial class C1FlexViewerPane
 	public FlexViewerXpsType ExportToXps(Stream stream)
 	{
 		// check state before export
-		if (!canPrint || !Paginated || IsRenderEnabled || SsrsMode)
+		if (!hasPages || !Paginated || IsRenderEnabled || SsrsMode)
 		{
 			return FlexViewerXpsType.Unknown;
 		}

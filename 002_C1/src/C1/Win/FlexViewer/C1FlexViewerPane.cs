@@ -19,10 +19,10 @@ namespace C1.Win.FlexViewer
 
     internal void DetachFromDocument()
     {
-      if (parametersEnabled)
+      if (isAttached)
       {
         Busy = false;
-        isThemeApplied = false;
+        isGenerating = false;
         pageRenderer.AcceptsMouseInput = true;
         outlineRenderer.AcceptsMouseInput = true;
         inputPanel.Enabled = true;
@@ -44,9 +44,9 @@ namespace C1.Win.FlexViewer
         currentSource.ExecuteActionCompleted -= OnExecuteActionCompleted;
         currentSource.ExportCompleted -= OnExportCompleted;
 
-        // parametersEnabled is the attached flag. AttachToDocument and DetachFromDocument act only
-        // when it is in the opposite state, so repeated calls do nothing.
-        parametersEnabled = false;
+        // AttachToDocument and DetachFromDocument act only when isAttached is
+        // in the opposite state, so repeated calls do nothing.
+        isAttached = false;
 
         ResetViewState();
       }
@@ -54,7 +54,7 @@ namespace C1.Win.FlexViewer
 
     internal void AttachToDocument()
     {
-      if (!parametersEnabled)
+      if (!isAttached)
       {
         // Clearing isLayoutDirty makes the next CheckParameters validate the parameters and build
         // their editors again for this attach.
@@ -72,7 +72,7 @@ namespace C1.Win.FlexViewer
         currentSource.ExportCompleted += OnExportCompleted;
 
         CreateSearchManager();
-        parametersEnabled = true;
+        isAttached = true;
 
         // paginatedValue is the requested mode, and paginatedOverride marks a request that differs
         // from the source. A source already in that mode settles the request. With no request
@@ -89,7 +89,7 @@ namespace C1.Win.FlexViewer
 
         if (currentSource.IsBusy)
         {
-          isThemeApplied = true;
+          isGenerating = true;
           pageRenderer.AcceptsMouseInput = false;
           outlineRenderer.AcceptsMouseInput = false;
           inputPanel.Enabled = false;
@@ -183,7 +183,7 @@ namespace C1.Win.FlexViewer
         if (nPages % pageRefreshCount == 0)
           ShowPages();
       }
-      else if (canPrint)
+      else if (hasPages)
         ResetViewState();
     }
 
@@ -229,7 +229,7 @@ namespace C1.Win.FlexViewer
       // idle.
       if (state == C1DocumentSourceBusyState.Generating)
       {
-        isThemeApplied = true;
+        isGenerating = true;
         pageRenderer.AcceptsMouseInput = false;
         outlineRenderer.AcceptsMouseInput = false;
         inputPanel.Enabled = false;
@@ -276,10 +276,10 @@ namespace C1.Win.FlexViewer
 
         // shownPageCount holds the page count last shown by ShowPages, so this catches pages added
         // after the last pageRefreshCount multiple.
-        if (shownPageCount < currentSource.PageCount || (deviceLost && wideLayout && !facingPages && pageColumns == 1))
+        if (shownPageCount < currentSource.PageCount || (wideLayoutApplicable && wideLayout && !facingPages && pageColumns == 1))
           ShowPages();
 
-        isThemeApplied = false;
+        isGenerating = false;
         pageRenderer.AcceptsMouseInput = true;
         outlineRenderer.AcceptsMouseInput = true;
         inputPanel.Enabled = true;
@@ -342,15 +342,15 @@ namespace C1.Win.FlexViewer
     /// </summary>
     private void ResetViewState()
     {
-      // These run while canPrint is still set, because ClearSelection acts only when it is.
+      // These run while hasPages is still set, because ClearSelection acts only when it is.
       ClearSelection();
       ResetSearch();
 
       // Captured before clearing, so the page notifications at the end fire only when pages had
       // been shown.
-      var oldHasPages = canPrint;
-      canPrint = false;
-      deviceLost = false;
+      var oldHasPages = hasPages;
+      hasPages = false;
+      wideLayoutApplicable = false;
 
       ClearHoverState();
 
@@ -402,8 +402,8 @@ namespace C1.Win.FlexViewer
       int oldPageSetCount = this.PageSetCount;
       shownPageCount = currentSource.PageCount;
 
-      var oldHasPages = canPrint;
-      canPrint = true;
+      var oldHasPages = hasPages;
+      hasPages = true;
 
       C1BookmarkPosition pos;
       // A saved previousView with a LinkTarget is rebuilt from the position the source now reports, giving
@@ -924,7 +924,7 @@ namespace C1.Win.FlexViewer
     {
       get
       {
-        return canPrint && selectionRange != null;
+        return hasPages && selectionRange != null;
       }
     }
 
@@ -971,7 +971,7 @@ namespace C1.Win.FlexViewer
     /// </summary>
     public void SelectAll()
     {
-      if (canPrint && dxGraphics != null)
+      if (hasPages && dxGraphics != null)
       {
         C1DocumentRange selection = null;
 
@@ -1022,7 +1022,7 @@ namespace C1.Win.FlexViewer
     /// </summary>
     public void ClearSelection()
     {
-      if (canPrint && selectionRange != null)
+      if (hasPages && selectionRange != null)
       {
         selectionRange = null;
         scrollController.ResetSelectionState();
@@ -1084,7 +1084,7 @@ namespace C1.Win.FlexViewer
 
       // Search needs pages and the page view rather than thumbnails, and in paginated mode it also
       // needs source support.
-      if (canPrint && !ThumbViewActive && (!Paginated || currentSource.Features.SupportsTextSearchInPaginatedMode))
+      if (hasPages && !ThumbViewActive && (!Paginated || currentSource.Features.SupportsTextSearchInPaginatedMode))
       {
         // if another search operation is taking place, text should be stored and complete the new operation
         if (this.searchManager.IsSearching())
@@ -1206,7 +1206,7 @@ namespace C1.Win.FlexViewer
     /// </summary>
     internal void UpdateHoverState(HitTestInfo hitTestInfo)
     {
-      if (!canPrint || IsOperationPending)
+      if (!hasPages || IsOperationPending)
       {
         ClearHoverState();
         return;
