@@ -55,8 +55,8 @@ namespace C1.Win.FlexViewer
 
         // document and state
         private C1DocumentSource currentSource;
-        private bool isAttached, paginatedValue, paginatedOverride, isLayoutDirty, busyChanging, isGenerating, wideLayoutApplicable;
-        private bool hasPages, hasOutlinesFlag, initializing, busy, asyncRenderingFlag;
+        private bool isAttached, paginatedValue, paginatedOverride, parametersChecked, busyChanging, isGenerating, wideLayoutApplicable;
+        private bool hasPages, hasOutlines, initializing, busy, generateAsync;
         private string statusText;
         private int shownPageCount, currentPageIndex, firstLaidOutIndex, lastLaidOutIndex, placedPageCount, pageCursor, pageRefreshCount;
         private List<OutlineItem> outlineItems;
@@ -66,7 +66,7 @@ namespace C1.Win.FlexViewer
         private MiscStrings miscStrings;
 
         // page layout and zoom
-        private bool continuous, wideLayout, facingPages, zoomChanged, thumbsVisible, scrollSyncPending, layoutRefreshPending, isDxEnabled, scrollBarsEnabled;
+        private bool continuous, wideLayout, facingPages, isSyncingScrollBars, isScrollingFromBar, isZoomFitting, layoutRefreshPending, activePaneFocused, scrollBarsEnabled;
         private int pageColumns, pageRows, rowHeight, borderSize;
         private FlexViewerRotateView rotateView;
         private FlexViewerContentAlignment contentAlignment;
@@ -85,7 +85,7 @@ namespace C1.Win.FlexViewer
         private int lastHighlightIndex;
         private C1DocumentRange selectionRange;
         private HitTestResult dragStartPosition;
-        private bool isPageDragging, selectMouseMode, isHyperlinkHovered, statusFromLink, cursorResetPending, isRendering;
+        private bool isDragSelecting, selectMouseMode, isHyperlinkHovered, statusFromLink, cancelPending, isPrinting;
         private C1HighlightAttrs highlightNormal, highlightCurrent, highlightSelected;
 
         // views
@@ -339,7 +339,7 @@ namespace C1.Win.FlexViewer
 
         /// <summary>Gets whether the document has outlines.</summary>
         [Browsable(false), DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
-        public bool HasOutlines => hasOutlinesFlag;
+        public bool HasOutlines => hasOutlines;
 
         /// <summary>Gets whether the document has parameters to edit.</summary>
         [Browsable(false), DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]

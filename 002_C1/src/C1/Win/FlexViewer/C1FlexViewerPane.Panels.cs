@@ -1043,12 +1043,12 @@ namespace C1.Win.FlexViewer
 
         protected override void OnVisibleChanged(EventArgs e)
         {
-            // Hiding forgets that child and clears isDxEnabled, so the next LayoutPages focuses
+            // Hiding forgets that child and clears activePaneFocused, so the next LayoutPages focuses
             // the active pane again.
             if (!Visible)
             {
                 parameterPanel = null;
-                isDxEnabled = false;
+                activePaneFocused = false;
             }
             base.OnVisibleChanged(e);
         }
@@ -1069,24 +1069,24 @@ namespace C1.Win.FlexViewer
         internal override void LayoutPages(int step)
         {
             // On the first layout where hasPages holds, focus goes to the active pane once.
-            if (!isDxEnabled && hasPages)
+            if (!activePaneFocused && hasPages)
             {
-                isDxEnabled = true;
+                activePaneFocused = true;
                 FocusActivePane(false);
             }
 
             RectF rect;
 
-            // Zoom fitting runs only on step 0 and only in page view. scrollSyncPending is set
+            // Zoom fitting runs only on step 0 and only in page view. isZoomFitting is set
             // around each ZoomTo call.
             if (step == 0 && !ThumbViewActive)
             {
                 bool zoomUpdated = false;
                 if (ZoomMode == FlexViewerZoomMode.ActualSize)
                 {
-                    scrollSyncPending = true;
+                    isZoomFitting = true;
                     zoomUpdated = pageRenderer.ZoomTo(1f);
-                    scrollSyncPending = false;
+                    isZoomFitting = false;
                 }
                 else if (ZoomMode == FlexViewerZoomMode.WholePage)
                 {
@@ -1120,17 +1120,17 @@ namespace C1.Win.FlexViewer
                             }
                         }
 
-                        scrollSyncPending = true;
+                        isZoomFitting = true;
                         zoomUpdated = viewport.ZoomTo(scale);
-                        scrollSyncPending = false;
+                        isZoomFitting = false;
                     }
                 }
                 else if (ZoomMode == FlexViewerZoomMode.PageWidth && hasPages && !scrollController.IsHidden)
                 {
                     FillerItem viewport = pageRenderer;
-                    scrollSyncPending = true;
+                    isZoomFitting = true;
                     zoomUpdated = viewport.ZoomTo(((LayoutItem)viewport).ScaledWidth / (((LayoutItem)scrollController).ScaledWidth + ((PanelStateBase)viewport).FrameSize.Width));
-                    scrollSyncPending = false;
+                    isZoomFitting = false;
                 }
 
                 // A changed zoom ends this pass before the panel bounds, the pending view and the

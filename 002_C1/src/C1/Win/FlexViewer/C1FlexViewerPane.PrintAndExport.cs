@@ -426,7 +426,7 @@ public partial class C1FlexViewerPane
 			as C1PrintManager;
 
 		bool success = true;
-		isRendering = true;
+		isPrinting = true;
 		try
 		{
 			printing.Print();
@@ -436,7 +436,7 @@ public partial class C1FlexViewerPane
 			OnOperationError(new OperationErrorEventArgs(this, ex, FlexViewerErrorOperation.Print));
 			success = false;
 		}
-		isRendering = false;
+		isPrinting = false;
 		return success;
 	}
 
@@ -892,13 +892,13 @@ public partial class C1FlexViewerPane
 		context.Transform = Matrix3x2.Scale(m11);
 
 		// draw the C1 page to the printer context
-		isRendering = true;
+		isPrinting = true;
 		dxGraphics.Printing = true;
 		dxGraphics.InitContext(context);
 		page.Draw(dxGraphics, new C1.Win.Interop.Point(x, y), null, this, DrawAttrs.Default);
 		dxGraphics.CleanUpContext();
 		dxGraphics.Printing = false;
-		isRendering = false;
+		isPrinting = false;
 
 		// reset transform matrix to identity
 		context.Transform = Matrix3x2.Identity;

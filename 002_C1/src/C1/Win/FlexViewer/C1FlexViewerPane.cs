@@ -56,9 +56,9 @@ namespace C1.Win.FlexViewer
     {
       if (!isAttached)
       {
-        // Clearing isLayoutDirty makes the next CheckParameters validate the parameters and build
+        // Clearing parametersChecked makes the next CheckParameters validate the parameters and build
         // their editors again for this attach.
-        isLayoutDirty = false;
+        parametersChecked = false;
 
         if (outlineItems == null)
           outlineItems = new List<OutlineItem>();
@@ -144,7 +144,7 @@ namespace C1.Win.FlexViewer
     {
       // Errors from GenerateAsync arrive through OnGenerateCompleted. The synchronous path reports
       // its own exception as a Generate error instead of letting it escape.
-      if (asyncRenderingFlag)
+      if (generateAsync)
       {
         currentSource.GenerateAsync();
       }
@@ -363,9 +363,9 @@ namespace C1.Win.FlexViewer
 
       ResetThumbnails(false);
 
-      if (hasOutlinesFlag)
+      if (hasOutlines)
       {
-        hasOutlinesFlag = false;
+        hasOutlines = false;
         OnPropertyChanged("HasOutlines");
         ResetOutlines();
       }
@@ -520,16 +520,16 @@ namespace C1.Win.FlexViewer
 
     private void UpdateOutlines(bool forceUpdate)
     {
-      var oldHasOutlines = hasOutlinesFlag;
-      hasOutlinesFlag = currentSource.Document.Outlines.Count > 0;
-      if (hasOutlinesFlag != oldHasOutlines)
+      var oldHasOutlines = hasOutlines;
+      hasOutlines = currentSource.Document.Outlines.Count > 0;
+      if (hasOutlines != oldHasOutlines)
       {
         OnPropertyChanged("HasOutlines");
         // A change in whether outlines exist forces the outline panel to be rebuilt or shown.
         forceUpdate = true;
       }
 
-      if (hasOutlinesFlag)
+      if (hasOutlines)
       {
         if (forceUpdate)
         {
@@ -551,11 +551,11 @@ namespace C1.Win.FlexViewer
     {
       var hasValidedParams = true;
 
-      // isLayoutDirty marks that parameters were checked for this attach. Later calls skip
+      // parametersChecked marks that parameters were checked for this attach. Later calls skip
       // validation and return true.
-      if (!isLayoutDirty)
+      if (!parametersChecked)
       {
-        isLayoutDirty = true;
+        parametersChecked = true;
 
         var errors = currentSource.ValidateParameters();
         if (errors != null && errors.Count > 0)
@@ -646,10 +646,10 @@ namespace C1.Win.FlexViewer
       if (this.IsDisposed)
         return;
 
-      // cursorResetPending acts as a cancel request: it cancels the operation when that is
+      // cancelPending acts as a cancel request: it cancels the operation when that is
       // allowed, and subscribers are not told of that step. An operation that cannot be cancelled
       // drops the request and continues normally.
-      if (cursorResetPending)
+      if (cancelPending)
       {
         if (e.CanCancel)
         {
@@ -658,7 +658,7 @@ namespace C1.Win.FlexViewer
         }
         else
         {
-          cursorResetPending = false;
+          cancelPending = false;
           OnPropertyChanged("c");
         }
       }
@@ -745,7 +745,7 @@ namespace C1.Win.FlexViewer
 
     private void OnZoomFactorChanged(object sender, System.EventArgs e)
     {
-      if (!scrollSyncPending)
+      if (!isZoomFitting)
       {
         // Zooms within 0.005 of 1 count as actual size: 0.996 gives ActualSize, 0.99 gives Custom.
         if (Math.Abs(this.pageRenderer.ZoomFactor - 1f) < 0.005f)
@@ -764,10 +764,10 @@ namespace C1.Win.FlexViewer
 
     private void SyncScrollSettings(object sender, System.EventArgs e)
     {
-      // zoomChanged stays set while the scrollbars are copied from the view, so
+      // isSyncingScrollBars stays set while the scrollbars are copied from the view, so
       // OnHorizontalScrollChanged and OnVerticalScrollChanged ignore the changes this causes
       // instead of writing them back to the view.
-      zoomChanged = true;
+      isSyncingScrollBars = true;
       FillerItem currentView = (ThumbViewActive) ? (outlineRenderer) : (pageRenderer);
 
       if (currentView.IsScrollable)
@@ -796,7 +796,7 @@ namespace C1.Win.FlexViewer
         previewLayout.IsOpen = false;
       }
 
-      zoomChanged = false;
+      isSyncingScrollBars = false;
 
       // The current page is recomputed from the view only when no previousView is pending and the
       // page view is active.
@@ -806,16 +806,16 @@ namespace C1.Win.FlexViewer
 
     private void OnViewportChanged(object sender, System.EventArgs e)
     {
-      // Skipped when the change came from a scrollbar handler; see thumbsVisible there.
-      if (!thumbsVisible)
+      // Skipped when the change came from a scrollbar handler; see isScrollingFromBar there.
+      if (!isScrollingFromBar)
       {
-        zoomChanged = true;
+        isSyncingScrollBars = true;
         FillerItem currentView = (ThumbViewActive) ? (outlineRenderer) : (pageRenderer);
         if (currentView.IsScrollable)
           panelLayout.Value = currentView.ScrollTop;
         if (currentView.IsHorizontallyScrollable)
           previewLayout.Value = currentView.ScrollLeft;
-        zoomChanged = false;
+        isSyncingScrollBars = false;
       }
 
       if (ThumbViewActive)
@@ -832,25 +832,25 @@ namespace C1.Win.FlexViewer
 
     private void OnHorizontalScrollChanged(object sender, ScrollChangeArgs e)
     {
-      if (!zoomChanged)
+      if (!isSyncingScrollBars)
       {
         FillerItem currentView = (ThumbViewActive) ? (outlineRenderer) : (pageRenderer);
-        // thumbsVisible is set while the view offset is written, so OnViewportChanged does not
+        // isScrollingFromBar is set while the view offset is written, so OnViewportChanged does not
         // copy the offset back to the scrollbar that just produced it.
-        thumbsVisible = true;
+        isScrollingFromBar = true;
         currentView.ScrollTop = e.NewValue;
-        thumbsVisible = false;
+        isScrollingFromBar = false;
       }
     }
 
     private void OnVerticalScrollChanged(object sender, ScrollChangeArgs e)
     {
-      if (!zoomChanged)
+      if (!isSyncingScrollBars)
       {
         FillerItem currentView = (ThumbViewActive) ? (outlineRenderer) : (pageRenderer);
-        thumbsVisible = true;
+        isScrollingFromBar = true;
         currentView.ScrollLeft = e.NewValue;
-        thumbsVisible = false;
+        isScrollingFromBar = false;
       }
     }
 
@@ -867,9 +867,9 @@ namespace C1.Win.FlexViewer
 
     IList<C1FragmentHighlight> IC1HighlightingManager.GetFragmentHighlight(RenderFragment fragment)
     {
-      // Null is returned while isRendering is set, or when there is neither a selection nor any
+      // Null is returned while isPrinting is set, or when there is neither a selection nor any
       // found match.
-      if (isRendering || (selectionRange == null && (searchManager == null || !searchManager.HasFoundPositions())))
+      if (isPrinting || (selectionRange == null && (searchManager == null || !searchManager.HasFoundPositions())))
         return null;
 
       var highlights = new List<C1FragmentHighlight>();
@@ -1295,7 +1295,7 @@ namespace C1.Win.FlexViewer
       var hitTextPosition = hitTestInfo.hitInfo.TextPosition;
 
       // judge EditingByMouse start in MouseMove
-      if (!isPageDragging && dragStartPosition != null && hitTextPosition != null && dragStartPosition.hitInfo.TextPosition != null)
+      if (!isDragSelecting && dragStartPosition != null && hitTextPosition != null && dragStartPosition.hitInfo.TextPosition != null)
       {
         var startPtX = dragStartPosition.offsetX;
         var startPtY = dragStartPosition.offsetY;
@@ -1304,20 +1304,20 @@ namespace C1.Win.FlexViewer
         if (Math.Abs(hitTestInfo.offsetX - startPtX) > DoubleClickMetrics.DoubleClickHalfWidth ||
           Math.Abs(hitTestInfo.offsetY - startPtY) > DoubleClickMetrics.DoubleClickHalfHeight)
         {
-          isPageDragging = true;
+          isDragSelecting = true;
         }
       }
 
-      if (isPageDragging && hitTextPosition != null)
+      if (isDragSelecting && hitTextPosition != null)
         SelectionRange = currentSource.GetDocumentRange(this.dragStartPosition.hitInfo.TextPosition, hitTextPosition, dxGraphics);
     }
 
     internal void ClearDragStart()
     {
       // The start point is dropped only after a drag; a press without a drag keeps it.
-      if (isPageDragging)
+      if (isDragSelecting)
       {
-        isPageDragging = false;
+        isDragSelecting = false;
         dragStartPosition = null;
       }
     }
