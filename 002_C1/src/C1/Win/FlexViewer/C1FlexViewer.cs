@@ -25,7 +25,7 @@ namespace C1.Win.FlexViewer
         {
             _pane = pane;
             _pane.Dock = DockStyle.Fill;
-            _pane.zoomDialog = this;
+            _pane.ownerViewer = this;
             _pane.PropertyChanged += (s, e) => UpdateState();
             Controls.Add(_pane);
             InitializeRibbon();

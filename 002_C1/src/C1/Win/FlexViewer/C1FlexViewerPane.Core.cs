@@ -67,15 +67,15 @@ namespace C1.Win.FlexViewer
 
         // page layout and zoom
         private bool continuous, wideLayout, facingPages, isSyncingScrollBars, isScrollingFromBar, isZoomFitting, layoutRefreshPending, activePaneFocused, scrollBarsEnabled;
-        private int pageColumns, pageRows, rowHeight, borderSize;
+        private int pageColumns, pageRows, outerSpacing, splitterWidth;
         private FlexViewerRotateView rotateView;
         private FlexViewerContentAlignment contentAlignment;
         private FlexViewerZoomMode zoomMode;
         private ScrollBars scrollBarsMode;
         private Padding viewPadding, itemPadding;
         private Size linkOverpan, pageOverpan, pageSpacing, viewSize;
-        private float zoomLevel, thumbScale;
-        internal C1FlexViewer zoomDialog;
+        private float savedOutlineScrollRatio, thumbScale;
+        internal C1FlexViewer ownerViewer;
 
         // search and selection
         private C1TextSearchManager searchManager;
@@ -171,7 +171,7 @@ namespace C1.Win.FlexViewer
             wideLayout = true;
             pageColumns = 1;
             pageRows = 1;
-            borderSize = 6;
+            splitterWidth = 6;
             scrollBarsMode = ScrollBars.Both;
             scrollBarsEnabled = true;
             viewPadding = zeroPadding;

@@ -221,7 +221,7 @@ namespace C1.Win.FlexViewer
 		{
 			get
 			{
-				return rowHeight;
+				return outerSpacing;
 			}
 			set
 			{
@@ -229,9 +229,9 @@ namespace C1.Win.FlexViewer
 				if (value < 0)
 					value = 0;
 
-				if (rowHeight != value)
+				if (outerSpacing != value)
 				{
-					rowHeight = value;
+					outerSpacing = value;
 					var layout = (GridLayoutEngine)base.RootPanel.Content;
 					layout.HorizontalSpacing = value;
 					layout.VerticalSpacing = value;
@@ -250,13 +250,13 @@ namespace C1.Win.FlexViewer
 		{
 			get
 			{
-				return borderSize;
+				return splitterWidth;
 			}
 			set
 			{
-				if (borderSize != value)
+				if (splitterWidth != value)
 				{
-					borderSize = value;
+					splitterWidth = value;
 					var layout = (GridLayoutEngine)base.RootPanel.Content;
 					// Only the splitters of visible panels are resized. Their grid slot depends on
 					// the panel's alignment.
@@ -752,8 +752,8 @@ namespace C1.Win.FlexViewer
 
 			var l = new GridLayoutEngine();
 			state.Content = l;
-			l.HorizontalSpacing = rowHeight;
-			l.VerticalSpacing = rowHeight;
+			l.HorizontalSpacing = outerSpacing;
+			l.VerticalSpacing = outerSpacing;
 
 			BuildOutlinePanels(l);
 			l.SetRowSize(6, -1f);

@@ -554,7 +554,7 @@ namespace C1.Win.FlexViewer
                     // restore it once the panel is shown again.
                     if (!value)
                     {
-                        zoomLevel = thumbRenderer.ScrollRatio;
+                        savedOutlineScrollRatio = thumbRenderer.ScrollRatio;
                         isPanelVisible = true;
                         thumbRenderer.IsParticipating = false;
                         outlinePanel.IsParticipating = false;
@@ -588,13 +588,13 @@ namespace C1.Win.FlexViewer
                         dock.SetRowSize(isLeft ? 3 : 10, SystemInformation.VerticalScrollBarWidth / ScreenMetrics.ScaleFactor);
                         dock.SetRowSize(isLeft ? 4 : 8, SplitterWidth);
 
-                        // The tree is built only on the first show, and zoomLevel is reset to 0.
+                        // The tree is built only on the first show, and savedOutlineScrollRatio is reset to 0.
                         // Later shows reuse the existing items.
                         if (hasPages && ((PanelStateBase)thumbRenderer).Content == null)
                         {
                             RebuildOutlineItems();
                             ((PanelStateBase)thumbRenderer).Content = highlightManager;
-                            zoomLevel = 0.0f;
+                            savedOutlineScrollRatio = 0.0f;
                         }
 
                         highlightManager.TryActivate();
@@ -1156,8 +1156,8 @@ namespace C1.Win.FlexViewer
                     else
                         ApplyViewPosition(view, false, null);
                 }
-                if (zoomDialog != null)
-                    zoomDialog.UpdateState();
+                if (ownerViewer != null)
+                    ownerViewer.UpdateState();
             }
             else
             {
@@ -1181,7 +1181,7 @@ namespace C1.Win.FlexViewer
             if (OutlinePanelVisible && isPanelVisible)
             {
                 isPanelVisible = false;
-                thumbRenderer.ScrollRatio = zoomLevel;
+                thumbRenderer.ScrollRatio = savedOutlineScrollRatio;
             }
 
             base.LayoutPages(step);
