@@ -488,8 +488,8 @@ namespace C1.Win.FlexViewer
                     OnPropertyChanged("SplitterColor");
                     // Both thumb panels get a layout invalidation, since the splitter color is
                     // used by both panels rather than by one.
-                    secondaryThumbPanel.InvalidateLayout();
-                    thumbPanel.InvalidateLayout();
+                    parameterSplitter.InvalidateLayout();
+                    outlineSplitter.InvalidateLayout();
                 }
             }
         }
@@ -524,9 +524,9 @@ namespace C1.Win.FlexViewer
                 if (paneButtonBackColor != value)
                 {
                     paneButtonBackColor = value;
-                    // The outline panel background becomes thumbRenderer's clear color. Unlike the
+                    // The outline panel background becomes outlineView's clear color. Unlike the
                     // page colors, it is not forced opaque.
-                    thumbRenderer.BackgroundColor = new ColorF(value);
+                    outlineView.BackgroundColor = new ColorF(value);
                     OnPropertyChanged("OutlineAreaBackColor");
                 }
             }

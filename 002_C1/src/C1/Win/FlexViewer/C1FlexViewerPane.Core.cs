@@ -89,14 +89,14 @@ namespace C1.Win.FlexViewer
         private C1HighlightAttrs highlightNormal, highlightCurrent, highlightSelected;
 
         // views
-        private FillerItem pageRenderer, outlineRenderer, thumbRenderer;
+        private FillerItem pageRenderer, thumbnailView, outlineView;
         private TextSelectionTool scrollController;
         private ThumbnailList thumbScroller;
         private OutlineController highlightManager;
-        private VerticalLayout outlinePanel, panelLayout;
-        private HorizontalLayout previewLayout;
-        private PanelSplitter thumbPanel, secondaryThumbPanel;
-        private LayoutItem secondaryParamPanel, parameterPanel;
+        private VerticalLayout outlineScrollBar, verticalScrollBar;
+        private HorizontalLayout horizontalScrollBar;
+        private PanelSplitter outlineSplitter, parameterSplitter;
+        private LayoutItem parameterSlot, lastFocusedChild;
         internal PaneExtension paneExtension;
         private Dictionary<FlexViewerCursor, Cursor> customCursors;
 

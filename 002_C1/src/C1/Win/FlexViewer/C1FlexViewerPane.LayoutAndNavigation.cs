@@ -740,12 +740,12 @@ namespace C1.Win.FlexViewer
 
 		private void _SetLayout()
 		{
-			panelLayout = new VerticalLayout();
-			panelLayout.IsOpen = false;
-			panelLayout.ScrollChanged += new EventHandler<ScrollChangeArgs>(OnHorizontalScrollChanged);
-			previewLayout = new HorizontalLayout();
-			previewLayout.IsOpen = false;
-			previewLayout.ScrollChanged += new EventHandler<ScrollChangeArgs>(OnVerticalScrollChanged);
+			verticalScrollBar = new VerticalLayout();
+			verticalScrollBar.IsOpen = false;
+			verticalScrollBar.ScrollChanged += new EventHandler<ScrollChangeArgs>(OnHorizontalScrollChanged);
+			horizontalScrollBar = new HorizontalLayout();
+			horizontalScrollBar.IsOpen = false;
+			horizontalScrollBar.ScrollChanged += new EventHandler<ScrollChangeArgs>(OnVerticalScrollChanged);
 
 			var state = base.RootPanel;
 			state.Margins.SetAll(viewPadding.Left, viewPadding.Top, viewPadding.Right, viewPadding.Bottom);
@@ -758,10 +758,10 @@ namespace C1.Win.FlexViewer
 			BuildOutlinePanels(l);
 			l.SetRowSize(6, -1f);
 			l.SetColumnSize(1, -1f);
-			l.SetCell(panelLayout, 1, 7);
-			l.SetCell(previewLayout, 2, 6);
+			l.SetCell(verticalScrollBar, 1, 7);
+			l.SetCell(horizontalScrollBar, 2, 6);
 
-			// SetLayout uses panelLayout and previewLayout, and SetContent links them to
+			// SetLayout uses verticalScrollBar and horizontalScrollBar, and SetContent links them to
 			// scrollController, so both must be created before either call.
 			SetLayout(l);
 			SetContent(l);
@@ -773,34 +773,34 @@ namespace C1.Win.FlexViewer
 		{
 			if (!scrollBarsEnabled)
 			{
-				panelLayout.IsParticipating = false;
-				previewLayout.IsParticipating = false;
+				verticalScrollBar.IsParticipating = false;
+				horizontalScrollBar.IsParticipating = false;
 				return;
 			}
 
 			ScrollBars scrollBars = scrollBarsMode;
 			if (scrollBars == ScrollBars.Both || scrollBars == ScrollBars.Vertical)
 			{
-				panelLayout.IsParticipating = true;
-				// Slot 7 holds panelLayout. The system scroll bar width is divided by the scale
+				verticalScrollBar.IsParticipating = true;
+				// Slot 7 holds verticalScrollBar. The system scroll bar width is divided by the scale
 				// factor so the grid gets unscaled units. When the bar is hidden, the slot's size
 				// is removed.
 				l.SetRowSize(7, SystemInformation.VerticalScrollBarWidth / ScreenMetrics.ScaleFactor);
 			}
 			else
 			{
-				panelLayout.IsParticipating = false;
+				verticalScrollBar.IsParticipating = false;
 				l.RemoveRowSize(7);
 			}
 
 			if (scrollBars == ScrollBars.Both || scrollBars == ScrollBars.Horizontal)
 			{
-				previewLayout.IsParticipating = true;
+				horizontalScrollBar.IsParticipating = true;
 				l.SetColumnSize(2, SystemInformation.HorizontalScrollBarHeight / ScreenMetrics.ScaleFactor);
 			}
 			else
 			{
-				previewLayout.IsParticipating = false;
+				horizontalScrollBar.IsParticipating = false;
 				l.RemoveColumnSize(2);
 			}
 		}
@@ -841,8 +841,8 @@ namespace C1.Win.FlexViewer
 			scrollController.HorizontalSpacing = pageSpacing.Width;
 			pageRenderer.Content = scrollController;
 
-			panelLayout.ScrollTarget = scrollController;
-			previewLayout.ScrollTarget = scrollController;
+			verticalScrollBar.ScrollTarget = scrollController;
+			horizontalScrollBar.ScrollTarget = scrollController;
 		}
 
 		private void SetPageViewAlignment()

@@ -468,7 +468,7 @@ namespace C1.Win.FlexViewer
 
         internal FillerItem OutlineLayoutPanel
         {
-            get { return thumbRenderer; }
+            get { return outlineView; }
         }
 
         internal OutlineController OutlineContentView
@@ -478,7 +478,7 @@ namespace C1.Win.FlexViewer
 
         internal VerticalLayout OutlineTreeView
         {
-            get { return outlinePanel; }
+            get { return outlineScrollBar; }
         }
 
         /// <summary>
@@ -554,11 +554,11 @@ namespace C1.Win.FlexViewer
                     // restore it once the panel is shown again.
                     if (!value)
                     {
-                        savedOutlineScrollRatio = thumbRenderer.ScrollRatio;
+                        savedOutlineScrollRatio = outlineView.ScrollRatio;
                         isPanelVisible = true;
-                        thumbRenderer.IsParticipating = false;
-                        outlinePanel.IsParticipating = false;
-                        thumbPanel.IsParticipating = false;
+                        outlineView.IsParticipating = false;
+                        outlineScrollBar.IsParticipating = false;
+                        outlineSplitter.IsParticipating = false;
 
                         // The three grid sizes are removed so the space returns to the pages.
                         // Indices 2, 3, 4 are used when the panel is near, and 10, 9, 8 when it is
@@ -577,10 +577,10 @@ namespace C1.Win.FlexViewer
                     else
                     {
                         if (PackageInitialized)
-                            outlinePanel.IsParticipating = true;
+                            outlineScrollBar.IsParticipating = true;
 
-                        thumbRenderer.IsParticipating = true;
-                        thumbPanel.IsParticipating = true;
+                        outlineView.IsParticipating = true;
+                        outlineSplitter.IsParticipating = true;
 
                         dock.SetRowSize(isLeft ? 2 : 9, OutlinePanelWidth);
                         // The scrollbar width is divided by ScaleFactor so the grid gets it in
@@ -590,10 +590,10 @@ namespace C1.Win.FlexViewer
 
                         // The tree is built only on the first show, and savedOutlineScrollRatio is reset to 0.
                         // Later shows reuse the existing items.
-                        if (hasPages && ((PanelStateBase)thumbRenderer).Content == null)
+                        if (hasPages && ((PanelStateBase)outlineView).Content == null)
                         {
                             RebuildOutlineItems();
-                            ((PanelStateBase)thumbRenderer).Content = highlightManager;
+                            ((PanelStateBase)outlineView).Content = highlightManager;
                             savedOutlineScrollRatio = 0.0f;
                         }
 
@@ -631,9 +631,9 @@ namespace C1.Win.FlexViewer
 
                     var dock = (GridLayoutEngine)base.RootPanel.Content;
                     bool isLeft = value == FlexViewerPanelAlignment.Near;
-                    dock.UpdateCell(thumbRenderer, 0, isLeft ? 2 : 9);
-                    dock.UpdateCell(outlinePanel, 0, isLeft ? 3 : 10);
-                    dock.UpdateCell(thumbPanel, 0, isLeft ? 4 : 8);
+                    dock.UpdateCell(outlineView, 0, isLeft ? 2 : 9);
+                    dock.UpdateCell(outlineScrollBar, 0, isLeft ? 3 : 10);
+                    dock.UpdateCell(outlineSplitter, 0, isLeft ? 4 : 8);
 
                     if (old)
                         ShowOutlines = true;
@@ -823,54 +823,54 @@ namespace C1.Win.FlexViewer
         /// </summary>
         private void BuildOutlinePanels(GridLayoutEngine parent)
         {
-            outlinePanel = new VerticalLayout();
-            outlinePanel.IsOpen = false;
-            outlinePanel.IsParticipating = false;
-            outlinePanel.ScrollChanged += OnOutlineTreeScrolled;
+            outlineScrollBar = new VerticalLayout();
+            outlineScrollBar.IsOpen = false;
+            outlineScrollBar.IsParticipating = false;
+            outlineScrollBar.ScrollChanged += OnOutlineTreeScrolled;
 
-            thumbRenderer = new FillerItem();
-            thumbRenderer.BackgroundColor = new ColorF(OutlineAreaBackColor);
-            thumbRenderer.HasBorder = false;
-            ((PanelStateBase)thumbRenderer).ContentAlignment = global::Alignment.Stretch;
-            thumbRenderer.IsParticipating = false;
-            thumbRenderer.ShowFocusFrame = false;
-            thumbRenderer.ViewportChanged += OnOutlineLayoutScrolled;
-            thumbRenderer.ScrollSettingsChanged += OnOutlineLayoutResized;
+            outlineView = new FillerItem();
+            outlineView.BackgroundColor = new ColorF(OutlineAreaBackColor);
+            outlineView.HasBorder = false;
+            ((PanelStateBase)outlineView).ContentAlignment = global::Alignment.Stretch;
+            outlineView.IsParticipating = false;
+            outlineView.ShowFocusFrame = false;
+            outlineView.ViewportChanged += OnOutlineLayoutScrolled;
+            outlineView.ScrollSettingsChanged += OnOutlineLayoutResized;
 
             bool isLeft = panelAlignmentMode == FlexViewerPanelAlignment.Near;
-            parent.SetCell(thumbRenderer, 0, isLeft ? 2 : 9);
-            parent.SetMergedSpan(thumbRenderer, 3, 1);
+            parent.SetCell(outlineView, 0, isLeft ? 2 : 9);
+            parent.SetMergedSpan(outlineView, 3, 1);
 
             highlightManager = new OutlineController(this);
             highlightManager.Direction = global::FlowDirection.Vertical;
             highlightManager.Alignment = global::Alignment.Stretch;
-            outlinePanel.ScrollTarget = highlightManager;
+            outlineScrollBar.ScrollTarget = highlightManager;
 
-            parent.SetCell(outlinePanel, 0, isLeft ? 3 : 10);
-            parent.SetMergedSpan(outlinePanel, 3, 1);
+            parent.SetCell(outlineScrollBar, 0, isLeft ? 3 : 10);
+            parent.SetMergedSpan(outlineScrollBar, 3, 1);
 
-            thumbPanel = new PanelSplitter(false);
-            thumbPanel.IsParticipating = false;
-            parent.SetCell(thumbPanel, 0, isLeft ? 4 : 8);
-            parent.SetMergedSpan(thumbPanel, 3, 1);
+            outlineSplitter = new PanelSplitter(false);
+            outlineSplitter.IsParticipating = false;
+            parent.SetCell(outlineSplitter, 0, isLeft ? 4 : 8);
+            parent.SetMergedSpan(outlineSplitter, 3, 1);
         }
 
         /// <summary>
         /// isTouchActive blocks OnOutlineTreeScrolled while the scrollbar is updated here, so
-        /// setting Value does not write back into thumbRenderer.
+        /// setting Value does not write back into outlineView.
         /// </summary>
         private void OnOutlineLayoutResized(object sender, EventArgs e)
         {
             isTouchActive = true;
-            if (!thumbRenderer.IsScrollable)
-                outlinePanel.IsOpen = false;
+            if (!outlineView.IsScrollable)
+                outlineScrollBar.IsOpen = false;
             else
             {
-                outlinePanel.IsOpen = true;
-                outlinePanel.Maximum = thumbRenderer.ContentHeight;
-                outlinePanel.LargeChange = thumbRenderer.RectHeight;
-                outlinePanel.SmallChange = thumbRenderer.LineHeight;
-                outlinePanel.Value = thumbRenderer.ScrollTop;
+                outlineScrollBar.IsOpen = true;
+                outlineScrollBar.Maximum = outlineView.ContentHeight;
+                outlineScrollBar.LargeChange = outlineView.RectHeight;
+                outlineScrollBar.SmallChange = outlineView.LineHeight;
+                outlineScrollBar.Value = outlineView.ScrollTop;
             }
             isTouchActive = false;
         }
@@ -884,8 +884,8 @@ namespace C1.Win.FlexViewer
             if (!isKeyboardFocused)
             {
                 isTouchActive = true;
-                if (thumbRenderer.IsScrollable)
-                    outlinePanel.Value = thumbRenderer.ScrollTop;
+                if (outlineView.IsScrollable)
+                    outlineScrollBar.Value = outlineView.ScrollTop;
                 isTouchActive = false;
             }
         }
@@ -898,7 +898,7 @@ namespace C1.Win.FlexViewer
             if (!isTouchActive)
             {
                 isKeyboardFocused = true;
-                thumbRenderer.ScrollTop = e.NewValue;
+                outlineView.ScrollTop = e.NewValue;
                 isKeyboardFocused = false;
             }
         }
@@ -1031,7 +1031,7 @@ namespace C1.Win.FlexViewer
         protected override void OnLostFocus(EventArgs e)
         {
             // Remembered so OnGotFocus can give focus back to the same child.
-            parameterPanel = base.FocusedChild;
+            lastFocusedChild = base.FocusedChild;
             base.OnLostFocus(e);
         }
 
@@ -1047,7 +1047,7 @@ namespace C1.Win.FlexViewer
             // the active pane again.
             if (!Visible)
             {
-                parameterPanel = null;
+                lastFocusedChild = null;
                 activePaneFocused = false;
             }
             base.OnVisibleChanged(e);
@@ -1140,7 +1140,7 @@ namespace C1.Win.FlexViewer
             }
 
             // Adds 0.5 before truncating, which rounds non-negative values to the nearest pixel.
-            if (secondaryParamPanel.IsParticipating && TryGetItemBounds(secondaryParamPanel, false, out rect))
+            if (parameterSlot.IsParticipating && TryGetItemBounds(parameterSlot, false, out rect))
                 inputPanel.SetBounds((int)(rect.Left + 0.5f), (int)(rect.Top + 0.5f), (int)(rect.Width + 0.5f), (int)(rect.Height + 0.5f));
 
             if (!ThumbViewActive)
@@ -1181,7 +1181,7 @@ namespace C1.Win.FlexViewer
             if (OutlinePanelVisible && isPanelVisible)
             {
                 isPanelVisible = false;
-                thumbRenderer.ScrollRatio = savedOutlineScrollRatio;
+                outlineView.ScrollRatio = savedOutlineScrollRatio;
             }
 
             base.LayoutPages(step);
@@ -1194,9 +1194,9 @@ namespace C1.Win.FlexViewer
         {
             // restore prefers the child that had focus before it was lost. Otherwise the
             // thumbnails or the main pad get focus.
-            if (restore && parameterPanel != null)
+            if (restore && lastFocusedChild != null)
             {
-                parameterPanel.TryActivate();
+                lastFocusedChild.TryActivate();
                 return;
             }
             if (ThumbViewActive)
@@ -1288,8 +1288,8 @@ namespace C1.Win.FlexViewer
                     if (!value)
                     {
                         inputPanel.Visible = false;
-                        secondaryParamPanel.IsParticipating = false;
-                        secondaryThumbPanel.IsParticipating = false;
+                        parameterSlot.IsParticipating = false;
+                        parameterSplitter.IsParticipating = false;
 
                         dock.RemoveRowSize(isLeft ? 1 : ActionPrint);
                         dock.RemoveRowSize(isLeft ? 0 : ActionExport);
@@ -1304,8 +1304,8 @@ namespace C1.Win.FlexViewer
                         if (PackageInitialized)
                             inputPanel.Visible = true;
 
-                        secondaryParamPanel.IsParticipating = true;
-                        secondaryThumbPanel.IsParticipating = true;
+                        parameterSlot.IsParticipating = true;
+                        parameterSplitter.IsParticipating = true;
 
                         dock.SetRowSize(isLeft ? 0 : ActionExport, ParamPanelWidth);
                         dock.SetRowSize(isLeft ? 1 : ActionPrint, SplitterWidth);
@@ -1339,8 +1339,8 @@ namespace C1.Win.FlexViewer
 
                     var dock = (GridLayoutEngine)base.RootPanel.Content;
                     bool isLeft = value == FlexViewerPanelAlignment.Near;
-                    dock.UpdateCell(secondaryThumbPanel, 0, isLeft ? 1 : ActionPrint);
-                    dock.UpdateCell(secondaryParamPanel, 0, isLeft ? 0 : ActionExport);
+                    dock.UpdateCell(parameterSplitter, 0, isLeft ? 1 : ActionPrint);
+                    dock.UpdateCell(parameterSlot, 0, isLeft ? 0 : ActionExport);
 
                     if (old)
                         ShowParameters = true;
@@ -1384,7 +1384,7 @@ namespace C1.Win.FlexViewer
 
         /// <summary>
         /// The input panel is a child control that stays hidden until ParamPanelVisible shows it.
-        /// LayoutPages places it over the bounds of secondaryParamPanel.
+        /// LayoutPages places it over the bounds of parameterSlot.
         /// </summary>
         private void BuildParamPanels(GridLayoutEngine parent)
         {
@@ -1396,16 +1396,16 @@ namespace C1.Win.FlexViewer
             inputPanel.FontChanged += OnParamFontChanged;
             base.Controls.Add(inputPanel);
 
-            secondaryThumbPanel = new PanelSplitter(true);
-            secondaryThumbPanel.IsParticipating = false;
+            parameterSplitter = new PanelSplitter(true);
+            parameterSplitter.IsParticipating = false;
             bool isLeft = panelAlignment == FlexViewerPanelAlignment.Near;
-            parent.SetCell(secondaryThumbPanel, 0, isLeft ? 1 : ActionPrint);
-            parent.SetMergedSpan(secondaryThumbPanel, 3, 1);
+            parent.SetCell(parameterSplitter, 0, isLeft ? 1 : ActionPrint);
+            parent.SetMergedSpan(parameterSplitter, 3, 1);
 
-            secondaryParamPanel = new LayoutItem();
-            secondaryParamPanel.IsParticipating = false;
-            parent.SetCell(secondaryParamPanel, 0, isLeft ? 0 : ActionExport);
-            parent.SetMergedSpan(secondaryParamPanel, 3, 1);
+            parameterSlot = new LayoutItem();
+            parameterSlot.IsParticipating = false;
+            parent.SetCell(parameterSlot, 0, isLeft ? 0 : ActionExport);
+            parent.SetMergedSpan(parameterSlot, 3, 1);
         }
 
         private void OnParamFontChanged(object sender, EventArgs e)

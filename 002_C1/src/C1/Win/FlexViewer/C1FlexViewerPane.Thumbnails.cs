@@ -256,7 +256,7 @@ namespace C1.Win.FlexViewer
 				if (this.paneHoverColor != value)
 				{
 					this.paneHoverColor = value;
-					this.outlineRenderer.BackgroundColor = new ColorF(value);
+					this.thumbnailView.BackgroundColor = new ColorF(value);
 					this.OnPropertyChanged("ThumbAreaBackColor");
 				}
 			}
@@ -489,7 +489,7 @@ namespace C1.Win.FlexViewer
 		{
 			get
 			{
-				return this.outlineRenderer;
+				return this.thumbnailView;
 			}
 		}
 
@@ -573,10 +573,10 @@ namespace C1.Win.FlexViewer
 					{
 						this.ClearWorkQueue();
 						this.thumbScroller.SelectedIndex = -1;
-						this.outlineRenderer.IsParticipating = false;
+						this.thumbnailView.IsParticipating = false;
 						this.pageRenderer.IsParticipating = true;
-						this.panelLayout.ScrollTarget = this.scrollController;
-						this.previewLayout.ScrollTarget = this.scrollController;
+						this.verticalScrollBar.ScrollTarget = this.scrollController;
+						this.horizontalScrollBar.ScrollTarget = this.scrollController;
 						this.previousView = this.thumbView;
 						this.scrollController.TryActivate();
 					}
@@ -586,16 +586,16 @@ namespace C1.Win.FlexViewer
 						// still describes the page view.
 						this.thumbView = this.GetPageNavTarget(false);
 						this.pageRenderer.IsParticipating = false;
-						this.outlineRenderer.IsParticipating = true;
-						this.panelLayout.ScrollTarget = this.thumbScroller;
-						this.previewLayout.ScrollTarget = this.thumbScroller;
+						this.thumbnailView.IsParticipating = true;
+						this.verticalScrollBar.ScrollTarget = this.thumbScroller;
+						this.horizontalScrollBar.ScrollTarget = this.thumbScroller;
 						// Thumbnail items are built only the first time the panel gets its pager.
 						// Later activations reuse them, and the scale is reset so it is
 						// recomputed.
-						if (this.outlineRenderer.Content == null)
+						if (this.thumbnailView.Content == null)
 						{
 							this.BuildThumbItems();
-							this.outlineRenderer.Content = this.thumbScroller;
+							this.thumbnailView.Content = this.thumbScroller;
 							this.thumbScale = 0f;
 						}
 
@@ -630,14 +630,14 @@ namespace C1.Win.FlexViewer
 
 					if (value == FlexViewerThumbScrollDirection.Vertical)
 					{
-						this.outlineRenderer.HorizontalAlignment = global::Alignment.Stretch;
-						this.outlineRenderer.VerticalAlignment = global::Alignment.Near;
+						this.thumbnailView.HorizontalAlignment = global::Alignment.Stretch;
+						this.thumbnailView.VerticalAlignment = global::Alignment.Near;
 						this.thumbScroller.Packing = global::PackMode.Vertical;
 					}
 					else
 					{
-						this.outlineRenderer.HorizontalAlignment = global::Alignment.Near;
-						this.outlineRenderer.VerticalAlignment = global::Alignment.Stretch;
+						this.thumbnailView.HorizontalAlignment = global::Alignment.Near;
+						this.thumbnailView.VerticalAlignment = global::Alignment.Stretch;
 						this.thumbScroller.Packing = global::PackMode.Horizontal;
 					}
 
@@ -700,7 +700,7 @@ namespace C1.Win.FlexViewer
 				{
 					this.thumbPadding = value;
 					// Padding maps onto the client margin in Left, Top, Right, Bottom order.
-					this.outlineRenderer.Margins.SetAll(value.Left, value.Top, value.Right, value.Bottom);
+					this.thumbnailView.Margins.SetAll(value.Left, value.Top, value.Right, value.Bottom);
 					this.OnPropertyChanged("ThumbAreaPadding");
 				}
 			}
@@ -818,24 +818,24 @@ namespace C1.Win.FlexViewer
 		/// </summary>
 		private void InitializeThumbPanel(GridLayoutEngine layout)
 		{
-			this.outlineRenderer = new FillerItem();
-			this.outlineRenderer.BackgroundColor = new ColorF(this.ThumbAreaBackColor);
-			this.outlineRenderer.DrawBackground = true;
-			this.outlineRenderer.IsParticipating = false;
-			this.outlineRenderer.PagesChanged = false;
-			this.outlineRenderer.ViewportChanged += new EventHandler(this.OnViewportChanged);
-			this.outlineRenderer.ScrollSettingsChanged += new EventHandler(this.SyncScrollSettings);
-			this.outlineRenderer.Margins.SetAll(this.thumbPadding.Left, this.thumbPadding.Top, this.thumbPadding.Right, this.thumbPadding.Bottom);
-			layout.SetCell(this.outlineRenderer, 1, 6);
+			this.thumbnailView = new FillerItem();
+			this.thumbnailView.BackgroundColor = new ColorF(this.ThumbAreaBackColor);
+			this.thumbnailView.DrawBackground = true;
+			this.thumbnailView.IsParticipating = false;
+			this.thumbnailView.PagesChanged = false;
+			this.thumbnailView.ViewportChanged += new EventHandler(this.OnViewportChanged);
+			this.thumbnailView.ScrollSettingsChanged += new EventHandler(this.SyncScrollSettings);
+			this.thumbnailView.Margins.SetAll(this.thumbPadding.Left, this.thumbPadding.Top, this.thumbPadding.Right, this.thumbPadding.Bottom);
+			layout.SetCell(this.thumbnailView, 1, 6);
 			this.thumbScroller = new ThumbnailList(this);
 			if (this.thumbScrollDirection == FlexViewerThumbScrollDirection.Vertical)
 			{
-				this.outlineRenderer.VerticalAlignment = global::Alignment.Near;
+				this.thumbnailView.VerticalAlignment = global::Alignment.Near;
 				this.thumbScroller.Packing = global::PackMode.Vertical;
 			}
 			else
 			{
-				this.outlineRenderer.HorizontalAlignment = global::Alignment.Near;
+				this.thumbnailView.HorizontalAlignment = global::Alignment.Near;
 				this.thumbScroller.Packing = global::PackMode.Horizontal;
 			}
 
@@ -878,7 +878,7 @@ namespace C1.Win.FlexViewer
 				}
 
 				LayoutItem item = this.thumbScroller.Items[index];
-				this.outlineRenderer.ScrollIntoView(item, this.linkOverpan.Width, this.linkOverpan.Height, this.thumbScale, -1f);
+				this.thumbnailView.ScrollIntoView(item, this.linkOverpan.Width, this.linkOverpan.Height, this.thumbScale, -1f);
 			}
 		}
 
@@ -981,8 +981,8 @@ namespace C1.Win.FlexViewer
 			Monitor.Enter(syncLock);
 			try
 			{
-				float viewportWidth = this.outlineRenderer.ScaledWidth;
-				float viewportHeight = this.outlineRenderer.ScaledHeight;
+				float viewportWidth = this.thumbnailView.ScaledWidth;
+				float viewportHeight = this.thumbnailView.ScaledHeight;
 				// num is the last index, so an empty queue gives -1 and the loop is skipped.
 				int num = this.renderQueue.Count - 1;
 				for (int i = 0; i <= num; i++)
@@ -991,7 +991,7 @@ namespace C1.Win.FlexViewer
 					// Bounds come from the thumbnail layout without scaling. The intersection test
 					// is against the scaled viewport size, and a box touching an edge does not
 					// count.
-					if (this.outlineRenderer.TryGetBounds(thumbnailPageLayout.Preview, false, out RectF rectF) && rectF.Bottom > 0f && rectF.Y < viewportHeight && rectF.Right > 0f && rectF.X < viewportWidth)
+					if (this.thumbnailView.TryGetBounds(thumbnailPageLayout.Preview, false, out RectF rectF) && rectF.Bottom > 0f && rectF.Y < viewportHeight && rectF.Right > 0f && rectF.X < viewportWidth)
 					{
 						break;
 					}

@@ -24,7 +24,7 @@ namespace C1.Win.FlexViewer
         Busy = false;
         isGenerating = false;
         pageRenderer.AcceptsMouseInput = true;
-        outlineRenderer.AcceptsMouseInput = true;
+        thumbnailView.AcceptsMouseInput = true;
         inputPanel.Enabled = true;
         if (inputPanel.Items.Count > 0)
         {
@@ -91,7 +91,7 @@ namespace C1.Win.FlexViewer
         {
           isGenerating = true;
           pageRenderer.AcceptsMouseInput = false;
-          outlineRenderer.AcceptsMouseInput = false;
+          thumbnailView.AcceptsMouseInput = false;
           inputPanel.Enabled = false;
           if (!busyChanging)
             Busy = true;
@@ -231,7 +231,7 @@ namespace C1.Win.FlexViewer
       {
         isGenerating = true;
         pageRenderer.AcceptsMouseInput = false;
-        outlineRenderer.AcceptsMouseInput = false;
+        thumbnailView.AcceptsMouseInput = false;
         inputPanel.Enabled = false;
         this.ClearHoverState();
       }
@@ -281,7 +281,7 @@ namespace C1.Win.FlexViewer
 
         isGenerating = false;
         pageRenderer.AcceptsMouseInput = true;
-        outlineRenderer.AcceptsMouseInput = true;
+        thumbnailView.AcceptsMouseInput = true;
         inputPanel.Enabled = true;
         UpdateOutlines(true);
         if (this.ThumbViewActive)
@@ -482,14 +482,14 @@ namespace C1.Win.FlexViewer
     {
       if (ThumbViewActive)
       {
-        outlineRenderer.ScrollTo(0f, 0f);
+        thumbnailView.ScrollTo(0f, 0f);
 
         ThumbViewActive = false;
       }
 
-      if (((PanelStateBase)outlineRenderer).Content != null)
+      if (((PanelStateBase)thumbnailView).Content != null)
       {
-        ((PanelStateBase)outlineRenderer).Content = null;
+        ((PanelStateBase)thumbnailView).Content = null;
         var thumbItems = thumbScroller.Items;
         if (updateLayout)
         {
@@ -505,14 +505,14 @@ namespace C1.Win.FlexViewer
     {
       if (OutlinePanelVisible)
       {
-        thumbRenderer.ScrollTo(0f, 0f);
+        outlineView.ScrollTo(0f, 0f);
         OutlinePanelVisible = false;
       }
-      if (((PanelStateBase)thumbRenderer).Content != null)
+      if (((PanelStateBase)outlineView).Content != null)
       {
         highlightManager.SelectedIndex = -1;
         isPanelVisible = false;
-        ((PanelStateBase)thumbRenderer).Content = null;
+        ((PanelStateBase)outlineView).Content = null;
         highlightManager.ReleaseLayouts();
         ((LayoutContainer)highlightManager).Items.Clear();
       }
@@ -768,32 +768,32 @@ namespace C1.Win.FlexViewer
       // OnHorizontalScrollChanged and OnVerticalScrollChanged ignore the changes this causes
       // instead of writing them back to the view.
       isSyncingScrollBars = true;
-      FillerItem currentView = (ThumbViewActive) ? (outlineRenderer) : (pageRenderer);
+      FillerItem currentView = (ThumbViewActive) ? (thumbnailView) : (pageRenderer);
 
       if (currentView.IsScrollable)
       {
-        panelLayout.IsOpen = true;
-        panelLayout.Maximum = currentView.ContentHeight;
-        panelLayout.LargeChange = currentView.RectHeight;
-        panelLayout.SmallChange = currentView.LineHeight;
-        panelLayout.Value = currentView.ScrollTop;
+        verticalScrollBar.IsOpen = true;
+        verticalScrollBar.Maximum = currentView.ContentHeight;
+        verticalScrollBar.LargeChange = currentView.RectHeight;
+        verticalScrollBar.SmallChange = currentView.LineHeight;
+        verticalScrollBar.Value = currentView.ScrollTop;
       }
       else
       {
-        panelLayout.IsOpen = false;
+        verticalScrollBar.IsOpen = false;
       }
 
       if (currentView.IsHorizontallyScrollable)
       {
-        previewLayout.IsOpen = true;
-        previewLayout.Maximum = currentView.ContentWidth;
-        previewLayout.LargeChange = currentView.RectWidth;
-        previewLayout.SmallChange = currentView.LineWidth;
-        previewLayout.Value = currentView.ScrollLeft;
+        horizontalScrollBar.IsOpen = true;
+        horizontalScrollBar.Maximum = currentView.ContentWidth;
+        horizontalScrollBar.LargeChange = currentView.RectWidth;
+        horizontalScrollBar.SmallChange = currentView.LineWidth;
+        horizontalScrollBar.Value = currentView.ScrollLeft;
       }
       else
       {
-        previewLayout.IsOpen = false;
+        horizontalScrollBar.IsOpen = false;
       }
 
       isSyncingScrollBars = false;
@@ -810,11 +810,11 @@ namespace C1.Win.FlexViewer
       if (!isScrollingFromBar)
       {
         isSyncingScrollBars = true;
-        FillerItem currentView = (ThumbViewActive) ? (outlineRenderer) : (pageRenderer);
+        FillerItem currentView = (ThumbViewActive) ? (thumbnailView) : (pageRenderer);
         if (currentView.IsScrollable)
-          panelLayout.Value = currentView.ScrollTop;
+          verticalScrollBar.Value = currentView.ScrollTop;
         if (currentView.IsHorizontallyScrollable)
-          previewLayout.Value = currentView.ScrollLeft;
+          horizontalScrollBar.Value = currentView.ScrollLeft;
         isSyncingScrollBars = false;
       }
 
@@ -822,7 +822,7 @@ namespace C1.Win.FlexViewer
       {
         // In thumbnail view only thumbScale is tracked; the current page index follows the page
         // view alone.
-        thumbScale = outlineRenderer.Scale;
+        thumbScale = thumbnailView.Scale;
         return;
       }
 
@@ -834,7 +834,7 @@ namespace C1.Win.FlexViewer
     {
       if (!isSyncingScrollBars)
       {
-        FillerItem currentView = (ThumbViewActive) ? (outlineRenderer) : (pageRenderer);
+        FillerItem currentView = (ThumbViewActive) ? (thumbnailView) : (pageRenderer);
         // isScrollingFromBar is set while the view offset is written, so OnViewportChanged does not
         // copy the offset back to the scrollbar that just produced it.
         isScrollingFromBar = true;
@@ -847,7 +847,7 @@ namespace C1.Win.FlexViewer
     {
       if (!isSyncingScrollBars)
       {
-        FillerItem currentView = (ThumbViewActive) ? (outlineRenderer) : (pageRenderer);
+        FillerItem currentView = (ThumbViewActive) ? (thumbnailView) : (pageRenderer);
         isScrollingFromBar = true;
         currentView.ScrollLeft = e.NewValue;
         isScrollingFromBar = false;
