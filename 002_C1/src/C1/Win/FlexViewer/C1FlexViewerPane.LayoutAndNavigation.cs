@@ -742,10 +742,10 @@ namespace C1.Win.FlexViewer
 		{
 			verticalScrollBar = new VerticalLayout();
 			verticalScrollBar.IsOpen = false;
-			verticalScrollBar.ScrollChanged += new EventHandler<ScrollChangeArgs>(OnHorizontalScrollChanged);
+			verticalScrollBar.ScrollChanged += new EventHandler<ScrollChangeArgs>(OnVerticalScrollBarChanged);
 			horizontalScrollBar = new HorizontalLayout();
 			horizontalScrollBar.IsOpen = false;
-			horizontalScrollBar.ScrollChanged += new EventHandler<ScrollChangeArgs>(OnVerticalScrollChanged);
+			horizontalScrollBar.ScrollChanged += new EventHandler<ScrollChangeArgs>(OnHorizontalScrollBarChanged);
 
 			var state = base.RootPanel;
 			state.Margins.SetAll(viewPadding.Left, viewPadding.Top, viewPadding.Right, viewPadding.Bottom);

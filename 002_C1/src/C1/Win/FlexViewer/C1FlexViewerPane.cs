@@ -765,7 +765,7 @@ namespace C1.Win.FlexViewer
     private void SyncScrollSettings(object sender, System.EventArgs e)
     {
       // isSyncingScrollBars stays set while the scrollbars are copied from the view, so
-      // OnHorizontalScrollChanged and OnVerticalScrollChanged ignore the changes this causes
+      // OnVerticalScrollBarChanged and OnHorizontalScrollBarChanged ignore the changes this causes
       // instead of writing them back to the view.
       isSyncingScrollBars = true;
       FillerItem currentView = (ThumbViewActive) ? (thumbnailView) : (pageRenderer);
@@ -830,7 +830,7 @@ namespace C1.Win.FlexViewer
         UpdateCurrentPageIndex();
     }
 
-    private void OnHorizontalScrollChanged(object sender, ScrollChangeArgs e)
+    private void OnVerticalScrollBarChanged(object sender, ScrollChangeArgs e)
     {
       if (!isSyncingScrollBars)
       {
@@ -843,7 +843,7 @@ namespace C1.Win.FlexViewer
       }
     }
 
-    private void OnVerticalScrollChanged(object sender, ScrollChangeArgs e)
+    private void OnHorizontalScrollBarChanged(object sender, ScrollChangeArgs e)
     {
       if (!isSyncingScrollBars)
       {
