@@ -112,10 +112,10 @@ namespace C1.Win.FlexViewer
         private bool isRenderCancelled, isThumbEnabled, isThumbVisible, isThumbDragging;
 
         // outline and parameter panels
-        private bool isPanelAutoShow, isPanningActive, isMouseDown, isPanelVisible, isKeyboardFocused, isTouchActive;
-        private bool isSecondaryVisible, isPrintingActive, isLayoutChanged;
-        private FlexViewerPanelAlignment panelAlignmentMode, panelAlignment;
-        private int panelWidth, secondaryPanelWidth, panelGap, panelMargin, panelPadding, panelButtonSize, panelIconSize, panelInset, inputCount;
+        private bool canShowOutlines, showOutlines, outlinePanelVisible, restoreOutlineScroll, isOutlineScrollingFromBar, isOutlineBarSyncing;
+        private bool canShowParameters, showParameters, paramPanelVisible;
+        private FlexViewerPanelAlignment outlinePanelAlignment, paramPanelAlignment;
+        private int outlinePanelWidth, paramPanelWidth, outlineRightPadding, outlineVerticalPadding, outlineIndent0, outlineIndent1, outlineIndentStep, outlineLineGap, parameterEditorWidth;
         private C1InputPanel inputPanel;
         private InputButton applyButton;
         private InputGroupHeader headerGroup;
@@ -181,19 +181,19 @@ namespace C1.Win.FlexViewer
             pageSpacing = defaultPageSpacing;
             viewSize = defaultViewSize;
 
-            isPanelAutoShow = true;
-            isSecondaryVisible = true;
+            canShowOutlines = true;
+            canShowParameters = true;
             isThumbEnabled = true;
-            panelAlignmentMode = FlexViewerPanelAlignment.Far;
-            panelAlignment = FlexViewerPanelAlignment.Near;
-            panelWidth = 190;
-            secondaryPanelWidth = 190;
-            panelGap = 6;
-            panelMargin = 10;
-            panelPadding = 10;
-            panelButtonSize = 40;
-            panelIconSize = 20;
-            panelInset = 10;
+            outlinePanelAlignment = FlexViewerPanelAlignment.Far;
+            paramPanelAlignment = FlexViewerPanelAlignment.Near;
+            outlinePanelWidth = 190;
+            paramPanelWidth = 190;
+            outlineRightPadding = 6;
+            outlineVerticalPadding = 10;
+            outlineIndent0 = 10;
+            outlineIndent1 = 40;
+            outlineIndentStep = 20;
+            outlineLineGap = 10;
             thumbSize = defaultThumbSize;
             outlineSize = defaultOutlineSize;
             thumbPadding = defaultThumbPadding;

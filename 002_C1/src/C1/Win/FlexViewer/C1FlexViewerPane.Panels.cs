@@ -491,15 +491,15 @@ namespace C1.Win.FlexViewer
         {
             get 
             {
-                return isPanelAutoShow; 
+                return canShowOutlines; 
             }
             // The panel is visible only while CanShowOutlines, ShowOutlines and HasOutlines all
             // hold. Each setter updates visibility when the other conditions allow it.
             set
             {
-                if (isPanelAutoShow != value)
+                if (canShowOutlines != value)
                 {
-                    isPanelAutoShow = value;
+                    canShowOutlines = value;
                     if (HasOutlines && ShowOutlines)
                         OutlinePanelVisible = value;
                     OnPropertyChanged("CanShowOutlines");
@@ -517,13 +517,13 @@ namespace C1.Win.FlexViewer
         {
             get 
             { 
-                return isPanningActive; 
+                return showOutlines; 
             }
             set
             {
-                if (isPanningActive != value)
+                if (showOutlines != value)
                 {
-                    isPanningActive = value;
+                    showOutlines = value;
                     if (HasOutlines && CanShowOutlines)
                         OutlinePanelVisible = value;
                     OnPropertyChanged("ShowOutlines");
@@ -539,23 +539,23 @@ namespace C1.Win.FlexViewer
         {
             get 
             {
-                return isMouseDown; 
+                return outlinePanelVisible; 
             }
             internal set
             {
-                if (isMouseDown != value)
+                if (outlinePanelVisible != value)
                 {
-                    isMouseDown = value;
+                    outlinePanelVisible = value;
 
                     var dock = (GridLayoutEngine)base.RootPanel.Content;
-                    bool isLeft = panelAlignmentMode == FlexViewerPanelAlignment.Near;
+                    bool isLeft = outlinePanelAlignment == FlexViewerPanelAlignment.Near;
 
-                    // Hiding saves the tree's scroll ratio. isPanelVisible tells LayoutPages to
+                    // Hiding saves the tree's scroll ratio. restoreOutlineScroll tells LayoutPages to
                     // restore it once the panel is shown again.
                     if (!value)
                     {
                         savedOutlineScrollRatio = outlineView.ScrollRatio;
-                        isPanelVisible = true;
+                        restoreOutlineScroll = true;
                         outlineView.IsParticipating = false;
                         outlineScrollBar.IsParticipating = false;
                         outlineSplitter.IsParticipating = false;
@@ -615,11 +615,11 @@ namespace C1.Win.FlexViewer
         {
             get 
             {
-                return panelAlignmentMode; 
+                return outlinePanelAlignment; 
             }
             set
             {
-                if (panelAlignmentMode != value)
+                if (outlinePanelAlignment != value)
                 {
                     // The panel is hidden first so its sizes are removed from the old grid
                     // positions, then shown again so they are set on the new ones.
@@ -627,7 +627,7 @@ namespace C1.Win.FlexViewer
                     if (old)
                         ShowOutlines = false;
 
-                    panelAlignmentMode = value;
+                    outlinePanelAlignment = value;
 
                     var dock = (GridLayoutEngine)base.RootPanel.Content;
                     bool isLeft = value == FlexViewerPanelAlignment.Near;
@@ -653,7 +653,7 @@ namespace C1.Win.FlexViewer
         {
             get 
             {
-                return panelWidth;
+                return outlinePanelWidth;
             }
             set
             {
@@ -661,13 +661,13 @@ namespace C1.Win.FlexViewer
                 // width when it is next shown.
                 if (value < DefaultRasterDpi)
                     value = DefaultRasterDpi;
-                if (panelWidth != value)
+                if (outlinePanelWidth != value)
                 {
-                    panelWidth = value;
+                    outlinePanelWidth = value;
                     if (OutlinePanelVisible)
                     {
                         var dock = (GridLayoutEngine)base.RootPanel.Content;
-                        bool isLeft = panelAlignmentMode == FlexViewerPanelAlignment.Near;
+                        bool isLeft = outlinePanelAlignment == FlexViewerPanelAlignment.Near;
                         dock.SetRowSize(isLeft ? 2 : 9, value);
                     }
 
@@ -686,13 +686,13 @@ namespace C1.Win.FlexViewer
         {
             get 
             {
-                return panelGap;
+                return outlineRightPadding;
             }
             set
             {
-                if (panelGap != value)
+                if (outlineRightPadding != value)
                 {
-                    panelGap = value;
+                    outlineRightPadding = value;
                     OnPropertyChanged("OutlineRightPadding");
                     highlightManager.RequestLayout();
                 }
@@ -709,13 +709,13 @@ namespace C1.Win.FlexViewer
         {
             get 
             {
-                return panelMargin;
+                return outlineVerticalPadding;
             } 
             set
             {
-                if (panelMargin != value)
+                if (outlineVerticalPadding != value)
                 {
-                    panelMargin = value;
+                    outlineVerticalPadding = value;
                     OnPropertyChanged("OutlineVerticalPadding");
                     highlightManager.RequestLayout();
                 }
@@ -733,13 +733,13 @@ namespace C1.Win.FlexViewer
         {
             get 
             { 
-                return panelPadding; 
+                return outlineIndent0; 
             } 
             set
             {
-                if (panelPadding != value)
+                if (outlineIndent0 != value)
                 {
-                    panelPadding = value;
+                    outlineIndent0 = value;
                     highlightManager.UpdateIndents();
                     OnPropertyChanged("OutlineIndent_0");
                 }
@@ -757,13 +757,13 @@ namespace C1.Win.FlexViewer
         {
             get 
             { 
-                return panelButtonSize; 
+                return outlineIndent1; 
             } 
             set
             {
-                if (panelButtonSize != value)
+                if (outlineIndent1 != value)
                 {
-                    panelButtonSize = value;
+                    outlineIndent1 = value;
                     highlightManager.UpdateIndents();
                     OnPropertyChanged("OutlineIndent_1");
                 }
@@ -780,13 +780,13 @@ namespace C1.Win.FlexViewer
         {
             get 
             { 
-                return panelIconSize; 
+                return outlineIndentStep; 
             } 
             set
             {
-                if (panelIconSize != value)
+                if (outlineIndentStep != value)
                 {
-                    panelIconSize = value;
+                    outlineIndentStep = value;
                     highlightManager.UpdateIndents();
                     OnPropertyChanged("OutlineIndentStep");
                 }
@@ -804,13 +804,13 @@ namespace C1.Win.FlexViewer
         {
             get 
             { 
-                return panelInset; 
+                return outlineLineGap; 
             } 
             set
             {
-                if (panelInset != value)
+                if (outlineLineGap != value)
                 {
-                    panelInset = value;
+                    outlineLineGap = value;
                     OnPropertyChanged("OutlineLineGap");
                     highlightManager.RequestLayout();
                 }
@@ -837,7 +837,7 @@ namespace C1.Win.FlexViewer
             outlineView.ViewportChanged += OnOutlineLayoutScrolled;
             outlineView.ScrollSettingsChanged += OnOutlineLayoutResized;
 
-            bool isLeft = panelAlignmentMode == FlexViewerPanelAlignment.Near;
+            bool isLeft = outlinePanelAlignment == FlexViewerPanelAlignment.Near;
             parent.SetCell(outlineView, 0, isLeft ? 2 : 9);
             parent.SetMergedSpan(outlineView, 3, 1);
 
@@ -856,12 +856,12 @@ namespace C1.Win.FlexViewer
         }
 
         /// <summary>
-        /// isTouchActive blocks OnOutlineTreeScrolled while the scrollbar is updated here, so
+        /// isOutlineBarSyncing blocks OnOutlineTreeScrolled while the scrollbar is updated here, so
         /// setting Value does not write back into outlineView.
         /// </summary>
         private void OnOutlineLayoutResized(object sender, EventArgs e)
         {
-            isTouchActive = true;
+            isOutlineBarSyncing = true;
             if (!outlineView.IsScrollable)
                 outlineScrollBar.IsOpen = false;
             else
@@ -872,21 +872,21 @@ namespace C1.Win.FlexViewer
                 outlineScrollBar.SmallChange = outlineView.LineHeight;
                 outlineScrollBar.Value = outlineView.ScrollTop;
             }
-            isTouchActive = false;
+            isOutlineBarSyncing = false;
         }
 
         /// <summary>
         /// Skipped while the scrollbar is driving the scroll, which avoids a feedback loop.
-        /// isTouchActive stops the opposite echo.
+        /// isOutlineBarSyncing stops the opposite echo.
         /// </summary>
         private void OnOutlineLayoutScrolled(object sender, EventArgs e)
         {
-            if (!isKeyboardFocused)
+            if (!isOutlineScrollingFromBar)
             {
-                isTouchActive = true;
+                isOutlineBarSyncing = true;
                 if (outlineView.IsScrollable)
                     outlineScrollBar.Value = outlineView.ScrollTop;
-                isTouchActive = false;
+                isOutlineBarSyncing = false;
             }
         }
 
@@ -895,11 +895,11 @@ namespace C1.Win.FlexViewer
         /// </summary>
         private void OnOutlineTreeScrolled(object sender, ScrollChangeArgs e)
         {
-            if (!isTouchActive)
+            if (!isOutlineBarSyncing)
             {
-                isKeyboardFocused = true;
+                isOutlineScrollingFromBar = true;
                 outlineView.ScrollTop = e.NewValue;
-                isKeyboardFocused = false;
+                isOutlineScrollingFromBar = false;
             }
         }
 
@@ -1178,9 +1178,9 @@ namespace C1.Win.FlexViewer
             }
             
             // Restores, once, the outline scroll ratio saved when the panel was hidden.
-            if (OutlinePanelVisible && isPanelVisible)
+            if (OutlinePanelVisible && restoreOutlineScroll)
             {
-                isPanelVisible = false;
+                restoreOutlineScroll = false;
                 outlineView.ScrollRatio = savedOutlineScrollRatio;
             }
 
@@ -1224,15 +1224,15 @@ namespace C1.Win.FlexViewer
         {
             get 
             { 
-                return isSecondaryVisible; 
+                return canShowParameters; 
             }
             // The same three-way rule applies as for outlines. Showing the panel also moves focus
             // to the input panel.
             set
             {
-                if (isSecondaryVisible != value)
+                if (canShowParameters != value)
                 {
-                    isSecondaryVisible = value;
+                    canShowParameters = value;
                     if (HasParameters && ShowParameters)
                     {
                         ParamPanelVisible = value;
@@ -1251,13 +1251,13 @@ namespace C1.Win.FlexViewer
         {
             get 
             { 
-                return isPrintingActive; 
+                return showParameters; 
             }
             set
             {
-                if (isPrintingActive != value)
+                if (showParameters != value)
                 {
-                    isPrintingActive = value;
+                    showParameters = value;
                     if (HasParameters && CanShowParameters)
                     {
                         ParamPanelVisible = value;
@@ -1274,16 +1274,16 @@ namespace C1.Win.FlexViewer
         {
             get 
             { 
-                return isLayoutChanged; 
+                return paramPanelVisible; 
             }
             internal set
             {
-                if (isLayoutChanged != value)
+                if (paramPanelVisible != value)
                 {
-                    isLayoutChanged = value;
+                    paramPanelVisible = value;
 
                     var dock = (GridLayoutEngine)base.RootPanel.Content;
-                    bool isLeft = panelAlignment == FlexViewerPanelAlignment.Near;
+                    bool isLeft = paramPanelAlignment == FlexViewerPanelAlignment.Near;
                     // On the far side, ActionPrint and ActionExport serve as the grid indices.
                     if (!value)
                     {
@@ -1323,11 +1323,11 @@ namespace C1.Win.FlexViewer
         {
             get 
             { 
-                return panelAlignment; 
+                return paramPanelAlignment; 
             }
             set
             {
-                if (panelAlignment != value)
+                if (paramPanelAlignment != value)
                 {
                     // Hidden and re-shown around the move, for the same reason as
                     // OutlinePanelAlignment.
@@ -1335,7 +1335,7 @@ namespace C1.Win.FlexViewer
                     if (old)
                         ShowParameters = false;
 
-                    panelAlignment = value;
+                    paramPanelAlignment = value;
 
                     var dock = (GridLayoutEngine)base.RootPanel.Content;
                     bool isLeft = value == FlexViewerPanelAlignment.Near;
@@ -1357,7 +1357,7 @@ namespace C1.Win.FlexViewer
         {
             get 
             { 
-                return secondaryPanelWidth; 
+                return paramPanelWidth; 
             }
             set
             {
@@ -1365,13 +1365,13 @@ namespace C1.Win.FlexViewer
                 // width when it is next shown.
                 if (value < DefaultWidthLimit)
                     value = DefaultWidthLimit;
-                if (secondaryPanelWidth != value)
+                if (paramPanelWidth != value)
                 {
-                    secondaryPanelWidth = value;
+                    paramPanelWidth = value;
                     if (ParamPanelVisible)
                     {
                         var dock = (GridLayoutEngine)base.RootPanel.Content;
-                        bool isLeft = panelAlignment == FlexViewerPanelAlignment.Near;
+                        bool isLeft = paramPanelAlignment == FlexViewerPanelAlignment.Near;
                         dock.SetRowSize(isLeft ? 0 : ActionExport, value);
                     }
 
@@ -1398,7 +1398,7 @@ namespace C1.Win.FlexViewer
 
             parameterSplitter = new PanelSplitter(true);
             parameterSplitter.IsParticipating = false;
-            bool isLeft = panelAlignment == FlexViewerPanelAlignment.Near;
+            bool isLeft = paramPanelAlignment == FlexViewerPanelAlignment.Near;
             parent.SetCell(parameterSplitter, 0, isLeft ? 1 : ActionPrint);
             parent.SetMergedSpan(parameterSplitter, 3, 1);
 
@@ -1421,9 +1421,9 @@ namespace C1.Win.FlexViewer
             // button are resized only when this value changes.
             int pixels = (int)(this.inputPanel.GetScrollPanelWidth() / ScreenMetrics.ScaleFactor + 0.5f);
             pixels -= this.inputPanel.GroupIndent * 2;
-            if (inputCount != pixels)
+            if (parameterEditorWidth != pixels)
             {
-                inputCount = pixels;
+                parameterEditorWidth = pixels;
                 foreach (ParameterEditor item in parameterEditors)
                     item.SetWidth(pixels);
                 applyButton.Width = pixels;

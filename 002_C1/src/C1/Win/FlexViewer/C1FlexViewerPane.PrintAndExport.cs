@@ -23,7 +23,7 @@ public partial class C1FlexViewerPane
 
 	private void ResetParameterEditors()
 	{
-		inputCount = 0;
+		parameterEditorWidth = 0;
 		parameterEditors.Clear();
 		inputPanel.Items.Clear(true);
 		headerGroup = null;

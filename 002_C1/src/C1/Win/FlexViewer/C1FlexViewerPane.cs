@@ -511,7 +511,7 @@ namespace C1.Win.FlexViewer
       if (((PanelStateBase)outlineView).Content != null)
       {
         highlightManager.SelectedIndex = -1;
-        isPanelVisible = false;
+        restoreOutlineScroll = false;
         ((PanelStateBase)outlineView).Content = null;
         highlightManager.ReleaseLayouts();
         ((LayoutContainer)highlightManager).Items.Clear();
