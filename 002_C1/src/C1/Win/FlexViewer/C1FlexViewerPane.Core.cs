@@ -49,8 +49,8 @@ namespace C1.Win.FlexViewer
             bannerTextColor = Color.Black, buttonTextColor = Color.White;
 
         private static readonly Size defaultLinkOverpan = new Size(10, 10), defaultPageOverpan = new Size(20, 20), defaultPageSpacing = new Size(10, 10),
-            defaultViewSize = new Size(816, 1056), defaultThumbSize = new Size(100, 130), defaultOutlineSize = new Size(30, 20);
-        private static readonly Padding defaultPadding = new Padding(10), defaultThumbPadding = new Padding(10), defaultOutlinePadding = new Padding(5),
+            defaultViewSize = new Size(816, 1056), defaultThumbPagePreviewSize = new Size(100, 130), defaultThumbPageNumSize = new Size(30, 20);
+        private static readonly Padding defaultPadding = new Padding(10), defaultThumbAreaPadding = new Padding(10), defaultThumbPadding = new Padding(5),
             zeroPadding = Padding.Empty;
 
         // document and state
@@ -102,14 +102,14 @@ namespace C1.Win.FlexViewer
 
         // thumbnails
         private FlexViewerThumbScrollDirection thumbScrollDirection;
-        private Size thumbSize, outlineSize;
-        private Padding thumbPadding, outlinePadding;
-        private int thumbSpacing, pendingPageIndex;
+        private Size thumbPagePreviewSize, thumbPageNumSize;
+        private Padding thumbAreaPadding, thumbPadding;
+        private int thumbPageNumSpacing, pendingPageIndex;
         private Queue<ThumbnailItem> renderQueue;
         private HashSet<int> renderedPageIndexes;
         private object syncLock;
         private C1DXGraphics thumbGraphics, dxGraphics;
-        private bool isRenderCancelled, isThumbEnabled, isThumbVisible, isThumbDragging;
+        private bool thumbnailRendered, canShowThumbnails, showThumbnails, thumbViewActive;
 
         // outline and parameter panels
         private bool canShowOutlines, showOutlines, outlinePanelVisible, restoreOutlineScroll, isOutlineScrollingFromBar, isOutlineBarSyncing;
@@ -183,7 +183,7 @@ namespace C1.Win.FlexViewer
 
             canShowOutlines = true;
             canShowParameters = true;
-            isThumbEnabled = true;
+            canShowThumbnails = true;
             outlinePanelAlignment = FlexViewerPanelAlignment.Far;
             paramPanelAlignment = FlexViewerPanelAlignment.Near;
             outlinePanelWidth = 190;
@@ -194,11 +194,11 @@ namespace C1.Win.FlexViewer
             outlineIndent1 = 40;
             outlineIndentStep = 20;
             outlineLineGap = 10;
-            thumbSize = defaultThumbSize;
-            outlineSize = defaultOutlineSize;
+            thumbPagePreviewSize = defaultThumbPagePreviewSize;
+            thumbPageNumSize = defaultThumbPageNumSize;
+            thumbAreaPadding = defaultThumbAreaPadding;
             thumbPadding = defaultThumbPadding;
-            outlinePadding = defaultOutlinePadding;
-            thumbSpacing = 10;
+            thumbPageNumSpacing = 10;
 
             titleFont = new Font(Control.DefaultFont.FontFamily, 14f);
             largeFont = Control.DefaultFont;

@@ -97,8 +97,8 @@ namespace C1.Win.FlexViewer
 						for (int i = 0; i < c; i++)
 							outlineItems[i].ResetLayout();
 
-						var w = thumbSize.Width;
-						var h = thumbSize.Height;
+						var w = thumbPagePreviewSize.Width;
+						var h = thumbPagePreviewSize.Height;
 						var thumbs = thumbScroller.Items;
 
 						for (int i = 0; i < thumbs.Count; i++)

@@ -508,15 +508,15 @@ namespace C1.Win.FlexViewer
 		{
 			get
 			{
-				return this.isThumbEnabled;
+				return this.canShowThumbnails;
 			}
 			// The thumbnail view changes only when there are pages, the document is paginated and
 			// ShowThumbnails is set. Otherwise only the flag is stored.
 			set
 			{
-				if (this.isThumbEnabled != value)
+				if (this.canShowThumbnails != value)
 				{
-					this.isThumbEnabled = value;
+					this.canShowThumbnails = value;
 					if (this.HasPages && this.Paginated && this.ShowThumbnails)
 					{
 						this.ThumbViewActive = value;
@@ -534,15 +534,15 @@ namespace C1.Win.FlexViewer
 		{
 			get
 			{
-				return this.isThumbVisible;
+				return this.showThumbnails;
 			}
 			// Mirrors CanShowThumbnails: the view follows this value only when pages exist, the
 			// document is paginated and thumbnails are allowed.
 			set
 			{
-				if (this.isThumbVisible != value)
+				if (this.showThumbnails != value)
 				{
-					this.isThumbVisible = value;
+					this.showThumbnails = value;
 					if (this.HasPages && this.Paginated && this.CanShowThumbnails)
 					{
 						this.ThumbViewActive = value;
@@ -559,16 +559,16 @@ namespace C1.Win.FlexViewer
 		{
 			get
 			{
-				return this.isThumbDragging;
+				return this.thumbViewActive;
 			}
 			// Switching views toggles which renderer participates and points both layouts at the
 			// matching scroller. Turning the view off stops pending thumbnail rendering, clears
 			// the selection and hands the view saved on activation back as previousView.
 			internal set
 			{
-				if (this.isThumbDragging != value)
+				if (this.thumbViewActive != value)
 				{
-					this.isThumbDragging = value;
+					this.thumbViewActive = value;
 					if (!value)
 					{
 						this.ClearWorkQueue();
@@ -652,16 +652,16 @@ namespace C1.Win.FlexViewer
 		{
 			get
 			{
-				return this.thumbSize;
+				return this.thumbPagePreviewSize;
 			}
 			// Pending renders are dropped before the size changes, so no thumbnail is rendered at
 			// the old size. Each item's document is then invalidated before it gets the new size.
 			set
 			{
-				if (this.thumbSize != value)
+				if (this.thumbPagePreviewSize != value)
 				{
 					this.ClearWorkQueue();
-					this.thumbSize = value;
+					this.thumbPagePreviewSize = value;
 					var pageLayouts = this.thumbScroller.Items;
 					ResetThumbLayouts(pageLayouts);
 					var width = value.Width;
@@ -678,12 +678,12 @@ namespace C1.Win.FlexViewer
 
 		protected internal bool ShouldSerializeThumbPagePreviewSize()
 		{
-			return this.thumbSize != defaultThumbSize;
+			return this.thumbPagePreviewSize != defaultThumbPagePreviewSize;
 		}
 
 		public void ResetThumbPagePreviewSize()
 		{
-			this.ThumbPagePreviewSize = defaultThumbSize;
+			this.ThumbPagePreviewSize = defaultThumbPagePreviewSize;
 		}
 
 		[C1Category("Thumbnails")]
@@ -692,13 +692,13 @@ namespace C1.Win.FlexViewer
 		{
 			get
 			{
-				return this.thumbPadding;
+				return this.thumbAreaPadding;
 			}
 			set
 			{
-				if (this.thumbPadding != value)
+				if (this.thumbAreaPadding != value)
 				{
-					this.thumbPadding = value;
+					this.thumbAreaPadding = value;
 					// Padding maps onto the client margin in Left, Top, Right, Bottom order.
 					this.thumbnailView.Margins.SetAll(value.Left, value.Top, value.Right, value.Bottom);
 					this.OnPropertyChanged("ThumbAreaPadding");
@@ -708,12 +708,12 @@ namespace C1.Win.FlexViewer
 
 		protected internal bool ShouldSerializeThumbAreaPadding()
 		{
-			return this.thumbPadding != defaultThumbPadding;
+			return this.thumbAreaPadding != defaultThumbAreaPadding;
 		}
 
 		public void ResetThumbAreaPadding()
 		{
-			this.ThumbAreaPadding = defaultThumbPadding;
+			this.ThumbAreaPadding = defaultThumbAreaPadding;
 		}
 
 		[C1Description("C1FlexViewerPane.ThumbPadding", "The amount of padding within a page thumbnail.")]
@@ -722,14 +722,14 @@ namespace C1.Win.FlexViewer
 		{
 			get
 			{
-				return this.outlinePadding;
+				return this.thumbPadding;
 			}
 			// Applies the new margin to every existing thumbnail item.
 			set
 			{
-				if (this.outlinePadding != value)
+				if (this.thumbPadding != value)
 				{
-					this.outlinePadding = value;
+					this.thumbPadding = value;
 					var pageLayouts = this.thumbScroller.Items;
 					for (var i = 0; i < pageLayouts.Count; i++)
 					{
@@ -743,12 +743,12 @@ namespace C1.Win.FlexViewer
 
 		protected internal bool ShouldSerializeThumbPadding()
 		{
-			return this.outlinePadding != defaultOutlinePadding;
+			return this.thumbPadding != defaultThumbPadding;
 		}
 
 		public void ResetThumbPadding()
 		{
-			this.ThumbPadding = defaultOutlinePadding;
+			this.ThumbPadding = defaultThumbPadding;
 		}
 
 		[C1Category("Thumbnails")]
@@ -757,13 +757,13 @@ namespace C1.Win.FlexViewer
 		{
 			get
 			{
-				return this.outlineSize;
+				return this.thumbPageNumSize;
 			}
 			set
 			{
-				if (this.outlineSize != value)
+				if (this.thumbPageNumSize != value)
 				{
-					this.outlineSize = value;
+					this.thumbPageNumSize = value;
 					var width = value.Width;
 					var height = value.Height;
 					var pageLayouts = this.thumbScroller.Items;
@@ -779,12 +779,12 @@ namespace C1.Win.FlexViewer
 
 		protected internal bool ShouldSerializeThumbPageNumSize()
 		{
-			return this.outlineSize != defaultOutlineSize;
+			return this.thumbPageNumSize != defaultThumbPageNumSize;
 		}
 
 		public void ResetThumbPageNumSize()
 		{
-			this.ThumbPageNumSize = defaultOutlineSize;
+			this.ThumbPageNumSize = defaultThumbPageNumSize;
 		}
 
 		[DefaultValue(10)]
@@ -794,13 +794,13 @@ namespace C1.Win.FlexViewer
 		{
 			get
 			{
-				return this.thumbSpacing;
+				return this.thumbPageNumSpacing;
 			}
 			set
 			{
-				if (this.thumbSpacing != value)
+				if (this.thumbPageNumSpacing != value)
 				{
-					this.thumbSpacing = value;
+					this.thumbPageNumSpacing = value;
 					var pageLayouts = this.thumbScroller.Items;
 					for (var i = 0; i < pageLayouts.Count; i++)
 					{
@@ -825,7 +825,7 @@ namespace C1.Win.FlexViewer
 			this.thumbnailView.PagesChanged = false;
 			this.thumbnailView.ViewportChanged += new EventHandler(this.OnViewportChanged);
 			this.thumbnailView.ScrollSettingsChanged += new EventHandler(this.SyncScrollSettings);
-			this.thumbnailView.Margins.SetAll(this.thumbPadding.Left, this.thumbPadding.Top, this.thumbPadding.Right, this.thumbPadding.Bottom);
+			this.thumbnailView.Margins.SetAll(this.thumbAreaPadding.Left, this.thumbAreaPadding.Top, this.thumbAreaPadding.Right, this.thumbAreaPadding.Bottom);
 			layout.SetCell(this.thumbnailView, 1, 6);
 			this.thumbScroller = new ThumbnailList(this);
 			if (this.thumbScrollDirection == FlexViewerThumbScrollDirection.Vertical)
@@ -903,12 +903,12 @@ namespace C1.Win.FlexViewer
 		/// </summary>
 		private void OnWorkTimerTick(object? sender, EventArgs e)
 		{
-			if (!this.isRenderCancelled)
+			if (!this.thumbnailRendered)
 			{
 				return;
 			}
 
-			this.isRenderCancelled = false;
+			this.thumbnailRendered = false;
 			this.thumbScroller.InvalidateLayout();
 		}
 
@@ -925,7 +925,7 @@ namespace C1.Win.FlexViewer
 			}
 
 			base.CancelWork();
-			this.isRenderCancelled = false;
+			this.thumbnailRendered = false;
 		}
 
 		/// <summary>
@@ -1041,7 +1041,7 @@ namespace C1.Win.FlexViewer
 
 			// Flags that a render finished. The timer tick turns this into a single layout
 			// invalidation, so repaints are batched per tick rather than done per thumbnail.
-			this.isRenderCancelled = true;
+			this.thumbnailRendered = true;
 			return true;
 		}
 
