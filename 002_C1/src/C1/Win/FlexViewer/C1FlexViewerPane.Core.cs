@@ -49,8 +49,8 @@ namespace C1.Win.FlexViewer
             bannerTextColor = Color.Black, buttonTextColor = Color.White;
 
         private static readonly Size defaultLinkOverpan = new Size(10, 10), defaultPageOverpan = new Size(20, 20), defaultPageSpacing = new Size(10, 10),
-            defaultViewSize = new Size(816, 1056), defaultThumbPagePreviewSize = new Size(100, 130), defaultThumbPageNumSize = new Size(30, 20);
-        private static readonly Padding defaultPadding = new Padding(10), defaultThumbAreaPadding = new Padding(10), defaultThumbPadding = new Padding(5),
+            defaultLoadingPageSize = new Size(816, 1056), defaultThumbPagePreviewSize = new Size(100, 130), defaultThumbPageNumSize = new Size(30, 20);
+        private static readonly Padding defaultPageAreaPadding = new Padding(10), defaultThumbAreaPadding = new Padding(10), defaultThumbPadding = new Padding(5),
             zeroPadding = Padding.Empty;
 
         // document and state
@@ -60,8 +60,8 @@ namespace C1.Win.FlexViewer
         private string statusText;
         private int shownPageCount, currentPageIndex, firstLaidOutIndex, lastLaidOutIndex, placedPageCount, pageCursor, pageRefreshCount;
         private List<OutlineItem> outlineItems;
-        private PageView previousView, pendingView, thumbView;
-        private List<PageView> pageViews, thumbViews;
+        private PageView pendingTarget, pendingContextTarget, savedPageView;
+        private List<PageView> backwardHistory, forwardHistory;
         private ParameterStrings parameterStrings;
         private MiscStrings miscStrings;
 
@@ -72,8 +72,8 @@ namespace C1.Win.FlexViewer
         private FlexViewerContentAlignment contentAlignment;
         private FlexViewerZoomMode zoomMode;
         private ScrollBars scrollBarsMode;
-        private Padding viewPadding, itemPadding;
-        private Size linkOverpan, pageOverpan, pageSpacing, viewSize;
+        private Padding panePadding, pageAreaPadding;
+        private Size linkOverpan, pageOverpan, pageSpacing, loadingPageSize;
         private float savedOutlineScrollRatio, thumbScale;
         internal C1FlexViewer ownerViewer;
 
@@ -158,8 +158,8 @@ namespace C1.Win.FlexViewer
         {
             paginatedValue = true;
             pageRefreshCount = 10;
-            pageViews = new List<PageView>();
-            thumbViews = new List<PageView>();
+            backwardHistory = new List<PageView>();
+            forwardHistory = new List<PageView>();
             parameterStrings = new ParameterStrings();
             miscStrings = new MiscStrings();
             statusText = string.Empty;
@@ -174,12 +174,12 @@ namespace C1.Win.FlexViewer
             splitterWidth = 6;
             scrollBarsMode = ScrollBars.Both;
             scrollBarsEnabled = true;
-            viewPadding = zeroPadding;
-            itemPadding = defaultPadding;
+            panePadding = zeroPadding;
+            pageAreaPadding = defaultPageAreaPadding;
             linkOverpan = defaultLinkOverpan;
             pageOverpan = defaultPageOverpan;
             pageSpacing = defaultPageSpacing;
-            viewSize = defaultViewSize;
+            loadingPageSize = defaultLoadingPageSize;
 
             canShowOutlines = true;
             canShowParameters = true;
@@ -289,10 +289,10 @@ namespace C1.Win.FlexViewer
             currentSource = source;
             if (source != null && IsHandleCreated && !initializing)
                 AttachToDocument();
-            if (pendingView != null)
+            if (pendingContextTarget != null)
             {
-                previousView = pendingView;
-                pendingView = null;
+                pendingTarget = pendingContextTarget;
+                pendingContextTarget = null;
                 if (hasPages)
                     UpdatePageRange(true);
             }

@@ -182,13 +182,13 @@ namespace C1.Win.FlexViewer
 		{
 			get
 			{
-				return viewPadding;
+				return panePadding;
 			}
 			set
 			{
-				if (viewPadding != value)
+				if (panePadding != value)
 				{
-					viewPadding = value;
+					panePadding = value;
 
 					// This hides Control.Padding. The value becomes the root panel's margins.
 					base.RootPanel.Margins.SetAll(value.Left, value.Top, value.Right, value.Bottom);
@@ -202,7 +202,7 @@ namespace C1.Win.FlexViewer
 		///<exclude />
 		protected internal bool ShouldSerializePadding()
 		{
-			return viewPadding != zeroPadding;
+			return panePadding != zeroPadding;
 		}
 
 		///<exclude />
@@ -649,13 +649,13 @@ namespace C1.Win.FlexViewer
 		{
 			get
 			{
-				return itemPadding;
+				return pageAreaPadding;
 			}
 			set
 			{
-				if (itemPadding != value)
+				if (pageAreaPadding != value)
 				{
-					itemPadding = value;
+					pageAreaPadding = value;
 					pageRenderer.Margins.SetAll(value.Left, value.Top, value.Right, value.Bottom);
 					OnPropertyChanged("PageAreaPadding");
 				}
@@ -665,13 +665,13 @@ namespace C1.Win.FlexViewer
 		///<exclude />
 		protected internal bool ShouldSerializePageAreaPadding()
 		{
-			return itemPadding != defaultPadding;
+			return pageAreaPadding != defaultPageAreaPadding;
 		}
 
 		///<exclude />
 		public void ResetPageAreaPadding()
 		{
-			PageAreaPadding = defaultPadding;
+			PageAreaPadding = defaultPageAreaPadding;
 		}
 
 		/// <summary>
@@ -683,13 +683,13 @@ namespace C1.Win.FlexViewer
 		{
 			get
 			{
-				return viewSize;
+				return loadingPageSize;
 			}
 			set
 			{
-				if (viewSize != value)
+				if (loadingPageSize != value)
 				{
-					viewSize = value;
+					loadingPageSize = value;
 					OnPropertyChanged("LoadingPageSize");
 				}
 			}
@@ -698,13 +698,13 @@ namespace C1.Win.FlexViewer
 		///<exclude />
 		protected internal bool ShouldSerializeLoadingPageSize()
 		{
-			return viewSize != defaultViewSize;
+			return loadingPageSize != defaultLoadingPageSize;
 		}
 
 		///<exclude />
 		public void ResetLoadingPageSize()
 		{
-			LoadingPageSize = defaultViewSize;
+			LoadingPageSize = defaultLoadingPageSize;
 		}
 
 		/// <summary>
@@ -748,7 +748,7 @@ namespace C1.Win.FlexViewer
 			horizontalScrollBar.ScrollChanged += new EventHandler<ScrollChangeArgs>(OnHorizontalScrollBarChanged);
 
 			var state = base.RootPanel;
-			state.Margins.SetAll(viewPadding.Left, viewPadding.Top, viewPadding.Right, viewPadding.Bottom);
+			state.Margins.SetAll(panePadding.Left, panePadding.Top, panePadding.Right, panePadding.Bottom);
 
 			var l = new GridLayoutEngine();
 			state.Content = l;
@@ -832,7 +832,7 @@ namespace C1.Win.FlexViewer
 			pageRenderer.ZoomFactorChanged += new EventHandler(OnZoomFactorChanged);
 			pageRenderer.MinMaxZoomChanged += new EventHandler(OnMinMaxZoomChanged);
 
-			pageRenderer.Margins.SetAll(itemPadding.Left, itemPadding.Top, itemPadding.Right, itemPadding.Bottom);
+			pageRenderer.Margins.SetAll(pageAreaPadding.Left, pageAreaPadding.Top, pageAreaPadding.Right, pageAreaPadding.Bottom);
 
 			l.SetCell(pageRenderer, 1, 6);
 
@@ -889,9 +889,9 @@ namespace C1.Win.FlexViewer
 		/// </summary>
 		private int UpdatePageRange(bool forceChange)
 		{
-			// A pending previousView wins over currentPageIndex. The index is clamped to [0,
+			// A pendingTarget wins over currentPageIndex. The index is clamped to [0,
 			// shownPageCount - 1]; with no pages it ends at 0.
-			int idx = previousView != null ? previousView.PageIndex : currentPageIndex;
+			int idx = pendingTarget != null ? pendingTarget.PageIndex : currentPageIndex;
 			if (idx >= shownPageCount)
 				idx = shownPageCount - 1;
 			if (idx < 0)
@@ -1161,7 +1161,7 @@ namespace C1.Win.FlexViewer
 		{
 			get
 			{
-				return pageViews.Count > 0;
+				return backwardHistory.Count > 0;
 			}
 		}
 
@@ -1171,7 +1171,7 @@ namespace C1.Win.FlexViewer
 		{
 			get
 			{
-				return thumbViews.Count > 0;
+				return forwardHistory.Count > 0;
 			}
 		}
 		#endregion
@@ -1236,7 +1236,7 @@ namespace C1.Win.FlexViewer
 		{
 			get
 			{
-				return ComputePageSetIndex(previousView != null ? previousView.PageIndex : currentPageIndex);
+				return ComputePageSetIndex(pendingTarget != null ? pendingTarget.PageIndex : currentPageIndex);
 			}
 			set
 			{
@@ -1271,7 +1271,7 @@ namespace C1.Win.FlexViewer
 			{
 				PageView entry = (PageView)navigationTarget;
 				if (!hasPages)
-					previousView = entry;
+					pendingTarget = entry;
 				else
 				{
 					if (!ThumbViewActive)
@@ -1302,15 +1302,15 @@ namespace C1.Win.FlexViewer
 		{
 			if (hasPages)
 			{
-				// pageViews is the backward stack and thumbViews the forward stack. The current
+				// backwardHistory is the backward stack and forwardHistory the forward stack. The current
 				// position moves to the other stack before the jump, with context only if the
 				// popped entry carries one.
-				var i = pageViews.Count - 1;
+				var i = backwardHistory.Count - 1;
 				if (i >= 0)
 				{
-					PageView entry = pageViews[i];
-					thumbViews.Add(GetPageNavTarget(entry.HasContext));
-					pageViews.RemoveAt(i);
+					PageView entry = backwardHistory[i];
+					forwardHistory.Add(GetPageNavTarget(entry.HasContext));
+					backwardHistory.RemoveAt(i);
 					OnPropertyChanged("HasHistory");
 					ApplyViewPosition(entry, false, null);
 				}
@@ -1324,12 +1324,12 @@ namespace C1.Win.FlexViewer
 		{
 			if (hasPages)
 			{
-				int i = thumbViews.Count - 1;
+				int i = forwardHistory.Count - 1;
 				if (i >= 0)
 				{
-					PageView entry = thumbViews[i];
-					pageViews.Add(GetPageNavTarget(entry.HasContext));
-					thumbViews.RemoveAt(i);
+					PageView entry = forwardHistory[i];
+					backwardHistory.Add(GetPageNavTarget(entry.HasContext));
+					forwardHistory.RemoveAt(i);
 					OnPropertyChanged("HasHistory");
 					ApplyViewPosition(entry, false, null);
 				}
@@ -1341,10 +1341,10 @@ namespace C1.Win.FlexViewer
 		/// </summary>
 		public void ClearHistory()
 		{
-			if (pageViews.Count > 0 || thumbViews.Count > 0)
+			if (backwardHistory.Count > 0 || forwardHistory.Count > 0)
 			{
-				pageViews.Clear();
-				thumbViews.Clear();
+				backwardHistory.Clear();
+				forwardHistory.Clear();
 				OnPropertyChanged("HasHistory");
 			}
 		}
@@ -1371,15 +1371,15 @@ namespace C1.Win.FlexViewer
 				if (updateHistory)
 					PushPageNavTarget(false);
 
-				// The target is held in previousView rather than currentPageIndex. UpdatePageRange
+				// The target is held in pendingTarget rather than currentPageIndex. UpdatePageRange
 				// and PageSetIndex both read it first.
-				previousView = new PageView();
+				pendingTarget = new PageView();
 				if (!Paginated)
-					previousView.PageIndex = pageSetIndex;
+					pendingTarget.PageIndex = pageSetIndex;
 				else if (facingPages)
-					previousView.PageIndex = pageSetIndex == 0 ? 0 : pageSetIndex * pageRows * 2 - 1;
+					pendingTarget.PageIndex = pageSetIndex == 0 ? 0 : pageSetIndex * pageRows * 2 - 1;
 				else if (!wideLayoutApplicable || !wideLayout || pageColumns > 1)
-					previousView.PageIndex = pageColumns * pageRows * pageSetIndex;
+					pendingTarget.PageIndex = pageColumns * pageRows * pageSetIndex;
 				else
 				{
 					int viewsCount = outlineItems.Count;
@@ -1388,7 +1388,7 @@ namespace C1.Win.FlexViewer
 						C1Page page = outlineItems[i].Page;
 						if (page != null && page.Y / pageRows == pageSetIndex)
 						{
-							previousView.PageIndex = i;
+							pendingTarget.PageIndex = i;
 							break;
 						}
 					}
@@ -1472,8 +1472,8 @@ namespace C1.Win.FlexViewer
 		{
 			if (current != null && (newPosition == null || !current.Matches(newPosition)))
 			{
-				pageViews.Add(current);
-				thumbViews.Clear();
+				backwardHistory.Add(current);
+				forwardHistory.Clear();
 				OnPropertyChanged("HasHistory");
 			}
 		}

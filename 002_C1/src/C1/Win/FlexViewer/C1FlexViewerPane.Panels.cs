@@ -82,10 +82,10 @@ namespace C1.Win.FlexViewer
             }
 
             // The target set is not laid out, so the view is rebuilt and LayoutPages retries with
-            // previousView.
+            // pendingTarget.
             if (pageSetIndex < firstLaidOutIndex || pageSetIndex > lastLaidOutIndex)
             {
-                previousView = pos;
+                pendingTarget = pos;
                 UpdatePageRange(true);
                 OnPropertyChanged("PageSetIndex");
                 return;
@@ -132,18 +132,18 @@ namespace C1.Win.FlexViewer
         /// <summary>
         /// Scrolls the view to pos. With addToHistory, the position before the move is pushed,
         /// taken from oldPos when given. Positions on sets that are not laid out or not yet
-        /// measured are parked in previousView for LayoutPages.
+        /// measured are parked in pendingTarget for LayoutPages.
         /// </summary>
         internal void ApplyViewPosition(PageView pos, bool addToHistory, PageView oldPos)
         {
-            // A position in another context switches the source and reloads it. pendingView keeps
+            // A position in another context switches the source and reloads it. pendingContextTarget keeps
             // a copy to apply afterwards, and history is recorded now because the reload replaces
             // the current view.
             if (pos.Context != null)
             {
                 if (addToHistory)
                     PushPageNavTarget(GetPageNavTarget(true), null);
-                pendingView = pos.Clone();
+                pendingContextTarget = pos.Clone();
                 currentSource.SetContext(pos.Context);
                 SetDocumentSource(currentSource);
                 return;
@@ -176,7 +176,7 @@ namespace C1.Win.FlexViewer
             {
                 if (addToHistory)
                     PushPageNavTarget(oldPos, null);
-                previousView = pos;
+                pendingTarget = pos;
                 UpdatePageRange(true);
                 OnPropertyChanged("PageSetIndex");
                 return;
@@ -191,7 +191,7 @@ namespace C1.Win.FlexViewer
             // adds no history entry.
             if (!scrollController.TryGetBounds(page, false, out bounds))
             {
-                previousView = pos;
+                pendingTarget = pos;
                 return;
             }
 
@@ -257,16 +257,16 @@ namespace C1.Win.FlexViewer
         }
 
         /// <summary>
-        /// A move to another page records thumbView in history. The page becomes previousView for
+        /// A move to another page records savedPageView in history. The page becomes pendingTarget for
         /// the next LayoutPages, and a rebuild is requested only when it lies outside the laid-out
         /// sets.
         /// </summary>
         internal void SetCurrentPage(int index)
         {
-            if (thumbView != null && thumbView.PageIndex != index)
-                PushPageNavTarget(thumbView, null);
+            if (savedPageView != null && savedPageView.PageIndex != index)
+                PushPageNavTarget(savedPageView, null);
 
-            previousView = new PageView(index);
+            pendingTarget = new PageView(index);
             if (index < firstLaidOutIndex || index > lastLaidOutIndex)
             {
                 UpdatePageRange(true);
@@ -1147,10 +1147,10 @@ namespace C1.Win.FlexViewer
             {
                 // The pending view is applied only after zoom fitting, because the scroll offsets
                 // depend on the zoom.
-                if (previousView != null && hasPages)
+                if (pendingTarget != null && hasPages)
                 {
-                    PageView view = previousView;
-                    previousView = null;
+                    PageView view = pendingTarget;
+                    pendingTarget = null;
                     if (view.IsRectangle)
                         ScrollToPageView(view);
                     else
@@ -1163,10 +1163,10 @@ namespace C1.Win.FlexViewer
             {
                 // In thumbnail view only the page index of a pending view is used. -1 marks that
                 // no page is pending.
-                if (previousView != null)
+                if (pendingTarget != null)
                 {
-                    pendingPageIndex = previousView.PageIndex;
-                    previousView = null;
+                    pendingPageIndex = pendingTarget.PageIndex;
+                    pendingTarget = null;
                 }
                 if (pendingPageIndex >= 0)
                 {

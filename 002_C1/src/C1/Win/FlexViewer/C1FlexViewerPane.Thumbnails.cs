@@ -563,7 +563,7 @@ namespace C1.Win.FlexViewer
 			}
 			// Switching views toggles which renderer participates and points both layouts at the
 			// matching scroller. Turning the view off stops pending thumbnail rendering, clears
-			// the selection and hands the view saved on activation back as previousView.
+			// the selection and hands the view saved on activation back as pendingTarget.
 			internal set
 			{
 				if (this.thumbViewActive != value)
@@ -577,14 +577,14 @@ namespace C1.Win.FlexViewer
 						this.pageRenderer.IsParticipating = true;
 						this.verticalScrollBar.ScrollTarget = this.scrollController;
 						this.horizontalScrollBar.ScrollTarget = this.scrollController;
-						this.previousView = this.thumbView;
+						this.pendingTarget = this.savedPageView;
 						this.scrollController.TryActivate();
 					}
 					else
 					{
 						// The current view is captured before the layouts are switched, so it
 						// still describes the page view.
-						this.thumbView = this.GetPageNavTarget(false);
+						this.savedPageView = this.GetPageNavTarget(false);
 						this.pageRenderer.IsParticipating = false;
 						this.thumbnailView.IsParticipating = true;
 						this.verticalScrollBar.ScrollTarget = this.thumbScroller;

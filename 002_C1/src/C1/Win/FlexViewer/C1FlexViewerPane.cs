@@ -371,7 +371,7 @@ namespace C1.Win.FlexViewer
       }
 
       pageRenderer.ScrollTo(0f, 0f);
-      previousView = null;
+      pendingTarget = null;
 
       ((LayoutContainer)scrollController).Items.ClearAndMaybeDispose(true);
       scrollController.ClearCells();
@@ -406,13 +406,13 @@ namespace C1.Win.FlexViewer
       hasPages = true;
 
       C1BookmarkPosition pos;
-      // A saved previousView with a LinkTarget is rebuilt from the position the source now reports, giving
+      // A saved pendingTarget with a LinkTarget is rebuilt from the position the source now reports, giving
       // its current page index and bounds.
-      if (previousView?.LinkTarget != null)
+      if (pendingTarget?.LinkTarget != null)
       {
-        pos = currentSource.GetLinkTargetPosition(previousView.LinkTarget);
+        pos = currentSource.GetLinkTargetPosition(pendingTarget.LinkTarget);
         RectF rect = BoundsToRectF(currentSource.Document, pos.PageBounds);
-        previousView = new PageView(pos.PageIndex, rect);
+        pendingTarget = new PageView(pos.PageIndex, rect);
       }
 
       // The same rule as in the SelectMouseMode setter, applied again because the mode or source
@@ -475,7 +475,7 @@ namespace C1.Win.FlexViewer
     }
 
     /// <summary>
-    /// Turns the thumbnail view off and releases existing thumbnail items; thumbScale and thumbView
+    /// Turns the thumbnail view off and releases existing thumbnail items; thumbScale and savedPageView
     /// are reset so the next build starts from nothing.
     /// </summary>
     private void ResetThumbnails(bool updateLayout)
@@ -497,7 +497,7 @@ namespace C1.Win.FlexViewer
         }
         thumbItems.ClearAndMaybeDispose(true);
         thumbScale = 0f;
-        thumbView = null;
+        savedPageView = null;
       }
     }
 
@@ -798,9 +798,9 @@ namespace C1.Win.FlexViewer
 
       isSyncingScrollBars = false;
 
-      // The current page is recomputed from the view only when no previousView is pending and the
+      // The current page is recomputed from the view only when no pendingTarget is set and the
       // page view is active.
-      if (previousView == null && !ThumbViewActive)
+      if (pendingTarget == null && !ThumbViewActive)
         UpdateCurrentPageIndex();
     }
 
@@ -826,7 +826,7 @@ namespace C1.Win.FlexViewer
         return;
       }
 
-      if (previousView == null)
+      if (pendingTarget == null)
         UpdateCurrentPageIndex();
     }
 
