@@ -44,9 +44,9 @@ internal class TextSelectionTool : GridLayoutEngine
     private bool isDraggingStart;
     private bool isDraggingEnd;
 
-    internal TextSelectionTool(C1FlexViewerPane a)
+    internal TextSelectionTool(C1FlexViewerPane pane)
     {
-        this.pane = a;
+        this.pane = pane;
 
         startGrip = new TouchGrip(false);
         endGrip = new TouchGrip(true);
@@ -159,13 +159,13 @@ internal class TextSelectionTool : GridLayoutEngine
     /// <summary>
     /// Mouse-down answers whether each command is available. The action itself runs on mouse-up.
     /// </summary>
-    internal override void RouteMouseDown(CommandArgs a)
+    internal override void RouteMouseDown(CommandArgs e)
     {
-        switch (a.CommandId)
+        switch (e.CommandId)
         {
             case CommandIds.ShowHideOutlines:
             case CommandIds.CloseOutlines:
-                a.Handled = this.pane.OutlinePanelVisible;
+                e.Handled = this.pane.OutlinePanelVisible;
                 break;
 
             case CommandIds.SelectAll | CommandIds.NeedsPagesState:
@@ -174,26 +174,26 @@ internal class TextSelectionTool : GridLayoutEngine
                     var doc = this.pane.DocumentSource;
                     if (!doc.Paginated || doc.Features.SupportsTextSelectionInPaginatedMode)
                     {
-                        a.Handled = true;
+                        e.Handled = true;
                     }
                 }
                 break;
 
             case CommandIds.Copy:
-                a.Handled = this.pane.HasSelection;
+                e.Handled = this.pane.HasSelection;
                 break;
 
             case CommandIds.ToggleOutlines | CommandIds.NeedsPagesState:
                 if (this.pane.CanShowOutlines)
                 {
-                    a.Handled = true;
+                    e.Handled = true;
                 }
                 break;
 
             case CommandIds.ToggleThumbnails | CommandIds.NeedsPagesState:
                 if (this.pane.CanShowThumbnails)
                 {
-                    a.Handled = true;
+                    e.Handled = true;
                 }
                 break;
 
@@ -204,24 +204,24 @@ internal class TextSelectionTool : GridLayoutEngine
             // direction is reversed on mouse-up.
             case CommandIds.ArrowKey | CommandIds.KeyboardEvent | CommandIds.AltModifier | CommandIds.ModifierMask:
             case CommandIds.ArrowKey | CommandIds.RightKey | CommandIds.KeyboardEvent | CommandIds.AltModifier | CommandIds.ModifierMask:
-                a.Handled = true;
+                e.Handled = true;
                 break;
 
             default:
                 break;
         }
-        base.RouteMouseDown(a);
+        base.RouteMouseDown(e);
     }
 
-    internal override void RouteMouseUp(CommandArgs a)
+    internal override void RouteMouseUp(CommandArgs e)
     {
-        switch (a.CommandId)
+        switch (e.CommandId)
         {
             case CommandIds.ShowHideOutlines:
                 if (this.pane.OutlinePanelVisible)
                 {
                     this.pane.OutlineContentView.TryActivate();
-                    a.Handled = true;
+                    e.Handled = true;
                 }
                 break;
 
@@ -229,7 +229,7 @@ internal class TextSelectionTool : GridLayoutEngine
                 if (this.pane.OutlinePanelVisible)
                 {
                     this.pane.ShowOutlines = false;
-                    a.Handled = true;
+                    e.Handled = true;
                 }
                 break;
 
@@ -237,13 +237,13 @@ internal class TextSelectionTool : GridLayoutEngine
                 if (this.pane.SelectMouseMode)
                 {
                     this.pane.SelectAll();
-                    a.Handled = true;
+                    e.Handled = true;
                 }
                 break;
 
             case CommandIds.Copy:
                 this.pane.CopySelectionToClipboard();
-                a.Handled = true;
+                e.Handled = true;
                 break;
 
             case CommandIds.ToggleOutlines | CommandIds.NeedsPagesState:
@@ -255,7 +255,7 @@ internal class TextSelectionTool : GridLayoutEngine
                         // there are none to toggle.
                         this.pane.ShowOutlines = !this.pane.ShowOutlines;
                     }
-                    a.Handled = true;
+                    e.Handled = true;
                 }
                 break;
 
@@ -266,53 +266,53 @@ internal class TextSelectionTool : GridLayoutEngine
                     {
                         this.pane.ShowThumbnails = !this.pane.ShowThumbnails;
                     }
-                    a.Handled = true;
+                    e.Handled = true;
                 }
                 break;
 
             case CommandIds.ContextMenu:
             case CommandIds.ApplicationKey | CommandIds.KeyDownEvent:
                 this.pane.OnContextMenuPopup(true, 0, 0);
-                a.Handled = true;
+                e.Handled = true;
                 break;
 
             case CommandIds.NavigateBack:
-                this.GoBack(a);
+                this.GoBack(e);
                 break;
 
             case CommandIds.ArrowKey | CommandIds.KeyboardEvent | CommandIds.AltModifier | CommandIds.ModifierMask:
                 if (!this.State)
                 {
-                    this.GoBack(a);
+                    this.GoBack(e);
                 }
                 else
                 {
-                    this.GoForward(a);
+                    this.GoForward(e);
                 }
                 break;
 
             case CommandIds.NavigateForward:
-                this.GoForward(a);
+                this.GoForward(e);
                 break;
 
             case CommandIds.ArrowKey | CommandIds.RightKey | CommandIds.KeyboardEvent | CommandIds.AltModifier | CommandIds.ModifierMask:
                 if (!this.State)
                 {
-                    this.GoForward(a);
+                    this.GoForward(e);
                 }
                 else
                 {
-                    this.GoBack(a);
+                    this.GoBack(e);
                 }
                 break;
 
             default:
                 break;
         }
-        base.RouteMouseUp(a);
+        base.RouteMouseUp(e);
     }
 
-    private void GoBack(CommandArgs a)
+    private void GoBack(CommandArgs e)
     {
         if (this.pane.HasBackwardHistory)
         {
@@ -320,33 +320,33 @@ internal class TextSelectionTool : GridLayoutEngine
         }
         // Back and forward always count as handled, even with empty history, so the key is not
         // passed on.
-        a.Handled = true;
+        e.Handled = true;
     }
 
-    private void GoForward(CommandArgs a)
+    private void GoForward(CommandArgs e)
     {
         if (this.pane.HasForwardHistory)
         {
             this.pane.NavigateForward();
         }
-        a.Handled = true;
+        e.Handled = true;
     }
 
-    internal override void SetHost(DirectRenderHost a)
+    internal override void SetHost(DirectRenderHost newHost)
     {
         if (startGrip != null)
         {
-            startGrip.SetHost(a);
-            endGrip.SetHost(a);
+            startGrip.SetHost(newHost);
+            endGrip.SetHost(newHost);
         }
-        base.SetHost(a);
+        base.SetHost(newHost);
     }
 
     /// <summary>
     /// When the handles are shown, they are tested before the pages under them, because a touch on
     /// a handle would otherwise also hit the page.
     /// </summary>
-    internal override LayoutItem HitTest(float a, float b)
+    internal override LayoutItem HitTest(float x, float y)
     {
         if (this.IsConnected && !this.IsHidden)
         {
@@ -356,21 +356,21 @@ internal class TextSelectionTool : GridLayoutEngine
             {
                 if (startPageItem.Renderer != null)
                 {
-                    if (startGrip.Bounds.Contains(a, b))
+                    if (startGrip.Bounds.Contains(x, y))
                     {
                         return startGrip;
                     }
                 }
                 if (endPageItem.Renderer != null)
                 {
-                    if (endGrip.Bounds.Contains(a, b))
+                    if (endGrip.Bounds.Contains(x, y))
                     {
                         return endGrip;
                     }
                 }
             }
 
-            return base.HitTest(a, b);
+            return base.HitTest(x, y);
         }
         return null; 
     }
@@ -399,18 +399,18 @@ internal class TextSelectionTool : GridLayoutEngine
         return null;
     }
 
-    internal override void AccumulateOffset(MouseArgs a)
+    internal override void AccumulateOffset(MouseArgs e)
     {
         var pane = this.pane;
-        PageRenderer x = this.HitTestPage(a.LayoutX, a.LayoutY);
-        switch (a.EventType)
+        PageRenderer page = this.HitTestPage(e.LayoutX, e.LayoutY);
+        switch (e.EventType)
         {
             case MouseActions.Move:
-                if (!a.IsButtonDown)
+                if (!e.IsButtonDown)
                 {
-                    this.UpdateHover(pane, x, a);
+                    this.UpdateHover(pane, page, e);
                 }
-                else if (a.IsLeftButton)
+                else if (e.IsLeftButton)
                 {
                     if (pane.SelectMouseMode)
                     {
@@ -423,23 +423,23 @@ internal class TextSelectionTool : GridLayoutEngine
                             float ch = 0, cv = 0;
                             bool scrollOuts = false;
 
-                            if (a.X < bounds.Left)
+                            if (e.X < bounds.Left)
                             {
                                 ch = -10.0f;
                                 scrollOuts = true;
                             }
-                            else if (a.X > bounds.Right)
+                            else if (e.X > bounds.Right)
                             {
                                 ch = 10.0f;
                                 scrollOuts = true;
                             }
 
-                            if (a.Y < bounds.Top)
+                            if (e.Y < bounds.Top)
                             {
                                 cv = -10.0f;
                                 scrollOuts = true;
                             }
-                            else if (a.Y > bounds.Bottom)
+                            else if (e.Y > bounds.Bottom)
                             {
                                 cv = 10.0f;
                                 scrollOuts = true;
@@ -456,12 +456,12 @@ internal class TextSelectionTool : GridLayoutEngine
                             }
                         }
 
-                        var pos = HitTestResult.Create(this, x, a);
+                        var pos = HitTestResult.Create(this, page, e);
                         if (pos != null)
                         {
                             pane.UpdateDragSelection(pos);
                         }
-                        a.Handled = true;
+                        e.Handled = true;
                     }
                     else if (pane.IsHyperlinkHovered)
                     {
@@ -469,8 +469,8 @@ internal class TextSelectionTool : GridLayoutEngine
                         // If the mouse moves outside the double-click box while a button is held
                         // over a link, the hover is cleared, so the click is no longer taken as
                         // that link.
-                        if (Math.Abs(a.X - pos.offsetX) > DoubleClickMetrics.DoubleClickHalfWidth ||
-                            Math.Abs(a.Y - pos.offsetY) > DoubleClickMetrics.DoubleClickHalfHeight)
+                        if (Math.Abs(e.X - pos.offsetX) > DoubleClickMetrics.DoubleClickHalfWidth ||
+                            Math.Abs(e.Y - pos.offsetY) > DoubleClickMetrics.DoubleClickHalfHeight)
                         {
                             pane.ClearHoverState();
                         }
@@ -482,29 +482,29 @@ internal class TextSelectionTool : GridLayoutEngine
                             // Panning scrolls by the pointer's distance from the press point,
                             // starting from the offsets saved at press time. For example, a press
                             // at x 100, offset 50, then a move to x 80 gives offset 70.
-                            panView.ScrollTo(panStartOffsetX + this.panStartX - a.X, panStartOffsetY + panStartY - a.Y);
+                            panView.ScrollTo(panStartOffsetX + this.panStartX - e.X, panStartOffsetY + panStartY - e.Y);
                         }
                         else
                         {
-                            panView.ScrollTo(panStartOffsetX + a.X - this.panStartX, panStartOffsetY + panStartY - a.Y);
+                            panView.ScrollTo(panStartOffsetX + e.X - this.panStartX, panStartOffsetY + panStartY - e.Y);
                         }
-                        a.Handled = true;
+                        e.Handled = true;
                     }
                 }
                 break;
 
             case MouseActions.Down:
                 this.TryActivate();
-                if (a.IsLeftButton)
+                if (e.IsLeftButton)
                 {
-                    if (pane.SelectMouseMode && !a.IsTouch)
+                    if (pane.SelectMouseMode && !e.IsTouch)
                     {
-                        var pos = HitTestResult.Create(this, x, a);
+                        var pos = HitTestResult.Create(this, page, e);
                         if (pos == null)
                         {
                             pane.ClearSelection();
                         }
-                        else if (a.ModifierKeys == 2) // shift
+                        else if (e.ModifierKeys == 2) // shift
                         {
                             pane.SelectWordAt(pos);
                         }
@@ -514,61 +514,61 @@ internal class TextSelectionTool : GridLayoutEngine
                             pane.DragStartPosition = pos;
                         }
 
-                        a.Handled = true;
+                        e.Handled = true;
                     }
                     else
                     {
-                        if (a.IsTouch && TouchProcessor.IsWindows8)
+                        if (e.IsTouch && TouchProcessor.IsWindows8)
                         {
-                            this.UpdateHover(pane, x, a);
+                            this.UpdateHover(pane, page, e);
                         }
 
                         if (pane.IsHyperlinkHovered)
                         {
-                            var pos = HitTestResult.Create(this, x, a);
+                            var pos = HitTestResult.Create(this, page, e);
                             if (pos != null)
                             {
                                 pane.DragStartPosition = pos;
                             }
-                            a.Handled = true;
+                            e.Handled = true;
                         }
-                        else if (!a.IsTouch && a.AllowsPanning)
+                        else if (!e.IsTouch && e.AllowsPanning)
                         {
                             panView = pane.MenuExtPageView;
-                            panStartX = a.X;
-                            panStartY = a.Y;
+                            panStartX = e.X;
+                            panStartY = e.Y;
                             panStartOffsetX = panView.OffsetX;
                             panStartOffsetY = panView.OffsetY;
-                            a.Handled = true;
+                            e.Handled = true;
                         }
                     }
                 }
                 break;
 
             case MouseActions.Up:
-                if (a.IsLeftButton)
+                if (e.IsLeftButton)
                 {
-                    if (pane.SelectMouseMode && !a.IsTouch)
+                    if (pane.SelectMouseMode && !e.IsTouch)
                     {
                         pane.ClearDragStart();
-                        a.Handled = true;
+                        e.Handled = true;
                     }
                     else if (panView != null)
                     {
                         panView = null;
-                        a.Handled = true;
+                        e.Handled = true;
                     }
                 }
                 break;
 
             case MouseActions.DoubleClick:
-                if (a.IsTouch && !TouchProcessor.IsWindows8)
+                if (e.IsTouch && !TouchProcessor.IsWindows8)
                 {
-                    this.UpdateHover(pane, x, a);
+                    this.UpdateHover(pane, page, e);
                 }
                 if (!pane.IsHyperlinkHovered)
                 {
-                    if (a.IsMouse || a.IsTouch && pane.HasSelection)
+                    if (e.IsMouse || e.IsTouch && pane.HasSelection)
                     {
                         if (pane.SelectWordAtAnchor())
                         {
@@ -576,32 +576,32 @@ internal class TextSelectionTool : GridLayoutEngine
                             // right-click at a different zoom is not taken as a context-menu
                             // request.
                             wordSelectScale = this.Scale;
-                            a.Consumed = true;
+                            e.Consumed = true;
                         }
                     }
                 }
-                a.Handled = true;
+                e.Handled = true;
                 break;
 
             case MouseActions.Click:
-                if (a.IsRightButton)
+                if (e.IsRightButton)
                 {
-                    if (!a.IsTouch || wordSelectScale == this.Scale)
+                    if (!e.IsTouch || wordSelectScale == this.Scale)
                     {
-                        var pt = new Point(a.X, a.Y);
+                        var pt = new Point(e.X, e.Y);
                         pt = pane.PointToScreen(pt);
                         pane.OnContextMenuPopup(
                             false,
                             pt.X,
                             pt.Y);
                     }
-                    a.Handled = true;
+                    e.Handled = true;
                 }
-                else if (a.IsLeftButton)
+                else if (e.IsLeftButton)
                 {
                     if (pane.IsHyperlinkHovered)
                     {
-                        var p = HitTestResult.Create(this, x, a);
+                        var p = HitTestResult.Create(this, page, e);
                         if (p != null)
                         {
                             // A link is followed only when the press and release fall in the same
@@ -623,8 +623,8 @@ internal class TextSelectionTool : GridLayoutEngine
 
                             // The page is tested again because navigation may have changed what is
                             // under the pointer.
-                            x = this.HitTestPage(a.LayoutX, a.LayoutY);
-                            p = HitTestResult.Create(this, x, a);
+                            page = this.HitTestPage(e.LayoutX, e.LayoutY);
+                            p = HitTestResult.Create(this, page, e);
                             if (p != null)
                             {
                                 pane.UpdateHoverState(p.hitInfo);
@@ -634,10 +634,10 @@ internal class TextSelectionTool : GridLayoutEngine
                                 pane.ClearHoverState();
                             }
 
-                            a.Handled = true;
+                            e.Handled = true;
                         }
                     }
-                    else if (a.IsTouch)
+                    else if (e.IsTouch)
                     {
                         if (pane.HasSelection)
                         {
@@ -645,7 +645,7 @@ internal class TextSelectionTool : GridLayoutEngine
                         }
                         else if (pane.HasPages)
                         {
-                            var pos = HitTestResult.Create(this, x, a);
+                            var pos = HitTestResult.Create(this, page, e);
                             if (pos != null)
                             {
                                 pane.SelectWordAt(pos);
@@ -654,13 +654,13 @@ internal class TextSelectionTool : GridLayoutEngine
                                 {
                                     // After a touch selects text, both handles start on the tapped
                                     // page; gripsVisible turns on their display.
-                                    this.startPageItem = x.Page;
-                                    this.endPageItem = x.Page;
+                                    this.startPageItem = page.Page;
+                                    this.endPageItem = page.Page;
                                     this.gripsVisible = true;
                                 }
                             }
                         }
-                        a.Handled = true;
+                        e.Handled = true;
                     }
                 }
                 break;
@@ -669,10 +669,10 @@ internal class TextSelectionTool : GridLayoutEngine
                 break;
         }
 
-        base.AccumulateOffset(a);
+        base.AccumulateOffset(e);
     }
 
-    internal override void DrawBackground(float a, float b, RectF c)
+    internal override void DrawBackground(float x, float y, RectF dirty)
     {
         if (gripsVisible)
         {
@@ -686,43 +686,43 @@ internal class TextSelectionTool : GridLayoutEngine
 
             if (this.startPageItem.Renderer != null)
             {
-                this.startGrip.DrawOverlay(a, b, c);
+                this.startGrip.DrawOverlay(x, y, dirty);
             }
 
             if (this.endPageItem.Renderer != null)
             {
-                this.endGrip.DrawOverlay(a, b, c);
+                this.endGrip.DrawOverlay(x, y, dirty);
             }
         }
     }
 
-    internal void SetToolTip(string a)
+    internal void SetToolTip(string toolTip)
     {
-        this.toolTip = a;
+        this.toolTip = toolTip;
     }
 
-    internal void ExtendSelection(bool a, float b, float c)
+    internal void ExtendSelection(bool isEndGrip, float x, float y)
     {
-        b -= this.RectLeft;
-        c -= this.RectTop;
+        x -= this.RectLeft;
+        y -= this.RectTop;
 
         RectF @do;
-        var q = HitTestPage(b, c);
+        var q = HitTestPage(x, y);
         if (q != null && TryGetBounds(q, false, out @do))
         {
             var pageItem = q.Page;
             // Converts to unscaled page units, then steps back by glyphOffsetX/glyphOffsetY so the
             // test lands inside the glyph, not below it.
-            b = (b - @do.Left) / Scale - (float)glyphOffsetX;
-            c = (c - @do.Top) / Scale - (float)glyphOffsetY;
-            var pos = pageItem.HitTest(b, c).TextPosition;
+            x = (x - @do.Left) / Scale - (float)glyphOffsetX;
+            y = (y - @do.Top) / Scale - (float)glyphOffsetY;
+            var pos = pageItem.HitTest(x, y).TextPosition;
             if (pos != null)
             {
                 var pane = (C1FlexViewerPane)base.Host;
-                var range = pane.DocumentSource.GetDocumentRange(a ? selectionStart : pos, a ? pos : selectionEnd, pane.DxGraphics);
+                var range = pane.DocumentSource.GetDocumentRange(isEndGrip ? selectionStart : pos, isEndGrip ? pos : selectionEnd, pane.DxGraphics);
                 if (range != null)
                 {
-                    if (!a)
+                    if (!isEndGrip)
                     {
                         startPageItem = pageItem;
                         selectionStart = pos;
@@ -906,21 +906,21 @@ internal class TextSelectionTool : GridLayoutEngine
         }
     }
 
-    private void UpdateHover(C1FlexViewerPane a, PageRenderer b, MouseArgs c)
+    private void UpdateHover(C1FlexViewerPane pane, PageRenderer page, MouseArgs e)
     {
-        if (a.DocumentSource != null && !a.DocumentSource.IsBusy)
+        if (pane.DocumentSource != null && !pane.DocumentSource.IsBusy)
         {
-            var pos = HitTestResult.Create(this, b, c);
+            var pos = HitTestResult.Create(this, page, e);
             // Hover is cleared while an operation is pending or there are no pages, even if a hit
             // was found.
-            if (pos == null || a.IsOperationPending || !a.HasPages)
+            if (pos == null || pane.IsOperationPending || !pane.HasPages)
             {
-                a.ClearHoverState();
+                pane.ClearHoverState();
             }
             else
             {
                 this.SetToolTip(pos.hitInfo.ToolTip);
-                a.UpdateHoverState(pos.hitInfo);
+                pane.UpdateHoverState(pos.hitInfo);
             }
         }
     }
