@@ -990,7 +990,7 @@ internal class OutlineController : StackLayoutEngine
             // Converts points to DirectWrite units (1/96 inch). For example, 9 pt gives 12.
             float fontSize = (font.SizeInPoints * 96) / 72; //Points => Pixels
 
-            C1.Util.DX.DirectWrite.Factory1 factory = ((DirectRenderHost)_pane).DWriteFactory;
+            C1.Util.DX.DirectWrite.Factory1 factory = _pane.DWriteFactory;
             var culture = System.Globalization.CultureInfo.CurrentUICulture.Name;
 
             // Weight shows depth: level 0 is bold, level 1 is semibold, and deeper levels are

@@ -30,7 +30,7 @@ internal class PanelState : PanelStateBase
         if (!IsConnected)
           return;
         OnStateChanged();
-        ((LayoutItem) this).Host.InvalidateContent();
+        this.Host.InvalidateContent();
       }
     }
 
@@ -52,7 +52,7 @@ internal class PanelState : PanelStateBase
         if (!value)
           return;
         SetFlags(2U);
-        ((LayoutItem) this).Host.UpdateContentLayout(true);
+        this.Host.UpdateContentLayout(true);
       }
     }
 }

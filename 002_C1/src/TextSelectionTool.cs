@@ -381,7 +381,7 @@ internal class TextSelectionTool : GridLayoutEngine
     /// </summary>
     internal PageRenderer HitTestPage(float x, float y)
     {
-        var c = ((LayoutContainer)this).Items.ItemList;
+        var c = this.Items.ItemList;
         for (int j = c.Count - 1; j >= 0; j--)
         {
             var pb = (OutlineHost)c[j];

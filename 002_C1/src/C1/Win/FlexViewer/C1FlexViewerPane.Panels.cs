@@ -92,7 +92,7 @@ namespace C1.Win.FlexViewer
             }
 
             // Children hold only the laid-out sets, starting at firstLaidOutIndex.
-            PageRenderer page = (PageRenderer)((PanelStateBase)((LayoutContainer)scrollController).Children[pageSetIndex - firstLaidOutIndex]).Content;
+            PageRenderer page = (PageRenderer)((PanelStateBase)scrollController.Children[pageSetIndex - firstLaidOutIndex]).Content;
             RectF visibleRect = pos.VisibleRect;
             RectF rect;
             OutlineItem pageSize = page.Page;
@@ -185,7 +185,7 @@ namespace C1.Win.FlexViewer
             FillerItem viewer = pageRenderer;
             float zoom = viewer.Zoom;
             float x, y;
-            PageRenderer page = (PageRenderer)((PanelStateBase)((LayoutContainer)scrollController).Children[pageSetIndex - firstLaidOutIndex]).Content;
+            PageRenderer page = (PageRenderer)((PanelStateBase)scrollController.Children[pageSetIndex - firstLaidOutIndex]).Content;
             RectF bounds;
             // The page has no bounds yet, so the position is kept for the next layout. This path
             // adds no history entry.
@@ -320,7 +320,7 @@ namespace C1.Win.FlexViewer
         /// </summary>
         private void UpdateCurrentPageIndex()
         {  
-            var infos = ((LayoutContainer)scrollController).Children;
+            var infos = scrollController.Children;
             int infoCount = infos.Count;
             // With nothing laid out or the page area hidden, the index falls back to 0 without
             // raising PageIndex.
@@ -339,7 +339,7 @@ namespace C1.Win.FlexViewer
             // A child's rectangle plus views and viewl gives its place in the viewport. viewb and
             // viewr are the viewport height and width, so a child is on screen when it overlaps
             // 0..viewb.
-            float views = ((LayoutItem)scrollController).RectTop;
+            float views = scrollController.RectTop;
             float viewl = scrollController.RectLeft;
             float viewb = pageRenderer.RectHeight;
             float viewr = pageRenderer.RectWidth;
@@ -590,10 +590,10 @@ namespace C1.Win.FlexViewer
 
                         // The tree is built only on the first show, and savedOutlineScrollRatio is reset to 0.
                         // Later shows reuse the existing items.
-                        if (hasPages && ((PanelStateBase)outlineView).Content == null)
+                        if (hasPages && outlineView.Content == null)
                         {
                             RebuildOutlineItems();
-                            ((PanelStateBase)outlineView).Content = highlightManager;
+                            outlineView.Content = highlightManager;
                             savedOutlineScrollRatio = 0.0f;
                         }
 
@@ -831,7 +831,7 @@ namespace C1.Win.FlexViewer
             outlineView = new FillerItem();
             outlineView.BackgroundColor = new ColorF(OutlineAreaBackColor);
             outlineView.HasBorder = false;
-            ((PanelStateBase)outlineView).ContentAlignment = global::Alignment.Stretch;
+            outlineView.ContentAlignment = global::Alignment.Stretch;
             outlineView.IsParticipating = false;
             outlineView.ShowFocusFrame = false;
             outlineView.ViewportChanged += OnOutlineLayoutScrolled;
@@ -911,7 +911,7 @@ namespace C1.Win.FlexViewer
             // The items form a flat pre-order list. Each carries its nesting level and its own
             // index in the list, taken from items.Count before it is added.
             highlightManager.ReleaseLayouts();
-            OwnedItemCollection items = ((LayoutContainer)highlightManager).Children;
+            OwnedItemCollection items = highlightManager.Children;
             items.Clear();
             foreach (OutlineNode node in currentSource.Document.Outlines)
             {
@@ -1061,7 +1061,7 @@ namespace C1.Win.FlexViewer
             {
                 e.Graphics.Clear(ForeColor);
                 TextFormatFlags flags = TextFormatFlags.WordBreak | TextFormatFlags.VerticalCenter | TextFormatFlags.HorizontalCenter;
-                TextRenderer.DrawText(e.Graphics, this.MiscStrings.RequiresWindows7PlatformUpdate, Font, ((Control)this).ClientRectangle, BackColor, flags);
+                TextRenderer.DrawText(e.Graphics, this.MiscStrings.RequiresWindows7PlatformUpdate, Font, this.ClientRectangle, BackColor, flags);
             }
             base.OnPaint(e);
         }
@@ -1090,18 +1090,18 @@ namespace C1.Win.FlexViewer
                 }
                 else if (ZoomMode == FlexViewerZoomMode.WholePage)
                 {
-                    var infos = ((LayoutContainer)scrollController).Children;
+                    var infos = scrollController.Children;
                     if (infos.Count > 0 && !scrollController.IsHidden)
                     {
                         FillerItem viewport = pageRenderer;
                         // This is the scale that fits the content width including the frame. For
                         // example, 800 available over 1000 + 0 gives 0.8. WholePage then takes the
                         // smaller of this and the height scale.
-                        float scale = ((LayoutItem)viewport).ScaledWidth / (((LayoutItem)scrollController).ScaledWidth + ((PanelStateBase)viewport).FrameSize.Width);
+                        float scale = viewport.ScaledWidth / (scrollController.ScaledWidth + viewport.FrameSize.Width);
 
                         if (!continuous)
                         {
-                            float hScale = ((LayoutItem)viewport).ScaledHeight / (((LayoutItem)scrollController).ScaledHeight + ((PanelStateBase)viewport).FrameSize.Height);
+                            float hScale = viewport.ScaledHeight / (scrollController.ScaledHeight + viewport.FrameSize.Height);
                             if (scale > hScale)
                                 scale = hScale;
                         }
@@ -1114,7 +1114,7 @@ namespace C1.Win.FlexViewer
                                 LayoutItem info = infos[i];
                                 if (info.IsHidden)
                                     continue;
-                                float wScale = ((LayoutItem)viewport).ScaledHeight / (info.ScaledHeight + ((PanelStateBase)viewport).FrameSize.Height);
+                                float wScale = viewport.ScaledHeight / (info.ScaledHeight + viewport.FrameSize.Height);
                                 if (scale > wScale)
                                     scale = wScale;
                             }
@@ -1129,7 +1129,7 @@ namespace C1.Win.FlexViewer
                 {
                     FillerItem viewport = pageRenderer;
                     isZoomFitting = true;
-                    zoomUpdated = viewport.ZoomTo(((LayoutItem)viewport).ScaledWidth / (((LayoutItem)scrollController).ScaledWidth + ((PanelStateBase)viewport).FrameSize.Width));
+                    zoomUpdated = viewport.ZoomTo(viewport.ScaledWidth / (scrollController.ScaledWidth + viewport.FrameSize.Width));
                     isZoomFitting = false;
                 }
 

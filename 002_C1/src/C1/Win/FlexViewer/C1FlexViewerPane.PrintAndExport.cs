@@ -935,7 +935,7 @@ public partial class C1FlexViewerPane
 	{
 		inputPanel.ThemeChanged(theme);
 
-		var scroll = (ScrollBarControl.ScrollBarStyle)((DirectRenderHost)this).ItemStyles.GetOrCreate("DxScrollBar", () => new ScrollBarControl.ScrollBarStyle());
+		var scroll = (ScrollBarControl.ScrollBarStyle)this.ItemStyles.GetOrCreate("DxScrollBar", () => new ScrollBarControl.ScrollBarStyle());
 		// A null theme restores the pane's own defaults and the scroll bar defaults.
 		if (theme == null)
 		{

@@ -373,7 +373,7 @@ namespace C1.Win.FlexViewer
       pageRenderer.ScrollTo(0f, 0f);
       pendingTarget = null;
 
-      ((LayoutContainer)scrollController).Items.ClearAndMaybeDispose(true);
+      scrollController.Items.ClearAndMaybeDispose(true);
       scrollController.ClearCells();
       scrollController.ClearRowLimits();
 
@@ -460,7 +460,7 @@ namespace C1.Win.FlexViewer
       if (Paginated)
       {
         pageRenderer.BackgroundColor = new ColorF(PageAreaBackColor);
-        ((PanelStateBase)pageRenderer).ContentAlignment = Alignment.TopCenter;
+        pageRenderer.ContentAlignment = Alignment.TopCenter;
       }
       else
       {
@@ -487,9 +487,9 @@ namespace C1.Win.FlexViewer
         ThumbViewActive = false;
       }
 
-      if (((PanelStateBase)thumbnailView).Content != null)
+      if (thumbnailView.Content != null)
       {
-        ((PanelStateBase)thumbnailView).Content = null;
+        thumbnailView.Content = null;
         var thumbItems = thumbScroller.Items;
         if (updateLayout)
         {
@@ -508,13 +508,13 @@ namespace C1.Win.FlexViewer
         outlineView.ScrollTo(0f, 0f);
         OutlinePanelVisible = false;
       }
-      if (((PanelStateBase)outlineView).Content != null)
+      if (outlineView.Content != null)
       {
         highlightManager.SelectedIndex = -1;
         restoreOutlineScroll = false;
-        ((PanelStateBase)outlineView).Content = null;
+        outlineView.Content = null;
         highlightManager.ReleaseLayouts();
-        ((LayoutContainer)highlightManager).Items.Clear();
+        highlightManager.Items.Clear();
       }
     }
 
