@@ -381,18 +381,18 @@ internal class TextSelectionTool : GridLayoutEngine
     /// </summary>
     internal PageRenderer HitTestPage(float x, float y)
     {
-        var c = this.Items.ItemList;
-        for (int j = c.Count - 1; j >= 0; j--)
+        var items = this.Items.ItemList;
+        for (int j = items.Count - 1; j >= 0; j--)
         {
-            var pb = (OutlineHost)c[j];
-            var p = (PageRenderer)pb.Content;
-            if (p.IsConnected && !p.IsHidden)
+            var host = (OutlineHost)items[j];
+            var page = (PageRenderer)host.Content;
+            if (page.IsConnected && !page.IsHidden)
             {
-                float num = x - pb.RectLeft;
-                float num2 = y - pb.RectTop;
-                if (p.Bounds.Contains(num, num2))
+                float offsetX = x - host.RectLeft;
+                float offsetY = y - host.RectTop;
+                if (page.Bounds.Contains(offsetX, offsetY))
                 {
-                    return p;
+                    return page;
                 }
             }
         }
@@ -706,15 +706,15 @@ internal class TextSelectionTool : GridLayoutEngine
         x -= this.RectLeft;
         y -= this.RectTop;
 
-        RectF @do;
-        var q = HitTestPage(x, y);
-        if (q != null && TryGetBounds(q, false, out @do))
+        RectF bounds;
+        var page = HitTestPage(x, y);
+        if (page != null && TryGetBounds(page, false, out bounds))
         {
-            var pageItem = q.Page;
+            var pageItem = page.Page;
             // Converts to unscaled page units, then steps back by glyphOffsetX/glyphOffsetY so the
             // test lands inside the glyph, not below it.
-            x = (x - @do.Left) / Scale - (float)glyphOffsetX;
-            y = (y - @do.Top) / Scale - (float)glyphOffsetY;
+            x = (x - bounds.Left) / Scale - (float)glyphOffsetX;
+            y = (y - bounds.Top) / Scale - (float)glyphOffsetY;
             var pos = pageItem.HitTest(x, y).TextPosition;
             if (pos != null)
             {
