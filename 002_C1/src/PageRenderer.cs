@@ -33,96 +33,96 @@ internal class PageRenderer : LayoutItem
         get { return page; }
     }
 
-    internal override void DrawOverlay(float a, float b, C1.Util.DX.RectF c)
+    internal override void DrawOverlay(float x, float y, C1.Util.DX.RectF dirty)
     {
-        C1.Util.DX.RectF @do = this.Bounds;
-        @do.Offset(a, b);
+        C1.Util.DX.RectF pageRect = this.Bounds;
+        pageRect.Offset(x, y);
         // Reduces the dirty rectangle to the page's on-screen area; nothing is drawn when they do
         // not overlap.
-        c.IntersectFast(ref @do);
-        if (!c.HasSpace)
+        dirty.IntersectFast(ref pageRect);
+        if (!dirty.HasSpace)
         {
             return;
         }
 
-        DirectRenderHost ee = base.Host;
-        C1FlexViewerPane ek = (C1FlexViewerPane)ee;
-        DeviceContext ei = ee.DeviceContext;
+        DirectRenderHost host = base.Host;
+        C1FlexViewerPane pane = (C1FlexViewerPane)host;
+        DeviceContext context = host.DeviceContext;
 
         // The clip keeps the page fill and content within the visible part of the page.
-        ei.PushAxisAlignedClip(c, AntialiasMode.Aliased);
-        if (ek.PageFillColor.A != 0)
+        context.PushAxisAlignedClip(dirty, AntialiasMode.Aliased);
+        if (pane.PageFillColor.A != 0)
         {
-            SolidColorBrush ej = ee.SolidBrush;
-            ej.SetColor(new C1.Util.DX.ColorF(ek.PageFillColor));
-            ei.FillRectangle(c, ej);
+            SolidColorBrush brush = host.SolidBrush;
+            brush.SetColor(new C1.Util.DX.ColorF(pane.PageFillColor));
+            context.FillRectangle(dirty, brush);
         }
-        float em = this.Scale;
-        C1.Util.DX.Matrix3x2 el = C1.Util.DX.Matrix3x2.Scale(em);
-        C1.Util.DX.Matrix3x2 en = C1.Util.DX.Matrix3x2.Identity;
-        C1.Util.DX.Matrix3x2 eo = C1.Util.DX.Matrix3x2.Identity;
-        float ep = @do.Width;
-        float eq = @do.Height;
-        // From here c is relative to the page's top-left corner, in unrotated pane units.
-        c.Offset(-@do.Left, -@do.Top);
-        switch (ek.ViewRotation)
+        float scale = this.Scale;
+        C1.Util.DX.Matrix3x2 scaleMatrix = C1.Util.DX.Matrix3x2.Scale(scale);
+        C1.Util.DX.Matrix3x2 translation = C1.Util.DX.Matrix3x2.Identity;
+        C1.Util.DX.Matrix3x2 rotation = C1.Util.DX.Matrix3x2.Identity;
+        float width = pageRect.Width;
+        float height = pageRect.Height;
+        // From here dirty is relative to the page's top-left corner, in unrotated pane units.
+        dirty.Offset(-pageRect.Left, -pageRect.Top);
+        switch (pane.ViewRotation)
         {
             case FlexViewerRotateView.NoRotation:
                 // Each rotation moves the origin to the page corner that becomes the content's
                 // top-left once rotated, e.g. for 90° clockwise the right-top corner.
-                en = C1.Util.DX.Matrix3x2.Translation(@do.Left, @do.Top);
-                @do = new C1.Util.DX.RectF(0, 0, ep, eq);
+                translation = C1.Util.DX.Matrix3x2.Translation(pageRect.Left, pageRect.Top);
+                pageRect = new C1.Util.DX.RectF(0, 0, width, height);
                 break;
             case FlexViewerRotateView.Rotation90Clockwise:
-                en = C1.Util.DX.Matrix3x2.Translation(@do.Right, @do.Top);
-                eo = C1.Util.DX.Matrix3x2.Rotation(90.0f);
+                translation = C1.Util.DX.Matrix3x2.Translation(pageRect.Right, pageRect.Top);
+                rotation = C1.Util.DX.Matrix3x2.Rotation(90.0f);
                 // Maps the clip into the rotated content space. On a page 100 wide, a clip
                 // spanning x 10..30 becomes y 70..90, and width and height are swapped.
-                c = new C1.Util.DX.RectF(
-                    c.Top,
-                    ep - c.Right,
-                    c.Height,
-                    c.Width);
+                dirty = new C1.Util.DX.RectF(
+                    dirty.Top,
+                    width - dirty.Right,
+                    dirty.Height,
+                    dirty.Width);
                 // Under a quarter turn the content's own width and height are swapped.
-                @do = new C1.Util.DX.RectF(0, 0, eq, ep);
+                pageRect = new C1.Util.DX.RectF(0, 0, height, width);
                 break;
             case FlexViewerRotateView.Rotation90CounterClockwise:
-                en = C1.Util.DX.Matrix3x2.Translation(@do.Left, @do.Bottom);
-                eo = C1.Util.DX.Matrix3x2.Rotation(-90.0f);
-                c = new C1.Util.DX.RectF(
-                    eq - c.Bottom,
-                    c.Left,
-                    c.Height,
-                    c.Width);
-                @do = new C1.Util.DX.RectF(0, 0, eq, ep);
+                translation = C1.Util.DX.Matrix3x2.Translation(pageRect.Left, pageRect.Bottom);
+                rotation = C1.Util.DX.Matrix3x2.Rotation(-90.0f);
+                dirty = new C1.Util.DX.RectF(
+                    height - dirty.Bottom,
+                    dirty.Left,
+                    dirty.Height,
+                    dirty.Width);
+                pageRect = new C1.Util.DX.RectF(0, 0, height, width);
                 break;
             case FlexViewerRotateView.Rotation180:
-                en = C1.Util.DX.Matrix3x2.Translation(@do.Right, @do.Bottom);
-                eo = C1.Util.DX.Matrix3x2.Rotation(180.0f);
+                translation = C1.Util.DX.Matrix3x2.Translation(pageRect.Right, pageRect.Bottom);
+                rotation = C1.Util.DX.Matrix3x2.Rotation(180.0f);
                 // For 180° this keeps the full page size rather than the clip size, so the clip
                 // grows to the page's extent from the mirrored corner.
-                c = new C1.Util.DX.RectF(
-                    ep - c.Right,
-                    eq - c.Bottom,
-                    ep,
-                    eq);
-                @do = new C1.Util.DX.RectF(0, 0, ep, eq);
+                dirty = new C1.Util.DX.RectF(
+                    width - dirty.Right,
+                    height - dirty.Bottom,
+                    width,
+                    height);
+                pageRect = new C1.Util.DX.RectF(0, 0, width, height);
                 break;
 
         }
         // The order is scale, then rotate, then translate, so the rotation pivots on the content
         // origin before it moves to the page corner.
-        var er = C1.Util.DX.Matrix3x2.Multiply(ref el, ref eo);
-        ei.Transform = C1.Util.DX.Matrix3x2.Multiply(ref er, ref en);
+        var scaleAndRotation = C1.Util.DX.Matrix3x2.Multiply(ref scaleMatrix, ref rotation);
+        context.Transform = C1.Util.DX.Matrix3x2.Multiply(ref scaleAndRotation, ref translation);
 
         // The item renders in unscaled page units, so the clip is divided by the zoom to match.
-        c.Scale(1 / em);
+        dirty.Scale(1 / scale);
         
-        this.page.Render(ek.MenuExtPageView.RenderCache, ei, ee, ref c, @do.Left / em, @do.Top / em);
+        this.page.Render(pane.MenuExtPageView.RenderCache, context, host, ref dirty, pageRect.Left / scale, pageRect.Top / scale);
 
 
         // Resets the transform and pops the clip so later overlays draw in plain pane coordinates.
-        ei.Transform = C1.Util.DX.Matrix3x2.Identity;
-        ei.PopAxisAlignedClip();
+        context.Transform = C1.Util.DX.Matrix3x2.Identity;
+        context.PopAxisAlignedClip();
     }
 }
