@@ -19,7 +19,7 @@ namespace C1.Win.FlexViewer
         /// default. Because of this, switching themes never leaves a value behind from the previous
         /// theme.
         /// </summary>
-        private void ApplySettings(ThemeValueReader e)
+        private void ApplySettings(ThemeValueReader reader)
         {
             // The outline button setters below write into paneExtension one color at a time.
             // Bracketing them with BeginUpdate/EndUpdate groups those writes into a single update.
@@ -31,83 +31,83 @@ namespace C1.Win.FlexViewer
                 // treats a key that explicitly holds Color.Empty as missing.
                 Color color;
                 // viewer common
-                if (!(color = e.GetColor("C1FlexViewer\\Common\\BackColor", Color.Empty)).IsEmpty) BackColor = PrintHelpers.EnsureOpaque(color); else ResetBackColor();
+                if (!(color = reader.GetColor("C1FlexViewer\\Common\\BackColor", Color.Empty)).IsEmpty) BackColor = PrintHelpers.EnsureOpaque(color); else ResetBackColor();
                 // The splitter color is applied with the common settings. The splitter is shared
                 // by the outline and parameter panels rather than belonging to one of them.
-                if (!(color = e.GetColor("C1FlexViewer\\Common\\SplitterColor", Color.Empty)).IsEmpty) SplitterColor = color; else ResetSplitterColor();
+                if (!(color = reader.GetColor("C1FlexViewer\\Common\\SplitterColor", Color.Empty)).IsEmpty) SplitterColor = color; else ResetSplitterColor();
 
                 // preview
-                if (!(color = e.GetColor("C1FlexViewer\\Preview\\PageAreaBackColor", Color.Empty)).IsEmpty) PageAreaBackColor = color; else ResetPageAreaBackColor();
+                if (!(color = reader.GetColor("C1FlexViewer\\Preview\\PageAreaBackColor", Color.Empty)).IsEmpty) PageAreaBackColor = color; else ResetPageAreaBackColor();
                 // Both PageAreaBackColor and PageFillColor can write pageRenderer.ClearColor, but
                 // each does so only in its own Paginated mode, so the order of these two lines
                 // does not decide which one wins.
-                if (!(color = e.GetColor("C1FlexViewer\\Preview\\PageFillColor", Color.Empty)).IsEmpty) PageFillColor = color; else ResetPageFillColor();
-                if (!(color = e.GetColor("C1FlexViewer\\Preview\\LoadingPageForeColor", Color.Empty)).IsEmpty) LoadingPageForeColor = color; else ResetLoadingPageForeColor();
+                if (!(color = reader.GetColor("C1FlexViewer\\Preview\\PageFillColor", Color.Empty)).IsEmpty) PageFillColor = color; else ResetPageFillColor();
+                if (!(color = reader.GetColor("C1FlexViewer\\Preview\\LoadingPageForeColor", Color.Empty)).IsEmpty) LoadingPageForeColor = color; else ResetLoadingPageForeColor();
                 // The key is held in a local because HasValue and GetFont both need it.
                 string loadFont = "C1FlexViewer\\Preview\\LoadingPageFont";
                 // Fonts are tested with HasValue instead of an empty sentinel. A missing font sets
                 // null, and GetLoadingPageFont then falls back to titleFont.
-                if (e.HasValue(loadFont)) LoadingPageFont = e.GetFont(loadFont); else LoadingPageFont = null;
+                if (reader.HasValue(loadFont)) LoadingPageFont = reader.GetFont(loadFont); else LoadingPageFont = null;
                 // The three highlight colors repaint only when search matches or a selection
                 // exist, so applying a theme with no active search costs no repaint here.
-                if (!(color = e.GetColor("C1FlexViewer\\Preview\\FindMatchHighlightColor", Color.Empty)).IsEmpty) FindMatchHighlightColor = color; else ResetFindMatchHighlightColor();
-                if (!(color = e.GetColor("C1FlexViewer\\Preview\\ActiveFindMatchHighlightColor", Color.Empty)).IsEmpty) ActiveFindMatchHighlightColor = color; else ResetActiveFindMatchHighlightColor();
-                if (!(color = e.GetColor("C1FlexViewer\\Preview\\SelectionHighlightColor", Color.Empty)).IsEmpty) SelectionHighlightColor = color; else ResetSelectionHighlightColor();
-                if (!(color = e.GetColor("C1FlexViewer\\Preview\\TouchGripBackColor", Color.Empty)).IsEmpty) TouchGripBackColor = color; else ResetTouchGripBackColor();
-                if (!(color = e.GetColor("C1FlexViewer\\Preview\\TouchGripBorderColor", Color.Empty)).IsEmpty) TouchGripBorderColor = color; else ResetTouchGripBorderColor();
+                if (!(color = reader.GetColor("C1FlexViewer\\Preview\\FindMatchHighlightColor", Color.Empty)).IsEmpty) FindMatchHighlightColor = color; else ResetFindMatchHighlightColor();
+                if (!(color = reader.GetColor("C1FlexViewer\\Preview\\ActiveFindMatchHighlightColor", Color.Empty)).IsEmpty) ActiveFindMatchHighlightColor = color; else ResetActiveFindMatchHighlightColor();
+                if (!(color = reader.GetColor("C1FlexViewer\\Preview\\SelectionHighlightColor", Color.Empty)).IsEmpty) SelectionHighlightColor = color; else ResetSelectionHighlightColor();
+                if (!(color = reader.GetColor("C1FlexViewer\\Preview\\TouchGripBackColor", Color.Empty)).IsEmpty) TouchGripBackColor = color; else ResetTouchGripBackColor();
+                if (!(color = reader.GetColor("C1FlexViewer\\Preview\\TouchGripBorderColor", Color.Empty)).IsEmpty) TouchGripBorderColor = color; else ResetTouchGripBorderColor();
 
                 // outlines
-                if (!(color = e.GetColor("C1FlexViewer\\Outlines\\OutlineAreaBackColor", Color.Empty)).IsEmpty) OutlineAreaBackColor = color; else ResetOutlineAreaBackColor();
+                if (!(color = reader.GetColor("C1FlexViewer\\Outlines\\OutlineAreaBackColor", Color.Empty)).IsEmpty) OutlineAreaBackColor = color; else ResetOutlineAreaBackColor();
                 // The outline setters from here to the font only call
                 // highlightManager.InvalidateLayout, so their order does not matter.
-                if (!(color = e.GetColor("C1FlexViewer\\Outlines\\OutlineLineColor", Color.Empty)).IsEmpty) OutlineLineColor = color; else ResetOutlineLineColor();
+                if (!(color = reader.GetColor("C1FlexViewer\\Outlines\\OutlineLineColor", Color.Empty)).IsEmpty) OutlineLineColor = color; else ResetOutlineLineColor();
 
-                if (!(color = e.GetColor("C1FlexViewer\\Outlines\\OutlineBackColorNormal", Color.Empty)).IsEmpty) OutlineBackColorNormal = color; else ResetOutlineBackColorNormal();
-                if (!(color = e.GetColor("C1FlexViewer\\Outlines\\OutlineBackColorHot", Color.Empty)).IsEmpty) OutlineBackColorHot = color; else ResetOutlineBackColorHot();
-                if (!(color = e.GetColor("C1FlexViewer\\Outlines\\OutlineBackColorHotSelected", Color.Empty)).IsEmpty) OutlineBackColorHotSelected = color; else ResetOutlineBackColorHotSelected();
-                if (!(color = e.GetColor("C1FlexViewer\\Outlines\\OutlineBackColorSelected", Color.Empty)).IsEmpty) OutlineBackColorSelected = color; else ResetOutlineBackColorSelected();
+                if (!(color = reader.GetColor("C1FlexViewer\\Outlines\\OutlineBackColorNormal", Color.Empty)).IsEmpty) OutlineBackColorNormal = color; else ResetOutlineBackColorNormal();
+                if (!(color = reader.GetColor("C1FlexViewer\\Outlines\\OutlineBackColorHot", Color.Empty)).IsEmpty) OutlineBackColorHot = color; else ResetOutlineBackColorHot();
+                if (!(color = reader.GetColor("C1FlexViewer\\Outlines\\OutlineBackColorHotSelected", Color.Empty)).IsEmpty) OutlineBackColorHotSelected = color; else ResetOutlineBackColorHotSelected();
+                if (!(color = reader.GetColor("C1FlexViewer\\Outlines\\OutlineBackColorSelected", Color.Empty)).IsEmpty) OutlineBackColorSelected = color; else ResetOutlineBackColorSelected();
 
-                if (!(color = e.GetColor("C1FlexViewer\\Outlines\\OutlineForeColorNormal", Color.Empty)).IsEmpty) OutlineForeColorNormal = color; else ResetOutlineForeColorNormal();
-                if (!(color = e.GetColor("C1FlexViewer\\Outlines\\OutlineForeColorHot", Color.Empty)).IsEmpty) OutlineForeColorHot = color; else ResetOutlineForeColorHot();
-                if (!(color = e.GetColor("C1FlexViewer\\Outlines\\OutlineForeColorHotSelected", Color.Empty)).IsEmpty) OutlineForeColorHotSelected = color; else ResetOutlineForeColorHotSelected();
-                if (!(color = e.GetColor("C1FlexViewer\\Outlines\\OutlineForeColorSelected", Color.Empty)).IsEmpty) OutlineForeColorSelected = color; else ResetOutlineForeColorSelected();
+                if (!(color = reader.GetColor("C1FlexViewer\\Outlines\\OutlineForeColorNormal", Color.Empty)).IsEmpty) OutlineForeColorNormal = color; else ResetOutlineForeColorNormal();
+                if (!(color = reader.GetColor("C1FlexViewer\\Outlines\\OutlineForeColorHot", Color.Empty)).IsEmpty) OutlineForeColorHot = color; else ResetOutlineForeColorHot();
+                if (!(color = reader.GetColor("C1FlexViewer\\Outlines\\OutlineForeColorHotSelected", Color.Empty)).IsEmpty) OutlineForeColorHotSelected = color; else ResetOutlineForeColorHotSelected();
+                if (!(color = reader.GetColor("C1FlexViewer\\Outlines\\OutlineForeColorSelected", Color.Empty)).IsEmpty) OutlineForeColorSelected = color; else ResetOutlineForeColorSelected();
                 string outFont = "C1FlexViewer\\Outlines\\OutlineFont";
                 // Null clears any font set by an earlier theme, in the same way as the
                 // loading-page font above.
-                if (e.HasValue(outFont)) OutlineFont = e.GetFont(outFont); else OutlineFont = null;
+                if (reader.HasValue(outFont)) OutlineFont = reader.GetFont(outFont); else OutlineFont = null;
 
                 // outline expand/collapse buttons
-                if (!(color = e.GetColor("C1FlexViewer\\Outlines\\CollapseButton\\Default\\ForeColor", Color.Empty)).IsEmpty) OutlineButtonForeColorNormal = color; else ResetOutlineButtonForeColorNormal();
+                if (!(color = reader.GetColor("C1FlexViewer\\Outlines\\CollapseButton\\Default\\ForeColor", Color.Empty)).IsEmpty) OutlineButtonForeColorNormal = color; else ResetOutlineButtonForeColorNormal();
                 // The nine button colors each write one StyleColor slot of paneExtension. This is
                 // where the BeginUpdate bracket matters most.
-                if (!(color = e.GetColor("C1FlexViewer\\Outlines\\CollapseButton\\Default\\BackColor", Color.Empty)).IsEmpty) OutlineButtonBackColorNormal = color; else ResetOutlineButtonBackColorNormal();
-                if (!(color = e.GetColor("C1FlexViewer\\Outlines\\CollapseButton\\Default\\BorderColor", Color.Empty)).IsEmpty) OutlineButtonBorderColorNormal = color; else ResetOutlineButtonBorderColorNormal();
-                if (!(color = e.GetColor("C1FlexViewer\\Outlines\\CollapseButton\\Hot\\ForeColor", Color.Empty)).IsEmpty) OutlineButtonForeColorHot = color; else ResetOutlineButtonForeColorHot();
-                if (!(color = e.GetColor("C1FlexViewer\\Outlines\\CollapseButton\\Hot\\BackColor", Color.Empty)).IsEmpty) OutlineButtonBackColorHot = color; else ResetOutlineButtonBackColorHot();
-                if (!(color = e.GetColor("C1FlexViewer\\Outlines\\CollapseButton\\Hot\\BorderColor", Color.Empty)).IsEmpty) OutlineButtonBorderColorHot = color; else ResetOutlineButtonBorderColorHot();
-                if (!(color = e.GetColor("C1FlexViewer\\Outlines\\CollapseButton\\HotPressed\\ForeColor", Color.Empty)).IsEmpty) OutlineButtonForeColorPressed = color; else ResetOutlineButtonForeColorPressed();
-                if (!(color = e.GetColor("C1FlexViewer\\Outlines\\CollapseButton\\HotPressed\\BackColor", Color.Empty)).IsEmpty) OutlineButtonBackColorPressed = color; else ResetOutlineButtonBackColorPressed();
-                if (!(color = e.GetColor("C1FlexViewer\\Outlines\\CollapseButton\\HotPressed\\BorderColor", Color.Empty)).IsEmpty) OutlineButtonBorderColorPressed = color; else ResetOutlineButtonBorderColorPressed();
+                if (!(color = reader.GetColor("C1FlexViewer\\Outlines\\CollapseButton\\Default\\BackColor", Color.Empty)).IsEmpty) OutlineButtonBackColorNormal = color; else ResetOutlineButtonBackColorNormal();
+                if (!(color = reader.GetColor("C1FlexViewer\\Outlines\\CollapseButton\\Default\\BorderColor", Color.Empty)).IsEmpty) OutlineButtonBorderColorNormal = color; else ResetOutlineButtonBorderColorNormal();
+                if (!(color = reader.GetColor("C1FlexViewer\\Outlines\\CollapseButton\\Hot\\ForeColor", Color.Empty)).IsEmpty) OutlineButtonForeColorHot = color; else ResetOutlineButtonForeColorHot();
+                if (!(color = reader.GetColor("C1FlexViewer\\Outlines\\CollapseButton\\Hot\\BackColor", Color.Empty)).IsEmpty) OutlineButtonBackColorHot = color; else ResetOutlineButtonBackColorHot();
+                if (!(color = reader.GetColor("C1FlexViewer\\Outlines\\CollapseButton\\Hot\\BorderColor", Color.Empty)).IsEmpty) OutlineButtonBorderColorHot = color; else ResetOutlineButtonBorderColorHot();
+                if (!(color = reader.GetColor("C1FlexViewer\\Outlines\\CollapseButton\\HotPressed\\ForeColor", Color.Empty)).IsEmpty) OutlineButtonForeColorPressed = color; else ResetOutlineButtonForeColorPressed();
+                if (!(color = reader.GetColor("C1FlexViewer\\Outlines\\CollapseButton\\HotPressed\\BackColor", Color.Empty)).IsEmpty) OutlineButtonBackColorPressed = color; else ResetOutlineButtonBackColorPressed();
+                if (!(color = reader.GetColor("C1FlexViewer\\Outlines\\CollapseButton\\HotPressed\\BorderColor", Color.Empty)).IsEmpty) OutlineButtonBorderColorPressed = color; else ResetOutlineButtonBorderColorPressed();
 
                 // parameters
-                if (!(color = e.GetColor("C1FlexViewer\\Parameters\\ParamHeaderBackColor", Color.Empty)).IsEmpty) ParamHeaderBackColor = color; else ResetParamHeaderBackColor();
-                if (!(color = e.GetColor("C1FlexViewer\\Parameters\\ParamHeaderForeColor", Color.Empty)).IsEmpty) ParamHeaderForeColor = color; else ResetParamHeaderForeColor();
-                if (!(color = e.GetColor("C1FlexViewer\\Parameters\\ParamErrorForeColor", Color.Empty)).IsEmpty) ParamErrorForeColor = color; else ResetParamErrorForeColor();
+                if (!(color = reader.GetColor("C1FlexViewer\\Parameters\\ParamHeaderBackColor", Color.Empty)).IsEmpty) ParamHeaderBackColor = color; else ResetParamHeaderBackColor();
+                if (!(color = reader.GetColor("C1FlexViewer\\Parameters\\ParamHeaderForeColor", Color.Empty)).IsEmpty) ParamHeaderForeColor = color; else ResetParamHeaderForeColor();
+                if (!(color = reader.GetColor("C1FlexViewer\\Parameters\\ParamErrorForeColor", Color.Empty)).IsEmpty) ParamErrorForeColor = color; else ResetParamErrorForeColor();
 
                 // thumbnails
-                if (!(color = e.GetColor("C1FlexViewer\\Thumbnails\\ThumbAreaBackColor", Color.Empty)).IsEmpty) ThumbAreaBackColor = color; else ResetThumbAreaBackColor();
-                if (!(color = e.GetColor("C1FlexViewer\\Thumbnails\\ThumbBackColorHot", Color.Empty)).IsEmpty) ThumbBackColorHot = color; else ResetThumbBackColorHot();
-                if (!(color = e.GetColor("C1FlexViewer\\Thumbnails\\ThumbBackColorSelected", Color.Empty)).IsEmpty) ThumbBackColorSelected = color; else ResetThumbBackColorSelected();
-                if (!(color = e.GetColor("C1FlexViewer\\Thumbnails\\ThumbBackColorPressed", Color.Empty)).IsEmpty) ThumbBackColorPressed = color; else ResetThumbBackColorPressed();
-                if (!(color = e.GetColor("C1FlexViewer\\Thumbnails\\ThumbPageNumBackColor", Color.Empty)).IsEmpty) ThumbPageNumBackColor = color; else ResetThumbPageNumBackColor();
-                if (!(color = e.GetColor("C1FlexViewer\\Thumbnails\\ThumbPageNumForeColor", Color.Empty)).IsEmpty) ThumbPageNumForeColor = color; else ResetThumbPageNumForeColor();
+                if (!(color = reader.GetColor("C1FlexViewer\\Thumbnails\\ThumbAreaBackColor", Color.Empty)).IsEmpty) ThumbAreaBackColor = color; else ResetThumbAreaBackColor();
+                if (!(color = reader.GetColor("C1FlexViewer\\Thumbnails\\ThumbBackColorHot", Color.Empty)).IsEmpty) ThumbBackColorHot = color; else ResetThumbBackColorHot();
+                if (!(color = reader.GetColor("C1FlexViewer\\Thumbnails\\ThumbBackColorSelected", Color.Empty)).IsEmpty) ThumbBackColorSelected = color; else ResetThumbBackColorSelected();
+                if (!(color = reader.GetColor("C1FlexViewer\\Thumbnails\\ThumbBackColorPressed", Color.Empty)).IsEmpty) ThumbBackColorPressed = color; else ResetThumbBackColorPressed();
+                if (!(color = reader.GetColor("C1FlexViewer\\Thumbnails\\ThumbPageNumBackColor", Color.Empty)).IsEmpty) ThumbPageNumBackColor = color; else ResetThumbPageNumBackColor();
+                if (!(color = reader.GetColor("C1FlexViewer\\Thumbnails\\ThumbPageNumForeColor", Color.Empty)).IsEmpty) ThumbPageNumForeColor = color; else ResetThumbPageNumForeColor();
                 string numFont = "C1FlexViewer\\Thumbnails\\ThumbPageNumFont";
                 // Same rule as the other fonts: a missing key sets null rather than keeping the
                 // previous value.
-                if (e.HasValue(numFont)) ThumbPageNumFont = e.GetFont(numFont); else ThumbPageNumFont = null;
+                if (reader.HasValue(numFont)) ThumbPageNumFont = reader.GetFont(numFont); else ThumbPageNumFont = null;
                 // Kept last inside the try block. If any reader call throws, the finally below
                 // still closes the update.
-                if (!(color = e.GetColor("C1FlexViewer\\Thumbnails\\ThumbPageAreaBackColor", Color.Empty)).IsEmpty) ThumbPageAreaBackColor = color; else ResetThumbPageAreaBackColor();
+                if (!(color = reader.GetColor("C1FlexViewer\\Thumbnails\\ThumbPageAreaBackColor", Color.Empty)).IsEmpty) ThumbPageAreaBackColor = color; else ResetThumbPageAreaBackColor();
             }
             finally
             {

@@ -945,10 +945,10 @@ public partial class C1FlexViewerPane
 			return;
 		}
 
-		var t = new ThemeValueReader(theme);
-		ApplySettings(t);
+		var reader = new ThemeValueReader(theme);
+		ApplySettings(reader);
 
-		scroll.ApplyStyleSource(t);
+		scroll.ApplyStyleSource(reader);
 	}
 
     #endregion
@@ -957,7 +957,7 @@ public partial class C1FlexViewerPane
 
 	private void ResetThemeDefaults()
 	{
-		// Calls a() and b() around the resets, and b() still runs if a reset throws.
+		// Calls BeginUpdate and EndUpdate around the resets, and EndUpdate still runs if a reset throws.
 		paneExtension.BeginUpdate();
 		try
 		{
