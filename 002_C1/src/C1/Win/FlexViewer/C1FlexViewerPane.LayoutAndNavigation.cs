@@ -1409,45 +1409,44 @@ namespace C1.Win.FlexViewer
 			PageView position = null;
 			if (hasPages)
 			{
-				FillerItem pv = pageRenderer;
 				int viewIndex = currentPageIndex - firstLaidOutIndex;
 				if (viewIndex < 0)
 					return null;
 
 				RectF bounds;
-				PageRenderer pc = (PageRenderer)((PanelStateBase)scrollController.Items[viewIndex]).Content;
-				if (scrollController.TryGetBounds(pc, false, out bounds))
+				PageRenderer renderer = (PageRenderer)((PanelStateBase)scrollController.Items[viewIndex]).Content;
+				if (scrollController.TryGetBounds(renderer, false, out bounds))
 				{
 					// When scrollController.State is set, x is measured from the right edge of the
 					// content instead of the left.
-					float x = (!scrollController.State) ? bounds.Left + pv.HorizontalOffset : scrollController.RectWidth - bounds.Right + pv.RightOffset;
-					float y = bounds.Top + pv.VerticalOffset;
-					x = pv.PositionX + linkOverpan.Width - x / pv.Scale;
-					y = pv.PositionY + linkOverpan.Height - y / pv.Scale;
-					float nx, ny;
-					OutlineItem pcView = pc.Page;
+					float x = (!scrollController.State) ? bounds.Left + pageRenderer.HorizontalOffset : scrollController.RectWidth - bounds.Right + pageRenderer.RightOffset;
+					float y = bounds.Top + pageRenderer.VerticalOffset;
+					x = pageRenderer.PositionX + linkOverpan.Width - x / pageRenderer.Scale;
+					y = pageRenderer.PositionY + linkOverpan.Height - y / pageRenderer.Scale;
+					float pageX, pageY;
+					OutlineItem page = renderer.Page;
 					switch (ViewRotation)
 					{
 						// This undoes a 90° clockwise view: page x is the view's y, and page y is
 						// the page height minus the view's x.
 						case FlexViewerRotateView.Rotation90Clockwise:
-							nx = y;
-							ny = pcView.Height - x;
+							pageX = y;
+							pageY = page.Height - x;
 							break;
 						case FlexViewerRotateView.Rotation90CounterClockwise:
-							nx = pcView.Width - y;
-							ny = x;
+							pageX = page.Width - y;
+							pageY = x;
 							break;
 						case FlexViewerRotateView.Rotation180:
-							nx = pcView.Width - x;
-							ny = pcView.Height - y;
+							pageX = page.Width - x;
+							pageY = page.Height - y;
 							break;
 						default:
-							nx = x;
-							ny = y;
+							pageX = x;
+							pageY = y;
 							break;
 					}
-					position = new PageView(currentPageIndex, nx, ny);
+					position = new PageView(currentPageIndex, pageX, pageY);
 					if (acquireContext && SsrsMode)
 					{
 						//SSRS specific:
