@@ -118,7 +118,7 @@ internal class PageRenderer : LayoutItem
         // The item renders in unscaled page units, so the clip is divided by the zoom to match.
         dirty.Scale(1 / scale);
         
-        this.page.Render(pane.MenuExtPageView.RenderCache, context, host, ref dirty, pageRect.Left / scale, pageRect.Top / scale);
+        this.page.Render(pane.PageViewport.RenderCache, context, host, ref dirty, pageRect.Left / scale, pageRect.Top / scale);
 
 
         // Resets the transform and pops the clip so later overlays draw in plain pane coordinates.

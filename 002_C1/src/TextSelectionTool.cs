@@ -451,7 +451,7 @@ internal class TextSelectionTool : GridLayoutEngine
                                     ch = -ch;
                                 }
 
-                                var s = pane.MenuExtPageView;
+                                var s = pane.PageViewport;
                                 s.ScrollTo(s.OffsetX + ch, s.OffsetY + cv);
                             }
                         }
@@ -534,7 +534,7 @@ internal class TextSelectionTool : GridLayoutEngine
                         }
                         else if (!e.IsTouch && e.AllowsPanning)
                         {
-                            panView = pane.MenuExtPageView;
+                            panView = pane.PageViewport;
                             panStartX = e.X;
                             panStartY = e.Y;
                             panStartOffsetX = panView.OffsetX;

@@ -224,7 +224,7 @@ namespace C1.Win.FlexViewer
 
             paneExtension = new PaneExtension();
             paneExtension.Attach(this);
-            _SetLayout();
+            BuildLayout();
             ResetThemeDefaults();
         }
 
@@ -411,7 +411,7 @@ namespace C1.Win.FlexViewer
         /// Sets the page range up for the pages shown: whether the wide layout applies (pages
         /// placed side by side by their column), then the pages laid out around the current one.
         /// </summary>
-        private void InitPaginationEditingValue(bool forceChange)
+        private void UpdateWideLayoutAndRange(bool forceChange)
         {
             wideLayoutApplicable = false;
             foreach (var item in outlineItems)

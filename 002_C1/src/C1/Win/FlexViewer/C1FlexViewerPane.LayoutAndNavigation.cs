@@ -56,12 +56,12 @@ namespace C1.Win.FlexViewer
 
 		#region Menu
 
-		internal FillerItem MenuExtPageView
+		internal FillerItem PageViewport
 		{
 			get { return pageRenderer; }
 		}
 
-		internal TextSelectionTool MenuExtPageViewPanel
+		internal TextSelectionTool PageGrid
 		{
 			get { return scrollController; }
 		}
@@ -302,10 +302,10 @@ namespace C1.Win.FlexViewer
 						continuous = value;
 					else
 					{
-						int psc = PageSetCount;
-						int psi = PageSetIndex;
+						int oldPageSetCount = PageSetCount;
+						int oldPageSetIndex = PageSetIndex;
 						continuous = value;
-						UpdateReport(psc, psi);
+						RebuildPageSets(oldPageSetCount, oldPageSetIndex);
 					}
 					OnPropertyChanged("Continuous");
 				}
@@ -333,10 +333,10 @@ namespace C1.Win.FlexViewer
 						wideLayout = value;
 					else
 					{
-						int psc = PageSetCount;
-						int psi = PageSetIndex;
+						int oldPageSetCount = PageSetCount;
+						int oldPageSetIndex = PageSetIndex;
 						wideLayout = value;
-						UpdateReport(psc, psi);
+						RebuildPageSets(oldPageSetCount, oldPageSetIndex);
 					}
 					OnPropertyChanged("WideLayout");
 				}
@@ -364,10 +364,10 @@ namespace C1.Win.FlexViewer
 						facingPages = value;
 					else
 					{
-						int psc = PageSetCount;
-						int psi = PageSetIndex;
+						int oldPageSetCount = PageSetCount;
+						int oldPageSetIndex = PageSetIndex;
 						facingPages = value;
-						UpdateReport(psc, psi);
+						RebuildPageSets(oldPageSetCount, oldPageSetIndex);
 					}
 					OnPropertyChanged("FacingPages");
 				}
@@ -399,10 +399,10 @@ namespace C1.Win.FlexViewer
 						pageRows = value;
 					else
 					{
-						int psc = PageSetCount;
-						int psi = PageSetIndex;
+						int oldPageSetCount = PageSetCount;
+						int oldPageSetIndex = PageSetIndex;
 						pageRows = value;
-						UpdateReport(psc, psi);
+						RebuildPageSets(oldPageSetCount, oldPageSetIndex);
 					}
 					OnPropertyChanged("PageRows");
 				}
@@ -434,10 +434,10 @@ namespace C1.Win.FlexViewer
 						pageColumns = value;
 					else
 					{
-						int psc = PageSetCount;
-						int psi = PageSetIndex;
+						int oldPageSetCount = PageSetCount;
+						int oldPageSetIndex = PageSetIndex;
 						pageColumns = value;
-						UpdateReport(psc, psi);
+						RebuildPageSets(oldPageSetCount, oldPageSetIndex);
 					}
 					OnPropertyChanged("PageColumns");
 				}
@@ -738,7 +738,7 @@ namespace C1.Win.FlexViewer
 
 		#region Layout
 
-		private void _SetLayout()
+		private void BuildLayout()
 		{
 			verticalScrollBar = new VerticalLayout();
 			verticalScrollBar.IsOpen = false;
@@ -867,7 +867,7 @@ namespace C1.Win.FlexViewer
 		/// differ from the values the caller captured before changing the flag. Nothing happens
 		/// while hasPages is false.
 		/// </summary>
-		private void UpdateReport(int oldPageSetCount, int oldPageSetIndex)
+		private void RebuildPageSets(int oldPageSetCount, int oldPageSetIndex)
 		{
 			if (hasPages)
 			{
@@ -1361,9 +1361,9 @@ namespace C1.Win.FlexViewer
 		{
 			// The index is clamped to [0, PageSetCount - 1]. With no pages this gives -1 and then
 			// 0.
-			int psc = PageSetCount;
-			if (pageSetIndex >= psc)
-				pageSetIndex = psc - 1;
+			int pageSetCount = PageSetCount;
+			if (pageSetIndex >= pageSetCount)
+				pageSetIndex = pageSetCount - 1;
 			if (pageSetIndex < 0)
 				pageSetIndex = 0;
 			if (PageSetIndex != pageSetIndex)

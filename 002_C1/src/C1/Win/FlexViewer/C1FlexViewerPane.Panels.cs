@@ -1204,7 +1204,7 @@ namespace C1.Win.FlexViewer
                 ThumbManager.TryActivate();
                 return;
             }
-            MenuExtPageViewPanel.TryActivate();
+            PageGrid.TryActivate();
         }
 
         internal C1InputPanel TextInputPanel

@@ -425,7 +425,7 @@ namespace C1.Win.FlexViewer
       for (; pageIndex < shownPageCount; ++pageIndex)
         outlineItems.Add(new OutlineItem(this, pageIndex));
 
-      InitPaginationEditingValue(false);
+      UpdateWideLayoutAndRange(false);
 
       // Thumbnails are built only in paginated mode; ApplyPaginationMode removes them when leaving
       // it.
