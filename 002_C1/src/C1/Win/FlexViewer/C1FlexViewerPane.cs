@@ -976,7 +976,7 @@ namespace C1.Win.FlexViewer
         C1DocumentRange selection = null;
 
         // Paginated mode selects the whole document when the source supports it. Non-paginated
-        // mode selects only the page at currentPageIndex, and only when n_ of its item is set.
+        // mode selects only the page at currentPageIndex, and only when its item has its Page.
         if (currentSource.Paginated)
         {
           if (currentSource.Features.SupportsTextSelectionInPaginatedMode)
@@ -984,9 +984,9 @@ namespace C1.Win.FlexViewer
         }
         else if (currentPageIndex < outlineItems.Count)
         {
-          var pkg = outlineItems[currentPageIndex];
-          if (pkg.Page != null)
-            selection = currentSource.GetPageDocumentRange(pkg.Page, dxGraphics);
+          var item = outlineItems[currentPageIndex];
+          if (item.Page != null)
+            selection = currentSource.GetPageDocumentRange(item.Page, dxGraphics);
         }
 
         if (selection != null)
