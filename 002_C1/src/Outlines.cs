@@ -669,7 +669,7 @@ internal class OutlineController : StackLayoutEngine
                 if (value >= 0)
                 {
                     // Scrolls the newly selected entry into view with a 15-unit top margin.
-                    _pane.OutlineLayoutPanel.ScrollIntoView(Items[value], 0f, 15f, -1f, -1f);
+                    _pane.OutlineView.ScrollIntoView(Items[value], 0f, 15f, -1f, -1f);
                 }
 
                 if (_pane.activeItem != null)
@@ -893,7 +893,7 @@ internal class OutlineController : StackLayoutEngine
                 {
                     index = SelectedIndex;
                     float bottom = Items[index].RectBottom;
-                    float delta = _pane.OutlineLayoutPanel.RectHeight;
+                    float delta = _pane.OutlineView.RectHeight;
                     // Moves up to the first visible entry that is more than one viewport height
                     // above the current entry's bottom.
                     for (--index; index >= 0; --index)
@@ -915,7 +915,7 @@ internal class OutlineController : StackLayoutEngine
                 {
                     index = SelectedIndex;
                     float top = Items[index].RectTop;
-                    float delta = _pane.OutlineLayoutPanel.RectHeight;
+                    float delta = _pane.OutlineView.RectHeight;
                     // Moves down to the first visible entry whose bottom is more than one viewport
                     // height below the current top. If none is found, it falls back to the last
                     // visible entry.

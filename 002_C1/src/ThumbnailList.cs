@@ -34,7 +34,7 @@ internal class ThumbnailList : StackPanel
 
 				if (value >= 0)
 				{
-					_pane.ThumbPanel.ScrollIntoView(Items[value], _pane.LinkOverpan.Width, _pane.LinkOverpan.Height, -1f, -1f);
+					_pane.ThumbnailView.ScrollIntoView(Items[value], _pane.LinkOverpan.Width, _pane.LinkOverpan.Height, -1f, -1f);
 				}
 
 				if (_pane.activeItem != null) _pane.activeItem.IsActive = false;
@@ -393,7 +393,7 @@ internal class ThumbnailList : StackPanel
 	private void findPageUp(int i)
 	{
 		var items = Items;
-		float linkOverpan = _pane.ThumbPanel.RectWidth - _pane.ThumbPanel.Scale * _pane.LinkOverpan.Width;
+		float linkOverpan = _pane.ThumbnailView.RectWidth - _pane.ThumbnailView.Scale * _pane.LinkOverpan.Width;
 
 		if (!this.State)
 		{
@@ -439,7 +439,7 @@ internal class ThumbnailList : StackPanel
 	private void findPageDown(int i)
 	{
 		var items = Items;
-		float linkOverpan = _pane.ThumbPanel.RectWidth - _pane.ThumbPanel.Scale * _pane.LinkOverpan.Width;
+		float linkOverpan = _pane.ThumbnailView.RectWidth - _pane.ThumbnailView.Scale * _pane.LinkOverpan.Width;
 
 		if (!this.State)
 		{
@@ -473,7 +473,7 @@ internal class ThumbnailList : StackPanel
 	private void findVertPageUp(int i)
 	{
 		var items = Items;
-		float linkOverpan = _pane.ThumbPanel.RectHeight - _pane.ThumbPanel.Scale * _pane.LinkOverpan.Height;
+		float linkOverpan = _pane.ThumbnailView.RectHeight - _pane.ThumbnailView.Scale * _pane.LinkOverpan.Height;
 
 		float col = items[i].RectBottom;
 		for (i--; i >= 0; i--)
@@ -501,7 +501,7 @@ internal class ThumbnailList : StackPanel
 	private void findVertPageDown(int i)
 	{
 		var items = Items;
-		float linkOverpan = _pane.ThumbPanel.RectHeight - _pane.ThumbPanel.Scale * _pane.LinkOverpan.Height;
+		float linkOverpan = _pane.ThumbnailView.RectHeight - _pane.ThumbnailView.Scale * _pane.LinkOverpan.Height;
 
 		float col = items[i].RectTop;
 		for (i++; i < items.Count; i++)
@@ -645,7 +645,7 @@ internal class PanelSplitter : LayoutItem, ITouchDestination
 		_mouseX = x;
 		var pane = (C1FlexViewerPane)this.Host;
 		_origSize = _params ? pane.ParamPanelWidth : pane.OutlinePanelWidth;
-		_target = pane.ThumbViewActive ? pane.ThumbPanel : pane.OutlineLayoutPanel;
+		_target = pane.ThumbViewActive ? pane.ThumbnailView : pane.OutlineView;
 		// Item-change notifications on the scrolled list are turned off during the drag and turned
 		// back on in StopDragging; they must be paired or the list stays muted.
 		_target.ItemsChangedEnabled = false;

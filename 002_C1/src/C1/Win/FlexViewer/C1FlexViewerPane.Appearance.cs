@@ -242,7 +242,7 @@ namespace C1.Win.FlexViewer
                     OnPropertyChanged("LoadingPageForeColor");
                     // Repaints only when rendering is enabled. Otherwise the new color is simply
                     // stored.
-                    if (IsRenderEnabled)
+                    if (IsGenerating)
                         scrollController.Invalidate();
                 }
             }

@@ -399,7 +399,7 @@ namespace C1.Win.FlexViewer
         internal bool IsOperationPending => busy;
 
         /// <summary>The document is being generated: loading pages show, page setup waits.</summary>
-        internal bool IsRenderEnabled => isGenerating;
+        internal bool IsGenerating => isGenerating;
 
         /// <summary>The renderer started (its factories exist).</summary>
         internal bool PackageInitialized => D2DFactory != null;

@@ -466,7 +466,7 @@ namespace C1.Win.FlexViewer
 
         #region ** Outline Pad
 
-        internal FillerItem OutlineLayoutPanel
+        internal FillerItem OutlineView
         {
             get { return outlineView; }
         }
@@ -476,7 +476,7 @@ namespace C1.Win.FlexViewer
             get { return highlightManager; }
         }
 
-        internal VerticalLayout OutlineTreeView
+        internal VerticalLayout OutlineScrollBar
         {
             get { return outlineScrollBar; }
         }
@@ -1212,7 +1212,7 @@ namespace C1.Win.FlexViewer
             get { return inputPanel; }
         }
 
-        internal InputButton InputPanelButton
+        internal InputButton ApplyButton
         {
             get { return applyButton; }
         }

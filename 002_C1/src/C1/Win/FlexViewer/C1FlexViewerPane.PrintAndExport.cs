@@ -287,7 +287,7 @@ public partial class C1FlexViewerPane
 		{
 			// Changes are ignored while there are no pages or while a render is in progress.
 			// Otherwise they are stored on the source and the document is regenerated.
-			if (HasPages && !IsRenderEnabled)
+			if (HasPages && !IsGenerating)
 			{
 				var pagination = currentSource.PageSettings;
 				pagination.AssignFrom(value);
@@ -313,7 +313,7 @@ public partial class C1FlexViewerPane
 	/// <returns>True if a user clicked 'OK' and False otherwise.</returns>
 	public bool PageSetup()
 	{
-		if (!hasPages || !Paginated || IsRenderEnabled)
+		if (!hasPages || !Paginated || IsGenerating)
 		{
 			return false;
 		}
@@ -344,7 +344,7 @@ public partial class C1FlexViewerPane
 	public bool Print()
 	{
 		// check state before print
-		if (!hasPages || !Paginated || IsRenderEnabled)
+		if (!hasPages || !Paginated || IsGenerating)
 		{
 			return false;
 		}
@@ -490,7 +490,7 @@ public partial class C1FlexViewerPane
 	public FlexViewerXpsType ExportToXps(Stream stream)
 	{
 		// check state before export
-		if (!hasPages || !Paginated || IsRenderEnabled || SsrsMode)
+		if (!hasPages || !Paginated || IsGenerating || SsrsMode)
 		{
 			return FlexViewerXpsType.Unknown;
 		}

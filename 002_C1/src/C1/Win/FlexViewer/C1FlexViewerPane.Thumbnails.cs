@@ -485,7 +485,7 @@ namespace C1.Win.FlexViewer
 			this.ThumbPageAreaBackColor = buttonTextColor;
 		}
 
-		internal FillerItem ThumbPanel
+		internal FillerItem ThumbnailView
 		{
 			get
 			{

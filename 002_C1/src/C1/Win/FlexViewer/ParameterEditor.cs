@@ -200,9 +200,9 @@ namespace C1.Win.FlexViewer
         internal void OnValueChanged()
         {
             InputComponent capturedComponent = Pane.TextInputPanel.GetCapturedComponent();
-            // Commits are skipped while the component held by Pane.InputPanelButton owns the mouse capture, so
+            // Commits are skipped while the component held by Pane.ApplyButton owns the mouse capture, so
             // pressing it does not trigger a commit.
-            if (capturedComponent == null || capturedComponent != Pane.InputPanelButton)
+            if (capturedComponent == null || capturedComponent != Pane.ApplyButton)
             {
                 if (TryCommit())
                     Pane.ValidateEditors(this);
