@@ -46,7 +46,7 @@ namespace C1.Win.FlexViewer
                 // The key is held in a local because HasValue and GetFont both need it.
                 string loadFont = "C1FlexViewer\\Preview\\LoadingPageFont";
                 // Fonts are tested with HasValue instead of an empty sentinel. A missing font sets
-                // null, and GetLoadingPageFont then falls back to titleFont.
+                // null, and GetLoadingPageFont then falls back to defaultLoadingPageFont.
                 if (reader.HasValue(loadFont)) LoadingPageFont = reader.GetFont(loadFont); else LoadingPageFont = null;
                 // The three highlight colors repaint only when search matches or a selection
                 // exist, so applying a theme with no active search costs no repaint here.
@@ -269,14 +269,14 @@ namespace C1.Win.FlexViewer
         [System.ComponentModel.DefaultValue((string)null), System.ComponentModel.Localizable(true)]
         public Font LoadingPageFont
         {
-            get { return captionFont; }
+            get { return loadingPageFont; }
             set
             {
                 // This is a reference comparison, so assigning an equal but distinct Font instance
                 // still counts as a change. No repaint is requested here.
-                if (captionFont != value)
+                if (loadingPageFont != value)
                 {
-                    captionFont = value;
+                    loadingPageFont = value;
                     OnPropertyChanged("LoadingPageFont");
                 }
             }
@@ -284,11 +284,11 @@ namespace C1.Win.FlexViewer
 
         /// <summary>
         /// Returns the font actually used for the loading message. A null LoadingPageFont means
-        /// titleFont is used, so callers need not handle null themselves.
+        /// defaultLoadingPageFont is used, so callers need not handle null themselves.
         /// </summary>
         internal Font GetLoadingPageFont()
         {
-            return captionFont ?? titleFont;
+            return loadingPageFont ?? defaultLoadingPageFont;
         }
 
         /// <summary>
@@ -303,9 +303,9 @@ namespace C1.Win.FlexViewer
                 if (paneAccentColor != value)
                 {
                     paneAccentColor = value;
-                    // highlightNormal is updated before the notification, so a repaint triggered
+                    // findMatchHighlight is updated before the notification, so a repaint triggered
                     // by a handler already uses the new color.
-                    highlightNormal.BackColor = value;
+                    findMatchHighlight.BackColor = value;
                     OnPropertyChanged("FindMatchHighlightColor");
                     // searchManager can be null. The guard also skips the repaint when there are
                     // no matches, since nothing would look different.
@@ -342,8 +342,8 @@ namespace C1.Win.FlexViewer
                 {
                     paneErrorColor = value;
                     // The same pattern as FindMatchHighlightColor, but for the single current
-                    // match through highlightCurrent.
-                    highlightCurrent.BackColor = value;
+                    // match through activeFindMatchHighlight.
+                    activeFindMatchHighlight.BackColor = value;
                     OnPropertyChanged("ActiveFindMatchHighlightColor");
                     if (searchManager != null && searchManager.HasFoundPositions())
                         scrollController.Invalidate();
@@ -379,9 +379,9 @@ namespace C1.Win.FlexViewer
                 if (paneSelectionColor != value)
                 {
                     paneSelectionColor = value;
-                    // highlightSelected carries the color into rendering. The stored field alone
+                    // selectionHighlight carries the color into rendering. The stored field alone
                     // is not enough.
-                    highlightSelected.BackColor = value;
+                    selectionHighlight.BackColor = value;
                     OnPropertyChanged("SelectionHighlightColor");
                     // A repaint is needed only when something is selected. With a null
                     // selectionRange only the stored color changes.

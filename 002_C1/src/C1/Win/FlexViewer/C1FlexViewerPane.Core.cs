@@ -81,12 +81,12 @@ namespace C1.Win.FlexViewer
         private C1TextSearchManager searchManager;
         private string searchText;
         private C1FindTextParams findParams;
-        private bool searchUpPending, searchStarted, isSearchActive, queuedMatchWholeWord, queuedMatchCase, queuedSearchUp;
-        private int lastHighlightIndex;
+        private bool searchUpPending, searchStarted, limitSearchToCurrentPage, queuedMatchWholeWord, queuedMatchCase, queuedSearchUp;
+        private int searchPageIndex;
         private C1DocumentRange selectionRange;
         private HitTestResult dragStartPosition;
         private bool isDragSelecting, selectMouseMode, isHyperlinkHovered, statusFromLink, cancelPending, isPrinting;
-        private C1HighlightAttrs highlightNormal, highlightCurrent, highlightSelected;
+        private C1HighlightAttrs findMatchHighlight, activeFindMatchHighlight, selectionHighlight;
 
         // views
         private FillerItem pageRenderer, thumbnailView, outlineView;
@@ -132,7 +132,7 @@ namespace C1.Win.FlexViewer
         private FlexViewerXpsType xpsType;
 
         // fonts (null: the default below) and colours
-        private Font captionFont, titleFont, hintFont, largeFont, labelFont, boldTitleFont;
+        private Font loadingPageFont, defaultLoadingPageFont, outlineFont, defaultOutlineFont, thumbPageNumFont, defaultThumbPageNumFont;
         private Color paneBackColor, paneForeColor, paneTextColor, paneAccentColor, paneErrorColor, paneSelectionColor, paneLightColor,
             paneWarningColor, paneLightBlueAccent, paneButtonBackColor, paneBorderColor, paneHighlightTextColor, paneLightGrayColor,
             paneSalmonColor, paneErrorHighlightColor, paneBlackTextColor, paneBlackLineColor, paneWhiteItemColor, paneWhiteFrameColor,
@@ -163,7 +163,7 @@ namespace C1.Win.FlexViewer
             parameterStrings = new ParameterStrings();
             miscStrings = new MiscStrings();
             statusText = string.Empty;
-            lastHighlightIndex = -1;
+            searchPageIndex = -1;
             pendingPageIndex = -1;
             syncLock = new object();
 
@@ -200,9 +200,9 @@ namespace C1.Win.FlexViewer
             thumbPadding = defaultThumbPadding;
             thumbPageNumSpacing = 10;
 
-            titleFont = new Font(Control.DefaultFont.FontFamily, 14f);
-            largeFont = Control.DefaultFont;
-            boldTitleFont = new Font(Control.DefaultFont, FontStyle.Bold);
+            defaultLoadingPageFont = new Font(Control.DefaultFont.FontFamily, 14f);
+            defaultOutlineFont = Control.DefaultFont;
+            defaultThumbPageNumFont = new Font(Control.DefaultFont, FontStyle.Bold);
             customCursors = new Dictionary<FlexViewerCursor, Cursor>
             {
                 { FlexViewerCursor.Default, Cursors.Default }, { FlexViewerCursor.Hyperlink, Cursors.Hand },

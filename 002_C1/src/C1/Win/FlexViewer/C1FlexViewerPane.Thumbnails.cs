@@ -120,13 +120,13 @@ namespace C1.Win.FlexViewer
 		{
 			get
 			{
-				return this.hintFont;
+				return this.outlineFont;
 			}
 			set
 			{
-				if (this.hintFont != value)
+				if (this.outlineFont != value)
 				{
-					this.hintFont = value;
+					this.outlineFont = value;
 					// Outline text layouts depend on the font, so they are rebuilt on next use.
 					this.highlightManager.ReleaseLayouts();
 					this.OnPropertyChanged("OutlineFont");
@@ -135,11 +135,11 @@ namespace C1.Win.FlexViewer
 		}
 
 		/// <summary>
-		/// Null selects largeFont.
+		/// Null selects defaultOutlineFont.
 		/// </summary>
 		internal Font EffectiveOutlineFont()
 		{
-			return this.hintFont ?? largeFont;
+			return this.outlineFont ?? defaultOutlineFont;
 		}
 
 		[C1Category("Colors")]
@@ -427,15 +427,15 @@ namespace C1.Win.FlexViewer
 		{
 			get
 			{
-				return this.labelFont;
+				return this.thumbPageNumFont;
 			}
 			// Cached item layouts were measured with the old font. They are released so the page
 			// numbers are measured again.
 			set
 			{
-				if (this.labelFont != value)
+				if (this.thumbPageNumFont != value)
 				{
-					this.labelFont = value;
+					this.thumbPageNumFont = value;
 					var pageLayouts = this.thumbScroller.Items;
 					for (var i = 0; i < pageLayouts.Count; i++)
 					{
@@ -449,11 +449,11 @@ namespace C1.Win.FlexViewer
 		}
 
 		/// <summary>
-		/// Null selects boldTitleFont, which is why the property's DefaultValue is null.
+		/// Null selects defaultThumbPageNumFont, which is why the property's DefaultValue is null.
 		/// </summary>
 		internal Font EffectiveThumbPageNumFont()
 		{
-			return this.labelFont ?? boldTitleFont;
+			return this.thumbPageNumFont ?? defaultThumbPageNumFont;
 		}
 
 		[C1Description("C1FlexViewerPane.ThumbPageAreaBackColor", "The color used to fill the area of a thumbnail where the page is drawn.")]

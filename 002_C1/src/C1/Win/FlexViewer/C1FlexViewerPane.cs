@@ -860,9 +860,9 @@ namespace C1.Win.FlexViewer
 
     private void CreateHighlightAttributes()
     {
-      highlightNormal = new C1HighlightAttrs { BackColor = FindMatchHighlightColor, ForeColor = Color.Transparent };
-      highlightCurrent = new C1HighlightAttrs { BackColor = ActiveFindMatchHighlightColor, ForeColor = Color.Transparent };
-      highlightSelected = new C1HighlightAttrs { BackColor = SelectionHighlightColor, ForeColor = Color.Transparent };
+      findMatchHighlight = new C1HighlightAttrs { BackColor = FindMatchHighlightColor, ForeColor = Color.Transparent };
+      activeFindMatchHighlight = new C1HighlightAttrs { BackColor = ActiveFindMatchHighlightColor, ForeColor = Color.Transparent };
+      selectionHighlight = new C1HighlightAttrs { BackColor = SelectionHighlightColor, ForeColor = Color.Transparent };
     }
 
     IList<C1FragmentHighlight> IC1HighlightingManager.GetFragmentHighlight(RenderFragment fragment)
@@ -874,7 +874,7 @@ namespace C1.Win.FlexViewer
 
       var highlights = new List<C1FragmentHighlight>();
 
-      searchManager?.GetFragmentHighligh(highlights, fragment, highlightNormal, highlightCurrent);
+      searchManager?.GetFragmentHighligh(highlights, fragment, findMatchHighlight, activeFindMatchHighlight);
 
       if (selectionRange != null)
       {
@@ -882,7 +882,7 @@ namespace C1.Win.FlexViewer
         if (range != null)
         {
           // The selection highlight is added after the search highlights.
-          highlights.Add(new C1FragmentHighlight(range, highlightSelected));
+          highlights.Add(new C1FragmentHighlight(range, selectionHighlight));
         }
       }
 
@@ -903,13 +903,13 @@ namespace C1.Win.FlexViewer
     {
       get
       {
-        return isSearchActive;
+        return limitSearchToCurrentPage;
       }
       set
       {
-        if (isSearchActive != value)
+        if (limitSearchToCurrentPage != value)
         {
-          isSearchActive = value;
+          limitSearchToCurrentPage = value;
           OnPropertyChanged("LimitSearchToCurrentPage");
         }
       }
@@ -1051,7 +1051,7 @@ namespace C1.Win.FlexViewer
 
       searchUpPending = false;
       findParams = null;
-      lastHighlightIndex = -1;
+      searchPageIndex = -1;
 
       // searchStarted is the field behind SearchStarted. The manager and selection are cleared
       // only when a search had started; otherwise false is returned.
@@ -1109,13 +1109,13 @@ namespace C1.Win.FlexViewer
         var pageIndexToBeginSearcth = 0;
         var searchScope = (Paginated) ? (SearchScope.AllPages) : (SearchScope.AllColumnPages);
 
-        // With LimitSearchToCurrentPage only the current page is searched, and lastHighlightIndex
+        // With LimitSearchToCurrentPage only the current page is searched, and searchPageIndex
         // records it so SearchNext and SearchPrevious can tell when the user has moved.
-        if (isSearchActive && currentPageIndex >= 0 && shownPageCount > 0)
+        if (limitSearchToCurrentPage && currentPageIndex >= 0 && shownPageCount > 0)
         {
           searchScope = SearchScope.CurrentPage;
           pageIndexToBeginSearcth = currentPageIndex;
-          lastHighlightIndex = pageIndexToBeginSearcth;
+          searchPageIndex = pageIndexToBeginSearcth;
         }
 
         searchManager.FindStartAsync(pageIndexToBeginSearcth, searchScope, findParams, false);
@@ -1136,7 +1136,7 @@ namespace C1.Win.FlexViewer
 
         // Continues from the active match unless the search is page-limited and the current page
         // differs from the page it was bound to.
-        if (!this.isSearchActive || this.lastHighlightIndex < 0 || this.currentPageIndex == this.lastHighlightIndex || this.searchManager.ActiveFoundPosition == null)
+        if (!this.limitSearchToCurrentPage || this.searchPageIndex < 0 || this.currentPageIndex == this.searchPageIndex || this.searchManager.ActiveFoundPosition == null)
         {
           searchManager.FindNextAsync(this.searchManager.ActiveFoundPosition, false);
           return;
@@ -1147,7 +1147,7 @@ namespace C1.Win.FlexViewer
           var options = this.findParams;
           ResetSearch();
           this.findParams = options;
-          this.lastHighlightIndex = this.currentPageIndex;
+          this.searchPageIndex = this.currentPageIndex;
           this.searchManager.FindStartAsync(this.currentPageIndex, SearchScope.CurrentPage, options, false);
           StatusText = this.MiscStrings.Searching;
         }
@@ -1165,7 +1165,7 @@ namespace C1.Win.FlexViewer
         if (this.searchManager.IsSearching())
           return;
 
-        if (!this.isSearchActive || this.lastHighlightIndex < 0 || this.currentPageIndex == this.lastHighlightIndex)
+        if (!this.limitSearchToCurrentPage || this.searchPageIndex < 0 || this.currentPageIndex == this.searchPageIndex)
         {
           searchManager.FindPreviousAsync(this.searchManager.ActiveFoundPosition, false);
           return;
@@ -1178,7 +1178,7 @@ namespace C1.Win.FlexViewer
           // first match.
           this.searchUpPending = true;
           this.findParams = options;
-          this.lastHighlightIndex = this.currentPageIndex;
+          this.searchPageIndex = this.currentPageIndex;
           this.searchManager.FindStartAsync(this.currentPageIndex, SearchScope.CurrentPage, options, false);
           StatusText = this.MiscStrings.Searching;
         }
