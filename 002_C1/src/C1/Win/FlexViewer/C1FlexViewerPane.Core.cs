@@ -24,8 +24,8 @@ namespace C1.Win.FlexViewer
         #region ** fields
 
         /// <summary>Grid columns of the parameters splitter and panel on the far side.</summary>
-        internal const int ActionPrint = 11;
-        internal const int ActionExport = 12;
+        internal const int FarParamSplitterColumn = 11;
+        internal const int FarParamPanelColumn = 12;
         /// <summary>The printer resolution used when the printer tells none; also the outline panel's least width.</summary>
         internal const int DefaultRasterDpi = 150;
         /// <summary>The parameters panel's least width.</summary>

@@ -273,7 +273,7 @@ namespace C1.Win.FlexViewer
 						if (ParamPanelAlignment == FlexViewerPanelAlignment.Near)
 							layout.SetRowSize(1, value);
 						else
-							layout.SetRowSize(ActionPrint, value);
+							layout.SetRowSize(FarParamSplitterColumn, value);
 					}
 					OnPropertyChanged("SplitterWidth");
 				}

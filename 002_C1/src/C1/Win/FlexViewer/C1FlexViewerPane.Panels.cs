@@ -1284,15 +1284,15 @@ namespace C1.Win.FlexViewer
 
                     var dock = (GridLayoutEngine)base.RootPanel.Content;
                     bool isLeft = paramPanelAlignment == FlexViewerPanelAlignment.Near;
-                    // On the far side, ActionPrint and ActionExport serve as the grid indices.
+                    // On the far side, FarParamSplitterColumn and FarParamPanelColumn serve as the grid indices.
                     if (!value)
                     {
                         inputPanel.Visible = false;
                         parameterSlot.IsParticipating = false;
                         parameterSplitter.IsParticipating = false;
 
-                        dock.RemoveRowSize(isLeft ? 1 : ActionPrint);
-                        dock.RemoveRowSize(isLeft ? 0 : ActionExport);
+                        dock.RemoveRowSize(isLeft ? 1 : FarParamSplitterColumn);
+                        dock.RemoveRowSize(isLeft ? 0 : FarParamPanelColumn);
 
                         if (!ThumbViewActive)
                             scrollController.TryActivate();
@@ -1307,8 +1307,8 @@ namespace C1.Win.FlexViewer
                         parameterSlot.IsParticipating = true;
                         parameterSplitter.IsParticipating = true;
 
-                        dock.SetRowSize(isLeft ? 0 : ActionExport, ParamPanelWidth);
-                        dock.SetRowSize(isLeft ? 1 : ActionPrint, SplitterWidth);
+                        dock.SetRowSize(isLeft ? 0 : FarParamPanelColumn, ParamPanelWidth);
+                        dock.SetRowSize(isLeft ? 1 : FarParamSplitterColumn, SplitterWidth);
                     }
 
                     OnPropertyChanged("ParamPanelVisible");
@@ -1339,8 +1339,8 @@ namespace C1.Win.FlexViewer
 
                     var dock = (GridLayoutEngine)base.RootPanel.Content;
                     bool isLeft = value == FlexViewerPanelAlignment.Near;
-                    dock.UpdateCell(parameterSplitter, 0, isLeft ? 1 : ActionPrint);
-                    dock.UpdateCell(parameterSlot, 0, isLeft ? 0 : ActionExport);
+                    dock.UpdateCell(parameterSplitter, 0, isLeft ? 1 : FarParamSplitterColumn);
+                    dock.UpdateCell(parameterSlot, 0, isLeft ? 0 : FarParamPanelColumn);
 
                     if (old)
                         ShowParameters = true;
@@ -1372,7 +1372,7 @@ namespace C1.Win.FlexViewer
                     {
                         var dock = (GridLayoutEngine)base.RootPanel.Content;
                         bool isLeft = paramPanelAlignment == FlexViewerPanelAlignment.Near;
-                        dock.SetRowSize(isLeft ? 0 : ActionExport, value);
+                        dock.SetRowSize(isLeft ? 0 : FarParamPanelColumn, value);
                     }
 
                     OnPropertyChanged("ParamPanelWidth");
@@ -1399,12 +1399,12 @@ namespace C1.Win.FlexViewer
             parameterSplitter = new PanelSplitter(true);
             parameterSplitter.IsParticipating = false;
             bool isLeft = paramPanelAlignment == FlexViewerPanelAlignment.Near;
-            parent.SetCell(parameterSplitter, 0, isLeft ? 1 : ActionPrint);
+            parent.SetCell(parameterSplitter, 0, isLeft ? 1 : FarParamSplitterColumn);
             parent.SetMergedSpan(parameterSplitter, 3, 1);
 
             parameterSlot = new LayoutItem();
             parameterSlot.IsParticipating = false;
-            parent.SetCell(parameterSlot, 0, isLeft ? 0 : ActionExport);
+            parent.SetCell(parameterSlot, 0, isLeft ? 0 : FarParamPanelColumn);
             parent.SetMergedSpan(parameterSlot, 3, 1);
         }
 
