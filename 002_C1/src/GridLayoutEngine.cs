@@ -293,8 +293,8 @@ internal class GridLayoutEngine : LayoutContainer
 
         bool fillsWidth = width > 0f;
         bool fillsHeight = height > 0f;
-        bool reverseRowNumbers = State;
-        // State mirrors the layout; with it set, columns are laid out right to left further down.
+        bool reverseRowNumbers = IsRightToLeft;
+        // IsRightToLeft mirrors the layout; with it set, columns are laid out right to left further down.
         Insets.GetExtents(out float left, out float top, out float wrapWidth, out float wrapHeight, scaleFactor, reverseRowNumbers);
         float right = left + wrapWidth;
         float bottom = top + wrapHeight;
@@ -832,7 +832,7 @@ internal class GridLayoutEngine : LayoutContainer
         columnCount--;
         for (int i = 0; i <= columnCount; i++)
         {
-            // With State set, the column order is walked backwards so the first column ends up on
+            // With IsRightToLeft set, the column order is walked backwards so the first column ends up on
             // the right.
             int newI = reverseRowNumbers ? columnCount - i : i;
             columnPos = widths[newI];

@@ -31,8 +31,8 @@ internal class LayoutItem : IDisposable
   internal const uint HoveredFlag = 1048576;
   internal const uint PressedFlag = 2097152;
   internal const uint MarkedFlag = 4194304;
-  internal const uint InheritsStateFlag = 8388608;
-  internal const uint StateFlag = 16777216;
+  internal const uint InheritsRightToLeftFlag = 8388608;
+  internal const uint RightToLeftFlag = 16777216;
   private uint flags;
   private DirectRenderHost host;
   private LayoutItem parent;
@@ -237,35 +237,35 @@ internal class LayoutItem : IDisposable
     }
   }
 
-  public bool InheritsState
+  public bool InheritsRightToLeft
   {
-    get => HasFlags(InheritsStateFlag);
+    get => HasFlags(InheritsRightToLeftFlag);
     set
     {
       // Inheritance is applied only when it is switched on; switching it off keeps the current
       // state.
-      if (!(UpdateFlag(InheritsStateFlag, value) & value) || parent == null)
+      if (!(UpdateFlag(InheritsRightToLeftFlag, value) & value) || parent == null)
         return;
-      ApplyState(parent.State);
+      ApplyRightToLeft(parent.IsRightToLeft);
     }
   }
 
-  public bool State
+  public bool IsRightToLeft
   {
-    get => HasFlags(StateFlag);
+    get => HasFlags(RightToLeftFlag);
     set
     {
-      // An explicit state stops inheriting from the parent.
-      ClearFlags(InheritsStateFlag);
-      ApplyState(value);
+      // An explicit setting stops inheriting from the parent.
+      ClearFlags(InheritsRightToLeftFlag);
+      ApplyRightToLeft(value);
     }
   }
 
-  private void ApplyState(bool state)
+  private void ApplyRightToLeft(bool rightToLeft)
   {
-    if (HasFlags(StateFlag) == state)
+    if (HasFlags(RightToLeftFlag) == rightToLeft)
       return;
-    SetState(state);
+    SetRightToLeft(rightToLeft);
   }
 
   public virtual bool IsParticipating
@@ -605,8 +605,8 @@ internal class LayoutItem : IDisposable
     if (newParent == null)
       return;
     SetHost(newParent.host);
-    if (InheritsState)
-      ApplyState(newParent.State);
+    if (InheritsRightToLeft)
+      ApplyRightToLeft(newParent.IsRightToLeft);
     if (newParent.IsActivated && IsOpen)
       SetActivated(true);
     if (!newParent.IsConnected || !IsParticipating)
@@ -687,12 +687,12 @@ internal class LayoutItem : IDisposable
     host = newHost;
   }
 
-  internal virtual void SetState(bool state)
+  internal virtual void SetRightToLeft(bool rightToLeft)
   {
-    if (state)
-      SetFlags(StateFlag);
+    if (rightToLeft)
+      SetFlags(RightToLeftFlag);
     else
-      ClearFlags(StateFlag);
+      ClearFlags(RightToLeftFlag);
     RequestLayout();
   }
 

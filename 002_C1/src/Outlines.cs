@@ -460,8 +460,7 @@ internal class OutlineItem2 : PresenterItem
 
         if (_d2_layout != null && pane != null)
         {
-            // In this class, State means right-to-left.
-            _d2_layout.SetReadingDirection(!State ? ReadingDirection.LeftToRight : ReadingDirection.RightToLeft);
+            _d2_layout.SetReadingDirection(!IsRightToLeft ? ReadingDirection.LeftToRight : ReadingDirection.RightToLeft);
 
             if (recalculate)
             {
@@ -501,7 +500,7 @@ internal class OutlineItem2 : PresenterItem
             DirectRenderHost host = Host;
             C1FlexViewerPane pane = (C1FlexViewerPane)host;
 
-            bool rtl = State;
+            bool rtl = IsRightToLeft;
             RectF renderRect = newRenderRect;
 
             Color textColor = Color.Empty;

@@ -96,7 +96,7 @@ internal class StackLayoutEngine : LayoutContainer
 
     /// <summary>
     /// Measures when width or height is zero or less, otherwise arranges items in the given size;
-    /// State mirrors alignment and, horizontally, order.
+    /// IsRightToLeft mirrors alignment and, horizontally, order.
     /// </summary>
     internal override void ArrangeStack(ref float width, ref float height, float scaleFactor)
     {
@@ -107,7 +107,7 @@ internal class StackLayoutEngine : LayoutContainer
 
         bool fillsWidth = width > 0f;
         bool fillsHeight = height > 0f;
-        bool reverse = State;
+        bool reverse = IsRightToLeft;
         Insets.GetExtents(out float left, out float top, out float right, out float bottom, scaleFactor, reverse);
         float horizontalInsets = left + right;
         float verticalInsets = top + bottom;
@@ -369,7 +369,7 @@ internal class StackLayoutEngine : LayoutContainer
             }
             for (int i = 0; i <= lastIndex; i++)
             {
-                // Reverse flips order along the stack; the vertical order ignores State.
+                // Reverse flips order along the stack; the vertical order ignores IsRightToLeft.
                 LayoutItem item = items[reverseOrder ? lastIndex - i : i];
                 if (item.IsHidden)
                 {
@@ -634,7 +634,7 @@ internal class StackLayoutEngine : LayoutContainer
             }
             for (int i = 0; i <= lastIndex; i++)
             {
-                // Horizontally, State and Reverse both flip order, so setting both gives normal
+                // Horizontally, IsRightToLeft and Reverse both flip order, so setting both gives normal
                 // order.
                 LayoutItem item = items[reverseOrder ^ reverse ? lastIndex - i : i];
                 if (item.IsHidden)

@@ -3,7 +3,7 @@ using C1.Util.DX;
 
 /// <summary>
 /// Lays children out in a row or column, optionally wrapping when a size is fixed, stretching to
-/// the largest child, and mirroring when State is set.
+/// the largest child, and mirroring when IsRightToLeft is set.
 /// </summary>
 internal class StackPanel : LayoutContainer
 {
@@ -54,7 +54,7 @@ internal class StackPanel : LayoutContainer
     // A positive width or height is fixed; zero means size to the content.
     bool flag1 = width > 0.0f;
     bool flag2 = height > 0.0f;
-    bool aw = State;
+    bool aw = IsRightToLeft;
     float x3;
     float y3;
     float wx;
@@ -188,7 +188,7 @@ internal class StackPanel : LayoutContainer
       bool forward = packing == PackMode.TopToBottom;
       if (forward || packing == PackMode.BottomToTop)
       {
-        // Unbounded height gives a single column; with State set, children align to the column's
+        // Unbounded height gives a single column; with IsRightToLeft set, children align to the column's
         // right edge.
         if (!flag2)
         {
@@ -345,7 +345,7 @@ internal class StackPanel : LayoutContainer
       else
       {
         bool flag5 = packing == PackMode.LeftToRight;
-        // State reverses horizontal order.
+        // IsRightToLeft reverses horizontal order.
         if (aw)
           flag5 = !flag5;
         if (!flag1)

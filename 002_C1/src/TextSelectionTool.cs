@@ -200,7 +200,7 @@ internal class TextSelectionTool : GridLayoutEngine
             case CommandIds.ContextMenu:
             case CommandIds.NavigateBack:
             case CommandIds.NavigateForward:
-            // Alt with arrow keys runs back/forward history; in the right-to-left State the
+            // Alt with arrow keys runs back/forward history; with IsRightToLeft set the
             // direction is reversed on mouse-up.
             case CommandIds.ArrowKey | CommandIds.KeyboardEvent | CommandIds.AltModifier | CommandIds.ModifierMask:
             case CommandIds.ArrowKey | CommandIds.RightKey | CommandIds.KeyboardEvent | CommandIds.AltModifier | CommandIds.ModifierMask:
@@ -281,7 +281,7 @@ internal class TextSelectionTool : GridLayoutEngine
                 break;
 
             case CommandIds.ArrowKey | CommandIds.KeyboardEvent | CommandIds.AltModifier | CommandIds.ModifierMask:
-                if (!this.State)
+                if (!this.IsRightToLeft)
                 {
                     this.GoBack(e);
                 }
@@ -296,7 +296,7 @@ internal class TextSelectionTool : GridLayoutEngine
                 break;
 
             case CommandIds.ArrowKey | CommandIds.RightKey | CommandIds.KeyboardEvent | CommandIds.AltModifier | CommandIds.ModifierMask:
-                if (!this.State)
+                if (!this.IsRightToLeft)
                 {
                     this.GoForward(e);
                 }
@@ -419,7 +419,7 @@ internal class TextSelectionTool : GridLayoutEngine
                         {
                             // When a drag selection leaves the visible area, the view scrolls 10
                             // units per move event toward the pointer, with the horizontal
-                            // direction flipped in State.
+                            // direction flipped when IsRightToLeft is set.
                             float ch = 0, cv = 0;
                             bool scrollOuts = false;
 
@@ -446,7 +446,7 @@ internal class TextSelectionTool : GridLayoutEngine
                             }
                             if (scrollOuts)
                             {
-                                if (this.State)
+                                if (this.IsRightToLeft)
                                 {
                                     ch = -ch;
                                 }
@@ -477,7 +477,7 @@ internal class TextSelectionTool : GridLayoutEngine
                     }
                     else if (panView != null)
                     {
-                        if (!this.State)
+                        if (!this.IsRightToLeft)
                         {
                             // Panning scrolls by the pointer's distance from the press point,
                             // starting from the offsets saved at press time. For example, a press

@@ -344,9 +344,9 @@ internal class ThumbnailItem : StackLayoutEngine
 				bounds.Scale(1f / totalScale);
 
 				brush.SetColor(new ColorF(argb));
-				// Reading direction follows State on each draw, so the cached layout can be reused
+				// Reading direction follows IsRightToLeft on each draw, so the cached layout can be reused
 				// after a direction change.
-				_textLayout.SetReadingDirection(!this.State ? ReadingDirection.LeftToRight : ReadingDirection.RightToLeft);
+				_textLayout.SetReadingDirection(!this.IsRightToLeft ? ReadingDirection.LeftToRight : ReadingDirection.RightToLeft);
 				dc.DrawTextLayout(new Point2F(bounds.X, bounds.Y), _textLayout, brush, DrawTextOptions.None);
 
 				dc.Transform = Matrix3x2.Identity;

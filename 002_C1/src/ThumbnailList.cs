@@ -198,7 +198,7 @@ internal class ThumbnailList : StackPanel
 				{
 					this.SelectedIndex = 0;
 				}
-				else if (!this.State)
+				else if (!this.IsRightToLeft)
 				{
 					if (!vertical)
 					{
@@ -228,7 +228,7 @@ internal class ThumbnailList : StackPanel
 				{
 					this.SelectedIndex = 0;
 				}
-				else if (!this.State)
+				else if (!this.IsRightToLeft)
 				{
 					if (!vertical)
 					{
@@ -395,7 +395,7 @@ internal class ThumbnailList : StackPanel
 		var items = Items;
 		float linkOverpan = _pane.ThumbnailView.RectWidth - _pane.ThumbnailView.Scale * _pane.LinkOverpan.Width;
 
-		if (!this.State)
+		if (!this.IsRightToLeft)
 		{
 			float row = items[i].RectRight;
 			for (i--; i >= 0; i--)
@@ -441,7 +441,7 @@ internal class ThumbnailList : StackPanel
 		var items = Items;
 		float linkOverpan = _pane.ThumbnailView.RectWidth - _pane.ThumbnailView.Scale * _pane.LinkOverpan.Width;
 
-		if (!this.State)
+		if (!this.IsRightToLeft)
 		{
 			float row = items[i].RectLeft;
 			for (i++; i < items.Count; i++)
@@ -661,9 +661,9 @@ internal class PanelSplitter : LayoutItem, ITouchDestination
 	{
 		var pane = (C1FlexViewerPane)this.Host;
 		// The delta is measured from the drag start rather than the last move, so rounding does
-		// not build up; in mirrored layout (State) it is negated.
+		// not build up; in mirrored layout (IsRightToLeft) it is negated.
 		float delta = (x - _mouseX) / this.Scale;
-		if (this.State)
+		if (this.IsRightToLeft)
 		{
 			delta = -delta;
 		}

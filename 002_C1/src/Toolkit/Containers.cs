@@ -222,7 +222,7 @@ internal class PanelStateBase : LayoutItem
     {
         if (TryReuseSize(ref width, ref height, scale))
             return;
-        Margins.GetExtents(out float l, out float t, out float r, out float b, scale, State);
+        Margins.GetExtents(out float l, out float t, out float r, out float b, scale, IsRightToLeft);
         float cw = 0f, ch = 0f;
         var c = content;
         if (c == null || !c.IsParticipating)
@@ -252,7 +252,7 @@ internal class PanelStateBase : LayoutItem
             c.Collapse();
             return;
         }
-        float x = l + LayoutMath.Place(LayoutMath.MirrorAlignment(horizontal, State), width - l - r, cw);
+        float x = l + LayoutMath.Place(LayoutMath.MirrorAlignment(horizontal, IsRightToLeft), width - l - r, cw);
         float y = t + LayoutMath.Place(vertical, height - t - b, ch);
         c.Bounds = new RectF(x, y, cw, ch);
     }
@@ -311,7 +311,7 @@ internal class PresenterItem : LayoutItem
         RequestLayout();
     }
 
-    /// <summary>The attached items get their own size at the item's sides (mirrored by State).</summary>
+    /// <summary>The attached items get their own size at the item's sides (mirrored by IsRightToLeft).</summary>
     internal override void ScaleSize(ref float width, ref float height, float scale)
     {
         if (TryReuseSize(ref width, ref height, scale))
@@ -321,7 +321,7 @@ internal class PresenterItem : LayoutItem
             var c = children[i];
             float w = 0f, h = 0f;
             c.ScaleSize(ref w, ref h, scale);
-            bool right = (sides[i] == Presenters.Right) != State;
+            bool right = (sides[i] == Presenters.Right) != IsRightToLeft;
             c.Bounds = new RectF(right ? width - w : 0f, Math.Max(0f, (height - h) / 2f), w, h);
         }
     }
@@ -570,7 +570,7 @@ internal class FillerItem : PanelStateBase
             return;
         viewW = width;
         viewH = height;
-        Margins.GetExtents(out float l, out float t, out float r, out float b, zs, State);
+        Margins.GetExtents(out float l, out float t, out float r, out float b, zs, IsRightToLeft);
         var c = Content;
         contentW = contentH = 0f;
         contentPlaced = false;
@@ -600,7 +600,7 @@ internal class FillerItem : PanelStateBase
         }
         extentW = contentW + l + r;
         extentH = contentH + t + b;
-        marginL = l + (extentW < width ? LayoutMath.Place(LayoutMath.MirrorAlignment(HorizontalAlignment, State), width, extentW) : 0f);
+        marginL = l + (extentW < width ? LayoutMath.Place(LayoutMath.MirrorAlignment(HorizontalAlignment, IsRightToLeft), width, extentW) : 0f);
         marginT = t + (extentH < height ? LayoutMath.Place(VerticalAlignment, height, extentH) : 0f);
         if (!float.IsNaN(anchorX))
         {

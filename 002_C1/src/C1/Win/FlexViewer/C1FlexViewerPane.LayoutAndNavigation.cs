@@ -1417,9 +1417,9 @@ namespace C1.Win.FlexViewer
 				PageRenderer renderer = (PageRenderer)((PanelStateBase)scrollController.Items[viewIndex]).Content;
 				if (scrollController.TryGetBounds(renderer, false, out bounds))
 				{
-					// When scrollController.State is set, x is measured from the right edge of the
+					// When scrollController.IsRightToLeft is set, x is measured from the right edge of the
 					// content instead of the left.
-					float x = (!scrollController.State) ? bounds.Left + pageRenderer.HorizontalOffset : scrollController.RectWidth - bounds.Right + pageRenderer.RightOffset;
+					float x = (!scrollController.IsRightToLeft) ? bounds.Left + pageRenderer.HorizontalOffset : scrollController.RectWidth - bounds.Right + pageRenderer.RightOffset;
 					float y = bounds.Top + pageRenderer.VerticalOffset;
 					x = pageRenderer.PositionX + linkOverpan.Width - x / pageRenderer.Scale;
 					y = pageRenderer.PositionY + linkOverpan.Height - y / pageRenderer.Scale;
@@ -1479,7 +1479,7 @@ namespace C1.Win.FlexViewer
 
 		/// <summary>
 		/// Bookmark bounds are converted to document units. x takes the right edge when
-		/// scrollController.State is set, matching GetPageNavTarget. Positions past the last page
+		/// scrollController.IsRightToLeft is set, matching GetPageNavTarget. Positions past the last page
 		/// are ignored.
 		/// </summary>
 		internal void UpdateHistory(C1BookmarkPosition position, PageView context)
@@ -1492,7 +1492,7 @@ namespace C1.Win.FlexViewer
 					if (!ThumbViewActive)
 					{
 						RectF bounds = BoundsToRectF(currentSource.Document, position.PageBounds);
-						ApplyViewPosition(new PageView(pageIndex, (!scrollController.State) ? bounds.Left : bounds.Right, bounds.Top), true, context);
+						ApplyViewPosition(new PageView(pageIndex, (!scrollController.IsRightToLeft) ? bounds.Left : bounds.Right, bounds.Top), true, context);
 					}
 					else
 					{

@@ -195,8 +195,8 @@ namespace C1.Win.FlexViewer
                 return;
             }
 
-            // When State is set, the horizontal offset is measured from the right edge.
-            if (!scrollController.State)
+            // When IsRightToLeft is set, the horizontal offset is measured from the right edge.
+            if (!scrollController.IsRightToLeft)
                 x = bounds.Left + viewer.OffsetX;
             else
                 x = scrollController.RectWidth - bounds.Right + viewer.RightOffset;
