@@ -25,7 +25,7 @@ using MouseActions = flexviewer::MouseActions;
 using MouseArgs = flexviewer::MouseArgs;
 using MultilineTextEditor = flexviewer::MultilineTextEditor;
 using OutlineController = flexviewer::OutlineController;
-using OutlineItem2 = flexviewer::OutlineItem2;
+using OutlineNodeItem = flexviewer::OutlineNodeItem;
 using PageRenderer = flexviewer::PageRenderer;
 using PanelStateBase = flexviewer::PanelStateBase;
 using TextSelectionTool = flexviewer::TextSelectionTool;
@@ -345,7 +345,7 @@ public class FlexViewerTests
         Assert.True(pane.ExecuteCommand(CommandIds.ListFirstItem));
         Assert.True(pane.ExecuteCommand(CommandIds.ListNextItem));
         Assert.True(pane.ExecuteCommand(CommandIds.ButtonSpace));
-        Assert.False(((OutlineItem2)outline.Items[1]).IsExpanded);
+        Assert.False(((OutlineNodeItem)outline.Items[1]).IsExpanded);
         Assert.True(pane.ExecuteCommand(CommandIds.ListNextItem));
         Assert.Equal(3, outline.SelectedIndex);
         Close(pane);

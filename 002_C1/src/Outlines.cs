@@ -14,9 +14,9 @@ using Color = System.Drawing.Color;
 /// </summary>
 internal class OutlineExpandButton : LayoutItem
 {
-    private OutlineItem2 _outlineItem;
+    private OutlineNodeItem _outlineItem;
 
-    public OutlineExpandButton(OutlineItem2 outlineItem)
+    public OutlineExpandButton(OutlineNodeItem outlineItem)
     {
         _outlineItem = outlineItem;
         IsCollapsed = false;
@@ -163,7 +163,7 @@ internal class OutlineExpandButton : LayoutItem
 /// One entry in the flat outline list. Nesting is expressed only by Level, and the entry finds its
 /// children by scanning forward from _index in the controller's Items.
 /// </summary>
-internal class OutlineItem2 : PresenterItem
+internal class OutlineNodeItem : PresenterItem
 {
     private string _caption;
     private C1.Win.Document.C1LinkTargetBase _target;
@@ -178,7 +178,7 @@ internal class OutlineItem2 : PresenterItem
     /// </summary>
     private bool _expanded = true;
 
-    public OutlineItem2(int level, int index, bool hasChildren, string caption, C1.Win.Document.C1LinkTargetBase target)
+    public OutlineNodeItem(int level, int index, bool hasChildren, string caption, C1.Win.Document.C1LinkTargetBase target)
     {
         _caption = caption;
         _target = target;
@@ -266,9 +266,9 @@ internal class OutlineItem2 : PresenterItem
         int level = _level + 1;
         for (int i = _index + 1; i < list.Count; i++)
         {
-            // Every entry in the list is assumed to be an OutlineItem2. Deeper entries are skipped
+            // Every entry in the list is assumed to be an OutlineNodeItem. Deeper entries are skipped
             // here and are handled by the recursive call.
-            var outline = list[i] as OutlineItem2;
+            var outline = list[i] as OutlineNodeItem;
             if (outline.Level == level)
             {
                 outline.IsParticipating = true;
@@ -296,7 +296,7 @@ internal class OutlineItem2 : PresenterItem
         int level = _level + 1;
         for (int i = _index + 1; i < list.Count; i++)
         {
-            OutlineItem2 child = (OutlineItem2)list[i];
+            OutlineNodeItem child = (OutlineNodeItem)list[i];
             if (child.Level == level)
             {
                 child.IsParticipating = true;
@@ -323,7 +323,7 @@ internal class OutlineItem2 : PresenterItem
         int level = _level + 1;
         for (int i = _index + 1; i < list.Count; i++)
         {
-            OutlineItem2 child = (OutlineItem2)list[i];
+            OutlineNodeItem child = (OutlineNodeItem)list[i];
             if (child.Level < level)
             {
                 break;
@@ -344,7 +344,7 @@ internal class OutlineItem2 : PresenterItem
         int level = _level + 1;
         for (int i = _index + 1; i < list.Count; i++)
         {
-            OutlineItem2 child = (OutlineItem2)list[i];
+            OutlineNodeItem child = (OutlineNodeItem)list[i];
             if (child.Level == level)
             {
                 child.IsParticipating = false;
@@ -689,7 +689,7 @@ internal class OutlineController : StackLayoutEngine
             OwnedItemCollection items = Items;
             for (int i = 0; i < items.Count; i++)
             {
-                ((OutlineItem2)items[i]).ReleaseTextLayout();
+                ((OutlineNodeItem)items[i]).ReleaseTextLayout();
             }
             RequestLayout();
         }
@@ -706,7 +706,7 @@ internal class OutlineController : StackLayoutEngine
             OwnedItemCollection items = Items;
             for (int i = 0; i < items.Count; i++)
             {
-                OutlineItem2 item = (OutlineItem2)items[i];
+                OutlineNodeItem item = (OutlineNodeItem)items[i];
                 switch (item.Level)
                 {
                     case 0:
@@ -808,7 +808,7 @@ internal class OutlineController : StackLayoutEngine
                 // Activation is ignored if the selected entry is hidden under a collapsed parent.
                 if (SelectedIndex >= 0)
                 {
-                    OutlineItem2 outline = (OutlineItem2)Items[SelectedIndex];
+                    OutlineNodeItem outline = (OutlineNodeItem)Items[SelectedIndex];
                     if (outline.IsParticipating)
                     {
                         outline.RaiseClick();
@@ -820,7 +820,7 @@ internal class OutlineController : StackLayoutEngine
             case CommandIds.ButtonSpace:
                 if (SelectedIndex >= 0)
                 {
-                    OutlineItem2 outline = (OutlineItem2)Items[SelectedIndex];
+                    OutlineNodeItem outline = (OutlineNodeItem)Items[SelectedIndex];
                     if (outline.HasExpandButton)
                     {
                         if (!outline.IsExpanded)
@@ -840,7 +840,7 @@ internal class OutlineController : StackLayoutEngine
             case CommandIds.ButtonSpaceShift:
                 if (SelectedIndex >= 0)
                 {
-                    OutlineItem2 outline = (OutlineItem2)Items[SelectedIndex];
+                    OutlineNodeItem outline = (OutlineNodeItem)Items[SelectedIndex];
                     if (outline.HasExpandButton)
                     {
                         if (!outline.IsExpanded)
@@ -1000,7 +1000,7 @@ internal class OutlineController : StackLayoutEngine
 
             for (int i = 0; i < outlines.Count; i++)
             {
-                OutlineItem2 outline = (OutlineItem2)outlines[i];
+                OutlineNodeItem outline = (OutlineNodeItem)outlines[i];
                 TextFormat fmt;
                 switch (outline.Level)
                 {

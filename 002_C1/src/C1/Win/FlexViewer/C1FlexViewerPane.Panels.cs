@@ -916,7 +916,7 @@ namespace C1.Win.FlexViewer
             foreach (OutlineNode node in currentSource.Document.Outlines)
             {
                 var child = node.HasChildren;
-                items.Add(new OutlineItem2(0, items.Count, child, node.Caption, node.LinkTarget));
+                items.Add(new OutlineNodeItem(0, items.Count, child, node.Caption, node.LinkTarget));
                 if (child)
                     AddOutlineChildren(node, items, 1);
             }
@@ -927,7 +927,7 @@ namespace C1.Win.FlexViewer
             foreach (OutlineNode p in node.Children)
             {
                 var child = p.HasChildren;
-                items.Add(new OutlineItem2(level, items.Count, child, p.Caption, p.LinkTarget));
+                items.Add(new OutlineNodeItem(level, items.Count, child, p.Caption, p.LinkTarget));
                 if (child)
                     AddOutlineChildren(p, items, level + 1);
             }
