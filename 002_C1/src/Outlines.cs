@@ -168,7 +168,7 @@ internal class OutlineNodeItem : PresenterItem
     private string _caption;
     private C1.Win.Document.C1LinkTargetBase _target;
     private int _level;
-    private TextLayout1 _d2_layout;
+    private TextLayout1 _textLayout;
     private float _leftOffset;
     private int _index;
     private OutlineExpandButton _expanderButton;
@@ -367,7 +367,7 @@ internal class OutlineNodeItem : PresenterItem
 
     internal void SetTextLayout(TextLayout1 layout)
     {
-        _d2_layout = layout;
+        _textLayout = layout;
     }
 
     /// <summary>
@@ -376,10 +376,10 @@ internal class OutlineNodeItem : PresenterItem
     /// </summary>
     internal void ReleaseTextLayout()
     {
-        TextLayout1 layout = _d2_layout;
+        TextLayout1 layout = _textLayout;
         if (layout != null)
         {
-            _d2_layout = null;
+            _textLayout = null;
             layout.Dispose();
             RequestLayout();
         }
@@ -458,9 +458,9 @@ internal class OutlineNodeItem : PresenterItem
 
         C1FlexViewerPane pane = Host as C1FlexViewerPane;
 
-        if (_d2_layout != null && pane != null)
+        if (_textLayout != null && pane != null)
         {
-            _d2_layout.SetReadingDirection(!IsRightToLeft ? ReadingDirection.LeftToRight : ReadingDirection.RightToLeft);
+            _textLayout.SetReadingDirection(!IsRightToLeft ? ReadingDirection.LeftToRight : ReadingDirection.RightToLeft);
 
             if (recalculate)
             {
@@ -478,9 +478,9 @@ internal class OutlineNodeItem : PresenterItem
 
                 // The wrap width is in unscaled units, after the indent and right padding are
                 // taken off, with a minimum of 16 so the text never gets a zero or negative width.
-                _d2_layout.SetMaxWidth(Math.Max(16, tmpWidth / zoomFactor - _leftOffset - pane.OutlineRightPadding));
+                _textLayout.SetMaxWidth(Math.Max(16, tmpWidth / zoomFactor - _leftOffset - pane.OutlineRightPadding));
                 TextMetrics txtMetrics = new TextMetrics();
-                _d2_layout.GetMetrics(ref txtMetrics);
+                _textLayout.GetMetrics(ref txtMetrics);
 
                 // The row height is the wrapped text height plus vertical padding above and below,
                 // scaled by zoom.
@@ -586,7 +586,7 @@ internal class OutlineNodeItem : PresenterItem
 
                 context.DrawTextLayout(
                    new Point2F(renderRect.Left + offset, renderRect.Top + pane.OutlineVerticalPadding),
-                   _d2_layout,
+                   _textLayout,
                    brushText,
                    DrawTextOptions.None);
 
