@@ -950,7 +950,7 @@ namespace C1.Win.FlexViewer
         {
             base.CreateDeviceResources();
             DirectRenderHost host = this;
-            dxGraphics = new C1DXGraphics((C1.Util.DX.Direct2D.DeviceContext)null, host.RenderTarget, host.RenderTargetBounds, host.D2DFactory, (C1.Util.DX.DirectWrite.Factory)host.DWriteFactory);
+            dxGraphics = new C1DXGraphics((C1.Util.DX.Direct2D.DeviceContext)null, host.RenderTarget, host.RenderTargetBounds, host.D2DFactory, host.DWriteFactory);
         }
 
         /// <summary>

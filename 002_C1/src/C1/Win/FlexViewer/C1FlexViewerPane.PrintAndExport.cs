@@ -807,7 +807,7 @@ public partial class C1FlexViewerPane
 			RasterDPI = raw,
 			ColorSpace = ColorSpace.Srgb
 		};
-		printControl = PrintControl.Create(host.GraphicsDevice, (C1.Util.DX.WIC.ImagingFactory)host.ImagingFactory, packageTarget.NativePointer, props);
+		printControl = PrintControl.Create(host.GraphicsDevice, host.ImagingFactory, packageTarget.NativePointer, props);
 		// On failure both earlier resources are released, leaving every print field null for the
 		// next attempt.
 		if (printControl == null)

@@ -1020,7 +1020,7 @@ namespace C1.Win.FlexViewer
 			if (this.thumbGraphics == null)
 			{
 				DirectRenderHost host = this;
-				this.thumbGraphics = new C1DXGraphics((C1.Util.DX.Direct2D.DeviceContext)null, host.D2DFactory, host.ImagingFactory, host.GraphicsDevice, (C1.Util.DX.DirectWrite.Factory)host.DWriteFactory);
+				this.thumbGraphics = new C1DXGraphics((C1.Util.DX.Direct2D.DeviceContext)null, host.D2DFactory, host.ImagingFactory, host.GraphicsDevice, host.DWriteFactory);
 			}
 
 			// Rendering runs outside the lock so the UI thread can keep enqueuing and clearing
