@@ -24,45 +24,45 @@ namespace C1.Win.FlexViewer
 				this[StyleColor.OutlineButtonForeNormal] = foreBlack;
 				// Each colour is read only when an effect is created, so a change must invalidate
 				// the expand and collapse effects of that same state to rebuild them.
-				ColorRules.AddChangeHandler((int)StyleColor.OutlineButtonForeNormal, S => S.GetEffectStore().Invalidate(new[] { (int)StyleEffect.OutlineButtonExpandNormal, (int)StyleEffect.OutlineButtonCollapseNormal }));
+				ColorRules.AddChangeHandler((int)StyleColor.OutlineButtonForeNormal, store => store.GetEffectStore().Invalidate(new[] { (int)StyleEffect.OutlineButtonExpandNormal, (int)StyleEffect.OutlineButtonCollapseNormal }));
 				this[StyleColor.OutlineButtonBackNormal] = backWhite;
-				ColorRules.AddChangeHandler((int)StyleColor.OutlineButtonBackNormal, S => S.GetEffectStore().Invalidate(new[] { (int)StyleEffect.OutlineButtonExpandNormal, (int)StyleEffect.OutlineButtonCollapseNormal }));
+				ColorRules.AddChangeHandler((int)StyleColor.OutlineButtonBackNormal, store => store.GetEffectStore().Invalidate(new[] { (int)StyleEffect.OutlineButtonExpandNormal, (int)StyleEffect.OutlineButtonCollapseNormal }));
 				this[StyleColor.OutlineButtonBorderNormal] = borderWhite;
-				ColorRules.AddChangeHandler((int)StyleColor.OutlineButtonBorderNormal, S => S.GetEffectStore().Invalidate(new[] { (int)StyleEffect.OutlineButtonExpandNormal, (int)StyleEffect.OutlineButtonCollapseNormal }));
+				ColorRules.AddChangeHandler((int)StyleColor.OutlineButtonBorderNormal, store => store.GetEffectStore().Invalidate(new[] { (int)StyleEffect.OutlineButtonExpandNormal, (int)StyleEffect.OutlineButtonCollapseNormal }));
 				this[StyleColor.OutlineButtonForeHot] = foreBlack;
-				ColorRules.AddChangeHandler((int)StyleColor.OutlineButtonForeHot, S => S.GetEffectStore().Invalidate(new[] { (int)StyleEffect.OutlineButtonExpandHot, (int)StyleEffect.OutlineButtonCollapseHot }));
+				ColorRules.AddChangeHandler((int)StyleColor.OutlineButtonForeHot, store => store.GetEffectStore().Invalidate(new[] { (int)StyleEffect.OutlineButtonExpandHot, (int)StyleEffect.OutlineButtonCollapseHot }));
 				this[StyleColor.OutlineButtonBackHot] = backLightBlue;
-				ColorRules.AddChangeHandler((int)StyleColor.OutlineButtonBackHot, S => S.GetEffectStore().Invalidate(new[] { (int)StyleEffect.OutlineButtonExpandHot, (int)StyleEffect.OutlineButtonCollapseHot }));
+				ColorRules.AddChangeHandler((int)StyleColor.OutlineButtonBackHot, store => store.GetEffectStore().Invalidate(new[] { (int)StyleEffect.OutlineButtonExpandHot, (int)StyleEffect.OutlineButtonCollapseHot }));
 				this[StyleColor.OutlineButtonBorderHot] = borderWhite;
-				ColorRules.AddChangeHandler((int)StyleColor.OutlineButtonBorderHot, S => S.GetEffectStore().Invalidate(new[] { (int)StyleEffect.OutlineButtonExpandHot, (int)StyleEffect.OutlineButtonCollapseHot }));
+				ColorRules.AddChangeHandler((int)StyleColor.OutlineButtonBorderHot, store => store.GetEffectStore().Invalidate(new[] { (int)StyleEffect.OutlineButtonExpandHot, (int)StyleEffect.OutlineButtonCollapseHot }));
 				this[StyleColor.OutlineButtonForePressed] = foreBlack;
-				ColorRules.AddChangeHandler((int)StyleColor.OutlineButtonForePressed, S => S.GetEffectStore().Invalidate(new[] { (int)StyleEffect.OutlineButtonExpandPressed, (int)StyleEffect.OutlineButtonCollapsePressed }));
+				ColorRules.AddChangeHandler((int)StyleColor.OutlineButtonForePressed, store => store.GetEffectStore().Invalidate(new[] { (int)StyleEffect.OutlineButtonExpandPressed, (int)StyleEffect.OutlineButtonCollapsePressed }));
 				this[StyleColor.OutlineButtonBackPressed] = backSkyBlue;
-				ColorRules.AddChangeHandler((int)StyleColor.OutlineButtonBackPressed, S => S.GetEffectStore().Invalidate(new[] { (int)StyleEffect.OutlineButtonExpandPressed, (int)StyleEffect.OutlineButtonCollapsePressed }));
+				ColorRules.AddChangeHandler((int)StyleColor.OutlineButtonBackPressed, store => store.GetEffectStore().Invalidate(new[] { (int)StyleEffect.OutlineButtonExpandPressed, (int)StyleEffect.OutlineButtonCollapsePressed }));
 				this[StyleColor.OutlineButtonBorderPressed] = borderWhite;
-				ColorRules.AddChangeHandler((int)StyleColor.OutlineButtonBorderPressed, S => S.GetEffectStore().Invalidate(new[] { (int)StyleEffect.OutlineButtonExpandPressed, (int)StyleEffect.OutlineButtonCollapsePressed }));
-				ResourceTable.Register((int)StyleBitmap.OutlineButtons, (G, S) => G.LoadBitmap("Glyphs.OutlineButtons.png", ContainerFormatGuids.Png));
+				ColorRules.AddChangeHandler((int)StyleColor.OutlineButtonBorderPressed, store => store.GetEffectStore().Invalidate(new[] { (int)StyleEffect.OutlineButtonExpandPressed, (int)StyleEffect.OutlineButtonCollapsePressed }));
+				ResourceTable.Register((int)StyleBitmap.OutlineButtons, (host, store) => host.LoadBitmap("Glyphs.OutlineButtons.png", ContainerFormatGuids.Png));
 				// All six effects sample this one bitmap, so replacing it invalidates every state.
-				ResourceTable.AddChangeHandler((int)StyleBitmap.OutlineButtons, S => S.GetEffectStore().Invalidate(new[]
+				ResourceTable.AddChangeHandler((int)StyleBitmap.OutlineButtons, store => store.GetEffectStore().Invalidate(new[]
 				{
 					(int)StyleEffect.OutlineButtonExpandNormal, (int)StyleEffect.OutlineButtonExpandHot, (int)StyleEffect.OutlineButtonExpandPressed,
 					(int)StyleEffect.OutlineButtonCollapseNormal, (int)StyleEffect.OutlineButtonCollapseHot, (int)StyleEffect.OutlineButtonCollapsePressed
 				}));
 				// Each factory casts the owner to PaneExtension, so these effects can be built
 				// only for this extension.
-				EffectFactories.Register((int)StyleEffect.OutlineButtonExpandNormal, (G, S) => ((PaneExtension)S).CreateEffect(G, StyleEffect.OutlineButtonExpandNormal));
-				EffectFactories.Register((int)StyleEffect.OutlineButtonExpandHot, (G, S) => ((PaneExtension)S).CreateEffect(G, StyleEffect.OutlineButtonExpandHot));
-				EffectFactories.Register((int)StyleEffect.OutlineButtonExpandPressed, (G, S) => ((PaneExtension)S).CreateEffect(G, StyleEffect.OutlineButtonExpandPressed));
-				EffectFactories.Register((int)StyleEffect.OutlineButtonCollapseNormal, (G, S) => ((PaneExtension)S).CreateEffect(G, StyleEffect.OutlineButtonCollapseNormal));
-				EffectFactories.Register((int)StyleEffect.OutlineButtonCollapseHot, (G, S) => ((PaneExtension)S).CreateEffect(G, StyleEffect.OutlineButtonCollapseHot));
-				EffectFactories.Register((int)StyleEffect.OutlineButtonCollapsePressed, (G, S) => ((PaneExtension)S).CreateEffect(G, StyleEffect.OutlineButtonCollapsePressed));
+				EffectFactories.Register((int)StyleEffect.OutlineButtonExpandNormal, (host, store) => ((PaneExtension)store).CreateEffect(host, StyleEffect.OutlineButtonExpandNormal));
+				EffectFactories.Register((int)StyleEffect.OutlineButtonExpandHot, (host, store) => ((PaneExtension)store).CreateEffect(host, StyleEffect.OutlineButtonExpandHot));
+				EffectFactories.Register((int)StyleEffect.OutlineButtonExpandPressed, (host, store) => ((PaneExtension)store).CreateEffect(host, StyleEffect.OutlineButtonExpandPressed));
+				EffectFactories.Register((int)StyleEffect.OutlineButtonCollapseNormal, (host, store) => ((PaneExtension)store).CreateEffect(host, StyleEffect.OutlineButtonCollapseNormal));
+				EffectFactories.Register((int)StyleEffect.OutlineButtonCollapseHot, (host, store) => ((PaneExtension)store).CreateEffect(host, StyleEffect.OutlineButtonCollapseHot));
+				EffectFactories.Register((int)StyleEffect.OutlineButtonCollapsePressed, (host, store) => ((PaneExtension)store).CreateEffect(host, StyleEffect.OutlineButtonCollapsePressed));
 			}
 
 			/// <summary>
 			/// Builds the effect for one button state from the shared glyph bitmap and that state's
 			/// three colours.
 			/// </summary>
-			private EffectImage CreateEffect(DirectRenderHost g, StyleEffect effect)
+			private EffectImage CreateEffect(DirectRenderHost host, StyleEffect effect)
 			{
 				var bitmap = this[StyleBitmap.OutlineButtons];
 				var size = bitmap.GetPixelSize();
@@ -71,11 +71,11 @@ namespace C1.Win.FlexViewer
 				// starts at X = 16. With an odd width the last column is dropped: 33 / 2 = 16.
 				var fgWidth = size.Width / 2;
 				var fgHeight = size.Height;
-				RectL r = new RectL(0, 0, fgWidth, fgHeight);
+				RectL sourceRect = new RectL(0, 0, fgWidth, fgHeight);
 				// specify rectangle of a button to use
 				if (effect == StyleEffect.OutlineButtonCollapseNormal || effect == StyleEffect.OutlineButtonCollapseHot || effect == StyleEffect.OutlineButtonCollapsePressed)
 				{
-					r.X += fgWidth; // fetch collapse states from second half of the image
+					sourceRect.X += fgWidth; // fetch collapse states from second half of the image
 				}
 				ColorF fgColor, bgColor, borderColor;
 				switch (effect)
@@ -100,28 +100,28 @@ namespace C1.Win.FlexViewer
 						break;
 				}
 
-				Effect effect_ = null;
+				Effect customEffect = null;
 				// Either custom effect is cast to ArrowEffectState below, so both must expose that
 				// state or the cast throws.
-				if (!g.IsSupported)
+				if (!host.IsSupported)
 				{
-					effect_ = Effect.RegisterAndCreateCustom<ArrowCustomEffect>(g.Resources, g.IsGpuRequired);
+					customEffect = Effect.RegisterAndCreateCustom<ArrowCustomEffect>(host.Resources, host.IsGpuRequired);
 				}
 				else
 				{
-					effect_ = Effect.RegisterAndCreateCustom<AlternateOutlineEffect>(g.Resources, g.IsGpuRequired);
+					customEffect = Effect.RegisterAndCreateCustom<AlternateOutlineEffect>(host.Resources, host.IsGpuRequired);
 				}
 				// The whole bitmap is the input, and iRect picks the half to draw.
-				effect_.SetInput(0, bitmap, true);
-				((Properties)effect_).SetValue(CachedProperty, true);
-				var param = (ArrowEffectState)effect_.CustomEffect;
-				param.iRect = r;
+				customEffect.SetInput(0, bitmap, true);
+				((Properties)customEffect).SetValue(CachedProperty, true);
+				var param = (ArrowEffectState)customEffect.CustomEffect;
+				param.iRect = sourceRect;
 				param.iBorderColor = borderColor;
 				param.iBackColor = bgColor;
 				param.iForeColor = fgColor;
 				// All four parameters are set before FinalizeEffect, so it gets the final
 				// rectangle and colours.
-				param.FinalizeEffect(effect_);
+				param.FinalizeEffect(customEffect);
 				return param;
 			}
 		}
