@@ -750,26 +750,26 @@ namespace C1.Win.FlexViewer
 			var state = base.RootPanel;
 			state.Margins.SetAll(panePadding.Left, panePadding.Top, panePadding.Right, panePadding.Bottom);
 
-			var l = new GridLayoutEngine();
-			state.Content = l;
-			l.HorizontalSpacing = outerSpacing;
-			l.VerticalSpacing = outerSpacing;
+			var grid = new GridLayoutEngine();
+			state.Content = grid;
+			grid.HorizontalSpacing = outerSpacing;
+			grid.VerticalSpacing = outerSpacing;
 
-			BuildOutlinePanels(l);
-			l.SetRowSize(6, -1f);
-			l.SetColumnSize(1, -1f);
-			l.SetCell(verticalScrollBar, 1, 7);
-			l.SetCell(horizontalScrollBar, 2, 6);
+			BuildOutlinePanels(grid);
+			grid.SetRowSize(6, -1f);
+			grid.SetColumnSize(1, -1f);
+			grid.SetCell(verticalScrollBar, 1, 7);
+			grid.SetCell(horizontalScrollBar, 2, 6);
 
 			// SetLayout uses verticalScrollBar and horizontalScrollBar, and SetContent links them to
 			// scrollController, so both must be created before either call.
-			SetLayout(l);
-			SetContent(l);
-			InitializeThumbPanel(l);
-			BuildParamPanels(l);
+			SetLayout(grid);
+			SetContent(grid);
+			InitializeThumbPanel(grid);
+			BuildParamPanels(grid);
 		}
 
-		private void SetLayout(GridLayoutEngine l)
+		private void SetLayout(GridLayoutEngine grid)
 		{
 			if (!scrollBarsEnabled)
 			{
@@ -785,27 +785,27 @@ namespace C1.Win.FlexViewer
 				// Slot 7 holds verticalScrollBar. The system scroll bar width is divided by the scale
 				// factor so the grid gets unscaled units. When the bar is hidden, the slot's size
 				// is removed.
-				l.SetRowSize(7, SystemInformation.VerticalScrollBarWidth / ScreenMetrics.ScaleFactor);
+				grid.SetRowSize(7, SystemInformation.VerticalScrollBarWidth / ScreenMetrics.ScaleFactor);
 			}
 			else
 			{
 				verticalScrollBar.IsParticipating = false;
-				l.RemoveRowSize(7);
+				grid.RemoveRowSize(7);
 			}
 
 			if (scrollBars == ScrollBars.Both || scrollBars == ScrollBars.Horizontal)
 			{
 				horizontalScrollBar.IsParticipating = true;
-				l.SetColumnSize(2, SystemInformation.HorizontalScrollBarHeight / ScreenMetrics.ScaleFactor);
+				grid.SetColumnSize(2, SystemInformation.HorizontalScrollBarHeight / ScreenMetrics.ScaleFactor);
 			}
 			else
 			{
 				horizontalScrollBar.IsParticipating = false;
-				l.RemoveColumnSize(2);
+				grid.RemoveColumnSize(2);
 			}
 		}
 
-		private void SetContent(GridLayoutEngine l)
+		private void SetContent(GridLayoutEngine grid)
 		{
 			pageRenderer = new FillerItem();
 			pageRenderer.CacheImage = true;
@@ -834,7 +834,7 @@ namespace C1.Win.FlexViewer
 
 			pageRenderer.Margins.SetAll(pageAreaPadding.Left, pageAreaPadding.Top, pageAreaPadding.Right, pageAreaPadding.Bottom);
 
-			l.SetCell(pageRenderer, 1, 6);
+			grid.SetCell(pageRenderer, 1, 6);
 
 			scrollController = new TextSelectionTool(this);
 			scrollController.VerticalSpacing = pageSpacing.Height;
