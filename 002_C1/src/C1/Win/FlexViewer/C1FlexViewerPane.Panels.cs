@@ -336,16 +336,16 @@ namespace C1.Win.FlexViewer
             if (idx >= infoCount)
                 idx = infoCount - 1;
 
-            // A child's rectangle plus views and viewl gives its place in the viewport. viewb and
-            // viewr are the viewport height and width, so a child is on screen when it overlaps
-            // 0..viewb.
-            float views = scrollController.RectTop;
-            float viewl = scrollController.RectLeft;
-            float viewb = pageRenderer.RectHeight;
-            float viewr = pageRenderer.RectWidth;
+            // A child's rectangle plus offsetTop and offsetLeft gives its place in the viewport. viewHeight and
+            // viewWidth are the viewport height and width, so a child is on screen when it overlaps
+            // 0..viewHeight.
+            float offsetTop = scrollController.RectTop;
+            float offsetLeft = scrollController.RectLeft;
+            float viewHeight = pageRenderer.RectHeight;
+            float viewWidth = pageRenderer.RectWidth;
 
-            int ifirst = 0;
-            int ilast = infoCount - 1;
+            int firstVisible = 0;
+            int lastVisible = infoCount - 1;
             int lo = 0;
             int hi = infoCount - 1;
 
@@ -354,74 +354,74 @@ namespace C1.Win.FlexViewer
             while (lo <= hi)
             {
                 int i = (lo + hi) / 2;
-                if (infos[i].RectBottom + views > 0f)
+                if (infos[i].RectBottom + offsetTop > 0f)
                     hi = i - 1;
                 else
                     lo = i + 1;
             }
 
-            // hi ends one before the first child whose bottom is below the view top, so ifirst is
+            // hi ends one before the first child whose bottom is below the view top, so firstVisible is
             // that child. The second search starts there and finds the last child whose top is
             // above the view bottom.
             lo = hi + 1;
-            ifirst = lo;
+            firstVisible = lo;
             hi = infoCount - 1;
 
             while (lo <= hi)
             {
                 int i = (lo + hi) / 2;
-                if (infos[i].RectTop + views < viewb)
+                if (infos[i].RectTop + offsetTop < viewHeight)
                     lo = i + 1;
                 else
                     hi = i - 1;
             }
 
-            ilast = hi;
+            lastVisible = hi;
             // No child overlaps the view, so the current index is left unchanged.
-            if (ifirst > ilast)
+            if (firstVisible > lastVisible)
                 return;
             // A lone visible child becomes current only if more than half the view width or more
             // than half its own width shows. For example, a 1000-wide page with 350 visible in a
             // 600-wide view qualifies, because 350 > 300.
-            if (ifirst == ilast)
+            if (firstVisible == lastVisible)
             {
-                LayoutItem info = infos[ifirst];
-                float w = Math.Min(info.RectRight + viewl, viewr) - Math.Max(info.RectLeft + viewl, 0f);
-                if (w > viewr / 2f || w > info.RectWidth / 2f)
-                    idx = ifirst;
+                LayoutItem info = infos[firstVisible];
+                float w = Math.Min(info.RectRight + offsetLeft, viewWidth) - Math.Max(info.RectLeft + offsetLeft, 0f);
+                if (w > viewWidth / 2f || w > info.RectWidth / 2f)
+                    idx = firstVisible;
             }
             else
             {
-                // l..r is the run of children whose row shows more than half the view height or
+                // runStart..runEnd is the run of children whose row shows more than half the view height or
                 // more than half its own height. Starting at -1 and -2 keeps that run empty, so
                 // the loops below do nothing when no row qualifies.
-                int l = -1;
-                int r = -2;
-                float lastt = float.MaxValue;
+                int runStart = -1;
+                int runEnd = -2;
+                float lastTop = float.MaxValue;
 
-                for (int i = ifirst; i <= ilast; ++i)
+                for (int i = firstVisible; i <= lastVisible; ++i)
                 {
                     LayoutItem info = infos[i];
                     // A child with the same top as the one before sits in the same row and takes
-                    // that row's verdict. It extends r only while the run is unbroken, and once a
+                    // that row's verdict. It extends runEnd only while the run is unbroken, and once a
                     // qualifying run has ended the scan stops.
-                    if (info.RectTop == lastt)
+                    if (info.RectTop == lastTop)
                     {
-                        if (r == i - 1)
-                            r = i;
-                        else if (r >= 0)
+                        if (runEnd == i - 1)
+                            runEnd = i;
+                        else if (runEnd >= 0)
                             break;
                         continue;
                     }
-                    lastt = info.RectTop;
-                    float h = Math.Min(info.RectBottom + views, viewb) - Math.Max(lastt + views, 0f);
+                    lastTop = info.RectTop;
+                    float h = Math.Min(info.RectBottom + offsetTop, viewHeight) - Math.Max(lastTop + offsetTop, 0f);
                     // For example, in an 800-high view, a 1000-high page showing 450 qualifies
                     // because 450 > 400, even though that is under half of its own height.
-                    if (h > viewb / 2f || h > info.RectHeight / 2f)
+                    if (h > viewHeight / 2f || h > info.RectHeight / 2f)
                     {
-                        if (l < 0)
-                            l = i;
-                        r = i;
+                        if (runStart < 0)
+                            runStart = i;
+                        runEnd = i;
                     }
                 }
                 
@@ -429,11 +429,11 @@ namespace C1.Win.FlexViewer
                 // The current page wins while it is still in the run and visible enough
                 // horizontally, so scrolling within a row of several pages does not jump to the
                 // first one.
-                if (idx >= l && idx <= r)
+                if (idx >= runStart && idx <= runEnd)
                 {
                     LayoutItem info = infos[idx];
-                    float w = Math.Min(info.RectRight + viewl, viewr) - Math.Max(info.RectLeft + viewl, 0f);
-                    if (w > viewr / 2f || w > info.RectWidth / 2f)
+                    float w = Math.Min(info.RectRight + offsetLeft, viewWidth) - Math.Max(info.RectLeft + offsetLeft, 0f);
+                    if (w > viewWidth / 2f || w > info.RectWidth / 2f)
                         found = true;
                 }
 
@@ -441,11 +441,11 @@ namespace C1.Win.FlexViewer
                 // none passes, the old index stays.
                 if (!found)
                 {
-                    for (int i = l; i <= r; ++i)
+                    for (int i = runStart; i <= runEnd; ++i)
                     {
                         LayoutItem info = infos[i];
-                        float w = Math.Min(info.RectRight + viewl, viewr) - Math.Max(info.RectLeft + viewl, 0f);
-                        if (w > viewr / 2f || w > info.RectWidth / 2f)
+                        float w = Math.Min(info.RectRight + offsetLeft, viewWidth) - Math.Max(info.RectLeft + offsetLeft, 0f);
+                        if (w > viewWidth / 2f || w > info.RectWidth / 2f)
                         {
                             idx = i;
                             break;
