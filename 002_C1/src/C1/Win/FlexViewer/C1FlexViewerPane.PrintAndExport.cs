@@ -953,7 +953,7 @@ public partial class C1FlexViewerPane
 
     #endregion
 
-	#region IspperUpdating
+	#region Theme Defaults
 
 	private void ResetThemeDefaults()
 	{
