@@ -1106,7 +1106,7 @@ namespace C1.Win.FlexViewer
         searchUpPending = searchUp;
         findParams = new C1FindTextParams(text, matchWholeWord, matchCase);
 
-        var pageIndexToBeginSearcth = 0;
+        var startPageIndex = 0;
         var searchScope = (Paginated) ? (SearchScope.AllPages) : (SearchScope.AllColumnPages);
 
         // With LimitSearchToCurrentPage only the current page is searched, and searchPageIndex
@@ -1114,11 +1114,11 @@ namespace C1.Win.FlexViewer
         if (limitSearchToCurrentPage && currentPageIndex >= 0 && shownPageCount > 0)
         {
           searchScope = SearchScope.CurrentPage;
-          pageIndexToBeginSearcth = currentPageIndex;
-          searchPageIndex = pageIndexToBeginSearcth;
+          startPageIndex = currentPageIndex;
+          searchPageIndex = startPageIndex;
         }
 
-        searchManager.FindStartAsync(pageIndexToBeginSearcth, searchScope, findParams, false);
+        searchManager.FindStartAsync(startPageIndex, searchScope, findParams, false);
         StatusText = this.MiscStrings.Searching;
       }
     }
