@@ -101,13 +101,13 @@ namespace C1.Win.Map
       // Cloned so that recording theme values on this map never changes the shared Default.
       StyleTemplate                   = (StyleTemplateSettings)StyleTemplateSettings.Default.Clone();
 
-      legends.a(this);
-      layers.a(this);
-      viewport.a(this);
-      distanceScale.a(this);
-      ((NotifyObject)panTool).a(this);
-      ((NotifyObject)zoomTool).a(this);
-      ((NotifyObject)tileLayer).a(this);
+      legends.SetOwner(this);
+      layers.SetOwner(this);
+      viewport.SetOwner(this);
+      distanceScale.SetOwner(this);
+      ((NotifyObject)panTool).SetOwner(this);
+      ((NotifyObject)zoomTool).SetOwner(this);
+      ((NotifyObject)tileLayer).SetOwner(this);
       // Handlers are attached last, after every part they may touch has been created.
       tileLayer.a += OnTileLayerChanged;
       panTool.b += OnPanToolPan;

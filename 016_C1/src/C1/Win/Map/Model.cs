@@ -21,7 +21,7 @@ namespace C1.Win.Map
         private INotify owner;
 
         /// <summary>Sets the owner told of changes.</summary>
-        internal void a(INotify owner)
+        internal void SetOwner(INotify owner)
         {
             this.owner = owner;
         }
@@ -67,30 +67,30 @@ namespace C1.Win.Map
     {
         private INotify owner;
 
-        internal void a(INotify owner)
+        internal void SetOwner(INotify owner)
         {
             this.owner = owner;
             foreach (var item in this)
-                item.a(owner);
+                item.SetOwner(owner);
         }
 
         protected override void InsertItem(int index, T item)
         {
             base.InsertItem(index, item);
-            item.a(owner);
+            item.SetOwner(owner);
             owner?.NotifyChanges();
         }
 
         protected override void SetItem(int index, T item)
         {
             base.SetItem(index, item);
-            item.a(owner);
+            item.SetOwner(owner);
             owner?.NotifyChanges();
         }
 
         protected override void RemoveItem(int index)
         {
-            this[index].a(null);
+            this[index].SetOwner(null);
             base.RemoveItem(index);
             owner?.NotifyChanges();
         }
@@ -98,7 +98,7 @@ namespace C1.Win.Map
         protected override void ClearItems()
         {
             foreach (var item in this)
-                item.a(null);
+                item.SetOwner(null);
             base.ClearItems();
             owner?.NotifyChanges();
         }
@@ -109,7 +109,7 @@ namespace C1.Win.Map
     {
         internal MapLayersCollection(C1Map map)
         {
-            a(map);
+            SetOwner(map);
         }
     }
 
@@ -134,7 +134,7 @@ namespace C1.Win.Map
 
         public VectorLayer()
         {
-            Items.a(this);
+            Items.SetOwner(this);
         }
 
         /// <summary>Gets or sets whether the layer's items count when the map zooms to its items.</summary>
@@ -185,7 +185,7 @@ namespace C1.Win.Map
 
         public VectorItem()
         {
-            Style.a(this);
+            Style.SetOwner(this);
         }
 
         public VectorItem(GeoGeometry geometry) : this()

@@ -19,8 +19,8 @@ namespace C1.Win.Map
 
         public Style()
         {
-            Border.a(this);
-            Stroke.a(this);
+            Border.SetOwner(this);
+            Stroke.SetOwner(this);
             Reset();
         }
 
@@ -89,7 +89,7 @@ namespace C1.Win.Map
         internal Border()
         {
             foreach (var side in new NotifyObject[] { Left, Top, Right, Bottom, RoundRadius })
-                side.a(this);
+                side.SetOwner(this);
         }
 
         public Color Color

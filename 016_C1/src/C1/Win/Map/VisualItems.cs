@@ -20,7 +20,7 @@ namespace C1.Win.Map
         private protected MapVisualItem(C1Map map)
         {
             Map = map;
-            Style.a(this);
+            Style.SetOwner(this);
             Reset();
         }
 
@@ -207,8 +207,8 @@ namespace C1.Win.Map
 
         internal MapPanTool(C1Map map) : base(map)
         {
-            PanStyle.a(this);
-            MarkerStyle.a(this);
+            PanStyle.SetOwner(this);
+            MarkerStyle.SetOwner(this);
         }
 
         /// <summary>Raised while the button is held, with the pixels to move the map by.</summary>
@@ -245,9 +245,9 @@ namespace C1.Win.Map
     {
         internal MapZoomTool(C1Map map) : base(map)
         {
-            ButtonStyle.a(this);
-            TrackStyle.a(this);
-            ThumbStyle.a(this);
+            ButtonStyle.SetOwner(this);
+            TrackStyle.SetOwner(this);
+            ThumbStyle.SetOwner(this);
         }
 
         /// <summary>Raised when the tool is used, with the zoom level asked for.</summary>
@@ -290,7 +290,7 @@ namespace C1.Win.Map
 
         internal MapDistanceScale(C1Map map) : base(map)
         {
-            BarStyle.a(this);
+            BarStyle.SetOwner(this);
         }
 
         /// <summary>Gets the style of the bars (BackColor) and labels (Font, ForeColor).</summary>
@@ -333,8 +333,8 @@ namespace C1.Win.Map
 
         internal MapLegend(C1Map map) : base(map)
         {
-            Title.a(this);
-            Items.a(this);
+            Title.SetOwner(this);
+            Items.SetOwner(this);
         }
 
         public MapSubItemTitle Title { get; } = new MapSubItemTitle(null);
@@ -362,7 +362,7 @@ namespace C1.Win.Map
 
         public MapLegendItem()
         {
-            Style.a(this);
+            Style.SetOwner(this);
         }
 
         public string Label { get => label; set => Set(ref label, value); }
