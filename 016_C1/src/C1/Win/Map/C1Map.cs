@@ -105,9 +105,9 @@ namespace C1.Win.Map
       layers.SetOwner(this);
       viewport.SetOwner(this);
       distanceScale.SetOwner(this);
-      ((NotifyObject)panTool).SetOwner(this);
-      ((NotifyObject)zoomTool).SetOwner(this);
-      ((NotifyObject)tileLayer).SetOwner(this);
+      panTool.SetOwner(this);
+      zoomTool.SetOwner(this);
+      tileLayer.SetOwner(this);
       // Handlers are attached last, after every part they may touch has been created.
       tileLayer.a += OnTileLayerChanged;
       panTool.b += OnPanToolPan;
