@@ -730,7 +730,7 @@ namespace C1.Win.Map
 
       renderer.FlexMap.Translate(dx, dy);
       // Repaints only when the viewport reports a change to zoom or centre.
-      if (viewport.a(renderer.FlexMap.Zoom, renderer.FlexMap.Center))
+      if (viewport.SetView(renderer.FlexMap.Zoom, renderer.FlexMap.Center))
         Invalidate();
     }
 
@@ -750,7 +750,7 @@ namespace C1.Win.Map
 
       Interop.Point gLongLat = renderer.FlexMap.ScreenToGeographic(position);
       renderer.FlexMap.Center = gLongLat;
-      if (viewport.a(renderer.FlexMap.Zoom, renderer.FlexMap.Center))
+      if (viewport.SetView(renderer.FlexMap.Zoom, renderer.FlexMap.Center))
         Invalidate();
     }
 
@@ -770,7 +770,7 @@ namespace C1.Win.Map
       }
 
       renderer.FlexMap.ZoomDelta(zoomDelta, position);
-      if (viewport.a(renderer.FlexMap.Zoom, renderer.FlexMap.Center))
+      if (viewport.SetView(renderer.FlexMap.Zoom, renderer.FlexMap.Center))
         Invalidate();
     }
 
@@ -791,7 +791,7 @@ namespace C1.Win.Map
 
       renderer.FlexMap.Zoom = zoom;
       renderer.FlexMap.Center = center;
-      if (viewport.a(renderer.FlexMap.Zoom, renderer.FlexMap.Center))
+      if (viewport.SetView(renderer.FlexMap.Zoom, renderer.FlexMap.Center))
         Invalidate();
     }
 
@@ -933,7 +933,7 @@ namespace C1.Win.Map
       }
 
       renderer.FlexMap.ZoomDelta(zoom);
-      if (viewport.a(renderer.FlexMap.Zoom, renderer.FlexMap.Center))
+      if (viewport.SetView(renderer.FlexMap.Zoom, renderer.FlexMap.Center))
         Invalidate();
       return true;
     }
@@ -965,7 +965,7 @@ namespace C1.Win.Map
           return false;
       }
       renderer.FlexMap.Translate(dx, dy);
-      if (viewport.a(renderer.FlexMap.Zoom, renderer.FlexMap.Center))
+      if (viewport.SetView(renderer.FlexMap.Zoom, renderer.FlexMap.Center))
         Invalidate();
       return true;
     }
@@ -1064,7 +1064,7 @@ namespace C1.Win.Map
       // One standard wheel notch (Delta 120) changes the zoom by 120 / 500 = 0.24 levels, around
       // the cursor position.
       renderer.FlexMap.ZoomDelta(e.Delta / 500.0, pt);
-      if (viewport.a(renderer.FlexMap.Zoom, renderer.FlexMap.Center))
+      if (viewport.SetView(renderer.FlexMap.Zoom, renderer.FlexMap.Center))
         Invalidate();
     }
 
@@ -1194,7 +1194,7 @@ namespace C1.Win.Map
       if (Math.Abs(zoom) > 0.01)
       {
         renderer.FlexMap.ZoomDelta(zoom);
-        if (viewport.a(renderer.FlexMap.Zoom, renderer.FlexMap.Center))
+        if (viewport.SetView(renderer.FlexMap.Zoom, renderer.FlexMap.Center))
           Invalidate();
       }
     }

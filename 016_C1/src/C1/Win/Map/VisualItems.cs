@@ -67,7 +67,7 @@ namespace C1.Win.Map
         public Interop.Point Center
         {
             get => center;
-            set => a(zoom, value, true);
+            set => SetView(zoom, value, true);
         }
 
         /// <summary>Gets or sets the zoom level, from MinZoom to MaxZoom.</summary>
@@ -77,7 +77,7 @@ namespace C1.Win.Map
             set
             {
                 CheckRange(value);
-                a(value, center, true);
+                SetView(value, center, true);
             }
         }
 
@@ -127,9 +127,9 @@ namespace C1.Win.Map
         /// Records the zoom and centre the map engine moved to and raises the map's ZoomChanged and
         /// CenterChanged for what changed. Returns whether anything changed.
         /// </summary>
-        internal bool a(double zoom, Interop.Point center) => a(zoom, center, false);
+        internal bool SetView(double zoom, Interop.Point center) => SetView(zoom, center, false);
 
-        private bool a(double zoom, Interop.Point center, bool relayout)
+        private bool SetView(double zoom, Interop.Point center, bool relayout)
         {
             bool zoomChanged = zoom != this.zoom;
             bool centerChanged = center.X != this.center.X || center.Y != this.center.Y;
