@@ -109,7 +109,7 @@ namespace C1.Win.Map
       zoomTool.SetOwner(this);
       tileLayer.SetOwner(this);
       // Handlers are attached last, after every part they may touch has been created.
-      tileLayer.a += OnTileLayerChanged;
+      tileLayer.SourceChanged += OnTileLayerChanged;
       panTool.b += OnPanToolPan;
       zoomTool.a += OnZoomToolZoom;
     }
@@ -1161,7 +1161,7 @@ namespace C1.Win.Map
       {
         var state = new MapStateTracker(this);
         // Each completed tile raises TileLoaded and repaints the map.
-        state.a += (sender, eArgs) =>
+        state.TileLoaded += (sender, eArgs) =>
         {
           RaiseTileLoaded();
           Invalidate();

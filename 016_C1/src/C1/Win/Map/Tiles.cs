@@ -27,7 +27,7 @@ namespace C1.Win.Map
         public C1Map ParentMap { get; internal set; }
 
         /// <summary>Raised when the tile source changes, so that loaded tiles are dropped.</summary>
-        internal event EventHandler a;
+        internal event EventHandler SourceChanged;
 
         public string UriFormat { get => uriFormat; set => SetSource(ref uriFormat, value); }
 
@@ -51,7 +51,7 @@ namespace C1.Win.Map
             if (Equals(field, value))
                 return;
             field = value;
-            a?.Invoke(this, EventArgs.Empty);
+            SourceChanged?.Invoke(this, EventArgs.Empty);
             Changed();
         }
 
@@ -65,7 +65,7 @@ namespace C1.Win.Map
             uriFormat = null;
             timeout = 30000;
             useDefaultCredentials = false;
-            a?.Invoke(this, EventArgs.Empty);
+            SourceChanged?.Invoke(this, EventArgs.Empty);
         }
     }
 
@@ -138,14 +138,14 @@ namespace C1.Win.Map
         }
     }
 
-    /// <summary>The map's own draw context: tiles download in the background, and a raises when one is in.</summary>
+    /// <summary>The map's own draw context: tiles download in the background, and TileLoaded is raised when one is in.</summary>
     internal class MapStateTracker : MapDrawContext
     {
         internal MapStateTracker(C1Map map) : base(map, null)
         {
         }
 
-        internal event EventHandler a;
+        internal event EventHandler TileLoaded;
 
         protected override Image Load(TileLayer layer, string uri)
         {
@@ -154,7 +154,7 @@ namespace C1.Win.Map
                 stream =>
                 {
                     if (Store(uri, stream) != null && Map.IsHandleCreated)
-                        Map.BeginInvoke((Action)(() => a?.Invoke(this, EventArgs.Empty)));
+                        Map.BeginInvoke((Action)(() => TileLoaded?.Invoke(this, EventArgs.Empty)));
                 },
                 error => { }));
             return null;
