@@ -110,8 +110,8 @@ namespace C1.Win.Map
       tileLayer.SetOwner(this);
       // Handlers are attached last, after every part they may touch has been created.
       tileLayer.SourceChanged += OnTileLayerChanged;
-      panTool.b += OnPanToolPan;
-      zoomTool.a += OnZoomToolZoom;
+      panTool.Pan += OnPanToolPan;
+      zoomTool.Zoom += OnZoomToolZoom;
     }
     #endregion
 

@@ -212,7 +212,7 @@ namespace C1.Win.Map
         }
 
         /// <summary>Raised while the button is held, with the pixels to move the map by.</summary>
-        internal event EventHandler<PanEventArgs> b;
+        internal event EventHandler<PanEventArgs> Pan;
 
         /// <summary>Gets the style of the button: fill, stroke and arrow colour (ForeColor).</summary>
         public Style PanStyle { get; } = new Style();
@@ -220,7 +220,7 @@ namespace C1.Win.Map
         /// <summary>Gets the style of the marker that shows where the button is held.</summary>
         public Style MarkerStyle { get; } = new Style();
 
-        internal void OnPan(float dx, float dy) => b?.Invoke(this, new PanEventArgs(dx, dy));
+        internal void OnPan(float dx, float dy) => Pan?.Invoke(this, new PanEventArgs(dx, dy));
 
         internal override void Reset()
         {
@@ -251,13 +251,13 @@ namespace C1.Win.Map
         }
 
         /// <summary>Raised when the tool is used, with the zoom level asked for.</summary>
-        internal event EventHandler<ZoomEventArgs> a;
+        internal event EventHandler<ZoomEventArgs> Zoom;
 
         public Style ButtonStyle { get; } = new Style();
         public Style TrackStyle { get; } = new Style();
         public Style ThumbStyle { get; } = new Style();
 
-        internal void OnZoom(double zoom) => a?.Invoke(this, new ZoomEventArgs(zoom));
+        internal void OnZoom(double zoom) => Zoom?.Invoke(this, new ZoomEventArgs(zoom));
 
         internal override void Reset()
         {
