@@ -1180,7 +1180,7 @@ namespace C1.Win.Map
 
     private void OnPanToolPan(Object sender, PanEventArgs args)
     {
-      Translate(args.a, args.b);
+      Translate(args.Dx, args.Dy);
     }
 
     private void OnZoomToolZoom(Object sender, ZoomEventArgs args)
@@ -1190,7 +1190,7 @@ namespace C1.Win.Map
 
       // The zoom tool reports an absolute level, so it is turned into a delta. Changes of 0.01 or
       // less are ignored to avoid repaints that show nothing new.
-      var zoom = args.a - renderer.FlexMap.Zoom;
+      var zoom = args.Zoom - renderer.FlexMap.Zoom;
       if (Math.Abs(zoom) > 0.01)
       {
         renderer.FlexMap.ZoomDelta(zoom);

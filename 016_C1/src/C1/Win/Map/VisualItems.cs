@@ -177,23 +177,23 @@ namespace C1.Win.Map
     /// <summary>A translation asked for by the pan tool, in pixels.</summary>
     internal class PanEventArgs : EventArgs
     {
-        internal readonly float a, b;
+        internal readonly float Dx, Dy;
 
         internal PanEventArgs(float dx, float dy)
         {
-            a = dx;
-            b = dy;
+            Dx = dx;
+            Dy = dy;
         }
     }
 
     /// <summary>A zoom level asked for by the zoom tool.</summary>
     internal class ZoomEventArgs : EventArgs
     {
-        internal readonly double a;
+        internal readonly double Zoom;
 
         internal ZoomEventArgs(double zoom)
         {
-            a = zoom;
+            Zoom = zoom;
         }
     }
 
