@@ -137,12 +137,12 @@ namespace C1.Win.Map
         internal RectangleF[] ZoomParts;
 
         private C1Map Map => Context.Map;
-        private PanTargetInfo Pan => (PanTargetInfo)Map.PanTool.a;
+        private PanTargetInfo Pan => (PanTargetInfo)Map.PanTool.State;
 
         /// <summary>The tool part at the point, or null.</summary>
         internal ToolHit HitTool(Point p)
         {
-            if (Map.PanTool.a.c && !PanBounds.IsEmpty)
+            if (Map.PanTool.State.HadRoom && !PanBounds.IsEmpty)
             {
                 float radius = Math.Min(PanBounds.Width, PanBounds.Height) / 2 - 5;
                 float dx = p.X - (PanBounds.X + PanBounds.Width / 2), dy = p.Y - (PanBounds.Y + PanBounds.Height / 2);
@@ -177,8 +177,8 @@ namespace C1.Win.Map
             switch (hit.b)
             {
                 case ToolPart.Pan:
-                    Pan.Pressed = Pan.g = true;
-                    Pan.f = e.b.Location;
+                    Pan.Pressed = Pan.IsMouseOver = true;
+                    Pan.MousePosition = e.b.Location;
                     panTimer.Start();
                     break;
                 case ToolPart.ZoomIn:
@@ -218,10 +218,10 @@ namespace C1.Win.Map
                 return;
             }
             bool over = Pan.Pressed || HitTool(p)?.b == ToolPart.Pan;
-            if (over != Pan.g || Pan.Pressed)
+            if (over != Pan.IsMouseOver || Pan.Pressed)
             {
-                Pan.g = over;
-                Pan.f = p;
+                Pan.IsMouseOver = over;
+                Pan.MousePosition = p;
                 Repaint(e);
             }
         }
@@ -260,7 +260,7 @@ namespace C1.Win.Map
                 return;
             }
             float radius = Math.Min(PanBounds.Width, PanBounds.Height) / 2 - 5;
-            float dx = PanBounds.X + PanBounds.Width / 2 - Pan.f.X, dy = PanBounds.Y + PanBounds.Height / 2 - Pan.f.Y;
+            float dx = PanBounds.X + PanBounds.Width / 2 - Pan.MousePosition.X, dy = PanBounds.Y + PanBounds.Height / 2 - Pan.MousePosition.Y;
             float length = (float)Math.Sqrt(dx * dx + dy * dy);
             if (length > radius)
             {
@@ -322,7 +322,7 @@ namespace C1.Win.Map
                 else
                     legend.Item2.Paint(controller, MapDrawingHelpers.ComputeItemLayout(legend.Item1, box, rtl));
             }
-            map.DistanceScale.a.c = map.PanTool.a.c = true;
+            map.DistanceScale.State.HadRoom = map.PanTool.State.HadRoom = true;
             Place(controller, scale, map.DistanceScale, area);
             controller.PanBounds = Place(controller, pan, map.PanTool, area).c;
             controller.ZoomParts = null;

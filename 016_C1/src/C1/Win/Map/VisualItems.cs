@@ -159,13 +159,13 @@ namespace C1.Win.Map
     internal class ToolState
     {
         /// <summary>The tool had room to be drawn at the last paint.</summary>
-        internal bool c = true;
+        internal bool HadRoom = true;
 
         /// <summary>The mouse is over the tool.</summary>
-        internal bool g;
+        internal bool IsMouseOver;
 
         /// <summary>The mouse position, in control coordinates.</summary>
-        internal Point f;
+        internal Point MousePosition;
     }
 
     /// <summary>The pan tool's state: also whether its button is held down.</summary>
@@ -203,7 +203,7 @@ namespace C1.Win.Map
     /// </summary>
     public class MapPanTool : MapVisualItem
     {
-        internal readonly ToolState a = new PanTargetInfo();
+        internal readonly ToolState State = new PanTargetInfo();
 
         internal MapPanTool(C1Map map) : base(map)
         {
@@ -284,7 +284,7 @@ namespace C1.Win.Map
     /// <summary>The distance scale: bars of a round metric and imperial length, with their labels.</summary>
     public class MapDistanceScale : MapVisualItem
     {
-        internal readonly ToolState a = new ToolState();
+        internal readonly ToolState State = new ToolState();
         private float barWidth;
         private bool showMetric, showImperial;
 

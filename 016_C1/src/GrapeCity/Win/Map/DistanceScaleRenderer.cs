@@ -50,7 +50,7 @@ namespace C1.Win.Map
             }
             if (b.Width < MinBarLength || b.Height < MinHeight)
             {
-                this.distanceScale.a.c = false;
+                this.distanceScale.State.HadRoom = false;
                 return;
             }
 

@@ -43,7 +43,7 @@ namespace C1.Win.Map
             var radius = Math.Min(b.Width / 2f, b.Height / 2f) - 5;
             if (radius < 15)
             {
-                this.panTool.a.c = false;
+                this.panTool.State.HadRoom = false;
                 return;
             }
             var centerX = b.X + b.Width / 2f;
@@ -104,17 +104,17 @@ namespace C1.Win.Map
 
         private void DrawTargetMarker(Graphics vGraph, PointF vCenter, float vRadius)
         {
-            if (!this.panTool.a.g)
+            if (!this.panTool.State.IsMouseOver)
             {
                 return;
             }
 
-            if (!((PanTargetInfo)this.panTool.a).Pressed)
+            if (!((PanTargetInfo)this.panTool.State).Pressed)
             {
                 return;
             }
 
-            var target = this.ProjectToCircle(vCenter, vRadius, this.panTool.a.f);
+            var target = this.ProjectToCircle(vCenter, vRadius, this.panTool.State.MousePosition);
             var style = this.panTool.MarkerStyle;
             var rect = new RectangleF(target.X - 5f, target.Y - 5f, 10f, 10f);
             if (!MapDrawingHelpers.HasTransparentBackground(style))
