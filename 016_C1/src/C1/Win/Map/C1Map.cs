@@ -601,7 +601,7 @@ namespace C1.Win.Map
       // Tool elements are tested before vector items, so a tool drawn over a vector wins.
       var panHitInfo = controller.HitTool(point);
       if(panHitInfo != null)
-        return new HitTestInfo(panHitInfo.a, point);
+        return new HitTestInfo(panHitInfo.Tool, point);
 
       var hitInfo = renderer.FlexMap.HitTest(controller.Context, point);
       if(hitInfo != null)

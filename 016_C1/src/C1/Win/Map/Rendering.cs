@@ -94,16 +94,16 @@ namespace C1.Win.Map
         Thumb
     }
 
-    /// <summary>A tool (a) and the part of it at a point (b).</summary>
+    /// <summary>A tool and the part of it at a point.</summary>
     internal class ToolHit
     {
-        internal readonly MapVisualItem a;
-        internal readonly ToolPart b;
+        internal readonly MapVisualItem Tool;
+        internal readonly ToolPart Part;
 
         internal ToolHit(MapVisualItem tool, ToolPart part)
         {
-            a = tool;
-            b = part;
+            Tool = tool;
+            Part = part;
         }
     }
 
@@ -171,10 +171,10 @@ namespace C1.Win.Map
                 dragFrom = e.b.Location;
                 return;
             }
-            if (hit.b == ToolPart.Pan ? !map.AllowTranslating : !map.AllowZooming)
+            if (hit.Part == ToolPart.Pan ? !map.AllowTranslating : !map.AllowZooming)
                 return;
             var zoom = map.Viewport.Zoom;
-            switch (hit.b)
+            switch (hit.Part)
             {
                 case ToolPart.Pan:
                     Pan.Pressed = Pan.IsMouseOver = true;
@@ -217,7 +217,7 @@ namespace C1.Win.Map
                 e.a = true;
                 return;
             }
-            bool over = Pan.Pressed || HitTool(p)?.b == ToolPart.Pan;
+            bool over = Pan.Pressed || HitTool(p)?.Part == ToolPart.Pan;
             if (over != Pan.IsMouseOver || Pan.Pressed)
             {
                 Pan.IsMouseOver = over;
