@@ -68,20 +68,20 @@ namespace C1.Win.Map
         }
     }
 
-    /// <summary>What a mouse or focus event did: handled (a), and the map needs a repaint (b).</summary>
+    /// <summary>What a mouse or focus event did: whether it was handled, and whether the map needs a repaint.</summary>
     internal class InteractionArgs
     {
-        internal bool a, b;
+        internal bool Handled, NeedsRepaint;
     }
 
-    /// <summary>A mouse event passed to the controller; b is the mouse event itself.</summary>
+    /// <summary>A mouse event passed to the controller, with the mouse event itself.</summary>
     internal class PointerEventArgs : InteractionArgs
     {
-        internal new readonly MouseEventArgs b;
+        internal readonly MouseEventArgs Mouse;
 
         internal PointerEventArgs(MouseEventArgs e)
         {
-            b = e;
+            Mouse = e;
         }
     }
 
@@ -160,15 +160,15 @@ namespace C1.Win.Map
         /// <summary>Mouse down.</summary>
         internal void MouseDown(PointerEventArgs e)
         {
-            if (e.b.Button != MouseButtons.Left)
+            if (e.Mouse.Button != MouseButtons.Left)
                 return;
             var map = Map;
-            var hit = HitTool(e.b.Location);
+            var hit = HitTool(e.Mouse.Location);
             pressedTool = hit != null;
             if (hit == null)
             {
                 dragging = map.AllowTranslating;
-                dragFrom = e.b.Location;
+                dragFrom = e.Mouse.Location;
                 return;
             }
             if (hit.Part == ToolPart.Pan ? !map.AllowTranslating : !map.AllowZooming)
@@ -178,7 +178,7 @@ namespace C1.Win.Map
             {
                 case ToolPart.Pan:
                     Pan.Pressed = Pan.IsMouseOver = true;
-                    Pan.MousePosition = e.b.Location;
+                    Pan.MousePosition = e.Mouse.Location;
                     panTimer.Start();
                     break;
                 case ToolPart.ZoomIn:
@@ -188,7 +188,7 @@ namespace C1.Win.Map
                     map.ZoomTool.OnZoom(zoom - 1);
                     break;
                 case ToolPart.Track:
-                    map.ZoomTool.OnZoom(ZoomAt(e.b.Y));
+                    map.ZoomTool.OnZoom(ZoomAt(e.Mouse.Y));
                     break;
                 default:
                     thumbDragging = true;
@@ -203,18 +203,18 @@ namespace C1.Win.Map
         /// <summary>Mouse move.</summary>
         internal void MouseMove(PointerEventArgs e)
         {
-            var p = e.b.Location;
+            var p = e.Mouse.Location;
             if (dragging)
             {
                 Map.Translate(p.X - dragFrom.X, p.Y - dragFrom.Y);
                 dragFrom = p;
-                e.a = true;
+                e.Handled = true;
                 return;
             }
             if (thumbDragging)
             {
                 Map.ZoomTool.OnZoom(ZoomAt(p.Y));
-                e.a = true;
+                e.Handled = true;
                 return;
             }
             bool over = Pan.Pressed || HitTool(p)?.Part == ToolPart.Pan;
@@ -232,7 +232,7 @@ namespace C1.Win.Map
         /// <summary>Click: handled when the press was on a tool.</summary>
         internal void Click(InteractionArgs e)
         {
-            e.a = pressedTool;
+            e.Handled = pressedTool;
         }
 
         private void End(InteractionArgs e)
@@ -247,8 +247,8 @@ namespace C1.Win.Map
 
         private static void Repaint(InteractionArgs e)
         {
-            e.a = true;
-            e.b = true;
+            e.Handled = true;
+            e.NeedsRepaint = true;
         }
 
         /// <summary>While the pan button is held: moves the map by a third of the press's offset from its centre.</summary>
