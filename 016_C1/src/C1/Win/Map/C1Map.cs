@@ -992,7 +992,7 @@ namespace C1.Win.Map
 
       // Repaints when focus was just gained, or when the controller marks the event as needing a
       // repaint.
-      if(!focused || (eArgs.Handled && ((InteractionArgs)eArgs).NeedsRepaint))
+      if(!focused || (eArgs.Handled && eArgs.NeedsRepaint))
         Invalidate();
     }
 
@@ -1009,7 +1009,7 @@ namespace C1.Win.Map
 
       var eArgs = new PointerEventArgs(e);
       controller.MouseMove(eArgs);
-      if(eArgs.Handled && ((InteractionArgs)eArgs).NeedsRepaint)
+      if(eArgs.Handled && eArgs.NeedsRepaint)
         Invalidate();
     }
 
@@ -1027,7 +1027,7 @@ namespace C1.Win.Map
       var eArgs = new PointerEventArgs(e);
       controller.MouseUp(eArgs);
 
-      if(eArgs.Handled && ((InteractionArgs)eArgs).NeedsRepaint)
+      if(eArgs.Handled && eArgs.NeedsRepaint)
         Invalidate();
     }
 
