@@ -31,9 +31,9 @@ internal static class MapDrawingHelpers
         contentRect = InsetByPadding(contentRect, item.Padding, rightToLeft);
         return new ItemLayout
         {
-            a = bounds,
-            b = marginRect,
-            c = contentRect
+            Bounds = bounds,
+            BoxRect = marginRect,
+            ContentRect = contentRect
         };
     }
 

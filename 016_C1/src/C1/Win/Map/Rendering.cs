@@ -8,10 +8,10 @@ using C1.FlexMap;
 
 namespace C1.Win.Map
 {
-    /// <summary>The rectangles of an item's box: the bounds (a), less the margin (b), less border and padding (c).</summary>
+    /// <summary>The rectangles of an item's box: the bounds, less the margin (the box), less border and padding (the content).</summary>
     internal class ItemLayout
     {
-        internal RectangleF a, b, c;
+        internal RectangleF Bounds, BoxRect, ContentRect;
     }
 
     /// <summary>The paths of an item's box with the rounded corners of its style's border.</summary>
@@ -312,7 +312,7 @@ namespace C1.Win.Map
             bool rtl = controller.IsRightToLeft;
             var layout = MapDrawingHelpers.ComputeItemLayout(map.Viewport, MapDrawingHelpers.InsetByPadding(bounds, map.Padding, rtl), rtl);
             viewport.Paint(controller, layout);
-            var area = layout.c;
+            var area = layout.ContentRect;
             foreach (var legend in legends)
             {
                 var box = legend.Item1.Bounds;
@@ -324,7 +324,7 @@ namespace C1.Win.Map
             }
             map.DistanceScale.State.HadRoom = map.PanTool.State.HadRoom = true;
             Place(controller, scale, map.DistanceScale, area);
-            controller.PanBounds = Place(controller, pan, map.PanTool, area).c;
+            controller.PanBounds = Place(controller, pan, map.PanTool, area).ContentRect;
             controller.ZoomParts = null;
             Place(controller, zoom, map.ZoomTool, area);
         }

@@ -55,7 +55,7 @@ namespace C1.Win.Map
 
         public virtual void Paint(MapController context, ItemLayout container)
         {
-            var rect = container.b;
+            var rect = container.BoxRect;
             if (rect.Width <= 0 || rect.Height <= 0)
             {
                 return;
@@ -74,7 +74,7 @@ namespace C1.Win.Map
             {
                 PathHelper.DrawBorder(context.Graphics, this.item.Style, rect, context.IsRightToLeft);
             }
-            var clipRect = container.c;
+            var clipRect = container.ContentRect;
             if (!(clipRect.Width <= 0) && !(clipRect.Height <= 0))
             {
                 var strData = context.Graphics.Save();
