@@ -216,7 +216,7 @@ namespace C1.Win.Map
     {
       var gcs = coordinateSystem as GeographicCoordinateSystem;
 
-      return (gcs == null) || !gcs.c;
+      return (gcs == null) || !gcs.IsDefault;
     }
 
     private void ResetCoordinateSystem()

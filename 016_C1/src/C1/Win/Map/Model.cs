@@ -257,7 +257,7 @@ namespace C1.Win.Map
         internal const double MaxLatitude = 85.05112878;
 
         /// <summary>The system has no settings, so every instance is the default one.</summary>
-        internal bool c => true;
+        internal bool IsDefault => true;
 
         public Interop.Point Project(Interop.Point point)
         {
