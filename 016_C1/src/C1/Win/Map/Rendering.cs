@@ -370,48 +370,48 @@ namespace C1.Win.Map
             this.tool = tool;
         }
 
-        protected override SizeF MeasureContent(MapController a, SizeF b)
+        protected override SizeF MeasureContent(MapController controller, SizeF available)
         {
-            return new SizeF(Math.Min(b.Width, Button), Math.Min(b.Height, 2 * (Button + Gap) + MaxTrack));
+            return new SizeF(Math.Min(available.Width, Button), Math.Min(available.Height, 2 * (Button + Gap) + MaxTrack));
         }
 
-        protected override void RenderContent(MapController a, RectangleF b)
+        protected override void RenderContent(MapController controller, RectangleF bounds)
         {
-            if (b.Width < Button / 2 || b.Height < 2 * (Button + Gap) + ThumbHeight)
+            if (bounds.Width < Button / 2 || bounds.Height < 2 * (Button + Gap) + ThumbHeight)
                 return;
             var viewport = map.Viewport;
-            b.Inflate(-1, -1);
-            var plus = new RectangleF(b.X, b.Y, b.Width, Button);
-            var minus = new RectangleF(b.X, b.Bottom - Button, b.Width, Button);
-            var track = new RectangleF(b.X + (b.Width - TrackWidth) / 2, plus.Bottom + Gap, TrackWidth, minus.Top - plus.Bottom - 2 * Gap);
+            bounds.Inflate(-1, -1);
+            var plus = new RectangleF(bounds.X, bounds.Y, bounds.Width, Button);
+            var minus = new RectangleF(bounds.X, bounds.Bottom - Button, bounds.Width, Button);
+            var track = new RectangleF(bounds.X + (bounds.Width - TrackWidth) / 2, plus.Bottom + Gap, TrackWidth, minus.Top - plus.Bottom - 2 * Gap);
             double range = viewport.MaxZoom - viewport.MinZoom;
             float f = range > 0 ? (float)((viewport.Zoom - viewport.MinZoom) / range) : 0;
-            var thumb = new RectangleF(b.X, track.Bottom - ThumbHeight - f * (track.Height - ThumbHeight), b.Width, ThumbHeight);
-            Box(a, tool.TrackStyle, track);
-            Box(a, tool.ButtonStyle, plus);
-            Box(a, tool.ButtonStyle, minus);
-            Box(a, tool.ThumbStyle, thumb);
+            var thumb = new RectangleF(bounds.X, track.Bottom - ThumbHeight - f * (track.Height - ThumbHeight), bounds.Width, ThumbHeight);
+            Box(controller, tool.TrackStyle, track);
+            Box(controller, tool.ButtonStyle, plus);
+            Box(controller, tool.ButtonStyle, minus);
+            Box(controller, tool.ThumbStyle, thumb);
             var color = map.Enabled && map.AllowZooming ? tool.ButtonStyle.ForeColor : ControlPaint.LightLight(tool.ButtonStyle.ForeColor);
             using (var pen = new Pen(color, 2))
             {
-                float cx = b.X + b.Width / 2;
-                a.Graphics.DrawLine(pen, cx - 5, plus.Y + Button / 2, cx + 5, plus.Y + Button / 2);
-                a.Graphics.DrawLine(pen, cx, plus.Y + Button / 2 - 5, cx, plus.Y + Button / 2 + 5);
-                a.Graphics.DrawLine(pen, cx - 5, minus.Y + Button / 2, cx + 5, minus.Y + Button / 2);
+                float cx = bounds.X + bounds.Width / 2;
+                controller.Graphics.DrawLine(pen, cx - 5, plus.Y + Button / 2, cx + 5, plus.Y + Button / 2);
+                controller.Graphics.DrawLine(pen, cx, plus.Y + Button / 2 - 5, cx, plus.Y + Button / 2 + 5);
+                controller.Graphics.DrawLine(pen, cx - 5, minus.Y + Button / 2, cx + 5, minus.Y + Button / 2);
             }
-            a.ZoomParts = new[] { plus, minus, track, thumb };
+            controller.ZoomParts = new[] { plus, minus, track, thumb };
         }
 
-        private static void Box(MapController a, Style style, RectangleF rect)
+        private static void Box(MapController controller, Style style, RectangleF rect)
         {
             if (!MapDrawingHelpers.HasTransparentBackground(style))
             {
                 using (var brush = MapDrawingHelpers.CreateBackgroundBrush(style, rect, 1.0))
-                using (var path = PathHelper.OutlinePath(style, rect, a.IsRightToLeft))
-                    a.Graphics.FillPath(brush, path);
+                using (var path = PathHelper.OutlinePath(style, rect, controller.IsRightToLeft))
+                    controller.Graphics.FillPath(brush, path);
             }
             if (MapDrawingHelpers.HasVisibleBorder(style))
-                PathHelper.DrawBorder(a.Graphics, style, rect, a.IsRightToLeft);
+                PathHelper.DrawBorder(controller.Graphics, style, rect, controller.IsRightToLeft);
         }
     }
 

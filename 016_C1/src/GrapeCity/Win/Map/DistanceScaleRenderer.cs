@@ -37,25 +37,25 @@ namespace C1.Win.Map
 
         #region Methods
 
-        protected override SizeF MeasureContent(MapController a, SizeF b)
+        protected override SizeF MeasureContent(MapController controller, SizeF available)
         {
-            return new SizeF(Math.Min(b.Width, MaxBarLength), Math.Min(b.Height, MinHeight));
+            return new SizeF(Math.Min(available.Width, MaxBarLength), Math.Min(available.Height, MinHeight));
         }
 
-        protected override void RenderContent(MapController a, RectangleF b)
+        protected override void RenderContent(MapController controller, RectangleF bounds)
         {
             if (!this.distanceScale.ShowMetric && !this.distanceScale.ShowImperial)
             {
                 return;
             }
-            if (b.Width < MinBarLength || b.Height < MinHeight)
+            if (bounds.Width < MinBarLength || bounds.Height < MinHeight)
             {
                 this.distanceScale.State.HadRoom = false;
                 return;
             }
 
             var barWidth = this.distanceScale.BarWidth;
-            var maxWidth = b.Width - 4 * barWidth;
+            var maxWidth = bounds.Width - 4 * barWidth;
             this.flexMap.DistanceScale.MaxPixels = Math.Min(maxWidth, MaxBarLength);
             this.flexMap.DistanceScale.MinPixels = MinBarLength;
             this.flexMap.DistanceScale.UpdateScale();
@@ -64,49 +64,49 @@ namespace C1.Win.Map
             RectangleF rectMetricBar;
             RectangleF rectMetricLabel;
             RectangleF rectImperialLabel;
-            using (var path = GetDistanceScaler(a, b, (float)this.flexMap.DistanceScale.MetricPixels, (float)this.flexMap.DistanceScale.ImperialPixels, barWidth, this.distanceScale.ShowMetric, this.distanceScale.ShowImperial, showTransparent, out rectMetricBar, out rectMetricLabel, out rectImperialLabel))
+            using (var path = GetDistanceScaler(controller, bounds, (float)this.flexMap.DistanceScale.MetricPixels, (float)this.flexMap.DistanceScale.ImperialPixels, barWidth, this.distanceScale.ShowMetric, this.distanceScale.ShowImperial, showTransparent, out rectMetricBar, out rectMetricLabel, out rectImperialLabel))
             {
                 if (!MapDrawingHelpers.HasTransparentBackground(barStyle))
                 {
-                    var strData = a.Graphics.Save();
+                    var strData = controller.Graphics.Save();
                     try
                     {
                         using (var region = new Region(path))
                         {
-                            a.Graphics.IntersectClip(region);
+                            controller.Graphics.IntersectClip(region);
                             using (var brush = MapDrawingHelpers.CreateBackgroundBrush(barStyle, rectMetricBar, 1.0))
                             {
-                                a.Graphics.FillRectangle(brush, rectMetricBar);
+                                controller.Graphics.FillRectangle(brush, rectMetricBar);
                             }
                         }
                     }
                     finally
                     {
-                        a.Graphics.Restore(strData);
+                        controller.Graphics.Restore(strData);
                     }
                 }
                 if (!MapDrawingHelpers.IsLineHidden(barStyle.Stroke))
                 {
                     using (var pen = MapDrawingHelpers.CreateStrokePen(barStyle, 1.0))
                     {
-                        a.Graphics.DrawPath(pen, path);
+                        controller.Graphics.DrawPath(pen, path);
                     }
                 }
                 using (var brush = new SolidBrush(barStyle.ForeColor))
                 {
-                    using (var format = MapDrawingHelpers.CreateTextFormat(barStyle, a.IsRightToLeft))
+                    using (var format = MapDrawingHelpers.CreateTextFormat(barStyle, controller.IsRightToLeft))
                     {
                         if (this.distanceScale.ShowMetric)
                         {
                             format.LineAlignment = StringAlignment.Far;
                             var text = this.flexMap.DistanceScale.MetricLabel;
-                            a.Graphics.DrawString(text, barStyle.Font, brush, rectMetricLabel, format);
+                            controller.Graphics.DrawString(text, barStyle.Font, brush, rectMetricLabel, format);
                         }
                         if (this.distanceScale.ShowImperial)
                         {
                             format.LineAlignment = this.distanceScale.ShowMetric ? StringAlignment.Near : StringAlignment.Far;
                             var text = this.flexMap.DistanceScale.ImperialLabel;
-                            a.Graphics.DrawString(text, barStyle.Font, brush, rectImperialLabel, format);
+                            controller.Graphics.DrawString(text, barStyle.Font, brush, rectImperialLabel, format);
                         }
                     }
                 }

@@ -35,62 +35,62 @@ namespace C1.Win.Map
 
         #region Methods
 
-        protected override SizeF MeasureContent(MapController a, SizeF b)
+        protected override SizeF MeasureContent(MapController controller, SizeF available)
         {
-            var titleSize = this.titleRenderer.Measure(a, b);
+            var titleSize = this.titleRenderer.Measure(controller, available);
             SizeF availableSize;
             switch (this.legendItem.Title.Position)
             {
                 case DockStyle.Left:
                 case DockStyle.Right:
-                    availableSize = new SizeF(Math.Max(0f, b.Width - titleSize.Width), b.Height);
+                    availableSize = new SizeF(Math.Max(0f, available.Width - titleSize.Width), available.Height);
                     break;
 
                 case DockStyle.Top:
                 case DockStyle.Bottom:
-                    availableSize = new SizeF(b.Width, Math.Max(0f, b.Height - titleSize.Height));
+                    availableSize = new SizeF(available.Width, Math.Max(0f, available.Height - titleSize.Height));
                     break;
 
                 default:
-                    availableSize = b;
+                    availableSize = available;
                     break;
             }
 
-            var size = this.layoutEngine.Measure(a.Context, new C1.Win.Interop.Size(availableSize.Width, availableSize.Height));
+            var size = this.layoutEngine.Measure(controller.Context, new C1.Win.Interop.Size(availableSize.Width, availableSize.Height));
             float width;
             float height;
             switch (this.legendItem.Title.Position)
             {
                 case DockStyle.Left:
                 case DockStyle.Right:
-                    width = (float)Math.Min(titleSize.Width + size.Width + 0.5, b.Width);
-                    height = (float)Math.Min(Math.Max(titleSize.Height, size.Height + 0.5), b.Height);
+                    width = (float)Math.Min(titleSize.Width + size.Width + 0.5, available.Width);
+                    height = (float)Math.Min(Math.Max(titleSize.Height, size.Height + 0.5), available.Height);
                     break;
 
                 case DockStyle.Top:
                 case DockStyle.Bottom:
-                    width = (float)Math.Min(Math.Max(titleSize.Width, size.Width + 0.5), b.Width);
-                    height = (float)Math.Min(titleSize.Height + size.Height + 0.5, b.Height);
+                    width = (float)Math.Min(Math.Max(titleSize.Width, size.Width + 0.5), available.Width);
+                    height = (float)Math.Min(titleSize.Height + size.Height + 0.5, available.Height);
                     break;
 
                 default:
-                    width = (float)Math.Min(Math.Max(titleSize.Width, size.Width + 0.5), b.Width);
-                    height = (float)Math.Min(Math.Max(titleSize.Height, size.Height + 0.5), b.Height);
+                    width = (float)Math.Min(Math.Max(titleSize.Width, size.Width + 0.5), available.Width);
+                    height = (float)Math.Min(Math.Max(titleSize.Height, size.Height + 0.5), available.Height);
                     break;
             }
 
             return new SizeF(width, height);
         }
 
-        protected override void RenderContent(MapController a, RectangleF b)
+        protected override void RenderContent(MapController controller, RectangleF bounds)
         {
-            var r1 = b;
-            var titleAvailableSize = this.titleRenderer.Measure(a, r1.Size);
+            var r1 = bounds;
+            var titleAvailableSize = this.titleRenderer.Measure(controller, r1.Size);
 
             switch (this.legendItem.Title.Position)
             {
                 case DockStyle.Left:
-                    if (a.IsRightToLeft)
+                    if (controller.IsRightToLeft)
                     {
                         r1.X = r1.Right - titleAvailableSize.Width;
                     }
@@ -100,7 +100,7 @@ namespace C1.Win.Map
                     r1.Height = titleAvailableSize.Height;
                     break;
                 case DockStyle.Right:
-                    if (!a.IsRightToLeft)
+                    if (!controller.IsRightToLeft)
                     {
                         r1.X = r1.Right - titleAvailableSize.Width;
                     }
@@ -124,21 +124,21 @@ namespace C1.Win.Map
                     break;
             }
 
-            var titleContainer = MapDrawingHelpers.ComputeItemLayout(this.legendItem.Title, r1, a.IsRightToLeft);
-            this.titleRenderer.Paint(a, titleContainer);
+            var titleContainer = MapDrawingHelpers.ComputeItemLayout(this.legendItem.Title, r1, controller.IsRightToLeft);
+            this.titleRenderer.Paint(controller, titleContainer);
 
-            var r2 = b;
+            var r2 = bounds;
             switch (this.legendItem.Title.Position)
             {
                 case DockStyle.Left:
-                    if (!a.IsRightToLeft)
+                    if (!controller.IsRightToLeft)
                     {
                         r2.X += r1.Width;
                     }
                     r2.Width = Math.Max(0, r2.Width - r1.Width);
                     break;
                 case DockStyle.Right:
-                    if (a.IsRightToLeft)
+                    if (controller.IsRightToLeft)
                     {
                         r2.X += r1.Width;
                     }
@@ -153,62 +153,62 @@ namespace C1.Win.Map
                     break;
             }
 
-            r2 = this.AlignContent(a, r2);
+            r2 = this.AlignContent(controller, r2);
             this.layoutEngine.Reset();
-            this.layoutEngine.Render(a.Context, r2);
+            this.layoutEngine.Render(controller.Context, r2);
         }
 
-        private RectangleF AlignContent(MapController a, RectangleF b)
+        private RectangleF AlignContent(MapController controller, RectangleF bounds)
         {
             if (this.legendItem.Layout == MapLegendBoxLayout.Normal || this.legendItem.Bounds.IsEmpty)
             {
-                return b;
+                return bounds;
             }
 
-            var saveRight = b.Right;
-            var saveLeft = b.Left;
-            var size = this.layoutEngine.Measure(a.Context, b.Size);
+            var saveRight = bounds.Right;
+            var saveLeft = bounds.Left;
+            var size = this.layoutEngine.Measure(controller.Context, bounds.Size);
             var width = (float)size.Width;
             var height = (float)size.Height;
 
             switch (this.legendItem.Style.Alignment)
             {
                 case ContentAlignment.TopCenter:
-                    b.X += (b.Width - width) / 2;
+                    bounds.X += (bounds.Width - width) / 2;
                     break;
                 case ContentAlignment.TopRight:
-                    b.X += b.Width - width;
+                    bounds.X += bounds.Width - width;
                     break;
                 case ContentAlignment.MiddleLeft:
-                    b.Y += (b.Height - height) / 2;
+                    bounds.Y += (bounds.Height - height) / 2;
                     break;
                 case ContentAlignment.MiddleCenter:
-                    b.X += (b.Width - width) / 2;
-                    b.Y += (b.Height - height) / 2;
+                    bounds.X += (bounds.Width - width) / 2;
+                    bounds.Y += (bounds.Height - height) / 2;
                     break;
                 case ContentAlignment.MiddleRight:
-                    b.X += b.Width - width;
-                    b.Y += (b.Height - height) / 2;
+                    bounds.X += bounds.Width - width;
+                    bounds.Y += (bounds.Height - height) / 2;
                     break;
                 case ContentAlignment.BottomLeft:
-                    b.Y += b.Height - height;
+                    bounds.Y += bounds.Height - height;
                     break;
                 case ContentAlignment.BottomCenter:
-                    b.X += (b.Width - width) / 2;
-                    b.Y += b.Height - height;
+                    bounds.X += (bounds.Width - width) / 2;
+                    bounds.Y += bounds.Height - height;
                     break;
                 case ContentAlignment.BottomRight:
-                    b.X += b.Width - width;
-                    b.Y += b.Height - height;
+                    bounds.X += bounds.Width - width;
+                    bounds.Y += bounds.Height - height;
                     break;
             }
 
-            if (a.IsRightToLeft)
+            if (controller.IsRightToLeft)
             {
-                b.X = saveRight - b.X + saveLeft - width;
+                bounds.X = saveRight - bounds.X + saveLeft - width;
             }
 
-            return b;
+            return bounds;
         }
         #endregion Methods
     }

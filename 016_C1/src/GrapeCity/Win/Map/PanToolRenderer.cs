@@ -30,26 +30,26 @@ namespace C1.Win.Map
 
         #region Methods
 
-        protected override SizeF MeasureContent(MapController a, SizeF b)
+        protected override SizeF MeasureContent(MapController controller, SizeF available)
         {
-            var length = Math.Min(Math.Min(b.Width, b.Height), 60);
+            var length = Math.Min(Math.Min(available.Width, available.Height), 60);
             return new SizeF(length, length);
         }
 
-        protected override void RenderContent(MapController a, RectangleF b)
+        protected override void RenderContent(MapController controller, RectangleF bounds)
         {
-            var gra = a.Graphics;
+            var gra = controller.Graphics;
             var style = this.panTool.PanStyle;
-            var radius = Math.Min(b.Width / 2f, b.Height / 2f) - 5;
+            var radius = Math.Min(bounds.Width / 2f, bounds.Height / 2f) - 5;
             if (radius < 15)
             {
                 this.panTool.State.HadRoom = false;
                 return;
             }
-            var centerX = b.X + b.Width / 2f;
-            var centerY = b.Y + b.Height / 2f;
+            var centerX = bounds.X + bounds.Width / 2f;
+            var centerY = bounds.Y + bounds.Height / 2f;
             var point = new PointF(centerX, centerY);
-            var rect = new RectangleF(b.X + b.Width/2f - radius, b.Y + b.Height/2f - radius, radius*2f, radius*2f);
+            var rect = new RectangleF(bounds.X + bounds.Width/2f - radius, bounds.Y + bounds.Height/2f - radius, radius*2f, radius*2f);
             if (!MapDrawingHelpers.HasTransparentBackground(style))
             {
                 using (var brush = MapDrawingHelpers.CreateBackgroundBrush(style, rect, 1.0))

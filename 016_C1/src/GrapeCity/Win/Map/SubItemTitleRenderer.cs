@@ -27,7 +27,7 @@ namespace C1.Win.Map
 
         #region Methods
 
-        protected override SizeF MeasureContent(MapController a, SizeF b)
+        protected override SizeF MeasureContent(MapController controller, SizeF available)
         {
             var text = this.title.Caption;
             if (string.IsNullOrEmpty(text))
@@ -35,17 +35,17 @@ namespace C1.Win.Map
                 return SizeF.Empty;
             }
             var style = this.title.Style;
-            using (var format = MapDrawingHelpers.CreateTextFormat(style, a.IsRightToLeft))
+            using (var format = MapDrawingHelpers.CreateTextFormat(style, controller.IsRightToLeft))
             {
-                var sizeRaw = a.Graphics.MeasureString(text, style.Font, int.MaxValue, format);
-                var width = Math.Min(b.Width, sizeRaw.Width);
-                var height = Math.Min(b.Height, sizeRaw.Height);
+                var sizeRaw = controller.Graphics.MeasureString(text, style.Font, int.MaxValue, format);
+                var width = Math.Min(available.Width, sizeRaw.Width);
+                var height = Math.Min(available.Height, sizeRaw.Height);
 
                 return new SizeF(width, height);
             }
         }
 
-        protected override void RenderContent(MapController a, RectangleF b)
+        protected override void RenderContent(MapController controller, RectangleF bounds)
         {
             var text = this.title.Caption;
             if (string.IsNullOrEmpty(text))
@@ -53,11 +53,11 @@ namespace C1.Win.Map
                 return;
             }
             var style = this.title.Style;
-            using (var format = MapDrawingHelpers.CreateTextFormat(style, a.IsRightToLeft))
+            using (var format = MapDrawingHelpers.CreateTextFormat(style, controller.IsRightToLeft))
             {
                 using (var brush = new SolidBrush(style.ForeColor))
                 {
-                    a.Graphics.DrawString(text, style.Font, brush, b, format);
+                    controller.Graphics.DrawString(text, style.Font, brush, bounds, format);
                 }
             }
         }

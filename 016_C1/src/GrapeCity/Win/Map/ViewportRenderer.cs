@@ -43,17 +43,17 @@ namespace C1.Win.Map
 
         #region Methods
 
-        protected override void RenderContent(MapController a, RectangleF b)
+        protected override void RenderContent(MapController controller, RectangleF bounds)
         {
-            if (this.flexMap.ViewportBounds != b)
+            if (this.flexMap.ViewportBounds != bounds)
             {
-                this.flexMap.ViewportBounds = b;
+                this.flexMap.ViewportBounds = bounds;
                 this.flexMap.SetFullRepaint();
             }
 
             this.UpdateVirtualLayers();
             this.flexMap.SetFullRepaint();
-            this.flexMap.Render(a.Context);
+            this.flexMap.Render(controller.Context);
         }
 
         private void UpdateVirtualLayers()

@@ -97,7 +97,7 @@ namespace C1.Win.Map
             }
         }
 
-        protected abstract void RenderContent(MapController a, RectangleF b);
+        protected abstract void RenderContent(MapController controller, RectangleF bounds);
 
         protected RectangleF ApplyMargin(RectangleF rect, bool vFlip)
         {
