@@ -4,19 +4,19 @@ using System.Linq;
 
 internal class GeoGeometryRecordDataAdapter : IGeoGeometryRecordData
 {
-    private readonly RawRecord rd;
+    private readonly RawRecord record;
 
-    public GeoGeometryRecordDataAdapter(RawRecord rd)
+    public GeoGeometryRecordDataAdapter(RawRecord record)
     {
-        this.rd = rd;
+        this.record = record;
     }
 
     public object this[string name]
     {
         get
         {
-            if (rd != null) {
-                return rd[name];
+            if (record != null) {
+                return record[name];
             }
             // With no record, the indexer returns null for every name despite the non-nullable
             // return type.
@@ -27,10 +27,10 @@ internal class GeoGeometryRecordDataAdapter : IGeoGeometryRecordData
     public IList<IGeoGeometryRecordField> Fields {
         get
         {
-            if (rd != null) {
+            if (record != null) {
                 // Builds a new list on every read, so changes to the returned list are not seen by
                 // later reads.
-                return rd.Fields.Select(f => {
+                return record.Fields.Select(f => {
                     return (IGeoGeometryRecordField)new GeoRecordField(f.Name, GetType(f.Type));
                 }).ToList();
             }
