@@ -22,9 +22,9 @@ namespace C1.Win.Map
 
         #region Ctors
 
-        protected VisualItemRenderer(MapVisualItem i)
+        protected VisualItemRenderer(MapVisualItem item)
         {
-            this.item = i;
+            this.item = item;
         }
 
         #endregion Ctors
