@@ -123,22 +123,22 @@ internal static class MapDrawingHelpers
         // XOR toggles LineLimit, so the flag ends up set only if the GenericTypographic default
         // lacks it.
         stringFormat.FormatFlags ^= StringFormatFlags.LineLimit;
-        StringAlignment value;
-        StringAlignment value2;
-        GetContentAlignments(style.Alignment, rightToLeft, out value, out value2);
-        stringFormat.Alignment = value;
-        stringFormat.LineAlignment = value2;
+        StringAlignment horizontal;
+        StringAlignment vertical;
+        GetContentAlignments(style.Alignment, rightToLeft, out horizontal, out vertical);
+        stringFormat.Alignment = horizontal;
+        stringFormat.LineAlignment = vertical;
         return stringFormat;
     }
 
     public static StringFormat CreateLabelFormat(LabelPosition position, bool rightToLeft)
     {
         StringFormat stringFormat = (StringFormat)StringFormat.GenericTypographic.Clone();
-        StringAlignment value;
-        StringAlignment value2;
-        GetLabelAlignments(position, rightToLeft, out value, out value2);
-        stringFormat.Alignment = value;
-        stringFormat.LineAlignment = value2;
+        StringAlignment horizontal;
+        StringAlignment vertical;
+        GetLabelAlignments(position, rightToLeft, out horizontal, out vertical);
+        stringFormat.Alignment = horizontal;
+        stringFormat.LineAlignment = vertical;
         stringFormat.Trimming = StringTrimming.None;
         return stringFormat;
     }
