@@ -72,7 +72,7 @@ internal static class MapDrawingHelpers
     /// </summary>
     public static Rectangle UnionRectangles(IEnumerable<Rectangle> rects)
     {
-        Rectangle empty = Rectangle.Empty;
+        Rectangle union = Rectangle.Empty;
         IEnumerator<Rectangle> enumerator = rects.GetEnumerator();
         try
         {
@@ -86,13 +86,13 @@ internal static class MapDrawingHelpers
                 // Empty rectangles are never unioned with the accumulator. While the accumulator
                 // is still empty, the next rectangle replaces it, so a leading zero-size rectangle
                 // does not stretch the result toward its origin.
-                if (empty.IsEmpty)
+                if (union.IsEmpty)
                 {
-                    empty = current;
+                    union = current;
                 }
                 else
                 {
-                    empty = Rectangle.Union(empty, current);
+                    union = Rectangle.Union(union, current);
                 }
             }
         }
@@ -103,7 +103,7 @@ internal static class MapDrawingHelpers
                 enumerator.Dispose();
             }
         }
-        return empty;
+        return union;
     }
 
     /// <summary>
