@@ -293,186 +293,186 @@ internal static class MapDrawingHelpers
     /// </summary>
     public static Brush CreateGradientBrush(Style style, RectangleF rect, double opacity, bool darken)
     {
-        Color dark = ScaleAlpha(style.BackColor, opacity);
-        Color dark2 = ScaleAlpha(style.BackColor2, opacity);
+        Color color = ScaleAlpha(style.BackColor, opacity);
+        Color color2 = ScaleAlpha(style.BackColor2, opacity);
         if (darken)
         {
-            dark = ControlPaint.Dark(dark, 0.1f);
-            dark2 = ControlPaint.Dark(dark2, 0.1f);
+            color = ControlPaint.Dark(color, 0.1f);
+            color2 = ControlPaint.Dark(color2, 0.1f);
         }
-        C1.Win.Interop.Point point4 = C1.Win.Interop.Point.Empty;
-        C1.Win.Interop.Point point5 = C1.Win.Interop.Point.Empty;
+        C1.Win.Interop.Point start = C1.Win.Interop.Point.Empty;
+        C1.Win.Interop.Point end = C1.Win.Interop.Point.Empty;
         switch (style.GradientStyle)
         {
         case C1.Win.Map.GradientStyle.Horizontal:
-                point4.X = (double)rect.Left;
-                point4.Y = (double)rect.Top;
-                point5.X = (double)rect.Right;
-                point5.Y = (double)rect.Top;
+                start.X = (double)rect.Left;
+                start.Y = (double)rect.Top;
+                end.X = (double)rect.Right;
+                end.Y = (double)rect.Top;
                 break;
             case C1.Win.Map.GradientStyle.Vertical:
-                point4.X = (double)rect.Left;
-                point4.Y = (double)rect.Top;
-                point5.X = (double)rect.Left;
-                point5.Y = (double)rect.Bottom;
+                start.X = (double)rect.Left;
+                start.Y = (double)rect.Top;
+                end.X = (double)rect.Left;
+                end.Y = (double)rect.Bottom;
                 break;
             // Diagonal runs from the bottom-left corner up to the top-right corner, and
             // DiagonalBack runs from top-left down to bottom-right.
             case C1.Win.Map.GradientStyle.Diagonal:
-                point4.X = (double)rect.Left;
-                point4.Y = (double)rect.Bottom;
-                point5.X = (double)rect.Right;
-                point5.Y = (double)rect.Top;
+                start.X = (double)rect.Left;
+                start.Y = (double)rect.Bottom;
+                end.X = (double)rect.Right;
+                end.Y = (double)rect.Top;
                 break;
             case C1.Win.Map.GradientStyle.DiagonalBack:
-                point4.X = (double)rect.Left;
-                point4.Y = (double)rect.Top;
-                point5.X = (double)rect.Right;
-                point5.Y = (double)rect.Bottom;
+                start.X = (double)rect.Left;
+                start.Y = (double)rect.Top;
+                end.X = (double)rect.Right;
+                end.Y = (double)rect.Bottom;
                 break;
             case C1.Win.Map.GradientStyle.Radial:
                 {
-                    float num = (rect.Left + rect.Right) / 2f;
-                    float num2 = (rect.Top + rect.Bottom) / 2f;
+                    float centerX = (rect.Left + rect.Right) / 2f;
+                    float centerY = (rect.Top + rect.Bottom) / 2f;
                     GraphicsPath graphicsPath = new GraphicsPath();
                     // Sizes an ellipse that passes through the rectangle's corners while keeping
                     // its aspect ratio. That way the surround colour lands on the corners instead
                     // of inside the rectangle. The extra pixel absorbs truncation. Example: a
                     // 100x50 rectangle gives ratio squared 4, semi-axes about 71 and 36.
-                    double num3 = (double)rect.Width / (double)rect.Height;
-                    num3 *= num3;
-                    double num4 = rect.Width / 2.0;
-                    double num5 = num4 * num4;
-                    double num6 = rect.Height / 2.0;
-                    num6 *= num6;
-                    int num7 = (int)Math.Sqrt(num5 + num3 * num6) + 1;
-                    int num8 = (int)Math.Sqrt(num5 / num3 + num6) + 1;
-                    graphicsPath.AddEllipse(num - (float)num7, num2 - (float)num8, (float)(num7 * 2), (float)(num8 * 2));
+                    double aspectSquared = (double)rect.Width / (double)rect.Height;
+                    aspectSquared *= aspectSquared;
+                    double halfWidth = rect.Width / 2.0;
+                    double halfWidthSquared = halfWidth * halfWidth;
+                    double halfHeightSquared = rect.Height / 2.0;
+                    halfHeightSquared *= halfHeightSquared;
+                    int radiusX = (int)Math.Sqrt(halfWidthSquared + aspectSquared * halfHeightSquared) + 1;
+                    int radiusY = (int)Math.Sqrt(halfWidthSquared / aspectSquared + halfHeightSquared) + 1;
+                    graphicsPath.AddEllipse(centerX - (float)radiusX, centerY - (float)radiusY, (float)(radiusX * 2), (float)(radiusY * 2));
                     PathGradientBrush pathGradientBrush = new PathGradientBrush(graphicsPath);
-                    pathGradientBrush.CenterPoint = new PointF(num, num2);
-                    pathGradientBrush.CenterColor = dark;
+                    pathGradientBrush.CenterPoint = new PointF(centerX, centerY);
+                    pathGradientBrush.CenterColor = color;
                     pathGradientBrush.SurroundColors = new Color[]
                     {
-                        dark2
+                        color2
                     };
                     return pathGradientBrush;
                 }
         case C1.Win.Map.GradientStyle.FromCenter:
                 {
-                    PathGradientBrush pathGradientBrush2 = new PathGradientBrush(new PointF[]
+                    PathGradientBrush brush = new PathGradientBrush(new PointF[]
                     {
                         new PointF(rect.Left, rect.Top),
                         new PointF(rect.Left, rect.Bottom),
                         new PointF(rect.Right, rect.Bottom),
                         new PointF(rect.Right, rect.Top)
                     });
-                    pathGradientBrush2.CenterPoint = new PointF((rect.Left + rect.Right) / 2f, (rect.Top + rect.Bottom) / 2f);
-                    pathGradientBrush2.CenterColor = dark;
-                    pathGradientBrush2.SurroundColors = new Color[]
+                    brush.CenterPoint = new PointF((rect.Left + rect.Right) / 2f, (rect.Top + rect.Bottom) / 2f);
+                    brush.CenterColor = color;
+                    brush.SurroundColors = new Color[]
                     {
-                        dark2,
-                        dark2,
-                        dark2,
-                        dark2
+                        color2,
+                        color2,
+                        color2,
+                        color2
                     };
-                    return pathGradientBrush2;
+                    return brush;
                 }
         case C1.Win.Map.GradientStyle.VerticalCenter:
                 {
-                    float num9 = (rect.Top + rect.Bottom) / 2f;
+                    float middleY = (rect.Top + rect.Bottom) / 2f;
                     // The six surround points put the centre colour at the middle of the left and
                     // right edges. The result is a horizontal band of the first colour across the
                     // middle that fades toward the top and bottom.
-                    PathGradientBrush pathGradientBrush3 = new PathGradientBrush(new PointF[]
+                    PathGradientBrush brush = new PathGradientBrush(new PointF[]
                     {
                         new PointF(rect.Left, rect.Top),
-                        new PointF(rect.Left, num9),
+                        new PointF(rect.Left, middleY),
                         new PointF(rect.Left, rect.Bottom),
                         new PointF(rect.Right, rect.Bottom),
-                        new PointF(rect.Right, num9),
+                        new PointF(rect.Right, middleY),
                         new PointF(rect.Right, rect.Top)
                     });
-                    pathGradientBrush3.CenterColor = dark;
-                    pathGradientBrush3.SurroundColors = new Color[]
+                    brush.CenterColor = color;
+                    brush.SurroundColors = new Color[]
                     {
-                        dark2,
-                        dark,
-                        dark2,
-                        dark2,
-                        dark,
-                        dark2
+                        color2,
+                        color,
+                        color2,
+                        color2,
+                        color,
+                        color2
                     };
-                    return pathGradientBrush3;
+                    return brush;
                 }
         case C1.Win.Map.GradientStyle.HorizontalCenter:
                 {
-                    float num10 = (rect.Left + rect.Right) / 2f;
+                    float middleX = (rect.Left + rect.Right) / 2f;
                     // Here the centre colour sits at the middle of the top and bottom edges,
                     // giving a vertical band.
-                    PathGradientBrush pathGradientBrush4 = new PathGradientBrush(new PointF[]
+                    PathGradientBrush brush = new PathGradientBrush(new PointF[]
                     {
                         new PointF(rect.Left, rect.Top),
                         new PointF(rect.Left, rect.Bottom),
-                        new PointF(num10, rect.Bottom),
+                        new PointF(middleX, rect.Bottom),
                         new PointF(rect.Right, rect.Bottom),
                         new PointF(rect.Right, rect.Top),
-                        new PointF(num10, rect.Top)
+                        new PointF(middleX, rect.Top)
                     });
-                    pathGradientBrush4.CenterColor = dark;
-                    pathGradientBrush4.SurroundColors = new Color[]
+                    brush.CenterColor = color;
+                    brush.SurroundColors = new Color[]
                     {
-                        dark2,
-                        dark2,
-                        dark,
-                        dark2,
-                        dark2,
-                        dark
+                        color2,
+                        color2,
+                        color,
+                        color2,
+                        color2,
+                        color
                     };
-                    return pathGradientBrush4;
+                    return brush;
                 }
         case C1.Win.Map.GradientStyle.DiagonalCenter:
                 {
                     // The corner colours alternate so that the first colour runs from top-left to
                     // bottom-right; the back variant reverses this.
-                    PathGradientBrush pathGradientBrush5 = new PathGradientBrush(new PointF[]
+                    PathGradientBrush brush = new PathGradientBrush(new PointF[]
                     {
                         new PointF(rect.Left, rect.Top),
                         new PointF(rect.Left, rect.Bottom),
                         new PointF(rect.Right, rect.Bottom),
                         new PointF(rect.Right, rect.Top)
                     });
-                    pathGradientBrush5.CenterColor = dark;
-                    pathGradientBrush5.SurroundColors = new Color[]
+                    brush.CenterColor = color;
+                    brush.SurroundColors = new Color[]
                     {
-                        dark,
-                        dark2,
-                        dark,
-                        dark2
+                        color,
+                        color2,
+                        color,
+                        color2
                     };
-                    return pathGradientBrush5;
+                    return brush;
                 }
         case C1.Win.Map.GradientStyle.DiagonalBackCenter:
                 {
-                    PathGradientBrush pathGradientBrush6 = new PathGradientBrush(new PointF[]
+                    PathGradientBrush brush = new PathGradientBrush(new PointF[]
                     {
                         new PointF(rect.Left, rect.Top),
                         new PointF(rect.Left, rect.Bottom),
                         new PointF(rect.Right, rect.Bottom),
                         new PointF(rect.Right, rect.Top)
                     });
-                    pathGradientBrush6.CenterColor = dark;
-                    pathGradientBrush6.SurroundColors = new Color[]
+                    brush.CenterColor = color;
+                    brush.SurroundColors = new Color[]
                     {
-                        dark2,
-                        dark,
-                        dark2,
-                        dark
+                        color2,
+                        color,
+                        color2,
+                        color
                     };
-                    return pathGradientBrush6;
+                    return brush;
                 }
         default:
-                return new SolidBrush(dark);
+                return new SolidBrush(color);
         }
-        return new LinearGradientBrush(point4.ToPointF(), point5.ToPointF(), dark, dark2);
+        return new LinearGradientBrush(start.ToPointF(), end.ToPointF(), color, color2);
     }
 }
