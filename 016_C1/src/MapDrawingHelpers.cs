@@ -44,10 +44,10 @@ internal static class MapDrawingHelpers
     /// </summary>
     public static RectangleF InsetByPadding(RectangleF rect, Padding padding, bool rightToLeft)
     {
-        rect.X = rect.X + ((rightToLeft ? ((float)padding.Right) : ((float)padding.Left)));
-        rect.Y += ((float)padding.Top);
-        rect.Width -= ((float)padding.Horizontal);
-        rect.Height -= ((float)padding.Vertical);
+        rect.X = rect.X + (rightToLeft ? padding.Right : padding.Left);
+        rect.Y += padding.Top;
+        rect.Width -= padding.Horizontal;
+        rect.Height -= padding.Vertical;
 
         return rect;
     }
@@ -305,30 +305,30 @@ internal static class MapDrawingHelpers
         switch (style.GradientStyle)
         {
         case C1.Win.Map.GradientStyle.Horizontal:
-                start.X = (double)rect.Left;
-                start.Y = (double)rect.Top;
-                end.X = (double)rect.Right;
-                end.Y = (double)rect.Top;
+                start.X = rect.Left;
+                start.Y = rect.Top;
+                end.X = rect.Right;
+                end.Y = rect.Top;
                 break;
             case C1.Win.Map.GradientStyle.Vertical:
-                start.X = (double)rect.Left;
-                start.Y = (double)rect.Top;
-                end.X = (double)rect.Left;
-                end.Y = (double)rect.Bottom;
+                start.X = rect.Left;
+                start.Y = rect.Top;
+                end.X = rect.Left;
+                end.Y = rect.Bottom;
                 break;
             // Diagonal runs from the bottom-left corner up to the top-right corner, and
             // DiagonalBack runs from top-left down to bottom-right.
             case C1.Win.Map.GradientStyle.Diagonal:
-                start.X = (double)rect.Left;
-                start.Y = (double)rect.Bottom;
-                end.X = (double)rect.Right;
-                end.Y = (double)rect.Top;
+                start.X = rect.Left;
+                start.Y = rect.Bottom;
+                end.X = rect.Right;
+                end.Y = rect.Top;
                 break;
             case C1.Win.Map.GradientStyle.DiagonalBack:
-                start.X = (double)rect.Left;
-                start.Y = (double)rect.Top;
-                end.X = (double)rect.Right;
-                end.Y = (double)rect.Bottom;
+                start.X = rect.Left;
+                start.Y = rect.Top;
+                end.X = rect.Right;
+                end.Y = rect.Bottom;
                 break;
             case C1.Win.Map.GradientStyle.Radial:
                 {
@@ -347,7 +347,7 @@ internal static class MapDrawingHelpers
                     halfHeightSquared *= halfHeightSquared;
                     int radiusX = (int)Math.Sqrt(halfWidthSquared + aspectSquared * halfHeightSquared) + 1;
                     int radiusY = (int)Math.Sqrt(halfWidthSquared / aspectSquared + halfHeightSquared) + 1;
-                    graphicsPath.AddEllipse(centerX - (float)radiusX, centerY - (float)radiusY, (float)(radiusX * 2), (float)(radiusY * 2));
+                    graphicsPath.AddEllipse(centerX - radiusX, centerY - radiusY, radiusX * 2, radiusY * 2);
                     PathGradientBrush pathGradientBrush = new PathGradientBrush(graphicsPath);
                     pathGradientBrush.CenterPoint = new PointF(centerX, centerY);
                     pathGradientBrush.CenterColor = color;
