@@ -224,10 +224,10 @@ namespace C1.Win.Map
 
             if (vContext.IsRightToLeft)
             {
-                FlipVertical(points, vRect);
-                metricBarRect = FlipRectVertical(metricBarRect, vRect);
-                metricLabelRect = FlipRectVertical(metricLabelRect, vRect);
-                imperialLabelRect = FlipRectVertical(imperialLabelRect, vRect);
+                FlipHorizontal(points, vRect);
+                metricBarRect = FlipRectHorizontal(metricBarRect, vRect);
+                metricLabelRect = FlipRectHorizontal(metricLabelRect, vRect);
+                imperialLabelRect = FlipRectHorizontal(imperialLabelRect, vRect);
             }
             if (points != null)
             {
@@ -237,7 +237,7 @@ namespace C1.Win.Map
             return path;
         }
 
-        private static void FlipVertical(PointF[] src, RectangleF vBounds)
+        private static void FlipHorizontal(PointF[] src, RectangleF vBounds)
         {
             if (src == null)
             {
@@ -253,7 +253,7 @@ namespace C1.Win.Map
             }
         }
 
-        private static RectangleF FlipRectVertical(RectangleF vRect, RectangleF vBounds)
+        private static RectangleF FlipRectHorizontal(RectangleF vRect, RectangleF vBounds)
         {
             var left = vBounds.Left;
             var right = vBounds.Right;
