@@ -60,11 +60,11 @@ namespace C1.Win.Map
             this.flexMap.DistanceScale.MinPixels = MinBarLength;
             this.flexMap.DistanceScale.UpdateScale();
             var barStyle = this.distanceScale.BarStyle;
-            var showTransparent = !MapDrawingHelpers.HasTransparentBackground(barStyle);
+            var hasBackground = !MapDrawingHelpers.HasTransparentBackground(barStyle);
             RectangleF rectMetricBar;
             RectangleF rectMetricLabel;
             RectangleF rectImperialLabel;
-            using (var path = GetDistanceScaler(controller, bounds, (float)this.flexMap.DistanceScale.MetricPixels, (float)this.flexMap.DistanceScale.ImperialPixels, barWidth, this.distanceScale.ShowMetric, this.distanceScale.ShowImperial, showTransparent, out rectMetricBar, out rectMetricLabel, out rectImperialLabel))
+            using (var path = GetDistanceScaler(controller, bounds, (float)this.flexMap.DistanceScale.MetricPixels, (float)this.flexMap.DistanceScale.ImperialPixels, barWidth, this.distanceScale.ShowMetric, this.distanceScale.ShowImperial, hasBackground, out rectMetricBar, out rectMetricLabel, out rectImperialLabel))
             {
                 if (!MapDrawingHelpers.HasTransparentBackground(barStyle))
                 {
@@ -114,7 +114,7 @@ namespace C1.Win.Map
         }
 
         private static GraphicsPath GetDistanceScaler(MapController vContext, RectangleF vRect, float vMetricLength, float vImperialLength,
-            float vBarWidth, bool vShowMetric, bool vShowImperial, bool vShowTransparent,
+            float vBarWidth, bool vShowMetric, bool vShowImperial, bool vHasBackground,
             out RectangleF metricBarRect, out RectangleF metricLabelRect, out RectangleF imperialLabelRect)
         {
             var path = new GraphicsPath();
