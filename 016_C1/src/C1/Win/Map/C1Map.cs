@@ -674,16 +674,16 @@ namespace C1.Win.Map
       Interop.Point endPt = coordinateSystem.Project(bounds.BottomRight);
 
       Size viewportSize = viewport.ZoomSize;
-      Interop.Point viewport1 = new Interop.Point(0, 0);
+      Interop.Point viewportOrigin = new Interop.Point(0, 0);
       // Viewport extent expressed in units of ZoomSize, the scale the logarithm below turns into a
       // zoom level.
-      Interop.Point viewport2 = new Interop.Point((double)map.ViewportBounds.Width / viewportSize.Width, (double)map.ViewportBounds.Height / viewportSize.Height);
+      Interop.Point viewportExtent = new Interop.Point((double)map.ViewportBounds.Width / viewportSize.Width, (double)map.ViewportBounds.Height / viewportSize.Height);
 
-      var p1 = Math.Abs(viewport2.X - viewport1.X) / Math.Abs(endPt.X - startPt.X);
-      var p2 = Math.Abs(viewport2.Y - viewport1.Y) / Math.Abs(endPt.Y - startPt.Y);
+      var ratioX = Math.Abs(viewportExtent.X - viewportOrigin.X) / Math.Abs(endPt.X - startPt.X);
+      var ratioY = Math.Abs(viewportExtent.Y - viewportOrigin.Y) / Math.Abs(endPt.Y - startPt.Y);
       // The smaller ratio keeps both axes inside the view. For example, ratios of 8 and 4 give 4,
       // and log2 of 4 gives zoom 2.
-      zoom = Math.Min(p1, p2);
+      zoom = Math.Min(ratioX, ratioY);
       // The result is clamped to the viewport's MinZoom..MaxZoom. A single point has zero extent,
       // so the ratio is infinite and the zoom is capped at MaxZoom.
       zoom = Math.Max(viewport.MinZoom, Math.Log(zoom, 2));
