@@ -27,11 +27,11 @@ namespace C1.Win.Map.Design
                 if(pd != null && pd.ShouldSerializeValue(value))
                 {
                     var center = (Point)pd.GetValue(value);
-                    CodePropertyReferenceExpression expression = new CodePropertyReferenceExpression(GetExpression(manager, value), "Center");
+                    CodePropertyReferenceExpression target = new CodePropertyReferenceExpression(GetExpression(manager, value), "Center");
                     CodePrimitiveExpression x = new CodePrimitiveExpression(center.X);
                     CodePrimitiveExpression y = new CodePrimitiveExpression(center.Y);
-                    CodeObjectCreateExpression expression2 = new CodeObjectCreateExpression(typeof(Point), new CodeExpression[] { x, y });
-                    CodeAssignStatement statement = new CodeAssignStatement(expression, expression2);
+                    CodeObjectCreateExpression newPoint = new CodeObjectCreateExpression(typeof(Point), new CodeExpression[] { x, y });
+                    CodeAssignStatement statement = new CodeAssignStatement(target, newPoint);
                     codeStatementCollection.Add(statement);
                 }
             }
@@ -58,11 +58,11 @@ namespace C1.Win.Map.Design
                 if(pd != null && pd.ShouldSerializeValue(value))
                 {
                     var pinPoint = (System.Drawing.PointF)pd.GetValue(value);
-                    CodePropertyReferenceExpression expression = new CodePropertyReferenceExpression(GetExpression(manager, value), "PinPoint");
+                    CodePropertyReferenceExpression target = new CodePropertyReferenceExpression(GetExpression(manager, value), "PinPoint");
                     CodePrimitiveExpression x = new CodePrimitiveExpression(pinPoint.X);
                     CodePrimitiveExpression y = new CodePrimitiveExpression(pinPoint.Y);
-                    CodeObjectCreateExpression expression2 = new CodeObjectCreateExpression(typeof(System.Drawing.PointF), new CodeExpression[] { x, y });
-                    CodeAssignStatement statement = new CodeAssignStatement(expression, expression2);
+                    CodeObjectCreateExpression newPoint = new CodeObjectCreateExpression(typeof(System.Drawing.PointF), new CodeExpression[] { x, y });
+                    CodeAssignStatement statement = new CodeAssignStatement(target, newPoint);
                     codeStatementCollection.Add(statement);
                 }
             }
