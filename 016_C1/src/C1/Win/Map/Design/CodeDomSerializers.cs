@@ -7,7 +7,7 @@ using C1.Win.Interop;
 namespace C1.Win.Map.Design
 {
     /// <summary>
-    /// Serializes MapViewportVisual.Viewport
+    /// Serializes a MapViewport (C1Map.Viewport)
     /// </summary>
     public class MapViewportCodeDomSerializer : CodeDomSerializer
     {
