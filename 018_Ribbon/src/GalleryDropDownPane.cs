@@ -83,7 +83,7 @@ class GalleryDropDownPane : XRibbonDropDownPane, ISupportUiaContainer
         set { minWidth = value; }
     }
 
-    internal ElementList Items { get { return this.Gallery.gx_; } }
+    internal ElementList Items { get { return this.Gallery.ItemElements; } }
 
     internal ElementList ExtraItemList { get { return ExtraItemsPanel.Children; } }
 
@@ -169,7 +169,7 @@ class GalleryDropDownPane : XRibbonDropDownPane, ISupportUiaContainer
     internal override ArrayList GetAllItems()
     {
         var itemsList = new ArrayList();
-        itemsList.AddRange(Gallery.gx_);
+        itemsList.AddRange(Gallery.ItemElements);
         RibbonUtil.ConcatChildren(itemsList, GetItemList(ItemListType.ExtraItems));
 
         return itemsList;

@@ -315,7 +315,7 @@ namespace C1.Win.Ribbon
         internal const int ItemsPerRow = 3;
 
         /// <summary>The elements of the gallery's items (held by the row or by the drop-down).</summary>
-        internal ElementList gx_ => _items;
+        internal ElementList ItemElements => _items;
 
         /// <summary>The panel listing the items in the drop-down.</summary>
         internal GalleryItemsPanel gi_ => _content;

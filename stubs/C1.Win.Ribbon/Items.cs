@@ -214,7 +214,7 @@ namespace C1.Win.Ribbon
             listType == ItemListType.Items ? Items : MenuItems;
 
         internal override ElementList GetElements(ItemListType a) =>
-            a == ItemListType.Items ? XRibbonGallery.gx_ : ((GalleryDropDownPane)XRibbonGallery.PaneElement).ExtraItemList;
+            a == ItemListType.Items ? XRibbonGallery.ItemElements : ((GalleryDropDownPane)XRibbonGallery.PaneElement).ExtraItemList;
 
         internal override bool IsValidItem(IRibbonItem a, ItemListType b)
         {
