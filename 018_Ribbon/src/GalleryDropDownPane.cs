@@ -444,7 +444,7 @@ class GalleryDropDownPane : XRibbonDropDownPane, ISupportUiaContainer
     {
         var result = new List<UiaItem>
             {
-                new C1.Win.Accessibility.Items.UiaList(owner, Gallery.gi_, Gallery.gi_, Gallery.gi_, null, null, Gallery.gi_),
+                new C1.Win.Accessibility.Items.UiaList(owner, Gallery.ItemsPanel, Gallery.ItemsPanel, Gallery.ItemsPanel, null, null, Gallery.ItemsPanel),
                 new C1.Win.Accessibility.Items.UiaComboBox(owner, filterBox, filterBox, filterBox, null, "Filter", null, filterBox),
                 new C1.Win.Accessibility.Items.UiaThumb(owner, resizeGrip, resizeGrip, "Resize"),
                 new C1.Win.Accessibility.Items.UiaScrollBar(owner, ScrollPanel.ScrollBarVertical, ScrollPanel.ScrollBarVertical, "Scroll"),

@@ -318,7 +318,7 @@ namespace C1.Win.Ribbon
         internal ElementList ItemElements => _items;
 
         /// <summary>The panel listing the items in the drop-down.</summary>
-        internal GalleryItemsPanel gi_ => _content;
+        internal GalleryItemsPanel ItemsPanel => _content;
 
         /// <summary>True when the filter box shows: some item has a group name.</summary>
         internal bool gn_ => RibbonItem.HasGroup(null);
