@@ -321,7 +321,7 @@ namespace Part018
         public void FilterShowsOnlyTheChosenGroup()
         {
             var gallery = Gallery("Warm", "Cool", "Warm");
-            Assert.True(gallery.XRibbonGallery.gn_);
+            Assert.True(gallery.XRibbonGallery.FilterVisible);
             gallery.XRibbonGallery.OpenDropDown();
             var filter = ((GalleryDropDownPane)gallery.XRibbonGallery.PaneElement).FilterBox;
             filter.OpenDropDown();

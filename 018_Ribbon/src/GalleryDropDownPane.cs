@@ -312,8 +312,8 @@ class GalleryDropDownPane : XRibbonDropDownPane, ISupportUiaContainer
             }
         }
 
-        // The filter row and its separator are shown only when gn_ is set on the gallery.
-        if (this.Gallery.gn_ == false)
+        // The filter row and its separator are shown only when FilterVisible is set on the gallery.
+        if (this.Gallery.FilterVisible == false)
         {
             FilterPanel.Visible = false;
             ItemSeparator.Visible = false;

@@ -321,7 +321,7 @@ namespace C1.Win.Ribbon
         internal GalleryItemsPanel ItemsPanel => _content;
 
         /// <summary>True when the filter box shows: some item has a group name.</summary>
-        internal bool gn_ => RibbonItem.HasGroup(null);
+        internal bool FilterVisible => RibbonItem.HasGroup(null);
 
         /// <summary>True when the drop-down has a resize grip.</summary>
         internal bool ep_ => RibbonItem.GripHandleVisible;
