@@ -357,7 +357,7 @@ class GalleryDropDownPane : XRibbonDropDownPane, ISupportUiaContainer
             }
         }
 
-        if (this.Gallery.ep_ == false)
+        if (this.Gallery.GripVisible == false)
         {
             GripPanel.Visible = false;
         }

@@ -324,7 +324,7 @@ namespace C1.Win.Ribbon
         internal bool FilterVisible => RibbonItem.HasGroup(null);
 
         /// <summary>True when the drop-down has a resize grip.</summary>
-        internal bool ep_ => RibbonItem.GripHandleVisible;
+        internal bool GripVisible => RibbonItem.GripHandleVisible;
 
         /// <summary>True while the drop-down is open.</summary>
         internal bool gu_ => DroppedDown;
