@@ -419,7 +419,7 @@ class GalleryDropDownPane : XRibbonDropDownPane, ISupportUiaContainer
         // Focus is applied after rendering and only once per ScrollToSelection request. If
         // FocusItem does not take the item and the item is a Control, the control is focused
         // directly.
-        if (focusPending && this.Gallery.gu_)
+        if (focusPending && this.Gallery.IsDroppedDown)
         {
             focusPending = false;
             object item = this.Gallery.gv_;
@@ -645,9 +645,9 @@ internal class ResizeGrip : RowPanel, UIAAutomation.Provider.ITransformProvider
         }
         pane.ScrollPanel.Width = startScrollWidth + dx;
         pane.ScrollPanel.ContentElement.Width = startContentWidth + dx;
-        // The content height follows the drag only when gu_ is set; otherwise only its width
+        // The content height follows the drag only while the drop-down is open; otherwise only its width
         // tracks the resize.
-        if (pane.Gallery.gu_)
+        if (pane.Gallery.IsDroppedDown)
         {
             pane.ScrollPanel.ContentElement.Height = startContentHeight + dy;
         }

@@ -327,7 +327,7 @@ namespace C1.Win.Ribbon
         internal bool GripVisible => RibbonItem.GripHandleVisible;
 
         /// <summary>True while the drop-down is open.</summary>
-        internal bool gu_ => DroppedDown;
+        internal bool IsDroppedDown => DroppedDown;
 
         /// <summary>The popup of the drop-down.</summary>
         internal MenuPopup gt_ => (MenuPopup)RowList;
