@@ -423,7 +423,7 @@ class GalleryDropDownPane : XRibbonDropDownPane, ISupportUiaContainer
         {
             focusPending = false;
             object item = this.Gallery.gv_;
-            if (item != null && !Gallery.gt_.FocusItem(item))
+            if (item != null && !Gallery.DropDownPopup.FocusItem(item))
             {
                 var ctrl = item as Control;
                 if (ctrl != null)

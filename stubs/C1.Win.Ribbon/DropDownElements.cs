@@ -330,7 +330,7 @@ namespace C1.Win.Ribbon
         internal bool IsDroppedDown => DroppedDown;
 
         /// <summary>The popup of the drop-down.</summary>
-        internal MenuPopup gt_ => (MenuPopup)RowList;
+        internal MenuPopup DropDownPopup => (MenuPopup)RowList;
 
         /// <summary>The element of the selected item (null when none is).</summary>
         internal Element gw_
