@@ -400,9 +400,9 @@ class GalleryDropDownPane : XRibbonDropDownPane, ISupportUiaContainer
         {
             focusPending = true;
             ScrollToSelection = false;
-            if (this.Gallery.gw_ != null)
+            if (this.Gallery.SelectedElement != null)
             {
-                this.ScrollHost.ScrollIntoView(this.Gallery.gw_);
+                this.ScrollHost.ScrollIntoView(this.Gallery.SelectedElement);
             }
         }
 

@@ -333,7 +333,7 @@ namespace C1.Win.Ribbon
         internal MenuPopup DropDownPopup => (MenuPopup)RowList;
 
         /// <summary>The element of the selected item (null when none is).</summary>
-        internal Element gw_
+        internal Element SelectedElement
         {
             get
             {
@@ -343,7 +343,7 @@ namespace C1.Win.Ribbon
         }
 
         /// <summary>The item that takes the keyboard when the drop-down shows: the selected one, else the first.</summary>
-        internal object gv_ => gw_ ?? (_items.Count > 0 ? _items[0] : null);
+        internal object gv_ => SelectedElement ?? (_items.Count > 0 ? _items[0] : null);
 
         internal bool IsStretched => OpensToSide;
         internal Element PreviewElement => _row;
@@ -391,7 +391,7 @@ namespace C1.Win.Ribbon
         /// <summary>Shows the row with the selected item.</summary>
         internal void ShowSelected()
         {
-            int i = VisibleItems().IndexOf(gw_);
+            int i = VisibleItems().IndexOf(SelectedElement);
             if (i >= 0) _firstRow = i / ItemsPerRow;
             RefreshRow();
         }
