@@ -422,7 +422,7 @@ class GalleryDropDownPane : XRibbonDropDownPane, ISupportUiaContainer
         if (focusPending && this.Gallery.IsDroppedDown)
         {
             focusPending = false;
-            object item = this.Gallery.gv_;
+            object item = this.Gallery.InitialFocusItem;
             if (item != null && !Gallery.DropDownPopup.FocusItem(item))
             {
                 var ctrl = item as Control;

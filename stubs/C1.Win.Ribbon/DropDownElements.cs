@@ -343,7 +343,7 @@ namespace C1.Win.Ribbon
         }
 
         /// <summary>The item that takes the keyboard when the drop-down shows: the selected one, else the first.</summary>
-        internal object gv_ => SelectedElement ?? (_items.Count > 0 ? _items[0] : null);
+        internal object InitialFocusItem => SelectedElement ?? (_items.Count > 0 ? _items[0] : null);
 
         internal bool IsStretched => OpensToSide;
         internal Element PreviewElement => _row;
