@@ -97,19 +97,19 @@ internal class RibbonDropDownHost : DropDownBase
 
         // An entry whose w flag is already set takes priority. Only if none is visible and enabled
         // is the first entry with x set chosen. If neither exists, nothing is selected.
-        var item = VisibleItems.FirstOrDefault(x => x.w == true);
+        var item = VisibleItems.FirstOrDefault(x => x.IsSelected == true);
         if (item != null)
         {
             SelectItem(item);
-            item.ab();
+            item.ShowPage();
         }
         else
         {
-            item = VisibleItems.FirstOrDefault(x => x.x == true);
+            item = VisibleItems.FirstOrDefault(x => x.HasPage == true);
             if (item != null)
             {
                 SelectItem(item);
-                item.ab();
+                item.ShowPage();
             }
         }
 
@@ -140,7 +140,7 @@ internal class RibbonDropDownHost : DropDownBase
 
         if (_selectedElement != null)
         {
-            _selectedElement.w = false;
+            _selectedElement.IsSelected = false;
             _selectedElement = null;
         }
 
@@ -272,7 +272,7 @@ internal class RibbonDropDownHost : DropDownBase
         if (_selectedElement != item)
         {
             if(_selectedElement != null)
-                _selectedElement.w = false;
+                _selectedElement.IsSelected = false;
             _selectedElement = item;
         }
     }
@@ -294,7 +294,7 @@ internal class RibbonDropDownHost : DropDownBase
             return false;
         // The same check appears in Up and Down: when the selected entry has both x and z set,
         // navigation keys do nothing here.
-        if (_selectedElement != null && _selectedElement.x && _selectedElement.z)
+        if (_selectedElement != null && _selectedElement.HasPage && _selectedElement.PageHasFocus)
             return false;
 
         // If the selected entry can be expanded, the key expands it and does not jump to the first
@@ -306,7 +306,7 @@ internal class RibbonDropDownHost : DropDownBase
     {
         if (_selectedElement == null)
             return false;
-        if (_selectedElement != null && _selectedElement.x && _selectedElement.z)
+        if (_selectedElement != null && _selectedElement.HasPage && _selectedElement.PageHasFocus)
             return false;
         // expand selected item
         return !_ExecuteExpandedSelectedItem() && SelectItem(VisibleItems.LastOrDefault(), true);
@@ -317,7 +317,7 @@ internal class RibbonDropDownHost : DropDownBase
         if (!VisibleItems.Any())
             return false;
 
-        if (_selectedElement != null && _selectedElement.x && _selectedElement.z)
+        if (_selectedElement != null && _selectedElement.HasPage && _selectedElement.PageHasFocus)
             return false;
 
         if (_selectedElement == null)
@@ -341,7 +341,7 @@ internal class RibbonDropDownHost : DropDownBase
     {
         if (!VisibleItems.Any())
             return false;
-        if (_selectedElement != null && _selectedElement.x && _selectedElement.z)
+        if (_selectedElement != null && _selectedElement.HasPage && _selectedElement.PageHasFocus)
             return false;
 
         if (_selectedElement == null)
@@ -364,9 +364,9 @@ internal class RibbonDropDownHost : DropDownBase
     /// </summary>
     private bool _ExecuteExpandedSelectedItem()
     {
-        if (_selectedElement != null && _selectedElement.x && !_selectedElement.z)
+        if (_selectedElement != null && _selectedElement.HasPage && !_selectedElement.PageHasFocus)
         {
-            _selectedElement.ab();
+            _selectedElement.ShowPage();
             return true;
         }
         return false;
@@ -378,13 +378,13 @@ internal class RibbonDropDownHost : DropDownBase
         if(element != _selectedElement)
         {
             if (_selectedElement != null)
-                _selectedElement.w = false;
+                _selectedElement.IsSelected = false;
             _selectedElement = element;
             if(tosel)
                 _ribbonView.a((Element)element);
             // An entry already marked w that is a backstage tab only tells the owner to show that
             // tab, and its flag is left as it is.
-            if (element.w)
+            if (element.IsSelected)
             {
                 BackstageTabElement menu = element as BackstageTabElement;
                 if (menu != null)
@@ -393,7 +393,7 @@ internal class RibbonDropDownHost : DropDownBase
                     return true;
                 }
             }
-            element.w = true;
+            element.IsSelected = true;
             return true;
         }
         return false;

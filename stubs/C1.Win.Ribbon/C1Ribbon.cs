@@ -573,29 +573,29 @@ namespace C1.Win.Ribbon
         public event EventHandler ItemSelected;
 
         /// <summary>Selected (shown pressed).</summary>
-        public bool w
+        public bool IsSelected
         {
             get => _selected;
             set { _selected = value; IsPressed = value; if (value) ItemSelected?.Invoke(this, EventArgs.Empty); }
         }
 
         /// <summary>True for a tab (it has a page); false for the back button.</summary>
-        public bool x => RibbonItem is BackstageViewTab;
+        public bool HasPage => RibbonItem is BackstageViewTab;
 
         /// <summary>True while the tab's page has the keyboard.</summary>
-        public bool z => false;
+        public bool PageHasFocus => false;
 
         /// <summary>Shows the tab's page (the back button closes the view).</summary>
-        public void ab()
+        public void ShowPage()
         {
-            if (!x) (HostView?.FindForm() as DropDownBase)?.ClosePopup(false);
+            if (!HasPage) (HostView?.FindForm() as DropDownBase)?.ClosePopup(false);
         }
 
         public override void OnClick(EventArgs e)
         {
             base.OnClick(e);
-            w = true;
-            ab();
+            IsSelected = true;
+            ShowPage();
         }
     }
 

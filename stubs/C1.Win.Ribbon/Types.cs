@@ -82,10 +82,10 @@ namespace C1.Win.Ribbon
     public interface RibbonDropDownItem
     {
         event EventHandler ItemSelected;
-        bool w { get; set; }
-        bool x { get; }
-        bool z { get; }
-        void ab();
+        bool IsSelected { get; set; }
+        bool HasPage { get; }
+        bool PageHasFocus { get; }
+        void ShowPage();
     }
 
     public class ItemDeserializedEventArgs : EventArgs
