@@ -95,8 +95,8 @@ internal class RibbonDropDownHost : DropDownBase
         AddMenuItem(_ribbonView.q.Children);
         AddMenuItem(_ribbonView.r.Children);
 
-        // An entry whose w flag is already set takes priority. Only if none is visible and enabled
-        // is the first entry with x set chosen. If neither exists, nothing is selected.
+        // An entry already IsSelected takes priority. Only if none is visible and enabled
+        // is the first entry with HasPage chosen. If neither exists, nothing is selected.
         var item = VisibleItems.FirstOrDefault(x => x.IsSelected == true);
         if (item != null)
         {
@@ -260,7 +260,7 @@ internal class RibbonDropDownHost : DropDownBase
 
     /// <summary>
     /// Keeps _selectedElement in step when an item selects itself, for example by mouse. The
-    /// previous item's w flag is cleared so only one entry shows as selected.
+    /// previous item's IsSelected is cleared so only one entry shows as selected.
     /// </summary>
     private void _OnMenuItemSelected(object sender, EventArgs e)
     {
@@ -292,7 +292,7 @@ internal class RibbonDropDownHost : DropDownBase
     {
         if (_selectedElement == null)
             return false;
-        // The same check appears in Up and Down: when the selected entry has both x and z set,
+        // The same check appears in Up and Down: when the selected entry has both HasPage and PageHasFocus set,
         // navigation keys do nothing here.
         if (_selectedElement != null && _selectedElement.HasPage && _selectedElement.PageHasFocus)
             return false;
@@ -360,7 +360,7 @@ internal class RibbonDropDownHost : DropDownBase
     }
 
     /// <summary>
-    /// Acts only when x is set and z is clear, the reverse of the z check that blocks navigation.
+    /// Acts only when HasPage is set and PageHasFocus is clear, the reverse of the PageHasFocus check that blocks navigation.
     /// </summary>
     private bool _ExecuteExpandedSelectedItem()
     {
@@ -382,7 +382,7 @@ internal class RibbonDropDownHost : DropDownBase
             _selectedElement = element;
             if(tosel)
                 _ribbonView.a((Element)element);
-            // An entry already marked w that is a backstage tab only tells the owner to show that
+            // An entry already marked IsSelected that is a backstage tab only tells the owner to show that
             // tab, and its flag is left as it is.
             if (element.IsSelected)
             {

@@ -78,7 +78,7 @@ namespace C1.Win.Ribbon
         void Changed(object component, PropertyDescriptor member);
     }
 
-    /// <summary>An entry of a backstage menu: w = selected, x = opens a page, z = its page has the keyboard, ab() = show its page.</summary>
+    /// <summary>An entry of a backstage menu: whether it is selected, opens a page and its page has the keyboard; ShowPage shows its page.</summary>
     public interface RibbonDropDownItem
     {
         event EventHandler ItemSelected;
