@@ -91,9 +91,9 @@ internal class RibbonDropDownHost : DropDownBase
     protected override void SelectDefaultItem()
     {
         _menuItemList.Clear();
-        _menuItemList.Add((RibbonDropDownItem)_ribbonView.o);
-        AddMenuItem(_ribbonView.q.Children);
-        AddMenuItem(_ribbonView.r.Children);
+        _menuItemList.Add((RibbonDropDownItem)_ribbonView.BackButton);
+        AddMenuItem(_ribbonView.TabsPanel.Children);
+        AddMenuItem(_ribbonView.CommandsPanel.Children);
 
         // An entry already IsSelected takes priority. Only if none is visible and enabled
         // is the first entry with HasPage chosen. If neither exists, nothing is selected.
@@ -266,7 +266,7 @@ internal class RibbonDropDownHost : DropDownBase
     {
         BackstageTabElement menu = sender as BackstageTabElement;
         if (menu != null)
-            _ribbonView.b(menu);
+            _ribbonView.ShowTabPage(menu);
         
         RibbonDropDownItem item = sender as RibbonDropDownItem;
         if (_selectedElement != item)
@@ -381,7 +381,7 @@ internal class RibbonDropDownHost : DropDownBase
                 _selectedElement.IsSelected = false;
             _selectedElement = element;
             if(tosel)
-                _ribbonView.a((Element)element);
+                _ribbonView.ScrollIntoView((Element)element);
             // An entry already marked IsSelected that is a backstage tab only tells the owner to show that
             // tab, and its flag is left as it is.
             if (element.IsSelected)
@@ -389,7 +389,7 @@ internal class RibbonDropDownHost : DropDownBase
                 BackstageTabElement menu = element as BackstageTabElement;
                 if (menu != null)
                 {
-                    _ribbonView.b(menu);
+                    _ribbonView.ShowTabPage(menu);
                     return true;
                 }
             }
@@ -406,7 +406,7 @@ internal class RibbonDropDownHost : DropDownBase
         DropDownOwner _menuView;
         C1BackstageView _BackstageView
         {
-            get { return (C1BackstageView)Owner?.cb_; }
+            get { return (C1BackstageView)Owner?.BackstageView; }
         }
 
         internal void RaiseMouseEnter()
@@ -430,15 +430,15 @@ internal class RibbonDropDownHost : DropDownBase
             {
                 // pass mouse events to ribbon control
                 case (int)Win32.WM.WM_NCLBUTTONUP:
-                    if ((Owner.p.d(ref m)))
+                    if ((Owner.NonClient.ButtonUp(ref m)))
                         return;
                     break;
                 case (int)Win32.WM.WM_NCLBUTTONDOWN:
-                    if ((Owner.p.c(ref m)))
+                    if ((Owner.NonClient.ButtonDown(ref m)))
                         return;
                     break;
                 case (int)Win32.WM.WM_NCMOUSEMOVE:
-                    if ((Owner.p.e(ref m)))
+                    if ((Owner.NonClient.MouseMove(ref m)))
                         return;
                     break;
                 case (int)Win32.WM.WM_NCHITTEST:
@@ -446,14 +446,14 @@ internal class RibbonDropDownHost : DropDownBase
                     int y = Win32.GET_Y_LPARAM(m.LParam);
                     var point = PointToClient(new Point(x, y));
                     var e = HitTest(point);
-                    if (Owner.c(e))
+                    if (Owner.IsSeeThrough(e))
                     {
                         // -1 is HTTRANSPARENT, so Windows sends the hit to the window underneath.
                         m.Result = new IntPtr(-1);
                         return;
                     }
 
-                    if ((Owner.p.f(ref m)))
+                    if ((Owner.NonClient.HitTest(ref m)))
                         return;
                     break;
 
@@ -486,8 +486,8 @@ internal class RibbonDropDownHost : DropDownBase
 
             // Automation children follow the same order as the menu: the owner's button, then the
             // pane, then the lower-left pane items.
-            items.Add(new UiaButton(parent, (ISupportUia)this.Owner.o, (IUiaButton)this.Owner.o));
-            items.Add(new UiaPane(parent, (ISupportUia)this.Owner.q, (AccessibleGroupPanel)(object)this.Owner.q, null, null, null, null, null, this.Owner.q));
+            items.Add(new UiaButton(parent, (ISupportUia)this.Owner.BackButton, (IUiaButton)this.Owner.BackButton));
+            items.Add(new UiaPane(parent, (ISupportUia)this.Owner.TabsPanel, (AccessibleGroupPanel)(object)this.Owner.TabsPanel, null, null, null, null, null, this.Owner.TabsPanel));
             RibbonAutomationContainer.CreateItemsFromCollection(parent, _BackstageView.LeftBottomPaneItems, items);
 
             return items;

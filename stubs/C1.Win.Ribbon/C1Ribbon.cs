@@ -539,7 +539,7 @@ namespace C1.Win.Ribbon
         /// <summary>The commands below the tabs.</summary>
         public RibbonItemCollection LeftBottomPaneItems { get; }
 
-        internal override ElementList GetElements(ItemListType a) => a == ItemListType.ExtraItems ? ((DropDownParent)XRibbonElement).es_.r.Children : null;
+        internal override ElementList GetElements(ItemListType a) => a == ItemListType.ExtraItems ? ((DropDownParent)XRibbonElement).es_.CommandsPanel.Children : null;
 
         internal override bool IsValidItem(IRibbonItem a, ItemListType b) => b == ItemListType.ExtraItems;
 
@@ -599,46 +599,46 @@ namespace C1.Win.Ribbon
         }
     }
 
-    /// <summary>The element of a backstage view: the back button (o), the tabs (q), the commands (r) and the page.</summary>
+    /// <summary>The element of a backstage view: the back button, the tabs, the commands and the page.</summary>
     internal class DropDownOwner : RowPanel
     {
         readonly ColumnPanel _left = new ColumnPanel();
 
         internal DropDownOwner(C1BackstageView view)
         {
-            cb_ = view;
-            o = new BackstageTabElement(view) { Text = "\u2190" };
-            q = new AccessibleGroupPanel("Tabs", true);
-            r = new AccessibleGroupPanel("Commands");
-            p = new NonClientForwarder();
-            _left.Children.Add((Element)o);
-            _left.Children.Add(q);
-            _left.Children.Add(r);
+            BackstageView = view;
+            BackButton = new BackstageTabElement(view) { Text = "\u2190" };
+            TabsPanel = new AccessibleGroupPanel("Tabs", true);
+            CommandsPanel = new AccessibleGroupPanel("Commands");
+            NonClient = new NonClientForwarder();
+            _left.Children.Add((Element)BackButton);
+            _left.Children.Add(TabsPanel);
+            _left.Children.Add(CommandsPanel);
             Children.Add(_left);
         }
 
-        internal C1BackstageView cb_ { get; }
-        internal object o { get; }
-        internal AccessibleGroupPanel q { get; }
-        internal AccessibleGroupPanel r { get; }
-        internal NonClientForwarder p { get; }
+        internal C1BackstageView BackstageView { get; }
+        internal object BackButton { get; }
+        internal AccessibleGroupPanel TabsPanel { get; }
+        internal AccessibleGroupPanel CommandsPanel { get; }
+        internal NonClientForwarder NonClient { get; }
 
         /// <summary>Brings an entry into view.</summary>
-        internal void a(Element e) => e?.GetParent<ScrollablePanel>()?.ScrollIntoView(e);
+        internal void ScrollIntoView(Element e) => e?.GetParent<ScrollablePanel>()?.ScrollIntoView(e);
 
         /// <summary>Shows a tab's page.</summary>
-        internal void b(BackstageTabElement tab) => tab.Invalidate();
+        internal void ShowTabPage(BackstageTabElement tab) => tab.Invalidate();
 
         /// <summary>True where the view is see-through (no element under the point).</summary>
-        internal bool c(Element e) => e == null;
+        internal bool IsSeeThrough(Element e) => e == null;
 
         /// <summary>Non-client mouse messages of the view: the stand-in ribbon draws no window frame, so none is taken.</summary>
         internal sealed class NonClientForwarder
         {
-            internal bool c(ref Message m) => false;
-            internal bool d(ref Message m) => false;
-            internal bool e(ref Message m) => false;
-            internal bool f(ref Message m) => false;
+            internal bool ButtonDown(ref Message m) => false;
+            internal bool ButtonUp(ref Message m) => false;
+            internal bool MouseMove(ref Message m) => false;
+            internal bool HitTest(ref Message m) => false;
         }
     }
 }
