@@ -23,7 +23,7 @@ internal class RibbonDropDownHost : DropDownBase
 
     public RibbonDropDownHost(DropDownParent owner) : base(owner) 
     {
-        _ribbonView = (DropDownOwner)owner.es_;
+        _ribbonView = (DropDownOwner)owner.ViewElement;
         ((DropDownView)HostControl).Owner = _ribbonView;
         lv_ = true;
         lt_ = true;

@@ -539,7 +539,7 @@ namespace C1.Win.Ribbon
         /// <summary>The commands below the tabs.</summary>
         public RibbonItemCollection LeftBottomPaneItems { get; }
 
-        internal override ElementList GetElements(ItemListType a) => a == ItemListType.ExtraItems ? ((DropDownParent)XRibbonElement).es_.CommandsPanel.Children : null;
+        internal override ElementList GetElements(ItemListType a) => a == ItemListType.ExtraItems ? ((DropDownParent)XRibbonElement).ViewElement.CommandsPanel.Children : null;
 
         internal override bool IsValidItem(IRibbonItem a, ItemListType b) => b == ItemListType.ExtraItems;
 

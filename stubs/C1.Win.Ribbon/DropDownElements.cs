@@ -486,15 +486,15 @@ namespace C1.Win.Ribbon
         }
     }
 
-    /// <summary>The element of a backstage view's button; es_ is the view shown over the form.</summary>
+    /// <summary>The element of a backstage view's button; ViewElement is the view shown over the form.</summary>
     public class DropDownParent : XRibbonDropDownBase
     {
         internal DropDownParent(C1BackstageView view) : base(view)
         {
-            es_ = new DropDownOwner(view);
+            ViewElement = new DropDownOwner(view);
         }
 
-        internal DropDownOwner es_ { get; }
+        internal DropDownOwner ViewElement { get; }
 
         internal override XRibbonDropDownPane CreatePane() => new BackstagePane(this);
         internal override DropDownBase CreateDropDownControl() => new RibbonDropDownHost(this);
@@ -719,7 +719,7 @@ namespace C1.Win.Ribbon
     {
         internal BackstagePane(DropDownParent owner) : base(owner)
         {
-            Children.Add(owner.es_);
+            Children.Add(owner.ViewElement);
         }
     }
 }
