@@ -23,7 +23,7 @@ internal class RibbonDropDownHost : DropDownBase
 
     public RibbonDropDownHost(DropDownParent owner) : base(owner) 
     {
-        _ribbonView = (DropDownOwner)owner.ViewElement;
+        _ribbonView = owner.ViewElement;
         ((DropDownView)HostControl).Owner = _ribbonView;
         lv_ = true;
         lt_ = true;
@@ -406,7 +406,7 @@ internal class RibbonDropDownHost : DropDownBase
         DropDownOwner _menuView;
         C1BackstageView _BackstageView
         {
-            get { return (C1BackstageView)Owner?.BackstageView; }
+            get { return Owner?.BackstageView; }
         }
 
         internal void RaiseMouseEnter()
