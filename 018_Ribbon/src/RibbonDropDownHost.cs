@@ -487,7 +487,7 @@ internal class RibbonDropDownHost : DropDownBase
             // Automation children follow the same order as the menu: the owner's button, then the
             // pane, then the lower-left pane items.
             items.Add(new UiaButton(parent, (ISupportUia)this.Owner.BackButton, (IUiaButton)this.Owner.BackButton));
-            items.Add(new UiaPane(parent, (ISupportUia)this.Owner.TabsPanel, (AccessibleGroupPanel)(object)this.Owner.TabsPanel, null, null, null, null, null, this.Owner.TabsPanel));
+            items.Add(new UiaPane(parent, this.Owner.TabsPanel, this.Owner.TabsPanel, null, null, null, null, null, this.Owner.TabsPanel));
             RibbonAutomationContainer.CreateItemsFromCollection(parent, _BackstageView.LeftBottomPaneItems, items);
 
             return items;
