@@ -112,7 +112,7 @@ class GalleryDropDownPane : XRibbonDropDownPane, ISupportUiaContainer
     /// <summary>
     /// Changing which edge the grip sits on rebuilds the child list so the grip becomes the first
     /// or last child. Every other panel keeps its relative order, and the new order must match what
-    /// the layout expects. After the rebuild, base.a() runs only when the value actually changed.
+    /// the layout expects. After the rebuild, base.ReapplyStyles() runs only when the value actually changed.
     /// </summary>
     internal bool GripOnTop
     {
@@ -147,7 +147,7 @@ class GalleryDropDownPane : XRibbonDropDownPane, ISupportUiaContainer
                     Children.Add(GripPanel);
                 }
 
-                base.a();
+                base.ReapplyStyles();
             }
         }
     }

@@ -516,7 +516,7 @@ namespace C1.Win.Ribbon
         internal IRibbonControl cb_ => OwnerItem?.RibbonControl ?? C1Ribbon.DpiSource;
 
         /// <summary>Applies the look again (after the pane's parts moved).</summary>
-        internal void a()
+        internal void ReapplyStyles()
         {
             ApplyStyles(OwnerDropDown.XStyleSet);
             SetDirty();
