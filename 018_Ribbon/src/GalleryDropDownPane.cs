@@ -160,7 +160,7 @@ class GalleryDropDownPane : XRibbonDropDownPane, ISupportUiaContainer
 
     internal void RefreshFilter()
     {
-        FilterBox.c();
+        FilterBox.ApplyFilter();
     }
 
     /// <summary>

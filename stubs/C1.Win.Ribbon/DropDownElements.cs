@@ -265,13 +265,13 @@ namespace C1.Win.Ribbon
             {
                 var b = new RibbonButton(name ?? Strings.MiscStrings.FilterAll);
                 b.ItemOwner = _gallery;
-                b.Click += (s, e) => { _filter = name; Text = name ?? Strings.MiscStrings.FilterAll; c(); };
+                b.Click += (s, e) => { _filter = name; Text = name ?? Strings.MiscStrings.FilterAll; ApplyFilter(); };
                 pane.ItemElements.Add(b.XRibbonElement);
             }
         }
 
         /// <summary>Shows the gallery's items of the filter's group (all with no filter).</summary>
-        internal void c()
+        internal void ApplyFilter()
         {
             if (_filter != null && !_gallery.HasGroup(_filter)) { _filter = null; Text = Strings.MiscStrings.FilterAll; }
             foreach (RibbonGalleryItem i in _gallery.Items)
@@ -423,7 +423,7 @@ namespace C1.Win.Ribbon
             _row.Children.Clear();
             _content.Children.Clear();
             foreach (Element e in _items) _content.Children.Add(e);
-            pane.FilterBox.c();
+            pane.FilterBox.ApplyFilter();
             pane.ScrollToSelection = true;
         }
 
