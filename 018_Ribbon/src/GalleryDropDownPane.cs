@@ -539,7 +539,7 @@ internal class ResizeGrip : RowPanel, UIAAutomation.Provider.ITransformProvider
             if (ventana != null)
             {
                 ventana.mb_ = false;
-                ventana.t();
+                ventana.EndResize();
             }
 
             //remember the mouse is not pressed anymore

@@ -60,8 +60,8 @@ internal class RibbonDropDownHost : DropDownBase
         // opens.
         if (Visible)
         {
-            g();
-            f();
+            UpdateBounds();
+            RefreshView();
         }
     }
     #endregion

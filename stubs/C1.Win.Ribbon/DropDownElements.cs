@@ -634,7 +634,7 @@ namespace C1.Win.Ribbon
             int selector = Math.Max(_pane.Selector.ButtonSize * 2 + ScaleToDeviceDPI(20), _startSelector + Control.MousePosition.Y - _startY);
             _pane.Selector.Height = selector;
             popup.Height = _startHeight + selector - _startSelector;
-            popup.f();
+            popup.RefreshView();
         }
 
         public override void OnMouseUp(MouseEventArgs e)
@@ -643,7 +643,7 @@ namespace C1.Win.Ribbon
             var popup = _pane.OwnerDropDown.DropDownControl;
             if (!_dragging || popup == null) return;
             _dragging = popup.mb_ = false;
-            popup.t();
+            popup.EndResize();
         }
 
         public override void OnMouseLostCapture(MouseEventArgs e) => OnMouseUp(new MouseEventArgs(MouseButtons.Left, 0, 0, 0, 0));

@@ -163,21 +163,21 @@ namespace C1.Win.Ribbon
         }
 
         /// <summary>Recomputes the popup's bounds for the same owner bounds.</summary>
-        internal void g()
+        internal void UpdateBounds()
         {
             int left = Left, top = Top, width = Width, height = Height;
             if (CalculatePopupBounds(ref left, ref top, ref width, ref height, _exclude)) SetBounds(left, top, width, height);
         }
 
         /// <summary>Lays the view out again and repaints it.</summary>
-        internal void f()
+        internal void RefreshView()
         {
             _view.Element?.SetDirty();
             _view.Invalidate();
         }
 
         /// <summary>Ends a resize by the grip: the view is laid out at its new size.</summary>
-        internal void t() => f();
+        internal void EndResize() => RefreshView();
 
         internal void RecycleChildrenBitmaps() => _view.Invalidate();
 
