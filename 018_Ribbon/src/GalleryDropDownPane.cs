@@ -518,9 +518,9 @@ internal class ResizeGrip : RowPanel, UIAAutomation.Provider.ITransformProvider
                 startContentWidth = pane.ScrollPanel.ContentElement.Width;
                 startContentHeight = pane.ScrollPanel.ContentElement.Height;
 
-                // The mb_ flag on the window stays set for the whole drag and is cleared in
+                // The IsResizing flag on the window stays set for the whole drag and is cleared in
                 // OnMouseUp.
-                ventana.mb_ = true;
+                ventana.IsResizing = true;
 
                 //remember the mouse is pressed
                 dragging = true;
@@ -538,7 +538,7 @@ internal class ResizeGrip : RowPanel, UIAAutomation.Provider.ITransformProvider
 
             if (ventana != null)
             {
-                ventana.mb_ = false;
+                ventana.IsResizing = false;
                 ventana.EndResize();
             }
 
@@ -548,7 +548,7 @@ internal class ResizeGrip : RowPanel, UIAAutomation.Provider.ITransformProvider
     }
 
     /// <summary>
-    /// Losing mouse capture ends the drag the same way a left button release does, so mb_ and
+    /// Losing mouse capture ends the drag the same way a left button release does, so IsResizing and
     /// dragging are reset. This only happens if the event reports the left button.
     /// </summary>
     public override void OnMouseLostCapture(MouseEventArgs a)

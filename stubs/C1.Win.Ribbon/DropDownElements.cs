@@ -623,7 +623,7 @@ namespace C1.Win.Ribbon
             _startY = Control.MousePosition.Y;
             _startHeight = popup.Height;
             _startSelector = _pane.Selector.Height;
-            popup.mb_ = _dragging = true;
+            popup.IsResizing = _dragging = true;
         }
 
         public override void OnMouseMove(MouseEventArgs e)
@@ -642,7 +642,7 @@ namespace C1.Win.Ribbon
             base.OnMouseUp(e);
             var popup = _pane.OwnerDropDown.DropDownControl;
             if (!_dragging || popup == null) return;
-            _dragging = popup.mb_ = false;
+            _dragging = popup.IsResizing = false;
             popup.EndResize();
         }
 

@@ -61,7 +61,7 @@ namespace C1.Win.Ribbon
         /// <summary>Opens above its owner, as a balloon.</summary>
         internal bool ShowBalloon { get; set; }
         /// <summary>True while the drop-down is resized by its grip (it stays open and keeps its shape).</summary>
-        internal bool mb_ { get; set; }
+        internal bool IsResizing { get; set; }
         // flags the backstage host sets for itself
         internal bool lv_, lt_, mf_, md_, lu_, ah;
 
@@ -288,7 +288,7 @@ namespace C1.Win.Ribbon
             if (!AllowsAutoHide || _showing) return;
             BeginInvoke((Action)(() =>
             {
-                if (!IsOpen || mb_) return;
+                if (!IsOpen || IsResizing) return;
                 for (var f = Form.ActiveForm as DropDownBase; f != null; f = f.ParentPopup)
                     if (f == this) return;
                 ClosePopup(true);
