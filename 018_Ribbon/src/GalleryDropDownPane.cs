@@ -210,7 +210,7 @@ class GalleryDropDownPane : XRibbonDropDownPane, ISupportUiaContainer
             case "ScrollBarButtonDown":
                 if (b.IsEnabled)
                 {
-                    a.Border = (Thickness)((ISupportDpi)cb_).LogicalToDeviceUnits(1);
+                    a.Border = (Thickness)((ISupportDpi)RibbonControl).LogicalToDeviceUnits(1);
 
                     if (b.IsPressed)
                     {
@@ -235,7 +235,7 @@ class GalleryDropDownPane : XRibbonDropDownPane, ISupportUiaContainer
             case "ScrollBarThumb":
                 if (b.IsEnabled)
                 {
-                    a.Border = (Thickness)((ISupportDpi)cb_).LogicalToDeviceUnits(1);
+                    a.Border = (Thickness)((ISupportDpi)RibbonControl).LogicalToDeviceUnits(1);
 
                     //draw background
                     if (b.IsPressed)
@@ -326,7 +326,7 @@ class GalleryDropDownPane : XRibbonDropDownPane, ISupportUiaContainer
             FilterBox.ApplyStyle(a);
 
             ItemSeparator.Style = a[XDropDownStyles.PanelSeparator];
-            ItemSeparator.Height = ((ISupportDpi)cb_).LogicalToDeviceUnits(3);
+            ItemSeparator.Height = ((ISupportDpi)RibbonControl).LogicalToDeviceUnits(3);
             ItemSeparator.Visible = true;
         }
 
@@ -343,7 +343,7 @@ class GalleryDropDownPane : XRibbonDropDownPane, ISupportUiaContainer
             ExtraItemsPanel.Visible = true;
 
             ExtraSeparator.Style = a[XDropDownStyles.PanelSeparator];
-            ExtraSeparator.Height = ((ISupportDpi)cb_).LogicalToDeviceUnits(3);
+            ExtraSeparator.Height = ((ISupportDpi)RibbonControl).LogicalToDeviceUnits(3);
             ExtraSeparator.Visible = true;
 
             //render extra items

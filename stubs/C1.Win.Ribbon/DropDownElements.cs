@@ -513,7 +513,7 @@ namespace C1.Win.Ribbon
         internal IRibbonItem OwnerItem => OwnerDropDown.RibbonItem;
 
         /// <summary>The control of the ribbon (it scales logical sizes to the screen's DPI).</summary>
-        internal IRibbonControl cb_ => OwnerItem?.RibbonControl ?? C1Ribbon.DpiSource;
+        internal IRibbonControl RibbonControl => OwnerItem?.RibbonControl ?? C1Ribbon.DpiSource;
 
         /// <summary>Applies the look again (after the pane's parts moved).</summary>
         internal void ReapplyStyles()
