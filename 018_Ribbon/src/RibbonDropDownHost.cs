@@ -125,7 +125,7 @@ internal class RibbonDropDownHost : DropDownBase
         C1BackstageView bs = Owner.RibbonItem as C1BackstageView;
         if(bs!=null)
         {
-            bs.c(e);
+            bs.OnClosing(e);
         }
         base.HandleBackstageClosing(e);
     }

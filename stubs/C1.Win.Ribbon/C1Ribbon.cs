@@ -546,7 +546,7 @@ namespace C1.Win.Ribbon
         /// <summary>Raised before the view closes; a handler can cancel it.</summary>
         public event CancelEventHandler Closing;
 
-        internal void c(CancelEventArgs e) => Closing?.Invoke(this, e);
+        internal void OnClosing(CancelEventArgs e) => Closing?.Invoke(this, e);
     }
 
     /// <summary>A tab of a backstage view.</summary>
