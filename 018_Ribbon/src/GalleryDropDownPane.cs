@@ -729,7 +729,7 @@ internal class GroupPopupPane : XRibbonDropDownPane
         var child = Children[0] as XRibbonGroup;
         if (child != null)
         {
-            child.n(a);
+            child.ApplyGroupStyles(a);
         }
     }
 }

@@ -132,7 +132,7 @@ namespace C1.Win.Ribbon
             {
                 group.CollapsedElement.CloseDropDown();
                 group.XRibbonGroup.UpdateSizing(GroupSizing.Default);
-                group.XRibbonGroup.n(XStyleSet);
+                group.XRibbonGroup.ApplyGroupStyles(XStyleSet);
                 _pages.Children.Add(group.XRibbonGroup);
             }
             if (RestrictedGroupSizing || !IsHandleCreated || Width <= 0) return;

@@ -447,18 +447,18 @@ namespace C1.Win.Ribbon
         }
 
         /// <summary>Applies the style set to the group and, at its sizing, to its items.</summary>
-        internal void n(XStyleSet a)
+        internal void ApplyGroupStyles(XStyleSet styleSet)
         {
-            Style = a[XRibbonStyles.Group];
-            LabelElement.Style = a[XRibbonStyles.GroupLabel];
-            LauncherButtonElement.Style = a[XRibbonStyles.Button];
+            Style = styleSet[XRibbonStyles.Group];
+            LabelElement.Style = styleSet[XRibbonStyles.GroupLabel];
+            LauncherButtonElement.Style = styleSet[XRibbonStyles.Button];
             LauncherButtonElement.Visible = RibbonItem.HasLauncherButton;
-            _body.Style = a[XRibbonStyles.GroupBody];
-            var set = a.LegacyStyle.ConstSet;
+            _body.Style = styleSet[XRibbonStyles.GroupBody];
+            var set = styleSet.LegacyStyle.ConstSet;
             int dpi = GetDeviceDPI();
             ItemsPanel.Height = (set[StyleConst.ContentAreaHeight] - 22) * dpi / 96;
             foreach (Element e in ItemsPanel.Children)
-                (e as XRibbonElement)?.ApplyGroupSizing(_sizing, a);
+                (e as XRibbonElement)?.ApplyGroupSizing(_sizing, styleSet);
         }
     }
 
