@@ -178,9 +178,9 @@ class GalleryDropDownPane : XRibbonDropDownPane, ISupportUiaContainer
     /// <summary>
     /// Any other list type returns null.
     /// </summary>
-    internal override ElementList GetItemList(ItemListType a)
+    internal override ElementList GetItemList(ItemListType listType)
     {
-        switch (a)
+        switch (listType)
         {
             case ItemListType.Items:
                 return Items;
@@ -710,9 +710,9 @@ internal class GroupPopupPane : XRibbonDropDownPane
     /// <summary>
     /// Only the Items list type is supported here; every other type returns null.
     /// </summary>
-    internal override ElementList GetItemList(ItemListType a)
+    internal override ElementList GetItemList(ItemListType listType)
     {
-        switch (a)
+        switch (listType)
         {
             case ItemListType.Items:
                 return Children;

@@ -485,7 +485,7 @@ namespace C1.Win.Ribbon
         RibbonItemTypeCode IRibbonItem.TypeCode => RibbonItemTypeCode.Group;
         public IRibbonControl RibbonControl => Tab?.Ribbon;
 
-        internal ElementList GetElements(ItemListType a) => a == ItemListType.Items ? XRibbonGroup.ItemsPanel.Children : null;
+        internal ElementList GetElements(ItemListType listType) => listType == ItemListType.Items ? XRibbonGroup.ItemsPanel.Children : null;
 
         internal bool IsValidItem(IRibbonItem item) =>
             item.TypeCode != RibbonItemTypeCode.GalleryItem && item.TypeCode != RibbonItemTypeCode.ListItem;
@@ -539,9 +539,9 @@ namespace C1.Win.Ribbon
         /// <summary>The commands below the tabs.</summary>
         public RibbonItemCollection LeftBottomPaneItems { get; }
 
-        internal override ElementList GetElements(ItemListType a) => a == ItemListType.ExtraItems ? ((DropDownParent)XRibbonElement).ViewElement.CommandsPanel.Children : null;
+        internal override ElementList GetElements(ItemListType listType) => listType == ItemListType.ExtraItems ? ((DropDownParent)XRibbonElement).ViewElement.CommandsPanel.Children : null;
 
-        internal override bool IsValidItem(IRibbonItem a, ItemListType b) => b == ItemListType.ExtraItems;
+        internal override bool IsValidItem(IRibbonItem item, ItemListType listType) => listType == ItemListType.ExtraItems;
 
         /// <summary>Raised before the view closes; a handler can cancel it.</summary>
         public event CancelEventHandler Closing;

@@ -530,7 +530,7 @@ namespace C1.Win.Ribbon
             return list;
         }
 
-        internal virtual ElementList GetItemList(ItemListType a) => null;
+        internal virtual ElementList GetItemList(ItemListType listType) => null;
 
         internal virtual void ApplyStyles(XStyleSet a)
         {
@@ -576,7 +576,7 @@ namespace C1.Win.Ribbon
         internal bool IsCorrectChanged { get; set; }
         internal long LastTimeSelect { get; set; }
 
-        internal override ElementList GetItemList(ItemListType a) => a == ItemListType.Items ? ItemElements : null;
+        internal override ElementList GetItemList(ItemListType listType) => listType == ItemListType.Items ? ItemElements : null;
 
         internal override void ApplyStyles(XStyleSet a)
         {
@@ -702,7 +702,7 @@ namespace C1.Win.Ribbon
         internal TextElement Header { get; }
         internal ColumnPanel List { get; }
 
-        internal override ElementList GetItemList(ItemListType a) => a == ItemListType.Items ? List.Children : null;
+        internal override ElementList GetItemList(ItemListType listType) => listType == ItemListType.Items ? List.Children : null;
 
         internal override void ApplyStyles(XStyleSet a)
         {

@@ -151,7 +151,7 @@ namespace C1.Win.Ribbon
         internal void InitDropDown(RibbonItemCollection collection) { }
 
         /// <summary>The items' elements are in the drop-down's pane.</summary>
-        internal override ElementList GetElements(ItemListType a) => a == ItemListType.Items ? XDropDown.PaneElement.GetItemList(a) : null;
+        internal override ElementList GetElements(ItemListType listType) => listType == ItemListType.Items ? XDropDown.PaneElement.GetItemList(listType) : null;
 
         internal virtual void LoadAttributes(XmlNode node) { }
         internal virtual void SaveAttributes(XmlWriter writer) { }
@@ -213,13 +213,13 @@ namespace C1.Win.Ribbon
         public override RibbonItemCollectionBase GetItems(ItemListType listType) =>
             listType == ItemListType.Items ? Items : MenuItems;
 
-        internal override ElementList GetElements(ItemListType a) =>
-            a == ItemListType.Items ? XRibbonGallery.ItemElements : ((GalleryDropDownPane)XRibbonGallery.PaneElement).ExtraItemList;
+        internal override ElementList GetElements(ItemListType listType) =>
+            listType == ItemListType.Items ? XRibbonGallery.ItemElements : ((GalleryDropDownPane)XRibbonGallery.PaneElement).ExtraItemList;
 
-        internal override bool IsValidItem(IRibbonItem a, ItemListType b)
+        internal override bool IsValidItem(IRibbonItem item, ItemListType listType)
         {
-            if (b == ItemListType.Items) return a.TypeCode == RibbonItemTypeCode.GalleryItem;
-            switch (a.TypeCode)
+            if (listType == ItemListType.Items) return item.TypeCode == RibbonItemTypeCode.GalleryItem;
+            switch (item.TypeCode)
             {
                 case RibbonItemTypeCode.Button:
                 case RibbonItemTypeCode.ToggleButton:
@@ -311,10 +311,10 @@ namespace C1.Win.Ribbon
         /// <summary>The element that opens the menu.</summary>
         internal object DropDown => XRibbonElement;
 
-        internal override ElementList GetElements(ItemListType a) => ((XRibbonDropDownBase)XRibbonElement).PaneElement.GetItemList(a);
+        internal override ElementList GetElements(ItemListType listType) => ((XRibbonDropDownBase)XRibbonElement).PaneElement.GetItemList(listType);
 
-        internal override bool IsValidItem(IRibbonItem a, ItemListType b) =>
-            b == ItemListType.Items && (a.TypeCode == RibbonItemTypeCode.ListItem || a.TypeCode == RibbonItemTypeCode.Button || a.TypeCode == RibbonItemTypeCode.Separator);
+        internal override bool IsValidItem(IRibbonItem item, ItemListType listType) =>
+            listType == ItemListType.Items && (item.TypeCode == RibbonItemTypeCode.ListItem || item.TypeCode == RibbonItemTypeCode.Button || item.TypeCode == RibbonItemTypeCode.Separator);
     }
 
     /// <summary>A button with a menu: its button part raises Click, its arrow opens the menu.</summary>

@@ -89,11 +89,11 @@ namespace C1.Win.Ribbon
 
         // ------------------------------------------------------------ item lists
         public virtual RibbonItemCollectionBase GetItems(ItemListType listType) => null;
-        internal virtual ElementList GetElements(ItemListType a) => null;
-        internal virtual Type[] GetEditorNewItemTypes(ItemListType a) => null;
-        internal virtual bool IsValidItem(IRibbonItem a, ItemListType b) => false;
-        internal virtual void CopyItemsFrom(RibbonItem a) { }
-        internal virtual string GetEditorCaption(ItemListType a) => null;
+        internal virtual ElementList GetElements(ItemListType listType) => null;
+        internal virtual Type[] GetEditorNewItemTypes(ItemListType listType) => null;
+        internal virtual bool IsValidItem(IRibbonItem item, ItemListType listType) => false;
+        internal virtual void CopyItemsFrom(RibbonItem source) { }
+        internal virtual string GetEditorCaption(ItemListType listType) => null;
         internal virtual string GetDisplayText() => Name;
         internal virtual string GetItemText() => GetDisplayText();
         public virtual string GetCollectionEditorDisplayText() => GetDisplayText();

@@ -88,9 +88,9 @@ namespace C1.Win.Ribbon
 		/// The argument is cast to RibbonItemContainer, so the source item must also be a
 		/// container.
 		/// </summary>
-		internal override void CopyItemsFrom(RibbonItem a)
+		internal override void CopyItemsFrom(RibbonItem source)
 		{
-			foreach (RibbonItem i in ((RibbonItemContainer)a).Items)
+			foreach (RibbonItem i in ((RibbonItemContainer)source).Items)
 			{
 				// A child whose embedded clone comes back null is skipped, so the copy can hold
 				// fewer items than the source.
@@ -119,9 +119,9 @@ namespace C1.Win.Ribbon
 			return null;
 		}
 
-		internal override C1.Framework.ElementList GetElements(ItemListType a)
+		internal override C1.Framework.ElementList GetElements(ItemListType listType)
 		{
-			switch (a)
+			switch (listType)
 			{
 				case ItemListType.Items:
 					// The UI children of the element correspond to the Items collection.
@@ -130,9 +130,9 @@ namespace C1.Win.Ribbon
 			return null;
 		}
 
-		internal override Type[] GetEditorNewItemTypes(ItemListType a)
+		internal override Type[] GetEditorNewItemTypes(ItemListType listType)
 		{
-			switch (a)
+			switch (listType)
 			{
 				case ItemListType.Items:
 					// These are the types the designer collection editor offers for new children.
@@ -163,13 +163,13 @@ namespace C1.Win.Ribbon
 			return null;
 		}
 
-		internal override bool IsValidItem(IRibbonItem a, ItemListType b)
+		internal override bool IsValidItem(IRibbonItem item, ItemListType listType)
 		{
-			if (b == ItemListType.Items)
+			if (listType == ItemListType.Items)
 			{
 				// Validity depends only on the item's TypeCode, not its runtime type. Any code not
 				// listed here is refused.
-				switch (a.TypeCode)
+				switch (item.TypeCode)
 				{
 					case RibbonItemTypeCode.Button:
 					case RibbonItemTypeCode.CheckBox:

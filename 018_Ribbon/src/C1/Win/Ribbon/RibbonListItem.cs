@@ -150,9 +150,9 @@ namespace C1.Win.Ribbon
             return null;
         }
 
-        internal override C1.Framework.ElementList GetElements(ItemListType a)
+        internal override C1.Framework.ElementList GetElements(ItemListType listType)
         {
-            switch (a)
+            switch (listType)
             {
                 case ItemListType.Items:
                     return XRibbonElement.Children;
@@ -160,9 +160,9 @@ namespace C1.Win.Ribbon
             return null;
         }
 
-        internal override Type[] GetEditorNewItemTypes(ItemListType a)
+        internal override Type[] GetEditorNewItemTypes(ItemListType listType)
         {
-            switch (a)
+            switch (listType)
             {
                 case ItemListType.Items:
                     // The designer offers only these four child types. IsValidItem accepts the
@@ -178,13 +178,13 @@ namespace C1.Win.Ribbon
             return null;
         }
 
-        internal override bool IsValidItem(IRibbonItem a, ItemListType b)
+        internal override bool IsValidItem(IRibbonItem item, ItemListType listType)
         {
-            if (b == ItemListType.Items)
+            if (listType == ItemListType.Items)
             {
                 // Only buttons, labels, separators and toggle buttons may sit in a list entry.
                 // Everything else is rejected.
-                switch (a.TypeCode)
+                switch (item.TypeCode)
                 {
                     case RibbonItemTypeCode.Button:
                     case RibbonItemTypeCode.Label:
@@ -198,9 +198,9 @@ namespace C1.Win.Ribbon
         #endregion
 
 		#region Editors
-		internal override String GetEditorCaption(ItemListType a)
+		internal override String GetEditorCaption(ItemListType listType)
 		{
-			switch (a)
+			switch (listType)
 			{
 				case ItemListType.Items:
 					return Strings.MiscStrings.ListItemItemsCE;

@@ -56,9 +56,9 @@ namespace C1.Win.Ribbon
 			return RibbonItemTypeCode.Menu;
 		}
 		
-		internal override String GetEditorCaption(ItemListType a)
+		internal override String GetEditorCaption(ItemListType listType)
 		{
-			switch (a)
+			switch (listType)
 			{
 				case ItemListType.Items:
 					return Strings.MiscStrings.MenuItemsCE;
