@@ -280,24 +280,24 @@ class GalleryDropDownPane : XRibbonDropDownPane, ISupportUiaContainer
         return true;
     }
 
-    internal override void ApplyStyles(XStyleSet a)
+    internal override void ApplyStyles(XStyleSet styleSet)
     {
-        RibbonStyle ab = a.LegacyStyle;
+        RibbonStyle legacyStyle = styleSet.LegacyStyle;
 
-        Style = a[XDropDownStyles.Panel];
+        Style = styleSet[XDropDownStyles.Panel];
 
-        ScrollPanel.Style = a[XDropDownStyles.Panel];
+        ScrollPanel.Style = styleSet[XDropDownStyles.Panel];
 
         ScrollBarElement sv = ScrollPanel.ScrollBarVertical;
         sv.ProportionalThumb = true;
-        sv.Style = a[XDropDownStyles.ScrollBar];
-        scrollUpArrow.Style = a[XDropDownStyles.ScrollArrow];
-        scrollDownArrow.Style = a[XDropDownStyles.ScrollArrow];
-        sv.LineUpButton.Style = a[XDropDownStyles.ScrollBarButtonUp];
-        sv.LineDownButton.Style = a[XDropDownStyles.ScrollBarButtonDown];
-        sv.PageUpButton.Style = a[XDropDownStyles.ScrollBarPage];
-        sv.PageDownButton.Style = a[XDropDownStyles.ScrollBarPage];
-        sv.Thumb.Style = a[XDropDownStyles.ScrollBarThumb];
+        sv.Style = styleSet[XDropDownStyles.ScrollBar];
+        scrollUpArrow.Style = styleSet[XDropDownStyles.ScrollArrow];
+        scrollDownArrow.Style = styleSet[XDropDownStyles.ScrollArrow];
+        sv.LineUpButton.Style = styleSet[XDropDownStyles.ScrollBarButtonUp];
+        sv.LineDownButton.Style = styleSet[XDropDownStyles.ScrollBarButtonDown];
+        sv.PageUpButton.Style = styleSet[XDropDownStyles.ScrollBarPage];
+        sv.PageDownButton.Style = styleSet[XDropDownStyles.ScrollBarPage];
+        sv.Thumb.Style = styleSet[XDropDownStyles.ScrollBarThumb];
         // The thumb is drawn only with the border and brush set in UpdateStyle, so any image on it
         // is cleared.
         sv.Thumb.Image = null;
@@ -308,7 +308,7 @@ class GalleryDropDownPane : XRibbonDropDownPane, ISupportUiaContainer
             var re = el as XRibbonElement;
             if (re != null)
             {
-                re.ApplyStyle(a);
+                re.ApplyStyle(styleSet);
             }
         }
 
@@ -321,11 +321,11 @@ class GalleryDropDownPane : XRibbonDropDownPane, ISupportUiaContainer
         else
         {
             FilterPanel.Visible = true;
-            FilterPanel.Style = a[XDropDownStyles.Panel];
+            FilterPanel.Style = styleSet[XDropDownStyles.Panel];
 
-            FilterBox.ApplyStyle(a);
+            FilterBox.ApplyStyle(styleSet);
 
-            ItemSeparator.Style = a[XDropDownStyles.PanelSeparator];
+            ItemSeparator.Style = styleSet[XDropDownStyles.PanelSeparator];
             ItemSeparator.Height = ((ISupportDpi)RibbonControl).LogicalToDeviceUnits(3);
             ItemSeparator.Visible = true;
         }
@@ -339,10 +339,10 @@ class GalleryDropDownPane : XRibbonDropDownPane, ISupportUiaContainer
         }
         else
         {
-            ExtraItemsPanel.Style = a[XDropDownStyles.Panel];
+            ExtraItemsPanel.Style = styleSet[XDropDownStyles.Panel];
             ExtraItemsPanel.Visible = true;
 
-            ExtraSeparator.Style = a[XDropDownStyles.PanelSeparator];
+            ExtraSeparator.Style = styleSet[XDropDownStyles.PanelSeparator];
             ExtraSeparator.Height = ((ISupportDpi)RibbonControl).LogicalToDeviceUnits(3);
             ExtraSeparator.Visible = true;
 
@@ -352,7 +352,7 @@ class GalleryDropDownPane : XRibbonDropDownPane, ISupportUiaContainer
                 var re = el as XRibbonElement;
                 if (re != null)
                 {
-                    re.ApplyStyle(a);
+                    re.ApplyStyle(styleSet);
                 }
             }
         }
@@ -365,24 +365,24 @@ class GalleryDropDownPane : XRibbonDropDownPane, ISupportUiaContainer
         {
             // The style is cloned so that setting the cursor below changes only this grip and not
             // the shared GripHandle style.
-            resizeGrip.Style = a[XGalleryStyles.GripHandle].Clone();
+            resizeGrip.Style = styleSet[XGalleryStyles.GripHandle].Clone();
             // The diagonal cursor mirrors in right-to-left layout because the grip sits in the
             // opposite corner.
             if (gripOnTop) //pane is popping up from window bottom
             {
-                GripPanel.Style = a[XGalleryStyles.TopGripPanel];
+                GripPanel.Style = styleSet[XGalleryStyles.TopGripPanel];
                 resizeGrip.Style.Cursor = RightToLeft
                                       ? Cursors.SizeNWSE
                                       : Cursors.SizeNESW;
-                resizeGrip.Size = resizeGrip.Style.Inflate(ab.GlyphSet.GetSize(StyleGlyph.GalleryTopGripper));
+                resizeGrip.Size = resizeGrip.Style.Inflate(legacyStyle.GlyphSet.GetSize(StyleGlyph.GalleryTopGripper));
             }
             else
             {
-                GripPanel.Style = a[XGalleryStyles.GripPanel];
+                GripPanel.Style = styleSet[XGalleryStyles.GripPanel];
                 resizeGrip.Style.Cursor = RightToLeft
                                       ? Cursors.SizeNESW
                                       : Cursors.SizeNWSE;
-                resizeGrip.Size = resizeGrip.Style.Inflate(ab.GlyphSet.GetSize(StyleGlyph.GalleryBottomGripper));
+                resizeGrip.Size = resizeGrip.Style.Inflate(legacyStyle.GlyphSet.GetSize(StyleGlyph.GalleryBottomGripper));
             }
 
             GripPanel.Height = -1; //auto height
@@ -720,16 +720,16 @@ internal class GroupPopupPane : XRibbonDropDownPane
         return null;
     }
 
-    internal override void ApplyStyles(XStyleSet a)
+    internal override void ApplyStyles(XStyleSet styleSet)
     {
-        Style = a[XRibbonStyles.GroupPopup];
+        Style = styleSet[XRibbonStyles.GroupPopup];
 
         // Only the first child is styled, and only when it is an XRibbonGroup. Children must be
         // non-empty before this call.
         var child = Children[0] as XRibbonGroup;
         if (child != null)
         {
-            child.ApplyGroupStyles(a);
+            child.ApplyGroupStyles(styleSet);
         }
     }
 }

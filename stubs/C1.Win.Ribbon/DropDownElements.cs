@@ -532,12 +532,12 @@ namespace C1.Win.Ribbon
 
         internal virtual ElementList GetItemList(ItemListType listType) => null;
 
-        internal virtual void ApplyStyles(XStyleSet a)
+        internal virtual void ApplyStyles(XStyleSet styleSet)
         {
-            Style = a[XDropDownStyles.Panel];
+            Style = styleSet[XDropDownStyles.Panel];
             var items = GetItemList(ItemListType.Items);
             if (items != null)
-                foreach (Element e in items) (e as XRibbonElement)?.ApplyStyle(a);
+                foreach (Element e in items) (e as XRibbonElement)?.ApplyStyle(styleSet);
         }
     }
 
@@ -578,18 +578,18 @@ namespace C1.Win.Ribbon
 
         internal override ElementList GetItemList(ItemListType listType) => listType == ItemListType.Items ? ItemElements : null;
 
-        internal override void ApplyStyles(XStyleSet a)
+        internal override void ApplyStyles(XStyleSet styleSet)
         {
-            base.ApplyStyles(a);
-            Style = a[XDropDownStyles.MenuPane];
-            Header.Style = a[XDropDownStyles.Header];
+            base.ApplyStyles(styleSet);
+            Style = styleSet[XDropDownStyles.MenuPane];
+            Header.Style = styleSet[XDropDownStyles.Header];
             Header.Visible = !string.IsNullOrEmpty(Header.Text);
-            InnerSelector.Style = a[XDropDownStyles.Items];
+            InnerSelector.Style = styleSet[XDropDownStyles.Items];
             Selector.ButtonSize = Selector.ScaleToDeviceDPI(12);
             Grip.Visible = OwnerDropDown is XRibbonMenu m && m.RibbonItem.GripHandleVisible;
-            Grip.Style = a[XGalleryStyles.GripPanel];
+            Grip.Style = styleSet[XGalleryStyles.GripPanel];
             Grip.Height = Grip.ScaleToDeviceDPI(12);
-            Grip.Image = a.LegacyStyle.GlyphSet.GetColored(StyleGlyph.GalleryGripHandle, a.LegacyStyle.ColorSet[StyleColor.GalleryResizeGripper], RightToLeft);
+            Grip.Image = styleSet.LegacyStyle.GlyphSet.GetColored(StyleGlyph.GalleryGripHandle, styleSet.LegacyStyle.ColorSet[StyleColor.GalleryResizeGripper], RightToLeft);
         }
     }
 
@@ -704,13 +704,13 @@ namespace C1.Win.Ribbon
 
         internal override ElementList GetItemList(ItemListType listType) => listType == ItemListType.Items ? List.Children : null;
 
-        internal override void ApplyStyles(XStyleSet a)
+        internal override void ApplyStyles(XStyleSet styleSet)
         {
-            base.ApplyStyles(a);
-            Style = a[XDropDownStyles.MenuPane];
-            Header.Style = a[XDropDownStyles.Header];
+            base.ApplyStyles(styleSet);
+            Style = styleSet[XDropDownStyles.MenuPane];
+            Header.Style = styleSet[XDropDownStyles.Header];
             Header.Visible = !string.IsNullOrEmpty(Header.Text);
-            List.Style = a[XDropDownStyles.Items];
+            List.Style = styleSet[XDropDownStyles.Items];
         }
     }
 
