@@ -390,9 +390,9 @@ class GalleryDropDownPane : XRibbonDropDownPane, ISupportUiaContainer
         }
     }
 
-    public override void Layout(Graphics a)
+    public override void Layout(Graphics g)
     {
-        base.Layout(a);
+        base.Layout(g);
 
         // Scrolling to the selection happens once per request and only after base.Layout, so the
         // scroll host already has its final sizes. The focus move is deferred to the next Render.
@@ -412,9 +412,9 @@ class GalleryDropDownPane : XRibbonDropDownPane, ISupportUiaContainer
         scrollDownArrow.Size = sv.LineDownButton.Size;
     }
 
-    public override void Render(Graphics a, Rectangle b)
+    public override void Render(Graphics g, Rectangle r)
     {
-        base.Render(a, b);
+        base.Render(g, r);
 
         // Focus is applied after rendering and only once per ScrollToSelection request. If
         // FocusItem does not take the item and the item is a Control, the control is focused
