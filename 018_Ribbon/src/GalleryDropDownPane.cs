@@ -190,70 +190,70 @@ class GalleryDropDownPane : XRibbonDropDownPane, ISupportUiaContainer
         return null;
     }
 
-    protected override bool UpdateStyle(DynamicStyle a, Element b)
+    protected override bool UpdateStyle(DynamicStyle dynamicStyle, Element element)
     {
-        RibbonStyle style = ((XStyleSet)a.Owner).LegacyStyle;
+        RibbonStyle style = ((XStyleSet)dynamicStyle.Owner).LegacyStyle;
 
-        string key = a.Name;
+        string key = dynamicStyle.Name;
 
 
         switch (key)
         {
             case "ScrollArrow":
-                if (b.IsEnabled)
+                if (element.IsEnabled)
                 {
                     //set arrow image
-                    a.BackImage = style.GlyphSet.GetColored(b == scrollUpArrow ? StyleGlyph.ScrollArrowUp : StyleGlyph.ScrollArrowDown, style.ColorSet[b.Parent.IsPressed ? StyleColor.ScrollBarArrowPressed : b.Parent.IsHot ? StyleColor.ScrollBarArrowHot : StyleColor.ScrollBarArrow], a.RightToLeft);
+                    dynamicStyle.BackImage = style.GlyphSet.GetColored(element == scrollUpArrow ? StyleGlyph.ScrollArrowUp : StyleGlyph.ScrollArrowDown, style.ColorSet[element.Parent.IsPressed ? StyleColor.ScrollBarArrowPressed : element.Parent.IsHot ? StyleColor.ScrollBarArrowHot : StyleColor.ScrollBarArrow], dynamicStyle.RightToLeft);
                 }
                 break;
             case "ScrollBarButtonUp":
             case "ScrollBarButtonDown":
-                if (b.IsEnabled)
+                if (element.IsEnabled)
                 {
-                    a.Border = (Thickness)((ISupportDpi)RibbonControl).LogicalToDeviceUnits(1);
+                    dynamicStyle.Border = (Thickness)((ISupportDpi)RibbonControl).LogicalToDeviceUnits(1);
 
-                    if (b.IsPressed)
+                    if (element.IsPressed)
                     {
-                        a.BorderBrush = style.ColorSet.GetBrush(StyleColor.ScrollBarButtonPressedBorder);
-                        a.BackBrushProvider = style.BrushSet.GetBrushProvider(StyleBrush.ScrollBarButtonPressed);
+                        dynamicStyle.BorderBrush = style.ColorSet.GetBrush(StyleColor.ScrollBarButtonPressedBorder);
+                        dynamicStyle.BackBrushProvider = style.BrushSet.GetBrushProvider(StyleBrush.ScrollBarButtonPressed);
                     }
                     else
                     {
-                        if (b.IsHot)
+                        if (element.IsHot)
                         {
-                            a.BorderBrush = style.ColorSet.GetBrush(StyleColor.ScrollBarButtonHotBorder);
-                            a.BackBrushProvider = style.BrushSet.GetBrushProvider(StyleBrush.ScrollBarButtonHot);
+                            dynamicStyle.BorderBrush = style.ColorSet.GetBrush(StyleColor.ScrollBarButtonHotBorder);
+                            dynamicStyle.BackBrushProvider = style.BrushSet.GetBrushProvider(StyleBrush.ScrollBarButtonHot);
                         }
                         else
                         {
-                            a.BorderBrush = style.ColorSet.GetBrush(StyleColor.ScrollBarButtonBorder);
-                            a.BackBrushProvider = style.BrushSet.GetBrushProvider(StyleBrush.ScrollBarButton);
+                            dynamicStyle.BorderBrush = style.ColorSet.GetBrush(StyleColor.ScrollBarButtonBorder);
+                            dynamicStyle.BackBrushProvider = style.BrushSet.GetBrushProvider(StyleBrush.ScrollBarButton);
                         }
                     }
                 }
                 break;
             case "ScrollBarThumb":
-                if (b.IsEnabled)
+                if (element.IsEnabled)
                 {
-                    a.Border = (Thickness)((ISupportDpi)RibbonControl).LogicalToDeviceUnits(1);
+                    dynamicStyle.Border = (Thickness)((ISupportDpi)RibbonControl).LogicalToDeviceUnits(1);
 
                     //draw background
-                    if (b.IsPressed)
+                    if (element.IsPressed)
                     {
-                        a.BorderBrush = style.ColorSet.GetBrush(StyleColor.ScrollBarThumbPressedBorder);
-                        a.BackBrushProvider = style.BrushSet.GetBrushProvider(StyleBrush.ScrollBarThumbPressed);
+                        dynamicStyle.BorderBrush = style.ColorSet.GetBrush(StyleColor.ScrollBarThumbPressedBorder);
+                        dynamicStyle.BackBrushProvider = style.BrushSet.GetBrushProvider(StyleBrush.ScrollBarThumbPressed);
                     }
                     else
                     {
-                        if (b.IsHot)
+                        if (element.IsHot)
                         {
-                            a.BorderBrush = style.ColorSet.GetBrush(StyleColor.ScrollBarThumbHotBorder);
-                            a.BackBrushProvider = style.BrushSet.GetBrushProvider(StyleBrush.ScrollBarThumbHot);
+                            dynamicStyle.BorderBrush = style.ColorSet.GetBrush(StyleColor.ScrollBarThumbHotBorder);
+                            dynamicStyle.BackBrushProvider = style.BrushSet.GetBrushProvider(StyleBrush.ScrollBarThumbHot);
                         }
                         else
                         {
-                            a.BorderBrush = style.ColorSet.GetBrush(StyleColor.ScrollBarThumbBorder);
-                            a.BackBrushProvider = style.BrushSet.GetBrushProvider(StyleBrush.ScrollBarThumb);
+                            dynamicStyle.BorderBrush = style.ColorSet.GetBrush(StyleColor.ScrollBarThumbBorder);
+                            dynamicStyle.BackBrushProvider = style.BrushSet.GetBrushProvider(StyleBrush.ScrollBarThumb);
                         }
                     }
                 }
@@ -264,13 +264,13 @@ class GalleryDropDownPane : XRibbonDropDownPane, ISupportUiaContainer
                 if (ScrollPanel.ScrollBarVertical.Thumb.IsEnabled)
                 {
                     //draw background
-                    a.BackBrushProvider = style.BrushSet.GetBrushProvider(StyleBrush.ScrollBarTrack);
+                    dynamicStyle.BackBrushProvider = style.BrushSet.GetBrushProvider(StyleBrush.ScrollBarTrack);
                 }
                 break;
             // The grip glyph follows gripOnTop, so ApplyStyles must run again after GripOnTop
             // changes for the glyph to update.
             case "GripHandle":
-                a.BackImage = style.GlyphSet.GetColored(gripOnTop ? StyleGlyph.GalleryTopGripHandle : StyleGlyph.GalleryGripHandle, style.ColorSet[StyleColor.GalleryResizeGripper], a.RightToLeft);
+                dynamicStyle.BackImage = style.GlyphSet.GetColored(gripOnTop ? StyleGlyph.GalleryTopGripHandle : StyleGlyph.GalleryGripHandle, style.ColorSet[StyleColor.GalleryResizeGripper], dynamicStyle.RightToLeft);
                 break;
             default:
                 // Returning false leaves any style name not listed above to the base handling.
