@@ -486,11 +486,11 @@ internal class ResizeGrip : RowPanel, UIAAutomation.Provider.ITransformProvider
         this.HitTestable = true;
     }
 
-    public override void OnMouseDown(MouseEventArgs a)
+    public override void OnMouseDown(MouseEventArgs e)
     {
-        base.OnMouseDown(a);
+        base.OnMouseDown(e);
 
-        if (a.Button == MouseButtons.Left)
+        if (e.Button == MouseButtons.Left)
         {
             // The drop-down window reached through DropDownControl is the one being resized; if it or the
             // hosting view is missing, no drag starts.
@@ -506,7 +506,7 @@ internal class ResizeGrip : RowPanel, UIAAutomation.Provider.ITransformProvider
 
                 // The start point is taken in screen coordinates because the hosting view itself
                 // moves and resizes during the drag, which makes client coordinates unstable.
-                dragStart = oView.PointToScreen(a.Location);
+                dragStart = oView.PointToScreen(e.Location);
                 startTop = ventana.Top;
                 startLeft = ventana.Left;
                 startHeight = ventana.Height;
@@ -528,11 +528,11 @@ internal class ResizeGrip : RowPanel, UIAAutomation.Provider.ITransformProvider
         }
     }
 
-    public override void OnMouseUp(MouseEventArgs a)
+    public override void OnMouseUp(MouseEventArgs e)
     {
-        base.OnMouseUp(a);
+        base.OnMouseUp(e);
 
-        if (a.Button == MouseButtons.Left)
+        if (e.Button == MouseButtons.Left)
         {
             DropDownBase ventana = pane.OwnerDropDown.DropDownControl;
 
@@ -551,14 +551,14 @@ internal class ResizeGrip : RowPanel, UIAAutomation.Provider.ITransformProvider
     /// Losing mouse capture ends the drag the same way a left button release does, so IsResizing and
     /// dragging are reset. This only happens if the event reports the left button.
     /// </summary>
-    public override void OnMouseLostCapture(MouseEventArgs a)
+    public override void OnMouseLostCapture(MouseEventArgs e)
     {
-        OnMouseUp(a);
+        OnMouseUp(e);
     }
 
-    public override void OnMouseMove(MouseEventArgs a)
+    public override void OnMouseMove(MouseEventArgs e)
     {
-        base.OnMouseMove(a);
+        base.OnMouseMove(e);
 
         //update drop-down size if resizing took place
         if (dragging)
@@ -568,7 +568,7 @@ internal class ResizeGrip : RowPanel, UIAAutomation.Provider.ITransformProvider
 
             if (ventana != null && oView != null)
             {
-                Point p = oView.PointToScreen(a.Location);
+                Point p = oView.PointToScreen(e.Location);
 
                 //calculate changes by dragger position
                 int addedWidth = p.X - dragStart.X;

@@ -314,11 +314,11 @@ namespace C1.Win.Ribbon
 				handler(this, e);
 		}
 
-		internal void RaiseShowContextMenu(MouseEventArgs a)
+		internal void RaiseShowContextMenu(MouseEventArgs e)
 		{
             if (!IsDisposed)
             {
-                OnShowContextMenu(a);
+                OnShowContextMenu(e);
 			}
         }
 
