@@ -37,12 +37,12 @@ class GalleryDropDownPane : XRibbonDropDownPane, ISupportUiaContainer
     /// The children are added top to bottom: filter, separator, scrolling items, separator, extra
     /// items, then the grip. GripOnTop relies on this order.
     /// </summary>
-    internal GalleryDropDownPane(XRibbonGallery a)
-        : base(a)
+    internal GalleryDropDownPane(XRibbonGallery owner)
+        : base(owner)
     {
-        gallery = a;
+        gallery = owner;
         filterPanel = new RowPanel();
-        filterBox = new FilterComboBox(a.RibbonItem);
+        filterBox = new FilterComboBox(owner.RibbonItem);
         FilterPanel.Children.Add(FilterBox);
         scrollPanel = new ScrollBarPanel();
         scrollUpArrow = new ValueElement();
@@ -480,9 +480,9 @@ internal class ResizeGrip : RowPanel, UIAAutomation.Provider.ITransformProvider
 
     private bool dragging;
 
-    internal ResizeGrip(GalleryDropDownPane a)
+    internal ResizeGrip(GalleryDropDownPane owner)
     {
-        pane = a;
+        pane = owner;
         this.HitTestable = true;
     }
 
@@ -702,8 +702,8 @@ internal class ResizeGrip : RowPanel, UIAAutomation.Provider.ITransformProvider
 
 internal class GroupPopupPane : XRibbonDropDownPane
 {
-    internal GroupPopupPane(XRibbonDropDownBase a)
-        : base(a)
+    internal GroupPopupPane(XRibbonDropDownBase owner)
+        : base(owner)
     {
     }
 
