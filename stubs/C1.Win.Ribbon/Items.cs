@@ -155,8 +155,8 @@ namespace C1.Win.Ribbon
 
         internal virtual void LoadAttributes(XmlNode node) { }
         internal virtual void SaveAttributes(XmlWriter writer) { }
-        internal override void LoadExtraAttributes(XmlNode a) => LoadAttributes(a);
-        internal override void SaveExtraAttributes(XmlWriter a) => SaveAttributes(a);
+        internal override void LoadExtraAttributes(XmlNode node) => LoadAttributes(node);
+        internal override void SaveExtraAttributes(XmlWriter writer) => SaveAttributes(writer);
     }
 
     /// <summary>A gallery: a row of its items in the group, all of them (with its menu items) in its drop-down;

@@ -240,7 +240,7 @@ namespace C1.Win.Ribbon
 		/// This is a hook for subclasses to read their own attributes. It runs after LoadCommon and
 		/// before the children are loaded.
 		/// </summary>
-		internal virtual void LoadExtraAttributes(XmlNode a)
+		internal virtual void LoadExtraAttributes(XmlNode node)
 		{
 		}
 
@@ -267,7 +267,7 @@ namespace C1.Win.Ribbon
 			}
 		}
 	
-		internal virtual void SaveExtraAttributes(XmlWriter a)
+		internal virtual void SaveExtraAttributes(XmlWriter writer)
 		{
 		}
 		#endregion
