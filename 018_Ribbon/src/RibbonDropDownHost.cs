@@ -153,10 +153,10 @@ internal class RibbonDropDownHost : DropDownBase
     #region keyboard
     protected override void OnKeyDown(KeyEventArgs e)
     {
-        // The flag is read before the base handler runs, because that call may change it. Left and
-        // Right use it in opposite ways: when it is set Left acts, and when it is clear Right
-        // acts. So only one of the two opens an entry.
-        bool flag = Owner.IsRightToLeft;
+        // The right-to-left setting is read before the base handler runs, because that call may
+        // change it. Left and Right use it in opposite ways: when it is set Left acts, and when it
+        // is clear Right acts. So only one of the two opens an entry.
+        bool rightToLeft = Owner.IsRightToLeft;
         base.OnKeyDown(e);
         // Keys that the base class has handled, or that arrive while IsOverlapped is set, are left alone.
         // An unhandled key falls through the switch so other handlers can still see it.
@@ -176,7 +176,7 @@ internal class RibbonDropDownHost : DropDownBase
                 e.Handled = true;
                 return;
             case Keys.Left:
-                if (!flag || !_MoveKeyDown())
+                if (!rightToLeft || !_MoveKeyDown())
                     break;
                 e.Handled = true;
                 return;
@@ -188,7 +188,7 @@ internal class RibbonDropDownHost : DropDownBase
                 e.Handled = true;
                 return;
             case Keys.Right:
-                if (flag || !_MoveKeyDown())
+                if (rightToLeft || !_MoveKeyDown())
                     break;
                 e.Handled = true;
                 return;
