@@ -729,9 +729,9 @@ internal class DropDownPopupHost : DropDownBase
                     else if (OwnerPane.OwnerDropDown is XRibbonMenu)
                         items.Add(new UiaMenuItem(parent, child, null, null, button, button, null, null, null, null, child));
                 }
-                else if (child is XRibbonMenu menu1)
+                else if (child is XRibbonMenu subMenu)
                 {
-                    items.Add(new UiaMenuItem(parent, child, null, null, menu1, menu1, null, null, null, null, menu1.RibbonItem));
+                    items.Add(new UiaMenuItem(parent, child, null, null, subMenu, subMenu, null, null, null, null, subMenu.RibbonItem));
                 }
             }
 
