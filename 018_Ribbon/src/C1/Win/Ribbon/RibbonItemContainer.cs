@@ -94,9 +94,9 @@ namespace C1.Win.Ribbon
 			{
 				// A child whose embedded clone comes back null is skipped, so the copy can hold
 				// fewer items than the source.
-				RibbonItem i2 = i.CloneEmbeddedRibbonItem();
-				if (i2 != null)
-					itemCollection.AddDirect(i2);
+				RibbonItem clone = i.CloneEmbeddedRibbonItem();
+				if (clone != null)
+					itemCollection.AddDirect(clone);
 			}
 		}
 
