@@ -23,7 +23,7 @@ internal class AccessibleLabelElement : TextElement, IAccessibleElement
 		get { return this; }
 	}
 
-	AccessibleObject IAccessibleElement.AccessibleObject2
+	AccessibleObject IAccessibleElement.AccessibleObject
 	{
 		get { return _helper ?? (_helper = new ElementAccessibleObject(this)); }
 	}

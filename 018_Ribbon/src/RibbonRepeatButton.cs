@@ -30,7 +30,7 @@ internal class RibbonRepeatButton : RepeatButtonElement, IAccessibleElement
 		get { return this; }
 	}
 
-	AccessibleObject IAccessibleElement.AccessibleObject2
+	AccessibleObject IAccessibleElement.AccessibleObject
 	{
 		get { return _helper ?? (_helper = new ElementAccessibleObject(this)); }
 	}

@@ -281,7 +281,7 @@ internal class WindowButtonsElement : XRibbonElement
 			get { return this; }
 		}
 
-		AccessibleObject IAccessibleElement.AccessibleObject2
+		AccessibleObject IAccessibleElement.AccessibleObject
 		{
 			get { return _helper ?? (_helper = new ElementAccessibleObject(this)); }
 		}

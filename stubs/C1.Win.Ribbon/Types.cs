@@ -109,7 +109,7 @@ namespace C1.Win.Ribbon
     internal interface IAccessibleElement
     {
         Element Element { get; }
-        AccessibleObject AccessibleObject2 { get; }
+        AccessibleObject AccessibleObject { get; }
         AccessibleRole AccessibleRole2 { get; }
         string Name { get; }
         string Value { get; set; }
@@ -149,7 +149,7 @@ namespace C1.Win.Ribbon
         public override AccessibleObject GetChild(int index)
         {
             var c = _owner.AccessibleChildren;
-            return c != null && index >= 0 && index < c.Count ? (c[index] as IAccessibleElement)?.AccessibleObject2 : null;
+            return c != null && index >= 0 && index < c.Count ? (c[index] as IAccessibleElement)?.AccessibleObject : null;
         }
     }
 }
