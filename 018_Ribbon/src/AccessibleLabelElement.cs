@@ -28,7 +28,7 @@ internal class AccessibleLabelElement : TextElement, IAccessibleElement
 		get { return _helper ?? (_helper = new ElementAccessibleObject(this)); }
 	}
 
-	AccessibleRole IAccessibleElement.AccessibleRole2
+	AccessibleRole IAccessibleElement.AccessibleRole
 	{
 		get { return AccessibleRole.StaticText; }
 	}

@@ -35,7 +35,7 @@ internal class RibbonRepeatButton : RepeatButtonElement, IAccessibleElement
 		get { return _helper ?? (_helper = new ElementAccessibleObject(this)); }
 	}
 
-	AccessibleRole IAccessibleElement.AccessibleRole2
+	AccessibleRole IAccessibleElement.AccessibleRole
 	{
 		get { return AccessibleRole.PushButton; }
 	}

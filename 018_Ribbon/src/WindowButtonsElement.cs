@@ -286,7 +286,7 @@ internal class WindowButtonsElement : XRibbonElement
 			get { return _helper ?? (_helper = new ElementAccessibleObject(this)); }
 		}
 
-		AccessibleRole IAccessibleElement.AccessibleRole2
+		AccessibleRole IAccessibleElement.AccessibleRole
 		{
 			get
 			{

@@ -176,7 +176,7 @@ namespace C1.Win.Ribbon
         // ------------------------------------------------------------ accessibility
         Element IAccessibleElement.Element => this;
         AccessibleObject IAccessibleElement.AccessibleObject => _accessible ?? (_accessible = new ElementAccessibleObject(this));
-        AccessibleRole IAccessibleElement.AccessibleRole2 => AccessibleRole.PushButton;
+        AccessibleRole IAccessibleElement.AccessibleRole => AccessibleRole.PushButton;
         string IAccessibleElement.Name => UiaName;
         string IAccessibleElement.Value { get => string.Empty; set { } }
 

@@ -110,7 +110,7 @@ namespace C1.Win.Ribbon
     {
         Element Element { get; }
         AccessibleObject AccessibleObject { get; }
-        AccessibleRole AccessibleRole2 { get; }
+        AccessibleRole AccessibleRole { get; }
         string Name { get; }
         string Value { get; set; }
         AccessibleStates AccessibleStates2 { get; }
@@ -127,7 +127,7 @@ namespace C1.Win.Ribbon
 
         public ElementAccessibleObject(IAccessibleElement owner) { _owner = owner; }
 
-        public override AccessibleRole Role => _owner.AccessibleRole2;
+        public override AccessibleRole Role => _owner.AccessibleRole;
         public override string Name { get => _owner.Name; set { } }
         public override string Value { get => _owner.Value; set => _owner.Value = value; }
         public override AccessibleStates State => _owner.AccessibleStates2;
