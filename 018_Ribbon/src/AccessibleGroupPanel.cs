@@ -51,7 +51,7 @@ internal class AccessibleGroupPanel : ColumnPanel, IAccessibleElement, ISupportU
 		set { }
 	}
 
-	AccessibleStates IAccessibleElement.AccessibleStates2
+	AccessibleStates IAccessibleElement.AccessibleStates
 	{
 		get { return AccessibleStates.None; }
 	}

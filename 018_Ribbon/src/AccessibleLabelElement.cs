@@ -44,11 +44,11 @@ internal class AccessibleLabelElement : TextElement, IAccessibleElement
 		set { }
 	}
 
-	AccessibleStates IAccessibleElement.AccessibleStates2
+	AccessibleStates IAccessibleElement.AccessibleStates
 	{
 		// The owner's states are always reported with ReadOnly added, since a label cannot be
 		// edited.
-		get { return ((IAccessibleElement)_owner).AccessibleStates2 | AccessibleStates.ReadOnly; }
+		get { return ((IAccessibleElement)_owner).AccessibleStates | AccessibleStates.ReadOnly; }
 	}
 
 	ArrayList IAccessibleElement.AccessibleChildren

@@ -51,9 +51,9 @@ internal class RibbonRepeatButton : RepeatButtonElement, IAccessibleElement
 		set { }
 	}
 
-	AccessibleStates IAccessibleElement.AccessibleStates2
+	AccessibleStates IAccessibleElement.AccessibleStates
 	{
-		get { return ((IAccessibleElement)_owner).AccessibleStates2; }
+		get { return ((IAccessibleElement)_owner).AccessibleStates; }
 	}
 
 	ArrayList IAccessibleElement.AccessibleChildren

@@ -312,7 +312,7 @@ internal class WindowButtonsElement : XRibbonElement
 			set { }
 		}
 
-		AccessibleStates IAccessibleElement.AccessibleStates2
+		AccessibleStates IAccessibleElement.AccessibleStates
 		{
 			get
 			{

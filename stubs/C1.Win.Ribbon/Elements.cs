@@ -180,7 +180,7 @@ namespace C1.Win.Ribbon
         string IAccessibleElement.Name => UiaName;
         string IAccessibleElement.Value { get => string.Empty; set { } }
 
-        AccessibleStates IAccessibleElement.AccessibleStates2
+        AccessibleStates IAccessibleElement.AccessibleStates
         {
             get
             {

@@ -113,7 +113,7 @@ namespace C1.Win.Ribbon
         AccessibleRole AccessibleRole { get; }
         string Name { get; }
         string Value { get; set; }
-        AccessibleStates AccessibleStates2 { get; }
+        AccessibleStates AccessibleStates { get; }
         ArrayList AccessibleChildren { get; }
         string DefaultAction { get; }
         void DoDefaultAction();
@@ -130,7 +130,7 @@ namespace C1.Win.Ribbon
         public override AccessibleRole Role => _owner.AccessibleRole;
         public override string Name { get => _owner.Name; set { } }
         public override string Value { get => _owner.Value; set => _owner.Value = value; }
-        public override AccessibleStates State => _owner.AccessibleStates2;
+        public override AccessibleStates State => _owner.AccessibleStates;
         public override string DefaultAction => _owner.DefaultAction;
         public override void DoDefaultAction() => _owner.DoDefaultAction();
 
