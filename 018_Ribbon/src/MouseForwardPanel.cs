@@ -24,7 +24,7 @@ internal class MouseForwardPanel : RowPanel
 				break;
 
 			case System.Windows.Forms.MouseButtons.Right:
-				_xElement.OnContextMenu(e);
+				_xElement.OnContextMenuDown(e);
 				break;
 		}
 	}
@@ -35,7 +35,7 @@ internal class MouseForwardPanel : RowPanel
 		// The right release goes to the owner's second context-menu handler.
 		if (e.Button == System.Windows.Forms.MouseButtons.Right)
 		{
-			_xElement.OnContextMenu2(e);
+			_xElement.OnContextMenuUp(e);
 		}
 	}
 }

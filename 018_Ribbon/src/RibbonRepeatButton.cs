@@ -100,7 +100,7 @@ internal class RibbonRepeatButton : RepeatButtonElement, IAccessibleElement
 
 		if (e.Button == MouseButtons.Right)
 		{
-			_owner.OnContextMenu(e);
+			_owner.OnContextMenuDown(e);
 		}
 	}
 
@@ -117,7 +117,7 @@ internal class RibbonRepeatButton : RepeatButtonElement, IAccessibleElement
 		}
 		else if (e.Button == MouseButtons.Right)
 		{
-			_owner.OnContextMenu2(e);
+			_owner.OnContextMenuUp(e);
 		}
 	}
 

@@ -135,10 +135,10 @@ namespace C1.Win.Ribbon
         }
 
         /// <summary>A right press on the element.</summary>
-        internal void OnContextMenu(MouseEventArgs e) => _contextPressed = e.Button == MouseButtons.Right;
+        internal void OnContextMenuDown(MouseEventArgs e) => _contextPressed = e.Button == MouseButtons.Right;
 
         /// <summary>A right release: after a right press on the element, the ribbon shows its context menu there.</summary>
-        internal void OnContextMenu2(MouseEventArgs e)
+        internal void OnContextMenuUp(MouseEventArgs e)
         {
             if (!_contextPressed) return;
             _contextPressed = false;
@@ -148,13 +148,13 @@ namespace C1.Win.Ribbon
         public override void OnMouseDown(MouseEventArgs e)
         {
             base.OnMouseDown(e);
-            if (e.Button == MouseButtons.Right) OnContextMenu(e);
+            if (e.Button == MouseButtons.Right) OnContextMenuDown(e);
         }
 
         public override void OnMouseUp(MouseEventArgs e)
         {
             base.OnMouseUp(e);
-            if (e.Button == MouseButtons.Right) OnContextMenu2(e);
+            if (e.Button == MouseButtons.Right) OnContextMenuUp(e);
         }
 
         /// <summary>Draws the element, then its key tip below its middle while key tips are shown.</summary>
