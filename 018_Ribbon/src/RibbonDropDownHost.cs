@@ -473,7 +473,7 @@ internal class RibbonDropDownHost : DropDownBase
         {
             // The group is created only once, and only when a backstage view and its automation
             // container both exist.
-            if (AccessibleItem != null || (RibbonItem)_BackstageView == null || RibbonAutomationContainer.FindContainer(_BackstageView) == null)
+            if (AccessibleItem != null || _BackstageView == null || RibbonAutomationContainer.FindContainer(_BackstageView) == null)
                 return;
 
             UiaGroup groupGroup = new UiaGroup(RibbonAutomationContainer.FindContainer(_BackstageView), (Control)base.Popup, (ISupportUia)base.Popup, this, null, this, this);
