@@ -476,7 +476,7 @@ internal class RibbonDropDownHost : DropDownBase
             if (AccessibleItem != null || _BackstageView == null || RibbonAutomationContainer.FindContainer(_BackstageView) == null)
                 return;
 
-            UiaGroup groupGroup = new UiaGroup(RibbonAutomationContainer.FindContainer(_BackstageView), (Control)base.Popup, (ISupportUia)base.Popup, this, null, this, this);
+            UiaGroup groupGroup = new UiaGroup(RibbonAutomationContainer.FindContainer(_BackstageView), base.Popup, base.Popup, this, null, this, this);
             groupGroup.Initialize();
         }
 
