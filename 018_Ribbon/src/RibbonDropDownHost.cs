@@ -476,8 +476,8 @@ internal class RibbonDropDownHost : DropDownBase
             if (AccessibleItem != null || _BackstageView == null || RibbonAutomationContainer.FindContainer(_BackstageView) == null)
                 return;
 
-            UiaGroup groupGroup = new UiaGroup(RibbonAutomationContainer.FindContainer(_BackstageView), base.Popup, base.Popup, this, null, this, this);
-            groupGroup.Initialize();
+            UiaGroup group = new UiaGroup(RibbonAutomationContainer.FindContainer(_BackstageView), base.Popup, base.Popup, this, null, this, this);
+            group.Initialize();
         }
 
         IEnumerable<UiaItem> ISupportUiaContainer.GetInnerItems(UiaItemContainer parent)
