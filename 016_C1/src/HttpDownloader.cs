@@ -19,7 +19,6 @@ internal class HttpDownloader
     public static Stream DownloadToStream(string uri, int timeout, bool useDefaultCredentials, WebProxy proxy, out Exception error)
     {
         MemoryStream stream;
-        string url = uri;
         error = null;
         try
         {
@@ -47,7 +46,7 @@ internal class HttpDownloader
                     // Running on the thread pool avoids capturing the caller's synchronization
                     // context, so blocking here cannot deadlock a UI thread waiting on its own
                     // continuation.
-                    Task.Run(() => HttpDownloadAsync(client, url, stream)).GetAwaiter().GetResult();
+                    Task.Run(() => HttpDownloadAsync(client, uri, stream)).GetAwaiter().GetResult();
                     return stream;
                 }
             }
@@ -78,7 +77,6 @@ internal class HttpDownloader
     /// </summary>
     public static void DownloadWithCallbacks(string uri, int timeout, bool useDefaultCredentials, WebProxy proxy, Action<MemoryStream> onCompleted, Action<Exception> onError)
     {
-        string url = uri;
         try
         {
             using (var httpClientHandler = new HttpClientHandler())
@@ -103,7 +101,7 @@ internal class HttpDownloader
                         client.Timeout = TimeSpan.FromMilliseconds(timeout);
                     }
                     MemoryStream stream = new MemoryStream();
-                    Task.Run(() => HttpDownloadAsync(client, url, stream)).GetAwaiter().GetResult();
+                    Task.Run(() => HttpDownloadAsync(client, uri, stream)).GetAwaiter().GetResult();
                     stream.Position = 0;
                     onCompleted(stream);
                 }
