@@ -1,5 +1,4 @@
 using System.ComponentModel;
-using System.Drawing.Design;
 using System.CodeDom;
 using System.ComponentModel.Design.Serialization;
 using C1.Win.Interop;

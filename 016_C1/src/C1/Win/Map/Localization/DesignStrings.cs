@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel;
 using System.Reflection;
 using System.Resources;
-using System.Text;
 
 namespace C1.Win.Map.Localization
 {

@@ -1,6 +1,5 @@
 using System.Reflection;
 using System.Resources;
-using System.Text;
 
 namespace C1.Win.Map.Localization
 {
