@@ -7,8 +7,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
-using System.Globalization;
-using System.IO;
 using System.Windows.Forms;
 using System.Xml;
 using C1.Framework;

@@ -1,7 +1,5 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
-using System.Drawing.Design;
 using System.Windows.Forms;
 using System.Xml;
 using System.Windows.Automation;
