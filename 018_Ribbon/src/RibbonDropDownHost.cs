@@ -17,14 +17,14 @@ using System.Linq;
 /// </summary>
 internal class RibbonDropDownHost : DropDownBase
 {
-    DropDownOwner _ribbonView;
+    DropDownOwner _viewElement;
     RibbonDropDownItem _selectedElement;
     List<RibbonDropDownItem> _menuItemList = new List<RibbonDropDownItem>();
 
     public RibbonDropDownHost(DropDownParent owner) : base(owner) 
     {
-        _ribbonView = owner.ViewElement;
-        ((DropDownView)HostControl).Owner = _ribbonView;
+        _viewElement = owner.ViewElement;
+        ((DropDownView)HostControl).Owner = _viewElement;
         lv_ = true;
         lt_ = true;
         mf_ = true;
@@ -91,9 +91,9 @@ internal class RibbonDropDownHost : DropDownBase
     protected override void SelectDefaultItem()
     {
         _menuItemList.Clear();
-        _menuItemList.Add((RibbonDropDownItem)_ribbonView.BackButton);
-        AddMenuItem(_ribbonView.TabsPanel.Children);
-        AddMenuItem(_ribbonView.CommandsPanel.Children);
+        _menuItemList.Add((RibbonDropDownItem)_viewElement.BackButton);
+        AddMenuItem(_viewElement.TabsPanel.Children);
+        AddMenuItem(_viewElement.CommandsPanel.Children);
 
         // An entry already IsSelected takes priority. Only if none is visible and enabled
         // is the first entry with HasPage chosen. If neither exists, nothing is selected.
@@ -224,7 +224,7 @@ internal class RibbonDropDownHost : DropDownBase
         if (e.Handled || IsOverlapped || e.KeyChar <= ' ')
             return;
 
-        IMnemonicElement mnemonicElement = C1.Framework.Element.FindMnemonic(_ribbonView, e.KeyChar);
+        IMnemonicElement mnemonicElement = C1.Framework.Element.FindMnemonic(_viewElement, e.KeyChar);
         if (mnemonicElement != null)
             e.Handled = mnemonicElement.HandleMnemonic();
     }
@@ -266,7 +266,7 @@ internal class RibbonDropDownHost : DropDownBase
     {
         BackstageTabElement menu = sender as BackstageTabElement;
         if (menu != null)
-            _ribbonView.ShowTabPage(menu);
+            _viewElement.ShowTabPage(menu);
         
         RibbonDropDownItem item = sender as RibbonDropDownItem;
         if (_selectedElement != item)
@@ -381,7 +381,7 @@ internal class RibbonDropDownHost : DropDownBase
                 _selectedElement.IsSelected = false;
             _selectedElement = element;
             if(tosel)
-                _ribbonView.ScrollIntoView((Element)element);
+                _viewElement.ScrollIntoView((Element)element);
             // An entry already marked IsSelected that is a backstage tab only tells the owner to show that
             // tab, and its flag is left as it is.
             if (element.IsSelected)
@@ -389,7 +389,7 @@ internal class RibbonDropDownHost : DropDownBase
                 BackstageTabElement menu = element as BackstageTabElement;
                 if (menu != null)
                 {
-                    _ribbonView.ShowTabPage(menu);
+                    _viewElement.ShowTabPage(menu);
                     return true;
                 }
             }
