@@ -19,10 +19,10 @@ internal class FileAccessor
 	private StreamWriter fileStreamWriter;		
 	private string filePath;
 	/// <summary>
-	/// Despite its name, this flag only decides whether OpenFile also builds readers and writers
-	/// for the opened stream; it is exposed as AutoCreateReaders.
+	/// Decides whether OpenFile also builds readers and writers for the opened stream; it is
+	/// exposed as AutoCreateReaders.
 	/// </summary>
-	private bool enableException;
+	private bool autoCreateReaders;
 	/// <summary>
 	/// Used only by CreateTextWriter; null means the StreamWriter default encoding.
 	/// </summary>
@@ -117,7 +117,7 @@ internal class FileAccessor
 		// When the flag is false, only the raw FileStream exists after a successful return;
 		// callers must call the Create*Reader/Writer methods before any read or write, or those
 		// throw "not initialized".
-		if (!enableException)
+		if (!autoCreateReaders)
 		{
 			return FileProcessingResult.ProcessingResultSuccess;
 		}
@@ -152,9 +152,9 @@ internal class FileAccessor
 	/// Open the file for reading only and associate stream reader and binary reader with the filestream
 	/// </summary>
 	/// <returns></returns>
-	internal FileProcessingResult OpenForReading(bool EnableException)
+	internal FileProcessingResult OpenForReading(bool createReaders)
 	{
-		this.enableException = EnableException;
+		this.autoCreateReaders = createReaders;
 		return this.OpenFile(FileMode.Open, FileAccess.Read, FileShare.Read);
 	}
 
@@ -162,9 +162,9 @@ internal class FileAccessor
 	/// Open the file for writing only and associate stream writer and binary writer with the filestream
 	/// </summary>
 	/// <returns></returns>
-	internal FileProcessingResult OpenForWriting(bool EnableException)
+	internal FileProcessingResult OpenForWriting(bool createReaders)
 	{
-		this.enableException = EnableException;
+		this.autoCreateReaders = createReaders;
 		// FileMode.Open here means the file must already exist, otherwise
 		// ProcessingResultFileNotFound is returned.
 		return this.OpenFile(FileMode.Open, FileAccess.Write, FileShare.Write);
@@ -174,9 +174,9 @@ internal class FileAccessor
 	/// Open the file for writing and reading and associate all types of readers and writers withe the filestream
 	/// </summary>
 	/// <returns></returns>
-	internal FileProcessingResult OpenForReadWrite(bool EnableException)
+	internal FileProcessingResult OpenForReadWrite(bool createReaders)
 	{
-		this.enableException = EnableException;
+		this.autoCreateReaders = createReaders;
 		return this.OpenFile(FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.ReadWrite);
 	}
 
@@ -184,9 +184,9 @@ internal class FileAccessor
 	/// Create the file for writing only and associate stream writer and binary writer with the filestream
 	/// </summary>
 	/// <returns></returns>
-	internal FileProcessingResult CreateFile(bool EnableException)
+	internal FileProcessingResult CreateFile(bool createReaders)
 	{
-		this.enableException = EnableException;
+		this.autoCreateReaders = createReaders;
 		// FileMode.Create truncates an existing file to zero length, so any previous content is
 		// lost.
 		return this.OpenFile(FileMode.Create, FileAccess.Write, FileShare.Write);
@@ -196,9 +196,9 @@ internal class FileAccessor
 	/// Create the file for writing only and associate stream writer and binary writer with the filestream
 	/// </summary>
 	/// <returns></returns>
-	internal FileProcessingResult CreateFileOverwrite(bool EnableException)
+	internal FileProcessingResult CreateFileOverwrite(bool createReaders)
 	{
-		this.enableException = EnableException;
+		this.autoCreateReaders = createReaders;
 		return this.OpenFile(FileMode.Create, FileAccess.Write, FileShare.Write);
 	}	
 
@@ -1008,13 +1008,13 @@ internal class FileAccessor
 	}
 
 	/// <summary>
-	/// Same flag as enableException: true makes OpenFile build all readers and writers that fit the
+	/// The autoCreateReaders flag: true makes OpenFile build all readers and writers that fit the
 	/// access mode.
 	/// </summary>
 	internal bool AutoCreateReaders
 	{
-		get { return enableException; }
-		set { enableException = value; }
+		get { return autoCreateReaders; }
+		set { autoCreateReaders = value; }
 	}
 
 	#endregion PROPERTIES
