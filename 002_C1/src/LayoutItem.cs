@@ -470,9 +470,9 @@ internal class LayoutItem : IDisposable
   }
 
   /// <summary>
-  /// Despite the name, this is true when c is an ancestor of this item.
+  /// True when c is an ancestor of this item.
   /// </summary>
-  public bool ContainsChild(LayoutItem c)
+  public bool HasAncestor(LayoutItem c)
   {
     for (LayoutItem item = Parent; item != null; item = item.Parent)
     {

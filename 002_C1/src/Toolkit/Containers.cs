@@ -700,7 +700,7 @@ internal class FillerItem : PanelStateBase
             dc.FillRectangle(new RectF(b.Right - 1f, b.Top, 1f, b.Height), brush);
         }
         // The focus frame shows which viewport takes the keys.
-        if (ShowFocusFrame && host.Focused && host.focusedItem != null && (host.focusedItem == Content || host.focusedItem.ContainsChild(this)))
+        if (ShowFocusFrame && host.Focused && host.focusedItem != null && (host.focusedItem == Content || host.focusedItem.HasAncestor(this)))
         {
             brush.SetColor(new ColorF(System.Drawing.SystemColors.Highlight));
             dc.DrawLine(new Point2F(b.Left + 1, b.Top + 1), new Point2F(b.Right - 1, b.Top + 1), brush, 1f);
