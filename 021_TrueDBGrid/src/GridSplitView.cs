@@ -1277,25 +1277,25 @@ internal class GridSplitView : Split
     }
 
     /// <summary>
-    /// The parameter is a record index, despite its name. Indexes outside Rows are ignored.
+    /// The parameter is a record index. Indexes outside Rows are ignored.
     /// </summary>
-    internal override void ScrollColumnIntoView(int width)
+    internal override void ScrollColumnIntoView(int record)
     {
-        if (width < 0 || width > Rows.Count - 1)
+        if (record < 0 || record > Rows.Count - 1)
         {
             return;
         }
-        ViewRow c = Rows[width];
+        ViewRow c = Rows[record];
         // This offset is the distance by which the record's right edge lies past the right edge of
         // the scrollable area at the current TopOffset. Example: Left 100, record start 300, width
         // 80, TopOffset 0, Right 400 gives 80.
-        int offset = ScrollableBounds.Left + c.Offset + GetColumnWidth(width) - TopOffset - ScrollableBounds.Right;
+        int offset = ScrollableBounds.Left + c.Offset + GetColumnWidth(record) - TopOffset - ScrollableBounds.Right;
         // If the target offset would go below zero, the search moves to the next record instead of
         // scrolling to a negative position. The recursion stops at the range check above once the
         // index passes Rows.Count - 1.
         if (TopOffset + offset < 0)
         {
-            ScrollColumnIntoView(width + 1);
+            ScrollColumnIntoView(record + 1);
             return;
         }
         SetTopOffset(TopOffset + offset);
