@@ -245,6 +245,14 @@ public class TableElementTests
         var grid = ((TableElement)root.Children[0]).RowGroup;
         Assert.Single(grid.Children);
         Assert.Equal("after", ((TableCellSet.InlineChunk)root.Children.Last()).Text);
+
+        // the end tags of column groups and head, body and foot sections do not end the table
+        root = Render("<table><colgroup><col></colgroup><thead><tr><th>H</th></tr></thead>" +
+            "<tbody><tr><td>a</td></tr><tr><td>b</td></tr></tbody><tfoot><tr><td>f</td></tr></tfoot></table>after");
+        grid = ((TableElement)root.Children[0]).RowGroup;
+        Assert.Equal(4, grid.Children.Count);
+        Assert.Equal(new[] { "H", "a", "b", "f" }, Enumerable.Range(0, 4).Select(r => Text(grid[r, 0].Cell)));
+        Assert.Equal("after", ((TableCellSet.InlineChunk)root.Children.Last()).Text);
     }
 }
 

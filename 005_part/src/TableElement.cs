@@ -149,7 +149,7 @@ internal class TableElement : BlockContainer, ITable, IAttributed, IBoundsLayout
         state.SkipWhitespace();
         continue;
       }
-      if (state.TagName == "/tr")
+      if (state.TagName == "/tr" || state.TagName == "/thead" || state.TagName == "/tbody" || state.TagName == "/tfoot" || state.TagName == "/colgroup")
       {
         state.ReadNext();
         state.SkipWhitespace();
