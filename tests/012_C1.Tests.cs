@@ -249,6 +249,15 @@ namespace Part012
             Assert.Equal(2, view.ItemsCount);
             Assert.Equal("Zero", view.GetValue(0, view.GetColumnIndex("Desc")));
             Assert.Equal("Second", view.GetValue(1, view.GetColumnIndex("Desc")));
+
+            // An item with more or fewer fields than there are columns: the columns grow to its
+            // field count, never past it.
+            var grid = (View)view;
+            view.AddItem("C,Third,Extra");
+            Assert.Equal(3, grid.Cols.Count - grid.Cols.Fixed);
+            view.AddItem("D");
+            Assert.Equal(3, grid.Cols.Count - grid.Cols.Fixed);
+            Assert.Equal("Extra", view.GetValue(2, 2));
         }
 
         [Fact]

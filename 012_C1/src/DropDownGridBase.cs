@@ -108,9 +108,9 @@ internal abstract class DropDownGridBase : C1FlexGrid, IDropDownView, ISupportSo
             Cols.Fixed = 1;
         }
 
-        if (Cols.Count - Cols.Fixed != dataColCount)
+        if (Cols.Count - Cols.Fixed < dataColCount)
         {
-            Cols.Count += dataColCount;
+            Cols.Count = Cols.Fixed + dataColCount;
         }
 
         if (Cols.Fixed >= 1)
