@@ -1004,10 +1004,11 @@ namespace C1.Win.Input.MultiColumnCombo
                 // back to a grid view.
                 if (_customView != value)
                 {
+                    IDropDownView previousView = _customView;
                     _customView = value;
                     if (DropDownView == DropDownView.Custom)
                     {
-                        InitDropdownView();
+                        InitDropdownView(previousView);
                     }
 
                     if (value != null)
@@ -1064,7 +1065,7 @@ namespace C1.Win.Input.MultiColumnCombo
         /// Replaces the dropdown view. It closes the drop-down first, so the form is never showing
         /// a view that is about to be disposed.
         /// </summary>
-        private void InitDropdownView()
+        private void InitDropdownView(IDropDownView previousCustomView = null)
         {
             this.DroppedDown = false;
             if (_dropdownView != null)
@@ -1076,9 +1077,9 @@ namespace C1.Win.Input.MultiColumnCombo
                 _dropdownView.Sorted -= OnViewSorted;
 
                 IDisposable disposable = _dropdownView as IDisposable;
-                // A user-supplied CustomView is owned by the caller and is never disposed here;
-                // only views this control created are disposed.
-                if (disposable != null && _dropdownView != _customView)
+                // A user-supplied CustomView is owned by the caller and is never disposed here, nor
+                // is the one it replaces; only views this control created are disposed.
+                if (disposable != null && _dropdownView != _customView && _dropdownView != previousCustomView)
                 {
                     disposable.Dispose();
                 }
