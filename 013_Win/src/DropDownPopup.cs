@@ -174,8 +174,8 @@ internal class DropDownPopup :
     // directly.
     Win32.SetParent(this.Handle, IntPtr.Zero);
     this.PositionDropDownControl();
-    // A value of 1 is SW_SHOWNORMAL.
-    Win32.ShowWindow(this.Handle, 1);
+    // A value of 4 is SW_SHOWNOACTIVATE: the form keeps its activation and the text box its focus.
+    Win32.ShowWindow(this.Handle, 4);
     // The filter is added last, so clicks are only intercepted once the popup is actually on
     // screen.
     this.Subscribe();
