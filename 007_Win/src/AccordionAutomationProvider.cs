@@ -128,10 +128,10 @@ internal class AccordionAutomationProvider : IRawElementProviderFragmentRoot, IR
 
     private void OnOwnerVisibleChanged(object sender, EventArgs e)
     {
-        // A hidden control counts as offscreen, so the old value is the inverse of the new
-        // visibility.
+        // A hidden control counts as offscreen, so the new value is the inverse of the new
+        // visibility and the old value is the visibility itself.
         bool visible = (sender as C1Accordion).Visible;
-        UiAutomationExt.RaiseUiaEvent(this, new AutomationPropertyChangedEventArgs(AutomationElementIdentifiers.IsOffscreenProperty, !visible, visible));
+        UiAutomationExt.RaiseUiaEvent(this, new AutomationPropertyChangedEventArgs(AutomationElementIdentifiers.IsOffscreenProperty, visible, !visible));
     }
 
     private void OnOwnerLostFocus(object sender, EventArgs e)
