@@ -49,6 +49,7 @@ internal class AccordionAutomationProvider : IRawElementProviderFragmentRoot, IR
         {
             return;
         }
+        _isEnabled = _owner.Enabled;
         _owner.EnabledChanged += OnOwnerEnabledChanged;
         _owner.VisibleChanged += OnOwnerVisibleChanged;
         _owner.ExpandDirectionChanged += OnOwnerExpandDirectionChanged;
@@ -118,7 +119,7 @@ internal class AccordionAutomationProvider : IRawElementProviderFragmentRoot, IR
 
     /// <summary>
     /// _isEnabled is flipped here rather than read from the owner. The old and new values raised
-    /// are therefore correct only if the field starts in step with the owner's Enabled state.
+    /// are correct because Attach starts the field in step with the owner's Enabled state.
     /// </summary>
     private void OnOwnerEnabledChanged(object sender, EventArgs e)
     {
