@@ -66,6 +66,10 @@ public class ExpressionEditorJobTests
             editor.Theme.SyntaxStyles.Operator.ForeColor = System.Drawing.Color.Orange;
             box.Select(8, 1);
             Assert.Equal(System.Drawing.Color.Orange.ToArgb(), box.SelectionColor.ToArgb());
+            // syntax styles made with the theme as prototype take over its colours
+            var copy = new C1.Win.ExpressionEditor.UI.SyntaxStyles(editor.Theme);
+            Assert.Equal(System.Drawing.Color.Orange.ToArgb(), copy.Operator.ForeColor.ToArgb());
+            Assert.Equal(editor.Theme.SyntaxStyles.Field.ForeColor.ToArgb(), copy.Field.ForeColor.ToArgb());
 
             box.Text = "[Price] *";
             Assert.False(editor.IsValid);

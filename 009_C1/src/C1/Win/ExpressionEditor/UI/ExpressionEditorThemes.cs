@@ -34,13 +34,13 @@ namespace C1.Win.ExpressionEditor.UI
 		/// <summary>
 		/// Initializes a new instance.
 		/// </summary>
-		/// <param name="prototype">The style that is employed as the template on which to base the new instance.</param>
+		/// <param name="prototype">The theme whose syntax styles are employed as the template on which to base the new instance.</param>
 		public SyntaxStyles(ExpressionEditorTheme prototype)
 			: this()
 		{
 			// Copy runs after the parameterless constructor has created every sub-style, so the
-			// prototype's values overwrite those defaults.
-			this.Copy(prototype);
+			// values of the prototype's syntax styles overwrite those defaults.
+			this.Copy(prototype.SyntaxStyles);
 		}
 
 		/// <summary>
