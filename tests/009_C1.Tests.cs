@@ -158,6 +158,17 @@ public class ExpressionEditorJobTests
             categories.SelectItem(math);
             var items = Tree(Root(panel)).OfType<ItemList>().Single();
             Assert.All(items.Items, i => Assert.Equal(ItemType.MathFuncs, i.ItemType));
+            // every category lists its own items, and the item manager gives each list under its own name
+            foreach (var category in categories.ItemPanels.SelectMany(c => c.ItemList).Where(i => i.ItemType != ItemType.Field))
+            {
+                categories.SelectItem(category);
+                Assert.NotEmpty(items.Items);
+                Assert.All(items.Items, i => Assert.NotEqual(0, (int)(i.ItemType & category.ItemType)));
+            }
+            var help = Tree(Root(panel)).OfType<OperandsPanel>().Single().Help;
+            Assert.NotEmpty(help.OperatorItems);
+            Assert.All(help.OperatorItems, i => Assert.Equal(ItemType.Operator, i.ItemType));
+            categories.SelectItem(math);
             var abs = Tree(Root(panel)).OfType<ItemButton>().First(b => b.Item.Name == "Abs");
             Click(abs);
             Assert.True(abs.IsPressed);     // the clicked item stays selected

@@ -128,22 +128,22 @@ class ExpressionItemManager: IDisposable
 
     public List<ExpressionItem> OperatorItems
     {
-        get { return _itemsModel?.ConvertFunctions; }
+        get { return _itemsModel?.Operators; }
     }
 
     public List<ExpressionItem> ConstantItems
     {
-        get { return _itemsModel?.MathFunctions; }
+        get { return _itemsModel?.Constants; }
     }
 
     public List<ExpressionItem> AggregateFunctionItems
     {
-        get { return _itemsModel?.TextFunctions; }
+        get { return _itemsModel?.AggregateFunctions; }
     }
 
     public List<ExpressionItem> ConvertFunctionItems
     {
-        get { return _itemsModel?.LogicalFunctions; }
+        get { return _itemsModel?.ConvertFunctions; }
     }
 
     public List<ExpressionItem> DateTimeFunctionItems
@@ -153,27 +153,27 @@ class ExpressionItemManager: IDisposable
 
     public List<ExpressionItem> FieldItems
     {
-        get { return _itemsModel?.AggregateFunctions; }
+        get { return _itemsModel?.DistinctFields; }
     }
 
     public List<ExpressionItem> FunctionItems
     {
-        get { return _itemsModel?.DistinctFields; }
+        get { return _itemsModel?.AllFunctions; }
     }
 
     public List<ExpressionItem> LogicalFunctionItems
     {
-        get { return _itemsModel?.Operators; }
+        get { return _itemsModel?.LogicalFunctions; }
     }
 
     public List<ExpressionItem> MathFunctionItems
     {
-        get { return _itemsModel?.Constants; }
+        get { return _itemsModel?.MathFunctions; }
     }
 
     public List<ExpressionItem> TextFunctionItems
     {
-        get { return _itemsModel?.AllFunctions; }
+        get { return _itemsModel?.TextFunctions; }
     }
 
     /// <summary>

@@ -129,39 +129,39 @@ internal class OperandsPanel : RowPanel, IDisposable, IExpressionPanel
 
     private void categorySelectionChanged(object sender, CategorySelectedEventArgs e)
     {
-        // Each case loads the list from the matching ExpressionItemManager property; the case
-        // labels and the loaded lists must be kept paired exactly as they are.
+        // Each case loads the list from the ExpressionItemManager property named for its
+        // category; any other type (the Functions category) loads all functions.
         switch (e.ItemType)
         {
             case ItemType.AggregateFuncs:
-                _itemList.Items = Help?.FieldItems;
+                _itemList.Items = Help?.AggregateFunctionItems;
                 return;
             case ItemType.Constant:
-                _itemList.Items = Help?.MathFunctionItems;
+                _itemList.Items = Help?.ConstantItems;
                 return;
             case ItemType.DateTimeFuncs:
                 _itemList.Items = Help?.DateTimeFunctionItems;
                 return;
             case ItemType.Field:
-                _itemList.Items = Help?.FunctionItems;
+                _itemList.Items = Help?.FieldItems;
                 return;
             case ItemType.LogicalFuncs:
-                _itemList.Items = Help?.ConvertFunctionItems;
-                return;
-            case ItemType.MathFuncs:
-                _itemList.Items = Help?.ConstantItems;
-                return;
-            case ItemType.Operator:
                 _itemList.Items = Help?.LogicalFunctionItems;
                 return;
-            case ItemType.ConvertFuncs:
+            case ItemType.MathFuncs:
+                _itemList.Items = Help?.MathFunctionItems;
+                return;
+            case ItemType.Operator:
                 _itemList.Items = Help?.OperatorItems;
                 return;
+            case ItemType.ConvertFuncs:
+                _itemList.Items = Help?.ConvertFunctionItems;
+                return;
             case ItemType.TextFuncs:
-                _itemList.Items = Help?.AggregateFunctionItems;
+                _itemList.Items = Help?.TextFunctionItems;
                 return;
             default:
-                _itemList.Items = Help?.TextFunctionItems;
+                _itemList.Items = Help?.FunctionItems;
                 return;
         }
     }
