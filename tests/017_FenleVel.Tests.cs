@@ -143,6 +143,47 @@ namespace Part017
             Assert.Equal(-1, doc.Index);
         }
 
+        // The pane as its constructor builds it once the licence check is behind it: the field
+        // initializers and the panel run, the refused check throws, then the pane's own state.
+        static FenleVelPane Pane()
+        {
+            var pane = (FenleVelPane)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(FenleVelPane));
+            try
+            {
+                typeof(FenleVelPane).GetConstructor(Type.EmptyTypes).Invoke(pane, null);
+                return pane;
+            }
+            catch (TargetInvocationException e) when (e.InnerException is System.ComponentModel.LicenseException)
+            {
+            }
+            typeof(FenleVelPane).GetMethod("InitializeState", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(pane, null);
+            return pane;
+        }
+
+        // A document opened while opens are not recorded gets its visited document once they are
+        // recorded again: only its own history entries move to it, those of earlier documents stay.
+        [Fact]
+        public void History_LateVisitedDocumentTakesOnlyItsOwnEntries()
+        {
+            var pane = Pane();
+            pane.HistoryOptions.SavedActions |= HistorySavedActionsEnum.DocumentOpen;
+            pane.Document = new List<Image> { new Bitmap(20, 30) };
+            Assert.Equal(1, pane.VisitedDocuments.Count);
+            VisitedDocument first = pane.VisitedDocuments[0];
+            Assert.Same(first, pane.ViewHistory[pane.ViewHistory.Count - 1].VisitedDocument);
+            int firstEntries = pane.ViewHistory.Count;
+
+            pane.HistoryOptions.SavedActions &= ~HistorySavedActionsEnum.DocumentOpen;
+            pane.Document = new List<Image> { new Bitmap(30, 20), new Bitmap(30, 20) };
+            Assert.Null(pane.ViewHistory[pane.ViewHistory.Count - 1].VisitedDocument);
+            pane.HistoryOptions.SavedActions |= HistorySavedActionsEnum.DocumentOpen;
+
+            Assert.Equal(2, pane.VisitedDocuments.Count);
+            VisitedDocument second = pane.VisitedDocuments[1];
+            for (int i = 0; i < pane.ViewHistory.Count; i++)
+                Assert.Same(i < firstEntries ? first : second, pane.ViewHistory[i].VisitedDocument);
+        }
+
         // Job 3: the tools integrator binds tool strip items by the action their tag names, and
         // hides the items of actions that are not available.
         [Fact]

@@ -199,7 +199,8 @@ namespace C1.Win.FenleVel
 				if (currentVisitedDocument != null)
 				{
 					foreach (ViewHistoryItem hist in viewHistoryItems)
-						hist.VisitedDocument = currentVisitedDocument;
+						if (hist.VisitedDocument == null)
+							hist.VisitedDocument = currentVisitedDocument;
 				}
 				OnPropertyChanged("CurrentVisitedDocument");
 			}
