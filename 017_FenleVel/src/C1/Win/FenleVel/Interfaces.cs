@@ -25,8 +25,8 @@ namespace C1.Win.FenleVel
         }
 
         /// <summary>
-        /// Metafiles for this page are always built with input controls, while GetImage always asks
-        /// for an image without them, whatever the caller passes.
+        /// Metafiles for this page are always built with input controls, while GetImage passes on
+        /// whether the caller wants them.
         /// </summary>
         protected override Metafile MakeMetafile(bool renderInputControls)
         {
@@ -35,7 +35,7 @@ namespace C1.Win.FenleVel
 
         public override Image GetImage(bool renderInputControls)
         {
-            return base.GetImage(false);
+            return base.GetImage(renderInputControls);
         }
 
         public override void RefreshImage()
