@@ -172,10 +172,11 @@ internal class FormattingRuleManager : BaseNotifyPropertyChanged, IRuleEngine, I
 
                             // Gradient.Scale receives the item's own number, parsed with Culture,
                             // so the bar or colour can be placed against the rule's value range;
-                            // text that does not parse leaves Scale unchanged.
+                            // text that does not parse, or no field source to read it from, leaves
+                            // Scale unchanged.
                             if (item.Gradient != null)
                             {
-                                string currentValue = customValueEngine.ReadValue(e.Item, e.Field)?.ToString();
+                                string currentValue = customValueEngine?.ReadValue(e.Item, e.Field)?.ToString();
                                 float val;
                                 if (currentValue != null && float.TryParse(currentValue,
                                     NumberStyles.Float, this.Culture, out val))
