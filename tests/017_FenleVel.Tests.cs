@@ -182,6 +182,17 @@ namespace Part017
             VisitedDocument second = pane.VisitedDocuments[1];
             for (int i = 0; i < pane.ViewHistory.Count; i++)
                 Assert.Same(i < firstEntries ? first : second, pane.ViewHistory[i].VisitedDocument);
+
+            // With no document there is no open to record later, so going back past the next
+            // document keeps it instead of loading an empty visited document.
+            pane = Pane();
+            pane.Document = null;
+            pane.HistoryOptions.SavedActions |= HistorySavedActionsEnum.DocumentOpen;
+            Assert.Equal(0, pane.VisitedDocuments.Count);
+            pane.Document = new List<Image> { new Bitmap(20, 30) };
+            pane.HistoryBack();
+            Assert.Equal(0, pane.CurrentHistoryEntryIndex);
+            Assert.Equal(1, pane.Pages.Count);
         }
 
         // Job 3: the tools integrator binds tool strip items by the action their tag names, and

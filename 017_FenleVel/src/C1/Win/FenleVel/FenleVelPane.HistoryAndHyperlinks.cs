@@ -193,7 +193,7 @@ namespace C1.Win.FenleVel
 
 		internal void ApplyPendingHistory(HistorySavedActionsEnum userAction, HistorySavedActionsEnum historyUserAction)
 		{
-			if (currentVisitedDocument == null && (historyUserAction & historyLoadedAction) != 0)
+			if (currentVisitedDocument == null && !(currentDocument is NullDocumentHandler) && (historyUserAction & historyLoadedAction) != 0)
 			{
 				currentVisitedDocument = CreateVisitedDocument(HistorySavedActionsEnum.DocumentOpen);
 				if (currentVisitedDocument != null)
