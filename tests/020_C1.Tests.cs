@@ -523,6 +523,10 @@ namespace Part020
             Color second = theme.Palettes[1].KeyColor;
             theme.CurrentPalette = second;
             Assert.Equal(second, schedule.GroupItems[0].PaletteColor);
+            // a copy that GetTheme hands out carries the registered theme's name; disposing it keeps that theme
+            CalendarTheme registered = CalendarTheme.Default.Clone();
+            CalendarTheme.GetTheme(registered.Name).Dispose();
+            Assert.Same(registered, CalendarTheme.Themes[registered.Name]);
         }
 
         [Fact]

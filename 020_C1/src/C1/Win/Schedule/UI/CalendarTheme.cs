@@ -508,7 +508,10 @@ namespace C1.Win.Schedule.UI
 			string name = Name;
 			lock (_themes.SyncRoot)
 			{
-				_themes.RemoveThemeByName(name);
+				// Only the registered instance itself leaves the registry; a copy that carries
+				// its name, such as one returned by GetTheme, leaves it in place.
+				if (_themes[name] == this)
+					_themes.RemoveThemeByName(name);
 			}
 			base.Dispose (disposing);
 		}
