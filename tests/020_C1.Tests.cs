@@ -154,6 +154,34 @@ namespace Part020
             Assert.Equal(new[] { monday.AddDays(3) }, schedule.SelectedDates);
             schedule.RaiseSelectionChanged(new SelectionChangedEventArgs(new[] { monday, monday, monday.AddDays(1) }));
             Assert.Equal(new[] { monday, monday.AddDays(1) }, schedule.SelectedDates);
+            // in the month view a click on a Wednesday sets the anchor; shift-clicks on the Friday after and then
+            // on the Tuesday a week before select from the anchor to the clicked day
+            schedule.ViewType = ScheduleViewEnum.MonthView;
+            Application.DoEvents();
+            var month = (WeekSectionBase)Panel.Columns[0];
+            MouseEventArgs At(DateTime day)
+            {
+                Point p = Enumerable.Range(0, schedule.View.Height / 4).SelectMany(y => Enumerable.Range(0, schedule.View.Width / 4).Select(x => new Point(x * 4, y * 4)))
+                    .First(q => Panel.GetDateAt(Panel.ToContentPoint(q)) == day);
+                return new MouseEventArgs(MouseButtons.Left, 1, p.X, p.Y, 0);
+            }
+            month.OnMouseDown(At(monday.AddDays(9)));
+            WithShift(() => month.OnMouseDown(At(monday.AddDays(11))));
+            Assert.Equal((monday.AddDays(9), monday.AddDays(12)), (schedule.SelectedInterval.Start, schedule.SelectedInterval.End));
+            WithShift(() => month.OnMouseDown(At(monday.AddDays(1))));
+            Assert.Equal((monday.AddDays(1), monday.AddDays(10)), (schedule.SelectedInterval.Start, schedule.SelectedInterval.End));
+            Assert.Equal(monday.AddDays(9), schedule.CurrentDate);
+        }
+
+        // Holds Shift down for Control.ModifierKeys (Mono's X11 keyboard state) while the action runs.
+        static void WithShift(System.Action action)
+        {
+            Type x11 = typeof(Control).Assembly.GetType("System.Windows.Forms.XplatUIX11");
+            object keyboard = x11.GetField("Keyboard", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+            var keys = (byte[])keyboard.GetType().GetField("key_state_table", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(keyboard);
+            keys[(int)Keys.ShiftKey] = 0x80;
+            try { action(); }
+            finally { keys[(int)Keys.ShiftKey] = 0; }
         }
     
         AppointmentPanelBase Panel => (AppointmentPanelBase)schedule.View.Element;

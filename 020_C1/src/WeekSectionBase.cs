@@ -272,12 +272,12 @@ internal abstract class WeekSectionBase : GroupPanelBase
 		// Shift + click extends the selection from the current date
 		if (Control.ModifierKeys == Keys.Shift)
 		{
-			// A click before the anchor selects from the clicked day up to LastDate, so the
-			// existing end of the range is kept.
+			// A click before the anchor selects from the clicked day up to the anchor, so
+			// CurrentDate stays the anchor.
 			if (dt >= ScheduleControl.CurrentDate)
 				SelectRange(ScheduleControl.CurrentDate, dt.AddDays(1));
 			else
-				SelectRange(dt, ScheduleControl.FocusEnd);
+				SelectRange(ScheduleControl.CurrentDate, dt);
 		}
 		// Right clicking inside the selected interval keeps the selection.
 		else if ((e.Button == MouseButtons.Left) ||
