@@ -91,6 +91,10 @@ public class HtmlTokenizerTests
         Assert.Equal("6\"", t.Attributes["alt"]);
         t.ReadNextToken();
         Assert.Equal("x", t.Text);
+        t = new HtmlTokenizer("<a href=\"docs/\" title='a/'>");
+        t.ReadNextToken();
+        Assert.Equal("docs/", t.Attributes["href"]);
+        Assert.Equal("a/", t.Attributes["title"]);
     }
 }
 

@@ -516,10 +516,11 @@ internal class HtmlTokenizer
             {
               end = s.Length;
             }
-            // extract unquoted value
+            // extract unquoted value; it runs on into a self-closing slash, which is dropped, while
+            // a quoted value keeps its slashes
             value = s.Substring(pos, end - pos);
+            value = value.TrimEnd('/');
           }
-          value = value.TrimEnd('/');
           // Skips the closing quote or the separator that follows the value.
           pos = end + 1;
         }
