@@ -163,6 +163,12 @@ public class AccordionTests
         a.ActivePage = a.Pages[3];
         Assert.True(a.ScrollPosition.Y < 0);
         Assert.True(a.GetBounds(a.Pages[3].Element).Contains(a.Pages[3].Bounds));
+        // content that just fits the view has nothing to scroll: UI Automation reads 0 percent
+        a.FindForm().ClientSize = new Size(300, a.ScrollSize.Height + 2);
+        Application.DoEvents();
+        a.EnsureAutomationProvider();
+        Assert.Equal(a.ScrollSize.Height, a.ScrollableRectangle.Height);
+        Assert.Equal(0.0, a.AccessibilityProvider.VerticalScrollPercent);
         Close(a);
     }
 

@@ -536,12 +536,12 @@ internal class AccordionAutomationProvider : IRawElementProviderFragmentRoot, IR
         get
         {
             // ScrollPosition is stored as a negative offset, which is why Abs is applied. Example:
-            // content 1000 wide, viewport 400, X = -300 gives 300 / 600 * 100 = 50. When content
-            // fits the viewport the divisor is zero.
+            // content 1000 wide, viewport 400, X = -300 gives 300 / 600 * 100 = 50. Content that
+            // fits the viewport leaves no range to scroll and reads as 0 percent.
             if (_owner != null && HorizontallyScrollable)
             {
                 double scrollRange = _owner.ScrollSize.Width - _owner.ScrollableRectangle.Width;
-                return Math.Abs((double)_owner.ScrollPosition.X / scrollRange * 100.0);
+                return scrollRange == 0 ? 0.0 : Math.Abs((double)_owner.ScrollPosition.X / scrollRange * 100.0);
             }
             // -1 matches UI Automation's NoScroll value for an axis that cannot scroll.
             return -1.0;
@@ -591,7 +591,7 @@ internal class AccordionAutomationProvider : IRawElementProviderFragmentRoot, IR
             if (_owner != null && VerticallyScrollable)
             {
                 double scrollRange = _owner.ScrollSize.Height - _owner.ScrollableRectangle.Height;
-                return Math.Abs((double)_owner.ScrollPosition.Y / scrollRange * 100.0);
+                return scrollRange == 0 ? 0.0 : Math.Abs((double)_owner.ScrollPosition.Y / scrollRange * 100.0);
             }
             return -1.0;
         }
