@@ -184,6 +184,12 @@ public class AccordionTests
         Assert.DoesNotContain(a.Pages, p => p.IsExpanded);
         a.AllowCollapseAll = false;
         Assert.True(a.Pages[0].IsExpanded);
+        // clearing the pages detaches the automation providers of every page it removes
+        a.EnsureAutomationProvider();
+        var page = a.Pages[0];
+        a.Pages.Clear();
+        Assert.False(page.AutomationProvider.IsSubscribed);
+        Assert.Null(page.Header.HeaderController);
         Close(a);
         var empty = Build();
         empty.CollapseAll();

@@ -26,6 +26,9 @@ internal class AccordionAutomationProvider : IRawElementProviderFragmentRoot, IR
 
     private bool _isAttached;
 
+    // The pages as they stood after the last collection change. Reset is raised once the
+    // collection is already empty, so it detaches the pages listed here.
+    private C1AccordionPage[] _pages = new C1AccordionPage[0];
 
     internal bool IsAttached
     {
@@ -60,6 +63,7 @@ internal class AccordionAutomationProvider : IRawElementProviderFragmentRoot, IR
         _owner.ControlBoundsChanged += OnOwnerBoundsChanged;
         _owner.Scrolled += OnOwnerScrolled;
         _owner.Pages.CollectionChanged += OnOwnerCollectionChanged;
+        _pages = _owner.Pages.ToArray();
         for (int i = 0; i < _owner.Pages.Count; i++)
         {
             _owner.Pages[i].Element.EnsurePageLayout();
@@ -237,11 +241,11 @@ internal class AccordionAutomationProvider : IRawElementProviderFragmentRoot, IR
                     onOwnerCollectionChanged(e, e.NewStartingIndex);
                 }
                 break;
-            // The loop runs over the pages still in the collection, and each one is announced as
-            // removed before its providers are detached.
+            // The collection is already empty here, so the loop runs over the pages it held before,
+            // and each one is announced as removed before its providers are detached.
             case NotifyCollectionChangedAction.Reset:
                 {
-                    foreach (C1AccordionPage page in _owner.Pages)
+                    foreach (C1AccordionPage page in _pages)
                     {
                         AccordionPage child = page.Element;
                         UiAutomationExt.RaiseUiaEvent(this, new StructureChangedEventArgs(StructureChangeType.ChildRemoved, child.PageLayout.GetRuntimeId()));
@@ -251,6 +255,7 @@ internal class AccordionAutomationProvider : IRawElementProviderFragmentRoot, IR
                     break;
                 }
         }
+        _pages = _owner.Pages.ToArray();
     }
 
     private void onOwnerCollectionRemoved(NotifyCollectionChangedEventArgs e)
