@@ -206,6 +206,13 @@ namespace Part020
             Panel.HandleKeyDown(ElementOf(a), new KeyEventArgs(Keys.Delete));
             Assert.Equal(new[] { a }, deleted);
             Assert.DoesNotContain(a, apps);
+            // in the week view Down moves an all-day event a day on, as Up moves it a day back
+            schedule.ViewType = ScheduleViewEnum.WeekView;
+            Application.DoEvents();
+            Appointment allDay = Add(monday.AddDays(1), 24, "Conference");
+            allDay.AllDayEvent = true;
+            Panel.HandleKeyDown(ElementOf(allDay), new KeyEventArgs(Keys.Down));
+            Assert.Equal(monday.AddDays(2), allDay.Start);
         }
 
         [Fact]

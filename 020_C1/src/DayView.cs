@@ -492,6 +492,10 @@ internal class DayView : ScrollableDayView
 		{
 			SetTimeShifted(apt, calendarInfo.TimeScale);
 		}
+		else
+		{
+			MoveForward(apt);
+		}
 	}
 
 	/// <summary>
