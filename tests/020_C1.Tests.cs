@@ -171,6 +171,14 @@ namespace Part020
             WithShift(() => month.OnMouseDown(At(monday.AddDays(1))));
             Assert.Equal((monday.AddDays(1), monday.AddDays(10)), (schedule.SelectedInterval.Start, schedule.SelectedInterval.End));
             Assert.Equal(monday.AddDays(9), schedule.CurrentDate);
+            // with weekends hidden in a Monday-first month, the last week's Saturday has no header,
+            // rather than that week's Monday
+            schedule.CalendarInfo.WeekStart = DayOfWeek.Monday;
+            schedule.ShowWeekends = false;
+            Application.DoEvents();
+            DateTime last = schedule.CalendarInfo.LastDate;
+            DateTime saturday = last.AddDays(5 - ((int)last.DayOfWeek + 6) % 7);
+            Assert.Null(Build.Call(Panel.Columns[0], "GetHeader", saturday));
         }
 
         // Holds Shift down for Control.ModifierKeys (Mono's X11 keyboard state) while the action runs.

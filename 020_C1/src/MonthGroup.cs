@@ -232,8 +232,8 @@ internal class MonthGroup : WeekSectionBase
             return null;
         }
 
-        // A hidden column moves on to the next visible day, wrapping to the next row. On the last
-        // row it stops, and the check below returns null.
+        // A hidden column moves on to the next visible day, wrapping to the next row. Past the
+        // last row there is no next day, and null is returned.
         while (!ContentArea.Columns[col].Visible)
         {
             col++;
@@ -242,7 +242,7 @@ internal class MonthGroup : WeekSectionBase
                 col = 0;
                 if (row == ContentArea.Rows.Count - 1)
                 {
-                    break;
+                    return null;
                 }
                 row++;
             }
