@@ -201,6 +201,10 @@ public class TrueDBGridTests : IDisposable
         Assert.Equal("Amount", V.DisplayColumns[1].DataColumn.Caption);
 
         grid.InsertVerticalSplit(1);
+        // A bound column, made anew or copied into the new split, saves the index of its data column.
+        var dcIdx = typeof(C1DisplayColumn).GetProperty("DCIdx", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+        Assert.Equal(3, dcIdx.GetValue(new C1DisplayColumn(V, grid.Columns[3])));
+        Assert.All(grid.Splits.Cast<View>(), s => Assert.Equal(3, dcIdx.GetValue(s.DisplayColumns["Amount"])));
         int total = grid.Splits[0].ClientRect.Width + grid.Splits[1].ClientRect.Width;
         Point divider = new Point(grid.Splits[0].ClientRect.Right + 1, 100);
         MouseEvents(divider, new Point(divider.X - 100, divider.Y));

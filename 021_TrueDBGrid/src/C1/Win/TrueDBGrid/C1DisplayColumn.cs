@@ -157,6 +157,7 @@ namespace C1.Win.TrueDBGrid
       this.size.Height = num <= 0 ? this.gridView.ScrollOffset : num;
       this.HookEvents();
       this.m_dataCol = dataColumn;
+      this.unbound = false;
       int defaultWidth = this.gridView.Grid.DefColWidth;
       // A grid-wide default width of zero means none, so the 100 px field default is kept.
       if (defaultWidth != 0)
@@ -222,6 +223,7 @@ namespace C1.Win.TrueDBGrid
       this.groupedFlag = source.groupedFlag;
       this.subLine = source.subLine;
       this.m_dataCol = source.m_dataCol;
+      this.unbound = source.unbound;
       this.buttonText = source.buttonText;
       this.buttonAlways = source.buttonAlways;
       this.buttonCustomStyle = source.buttonCustomStyle;
