@@ -355,6 +355,25 @@ namespace Part017
             Assert.Equal(Rectangle.FromLTRB(100, 200, 127, 215), region.Bounds);
             Assert.Equal(new Rectangle(113, 200, 3, 15), region.GetColumn(2));
             Assert.Equal(1, region.FindColumn(new Point(109, 205)));
+
+            // Find next on a page with the word twice on a row goes on from the current match to
+            // the second one instead of finding the first again.
+            var row = new MetafileLayout(null, 96, 96);
+            var list = (ArrayList)typeof(MetafileLayout).GetField("_list", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(row);
+            list.Insert(0, new MetafileRegion(0, MetafileLayout.RegionKind.Primary, Rectangle.FromLTRB(100, 200, 127, 215), text, new[] { 0, 7, 13, 16, 19, 27 }));
+            list.Insert(1, new MetafileRegion(1, MetafileLayout.RegionKind.Primary, Rectangle.FromLTRB(140, 200, 167, 215), text, new[] { 0, 7, 13, 16, 19, 27 }));
+            for (int i = 0; i < list.Count; i++)
+                ((MetafileRegion)list[i]).SetOrder(i);
+            foreach (string scale in new[] { "_scaleX", "_scaleY" })
+                typeof(MetafileLayout).GetField(scale, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(row, 1f);
+            var pane = Pane();
+            pane.Document = new List<Image> { new Bitmap(300, 300) };
+            typeof(PreviewPageBase).GetField("_layout", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(pane.Pages[0], row);
+            var selection = new PreviewSelection(pane);
+            Assert.True(selection.FindNext(text, false, true, false, false));
+            Assert.Equal(100, selection.GetHighlightRects(0)[0].X);
+            Assert.True(selection.FindNext(text, true, true, false, false));
+            Assert.Equal(140, selection.GetHighlightRects(0)[0].X);
         }
 
         // Copy puts the selection on the clipboard as HTML too: the header's offsets frame the

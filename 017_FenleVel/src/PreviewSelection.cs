@@ -633,9 +633,9 @@ internal class PreviewSelection
     {
         position = 0;
         StringBuilder text = new StringBuilder();
-        // A non-space previous text means the first region gets no leading separator, unless its
-        // bounds show a gap.
-        string previousText = new string('\0', 1);
+        // A space here stops a separator from being added before the first region, whose bounds
+        // are compared with themselves.
+        string previousText = " ";
         MetafileLayout layout = page.GetTextLayout(pane.DpiX, pane.DpiY);
         Rectangle rowBounds = layout.GetRegion(firstLine).Bounds;
         for (int line = firstLine; line <= lastLine; line++)
