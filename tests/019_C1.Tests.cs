@@ -42,12 +42,23 @@ public class RulesManagerTests
         public object GetValue(int item, string field) => Table.DefaultView[item][field];
         public void UpdateView() { }
 
-        public IItemStyle Format(int item, string field)
+        public IItemStyle Format(int item, string field, IItemStyle own = null)
         {
-            var e = new ItemFormattingEventArgs(item, field);
+            var e = new ItemFormattingEventArgs(item, field) { Style = own };
             ItemFormatting?.Invoke(this, e);
             return e.Style;
         }
+    }
+
+    // A view's own plain style, which it hands to the rules with each item.
+    sealed class ViewStyle : IItemStyle
+    {
+        public FontStyle FontStyle { get; set; }
+        public ContentAlignment TextAlignment { get; set; }
+        public Color ForeColor { get; set; }
+        public Color BackColor { get; set; }
+        public Color BorderColor { get; set; }
+        public Image Icon { get; set; }
     }
 
     static Rule NewRule(string expression, string range, ItemStyle style, bool stopIfTrue = false)
@@ -80,6 +91,12 @@ public class RulesManagerTests
         Assert.Equal(FontStyle.Bold, matched.FontStyle);
         Assert.Null(view.Format(0, "Qty"));
         Assert.Null(view.Format(1, "Product"));
+
+        // A view's own style keeps its back colour where no rule matches, and takes the rule's where one does.
+        var own = new ViewStyle { BackColor = Color.Linen, ForeColor = Color.Gray };
+        Assert.Equal(Color.Linen.ToArgb(), view.Format(0, "Qty", own).BackColor.ToArgb());
+        Assert.Equal(Color.Red.ToArgb(), view.Format(1, "Qty", own).BackColor.ToArgb());
+        Assert.Equal(Color.Gray.ToArgb(), view.Format(1, "Qty", own).ForeColor.ToArgb());
     }
 
     [Fact]

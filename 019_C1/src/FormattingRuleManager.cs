@@ -126,6 +126,7 @@ internal class FormattingRuleManager : BaseNotifyPropertyChanged, IRuleEngine, I
         IItemStyleEx item = e.Style as IItemStyleEx;
         object result = null;
         bool booleanResult = false;
+        bool matched = false;
         // Rules run in collection order, and MergeItemStyle only fills values that are still
         // empty, so an earlier matching rule wins over a later one.
         for (int i = 0; i < Rules.Count; i++)
@@ -169,6 +170,7 @@ internal class FormattingRuleManager : BaseNotifyPropertyChanged, IRuleEngine, I
                         {
                             // matched.
                             item = MergeItemStyle(item, rule.Style, source, i);
+                            matched = true;
 
                             // Gradient.Scale receives the item's own number, parsed with Culture,
                             // so the bar or colour can be placed against the rule's value range;
@@ -197,8 +199,10 @@ internal class FormattingRuleManager : BaseNotifyPropertyChanged, IRuleEngine, I
             }
         }
 
-        // If no rule matched and no copy was made, the original style is returned unchanged.
-        e.Style = item;
+        // If no rule matched, the original style is returned unchanged, and a copy made for the
+        // merge is dropped with its empty back colour.
+        if (matched)
+            e.Style = item;
     }
 
     private void OnDataChanged(object sender, ListChangedEventArgs e)
