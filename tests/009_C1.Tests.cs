@@ -175,6 +175,21 @@ public class ExpressionEditorJobTests
             Assert.Contains("Abs", Tree(Root(panel)).OfType<DescriptionPanel>().Single().Html);
             abs.OnDoubleClick(EventArgs.Empty);
             Assert.Contains("Abs()", editor.Expression);
+
+            // dragging the splitter onto the left edge leaves the category pane at no width and the rest to the items
+            var operands = Tree(Root(panel)).OfType<OperandsPanel>().Single();
+            var splitter = Tree(operands).OfType<SplitterElement>().Single();
+            int both = operands.Panes[0].Width + operands.Panes[1].Width;
+            splitter.SetDirty();    // measured before the panel had its height; takes it now
+            var r = view.GetBounds(splitter);
+            int x = r.X + r.Width / 2, y = r.Y + r.Height / 2;
+            Raise(view, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, x, y, 0));
+            Raise(view, "OnMouseMove", new MouseEventArgs(MouseButtons.Left, 0, x - 1, y, 0));
+            Raise(view, "OnMouseMove", new MouseEventArgs(MouseButtons.Left, 0, 1, y, 0));
+            Raise(view, "OnMouseUp", new MouseEventArgs(MouseButtons.Left, 1, 1, y, 0));
+            view.GetBounds(operands);
+            Assert.Equal(0, operands.Panes[1].Width);
+            Assert.Equal(both, operands.Panes[0].Width);
         }
     }
 

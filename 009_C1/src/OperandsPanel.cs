@@ -273,10 +273,12 @@ internal class OperandsPanel : RowPanel, IDisposable, IExpressionPanel
             int setSizew = parentSizew / 2;
 
             int newWidth = setSizew + gridPos.X;
-            // The category pane is capped at the space available but has no lower limit; a large
-            // leftward drag can make it negative.
+            // The category pane is kept between no width and the space available, however far the
+            // splitter is dragged.
             if (newWidth > parentSizew)
             { newWidth = parentSizew; }
+            if (newWidth < 0)
+            { newWidth = 0; }
 
             IWidthAdjustable widthAdjustable = _categoryPane.ContentElement as IWidthAdjustable;
             if (widthAdjustable != null)
