@@ -331,6 +331,11 @@ namespace Part010
             Assert.Equal("c2", host.FindBand(2, 2).Name);
             Assert.Equal("c3", host.FindBand(2, 3).Name);
             Assert.True(host.BandsOutsideColumns);
+
+            // a field two rows tall in the first column leaves the slot beside its lower half empty: no band there
+            host = new Host(Grid(4), new Band("N", "N", new Band("c1") { RowSpan = 2 }, new Band("c2"), new Band("c3"), new Band("c4")) { ColSpan = 2 });
+            Assert.Equal("c1", host.FindBand(2, 1).Name);
+            Assert.Null(host.FindBand(2, 2));
         }
 
         [Fact]

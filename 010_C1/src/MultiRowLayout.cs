@@ -73,9 +73,10 @@ internal class MultiRowLayout : ParentBand
         int col = colIndex - Column;
         if (row >= mTable.Count)
             return null;
-        if (col >= ColSpan)
+        // A slot past a shorter row, or left empty, holds no band.
+        if (col >= ColSpan || col >= mTable[row].Count)
             return null;
-        return mTable[row][col].FindBandAt(rowIndex, colIndex);
+        return mTable[row][col]?.FindBandAt(rowIndex, colIndex);
     }
 
     protected override void SetChildHeights(int rowIndex)
