@@ -336,6 +336,12 @@ namespace Part010
             host = new Host(Grid(4), new Band("N", "N", new Band("c1") { RowSpan = 2 }, new Band("c2"), new Band("c3"), new Band("c4")) { ColSpan = 2 });
             Assert.Equal("c1", host.FindBand(2, 1).Name);
             Assert.Null(host.FindBand(2, 2));
+
+            // a field two rows tall in the second column: the next fields go beside its lower half, then below
+            host = new Host(Grid(4), new Band("T", "T", new Band("c1"), new Band("c2") { RowSpan = 2 }, new Band("c3"), new Band("c4")) { ColSpan = 2 });
+            Assert.Equal("c3", host.FindBand(2, 1).Name);
+            Assert.Equal("c2", host.FindBand(2, 2).Name);
+            Assert.Equal("c4", host.FindBand(3, 1).Name);
         }
 
         [Fact]

@@ -32,8 +32,8 @@ internal class MultiRowLayout : ParentBand
         {
             int fillColSpan = FillSpan(rowIndex, colIndex, colSpan);
             IBandNode reference = BandNode.Create(Host, this, band, fillColSpan);
-            FillSpace(rowIndex, reference);
             reference.Shift(dRow + rowIndex, dCol + colIndex);
+            FillSpace(rowIndex, reference);
             Children.Add(reference);
             // A child's TotalRowSpan is its height in rows. Example: a child 2 rows tall placed on
             // row 1 raises rowCount to 3.
@@ -42,6 +42,9 @@ internal class MultiRowLayout : ParentBand
             // Children whose widths run past the available columns make the layout invalid.
             if (colIndex > colSpan)
                 throw new InvalidOperationException();
+            // Slots of this row already taken by a taller child from a row above are passed over.
+            while (colIndex < colSpan && mTable[rowIndex].Count > colIndex && mTable[rowIndex][colIndex] != null)
+                colIndex++;
             if (colIndex == colSpan)
             {
                 mFixedRowIndex = rowIndex;
@@ -146,7 +149,8 @@ internal class MultiRowLayout : ParentBand
     }
 
     /// <summary>
-    /// Marks the child in every row it spans, padding with nulls up to its starting column.
+    /// Marks the child at its own columns in every row it spans, padding with nulls up to its
+    /// starting column. The child is shifted to its place first; this band's Column is still 0.
     /// </summary>
     private void FillSpace(int rowIndex, IBandNode reference)
     {
@@ -168,7 +172,10 @@ internal class MultiRowLayout : ParentBand
             }
             for (int j = 0; j < reference.ColSpan; ++j)
             {
-                rowCells.Add(reference);
+                if (rowCells.Count > reference.Column + j)
+                    rowCells[reference.Column + j] = reference;
+                else
+                    rowCells.Add(reference);
             }
         }
     }
