@@ -342,6 +342,11 @@ namespace Part010
             Assert.Equal("c3", host.FindBand(2, 1).Name);
             Assert.Equal("c2", host.FindBand(2, 2).Name);
             Assert.Equal("c4", host.FindBand(3, 1).Name);
+
+            // a multi-row band inside another band lays its fields out below both headers
+            host = new Host(Grid(2), new Band("P", "P", new Band("M", "M", new Band("c1"), new Band("c2")) { ColSpan = 2 }));
+            Assert.Equal("M", host.FindBand(1, 1).Name);
+            Assert.Equal("c2", host.FindBand(2, 2).Name);
         }
 
         [Fact]

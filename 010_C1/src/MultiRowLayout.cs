@@ -111,7 +111,9 @@ internal class MultiRowLayout : ParentBand
             mFixedRowIndex = row;
         }
 
-        rowIndex += RowSpan;
+        // The target row is counted from the grid's top, as the children's Row is, also when this
+        // band sits below another band's header.
+        rowIndex += Row + RowSpan;
         IList<IBandNode> table = mTable[mFixedRowIndex];
         // Stretches each node in the last full row down to the target row. Cells spanned by the
         // same node are skipped.
