@@ -347,6 +347,12 @@ namespace Part010
             host = new Host(Grid(2), new Band("P", "P", new Band("M", "M", new Band("c1"), new Band("c2")) { ColSpan = 2 }));
             Assert.Equal("M", host.FindBand(1, 1).Name);
             Assert.Equal("c2", host.FindBand(2, 2).Name);
+
+            // a slot left empty under a two-column field stays empty in the rows a deeper neighbour adds
+            host = new Host(Grid(4), new Band("W", "W", new Band("c1") { ColSpan = 2 }, new Band("c2") { RowSpan = 2 }, new Band("c3")) { ColSpan = 3 },
+                new Band("E", "E", new Band("Y", "Y", new Band("Z", "Z", new Band("c4")))));
+            Assert.Equal("c3", host.FindBand(3, 1).Name);
+            Assert.Null(host.FindBand(3, 2));
         }
 
         [Fact]

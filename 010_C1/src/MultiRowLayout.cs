@@ -184,10 +184,12 @@ internal class MultiRowLayout : ParentBand
 
     /// <summary>
     /// True when a different node already occupies part of the reference's column span in the given
-    /// row.
+    /// row. An empty slot above (a null reference) has no span, so the slot below stays empty too.
     /// </summary>
     private bool CheckRow(int rowIndex, IBandNode reference)
     {
+        if (reference == null)
+            return false;
         int start = reference.Column - Column;
         int end = start + reference.ColSpan;
         for (int i = start; i < end; ++i)
