@@ -163,6 +163,11 @@ public class AccordionTests
         a.ActivePage = a.Pages[3];
         Assert.True(a.ScrollPosition.Y < 0);
         Assert.True(a.GetBounds(a.Pages[3].Element).Contains(a.Pages[3].Bounds));
+        // a UI Automation small increment from the top moves the view one small step, not to the end
+        a.ScrollPosition = Point.Empty;
+        a.EnsureAutomationProvider();
+        a.AccessibilityProvider.Scroll(System.Windows.Automation.ScrollAmount.NoAmount, System.Windows.Automation.ScrollAmount.SmallIncrement);
+        Assert.InRange(-a.ScrollPosition.Y, AccordionResources.SmallScrollStep.Height - 1, AccordionResources.SmallScrollStep.Height);
         // content that just fits the view has nothing to scroll: UI Automation reads 0 percent
         a.FindForm().ClientSize = new Size(300, a.ScrollSize.Height + 2);
         Application.DoEvents();

@@ -625,40 +625,42 @@ internal class AccordionAutomationProvider : IRawElementProviderFragmentRoot, IR
         // Only one axis can scroll, so the other amount is ignored and its percent stays 0.
         if (VerticallyScrollable)
         {
+            // The scroll steps are pixel sizes, so each is turned into a percent of the scroll
+            // range. Example: a 10 pixel step over a 400 pixel range adds 2.5 percent. Content that
+            // fits the viewport has no range: any step then reaches the only position, 0.
+            double percentPerPixel = 100.0 / (_owner.ScrollSize.Height - _owner.ScrollableRectangle.Height);
             switch (verticalAmount)
             {
                 case ScrollAmount.SmallIncrement:
-                    // The pixel sizes of the scroll steps are added directly to a percentage.
-                    // SmallScrollStep adds 10 points and LargeScrollStep adds 100, so a large
-                    // increment always reaches 100 percent.
-                    verticalPercent = Math.Min(VerticalScrollPercent + (double)AccordionResources.SmallScrollStep.Height, 100.0);
+                    verticalPercent = Math.Min(VerticalScrollPercent + (double)AccordionResources.SmallScrollStep.Height * percentPerPixel, 100.0);
                     break;
                 case ScrollAmount.SmallDecrement:
-                    verticalPercent = Math.Max(VerticalScrollPercent - (double)AccordionResources.SmallScrollStep.Height, 0.0);
+                    verticalPercent = Math.Max(VerticalScrollPercent - (double)AccordionResources.SmallScrollStep.Height * percentPerPixel, 0.0);
                     break;
                 case ScrollAmount.LargeIncrement:
-                    verticalPercent = Math.Min(VerticalScrollPercent + (double)AccordionResources.LargeScrollStep.Height, 100.0);
+                    verticalPercent = Math.Min(VerticalScrollPercent + (double)AccordionResources.LargeScrollStep.Height * percentPerPixel, 100.0);
                     break;
                 case ScrollAmount.LargeDecrement:
-                    verticalPercent = Math.Max(VerticalScrollPercent - (double)AccordionResources.LargeScrollStep.Height, 0.0);
+                    verticalPercent = Math.Max(VerticalScrollPercent - (double)AccordionResources.LargeScrollStep.Height * percentPerPixel, 0.0);
                     break;
             }
         }
         else if (HorizontallyScrollable)
         {
+            double percentPerPixel = 100.0 / (_owner.ScrollSize.Width - _owner.ScrollableRectangle.Width);
             switch (horizontalAmount)
             {
                 case ScrollAmount.SmallIncrement:
-                    horizontalPercent = Math.Min(HorizontalScrollPercent + (double)AccordionResources.SmallScrollStep.Width, 100.0);
+                    horizontalPercent = Math.Min(HorizontalScrollPercent + (double)AccordionResources.SmallScrollStep.Width * percentPerPixel, 100.0);
                     break;
                 case ScrollAmount.SmallDecrement:
-                    horizontalPercent = Math.Max(HorizontalScrollPercent - (double)AccordionResources.SmallScrollStep.Width, 0.0);
+                    horizontalPercent = Math.Max(HorizontalScrollPercent - (double)AccordionResources.SmallScrollStep.Width * percentPerPixel, 0.0);
                     break;
                 case ScrollAmount.LargeIncrement:
-                    horizontalPercent = Math.Min(HorizontalScrollPercent + (double)AccordionResources.LargeScrollStep.Width, 100.0);
+                    horizontalPercent = Math.Min(HorizontalScrollPercent + (double)AccordionResources.LargeScrollStep.Width * percentPerPixel, 100.0);
                     break;
                 case ScrollAmount.LargeDecrement:
-                    horizontalPercent = Math.Max(HorizontalScrollPercent - (double)AccordionResources.LargeScrollStep.Width, 0.0);
+                    horizontalPercent = Math.Max(HorizontalScrollPercent - (double)AccordionResources.LargeScrollStep.Width * percentPerPixel, 0.0);
                     break;
             }
         }

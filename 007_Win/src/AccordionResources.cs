@@ -26,8 +26,8 @@ internal class AccordionResources
     public static Size ExpandedSize => new Size(200, 300);
 
     /// <summary>
-    /// Width is the step on the horizontal axis and Height the step on the vertical one. The scroll
-    /// provider adds them to the scroll percent.
+    /// Width is the step on the horizontal axis and Height the step on the vertical one, in pixels.
+    /// The scroll provider turns them into a percent of the scroll range.
     /// </summary>
     public static Size SmallScrollStep => new Size(10, 10);
 
