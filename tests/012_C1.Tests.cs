@@ -344,6 +344,13 @@ namespace Part012
             old.Caption = "Old";
             columns["Note"].Caption = "Remark";
             Assert.Equal(new[] { columns["Note"] }, changed);
+
+            // Without a collection the view keeps only its fixed column; a new binding shows the
+            // grid's own columns.
+            ((IDropDownView)view).Columns = null;
+            Assert.Equal(view.Cols.Fixed, view.Cols.Count);
+            ((IDropDownView)view).DataSource = Fruit();
+            Assert.Equal(view.Cols.Fixed + 3, view.Cols.Count);
         }
 
         [Fact]

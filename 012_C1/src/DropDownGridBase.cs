@@ -638,6 +638,13 @@ internal abstract class DropDownGridBase : C1FlexGrid, IDropDownView, ISupportSo
 
     private void CreateColumnsFromGrid()
     {
+        // Without a collection the grid keeps its generated columns, with nothing to copy them
+        // into.
+        if (Columns == null)
+        {
+            return;
+        }
+
         // The flag stops the collection handler from inserting a second grid column for each Add,
         // since the grid already has them.
         _updatingColumnInternal = true;
@@ -657,8 +664,12 @@ internal abstract class DropDownGridBase : C1FlexGrid, IDropDownView, ISupportSo
     private void SyncColumns()
     {
         // Drops every data column before recreating one per display column, so none of the old
-        // ones stay on.
+        // ones stay on; without a collection only the fixed column is left.
         Cols.Count = Cols.Fixed;
+        if (Columns == null)
+        {
+            return;
+        }
 
         Cols.Count = Columns.Count + Cols.Fixed;
         for (int ci = 0; ci < Columns.Count; ci++)
