@@ -8,7 +8,6 @@ using System.IO;
 using System.Linq;
 using System.Resources;
 using System.Windows.Forms;
-using System.Xml;
 using System.Xml.Serialization;
 using C1.Win.CoditionalFormatting;
 using C1.Win.RulesManager;
@@ -56,14 +55,12 @@ namespace Example
             var load = new Button { Text = "Load rules...", AutoSize = true };
             load.Click += (s, e) =>
             {
-                // one rule at a time: a rule's ReadXml leaves its end element to the caller
                 using (var dialog = new OpenFileDialog { Filter = "XML files|*.xml" })
                     if (dialog.ShowDialog(page) == DialogResult.OK)
                     {
-                        var doc = new XmlDocument();
-                        doc.Load(dialog.FileName);
-                        var one = new XmlSerializer(typeof(Rule));
-                        var loaded = doc.DocumentElement.ChildNodes.OfType<XmlElement>().Select(n => (IRule)one.Deserialize(new StringReader(n.OuterXml))).ToList();
+                        Rule[] loaded;
+                        using (var stream = File.OpenRead(dialog.FileName))
+                            loaded = (Rule[])serializer.Deserialize(stream);
                         rules.Rules.Clear();
                         rules.Rules.AddRange(loaded);
                     }

@@ -393,6 +393,14 @@ public class RulesManagerTests
         Assert.Equal((Color.Green.ToArgb(), true, IconListKey.Flag), (gradient.HistogramColor.ToArgb(), gradient.IsGradientHistogram, gradient.IconList));
         Assert.Equal(new[] { (GradientPointType.Numeric, 5f), (GradientPointType.Percent, 50f) }, gradient.BackgroundPoints.Select(p => (p.Type, p.Value)));
 
+        // A list of rules is read back whole, a rule without ranges or style among them.
+        var rules = RoundTrip(new[] { rule, new Rule { Name = "Bare" }, NewRule("=true", "[Product]", new ItemStyle { BackColor = Color.Gold }) });
+        Assert.Equal(new[] { "Large", "Bare", null }, rules.Select(r => r.Name));
+        Assert.Equal(new[] { "[Qty];1:3;0:2:[Product]", "", "[Product]" }, rules.Select(r => r.AppliesTo.ToString()));
+        Assert.Equal(Color.Blue.ToArgb(), rules[0].Style.BorderColor.ToArgb());
+        Assert.Null(rules[1].Style);
+        Assert.Equal(Color.Gold.ToArgb(), rules[2].Style.BackColor.ToArgb());
+
         var options = RoundTrip(new ViewOptions { AllowedRules = RuleTypes.Gradient, IsHeaderVisible = false, PopupPlacement = PopupPlacement.Picker });
         Assert.Equal((RuleTypes.Gradient, false, PopupPlacement.Picker), (options.AllowedRules, options.IsHeaderVisible, options.PopupPlacement));
 

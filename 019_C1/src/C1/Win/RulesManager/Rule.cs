@@ -210,6 +210,7 @@ namespace C1.Win.RulesManager
 			string name = this.GetType().Name;
 			if (reader.Name != name)
 				return;
+			bool isEmpty = reader.IsEmptyElement;
 			if (reader.MoveToAttribute("Name"))
 				this.Name = reader.GetAttribute("Name");
 			if (reader.MoveToAttribute("Expression"))
@@ -253,13 +254,13 @@ namespace C1.Win.RulesManager
 								AppliesTo.Add((IItemRange)rangeXmlSerializer.Deserialize(range));
 						} while (rangeXmlSerializer != null && !range.EOF || range.Read());
 					}
+					if (reader.NodeType == XmlNodeType.EndElement)
+						reader.ReadEndElement();
 				}
 				else
 				{
 					reader.ReadStartElement("AppliesTo");
 				}
-				if (reader.NodeType == XmlNodeType.EndElement)
-					reader.ReadEndElement();
 			}
 			if (reader.IsStartElement(typeof(ItemStyle).Name))
 			{
@@ -268,6 +269,8 @@ namespace C1.Win.RulesManager
 				// runtime type Style has.
 				Style = (ItemStyle)xmlSerializer.Deserialize(reader);
 			}
+			if (!isEmpty)
+				reader.ReadEndElement();
 		}
 
 		/// <summary>
