@@ -137,6 +137,18 @@ public class RulesManagerTests
         Assert.Equal(Color.Navy.ToArgb(), top.ForeColor.ToArgb());
         Assert.Equal(Color.Red.ToArgb(), top.BackColor.ToArgb());
         Assert.NotEqual(Color.Red.ToArgb(), view.Format(1, "Qty").BackColor.ToArgb());
+
+        // A style's own back colour and icon stay over the ones its gradient would give.
+        var icon = new Bitmap(2, 2);
+        var own = new TableView(10, 20, 30);
+        Engine(own, NewRule("=true", "[Qty]", new ItemStyle
+        {
+            BackColor = Color.Gold,
+            Icon = icon,
+            Gradient = new GradientSettings { IconList = IconListKey.Flag, BackgroundPoints = new[] { Point(GradientPointType.MinValue, Color.White), Point(GradientPointType.MaxValue, Color.Red) } }
+        }));
+        Assert.Equal(Color.Gold.ToArgb(), own.Format(2, "Qty").BackColor.ToArgb());
+        Assert.Same(icon, own.Format(2, "Qty").Icon);
     }
 
     [Fact]

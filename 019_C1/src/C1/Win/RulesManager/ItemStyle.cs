@@ -366,8 +366,8 @@ namespace C1.Win.RulesManager
 			style.FontStyle = FontStyle;
 			style.TextAlignment = TextAlignment;
 			// Values are copied through the getters, so an icon or back color that comes from the
-			// gradient would be frozen into the copy. The branches below copy them only when the
-			// gradient does not supply them.
+			// gradient would be frozen into the copy. The branches below copy them only when they are
+			// set on this style or the gradient does not supply them.
 			style.ForeColor = ForeColor;
 			style.BorderColor = BorderColor;
 
@@ -375,10 +375,10 @@ namespace C1.Win.RulesManager
 			{
 				style.Gradient = (GradientSettings)Gradient.Clone();
 
-				if (Gradient.IconList == IconListKey.None)
+				if (Gradient.IconList == IconListKey.None || ShouldSerializeIcon())
 					style.Icon = Icon;
 
-				if (Gradient.BackgroundPoints == null || Gradient.BackgroundPoints.Length == 0)
+				if (Gradient.BackgroundPoints == null || Gradient.BackgroundPoints.Length == 0 || ShouldSerializeBackColor())
 					style.BackColor = BackColor;
 			}
 			else
