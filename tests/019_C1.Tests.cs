@@ -97,6 +97,16 @@ public class RulesManagerTests
         Assert.Equal(Color.Linen.ToArgb(), view.Format(0, "Qty", own).BackColor.ToArgb());
         Assert.Equal(Color.Red.ToArgb(), view.Format(1, "Qty", own).BackColor.ToArgb());
         Assert.Equal(Color.Gray.ToArgb(), view.Format(1, "Qty", own).ForeColor.ToArgb());
+
+        // A copy of a rule is measured on its new range once that is changed.
+        var copyView = new TableView(10, 20, 30);
+        var copy = (Rule)NewRule("=true", "[Qty]", new ItemStyle
+        {
+            Gradient = new GradientSettings { BackgroundPoints = new[] { Point(GradientPointType.MinValue, Color.White), Point(GradientPointType.MaxValue, Color.Blue) } }
+        }).Clone();
+        Engine(copyView, copy);
+        copy.AppliesTo.SetRange("0:1:[Qty]");
+        Assert.Equal(Color.Blue.ToArgb(), copyView.Format(1, "Qty").BackColor.ToArgb());
     }
 
     [Fact]

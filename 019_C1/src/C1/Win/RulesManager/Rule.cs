@@ -41,7 +41,7 @@ namespace C1.Win.RulesManager
 			this.Enabled = prototype.Enabled;
 
 			if(prototype.AppliesTo != null)
-				this.AppliesTo = (ItemRangeCollection) prototype.AppliesTo.Clone();
+				this.AppliesTo.AddRange((ItemRangeCollection) prototype.AppliesTo.Clone());
 			// The style is cloned through ICloneable. A null style stays null, and a style that is
 			// not ICloneable throws on the cast.
 			this.Style = (IItemStyleEx)((ICloneable) prototype.Style)?.Clone();
@@ -54,7 +54,7 @@ namespace C1.Win.RulesManager
 		{
 			this.AppliesTo = new ItemRangeCollection();
 			// Changes to the collection are raised as AppliesTo property changes. The prototype
-			// constructor replaces the collection without attaching this handler.
+			// constructor adds copies of its ranges to this collection.
 			this.AppliesTo.ListChanged += new ListChangedEventHandler(this.appliesTo_ListChanged);
 		}
 
